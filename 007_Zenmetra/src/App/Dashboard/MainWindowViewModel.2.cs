@@ -1,0 +1,309 @@
+using DevExpress.Mvvm;
+using Resources2;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Linq;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Controls.Primitives;
+using System.Windows.Media;
+using Zenmetra.BLL;
+using Zenmetra.Models;
+using Zenmetra.ViewModels;
+using Zenmetra.Views;
+
+namespace App.Dashboard
+{
+    internal partial class MainWindowViewModel : ZenmetraViewModel
+    {
+        private void RegisterCommands()
+        {
+            MainWindowLeftButtonClickCommand = new DelegateCommand<MainWindowStyleId>(OpenStyleDialog);
+            MenuItemClickCommand = new DelegateCommand<MenuId>(HandleMenuCommand);
+            TextMenuItemClickCommand = new DelegateCommand<string>(ApplySkin);
+            SystemTipCommand = new DelegateCommand(SystemTipClick);
+            LeftNavTradeFilterMenuCommand = new DelegateCommand<TradeFilterMenu>(OnTradeFilterMenuClick);
+            LeftNavItemClickCommand = new DelegateCommand<MainLeftNavItem>(SelectNavItem);
+            MainWindowStyleButtonClickCommand = new DelegateCommand<ToggleButton>(SelectMenuButton);
+            AddShopCommand = new DelegateCommand(AddShop);
+            MemberLeftNavMenuCommand = new DelegateCommand<MemberMenuID>(HandleMemberMenu);
+            EditTradeCommand = new DelegateCommand(UpdateFramePage);
+            DeleteHighlightTradeCommand = new DelegateCommand(SyncFramePage);
+            DeleteCheckedTradeCommand = new DelegateCommand(ResetFramePage);
+            CheckedTradeCommand = new DelegateCommand<GridViewMenuId>(ApplyGridViewMenu);
+            ButtonMenuItemClickCommand = new DelegateCommand<ButtonId>(DispatchButton);
+            ReloadCommand = new DelegateCommand(ProcessLoginQueue);
+        }
+
+        public void RefreshTradeFilters()
+        {
+            var list = ((TradeFilter)tradeFilter).Get((string)FormatText(GetText(143452), GetShopId(GetSelectedShoplistItem(GetShopsBinding(GetMainWindow2())))));
+            if (list == null || CountFilters(list) <= 0)
+                return;
+
+            // First throws if no entry satisfies HasNoError, even though the list is non-empty.
+            TradeFilterInfo tradeFilterInfo = list.First(HasNoError);
+            MainLeftNavItem navItem = new MainLeftNavItem();
+            SetNavCaption(navItem, GetFilterGroupName(tradeFilterInfo));
+            SetNavShowIcon(navItem, true);
+            SetNavTag(navItem, tradeFilterInfo);
+            // The new group item always carries id 500.
+            SetNavItemId(navItem, 500);
+            SetNavDescription(navItem, GetFilterDescription(tradeFilterInfo));
+            BuildNavTree(list, navItem);
+            // The last navigation slot is overwritten, not appended to, so repeated refreshes keep
+            // the list length unchanged.
+            LeftNav.NavList[CountNavItems(LeftNav.NavList) - 1] = navItem;
+        }
+
+        private void OnTradeFilterMenuClick(TradeFilterMenu menu)
+        {
+            if ((object)LeftNavTree == null || SelectedNavItem == null)
+                return;
+
+            switch (menu)
+            {
+                case TradeFilterMenu.AddChildrenItem:
+                    {
+                        // A selected item whose tag is not a filter is ignored here rather than
+                        // opening the dialog.
+                        TradeFilterInfo parentFilter = GetNavTag(SelectedNavItem) as TradeFilterInfo;
+                        if (parentFilter == null)
+                            return;
+                        new AddNewTradeGroup(parentFilter, (LoginInfo)GetSelectedShoplistItem(GetShopsBinding(GetMainWindow2())), AddNewGroupType.Lock).ShowDialog();
+                        // ShowDialog is modal, so the refresh runs only after the dialog closes
+                        // and sees any group it added.
+                        RefreshTradeFilters();
+                        break;
+                    }
+                case TradeFilterMenu.DeleteItem:
+                    {
+                        TradeFilterInfo filter = (TradeFilterInfo)GetNavTag(SelectedNavItem);
+                        // Top-level groups (level 0 or parent id 0) cannot be deleted; the user is
+                        // told why and nothing changes.
+                        if (GetFilterLevel(filter) == 0 || GetFilterParentId(filter) == 0)
+                        {
+                            ShowMessage(GetText(254670));
+                            return;
+                        }
+                        // Deletion goes ahead only on an explicit Yes; No or closing the box
+                        // leaves the filter intact.
+                        if (ShowMessageWithOptions(GetText(254690), GetText(134202), MessageBoxButton.YesNo, MessageBoxImage.Question) != MessageBoxResult.Yes)
+                            return;
+                        DeleteTradeFilter(tradeFilter, GetFilterGroupId(filter));
+                        // The tree is rebuilt after deletion so the removed group disappears from
+                        // the navigation.
+                        RefreshTradeFilters();
+                        break;
+                    }
+                case TradeFilterMenu.CheckTheCondition:
+                    {
+                        TradeFilterInfo filter = (TradeFilterInfo)GetNavTag(SelectedNavItem);
+                        // The condition dialog opens only for leaf filters; other nodes get a
+                        // message instead.
+                        if (IsFilterLeaf(filter))
+                            new AddLabelTrade(filter, (LoginInfo)GetSelectedShoplistItem(GetShopsBinding(GetMainWindow2())), true).ShowDialog();
+                        else
+                            ShowMessage(GetText(254652));
+                        break;
+                    }
+            }
+        }
+
+        /// <summary>
+        /// Walks up the visual tree until a node's exact runtime type is T; derived types do not
+        /// match. Returns null when no ancestor matches. Each node visited must be a
+        /// DependencyObject, or the cast throws.
+        /// </summary>
+        private static DependencyObject FindVisualParent<T>(object child)
+        {
+            while (child != null && child.GetType() != typeof(T))
+            {
+                child = VisualTreeHelper.GetParent((DependencyObject)child);
+            }
+
+            DependencyObject obj = (DependencyObject)child;
+
+            return obj;
+        }
+
+        public void LoadShops()
+        {
+            ObservableCollection<LoginInfo> collection = new ObservableCollection<LoginInfo>();
+            var loginShop = ((LoginInfoCollection)GetLoginInfoCollection()).List;
+            // Entries rejected by IsNotNullValue are dropped, and the rest are ordered by
+            // GetIntValue before display.
+            foreach (var item in loginShop.Where(IsNotNullValue).OrderBy(GetIntValue).ToList())
+            {
+                collection.Add(item);
+                // IsAdvance is only ever set to true here; a reload with no advanced login leaves
+                // an earlier true in place.
+                if (IsAdvanceLogin(item))
+                    IsAdvance = true;
+            }
+            // A fresh collection is assigned, so bindings see one property change instead of one
+            // per added item.
+            ShopsBinding.ShopList = collection;
+        }
+
+        public string SystemTipContent
+        {
+            get
+            {
+                var temp = (string)pendingSelection;
+                return temp;
+            }
+            set
+            {
+                // The change notification is raised only when the text actually differs, which
+                // avoids redundant binding updates.
+                if (IsDifferentText(pendingSelection, value))
+                {
+                    pendingSelection = value;
+                    // The property name comes from a resource lookup and must equal the bound
+                    // property's name for the view to refresh.
+                    RaisePropertyChangedByName(this, GetText(254792));
+                }
+            }
+        }
+
+        public ObservableCollection<SkinItemViewModel> Skins
+        {
+            get
+            {
+                var temp = skinItems;
+                return temp;
+            }
+            set
+            {
+                // A reference comparison is used, so assigning the same collection instance raises
+                // no notification.
+                if ((object)skinItems != (object)value)
+                {
+                    skinItems = value;
+                    RaisePropertyChanged(ResourceLookup.GetString2(254828));
+                }
+            }
+        }
+
+        public string TotalTradeCountText
+        {
+            get
+            {
+                var temp = (string)selectedSkin;
+                return temp;
+            }
+            set
+            {
+                if (IsDifferentText(selectedSkin, value))
+                {
+                    selectedSkin = value;
+                    RaisePropertyChangedByName(this, GetText(254842));
+                }
+            }
+        }
+
+        public int TotalTradeCount
+        {
+            get
+            {
+                var temp = selectedTabIndex;
+                return temp;
+            }
+            set
+            {
+                // Equal values are skipped, so setting the same count raises no notification.
+                if (selectedTabIndex != value)
+                {
+                    selectedTabIndex = value;
+                    RaisePropertyChangedByName(this, GetText(254884));
+                }
+            }
+        }
+
+        public ShoplistBindingViewModel ShopsBinding
+        {
+            get
+            {
+                var temp = (ShoplistBindingViewModel)loadedTrades;
+                return temp;
+            }
+            set
+            {
+                if (loadedTrades != (object)value)
+                {
+                    loadedTrades = value;
+                    RaisePropertyChangedByName(this, GetText(162874));
+                }
+            }
+        }
+
+        public MainLeftNavViewModel LeftNav
+        {
+            get
+            {
+                var temp = (MainLeftNavViewModel)filterState;
+                return temp;
+            }
+            set
+            {
+                if (filterState != (object)value)
+                {
+                    filterState = value;
+                    RaisePropertyChangedByName(this, GetText(254918));
+                }
+            }
+        }
+
+        public ObservableCollection<PropertyNodeItem> MemberTreeNodes
+        {
+            get
+            {
+                var temp = HZCOjaba09l;
+                return temp;
+            }
+            set
+            {
+                if ((object)HZCOjaba09l != (object)value)
+                {
+                    HZCOjaba09l = value;
+                    RaisePropertyChanged(ResourceLookup.GetString2(254936));
+                }
+            }
+        }
+
+        public Page FramePageView
+        {
+            get
+            {
+                var temp = (Page)framePageView;
+                return temp;
+            }
+            set
+            {
+                if (framePageView != (object)value)
+                {
+                    framePageView = value;
+                    RaisePropertyChangedByName(this, GetText(254970));
+                }
+            }
+        }
+
+        public Visibility EditMenuVisibility
+        {
+            get
+            {
+                var temp = kDPOT1SXVpt;
+                return temp;
+            }
+            set
+            {
+                if (kDPOT1SXVpt != value)
+                {
+                    kDPOT1SXVpt = value;
+                    RaisePropertyChangedByName(this, GetText(255000));
+                }
+            }
+        }
+    }
+}

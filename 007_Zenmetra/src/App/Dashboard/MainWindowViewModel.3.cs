@@ -1,0 +1,425 @@
+using System.Timers;
+using System.Web;
+using System.Windows;
+using System.Windows.Controls;
+using BarcodeLib;
+using Zenmetra.BLL;
+using Zenmetra.Common.Models;
+using Zenmetra.DAL;
+using Zenmetra.Models;
+using Zenmetra.Properties;
+using Zenmetra.Utility;
+using Zenmetra.ViewModels;
+using System.Runtime.CompilerServices;
+namespace App.Dashboard
+{
+    internal partial class MainWindowViewModel:Zenmetra.ViewModels.ZenmetraViewModel
+    {
+/// <summary>
+/// Each property below keeps one pattern: return early when the value is unchanged, otherwise store
+/// it and then raise the name that GetText returns for that key, so the window only refreshes on
+/// real changes.
+/// </summary>
+public System.Windows.Visibility ExportTradeMenuItemVisibility
+{
+    [MethodImpl(MethodImplOptions.NoInlining)]get
+    {
+        System.Windows.Visibility result = exportTradeMenuItemVisibility;
+        return result;
+    }
+    [MethodImpl(MethodImplOptions.NoInlining)]set
+    {
+        // Setting the current value again returns here, so repeated writes from a binding raise no
+        // further events.
+        if (exportTradeMenuItemVisibility == value)
+        {
+            return;
+        }
+
+        exportTradeMenuItemVisibility = value;
+        // The field is stored before the notification so a handler that reads the property back
+        // gets the new value, not the old one.
+        RaisePropertyChangedByName(this, GetText(255040));
+    }
+}
+public string DeleteHighlightText
+{
+    [MethodImpl(MethodImplOptions.NoInlining)]get
+    {
+        string result = (string)deleteHighlightText;
+        return result;
+    }
+    [MethodImpl(MethodImplOptions.NoInlining)]set
+    {
+        // Strings are compared through IsDifferentText rather than ==, so any pair it treats as
+        // the same leaves both the field and the bindings untouched.
+        if (!IsDifferentText(deleteHighlightText, value))
+        {
+            return;
+        }
+
+        deleteHighlightText = value;
+        RaisePropertyChangedByName(this, GetText(245614));
+    }
+}
+public string DeleteCheckedText
+{
+    [MethodImpl(MethodImplOptions.NoInlining)]get
+    {
+        string result = (string)deleteCheckedText;
+        return result;
+    }
+    [MethodImpl(MethodImplOptions.NoInlining)]set
+    {
+        if (!IsDifferentText(deleteCheckedText, value))
+        {
+            return;
+        }
+
+        deleteCheckedText = value;
+        RaisePropertyChangedByName(this, GetText(245656));
+    }
+}
+public System.Windows.Visibility IstvLeftNav
+{
+    [MethodImpl(MethodImplOptions.NoInlining)]get
+    {
+        System.Windows.Visibility result = istvLeftNav;
+        return result;
+    }
+    [MethodImpl(MethodImplOptions.NoInlining)]set
+    {
+        if (istvLeftNav == value)
+        {
+            return;
+        }
+
+        istvLeftNav = value;
+        RaisePropertyChangedByName(this, GetText(255102));
+    }
+}
+public System.Windows.Visibility IstvMemberLeftNav
+{
+    [MethodImpl(MethodImplOptions.NoInlining)]get
+    {
+        System.Windows.Visibility result = istvMemberLeftNav;
+        return result;
+    }
+    [MethodImpl(MethodImplOptions.NoInlining)]set
+    {
+        if (istvMemberLeftNav == value)
+        {
+            return;
+        }
+
+        istvMemberLeftNav = value;
+        RaisePropertyChangedByName(this, GetText(255128));
+    }
+}
+public System.Windows.Visibility AddChildrenVisibility
+{
+    [MethodImpl(MethodImplOptions.NoInlining)]get
+    {
+        System.Windows.Visibility result = addChildrenVisibility;
+        return result;
+    }
+    [MethodImpl(MethodImplOptions.NoInlining)]set
+    {
+        if (addChildrenVisibility == value)
+        {
+            return;
+        }
+
+        addChildrenVisibility = value;
+        RaisePropertyChangedByName(this, GetText(255166));
+    }
+}
+public System.Windows.Visibility DeleteItemVisibility
+{
+    [MethodImpl(MethodImplOptions.NoInlining)]get
+    {
+        System.Windows.Visibility result = E1ROT3YgubA;
+        return result;
+    }
+    [MethodImpl(MethodImplOptions.NoInlining)]set
+    {
+        if (E1ROT3YgubA == value)
+        {
+            return;
+        }
+
+        E1ROT3YgubA = value;
+        RaisePropertyChangedByName(this, GetText(255212));
+    }
+}
+public System.Windows.Visibility GroupSMSSendVisibility
+{
+    [MethodImpl(MethodImplOptions.NoInlining)]get
+    {
+        System.Windows.Visibility result = E6SOTP5vu6r;
+        return result;
+    }
+    [MethodImpl(MethodImplOptions.NoInlining)]set
+    {
+        if (E6SOTP5vu6r == value)
+        {
+            return;
+        }
+
+        E6SOTP5vu6r = value;
+        RaisePropertyChangedByName(this, GetText(255256));
+    }
+}
+public System.Windows.Visibility CheckTheConditionVisibility
+{
+    [MethodImpl(MethodImplOptions.NoInlining)]get
+    {
+        System.Windows.Visibility result = checkTheConditionVisibility;
+        return result;
+    }
+    [MethodImpl(MethodImplOptions.NoInlining)]set
+    {
+        if (checkTheConditionVisibility == value)
+        {
+            return;
+        }
+
+        checkTheConditionVisibility = value;
+        RaisePropertyChangedByName(this, GetText(255304));
+    }
+}
+public System.Windows.Visibility TotalTradeVisibility
+{
+    [MethodImpl(MethodImplOptions.NoInlining)]get
+    {
+        // TotalTradeVisibility is held in filterBarVisibility; code that writes that field
+        // directly skips both the change test and the notification.
+        System.Windows.Visibility result = filterBarVisibility;
+        return result;
+    }
+    [MethodImpl(MethodImplOptions.NoInlining)]set
+    {
+        if (filterBarVisibility == value)
+        {
+            return;
+        }
+
+        filterBarVisibility = value;
+        RaisePropertyChangedByName(this, GetText(255362));
+    }
+}
+public System.Windows.Controls.WrapPanel MainStyleWrap
+{
+    [MethodImpl(MethodImplOptions.NoInlining)]get
+    {
+        // The field is cast on every read; null passes through, while an object of another type
+        // would throw InvalidCastException here.
+        System.Windows.Controls.WrapPanel result = (System.Windows.Controls.WrapPanel)filterCriteria;
+        return result;
+    }
+    [MethodImpl(MethodImplOptions.NoInlining)]set
+    {
+        // Reference comparison: assigning the same panel instance again raises nothing, while any
+        // other instance is stored and raised.
+        if (filterCriteria == value)
+        {
+            return;
+        }
+
+        filterCriteria = value;
+        RaisePropertyChangedByName(this, GetText(255406));
+    }
+}
+public bool IsAdvance
+{
+    [MethodImpl(MethodImplOptions.NoInlining)]get
+    {
+        bool result = isAdvance;
+        return result;
+    }
+    [MethodImpl(MethodImplOptions.NoInlining)]set
+    {
+        if (isAdvance == value)
+        {
+            return;
+        }
+
+        isAdvance = value;
+        RaisePropertyChangedByName(this, GetText(255436));
+    }
+}
+public string Ver
+{
+    [MethodImpl(MethodImplOptions.NoInlining)]get
+    {
+        // Ver keeps its text in selectedTrade, so direct writes to that field change what Ver
+        // returns without updating the window.
+        string result = (string)selectedTrade;
+        return result;
+    }
+    [MethodImpl(MethodImplOptions.NoInlining)]set
+    {
+        if (!IsDifferentText(selectedTrade, value))
+        {
+            return;
+        }
+
+        selectedTrade = value;
+        RaisePropertyChangedByName(this, GetText(205548));
+    }
+}
+public string WaitMsg
+{
+    [MethodImpl(MethodImplOptions.NoInlining)]get
+    {
+        // WaitMsg is held in userProfile; set it through this property so the window shows the new
+        // message.
+        string result = (string)userProfile;
+        return result;
+    }
+    [MethodImpl(MethodImplOptions.NoInlining)]set
+    {
+        if (!IsDifferentText(userProfile, value))
+        {
+            return;
+        }
+
+        userProfile = value;
+        RaisePropertyChangedByName(this, GetText(255458));
+    }
+}
+public string UserProImage
+{
+    [MethodImpl(MethodImplOptions.NoInlining)]get
+    {
+        // UserProImage is held in connectionState; the same direct-write rule applies.
+        string result = (string)connectionState;
+        return result;
+    }
+    [MethodImpl(MethodImplOptions.NoInlining)]set
+    {
+        if (!IsDifferentText(connectionState, value))
+        {
+            return;
+        }
+
+        connectionState = value;
+        RaisePropertyChangedByName(this, GetText(255476));
+    }
+}
+public System.Windows.Visibility AdVisibility
+{
+    [MethodImpl(MethodImplOptions.NoInlining)]get
+    {
+        System.Windows.Visibility result = adVisibility;
+        return result;
+    }
+    [MethodImpl(MethodImplOptions.NoInlining)]set
+    {
+        if (adVisibility == value)
+        {
+            return;
+        }
+
+        adVisibility = value;
+        RaisePropertyChangedByName(this, GetText(255504));
+    }
+}
+public long SMSCount
+{
+    [MethodImpl(MethodImplOptions.NoInlining)]get
+    {
+        // SMSCount is held in lastUpdateTicks; only writes through this setter reach the window.
+        long result = lastUpdateTicks;
+        return result;
+    }
+    [MethodImpl(MethodImplOptions.NoInlining)]set
+    {
+        if (lastUpdateTicks == value)
+        {
+            return;
+        }
+
+        lastUpdateTicks = value;
+        RaisePropertyChangedByName(this, GetText(255532));
+    }
+}
+/// <summary>
+/// The four IsOpen flags each use their own field (isAutoRefresh, isSkinChanged, isNavExpanded,
+/// isTradeFilterOpen), and none of these setters changes another flag, so several can be open at
+/// once.
+/// </summary>
+public bool UnSendSMSIsOpen
+{
+    [MethodImpl(MethodImplOptions.NoInlining)]get
+    {
+        bool result = isAutoRefresh;
+        return result;
+    }
+    [MethodImpl(MethodImplOptions.NoInlining)]set
+    {
+        if (isAutoRefresh == value)
+        {
+            return;
+        }
+
+        isAutoRefresh = value;
+        RaisePropertyChangedByName(this, GetText(255552));
+    }
+}
+public bool SMSCountIsOpen
+{
+    [MethodImpl(MethodImplOptions.NoInlining)]get
+    {
+        bool result = isSkinChanged;
+        return result;
+    }
+    [MethodImpl(MethodImplOptions.NoInlining)]set
+    {
+        if (isSkinChanged == value)
+        {
+            return;
+        }
+
+        isSkinChanged = value;
+        RaisePropertyChangedByName(this, GetText(255586));
+    }
+}
+public bool SMSCountSerIsOpen
+{
+    [MethodImpl(MethodImplOptions.NoInlining)]get
+    {
+        bool result = isNavExpanded;
+        return result;
+    }
+    [MethodImpl(MethodImplOptions.NoInlining)]set
+    {
+        if (isNavExpanded == value)
+        {
+            return;
+        }
+
+        isNavExpanded = value;
+        RaisePropertyChangedByName(this, GetText(255618));
+    }
+}
+public bool NoSMSCountIsOpen
+{
+    [MethodImpl(MethodImplOptions.NoInlining)]get
+    {
+        bool result = isTradeFilterOpen;
+        return result;
+    }
+    [MethodImpl(MethodImplOptions.NoInlining)]set
+    {
+        if (isTradeFilterOpen == value)
+        {
+            return;
+        }
+
+        isTradeFilterOpen = value;
+        RaisePropertyChangedByName(this, GetText(255656));
+    }
+}
+    }
+}

@@ -1,0 +1,175 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Xml;
+
+namespace App.Reporting
+{
+    internal partial class ApiWrappers
+    {
+        /// <summary>
+        /// Reorders the collection's children to follow the order of matches. Any child not reached
+        /// through a match is dropped, and every match must find a node, or reading its ParentNode
+        /// throws.
+        /// </summary>
+        private void ReplaceChildrenMatching(XmlNode parent, List<XmlNode> matches)
+        {
+            XmlNamespaceManager manager = new XmlNamespaceManager(parent.OwnerDocument.NameTable);
+            manager.AddNamespace(Resources2.ResourceLookup.GetString2(61026), (string)namespaceManager);
+            List<XmlNode> ordered = new List<XmlNode>();
+            XmlNode collection = FindNodeByName(parent.ChildNodes, Resources2.ResourceLookup.GetString2(62234));
+            // All nodes are collected before RemoveAll, because once the collection is emptied the
+            // selection would find nothing.
+            for (var index = 0; index < matches.Count; index++)
+            {
+                XmlNode node = collection.SelectSingleNode(string.Format(Resources2.ResourceLookup.GetString2(62650), (object)matches[index].Name), manager);
+                // The grandparent of the selected node is the child moved. If two matches reach
+                // the same one, AppendChild moves it, so it ends up only at the later position.
+                ordered.Add(node.ParentNode.ParentNode);
+            }
+            // On an element, RemoveAll also clears the collection's own attributes, not just its
+            // children.
+            collection.RemoveAll();
+            foreach (XmlNode node in ordered)
+            {
+                collection.AppendChild(node);
+            }
+        }
+
+        private void ProcessChildNodes(XmlNode parent, XmlDocument document)
+        {
+            IEnumerator enumerator = (IEnumerator)GetNodeListEnumerator(GetChildNodes(parent));
+            try
+            {
+                while (MoveNextEnumerator(enumerator))
+                {
+                    XmlNode child = (XmlNode)GetEnumeratorCurrent(enumerator);
+                    // Descends everywhere except where the child has the 62772 name under a 62786
+                    // parent. There it appends text instead of recursing, so only those matched
+                    // nodes get the text element.
+                    bool recurse = !StringMethodEquals(GetNodeName(child), ResolveString(62772))
+                        || !StringMethodEquals(GetNodeName(GetParentNode(child)), ResolveString(62786));
+                    if (recurse)
+                    {
+                        ProcessChildNodes(child, document);
+                    }
+                    else
+                    {
+                        XmlNode textNode = (XmlNode)CreateElement4(document, ResolveString(62804), namespaceManager);
+                        SetInnerText(textNode, ConcatStrings(ItemText, ResolveString(62824)));
+                        AppendChildNode(child, textNode);
+                    }
+                }
+            }
+            finally
+            {
+                // The enumerator is disposed in finally so it is released even when the recursion
+                // throws.
+                IDisposable disposable = enumerator as IDisposable;
+                if (disposable != null)
+                {
+                    DisposeObject(disposable);
+                }
+            }
+        }
+
+        private XmlNode BuildSettingsNode(XmlDocument document)
+        {
+            XmlElement root = (XmlElement)CreateElement4(document, ResolveString(62832), namespaceManager);
+            SetElementAttribute(root, ResolveString(62848), ResolveString(62860));
+            XmlNode body = (XmlNode)CreateElement4(document, ResolveString(61974), namespaceManager);
+
+            XmlNode columns = (XmlNode)CreateElement4(document, ResolveString(62098), namespaceManager);
+            for (int column = 0; column < 3; column++)
+            {
+                XmlNode columnNode = (XmlNode)CreateElement4(document, ResolveString(62886), namespaceManager);
+                XmlNode widthNode = (XmlNode)CreateElement4(document, ResolveString(61798), namespaceManager);
+                // All three columns get the same width: the parsed DeliveryDate minus Margin,
+                // split three ways. For example, 9 and 0.75 give 2.75 each, followed by the unit
+                // suffix.
+                SetInnerText(widthNode, ConcatObjects((object)ToDouble((ParseDouble(DeliveryDate) - Margin) / 3d), ResolveString(61164)));
+                AppendChildNode(columnNode, widthNode);
+                AppendChildNode(columns, columnNode);
+            }
+            AppendChildNode(body, columns);
+            AppendChildNode(root, body);
+
+            XmlNode sections = (XmlNode)CreateElement4(document, ResolveString(62074), namespaceManager);
+            // Sections go into body after the columns, so the columns always come first within
+            // body.
+            AppendChildNode(sections, FindSectionNode(document));
+            AppendChildNode(body, sections);
+
+            XmlNode entriesParent = (XmlNode)CreateElement4(document, ResolveString(61522), namespaceManager);
+            XmlNode entries = (XmlNode)CreateElement4(document, ResolveString(62044), namespaceManager);
+            WriteEntries(entries, document);
+            AppendChildNode(entriesParent, entries);
+            AppendChildNode(root, entriesParent);
+
+            XmlNode node = (XmlNode)CreateElement4(document, ResolveString(61998), namespaceManager);
+            XmlNode child = (XmlNode)CreateElement4(document, ResolveString(62044), namespaceManager);
+            for (int index = 0; index < 3; index++)
+            {
+                AppendChildNode(child, CreateElement4(document, ResolveString(62622), namespaceManager));
+            }
+            AppendChildNode(node, child);
+            AppendChildNode(root, node);
+
+            node = (XmlNode)CreateElement4(document, ResolveString(62914), namespaceManager);
+            SetInnerText(node, ResolveString(62940));
+            AppendChildNode(root, node);
+
+            node = (XmlNode)CreateElement4(document, ResolveString(61838), namespaceManager);
+            // Amount is padded by 0.21 before the suffix is added, so an Amount of 1 is written as
+            // 1.21.
+            SetInnerText(node, ConcatObjects((object)(Amount + 0.21), ResolveString(61164)));
+            AppendChildNode(root, node);
+
+            node = (XmlNode)CreateElement4(document, ResolveString(63000), namespaceManager);
+            SetInnerText(node, ColumnsPerPage.ToString());
+            AppendChildNode(root, node);
+
+            node = (XmlNode)CreateElement4(document, ResolveString(63016), namespaceManager);
+            child = (XmlNode)CreateElement4(document, ResolveString(63038), namespaceManager);
+            SetInnerText(child, ResolveString(63068));
+            AppendChildNode(node, child);
+            AppendChildNode(root, node);
+
+            // This element uses the same 62772 name that ProcessChildNodes looks for when it
+            // appends text.
+            node = (XmlNode)CreateElement4(document, ResolveString(62772), namespaceManager);
+            child = (XmlNode)CreateElement4(document, ResolveString(63078), namespaceManager);
+            SetInnerText(child, ResolveString(16782));
+            AppendChildNode(node, child);
+            AppendChildNode(root, node);
+
+            return root;
+        }
+
+        private XmlNode FindSectionNode(XmlDocument document)
+        {
+            XmlNode section = (XmlNode)CreateElement4(document, ResolveString(63102), namespaceManager);
+            AppendChildNode(section, FindGroupNode(document));
+            XmlNode label = (XmlNode)CreateElement4(document, ResolveString(29146), namespaceManager);
+            SetInnerText(label, ResolveString(63124));
+            AppendChildNode(section, label);
+            return section;
+        }
+
+        private XmlNode FindGroupNode(XmlDocument document)
+        {
+            XmlElement group = (XmlElement)CreateElement4(document, ResolveString(62234), namespaceManager);
+            // The order of the keys sets the order of the rows, with one row and one cell per key.
+            int[] keys = { 63192, 20740, 19572 };
+            foreach (int key in keys)
+            {
+                XmlElement row = (XmlElement)CreateElement4(document, ResolveString(63140), namespaceManager);
+                XmlElement cell = (XmlElement)CreateElement4(document, ResolveString(63164), namespaceManager);
+                AppendChildNode(cell, GetOrCreateNode(document, (string)ResolveString(key)));
+                AppendChildNode(row, cell);
+                AppendChildNode(group, row);
+            }
+            return group;
+        }
+    }
+}

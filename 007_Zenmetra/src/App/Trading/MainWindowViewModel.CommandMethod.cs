@@ -1,0 +1,321 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Runtime.CompilerServices;
+using System.Windows;
+
+namespace App.Trading
+{
+    internal partial class TradeGridViewModel
+    {
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private void RefreshAreaFilterState()
+        {
+            // Province and region state is reset before the county, township and village state,
+            // and the list is refreshed only after both.
+            SyncRegionChecks();
+            ResetRegionChecks();
+            RefreshTradeList();
+
+            // The filter popup is closed whether or not any filter remains selected.
+            AreaFilterIsOpen = false;
+
+            // Recomputed here because SyncRegionChecks decides its flag before ResetRegionChecks
+            // clears the township list, so only this result reflects both lists after the reset.
+            var isEmpty = SelectedXianXiangCunFilters.Count() <= 0
+                && SelectedStateNameFilters.Count() <= 0;
+            AreaFilterIsChecked = !isEmpty;
+        }
+
+        /// <summary>
+        /// 设置镇、村、乡、县
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private void ResetRegionChecks()
+        {
+            ClearStringList(SelectedXianXiangCunFilters);
+            县IsChecked = false;
+            乡IsChecked = false;
+            村IsChecked = false;
+            镇IsChecked = false;
+            反选IsChecked = false;
+        }
+
+        /// <summary>
+        /// 设置省市区
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private void SyncRegionChecks()
+        {
+            ClearStringList(SelectedStateNameFilters);
+            #region 全部单选框设置成False
+            {
+                港澳台IsChecked = false;
+                东北IsChecked = false;
+                华北IsChecked = false;
+                华东IsChecked = false;
+                华中IsChecked = false;
+                江浙沪IsChecked = false;
+                华南IsChecked = false;
+                西北IsChecked = false;
+                西南IsChecked = false;
+            }
+            #endregion
+            #region 省市区过滤器[按省市区做筛选]
+            {
+                foreach (var selectedArea in AreaInfo)
+                {
+                    SetCheckBoxChecked(selectedArea, false);
+                }
+            }
+            #endregion
+
+            var emptyState = SelectedStateNameFilters.Count() <= 0;
+            var emptyArea = SelectedXianXiangCunFilters.Count() <= 0;
+            if (emptyArea && emptyState)
+            {
+                AreaFilterIsChecked = false;
+                return;
+            }
+            AreaFilterIsChecked = true;//不为空则为选中状态
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        [Obsolete("Dev 14.2.5 改用TableView.FormatConditions实现")]
+        public void LegacyFormatConditionsA()
+        {
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        [Obsolete("Dev 14.2.5 改用TableView.FormatConditions实现")]
+        public void LegacyFormatConditionsB()
+        {
+        }
+
+        /// <summary>
+        /// 上一行
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public Zenmetra.Models.TradeInfo MovePrevRow()
+        {
+            // The focused row is unselected before moving and the new focused row is selected
+            // after, so only the focused row stays selected.
+            UnselectGridItem(GridTrade, GetFocusedRowHandle(FindTradeTableView()));
+            MovePrevGridRow(FindTradeTableView());
+            SelectGridItem(GridTrade, GetFocusedRowHandle(FindTradeTableView()));
+            return SelectedTrade;
+        }
+
+        /// <summary>
+        /// 下一行
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public Zenmetra.Models.TradeInfo MoveNextRow()
+        {
+            UnselectGridItem(GridTrade, GetFocusedRowHandle(FindTradeTableView()));
+            MoveNextGridRow(FindTradeTableView());
+            SelectGridItem(GridTrade, GetFocusedRowHandle(FindTradeTableView()));
+            return SelectedTrade;
+        }
+
+        /// <summary>
+        /// 获取当前行和可视行数
+        /// </summary>
+        /// <returns></returns>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public Tuple<int, int> GetFocusedRowAndCount()
+        {
+            // Returns the focused row handle first and the grid's visible row count second.
+            var focusedRowHandle = 0;
+            var visibleRowCount = 0;
+            focusedRowHandle = FindTradeTableView().FocusedRowHandle;
+            visibleRowCount = GridTrade.VisibleRowCount;
+            var data = Tuple.Create(focusedRowHandle, visibleRowCount);
+            return data;
+        }
+
+        /// <summary>
+        /// 导出发货单
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private void PrintPickDocument()
+        {
+            // When shop sync is off, the trade list is refreshed instead and no document is
+            // opened.
+            if (!AppState.ShopSyncService.isSyncEnabled)
+            {
+                InvokeTradeRefresh();
+                return;
+            }
+
+            var rows = Zenmetra.GridControlExtensions.Ext_GetSelectedChecked<Zenmetra.Models.TradeInfo>(GridTrade, false);
+            if (rows == null || GetListCount(rows) == 0)
+            {
+                ShowMessageBox(GetLocalizedText(247078));
+                return;
+            }
+
+            // The login is looked up from the first selected row's shop type and ident.
+            var loginInfo = (Zenmetra.ViewModels.LoginInfo)GetLoginInfo(ResolveAppService(), GetTradeShopType(rows[0]), GetTradeShopIdent(rows[0]));
+            if (loginInfo == null)
+            {
+                ShowMessageBox(GetLocalizedText(247102));
+                return;
+            }
+
+            var exportSaveDialog = new Zenmetra.PickDocument(rows, loginInfo);
+            ShowWindow(exportSaveDialog);
+            // The statistic mode switches only after the export window has been shown.
+            ApplyStatisticMode(Zenmetra.ViewModels.Models.StatisticEnums.汇总表);
+        }
+
+        /// <summary>
+        /// 导出配货单
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private void OpenPickTable()
+        {
+            if (!AppState.ShopSyncService.isSyncEnabled)
+            {
+                InvokeTradeRefresh();
+                return;
+            }
+
+            var rows = Zenmetra.GridControlExtensions.Ext_GetSelectedChecked<Zenmetra.Models.TradeInfo>(GridTrade, false);
+            if (rows != null && GetListCount(rows) > 0)
+            {
+                var newRow = FilterSelectedTrades(rows);
+                if (newRow != null && GetListCount(newRow) > 0)
+                {
+                    // The user is asked to confirm adding the related trades; on Cancel the pick
+                    // table opens with the original selection only.
+                    var message = (string)FormatString(GetLocalizedText(247126), GetListCount(newRow));
+                    if (ShowMessageBox(message, GetLocalizedText(247222), MessageBoxButton.OKCancel, MessageBoxImage.Exclamation) == MessageBoxResult.OK)
+                        rows.AddRange(newRow);
+                }
+            }
+
+            Zenmetra.PickTable documentList = new Zenmetra.PickTable(rows);
+            documentList.ShowDialog();
+            ApplyStatisticMode(Zenmetra.ViewModels.Models.StatisticEnums.配货单);
+        }
+
+        /// <summary>
+        /// Collects trades from TradeList that share ShopNick, Ucertificate and IsFlagGroup with
+        /// any selected row. Each is returned once and never one already selected. For example,
+        /// selecting one of three matching trades returns the other two.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private List<Zenmetra.Models.TradeInfo> FilterSelectedTrades(List<Zenmetra.Models.TradeInfo> selectedRows)
+        {
+            var selRows = selectedRows;
+            var newRow = new List<Zenmetra.Models.TradeInfo>();
+            List<Zenmetra.Models.TradeInfo> resultRow = null;
+            for (int i = 0; i < selRows.Count; i++)
+            {
+                resultRow = TradeList.Where(p => p.ShopNick == selRows[i].ShopNick && p.Ucertificate == selRows[i].Ucertificate && p.IsFlagGroup == selRows[i].IsFlagGroup).ToList();
+                if (resultRow.Count > 0)
+                {
+                    foreach (var g in resultRow)
+                    {
+                        if (!newRow.Contains(g) && !selRows.Contains(g))
+                            newRow.Add(g);
+                    }
+                }
+            }
+            return newRow;
+        }
+
+        /// <summary>
+        /// 批量修改备注
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private void FlagMemoSave()
+        {
+            var loginInfo = (Zenmetra.ViewModels.LoginInfo)GetShoplistSelectedItem(GetShopsBinding(GetMainWindow()));
+            if (loginInfo == null)
+            {
+                ShowConfirmDialog(GetLocalizedText(247234), GetLocalizedText(732));
+                return;
+            }
+
+            // Batch remark editing is limited to Taobao shops.
+            if (!IsTaoBaoShop(loginInfo))
+            {
+                ShowConfirmDialog(GetLocalizedText(247288), GetLocalizedText(732));
+                return;
+            }
+
+            // An offline shop must log in again first. The edit is dropped without a message if
+            // the login fails or if the shop ident differs from the value the login returns.
+            if (!IsLoginOnline(loginInfo))
+            {
+                string webCookies;
+                var flag = Zenmetra.Services.TBShopReptile.LoginTaoBao(ref loginInfo, out webCookies, (string)GetLocalizedText(92730));
+                if (flag == false || IsStringNotEqual(GetShopInfoIdent(loginInfo), webCookies))
+                {
+                    return;
+                }
+            }
+
+            // Rows are read only after the shop and login checks, so a missing selection is
+            // reported only once the shop is usable.
+            var rows = Zenmetra.GridControlExtensions.Ext_GetSelectedChecked<Zenmetra.Models.TradeInfo>(GridTrade, false);
+            if (rows == null || GetListCount(rows) == 0)
+            {
+                ShowConfirmDialog(GetLocalizedText(247308), GetLocalizedText(732));
+                return;
+            }
+
+            Zenmetra.FlagMemoSave documentSave = new Zenmetra.FlagMemoSave(loginInfo, rows);
+            documentSave.ShowDialog();
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private void ValidateSelectedTrade()
+        {
+            // Only a selected Taobao trade triggers a load, keyed by its buyer ident.
+            if ((object)SelectedTrade == null)
+                return;
+
+            if (!ShopTypeIsTaoBao(GetTradeShopType(SelectedTrade)))
+                return;
+
+            DispatchLoad(GetTradeBuyerIdent(SelectedTrade));
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public void RefundTrade(Zenmetra.Models.TradeInfo trade, bool isRefund)
+        {
+            Action replaceTradeAction = null;
+            try
+            {
+                // Off the UI thread the replacement is queued with BeginInvoke, so this method
+                // returns before ReplaceTrade runs.
+                if (!DispatcherCheckAccess(GridTrade))
+                {
+                    if (replaceTradeAction == null)
+                    {
+                        replaceTradeAction = delegate
+                        {
+                            ReplaceTrade(trade, isRefund);
+                        };
+                    }
+
+                    DispatcherBeginInvoke(GetDispatcher(GridTrade), replaceTradeAction, new object[0]);
+                }
+                else
+                {
+                    ReplaceTrade(trade, isRefund);
+                }
+            }
+            catch (Exception ex)
+            {
+                // Only exceptions thrown while checking access or queuing are logged here; an
+                // exception inside the queued delegate is raised on the dispatcher, not caught by
+                // this block.
+                LogDebug(logger, ConcatStrings(GetLocalizedText(247364), ex.ToString()));
+            }
+        }
+    }
+}

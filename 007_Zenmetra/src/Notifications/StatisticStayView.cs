@@ -1,0 +1,27 @@
+using System;
+using Zenmetra.ViewModels.Models;
+
+
+namespace Notifications
+{
+    partial class StatisticStayView
+    {
+        StatisticStayEnum stay;
+
+        /// <summary>
+        /// 
+        /// </summary>
+        /// <param name="stay"></param>
+        public StatisticStayView(StatisticStayEnum stay)
+        {
+            // Init runs before stay is set, so it sees stay's default value.
+            Init();
+            this.stay = stay;
+        }
+
+        public void Notify(String LastMax)
+        {
+        }
+
+    }
+}

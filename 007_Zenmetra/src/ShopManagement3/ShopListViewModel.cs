@@ -1,0 +1,1207 @@
+using AppConfigProvider;
+using ApiClientSupport;
+using AppState;
+using BackgroundTasks;
+using BindingBase;
+using Clock;
+using DealerOrderSync;
+using DevExpress.Mvvm;
+using DevExpress.Xpf.Grid;
+using Dialogs;
+using FenxiaoOrderSync;
+using log4net;
+using LoginSupport;
+using MatrixTradeSync;
+using OrderSync;
+using OrderSync2;
+using PddServices;
+using PddTradeSync;
+using Resources2;
+using ShopManagement;
+using ShopSessions;
+using ShopSessionStartup;
+using ShopSessionVariants;
+using Startup;
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Reflection;
+using System.Windows;
+using Zenmetra;
+using Zenmetra.Common.Models;
+using Zenmetra.Models;
+using Zenmetra.Services;
+using Zenmetra.Services.YouZan;
+using Zenmetra.ViewModels;
+using Zenmetra.Views;
+using TradeManagement;
+using TradeSync11;
+using TradeSync5;
+using TradeSync7;
+using TradeSync9;
+using TradeSyncJobs;
+using VersionNotices;
+using Zhe800Shops;
+
+namespace ShopManagement3
+{
+    /// <summary>
+    /// View model for the shop list. It handles ordering, adding, editing and deleting shops, opens
+    /// the per-marketplace download dialogs, runs the resulting sync jobs and collects their
+    /// errors.
+    /// </summary>
+    internal class ShopListViewModel : ZenmetraViewModel
+    {
+        private object _state;
+
+        private static readonly ILog _log;
+
+        private EventHandler _shopListChanged;
+
+        private Zenmetra.BLL.Shop _shopService;
+
+        private ObservableCollection<ErrorMessage> _errorList;
+
+        private DelegateCommand<LoginInfo> _upMoveCommand;
+
+        private DelegateCommand<LoginInfo> _downMoveCommand;
+
+        private DelegateCommand _addTaoBaoShopCommand;
+
+        private DelegateCommand _add1688ShopCommand;
+
+        private DelegateCommand _refreshCommand;
+
+        private DelegateCommand _addTbfxShopCommand;
+
+        private DelegateCommand _addOtherShopCommand;
+
+        private DelegateCommand<object> _downloadCommand;
+
+        private DelegateCommand _downloadAllCommand;
+
+        private DelegateCommand<GridControl> _editObjectCommand;
+
+        private DelegateCommand<GridControl> _deleteObjectCommand;
+
+        private DelegateCommand _addJdShopCommand;
+
+        private DelegateCommand _addZhe800ShopCommand;
+
+        private DelegateCommand<GridControl> _authLogCommand;
+
+        private DelegateCommand _addMgjShopCommand;
+
+        private DelegateCommand<LoginInfo> _invoiceSettingCommand;
+
+        private DelegateCommand _addXiaoDianShopCommand;
+
+        private DelegateCommand _addYouZanShopCommand;
+
+        private DelegateCommand _addCaiNiaoShopCommand;
+
+        private DelegateCommand<string> _addMatrixShopCommand;
+
+        private GridControl _shopGrid;
+
+        /// <summary>
+        /// Runs once per AppDomain, before the first use of this type. Warmup runs before the
+        /// logger is created.
+        /// </summary>
+        static ShopListViewModel()
+        {
+            Initializer.Warmup();
+            _log = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
+        }
+
+        public DelegateCommand<LoginInfo> UpMoveCommand
+        {
+            get
+            {
+                DelegateCommand<LoginInfo> delegateCommand = _upMoveCommand;
+                return delegateCommand;
+            }
+
+            set
+            {
+                _upMoveCommand = value;
+            }
+        }
+
+        public DelegateCommand<LoginInfo> DownMoveCommand
+        {
+            get
+            {
+                DelegateCommand<LoginInfo> delegateCommand = _downMoveCommand;
+                return delegateCommand;
+            }
+
+            set
+            {
+                _downMoveCommand = value;
+            }
+        }
+
+        public DelegateCommand AddTaoBaoShopCommand
+        {
+            get
+            {
+                DelegateCommand delegateCommand = _addTaoBaoShopCommand;
+                return delegateCommand;
+            }
+
+            set
+            {
+                _addTaoBaoShopCommand = value;
+            }
+        }
+
+        public DelegateCommand Add1688ShopCommand
+        {
+            get
+            {
+                DelegateCommand delegateCommand = _add1688ShopCommand;
+                return delegateCommand;
+            }
+
+            set
+            {
+                _add1688ShopCommand = value;
+            }
+        }
+
+        public DelegateCommand GetRefreshCommand()
+        {
+            DelegateCommand delegateCommand = _refreshCommand;
+            return delegateCommand;
+        }
+
+        public void SetRefreshCommand(DelegateCommand c)
+        {
+            _refreshCommand = c;
+        }
+
+        public DelegateCommand AddTBFXShopCommand
+        {
+            get
+            {
+                DelegateCommand delegateCommand = _addTbfxShopCommand;
+                return delegateCommand;
+            }
+
+            set
+            {
+                _addTbfxShopCommand = value;
+            }
+        }
+
+        public DelegateCommand AddOtherShopCommand
+        {
+            get
+            {
+                DelegateCommand delegateCommand = _addOtherShopCommand;
+                return delegateCommand;
+            }
+
+            set
+            {
+                _addOtherShopCommand = value;
+            }
+        }
+
+        public DelegateCommand<object> DownloadCommand
+        {
+            get
+            {
+                DelegateCommand<object> delegateCommand = _downloadCommand;
+                return delegateCommand;
+            }
+
+            set
+            {
+                _downloadCommand = value;
+            }
+        }
+
+        public DelegateCommand DownloadAllCommand
+        {
+            get
+            {
+                DelegateCommand delegateCommand = _downloadAllCommand;
+                return delegateCommand;
+            }
+
+            set
+            {
+                _downloadAllCommand = value;
+            }
+        }
+
+        public DelegateCommand<GridControl> EditObjectCommand
+        {
+            get
+            {
+                DelegateCommand<GridControl> delegateCommand = _editObjectCommand;
+                return delegateCommand;
+            }
+
+            set
+            {
+                _editObjectCommand = value;
+            }
+        }
+
+        public DelegateCommand<GridControl> DeleteObjectCommand
+        {
+            get
+            {
+                DelegateCommand<GridControl> delegateCommand = _deleteObjectCommand;
+                return delegateCommand;
+            }
+
+            set
+            {
+                _deleteObjectCommand = value;
+            }
+        }
+
+        public DelegateCommand AddJdShopCommand
+        {
+            get
+            {
+                DelegateCommand delegateCommand = _addJdShopCommand;
+                return delegateCommand;
+            }
+
+            set
+            {
+                _addJdShopCommand = value;
+            }
+        }
+
+        public DelegateCommand AddZhe800ShopCommand
+        {
+            get
+            {
+                DelegateCommand delegateCommand = _addZhe800ShopCommand;
+                return delegateCommand;
+            }
+
+            set
+            {
+                _addZhe800ShopCommand = value;
+            }
+        }
+
+        public DelegateCommand<GridControl> AuthLogCommand
+        {
+            get
+            {
+                DelegateCommand<GridControl> delegateCommand = _authLogCommand;
+                return delegateCommand;
+            }
+
+            set
+            {
+                _authLogCommand = value;
+            }
+        }
+
+        public DelegateCommand AddMgjShopCommand
+        {
+            get
+            {
+                DelegateCommand delegateCommand = _addMgjShopCommand;
+                return delegateCommand;
+            }
+
+            set
+            {
+                _addMgjShopCommand = value;
+            }
+        }
+
+        public DelegateCommand<LoginInfo> InvoiceSettingCommand
+        {
+            get
+            {
+                DelegateCommand<LoginInfo> delegateCommand = _invoiceSettingCommand;
+                return delegateCommand;
+            }
+
+            set
+            {
+                _invoiceSettingCommand = value;
+            }
+        }
+
+        public DelegateCommand AddXiaoDianShopCommand
+        {
+            get
+            {
+                DelegateCommand delegateCommand = _addXiaoDianShopCommand;
+                return delegateCommand;
+            }
+
+            set
+            {
+                _addXiaoDianShopCommand = value;
+            }
+        }
+
+        public DelegateCommand AddYouZanShopCommand
+        {
+            get
+            {
+                DelegateCommand delegateCommand = _addYouZanShopCommand;
+                return delegateCommand;
+            }
+
+            set
+            {
+                _addYouZanShopCommand = value;
+            }
+        }
+
+        public DelegateCommand AddCaiNiaoShopCommand
+        {
+            get
+            {
+                DelegateCommand delegateCommand = _addCaiNiaoShopCommand;
+                return delegateCommand;
+            }
+
+            set
+            {
+                _addCaiNiaoShopCommand = value;
+            }
+        }
+
+        public DelegateCommand<string> AddMatrixShopCommand
+        {
+            get
+            {
+                DelegateCommand<string> delegateCommand = _addMatrixShopCommand;
+                return delegateCommand;
+            }
+
+            set
+            {
+                _addMatrixShopCommand = value;
+            }
+        }
+
+        /// <summary>
+        /// This property has no backing field. Every read asks ShopLoader.LoadShopCollection() for
+        /// its List.
+        /// </summary>
+        public ObservableCollection<LoginInfo> ShopList
+        {
+            get
+            {
+                ObservableCollection<LoginInfo> list = ShopLoader.LoadShopCollection().List;
+                return list;
+            }
+        }
+
+        public ObservableCollection<ErrorMessage> ErrorList
+        {
+            get
+            {
+                ObservableCollection<ErrorMessage> list = _errorList;
+                return list;
+            }
+
+            set
+            {
+                _errorList = value;
+                RaisePropertyChanged(GetResourceString(324448));
+            }
+        }
+
+        public GridControl GetShopGrid()
+        {
+            GridControl gridControl = _shopGrid;
+            return gridControl;
+        }
+
+        public void SetShopGrid(GridControl c)
+        {
+            _shopGrid = c;
+        }
+
+        internal static string GetResourceString(int id)
+        {
+            return ResourceLookup.GetString2(id);
+        }
+
+        /// <summary>
+        /// Only online shops are downloaded, so no login prompt appears for offline ones. Each shop
+        /// runs through DownloadCommand and may open its own modal dialog in turn.
+        /// </summary>
+        private void DownloadAll()
+        {
+            foreach (LoginInfo item in ShopList)
+            {
+                if (item.IsOnline)
+                {
+                    DownloadCommand.Execute(item);
+                }
+            }
+        }
+
+        private void ShowInvoiceSetting(LoginInfo c)
+        {
+            InvoiceSetting invoiceSetting = new InvoiceSetting(c);
+            invoiceSetting.ShowDialog();
+        }
+
+        private void RaiseShopListChanged()
+        {
+            if (_shopListChanged != null)
+            {
+                _shopListChanged(this, new EventArgs());
+            }
+        }
+
+        /// <summary>
+        /// Moves a shop one place up by saving new OrderByNo values for it and its predecessor. A
+        /// shop not in the list is ignored. If UpdateOrderNo returns false, the list is neither
+        /// re-sorted nor rebound. Exceptions are logged and reported with a message.
+        /// </summary>
+        private void MoveUp(LoginInfo c)
+        {
+            try
+            {
+                LoginInfoCollection shops = ShopLoader.LoadShopCollection();
+                int index = shops.List.IndexOf(c);
+                if (index == 1 || index == -1)
+                {
+                    return;
+                }
+                c.OrderByNo = index;
+                LoginInfo previous = shops.List[index - 1];
+                if (previous == null)
+                {
+                    return;
+                }
+                previous.OrderByNo = index - 1;
+                if (!_shopService.UpdateOrderNo(c, previous))
+                {
+                    return;
+                }
+                // Re-sorts the collection and rebinds the grid so it shows the new order.
+                shops.OrderBy();
+                GetShopGrid().ItemsSource = ShopList;
+                MessageBoxHelper.ShowMessage(GetResourceString(310534));
+                RaiseShopListChanged();
+            }
+            catch (Exception exception)
+            {
+                _log.ErrorFormat(GetResourceString(324498), exception);
+                MessageBoxHelper.ShowMessage(GetResourceString(324552));
+            }
+        }
+
+        /// <summary>
+        /// Counterpart of MoveUp with the following shop. The last shop or a shop not in the list
+        /// is ignored.
+        /// </summary>
+        private void MoveDown(LoginInfo c)
+        {
+            try
+            {
+                LoginInfoCollection shops = ShopLoader.LoadShopCollection();
+                int index = shops.List.IndexOf(c);
+                if (index == shops.List.Count - 1 || index == -1)
+                {
+                    return;
+                }
+                c.OrderByNo = index;
+                LoginInfo nextLoginInfo = shops.List[index + 1];
+                if (nextLoginInfo == null)
+                {
+                    return;
+                }
+                nextLoginInfo.OrderByNo = index + 1;
+                if (!_shopService.UpdateOrderNo(c, nextLoginInfo))
+                {
+                    return;
+                }
+                shops.OrderBy();
+                GetShopGrid().ItemsSource = ShopList;
+                RaiseShopListChanged();
+                MessageBoxHelper.ShowMessage(GetResourceString(310534));
+            }
+            catch (Exception exception)
+            {
+                _log.ErrorFormat(GetResourceString(324498), exception);
+                MessageBoxHelper.ShowMessage(GetResourceString(324552));
+            }
+        }
+
+        /// <summary>
+        /// Cloud login is required first, and cancelling it adds nothing. Except for the type
+        /// compared below, a type that already has a shop cannot get a second one.
+        /// </summary>
+        private void AddMatrixShop(string shopType)
+        {
+            bool cloudLoggedIn = AuthClient.TBC0K9MsN39() && !AuthClient.grS0KLr6xXN();
+            if (!cloudLoggedIn)
+            {
+                LoginCloud loginCloud = new LoginCloud();
+                if (loginCloud.ShowDialog() == false)
+                {
+                    return;
+                }
+            }
+            if (!shopType.Equals(GetResourceString(97192)))
+            {
+                List<LoginInfo> list = ShopLoader.LoadShopCollection().GetList(shopType);
+                if (list.Count > 0)
+                {
+                    MessageBoxHelper.ShowMessage(string.Format(GetResourceString(244600), ShopTypeInfo.ShopType2Cn(shopType)));
+                    return;
+                }
+            }
+            AuthClient.LY10KwG5GKY(shopType);
+        }
+
+        private void AddTaoBaoShop()
+        {
+            TBShopReptile.LoginTaoBao();
+        }
+
+        private void AddJdShop()
+        {
+            JdAuthHelper.LoginJd();
+        }
+
+        private void AddXiaoDianShop()
+        {
+            global::ShopLogin.LoginFlow.PromptLogin();
+        }
+
+        private void AddYouZanShop()
+        {
+            YZApi.StartLogin();
+        }
+
+        private void PromptPlatformLogin()
+        {
+            ShopLogin3.LoginFlow.PromptLogin();
+        }
+
+        private void TryShopLogin()
+        {
+            Zenmetra.ShopLogin.LoginFlow.TryLogin();
+        }
+
+        /// <summary>
+        /// Only one shop of this type is allowed. If one exists, a message is shown instead of the
+        /// login prompt.
+        /// </summary>
+        private void AddMgjShop()
+        {
+            List<LoginInfo> list = ShopLoader.LoadShopCollection().GetList(GetResourceString(198966));
+            if (list.Count <= 0)
+            {
+                ShopLogin4.LoginFlow.PromptLogin();
+                return;
+            }
+            MessageBoxHelper.ShowMessage(string.Format(GetResourceString(244560), ShopTypeInfo.ShopType2Cn(GetResourceString(198966))));
+        }
+
+        private void AddZhe800Shop()
+        {
+            Zhe800Gateway.o6Z0kYtBind();
+        }
+
+        private void LoginTaoBaoAccount()
+        {
+            TBShopReptile.LoginTaoBao(GetResourceString(130740));
+        }
+
+        private void AddOtherShop()
+        {
+            // OpenShopEditor checks isSyncEnabled again, so both paths end at ShowVersionTip when
+            // sync is off.
+            if (ShopSyncService.isSyncEnabled)
+            {
+                OpenShopEditor("");
+                return;
+            }
+            VersionTipLauncher.ShowVersionTip();
+        }
+
+        /// <summary>
+        /// The log opens only for TaoBao and TBFX shops. It opens as a non-modal window.
+        /// </summary>
+        private void ShowAuthLog(GridControl c)
+        {
+            if (!(c.SelectedItem is LoginInfo))
+            {
+                MessageBoxHelper.ShowCaptionMessage(GetResourceString(324588), GetResourceString(732));
+                return;
+            }
+            LoginInfo loginInfo = c.SelectedItem as LoginInfo;
+            if (!(loginInfo.IsTaoBao || loginInfo.IsTBFX))
+            {
+                MessageBoxHelper.ShowCaptionMessage(GetResourceString(324620), GetResourceString(732));
+                return;
+            }
+            AuthLog authLog = new AuthLog(loginInfo);
+            authLog.WindowStartupLocation = WindowStartupLocation.CenterScreen;
+            authLog.Show();
+        }
+
+        /// <summary>
+        /// Requires sync to be enabled. If every customized type already has a shop, a message is
+        /// shown and no editor opens. With an empty AllCustomizedType the flag stays true, so the
+        /// editor never opens.
+        /// </summary>
+        internal void OpenShopEditor(string shopType = "")
+        {
+            if (!ShopSyncService.isSyncEnabled)
+            {
+                VersionTipLauncher.ShowVersionTip();
+                return;
+            }
+            bool allTypesExist = true;
+            LoginInfoCollection shops = ShopLoader.LoadShopCollection();
+            foreach (string customizedType in ShopTypeInfo.AllCustomizedType)
+            {
+                // The first customized type without a shop is enough to allow adding.
+                if (!shops.Exists(customizedType, ""))
+                {
+                    allTypesExist = false;
+                    break;
+                }
+            }
+            if (allTypesExist)
+            {
+                MessageBoxHelper.ShowMessage(GetResourceString(324670), GetResourceString(732), MessageBoxButton.OK, MessageBoxImage.Asterisk);
+                return;
+            }
+            ShopEdit shopEdit = new ShopEdit(ActionType.Add, true, shopType);
+            shopEdit.WindowStartupLocation = WindowStartupLocation.CenterScreen;
+            shopEdit.ShowDialog();
+        }
+
+        /// <summary>
+        /// A parameter that is not a LoginInfo, including null, shows a message and downloads
+        /// nothing.
+        /// </summary>
+        private void Download(object c)
+        {
+            if (c is LoginInfo)
+            {
+                LoginInfo loginInfo = c as LoginInfo;
+                DownloadOrders(loginInfo);
+                return;
+            }
+            MessageBoxHelper.ShowCaptionMessage(GetResourceString(201118), GetResourceString(732));
+        }
+
+        /// <summary>
+        /// Opens the order dialog matching the shop's marketplace and logs in first where the
+        /// branch requires it. It then builds the sync job from the dialog's dates and filters and
+        /// runs it. Cancelling any login or dialog returns without a job.
+        /// </summary>
+        internal void DownloadOrders(LoginInfo c)
+        {
+            ShopSyncBase job = null;
+            string shopIdent;
+            Tuple<bool, string> loginResult;
+            // A shop whose Status equals the value OnDownloadStarted sets is still downloading, so
+            // a second download for it is refused. OnDownloadCompleted and OnDownloadFailed both
+            // set Status back to another value, which clears this guard.
+            if (c.Status == GetResourceString(285046))
+            {
+                MessageBoxHelper.ShowMessage(GetResourceString(285056), GetResourceString(732), MessageBoxButton.OK, MessageBoxImage.Asterisk);
+                return;
+            }
+
+            if (c.IsTaoBao)
+            {
+                if (!c.IsOnline)
+                {
+                    // A login that succeeds but returns a different ShopIdent than this shop's
+                    // aborts the download, so orders are never fetched under another account.
+                    if (!TBShopReptile.LoginTaoBao(ref c, out shopIdent, GetResourceString(92730)) || c.ShopIdent != shopIdent)
+                    {
+                        return;
+                    }
+                }
+                DownTBOrder downTBOrder = new DownTBOrder(c);
+                if (downTBOrder.ShowDialog() != true)
+                {
+                    return;
+                }
+                DownTBOrderViewModel tbViewModel = (DownTBOrderViewModel)downTBOrder.ViewModel;
+                DateTime endCreated = tbViewModel.EndCreated;
+                // The end time is clamped to one minute before now. For example, if the dialog
+                // returns an end 30 minutes from now, the job gets now minus 60 seconds. An
+                // earlier end is kept as chosen.
+                if (endCreated > DateTime.Now.AddSeconds(-60d))
+                {
+                    endCreated = DateTime.Now.AddSeconds(-60d);
+                }
+                DeliveryFormFilter filter = new DeliveryFormFilter();
+                filter.IsDownloadMJS = tbViewModel.IsDownloadMJS;
+                filter.IsForceUpdate = true;
+                filter.HJMjvx4WAC(tbViewModel.StartCreated);
+                filter.oWOjoWEAbQ(endCreated);
+                filter.SetCacheKey(tbViewModel.OrderType);
+                filter.SetPageUrls(tbViewModel.StatusList);
+                // From here on, c is the shop picked in the dialog's shop list, not the row that
+                // was clicked. RunPending, TradeCount and the common job setup below all apply to
+                // that picked shop.
+                c = (LoginInfo)((ShoplistBindingViewModel)tbViewModel.ShoplistBinding).ShoplistSelectedItem;
+                job = filter;
+                c.TradeCount = 1000;
+                BackgroundTaskRunner.RunPending(c.Token, GetResourceString(132434));
+            }
+            else if (ShopTypeInfo.IsTBFX(c.ShopType))
+            {
+                if (!c.IsOnline)
+                {
+                    if (!TBShopReptile.LoginTaoBao(ref c, out shopIdent, GetResourceString(92730)) || c.ShopIdent != shopIdent)
+                    {
+                        return;
+                    }
+                }
+                // The dialog receives the copy held in the shop collection under this ShopId. The
+                // job is still bound to c.
+                LoginInfo loginInfo = (LoginInfo)ShopLoader.LoadShopCollection().Get(c.ShopId);
+                DownTBFXOrder downTBFXOrder = new DownTBFXOrder(loginInfo);
+                if (downTBFXOrder.ShowDialog() != true)
+                {
+                    return;
+                }
+                DownTBFXOrderViewModel tbfxViewModel = (DownTBFXOrderViewModel)downTBFXOrder.ViewModel;
+                // PurchaseType 1 selects the dealer job. Any other value builds the fenxiao task.
+                if (tbfxViewModel.PurchaseType == 1)
+                {
+                    DealerOrderSyncJob dealerJob = new DealerOrderSyncJob();
+                    // StartCreated and EndCreated are nullable here, and .Value requires the
+                    // dialog to have filled both.
+                    dealerJob.HJMjvx4WAC(tbfxViewModel.StartCreated.Value);
+                    dealerJob.oWOjoWEAbQ(tbfxViewModel.EndCreated.Value);
+                    dealerJob.SetOrderStatuses(tbfxViewModel.StatusIntList);
+                    job = dealerJob;
+                }
+                else
+                {
+                    FenxiaoOrderSyncTask fenxiaoTask = new FenxiaoOrderSyncTask();
+                    fenxiaoTask.HJMjvx4WAC(tbfxViewModel.StartCreated.Value);
+                    fenxiaoTask.oWOjoWEAbQ(tbfxViewModel.EndCreated.Value);
+                    fenxiaoTask.SetTradeNoList(tbfxViewModel.StatusList);
+                    fenxiaoTask.PriceUse = tbfxViewModel.PriceUse;
+                    job = fenxiaoTask;
+                }
+            }
+            else if (c.IsJD)
+            {
+                if (!c.IsOnline)
+                {
+                    loginResult = JdAuthHelper.LoginWithShop(ref c, GetResourceString(92722));
+                    if (!loginResult.Item1 || c.ShopIdent != loginResult.Item2)
+                    {
+                        return;
+                    }
+                }
+                DownJDOrder downJDOrder = new DownJDOrder(c);
+                if (downJDOrder.ShowDialog() != true)
+                {
+                    return;
+                }
+                DownJDOrderViewModel jdViewModel = (DownJDOrderViewModel)downJDOrder.ViewModel;
+                JdOrderSyncJob jdJob = new JdOrderSyncJob();
+                jdJob.IsForceUpdate = true;
+                jdJob.IsJingCang = jdViewModel.IsJingCang;
+                jdJob.AttrIsChecked = jdViewModel.AttrIsChecked;
+                jdJob.HJMjvx4WAC(jdViewModel.StartCreated);
+                jdJob.IsCashOnDelivery = jdViewModel.IsCashOnDelivery;
+                jdJob.oWOjoWEAbQ(jdViewModel.EndCreated);
+                jdJob.SetMessages(jdViewModel.StatusList);
+                job = jdJob;
+            }
+            else if (c.IsZhe800)
+            {
+                if (!c.IsOnline)
+                {
+                    loginResult = Zhe800Gateway.ShowLoginDialog(ref c, GetResourceString(190180));
+                    if (!loginResult.Item1 || c.ShopIdent != loginResult.Item2)
+                    {
+                        return;
+                    }
+                }
+                DownZhe800Order downZhe800Order = new DownZhe800Order(c);
+                if (downZhe800Order.ShowDialog() != true)
+                {
+                    return;
+                }
+                DownZhe800OrderViewModel zhe800ViewModel = (DownZhe800OrderViewModel)downZhe800Order.ViewModel;
+                TradeSyncTask zhe800Task = new TradeSyncTask();
+                zhe800Task.IsForceUpdate = zhe800ViewModel.IsForceUpdate;
+                zhe800Task.HJMjvx4WAC(zhe800ViewModel.StartCreated);
+                zhe800Task.oWOjoWEAbQ(zhe800ViewModel.EndCreated);
+                zhe800Task.SetStatusFilter(zhe800ViewModel.StatusList);
+                job = zhe800Task;
+            }
+            else if (c.IsMGJ)
+            {
+                if (!c.IsOnline)
+                {
+                    loginResult = ShopLogin4.LoginFlow.ShowLoginWindow(ref c, GetResourceString(132876));
+                    if (!loginResult.Item1 || c.ShopIdent != loginResult.Item2)
+                    {
+                        return;
+                    }
+                }
+                DownMGJOrder downMGJOrder = new DownMGJOrder(c);
+                if (downMGJOrder.ShowDialog() != true)
+                {
+                    return;
+                }
+                DownMGJOrderViewModel mgjViewModel = (DownMGJOrderViewModel)downMGJOrder.ViewModel;
+                TradeSyncJob mgjJob = new TradeSyncJob();
+                mgjJob.IsForceUpdate = mgjViewModel.IsForceUpdate;
+                mgjJob.HJMjvx4WAC(mgjViewModel.StartCreated);
+                mgjJob.oWOjoWEAbQ(mgjViewModel.EndCreated);
+                mgjJob.ShopIdents = mgjViewModel.StatusList;
+                job = mgjJob;
+            }
+            else if (c.IsXiaoDian)
+            {
+                if (!c.IsOnline)
+                {
+                    loginResult = global::ShopLogin.LoginFlow.LoginToShop(ref c, GetResourceString(102822));
+                    if (!loginResult.Item1 || c.ShopIdent != loginResult.Item2)
+                    {
+                        return;
+                    }
+                }
+                DownXiaoDianOrder downXiaoDianOrder = new DownXiaoDianOrder(c);
+                if (downXiaoDianOrder.ShowDialog() != true)
+                {
+                    return;
+                }
+                DownXiaoDianOrderViewModel xiaoDianViewModel = (DownXiaoDianOrderViewModel)downXiaoDianOrder.ViewModel;
+                TradeSync6.TradeSyncWorker xiaoDianWorker = new TradeSync6.TradeSyncWorker();
+                xiaoDianWorker.IsForceUpdate = xiaoDianViewModel.IsForceUpdate;
+                xiaoDianWorker.HJMjvx4WAC(xiaoDianViewModel.StartCreated);
+                xiaoDianWorker.oWOjoWEAbQ(xiaoDianViewModel.EndCreated);
+                xiaoDianWorker.SetPendingItemIds(xiaoDianViewModel.StatusList);
+                job = xiaoDianWorker;
+            }
+            else if (c.IsMogujie || c.IsMeilishuo || c.IsYouZan || c.IsWx || c.IsAmazon || c.IsDD || c.IsGM
+                     || c.IsSN || c.IsFeiNiu || c.IsVancl || c.IsQMFX || c.IsShopex485 || c.IsECShop
+                     || c.IsFenXiaoWang || c.IsJx || c.IsWHD)
+            {
+                DownMatrixOrder downMatrixOrder = new DownMatrixOrder(c);
+                if (downMatrixOrder.ShowDialog() != true)
+                {
+                    return;
+                }
+                DownMatrixOrderViewModel matrixViewModel = (DownMatrixOrderViewModel)downMatrixOrder.ViewModel;
+                // Order matters. A QMFX shop whose ShopIdent lacks this prefix skips this branch
+                // and falls through to the generic TradeSyncService at the end.
+                if (c.IsQMFX && c.ShopIdent.StartsWith(GetResourceString(324718)))
+                {
+                    ErntmNVtObnYdeqq4bR.TradeSyncWorker qmfxWorker = new ErntmNVtObnYdeqq4bR.TradeSyncWorker();
+                    qmfxWorker.IsForceUpdate = matrixViewModel.IsForceUpdate;
+                    qmfxWorker.HJMjvx4WAC(matrixViewModel.StartCreated);
+                    qmfxWorker.oWOjoWEAbQ(matrixViewModel.EndCreated);
+                    job = qmfxWorker;
+                }
+                else if (c.IsWHD)
+                {
+                    XY3YYyVxE71tpQ7Obog.JdOrderState whdJob = new XY3YYyVxE71tpQ7Obog.JdOrderState();
+                    whdJob.IsForceUpdate = matrixViewModel.IsForceUpdate;
+                    whdJob.HJMjvx4WAC(matrixViewModel.StartCreated);
+                    whdJob.oWOjoWEAbQ(matrixViewModel.EndCreated);
+                    job = whdJob;
+                }
+                else if (c.IsJx)
+                {
+                    TradeSync2.TradeSyncWorker jxWorker = new TradeSync2.TradeSyncWorker();
+                    jxWorker.IsForceUpdate = matrixViewModel.IsForceUpdate;
+                    jxWorker.HJMjvx4WAC(matrixViewModel.StartCreated);
+                    jxWorker.oWOjoWEAbQ(matrixViewModel.EndCreated);
+                    job = jxWorker;
+                }
+                else if (c.IsFenXiaoWang)
+                {
+                    TradeSync12.TradeSyncWorker fenXiaoWangWorker = new TradeSync12.TradeSyncWorker();
+                    fenXiaoWangWorker.IsForceUpdate = matrixViewModel.IsForceUpdate;
+                    fenXiaoWangWorker.HJMjvx4WAC(matrixViewModel.StartCreated);
+                    fenXiaoWangWorker.oWOjoWEAbQ(matrixViewModel.EndCreated);
+                    job = fenXiaoWangWorker;
+                }
+                else if (c.IsMeilishuo)
+                {
+                    MatrixTradeSyncJob meilishuoJob = new MatrixTradeSyncJob();
+                    meilishuoJob.IsForceUpdate = matrixViewModel.IsForceUpdate;
+                    meilishuoJob.HJMjvx4WAC(matrixViewModel.StartCreated);
+                    meilishuoJob.oWOjoWEAbQ(matrixViewModel.EndCreated);
+                    job = meilishuoJob;
+                }
+                else if (c.IsECShop)
+                {
+                    TradeSync8.TradeSyncWorker ecShopWorker = new TradeSync8.TradeSyncWorker();
+                    ecShopWorker.IsForceUpdate = matrixViewModel.IsForceUpdate;
+                    ecShopWorker.HJMjvx4WAC(matrixViewModel.StartCreated);
+                    ecShopWorker.oWOjoWEAbQ(matrixViewModel.EndCreated);
+                    job = ecShopWorker;
+                }
+                else
+                {
+                    TradeSyncService matrixService = new TradeSyncService();
+                    matrixService.IsForceUpdate = matrixViewModel.IsForceUpdate;
+                    matrixService.HJMjvx4WAC(matrixViewModel.StartCreated);
+                    matrixService.oWOjoWEAbQ(matrixViewModel.EndCreated);
+                    job = matrixService;
+                }
+            }
+            else if (c.IsYouLiang)
+            {
+                DownMatrixOrder downMatrixOrder = new DownMatrixOrder(c);
+                if (downMatrixOrder.ShowDialog() != true)
+                {
+                    return;
+                }
+                DownMatrixOrderViewModel matrixViewModel = (DownMatrixOrderViewModel)downMatrixOrder.ViewModel;
+                TradeSync.TradeSyncWorker youLiangWorker = new TradeSync.TradeSyncWorker();
+                youLiangWorker.IsForceUpdate = matrixViewModel.IsForceUpdate;
+                youLiangWorker.HJMjvx4WAC(matrixViewModel.StartCreated);
+                youLiangWorker.oWOjoWEAbQ(matrixViewModel.EndCreated);
+                job = youLiangWorker;
+            }
+            else if (c.IsA1688)
+            {
+                DownA1688Order downA1688Order = new DownA1688Order(c);
+                if (downA1688Order.ShowDialog() != true)
+                {
+                    return;
+                }
+                DownA1688OrderViewModel a1688ViewModel = (DownA1688OrderViewModel)downA1688Order.ViewModel;
+                SellerOrderSyncJob sellerJob = new SellerOrderSyncJob();
+                sellerJob.IsForceUpdate = a1688ViewModel.IsForceUpdate;
+                sellerJob.HJMjvx4WAC(a1688ViewModel.StartCreated);
+                sellerJob.oWOjoWEAbQ(a1688ViewModel.EndCreated);
+                sellerJob.SetTradeNos(a1688ViewModel.StatusList);
+                // The dialog's selected shop is passed here. The common setup below calls
+                // PWYj8I4BZk again with c, after this call.
+                sellerJob.PWYj8I4BZk((LoginInfo)((ShoplistBindingViewModel)a1688ViewModel.ShoplistBinding).ShoplistSelectedItem);
+                job = sellerJob;
+            }
+            else if (c.IsPDD)
+            {
+                DownPDDOrder downPDDOrder = new DownPDDOrder(c);
+                if (downPDDOrder.ShowDialog() != true)
+                {
+                    return;
+                }
+                DownPDDOrderViewModel pddViewModel = (DownPDDOrderViewModel)downPDDOrder.ViewModel;
+                PddTradeSyncWorker pddWorker = new PddTradeSyncWorker();
+                pddWorker.HJMjvx4WAC(pddViewModel.StartCreated);
+                pddWorker.oWOjoWEAbQ(pddViewModel.EndCreated);
+                pddWorker.OrderIds = pddViewModel.StatusList;
+                pddWorker.PWYj8I4BZk((LoginInfo)((ShoplistBindingViewModel)pddViewModel.ShoplistBinding).ShoplistSelectedItem);
+                job = pddWorker;
+            }
+            else if (c.IsYZ)
+            {
+                DownYZOrder downYZOrder = new DownYZOrder(c);
+                if (downYZOrder.ShowDialog() != true)
+                {
+                    return;
+                }
+                DownYZOrderViewModel yzViewModel = (DownYZOrderViewModel)downYZOrder.ViewModel;
+                YouZanTradeSyncJob youZanJob = new YouZanTradeSyncJob();
+                youZanJob.HJMjvx4WAC(yzViewModel.StartCreated);
+                youZanJob.oWOjoWEAbQ(yzViewModel.EndCreated);
+                youZanJob.SetTradeIds(yzViewModel.StatusList);
+                youZanJob.PWYj8I4BZk((LoginInfo)((ShoplistBindingViewModel)yzViewModel.ShoplistBinding).ShoplistSelectedItem);
+                youZanJob.AttrIsYzChecked = yzViewModel.AttrIsYzChecked;
+                job = youZanJob;
+            }
+            else if (c.IsPinDuoDuo)
+            {
+                MessageBoxHelper.ShowMessage(string.Concat(GetResourceString(324736), c.ShopName, GetResourceString(324772)), GetResourceString(732), MessageBoxButton.OK, MessageBoxImage.Asterisk);
+                return;
+            }
+            else
+            {
+                MessageBoxHelper.ShowMessage(string.Concat(GetResourceString(324796), c.ShopType, GetResourceString(324822)), GetResourceString(732), MessageBoxButton.OK, MessageBoxImage.Asterisk);
+                return;
+            }
+
+            if (job == null)
+            {
+                return;
+            }
+            // Every branch that reaches here has built a job. This binds it to c and wires the
+            // start, progress, completion and failure callbacks before RunSync is called. A
+            // callback attached after RunSync would not be part of this setup.
+            job.PWYj8I4BZk(c);
+            job.cWtjymCYlL(new Zenmetra.ViewModels.Delegates.TradeCallback(OnDownloadStarted));
+            job.kr7jzHAmt8(new global::App.Callbacks.EntryHandler(OnDownloadProgress));
+            job.sfKTOFa5VS(new Zenmetra.ViewModels.ShopDelegates.ShopChangeHandler(OnDownloadCompleted));
+            job.ERaTpkZKyY(new Zenmetra.ViewModels.OrderDelegates.OrderHandler(OnDownloadFailed));
+            // A no-op handler is registered, so nothing runs on that callback.
+            job.aGZTPwsPUV((sender, args) => { });
+            job.RunSync();
+            Zenmetra.ShopList.ShowWin();
+        }
+
+        /// <summary>
+        /// Marks the shop as downloading, which makes DownloadOrders refuse further downloads for
+        /// it until completion or failure.
+        /// </summary>
+        private void OnDownloadStarted(ShopLoginEventArgs c)
+        {
+            LoginInfo loginInfo = (LoginInfo)c.ShopInfo;
+            loginInfo.DownloadStatus = (string)c.DownloadStatus;
+            loginInfo.Status = GetResourceString(285046);
+        }
+
+        /// <summary>
+        /// Only the progress text changes. Status is left as it is.
+        /// </summary>
+        private void OnDownloadProgress(ShopLoginEventArgs c)
+        {
+            LoginInfo loginInfo = (LoginInfo)c.ShopInfo;
+            loginInfo.DownloadStatus = (string)c.DownloadStatus;
+        }
+
+        private void OnDownloadCompleted(ShopSessionHelper c)
+        {
+            LoginInfo loginInfo = (LoginInfo)c.ShopInfo;
+            loginInfo.DownloadStatus = (string)c.DownloadStatus;
+            loginInfo.LastDownloadTrade = DateTime.Now;
+            // This status differs from the downloading status, so the shop can be downloaded
+            // again. It is also persisted through UpdateByTime together with LastDownloadTrade.
+            loginInfo.Status = GetResourceString(83588);
+            Zenmetra.BLL.Shop shop = new Zenmetra.BLL.Shop();
+            shop.UpdateByTime(loginInfo);
+            ((MainWindow)MainWindow.PXpixxgxWyd()).NoticeMsg(string.Format(GetResourceString(324828), loginInfo, c.DownloadStatus));
+            global::App.Dashboard.MainWindowViewModel mainViewModel = (global::App.Dashboard.MainWindowViewModel)MainWindow.hv5ixkflM1B();
+            // The trade count is refreshed only when the finished shop is the one selected in the
+            // main window and an order page is open. Otherwise this stops after the notice.
+            if (((ShoplistBindingViewModel)mainViewModel.ShopsBinding).ShoplistSelectedItem != (object)loginInfo)
+            {
+                return;
+            }
+            if (OrderPageView.CurrentInstance == null)
+            {
+                return;
+            }
+            ((TradeListViewModel)OrderPageView.CurrentInstance.ViewModel).RefreshTradeCount();
+        }
+
+        /// <summary>
+        /// Logs the failure into ErrorList, newest first, with the shop's identity and a local
+        /// timestamp.
+        /// </summary>
+        private void OnDownloadFailed(ShopSessionInitializer c)
+        {
+            LoginInfo loginInfo = (LoginInfo)c.ShopInfo;
+            loginInfo.DownloadStatus = (string)c.DownloadStatus;
+            ErrorMessage errorMessage = new ErrorMessage();
+            errorMessage.ErrorMsg = (string)c.DownloadStatus;
+            errorMessage.ShopIdent = loginInfo.ShopIdent;
+            errorMessage.ShopTypeText = loginInfo.ShopTypeText;
+            errorMessage.ErrTime = SyncSession.GetLocalNow().ToString(GetResourceString(20976));
+            // The list is capped by clearing, not by trimming. Entries pile up to 21, and the 22nd
+            // failure empties the list before it is inserted, leaving 1 entry. The newest error is
+            // always at index 0.
+            if (ErrorList.Count > 20)
+            {
+                ErrorList.Clear();
+            }
+            ErrorList.Insert(0, errorMessage);
+            // Failure also leaves the downloading status, so a retry is not blocked by the guard
+            // in DownloadOrders.
+            loginInfo.Status = GetResourceString(83588);
+        }
+
+        /// <summary>
+        /// An empty selection shows a message and stops. Otherwise the shop editor is opened for
+        /// the selected row.
+        /// </summary>
+        private void EditShop(GridControl c)
+        {
+            if (c.SelectedItem == null)
+            {
+                MessageBoxHelper.ShowCaptionMessage(GetResourceString(323414), GetResourceString(732));
+                return;
+            }
+            LoginInfo loginInfo = c.SelectedItem as LoginInfo;
+            ShopDialogHelper.EditShop(loginInfo);
+        }
+
+        /// <summary>
+        /// Only a LoginInfo selection can be deleted. Anything else, including no selection, shows
+        /// a message.
+        /// </summary>
+        private void DeleteShop(GridControl c)
+        {
+            if (!(c.SelectedItem is LoginInfo))
+            {
+                MessageBoxHelper.ShowCaptionMessage(GetResourceString(324848), GetResourceString(732));
+                return;
+            }
+            LoginInfo loginInfo = c.SelectedItem as LoginInfo;
+            // Shops of this type cannot be deleted. The type compare ignores case.
+            if (GetResourceString(261542).Equals(loginInfo.ShopType, StringComparison.OrdinalIgnoreCase))
+            {
+                MessageBoxHelper.ShowCaptionMessage(string.Format(GetResourceString(324872), loginInfo.ShopName), GetResourceString(732));
+                return;
+            }
+            if (MessageBoxHelper.ShowMessage(GetResourceString(324908), GetResourceString(246902), MessageBoxButton.OKCancel, MessageBoxImage.Question) != MessageBoxResult.OK)
+            {
+                // Cancelling still raises the change notification, the same one raised after a
+                // delete, so bindings refresh either way.
+                RaisePropertyChanged(GetResourceString(133910));
+                return;
+            }
+            string shopType = loginInfo.ShopType;
+            if (shopType == GetResourceString(199036) || shopType == GetResourceString(198966)
+                || shopType == GetResourceString(199172) || shopType == GetResourceString(199098)
+                || shopType == GetResourceString(152838) || shopType == GetResourceString(151764))
+            {
+                // For these six types the account summary is queried first. A failed result blocks
+                // the delete unless its message contains one of the two listed texts.
+                ApiResult<string> summary = ZenmetraApiService.GetAccountSummary(loginInfo.SessionId);
+                if (!summary.result && !summary.msg.Contains(GetResourceString(324988)) && !summary.msg.Contains(GetResourceString(325042)))
+                {
+                    MessageBoxHelper.ShowMessage(string.Format(GetResourceString(325104), summary.code, summary.msg));
+                    return;
+                }
+                MessageBoxHelper.ShowMessage(string.Format(GetResourceString(325156), loginInfo.ShopName));
+            }
+            else if (shopType == GetResourceString(160048) || shopType == GetResourceString(150586))
+            {
+                MessageBoxHelper.ShowMessage(string.Format(GetResourceString(325156), loginInfo.ShopName));
+            }
+            Zenmetra.BLL.Shop shop = new Zenmetra.BLL.Shop();
+            // This type goes through VirtualDeleteForYl. All others go through VirtualDelete.
+            if (shopType == GetResourceString(149688))
+            {
+                shop.VirtualDeleteForYl(loginInfo.ShopId);
+            }
+            else
+            {
+                shop.VirtualDelete(loginInfo.ShopId);
+            }
+            // The stored shop is deleted first, then removed from the in-memory collection, then
+            // the main window list is refreshed.
+            ShopLoader.LoadShopCollection().RemoveOne(loginInfo);
+            ((MainWindow)MainWindow.PXpixxgxWyd()).RefreshShopList();
+            RaisePropertyChanged(GetResourceString(133910));
+        }
+    }
+}

@@ -1,0 +1,255 @@
+using System.Windows.Controls.Primitives;
+using DevExpress.Mvvm;
+using DevExpress.Xpf.Editors;
+using DevExpress.Xpf.Grid;
+using Zenmetra.ViewModels;
+
+namespace TradeManagement
+{
+    internal partial class TradeListViewModel : ZenmetraViewModel,
+                           Zenmetra.ViewModels.ButtonCommands.IButtonMenuHandler,
+                           Zenmetra.ViewModels.MainWindowEvents.IMainWindowListener,
+                           Zenmetra.ViewModels.NavigationEvents.INavigationListener,
+                           YLXIqutuYsffogwHokS.ITradeEditor,
+                           wdpRRxtnXZl0Kv49AXv.rgSmoRtLBExiPiDir2L
+    {
+        /// <summary>
+        /// Backing fields for the trade list commands. Each starts null, so a control bound to one
+        /// does nothing until the matching setter or Set method assigns it.
+        /// </summary>
+        private DelegateCommand printSelectedCommand;
+        private DelegateCommand<GridControl> exportGridCommand;
+        private DelegateCommand<GridControl> copyGridRowsCommand;
+        private DelegateCommand refreshDeliveryCommand;
+        private DelegateCommand<GridControl> gridRowActionCommand;
+        private DelegateCommand<GridControl> markedDeliveryCommand;
+        private DelegateCommand<GridControl> groupByColumnCommand;
+        private DelegateCommand backOutDlyBillNoCommand;
+        private DelegateCommand backOutJdDlyBillNoCommand;
+        private DelegateCommand clearDlyBillNoCommand;
+        private DelegateCommand exportDeliveryCommand;
+        private DelegateCommand openTradeDetailCommand;
+        private DelegateCommand closeTradeDetailCommand;
+        private DelegateCommand tradeReloadCommand;
+        private DelegateCommand<TradeFilterMenu> leftNavTradeFilterMenuCommand;
+        private DelegateCommand printOneShipBillCommand;
+        private DelegateCommand<ToggleButton> filterButtonClickCommand;
+        private DelegateCommand<CheckEdit> areaStateCheckCommand;
+        private DelegateCommand filterCheckedClickCommand;
+        private DelegateCommand reachableDescClickCommand;
+        private DelegateCommand invertSelectionCommand;
+        private DelegateCommand areaFilterCommand;
+        private DelegateCommand tradeFilterCommand;
+        private DelegateCommand markPaidCommand;
+        private DelegateCommand cancelAreaFilterCommand;
+        private DelegateCommand buyTimesFilterCommand;
+        private DelegateCommand cancelPaymentCommand;
+        private DelegateCommand cancelBuyTimesFilterCommand;
+        private DelegateCommand<object> colorMarkOnSelectedIndexChangedCommand;
+        private DelegateCommand<object> openPrintPreviewCommand;
+        private DelegateCommand<object> openExportDialogCommand;
+        private DelegateCommand<object> itemSelectionChangedCommand;
+        private DelegateCommand<object> batchActionCommand;
+        private DelegateCommand<MenuId> menuItemClickCommand;
+        private DelegateCommand<SelSameType> buttonSameFlagClickCommand;
+        private DelegateCommand lookTradeItemCommand;
+        private DelegateCommand exportBuyerIDCommand;
+        private DelegateCommand exportWaybillNoCommand;
+        private DelegateCommand learnRulesCommand;
+        private DelegateCommand<string> goodsDetialCommand;
+        private DelegateCommand<string> filterByTextCommand;
+        private DelegateCommand clearFiltersCommand;
+        private DelegateCommand<object> navigateToCommand;
+        private DelegateCommand contactIMClickCommand;
+
+        /// <summary>
+        /// The public name differs from the field it wraps: binding to SyncDeliveryAddrCommand runs
+        /// whatever was stored in printSelectedCommand. Rename or reassign the field and the
+        /// property together.
+        /// </summary>
+        public DelegateCommand SyncDeliveryAddrCommand { get { return printSelectedCommand; } set { printSelectedCommand = value; } }
+
+        /// <summary>
+        /// A WPF binding path cannot target a method, so commands exposed through Get/Set pairs can
+        /// only be read or replaced by code that calls them.
+        /// </summary>
+        public DelegateCommand<GridControl> GetGridSelectionCommand()
+        {
+            return exportGridCommand;
+        }
+
+        /// <summary>
+        /// This only assigns the field and raises no change notification, so a binding that has
+        /// already read the old command keeps using it. Passing null leaves the command empty.
+        /// </summary>
+        public void SetGridSelectionCommand(DelegateCommand<GridControl> command)
+        {
+            exportGridCommand = command;
+        }
+
+        public DelegateCommand<GridControl> SmartShipCommand { get { return copyGridRowsCommand; } set { copyGridRowsCommand = value; } }
+
+        public DelegateCommand GetRefreshDeliveryCommand()
+        {
+            return refreshDeliveryCommand;
+        }
+
+        public void SetRefreshDeliveryCommand(DelegateCommand command)
+        {
+            refreshDeliveryCommand = command;
+        }
+
+        public DelegateCommand<GridControl> GetGridRowActionCommand()
+        {
+            return gridRowActionCommand;
+        }
+
+        public void SetGridRowActionCommand(DelegateCommand<GridControl> command)
+        {
+            gridRowActionCommand = command;
+        }
+
+        /// <summary>
+        /// Property setters work like the Set methods: they replace the field without notifying
+        /// bindings.
+        /// </summary>
+        public DelegateCommand<GridControl> MarkedDeliveryCommand { get { return markedDeliveryCommand; } set { markedDeliveryCommand = value; } }
+        /// <summary>
+        /// MarkedDeliveryForAdvanceCommand is stored in groupByColumnCommand, not in
+        /// markedDeliveryCommand. Replacing one of the two never affects the other.
+        /// </summary>
+        public DelegateCommand<GridControl> MarkedDeliveryForAdvanceCommand { get { return groupByColumnCommand; } set { groupByColumnCommand = value; } }
+        public DelegateCommand BackOutDzmdDlyBillNoCommand { get { return backOutDlyBillNoCommand; } set { backOutDlyBillNoCommand = value; } }
+        public DelegateCommand BackOutJdDzmdDlyBillNoCommand { get { return backOutJdDlyBillNoCommand; } set { backOutJdDlyBillNoCommand = value; } }
+        public DelegateCommand ClearDlyBillNoCommand { get { return clearDlyBillNoCommand; } set { clearDlyBillNoCommand = value; } }
+
+        public DelegateCommand GetExportDeliveryCommand()
+        {
+            return exportDeliveryCommand;
+        }
+
+        public void SetExportDeliveryCommand(DelegateCommand command)
+        {
+            exportDeliveryCommand = command;
+        }
+
+        /// <summary>
+        /// PrintOneDlyCommand is stored in openTradeDetailCommand, and FreePrintCommand in
+        /// closeTradeDetailCommand. Trace usages through these fields, not through their names.
+        /// </summary>
+        public DelegateCommand PrintOneDlyCommand { get { return openTradeDetailCommand; } set { openTradeDetailCommand = value; } }
+        public DelegateCommand FreePrintCommand { get { return closeTradeDetailCommand; } set { closeTradeDetailCommand = value; } }
+        public DelegateCommand TradeReloadCommand { get { return tradeReloadCommand; } set { tradeReloadCommand = value; } }
+        public DelegateCommand<TradeFilterMenu> LeftNavTradeFilterMenuCommand { get { return leftNavTradeFilterMenuCommand; } set { leftNavTradeFilterMenuCommand = value; } }
+        public DelegateCommand PrintOneShipBillCommand { get { return printOneShipBillCommand; } set { printOneShipBillCommand = value; } }
+        public DelegateCommand<ToggleButton> FilterButtonClickCommand { get { return filterButtonClickCommand; } set { filterButtonClickCommand = value; } }
+        public DelegateCommand<CheckEdit> AreaStateCheckCommand { get { return areaStateCheckCommand; } set { areaStateCheckCommand = value; } }
+        public DelegateCommand FilterCheckedClickCommand { get { return filterCheckedClickCommand; } set { filterCheckedClickCommand = value; } }
+        public DelegateCommand ReachableDescClickCommand { get { return reachableDescClickCommand; } set { reachableDescClickCommand = value; } }
+
+        /// <summary>
+        /// The reset-filter pair reads and writes invertSelectionCommand.
+        /// </summary>
+        public DelegateCommand GetResetFilterCommand()
+        {
+            return invertSelectionCommand;
+        }
+
+        public void SetResetFilterCommand(DelegateCommand command)
+        {
+            invertSelectionCommand = command;
+        }
+
+        public DelegateCommand AreaFilterCommand { get { return areaFilterCommand; } set { areaFilterCommand = value; } }
+        public DelegateCommand TradeFilterCommand { get { return tradeFilterCommand; } set { tradeFilterCommand = value; } }
+        /// <summary>
+        /// StartAreaFilterCommand is stored in markPaidCommand, and StartBuyTimesFilterCommand in
+        /// cancelPaymentCommand. Assigning either field directly changes what these filter
+        /// properties execute.
+        /// </summary>
+        public DelegateCommand StartAreaFilterCommand { get { return markPaidCommand; } set { markPaidCommand = value; } }
+        public DelegateCommand CancelAreaFilterCommand { get { return cancelAreaFilterCommand; } set { cancelAreaFilterCommand = value; } }
+        public DelegateCommand BuyTimesFilterCommand { get { return buyTimesFilterCommand; } set { buyTimesFilterCommand = value; } }
+        public DelegateCommand StartBuyTimesFilterCommand { get { return cancelPaymentCommand; } set { cancelPaymentCommand = value; } }
+        public DelegateCommand CancelBuyTimesFilterCommand { get { return cancelBuyTimesFilterCommand; } set { cancelBuyTimesFilterCommand = value; } }
+        public DelegateCommand<object> ColorMarkOnSelectedIndexChangedCommand { get { return colorMarkOnSelectedIndexChangedCommand; } set { colorMarkOnSelectedIndexChangedCommand = value; } }
+        /// <summary>
+        /// SellerFlagOnSelectedIndexChangedCommand is stored in openPrintPreviewCommand.
+        /// </summary>
+        public DelegateCommand<object> SellerFlagOnSelectedIndexChangedCommand { get { return openPrintPreviewCommand; } set { openPrintPreviewCommand = value; } }
+
+        /// <summary>
+        /// Returns openExportDialogCommand, which stays null until SetShipmentStatusChangedCommand
+        /// has run.
+        /// </summary>
+        public DelegateCommand<object> GetShipmentStatusChangedCommand()
+        {
+            return openExportDialogCommand;
+        }
+
+        public void SetShipmentStatusChangedCommand(DelegateCommand<object> command)
+        {
+            openExportDialogCommand = command;
+        }
+
+        public DelegateCommand<object> GetItemSelectionChangedCommand()
+        {
+            return itemSelectionChangedCommand;
+        }
+
+        public void SetItemSelectionChangedCommand(DelegateCommand<object> command)
+        {
+            itemSelectionChangedCommand = command;
+        }
+
+        public DelegateCommand<object> GetBatchActionCommand()
+        {
+            return batchActionCommand;
+        }
+
+        public void SetBatchActionCommand(DelegateCommand<object> command)
+        {
+            batchActionCommand = command;
+        }
+
+        public DelegateCommand<MenuId> MenuItemClickCommand { get { return menuItemClickCommand; } set { menuItemClickCommand = value; } }
+        public DelegateCommand<SelSameType> ButtonSameFlagClickCommand { get { return buttonSameFlagClickCommand; } set { buttonSameFlagClickCommand = value; } }
+        public DelegateCommand LookTradeItemCommand { get { return lookTradeItemCommand; } set { lookTradeItemCommand = value; } }
+        public DelegateCommand ExportBuyerIDCommand { get { return exportBuyerIDCommand; } set { exportBuyerIDCommand = value; } }
+        public DelegateCommand ExportWaybillNoCommand { get { return exportWaybillNoCommand; } set { exportWaybillNoCommand = value; } }
+        public DelegateCommand LearnRulesCommand { get { return learnRulesCommand; } set { learnRulesCommand = value; } }
+        public DelegateCommand<string> GoodsDetialCommand { get { return goodsDetialCommand; } set { goodsDetialCommand = value; } }
+
+        /// <summary>
+        /// The open-URL pair stores its command in filterByTextCommand.
+        /// </summary>
+        public DelegateCommand<string> GetOpenUrlCommand()
+        {
+            return filterByTextCommand;
+        }
+
+        public void SetOpenUrlCommand(DelegateCommand<string> command)
+        {
+            filterByTextCommand = command;
+        }
+
+        /// <summary>
+        /// The refresh-status pair stores its command in clearFiltersCommand.
+        /// </summary>
+        public DelegateCommand GetRefreshStatusCommand()
+        {
+            return clearFiltersCommand;
+        }
+
+        public void SetRefreshStatusCommand(DelegateCommand command)
+        {
+            clearFiltersCommand = command;
+        }
+
+        /// <summary>
+        /// SelectedTradeChangedCommand is stored in navigateToCommand.
+        /// </summary>
+        public DelegateCommand<object> SelectedTradeChangedCommand { get { return navigateToCommand; } set { navigateToCommand = value; } }
+        public DelegateCommand ContactIMClickCommand { get { return contactIMClickCommand; } set { contactIMClickCommand = value; } }
+    }
+}

@@ -1,0 +1,162 @@
+using System;
+using System.Windows;
+using System.Windows.Controls.Primitives;
+using Zenmetra;
+using Zenmetra.Models;
+using Zenmetra.ViewModels;
+using Zenmetra.ViewModels.ButtonCommands;
+using Zenmetra.ViewModels.MainWindowEvents;
+using Zenmetra.ViewModels.NavigationEvents;
+
+namespace TradeManagement
+{
+    partial class TradeListViewModel : ZenmetraViewModel, IButtonMenuHandler, IMainWindowListener, INavigationListener, YLXIqutuYsffogwHokS.ITradeEditor, wdpRRxtnXZl0Kv49AXv.IGridViewMenu
+    {
+        #region 显示的按键方法
+
+        private void ValidateAndProcessTrades()
+        {
+            Action exeAction = null;
+            var selection = new BatchSelection2();
+            selection.Owner = this;
+            // The checked rows are read once here, before any dialog, so the count shown in the
+            // prompt matches the trades the job gets.
+            selection.tradeList = GridTrade.Ext_GetSelectedChecked<TradeInfo>(false);
+            // A null or empty selection only shows a notice, and nothing is started.
+            if (selection.tradeList == null || GetTradeCount3(selection.tradeList) <= 0)
+            {
+                ShowMessageWithButtons(ResolveDeletedChecked() ? GetResourceText(246764) : GetResourceText(246738), GetResourceText(732), MessageBoxButton.OK, MessageBoxImage.Asterisk);
+                return;
+            }
+
+            var state = new BatchState();
+            state.Context = selection;
+            state.processCount = GetTradeCount3(selection.tradeList);
+            // One command serves two views: in the deleted view it restores the checked trades,
+            // otherwise it deletes them virtually, each with its own prompt and notice.
+            if (ResolveDeletedChecked())
+            {
+                var result = ShowMessageWithButtons(FormatText2(GetResourceText(246502), GetTradeCount3(selection.tradeList)), GetResourceText(732), MessageBoxButton.OKCancel, MessageBoxImage.Question);
+                if (result != MessageBoxResult.OK)
+                {
+                    return;
+                }
+                // Only batches of more than 100 trades show a notice on the main window; 100
+                // trades or fewer run without one.
+                if (state.processCount > 100)
+                {
+                    ApplyLeftNavSearch(GetMainWindow2(), GetResourceText(264490));
+                }
+                exeAction = state.RevertDeletedTrades;
+            }
+            else
+            {
+                var result = ShowMessageWithButtons(FormatText2(GetResourceText(246560), GetTradeCount3(selection.tradeList)), GetResourceText(110746), MessageBoxButton.OKCancel, MessageBoxImage.Question);
+                if (result != MessageBoxResult.OK)
+                {
+                    return;
+                }
+                if (state.processCount > 100)
+                {
+                    ApplyLeftNavSearch(GetMainWindow2(), GetResourceText(264512));
+                }
+                exeAction = state.VirtualDeleteTrades;
+            }
+
+            StartTask(GetTaskFactory(), exeAction);
+        }
+
+        private void PrepareTradeProcessing()
+        {
+            Action exeAction = null;
+            var tradeList = new BatchSelectionState();
+            tradeList.Owner = this;
+            tradeList.tradeList = GridTrade.Ext_GetSelectedChecked<TradeInfo>(false);
+            // As with the other batch commands, nothing runs without at least one checked trade.
+            if (tradeList.tradeList == null || GetTradeCount3(tradeList.tradeList) <= 0)
+            {
+                ShowMessageWithButtons((string)GetResourceText(165898), GetResourceText(732), MessageBoxButton.OK, MessageBoxImage.Asterisk);
+                return;
+            }
+            var result = ShowMessageWithButtons(FormatText2(GetResourceText(165708), GetTradeCount3(tradeList.tradeList)), GetResourceText(110746), MessageBoxButton.OKCancel, MessageBoxImage.Question);
+            if (result != MessageBoxResult.OK)
+            {
+                return;
+            }
+
+            var scope = new BatchDeleteScope();
+            scope.Scope = tradeList;
+            scope.processCount = GetTradeCount3(tradeList.tradeList);
+            // Same 100-trade threshold for the notice as the delete and restore command.
+            if (scope.processCount > 100)
+            {
+                ApplyLeftNavSearch(GetMainWindow2(), GetResourceText(165872));
+            }
+
+            exeAction = scope.DeleteSelectedTrades;
+            StartTask(GetTaskFactory(), exeAction);
+        }
+
+        #endregion
+
+        #region 菜单事件
+
+        private void HandleGridMenuCommand(GridViewMenuId level)
+        {
+            switch (level)
+            {
+                case GridViewMenuId.SelectAll:
+                    SelectAllRows(GridTrade);
+                    break;
+                case GridViewMenuId.UnSelectAll:
+                    UnselectAllRows2(GridTrade);
+                    break;
+                case GridViewMenuId.SelectHighlight:
+                    SelectHighlightedRows(GridTrade);
+                    break;
+                case GridViewMenuId.UnSelectHighlight:
+                    UnselectHighlightedRows(GridTrade);
+                    break;
+
+                case GridViewMenuId.AntielectionhHighlighted:
+                    InvertHighlightedRows(GridTrade);
+                    break;
+            }
+
+        }
+
+        private void OnGridMenuClickCommand(ToggleButton tg)
+        {
+            // An untagged toggle is ignored, because unboxing a null tag to ButtonId would throw.
+            if (GetElementTag(tg) == null)
+            {
+                return;
+            }
+            activeButton = (ButtonId)GetElementTag(tg);
+            // The SuspendedTrade toggle swaps both delete labels here and on the main window, so
+            // the two places always show the same texts.
+            if (activeButton == ButtonId.SuspendedTrade)
+            {
+                var temp = tg.IsChecked == true;
+                CompletelyRemoveVisibility = temp ? Visibility.Visible : Visibility.Collapsed;
+                DeleteHighlightText = (string)GetResourceText(temp ? 247018 : 246380);
+                DeleteCheckedText = (string)GetResourceText(temp ? 247030 : 246392);
+                SetDeleteHighlightText(GetMainWindow2(), GetResourceText(temp ? 247018 : 246380));
+                SetDeleteCheckedText(GetMainWindow2(), GetResourceText(temp ? 247030 : 246392));
+            }
+
+            // AllTrade, SuspendedTrade and AllPaidTrade go through CheckLoginInfo instead of
+            // filtering the loaded list locally.
+            if (activeButton != ButtonId.AllTrade && activeButton != ButtonId.SuspendedTrade && activeButton != ButtonId.AllPaidTrade)
+            {
+                ApplyFilters(TradeList);
+            }
+            else
+            {
+                CheckLoginInfo();
+            }
+        }
+
+        #endregion
+    }
+}

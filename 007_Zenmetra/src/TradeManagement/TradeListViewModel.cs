@@ -1,0 +1,350 @@
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Controls.Primitives;
+using DevExpress.Mvvm;
+using DevExpress.Xpf.Editors;
+using DevExpress.Xpf.Grid;
+using Zenmetra.Common.Models;
+using Zenmetra.Helper;
+using Zenmetra.Models;
+using Zenmetra.ViewModels;
+using Zenmetra.ViewModels.Models;
+
+namespace TradeManagement
+{
+    internal partial class TradeListViewModel : ZenmetraViewModel, Zenmetra.ViewModels.ButtonCommands.IButtonMenuHandler, Zenmetra.ViewModels.MainWindowEvents.IMainWindowListener, Zenmetra.ViewModels.NavigationEvents.INavigationListener, YLXIqutuYsffogwHokS.ITradeEditor, wdpRRxtnXZl0Kv49AXv.ISmartShip
+    {
+        #region Variable
+
+        /// <summary>
+        /// Instance state of the list. The static fields below are shared across instances, while
+        /// these belong to one list view.
+        /// </summary>
+        private bool isLoaded;
+        private bool isBusy;
+        private object lastPropertyNode;
+        private static readonly object logger;
+        private static readonly object tradeService;
+        private static readonly object orderService;
+        private static readonly object refreshLockD;
+        private static readonly object rulesService;
+        private static readonly object appConfigService;
+        private static readonly object userDlyFormsService;
+        private static readonly object delayBillService;
+        private static readonly object printRecordService;
+        private static readonly object shipBillService;
+        private static readonly object delayBillGuidService;
+        private static readonly object refreshLockL;
+        private object selectedItem;
+        private List<AppConfigInfo> m_SettingsSelected;
+        private object m_ChangJiang;
+        private object m_HuaDong;
+        private object m_HuaBei;
+        private object m_HuaZhong;
+        private object m_HuaNan;
+        private object m_DongBei;
+        private object m_XiBei;
+        private object m_XiNan;
+        private object m_GangAoTai;
+        private bool isHotPrintShipBill;
+        private ButtonId activeButton;
+        /// <summary>
+        /// Backing field for IsSmartShipOpen. Write through the property, or the view is not told
+        /// of the change.
+        /// </summary>
+        private bool smartShipOpenFlag;
+        private object selectedFilter;
+        private ObservableCollection<PropertyNodeItem> labelTreeNodes;
+        private object popupReachableView;
+        private ObservableCollection<TradeInfo> allTrades;
+        private ObservableCollection<TradeInfo> highlightedTrades;
+        private object orderFilterState;
+        private ObservableCollection<OrderInfo> orderList;
+        private ObservableCollection<PrintRecordsInfo> printRecords;
+        private ObservableCollection<SmartRecordsInfo> smartRecords;
+        private ObservableCollection<InvoiceInfo> invoiceInfos;
+        private ObservableCollection<string> dlyFormList;
+        private object receiverAddress;
+        private ObservableCollection<ReachableInfo> reachableItems;
+        private object customerSearch;
+        private object deleteHighlightText;
+        private object carrierCode;
+        private ObservableCollection<ValueTextItem> checkedFilterList;
+        private List<object> m_FormatStringSelection;
+        private ObservableCollection<CheckBoxData> areaInfo;
+        private bool areaFilterChecked;
+        private bool isHighlightEnabled;
+        private bool isPaidVisible;
+        private bool eastChinaChecked;
+        private bool isSearchEnabled;
+        private bool centralChinaChecked;
+        private bool isSmartShipEnabled;
+        private bool isDeleteEnabled;
+        private bool isEditEnabled;
+        private bool m_IsNeedLogisticsNo;
+        private bool hongKongMacauTaiwanChecked;
+        private bool countyChecked;
+        private bool isRefreshing;
+        private bool isSelectAllChecked;
+        private bool m_IsNeedRefund;
+        private bool invertSelectionChecked;
+        private List<string> selectedStateNameFilterList;
+        private List<string> carrierNames;
+        private bool buyTimesFilterChecked;
+        private int pageIndex;
+        private ObservableCollection<ImageComboBoxItem> colorItems;
+        private ObservableCollection<ImageComboBoxItem> carrierItems;
+        private ObservableCollection<ImageComboBoxItem> dlyItems;
+        private ObservableCollection<ImageComboBoxItem> shipItems;
+        private ObservableCollection<ImageComboBoxItem> shipStatuItems;
+        private object filterOptionsState;
+        private object selectedSellerFlagValue;
+        private object selectedCarrier;
+        private object selectedShipInfo;
+        private object selectedShipStatuInfo;
+        private DateTime fromDate;
+        private DateTime endDate;
+        private DateTime fromDateMinValue;
+        private DateTime pickupEndDate;
+        private DateTime shipDateFrom;
+        private DateTime shipDateTo;
+        private object flagMemoSaveCaption;
+        private static readonly object invoiceSettingService;
+        private object pendingRefresh;
+        private bool IsDeliveryPrinted;
+        private bool isUnpaidChecked;
+        /// <summary>
+        /// Static, so one value is shared by every instance of this view model rather than kept per
+        /// list.
+        /// </summary>
+        private static int initState;
+        private object webSocketController;
+        /// <summary>
+        /// Static cache shared by all instances. A value stored through one instance is what every
+        /// other instance reads.
+        /// </summary>
+        private static object cachedSettings;
+        private Dictionary<string, string> columnLabels;
+        private bool cellEditPending;
+        private object printTemplate;
+        private bool isTradeFilterOpen;
+        private bool isMenuOpen;
+        private Visibility markDeliveryVisibility;
+        private Visibility noPayVisibility;
+        private Visibility delayDeliveryVisibility;
+        private Visibility deleteVisibility;
+        private Visibility editVisibility;
+        private Visibility filterVisibility;
+        private Visibility columnsVisibility;
+        private Visibility otherVisibility;
+        private Visibility dlyBillNoCancelVisibility;
+        private Visibility deliveryResendVisibility;
+        private Visibility printVisibility;
+        private Visibility loadingVisibility;
+        private Visibility emptyVisibility;
+        private Visibility pendingPaidVisibility;
+        private bool areaFilterIsOpen;
+        private bool isTradeListDirty;
+        private bool buyTimesFilterIsOpen;
+        private Visibility allPaidTradeVisibility;
+        private Nullable<bool> allPaidTradeChecked;
+        private Nullable<bool> deletedCheckState;
+        private Visibility completelyRemoveVisibility;
+        private Visibility btnChooseDateVisibility;
+        private bool chooseDateIsOpen;
+        private int chooseDateSelectedIndex;
+        private bool clearDlyBillNoIsEnabled;
+        private Visibility dropDlyBillNoVisibility;
+        private Visibility importDlyBillNoVisibility;
+        private object editTradeHeaderValue;
+        private TreeView tradeTree;
+        private ListColumnsHelper tradeColumnsHelper;
+        private ListColumnsHelper shipColumnsHelper;
+        private DelegateCommand smartShipMessageCommand;
+        private DelegateCommand<ButtonId> buttonMenuItemClickCommand;
+        private DelegateCommand editTradeCommand;
+        private DelegateCommand deleteHighlightTradeCommand;
+        private DelegateCommand deleteCheckedTradeCommand;
+        private DelegateCommand printSelectedCommand;
+        private DelegateCommand<GridControl> exportGridCommand;
+        private DelegateCommand<GridControl> copyGridRowsCommand;
+        private DelegateCommand refreshDeliveryCommand;
+        private DelegateCommand<GridControl> gridRowActionCommand;
+        private DelegateCommand<GridControl> markedDeliveryCommand;
+        private DelegateCommand<GridControl> groupByColumnCommand;
+        private DelegateCommand backOutDlyBillNoCommand;
+        private DelegateCommand backOutJdDlyBillNoCommand;
+        private DelegateCommand clearDlyBillNoCommand;
+        private DelegateCommand exportDeliveryCommand;
+        private DelegateCommand openTradeDetailCommand;
+        private DelegateCommand closeTradeDetailCommand;
+        private DelegateCommand auxiliaryCommand;
+        private DelegateCommand<TradeFilterMenu> tradeFilterMenuCommand;
+        private DelegateCommand printOneShipBillCommand;
+        private DelegateCommand<ToggleButton> filterButtonClickCommand;
+        private DelegateCommand<CheckEdit> areaStateCheckCommand;
+        private DelegateCommand filterCheckedClickCommand;
+        private DelegateCommand reachableDescClickCommand;
+        private DelegateCommand invertSelectionCommand;
+        private DelegateCommand areaFilterCommand;
+        private DelegateCommand tradeFilterCommand;
+        private DelegateCommand markPaidCommand;
+        private DelegateCommand cancelAreaFilterCommand;
+        private DelegateCommand buyTimesFilterCommand;
+        private DelegateCommand cancelPaymentCommand;
+        private DelegateCommand extraActionCommand;
+        private DelegateCommand<object> colorMarkOnSelectedIndexChangedCommand;
+        private DelegateCommand<object> openPrintPreviewCommand;
+        private DelegateCommand<object> openExportDialogCommand;
+        private DelegateCommand<object> itemSelectionChangedCommand;
+        private DelegateCommand<object> batchActionCommand;
+        private DelegateCommand<MenuId> menuItemClickCommand;
+        private DelegateCommand<SelSameType> buttonSameFlagClickCommand;
+        private DelegateCommand lookTradeItemCommand;
+        private DelegateCommand exportBuyerIDCommand;
+        private DelegateCommand exportWaybillNoCommand;
+        private DelegateCommand learnRulesCommand;
+        private DelegateCommand<string> goodsDetialCommand;
+        private DelegateCommand<string> filterByTextCommand;
+        private DelegateCommand clearFiltersCommand;
+        private DelegateCommand<object> navigateToCommand;
+        private DelegateCommand contactIMClickCommand;
+        private DelegateCommand openSettingsCommand;
+        private DelegateCommand<MainWindowStyleId> changeWindowStyleCommand;
+        private DelegateCommand reloadConfigCommand;
+        private DelegateCommand exitAppCommand;
+        private DelegateCommand clearColumnsFilterCommand;
+        /// <summary>
+        /// No access modifier, so these grids are private like the fields above.
+        /// </summary>
+        GridControl gridTrade;
+        GridControl summaryGrid;
+        GridControl detailGrid;
+
+        #endregion
+
+        #region SomeControl
+
+        /// <summary>
+        /// Plain accessors for view parts handed to the view model. Nothing is created here, so
+        /// each getter returns null until its setter has run, and a later set replaces the earlier
+        /// part.
+        /// </summary>
+        public TreeView GetTradeTree() { TreeView c = tradeTree; return c; }
+
+        public void SetTradeTree(TreeView c) { tradeTree = c; }
+
+        public ListColumnsHelper GetTradeColumns() { ListColumnsHelper c = tradeColumnsHelper; return c; }
+
+        public void SetTradeColumns(ListColumnsHelper c) { tradeColumnsHelper = c; }
+
+        public ListColumnsHelper GetShipColumns() { ListColumnsHelper c = shipColumnsHelper; return c; }
+
+        public void SetShipColumns(ListColumnsHelper c) { shipColumnsHelper = c; }
+        #endregion
+
+        #region Commands
+
+        //--------------Commands----------------------------
+
+        public DelegateCommand SmartShipMessageCommand
+        {
+            // The command properties only store and return a value. The setters raise no change
+            // notification, so a command assigned after the view has bound is not picked up by
+            // that binding.
+            get { return this.smartShipMessageCommand; }
+            set { this.smartShipMessageCommand = value; }
+        }
+
+        /// <summary>
+        /// Whether smart shipping is switched on. Every real change is reported to the screen, so
+        /// bound controls follow the toggle.
+        /// </summary>
+        public bool IsSmartShipOpen
+        {
+            get
+            {
+                return this.smartShipOpenFlag;
+            }
+            set
+            {
+                // Notify only on a real change. Assigning the value it already holds stays silent,
+                // so listeners never react to a switch that did not happen.
+                if (this.smartShipOpenFlag != value)
+                {
+                    this.smartShipOpenFlag = value;
+                    // The name passed to the change notification is looked up in the resource
+                    // table by number instead of written as a literal. It has to resolve to the
+                    // exact property name the view binds to, or the screen never learns that smart
+                    // shipping was switched.
+                    RaisePropertyChangedByName(this, GetResourceText(262618));
+                }
+            }
+        }
+
+        /// <summary>
+        /// Turns the three-state deleted check into a plain flag for code that needs a yes or no.
+        /// </summary>
+        private bool ResolveDeletedChecked()
+        {
+            // Read the property once, so both tests look at the same value.
+            Nullable<bool> deleted = IsDeletedChecked;
+            // Only an explicit true counts. Null, the indeterminate state, and false both give
+            // false.
+            return deleted.GetValueOrDefault() && deleted.HasValue;
+        }
+
+        /// <summary>
+        /// Same three-state rule as ResolveDeletedChecked, with an added visibility condition.
+        /// </summary>
+        private bool ResolveAllPaidChecked()
+        {
+            Nullable<bool> allPaid = AllPaidTradeChecked;
+            // The all-paid check counts only while its box is Visible. If the box is Hidden or
+            // Collapsed this gives false even when it still holds true, so a leftover check on a
+            // hidden box is ignored.
+            return allPaid.GetValueOrDefault() && allPaid.HasValue && AllPaidTradeVisibility == Visibility.Visible;
+        }
+
+        /// <summary>
+        /// 主窗体上的吊起界面菜单项按钮的命令
+        /// </summary>
+        public DelegateCommand<ButtonId> ButtonMenuItemClickCommand
+        {
+            get { return this.buttonMenuItemClickCommand; }
+            set { this.buttonMenuItemClickCommand = value; }
+        }
+
+        /// <summary>
+        /// 修改订单命令
+        /// </summary>
+        public DelegateCommand EditTradeCommand
+        {
+            get { return this.editTradeCommand; }
+            set { this.editTradeCommand = value; }
+        }
+
+        /// <summary>
+        /// 删除高亮订单命令
+        /// </summary>
+        public DelegateCommand DeleteHighlightTradeCommand
+        {
+            get { return this.deleteHighlightTradeCommand; }
+            set { this.deleteHighlightTradeCommand = value; }
+        }
+
+        /// <summary>
+        /// 删除选中表格的订单,不是高亮
+        /// </summary>
+        public DelegateCommand DeleteCheckedTradeCommand
+        {
+            get { return this.deleteCheckedTradeCommand; }
+            set { this.deleteCheckedTradeCommand = value; }
+        }
+
+        #endregion
+    }
+}

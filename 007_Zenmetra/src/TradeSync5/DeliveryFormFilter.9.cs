@@ -1,0 +1,19 @@
+using System.Runtime.CompilerServices;
+using BindingBase;
+using Zenmetra.Models;
+namespace TradeSync5
+{
+    internal partial class DeliveryFormFilter : ShopSyncBase
+    {
+        private sealed partial class AttrContext
+        {
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            public bool MatchesDeliveryForm(UserDlyFormsInfo t)
+            {
+                // Match only forms whose courier code equals the courier chosen for this trade.
+                bool c = t.DlyCorpTBCode == tradeAttr.DeliveryCps;
+                return c;
+            }
+        }
+    }
+}

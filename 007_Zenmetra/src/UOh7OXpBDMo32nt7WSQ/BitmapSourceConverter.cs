@@ -1,0 +1,36 @@
+using System.Windows;
+using System.IO;
+using System.Windows.Media.Imaging;
+using UOh7OXpBDMo32nt7WSQ;
+using System.Windows.Media; 
+
+namespace UOh7OXpBDMo32nt7WSQ
+{
+    /// <summary>
+    /// Converts a WPF bitmap into a GDI+ Bitmap by encoding it as BMP in memory and reading it
+    /// back.
+    /// </summary>
+    class BitmapSourceConverter
+    {
+        /// <summary>
+        /// BitmapSource 转 Bitmap 
+        /// </summary>
+        /// <param name="bitmapSource"></param>
+        /// <returns></returns>
+        public static System.Drawing.Bitmap ConvertToBitmap(object bitmapSource)
+        {
+            System.Drawing.Bitmap bitmap;
+            using (MemoryStream outStream = new MemoryStream())
+            {
+                BitmapEncoder enc = new BmpBitmapEncoder();
+                // Throws InvalidCastException unless the argument is a BitmapSource.
+                enc.Frames.Add(BitmapFrame.Create((BitmapSource)bitmapSource));
+                enc.Save(outStream);
+                bitmap = new System.Drawing.Bitmap(outStream);
+                return bitmap;
+
+            }
+        }
+
+    }
+}

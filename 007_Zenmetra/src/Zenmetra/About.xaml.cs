@@ -1,0 +1,19 @@
+using Zenmetra.Common.Domain;
+using Zenmetra.DAL;
+using System.Windows;
+using System.Windows.Controls;
+
+namespace Zenmetra
+{
+    /// <summary>
+    /// About.xaml 的交互逻辑
+    /// </summary>
+    public partial class About : Zenmetra.Controls.BaseWindow
+    {
+        public About()
+        {
+            // Named elements lblVer, lblBuild and btnClose stay null until this runs.
+            this.InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,37 @@
+using System.Windows;
+using System.Windows.Controls;
+using DevExpress.Xpf.Grid;
+using DevExpress.Xpf.LayoutControl;
+using log4net;
+using Zenmetra.Common.Models;
+using Zenmetra.Controls;
+using Zenmetra.Models;
+using Zenmetra.Utility;
+using ListBox = System.Windows.Controls.ListBox;
+using Zenmetra.ViewModels;
+using Zenmetra.Managers;
+using System.Windows.Controls.Primitives;
+using Zenmetra.DAL;
+using DevExpress.Xpf.Printing;
+using System.Net.Http;
+using log4net.Appender;
+using TopSdk;
+using CUS.Sdk;
+using TopSdk.Domain.BscDomain;
+using Zenmetra.Models.Warehouse;
+
+namespace Zenmetra
+{
+    /// <summary>
+    /// DeleteTrades.xaml 的交互逻辑
+    /// </summary>
+    public partial class DeleteTrades : BaseWindow
+    {
+
+        /// <summary>
+        /// Unlike the delivery windows, this class builds no view model and sets no DataContext.
+        /// The property stays null until it is assigned from outside.
+        /// </summary>
+        public DeleteTradesViewModel ViewModel { get; set; } 
+    }
+}

@@ -1,0 +1,69 @@
+using System;
+using System.Collections.Generic;
+using System.Windows;
+using System.Windows.Controls;
+using DevExpress.Xpf.Grid;
+using DevExpress.Xpf.LayoutControl;
+using log4net;
+using Zenmetra.BLL;
+using Zenmetra.Common.Models;
+using Zenmetra.Controls;
+using Zenmetra.Models;
+using Zenmetra.Utility;
+using ListBox = System.Windows.Controls.ListBox;
+using Zenmetra.ViewModels;
+using Zenmetra.Managers;
+using System.Windows.Documents;
+using System.Windows.Controls.Primitives;
+using Zenmetra.DAL;
+using DevExpress.Xpf.Printing;
+using System.Net.Http;
+using log4net.Appender;
+using TopSdk;
+using CUS.Sdk;
+using TopSdk.Domain.BscDomain;
+using Zenmetra.Models.Warehouse;
+using System.Web;
+
+namespace Zenmetra
+{
+    /// <summary>
+    /// DeliveryMogujieV2.xaml 的交互逻辑
+    /// </summary>
+    public partial class DeliveryMogujieV2 : BaseWindow
+    {
+        /// <summary>
+        /// Cleared when the window closes, so GetInstance cannot hand back a closed window.
+        /// </summary>
+        private static DeliveryMogujieV2 Instance;
+
+        /// <summary>
+        /// May return null, for example once the window has closed.
+        /// </summary>
+        internal static DeliveryMogujieV2 GetInstance()
+        {
+            return Instance;
+        }
+
+        public DeliveryMogujieV2ViewModel ViewModel { get; set; }
+        /// <summary>
+        /// Each window gets its own view model. The orders, account and dlyType are set before
+        /// Init, so Init sees them.
+        /// </summary>
+        public DeliveryMogujieV2(List<TradeInfo> tradeList,ViewModels.LoginInfo loginInfo, DeliveryType dlyType )
+            :this()
+        {
+            ViewModel = new DeliveryMogujieV2ViewModel();
+            ViewModel.tradeList = tradeList;
+            ViewModel.loginInfo = loginInfo;
+            ViewModel.dlyType = dlyType;
+            this.DataContext = ViewModel;
+            ViewModel.Init();
+        }
+  
+        private void _win_Closed(object sender, EventArgs e)
+        {
+            Instance = null;
+        }
+    }
+}

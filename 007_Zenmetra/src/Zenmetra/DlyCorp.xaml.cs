@@ -1,0 +1,11 @@
+using System.Windows;
+using System.Windows.Controls;
+using Zenmetra.Controls;
+using Zenmetra.ViewModels;
+
+namespace Zenmetra
+{
+    public partial class DlyCorp : BaseWindow
+    {
+    }
+}

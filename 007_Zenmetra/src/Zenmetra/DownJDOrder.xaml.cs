@@ -1,0 +1,31 @@
+using System.Windows;
+using Zenmetra.Controls;
+using Zenmetra.Models;
+using Zenmetra.ViewModels;
+using Zenmetra.Core;
+using Zenmetra.Models.Http;
+using Zenmetra.Controls;
+using System.Runtime.Serialization.Json;
+using DevExpress.Xpf.Grid;
+using doext = Zenmetra.Models.Http.douyinOrders;
+using System.Windows.Controls;
+using Zenmetra.Utility;
+
+namespace Zenmetra
+{
+    /// <summary>
+    /// DownJDOrder.xaml의 상호 작용 논리
+    /// </summary>
+    public partial class DownJDOrder : BaseWindow
+    {
+        #region View Model
+
+        /// <summary>
+        /// Null until assigned from outside; typed DownJDOrderViewModel, so the Matrix window's
+        /// view model cannot be reused here.
+        /// </summary>
+        public DownJDOrderViewModel ViewModel { get; set; }
+
+        #endregion
+    }
+}

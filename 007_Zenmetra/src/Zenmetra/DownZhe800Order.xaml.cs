@@ -1,0 +1,33 @@
+namespace Zenmetra
+{
+    using System.Windows;
+    using System.Windows.Controls;
+
+    using Models;
+
+    using DevExpress.Xpf.Core;
+
+    using DevExpress.Xpf.Grid;
+
+    using Zenmetra.Properties;
+
+    using ViewModels;
+
+    /// <summary>
+    /// DownZhe800Order.xaml 的交互逻辑
+    /// </summary>
+    public partial class DownZhe800Order : Zenmetra.Controls.BaseWindow
+    {
+        public DownZhe800Order()
+        {
+            // InitializeComponent must run first so the named controls such as cmbShops and
+            // dtFromDate exist.
+            this.InitializeComponent();
+        }
+
+        /// <summary>
+        /// ViewModel
+        /// </summary>
+        public DownZhe800OrderViewModel ViewModel { get; set; }
+    }
+}

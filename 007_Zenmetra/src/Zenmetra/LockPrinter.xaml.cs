@@ -1,0 +1,33 @@
+using Zenmetra.Controls;
+using Zenmetra.Printer;
+using Zenmetra.Utility;
+using PrintSettings;
+using System.Windows;
+using System.Windows.Media.Animation;
+using System.Windows.Controls;
+using System.Windows.Forms;
+using System.Drawing.Imaging;
+using System.Windows.Ink;
+using System.Printing;
+using System.Web;
+
+namespace Zenmetra
+{
+    /// <summary>
+    /// LockPrinter.xaml 的交互逻辑
+    /// </summary>
+    public partial class LockPrinter : BaseWindow
+    {
+        public LockPrinter()
+        {
+            InitializeComponent();
+
+            PrinterSettingsViewModel viewModel = new PrinterSettingsViewModel();
+            // The view model is fully set up before it becomes the DataContext, so bindings first
+            // read initialized values.
+            viewModel.SelectedIndex = 1;
+            viewModel.Initialize();
+            this.DataContext = viewModel;
+        }
+    }
+}

@@ -1,0 +1,42 @@
+using System.Timers;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Controls.Primitives;
+using System.Windows.Interop;
+using Zenmetra.Utility;
+using Zenmetra.ViewModels;
+using Zenmetra.Models;
+using Zenmetra.Controls;
+using System.Windows.Media.Animation;
+using Newtonsoft.Json;
+using Zenmetra.Views;
+
+namespace Zenmetra
+{
+    /// <summary>
+    /// LoginMatrixFX.xaml 的交互逻辑
+    /// </summary>
+    public partial class LoginMatrixFX : BaseWindow
+    {
+        /// <summary>
+        /// Read through GetViewModel; only this class can replace it, via SetViewModel.
+        /// </summary>
+        private LoginMatrixFXViewModel viewModel;
+
+        internal LoginMatrixFXViewModel GetViewModel()
+        {
+            return viewModel;
+        }
+
+        private void SetViewModel(LoginMatrixFXViewModel value)
+        {
+            viewModel = value;
+        }
+
+        public LoginMatrixFX()
+        {
+            // The constructor leaves viewModel null.
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,26 @@
+using System;
+using Zenmetra.Common.Models;
+using Zenmetra.Controls;
+using DevExpress.Xpf.Core;
+using Zenmetra.ViewModels;
+
+namespace Zenmetra
+{
+    public partial class Savety : BaseWindow
+    {
+
+        private SavetyViewModel _model;
+        internal SavetyViewModel ViewModel
+        {
+            get { return _model; }
+            private set { _model = value; }
+        }
+
+        protected override void OnClosed(EventArgs e)
+        {
+            // The close command gets this window and runs before base.OnClosed raises Closed.
+            this.ViewModel.CloseCommand.Execute(this);
+            base.OnClosed(e);
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace Zenmetra.Services.YL
+{
+    /// <summary>
+    /// Wraps one shipment so it serializes under the key "shipping".
+    /// </summary>
+    public class DelData
+    {
+        public ShippingsItem shipping {get; set;}
+    }
+}

@@ -1,0 +1,56 @@
+namespace Zenmetra.Services._1688
+{
+	public partial class AliResult
+	{
+		/// <summary>
+		/// Defaults to false, so a result whose success is never set reads as failed.
+		/// </summary>
+		private bool successValue;
+
+		private string errorCodeValue;
+
+		private string errorMsgValue;
+
+		public bool success {
+			get {
+				bool c = successValue;
+				return c;
+			}
+			set {
+				successValue = value;
+			}
+		}
+
+		public string errorCode {
+			get {
+				string c = errorCodeValue;
+				return c;
+			}
+			set {
+				errorCodeValue = value;
+			}
+		}
+
+		public string errorMsg {
+			get {
+				string c = errorMsgValue;
+				return c;
+			}
+			set {
+				errorMsgValue = value;
+			}
+		}
+
+		/// <summary>
+		/// Warmup runs before the instance is registered.
+		/// </summary>
+		public AliResult() {
+			InitializeBase();
+			RegisterInstance(this);
+		}
+
+		internal static void InitializeBase() {
+			Startup.Initializer.Warmup();
+		}
+	}
+}

@@ -1,0 +1,54 @@
+namespace Zenmetra.Services._1688
+{
+	public partial class SellerContact
+	{
+		private string phoneValue;
+
+		private string imInPlatformValue;
+
+		private string nameValue;
+
+		public string phone {
+			get {
+				string c = phoneValue;
+				return c;
+			}
+			set {
+				phoneValue = value;
+			}
+		}
+
+		public string imInPlatform {
+			get {
+				string c = imInPlatformValue;
+				return c;
+			}
+			set {
+				imInPlatformValue = value;
+			}
+		}
+
+		public string name {
+			get {
+				string c = nameValue;
+				return c;
+			}
+			set {
+				nameValue = value;
+			}
+		}
+
+		/// <summary>
+		/// Each field is null until its setter runs; warmup always precedes registration of the new
+		/// instance.
+		/// </summary>
+		public SellerContact() {
+			InitializeBase();
+			RegisterInstance(this);
+		}
+
+		internal static void InitializeBase() {
+			Startup.Initializer.Warmup();
+		}
+	}
+}

@@ -1,0 +1,21 @@
+namespace Zenmetra
+{
+    using Controls;
+    using Utility;
+    using ViewModels;
+
+    /// <summary>
+    /// Interaction logic for SetServiceParams.xaml
+    /// </summary>
+    public partial class SetServiceParams : BaseWindow
+    {
+        #region ViewModel
+
+        /// <summary>
+        /// Settable from outside, unlike the login window's view model.
+        /// </summary>
+        public SetServiceParamsViewModel ViewModel { get;  set; }
+
+        #endregion
+    }
+}

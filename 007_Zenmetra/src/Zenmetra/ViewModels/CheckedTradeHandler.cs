@@ -1,0 +1,9 @@
+using Zenmetra.Controls;
+
+namespace Zenmetra.ViewModels
+{
+    /// <summary>
+    /// 菜单项id
+    /// </summary>
+    public delegate void CheckedTradeHandler(GridViewMenuId id);
+}

@@ -1,0 +1,58 @@
+namespace Zenmetra.ViewModels
+{
+    public class EnumsHelper
+    {
+        #region SMS
+        /// <summary>
+        /// Returns the display name of an SMS template type; types with no case give an empty
+        /// string.
+        /// </summary>
+        public static string GetSMSTypeName(Zenmetra.Models.SMSType smsType)
+        {
+            string typeName = string.Empty;
+
+            switch (smsType)
+            {
+                case Models.SMSType.ACCEPT: typeName = "稍后接单短信模版"; break;
+                case Models.SMSType.SF_PICKED: typeName = "顺丰揽件成功短信模版"; break;
+                case Models.SMSType.ZJS_PICKED: typeName = "宅急送揽件成功短信模版"; break;
+                case Models.SMSType.SF_SENDED: typeName = "顺丰发件成功短信模版"; break;
+                case Models.SMSType.ZJS_SENDED: typeName = "宅急送发件成功短信模版"; break;
+                case Models.SMSType.SIGNED: typeName = "签收短信模版"; break;
+                default: break;
+            }
+            return typeName;
+        }
+        /// <summary>
+        /// Overload for a raw integer value; a value matching no listed type ends in an empty
+        /// string.
+        /// </summary>
+        public static string GetSMSTypeName(int smsTypeValue)
+        {
+            try
+            {
+                return GetSMSTypeName((Zenmetra.Models.SMSType)smsTypeValue);
+            }
+            catch { return string.Empty; }
+        }
+        #endregion
+
+        /// <summary>
+        /// Returns the display name of a waybill logo type; any type not listed gives an empty
+        /// string.
+        /// </summary>
+        public static string GetLOGOPathName(LOGOType logoType)
+        {
+            string logoName = string.Empty;
+            switch (logoType)
+            {
+                case LOGOType.SFLOGO: logoName = "SF面单打印LOGO"; break;
+                case LOGOType.YTOLOGO: logoName = "YTO面单打印LOGO"; break;
+                case LOGOType.ZJSLOGO: logoName = "宅急送面单打印LOGO"; break;
+                default:
+                    break;
+            }
+            return logoName;
+        }
+    }
+}

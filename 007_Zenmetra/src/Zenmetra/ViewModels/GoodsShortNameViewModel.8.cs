@@ -1,0 +1,49 @@
+using System;
+using Zenmetra.Models;
+using Zenmetra.Views;
+
+namespace Zenmetra.ViewModels
+{
+    public partial class GoodsShortNameViewModel : ZenmetraViewModel
+    {
+        /// <summary>
+        /// Holds the downloaded batch and its view model so the save can run later as a
+        /// parameterless callback.
+        /// </summary>
+        private sealed class ShortsItemsCapture
+        {
+            public ItemShorts shorts;
+            public GoodsShortNameViewModel ViewModel;
+
+            public void ApplyShortsItems()
+            {
+                ViewModel.SaveShortNames(shorts.Items);
+            }
+        }
+
+        private sealed partial class GoodsHelpers
+        {
+            public GoodsShortNameViewModel ViewModel;
+            public ProgressWindow waitWin;
+
+            /// <summary>
+            /// Runs in the background; any exception from these steps is logged and not rethrown.
+            /// </summary>
+            public void RunShortNameUpdate()
+            {
+                try
+                {
+                    ViewModel.MenoFiltertext = GetFilterWords(ViewModel.CurrentLoginInfo()).ToString();
+                    // Shows a resource prefix followed by the current login's last download time.
+                    ViewModel.UpdateTimeText = (string)ConcatStrings(GetResourceString(284814), GetLastDownloadTime(ViewModel.CurrentLoginInfo()).ToString());
+                    ViewModel.RefreshGoodsList();
+                    CloseProgressWindow(waitWin);
+                }
+                catch (Exception e)
+                {
+                    LogError(GoodsShortNameViewModel.logger, ConcatObjects(GetResourceString(284854), e));
+                }
+            }
+        }
+    }
+}

@@ -1,0 +1,18 @@
+using System.Windows;
+using System.Windows.Controls;
+using Zenmetra.Controls;
+using Zenmetra.Models;
+
+namespace Zenmetra.ViewModels
+{
+    /// <summary>
+    /// InputCopyTemplateName.xaml 的交互逻辑
+    /// </summary>
+    public partial class InputCopyTemplateName : BaseWindow
+    {
+        /// <summary>
+        /// Private setter, so only this window's own code assigns it.
+        /// </summary>
+        public InputCopyTemplateNameViewModel ViewModel { get; private set; }
+    }
+}

@@ -1,0 +1,29 @@
+using DevExpress.Mvvm;
+using Zenmetra.BLL;
+using Zenmetra.Models;
+using Zenmetra.ViewModels;
+using Top.Api.Domain;
+using Zenmetra.Common;
+using Zenmetra.Common.Domain;
+using Top.Api.Response;
+
+namespace Zenmetra.ViewModels
+{
+    public class MyTrade : Selectable
+    {
+        private Trade _trade;
+        public Trade Trade
+        {
+            get { return _trade; }
+            set
+            {
+                // Reference check, not Equals, so only assigning a different Trade instance raises
+                // the change notification.
+                if (ReferenceEquals(_trade, value))
+                    return;
+                _trade = value;
+                RaisePropertyChanged(() => Trade);
+            }
+        }
+    }
+}

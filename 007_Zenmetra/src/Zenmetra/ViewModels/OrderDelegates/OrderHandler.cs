@@ -1,0 +1,9 @@
+using ShopSessionStartup;
+
+namespace Zenmetra.ViewModels.OrderDelegates
+{
+    /// <summary>
+    /// Internal delegate taking a single ShopSessionInitializer.
+    /// </summary>
+    internal delegate void OrderHandler(ShopSessionInitializer e);
+}

@@ -1,0 +1,647 @@
+using DevExpress.Mvvm;
+using Gma.QrCodeNet.Encoding;
+using Newtonsoft.Json.Linq;
+using System;
+using System.CodeDom.Compiler;
+using System.Collections;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+using System.Threading;
+using System.Web;
+using System.Windows;
+using System.Windows.Automation;
+using System.Windows.Controls;
+using System.Windows.Documents;
+using System.Windows.Threading;
+using Zenmetra.BLL;
+using Zenmetra.Models;
+using Zenmetra.Utility;
+using log4net;
+namespace Zenmetra.ViewModels
+{
+    public partial class PrintDlyAndInvoiceViewModelV2 : ZenmetraViewModel
+    {
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        protected override void CloseCommandExecute(Window win)
+        {
+            // The window closes only when both flags are true. If either is false, it stays open
+            // and a notice is shown for each false flag.
+            bool canClose = isPrintBusy && isAutoInvoice;
+            if (canClose)
+            {
+                CloseWindow72(win);
+                return;
+            }
+
+            // These checks are independent, so both notices can appear, the auto-invoice one
+            // first.
+            if (!isAutoInvoice)
+            {
+                ShowMessageText(GetResourceString(129650));
+            }
+
+            if (!isPrintBusy)
+            {
+                ShowMessageText(GetResourceString(129694));
+            }
+        }
+
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private void RequestStop()
+        {
+            isCancelled = true;
+            // The flag is set before the handle is closed. Once closed, the handle cannot be
+            // waited on or set: WaitOne and Set throw ObjectDisposedException.
+            completionSignal.Close();
+        }
+
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private ConcurrentQueue<TradeInfo> QueueFilteredTrades(List<TradeInfo> trades, bool option, int mode)
+        {
+            ConcurrentQueue<TradeInfo> queue = new ConcurrentQueue<TradeInfo>();
+            // Grouped merge. The queue keeps the order of the merged list, and consumers on other
+            // threads dequeue it in that order.
+            List<TradeInfo> merged = Filtering.TradeMerger.MergeGroupedTrades(trades, option, mode, appConfigs, regenerateOldMode, tradesByForm);
+            foreach (TradeInfo item in merged)
+            {
+                queue.Enqueue(item);
+            }
+
+            return queue;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private ConcurrentQueue<TradeInfo> QueueUnfilteredTrades(List<TradeInfo> trades, bool option, int mode)
+        {
+            ConcurrentQueue<TradeInfo> queue = new ConcurrentQueue<TradeInfo>();
+            // Per-trade merge, with the same arguments as the grouped variant. Only the merge
+            // strategy differs.
+            List<TradeInfo> merged = Filtering.TradeMerger.MergeTradesPerTrade(trades, option, mode, appConfigs, regenerateOldMode, tradesByForm);
+            foreach (TradeInfo item in merged)
+            {
+                queue.Enqueue(item);
+            }
+
+            return queue;
+        }
+
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public void WindowClosing(Window win, CancelEventArgs e)
+        {
+            bool isEmpty;
+            // The null test on tradesByForm must stay in this branch so that the else branch can
+            // read its Count.
+            if (pendingTrades.Count <= 0 || formNames.Count <= 0 || tradesByForm == null)
+            {
+                isEmpty = true;
+            }
+            else
+            {
+                isEmpty = tradesByForm.Count <= 0;
+            }
+
+            if (isEmpty)
+            {
+                // Nothing is pending, so the window closes without resetting or reporting any
+                // trade.
+                return;
+            }
+
+            List<TradeInfo> trades = new List<TradeInfo>();
+            // Only forms that have an entry in formNames are collected. Trades filed under a form
+            // id missing from formNames are left untouched. A trade listed under two form ids is
+            // reset and reported twice.
+            foreach (int formId in formNames.Keys)
+            {
+                if (tradesByForm.ContainsKey(formId))
+                {
+                    trades.AddRange(tradesByForm[formId]);
+                }
+            }
+
+            string dlyForm = "";
+            foreach (TradeInfo item in trades)
+            {
+                // Every collected trade gets the same DlyForm value and DlyBillStatus 1 before the
+                // handler hears of it. This method never sets e.Cancel, so the close always goes
+                // ahead.
+                item.DlyForm = dlyForm;
+                item.DlyBillStatus = 1;
+                // With no handler subscribed, the trades are still reset but nobody is told.
+                if (hander != null)
+                {
+                    hander(item, 0);
+                }
+            }
+        }
+
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static string FormatTradeLabel(object prefix, object tradeInfo)
+        {
+            // Concatenation of prefix, resource text and trade id. For prefix "P", resource text
+            // "#" and TradeId 42, the result is "P#42". A null part is treated as empty.
+            string label = (string)ConcatThree(prefix, GetResourceString(20680), GetTradeId(tradeInfo));
+            return label;
+        }
+
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private TradeInfo FindTradeByNo(string tradeNo)
+        {
+            PrintDlyAndInvoiceViewModelV2.TradeNoFilter filter = new PrintDlyAndInvoiceViewModelV2.TradeNoFilter();
+            filter.tradeNo = tradeNo;
+            // Returns the first match, or default when no selected trade matches.
+            TradeInfo found = selectedTrades.FirstOrDefault(filter.Matches);
+            return found;
+        }
+
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static bool IsNotNull(object value)
+        {
+            bool result = value != null;
+            return result;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private void NotifyTradeClosed(TradeInfo tradeInfo)
+        {
+            // Passes type 1, where the closing path passes 0.
+            hander(tradeInfo, 1);
+        }
+
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        static PrintDlyAndInvoiceViewModelV2()
+        {
+            // Inside the static constructor, GetCurrentMethod().DeclaringType is this class, so
+            // the logger is named after it. The BLL objects below are shared by every instance.
+            Log = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
+            dlyCorp = new DlyCorp();
+            trade = new Trade();
+            userDlyForms2 = new UserDlyForms();
+        }
+
+
+        /// <summary>
+        /// All helpers below cast their object arguments. A wrong argument type fails at run time
+        /// with InvalidCastException, not at compile time. This one uses the string != operator,
+        /// which compares values and treats two nulls as equal.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static bool IsStringNotEqual(object left, object right)
+        {
+            bool result = (string)left != (string)right;
+            return result;
+        }
+
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static object GetResourceString(int id)
+        {
+            object result = Resources2.ResourceLookup.GetString2(id);
+            return result;
+        }
+
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static void RaisePropertyChangedCall(object viewModel, object propertyName)
+        {
+            ((BindableBase)viewModel).RaisePropertyChanged((string)propertyName);
+        }
+
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static void SetTitle(object viewModel, object title)
+        {
+            ((ZenmetraViewModel)viewModel).Title = (string)title;
+        }
+
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static int GetDictionaryCount(object dictionary)
+        {
+            int result = ((Dictionary<string, List<TradeInfo>>)dictionary).Count;
+            return result;
+        }
+
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static void SetThreadBackground(object thread, bool isBackground)
+        {
+            ((Thread)thread).IsBackground = isBackground;
+        }
+
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static void StartThread(object thread)
+        {
+            ((Thread)thread).Start();
+        }
+
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static object GetDispatcher(object dispatcherObject)
+        {
+            object result = ((DispatcherObject)dispatcherObject).Dispatcher;
+            return result;
+        }
+
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static object InvokeOnDispatcher(object dispatcher, object method, object args)
+        {
+            // Blocks the caller until the delegate has run on the dispatcher's thread, then
+            // returns its result.
+            object result = ((Dispatcher)dispatcher).Invoke((Delegate)method, (object[])args);
+            return result;
+        }
+
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static bool HasDispatcherAccess(object dispatcherObject)
+        {
+            // True only on the thread that owns the dispatcher.
+            bool result = ((DispatcherObject)dispatcherObject).CheckAccess();
+            return result;
+        }
+
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static object FormatString(object format, object arg)
+        {
+            // The format may use only {0}. A {1} throws FormatException.
+            object result = string.Format((string)format, arg);
+            return result;
+        }
+
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static object GetTemplateFilename(object templateFile)
+        {
+            object result = ((KDPrintTemplateFile)templateFile).Filename;
+            return result;
+        }
+
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static object LoadPrintTemplate(object fileName)
+        {
+            object result = KDPrintTemplate.LoadFromFile((string)fileName);
+            return result;
+        }
+
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static bool WaitForSignal(object waitHandle)
+        {
+            // Waits with no timeout, so the caller blocks until the handle is set.
+            bool result = ((WaitHandle)waitHandle).WaitOne();
+            return result;
+        }
+
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static object GetShopType(object tradeInfo)
+        {
+            object result = ((TradeInfo)tradeInfo).ShopType;
+            return result;
+        }
+
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static bool IsStringEqual(object left, object right)
+        {
+            // Ordinal comparison. A null left argument throws NullReferenceException, unlike
+            // IsStringNotEqual.
+            bool result = ((string)left).Equals((string)right);
+            return result;
+        }
+
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static object BeginInvokeAction(object action, object callback, object state)
+        {
+            // Runs the action on a thread-pool thread and returns the IAsyncResult as an object.
+            object result = ((Action)action).BeginInvoke((AsyncCallback)callback, state);
+            return result;
+        }
+
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static void SleepThread(int milliseconds)
+        {
+            Thread.Sleep(milliseconds);
+        }
+
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static bool ResetSignal(object waitHandle)
+        {
+            // Puts the event back into the non-signalled state, so later waits block until Set is
+            // called.
+            bool result = ((EventWaitHandle)waitHandle).Reset();
+            return result;
+        }
+
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static object GetExceptionMessage(object exception)
+        {
+            object result = ((Exception)exception).Message;
+            return result;
+        }
+
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static MessageBoxResult ShowMessageBox(object message, object caption, object button)
+        {
+            MessageBoxResult result = Dialogs.MessageBoxHelper.ShowMessage(message, caption, button);
+            return result;
+        }
+
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static int GetQueueCount(object queue)
+        {
+            int result = ((ConcurrentQueue<TradeInfo>)queue).Count;
+            return result;
+        }
+
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static int GetTradeId(object tradeInfo)
+        {
+            int result = ((TradeInfo)tradeInfo).TradeId;
+            return result;
+        }
+
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static object SubstringFrom(object text, int startIndex)
+        {
+            // startIndex must lie between 0 and the length, or ArgumentOutOfRangeException is
+            // thrown.
+            object result = ((string)text).Substring(startIndex);
+            return result;
+        }
+
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static object FormatString3(object format, object arg0, object arg1)
+        {
+            // The format may use only {0} and {1}.
+            object result = string.Format((string)format, arg0, arg1);
+            return result;
+        }
+
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static bool TradeExistsDlyBillNo(object tradeBll, object dlyBillNo)
+        {
+            bool result = ((Trade)tradeBll).ExistsDlyBillNo((string)dlyBillNo);
+            return result;
+        }
+
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static object GetDlyForm(object tradeInfo)
+        {
+            object result = ((TradeInfo)tradeInfo).DlyForm;
+            return result;
+        }
+
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static int GetMdType(object dlyForm)
+        {
+            int result = ((UserDlyFormsInfo)dlyForm).MdType;
+            return result;
+        }
+
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static int GetShipStatus(object tradeInfo)
+        {
+            int result = ((TradeInfo)tradeInfo).ShipStatus;
+            return result;
+        }
+
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static int GetStateInt(object tradeInfo)
+        {
+            int result = ((TradeInfo)tradeInfo).StateInt;
+            return result;
+        }
+
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static object GetDlyBillNo(object tradeInfo)
+        {
+            object result = ((TradeInfo)tradeInfo).DlyBillNo;
+            return result;
+        }
+
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static bool IsNullOrEmptyString(object text)
+        {
+            bool result = string.IsNullOrEmpty((string)text);
+            return result;
+        }
+
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static object GetTradeNo(object tradeInfo)
+        {
+            object result = ((TradeInfo)tradeInfo).TradeNo;
+            return result;
+        }
+
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static object SplitString(object text, object separators)
+        {
+            // Empty entries are kept. Splitting "a,,b" on ',' gives three parts.
+            object result = ((string)text).Split((char[])separators);
+            return result;
+        }
+
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static void SetDlyBillNo(object tradeInfo, object value)
+        {
+            ((TradeInfo)tradeInfo).DlyBillNo = (string)value;
+        }
+
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static object GetMailnoPosition(object tradeInfo)
+        {
+            object result = ((TradeInfo)tradeInfo).MailnoPosition;
+            return result;
+        }
+
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static void SetMailnoPosition(object tradeInfo, object value)
+        {
+            ((TradeInfo)tradeInfo).MailnoPosition = (string)value;
+        }
+
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static object GetPackageCenterCode(object tradeInfo)
+        {
+            object result = ((TradeInfo)tradeInfo).PackageCenterCode;
+            return result;
+        }
+
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static void SetPackageCenterCode(object tradeInfo, object value)
+        {
+            ((TradeInfo)tradeInfo).PackageCenterCode = (string)value;
+        }
+
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static object GetPackageCenterName(object tradeInfo)
+        {
+            object result = ((TradeInfo)tradeInfo).PackageCenterName;
+            return result;
+        }
+
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static void SetPackageCenterName(object tradeInfo, object value)
+        {
+            ((TradeInfo)tradeInfo).PackageCenterName = (string)value;
+        }
+
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static bool MoveNextEnumerator(object enumerator)
+        {
+            bool result = ((IEnumerator)enumerator).MoveNext();
+            return result;
+        }
+
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static void DisposeEnumerator(object disposable)
+        {
+            ((IDisposable)disposable).Dispose();
+        }
+
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static object ConcatStrings(object first, object second)
+        {
+            object result = string.Concat((string)first, (string)second);
+            return result;
+        }
+
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static void LogError(object logger, object message)
+        {
+            ((ILog)logger).Error(message);
+        }
+
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static bool SignalEvent(object waitHandle)
+        {
+            // Signals the event and releases waiters on it.
+            bool result = ((EventWaitHandle)waitHandle).Set();
+            return result;
+        }
+
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static void CloseWindow72(object window)
+        {
+            ((Window)window).Close();
+        }
+
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static MessageBoxResult ShowMessageText(object message)
+        {
+            MessageBoxResult result = Dialogs.MessageBoxHelper.ShowMessage(message);
+            return result;
+        }
+
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static void CloseWaitHandle(object waitHandle)
+        {
+            ((WaitHandle)waitHandle).Close();
+        }
+
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static int GetFormNameCount(object dictionary)
+        {
+            int result = ((Dictionary<int, string>)dictionary).Count;
+            return result;
+        }
+
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static int GetTradesByFormCount(object dictionary)
+        {
+            int result = ((Dictionary<int, List<TradeInfo>>)dictionary).Count;
+            return result;
+        }
+
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static void SetDlyForm(object tradeInfo, object value)
+        {
+            ((TradeInfo)tradeInfo).DlyForm = (string)value;
+        }
+
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static void SetDlyBillStatus(object tradeInfo, int status)
+        {
+            ((TradeInfo)tradeInfo).DlyBillStatus = status;
+        }
+
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static void InvokeCloseHandler(object handler, object tradeInfo, int type)
+        {
+            ((ClosePrintDlyAndInvoiceV2EventHandler)handler).Invoke((TradeInfo)tradeInfo, type);
+        }
+
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static object ConcatThree(object first, object second, object third)
+        {
+            object result = string.Concat(first, second, third);
+            return result;
+        }
+
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static object GetCurrentMethodBase()
+        {
+            // Because inlining is disabled, this returns this helper's own MethodBase, not its
+            // caller's.
+            object result = MethodBase.GetCurrentMethod();
+            return result;
+        }
+    }
+}

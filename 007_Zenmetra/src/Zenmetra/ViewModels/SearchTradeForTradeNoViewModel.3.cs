@@ -1,0 +1,469 @@
+using System;
+using System.Windows;
+
+using Zenmetra.BLL;
+using Zenmetra.DAL;
+using Zenmetra.Models;
+using Top.Api.Request;
+using Top.Api.Response;
+using Top.Api.Domain;
+using Zenmetra.Utility;
+using Zenmetra.Common.Models;
+using Newtonsoft.Json;
+using MySql.Data.MySqlClient;
+
+namespace Zenmetra.ViewModels
+{
+    public partial class SearchTradeForTradeNoViewModel : ZenmetraViewModel
+    {
+        /// <summary>
+        /// 获取淘宝开放平台交易信息并保存到数据库
+        /// </summary>
+        /// <param name="trade">交易信息</param>
+        private void SyncTradeInfo(Top.Api.Domain.Trade trade)
+        {
+            // A null trade returns silently, with nothing logged.
+            if (trade == null)
+            {
+                return;
+            }
+            bool IsNew = false;
+            ApiResult<string> apiResult = null;
+            Zenmetra.Models.LogisticsOrders logisticOrder = null;
+            ItemSellerGetRequest req = null;
+            ItemSellerGetResponse rsp = null;
+            try
+            {
+                #region 获取交易单基本信息
+                // Lookup is by shop and trade number. A null result means the trade is inserted,
+                // and the shop fields are set only then.
+                var tradeInfo = (Zenmetra.Models.TradeInfo)FindTradeByNumber(currentTrade, GetShopId(SelectShopItem), GetTradeTid(trade).ToString());
+                if (tradeInfo == null)
+                {
+                    IsNew = true;
+                    tradeInfo = new Zenmetra.Models.TradeInfo();
+                    SetTradeShopType(tradeInfo, GetShopType(SelectShopItem));
+                    SetTradeShopIdent(tradeInfo, GetShopIdent(SelectShopItem));
+                    SetTradeShopId(tradeInfo, GetShopId(SelectShopItem));
+                }
+                else
+                {
+                    // When the comparison reports equal, the address flag is set. A merged trade
+                    // (merged id above 0) is also forwarded before its fields are overwritten.
+                    if (AreEqualObjects(tradeInfo, trade))
+                    {
+                        SetTradeIsNewAddr(tradeInfo, true);
+                        if (GetTradeMergedId(tradeInfo) > 0L)
+                        {
+                            ForwardTradeCall(GetTradeMergedId(tradeInfo), GetTradeId(tradeInfo), GetTradeNo(tradeInfo));
+                        }
+                    }
+                }
+                SetTradeVisible(tradeInfo, true);
+                SetTradeNo(tradeInfo, GetTradeTid(trade).ToString());
+                SetBuyerIdent(tradeInfo, GetBuyerNick(trade));
+                SetGoodsMoney(tradeInfo, IsNullOrEmptyString(GetTotalFee(trade)) ? 0d : ParseDouble(GetTotalFee(trade)));
+                SetTradePostFee(tradeInfo, IsNullOrEmptyString(GetPostFee(trade)) ? 0d : ParseDouble(GetPostFee(trade)));
+                // Real point fee is preferred, and the point fee is used only when it is zero.
+                SetPayFeePoint(tradeInfo, (int)(GetRealPointFee(trade) == 0L ? GetPointFee(trade) : GetRealPointFee(trade)));
+                SetTotalCash(tradeInfo, IsNullOrEmptyString(GetPayment(trade)) ? 0d : ParseDouble(GetPayment(trade)));
+                // Total cash and receivable both come from the payment, and an empty payment gives
+                // 0.
+                SetReceivable(tradeInfo, IsNullOrEmptyString(GetPayment(trade)) ? 0d : ParseDouble(GetPayment(trade)));
+                if (AreStringsEqual(GetTradeType(trade), GetResourceString(91062)))
+                {
+                    // For this trade type the seller's received amount is the step paid fee. It
+                    // falls back to the payment when that fee is missing or zero.
+                    SetSellerRecvRefund(tradeInfo, IsNullOrEmptyString(GetStepPaidFee(trade)) ? 0d : ParseDouble(GetStepPaidFee(trade)));
+                    double disTotal = GetSellerRecvRefund(tradeInfo);
+                    if (disTotal.Equals(0d))
+                    {
+                        SetSellerRecvRefund(tradeInfo, IsNullOrEmptyString(GetPayment(trade)) ? 0d : ParseDouble(GetPayment(trade)));
+                    }
+                    SetStepStatus(tradeInfo, (byte)(int)GetStepTradeStatus(trade));
+                }
+                else
+                {
+                    SetSellerRecvRefund(tradeInfo, IsNullOrEmptyString(GetPayment(trade)) ? 0d : ParseDouble(GetPayment(trade)));
+                }
+                SetTradeState(tradeInfo, GetTradeStatus(trade));
+                SetTradeStateDesc(tradeInfo, ObjectUtils.StatusResolver.GetTradeStatusKey(trade, null));
+                SetTradeStateInt(tradeInfo, (int)ConvertToTradeStatus(trade));
+                // The buyer remark joins message and memo, is cut to 255, then has two strings
+                // removed, so it can end up shorter than 255.
+                SetBuyerRemark(tradeInfo, ReplaceText(ReplaceText(InvokeWithFlag(ConcatStrings(GetBuyerMessage(trade), GetResourceString(1140), GetBuyerMemo(trade)), 255, true), GetResourceString(60364), ""), GetResourceString(60370), ""));
+                SetTradeReceiverName(tradeInfo, GetReceiverName(trade));
+                SetTransportType(tradeInfo, GetShippingType(trade));
+                SetReceiverPhone(tradeInfo, GetReceiverPhone(trade));
+                SetReceiverMobile(tradeInfo, GetReceiverMobile(trade));
+                // Missing times are stored as MySqlMaxDate rather than null, so readers must treat
+                // that value as "not set".
+                SetCreateTime(tradeInfo, IsNullOrEmptyString(GetCreated(trade)) ? Zenmetra.Models.ConstInfo.MySqlMaxDate : ParseDateTime(GetCreated(trade)));
+                SetPayTime(tradeInfo, IsNullOrEmptyString(GetPayTime(trade)) ? Zenmetra.Models.ConstInfo.MySqlMaxDate : ParseDateTime(GetPayTime(trade)));
+                SetEndTime(tradeInfo, IsNullOrEmptyString(GetEndTime(trade)) ? Zenmetra.Models.ConstInfo.MySqlMaxDate : ParseDateTime(GetEndTime(trade)));
+                SetConsignTime(tradeInfo, IsNullOrEmptyString(GetConsignTime(trade)) ? Zenmetra.Models.ConstInfo.MySqlMaxDate : ParseDateTime(GetConsignTime(trade)));
+                SetGoodsTitle(tradeInfo, GetGoodsTitle(trade));
+                SetSellerRemark(tradeInfo, ReplaceText(ReplaceText(InvokeWithFlag(GetSellerMemo(trade), 255, true), GetResourceString(60364), ""), GetResourceString(60370), ""));
+                SetInvoiceTitle(tradeInfo, GetInvoiceName(trade));
+                SetReceiverZip(tradeInfo, GetReceiverZip(trade));
+                SetReceiverState(tradeInfo, GetReceiverState(trade));
+                SetReceiverCity(tradeInfo, GetReceiverCity(trade));
+                SetReceiverDistrict(tradeInfo, GetReceiverDistrict(trade));
+                SetReceiverAddress(tradeInfo, ReplaceText(TrimString(GetReceiverAddress(trade) ?? ""), GetResourceString(157886), ""));
+                SetTradeType(tradeInfo, GetTradeType(trade));
+                SetTradeTypeDesc(tradeInfo, ResolveTradeCategory(GetTradeType(trade)));
+                SetCodFee(tradeInfo, IsNullOrEmptyString(GetCodFee(trade)) ? 0d : ParseDouble(GetCodFee(trade)));
+                SetLastUpdateTime(tradeInfo, IsNullOrEmptyString(GetModified(trade)) ? Zenmetra.Models.ConstInfo.MySqlMaxDate : ParseDateTime(GetModified(trade)));
+                SetCodStatus(tradeInfo, GetCodStatus(trade));
+                // A non-empty area id is used directly. Otherwise the region is resolved from
+                // state, city and district.
+                SetTradeRegionId(tradeInfo, IsNullOrEmptyString(GetAreaId(trade)) ? InvokeRemoteLookup(GetReceiverState(trade), GetReceiverCity(trade), GetReceiverDistrict(trade)) : ParseToLong(GetAreaId(trade)));
+
+                string goodsTitle = "";
+                int goodsCount = 0;
+                double discountFee = 0d;
+                foreach (Top.Api.Domain.Order order in trade.Orders)
+                {
+                    // Orders with this status are excluded from the totals. For an existing merged
+                    // trade they are also recorded as a package item.
+                    if (AreStringsEqual(ObjectUtils.StatusResolver.GetTradeStatusKey(trade, order), GetResourceString(82870)))
+                    {
+                        if (!IsNew && GetTradeMergedId(tradeInfo) > 0L)
+                        {
+                            Packages.PackageCatalog.SavePackageItem(GetTradeMergedId(tradeInfo), GetTradeId(tradeInfo), GetTradeNo(tradeInfo), GetOrderOid(order).ToString());
+                        }
+                        continue;
+                    }
+                    if (AreStringsEqual(GetOrderRefundStatus(order), GetResourceString(120670))
+                        || AreStringsEqual(GetOrderRefundStatus(order), GetResourceString(157898))
+                        || AreStringsEqual(GetOrderRefundStatus(order), GetResourceString(157948)))
+                    {
+                        // Refund status is only ever raised to 1 here, never cleared. The
+                        // merged-trade dispatch runs only on the change from another value, so a
+                        // trade already at 1 triggers nothing, and later refunded orders in the
+                        // same loop do not repeat it.
+                        if (GetTradeRefundStatus(tradeInfo) != 1)
+                        {
+                            SetTradeRefundStatus(tradeInfo, 1);
+                            if (!IsNew && GetTradeMergedId(tradeInfo) > 0L)
+                            {
+                                DispatchTradeOperation(GetTradeMergedId(tradeInfo), GetTradeId(tradeInfo), GetTradeNo(tradeInfo), GetOrderOid(order).ToString());
+                            }
+                        }
+                    }
+                    string goodsName;
+                    if (AreStringsEqual(ResolveCachedGoodsField(GetOrderNumIid(order).ToString()), string.Empty))
+                    {
+                        goodsName = (string)GetOrderTitle(order);
+                    }
+                    else
+                    {
+                        goodsName = (string)ResolveCachedGoodsField(GetOrderNumIid(order).ToString());
+                    }
+                    goodsTitle = (string)ConcatStrings(goodsTitle, goodsName, GetResourceString(74548));
+                    goodsCount += (int)GetOrderNum(order);
+                    // Trade discount is the sum of order discount fees minus the sum of adjust
+                    // fees. For example, discount 5 and adjust 2 give 3, and adjust -2 gives 7.
+                    // Empty strings add nothing.
+                    if (!IsNullOrEmptyString(GetOrderDiscountFee(order)))
+                    {
+                        discountFee += ParseDouble(GetOrderDiscountFee(order));
+                    }
+                    if (!IsNullOrEmptyString(GetOrderAdjustFee(order)))
+                    {
+                        discountFee += -1d * ParseDouble(GetOrderAdjustFee(order));
+                    }
+                }
+                if (GetStringLength(goodsTitle) > 0)
+                {
+                    // The separator appended at 145 follows every name, so this drops the last
+                    // character to remove the trailing one. It relies on that separator being a
+                    // single character. For example, names A and B give "A,B," and then "A,B".
+                    goodsTitle = (string)SubstringOf(goodsTitle, 0, GetStringLength(goodsTitle) - 1);
+                }
+                SetGoodsTitle(tradeInfo, goodsTitle);
+                SetTradeGoodsAmount(tradeInfo, goodsCount);
+                SetTradeDiscountFee(tradeInfo, discountFee);
+                // Title is rebuilt from order names (overwriting 95), then cut to 255.
+                SetGoodsTitle(tradeInfo, InvokeWithFlag(GetTradeGoodsTitle(tradeInfo), 255, true));
+
+                // When filtering is off, or both markers are empty, the stored order taker is left
+                // as it was.
+                if (filter_order_taker && (GetStringLength(order_taker_prefix) > 0 || GetStringLength(order_taker_suffix) > 0))
+                {
+                    int BIndex = 0;
+                    int EIndex = GetStringLength(GetTradeSellerRemark(tradeInfo));
+                    if (GetStringLength(order_taker_prefix) > 0)
+                    {
+                        BIndex = FindSubstringIndex(GetTradeSellerRemark(tradeInfo), order_taker_prefix);
+                        if (BIndex > -1)
+                        {
+                            BIndex = BIndex + GetStringLength(order_taker_prefix);
+                        }
+                    }
+                    if (GetStringLength(order_taker_suffix) > 0)
+                    {
+                        EIndex = LastIndexOfString(GetTradeSellerRemark(tradeInfo), order_taker_suffix);
+                    }
+                    // The order taker is the text after the first prefix and before the last
+                    // suffix, cut to 50 characters. With no prefix it starts at 0, and with no
+                    // suffix it runs to the end of the remark. For example, prefix "[", suffix "]"
+                    // and remark "x[Ann]y" give BIndex 2, EIndex 5 and "Ann". A prefix or suffix
+                    // that is not found clears the value.
+                    if (BIndex > -1 && EIndex > -1 && BIndex < EIndex)
+                    {
+                        SetTradeOrderTaker(tradeInfo, SubstringOf(GetTradeSellerRemark(tradeInfo), BIndex, EIndex - BIndex));
+                        if (!IsNullOrEmptyString(GetTradeOrderTaker(tradeInfo)))
+                        {
+                            SetTradeOrderTaker(tradeInfo, InvokeWithFlag(GetTradeOrderTaker(tradeInfo), 50, true));
+                        }
+                    }
+                    else
+                    {
+                        SetTradeOrderTaker(tradeInfo, "");
+                    }
+                }
+                var setting = new TopUseLogParams();
+                SetUserId(setting, GetSubTaobaoUserNick(SelectShopItem));
+                SetUserIp(setting, GetCurrentSettings());
+                SetAti(setting, GetClientInfo());
+                string logisticsNo = "";
+                string logisticsCompany = "";
+                // Logistics data is fetched only for these states. An API error or exception is
+                // logged and the sync continues with empty logistics values.
+                if (AreStringsEqual(GetTradeStatus(trade), GetResourceString(82882))
+                    || AreStringsEqual(GetTradeStatus(trade), GetResourceString(103162))
+                    || AreStringsEqual(GetTradeStatus(trade), GetResourceString(106236))
+                    || AreStringsEqual(GetCodStatus(trade), GetResourceString(158002)))
+                {
+                    try
+                    {
+                        apiResult = PddServices.ZenmetraApiService.GetSubItemList(GetTradeTid(trade).ToString(), GetLoginToken(SelectShopItem));
+                        if (GetApiResultSuccess(apiResult))
+                        {
+                            if (!IsBlankString(apiResult.data))
+                            {
+                                logisticOrder = Serialization.PayloadDecoder.DeserializePayload<Zenmetra.Models.LogisticsOrders>(apiResult.data);
+                                if (logisticOrder != null)
+                                {
+                                    logisticsNo = (string)(GetLogisticsSid(logisticOrder) ?? "");
+                                    logisticsCompany = (string)(GetLogisticsCompanyName(logisticOrder) ?? "");
+                                }
+                            }
+                        }
+                        else
+                        {
+                            LogError(logger, FormatTextWithArgs(GetResourceString(158044), GetApiResultCode(apiResult), GetApiResultMessage(apiResult)));
+                        }
+                    }
+                    catch (Exception ex)
+                    {
+                        LogError(logger, FormatText(GetResourceString(158148), GetExceptionMessage(ex)));
+                    }
+                }
+                // A raw seller flag of zero or below maps to 206, and any positive value is offset
+                // by 200. For example, raw 3 gives 203.
+                int sellerFlag = (int)(GetRawTradeSellerFlag(trade) <= 0L ? 206L : 200L + GetRawTradeSellerFlag(trade));
+                SetTradeComboInfo(tradeInfo, GetRawTradePromotion(trade));
+                #endregion
+
+                #region 保存交易基本信息
+                // This call may return a different instance. Everything saved below uses the
+                // returned object, and it runs before the transaction opens.
+                tradeInfo = (Zenmetra.Models.TradeInfo)InvokeDataQuery(tradeInfo, GetSessionKey(SelectShopItem));
+                // The trade row, order rows and gift rows are written in one transaction. An
+                // exception before the commit skips it and the finally block disposes the
+                // transaction, so partial rows are not kept.
+                MySqlTransaction transaction = (MySqlTransaction)CreateDbTransaction();
+                try
+                {
+                    if (IsNew)
+                    {
+                        // Logistics values are applied when at least one of number or company is
+                        // non-empty.
+                        if (!(IsNullOrEmptyString(logisticsNo) && IsNullOrEmptyString(logisticsCompany)))
+                        {
+                            SetTradeDlyCorp(tradeInfo, logisticsCompany);
+                            SetTradeDlyBillNo(tradeInfo, logisticsNo);
+                        }
+                        if (AreStringsEqual(GetTradeState(tradeInfo), GetResourceString(82882))
+                            || AreStringsEqual(GetTradeState(tradeInfo), GetResourceString(103162)))
+                        {
+                            SetTradeDlyBillStatus(tradeInfo, 2);
+                            SetTradeShipBillStatus(tradeInfo, 2);
+                            SetTradeShipStatus(tradeInfo, 1);
+                        }
+                        else
+                        {
+                            SetTradeDlyBillStatus(tradeInfo, 0);
+                            SetTradeShipBillStatus(tradeInfo, 0);
+                            SetTradeShipStatus(tradeInfo, 0);
+                        }
+                        SetTradeSellerFlag(tradeInfo, sellerFlag);
+                        int tradeId = AddTrade(currentTrade, tradeInfo, transaction);
+                        // The new id must be stored before the order and gift rows are saved,
+                        // since they reference it.
+                        SetTradeId(tradeInfo, tradeId);
+                    }
+                    else
+                    {
+                        SetTradeSellerFlag(tradeInfo, sellerFlag == 0 ? GetTradeInfoSellerFlag(tradeInfo) : sellerFlag);
+                        if (!(IsNullOrEmptyString(logisticsNo) && IsNullOrEmptyString(logisticsCompany)))
+                        {
+                            // For an existing trade, new logistics data resets both bill statuses
+                            // to 0.
+                            SetTradeDlyBillStatus(tradeInfo, 0);
+                            SetTradeShipBillStatus(tradeInfo, 0);
+                            SetTradeDlyCorp(tradeInfo, logisticsCompany);
+                            SetTradeDlyBillNo(tradeInfo, logisticsNo);
+                        }
+                        UpdateTrade(currentTrade, tradeInfo, transaction);
+                    }
+                    #endregion
+
+                    #region 处理并保存交易子订单信息从Order
+                    foreach (Top.Api.Domain.Order order in trade.Orders)
+                    {
+                        // Every order is saved here, including those skipped at 121, which were
+                        // left out of the title, count and discount.
+                        SaveOrderDetails(trade, order, tradeInfo, transaction);
+                    }
+                    #endregion
+
+                    #region 处理赠品信息
+                    if (trade.PromotionDetails != null)
+                    {
+                        var flag = 0;
+                        foreach (var current in trade.PromotionDetails)
+                        {
+                            if (IsNullOrEmptyString(GetPromotionDetailGiftItemName(current)))
+                            {
+                                continue;
+                            }
+                            string giftStr = (string)GetPromotionDetailGiftItemName(current);
+                            // Splits on both the ASCII space and the ideographic space U+3000,
+                            // dropping empty parts.
+                            string[] arrayStr = (string[])SplitString(giftStr, new char[] { ' ', '\u3000' }, StringSplitOptions.RemoveEmptyEntries);
+                            if (arrayStr.Length > 0)
+                            {
+                                foreach (string itemName in arrayStr)
+                                {
+                                    bool excludeFlag = false;
+                                    foreach (string str in selectedItems)
+                                    {
+                                        if (StringContains(itemName, str))
+                                        {
+                                            // A name containing any selected item is removed from
+                                            // the gift text, along with its other occurrences.
+                                            // Only the outer ends are trimmed at 319.
+                                            giftStr = (string)ReplaceText(giftStr, itemName, "");
+                                            excludeFlag = true;
+                                            break;
+                                        }
+                                    }
+                                    if (!excludeFlag)
+                                    {
+                                        if (IsRegexMatch(itemName, GetResourceString(158244)) || IsRegexMatch(itemName, GetResourceString(158270)))
+                                        {
+                                            giftStr = (string)ReplaceText(giftStr, itemName, "");
+                                        }
+                                    }
+                                }
+                            }
+                            giftStr = (string)TrimString(giftStr);
+                            if (GetStringLength(giftStr) > 0)
+                            {
+                                var giftModel = new Zenmetra.Models.OrderInfo();
+                                SetOrderInfoTradeId(giftModel, GetTradeId(tradeInfo));
+                                SetOrderItemName(giftModel, ConcatFour(giftStr, GetResourceString(158284), GetPromotionDetailPromotionName(current), GetResourceString(158290)));
+                                SetOrderOriginalName(giftModel, ConcatFour(giftStr, GetResourceString(158284), GetPromotionDetailPromotionName(current), GetResourceString(158290)));
+                                SetOrderDealPrice(giftModel, 0d);
+                                // A missing gift count defaults to 1.
+                                SetOrderDealCount(giftModel, IsNullOrEmptyString(GetPromotionGiftItemNum(current)) ? 1 : ConvertToInt(TrimString(GetPromotionGiftItemNum(current))));
+                                SetOrderItemCode(giftModel, IsNullOrEmptyString(GetPromotionGiftItemId(current)) ? "" : GetPromotionGiftItemId(current));
+                                SetOrderDiscountFee(giftModel, IsNullOrEmptyString(GetPromotionDiscountFee(current)) ? 0d : ParseDouble(TrimString(GetPromotionDiscountFee(current))));
+                                // Only the first gift that survives filtering uses the promotion
+                                // id as its order number. Later gifts use an MD5 of the unfiltered
+                                // gift name. This number is the lookup key at 357, so changing the
+                                // numbering or the order of promotion details makes earlier gift
+                                // rows stop matching.
+                                if (flag == 0)
+                                {
+                                    SetOrderOrderNo(giftModel, GetPromotionId(current));
+                                }
+                                else
+                                {
+                                    SetOrderOrderNo(giftModel, ComputeMd5(GetPromotionDetailGiftItemName(current)));
+                                }
+                                flag++;
+                                // A failed item lookup leaves the stock and sell codes unset, but
+                                // the gift is still saved.
+                                try
+                                {
+                                    if (!IsNullOrEmptyString(GetPromotionGiftItemId(current)))
+                                    {
+                                        req = new ItemSellerGetRequest();
+                                        SetItemSellerGetFields(req, GetResourceString(158296));
+                                        req.NumIid = ConvertToLong(GetPromotionGiftItemId(current));
+                                        rsp = ((Gateway.TopGatewayClient)GetLogSession()).ExecuteWithSession<ItemSellerGetResponse>(req, (string)GetSessionKey(SelectShopItem), setting);
+                                        if (!IsTopResponseError(rsp))
+                                        {
+                                            // An empty outer id, or one equal to this resource
+                                            // value, is stored as an empty code.
+                                            SetOrderStockCode(giftModel, IsNullOrEmptyString(GetItemOuterId(GetItemSellerGetResponseItem(rsp))) || AreStringsEqual(GetItemOuterId(GetItemSellerGetResponseItem(rsp)), GetResourceString(158332)) ? "" : GetItemOuterId(GetItemSellerGetResponseItem(rsp)));
+                                            SetOrderSellCode(giftModel, GetOrderStockCode(giftModel));
+                                        }
+                                    }
+                                }
+                                catch
+                                {
+                                }
+                                // Gifts are upserted by trade id and order number. Copying the
+                                // existing order id makes the update hit the same row, so a
+                                // repeated sync does not add duplicates.
+                                var orderModel = (Zenmetra.Models.OrderInfo)GetOrderByKey(currentOrder, GetTradeId(tradeInfo), GetOrderInfoOrderNo(giftModel), transaction);
+                                if (orderModel == null)
+                                {
+                                    AddOrder(currentOrder, giftModel, transaction);
+                                }
+                                else
+                                {
+                                    SetOrderInfoOrderId(giftModel, GetOrderInfoOrderId(orderModel));
+                                    UpdateOrder(currentOrder, giftModel, transaction);
+                                }
+                            }
+                        }
+                    }
+                    #endregion
+
+                    CommitTransaction(transaction);
+                    CloseConnection(GetTransactionConnection(transaction));
+                    if (AreStringsEqual(GetTradeState(tradeInfo), GetResourceString(103246))
+                        || AreStringsEqual(GetTradeType2(tradeInfo), GetResourceString(119760)))
+                    {
+                        // This is set after the commit, so this method does not persist it.
+                        SetTradeTraceStatus(tradeInfo, default(Zenmetra.Models.EnumsHelper.TradeTraceStatus));
+                    }
+                }
+                finally
+                {
+                    if (transaction != null)
+                    {
+                        DisposeObject(transaction);
+                    }
+                }
+                // This runs only after a successful commit, since failures jump to the catch.
+                if (IsNew && GetTradeIssueStatus(tradeInfo) == 1)
+                {
+                    CheckRecordExists(GetTradeId(tradeInfo), GetResourceString(158344));
+                }
+            }
+            catch (Exception ex)
+            {
+                // All failures end here. They are logged and not rethrown, so the caller cannot
+                // tell whether the trade was saved.
+                LogError(logger, ConcatTwo(GetResourceString(158370), ex.ToString()));
+            }
+        }
+    }
+}

@@ -1,0 +1,9 @@
+using ShopSessionVariants;
+
+namespace Zenmetra.ViewModels.ShopDelegates
+{
+    /// <summary>
+    /// Internal delegate taking a single ShopSessionHelper.
+    /// </summary>
+    internal delegate void ShopChangeHandler(ShopSessionHelper e);
+}

@@ -1,0 +1,44 @@
+using System.Windows;
+using System.Windows.Input;
+using DevExpress.Xpf.Editors;
+using Zenmetra.ViewModels;
+using TextUtilities2;
+
+namespace Zenmetra.Views
+{
+    /// <summary>
+    /// AddNewGroup.xaml 的交互逻辑
+    /// </summary>
+    public partial class AddNewGroup
+    {
+        /// <summary>
+        /// AddNewGroupViewModel ViewModel
+        /// </summary>
+        public AddNewGroupViewModel ViewModel { private set; get; }
+
+        /// <summary>
+        /// 初始化AddNewGroup控件
+        /// </summary>
+        public AddNewGroup()
+        {
+            InitializeComponent();
+        }
+
+        /// <summary>
+        /// Wired to two TextEdits in the XAML, so sender is always a TextEdit.
+        /// </summary>
+        private void EdtIDCardInfo_OnKeyDown(object sender, KeyEventArgs e)
+        {
+            var edit = sender as TextEdit;
+            // Handled set to true stops the key reaching the editor; false lets it through.
+            e.Handled = TextHelpers.IsNumericInputKey(edit.Text, e);
+        }
+
+
+        private void EdtMobilePhone_OnKeyDown(object sender, KeyEventArgs e)
+        {
+            var edit = sender as TextEdit;
+            e.Handled = TextHelpers.IsAllowedNumericKey(edit.Text, e);
+        }
+    }
+}

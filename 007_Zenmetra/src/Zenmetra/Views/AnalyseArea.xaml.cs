@@ -1,0 +1,25 @@
+using Newtonsoft.Json;
+using NPOI.HSSF.UserModel;
+using System.Windows;
+using Zenmetra.Controls;
+using Zenmetra.Models;
+using Zenmetra.Utility;
+using Zenmetra.ViewModels.Models;
+
+namespace Zenmetra.Views
+{
+    /// <summary>
+    /// AnalyseArea.xaml 的交互逻辑
+    /// </summary>
+    public partial class AnalyseArea : BaseWindow
+    {
+        /// <summary>
+        /// Only wires up the XAML date editors and grid; no logic here.
+        /// </summary>
+        public AnalyseArea()
+        {
+            InitializeComponent();
+        }
+
+    }
+}

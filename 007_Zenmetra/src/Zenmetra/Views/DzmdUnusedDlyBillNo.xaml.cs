@@ -1,0 +1,6 @@
+namespace Zenmetra.Views
+{
+    public partial class DzmdUnusedDlyBillNo : Zenmetra.Controls.BaseWindow
+    { 
+    }
+}

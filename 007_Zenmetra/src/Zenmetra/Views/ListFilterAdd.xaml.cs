@@ -1,0 +1,14 @@
+using Zenmetra.Controls;
+using Zenmetra.ViewModels;
+using Zenmetra.Models;
+using Zenmetra.Service;
+using Zenmetra.Service.Models;
+using Zenmetra.Common.Models;
+
+namespace Zenmetra.Views
+{
+	public partial class ListFilterAdd : BaseWindow
+	{
+
+	}
+}

@@ -1,0 +1,38 @@
+namespace Zenmetra.Views
+{
+    using DevExpress.Xpf.Grid;
+    using System.Windows;
+    using System.Windows.Controls;
+    using System.Windows.Markup;
+    using System.Windows.Threading;
+    using Zenmetra.Common.Models.Shop;
+    using Zenmetra.Request.Message;
+    using Zenmetra.Utility;
+    using Zenmetra.Common.Models;
+    using DevExpress.Mvvm;
+    using Zenmetra.ViewModels;
+    using Zenmetra.Controls;
+    using Zenmetra.Common.Models.Sysmain;
+
+    public partial class LoginCloud : BaseWindow
+    {
+        /// <summary>
+        /// Null until SetViewModel assigns it, so GetViewModel returns null before then.
+        /// </summary>
+        private Zenmetra.ViewModels.LoginCloudViewModel viewModel;
+
+        internal Zenmetra.ViewModels.LoginCloudViewModel GetViewModel()
+        {
+            return this.viewModel;
+        }
+
+        /// <summary>
+        /// Private, so only this window can replace the view model; the rest of the assembly can
+        /// only read it.
+        /// </summary>
+        private void SetViewModel(Zenmetra.ViewModels.LoginCloudViewModel value)
+        {
+            this.viewModel = value;
+        }
+    }
+}

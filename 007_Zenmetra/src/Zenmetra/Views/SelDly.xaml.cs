@@ -1,0 +1,25 @@
+using System.Windows;
+using System.Windows.Controls;
+using Zenmetra.Contracts;
+using Zenmetra.Controls;
+using Zenmetra.Models;
+using Zenmetra.Helper;
+using Zenmetra.ViewModels;
+using Zenmetra.BLL;
+
+namespace Zenmetra.Views
+{
+    /// <summary>
+    /// SelDly.xaml 的交互逻辑
+    /// </summary>
+    public partial class SelDly : BaseWindow
+    {
+        public SelDlyViewModel ViewModel {get;set;}
+        private void _win_Loaded(object sender, RoutedEventArgs e)
+        {
+            // ViewModel must be assigned before this handler runs, or the call throws
+            // NullReferenceException.
+            ViewModel.BindDlyForms(this);
+        }
+    }
+}

@@ -1,0 +1,24 @@
+using BarcodeLib;
+using log4net;
+using MySql.Data.MySqlClient;
+using System.Drawing.Drawing2D;
+using System.Drawing.Printing;
+using System.Printing;
+using System.Windows;
+using System.Windows.Controls;
+using Misc = Zenmetra.Common.Misc;
+using BarCodeType = BarcodeLib.BarCodeType;
+using Printer = Zenmetra.Models.Printer;
+using Microsoft.Win32;
+using Zenmetra.Utility;
+using Zenmetra.Controls;
+
+namespace Zenmetra.Views
+{
+    /// <summary>
+    /// ShipTemplate.xaml 的交互逻辑
+    /// </summary>
+    public partial class ShipTemplate : BasicWindow
+    {
+    }
+}

@@ -1,0 +1,202 @@
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Linq;
+using System.Printing;
+using System.Reflection;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Controls.Primitives;
+using System.Windows.Documents;
+using DevExpress.Xpf.Editors;
+using DevExpress.Xpf.LayoutControl;
+using log4net;
+using Notifications;
+using Zenmetra.Controls;
+using Zenmetra.Models;
+using Zenmetra.ViewModels;
+
+
+
+namespace Zenmetra.Views
+{
+    public partial class ShipTemplate : BasicWindow
+    {
+        private static object registryValue;
+        private static string cachedText;
+        private static readonly ILog logger;
+        private bool isDragging;
+        private PrintServer printServer;
+        private System.Windows.Point mouseDownPoint;
+        private Border dragSourceBorder;
+        private Border DragTargetBorder;
+        private UIElement draggedElement;
+        private System.Windows.Point lastMousePosition;
+        private bool isDragging2;
+        private System.Windows.Point DragStartPoint;
+        private StatisticStayView selectedElement;
+        private PropertyInfo[] propertyInfos;
+        private AdornerLayer adornerLayer;
+        private TableRow CurrentRow;
+        private FlowDocument document;
+        private List<ShipTestValue> shipTestValues;
+        private string SelectedFontValue;
+        private List<string> printerNames;
+        private FrameworkElement currentElement;
+        private HotPrintSetting hotPrintSetting;
+        private string[] cellTexts;
+        private bool isLoadingTemplate;
+
+        internal ShipTemplate _win;
+        internal ToolBar ToolBar;
+        internal ComboBox ComboBoxFontColor;
+        internal ComboBox ComboBoxFontFamliy;
+        internal ComboBox ComboBoxFontSize;
+        internal RadioButton CheckBoxLeft;
+        internal RadioButton CheckBoxMiddle;
+        internal RadioButton CheckBoxRight;
+        internal CheckBox CheckBoxBlod;
+        internal CheckBox CheckBoxItaly;
+        internal SpinEdit SpinEditToWidth;
+        internal SpinEdit SpinEditToHeight;
+        internal ComboBox PrintersComboBox;
+        internal TreeView tvParameters;
+        internal Canvas Canvas;
+        internal Popup Popup;
+        internal FlowLayoutControl FlowLayoutControl;
+        internal Popup CustomerPopup;
+        internal TextBox CustomerTextBox;
+
+        public ObservableCollection<TextBlockField> SysDlyTemplateList { get; set; }
+
+        private void RenderTemplate()
+        {
+            // With no saved setting, nothing is drawn; the canvas stays as left by the earlier
+            // clearing step.
+            hotPrintSetting = (HotPrintSetting)GetDefaultInstance();
+            if (hotPrintSetting == null)
+            {
+                return;
+            }
+            try
+            {
+                // Only the paper size is read here, so it is already set even if a later step
+                // throws.
+                SpinEditToHeight.Value = (decimal)((float)hotPrintSetting.PaperHeight);
+                SpinEditToWidth.Value = (decimal)((float)hotPrintSetting.PaperWidth);
+                // The printer is only chosen when the print server reports at least one queue;
+                // otherwise the selection keeps its previous value.
+                if (printServer.GetPrintQueues().Any())
+                {
+                    var printers = printerNames;
+                    // Single needs exactly one name matching the printer; with zero or several
+                    // matches it throws, the catch below logs it, and none of the shapes after it
+                    // are drawn.
+                    var printFrist = printers.Single(MatchesPrinterName);
+                    PrintersComboBox.SelectedItem = printFrist;
+                    SelectedFontValue = printFrist;
+                }
+                //加载表格图形(数据初始化)
+                foreach (var table in hotPrintSetting.TableItems)
+                {
+                    // Only table items whose field type equals this resource string are built; any
+                    // other table item is skipped silently.
+                    if (table.FieldType == GetResourceString(276148))
+                    {
+                        var value = new System.Windows.Point(table.Position.X, (double)table.Position.Y);
+                        BuildShipGrid(value, table);
+                    }
+                }
+                foreach (var line in hotPrintSetting.LineItems)
+                {
+                    var startPoint = new System.Windows.Point((double)line.X1, (double)line.Y1);
+                    // X2 is cast to int, so a saved end of 120.7 is drawn at 120; Y2 is not passed
+                    // on.
+                    DrawGuideLine(startPoint, line.DashArray, line.StrokeThickness, (int)line.X2);
+                }
+                foreach (var barcode in hotPrintSetting.BarCodes)
+                {
+                    var point = new System.Windows.Point(barcode.Position.X, (double)barcode.Position.Y);
+                    CreateBarCode(point, barcode.Position.Size, barcode.PropertyName);
+                }
+                foreach (var qrCode in hotPrintSetting.QrCodes)
+                {
+                    var point = new System.Windows.Point(qrCode.Position.X, (double)qrCode.Position.Y);
+                    CreateQrCode(point, qrCode.Position.Size);
+                }
+                foreach (var image in hotPrintSetting.Images)
+                {
+                    var point = new System.Windows.Point(image.Position.X, (double)image.Position.Y);
+                    AddImageAt(point, image.ImagePath, image.Position.Size);
+                }
+                //解析字段
+                AddHotFieldLabels(hotPrintSetting.FieldItems);
+            }
+            catch (System.Exception e)
+            {
+                // The error is logged and not rethrown, so anything drawn before the failure stays
+                // on the canvas.
+                logger.ErrorFormat(GetResourceString(308156), e);
+            }
+        }
+
+        private void RemoveCanvasElements()
+        {
+            // Every canvas child must be a FrameworkElement, or the cast in this loop throws.
+            foreach (FrameworkElement childControl in Canvas.Children)
+            {
+                RemoveControlBorder(childControl);
+            }
+        }
+
+
+
+
+        #region
+
+        //初始化模板
+        private void Window_Loaded(object sender, RoutedEventArgs e)
+        {
+            // The canvas is cleared before rendering so the saved layout is not drawn on top of
+            // leftover elements.
+            RemoveCanvasElements();
+            InitTreeView();
+            InitControls();
+            RenderTemplate();
+        }
+
+        //初始化加载树形属性菜单控件
+        public void InitTreeView()
+        {
+            List<GroupShipItem> groupShipItems = new List<GroupShipItem>();
+            List<ShipPrintItem> shipPrintItems = null;
+
+            // Some entries share one Value and differ only by Format and Description, so the same
+            // source value can be printed in several formats.
+            shipPrintItems = new List<ShipPrintItem>
+            {
+                new ShipPrintItem { Name = GetResourceString(308364), Value = GetResourceString(308376), Description = GetResourceString(308428) },
+                new ShipPrintItem { Name = GetResourceString(308478), Value = GetResourceString(308488), Description = GetResourceString(308538) },
+                new ShipPrintItem { Name = GetResourceString(308578), Value = GetResourceString(308588), Description = GetResourceString(308638) },
+                new ShipPrintItem { Name = GetResourceString(308678), Value = GetResourceString(308688), Description = GetResourceString(308738) },
+                new ShipPrintItem { Name = GetResourceString(308778), Value = GetResourceString(308788), Description = GetResourceString(308838) },
+                new ShipPrintItem { Name = GetResourceString(308878), Value = GetResourceString(308890), Description = GetResourceString(308942) },
+                new ShipPrintItem { Name = GetResourceString(43348), Value = GetResourceString(308984), Description = GetResourceString(309034) },
+                new ShipPrintItem { Name = GetResourceString(309076), Value = GetResourceString(309090), Description = GetResourceString(309148) },
+                new ShipPrintItem { Name = GetResourceString(309186), Value = GetResourceString(309090), Description = GetResourceString(309202) },
+                new ShipPrintItem { Name = GetResourceString(309242), Value = GetResourceString(309260), Description = GetResourceString(309310), Format = GetResourceString(18984) },
+                new ShipPrintItem { Name = GetResourceString(309352), Value = GetResourceString(309260), Description = GetResourceString(309368), Format = GetResourceString(19062) },
+                new ShipPrintItem { Name = GetResourceString(309408), Value = GetResourceString(309260), Description = GetResourceString(309426), Format = GetResourceString(19352) },
+            };
+            // All printable fields sit in this one group, which forms the single root node of the
+            // tree.
+            var group = new GroupShipItem { Name = GetResourceString(309468), ShipPrintItems = shipPrintItems };
+            groupShipItems.Add(group);
+
+            tvParameters.ItemsSource = groupShipItems;
+            // Expansion runs after ItemsSource is set, since the nodes to expand only exist once
+            // the items are bound.
+            ExpandTreeNodes(tvParameters);
+        }
+#endregion
+    }
+}
