@@ -198,10 +198,10 @@ namespace Zenmetra.BLL
     {
       packageInfo.GoodsAmount += tradeInfo.GoodsAmount;
 
-      packageInfo.SellerRemark += string.IsNullOrEmpty(packageInfo.SellerRemark) ? "" : "；"
-        + packageInfo.SellerRemark;
-      packageInfo.BuyerRemark += string.IsNullOrEmpty(packageInfo.BuyerRemark) ? "" : "；"
-        + packageInfo.BuyerRemark;
+      packageInfo.SellerRemark += (string.IsNullOrEmpty(packageInfo.SellerRemark) ? "" : "；")
+        + tradeInfo.SellerRemark;
+      packageInfo.BuyerRemark += (string.IsNullOrEmpty(packageInfo.BuyerRemark) ? "" : "；")
+        + tradeInfo.BuyerRemark;
       // Convert.ToDecimal turns a null field into 0, so a missing fee adds nothing.
       packageInfo.PostFee += Convert.ToDecimal(tradeInfo.PostFee);
       packageInfo.DiscountFee += Convert.ToDecimal(tradeInfo.DiscountFee);

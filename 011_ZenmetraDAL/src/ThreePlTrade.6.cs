@@ -16,10 +16,8 @@ namespace Zenmetra.DAL
     /// <summary>
     /// ThreePlTradeDAL数据访问层
     /// </summary>
-    public class ThreePlTrade
+    public partial class ThreePlTrade
     {
-        private static readonly ILog Logger = LogManager.GetLogger(MethodInfo.GetCurrentMethod().ReflectedType);
-
         #region 查询
 
         /// <summary>

@@ -5,7 +5,6 @@ using MySql.Data.MySqlClient;
 using System.Collections.Generic;
 using System.Linq;
 using Zenmetra.Models;
-using Zenmetra.Models.Consts;
 using Zenmetra.Utility;
 using System.Collections.ObjectModel;
 

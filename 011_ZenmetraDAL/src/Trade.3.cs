@@ -10,14 +10,8 @@ namespace Zenmetra.DAL
     /// <summary>
     /// Data access for the Trade table: saves an edited order back into its existing row.
     /// </summary>
-    public class Trade
+    public partial class Trade
     {
-        /// <summary>
-        /// One shared logger for the class, named after the type so its entries can be filtered by
-        /// source.
-        /// </summary>
-        private static readonly ILog Logger = LogManager.GetLogger(typeof(Trade));
-
         /// <summary>
         /// Overwrites every listed column of the row whose TradeId equals model.TradeId, so the
         /// model must be fully loaded. Any field left at its default is written over the stored

@@ -981,6 +981,13 @@ namespace Zenmetra.Utility
             return Convert.ToDateTime(rdr[field]);
         }
         /// <summary>
+        /// 获取布尔值[不会弹出异常]，NULL 时为 false
+        /// </summary>
+        public static bool GetBoolean(MySqlDataReader rdr, string field)
+        {
+            return GetBoolean(rdr, field, false);
+        }
+        /// <summary>
         /// 获取布尔值[不会弹出异常]
         /// </summary>
         public static bool GetBoolean(MySqlDataReader rdr, string field, bool defValue)

@@ -1,0 +1,14 @@
+using System;
+
+namespace Zenmetra.Models
+{
+    /// <summary>
+    /// Row of table ProductPos.
+    /// </summary>
+    public class ProductPosInfo
+    {
+        public string BN { set; get; }
+        public string Pos { set; get; }
+        public int Pos_ID { set; get; }
+    }
+}
