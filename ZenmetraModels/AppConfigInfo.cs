@@ -7,8 +7,8 @@ namespace Zenmetra.Models
     /// </summary>
     public class AppConfigInfo
     {
-        public string CKey { set; get; }
-        public string CValue { set; get; }
+        public string CKey { set; get; } = "";
+        public string CValue { set; get; } = "";
         public int ConfigId { set; get; }
         public int ShopId { set; get; }
     }

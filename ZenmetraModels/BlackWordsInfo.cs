@@ -7,7 +7,7 @@ namespace Zenmetra.Models
     /// </summary>
     public class BlackWordsInfo
     {
-        public string BlackWord { set; get; }
+        public string BlackWord { set; get; } = "";
         public int ID { set; get; }
     }
 }

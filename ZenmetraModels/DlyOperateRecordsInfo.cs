@@ -8,13 +8,13 @@ namespace Zenmetra.Models
     public class DlyOperateRecordsInfo
     {
         public DateTime CreateDate { set; get; }
-        public string DlyBillNo { set; get; }
-        public string DlyForm { set; get; }
+        public string DlyBillNo { set; get; } = "";
+        public string DlyForm { set; get; } = "";
         public long Id { set; get; }
         public OperateStatus OperateStatus { set; get; }
         public OperateType OperateType { set; get; }
-        public string ShopIdent { set; get; }
-        public string ShopType { set; get; }
-        public string TradeNo { set; get; }
+        public string ShopIdent { set; get; } = "";
+        public string ShopType { set; get; } = "";
+        public string TradeNo { set; get; } = "";
     }
 }

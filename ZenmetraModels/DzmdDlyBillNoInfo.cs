@@ -8,10 +8,10 @@ namespace Zenmetra.Models
     public class DzmdDlyBillNoInfo
     {
         public DateTime CreateTime { set; get; }
-        public string DlyBillNo { set; get; }
+        public string DlyBillNo { set; get; } = "";
         public int ID { set; get; }
         public bool IsShipped { set; get; }
         public int ShopId { set; get; }
-        public string TBCode { set; get; }
+        public string TBCode { set; get; } = "";
     }
 }

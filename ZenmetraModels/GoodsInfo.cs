@@ -8,13 +8,13 @@ namespace Zenmetra.Models
     public class GoodsInfo
     {
         public int GoodId { set; get; }
-        public string ItemCode { set; get; }
-        public string OriginalName { set; get; }
-        public string PicUrl { set; get; }
-        public string SellCode { set; get; }
+        public string ItemCode { set; get; } = "";
+        public string OriginalName { set; get; } = "";
+        public string PicUrl { set; get; } = "";
+        public string SellCode { set; get; } = "";
         public int ShopId { set; get; }
-        public string ShortName { set; get; }
+        public string ShortName { set; get; } = "";
         public int State { set; get; }
-        public string StockCode { set; get; }
+        public string StockCode { set; get; } = "";
     }
 }

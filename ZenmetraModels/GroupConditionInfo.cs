@@ -7,9 +7,9 @@ namespace Zenmetra.Models
     /// </summary>
     public class GroupConditionInfo
     {
-        public string Filed { set; get; }
+        public string Filed { set; get; } = "";
         public int GroupID { set; get; }
         public int ID { set; get; }
-        public string Val { set; get; }
+        public string Val { set; get; } = "";
     }
 }

@@ -7,10 +7,10 @@ namespace Zenmetra.Models
     /// </summary>
     public class HisMemberGroupInfo
     {
-        public string FilterSql { set; get; }
+        public string FilterSql { set; get; } = "";
         public int GroupID { set; get; }
-        public string GroupName { set; get; }
-        public string GroupRemark { set; get; }
+        public string GroupName { set; get; } = "";
+        public string GroupRemark { set; get; } = "";
         public bool IsReadonly { set; get; }
         public int ParentID { set; get; }
         public int ShopID { set; get; }

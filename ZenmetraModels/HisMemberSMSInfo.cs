@@ -9,7 +9,7 @@ namespace Zenmetra.Models
     {
         public int ID { set; get; }
         public int MemberID { set; get; }
-        public string MemberMobile { set; get; }
+        public string MemberMobile { set; get; } = "";
         public int SmsID { set; get; }
     }
 }

@@ -9,7 +9,7 @@ namespace Zenmetra.Models
     {
         public int SendNum { set; get; }
         public int ShopID { set; get; }
-        public string SmsContent { set; get; }
+        public string SmsContent { set; get; } = "";
         public int SmsID { set; get; }
         public DateTime SmsSendTime { set; get; }
         public int SmsType { set; get; }

@@ -8,8 +8,8 @@ namespace Zenmetra.Models
     public class HisMemberSendSMSInfo
     {
         public int Index { set; get; }
-        public string Message { set; get; }
-        public string Phone { set; get; }
+        public string Message { set; get; } = "";
+        public string Phone { set; get; } = "";
         public DateTime SendTime { set; get; }
     }
 }

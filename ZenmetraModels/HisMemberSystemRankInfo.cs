@@ -11,7 +11,7 @@ namespace Zenmetra.Models
         public double MonetaryMaxValue { set; get; }
         public double MonetaryMinValue { set; get; }
         public int RankId { set; get; }
-        public string RankName { set; get; }
+        public string RankName { set; get; } = "";
         public DateTime RecencyFrom { set; get; }
         public int ShopId { set; get; }
     }

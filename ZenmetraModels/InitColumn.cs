@@ -7,9 +7,9 @@ namespace Zenmetra.Models
     /// </summary>
     public class InitColumn
     {
-        public string DefaultValue { set; get; }
-        public string FieldDesc { set; get; }
-        public string FieldName { set; get; }
-        public string FieldType { set; get; }
+        public string DefaultValue { set; get; } = "";
+        public string FieldDesc { set; get; } = "";
+        public string FieldName { set; get; } = "";
+        public string FieldType { set; get; } = "";
     }
 }

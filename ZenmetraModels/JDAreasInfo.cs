@@ -8,7 +8,7 @@ namespace Zenmetra.Models
     public class JDAreasInfo
     {
         public int AreaId { set; get; }
-        public string AreaName { set; get; }
+        public string AreaName { set; get; } = "";
         public int Level { set; get; }
         public int ParentId { set; get; }
         public int Status { set; get; }

@@ -7,8 +7,8 @@ namespace Zenmetra.Models
     /// </summary>
     public class ListFilterInfo
     {
-        public string Caption { set; get; }
-        public string FilterString { set; get; }
+        public string Caption { set; get; } = "";
+        public string FilterString { set; get; } = "";
         public int ListIdent { set; get; }
     }
 }

@@ -7,11 +7,11 @@ namespace Zenmetra.Models
     /// </summary>
     public class NoticeInfo
     {
-        public string Account { set; get; }
+        public string Account { set; get; } = "";
         public DateTime ExpireTime { set; get; }
         public bool IsReader { set; get; }
         public long MsgId { set; get; }
-        public string MsgJson { set; get; }
-        public string NoticeType { set; get; }
+        public string MsgJson { set; get; } = "";
+        public string NoticeType { set; get; } = "";
     }
 }

@@ -8,7 +8,7 @@ namespace Zenmetra.Models
     public class OpLogInfo
     {
         public DateTime CreateTime { set; get; }
-        public string OpDesc { set; get; }
+        public string OpDesc { set; get; } = "";
         public long OpId { set; get; }
         public long OpLogId { set; get; }
         public byte OpType { set; get; }

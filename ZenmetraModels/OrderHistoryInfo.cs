@@ -11,19 +11,19 @@ namespace Zenmetra.Models
         public int DealCount { set; get; }
         public double DealPrice { set; get; }
         public double DiscountFee { set; get; }
-        public string GoodsPicUrl { set; get; }
+        public string GoodsPicUrl { set; get; } = "";
         public int HisTradeId { set; get; }
-        public string ItemCode { set; get; }
-        public string ItemMeal { set; get; }
-        public string ItemName { set; get; }
+        public string ItemCode { set; get; } = "";
+        public string ItemMeal { set; get; } = "";
+        public string ItemName { set; get; } = "";
         public int OrderId { set; get; }
-        public string OrderNo { set; get; }
-        public string OriginalName { set; get; }
-        public string RefundState { set; get; }
-        public string RefundStateDesc { set; get; }
-        public string SellCode { set; get; }
-        public string Status { set; get; }
-        public string StockAttr { set; get; }
-        public string StockCode { set; get; }
+        public string OrderNo { set; get; } = "";
+        public string OriginalName { set; get; } = "";
+        public string RefundState { set; get; } = "";
+        public string RefundStateDesc { set; get; } = "";
+        public string SellCode { set; get; } = "";
+        public string Status { set; get; } = "";
+        public string StockAttr { set; get; } = "";
+        public string StockCode { set; get; } = "";
     }
 }

@@ -8,7 +8,7 @@ namespace Zenmetra.Models
     public class PackageReachableInfo
     {
         public int CorpId { set; get; }
-        public string ErrorCode { set; get; }
+        public string ErrorCode { set; get; } = "";
         public long PartnerId { set; get; }
         public int Reachable { set; get; }
         public int ReachableId { set; get; }

@@ -7,8 +7,8 @@ namespace Zenmetra.Models
     /// </summary>
     public class ProductPosInfo
     {
-        public string BN { set; get; }
-        public string Pos { set; get; }
+        public string BN { set; get; } = "";
+        public string Pos { set; get; } = "";
         public int Pos_ID { set; get; }
     }
 }

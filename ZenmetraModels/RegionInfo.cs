@@ -7,10 +7,10 @@ namespace Zenmetra.Models
     /// </summary>
     public class RegionInfo
     {
-        public string Name { set; get; }
+        public string Name { set; get; } = "";
         public long ParentId { set; get; }
         public long RegionId { set; get; }
         public int Type { set; get; }
-        public string ZipCode { set; get; }
+        public string ZipCode { set; get; } = "";
     }
 }

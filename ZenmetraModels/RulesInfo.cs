@@ -7,13 +7,13 @@ namespace Zenmetra.Models
     /// </summary>
     public class RulesInfo
     {
-        public string AreaName { set; get; }
-        public string CityName { set; get; }
+        public string AreaName { set; get; } = "";
+        public string CityName { set; get; } = "";
         public int DeleteStatus { set; get; }
-        public string FormName { set; get; }
+        public string FormName { set; get; } = "";
         public int ID { set; get; }
-        public string NoSendAdd { set; get; }
+        public string NoSendAdd { set; get; } = "";
         public int Priority { set; get; }
-        public string ProvinceName { set; get; }
+        public string ProvinceName { set; get; } = "";
     }
 }

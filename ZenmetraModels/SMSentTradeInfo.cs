@@ -9,6 +9,6 @@ namespace Zenmetra.Models
     {
         public int SendId { set; get; }
         public int ShopID { set; get; }
-        public string TradeNo { set; get; }
+        public string TradeNo { set; get; } = "";
     }
 }

@@ -19,7 +19,7 @@ namespace Zenmetra.Models
         public bool Destination { set; get; }
         public bool DlyCompany { set; get; }
         public bool DlyNum { set; get; }
-        public string FontStyle { set; get; }
+        public string FontStyle { set; get; } = "";
         public int ID { set; get; }
         public bool InvoiceTitle { set; get; }
         public bool MerchandiseAllCount { set; get; }

@@ -9,6 +9,6 @@ namespace Zenmetra.Models
     {
         public bool IsSubmit { set; get; }
         public DateTime SmartwlTime { set; get; }
-        public string TradeNo { set; get; }
+        public string TradeNo { set; get; } = "";
     }
 }

@@ -7,8 +7,8 @@ namespace Zenmetra.Models
     /// </summary>
     public class SmsSignatureInfo
     {
-        public string Content { set; get; }
-        public string ExtendNo { set; get; }
+        public string Content { set; get; } = "";
+        public string ExtendNo { set; get; } = "";
         public bool Review { set; get; }
         public int SignatureId { set; get; }
     }

@@ -8,97 +8,97 @@ namespace Zenmetra.Models
     public class ThreePlTradeInfo
     {
         public byte AuditStatus { set; get; }
-        public string BuyerEmail { set; get; }
-        public string BuyerIdent { set; get; }
-        public string BuyerName { set; get; }
+        public string BuyerEmail { set; get; } = "";
+        public string BuyerIdent { set; get; } = "";
+        public string BuyerName { set; get; } = "";
         public double BuyerRecvRefund { set; get; }
-        public string BuyerRemark { set; get; }
-        public string BuyerTaxNo { set; get; }
-        public string CnService { set; get; }
+        public string BuyerRemark { set; get; } = "";
+        public string BuyerTaxNo { set; get; } = "";
+        public string CnService { set; get; } = "";
         public double CodFee { set; get; }
-        public string CodId { set; get; }
-        public string CodStatus { set; get; }
-        public string CodeTitle { set; get; }
-        public string CodeValue { set; get; }
+        public string CodId { set; get; } = "";
+        public string CodStatus { set; get; } = "";
+        public string CodeTitle { set; get; } = "";
+        public string CodeValue { set; get; } = "";
         public DateTime CollectTime { set; get; }
         public int ColorMark { set; get; }
-        public string ComboInfo { set; get; }
+        public string ComboInfo { set; get; } = "";
         public DateTime ConsignTime { set; get; }
         public DateTime CreateTime { set; get; }
         public long CutoffMinutes { set; get; }
-        public string DataJson { set; get; }
-        public string DeliveryCps { set; get; }
+        public string DataJson { set; get; } = "";
+        public string DeliveryCps { set; get; } = "";
         public DateTime DeliveryTime { set; get; }
         public double DiscountFee { set; get; }
-        public string DlyBillNo { set; get; }
+        public string DlyBillNo { set; get; } = "";
         public int DlyBillStatus { set; get; }
-        public string DlyCorp { set; get; }
-        public string DlyCorpCode { set; get; }
-        public string DlyForm { set; get; }
+        public string DlyCorp { set; get; } = "";
+        public string DlyCorpCode { set; get; } = "";
+        public string DlyForm { set; get; } = "";
         public DateTime EndTime { set; get; }
-        public string ErpHold { set; get; }
+        public string ErpHold { set; get; } = "";
         public DateTime EsDate { set; get; }
         public int EsTime { set; get; }
         public int GoodsAmount { set; get; }
         public double GoodsMoney { set; get; }
-        public string GoodsTitle { set; get; }
-        public string InvoiceContent { set; get; }
-        public string InvoiceTitle { set; get; }
+        public string GoodsTitle { set; get; } = "";
+        public string InvoiceContent { set; get; } = "";
+        public string InvoiceTitle { set; get; } = "";
         public bool IsCarryOver { set; get; }
         public bool IsDelete { set; get; }
         public bool IsNewAddr { set; get; }
         public bool IsSmart { set; get; }
         public byte IssueStatus { set; get; }
         public DateTime LastUpdateTime { set; get; }
-        public string MGJType { set; get; }
-        public string MailnoPosition { set; get; }
-        public string Memo1 { set; get; }
-        public string Memo2 { set; get; }
+        public string MGJType { set; get; } = "";
+        public string MailnoPosition { set; get; } = "";
+        public string Memo1 { set; get; } = "";
+        public string Memo2 { set; get; } = "";
         public long MergedId { set; get; }
-        public string OrderTaker { set; get; }
-        public string PackageCenterCode { set; get; }
-        public string PackageCenterName { set; get; }
+        public string OrderTaker { set; get; } = "";
+        public string PackageCenterCode { set; get; } = "";
+        public string PackageCenterName { set; get; } = "";
         public double PayFeePoint { set; get; }
         public double PayFeeTicket { set; get; }
         public double PayFeeTotal { set; get; }
         public DateTime PayTime { set; get; }
         public double PostFee { set; get; }
-        public string PrintNo { set; get; }
-        public string ReceiverAddress { set; get; }
-        public string ReceiverCity { set; get; }
-        public string ReceiverDistrict { set; get; }
-        public string ReceiverMobile { set; get; }
-        public string ReceiverName { set; get; }
-        public string ReceiverPhone { set; get; }
-        public string ReceiverState { set; get; }
-        public string ReceiverZip { set; get; }
+        public string PrintNo { set; get; } = "";
+        public string ReceiverAddress { set; get; } = "";
+        public string ReceiverCity { set; get; } = "";
+        public string ReceiverDistrict { set; get; } = "";
+        public string ReceiverMobile { set; get; } = "";
+        public string ReceiverName { set; get; } = "";
+        public string ReceiverPhone { set; get; } = "";
+        public string ReceiverState { set; get; } = "";
+        public string ReceiverZip { set; get; } = "";
         public int RefundStatus { set; get; }
         public long RegionId { set; get; }
-        public string RouteCode { set; get; }
+        public string RouteCode { set; get; } = "";
         public int SellerFlag { set; get; }
         public double SellerRecvRefund { set; get; }
-        public string SellerRemark { set; get; }
+        public string SellerRemark { set; get; } = "";
         public DateTime SendTime { set; get; }
         public int ShipBillStatus { set; get; }
         public int ShipStatus { set; get; }
         public int ShopId { set; get; }
-        public string ShopIdent { set; get; }
-        public string ShopType { set; get; }
+        public string ShopIdent { set; get; } = "";
+        public string ShopType { set; get; } = "";
         public DateTime SignTime { set; get; }
         public short Source { set; get; }
-        public string State { set; get; }
-        public string StateDesc { set; get; }
+        public string State { set; get; } = "";
+        public string StateDesc { set; get; } = "";
         public int StateInt { set; get; }
         public byte StepStatus { set; get; }
         public bool ThreePlTiming { set; get; }
         public bool TmallDelivery { set; get; }
         public double TotalCash { set; get; }
         public long TradeNo { set; get; }
-        public string TradeRemark { set; get; }
-        public string TransportType { set; get; }
-        public string Type { set; get; }
-        public string TypeDesc { set; get; }
+        public string TradeRemark { set; get; } = "";
+        public string TransportType { set; get; } = "";
+        public string Type { set; get; } = "";
+        public string TypeDesc { set; get; } = "";
         public bool Visible { set; get; }
-        public string WuliuId { set; get; }
+        public string WuliuId { set; get; } = "";
     }
 }

@@ -7,12 +7,12 @@ namespace Zenmetra.Models
     /// </summary>
     public class TradeAttrInfo
     {
-        public string CnService { set; get; }
+        public string CnService { set; get; } = "";
         public DateTime CollectTime { set; get; }
         public long CutoffMinutes { set; get; }
-        public string DeliveryCps { set; get; }
+        public string DeliveryCps { set; get; } = "";
         public DateTime DeliveryTime { set; get; }
-        public string ErpHold { set; get; }
+        public string ErpHold { set; get; } = "";
         public DateTime EsDate { set; get; }
         public int EsTime { set; get; }
         public DateTime SendTime { set; get; }

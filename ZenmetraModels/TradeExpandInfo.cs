@@ -7,7 +7,7 @@ namespace Zenmetra.Models
     /// </summary>
     public class TradeExpandInfo
     {
-        public string Content { set; get; }
-        public string TradeNo { set; get; }
+        public string Content { set; get; } = "";
+        public string TradeNo { set; get; } = "";
     }
 }

@@ -7,10 +7,10 @@ namespace Zenmetra.Models
     /// </summary>
     public class TradeFilterInfo
     {
-        public string Desc { set; get; }
-        public string FilterSql { set; get; }
+        public string Desc { set; get; } = "";
+        public string FilterSql { set; get; } = "";
         public int GroupId { set; get; }
-        public string GroupName { set; get; }
+        public string GroupName { set; get; } = "";
         public bool IsLeafNode { set; get; }
         public bool IsReadOnly { set; get; }
         public int Level { set; get; }

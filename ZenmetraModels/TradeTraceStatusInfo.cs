@@ -11,6 +11,6 @@ namespace Zenmetra.Models
         public int ID { set; get; }
         public int Status { set; get; }
         public int TradeID { set; get; }
-        public string TradeNo { set; get; }
+        public string TradeNo { set; get; } = "";
     }
 }

@@ -11,7 +11,6 @@ namespace Updater
     using System.Windows.Controls;
     using System.Windows.Documents;
     using System.Windows.Input;
-    using System.Windows.Shapes;
     using System.Windows.Threading;
     using System.IO;
     using System.Diagnostics;
@@ -22,7 +21,6 @@ namespace Updater
     using System.Reflection;
     using System.Windows.Interop;
     using Zenmetra.Utility;
-    using Zenmetra.Utility.DI;
     using System.Threading.Tasks;
 
     /// <summary>
@@ -304,6 +302,8 @@ namespace Updater
                     client.DownloadFileAsync(new Uri(action.Location), _tmpfile);
                     _autoResetEvent.Reset();
                     _autoResetEvent.WaitOne();
+                    if (_isError)
+                        return;
                 }
                 else if (type.ToLower() == "unzip")
                 {
@@ -357,7 +357,7 @@ namespace Updater
                 SetStatusText("下载完成");
             }
             if (e.Error != null)
-                SetStatusText("下载出错！");
+                SetStatusError("下载出错！");
             _autoResetEvent.Set();
         }
 

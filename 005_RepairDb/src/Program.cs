@@ -191,10 +191,10 @@ namespace RepairDb
 
         internal static void DropDatabase()
         {
-            // The drop only runs when zenmetra.sql exists in the db folder.
-            if (!File.Exists(string.Concat(dbPath, @"\zenmetra.sql")))
+            // The drop only runs when the dump BackUpDb wrote to the temp folder exists.
+            if (!File.Exists(string.Format(@"{0}\zenmetra.sql", tempPath)))
             {
-                Logger.Error(@"缺少 mysqld.exe 文件。");
+                Logger.Error(@"缺少 zenmetra.sql 文件。");
                 return;
             }
             // This connects to the mysql system schema, because zenmetra itself is being dropped.

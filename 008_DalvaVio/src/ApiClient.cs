@@ -195,8 +195,12 @@ namespace DalvaVio
                 m_lastStatusCode = response.StatusCode;
                 m_strLastStatusDesc = response.StatusDescription;
                 stream = response.GetResponseStream();
+                // The raw reply bytes are kept for the GetLastResponseContent* getters.
+                MemoryStream ms = new MemoryStream();
+                stream.CopyTo(ms);
+                m_byteLastResponseContent = ms.ToArray();
                 // The reply is always decoded as UTF-8, whatever ContentType says.
-                StreamReader reader = new StreamReader(stream, Encoding.GetEncoding("UTF-8"));
+                StreamReader reader = new StreamReader(new MemoryStream(m_byteLastResponseContent), Encoding.GetEncoding("UTF-8"));
                 responseContent = reader.ReadToEnd();
                 reader.Close();
                 stream.Close();

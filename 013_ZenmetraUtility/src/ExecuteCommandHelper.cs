@@ -38,7 +38,10 @@ namespace Zenmetra.Utility
 
         private static int RunCmd(string workDir, string command, out string output)
         {
-            var info = new ProcessStartInfo("cmd.exe", "/c " + command)
+            // cmd.exe takes a backslash as it is; Mono on Unix splits the arguments like a POSIX
+            // shell, where a backslash escapes, so there it is doubled.
+            string arguments = "/c " + (System.IO.Path.DirectorySeparatorChar == '/' ? command.Replace("\\", "\\\\") : command);
+            var info = new ProcessStartInfo("cmd.exe", arguments)
             {
                 UseShellExecute = false,
                 CreateNoWindow = true,

@@ -1,5 +1,4 @@
 using Zenmetra.Utility;
-using Zenmetra.Utility.Common;
 using log4net;
 
 namespace Zenmetra.UpUtil

@@ -25,7 +25,7 @@ namespace Core.Tests
                 ReceiverState = "浙江省", ReceiverCity = "杭州市", ReceiverDistrict = "西湖区", ReceiverAddress = "文三路 1 号",
                 SellerRemark = "卖家备注", BuyerRemark = "买家备注", GoodsAmount = 2, PostFee = 5, TotalCash = 100,
                 CreateTime = DateTime.Now, LastUpdateTime = DateTime.Now, PayTime = DateTime.Now,
-                EndTime = ConstInfo.MySqlMaxDate, ConsignTime = ConstInfo.MySqlMaxDate, StateInt = 1,
+                EndTime = ConstInfo.MySqlMaxDate, ConsignTime = ConstInfo.MySqlMaxDate, StateInt = 1, Visible = true,
             };
         }
 
@@ -35,11 +35,12 @@ namespace Core.Tests
             var bll = new Trade();
             int tradeId = bll.Add(NewTrade("T" + Tag, 1));
             Assert.True(tradeId > 0);
-            new Order().Add(new OrderInfo { TradeId = tradeId, OrderNo = "1" + DateTime.Now.Ticks % 100000, ItemName = "杯子", DealCount = 2, DealPrice = 47.5 });
+            new Order().Add(new OrderInfo { TradeId = tradeId, OrderNo = "1" + DateTime.Now.Ticks % 100000, ItemName = "杯子", SellCode = "SC1", DealCount = 2, DealPrice = 47.5 });
+            Assert.Equal("杯子", new Order().GetByTradeId(tradeId).Single().ItemName);
 
             var trade = bll.GetModelList("TradeId=" + tradeId, true).Single();
             Assert.Equal("T" + Tag, trade.TradeNo);
-            Assert.Equal("杯子", trade.Orders.Single().ItemName);
+            Assert.Equal("SC1", trade.GoodsSellCode);
 
             trade.PrintNo = "P1"; trade.DlyBillNo = "YT" + Tag; trade.DlyForm = "圆通";
             Assert.True(bll.UpdatePrintNo(trade));
@@ -90,14 +91,21 @@ namespace Core.Tests
             first.TradeId = trades.Add(first);
             var second = NewTrade("PB" + Tag, 2);
             second.SellerRemark = "第二单";
+            second.Orders = new List<OrderInfo>();
             second.TradeId = trades.Add(second);
 
+            var order = new OrderInfo { TradeId = first.TradeId, OrderNo = "2" + DateTime.Now.Ticks % 100000, ItemName = "碗", DealCount = 1 };
+            order.OrderId = new Order().Add(order);
+            first.Orders = new List<OrderInfo> { order };
+
             var bll = new Package();
-            Assert.Equal(1, bll.CreatePackage(new List<Tuple<string, TradeInfo>> { Tuple.Create("M" + Tag, first) }, new Dictionary<int, List<TradeInfo>>()));
+            var groups = new Dictionary<int, List<TradeInfo>> { { first.TradeId, new List<TradeInfo> { first } } };
+            Assert.Equal(1, bll.CreatePackage(new List<Tuple<string, TradeInfo>> { Tuple.Create("M" + Tag, first) }, groups));
             long mergedId = trades.GetModel(first.TradeId).MergedId;
             var package = bll.GetByMergedId(mergedId).Single();
             Assert.Equal(first.ReceiverAddress, package.ReceiverAddress);
 
+            package.SellerRemark = "卖家备注";
             Assert.True(bll.AddTradeToPackage(package, second));
             Assert.Equal("卖家备注；第二单", package.SellerRemark);
             Assert.Equal(10m, package.PostFee);
@@ -123,12 +131,14 @@ namespace Core.Tests
                 conn.Open();
                 using (var trans = conn.BeginTransaction())
                 {
-                    var member = new HisMember().SaveHisMember(trade, trans);
+                    Assert.Equal("buyer" + Tag, new HisMember().SaveHisMember(trade, trans).MemberIdent);
                     trans.Commit();
-                    Assert.Equal("buyer" + Tag, member.MemberIdent);
+                }
+                using (var trans = conn.BeginTransaction())
+                {
+                    Assert.Equal("张三", new HisMember().GetBy(3, "Custom", "buyer" + Tag, trans).MemberName);
                 }
             }
-            Assert.NotNull(new HisMember().GetBy(3, "Custom", "buyer" + Tag, null));
         }
 
         [Fact]

@@ -4,9 +4,7 @@ using System.Collections.Generic;
 using Clock;
 using SignedApi;
 using Zenmetra.Common.Models;
-using Zenmetra.Common.Services;
 using Zenmetra.Models;
-using Zenmetra.DAL.Entity;
 using Zenmetra.Utility;
 
 namespace Api

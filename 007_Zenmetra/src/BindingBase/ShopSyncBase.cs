@@ -5,8 +5,6 @@ using System.Threading.Tasks;
 using App.Callbacks;
 using Resources2;
 using ShopSessions;
-using ShopSessionStartup;
-using ShopSessionVariants;
 using Zenmetra.Models;
 using Zenmetra.ViewModels;
 using Zenmetra.ViewModels.Delegates;
@@ -116,7 +114,7 @@ namespace BindingBase {
                 LoginCallback(e);
         }
 
-        protected void InvokeShopChanged(ShopSessionHelper e) {
+        protected void InvokeShopChanged(ShopLoginEventArgs e) {
             if (ShopChanged != null)
                 ShopChanged(e);
             // Changed follows ShopChanged here, with null event args.
@@ -124,7 +122,7 @@ namespace BindingBase {
                 Changed(this, null);
         }
 
-        protected void InvokeTradeListHandler(ShopSessionInitializer e) {
+        protected void InvokeTradeListHandler(ShopLoginEventArgs e) {
             if (TradeListRequested != null)
                 TradeListRequested(e);
         }

@@ -5,7 +5,7 @@ using System.Collections.Concurrent;
 using System.Reflection;
 using System.Threading;
 using System.Threading.Tasks;
-using Billing;
+using Filtering;
 using PddServices;
 using Zenmetra.BLL;
 using Zenmetra.Common.Models;

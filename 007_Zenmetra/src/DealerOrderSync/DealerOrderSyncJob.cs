@@ -18,8 +18,6 @@ using Packages;
 using TradeDecryption;
 using TextUtilities2;
 using ShopSessions;
-using ShopSessionVariants;
-using ShopSessionStartup;
 using OpLogging;
 using Resources2;
 
@@ -213,7 +211,7 @@ namespace DealerOrderSync
                 rsp = ((TopGatewayClient)ShopSyncService.SharedStore()).ExecuteWithSession<Top.Api.Response.FenxiaoDealerRequisitionorderGetResponse>(req, Login.SessionKey, tp);
                 if (rsp.IsError)
                 {
-                    InvokeTradeListHandler(new ShopSessionInitializer(Login, "同步代销订单错误：" + string.Concat(rsp.ErrCode, rsp.ErrMsg, GetResourceString42(143360), rsp.SubErrCode, rsp.SubErrMsg)));
+                    InvokeTradeListHandler(new ShopLoginEventArgs(Login, "同步代销订单错误：" + string.Concat(rsp.ErrCode, rsp.ErrMsg, GetResourceString42(143360), rsp.SubErrCode, rsp.SubErrMsg)));
                     return;
                 }
 
@@ -233,7 +231,7 @@ namespace DealerOrderSync
             catch (Exception ex)
             {
                 Log.Error("获取TOP数据:" + ex.ToString());
-                InvokeTradeListHandler(new ShopSessionInitializer(Login, "同步代销订单错误：" + ex.Message));
+                InvokeTradeListHandler(new ShopLoginEventArgs(Login, "同步代销订单错误：" + ex.Message));
                 return;
             }
 
@@ -295,7 +293,7 @@ namespace DealerOrderSync
                     // and orders already queued from earlier pages stay in the list.
                     if (++retry > _maxRetryTime)
                     {
-                        InvokeTradeListHandler(new ShopSessionInitializer(Login, "同步代销订单错误：" + ex.Message));
+                        InvokeTradeListHandler(new ShopLoginEventArgs(Login, "同步代销订单错误：" + ex.Message));
                         retry = 0;
                         return;
                     }
@@ -335,7 +333,7 @@ namespace DealerOrderSync
                     {
                         message = GetResourceString42(85844);
                     }
-                    InvokeShopChanged(new ShopSessionHelper(Login, message));
+                    InvokeShopChanged(new ShopLoginEventArgs(Login, message));
                     return;
                 }
 
@@ -372,7 +370,7 @@ namespace DealerOrderSync
             }
             catch (Exception ex)
             {
-                InvokeTradeListHandler(new ShopSessionInitializer(Login, "同步数据出错！"));
+                InvokeTradeListHandler(new ShopLoginEventArgs(Login, "同步数据出错！"));
                 Log.Error("保存交易:" + ex);
             }
         }

@@ -193,7 +193,7 @@ namespace FenxiaoOrderSync
                 rep = AppState.ShopSyncService.SharedStore().ExecuteWithSession<FenxiaoOrdersGetResponse>(countReq, Login().SessionKey, logParams);
                 if (rep.IsError)
                 {
-                    InvokeTradeListHandler(new ShopSessionStartup.ShopSessionInitializer(Login(), GetResourceString40(88880) + string.Concat(rep.ErrCode, rep.ErrMsg, GetResourceString40(143360), rep.SubErrCode, rep.SubErrMsg)));
+                    InvokeTradeListHandler(new ShopSessions.ShopLoginEventArgs(Login(), GetResourceString40(88880) + string.Concat(rep.ErrCode, rep.ErrMsg, GetResourceString40(143360), rep.SubErrCode, rep.SubErrMsg)));
                     // If the count request fails, this slice is skipped for the current status.
                     return;
                 }
@@ -211,7 +211,7 @@ namespace FenxiaoOrderSync
             catch (Exception exception)
             {
                 Log.Error(GetResourceString40(210968) + exception.ToString());
-                InvokeTradeListHandler(new ShopSessionStartup.ShopSessionInitializer(Login(), GetResourceString40(88880) + exception.Message));
+                InvokeTradeListHandler(new ShopSessions.ShopLoginEventArgs(Login(), GetResourceString40(88880) + exception.Message));
                 return;
             }
 
@@ -275,7 +275,7 @@ namespace FenxiaoOrderSync
                     if (exceptionCount > _exceptionTimes)
                     {
                         //结束
-                        InvokeTradeListHandler(new ShopSessionStartup.ShopSessionInitializer(Login(), GetResourceString40(88880) + exception.Message));
+                        InvokeTradeListHandler(new ShopSessions.ShopLoginEventArgs(Login(), GetResourceString40(88880) + exception.Message));
                         return;
                     }
                     Thread.Sleep(1000);
@@ -313,7 +313,7 @@ namespace FenxiaoOrderSync
                     {
                         downLoadDateMassage = GetResourceString40(85844);
                     }
-                    InvokeShopChanged(new ShopSessionVariants.ShopSessionHelper(Login(), downLoadDateMassage));
+                    InvokeShopChanged(new ShopSessions.ShopLoginEventArgs(Login(), downLoadDateMassage));
                 }
                 else if (_totalResults == 0 || _listPurchaseOrders.Count == 0)//队列里为空的情况
                 {
@@ -350,7 +350,7 @@ namespace FenxiaoOrderSync
             }
             catch (Exception err)
             {
-                InvokeTradeListHandler(new ShopSessionStartup.ShopSessionInitializer(Login(), GetResourceString40(85998)));
+                InvokeTradeListHandler(new ShopSessions.ShopLoginEventArgs(Login(), GetResourceString40(85998)));
                 Log.Error(string.Concat(GetResourceString40(211150), err));
             }
         }
@@ -423,7 +423,7 @@ namespace FenxiaoOrderSync
                     // is found, the trade is removed from its merged package.
                     if (!tradeBll.IsNewAddr)
                     {
-                        if (Billing.TradeMerger.IsAddressChanged(tradeBll, tpoResult))
+                        if (!Filtering.TradeMerger.IsSameFenxiaoReceiver(tradeBll, tpoResult))
                         {
                             tradeBll.IsNewAddr = true;
                             if (tradeBll.MergedId > 0)

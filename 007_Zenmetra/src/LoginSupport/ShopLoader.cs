@@ -10,7 +10,6 @@ using Zenmetra.Views;
 using Newtonsoft.Json;
 using Zenmetra.BLL;
 using Zenmetra.ViewModels;
-using Zenmetra.Utility.Configurations;
 using System.Reflection;
 using log4net;
 using ShopManagement;

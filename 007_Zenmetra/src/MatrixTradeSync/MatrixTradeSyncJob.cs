@@ -19,8 +19,6 @@ using RegionLookup;
 using Resources2;
 using Serialization;
 using ShopSessions;
-using ShopSessionStartup;
-using ShopSessionVariants;
 using TextUtilities2;
 
 namespace MatrixTradeSync
@@ -232,7 +230,7 @@ namespace MatrixTradeSync
                     {
                         InvokeLoginCallback(new ShopLoginEventArgs(Login(),
                            String.Format("交易数据获取失败! 时间 ={0} 日 异常 = {1} 超过最大重试次数", monthText, start_time.Day)));
-                        InvokeTradeListHandler(new ShopSessionInitializer(Login(), ex.Message));
+                        InvokeTradeListHandler(new ShopLoginEventArgs(Login(), ex.Message));
                         retryTimes = 0;
                         return;
                     }
@@ -301,11 +299,11 @@ namespace MatrixTradeSync
                 {
                     summary = String.Format(ResourceLookup.GetString2(85738), mTotalTradeCount, mTotalOrderCount);
                 }
-                InvokeShopChanged(new ShopSessionHelper(Login(), summary));
+                InvokeShopChanged(new ShopLoginEventArgs(Login(), summary));
             }
             catch (Exception e)
             {
-                InvokeTradeListHandler(new ShopSessionInitializer(Login(), "保存交易出错 请联系开发人员!!"));
+                InvokeTradeListHandler(new ShopLoginEventArgs(Login(), "保存交易出错 请联系开发人员!!"));
                 log.Error(e);
             }
 

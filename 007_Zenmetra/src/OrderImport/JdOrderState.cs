@@ -16,8 +16,6 @@ using RemoteApi.Client;
 using Resources2;
 using Serialization;
 using ShopSessions;
-using ShopSessionStartup;
-using ShopSessionVariants;
 using TextUtilities2;
 
 namespace OrderImport
@@ -58,14 +56,14 @@ namespace OrderImport
                 if (!tradeIdsResult.result)
                 {
                     log.ErrorFormat(ResourceLookup.GetString2(99924), tradeIdsResult.code, tradeIdsResult.msg);
-                    InvokeTradeListHandler(new ShopSessionInitializer(Login(), string.Format("取订单失败，原因：{0},{1}", tradeIdsResult.code, tradeIdsResult.msg)));
+                    InvokeTradeListHandler(new ShopLoginEventArgs(Login(), string.Format("取订单失败，原因：{0},{1}", tradeIdsResult.code, tradeIdsResult.msg)));
                     return;
                 }
 
                 if (string.IsNullOrWhiteSpace(tradeIdsResult.data))
                 {
                     log.Error(ResourceLookup.GetString2(100022));
-                    InvokeTradeListHandler(new ShopSessionInitializer(Login(), ResourceLookup.GetString2(90596)));
+                    InvokeTradeListHandler(new ShopLoginEventArgs(Login(), ResourceLookup.GetString2(90596)));
                     return;
                 }
 
@@ -76,7 +74,7 @@ namespace OrderImport
                 {
                     var errRet = JsonConvert.DeserializeObject<FyErrorResponse>(data);
                     log.ErrorFormat(ResourceLookup.GetString2(100116), errRet.Message);
-                    InvokeTradeListHandler(new ShopSessionInitializer(Login(), string.Format("{0},{1}", errRet.msg_code, errRet.Message)));
+                    InvokeTradeListHandler(new ShopLoginEventArgs(Login(), string.Format("{0},{1}", errRet.msg_code, errRet.Message)));
                     return;
                 }
 
@@ -85,7 +83,7 @@ namespace OrderImport
                 if (!result.result.Equals(ResourceLookup.GetString2(83422)))
                 {
                     log.ErrorFormat(ResourceLookup.GetString2(100198), result.Message);
-                    InvokeTradeListHandler(new ShopSessionInitializer(Login(), "取订单订单编号列表的数据有错。" + result.Message));
+                    InvokeTradeListHandler(new ShopLoginEventArgs(Login(), "取订单订单编号列表的数据有错。" + result.Message));
                     return;
                 }
 
@@ -104,7 +102,7 @@ namespace OrderImport
             catch (Exception ex)
             {
                 log.ErrorFormat(ResourceLookup.GetString2(100358), ex);
-                InvokeTradeListHandler(new ShopSessionInitializer(Login(), ResourceLookup.GetString2(88894) + ex.Message));
+                InvokeTradeListHandler(new ShopLoginEventArgs(Login(), ResourceLookup.GetString2(88894) + ex.Message));
                 return;
             }
             // Reached only when every page call has returned. An early return or an exception
@@ -161,11 +159,11 @@ namespace OrderImport
                 {
                     msg = string.Format(ResourceLookup.GetString2(85738), totalCount, skippedCount);
                 }
-                InvokeShopChanged(new ShopSessionHelper(Login(), msg));
+                InvokeShopChanged(new ShopLoginEventArgs(Login(), msg));
             }
             catch (Exception ex)
             {
-                InvokeTradeListHandler(new ShopSessionInitializer(Login(), ResourceLookup.GetString2(85998)));
+                InvokeTradeListHandler(new ShopLoginEventArgs(Login(), ResourceLookup.GetString2(85998)));
                 log.Error(ex);
             }
         }
@@ -540,7 +538,7 @@ namespace OrderImport
                 if (string.IsNullOrWhiteSpace(tradeIdsResult.data))
                 {
                     log.Error(ResourceLookup.GetString2(100662));
-                    InvokeTradeListHandler(new ShopSessionInitializer(Login(), ResourceLookup.GetString2(90596)));
+                    InvokeTradeListHandler(new ShopLoginEventArgs(Login(), ResourceLookup.GetString2(90596)));
                     return;
                 }
 
@@ -549,7 +547,7 @@ namespace OrderImport
                 {
                     var errRet = JsonConvert.DeserializeObject<FyErrorResponse>(data);
                     log.ErrorFormat(ResourceLookup.GetString2(100782), errRet.Message);
-                    InvokeTradeListHandler(new ShopSessionInitializer(Login(), string.Format("{0},{1}", errRet.msg_code, errRet.Message)));
+                    InvokeTradeListHandler(new ShopLoginEventArgs(Login(), string.Format("{0},{1}", errRet.msg_code, errRet.Message)));
                     return;
                 }
 

@@ -8,7 +8,6 @@ namespace OrderManagement
     using System.Windows;
     using MySql.Data.MySqlClient;
     using RegionLookup;
-    using Zenmetra.BLL.Memory;
     using Zenmetra.Models;
     using Zenmetra.ViewModels;
 

@@ -9,6 +9,8 @@ namespace OrderSync
     using log4net;
     using MySql.Data.MySqlClient;
     using Zenmetra.Utility;
+    using Resources2;
+    using BindingBase;
 
     // Rule:  Worker(Producter/Consumer)
     // 1. Producter: Download seller orders.
@@ -137,7 +139,7 @@ namespace OrderSync
                 if (++attempts > this.maxRetries)
                 {
                     this.InvokeLoginCallback(new ShopSessions.ShopLoginEventArgs(Login(), string.Format(GetResourceString2(85690), page, attempts)));
-                    this.InvokeTradeListHandler(new ShopSessionStartup.ShopSessionInitializer(Login(), ex.Message));
+                    this.InvokeTradeListHandler(new ShopSessions.ShopLoginEventArgs(Login(), ex.Message));
                     return;
                 }
                 Thread.Sleep(2000);
@@ -199,11 +201,11 @@ namespace OrderSync
                 {
                     summary = string.Format(GetResourceString2(85738), this.totalRecords, this.cancelledCount);
                 }
-                this.InvokeShopChanged(new ShopSessionVariants.ShopSessionHelper(Login(), summary));
+                this.InvokeShopChanged(new ShopSessions.ShopLoginEventArgs(Login(), summary));
             }
             catch (Exception ex)
             {
-                this.InvokeTradeListHandler(new ShopSessionStartup.ShopSessionInitializer(Login(), GetResourceString2(85998)));
+                this.InvokeTradeListHandler(new ShopSessions.ShopLoginEventArgs(Login(), GetResourceString2(85998)));
                 Log.Error(string.Concat(GetResourceString2(86016), ex));
             }
         }

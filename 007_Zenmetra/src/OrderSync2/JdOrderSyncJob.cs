@@ -22,8 +22,6 @@ namespace OrderSync2
     using RegionLookup;
     using Resources2;
     using ShopSessions;
-    using ShopSessionStartup;
-    using ShopSessionVariants;
     using Zenmetra.Models;
     using TextUtilities2;
 
@@ -266,7 +264,7 @@ namespace OrderSync2
 
                 if (response.IsError)
                 {
-                    this.InvokeTradeListHandler(new ShopSessionInitializer(this.Login(), GetResourceString39(88880) + response.ErrCode + response.ErrMsg));
+                    this.InvokeTradeListHandler(new ShopLoginEventArgs(this.Login(), GetResourceString39(88880) + response.ErrCode + response.ErrMsg));
                     return;
                 }
 
@@ -287,7 +285,7 @@ namespace OrderSync2
             catch (Exception ex)
             {
                 Logger.Error(GetResourceString39(173310) + ex);
-                this.InvokeTradeListHandler(new ShopSessionInitializer(this.Login(), GetResourceString39(88880) + ex.Message));
+                this.InvokeTradeListHandler(new ShopLoginEventArgs(this.Login(), GetResourceString39(88880) + ex.Message));
                 return;
             }
 
@@ -357,7 +355,7 @@ namespace OrderSync2
                     // of this window's pages.
                     if (++retryCount > this.maxTimes)
                     {
-                        this.InvokeTradeListHandler(new ShopSessionInitializer(this.Login(), GetResourceString39(88880) + ex.Message));
+                        this.InvokeTradeListHandler(new ShopLoginEventArgs(this.Login(), GetResourceString39(88880) + ex.Message));
                         retryCount = 0;
                         return;
                     }
@@ -444,13 +442,13 @@ namespace OrderSync2
                     message = string.Format(GetResourceString39(85738), this.totalOrderSize, this.skippedCount);
                 }
 
-                this.InvokeShopChanged(new ShopSessionHelper(this.Login(), message));
+                this.InvokeShopChanged(new ShopLoginEventArgs(this.Login(), message));
 
                 this.skuColorSizeDic.Clear();
             }
             catch (Exception ex)
             {
-                this.InvokeTradeListHandler(new ShopSessionInitializer(this.Login(), GetResourceString39(85998)));
+                this.InvokeTradeListHandler(new ShopLoginEventArgs(this.Login(), GetResourceString39(85998)));
                 Logger.Error(GetResourceString39(173310) + ex);
             }
         }

@@ -13,8 +13,6 @@ using RegionLookup;
 using Resources2;
 using Serialization;
 using ShopSessions;
-using ShopSessionStartup;
-using ShopSessionVariants;
 using TextUtilities2;
 
 namespace PddTradeSync
@@ -80,14 +78,14 @@ namespace PddTradeSync
             if (Login().SellerId <= 0)
             {
                 InvokeLoginCallback(new ShopLoginEventArgs(Login(), GetText(95744)));
-                InvokeTradeListHandler(new ShopSessionInitializer(Login(), GetText(95744)));
+                InvokeTradeListHandler(new ShopLoginEventArgs(Login(), GetText(95744)));
                 return;
             }
             long sellerId = Login().SellerId;
             if (string.IsNullOrWhiteSpace(Login().SessionKey))
             {
                 InvokeLoginCallback(new ShopLoginEventArgs(Login(), GetText(95810)));
-                InvokeTradeListHandler(new ShopSessionInitializer(Login(), GetText(95810)));
+                InvokeTradeListHandler(new ShopLoginEventArgs(Login(), GetText(95810)));
                 return;
             }
             // One-record probe used only to read total_count. A failed probe reports and skips
@@ -97,7 +95,7 @@ namespace PddTradeSync
             {
                 string message = string.Format(GetText(95880), firstResult.code, firstResult.msg);
                 InvokeLoginCallback(new ShopLoginEventArgs(Login(), message));
-                InvokeTradeListHandler(new ShopSessionInitializer(Login(), message));
+                InvokeTradeListHandler(new ShopLoginEventArgs(Login(), message));
                 return;
             }
             var firstPage = PayloadDecoder.DeserializePayload<PDDTrades>(firstResult.data);
@@ -114,7 +112,7 @@ namespace PddTradeSync
                     var api_method_result = ZenmetraApiService.RetryPostRecord(SyncSession.Token, sellerId, Login().SessionKey, FromDate(), ToDate(), orderId, pageIndex, PageSize);
                     if (api_method_result.result == false)
                     {
-                        InvokeTradeListHandler(new ShopSessionInitializer(Login(), string.Format(GetText(95910), api_method_result.code, api_method_result.msg)));
+                        InvokeTradeListHandler(new ShopLoginEventArgs(Login(), string.Format(GetText(95910), api_method_result.code, api_method_result.msg)));
                         LogHelper.InfoFormat(GetText(95910), api_method_result.code, api_method_result.msg);
                         break;
                     }
@@ -144,7 +142,7 @@ namespace PddTradeSync
             }
             catch (Exception ex)
             {
-                InvokeTradeListHandler(new ShopSessionInitializer(Login(), string.Format(GetText(95938), ex.Message)));
+                InvokeTradeListHandler(new ShopLoginEventArgs(Login(), string.Format(GetText(95938), ex.Message)));
                 LogHelper.InfoFormat(GetText(95938), ex);
             }
         }
@@ -177,7 +175,7 @@ namespace PddTradeSync
                         {
                             process = string.Format(GetText(85738), this._totalCount, this._handledCount);
                         }
-                        InvokeShopChanged(new ShopSessionHelper(Login(), process));
+                        InvokeShopChanged(new ShopLoginEventArgs(Login(), process));
                         return;
                     }
                     if (this.tradeQueue.Count != 0 || this._changeOpt != 0)
@@ -201,7 +199,7 @@ namespace PddTradeSync
             }
             catch (Exception ex)
             {
-                InvokeTradeListHandler(new ShopSessionInitializer(Login(), GetText(85998)));
+                InvokeTradeListHandler(new ShopLoginEventArgs(Login(), GetText(85998)));
                 LogHelper.Error(GetText(95960) + ex);
             }
         }

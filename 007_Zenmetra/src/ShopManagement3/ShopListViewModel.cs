@@ -19,8 +19,6 @@ using PddTradeSync;
 using Resources2;
 using ShopManagement;
 using ShopSessions;
-using ShopSessionStartup;
-using ShopSessionVariants;
 using Startup;
 using System;
 using System.Collections.Generic;
@@ -546,7 +544,7 @@ namespace ShopManagement3
         /// </summary>
         private void AddMatrixShop(string shopType)
         {
-            bool cloudLoggedIn = AuthClient.TBC0K9MsN39() && !AuthClient.grS0KLr6xXN();
+            bool cloudLoggedIn = AuthClient.IsLoggedIn() && !AuthClient.grS0KLr6xXN();
             if (!cloudLoggedIn)
             {
                 LoginCloud loginCloud = new LoginCloud();
@@ -564,7 +562,7 @@ namespace ShopManagement3
                     return;
                 }
             }
-            AuthClient.LY10KwG5GKY(shopType);
+            AuthClient.ShowLogin(shopType);
         }
 
         private void AddTaoBaoShop()
@@ -614,7 +612,7 @@ namespace ShopManagement3
 
         private void AddZhe800Shop()
         {
-            Zhe800Gateway.o6Z0kYtBind();
+            Zhe800Gateway.BindShop();
         }
 
         private void LoginTaoBaoAccount()
@@ -750,8 +748,8 @@ namespace ShopManagement3
                 DeliveryFormFilter filter = new DeliveryFormFilter();
                 filter.IsDownloadMJS = tbViewModel.IsDownloadMJS;
                 filter.IsForceUpdate = true;
-                filter.HJMjvx4WAC(tbViewModel.StartCreated);
-                filter.oWOjoWEAbQ(endCreated);
+                filter.FromDate = tbViewModel.StartCreated;
+                filter.ToDate = endCreated;
                 filter.SetCacheKey(tbViewModel.OrderType);
                 filter.SetPageUrls(tbViewModel.StatusList);
                 // From here on, c is the shop picked in the dialog's shop list, not the row that
@@ -786,16 +784,16 @@ namespace ShopManagement3
                     DealerOrderSyncJob dealerJob = new DealerOrderSyncJob();
                     // StartCreated and EndCreated are nullable here, and .Value requires the
                     // dialog to have filled both.
-                    dealerJob.HJMjvx4WAC(tbfxViewModel.StartCreated.Value);
-                    dealerJob.oWOjoWEAbQ(tbfxViewModel.EndCreated.Value);
+                    dealerJob.FromDate = tbfxViewModel.StartCreated.Value;
+                    dealerJob.ToDate = tbfxViewModel.EndCreated.Value;
                     dealerJob.SetOrderStatuses(tbfxViewModel.StatusIntList);
                     job = dealerJob;
                 }
                 else
                 {
                     FenxiaoOrderSyncTask fenxiaoTask = new FenxiaoOrderSyncTask();
-                    fenxiaoTask.HJMjvx4WAC(tbfxViewModel.StartCreated.Value);
-                    fenxiaoTask.oWOjoWEAbQ(tbfxViewModel.EndCreated.Value);
+                    fenxiaoTask.FromDate = tbfxViewModel.StartCreated.Value;
+                    fenxiaoTask.ToDate = tbfxViewModel.EndCreated.Value;
                     fenxiaoTask.SetTradeNoList(tbfxViewModel.StatusList);
                     fenxiaoTask.PriceUse = tbfxViewModel.PriceUse;
                     job = fenxiaoTask;
@@ -821,9 +819,9 @@ namespace ShopManagement3
                 jdJob.IsForceUpdate = true;
                 jdJob.IsJingCang = jdViewModel.IsJingCang;
                 jdJob.AttrIsChecked = jdViewModel.AttrIsChecked;
-                jdJob.HJMjvx4WAC(jdViewModel.StartCreated);
+                jdJob.FromDate = jdViewModel.StartCreated;
                 jdJob.IsCashOnDelivery = jdViewModel.IsCashOnDelivery;
-                jdJob.oWOjoWEAbQ(jdViewModel.EndCreated);
+                jdJob.ToDate = jdViewModel.EndCreated;
                 jdJob.SetMessages(jdViewModel.StatusList);
                 job = jdJob;
             }
@@ -845,8 +843,8 @@ namespace ShopManagement3
                 DownZhe800OrderViewModel zhe800ViewModel = (DownZhe800OrderViewModel)downZhe800Order.ViewModel;
                 TradeSyncTask zhe800Task = new TradeSyncTask();
                 zhe800Task.IsForceUpdate = zhe800ViewModel.IsForceUpdate;
-                zhe800Task.HJMjvx4WAC(zhe800ViewModel.StartCreated);
-                zhe800Task.oWOjoWEAbQ(zhe800ViewModel.EndCreated);
+                zhe800Task.FromDate = zhe800ViewModel.StartCreated;
+                zhe800Task.ToDate = zhe800ViewModel.EndCreated;
                 zhe800Task.SetStatusFilter(zhe800ViewModel.StatusList);
                 job = zhe800Task;
             }
@@ -868,8 +866,8 @@ namespace ShopManagement3
                 DownMGJOrderViewModel mgjViewModel = (DownMGJOrderViewModel)downMGJOrder.ViewModel;
                 TradeSyncJob mgjJob = new TradeSyncJob();
                 mgjJob.IsForceUpdate = mgjViewModel.IsForceUpdate;
-                mgjJob.HJMjvx4WAC(mgjViewModel.StartCreated);
-                mgjJob.oWOjoWEAbQ(mgjViewModel.EndCreated);
+                mgjJob.FromDate = mgjViewModel.StartCreated;
+                mgjJob.ToDate = mgjViewModel.EndCreated;
                 mgjJob.ShopIdents = mgjViewModel.StatusList;
                 job = mgjJob;
             }
@@ -891,8 +889,8 @@ namespace ShopManagement3
                 DownXiaoDianOrderViewModel xiaoDianViewModel = (DownXiaoDianOrderViewModel)downXiaoDianOrder.ViewModel;
                 TradeSync6.TradeSyncWorker xiaoDianWorker = new TradeSync6.TradeSyncWorker();
                 xiaoDianWorker.IsForceUpdate = xiaoDianViewModel.IsForceUpdate;
-                xiaoDianWorker.HJMjvx4WAC(xiaoDianViewModel.StartCreated);
-                xiaoDianWorker.oWOjoWEAbQ(xiaoDianViewModel.EndCreated);
+                xiaoDianWorker.FromDate = xiaoDianViewModel.StartCreated;
+                xiaoDianWorker.ToDate = xiaoDianViewModel.EndCreated;
                 xiaoDianWorker.SetPendingItemIds(xiaoDianViewModel.StatusList);
                 job = xiaoDianWorker;
             }
@@ -912,56 +910,56 @@ namespace ShopManagement3
                 {
                     ErntmNVtObnYdeqq4bR.TradeSyncWorker qmfxWorker = new ErntmNVtObnYdeqq4bR.TradeSyncWorker();
                     qmfxWorker.IsForceUpdate = matrixViewModel.IsForceUpdate;
-                    qmfxWorker.HJMjvx4WAC(matrixViewModel.StartCreated);
-                    qmfxWorker.oWOjoWEAbQ(matrixViewModel.EndCreated);
+                    qmfxWorker.FromDate = matrixViewModel.StartCreated;
+                    qmfxWorker.ToDate = matrixViewModel.EndCreated;
                     job = qmfxWorker;
                 }
                 else if (c.IsWHD)
                 {
-                    XY3YYyVxE71tpQ7Obog.JdOrderState whdJob = new XY3YYyVxE71tpQ7Obog.JdOrderState();
+                    OrderImport.JdOrderState whdJob = new OrderImport.JdOrderState();
                     whdJob.IsForceUpdate = matrixViewModel.IsForceUpdate;
-                    whdJob.HJMjvx4WAC(matrixViewModel.StartCreated);
-                    whdJob.oWOjoWEAbQ(matrixViewModel.EndCreated);
+                    whdJob.FromDate = matrixViewModel.StartCreated;
+                    whdJob.ToDate = matrixViewModel.EndCreated;
                     job = whdJob;
                 }
                 else if (c.IsJx)
                 {
                     TradeSync2.TradeSyncWorker jxWorker = new TradeSync2.TradeSyncWorker();
                     jxWorker.IsForceUpdate = matrixViewModel.IsForceUpdate;
-                    jxWorker.HJMjvx4WAC(matrixViewModel.StartCreated);
-                    jxWorker.oWOjoWEAbQ(matrixViewModel.EndCreated);
+                    jxWorker.FromDate = matrixViewModel.StartCreated;
+                    jxWorker.ToDate = matrixViewModel.EndCreated;
                     job = jxWorker;
                 }
                 else if (c.IsFenXiaoWang)
                 {
                     TradeSync12.TradeSyncWorker fenXiaoWangWorker = new TradeSync12.TradeSyncWorker();
                     fenXiaoWangWorker.IsForceUpdate = matrixViewModel.IsForceUpdate;
-                    fenXiaoWangWorker.HJMjvx4WAC(matrixViewModel.StartCreated);
-                    fenXiaoWangWorker.oWOjoWEAbQ(matrixViewModel.EndCreated);
+                    fenXiaoWangWorker.FromDate = matrixViewModel.StartCreated;
+                    fenXiaoWangWorker.ToDate = matrixViewModel.EndCreated;
                     job = fenXiaoWangWorker;
                 }
                 else if (c.IsMeilishuo)
                 {
                     MatrixTradeSyncJob meilishuoJob = new MatrixTradeSyncJob();
                     meilishuoJob.IsForceUpdate = matrixViewModel.IsForceUpdate;
-                    meilishuoJob.HJMjvx4WAC(matrixViewModel.StartCreated);
-                    meilishuoJob.oWOjoWEAbQ(matrixViewModel.EndCreated);
+                    meilishuoJob.FromDate = matrixViewModel.StartCreated;
+                    meilishuoJob.ToDate = matrixViewModel.EndCreated;
                     job = meilishuoJob;
                 }
                 else if (c.IsECShop)
                 {
                     TradeSync8.TradeSyncWorker ecShopWorker = new TradeSync8.TradeSyncWorker();
                     ecShopWorker.IsForceUpdate = matrixViewModel.IsForceUpdate;
-                    ecShopWorker.HJMjvx4WAC(matrixViewModel.StartCreated);
-                    ecShopWorker.oWOjoWEAbQ(matrixViewModel.EndCreated);
+                    ecShopWorker.FromDate = matrixViewModel.StartCreated;
+                    ecShopWorker.ToDate = matrixViewModel.EndCreated;
                     job = ecShopWorker;
                 }
                 else
                 {
                     TradeSyncService matrixService = new TradeSyncService();
                     matrixService.IsForceUpdate = matrixViewModel.IsForceUpdate;
-                    matrixService.HJMjvx4WAC(matrixViewModel.StartCreated);
-                    matrixService.oWOjoWEAbQ(matrixViewModel.EndCreated);
+                    matrixService.FromDate = matrixViewModel.StartCreated;
+                    matrixService.ToDate = matrixViewModel.EndCreated;
                     job = matrixService;
                 }
             }
@@ -975,8 +973,8 @@ namespace ShopManagement3
                 DownMatrixOrderViewModel matrixViewModel = (DownMatrixOrderViewModel)downMatrixOrder.ViewModel;
                 TradeSync.TradeSyncWorker youLiangWorker = new TradeSync.TradeSyncWorker();
                 youLiangWorker.IsForceUpdate = matrixViewModel.IsForceUpdate;
-                youLiangWorker.HJMjvx4WAC(matrixViewModel.StartCreated);
-                youLiangWorker.oWOjoWEAbQ(matrixViewModel.EndCreated);
+                youLiangWorker.FromDate = matrixViewModel.StartCreated;
+                youLiangWorker.ToDate = matrixViewModel.EndCreated;
                 job = youLiangWorker;
             }
             else if (c.IsA1688)
@@ -989,12 +987,12 @@ namespace ShopManagement3
                 DownA1688OrderViewModel a1688ViewModel = (DownA1688OrderViewModel)downA1688Order.ViewModel;
                 SellerOrderSyncJob sellerJob = new SellerOrderSyncJob();
                 sellerJob.IsForceUpdate = a1688ViewModel.IsForceUpdate;
-                sellerJob.HJMjvx4WAC(a1688ViewModel.StartCreated);
-                sellerJob.oWOjoWEAbQ(a1688ViewModel.EndCreated);
+                sellerJob.FromDate = a1688ViewModel.StartCreated;
+                sellerJob.ToDate = a1688ViewModel.EndCreated;
                 sellerJob.SetTradeNos(a1688ViewModel.StatusList);
-                // The dialog's selected shop is passed here. The common setup below calls
-                // PWYj8I4BZk again with c, after this call.
-                sellerJob.PWYj8I4BZk((LoginInfo)((ShoplistBindingViewModel)a1688ViewModel.ShoplistBinding).ShoplistSelectedItem);
+                // The dialog's selected shop is passed here. The common setup below
+                // sets Login again, to c, after this call.
+                sellerJob.Login = (LoginInfo)((ShoplistBindingViewModel)a1688ViewModel.ShoplistBinding).ShoplistSelectedItem;
                 job = sellerJob;
             }
             else if (c.IsPDD)
@@ -1006,10 +1004,10 @@ namespace ShopManagement3
                 }
                 DownPDDOrderViewModel pddViewModel = (DownPDDOrderViewModel)downPDDOrder.ViewModel;
                 PddTradeSyncWorker pddWorker = new PddTradeSyncWorker();
-                pddWorker.HJMjvx4WAC(pddViewModel.StartCreated);
-                pddWorker.oWOjoWEAbQ(pddViewModel.EndCreated);
+                pddWorker.FromDate = pddViewModel.StartCreated;
+                pddWorker.ToDate = pddViewModel.EndCreated;
                 pddWorker.OrderIds = pddViewModel.StatusList;
-                pddWorker.PWYj8I4BZk((LoginInfo)((ShoplistBindingViewModel)pddViewModel.ShoplistBinding).ShoplistSelectedItem);
+                pddWorker.Login = (LoginInfo)((ShoplistBindingViewModel)pddViewModel.ShoplistBinding).ShoplistSelectedItem;
                 job = pddWorker;
             }
             else if (c.IsYZ)
@@ -1021,10 +1019,10 @@ namespace ShopManagement3
                 }
                 DownYZOrderViewModel yzViewModel = (DownYZOrderViewModel)downYZOrder.ViewModel;
                 YouZanTradeSyncJob youZanJob = new YouZanTradeSyncJob();
-                youZanJob.HJMjvx4WAC(yzViewModel.StartCreated);
-                youZanJob.oWOjoWEAbQ(yzViewModel.EndCreated);
+                youZanJob.FromDate = yzViewModel.StartCreated;
+                youZanJob.ToDate = yzViewModel.EndCreated;
                 youZanJob.SetTradeIds(yzViewModel.StatusList);
-                youZanJob.PWYj8I4BZk((LoginInfo)((ShoplistBindingViewModel)yzViewModel.ShoplistBinding).ShoplistSelectedItem);
+                youZanJob.Login = (LoginInfo)((ShoplistBindingViewModel)yzViewModel.ShoplistBinding).ShoplistSelectedItem;
                 youZanJob.AttrIsYzChecked = yzViewModel.AttrIsYzChecked;
                 job = youZanJob;
             }
@@ -1046,13 +1044,13 @@ namespace ShopManagement3
             // Every branch that reaches here has built a job. This binds it to c and wires the
             // start, progress, completion and failure callbacks before RunSync is called. A
             // callback attached after RunSync would not be part of this setup.
-            job.PWYj8I4BZk(c);
-            job.cWtjymCYlL(new Zenmetra.ViewModels.Delegates.TradeCallback(OnDownloadStarted));
-            job.kr7jzHAmt8(new global::App.Callbacks.EntryHandler(OnDownloadProgress));
-            job.sfKTOFa5VS(new Zenmetra.ViewModels.ShopDelegates.ShopChangeHandler(OnDownloadCompleted));
-            job.ERaTpkZKyY(new Zenmetra.ViewModels.OrderDelegates.OrderHandler(OnDownloadFailed));
+            job.Login = c;
+            job.LoginRaised += new Zenmetra.ViewModels.Delegates.TradeCallback(OnDownloadStarted);
+            job.LoginCallback += new global::App.Callbacks.EntryHandler(OnDownloadProgress);
+            job.ShopChanged += new Zenmetra.ViewModels.ShopDelegates.ShopChangeHandler(OnDownloadCompleted);
+            job.TradeListRequested += new Zenmetra.ViewModels.OrderDelegates.OrderHandler(OnDownloadFailed);
             // A no-op handler is registered, so nothing runs on that callback.
-            job.aGZTPwsPUV((sender, args) => { });
+            job.Changed += (sender, args) => { };
             job.RunSync();
             Zenmetra.ShopList.ShowWin();
         }
@@ -1077,7 +1075,7 @@ namespace ShopManagement3
             loginInfo.DownloadStatus = (string)c.DownloadStatus;
         }
 
-        private void OnDownloadCompleted(ShopSessionHelper c)
+        private void OnDownloadCompleted(ShopLoginEventArgs c)
         {
             LoginInfo loginInfo = (LoginInfo)c.ShopInfo;
             loginInfo.DownloadStatus = (string)c.DownloadStatus;
@@ -1106,7 +1104,7 @@ namespace ShopManagement3
         /// Logs the failure into ErrorList, newest first, with the shop's identity and a local
         /// timestamp.
         /// </summary>
-        private void OnDownloadFailed(ShopSessionInitializer c)
+        private void OnDownloadFailed(ShopLoginEventArgs c)
         {
             LoginInfo loginInfo = (LoginInfo)c.ShopInfo;
             loginInfo.DownloadStatus = (string)c.DownloadStatus;

@@ -10,12 +10,10 @@ using DevExpress.Mvvm;
 using DevExpress.Mvvm.DataAnnotations;
 using log4net;
 using Zenmetra.Common;
-using Zenmetra.Common.Excel;
 using Zenmetra.DAL;
 using Zenmetra.Models;
 using Zenmetra.Utility;
 using Zenmetra.ViewModels;
-using Zenmetra.ViewModels.Views;
 using TextUtilities2;
 
 namespace TradeImport

@@ -19,7 +19,7 @@ using Zenmetra.ViewModels.Models;
 using Zenmetra.ViewModels.NavigationEvents;
 using Zenmetra.Views;
 using wdpRRxtnXZl0Kv49AXv;
-using YLXIqutuYsffogwHokS;
+using Zenmetra.ViewModels.TradeEditing;
 
 #endregion
 
@@ -28,7 +28,7 @@ namespace TradeManagement
     /// <summary>
     ///     交易订单信息查询
     /// </summary>
-    internal partial class TradeListViewModel: ZenmetraViewModel, IButtonMenuHandler, IMainWindowListener, INavigationListener, ITradeEditor, rgSmoRtLBExiPiDir2L
+    internal partial class TradeListViewModel: ZenmetraViewModel, IButtonMenuHandler, IMainWindowListener, INavigationListener, ITradeEditor, IReportExporter
     {
 
         private void ResetTradeFilter()

@@ -15,7 +15,7 @@ using PrintTools;
 using TemplatePrinting;
 namespace TradeManagement
 {
-    internal partial class TradeListViewModel : ZenmetraViewModel, IButtonMenuHandler, IMainWindowListener, INavigationListener, YLXIqutuYsffogwHokS.ITradeEditor, wdpRRxtnXZl0Kv49AXv.rgSmoRtLBExiPiDir2L
+    internal partial class TradeListViewModel : ZenmetraViewModel, IButtonMenuHandler, IMainWindowListener, INavigationListener, Zenmetra.ViewModels.TradeEditing.ITradeEditor, wdpRRxtnXZl0Kv49AXv.IReportExporter
     {
 
         #region 按钮事件

@@ -19,8 +19,8 @@ namespace TradeManagement
         Zenmetra.ViewModels.ButtonCommands.IButtonMenuHandler,
         Zenmetra.ViewModels.MainWindowEvents.IMainWindowListener,
         Zenmetra.ViewModels.NavigationEvents.INavigationListener,
-        YLXIqutuYsffogwHokS.ITradeEditor,
-        wdpRRxtnXZl0Kv49AXv.ITradeListView
+        Zenmetra.ViewModels.TradeEditing.ITradeEditor,
+        wdpRRxtnXZl0Kv49AXv.IReportExporter
     {
         #region 发货信息相关
         /// <summary>
@@ -293,7 +293,7 @@ namespace TradeManagement
                         context.ViewModel = this;
                         context.templist = templist;
                         // Print numbers are assigned before the group's bills are printed.
-                        Billing.TradeMerger.AssignGroupedPrintNos(templist.Value, isOk);
+                        Filtering.TradeMerger.AssignGroupedPrintNos(templist.Value, isOk);
 
                         System.Threading.ThreadStart BindingInvoker = new System.Threading.ThreadStart(context.PrintGroupBills);
 

@@ -1,8 +1,7 @@
 using DevExpress.Xpf.Grid;
 using Dialogs;
 using DeliveryBills;
-using ldu7gS33cbaLlv0Hsc8;
-using PL62oupGbwRsc9fJdZn;
+using Resources2;
 using PrintTools;
 using ServerSync;
 using System;
@@ -21,12 +20,13 @@ using Zenmetra.ViewModels.MainWindowEvents;
 using Zenmetra.ViewModels.Models;
 using Zenmetra.ViewModels.NavigationEvents;
 using Zenmetra.Views;
-using WNTrS0tywUSYMeFHY9j;
-using YLXIqutuYsffogwHokS;
+using Zenmetra.ViewModels.TradeEditing;
+using AppConfigProvider;
+using DeliveryBillExport2;
 
 namespace TradeManagement
 {
-    partial class TradeListViewModel : Zenmetra.ViewModels.ZenmetraViewModel, IButtonMenuHandler, IMainWindowListener, INavigationListener, ITradeEditor, wdpRRxtnXZl0Kv49AXv.rgSmoRtLBExiPiDir2L
+    partial class TradeListViewModel : Zenmetra.ViewModels.ZenmetraViewModel, IButtonMenuHandler, IMainWindowListener, INavigationListener, ITradeEditor, wdpRRxtnXZl0Kv49AXv.IReportExporter
     {
         private void PreviewPrintShipBill()
         {

@@ -15,7 +15,7 @@ using Zenmetra.ViewModels.Models;
 using Zenmetra.ViewModels.NavigationEvents;
 namespace TradeManagement
 {
-    internal partial class TradeListViewModel : ZenmetraViewModel, IButtonMenuHandler, IMainWindowListener, INavigationListener, YLXIqutuYsffogwHokS.ITradeEditor, wdpRRxtnXZl0Kv49AXv.IFormListener
+    internal partial class TradeListViewModel : ZenmetraViewModel, IButtonMenuHandler, IMainWindowListener, INavigationListener, Zenmetra.ViewModels.TradeEditing.ITradeEditor, wdpRRxtnXZl0Kv49AXv.IReportExporter
     {
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void ShipSelectedTrades(GridControl c)

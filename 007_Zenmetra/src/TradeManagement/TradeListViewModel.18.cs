@@ -26,7 +26,7 @@ using Zenmetra.ViewModels.DlyPrintViewModels;
 using Zenmetra.ViewModels.ButtonCommands;
 using Zenmetra.ViewModels.MainWindowEvents;
 using Zenmetra.ViewModels.NavigationEvents;
-using YLXIqutuYsffogwHokS;
+using Zenmetra.ViewModels.TradeEditing;
 using wdpRRxtnXZl0Kv49AXv;
 
 namespace TradeManagement
@@ -162,7 +162,7 @@ namespace TradeManagement
         /// dialog. Any exception is shown and logged rather than rethrown.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void ShipSelectedTrades(GridControl grid)
+        private void SmartShip(GridControl grid)
         {
             try
             {

@@ -10,57 +10,16 @@ namespace TradeManagement
                            Zenmetra.ViewModels.ButtonCommands.IButtonMenuHandler,
                            Zenmetra.ViewModels.MainWindowEvents.IMainWindowListener,
                            Zenmetra.ViewModels.NavigationEvents.INavigationListener,
-                           YLXIqutuYsffogwHokS.ITradeEditor,
-                           wdpRRxtnXZl0Kv49AXv.rgSmoRtLBExiPiDir2L
+                           Zenmetra.ViewModels.TradeEditing.ITradeEditor,
+                           wdpRRxtnXZl0Kv49AXv.IReportExporter
     {
         /// <summary>
         /// Backing fields for the trade list commands. Each starts null, so a control bound to one
         /// does nothing until the matching setter or Set method assigns it.
         /// </summary>
-        private DelegateCommand printSelectedCommand;
-        private DelegateCommand<GridControl> exportGridCommand;
-        private DelegateCommand<GridControl> copyGridRowsCommand;
-        private DelegateCommand refreshDeliveryCommand;
-        private DelegateCommand<GridControl> gridRowActionCommand;
-        private DelegateCommand<GridControl> markedDeliveryCommand;
-        private DelegateCommand<GridControl> groupByColumnCommand;
-        private DelegateCommand backOutDlyBillNoCommand;
-        private DelegateCommand backOutJdDlyBillNoCommand;
-        private DelegateCommand clearDlyBillNoCommand;
-        private DelegateCommand exportDeliveryCommand;
-        private DelegateCommand openTradeDetailCommand;
-        private DelegateCommand closeTradeDetailCommand;
         private DelegateCommand tradeReloadCommand;
         private DelegateCommand<TradeFilterMenu> leftNavTradeFilterMenuCommand;
-        private DelegateCommand printOneShipBillCommand;
-        private DelegateCommand<ToggleButton> filterButtonClickCommand;
-        private DelegateCommand<CheckEdit> areaStateCheckCommand;
-        private DelegateCommand filterCheckedClickCommand;
-        private DelegateCommand reachableDescClickCommand;
-        private DelegateCommand invertSelectionCommand;
-        private DelegateCommand areaFilterCommand;
-        private DelegateCommand tradeFilterCommand;
-        private DelegateCommand markPaidCommand;
-        private DelegateCommand cancelAreaFilterCommand;
-        private DelegateCommand buyTimesFilterCommand;
-        private DelegateCommand cancelPaymentCommand;
         private DelegateCommand cancelBuyTimesFilterCommand;
-        private DelegateCommand<object> colorMarkOnSelectedIndexChangedCommand;
-        private DelegateCommand<object> openPrintPreviewCommand;
-        private DelegateCommand<object> openExportDialogCommand;
-        private DelegateCommand<object> itemSelectionChangedCommand;
-        private DelegateCommand<object> batchActionCommand;
-        private DelegateCommand<MenuId> menuItemClickCommand;
-        private DelegateCommand<SelSameType> buttonSameFlagClickCommand;
-        private DelegateCommand lookTradeItemCommand;
-        private DelegateCommand exportBuyerIDCommand;
-        private DelegateCommand exportWaybillNoCommand;
-        private DelegateCommand learnRulesCommand;
-        private DelegateCommand<string> goodsDetialCommand;
-        private DelegateCommand<string> filterByTextCommand;
-        private DelegateCommand clearFiltersCommand;
-        private DelegateCommand<object> navigateToCommand;
-        private DelegateCommand contactIMClickCommand;
 
         /// <summary>
         /// The public name differs from the field it wraps: binding to SyncDeliveryAddrCommand runs

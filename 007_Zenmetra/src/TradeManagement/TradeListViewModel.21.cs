@@ -19,8 +19,8 @@ namespace TradeManagement
         IButtonMenuHandler,
         IMainWindowListener,
         INavigationListener,
-        YLXIqutuYsffogwHokS.ITradeEditor,
-        wdpRRxtnXZl0Kv49AXv.rgSmoRtLBExiPiDir2L
+        Zenmetra.ViewModels.TradeEditing.ITradeEditor,
+        wdpRRxtnXZl0Kv49AXv.IReportExporter
     {
 
         [MethodImpl(MethodImplOptions.NoInlining)]

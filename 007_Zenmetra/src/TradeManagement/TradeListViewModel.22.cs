@@ -14,7 +14,7 @@ using Zenmetra.ViewModels.MainWindowEvents;
 using Zenmetra.ViewModels.NavigationEvents;
 using Zenmetra.Views;
 using wdpRRxtnXZl0Kv49AXv;
-using YLXIqutuYsffogwHokS;
+using Zenmetra.ViewModels.TradeEditing;
 
 namespace TradeManagement
 {

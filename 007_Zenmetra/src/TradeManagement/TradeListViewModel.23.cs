@@ -13,7 +13,7 @@ using Zenmetra.ViewModels;
 using Zenmetra.Views;
 
 namespace TradeManagement {
-    internal partial class TradeListViewModel : ZenmetraViewModel, Zenmetra.ViewModels.ButtonCommands.IButtonMenuHandler, Zenmetra.ViewModels.MainWindowEvents.IMainWindowListener, Zenmetra.ViewModels.NavigationEvents.INavigationListener, YLXIqutuYsffogwHokS.ITradeEditor, wdpRRxtnXZl0Kv49AXv.rgSmoRtLBExiPiDir2L {
+    internal partial class TradeListViewModel : ZenmetraViewModel, Zenmetra.ViewModels.ButtonCommands.IButtonMenuHandler, Zenmetra.ViewModels.MainWindowEvents.IMainWindowListener, Zenmetra.ViewModels.NavigationEvents.INavigationListener, Zenmetra.ViewModels.TradeEditing.ITradeEditor, wdpRRxtnXZl0Kv49AXv.IReportExporter {
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void HandleCellValueChanged(object sender, CellValueChangedEventArgs e) {
             TradeEditState state = new TradeEditState();

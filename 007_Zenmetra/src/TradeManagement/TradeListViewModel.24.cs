@@ -12,8 +12,8 @@ namespace TradeManagement
         Zenmetra.ViewModels.ButtonCommands.IButtonMenuHandler,
         Zenmetra.ViewModels.MainWindowEvents.IMainWindowListener,
         Zenmetra.ViewModels.NavigationEvents.INavigationListener,
-        YLXIqutuYsffogwHokS.ITradeEditor,
-        wdpRRxtnXZl0Kv49AXv.rgSmoRtLBExiPiDir2L
+        Zenmetra.ViewModels.TradeEditing.ITradeEditor,
+        wdpRRxtnXZl0Kv49AXv.IReportExporter
     {
 
         private void HandleGridCellEdit(object parameter, EditorEventArgs e)

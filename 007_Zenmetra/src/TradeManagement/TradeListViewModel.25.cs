@@ -4,8 +4,8 @@ namespace TradeManagement
         Zenmetra.ViewModels.ButtonCommands.IButtonMenuHandler, 
         Zenmetra.ViewModels.MainWindowEvents.IMainWindowListener, 
         Zenmetra.ViewModels.NavigationEvents.INavigationListener, 
-        YLXIqutuYsffogwHokS.ITradeEditor, 
-        wdpRRxtnXZl0Kv49AXv.rgSmoRtLBExiPiDir2L
+        Zenmetra.ViewModels.TradeEditing.ITradeEditor, 
+        wdpRRxtnXZl0Kv49AXv.IReportExporter
     {
         /// <summary>
         /// Every property below follows one pattern: store the backing field, return early when the
@@ -426,12 +426,12 @@ private bool TryApplyRegionRule(Zenmetra.Models.TradeInfo _tradeInfo, System.Dat
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 private void AssignTotalPostFee(System.Collections.Generic.List<Zenmetra.Models.TradeInfo> tradeInfos)
         {
-            // Orders are grouped by the key from Billing.TradeMerger.BuildGroupKey. Each group
+            // Orders are grouped by the key from Filtering.TradeMerger.BuildGroupKey. Each group
             // keeps the input order.
             System.Collections.Generic.Dictionary<string, System.Collections.Generic.List<Zenmetra.Models.TradeInfo>> mergerOrders = new System.Collections.Generic.Dictionary<string, System.Collections.Generic.List<Zenmetra.Models.TradeInfo>>();
             foreach (Zenmetra.Models.TradeInfo info in tradeInfos) 
             {
-                string key = Billing.TradeMerger.BuildGroupKey(info);
+                string key = Filtering.TradeMerger.BuildGroupKey(info);
                 System.Collections.Generic.List<Zenmetra.Models.TradeInfo> list;
                 if (mergerOrders.ContainsKey(key))
                 {

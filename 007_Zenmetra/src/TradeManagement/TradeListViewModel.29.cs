@@ -9,8 +9,8 @@ namespace TradeManagement
         Zenmetra.ViewModels.ButtonCommands.IButtonMenuHandler,
         Zenmetra.ViewModels.MainWindowEvents.IMainWindowListener,
         Zenmetra.ViewModels.NavigationEvents.INavigationListener,
-        YLXIqutuYsffogwHokS.ITradeEditor,
-        wdpRRxtnXZl0Kv49AXv.rgSmoRtLBExiPiDir2L
+        Zenmetra.ViewModels.TradeEditing.ITradeEditor,
+        wdpRRxtnXZl0Kv49AXv.IReportExporter
     {
         #region Private Method
         private void LoadTrades()

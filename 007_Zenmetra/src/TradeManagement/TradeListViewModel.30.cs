@@ -11,11 +11,11 @@ namespace TradeManagement
     using Zenmetra.ViewModels.MainWindowEvents;
     using Zenmetra.ViewModels.NavigationEvents;
     using Persistence;
-    using ldu7gS33cbaLlv0Hsc8;
-    using YLXIqutuYsffogwHokS;
+    using Resources2;
+    using Zenmetra.ViewModels.TradeEditing;
     using wdpRRxtnXZl0Kv49AXv;
 
-    internal partial class TradeListViewModel : ZenmetraViewModel, IButtonMenuHandler, IMainWindowListener, INavigationListener, ITradeEditor, rgSmoRtLBExiPiDir2L
+    internal partial class TradeListViewModel : ZenmetraViewModel, IButtonMenuHandler, IMainWindowListener, INavigationListener, ITradeEditor, IReportExporter
     {
         /// <summary>
         /// Sets ColorMark 201 and the blacklist flag on every trade, and an IM image only for

@@ -7,11 +7,11 @@ using Zenmetra.ViewModels.ButtonCommands;
 using Zenmetra.ViewModels.MainWindowEvents;
 using Zenmetra.ViewModels.Models;
 using Zenmetra.ViewModels.NavigationEvents;
-using YLXIqutuYsffogwHokS;
+using Zenmetra.ViewModels.TradeEditing;
 
 namespace TradeManagement
 {
-    internal partial class TradeListViewModel : Zenmetra.ViewModels.ZenmetraViewModel, IButtonMenuHandler, IMainWindowListener, INavigationListener, ITradeEditor, wdpRRxtnXZl0Kv49AXv.IPrintCompletedListener
+    internal partial class TradeListViewModel : Zenmetra.ViewModels.ZenmetraViewModel, IButtonMenuHandler, IMainWindowListener, INavigationListener, ITradeEditor, wdpRRxtnXZl0Kv49AXv.IReportExporter
     {
         private void RefreshTradeCount(MainLeftNavItem navItem)
         {

@@ -11,7 +11,7 @@ using Zenmetra.Models;
 using Zenmetra.ViewModels;
 namespace TradeManagement
 {
-	internal partial class TradeListViewModel : ZenmetraViewModel, Zenmetra.ViewModels.ButtonCommands.IButtonMenuHandler, Zenmetra.ViewModels.MainWindowEvents.IMainWindowListener, Zenmetra.ViewModels.NavigationEvents.INavigationListener, YLXIqutuYsffogwHokS.ITradeEditor, wdpRRxtnXZl0Kv49AXv.rgSmoRtLBExiPiDir2L
+	internal partial class TradeListViewModel : ZenmetraViewModel, Zenmetra.ViewModels.ButtonCommands.IButtonMenuHandler, Zenmetra.ViewModels.MainWindowEvents.IMainWindowListener, Zenmetra.ViewModels.NavigationEvents.INavigationListener, Zenmetra.ViewModels.TradeEditing.ITradeEditor, wdpRRxtnXZl0Kv49AXv.IReportExporter
 	{
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		static TradeListViewModel()
@@ -168,7 +168,7 @@ namespace TradeManagement
 		internal static bool IsFalse() => false;
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		internal static object GetResourceText(int c) => ldu7gS33cbaLlv0Hsc8.ResourceLookup.GetString2(c);
+		internal static object GetResourceText(int c) => Resources2.ResourceLookup.GetString2(c);
 
 		/// <summary>
 		/// This and the other object-typed helpers cast their arguments, so an argument of the

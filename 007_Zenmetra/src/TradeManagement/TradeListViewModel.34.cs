@@ -4,7 +4,7 @@ using System.Text;
 
 namespace TradeManagement
 {
-	partial class TradeListViewModel : Zenmetra.ViewModels.ZenmetraViewModel, Zenmetra.ViewModels.ButtonCommands.IButtonMenuHandler, Zenmetra.ViewModels.MainWindowEvents.IMainWindowListener, Zenmetra.ViewModels.NavigationEvents.INavigationListener, TradeEditing.ITradeEditor, wdpRRxtnXZl0Kv49AXv.IWindowHost
+	partial class TradeListViewModel : Zenmetra.ViewModels.ZenmetraViewModel, Zenmetra.ViewModels.ButtonCommands.IButtonMenuHandler, Zenmetra.ViewModels.MainWindowEvents.IMainWindowListener, Zenmetra.ViewModels.NavigationEvents.INavigationListener, TradeEditing.ITradeEditor, wdpRRxtnXZl0Kv49AXv.IReportExporter
 	{
 		/// <summary>
 		/// Every helper takes object and casts it to one concrete type, so a wrong type throws

@@ -8,8 +8,8 @@ namespace TradeManagement
 {
     internal partial class TradeListViewModel : Zenmetra.ViewModels.ZenmetraViewModel,
         Zenmetra.ViewModels.ButtonCommands.IButtonMenuHandler, Zenmetra.ViewModels.MainWindowEvents.IMainWindowListener,
-        Zenmetra.ViewModels.NavigationEvents.INavigationListener, YLXIqutuYsffogwHokS.ITradeEditor,
-        wdpRRxtnXZl0Kv49AXv.rgSmoRtLBExiPiDir2L
+        Zenmetra.ViewModels.NavigationEvents.INavigationListener, Zenmetra.ViewModels.TradeEditing.ITradeEditor,
+        wdpRRxtnXZl0Kv49AXv.IReportExporter
     {
         private void ShowTimedMessage(string txt)
         {

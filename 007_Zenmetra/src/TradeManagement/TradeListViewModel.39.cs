@@ -12,7 +12,7 @@ using Zenmetra.ViewModels;
 using Zenmetra.ViewModels.ButtonCommands;
 using Zenmetra.ViewModels.MainWindowEvents;
 using Zenmetra.ViewModels.NavigationEvents;
-using YLXIqutuYsffogwHokS;
+using Zenmetra.ViewModels.TradeEditing;
 using wdpRRxtnXZl0Kv49AXv;
 using Resources2;
 using System.Windows.Threading;
@@ -20,7 +20,7 @@ using Zenmetra.BLL;
 
 namespace TradeManagement
 {
-    internal partial class TradeListViewModel : ZenmetraViewModel, IButtonMenuHandler, IMainWindowListener, INavigationListener, ITradeEditor, ITradeListView
+    internal partial class TradeListViewModel : ZenmetraViewModel, IButtonMenuHandler, IMainWindowListener, INavigationListener, ITradeEditor, IReportExporter
     {
         /// <summary>
         /// Errors are logged and not rethrown, so after a failure the cleared lists stay empty.

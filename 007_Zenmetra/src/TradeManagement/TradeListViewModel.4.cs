@@ -7,12 +7,12 @@ using Zenmetra.ViewModels;
 using Zenmetra.ViewModels.ButtonCommands;
 using Zenmetra.ViewModels.MainWindowEvents;
 using Zenmetra.ViewModels.NavigationEvents;
-using YLXIqutuYsffogwHokS;
+using Zenmetra.ViewModels.TradeEditing;
 using wdpRRxtnXZl0Kv49AXv;
 
 namespace TradeManagement
 {
-    internal partial class TradeListViewModel : ZenmetraViewModel, IButtonMenuHandler, IMainWindowListener, INavigationListener, ITradeEditor, rgSmoRtLBExiPiDir2L
+    internal partial class TradeListViewModel : ZenmetraViewModel, IButtonMenuHandler, IMainWindowListener, INavigationListener, ITradeEditor, IReportExporter
     {
         /// <summary>
         /// Region tick box. Like every setter in this class, it stores and notifies only when the

@@ -8,7 +8,7 @@ using Zenmetra.ViewModels;
 using Zenmetra.ViewModels.ButtonCommands;
 using Zenmetra.ViewModels.MainWindowEvents;
 using Zenmetra.ViewModels.NavigationEvents;
-using YLXIqutuYsffogwHokS;
+using Zenmetra.ViewModels.TradeEditing;
 using wdpRRxtnXZl0Kv49AXv;
 
 namespace TradeManagement

@@ -17,8 +17,8 @@ namespace TradeManagement
         , Zenmetra.ViewModels.ButtonCommands.IButtonMenuHandler
         , Zenmetra.ViewModels.MainWindowEvents.IMainWindowListener
         , Zenmetra.ViewModels.NavigationEvents.INavigationListener
-        , YLXIqutuYsffogwHokS.ITradeEditor
-        , wdpRRxtnXZl0Kv49AXv.IDeliveryFormHandler
+        , Zenmetra.ViewModels.TradeEditing.ITradeEditor
+        , wdpRRxtnXZl0Kv49AXv.IReportExporter
     {
         public void InitializeView()
         {

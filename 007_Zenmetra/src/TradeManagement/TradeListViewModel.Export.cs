@@ -13,12 +13,12 @@ using Zenmetra.Views;
 using Zenmetra.ViewModels.ButtonCommands;
 using Zenmetra.ViewModels.MainWindowEvents;
 using Zenmetra.ViewModels.NavigationEvents;
-using YLXIqutuYsffogwHokS;
+using Zenmetra.ViewModels.TradeEditing;
 using wdpRRxtnXZl0Kv49AXv;
 
 namespace TradeManagement
 {
-    internal partial class TradeListViewModel : Zenmetra.ViewModels.ZenmetraViewModel, IButtonMenuHandler, IMainWindowListener, INavigationListener, ITradeEditor, ITradeListView
+    internal partial class TradeListViewModel : Zenmetra.ViewModels.ZenmetraViewModel, IButtonMenuHandler, IMainWindowListener, INavigationListener, ITradeEditor, IReportExporter
     {
         // ==导出快递单到Excel表格
         private void ExportTrades()

@@ -10,7 +10,6 @@ using Zenmetra.ViewModels;
 using Zenmetra.Services._1688;
 using Zenmetra.Models;
 using Zenmetra.Utility;
-using Zenmetra.UI;
 using Zenmetra.Common.Models;
 using Gateway;
 using AppState;

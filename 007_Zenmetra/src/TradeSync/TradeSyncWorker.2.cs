@@ -11,8 +11,6 @@ using RegionLookup;
 using Resources2;
 using Serialization;
 using ShopSessions;
-using ShopSessionStartup;
-using ShopSessionVariants;
 using Zenmetra.BLL;
 using Zenmetra.Models;
 using Zenmetra.Services.YL;
@@ -157,7 +155,7 @@ namespace TradeSync
                     {
                         InvokeLoginCallback(new ShopLoginEventArgs(Login(),
                             string.Format(LookupString(102982), modified_start_date, errorCount)));
-                        InvokeTradeListHandler(new ShopSessionInitializer(Login(), ex.Message));
+                        InvokeTradeListHandler(new ShopLoginEventArgs(Login(), ex.Message));
                         return;
                     }
 
@@ -186,7 +184,7 @@ namespace TradeSync
                         else
                             res = string.Format(LookupString(85738), _dateBlock, _processNullCount);
 
-                        InvokeShopChanged(new ShopSessionHelper(Login(), res));
+                        InvokeShopChanged(new ShopLoginEventArgs(Login(), res));
                         return;
                     }
 
@@ -213,7 +211,7 @@ namespace TradeSync
             }
             catch (Exception ex)
             {
-                InvokeTradeListHandler(new ShopSessionInitializer(Login(), LookupString(85998)));
+                InvokeTradeListHandler(new ShopLoginEventArgs(Login(), LookupString(85998)));
                 _logger.Error(string.Concat(LookupString(95354), ex));
             }
         }

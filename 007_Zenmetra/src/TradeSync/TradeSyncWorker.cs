@@ -14,8 +14,6 @@ using RegionLookup;
 using Resources2;
 using Serialization;
 using ShopSessions;
-using ShopSessionStartup;
-using ShopSessionVariants;
 using TextUtilities2;
 
 using Zenmetra.BLL;
@@ -30,7 +28,7 @@ namespace TradeSync
     /// OnStarting fetches trade IDs page by page and queues their details. OnStopping drains the
     /// queue and saves each trade with its lines.
     /// </summary>
-    internal class TradeSyncWorker : ShopSyncBase
+    internal class FyTradeSyncWorker : ShopSyncBase
     {
 
         private static readonly ILog log = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
@@ -107,14 +105,14 @@ namespace TradeSync
                 if (!result.result)
                 {
                     log.ErrorFormat(LookupText(90380), result.code, result.msg);
-                    InvokeTradeListHandler(new ShopSessionInitializer(Login(), string.Format(LookupText(90476), result.code, result.msg)));
+                    InvokeTradeListHandler(new ShopLoginEventArgs(Login(), string.Format(LookupText(90476), result.code, result.msg)));
                     return;
                 }
 
                 if (string.IsNullOrWhiteSpace(result.data))
                 {
                     log.Error(LookupText(90504));
-                    InvokeTradeListHandler(new ShopSessionInitializer(Login(), LookupText(90596)));
+                    InvokeTradeListHandler(new ShopLoginEventArgs(Login(), LookupText(90596)));
                     return;
                 }
 
@@ -126,7 +124,7 @@ namespace TradeSync
                     FyErrorResponse ioer = Newtonsoft.Json.JsonConvert.DeserializeObject<FyErrorResponse>(temp);
                     log.ErrorFormat(LookupText(90632), ioer.Message);
 
-                    InvokeTradeListHandler(new ShopSessionInitializer(Login(), string.Format(LookupText(90712), ioer.msg_code, ioer.Message)));
+                    InvokeTradeListHandler(new ShopLoginEventArgs(Login(), string.Format(LookupText(90712), ioer.msg_code, ioer.Message)));
                     return;
                 }
 
@@ -137,7 +135,7 @@ namespace TradeSync
                 {
                     log.ErrorFormat(LookupText(90742), ior.Message);
 
-                    InvokeTradeListHandler(new ShopSessionInitializer(Login(), LookupText(88880) + ior.Message));
+                    InvokeTradeListHandler(new ShopLoginEventArgs(Login(), LookupText(88880) + ior.Message));
 
                     return;
                 }
@@ -160,7 +158,7 @@ namespace TradeSync
             catch (Exception e)
             {
                 log.ErrorFormat(LookupText(90896), e);
-                InvokeTradeListHandler(new ShopSessionInitializer(Login(), LookupText(88894) + e.Message));
+                InvokeTradeListHandler(new ShopLoginEventArgs(Login(), LookupText(88894) + e.Message));
                 return;
             }
 
@@ -205,7 +203,7 @@ namespace TradeSync
                             message = string.Format(LookupText(85738), totalCount, deletedTradeCount);
                         }
 
-                        InvokeShopChanged(new ShopSessionHelper(Login(), message));
+                        InvokeShopChanged(new ShopLoginEventArgs(Login(), message));
                         return;
                     }
 
@@ -235,7 +233,7 @@ namespace TradeSync
             }
             catch (Exception e)
             {
-                InvokeTradeListHandler(new ShopSessionInitializer(Login(), LookupText(85998)));
+                InvokeTradeListHandler(new ShopLoginEventArgs(Login(), LookupText(85998)));
                 log.Error(e);
             }
         }
@@ -273,7 +271,7 @@ namespace TradeSync
                 if (string.IsNullOrWhiteSpace(result.data))
                 {
                     log.Error(LookupText(91276));
-                    InvokeTradeListHandler(new ShopSessionInitializer(Login(), LookupText(90596)));
+                    InvokeTradeListHandler(new ShopLoginEventArgs(Login(), LookupText(90596)));
                     return;
                 }
                 string temp = (string)PayloadDecoder.Decode(result.data);
@@ -283,7 +281,7 @@ namespace TradeSync
                     FyErrorResponse ioer = Newtonsoft.Json.JsonConvert.DeserializeObject<FyErrorResponse>(temp);
                     log.ErrorFormat(LookupText(91394), ioer.Message);
 
-                    InvokeTradeListHandler(new ShopSessionInitializer(Login(), string.Format(LookupText(90712), ioer.msg_code, ioer.Message)));
+                    InvokeTradeListHandler(new ShopLoginEventArgs(Login(), string.Format(LookupText(90712), ioer.msg_code, ioer.Message)));
                     return;
                 }
                 FyTradeIdsResponse ior = Newtonsoft.Json.JsonConvert.DeserializeObject<FyTradeIdsResponse>(temp);

@@ -14,8 +14,6 @@ using Microsoft.CSharp.RuntimeBinder;
 using MySql.Data.MySqlClient;
 using BindingBase;
 using ShopSessions;
-using ShopSessionVariants;
-using ShopSessionStartup;
 using Serialization;
 using TextUtilities2;
 using RegionLookup;
@@ -202,7 +200,7 @@ namespace TradeSync11
                     if (++exceptionCount > m_saveDbMaxExceptionCount)
                     {
                         InvokeLoginCallback(new ShopLoginEventArgs(Login(), string.Format(GetText(95322), monthText, current_date.Day)));
-                        InvokeTradeListHandler(new ShopSessionInitializer(Login(), ex.Message));
+                        InvokeTradeListHandler(new ShopLoginEventArgs(Login(), ex.Message));
                         exceptionCount = 0;
                         return;
                     }
@@ -241,7 +239,7 @@ namespace TradeSync11
                             message = string.Format(GetText(85806), m_maxNotifyTradeId);
                         else
                             message = string.Format(GetText(85738), m_maxNotifyTradeId, m_closedTradeCount);
-                        InvokeShopChanged(new ShopSessionHelper(Login(), message));
+                        InvokeShopChanged(new ShopLoginEventArgs(Login(), message));
                         return;
                     }
 
@@ -269,7 +267,7 @@ namespace TradeSync11
             }
             catch (Exception ex)
             {
-                InvokeTradeListHandler(new ShopSessionInitializer(Login(), GetText(85998)));
+                InvokeTradeListHandler(new ShopLoginEventArgs(Login(), GetText(85998)));
                 logger.Error(GetText(181662) + ex);
             }
         }

@@ -56,7 +56,7 @@ namespace TradeSync12
                 if (!result.result)
                 {
                     log.ErrorFormat(GetResourceString43(88790), result.msg);
-                    InvokeTradeListHandler(new ShopSessionStartup.ShopSessionInitializer(Login(), GetResourceString43(88880) + result.msg));
+                    InvokeTradeListHandler(new ShopSessions.ShopLoginEventArgs(Login(), GetResourceString43(88880) + result.msg));
                     return;
                 }
                 //解析订单列表结果
@@ -64,7 +64,7 @@ namespace TradeSync12
                 if (!ts.result.Equals(GetResourceString43(83422)))
                 {
                     log.ErrorFormat(GetResourceString43(88790), ts.Message);
-                    InvokeTradeListHandler(new ShopSessionStartup.ShopSessionInitializer(Login(), GetResourceString43(88880) + ts.Message));
+                    InvokeTradeListHandler(new ShopSessions.ShopLoginEventArgs(Login(), GetResourceString43(88880) + ts.Message));
                     return;
                 }
                 TotalCount = 0;
@@ -85,7 +85,7 @@ namespace TradeSync12
             catch (Exception ex)
             {
                 log.ErrorFormat(GetResourceString43(88790), ex);
-                InvokeTradeListHandler(new ShopSessionStartup.ShopSessionInitializer(Login(), GetResourceString43(88894) + ex.Message));
+                InvokeTradeListHandler(new ShopSessions.ShopLoginEventArgs(Login(), GetResourceString43(88894) + ex.Message));
                 return;
             }
             // Set only after every page has been requested without an exception escaping.
@@ -139,11 +139,11 @@ namespace TradeSync12
                 {
                     msg = string.Format(GetResourceString43(85738), TotalCount, skipCount);
                 }
-                InvokeShopChanged(new ShopSessionVariants.ShopSessionHelper(Login(), msg));
+                InvokeShopChanged(new ShopSessions.ShopLoginEventArgs(Login(), msg));
             }
             catch (Exception ex)
             {
-                InvokeTradeListHandler(new ShopSessionStartup.ShopSessionInitializer(Login(), GetResourceString43(85998)));
+                InvokeTradeListHandler(new ShopSessions.ShopLoginEventArgs(Login(), GetResourceString43(85998)));
                 log.Error(string.Concat(GetResourceString43(88910), ex));
             }
         }

@@ -19,8 +19,6 @@ using RegionLookup;
 using Resources2;
 using Serialization;
 using ShopSessions;
-using ShopSessionStartup;
-using ShopSessionVariants;
 using TextUtilities2;
 
 namespace TradeSync2
@@ -73,20 +71,20 @@ namespace TradeSync2
                 if (!ret.result)
                 {
                     log.ErrorFormat(LookupMessage(94238), ret.msg);
-                    InvokeTradeListHandler(new ShopSessionInitializer(Login(), LookupMessage(88880) + ret.msg));
+                    InvokeTradeListHandler(new ShopLoginEventArgs(Login(), LookupMessage(88880) + ret.msg));
                     return;
                 }
                 if (string.IsNullOrWhiteSpace(ret.data))
                 {
                     log.ErrorFormat(LookupMessage(94238), ret.msg);
-                    InvokeTradeListHandler(new ShopSessionInitializer(Login(), LookupMessage(94358)));
+                    InvokeTradeListHandler(new ShopLoginEventArgs(Login(), LookupMessage(94358)));
                     return;
                 }
                 result = PayloadDecoder.DeserializePayload<FyTradeIdsResponse>(ret.data);
                 if (!result.result.Equals(LookupMessage(83422)))
                 {
                     log.ErrorFormat(LookupMessage(90742), result.Message);
-                    InvokeTradeListHandler(new ShopSessionInitializer(Login(), LookupMessage(88880) + result.Message));
+                    InvokeTradeListHandler(new ShopLoginEventArgs(Login(), LookupMessage(88880) + result.Message));
                     return;
                 }
                 // This replaces the initial 200 and is the total shown in the progress message and
@@ -109,7 +107,7 @@ namespace TradeSync2
             catch (Exception ex)
             {
                 log.ErrorFormat(LookupMessage(90896), ex);
-                InvokeTradeListHandler(new ShopSessionInitializer(Login(), LookupMessage(88894) + ex.Message));
+                InvokeTradeListHandler(new ShopLoginEventArgs(Login(), LookupMessage(88894) + ex.Message));
                 return;
             }
             // This is reached only when paging finished without an early return or exception, and
@@ -163,11 +161,11 @@ namespace TradeSync2
                 {
                     writeStr = String.Format(LookupMessage(85738), totalCnt, createTradeCnt);
                 }
-                InvokeShopChanged(new ShopSessionHelper(Login(), writeStr));
+                InvokeShopChanged(new ShopLoginEventArgs(Login(), writeStr));
             }
             catch (Exception ex)
             {
-                InvokeTradeListHandler(new ShopSessionInitializer(Login(), LookupMessage(85998)));
+                InvokeTradeListHandler(new ShopLoginEventArgs(Login(), LookupMessage(85998)));
                 log.Error(ex);
             }
         }
@@ -532,14 +530,14 @@ namespace TradeSync2
                 if (string.IsNullOrWhiteSpace(ret.data))
                 {
                     log.ErrorFormat(LookupMessage(94238), ret.msg);
-                    InvokeTradeListHandler(new ShopSessionInitializer(Login(), LookupMessage(94358)));
+                    InvokeTradeListHandler(new ShopLoginEventArgs(Login(), LookupMessage(94358)));
                     return;
                 }
                 FyTradeIdsResponse result = PayloadDecoder.DeserializePayload<FyTradeIdsResponse>(ret.data);
                 if (result == null)
                 {
                     log.ErrorFormat(LookupMessage(94384), new object[0]);
-                    InvokeTradeListHandler(new ShopSessionInitializer(Login(), LookupMessage(94508)));
+                    InvokeTradeListHandler(new ShopLoginEventArgs(Login(), LookupMessage(94508)));
                     return;
                 }
 
@@ -565,7 +563,7 @@ namespace TradeSync2
                 if (string.IsNullOrWhiteSpace(ret2.data))
                 {
                     log.ErrorFormat(LookupMessage(94238), ret2.msg);
-                    InvokeTradeListHandler(new ShopSessionInitializer(Login(), LookupMessage(94358)));
+                    InvokeTradeListHandler(new ShopLoginEventArgs(Login(), LookupMessage(94358)));
                     return;
                 }
                 FyTradeDetailsResponse result2 = PayloadDecoder.DeserializePayload<FyTradeDetailsResponse>(ret2.data);

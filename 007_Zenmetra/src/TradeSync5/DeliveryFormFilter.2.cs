@@ -15,7 +15,6 @@ using Packages;
 using PddServices;
 using Resources2;
 using ShopSessions;
-using ShopSessionStartup;
 using TradeDecryption;
 using Trade = Top.Api.Domain.Trade;
 
@@ -67,7 +66,7 @@ namespace TradeSync5
                     var msg = BuildPageUrl(response.ErrCode, response.ErrMsg, response.SubErrCode, response.SubErrMsg);
                     if (msg.IndexOf((string)GetResourceString41(207256), StringComparison.Ordinal) >= 0)
                     {
-                        InvokeTradeListHandler(new ShopSessionInitializer(Login(), string.Concat(new object[] { GetResourceString41(207270), GetAppKey(Login()), GetResourceString41(207288), Login().ShopIdent })));
+                        InvokeTradeListHandler(new ShopLoginEventArgs(Login(), string.Concat(new object[] { GetResourceString41(207270), GetAppKey(Login()), GetResourceString41(207288), Login().ShopIdent })));
                     }
 
                     if (msg.IndexOf((string)GetResourceString41(81142), StringComparison.Ordinal) >= 0)
@@ -91,7 +90,7 @@ namespace TradeSync5
                             text = (string)GetResourceString41(88880) + msg;
                         }
 
-                        InvokeTradeListHandler(new ShopSessionInitializer(Login(), text));
+                        InvokeTradeListHandler(new ShopLoginEventArgs(Login(), text));
                         return;
                     }
 
@@ -114,7 +113,7 @@ namespace TradeSync5
             catch (Exception e)
             {
                 ((ILog)Logger).Error(string.Concat(GetResourceString41(207326), e.ToString()));
-                InvokeTradeListHandler(new ShopSessionInitializer(Login(), string.Concat(GetResourceString41(88894), GetExceptionMessage(e))));
+                InvokeTradeListHandler(new ShopLoginEventArgs(Login(), string.Concat(GetResourceString41(88894), GetExceptionMessage(e))));
                 return;
             }
 
@@ -288,7 +287,7 @@ namespace TradeSync5
                     // retried after 2 s until then.
                     if (++errorCount > maxRetries)
                     {
-                        InvokeTradeListHandler(new ShopSessionInitializer(Login(), (string)GetResourceString41(207554)));
+                        InvokeTradeListHandler(new ShopLoginEventArgs(Login(), (string)GetResourceString41(207554)));
                         errorCount = 0;
                         return;
                     }

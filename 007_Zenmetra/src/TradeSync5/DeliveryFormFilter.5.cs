@@ -212,7 +212,7 @@ namespace TradeSync5
                         {
                             msg = (string)FormatString(GetResourceString41(85844), new object[0]);
                         }
-                        InvokeShopChanged(new ShopSessionVariants.ShopSessionHelper(Login(), msg));
+                        InvokeShopChanged(new ShopSessions.ShopLoginEventArgs(Login(), msg));
                         break;
                     }
 
@@ -254,14 +254,14 @@ namespace TradeSync5
             }
             catch (SecurityException ex)
             {
-                InvokeTradeListHandler(new ShopSessionStartup.ShopSessionInitializer(Login(),
+                InvokeTradeListHandler(new ShopSessions.ShopLoginEventArgs(Login(),
                     (string)ConcatThreeStrings(GetResourceString41(210344), GetExceptionMessage(ex), GetResourceString41(198686))));
                 LogError(Logger, ConcatObjects(GetResourceString41(210362), ex));
                 SleepMilliseconds(2000);
             }
             catch (Exception ex)
             {
-                InvokeTradeListHandler(new ShopSessionStartup.ShopSessionInitializer(Login(), (string)GetResourceString41(85998)));
+                InvokeTradeListHandler(new ShopSessions.ShopLoginEventArgs(Login(), (string)GetResourceString41(85998)));
                 LogError(Logger, ConcatObjects(GetResourceString41(210362), ex));
             }
         }

@@ -8,9 +8,7 @@ using log4net;
 using Zenmetra.Utility;
 using Top.Api.Util;
 using Zenmetra.ViewModels;
-using Zenmetra.DownloaderBLL;
 using System.Collections.Concurrent;
-using Zenmetra.Plugins.Forms;
 namespace TradeSync5
 {
     internal partial class DeliveryFormFilter

@@ -12,8 +12,6 @@ using RegionLookup;
 using Resources2;
 using Serialization;
 using ShopSessions;
-using ShopSessionStartup;
-using ShopSessionVariants;
 using Zenmetra.Common.Models;
 using Zenmetra.Models;
 using Zenmetra.Services.MGJ;
@@ -101,18 +99,18 @@ namespace TradeSync6
         response = ZenmetraApiService.SendRangeRecord(((ShopInfo) this.Login()).ShopIdent, from, to, status, 1, 1, ((LoginInfo) this.Login()).SessionKey);
         if (!response.result)
         {
-          this.InvokeTradeListHandler(new ShopSessionInitializer(this.Login(), string.Format(GetMessageById(101980), response.msg)));
+          this.InvokeTradeListHandler(new ShopLoginEventArgs(this.Login(), string.Format(GetMessageById(101980), response.msg)));
           return;
         }
         if (string.IsNullOrWhiteSpace(response.data))
         {
-          this.InvokeTradeListHandler(new ShopSessionInitializer(this.Login(), GetMessageById(102000)));
+          this.InvokeTradeListHandler(new ShopLoginEventArgs(this.Login(), GetMessageById(102000)));
           return;
         }
         result = PayloadDecoder.DeserializePayload<XiaoDianTradeResult>(response.data);
         if (result.status.code.Equals(GetMessageById(102026)) || result.status.msg.Equals(GetMessageById(102044)))
         {
-          this.InvokeTradeListHandler(new ShopSessionInitializer(this.Login(), GetMessageById(102090)));
+          this.InvokeTradeListHandler(new ShopLoginEventArgs(this.Login(), GetMessageById(102090)));
           return;
         }
         this._lastCheckedIndex = this._statusIndex;
@@ -122,7 +120,7 @@ namespace TradeSync6
       catch (Exception ex)
       {
         Log.Error(GetMessageById(102140) + ex);
-        this.InvokeTradeListHandler(new ShopSessionInitializer(this.Login(), GetMessageById(88880) + ex.Message));
+        this.InvokeTradeListHandler(new ShopLoginEventArgs(this.Login(), GetMessageById(88880) + ex.Message));
         return;
       }
       int page = 1;
@@ -138,7 +136,7 @@ namespace TradeSync6
             throw new Exception(string.Format(GetMessageById(102222), response.msg));
           if (string.IsNullOrWhiteSpace(response.data))
           {
-            this.InvokeTradeListHandler(new ShopSessionInitializer(this.Login(), GetMessageById(102000)));
+            this.InvokeTradeListHandler(new ShopLoginEventArgs(this.Login(), GetMessageById(102000)));
             return;
           }
           result = PayloadDecoder.DeserializePayload<XiaoDianTradeResult>(response.data);
@@ -161,7 +159,7 @@ namespace TradeSync6
           // status, not to each page.
           if (++retries > this._maxRetries)
           {
-            this.InvokeTradeListHandler(new ShopSessionInitializer(this.Login(), GetMessageById(88880) + ex.Message));
+            this.InvokeTradeListHandler(new ShopLoginEventArgs(this.Login(), GetMessageById(88880) + ex.Message));
             return;
           }
           Thread.Sleep(2000);
@@ -214,11 +212,11 @@ namespace TradeSync6
           ((LoginInfo) this.Login()).TradeCount = (int) this._fetchedCount;
           ((LoginInfo) this.Login()).Value = (int) this._fetchedCount;
         }
-        this.InvokeShopChanged(new ShopSessionHelper(this.Login(), summary));
+        this.InvokeShopChanged(new ShopLoginEventArgs(this.Login(), summary));
       }
       catch (Exception ex)
       {
-        this.InvokeTradeListHandler(new ShopSessionInitializer(this.Login(), GetMessageById(85998)));
+        this.InvokeTradeListHandler(new ShopLoginEventArgs(this.Login(), GetMessageById(85998)));
         Log.Error(GetMessageById(102328) + ex);
       }
     }

@@ -5,8 +5,6 @@ using PddServices;
 using RegionLookup;
 using Serialization;
 using ShopSessions;
-using ShopSessionStartup;
-using ShopSessionVariants;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -119,19 +117,19 @@ namespace TradeSync7
                 var isSuccess = xiaoDianTradeV2PnResult.result;
                 if (!isSuccess)
                 {
-                    InvokeTradeListHandler(new ShopSessionInitializer(Login(), string.Format("查询蘑菇街交易失败：原因{0}", xiaoDianTradeV2PnResult.msg)));
+                    InvokeTradeListHandler(new ShopLoginEventArgs(Login(), string.Format("查询蘑菇街交易失败：原因{0}", xiaoDianTradeV2PnResult.msg)));
                     return;
                 }
                 if (string.IsNullOrWhiteSpace(xiaoDianTradeV2PnResult.data))
                 {
-                    InvokeTradeListHandler(new ShopSessionInitializer(Login(), "对应订单列表为空-0成功"));
+                    InvokeTradeListHandler(new ShopLoginEventArgs(Login(), "对应订单列表为空-0成功"));
                     return;
                 }
                 xiaoDianTradeV2Pn = PayloadDecoder.DeserializePayload<XiaoDianTradeResult>(xiaoDianTradeV2PnResult.data);
                 // Either the stop code or the stop message ends this key's query.
                 if (xiaoDianTradeV2Pn.status.code.Equals(StopStatusCode) || xiaoDianTradeV2Pn.status.msg.Equals(StopStatusMessage))
                 {
-                    InvokeTradeListHandler(new ShopSessionInitializer(Login(), "查询蘑菇街交易失败"));
+                    InvokeTradeListHandler(new ShopLoginEventArgs(Login(), "查询蘑菇街交易失败"));
                     return;
                 }
                 // No data or a zero total skips the paging loop.
@@ -143,7 +141,7 @@ namespace TradeSync7
             catch (Exception e)
             {
                 log.Error("查询蘑菇街交易异常：" + e);
-                InvokeTradeListHandler(new ShopSessionInitializer(Login(), "同步交易错误超过30次，出队抛弃当前：" + e.Message));
+                InvokeTradeListHandler(new ShopLoginEventArgs(Login(), "同步交易错误超过30次，出队抛弃当前：" + e.Message));
                 return;
             }
 
@@ -162,7 +160,7 @@ namespace TradeSync7
                     }
                     if(string.IsNullOrWhiteSpace(xiaoDianTradeV2PnResult.data))
                     {
-                        InvokeTradeListHandler(new ShopSessionInitializer(Login(), "对应订单列表为空-0成功"));
+                        InvokeTradeListHandler(new ShopLoginEventArgs(Login(), "对应订单列表为空-0成功"));
                         return;
                     }
                     xiaoDianTradeV2Pn = PayloadDecoder.DeserializePayload<XiaoDianTradeResult>(xiaoDianTradeV2PnResult.data);
@@ -192,7 +190,7 @@ namespace TradeSync7
                     errorCount++;
                     if(errorCount > trySyncCount)
                     {
-                        InvokeTradeListHandler(new ShopSessionInitializer(Login(), "同步交易错误超过30次，出队抛弃当前：" + ex.Message));
+                        InvokeTradeListHandler(new ShopLoginEventArgs(Login(), "同步交易错误超过30次，出队抛弃当前：" + ex.Message));
                         errorCount = 0;
                         return;
                     }
@@ -235,7 +233,7 @@ namespace TradeSync7
                             Login().TradeCount = (int)syncTradeCount;
                             Login().Value = (int)syncTradeCount;
                         }
-                        InvokeShopChanged(new ShopSessionHelper(Login(), message));
+                        InvokeShopChanged(new ShopLoginEventArgs(Login(), message));
                         return;
                     }
 
@@ -270,7 +268,7 @@ namespace TradeSync7
             }
             catch (Exception ex)
             {
-                InvokeTradeListHandler(new ShopSessionInitializer(Login(), "同步交易时出错,请检查是否已连接服务器。"));
+                InvokeTradeListHandler(new ShopLoginEventArgs(Login(), "同步交易时出错,请检查是否已连接服务器。"));
                 log.Error("同步交易错" + ex);
             }
         }

@@ -16,8 +16,6 @@ using RegionLookup;
 using Resources2;
 using Serialization;
 using ShopSessions;
-using ShopSessionStartup;
-using ShopSessionVariants;
 using Zenmetra.Common.Models;
 using Zenmetra.Models;
 using Zenmetra.ViewModels.Models;
@@ -209,7 +207,7 @@ namespace TradeSync8
                     if (retry > retryAllCount)
                     {
                         InvokeLoginCallback(new ShopLoginEventArgs(Login(), string.Format(GetText(95322), monthText, day.Day)));
-                        InvokeTradeListHandler(new ShopSessionInitializer(Login(), ex.Message));
+                        InvokeTradeListHandler(new ShopLoginEventArgs(Login(), ex.Message));
                         retry = 0;
                         return;
                     }
@@ -275,11 +273,11 @@ namespace TradeSync8
                     message = string.Format(GetText(85738), totalNumber, skippedCount);
                 }
 
-                InvokeShopChanged(new ShopSessionHelper(Login(), message));
+                InvokeShopChanged(new ShopLoginEventArgs(Login(), message));
             }
             catch (Exception ex)
             {
-                InvokeTradeListHandler(new ShopSessionInitializer(Login(), GetText(85998)));
+                InvokeTradeListHandler(new ShopLoginEventArgs(Login(), GetText(85998)));
                 log.Error(string.Concat(GetText(95354), ex));
             }
         }

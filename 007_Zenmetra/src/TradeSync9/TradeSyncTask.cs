@@ -122,12 +122,12 @@ namespace TradeSync9
                 //检验是否请求获得数据
                 if (!resultTaobao.result)
                 {
-                    InvokeTradeListHandler(new ShopSessionStartup.ShopSessionInitializer(Login(), string.Format(Resources2.ResourceLookup.GetString2(189768), resultTaobao.msg)));
+                    InvokeTradeListHandler(new ShopSessions.ShopLoginEventArgs(Login(), string.Format(Resources2.ResourceLookup.GetString2(189768), resultTaobao.msg)));
                     return;
                 }
                 if (string.IsNullOrWhiteSpace(resultTaobao.data))
                 {
-                    InvokeTradeListHandler(new ShopSessionStartup.ShopSessionInitializer(Login(), string.Format(Resources2.ResourceLookup.GetString2(189788), new object[0])));
+                    InvokeTradeListHandler(new ShopSessions.ShopLoginEventArgs(Login(), string.Format(Resources2.ResourceLookup.GetString2(189788), new object[0])));
                     return;
                 }
                 TradesResult trades = Serialization.PayloadDecoder.DeserializePayload<TradesResult>(resultTaobao.data);
@@ -144,7 +144,7 @@ namespace TradeSync9
             catch (Exception ex)
             {
                 m_Log.Error(Resources2.ResourceLookup.GetString2(189802) + ex);
-                InvokeTradeListHandler(new ShopSessionStartup.ShopSessionInitializer(Login(), Resources2.ResourceLookup.GetString2(88880) + ex.Message));
+                InvokeTradeListHandler(new ShopSessions.ShopLoginEventArgs(Login(), Resources2.ResourceLookup.GetString2(88880) + ex.Message));
                 return;
             }
             int num = 1, errorNum = 0;
@@ -157,7 +157,7 @@ namespace TradeSync9
                         throw new Exception(string.Format(Resources2.ResourceLookup.GetString2(189768), result.msg));
                     if (string.IsNullOrWhiteSpace(result.data))
                     {
-                        InvokeTradeListHandler(new ShopSessionStartup.ShopSessionInitializer(Login(), string.Format(Resources2.ResourceLookup.GetString2(189788), new object[0])));
+                        InvokeTradeListHandler(new ShopSessions.ShopLoginEventArgs(Login(), string.Format(Resources2.ResourceLookup.GetString2(189788), new object[0])));
                         return;
                     }
                     TradesResult trades = Serialization.PayloadDecoder.DeserializePayload<TradesResult>(result.data);
@@ -180,7 +180,7 @@ namespace TradeSync9
                    // chunk.
                    if (++errorNum > m_MaxErrorCount)
                     {
-                        InvokeTradeListHandler(new ShopSessionStartup.ShopSessionInitializer(Login(), Resources2.ResourceLookup.GetString2(88880) + ex.Message));
+                        InvokeTradeListHandler(new ShopSessions.ShopLoginEventArgs(Login(), Resources2.ResourceLookup.GetString2(88880) + ex.Message));
                         errorNum = 0;
                         return;
                     }
@@ -242,12 +242,12 @@ namespace TradeSync9
                 {
                     sFlag = string.Format(Resources2.ResourceLookup.GetString2(85738), m_TotalCount, m_UpdatedCount);
                 }
-                InvokeShopChanged(new ShopSessionVariants.ShopSessionHelper(Login(), sFlag));
+                InvokeShopChanged(new ShopSessions.ShopLoginEventArgs(Login(), sFlag));
             }
             catch (Exception ex)
             {
                 // Any exception ends the loop, and orders still in the queue are left unprocessed.
-                InvokeTradeListHandler(new ShopSessionStartup.ShopSessionInitializer(Login(), Resources2.ResourceLookup.GetString2(85998)));
+                InvokeTradeListHandler(new ShopSessions.ShopLoginEventArgs(Login(), Resources2.ResourceLookup.GetString2(85998)));
                 m_Log.Error(Resources2.ResourceLookup.GetString2(189880) + ex);
                 return;
             }

@@ -12,8 +12,6 @@ using RegionLookup;
 using Resources2;
 using Serialization;
 using ShopSessions;
-using ShopSessionStartup;
-using ShopSessionVariants;
 using Zenmetra.BLL;
 using Zenmetra.Common.Models;
 using Zenmetra.Models;
@@ -86,7 +84,7 @@ namespace TradeSyncJobs
             if (GetSellerId(Login()) <= 0L)
             {
                 InvokeLoginCallback(new ShopLoginEventArgs(Login(), GetResourceString44(105548)));
-                InvokeTradeListHandler(new ShopSessionInitializer(Login(), GetResourceString44(105548)));
+                InvokeTradeListHandler(new ShopLoginEventArgs(Login(), GetResourceString44(105548)));
                 return;
             }
 
@@ -94,7 +92,7 @@ namespace TradeSyncJobs
             if (string.IsNullOrWhiteSpace(GetSessionKey(Login())))
             {
                 InvokeLoginCallback(new ShopLoginEventArgs(Login(), GetResourceString44(105616)));
-                InvokeTradeListHandler(new ShopSessionInitializer(Login(), GetResourceString44(105616)));
+                InvokeTradeListHandler(new ShopLoginEventArgs(Login(), GetResourceString44(105616)));
                 return;
             }
 
@@ -104,7 +102,7 @@ namespace TradeSyncJobs
             {
                 var msg = string.Format(GetResourceString44(95880), countResult.code, countResult.msg);
                 InvokeLoginCallback(new ShopLoginEventArgs(Login(), msg));
-                InvokeTradeListHandler(new ShopSessionInitializer(Login(), msg));
+                InvokeTradeListHandler(new ShopLoginEventArgs(Login(), msg));
                 return;
             }
 
@@ -123,7 +121,7 @@ namespace TradeSyncJobs
                     ApiResult<string> pageResult = ZenmetraApiService.RetryPostLog(SyncSession.Token, sellerId, GetSessionKey(Login()), FromDate(), ToDate(), pageNo, PageSize);
                     if (!pageResult.result)
                     {
-                        InvokeTradeListHandler(new ShopSessionInitializer(Login(), string.Format(GetResourceString44(95910), pageResult.code, pageResult.msg)));
+                        InvokeTradeListHandler(new ShopLoginEventArgs(Login(), string.Format(GetResourceString44(95910), pageResult.code, pageResult.msg)));
                         logger.InfoFormat(GetResourceString44(95910), pageResult.code, pageResult.msg);
                         return;
                     }
@@ -150,7 +148,7 @@ namespace TradeSyncJobs
                 catch (Exception ex)
                 {
                     // Any failure while paging stops paging but keeps what was queued.
-                    InvokeTradeListHandler(new ShopSessionInitializer(Login(), string.Format(GetResourceString44(95938), ex.Message)));
+                    InvokeTradeListHandler(new ShopLoginEventArgs(Login(), string.Format(GetResourceString44(95938), ex.Message)));
                     logger.InfoFormat(GetResourceString44(95938), ex);
                     return;
                 }
@@ -200,11 +198,11 @@ namespace TradeSyncJobs
                 {
                     msg = string.Format(GetResourceString44(85738), _runedCount, _OnceCount);
                 }
-                InvokeShopChanged(new ShopSessionHelper(Login(), msg));
+                InvokeShopChanged(new ShopLoginEventArgs(Login(), msg));
             }
             catch (Exception ex)
             {
-                InvokeTradeListHandler(new ShopSessionInitializer(Login(), GetResourceString44(85998)));
+                InvokeTradeListHandler(new ShopLoginEventArgs(Login(), GetResourceString44(85998)));
                 logger.Error(GetResourceString44(105684) + ex);
             }
         }

@@ -1,4 +1,3 @@
-using Zenmetra.Common.Domain;
 using Zenmetra.DAL;
 using System.Windows;
 using System.Windows.Controls;

@@ -6,15 +6,9 @@ using Newtonsoft.Json.Linq;
 using Zenmetra.Models;
 using Zenmetra.Utility;
 using Zenmetra.ViewModels;
-using Zenmetra.Handlers;
 using Zenmetra.Common.Models;
-using Zenmetra.Net.Request_v2;
-using Zenmetra.Net.Request;
-using Zenmetra.Net.Response;
 using Zenmetra.BLL;
 
-using Zenmetra.Common.Models.Tiaomakou;
-using Zenmetra.Common.Models.Tiaomakou.Request;
 
 namespace Zenmetra
 {

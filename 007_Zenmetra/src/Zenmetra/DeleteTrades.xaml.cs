@@ -9,7 +9,6 @@ using Zenmetra.Models;
 using Zenmetra.Utility;
 using ListBox = System.Windows.Controls.ListBox;
 using Zenmetra.ViewModels;
-using Zenmetra.Managers;
 using System.Windows.Controls.Primitives;
 using Zenmetra.DAL;
 using DevExpress.Xpf.Printing;

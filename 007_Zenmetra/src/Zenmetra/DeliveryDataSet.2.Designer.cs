@@ -4,7 +4,7 @@ namespace Zenmetra {
     
     
     public partial class DeliveryDataSet : global::System.Data.DataSet {
-        public partial class DeliveryBillDataTable : global::System.Data.DataTable, global::System.Collections.IEnumerable {
+        public partial class DeliveryBillDataTable : global::System.Data.TypedTableBase<DeliveryBillRow> {
             
             [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
             [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "4.0.0.0")]

@@ -8,7 +8,7 @@ namespace Zenmetra {
         /// <summary>
         ///Represents the strongly named DataTable class.
         ///</summary>
-        public partial class DeliveryBillDataTable : global::System.Data.DataTable, global::System.Collections.IEnumerable {
+        public partial class DeliveryBillDataTable : global::System.Data.TypedTableBase<DeliveryBillRow> {
             
             [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "4.0.0.0")]
             public event DeliveryBillRowChangeEventHandler DeliveryBillRowChanging {
@@ -196,20 +196,6 @@ namespace Zenmetra {
             [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "4.0.0.0")]
             public virtual global::System.Collections.IEnumerator GetEnumerator() {
                 return this.Rows.GetEnumerator();
-            }
-            
-            [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
-            [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "4.0.0.0")]
-            public override global::System.Data.DataTable Clone() {
-                DeliveryBillDataTable cln = ((DeliveryBillDataTable)(base.Clone()));
-                cln.InitVars();
-                return cln;
-            }
-            
-            [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
-            [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "4.0.0.0")]
-            protected override global::System.Data.DataTable CreateInstance() {
-                return new DeliveryBillDataTable();
             }
         }
     }

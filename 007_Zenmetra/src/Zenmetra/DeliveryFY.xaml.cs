@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Windows;
-using Zenmetra.Common.Model.Enum;
 using Zenmetra.Controls;
 using Zenmetra.Models;
 using Zenmetra.Utility;

@@ -12,7 +12,6 @@ using Zenmetra.Models;
 using Zenmetra.Utility;
 using ListBox = System.Windows.Controls.ListBox;
 using Zenmetra.ViewModels;
-using Zenmetra.Managers;
 using System.Windows.Documents;
 using System.Windows.Controls.Primitives;
 using Zenmetra.DAL;

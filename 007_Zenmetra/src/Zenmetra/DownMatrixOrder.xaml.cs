@@ -2,7 +2,6 @@ using System.Windows;
 using Zenmetra.Controls;
 using Zenmetra.Models;
 using Zenmetra.ViewModels;
-using Zenmetra.Core;
 using Zenmetra.Models.Http;
 using Zenmetra.Controls;
 using System.Runtime.Serialization.Json;

@@ -10,7 +10,6 @@ using Zenmetra.Common.Models;
 using Zenmetra.Controls;
 using Zenmetra.Models;
 using Zenmetra.Models.RequestModels.AlibabaRequests;
-using Zenmetra.TopUtility;
 using Zenmetra.Utility;
 using Zenmetra.ViewModels;
 using DevExpress.Xpf.Editors;

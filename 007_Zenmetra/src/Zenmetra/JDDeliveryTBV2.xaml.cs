@@ -3,14 +3,10 @@ using System;
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
-using Zenmetra.Common.Model.Enum;
 using Zenmetra.Controls;
-using Zenmetra.Controls.CustomerControl.Print;
 using Zenmetra.Models;
 using Zenmetra.Utility;
-using Zenmetra.Utility.Web.GetPrint;
 using Zenmetra.ViewModels;
-using Zenmetra.ViewModels.DeliveryPrint;
 using Window = System.Windows.Window;
 
 

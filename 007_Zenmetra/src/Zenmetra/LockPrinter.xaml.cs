@@ -1,5 +1,4 @@
 using Zenmetra.Controls;
-using Zenmetra.Printer;
 using Zenmetra.Utility;
 using PrintSettings;
 using System.Windows;

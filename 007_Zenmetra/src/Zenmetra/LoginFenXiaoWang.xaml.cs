@@ -5,8 +5,6 @@ using System.Windows.Controls;
 using System.Windows.Interactivity;
 using Zenmetra.BLL;
 using Zenmetra.Common.Models;
-using Zenmetra.Consolidate;
-using Zenmetra.CustomControl;
 using Zenmetra.Models;
 using Zenmetra.Utility;
 using Zenmetra.ViewModels;

@@ -2,7 +2,6 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using Zenmetra.Controls;
-using Zenmetra.Commands;
 using Zenmetra.Common;
 using Zenmetra.Models;
 using Zenmetra.ViewModels;

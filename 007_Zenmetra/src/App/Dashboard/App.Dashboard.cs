@@ -3,7 +3,7 @@ using System.Runtime.CompilerServices;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
-using YLXIqutuYsffogwHokS;
+using Zenmetra.ViewModels.TradeEditing;
 using VisualTreeSearch;
 using Zenmetra;
 using Zenmetra.ViewModels;

@@ -141,11 +141,11 @@ namespace App.Dashboard {
                     break;
                 case MenuId.ExportTrade:
                     // Export is silently ignored unless a page is loaded and its data context
-                    // implements IExportablePage.
+                    // implements IReportExporter.
                     if (FramePageView != null) {
                         var exportPage = GetDataContext(FramePageView);
-                        if (exportPage is IExportablePage) {
-                            InvokeExportReport(exportPage as IExportablePage);
+                        if (exportPage is IReportExporter) {
+                            InvokeExportReport(exportPage as IReportExporter);
                         }
                     }
                     break;
@@ -297,7 +297,7 @@ namespace App.Dashboard {
             }
             // The selection is stored even when no page is loaded. A page is told about the change
             // only if its data context implements INavigationListener.
-            e7gOjuilD33 = navItem;
+            selectedLeftNavItem = navItem;
             if (FramePageView == null) {
                 return;
             }

@@ -259,14 +259,14 @@ namespace App.Dashboard
         {
             get
             {
-                var temp = HZCOjaba09l;
+                var temp = navItems;
                 return temp;
             }
             set
             {
-                if ((object)HZCOjaba09l != (object)value)
+                if ((object)navItems != (object)value)
                 {
-                    HZCOjaba09l = value;
+                    navItems = value;
                     RaisePropertyChanged(ResourceLookup.GetString2(254936));
                 }
             }
@@ -293,14 +293,14 @@ namespace App.Dashboard
         {
             get
             {
-                var temp = kDPOT1SXVpt;
+                var temp = editChildrenVisibility;
                 return temp;
             }
             set
             {
-                if (kDPOT1SXVpt != value)
+                if (editChildrenVisibility != value)
                 {
-                    kDPOT1SXVpt = value;
+                    editChildrenVisibility = value;
                     RaisePropertyChangedByName(this, GetText(255000));
                 }
             }

@@ -138,17 +138,17 @@ public System.Windows.Visibility DeleteItemVisibility
 {
     [MethodImpl(MethodImplOptions.NoInlining)]get
     {
-        System.Windows.Visibility result = E1ROT3YgubA;
+        System.Windows.Visibility result = deleteChildrenVisibility;
         return result;
     }
     [MethodImpl(MethodImplOptions.NoInlining)]set
     {
-        if (E1ROT3YgubA == value)
+        if (deleteChildrenVisibility == value)
         {
             return;
         }
 
-        E1ROT3YgubA = value;
+        deleteChildrenVisibility = value;
         RaisePropertyChangedByName(this, GetText(255212));
     }
 }

@@ -149,7 +149,7 @@ namespace App.Dashboard
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static void InvokeExportReport(object c)
         {
-            ((wdpRRxtnXZl0Kv49AXv.ReportExporter)c).ExportReport();
+            ((wdpRRxtnXZl0Kv49AXv.IReportExporter)c).ExportReport();
         }
 
         /// <summary>
@@ -408,25 +408,25 @@ namespace App.Dashboard
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static void InvokeEditTrade(object c)
         {
-            ((YLXIqutuYsffogwHokS.ITradeEditor)c).EditTrade();
+            ((Zenmetra.ViewModels.TradeEditing.ITradeEditor)c).EditTrade();
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static void InvokeDeleteHighlightTrade(object c)
         {
-            ((YLXIqutuYsffogwHokS.ITradeEditor)c).DeleteHighlightTrade();
+            ((Zenmetra.ViewModels.TradeEditing.ITradeEditor)c).DeleteHighlightTrade();
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static void InvokeDeleteCheckedTrade(object c)
         {
-            ((YLXIqutuYsffogwHokS.ITradeEditor)c).DeleteCheckedTrade();
+            ((Zenmetra.ViewModels.TradeEditing.ITradeEditor)c).DeleteCheckedTrade();
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static void InvokeCheckedTrade(object c, GridViewMenuId d)
         {
-            ((YLXIqutuYsffogwHokS.ITradeEditor)c).CheckedTrade(d);
+            ((Zenmetra.ViewModels.TradeEditing.ITradeEditor)c).CheckedTrade(d);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

@@ -7,10 +7,8 @@ namespace App.Dashboard
     internal partial class MainWindowViewModel
     {
 
-        private sealed class SkinFilter
+        private sealed partial class SkinFilter
         {
-            public string skinKey;
-
             public bool Matches(SkinItemViewModel s) {
                 // Keys compare as string values, so a skin passes only when it is checked and its
                 // key differs from skinKey.

@@ -12,7 +12,7 @@ using Zenmetra.Views;
 
 namespace App.Trading
 {
-	internal partial class TradeGridViewModel : ZenmetraViewModel, IButtonMenuHandler, IMainWindowListener, INavigationListener, YLXIqutuYsffogwHokS.ITradeEditor
+	internal partial class TradeGridViewModel : ZenmetraViewModel, IButtonMenuHandler, IMainWindowListener, INavigationListener, Zenmetra.ViewModels.TradeEditing.ITradeEditor
 	{
 		[MethodImpl(MethodImplOptions.NoInlining)]
         private void ProcessIssue()

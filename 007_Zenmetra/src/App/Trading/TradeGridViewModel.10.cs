@@ -7,7 +7,7 @@ using DevExpress.Xpf.Grid;
 
 namespace App.Trading
 {
-    internal partial class TradeGridViewModel : Zenmetra.ViewModels.ZenmetraViewModel, Zenmetra.ViewModels.ButtonCommands.IButtonMenuHandler, Zenmetra.ViewModels.MainWindowEvents.IMainWindowListener, Zenmetra.ViewModels.NavigationEvents.INavigationListener, YLXIqutuYsffogwHokS.ITradeEditor
+    internal partial class TradeGridViewModel : Zenmetra.ViewModels.ZenmetraViewModel, Zenmetra.ViewModels.ButtonCommands.IButtonMenuHandler, Zenmetra.ViewModels.MainWindowEvents.IMainWindowListener, Zenmetra.ViewModels.NavigationEvents.INavigationListener, Zenmetra.ViewModels.TradeEditing.ITradeEditor
     {
         
         public Visibility UnauditVisibility

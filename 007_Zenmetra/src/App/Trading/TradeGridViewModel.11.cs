@@ -21,7 +21,7 @@ namespace App.Trading
     /// <summary>
     /// 订单列表页面业务逻辑类
     /// </summary>
-    internal partial class TradeGridViewModel : ZenmetraViewModel, IButtonMenuHandler, IMainWindowListener, INavigationListener, YLXIqutuYsffogwHokS.ITradeEditor
+    internal partial class TradeGridViewModel : ZenmetraViewModel, IButtonMenuHandler, IMainWindowListener, INavigationListener, Zenmetra.ViewModels.TradeEditing.ITradeEditor
     {
 
         #region Public-Fun

@@ -17,7 +17,7 @@ using Zenmetra.Views;
 using Zenmetra.Common.Models;
 
 
-using Billing;
+using Filtering;
 using Dialogs;
 using OpLogging;
 using Resources2;
@@ -25,7 +25,7 @@ using TradeSync3;
 using Zenmetra.ViewModels.ButtonCommands;
 using Zenmetra.ViewModels.MainWindowEvents;
 using Zenmetra.ViewModels.NavigationEvents;
-using YLXIqutuYsffogwHokS;
+using Zenmetra.ViewModels.TradeEditing;
 
 namespace App.Trading {
   internal partial class TradeGridViewModel : ZenmetraViewModel,

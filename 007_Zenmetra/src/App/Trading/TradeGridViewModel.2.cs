@@ -19,7 +19,7 @@ using DevExpress.Xpf.Editors;
 
 namespace App.Trading
 {
-    internal partial class TradeGridViewModel : ZenmetraViewModel, IButtonMenuHandler, IMainWindowListener, INavigationListener, YLXIqutuYsffogwHokS.ITradeEditor
+    internal partial class TradeGridViewModel : ZenmetraViewModel, IButtonMenuHandler, IMainWindowListener, INavigationListener, Zenmetra.ViewModels.TradeEditing.ITradeEditor
     {
         /// <summary>
         /// 选中的交易对象

@@ -13,7 +13,7 @@ using Zenmetra.ViewModels.ButtonCommands;
 using Zenmetra.ViewModels.MainWindowEvents;
 using Zenmetra.ViewModels.NavigationEvents;
 using Zenmetra.Views;
-using YLXIqutuYsffogwHokS;
+using Zenmetra.ViewModels.TradeEditing;
 
 namespace App.Trading
 {

@@ -14,7 +14,7 @@ using Resources2;
 
 namespace App.Trading
 {
-    partial class TradeGridViewModel : ZenmetraViewModel, IButtonMenuHandler, IMainWindowListener, INavigationListener, YLXIqutuYsffogwHokS.ITradeEditor
+    partial class TradeGridViewModel : ZenmetraViewModel, IButtonMenuHandler, IMainWindowListener, INavigationListener, Zenmetra.ViewModels.TradeEditing.ITradeEditor
     {
         /// <summary>
         /// 根据菜单X层级 显示按钮

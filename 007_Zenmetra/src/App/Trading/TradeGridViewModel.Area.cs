@@ -5,7 +5,7 @@ using Zenmetra.ViewModels;
 using Zenmetra.ViewModels.Models;
 namespace App.Trading
 {
-    internal partial class TradeGridViewModel : Zenmetra.ViewModels.ZenmetraViewModel, Zenmetra.ViewModels.ButtonCommands.IButtonMenuHandler, Zenmetra.ViewModels.MainWindowEvents.IMainWindowListener, Zenmetra.ViewModels.NavigationEvents.INavigationListener, YLXIqutuYsffogwHokS.ITradeEditor
+    internal partial class TradeGridViewModel : Zenmetra.ViewModels.ZenmetraViewModel, Zenmetra.ViewModels.ButtonCommands.IButtonMenuHandler, Zenmetra.ViewModels.MainWindowEvents.IMainWindowListener, Zenmetra.ViewModels.NavigationEvents.INavigationListener, Zenmetra.ViewModels.TradeEditing.ITradeEditor
     {
         #region 方法
         /// <summary>

@@ -9,6 +9,7 @@ using Zenmetra.ViewModels.ButtonCommands;
 using Zenmetra.ViewModels.MainWindowEvents;
 using Zenmetra.ViewModels.Models;
 using Zenmetra.ViewModels.NavigationEvents;
+using Zenmetra.ViewModels.TradeEditing;
 
 namespace App.Trading
 {

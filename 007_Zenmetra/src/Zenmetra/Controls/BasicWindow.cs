@@ -1,7 +1,6 @@
 using System.Windows;
 using System.Windows.Media;
 using System.Windows.Input;
-using Zenmetra.Controls.Properties;
 
 namespace Zenmetra.Controls
 {

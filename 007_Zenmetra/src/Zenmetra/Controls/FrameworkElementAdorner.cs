@@ -8,7 +8,6 @@ using System.Windows.Interactivity;
 using System.Windows.Media;
 using System.Windows.Shapes;
 using App.Adorners;
-using Zenmetra.Controls.UserControls;
 using Zenmetra.Utility;
 using Units;
 

@@ -1,4 +1,4 @@
-namespace Zenmetra.DataSets {
+namespace Zenmetra {
     
     
     /// <summary>
@@ -316,7 +316,7 @@ namespace Zenmetra.DataSets {
             
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             internal static void InitializeDataTable(object c) {
-                ((global::Zenmetra.DataSets.DeliveryDataSet.DeliveryBuyersDataTable)(c)).InitVars();
+                ((global::Zenmetra.DeliveryDataSet.DeliveryBuyersDataTable)(c)).InitVars();
             }
         }
     }

@@ -1,11 +1,8 @@
 using System;
-using Zenmetra.DAL.OfficeDAL;
 using System.Windows;
 using DevExpress.Xpf.Grid;
 using System.Windows.Controls;
-using Zenmetra.Views.Office;
 using Zenmetra.Models;
-using Zenmetra.ViewModels.Items;
 
 namespace Zenmetra.ViewModels
 {

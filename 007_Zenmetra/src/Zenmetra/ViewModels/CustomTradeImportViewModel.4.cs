@@ -7,8 +7,6 @@ using System.Windows;
 using DevExpress.Xpf.Grid;
 using DevExpress.Xpf.Editors.Helpers;
 using System.Collections.ObjectModel;
-using Zenmetra.BLL.Managers;
-using Zenmetra.Views.Stocks;
 using Zenmetra.Models;
 using System.Web;
 using Zenmetra.Models.Enums;
@@ -16,7 +14,6 @@ using Zenmetra.Utility;
  using System.Threading.Tasks;
 using ImportExport;
 using Zenmetra.ViewModels.Models;
-using Zenmetra.Importer;
 namespace Zenmetra.ViewModels
 {
 	/// <summary>

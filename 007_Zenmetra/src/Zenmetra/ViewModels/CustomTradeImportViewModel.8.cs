@@ -15,7 +15,6 @@ using System.Windows.Interactivity;
 using System.Threading;
 using Zenmetra.BLL;
 using Zenmetra.Common.Models;
-using Zenmetra.Host.ViewModels;
 
 namespace Zenmetra.ViewModels
 {

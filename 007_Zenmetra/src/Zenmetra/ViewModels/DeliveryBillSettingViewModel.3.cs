@@ -8,9 +8,7 @@ using System.Xml;
 using Zenmetra.BLL;
 using Zenmetra.Common.Models;
 using Zenmetra.DAL;
-using Zenmetra.Foundation.ExceptionHelper;
 using Zenmetra.Helper;
-using Zenmetra.Helpers;
 using Zenmetra.Models;
 using Zenmetra.Utility;
 

@@ -308,21 +308,5 @@ namespace Zenmetra.ViewModels
         {
             return ((BackgroundWorker)worker).IsBusy;
         }
-
-        private sealed partial class SendRecordState
-        {
-            public string TradeId;
-            public string totalFee;
-            public DateTime sendTime;
-            public int sendRegion;
-            public int recRegion;
-            public string dlyCorp;
-            public SellerType shopType;
-            public string shopIdent;
-            public int mdType;
-            public string dlyCode;
-            public string sendAddress;
-            public string recAddress;
-        }
     }
 }

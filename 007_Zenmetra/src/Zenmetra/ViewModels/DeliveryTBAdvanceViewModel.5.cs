@@ -18,16 +18,12 @@ using Zenmetra.Models.ExPlatform.PAC;
 using Zenmetra.Models.Jd;
 using Zenmetra.Models.ExPlatform.PAC.response;
 using Zenmetra.Utility;
-using Zenmetra.Load;
 using System.Diagnostics;
 using Top.Api.Response;
 using Top.Api.Domain;
-using Zenmetra.ExPlatform.PAC;
 using Zenmetra.Models.ExPlatform.PAC.PreOrderCheck;
 using Zenmetra.Models.ExPlatform.PAC.PreOrderPush.SingleOrderPush;
 using Zenmetra.Models.ExPlatform.PAC.PreOrderCheck.Response;
-using Zenmetra.Plugin.ExPlatform.Legacy;
-using Zenmetra.Plugin.ExPlatform.PAC;
 using Gateway;
 
 namespace Zenmetra.ViewModels

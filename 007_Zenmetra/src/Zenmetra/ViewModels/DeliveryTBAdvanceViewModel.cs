@@ -11,7 +11,6 @@ using System.Windows.Controls;
 using Zenmetra.BLL;
 using Zenmetra.Common;
 using Zenmetra.Common.Models;
-using Zenmetra.Common.Models.Top;
 using Zenmetra.Models;
 using Zenmetra.Utility;
 

@@ -4,8 +4,6 @@ using OriUtility;
 using zenmetra.DAL;
 using Zenmetra.BLL;
 using Zenmetra.Common;
-using Zenmetra.Common.Enum;
-using Zenmetra.Common.Utility;
 using Zenmetra.Common.Models;
 using Zenmetra.Models;
 using System.Collections.ObjectModel;

@@ -8,7 +8,6 @@ using Zenmetra.BLL;
 using Zenmetra.Helper;
 using Zenmetra.Models;
 using Zenmetra.Utility;
-using Zenmetra.Utility.Exceptions;
 using Zenmetra.Views;
 using Zenmetra.Common;
 using Zenmetra.Common.Models;
@@ -19,6 +18,7 @@ using Dialogs;
 
 using log4net;
 using System.Reflection;
+using App.Dashboard;
 
 namespace Zenmetra.ViewModels
 {

@@ -5,7 +5,6 @@ using log4net;
 using Zenmetra.Common;
 using Zenmetra.Helper;
 using Zenmetra.Models.ViewModels;
-using Zenmetra.Printer;
 using Zenmetra.Utility;
 using System.Windows;
 using System.Printing;

@@ -6,8 +6,6 @@ using DevExpress.Xpf.Core;
 using DevExpress.Xpf.Grid;
 using log4net;
 using Zenmetra.BLL;
-using Zenmetra.DAL.Cache;
-using Zenmetra.DAL.Model;
 using Zenmetra.Helper;
 using Zenmetra.Utility;
 using Zenmetra.Views;

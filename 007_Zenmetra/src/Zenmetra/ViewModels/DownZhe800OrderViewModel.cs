@@ -4,7 +4,6 @@ using System.Reflection;
 using System.Windows;
 using Zenmetra.BLL;
 using Zenmetra.Constant;
-using Zenmetra.Entity;
 using Zenmetra.Helper;
 using Zenmetra.Models;
 using Zenmetra.Utility;

@@ -936,7 +936,7 @@ namespace Zenmetra.ViewModels
                 }
                 if (imageItem.ImagePath.ToLower().StartsWith(GetResourceString(17166)))
                 {
-                    imageItem.O50PNLEngs(imageItem.ImagePath);
+                    imageItem.ImagePath = imageItem.ImagePath;
                     continue;
                 }
 
@@ -956,7 +956,7 @@ namespace Zenmetra.ViewModels
                 {
                     File.Copy(imageItem.ImagePath, picPath, true);
                 }
-                imageItem.O50PNLEngs(string.Format(GetResourceString(42166), picDir, fileName));
+                imageItem.ImagePath = string.Format(GetResourceString(42166), picDir, fileName);
                 // From here on the item holds the fixed folder name plus the new file name, not
                 // the path the user picked.
                 imageItem.ImagePath = Path.Combine(GetResourceString(238600), Path.GetFileName(fileName));

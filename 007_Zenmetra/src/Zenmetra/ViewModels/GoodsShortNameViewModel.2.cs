@@ -6,8 +6,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Zenmetra.BLL;
 using Zenmetra.Common.Models;
-using Zenmetra.Common.Utility;
-using Zenmetra.Common.ViewModels;
 using Zenmetra.DAL;
 using Zenmetra.Models;
 using System.Threading.Tasks;
@@ -260,5 +258,10 @@ namespace Zenmetra.ViewModels
             return sleepMs;
         }
         #endregion
+
+        internal static string LoadString(int id)
+        {
+            return Resources2.ResourceLookup.GetString2(id);
+        }
     }
 }

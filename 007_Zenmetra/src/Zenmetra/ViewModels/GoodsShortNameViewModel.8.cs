@@ -35,13 +35,13 @@ namespace Zenmetra.ViewModels
                 {
                     ViewModel.MenoFiltertext = GetFilterWords(ViewModel.CurrentLoginInfo()).ToString();
                     // Shows a resource prefix followed by the current login's last download time.
-                    ViewModel.UpdateTimeText = (string)ConcatStrings(GetResourceString(284814), GetLastDownloadTime(ViewModel.CurrentLoginInfo()).ToString());
+                    ViewModel.UpdateTimeText = (string)ConcatStrings(LoadString(284814), GetLastDownloadTime(ViewModel.CurrentLoginInfo()).ToString());
                     ViewModel.RefreshGoodsList();
                     CloseProgressWindow(waitWin);
                 }
                 catch (Exception e)
                 {
-                    LogError(GoodsShortNameViewModel.logger, ConcatObjects(GetResourceString(284854), e));
+                    LogError(GoodsShortNameViewModel.logger, ConcatObjects(LoadString(284854), e));
                 }
             }
         }

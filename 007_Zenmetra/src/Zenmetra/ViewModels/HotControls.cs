@@ -11,43 +11,6 @@ using Zenmetra.Common.Models;
 namespace Zenmetra.ViewModels
 {
     /// <summary>
-    /// Setters have no equality check, so assigning an unchanged value still notifies listeners.
-    /// </summary>
-    public class HotPrintSetting : BaseNotification
-    {
-        private float _PaperWidth;
-        private float _PaperHeight;
-        private string _PrinterName;
-
-        public float PaperWidth
-        {
-            get { return _PaperWidth; }
-            set { _PaperWidth = value;
-            FirePropertyChanged("PaperWidth"); }
-        }
-
-        public float PaperHeight
-        {
-            get { return _PaperHeight; }
-            set { _PaperHeight = value;
-            FirePropertyChanged("PaperHeight"); }
-        }
-
-        public string PrinterName
-        {
-            get { return _PrinterName; }
-            set { _PrinterName = value;
-            FirePropertyChanged("PrinterName"); }
-        }
-    }
-
-    public enum TableType
-    {
-        Normal,
-        Detail
-    }
-
-    /// <summary>
     /// Shared position and font settings for every placed item. Each event string must match its
     /// property name exactly, or bound views miss the update.
     /// </summary>
@@ -118,89 +81,6 @@ namespace Zenmetra.ViewModels
             get { return _PropertyName; }
             set { _PropertyName = value;
             FirePropertyChanged("PropertyName"); }
-        }
-    }
-
-    public class HotFieldItem : FieldItemBase
-    {
-        private string _Text;
-        private string _Value;
-        private string _FieldType;
-
-        public string Text
-        {
-            get { return _Text; }
-            set { _Text = value;
-            FirePropertyChanged("Text"); }
-        }
-
-        public string Value
-        {
-            get { return _Value; }
-            set { _Value = value;
-            FirePropertyChanged("Value");}
-        }
-
-        public string FieldType
-        {
-            get { return _FieldType; }
-            set { _FieldType = value;
-            FirePropertyChanged("FieldType"); }
-        }
-    }
-
-    public class HotColumn : BaseNotification
-    {
-        private int _DisplayIndex;
-
-        public int DisplayIndex
-        {
-            get { return _DisplayIndex; }
-            set { _DisplayIndex = value;
-            FirePropertyChanged("DisplayIndex"); }
-        }
-    }
-
-    public class HotTable : BaseNotification
-    {
-        private TableType _TableType;
-
-        public TableType TableType
-        {
-            get { return _TableType; }
-            set { _TableType = value;
-            FirePropertyChanged("TableType"); }
-        }
-    }
-
-    public class HotBarCode : FieldItemBase
-    {
-        private BarCodeType _BarCodeType;
-
-        public BarCodeType BarCodeType
-        {
-            get { return _BarCodeType; }
-            set { _BarCodeType = value;
-            FirePropertyChanged("BarCodeType"); }
-        }
-    }
-
-    /// <summary>
-    /// Adds no members; the type alone marks an item as a QR code.
-    /// </summary>
-    public class HotQrCode : FieldItemBase
-    {
-    }
-
-    public class HotImage : FieldItemBase
-    {
-        private string _Path;
-
-        public string Path
-        {
-            get { return _Path; }
-            set { _Path = value;
-            FirePropertyChanged("Path"); }
         }
     }
 }

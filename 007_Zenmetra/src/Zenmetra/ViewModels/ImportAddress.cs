@@ -51,7 +51,7 @@ namespace Zenmetra.ViewModels
         }
         internal static void InitializeDependencies()
         {
-            SetupHelper.Initializer.Warmup();
+            Startup.Initializer.Warmup();
         }
     }
 }

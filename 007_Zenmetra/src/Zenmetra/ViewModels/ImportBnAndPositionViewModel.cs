@@ -14,7 +14,6 @@ using System.Windows;
 using Zenmetra.BLL;
 using Zenmetra.Common.Models;
 using Zenmetra.DAL;
-using Zenmetra.DAL.Helper;
 using Zenmetra.Helper;
 using Zenmetra.Models;
 

@@ -65,7 +65,7 @@ namespace Zenmetra.ViewModels
         }
         internal static void InitializeDependencies()
         {
-            SetupHelper.Initializer.Warmup();
+            Startup.Initializer.Warmup();
         }
     }
 }

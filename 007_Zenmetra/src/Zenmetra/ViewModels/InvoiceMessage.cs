@@ -6,7 +6,6 @@ using System.ComponentModel;
 using Zenmetra.Models;
 using DevExpress.Xpf.Grid;
 using Zenmetra.Views;
-using Zenmetra.BLL.Utilitys;
 namespace Zenmetra.ViewModels
 {
     public class InvoiceMessage : INotifyPropertyChanged

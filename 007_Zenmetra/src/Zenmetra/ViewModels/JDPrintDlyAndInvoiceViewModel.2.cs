@@ -11,7 +11,6 @@ using Newtonsoft.Json.Linq;
 using Zenmetra.BLL;
 using Zenmetra.Common.Models;
 using Zenmetra.Controller;
-using Zenmetra.Core;
 using Zenmetra.Models;
 using Zenmetra.Utility;
 using Zenmetra.Views;
@@ -138,7 +137,7 @@ namespace Zenmetra.ViewModels
         /// Each handler copies its event args into a new context object before marshalling, so the
         /// UI callback sees this event's args and not a later one.
         /// </summary>
-        private void OnPrintError(object o, PrintController.ErrorEventArgs args)
+        private void OnPrintError(object o, Zenmetra.Controller.PrintController.ErrorEventArgs args)
         {
             var context = new ErrorContext();
             context.ErrorArgs = args;
@@ -146,7 +145,7 @@ namespace Zenmetra.ViewModels
             InvokeOnDispatcher(GetDispatcher(OwnerWindow), new Action(context.UpdateStatusMsg), new object[0]);
         }
 
-        private void OnDocumentStatus(object o, PrintController.DocumentStatusEventArgs args)
+        private void OnDocumentStatus(object o, Zenmetra.Controller.PrintController.DocumentStatusEventArgs args)
         {
             var context = new DocumentStatusContext();
             context.StatusArgs = args;
@@ -154,7 +153,7 @@ namespace Zenmetra.ViewModels
             InvokeOnDispatcher(GetDispatcher(OwnerWindow), new Action(context.HandleDocumentStatus), new object[0]);
         }
 
-        private void OnCnPrint(object o, PrintController.CNPrintEventArgs args)
+        private void OnCnPrint(object o, Zenmetra.Controller.PrintController.CNPrintEventArgs args)
         {
             var context = new CnPrintContext();
             context.PrintEventArgs = args;
@@ -165,7 +164,7 @@ namespace Zenmetra.ViewModels
         /// <summary>
         /// 自动打印订单的错误监听
         /// </summary>
-        private void OnJdPrintError(object o, PrintController.JDPrintErrEventArgs args)
+        private void OnJdPrintError(object o, Zenmetra.Controller.PrintController.JDPrintErrEventArgs args)
         {
             var context = new JdPrintErrContext();
             context.ErrorArgs = args;
@@ -173,7 +172,7 @@ namespace Zenmetra.ViewModels
             InvokeOnDispatcher(GetDispatcher(OwnerWindow), new Action(context.UpdatePrintStatus), new object[0]);
         }
 
-        private void OnJdPrintEvent(object o, PrintController.JDPrintEventArgs args)
+        private void OnJdPrintEvent(object o, Zenmetra.Controller.PrintController.JDPrintEventArgs args)
         {
             var context = new JdPrintEventContext();
             context.EventArgs = args;
@@ -181,7 +180,7 @@ namespace Zenmetra.ViewModels
             InvokeOnDispatcher(GetDispatcher(OwnerWindow), new Action(context.UpdatePrintEventStatus), new object[0]);
         }
 
-        private void OnJdPrintCompleted(object o, PrintController.JDPrintEventArgs args)
+        private void OnJdPrintCompleted(object o, Zenmetra.Controller.PrintController.JDPrintEventArgs args)
         {
             var context = new JdPrintCompletedContext();
             context.PrintArgs = args;
@@ -189,7 +188,7 @@ namespace Zenmetra.ViewModels
             InvokeOnDispatcher(GetDispatcher(OwnerWindow), new Action(context.RunPrintFlow), new object[0]);
         }
 
-        private void OnPrintProgress(object o, PrintController.JDPrintEventArgs args)
+        private void OnPrintProgress(object o, Zenmetra.Controller.PrintController.JDPrintEventArgs args)
         {
             var worker = new FallbackPrintWorker();
             worker.PrintArgs = args;
@@ -261,5 +260,10 @@ namespace Zenmetra.ViewModels
             return TradeHasDlyBillNo(trade, billNos);
         }
         #endregion
+
+        internal static string LoadResourceText(int id)
+        {
+            return Resources2.ResourceLookup.GetString2(id);
+        }
     }
 }

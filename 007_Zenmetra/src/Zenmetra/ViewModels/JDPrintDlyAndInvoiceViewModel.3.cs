@@ -315,7 +315,7 @@ namespace Zenmetra.ViewModels
         private ConcurrentQueue<Zenmetra.Models.TradeInfo> BuildTradeQueue(List<TradeInfo> stream, bool hasLogitics, int templates)
         {
             ConcurrentQueue<Zenmetra.Models.TradeInfo> concurrentQueue = new ConcurrentQueue<Zenmetra.Models.TradeInfo>();
-            List<Zenmetra.Models.TradeInfo> ordersPrintgone = Filtering.TradeMerger.PRXpYDryio
+            List<Zenmetra.Models.TradeInfo> ordersPrintgone = Filtering.TradeMerger.MergeTrades
             (stream, hasLogitics, templates, appConfigs, isBatchMode, out tradesByGroup);
             foreach (Zenmetra.Models.TradeInfo current in ordersPrintgone)
             {

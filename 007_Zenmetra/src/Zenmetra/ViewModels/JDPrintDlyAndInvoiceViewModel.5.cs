@@ -8,15 +8,8 @@ using System.Windows;
 using Dialogs;
 using Zenmetra.Common;
 using Zenmetra.Controller;
-using Zenmetra.ErrorManager;
-using Zenmetra.Lib.Extension;
-using Zenmetra.LogManager;
 using Zenmetra.Models;
-using Zenmetra.TaoBao.Client;
-using Zenmetra.TaoBao.Request;
-using Zenmetra.TaoBao.Response;
 using Zenmetra.Utility;
-using Zenmetra.Utility.Util;
 using Zenmetra.Views;
 using TemplatePrinting;
 
@@ -254,7 +247,7 @@ namespace Zenmetra.ViewModels
         private sealed class ErrorContext
         {
             public JDPrintDlyAndInvoiceViewModel ViewModel;
-            public PrintController.ErrorEventArgs ErrorArgs;
+            public Zenmetra.Controller.PrintController.ErrorEventArgs ErrorArgs;
 
             public void UpdateStatusMsg()
             {
@@ -265,7 +258,7 @@ namespace Zenmetra.ViewModels
         private sealed partial class DocumentStatusContext
         {
             public JDPrintDlyAndInvoiceViewModel Owner;
-            public PrintController.DocumentStatusEventArgs StatusArgs;
+            public Zenmetra.Controller.PrintController.DocumentStatusEventArgs StatusArgs;
         }
     }
 }

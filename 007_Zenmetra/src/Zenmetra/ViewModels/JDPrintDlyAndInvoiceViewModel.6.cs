@@ -10,7 +10,6 @@ using Timer = System.Timers.Timer;
 using Zenmetra.Models;
 using System.Drawing.Printing;
 using Zenmetra.BLL;
-using Zenmetra.Global.Helper;
 
 
 namespace Zenmetra.ViewModels

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Newtonsoft.Json;
-using Zenmetra.Utility.Communication;
 
 namespace Zenmetra.ViewModels
 {

@@ -2,9 +2,7 @@ using DevExpress.Xpf.Printing;
 using System.Resources;
 using System.Windows.Controls;
 using System.Windows;
-using Zenmetra.Common.Models.Print;
 using Zenmetra.Models.Console;
-using Zenmetra.Utility.Json;
 using System.Drawing.Printing;
 using System.Drawing;
 

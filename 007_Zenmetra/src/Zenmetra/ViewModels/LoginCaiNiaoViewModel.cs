@@ -191,7 +191,7 @@ namespace Zenmetra.ViewModels
                 return;
             }
 
-            var result = b28Eo2VoNIrYseFDDm5.HnqG4XVdseR41Akretc.PostWithToken(SyncSession.GetSessionKey());
+            var result = b28Eo2VoNIrYseFDDm5.ZenmetraPurifyApi.PostWithToken(SyncSession.GetSessionKey());
 
             if (result.result == true)
             {

@@ -7,7 +7,6 @@ using System.Windows.Controls;
 using Zenmetra.Common;
 using Zenmetra.Localization;
 using System.Net.Sockets;
-using Zenmetra.Common.Enum;
 using Zenmetra.Common.Models;
 using Zenmetra.Models;
 using Zenmetra.Utility;

@@ -14,7 +14,6 @@ using System.Reflection;
 using Zenmetra.Common;
 using Zenmetra.Common.Models;
 using Newtonsoft.Json.Linq;
-using Zenmetra.Utility.HttpApiClient;
 using Newtonsoft.Json;
 using Zenmetra.Views;
 using App.ProcessLauncher;

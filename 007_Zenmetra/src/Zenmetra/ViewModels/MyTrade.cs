@@ -4,7 +4,6 @@ using Zenmetra.Models;
 using Zenmetra.ViewModels;
 using Top.Api.Domain;
 using Zenmetra.Common;
-using Zenmetra.Common.Domain;
 using Top.Api.Response;
 
 namespace Zenmetra.ViewModels

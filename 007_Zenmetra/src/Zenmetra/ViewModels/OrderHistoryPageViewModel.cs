@@ -11,14 +11,13 @@ using DevExpress.Xpf.Grid;
 using Dialogs;
 using Zenmetra.BLL;
 using Zenmetra.Common;
-using Zenmetra.Common.Enum;
 using Zenmetra.Common.Models;
 using Zenmetra.Helper;
-using Zenmetra.Helper.Command;
 using Zenmetra.Models;
 using Zenmetra.Utility;
 using Zenmetra.ViewModels.NavigationEvents;
 using Zenmetra.Views;
+using Zenmetra.ViewModels.TradeEditing;
 
 namespace Zenmetra.ViewModels
 {

@@ -11,8 +11,6 @@ using log4net;
 using Newtonsoft.Json.Linq;
 using LabelPrinting;
 using Zenmetra.BLL;
-using Zenmetra.Common.Models.PacPrint;
-using Zenmetra.Common.Models.PacPrint.PrintClient;
 using Zenmetra.Controller;
 using Zenmetra.Models;
 using Zenmetra.Utility;

@@ -7,7 +7,6 @@ using System.Windows;
 using DevExpress.XtraPrinting.BarCode.Native;
 using log4net;
 using Zenmetra.Controller;
-using Zenmetra.Controller.Utility;
 using Zenmetra.Models;
 using Zenmetra.Properties;
 
@@ -32,7 +31,7 @@ namespace Zenmetra.ViewModels
             PrintMessageItem.Add(message);
         }
 
-        private void HandleStatus(PrintController.DocumentStatusEventArgs e)
+        private void HandleStatus(Zenmetra.Controller.PrintController.DocumentStatusEventArgs e)
         {
             try
             {
@@ -137,7 +136,7 @@ namespace Zenmetra.ViewModels
                 Log.ErrorFormat(Resources2.ResourceLookup.GetString2(334760), ex);
             }
         }
-        private void HandleError(PrintController.ErrorEventArgs e)
+        private void HandleError(Zenmetra.Controller.PrintController.ErrorEventArgs e)
         {
             // One known error text is swapped for another message; all other errors are shown as
             // received.

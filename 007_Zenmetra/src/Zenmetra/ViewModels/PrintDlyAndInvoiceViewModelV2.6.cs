@@ -22,8 +22,6 @@ using Newtonsoft.Json;
 using Zenmetra.BLL;
 using Zenmetra.Common.Models;
 using Zenmetra.Controller.PrintController;
-using Zenmetra.HardDevice;
-using Zenmetra.KDNiao;
 using Zenmetra.Models;
 using Zenmetra.Utility;
 

@@ -28,8 +28,8 @@ namespace Zenmetra.ViewModels
             if (!string.IsNullOrEmpty(billNo))
             {
               // 已有物流单号，不打印直接回写
-              PrintController.CNPrintEventArgs args = new PrintController.CNPrintEventArgs();
-              PrintController.PrintResponse mm = new PrintController.PrintResponse();
+              Zenmetra.Controller.PrintController.CNPrintEventArgs args = new Zenmetra.Controller.PrintController.CNPrintEventArgs();
+              Zenmetra.Controller.PrintController.PrintResponse mm = new Zenmetra.Controller.PrintController.PrintResponse();
               mm.requestID = tradeInfo.TradeNo;
               mm.cmd = (string)Resources2.ResourceLookup.GetString2(333198);
               mm.Status = billNo;
@@ -65,8 +65,8 @@ namespace Zenmetra.ViewModels
           else
           {
             // Smart order without a bill number: reported through the event without printing.
-            PrintController.CNPrintEventArgs args = new PrintController.CNPrintEventArgs();
-            PrintController.PrintResponse mm = new PrintController.PrintResponse();
+            Zenmetra.Controller.PrintController.CNPrintEventArgs args = new Zenmetra.Controller.PrintController.CNPrintEventArgs();
+            Zenmetra.Controller.PrintController.PrintResponse mm = new Zenmetra.Controller.PrintController.PrintResponse();
             mm.requestID = tradeInfo.TradeNo;
             mm.cmd = (string)Resources2.ResourceLookup.GetString2(333198);
             mm.Status = (string)Resources2.ResourceLookup.GetString2(334980);

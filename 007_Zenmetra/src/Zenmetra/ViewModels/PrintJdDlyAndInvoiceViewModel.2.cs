@@ -41,8 +41,8 @@ namespace Zenmetra.ViewModels
         }
 
         /// <summary>
-        /// Socket events can be raised off the UI thread, so each handler passes its arguments in a
-        /// closure and runs the work on the window's dispatcher.
+        /// Socket events can be raised off the UI thread, so the error and document-status handlers
+        /// pass their arguments in a closure and run the work on the window's dispatcher.
         /// </summary>
         void OnPrintError(object sender, ErrorEventArgs e)
         {
@@ -54,12 +54,6 @@ namespace Zenmetra.ViewModels
         {
             var context = new DocumentStatusClosure { Owner = this, Args = e };
             InvokeOnDispatcher(GetDispatcher(ownerWindow), new Action(context.ProcessDocumentStatus), new object[0]);
-        }
-
-        void OnPrintEvent(object sender, CNPrintEventArgs e)
-        {
-            var context = new CnPrintClosure { Owner = this, PrintArgs = e };
-            InvokeOnDispatcher(GetDispatcher(ownerWindow), new Action(context.ProcessPrintResponse), new object[0]);
         }
 
         /// <summary>
@@ -300,18 +294,6 @@ namespace Zenmetra.ViewModels
             public Window win;
         }
 
-        private sealed partial class ErrorDispatchContext
-        {
-            public PrintJdDlyAndInvoiceViewModel Owner;
-            public ErrorEventArgs Args;
-        }
-
-        private sealed partial class DocumentStatusClosure
-        {
-            public PrintJdDlyAndInvoiceViewModel Owner;
-            public DocumentStatusEventArgs Args;
-        }
-
         private sealed partial class CnPrintClosure
         {
             public PrintJdDlyAndInvoiceViewModel Owner;
@@ -348,18 +330,6 @@ namespace Zenmetra.ViewModels
         {
             public BillNoContext TradeContext;
             public UserDlyFormsInfo currentDlyFormsInfo;
-        }
-
-        private sealed partial class ShopBillContext
-        {
-            public string key;
-        }
-
-        private sealed partial class GroupPrintContext
-        {
-            public ShopBillContext group;
-            public PrintJdDlyAndInvoiceViewModel owner;
-            public KeyValuePair<string, List<TradeInfo>> templist;
         }
     }
 }

@@ -139,7 +139,7 @@ namespace Zenmetra.ViewModels
         private sealed class ErrorDispatchContext
         {
             public PrintJdDlyAndInvoiceViewModel Owner;
-            public PrintController.ErrorEventArgs Args;
+            public Zenmetra.Controller.PrintController.ErrorEventArgs Args;
 
             /// <summary>
             /// 处理过程状态
@@ -161,7 +161,7 @@ namespace Zenmetra.ViewModels
         private sealed partial class DocumentStatusClosure
         {
             public PrintJdDlyAndInvoiceViewModel Owner;
-            public PrintController.DocumentStatusEventArgs Args;
+            public Zenmetra.Controller.PrintController.DocumentStatusEventArgs Args;
         }
     }
 }

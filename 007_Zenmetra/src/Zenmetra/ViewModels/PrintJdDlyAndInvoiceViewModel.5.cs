@@ -1,8 +1,6 @@
 using Newtonsoft.Json;
 using Zenmetra.BLL;
-using Zenmetra.Common.Common;
 using Zenmetra.Controller.PrintController;
-using Zenmetra.Data.Models;
 using Zenmetra.Models;
 using System;
 using System.Collections.Concurrent;
@@ -10,9 +8,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using System.Windows;
-using Zenmetra.Common.Logger;
 using Zenmetra.Utility;
-using Zenmetra.View;
 
 namespace Zenmetra.ViewModels
 {

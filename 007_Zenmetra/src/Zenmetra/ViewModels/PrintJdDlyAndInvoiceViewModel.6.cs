@@ -8,18 +8,14 @@ using System.Net.Http;
 using Zenmetra.BLL;
 using Zenmetra.Utility;
 using Zenmetra.Models;
-using Zenmetra.Model.JdOrder;
 using Zenmetra.Common.Models;
 using System.Collections.Concurrent;
 using System.Net.Http.Headers;
 using System.Net.Http.Formatting;
-using Zenmetra.Common.Factory;
 using Zenmetra.Controller;
-using Zenmetra.Service.Controller;
 using Gma.QrCodeNet.Encoding.Windows.Render;
 using Gma.QrCodeNet.Encoding;
 using System.Drawing.Imaging;
-using Zenmetra.ViewModels.Common;
 using Zenmetra.DAL;
 namespace Zenmetra.ViewModels
 {
@@ -28,7 +24,7 @@ namespace Zenmetra.ViewModels
     /// </summary>
     public partial class PrintJdDlyAndInvoiceViewModel : ZenmetraViewModel
     {
-        private void OnPrintEvent(object sender, PrintController.CNPrintEventArgs e)
+        private void OnPrintEvent(object sender, Zenmetra.Controller.PrintController.CNPrintEventArgs e)
         {
             // Handles the reply on a pool task so the raiser returns without waiting for the lock
             // or the delays below.
@@ -58,7 +54,7 @@ namespace Zenmetra.ViewModels
                             }
                         }
                     }
-                    else if (e.PrintResponse.cmd.Equals(Resources.Strings.NotFountSendMyDlyNo))
+                    else if (e.PrintResponse.cmd.Equals(Constant.Strings.NotFountSendMyDlyNo))
                     {
                         lock (this.PrintMessageItem)
                         {
@@ -109,10 +105,10 @@ namespace Zenmetra.ViewModels
                         // are reported through the same handler as failures.
                         if (hasDlyBillNo)
                         {
-                            PrintController.CNPrintEventArgs de = new PrintController.CNPrintEventArgs();
-                            PrintController.PrintResponse pr = new PrintController.PrintResponse();
+                            Zenmetra.Controller.PrintController.CNPrintEventArgs de = new Zenmetra.Controller.PrintController.CNPrintEventArgs();
+                            Zenmetra.Controller.PrintController.PrintResponse pr = new Zenmetra.Controller.PrintController.PrintResponse();
                             pr.requestID = tradeInfo.TradeNo;
-                            pr.cmd = Resources.Strings.NotFountSendMyDlyNo;
+                            pr.cmd = Constant.Strings.NotFountSendMyDlyNo;
                             pr.Status = itemDlyBillNo;
                             de.PrintResponse = pr;
                             // TryAdd keeps the first number recorded for a trade number.
@@ -134,7 +130,7 @@ namespace Zenmetra.ViewModels
                     catch (Exception ex)
                     {
                         // Errors are logged per trade; the other trades keep printing.
-                        logger.ErrorFormat(Resources.Strings.ErrorInPrint, ex);
+                        logger.ErrorFormat(Constant.Strings.ErrorInPrint, ex);
                     }
                 });
             }

@@ -148,7 +148,7 @@ namespace Zenmetra.ViewModels
             List<TradeInfo> selectTradeList = tradeList[shopSelectItem.ShopId.ToString()];
             // Numbers are assigned before the data set is built, so the bills carry them. This
             // runs even if the preview is later cancelled.
-            Billing.TradeMerger.AssignGroupedPrintNos(selectTradeList, IsReGeneratePrintNo);
+            Filtering.TradeMerger.AssignGroupedPrintNos(selectTradeList, IsReGeneratePrintNo);
             DeliveryDataSet deliveryDataSet = DeliveryBills.DeliveryBillBuilder.BuildDeliveryDataSet(selectTradeList, shopSelectItem);
             BillReportView view = new BillReportView(false, _AppConfigList, shopSelectItem);
             DeliveryBillSettingInfo info1 = new Zenmetra.BLL.DeliveryBillSetting().GetModel(shopSelectItem.ShopId);

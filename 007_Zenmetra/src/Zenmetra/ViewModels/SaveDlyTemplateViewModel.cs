@@ -18,10 +18,8 @@ using System.Windows.Controls;
 using System.Windows.Threading;
 using Zenmetra.BLL;
 using Zenmetra.Common.Models;
-using Zenmetra.Interface;
 using Zenmetra.Models;
 using Zenmetra.Utility;
-using Zenmetra.ViewModels.Util;
 
 namespace Zenmetra.ViewModels
 {

@@ -318,21 +318,9 @@ namespace Zenmetra.ViewModels
             }
         }
 
-        private partial class OrderNoFilter
+        internal static string GetResourceString(int id)
         {
-            public string TradeNo;
-        }
-
-        private partial class TradeNoMessageUpdater
-        {
-            public SearchTradeForTradeNoViewModel Owner;
-            public string text;
-        }
-
-        private partial class BatchWorkState
-        {
-            public SearchTradeForTradeNoViewModel Owner;
-            public string tradeErrNo;
+            return Resources2.ResourceLookup.GetString2(id);
         }
     }
 }

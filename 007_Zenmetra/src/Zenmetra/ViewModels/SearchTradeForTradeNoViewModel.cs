@@ -13,7 +13,6 @@ using Zenmetra.Common.Models;
 using Top.Api;
 using Zenmetra.Views;
 using System.Collections.ObjectModel;
-using Zenmetra.Common.Utility;
 
 namespace Zenmetra.ViewModels
 {

@@ -1,5 +1,3 @@
-using Zenmetra.Data.DAL;
-using Zenmetra.DtoModels.Result;
 using Zenmetra.ViewModels.Models;
 using System;
 using System.Collections.Generic;
@@ -9,14 +7,9 @@ using log4net;
 using DevExpress.Mvvm;
 using DevExpress.Mvvm.POCO;
 using Zenmetra.Service;
-using Zenmetra.DtoModels;
 using System.Windows.Threading;
-using Zenmetra.ViewModelInterface;
-using Zenmetra.DtoModels.Enums;
 using DevExpress.Xpf.Grid;
-using Zenmetra.Util;
 using Zenmetra.Views;
-using Zenmetra.Data.BLL;
 using System.Windows;
 
 namespace Zenmetra.ViewModels

@@ -1,16 +1,13 @@
 using System;
 using DevExpress.Mvvm.UI;
 using Zenmetra.BLL;
-using Zenmetra.Dialog;
 using Zenmetra.Models;
 
 using System.Windows;
-using Zenmetra.GoodsService;
 using System.Windows.Controls;
 using Newtonsoft.Json;
 using Zenmetra.Services;
 using DevExpress.Mvvm;
-using Zenmetra.Enums;
 using log4net;
 using Zenmetra.Utility;
 using System.Reflection;

@@ -1,11 +1,9 @@
 using DevExpress.Mvvm.ViewModel;
-using Zenmetra.Common.Enums;
 using Zenmetra.Models;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Windows;
 using Zenmetra.BLL;
-using Zenmetra.Common.Tools;
 using System.Collections.ObjectModel;
 
 namespace Zenmetra.ViewModels

@@ -1,9 +1,6 @@
 using DevExpress.Mvvm;
 using DevExpress.Xpf.Printing;
 using DevExpress.XtraPrinting;
-using Zenmetra.Common.Enums;
-using Zenmetra.Common.Tools;
-using Zenmetra.Common.UControls;
 using Zenmetra.Models;
 using Zenmetra.Models.Reports;
 using Zenmetra.Utility;

@@ -5,7 +5,6 @@ using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using DevExpress.Xpf.Bars;
-using Zenmetra.Framework.Common;
 using Zenmetra.Models;
 using Zenmetra.Views;
 using Zenmetra.BLL;
@@ -21,6 +20,7 @@ using PrintTools;
 using SecretRetrieval;
 using ShopManagement;
 using WaybillPrinting2;
+using ConfigAccess;
 
 namespace Zenmetra.ViewModels
 {

@@ -18,7 +18,7 @@ using ZenmetraUpUtil;
 namespace Zenmetra.ViewModels
 {
     public partial class ThreePlTradeViewModel : ZenmetraViewModel, ButtonCommands.IButtonMenuHandler, MainWindowEvents.IMainWindowListener
-        , YLXIqutuYsffogwHokS.ITradeEditor, wdpRRxtnXZl0Kv49AXv.IExportReport
+        , Zenmetra.ViewModels.TradeEditing.ITradeEditor, wdpRRxtnXZl0Kv49AXv.IReportExporter
     {
         /// <summary>
         /// Warmup runs first, before the logger and the service objects are created. A static
@@ -139,7 +139,7 @@ namespace Zenmetra.ViewModels
         private static void OnPrintRequested(object sender, object e)
         {
             PrintPreviewRunner runner = new PrintPreviewRunner();
-            runner.PrintEventArgs = (PrintController.CNPrintEventArgs)e;
+            runner.PrintEventArgs = (Zenmetra.Controller.PrintController.CNPrintEventArgs)e;
             InvokeOnDispatcher(GetDispatcher(GetActiveWindow()), new Action(runner.RunPrintPreview), new object[0]);
         }
 

@@ -16,7 +16,7 @@ using Zenmetra.Utility;
 
 namespace Zenmetra.ViewModels
 {
-    public partial class ThreePlTradeViewModel : ZenmetraViewModel, ButtonCommands.IButtonMenuHandler, MainWindowEvents.IMainWindowListener, YLXIqutuYsffogwHokS.ITradeEditor, wdpRRxtnXZl0Kv49AXv.IUsersSetting
+    public partial class ThreePlTradeViewModel : ZenmetraViewModel, ButtonCommands.IButtonMenuHandler, MainWindowEvents.IMainWindowListener, Zenmetra.ViewModels.TradeEditing.ITradeEditor, wdpRRxtnXZl0Kv49AXv.IReportExporter
     {
         private static readonly ILog logger = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
         /// <summary>

@@ -1,4 +1,3 @@
-using Zenmetra.Utility.Config;
 using System.Collections.Generic;
 
 namespace Zenmetra.ViewModels

@@ -4,7 +4,6 @@ using System.Windows.Controls;
 using Zenmetra.Controls;
 using Zenmetra.Common;
 using Zenmetra.Models;
-using Zenmetra.Reports;
 using Microsoft.Reporting.WinForms;
 using Zenmetra.ViewModels;
 

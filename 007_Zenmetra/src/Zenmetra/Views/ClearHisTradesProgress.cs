@@ -4,7 +4,6 @@ using System.Windows.Controls;
 using System.Windows.Media.Animation;
 using Zenmetra.Utility;
 using Zenmetra.ViewModels;
-using Zenmetra.WindowModels;
 using Zenmetra.Controls;
 using Dialogs;
 

@@ -3,10 +3,8 @@ using System.Windows;
 using System.Windows.Controls;
 using Zenmetra.BLL;
 using Zenmetra.Models;
-using Zenmetra.Platform.Taobao;
 using Zenmetra.Utility;
 using Zenmetra.ViewModels;
-using Zenmetra.WindowModels;
 using Zenmetra.Controls;
 using Dialogs;
 

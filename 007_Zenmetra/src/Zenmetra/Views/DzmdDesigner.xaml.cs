@@ -17,7 +17,6 @@ using DevExpress.XtraReports.Parameters;
 using System.Drawing.Printing;
 using System.Printing;
 using Zenmetra.ViewModels;
-using Zenmetra.Common.Utility;
 using Dialogs;
 
 namespace Zenmetra.Views

@@ -5,14 +5,11 @@ namespace Zenmetra.Views
     using System.Windows.Controls;
     using System.Windows.Markup;
     using System.Windows.Threading;
-    using Zenmetra.Common.Models.Shop;
-    using Zenmetra.Request.Message;
     using Zenmetra.Utility;
     using Zenmetra.Common.Models;
     using DevExpress.Mvvm;
     using Zenmetra.ViewModels;
     using Zenmetra.Controls;
-    using Zenmetra.Common.Models.Sysmain;
 
     public partial class DzmdSearch : BaseWindow
     {

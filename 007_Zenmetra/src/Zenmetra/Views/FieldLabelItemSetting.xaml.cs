@@ -3,7 +3,6 @@ using System.Windows;
 using System.Windows.Controls;
 using DevExpress.Xpf.Editors;
 using Zenmetra.Controls;
-using Zenmetra.Common.Utility;
 using Zenmetra.ViewModels;
 
 namespace Zenmetra.Views

@@ -1,7 +1,6 @@
 using System;
 using Zenmetra.Common;
 using Zenmetra.Controls;
-using Zenmetra.Crm;
 using Zenmetra.Models;
 using Zenmetra.ViewModels;
 using Notifications;

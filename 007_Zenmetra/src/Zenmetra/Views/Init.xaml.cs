@@ -6,6 +6,7 @@ using Diffusion;
 using Zenmetra.BLL;
 using Zenmetra.Models;
 using Zenmetra.Views;
+using DataInitialization;
 
 namespace Zenmetra.Views
 {

@@ -7,10 +7,8 @@ using System.Printing;
 using System.Windows.Controls;
 using Zenmetra.Controls;
 using DevExpress.Xpf.Printing;
-using Zenmetra.Common.Model.Enum;
 using Zenmetra.Utility;
 using Zenmetra.Common.Models;
-using Zenmetra.ViewModels.CheckList;
 using ShipmentTracking;
 
 namespace Zenmetra.Views

@@ -8,8 +8,6 @@ using System.Windows.Controls;
 using System.Windows.Documents;
 using Zenmetra.Common;
 using Zenmetra.Common.Models;
-using Zenmetra.Common.Models.TB;
-using Zenmetra.Common.Utils;
 using Zenmetra.DAL;
 using Zenmetra.Models;
 using Zenmetra.UpUtil;

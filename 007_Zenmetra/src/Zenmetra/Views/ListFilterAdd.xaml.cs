@@ -2,7 +2,6 @@ using Zenmetra.Controls;
 using Zenmetra.ViewModels;
 using Zenmetra.Models;
 using Zenmetra.Service;
-using Zenmetra.Service.Models;
 using Zenmetra.Common.Models;
 
 namespace Zenmetra.Views

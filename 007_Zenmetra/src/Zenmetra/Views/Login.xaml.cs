@@ -3,7 +3,6 @@ using System.Linq;
 using Zenmetra.Controls;
 using Zenmetra.ViewModels;
 using Zenmetra.Service;
-using Zenmetra.Service.Models;
 using Zenmetra.Common.Models;
 
 namespace Zenmetra.Views

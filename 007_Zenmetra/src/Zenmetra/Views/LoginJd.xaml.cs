@@ -3,10 +3,7 @@ using System.Windows.Controls;
 using Zenmetra.BLL;
 using Zenmetra.Controls;
 using Zenmetra.Models;
-using Zenmetra.Platform.Jingdong;
-using Zenmetra.Resource;
 using Zenmetra.Utility;
-using Zenmetra.WindowModels;
 using ShopAuthorization3;
 
 using static Zenmetra.HttpToken.JdToken;

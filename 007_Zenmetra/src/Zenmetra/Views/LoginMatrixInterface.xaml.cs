@@ -1,12 +1,9 @@
 using Zenmetra.Controls;
 using Zenmetra.ViewModels;
 using Zenmetra.Service;
-using Zenmetra.Service.Models;
 using Zenmetra.Common.Models;
 using System.ComponentModel;
 
-using Zenmetra.Utility.Printer;
-using Zenmetra.Views.sell;
 using Zenmetra.Common;
 using System.Windows.Threading;
 

@@ -3,6 +3,7 @@ using Zenmetra.Controls;
 using Zenmetra.Models;
 using Zenmetra.BLL;
 using Zenmetra.Views;
+using Zenmetra.ViewModels;
 
 namespace Zenmetra.Views
 {

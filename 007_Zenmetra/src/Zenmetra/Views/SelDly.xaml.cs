@@ -1,6 +1,5 @@
 using System.Windows;
 using System.Windows.Controls;
-using Zenmetra.Contracts;
 using Zenmetra.Controls;
 using Zenmetra.Models;
 using Zenmetra.Helper;

@@ -1,10 +1,8 @@
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
-using Zenmetra.Win;
 using Zenmetra.Utility;
 using Zenmetra.Controls;
-using Zenmetra.Service.Consumer;
 using Zenmetra.Models.Settings;
 using Zenmetra.Models;
 using DevExpress.Data.Filtering;

@@ -1,10 +1,8 @@
 using System.Collections.Generic;
 using System.Windows;
 using Zenmetra.Controls;
-using Zenmetra.Win;
 using Zenmetra.Models;
 using Zenmetra.Utility;
-using Zenmetra.Service.Consumer;
 using Zenmetra.ViewModels.Orders;
 using System.Windows.Controls;
 namespace Zenmetra.Views

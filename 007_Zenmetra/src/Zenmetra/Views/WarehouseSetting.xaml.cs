@@ -4,6 +4,7 @@ using Zenmetra.Controls;
 using DevExpress.Xpf.Core;
 using DevExpress.Xpf.Editors;
 using DevExpress.Xpf.Grid;
+using Zenmetra.ViewModels.DlyPrintViewModels;
 
 namespace Zenmetra.Views
 {

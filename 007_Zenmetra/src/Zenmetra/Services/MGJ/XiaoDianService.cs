@@ -1,9 +1,7 @@
 using System.Collections.Generic;
 using Zenmetra.Utility;
 using Zenmetra.Models;
-using Zenmetra.BLL.TTaodao;
 using log4net;
-using Zenmetra.DAL.TTaodao;
 using Zenmetra.Common.Models;
 
 namespace Zenmetra.Services.MGJ

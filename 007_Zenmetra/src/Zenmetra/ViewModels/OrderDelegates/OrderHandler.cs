@@ -1,9 +1,9 @@
-using ShopSessionStartup;
+using ShopSessions;
 
 namespace Zenmetra.ViewModels.OrderDelegates
 {
     /// <summary>
-    /// Internal delegate taking a single ShopSessionInitializer.
+    /// Internal delegate taking a single ShopLoginEventArgs.
     /// </summary>
-    internal delegate void OrderHandler(ShopSessionInitializer e);
+    internal delegate void OrderHandler(ShopLoginEventArgs e);
 }

@@ -1,9 +1,9 @@
-using ShopSessionVariants;
+using ShopSessions;
 
 namespace Zenmetra.ViewModels.ShopDelegates
 {
     /// <summary>
-    /// Internal delegate taking a single ShopSessionHelper.
+    /// Internal delegate taking a single ShopLoginEventArgs.
     /// </summary>
-    internal delegate void ShopChangeHandler(ShopSessionHelper e);
+    internal delegate void ShopChangeHandler(ShopLoginEventArgs e);
 }

@@ -1,0 +1,19 @@
+// Stand-in for DevExpress: namespaces that the project's files import but take no type from.
+namespace DevExpress.Mvvm.POCO { static class Marker { } }
+namespace DevExpress.Mvvm.DataAnnotations { static class Marker { } }
+namespace DevExpress.Mvvm.Native { static class Marker { } }
+namespace DevExpress.Mvvm.UI.Interactivity { static class Marker { } }
+namespace DevExpress.Mvvm.ViewModel { static class Marker { } }
+namespace DevExpress.Xpf.Core.Command { static class Marker { } }
+namespace DevExpress.Xpf.Core.Native { static class Marker { } }
+namespace DevExpress.Xpf.Data { static class Marker { } }
+namespace DevExpress.Xpf.Editors.Helpers { static class Marker { } }
+namespace DevExpress.Xpf.Printing.Native { static class Marker { } }
+namespace DevExpress.Xpf.Utils { static class Marker { } }
+namespace DevExpress.XtraReports.UI { static class Marker { } }
+namespace DevExpress.XtraReports.Parameters { static class Marker { } }
+namespace DevExpress.XtraPrintingLinks { static class Marker { } }
+namespace DevExpress.XtraPrinting.BarCode.Native { static class Marker { } }
+namespace DevExpress.Data { static class Marker { } }
+namespace DevExpress.Export { static class Marker { } }
+namespace DevExpress.Data.Filtering.Helpers { static class Marker { } }

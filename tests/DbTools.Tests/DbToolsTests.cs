@@ -1,0 +1,139 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using MySql.Data.MySqlClient;
+using Xunit;
+
+// The three database tools run through their own Main against the local MariaDB (scripts/db.sh), with
+// stubs/Windows on PATH and MONO_IOMAP=all. They stop and start the server, so they run one at a time
+// (one class) and leave it running.
+public class DbToolsTests
+{
+    private const string Conn = "Server=127.0.0.1;Port=3318;Database=zenmetra;Uid=root;Pwd=;Charset=utf8";
+    private static readonly string Root = AppDomain.CurrentDomain.BaseDirectory;
+
+    private static void RunMain(string program, params string[] args)
+    {
+        Assembly.Load(program).EntryPoint.Invoke(null, new object[] { args });
+    }
+
+    private static object Scalar(string sql)
+    {
+        return MySqlHelper.ExecuteScalar(Conn, sql);
+    }
+
+    private static bool ServerAnswers()
+    {
+        try { Scalar("SELECT 1"); return true; } catch (MySqlException) { return false; }
+    }
+
+    // Every base table of zenmetra with its row checksum and creation time.
+    private static Dictionary<string, string> Snapshot()
+    {
+        var tables = new List<string>();
+        using (var r = MySqlHelper.ExecuteReader(Conn, "SHOW FULL TABLES WHERE Table_type='BASE TABLE'"))
+            while (r.Read()) tables.Add(r.GetString(0));
+        var snap = new Dictionary<string, string>();
+        using (var r = MySqlHelper.ExecuteReader(Conn, "CHECKSUM TABLE `" + string.Join("`,`", tables) + "`"))
+            while (r.Read()) snap[r.GetString(0)] = r.GetValue(1).ToString();
+        using (var r = MySqlHelper.ExecuteReader(Conn, "SELECT TABLE_NAME, CREATE_TIME FROM information_schema.TABLES WHERE TABLE_SCHEMA='zenmetra' AND TABLE_TYPE='BASE TABLE'"))
+            while (r.Read()) snap["created " + r.GetString(0)] = r.GetValue(1).ToString();
+        return snap;
+    }
+
+    private static void RunRepairDb(string answer)
+    {
+        TextReader saved = Console.In;
+        Console.SetIn(new StringReader(answer + Environment.NewLine));
+        try { RunMain("RepairDb"); } finally { Console.SetIn(saved); }
+    }
+
+    private static void SeedRows()
+    {
+        MySqlHelper.ExecuteNonQuery(Conn, "REPLACE INTO tb_sku (Oid, SkuId, CreateTime) VALUES (1, 11, 100), (2, 22, 200)");
+    }
+
+    private static long TradeAttrTables()
+    {
+        return Convert.ToInt64(Scalar("SELECT COUNT(*) FROM information_schema.TABLES WHERE TABLE_SCHEMA='zenmetra' AND TABLE_NAME='tradeattr'"));
+    }
+
+    private static void RunUpUtilAt(string version)
+    {
+        Directory.CreateDirectory(Path.Combine(Root, "tmp"));
+        File.WriteAllText(Path.Combine(Root, "tmp", "settings.ini"), "[APPLICATION]\r\nversion=" + version + "\r\n");
+        RunMain("ZenmetraUpUtil");
+    }
+
+    [Fact]
+    public void UpUtil_BringsOldVersionUpToNewestSteps()
+    {
+        MySqlHelper.ExecuteNonQuery(Conn, "DROP TABLE IF EXISTS tradeattr");
+        MySqlHelper.ExecuteNonQuery(Conn, "ALTER TABLE userdlyforms DROP COLUMN branchCode");
+
+        RunUpUtilAt("4.2.180518.0");
+        Assert.Equal(0L, TradeAttrTables());
+
+        RunUpUtilAt("4.0.140805");
+        Assert.Equal(1L, TradeAttrTables());
+        Assert.Equal(1L, Convert.ToInt64(Scalar("SELECT COUNT(*) FROM information_schema.COLUMNS WHERE TABLE_SCHEMA='zenmetra' AND TABLE_NAME='userdlyforms' AND COLUMN_NAME='branchCode'")));
+        Assert.Contains("bind-address=127.0.0.1", File.ReadAllText(Path.Combine(Root, "data", "db", "my.ini")));
+    }
+
+    [Fact]
+    public void RepairDb_YesReloadsTheSameRows()
+    {
+        SeedRows();
+        var before = Snapshot();
+        System.Threading.Thread.Sleep(1100);
+
+        RunRepairDb("y");
+
+        var after = Snapshot();
+        Assert.Equal(before["zenmetra.tb_sku"], after["zenmetra.tb_sku"]);
+        Assert.NotEqual(before["created tb_sku"], after["created tb_sku"]);
+        foreach (var entry in before)
+            if (!entry.Key.StartsWith("created ")) Assert.Equal(entry.Value, after[entry.Key]);
+        Assert.DoesNotContain("innodb_force_recovery", File.ReadAllText(Path.Combine(Root, "data", "db", "my.ini")));
+    }
+
+    [Fact]
+    public void RepairDb_NoChangesNothing()
+    {
+        SeedRows();
+        var before = Snapshot();
+        System.Threading.Thread.Sleep(1100);
+
+        RunRepairDb("N");
+
+        Assert.Equal(before, Snapshot());
+    }
+
+    [Fact]
+    public void InstallDb_StopThenStartStopsAndStartsTheServer()
+    {
+        try
+        {
+            RunMain("InstallDb", "stop");
+            Assert.False(ServerAnswers());
+        }
+        finally
+        {
+            RunMain("InstallDb", "start");
+        }
+        Assert.True(ServerAnswers());
+    }
+
+    [Fact]
+    public void InstallDb_UnknownVerbChangesNothing()
+    {
+        string ini = Path.Combine(Root, "data", "db", "my.ini");
+        string iniBefore = File.Exists(ini) ? File.ReadAllText(ini) : null;
+
+        RunMain("InstallDb", "restart");
+
+        Assert.True(ServerAnswers());
+        Assert.Equal(iniBefore, File.Exists(ini) ? File.ReadAllText(ini) : null);
+    }
+}
