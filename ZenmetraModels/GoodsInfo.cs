@@ -5,7 +5,7 @@ namespace Zenmetra.Models
     /// <summary>
     /// Row of table Goods.
     /// </summary>
-    public class GoodsInfo
+    public class GoodsInfo : Selectable
     {
         public int GoodId { set; get; }
         public string ItemCode { set; get; } = "";

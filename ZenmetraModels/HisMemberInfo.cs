@@ -5,7 +5,7 @@ namespace Zenmetra.Models
     /// <summary>
     /// Row of table HisMember (+v_HisMemberExtend).
     /// </summary>
-    public class HisMemberInfo
+    public class HisMemberInfo : Selectable
     {
         public string MemberAddr { set; get; } = "";
         public DateTime MemberBirthday { set; get; }

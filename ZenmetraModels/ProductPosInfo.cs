@@ -5,7 +5,7 @@ namespace Zenmetra.Models
     /// <summary>
     /// Row of table ProductPos.
     /// </summary>
-    public class ProductPosInfo
+    public class ProductPosInfo : Selectable
     {
         public string BN { set; get; } = "";
         public string Pos { set; get; } = "";

@@ -5,7 +5,7 @@ namespace Zenmetra.Models
     /// <summary>
     /// Row of table Rules.
     /// </summary>
-    public class RulesInfo
+    public class RulesInfo : Selectable
     {
         public string AreaName { set; get; } = "";
         public string CityName { set; get; } = "";

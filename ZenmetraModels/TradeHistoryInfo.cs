@@ -5,7 +5,7 @@ namespace Zenmetra.Models
     /// <summary>
     /// Row of table TradeHistory.
     /// </summary>
-    public class TradeHistoryInfo
+    public class TradeHistoryInfo : Selectable
     {
         public string BuyerEmail { set; get; } = "";
         public string BuyerIdent { set; get; } = "";

@@ -6,7 +6,7 @@ namespace Zenmetra.Models
     /// <summary>
     /// Row of table Trade.
     /// </summary>
-    public class TradeInfo
+    public class TradeInfo : Selectable
     {
         public byte AuditStatus { set; get; }
         public string BuyerEmail { set; get; } = "";

@@ -5,7 +5,7 @@ namespace Zenmetra.Models
     /// <summary>
     /// Row of table UserDlyForms.
     /// </summary>
-    public class UserDlyFormsInfo
+    public class UserDlyFormsInfo : Selectable
     {
         public string BranchCode { set; get; } = "";
         public int DeleteStatus { set; get; }

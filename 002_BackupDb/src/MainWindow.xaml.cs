@@ -44,10 +44,10 @@ namespace BackupDb
         private static string pwd = Security.DecryptDES("ENCRYPTED_DB_PASSWORD", "DES_KEY");
 
         /// <summary>
-        /// Backslashes on both ends. Init joins this to a drive root such as "D:\", which gives
-        /// "D:\\zenmetraBackupDb\".
+        /// Init joins this to a drive root such as "D:\" ("/" under Mono), which gives
+        /// "D:\zenmetraBackupDb\", the folder the service's daily backup writes to.
         /// </summary>
-        private static string directoryName = @"\zenmetraBackupDb\";
+        private static string directoryName = @"zenmetraBackupDb\";
 
         /// <summary>
         /// 数据库运行物理路径
@@ -81,7 +81,7 @@ namespace BackupDb
         /// <summary>
         /// MySql目录路径
         /// </summary>
-        private static string mySqlexe = Path.Combine(dbPath, "bin\\");
+        private static string mySqlexe = Path.Combine(dbPath, "bin");
         #endregion
 
         public MainWindow()
@@ -212,9 +212,8 @@ namespace BackupDb
                 {"JdTemplate","京东模板文件"},
                 {"script","脚本文件"}
             };
-            // The folder name must be one of these keys. Any other name throws
-            // KeyNotFoundException.
-            return dirNames[dirName];
+            // Any other folder (the backup holds every data folder) keeps its own name.
+            return dirNames.ContainsKey(dirName) ? dirNames[dirName] : dirName;
         }
         /// <summary>
         /// 将解压出来的文件覆盖原始文件
@@ -377,11 +376,12 @@ namespace BackupDb
                     //示例  C:\Zenmetra\db\bin\mysql.exe -uroot  --default-character-set=utf8 -P3306 -p****** zenmetra < D:/Download/1.sql
                     string command = string.Format("mysql.exe -uroot -h{0} --default-character-set=utf8 -P{1} -p{2} zenmetra <\"{3}.sql\"", server, port, pwd, sqlPath);
                     var cmdResult = "";
-                    ExecuteCommandHelper.StartCmd(mySqlexe, command, drive, out cmdResult);
+                    // A failed import (mysql exits non-zero) goes to the catch below with its output.
+                    if (!ExecuteCommandHelper.StartCmd(mySqlexe, command, drive, out cmdResult))
+                        throw new Exception(cmdResult);
                     // The command output is always logged at error level, even when the import
                     // succeeds.
                     Logger.ErrorFormat("错误日志{0}", cmdResult);
-                    // The success message is shown without checking cmdResult.
                     AddText("还原数据库成功");
 
                     string file = string.Format("{0}.sql", sqlPath);

@@ -6,7 +6,7 @@ namespace Zenmetra.Utility
     /// <summary>
     /// 常用扩展方法。时间戳为 Unix 秒，以本地时间 1970-01-01 为起点。
     /// </summary>
-    public static class ExtensionMethods
+    public static class Extensions
     {
         private static readonly DateTime UnixEpoch = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Local);
 
@@ -18,6 +18,18 @@ namespace Zenmetra.Utility
         public static long Ext_ToTimestamp(this DateTime time)
         {
             return (long)(time - UnixEpoch).TotalSeconds;
+        }
+
+        /// <summary>
+        /// 耗时文本，如"1小时2分3秒"、"5秒"（不足一秒按 0 秒）。
+        /// </summary>
+        public static string Ext_TimeSpanToString(this TimeSpan span)
+        {
+            string text = "";
+            if (span.Days > 0) text += span.Days + "天";
+            if (span.Hours > 0) text += span.Hours + "小时";
+            if (span.Minutes > 0) text += span.Minutes + "分";
+            return text + span.Seconds + "秒";
         }
 
         /// <summary>

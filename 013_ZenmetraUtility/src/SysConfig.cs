@@ -39,6 +39,42 @@ namespace Zenmetra.Utility
             get { return Path.Combine(RootPath, "updater.ini"); }
         }
 
+        /// <summary>快递单模板目录</summary>
+        public static string TemplateFilePath
+        {
+            get { return Path.Combine(DataRootPath, "Template"); }
+        }
+
+        /// <summary>模板图片目录</summary>
+        public static string PicPath
+        {
+            get { return Path.Combine(DataRootPath, "Pic"); }
+        }
+
+        /// <summary>订单导入模板目录</summary>
+        public static string ImportTradeTemplatePath
+        {
+            get { return Path.Combine(DataRootPath, "ImportTradeTemplate"); }
+        }
+
+        /// <summary>列表列设置目录</summary>
+        public static string ColPath
+        {
+            get { return Path.Combine(DataRootPath, "Col"); }
+        }
+
+        /// <summary>随程序发布的文档（示例表格、说明视频）</summary>
+        public static string DocPath
+        {
+            get { return Path.Combine(RootPath, "Doc"); }
+        }
+
+        /// <summary>打印模板引用的网页资源（图片）根目录</summary>
+        public static string WebRootPath
+        {
+            get { return Path.Combine(RootPath, "Web"); }
+        }
+
         /// <summary>临时目录</summary>
         public static string TmpFolderPath
         {

@@ -18,6 +18,17 @@ namespace DevExpress.Xpf.Bars
         public object Content { get; set; }
     }
 
+    public class BarButtonItem : Button
+    {
+        public event ItemClickEventHandler ItemClick;
+
+        protected override void OnClick()
+        {
+            base.OnClick();
+            if (ItemClick != null) ItemClick(this, new ItemClickEventArgs());
+        }
+    }
+
     public class BarCheckItemLink
     {
         public string BarItemName { get; set; }

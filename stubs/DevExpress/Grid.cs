@@ -103,6 +103,7 @@ namespace DevExpress.Xpf.Grid
         public int GetRowHandleByVisibleIndex(int visibleIndex) { return visibleIndex; }
         public int[] GetSelectedRowHandles() { return SelectedItems.Cast<object>().Select(Items.IndexOf).ToArray(); }
         public void SelectItem(int rowHandle) { if (IsValidRowHandle(rowHandle) && !SelectedItems.Contains(GetRow(rowHandle))) SelectedItems.Add(GetRow(rowHandle)); }
+        public void UnselectItem(int rowHandle) { if (IsValidRowHandle(rowHandle)) SelectedItems.Remove(GetRow(rowHandle)); }
         public void SelectRange(int startRowHandle, int endRowHandle)
         {
             for (int i = Math.Min(startRowHandle, endRowHandle); i <= Math.Max(startRowHandle, endRowHandle); i++) SelectItem(i);
@@ -160,6 +161,7 @@ namespace DevExpress.Xpf.Grid
 
         public event GridMenuEventHandler ShowGridMenu;
 
+        public void MovePrevRow() { if (DataControl != null && DataControl.IsValidRowHandle(FocusedRowHandle - 1)) FocusedRowHandle--; }
         public void MoveNextRow() { if (DataControl != null && DataControl.IsValidRowHandle(FocusedRowHandle + 1)) FocusedRowHandle++; }
         public void MoveLastRow() { if (DataControl != null) FocusedRowHandle = DataControl.VisibleRowCount - 1; }
         public void CancelRowEdit() { }
@@ -194,6 +196,21 @@ namespace DevExpress.Xpf.Grid
 
     public class TableView : GridViewBase
     {
+        // Raised when a row is double-clicked.
+        public event RowDoubleClickEventHandler RowDoubleClick;
+
+        protected override void OnMouseDoubleClick(System.Windows.Input.MouseButtonEventArgs e)
+        {
+            base.OnMouseDoubleClick(e);
+            if (RowDoubleClick != null) RowDoubleClick(this, new RowDoubleClickEventArgs(this));
+        }
+
+        // Adds a row to a bound list that can make one; the grid edits no cells.
+        public void AddNewRow()
+        {
+            var list = DataControl == null ? null : DataControl.ItemsSource as System.ComponentModel.IBindingList;
+            if (list != null && list.AllowNew) list.AddNew();
+        }
         public FormatConditionCollection FormatConditions { get; } = new FormatConditionCollection();
         public bool AllowSorting { get; set; } = true;
         public bool AllowColumnFiltering { get; set; } = true;
@@ -292,4 +309,6 @@ namespace DevExpress.Xpf.Grid
         public RowDoubleClickEventArgs(DataViewBase source) : base(null, source) { }
         public new DataViewBase Source { get { return (DataViewBase)base.Source; } }
     }
+
+    public delegate void RowDoubleClickEventHandler(object sender, RowDoubleClickEventArgs e);
 }

@@ -33,14 +33,23 @@ namespace Top.Api.Domain
     }
     public class Item { public string ApproveStatus { get; set; } public long NumIid { get; set; } public string OuterId { get; set; } public string PicUrl { get; set; } public string Title { get; set; } }
     public class LogisticsCompany { public string Code { get; set; } public long Id { get; set; } public string Name { get; set; } public string RegMailNo { get; set; } }
-    public class LogisticsPartner { }
+    public class LogisticsPartner { public string CoverRemark { get; set; } public PartnerDetail Partner { get; set; } public string UncoverRemark { get; set; } }
     public class Order
     {
         public string AdjustFee { get; set; } public string DiscountFee { get; set; } public string ItemMealName { get; set; } public long Num { get; set; } public long NumIid { get; set; } public long Oid { get; set; }
         public string OuterIid { get; set; } public string OuterSkuId { get; set; } public string PicPath { get; set; } public string Price { get; set; } public string RefundStatus { get; set; }
-        public string SkuPropertiesName { get; set; } public string Status { get; set; } public string Title { get; set; }
+        public string SkuId { get; set; } public string SkuPropertiesName { get; set; } public string Status { get; set; } public string Title { get; set; }
     }
-    public class PromotionDetail { public string PromotionId { get; set; } public string GiftItemName { get; set; } public string PromotionName { get; set; } }
+    public class PartnerDetail
+    {
+        public string AccountNo { get; set; } public string CompanyCode { get; set; } public long CompanyId { get; set; } public string CompanyName { get; set; } public string FullName { get; set; }
+        public string WangwangId { get; set; }
+    }
+    public class PromotionDetail
+    {
+        public string DiscountFee { get; set; } public string GiftItemId { get; set; } public string GiftItemName { get; set; } public string GiftItemNum { get; set; } public string PromotionId { get; set; }
+        public string PromotionName { get; set; }
+    }
     public class Refund { public long Oid { get; set; } public string OrderStatus { get; set; } public string Status { get; set; } public long Tid { get; set; } }
     public class Shipping { public string Created { get; set; } public bool IsSuccess { get; set; } }
     public class Shop { public long Cid { get; set; } public string Created { get; set; } public string PicPath { get; set; } public long Sid { get; set; } public string Title { get; set; } }

@@ -119,7 +119,10 @@ namespace Top.Api.Request
     public class LogisticsDummySendRequest : BaseTopRequest<LogisticsDummySendResponse> { public long? Tid { get; set; } }
     public class LogisticsOfflineSendRequest : BaseTopRequest<LogisticsOfflineSendResponse> { public string CompanyCode { get; set; } public string OutSid { get; set; } public long? Tid { get; set; } }
     public class LogisticsOnlineSendRequest : BaseTopRequest<LogisticsOnlineSendResponse> { public string CompanyCode { get; set; } public string OutSid { get; set; } public long? Tid { get; set; } }
-    public class LogisticsPartnersGetRequest : BaseTopRequest<LogisticsPartnersGetResponse> { public bool? IsNeedCarriage { get; set; } }
+    public class LogisticsPartnersGetRequest : BaseTopRequest<LogisticsPartnersGetResponse>
+    {
+        public bool? IsNeedCarriage { get; set; } public string ServiceType { get; set; } public string SourceId { get; set; } public string TargetId { get; set; }
+    }
     public class MaPackcodeCreateRequest : BaseTopRequest<MaPackcodeCreateResponse> { }
     public class QimenEventProduceRequest : BaseTopRequest<QimenEventProduceResponse>
     {
@@ -140,7 +143,7 @@ namespace Top.Api.Request
     public class TradeReceivetimeDelayRequest : BaseTopRequest<TradeReceivetimeDelayResponse> { public long? Days { get; set; } public long? Tid { get; set; } }
     public class TradeShippingaddressUpdateRequest : BaseTopRequest<TradeShippingaddressUpdateResponse>
     {
-        public string ReceiverAddress { get; set; } public string ReceiverCity { get; set; } public string ReceiverMobile { get; set; } public string ReceiverName { get; set; }
+        public string ReceiverAddress { get; set; } public string ReceiverCity { get; set; } public string ReceiverDistrict { get; set; } public string ReceiverMobile { get; set; } public string ReceiverName { get; set; }
         public string ReceiverPhone { get; set; } public string ReceiverState { get; set; } public string ReceiverZip { get; set; } public long? Tid { get; set; }
     }
     public class TradesSoldGetRequest : BaseTopRequest<TradesSoldGetResponse>

@@ -105,7 +105,7 @@ namespace Top.Api.Response
             public string Phone { get; set; } public string State { get; set; } public string Zip { get; set; }
         }
     }
-    public class ItemSellerGetResponse : TopResponse { }
+    public class ItemSellerGetResponse : TopResponse { public Item Item { get; set; } }
     public class ItemsInventoryGetResponse : TopResponse { }
     public class ItemsOnsaleGetResponse : TopResponse { }
     public class LogisticsAddressSearchResponse : TopResponse { public List<AddressResult> Addresses { get; set; } }

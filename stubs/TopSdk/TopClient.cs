@@ -3,7 +3,6 @@
 // answers with an error response and the callers' error paths run.
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Net;
 using System.Text;

@@ -94,7 +94,7 @@ namespace AccountSettings
             {
                 // A null payload leaves every field at its default, so both required fields show
                 // as missing.
-                AccountRecord setInfo = (AccountRecord)StartupHelper.Payload();
+                AccountRecord setInfo = (AccountRecord)StartupHelper.Payload;
                 if (setInfo == null)
                 {
                     return;

@@ -23,6 +23,9 @@ namespace ApiClientSupport
 
         private static Zenmetra.ViewModels.Models.MatrixBeOverdueModel beOverdueCache;
 
+        // Signed in to the cloud account: a stored token that HasValidToken accepts.
+        internal static bool IsLoggedIn() => HasValidToken;
+
         internal static bool RefreshAuthorization(object loginInfo)
         {
             bool authorized = HasValidToken;

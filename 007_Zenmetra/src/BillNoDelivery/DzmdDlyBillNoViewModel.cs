@@ -99,7 +99,7 @@ namespace BillNoDelivery
                         // waybill is dropped from the view list, then from both stores.
                         Owner.DzmdDlyBillNoList.Remove(cancelled);
                         ((Zenmetra.BLL.DzmdDlyBillNoGuid)dlyBillNoGuidBll).Delete(cancelled.ID);
-                        ((Zenmetra.BLL.BillNoService)dlyBillNoBll).Delete((string)cancelled.TBCode, (string)cancelled.DlyBillNo);
+                        ((Zenmetra.BLL.DzmdDlyBillNo)dlyBillNoBll).Delete((string)cancelled.TBCode, (string)cancelled.DlyBillNo);
                     }
                     waitWin.CloseWin();
                 }
@@ -113,7 +113,7 @@ namespace BillNoDelivery
         {
             log = log4net.LogManager.GetLogger(((System.Reflection.MemberInfo)System.Reflection.MethodBase.GetCurrentMethod()).DeclaringType);
             dlyBillNoGuidBll = new Zenmetra.BLL.DzmdDlyBillNoGuid();
-            dlyBillNoBll = new Zenmetra.BLL.BillNoService();
+            dlyBillNoBll = new Zenmetra.BLL.DzmdDlyBillNo();
             shopBll = new Zenmetra.BLL.Shop();
         }
     }

@@ -5,7 +5,6 @@ using Zenmetra.ViewModels.Models;
 using Newtonsoft.Json;
 using JdSdk.Domain.Order;
 using System.Collections.Generic;
-using JdSdk.Domain.Area;
 using System.Linq;
 using JdSdk.domain.jingdong;
 using JdSdk.response.jingdong;

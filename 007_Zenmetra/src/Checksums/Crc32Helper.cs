@@ -37,7 +37,7 @@ namespace Checksums
         static Crc32Helper()
         {
             EnsureInitialized();
-            crc = new ICSharpCode.SharpZipLib.Checksums.Crc32();
+            crc = new ICSharpCode.SharpZipLib.Checksum.Crc32();
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -49,7 +49,7 @@ namespace Checksums
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         internal static void ResetCrc(object c)
         {
-            ((ICSharpCode.SharpZipLib.Checksums.Crc32)c).Reset();
+            ((ICSharpCode.SharpZipLib.Checksum.Crc32)c).Reset();
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -67,13 +67,13 @@ namespace Checksums
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         internal static void UpdateCrc(object c, object d)
         {
-            ((ICSharpCode.SharpZipLib.Checksums.Crc32)c).Update((System.Byte[])d);
+            ((ICSharpCode.SharpZipLib.Checksum.Crc32)c).Update((System.Byte[])d);
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         internal static long GetCrcValue(object c)
         {
-            return ((ICSharpCode.SharpZipLib.Checksums.Crc32)c).Value;
+            return ((ICSharpCode.SharpZipLib.Checksum.Crc32)c).Value;
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]

@@ -228,6 +228,12 @@ namespace Clock
 			AccountSessionManager.StartRefreshLogin();
 		}
 
+		internal static string Token
+		{
+			get { return GetCurrentToken(); }
+			set { SetCurrentToken(value); }
+		}
+
 		internal static bool IsSyncDue()
 		{
 			// True only while WindowStart lies in the future; the static constructor sets it an

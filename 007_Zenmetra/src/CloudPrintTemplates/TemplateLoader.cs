@@ -57,7 +57,7 @@ namespace CloudPrintTemplates
                 log.UserIP = SyncSession.FetchResponseBody();
                 log.Ati = TradeSyncService.GetSessionKey();
 
-                var result = ShopSyncService.SharedStore().ExecuteWithSession<CainiaoCloudprintMystdtemplatesGetResponse>(req, ShopLoader.GetLoginInfo().SessionKey, log).Result;
+                var result = ShopSyncService.SharedStore.ExecuteWithSession<CainiaoCloudprintMystdtemplatesGetResponse>(req, ShopLoader.GetLoginInfo().SessionKey, log).Result;
                 if (!result.Success)
                 {
                     log4net.ILog clslog = log4net.LogManager.GetLogger(System.Reflection.MethodBase.GetCurrentMethod().DeclaringType);
@@ -134,7 +134,7 @@ namespace CloudPrintTemplates
                 logRequest.UserIP = SyncSession.FetchResponseBody();
                 logRequest.Ati = TradeSyncService.GetSessionKey();
                 req.TemplateId = templateId;
-                var result = ShopSyncService.SharedStore().ExecuteWithSession<CainiaoCloudprintCustomaresGetResponse>(req, ShopLoader.GetLoginInfo().SessionKey, logRequest).Result;
+                var result = ShopSyncService.SharedStore.ExecuteWithSession<CainiaoCloudprintCustomaresGetResponse>(req, ShopLoader.GetLoginInfo().SessionKey, logRequest).Result;
                 if (!result.Success)
                 {
                     log.ErrorFormat("获取自定义区模板错误 - {0}|{1}", result.ErrorCode, result.ErrorMessage);
@@ -207,7 +207,7 @@ namespace CloudPrintTemplates
                         return null;
                     }
                 }
-                var result = ShopSyncService.SharedStore().ExecuteWithSession<CainiaoCloudprintStdtemplatesGetResponse>(req, ShopLoader.GetLoginInfo().SessionKey, log).Result;
+                var result = ShopSyncService.SharedStore.ExecuteWithSession<CainiaoCloudprintStdtemplatesGetResponse>(req, ShopLoader.GetLoginInfo().SessionKey, log).Result;
                 var json = JsonConvert.SerializeObject(result.Datas);
                 if (json == null)
                 {

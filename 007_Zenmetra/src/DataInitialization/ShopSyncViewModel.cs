@@ -37,6 +37,27 @@ namespace DataInitialization
         bool failed;
         object tableFiles;
         public object message;
+
+        /// <summary>
+        /// Made by the Init window: starts the start's work at once; on success it closes the window
+        /// with a true result, on failure it shows the close button.
+        /// </summary>
+        internal ShopSyncViewModel(object win)
+        {
+            _win = win;
+            tables = new ZenmetraTables();
+            dlyForms = new Zenmetra.BLL.UserDlyForms();
+            // The tables to check are the database's own; with no database OnDoWork reports it.
+            tableFiles = string.IsNullOrEmpty(TestConnection()) ? ((ZenmetraTables)tables).GetBelrariaTables().ToArray() : new string[0];
+            CloseVisibility = Visibility.Collapsed;
+            BackgroundWorker backgroundWorker = new BackgroundWorker();
+            backgroundWorker.WorkerReportsProgress = true;
+            backgroundWorker.DoWork += OnDoWork;
+            backgroundWorker.ProgressChanged += OnProgressChanged;
+            backgroundWorker.RunWorkerCompleted += OnWorkerCompleted;
+            worker = backgroundWorker;
+            backgroundWorker.RunWorkerAsync();
+        }
         public System.Windows.Visibility CloseVisibility
         {
             get
@@ -168,7 +189,7 @@ namespace DataInitialization
             {
                 double v = 0;
                 string msg = "";
-                log.InfoFormat(GetResourceString(144366), Persistence.StartupHelper.AssemblyVersion());
+                log.InfoFormat(GetResourceString(144366), Persistence.StartupHelper.AssemblyVersion);
                 AccountSession.AccountSessionManager.ScheduleTokenRefresh();
 
                 int p1 = 37;
@@ -206,7 +227,7 @@ namespace DataInitialization
                     ((BackgroundWorker)worker).ReportProgress((int)v, p2);
                     Thread.Sleep(p1);
                 }
-                msg = (string)App.DataSeeding.DataSeeder.SeedDefaultRecords();
+                msg = (string)App.DataSeeding.DataSeeder.EnsureDefaultDlyCorp();
                 v += p2;
                 ((BackgroundWorker)worker).ReportProgress((int)v, p2);
                 Thread.Sleep(p1);
@@ -227,7 +248,7 @@ namespace DataInitialization
                 foreach (var table in DataColumns.ColumnRegistry.ColumnsByTable.Keys)
                 {
                     List<InitColumn> columns = DataColumns.ColumnRegistry.ColumnsByTable[table];
-                    List<string> fileds = ((ZenmetraTables)tables).GetTableFileds(table, ref msg);
+                    List<string> fileds = ((ZenmetraTables)tables).GetTableFileds(table, out msg);
                     if (fileds == null)
                     {
                         continue;

@@ -208,7 +208,7 @@ namespace DealerOrderSync
                 tp.UserIP = (string)SyncSession.FetchResponseBody();
                 tp.Ati = (string)TradeSyncService.GetSessionKey();
 
-                rsp = ((TopGatewayClient)ShopSyncService.SharedStore()).ExecuteWithSession<Top.Api.Response.FenxiaoDealerRequisitionorderGetResponse>(req, Login.SessionKey, tp);
+                rsp = ((TopGatewayClient)ShopSyncService.SharedStore).ExecuteWithSession<Top.Api.Response.FenxiaoDealerRequisitionorderGetResponse>(req, Login.SessionKey, tp);
                 if (rsp.IsError)
                 {
                     InvokeTradeListHandler(new ShopLoginEventArgs(Login, "同步代销订单错误：" + string.Concat(rsp.ErrCode, rsp.ErrMsg, GetResourceString42(143360), rsp.SubErrCode, rsp.SubErrMsg)));
@@ -255,7 +255,7 @@ namespace DealerOrderSync
                     tp.UserIP = (string)SyncSession.FetchResponseBody();
                     tp.Ati = (string)TradeSyncService.GetSessionKey();
 
-                    rsp = ((TopGatewayClient)ShopSyncService.SharedStore()).ExecuteWithSession<Top.Api.Response.FenxiaoDealerRequisitionorderGetResponse>(req, Login.SessionKey, tp);
+                    rsp = ((TopGatewayClient)ShopSyncService.SharedStore).ExecuteWithSession<Top.Api.Response.FenxiaoDealerRequisitionorderGetResponse>(req, Login.SessionKey, tp);
                     if (rsp.IsError)
                     {
                         Log.Warn(string.Concat("获取API返回有误[ErrorCode=", rsp.ErrCode, rsp.ErrMsg, rsp.SubErrCode, rsp.SubErrMsg));

@@ -182,7 +182,7 @@ namespace DeliveryBillExport
             // The row is created at m_RowIndex, but the merge uses rowIndex, so callers must pass
             // the current m_RowIndex. This method does not advance m_RowIndex.
             m_Cell = (HSSFCell)((HSSFRow)m_Sheet.CreateRow(m_RowIndex)).CreateCell(0);
-            m_Sheet.AddMergedRegion(new Region(rowIndex, 0, rowIndex, lastColumn));
+            m_Sheet.AddMergedRegion(new NPOI.SS.Util.CellRangeAddress(rowIndex, rowIndex, 0, lastColumn));
             m_Cell.SetCellValue(title);
             m_Cell.CellStyle = m_TitleStyle;
         }
@@ -197,7 +197,7 @@ namespace DeliveryBillExport
             // A merged region is added even when the first and last columns are the same, so every
             // cell written through here belongs to a region.
             m_Cell = (HSSFCell)row.CreateCell(column);
-            m_Sheet.AddMergedRegion(new Region(rowIndex, firstColumn, rowIndex, lastColumn));
+            m_Sheet.AddMergedRegion(new NPOI.SS.Util.CellRangeAddress(rowIndex, rowIndex, firstColumn, lastColumn));
             m_Cell.SetCellValue(value);
             if (style != null)
                 m_Cell.CellStyle = style;

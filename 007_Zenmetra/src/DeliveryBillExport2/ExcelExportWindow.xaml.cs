@@ -404,8 +404,8 @@ namespace DeliveryBillExport2
         {
             this.currentCell = CreateCell3(CreateRow3(this.sheet, this.rowIndex), 0);
 
-            // Region takes the first row, first column, last row and last column, in that order.
-            AddMergedRegion(this.sheet, new NPOI.HSSF.Util.Region(titleRow, 0, titleRow, lastColumn));
+            // CellRangeAddress takes the first row, last row, first column and last column, in that order.
+            AddMergedRegion(this.sheet, new NPOI.SS.Util.CellRangeAddress(titleRow, titleRow, 0, lastColumn));
 
             SetCellText(this.currentCell, title);
 
@@ -428,7 +428,7 @@ namespace DeliveryBillExport2
         {
             this.currentCell = CreateCell3(row, column);
 
-            AddMergedRegion(this.sheet, new NPOI.HSSF.Util.Region(regionRow, firstColumn, regionRow, lastColumn));
+            AddMergedRegion(this.sheet, new NPOI.SS.Util.CellRangeAddress(regionRow, regionRow, firstColumn, lastColumn));
 
             SetCellText(this.currentCell, text);
 
@@ -1364,7 +1364,7 @@ namespace DeliveryBillExport2
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static int AddMergedRegion(object c, object d)
         {
-            return ((NPOI.HSSF.UserModel.HSSFSheet)c).AddMergedRegion((NPOI.HSSF.Util.Region)d);
+            return ((NPOI.HSSF.UserModel.HSSFSheet)c).AddMergedRegion((NPOI.SS.Util.CellRangeAddress)d);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

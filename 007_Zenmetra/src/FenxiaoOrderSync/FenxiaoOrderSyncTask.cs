@@ -106,8 +106,8 @@ namespace FenxiaoOrderSync
         /// </summary>
         protected override void OnStarting()
         {
-            DateTime startDatetime = FromDate();
-            DateTime endDatetime = ToDate();
+            DateTime startDatetime = FromDate;
+            DateTime endDatetime = ToDate;
             if (GetTradeNoList().Count == 0)
             {
                 // With no statuses configured, only the single status that GetStatusIndex maps to
@@ -137,9 +137,9 @@ namespace FenxiaoOrderSync
         {
             // GetTradeToOngoing reads the slice bounds from FromDate and ToDate, so those values
             // are rewritten here on every call.
-            SetFromDate(startDatetime);
-            SetToDate(endDatetime);
-            TimeSpan daySpan = ToDate().Subtract(FromDate());
+            FromDate = startDatetime;
+            ToDate = endDatetime;
+            TimeSpan daySpan = ToDate.Subtract(FromDate);
             // Days counts whole days only, so a span of 6 days 23 hours is fetched in a single
             // request.
             if (daySpan.Days < 7)
@@ -153,15 +153,15 @@ namespace FenxiaoOrderSync
             do
             {
                 //按7天分段下载
-                SetToDate(FromDate().AddDays(7));
-                if (ToDate() > endDatetime)
+                ToDate = FromDate.AddDays(7);
+                if (ToDate > endDatetime)
                 {
-                    SetToDate(endDatetime);
+                    ToDate = endDatetime;
                 }
                 GetTradeToOngoing(status);
-                SetFromDate(ToDate());
+                FromDate = ToDate;
             }
-            while (FromDate() < endDatetime);
+            while (FromDate < endDatetime);
         }
 
         private void GetTradeToOngoing(string status)
@@ -180,20 +180,20 @@ namespace FenxiaoOrderSync
                 countReq.PageSize = 1;
                 countReq.PageNo = 1;
                 countReq.TimeType = GetResourceString40(210934);
-                countReq.StartCreated = FromDate();
-                countReq.EndCreated = ToDate();
+                countReq.StartCreated = FromDate;
+                countReq.EndCreated = ToDate;
                 countReq.Status = status;
 
                 logParams = new TopUseLogParams();
-                logParams.UserID = Login().SubTaobaoUserNick;
+                logParams.UserID = Login.SubTaobaoUserNick;
                 logParams.UserIP = Clock.SyncSession.FetchResponseBody();
                 logParams.Ati = TradeSync4.TradeSyncService.GetSessionKey();
 
                 //请求分销
-                rep = AppState.ShopSyncService.SharedStore().ExecuteWithSession<FenxiaoOrdersGetResponse>(countReq, Login().SessionKey, logParams);
+                rep = AppState.ShopSyncService.SharedStore.ExecuteWithSession<FenxiaoOrdersGetResponse>(countReq, Login.SessionKey, logParams);
                 if (rep.IsError)
                 {
-                    InvokeTradeListHandler(new ShopSessions.ShopLoginEventArgs(Login(), GetResourceString40(88880) + string.Concat(rep.ErrCode, rep.ErrMsg, GetResourceString40(143360), rep.SubErrCode, rep.SubErrMsg)));
+                    InvokeTradeListHandler(new ShopSessions.ShopLoginEventArgs(Login, GetResourceString40(88880) + string.Concat(rep.ErrCode, rep.ErrMsg, GetResourceString40(143360), rep.SubErrCode, rep.SubErrMsg)));
                     // If the count request fails, this slice is skipped for the current status.
                     return;
                 }
@@ -211,7 +211,7 @@ namespace FenxiaoOrderSync
             catch (Exception exception)
             {
                 Log.Error(GetResourceString40(210968) + exception.ToString());
-                InvokeTradeListHandler(new ShopSessions.ShopLoginEventArgs(Login(), GetResourceString40(88880) + exception.Message));
+                InvokeTradeListHandler(new ShopSessions.ShopLoginEventArgs(Login, GetResourceString40(88880) + exception.Message));
                 return;
             }
 
@@ -227,17 +227,17 @@ namespace FenxiaoOrderSync
                     req.PageSize = _getTradeCountOnce;
                     req.PageNo = pageNoIndex;
                     req.TimeType = GetResourceString40(210934);
-                    req.StartCreated = FromDate();
-                    req.EndCreated = ToDate();
+                    req.StartCreated = FromDate;
+                    req.EndCreated = ToDate;
                     req.Status = status;
 
                     logParams = new TopUseLogParams();
-                    logParams.UserID = Login().SubTaobaoUserNick;
+                    logParams.UserID = Login.SubTaobaoUserNick;
                     logParams.UserIP = Clock.SyncSession.FetchResponseBody();
                     logParams.Ati = TradeSync4.TradeSyncService.GetSessionKey();
 
                     //请求分销
-                    rep = AppState.ShopSyncService.SharedStore().ExecuteWithSession<FenxiaoOrdersGetResponse>(req, Login().SessionKey, logParams);
+                    rep = AppState.ShopSyncService.SharedStore.ExecuteWithSession<FenxiaoOrdersGetResponse>(req, Login.SessionKey, logParams);
                     if (rep.IsError)
                     {
                         Log.Warn(string.Concat(GetResourceString40(211038), rep.ErrCode, rep.ErrMsg, rep.SubErrCode, rep.SubErrMsg));
@@ -252,7 +252,7 @@ namespace FenxiaoOrderSync
                             for (int temP = 0; temP < rep.PurchaseOrders.Count; temP++)
                             {
                                 FenxiaoOrdersGetResponse.TopDpOrderDoDomain tpd = rep.PurchaseOrders[temP];
-                                tpd = TradeDecryption.ReceiverDataDecryptor.DecryptFenxiaoOrderReceiver(tpd, Login().SessionKey);
+                                tpd = TradeDecryption.ReceiverDataDecryptor.DecryptFenxiaoOrderReceiver(tpd, Login.SessionKey);
                                 _listPurchaseOrders.Add(tpd);
                             }
                         }
@@ -267,7 +267,7 @@ namespace FenxiaoOrderSync
                 catch (Exception exception)
                 {
                     Log.Error(GetResourceString40(210968) + exception.ToString());
-                    InvokeLoginCallback(new ShopSessions.ShopLoginEventArgs(Login(), string.Format(GetResourceString40(102270), pageNoIndex)));
+                    InvokeLoginCallback(new ShopSessions.ShopLoginEventArgs(Login, string.Format(GetResourceString40(102270), pageNoIndex)));
                     // exceptionCount is per slice. Once it exceeds _exceptionTimes the rest of the
                     // slice is abandoned; otherwise the same page is retried after a 1 second
                     // pause.
@@ -275,7 +275,7 @@ namespace FenxiaoOrderSync
                     if (exceptionCount > _exceptionTimes)
                     {
                         //结束
-                        InvokeTradeListHandler(new ShopSessions.ShopLoginEventArgs(Login(), GetResourceString40(88880) + exception.Message));
+                        InvokeTradeListHandler(new ShopSessions.ShopLoginEventArgs(Login, GetResourceString40(88880) + exception.Message));
                         return;
                     }
                     Thread.Sleep(1000);
@@ -313,11 +313,11 @@ namespace FenxiaoOrderSync
                     {
                         downLoadDateMassage = GetResourceString40(85844);
                     }
-                    InvokeShopChanged(new ShopSessions.ShopLoginEventArgs(Login(), downLoadDateMassage));
+                    InvokeShopChanged(new ShopSessions.ShopLoginEventArgs(Login, downLoadDateMassage));
                 }
                 else if (_totalResults == 0 || _listPurchaseOrders.Count == 0)//队列里为空的情况
                 {
-                    InvokeLoginCallback(new ShopSessions.ShopLoginEventArgs(Login(), GetResourceString40(85884)));
+                    InvokeLoginCallback(new ShopSessions.ShopLoginEventArgs(Login, GetResourceString40(85884)));
                     Thread.Sleep(1500);
                 }
                 else
@@ -330,10 +330,10 @@ namespace FenxiaoOrderSync
                         progressMessage = progressMessage + string.Format(GetResourceString40(102296), _statusIndex <= GetTradeNoList().Count ? _statusIndex : _statusIndex - 1, GetTradeNoList().Count);
                     }
                     progressMessage = progressMessage + string.Format(GetResourceString40(85950), processedCount + 1, _totalResults);
-                    InvokeLoginCallback(new ShopSessions.ShopLoginEventArgs(Login(), GetResourceString40(85980) + progressMessage));
+                    InvokeLoginCallback(new ShopSessions.ShopLoginEventArgs(Login, GetResourceString40(85980) + progressMessage));
                     // The total comes from a long and is narrowed to int.
-                    Login().TradeCount = (int)_totalResults;
-                    Login().Value = processedCount + 1;
+                    Login.TradeCount = (int)_totalResults;
+                    Login.Value = processedCount + 1;
                     // The lock is held while DoDataOp saves the order, so the download loop cannot
                     // add a page to the queue until this order is finished. The order leaves the
                     // head of the queue only after DoDataOp returns, and DoDataOp catches its own
@@ -350,7 +350,7 @@ namespace FenxiaoOrderSync
             }
             catch (Exception err)
             {
-                InvokeTradeListHandler(new ShopSessions.ShopLoginEventArgs(Login(), GetResourceString40(85998)));
+                InvokeTradeListHandler(new ShopSessions.ShopLoginEventArgs(Login, GetResourceString40(85998)));
                 Log.Error(string.Concat(GetResourceString40(211150), err));
             }
         }
@@ -389,7 +389,7 @@ namespace FenxiaoOrderSync
                 TradeInfo tradeBll;
 
                 //从数据库里得到交易单，可能没有这笔交易
-                tradeBll = ((Zenmetra.BLL.Trade)_tradeBll).GetByTradeNo(Login().ShopId, tradeNo);
+                tradeBll = ((Zenmetra.BLL.Trade)_tradeBll).GetByTradeNo(Login.ShopId, tradeNo);
                 // A closed order is counted even when it has no local trade. Any local copy is
                 // deleted, and its merged package entry is saved first while the trade id is still
                 // available.
@@ -412,9 +412,9 @@ namespace FenxiaoOrderSync
                 {
                     isNewTrade = true;
                     tradeBll = new TradeInfo();
-                    tradeBll.ShopType = Login().ShopType;//设置销售平台
-                    tradeBll.ShopIdent = Login().ShopIdent;
-                    tradeBll.ShopId = Login().ShopId;
+                    tradeBll.ShopType = Login.ShopType;//设置销售平台
+                    tradeBll.ShopIdent = Login.ShopIdent;
+                    tradeBll.ShopId = Login.ShopId;
                 }
                 else
                 {
@@ -547,7 +547,7 @@ namespace FenxiaoOrderSync
 
                 //保存交易表
                 tradeBll.ComboInfo = "";
-                tradeBll = TradeDecryption.ReceiverDataDecryptor.DecryptTradeInfoReceiver(tradeBll, Login().SessionKey);
+                tradeBll = TradeDecryption.ReceiverDataDecryptor.DecryptTradeInfoReceiver(tradeBll, Login.SessionKey);
                 // The trade and all its sub-orders are written in one transaction. If anything
                 // throws before Commit, disposing the transaction rolls it back.
                 using (MySqlTransaction conn = DbAccess.GetDbTransaction())
@@ -605,12 +605,12 @@ namespace FenxiaoOrderSync
                 if (_exceptionNum > _exceptionTimes)
                 {
                     _exceptionNum = 0;
-                    InvokeLoginCallback(new ShopSessions.ShopLoginEventArgs(Login(), string.Format(GetResourceString40(86286), tpoResult.Id, err.Message)));
+                    InvokeLoginCallback(new ShopSessions.ShopLoginEventArgs(Login, string.Format(GetResourceString40(86286), tpoResult.Id, err.Message)));
                 }
                 else
                 {
                     Thread.Sleep(2000);
-                    InvokeLoginCallback(new ShopSessions.ShopLoginEventArgs(Login(), string.Format(GetResourceString40(86326), tpoResult.Id, _exceptionNum)));
+                    InvokeLoginCallback(new ShopSessions.ShopLoginEventArgs(Login, string.Format(GetResourceString40(86326), tpoResult.Id, _exceptionNum)));
                     DoDataOp(tpoResult);
                 }
                 Log.Error(GetResourceString40(211388) + err.ToString());

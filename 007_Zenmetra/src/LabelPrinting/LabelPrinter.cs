@@ -411,7 +411,7 @@ namespace LabelPrinting
             if (!(AppState.ShopSyncService.isSyncEnabled || AppState.ShopSyncService.isInitialized))
             {
                 formata.Alignment = StringAlignment.Near;
-                g.DrawString((string)Persistence.StartupHelper.WatermarkText(), fonta, Brushes.DimGray, new PointF(x + 13f, y + 5f), formata);
+                g.DrawString((string)Persistence.StartupHelper.WatermarkText, fonta, Brushes.DimGray, new PointF(x + 13f, y + 5f), formata);
             }
 
             #region 具体打印模板

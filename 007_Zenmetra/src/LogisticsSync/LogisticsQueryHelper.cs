@@ -183,7 +183,7 @@ InitializeInstance(this);
 
                 internal static object GetApiClient()
         {
-            return AppState.ShopSyncService.SharedStore();
+            return AppState.ShopSyncService.SharedStore;
         }
 
                 internal static object GetSessionKey(object login)

@@ -196,7 +196,7 @@ namespace LogisticsSync2
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal static object GetApiClient()
 		{
-			return ShopSyncService.SharedStore();
+			return ShopSyncService.SharedStore;
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]

@@ -64,8 +64,8 @@ namespace MatrixTradeSync
         #region Protected type methods
         protected override void OnStarting()
         {
-            DateTime startTime = FromDate();
-            DateTime endTime = ToDate();
+            DateTime startTime = FromDate;
+            DateTime endTime = ToDate;
             TimeSpan cost = endTime - startTime;
             int days = cost.Days;
 
@@ -100,17 +100,17 @@ namespace MatrixTradeSync
             {
                 try
                 {
-                    InvokeLoginCallback(new ShopLoginEventArgs(Login(), String.Format("开始下载淘宝天猫数据 时间 {0} 日", monthText, start_time.Day)));
+                    InvokeLoginCallback(new ShopLoginEventArgs(Login, String.Format("开始下载淘宝天猫数据 时间 {0} 日", monthText, start_time.Day)));
 
                     #region 下载数据
 
                     // Each request covers from this day to the overall end date, 20 trades per
                     // page.
                     ApiResult<string> resStr = ApiRequestBuilder.SendTimeRangeRequest(
-                        Login().SessionId,
-                        Login().ShopType,
+                        Login.SessionId,
+                        Login.ShopType,
                         start_time,
-                        ToDate(),
+                        ToDate,
                         pageNo,
                         20);
 
@@ -135,7 +135,7 @@ namespace MatrixTradeSync
                     {
                         if (res.TradeCount == 0)
                         {
-                            InvokeLoginCallback(new ShopLoginEventArgs(Login(),
+                            InvokeLoginCallback(new ShopLoginEventArgs(Login,
                                 String.Format("子线程获取交易列表,空数据 无交易 date={0} 日", monthText, start_time.Day)));
                             // A day with no trades ends immediately; no further pages are
                             // requested.
@@ -222,15 +222,15 @@ namespace MatrixTradeSync
                 catch (Exception ex)
                 {
                     log.Error(ResourceLookup.GetString2(95636) + ex.ToString());
-                    InvokeLoginCallback(new ShopLoginEventArgs(Login(),
+                    InvokeLoginCallback(new ShopLoginEventArgs(Login,
                         String.Format(ResourceLookup.GetString2(85662), pageNo, ex.Message)));
 
                     retryTimes++;
                     if (retryTimes > mRetryOrderTimes)
                     {
-                        InvokeLoginCallback(new ShopLoginEventArgs(Login(),
+                        InvokeLoginCallback(new ShopLoginEventArgs(Login,
                            String.Format("交易数据获取失败! 时间 ={0} 日 异常 = {1} 超过最大重试次数", monthText, start_time.Day)));
-                        InvokeTradeListHandler(new ShopLoginEventArgs(Login(), ex.Message));
+                        InvokeTradeListHandler(new ShopLoginEventArgs(Login, ex.Message));
                         retryTimes = 0;
                         return;
                     }
@@ -265,7 +265,7 @@ namespace MatrixTradeSync
                     // instead of spinning.
                     if (mMatrixTradeCquery.Count == 0 && mTotalPreparedPages == 0)
                     {
-                        InvokeLoginCallback(new ShopLoginEventArgs(Login(), "没数据可以保存,请稍候..."));
+                        InvokeLoginCallback(new ShopLoginEventArgs(Login, "没数据可以保存,请稍候..."));
                         Thread.Sleep(1500);
                         continue;
                     }
@@ -279,7 +279,7 @@ namespace MatrixTradeSync
                         mSaveDataRetryTimes = 0;
                         SaveData(matrixTradesV2);
                         string msg = String.Format("保存交易完成百分比 {0}％ dataCount {1}", savedIndex, mTotalTradeCount);
-                        InvokeLoginCallback(new ShopLoginEventArgs(Login(), ResourceLookup.GetString2(85980) + msg));
+                        InvokeLoginCallback(new ShopLoginEventArgs(Login, ResourceLookup.GetString2(85980) + msg));
                         savedIndex++;
                     }
                 }
@@ -299,11 +299,11 @@ namespace MatrixTradeSync
                 {
                     summary = String.Format(ResourceLookup.GetString2(85738), mTotalTradeCount, mTotalOrderCount);
                 }
-                InvokeShopChanged(new ShopLoginEventArgs(Login(), summary));
+                InvokeShopChanged(new ShopLoginEventArgs(Login, summary));
             }
             catch (Exception e)
             {
-                InvokeTradeListHandler(new ShopLoginEventArgs(Login(), "保存交易出错 请联系开发人员!!"));
+                InvokeTradeListHandler(new ShopLoginEventArgs(Login, "保存交易出错 请联系开发人员!!"));
                 log.Error(e);
             }
 
@@ -328,7 +328,7 @@ namespace MatrixTradeSync
                     return;
                 }
 
-                TradeInfo trade = mTradeBLL.GetByTradeNo(Login().ShopId, tradeNo);
+                TradeInfo trade = mTradeBLL.GetByTradeNo(Login.ShopId, tradeNo);
 
                 // For this status or pay status, the trade is removed from the database and
                 // nothing is saved. The counter still goes up, so the summary counts these trades
@@ -347,9 +347,9 @@ namespace MatrixTradeSync
                 {
                     isSaveTrade = true;
                     trade = new TradeInfo();
-                    trade.ShopType = Login().ShopType;
-                    trade.ShopIdent = Login().ShopIdent;
-                    trade.ShopId = Login().ShopId;
+                    trade.ShopType = Login.ShopType;
+                    trade.ShopIdent = Login.ShopIdent;
+                    trade.ShopId = Login.ShopId;
                 }
                 else
                 {
@@ -579,13 +579,13 @@ namespace MatrixTradeSync
                 if (this.mSaveDataRetryTimes <= this.mRetryOrderTimes)
                 {
                     System.Threading.Thread.Sleep(2000);
-                    InvokeLoginCallback(new ShopLoginEventArgs(Login(), String.Format("交易详 失败,重试中... 异常:", data.tid, mSaveDataRetryTimes)));
+                    InvokeLoginCallback(new ShopLoginEventArgs(Login, String.Format("交易详 失败,重试中... 异常:", data.tid, mSaveDataRetryTimes)));
                     SaveData(data);
                 }
                 else
                 {
                     mSaveDataRetryTimes = 0;
-                    InvokeLoginCallback(new ShopLoginEventArgs(Login(), String.Format("交易详 失败---异常: ", data.tid, exx.Message)));
+                    InvokeLoginCallback(new ShopLoginEventArgs(Login, String.Format("交易详 失败---异常: ", data.tid, exx.Message)));
                 }
                 log.Error(ResourceLookup.GetString2(95520) + exx.ToString());
             }

@@ -29,18 +29,18 @@ namespace OrderFulfillment
             SetOrderNo(i, GetOid(c).ToString());
             SetRefundState(i, GetRefundStatus(c));
             // Fees are parsed only when present; otherwise the record keeps its default.
-            if (!IsNullOrEmptyString(GetOrderDiscountFee(c)))
+            if (!IsNullOrEmptyString(App.Orders.TradeFieldAccessors.GetOrderDiscountFee(c)))
             {
-                SetOrderInfoDiscountFee(i, ParseDouble(GetOrderDiscountFee(c)));
+                SetOrderInfoDiscountFee(i, ParseDouble(App.Orders.TradeFieldAccessors.GetOrderDiscountFee(c)));
             }
-            if (!IsNullOrEmptyString(GetOrderAdjustFee(c)))
+            if (!IsNullOrEmptyString(App.Orders.TradeFieldAccessors.GetOrderAdjustFee(c)))
             {
-                SetOrderInfoAdjustPrice(i, ParseDouble(GetOrderAdjustFee(c)));
+                SetOrderInfoAdjustPrice(i, ParseDouble(App.Orders.TradeFieldAccessors.GetOrderAdjustFee(c)));
             }
             // No picture path gives an empty link, not a bare suffix.
-            SetOrderInfoGoodsPicUrl(i, IsNullOrEmptyString(GetOrderPicPath(c))
+            SetOrderInfoGoodsPicUrl(i, IsNullOrEmptyString(App.Orders.TradeFieldAccessors.GetOrderPicPath(c))
                 ? ""
-                : JoinTwoStrings(GetOrderPicPath(c), GetResourceString(158524)));
+                : JoinTwoStrings(App.Orders.TradeFieldAccessors.GetOrderPicPath(c), GetResourceString(158524)));
             SetOrderNo(i, GetOid(c).ToString());
             return i;
         }

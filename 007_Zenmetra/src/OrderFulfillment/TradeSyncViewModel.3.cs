@@ -23,47 +23,47 @@ namespace OrderFulfillment
 
 	// A trade in either of these statuses is dropped rather than synced. A record that belongs to
 	// a merge first has its package entry saved with an empty item id, then the record is deleted.
-	if (AreStringsEqual(GetTradeStatus(trade), GetResourceString(82842))
-	    || AreStringsEqual(GetTradeStatus(trade), GetResourceString(135370)))
+	if (AreStringsEqual(App.Orders.TradeFieldAccessors.GetTradeStatus(trade), GetResourceString(82842))
+	    || AreStringsEqual(App.Orders.TradeFieldAccessors.GetTradeStatus(trade), GetResourceString(135370)))
 	{
 		if (tradeInfo == null)
 			return null;
 		if (GetTradeInfoMergedId(tradeInfo) > 0L)
 			Packages.PackageCatalog.SavePackageItem(GetTradeInfoMergedId(tradeInfo), GetTradeId(tradeInfo), GetTradeNo(tradeInfo), "");
-		DeleteTrade(StatsTarget, GetTradeId(tradeInfo));
+		App.Orders.TradeFieldAccessors.DeleteTrade(StatsTarget, GetTradeId(tradeInfo));
 		return null;
 	}
 
 	SetTradeInfoVisible(tradeInfo, true);
-	tid = GetTradeTid(trade);
+	tid = App.Orders.TradeFieldAccessors.GetTradeTid(trade);
 	SetTradeInfoTradeNo(tradeInfo, tid.ToString());
-	SetTradeInfoBuyerIdent(tradeInfo, GetTradeBuyerNick(trade));
-	SetTradeInfoGoodsMoney(tradeInfo, IsNullOrEmptyString(GetTradeTotalFee(trade)) ? 0d : ParseDouble(GetTradeTotalFee(trade)));
-	SetTradeInfoPostFee(tradeInfo, IsNullOrEmptyString(GetTradePostFee(trade)) ? 0d : ParseDouble(GetTradePostFee(trade)));
+	SetTradeInfoBuyerIdent(tradeInfo, App.Orders.TradeFieldAccessors.GetTradeBuyerNick(trade));
+	SetTradeInfoGoodsMoney(tradeInfo, IsNullOrEmptyString(App.Orders.TradeFieldAccessors.GetTradeTotalFee(trade)) ? 0d : ParseDouble(App.Orders.TradeFieldAccessors.GetTradeTotalFee(trade)));
+	SetTradeInfoPostFee(tradeInfo, IsNullOrEmptyString(App.Orders.TradeFieldAccessors.GetTradePostFee(trade)) ? 0d : ParseDouble(App.Orders.TradeFieldAccessors.GetTradePostFee(trade)));
 	// The real point fee is used when it is nonzero; otherwise the plain point fee is used. Either
 	// value is truncated to int.
-	SetTradeInfoPayFeePoint(tradeInfo, (int)(GetTradeRealPointFee(trade) == 0L ? GetTradePointFee(trade) : GetTradeRealPointFee(trade)));
-	SetTradeInfoTotalCash(tradeInfo, IsNullOrEmptyString(GetTradePayment(trade)) ? 0d : ParseDouble(GetTradePayment(trade)));
-	SetTradeInfoSellerRecvRefund(tradeInfo, IsNullOrEmptyString(GetTradePayment(trade)) ? 0d : ParseDouble(GetTradePayment(trade)));
-	SetTradeInfoState(tradeInfo, GetTradeStatus(trade));
+	SetTradeInfoPayFeePoint(tradeInfo, (int)(App.Orders.TradeFieldAccessors.GetTradeRealPointFee(trade) == 0L ? App.Orders.TradeFieldAccessors.GetTradePointFee(trade) : App.Orders.TradeFieldAccessors.GetTradeRealPointFee(trade)));
+	SetTradeInfoTotalCash(tradeInfo, IsNullOrEmptyString(App.Orders.TradeFieldAccessors.GetTradePayment(trade)) ? 0d : ParseDouble(App.Orders.TradeFieldAccessors.GetTradePayment(trade)));
+	SetTradeInfoSellerRecvRefund(tradeInfo, IsNullOrEmptyString(App.Orders.TradeFieldAccessors.GetTradePayment(trade)) ? 0d : ParseDouble(App.Orders.TradeFieldAccessors.GetTradePayment(trade)));
+	SetTradeInfoState(tradeInfo, App.Orders.TradeFieldAccessors.GetTradeStatus(trade));
 	SetTradeInfoStateDesc(tradeInfo, ObjectUtils.StatusResolver.GetTradeStatusKey(trade, null));
-	SetTradeInfoBuyerRemark(tradeInfo, ReplaceText(ReplaceText(InvokeConversionHelper(JoinThreeStrings(GetTradeBuyerMessage(trade), GetResourceString(1140), GetTradeBuyerMemo(trade)), 255, true), GetResourceString(60364), ""), GetResourceString(60370), ""));
-	SetTradeInfoReceiverName(tradeInfo, GetTradeReceiverName(trade));
+	SetTradeInfoBuyerRemark(tradeInfo, TradeManagement.TradeListViewModel.ReplaceText(TradeManagement.TradeListViewModel.ReplaceText(InvokeConversionHelper(JoinThreeStrings(App.Orders.TradeFieldAccessors.GetTradeBuyerMessage(trade), GetResourceString(1140), GetTradeBuyerMemo(trade)), 255, true), GetResourceString(60364), ""), GetResourceString(60370), ""));
+	SetTradeInfoReceiverName(tradeInfo, TradeDecryption.ReceiverDataDecryptor.GetTradeReceiverName(trade));
 	SetTradeInfoTransportType(tradeInfo, GetTradeShippingType(trade));
-	SetTradeInfoReceiverPhone(tradeInfo, GetTradeReceiverPhone(trade));
-	SetTradeInfoReceiverMobile(tradeInfo, GetTradeReceiverMobile(trade));
+	SetTradeInfoReceiverPhone(tradeInfo, TradeDecryption.ReceiverDataDecryptor.GetTradeReceiverPhone(trade));
+	SetTradeInfoReceiverMobile(tradeInfo, TradeDecryption.ReceiverDataDecryptor.GetTradeReceiverMobile(trade));
 	SetTradeInfoCreateTime(tradeInfo, IsNullOrEmptyString(GetTradeCreated(trade)) ? DateTime.MaxValue : ParseDateString(GetTradeCreated(trade)));
 	SetTradeInfoPayTime(tradeInfo, IsNullOrEmptyString(GetTradePayTime(trade)) ? DateTime.MinValue : ParseDateString(GetTradePayTime(trade)));
 	SetTradeInfoGoodsTitle(tradeInfo, GetTradeTitle(trade));
-	SetTradeInfoSellerRemark(tradeInfo, ReplaceText(ReplaceText(InvokeConversionHelper(GetTradeSellerMemo(trade), 255, true), GetResourceString(60364), ""), GetResourceString(60370), ""));
+	SetTradeInfoSellerRemark(tradeInfo, TradeManagement.TradeListViewModel.ReplaceText(TradeManagement.TradeListViewModel.ReplaceText(InvokeConversionHelper(GetTradeSellerMemo(trade), 255, true), GetResourceString(60364), ""), GetResourceString(60370), ""));
 	SetTradeInfoInvoiceTitle(tradeInfo, GetTradeInvoiceName(trade));
 	SetTradeInfoReceiverZip(tradeInfo, GetTradeReceiverZip(trade));
 	SetTradeInfoReceiverState(tradeInfo, GetTradeReceiverState(trade));
 	SetTradeInfoReceiverCity(tradeInfo, GetTradeReceiverCity(trade));
 	SetTradeInfoReceiverDistrict(tradeInfo, GetTradeReceiverDistrict(trade));
-	SetTradeInfoReceiverAddress(tradeInfo, GetTradeReceiverAddress(trade));
-	SetTradeInfoType(tradeInfo, GetTradeType(trade));
-	SetTradeInfoTypeDesc(tradeInfo, ResolveTradeValue(GetTradeType(trade)));
+	SetTradeInfoReceiverAddress(tradeInfo, TradeDecryption.ReceiverDataDecryptor.GetTradeReceiverAddress(trade));
+	SetTradeInfoType(tradeInfo, Zenmetra.ViewModels.SearchTradeForTradeNoViewModel.GetTradeType(trade));
+	SetTradeInfoTypeDesc(tradeInfo, ResolveTradeValue(Zenmetra.ViewModels.SearchTradeForTradeNoViewModel.GetTradeType(trade)));
 	SetTradeInfoCodFee(tradeInfo, IsNullOrEmptyString(GetTradeCodFee(trade)) ? 0d : ParseDouble(GetTradeCodFee(trade)));
 	SetTradeInfoLastUpdateTime(tradeInfo, IsNullOrEmptyString(GetTradeModified(trade)) ? DateTime.MaxValue : ParseDateString(GetTradeModified(trade)));
 	SetTradeInfoCodStatus(tradeInfo, GetTradeCodStatus(trade));
@@ -91,9 +91,9 @@ namespace OrderFulfillment
 		{
 			// The flag is only ever set here, never cleared, and merged records are notified only
 			// on the first change to 1.
-			if (GetTradeInfoRefundStatus(tradeInfo) != 1)
+			if (TradeSync5.DeliveryFormFilter.GetTradeInfoRefundStatus(tradeInfo) != 1)
 			{
-				SetTradeInfoRefundStatus(tradeInfo, 1);
+				TradeSync5.DeliveryFormFilter.SetTradeInfoRefundStatus(tradeInfo, 1);
 				if (GetTradeInfoMergedId(tradeInfo) > 0L)
 					NotifyTradeChange(GetTradeInfoMergedId(tradeInfo), GetTradeId(tradeInfo), GetTradeNo(tradeInfo), GetOid(order).ToString());
 			}
@@ -106,8 +106,8 @@ namespace OrderFulfillment
 
 	// This cuts the final character, which removes the separator appended after the last title
 	// only when that separator is one character long.
-	if (GetTextLength(goodsTitle) > 0)
-		goodsTitle = (string)GetTextSubstring(goodsTitle, 0, GetTextLength(goodsTitle) - 1);
+	if (TradeSync5.DeliveryFormFilter.GetTextLength(goodsTitle) > 0)
+		goodsTitle = (string)GetTextSubstring(goodsTitle, 0, TradeSync5.DeliveryFormFilter.GetTextLength(goodsTitle) - 1);
 	SetTradeInfoGoodsTitle(tradeInfo, goodsTitle);
 	SetTradeInfoGoodsAmount(tradeInfo, goodsAmount);
 	SetTradeInfoGoodsTitle(tradeInfo, InvokeConversionHelper(GetTradeInfoGoodsTitle(tradeInfo), 255, true));
@@ -116,17 +116,17 @@ namespace OrderFulfillment
 	// last Remainder match. An empty Buffer starts at 0 and an empty Remainder ends at the
 	// remark's end. For example, with Buffer "[" and Remainder "]", the remark "a[Li]b" gives
 	// start 2 and end 4, so the name is "Li".
-	if (IsPaused && (GetTextLength(Buffer) > 0 || GetTextLength(Remainder) > 0))
+	if (IsPaused && (TradeManagement.TradeListViewModel.GetTextLength(Buffer) > 0 || TradeManagement.TradeListViewModel.GetTextLength(Remainder) > 0))
 	{
 		startIndex = 0;
-		endIndex = GetTextLength(GetTradeInfoSellerRemark(tradeInfo));
-		if (GetTextLength(Buffer) > 0)
+		endIndex = TradeManagement.TradeListViewModel.GetTextLength(GetTradeInfoSellerRemark(tradeInfo));
+		if (TradeManagement.TradeListViewModel.GetTextLength(Buffer) > 0)
 		{
-			startIndex = FindTextIndex(GetTradeInfoSellerRemark(tradeInfo), Buffer);
+			startIndex = App.Orders.TradeFieldAccessors.FindTextIndex(GetTradeInfoSellerRemark(tradeInfo), Buffer);
 			if (startIndex > -1)
-				startIndex += GetTextLength(Buffer);
+				startIndex += TradeManagement.TradeListViewModel.GetTextLength(Buffer);
 		}
-		if (GetTextLength(Remainder) > 0)
+		if (TradeManagement.TradeListViewModel.GetTextLength(Remainder) > 0)
 			endIndex = FindTextLastIndex(GetTradeInfoSellerRemark(tradeInfo), Remainder);
 
 		// A missing marker or an empty or reversed span clears the handler. When not paused, the
@@ -145,35 +145,35 @@ namespace OrderFulfillment
 
 	dlyBillNo = "";
 	dlyCorp = "";
-	if (AreStringsEqual(GetTradeStatus(trade), GetResourceString(82882))
-	    || AreStringsEqual(GetTradeStatus(trade), GetResourceString(103162))
-	    || AreStringsEqual(GetTradeStatus(trade), GetResourceString(106236)))
+	if (AreStringsEqual(App.Orders.TradeFieldAccessors.GetTradeStatus(trade), GetResourceString(82882))
+	    || AreStringsEqual(App.Orders.TradeFieldAccessors.GetTradeStatus(trade), GetResourceString(103162))
+	    || AreStringsEqual(App.Orders.TradeFieldAccessors.GetTradeStatus(trade), GetResourceString(106236)))
 	{
-		tid = GetTradeTid(trade);
+		tid = App.Orders.TradeFieldAccessors.GetTradeTid(trade);
 		apiResult = PddServices.ZenmetraApiService.GetSubItemList(tid.ToString(), GetToken(SessionKey));
 		if (!GetApiResultOk(apiResult))
 		{
-			LogError(LogSink, FormatText(GetResourceString(229714), GetApiResultCode(apiResult), GetApiResultMessage(apiResult)));
+			LogError(LogSink, App.Orders.TradeFieldAccessors.FormatText(GetResourceString(229714), App.Dashboard.MainWindowViewModel.GetApiResultCode(apiResult), App.Orders.TradeFieldAccessors.GetApiResultMessage(apiResult)));
 		}
-		else if (!IsBlankText(apiResult.data))
+		else if (!App.Orders.TradeFieldAccessors.IsBlankText(apiResult.data))
 		{
 			logisticsOrders = Serialization.PayloadDecoder.DeserializePayload<Zenmetra.Models.LogisticsOrders>(apiResult.data);
 			if ((object)logisticsOrders != null)
 			{
-				dlyBillNo = (string)(GetLogisticsSid(logisticsOrders) ?? "");
-				dlyCorp = (string)(GetLogisticsCompanyName(logisticsOrders) ?? "");
+				dlyBillNo = (string)(TradeSync5.DeliveryFormFilter.GetLogisticsSid(logisticsOrders) ?? "");
+				dlyCorp = (string)(TradeSync5.DeliveryFormFilter.GetLogisticsCompanyName(logisticsOrders) ?? "");
 			}
 		}
 	}
 
 	// Platform flags are stored offset by 200, so flag 3 becomes 203. A zero keeps the locally set
 	// flag.
-	sellerFlag = (int)(GetTradeSellerFlag(trade) > 0L ? 200L + GetTradeSellerFlag(trade) : 0L);
-	SetTradeInfoDiscountFee(tradeInfo, IsNullOrEmptyString(GetTradeDiscountFee(trade)) ? 0d : ParseDouble(GetTradeDiscountFee(trade)));
+	sellerFlag = (int)(TradeSync5.DeliveryFormFilter.GetTradeSellerFlag(trade) > 0L ? 200L + TradeSync5.DeliveryFormFilter.GetTradeSellerFlag(trade) : 0L);
+	SetTradeInfoDiscountFee(tradeInfo, IsNullOrEmptyString(TradeSync5.DeliveryFormFilter.GetTradeDiscountFee(trade)) ? 0d : ParseDouble(TradeSync5.DeliveryFormFilter.GetTradeDiscountFee(trade)));
 	SetTradeInfoDlyBillStatus(tradeInfo, GetTradeInfoDlyBillStatus(tradeInfo));
 	SetTradeInfoShipBillStatus(tradeInfo, GetTradeInfoShipBillStatus(tradeInfo));
 	SetTradeInfoShipStatus(tradeInfo, GetTradeInfoShipStatus(tradeInfo));
-	SetTradeInfoSellerFlag(tradeInfo, sellerFlag == 0 ? GetTradeInfoSellerFlag(tradeInfo) : sellerFlag);
+	SetTradeInfoSellerFlag(tradeInfo, sellerFlag == 0 ? TradeSync5.DeliveryFormFilter.GetTradeInfoSellerFlag(tradeInfo) : sellerFlag);
 
 	// Tracking is overwritten only when at least one value came back. A failed lookup or another
 	// status leaves the stored tracking as it was.

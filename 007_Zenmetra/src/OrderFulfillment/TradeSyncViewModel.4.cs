@@ -62,7 +62,7 @@ namespace OrderFulfillment
             // the placeholder.
             ApplyStateSelection(RegionBingding, GetTradeInfoReceiverState(GetTrades()[0]));
             ApplyCitySelection(RegionBingding, GetTradeInfoReceiverCity(GetTrades()[0]));
-            ApplyDistrictSelection(RegionBingding, GetReceiverDistrict(GetTrades()[0]));
+            ApplyDistrictSelection(RegionBingding, TradeManagement.TradeListViewModel.GetReceiverDistrict(GetTrades()[0]));
         }
 
         private void LoadUserForms()
@@ -121,7 +121,7 @@ namespace OrderFulfillment
 
             if (!differingFields.Contains((string)GetResourceString(18716)))
             {
-                SetTradeInfoReceiverName(tradeEntity, GetReceiverName(trade) ?? "");
+                SetTradeInfoReceiverName(tradeEntity, App.Trading.TradeGridViewModel.GetReceiverName(trade) ?? "");
             }
             else
             {
@@ -130,7 +130,7 @@ namespace OrderFulfillment
 
             if (!differingFields.Contains((string)GetResourceString(18902)))
             {
-                SetTradeInfoReceiverMobile(tradeEntity, GetReceiverMobile(trade) ?? "");
+                SetTradeInfoReceiverMobile(tradeEntity, App.Trading.TradeGridViewModel.GetReceiverMobile(trade) ?? "");
             }
             else
             {
@@ -139,7 +139,7 @@ namespace OrderFulfillment
 
             if (!differingFields.Contains((string)GetResourceString(18872)))
             {
-                SetTradeInfoReceiverPhone(tradeEntity, GetReceiverPhone(trade) ?? "");
+                SetTradeInfoReceiverPhone(tradeEntity, App.Trading.TradeGridViewModel.GetReceiverPhone(trade) ?? "");
             }
             else
             {
@@ -153,7 +153,7 @@ namespace OrderFulfillment
             RegionInfo bindRegion = new RegionInfo();
             SetRegionName(bindRegion, entryValue);
             SetRegionParentId(bindRegion, 0L);
-            SetRegionId(bindRegion, 0L);
+            TradeSync5.DeliveryFormFilter.SetRegionId(bindRegion, 0L);
             SetRegionType(bindRegion, 0);
             SetRegionZipCode(bindRegion, "");
             RegionInfo rInfo = bindRegion;
@@ -180,7 +180,7 @@ namespace OrderFulfillment
 
             if (!differingFields.Contains((string)GetResourceString(141254)))
             {
-                ApplyDistrictSelection(RegionBingding, GetReceiverDistrict(trade) ?? "");
+                ApplyDistrictSelection(RegionBingding, TradeManagement.TradeListViewModel.GetReceiverDistrict(trade) ?? "");
             }
             else
             {
@@ -191,7 +191,7 @@ namespace OrderFulfillment
 
             if (!differingFields.Contains((string)GetResourceString(18934)))
             {
-                SetTradeInfoReceiverZip(tradeEntity, GetReceiverZip(trade) ?? "");
+                SetTradeInfoReceiverZip(tradeEntity, TradeSync5.DeliveryFormFilter.GetReceiverZip(trade) ?? "");
             }
             else
             {
@@ -200,7 +200,7 @@ namespace OrderFulfillment
 
             if (!differingFields.Contains((string)GetResourceString(18838)))
             {
-                SetTradeInfoReceiverAddress(tradeEntity, GetReceiverAddress(trade) ?? "");
+                SetTradeInfoReceiverAddress(tradeEntity, TradeManagement.TradeListViewModel.GetReceiverAddress(trade) ?? "");
             }
             else
             {
@@ -222,20 +222,20 @@ namespace OrderFulfillment
 
             if (!differingFields.Contains((string)GetResourceString(31108)))
             {
-                SetTradeInfoDlyCorp(tradeEntity, GetDlyCorp(trade) ?? "");
-                this.DlyCompanySelectedItem = FindCodeNameItem(DlyCompany, (string)GetDlyCorp(tradeEntity));
+                SetTradeInfoDlyCorp(tradeEntity, TradeManagement.TradeListViewModel.GetDlyCorp(trade) ?? "");
+                this.DlyCompanySelectedItem = FindCodeNameItem(DlyCompany, (string)TradeManagement.TradeListViewModel.GetDlyCorp(tradeEntity));
             }
             else
             {
                 SetTradeInfoDlyCorp(tradeEntity, entryValue);
                 // Same approach as the delivery form: DlyCompany is not searched for the
                 // placeholder.
-                this.DlyCompanySelectedItem = new CodeNameListItem((string)GetResourceString(59636), (string)GetDlyCorp(tradeEntity));
+                this.DlyCompanySelectedItem = new CodeNameListItem((string)GetResourceString(59636), (string)TradeManagement.TradeListViewModel.GetDlyCorp(tradeEntity));
             }
 
             if (!differingFields.Contains((string)GetResourceString(227874)))
             {
-                SetTradeInfoSellerFlag(tradeEntity, GetTradeInfoSellerFlag(trade));
+                SetTradeInfoSellerFlag(tradeEntity, TradeSync5.DeliveryFormFilter.GetTradeInfoSellerFlag(trade));
             }
             else
             {
@@ -278,16 +278,16 @@ namespace OrderFulfillment
 
             if (!differingFields.Contains((string)GetResourceString(229794)))
             {
-                SetComboInfo(tradeEntity, GetComboInfo(trade) ?? "");
+                App.Orders.TradeFieldAccessors.SetComboInfo(tradeEntity, App.Orders.TradeFieldAccessors.GetComboInfo(trade) ?? "");
             }
             else
             {
-                SetComboInfo(tradeEntity, entryValue);
+                App.Orders.TradeFieldAccessors.SetComboInfo(tradeEntity, entryValue);
             }
 
             if (!differingFields.Contains((string)GetResourceString(19352)))
             {
-                SetTradeInfoDlyBillNo(tradeEntity, GetDlyBillNo(trade) ?? "");
+                SetTradeInfoDlyBillNo(tradeEntity, PrintDlyAndInvoiceViewModel.GetDlyBillNo(trade) ?? "");
             }
             else
             {
@@ -296,20 +296,20 @@ namespace OrderFulfillment
 
             if (!differingFields.Contains((string)GetResourceString(19230)))
             {
-                SetMemo1(tradeEntity, GetMemo1(trade) ?? "");
+                App.Orders.TradeFieldAccessors.SetMemo1(tradeEntity, App.Orders.TradeFieldAccessors.GetMemo1(trade) ?? "");
             }
             else
             {
-                SetMemo1(tradeEntity, entryValue);
+                App.Orders.TradeFieldAccessors.SetMemo1(tradeEntity, entryValue);
             }
 
             if (!differingFields.Contains((string)GetResourceString(19244)))
             {
-                SetMemo2(tradeEntity, GetMemo2(trade));
+                App.Orders.TradeFieldAccessors.SetMemo2(tradeEntity, App.Orders.TradeFieldAccessors.GetMemo2(trade));
             }
             else
             {
-                SetMemo2(tradeEntity, entryValue);
+                App.Orders.TradeFieldAccessors.SetMemo2(tradeEntity, entryValue);
             }
         }
 

@@ -79,69 +79,69 @@ namespace OrderFulfillment
         {
             foreach (TradeInfo tradeInfo in GetTrades())
             {
-                if (!StringEquals(GetTradeInfoSellerRemark(tradeEntity), entryValue))
+                if (!TradeManagement.TradeListViewModel.StringEquals(GetTradeInfoSellerRemark(tradeEntity), entryValue))
                 {
-                    SetTradeInfoSellerRemark(tradeInfo, TrimString(GetTradeInfoSellerRemark(tradeEntity)));
+                    SetTradeInfoSellerRemark(tradeInfo, App.Orders.TradeFieldAccessors.TrimString(GetTradeInfoSellerRemark(tradeEntity)));
                 }
-                if (!StringEquals(GetReceiverName(tradeEntity), entryValue))
+                if (!TradeManagement.TradeListViewModel.StringEquals(App.Trading.TradeGridViewModel.GetReceiverName(tradeEntity), entryValue))
                 {
-                    SetTradeInfoReceiverName(tradeInfo, TrimString(GetReceiverName(tradeEntity)));
+                    SetTradeInfoReceiverName(tradeInfo, App.Orders.TradeFieldAccessors.TrimString(App.Trading.TradeGridViewModel.GetReceiverName(tradeEntity)));
                 }
-                if (!StringEquals(GetReceiverMobile(tradeEntity), entryValue))
+                if (!TradeManagement.TradeListViewModel.StringEquals(App.Trading.TradeGridViewModel.GetReceiverMobile(tradeEntity), entryValue))
                 {
-                    SetTradeInfoReceiverMobile(tradeInfo, TrimString(GetReceiverMobile(tradeEntity)));
+                    SetTradeInfoReceiverMobile(tradeInfo, App.Orders.TradeFieldAccessors.TrimString(App.Trading.TradeGridViewModel.GetReceiverMobile(tradeEntity)));
                 }
-                if (!StringEquals(GetReceiverPhone(tradeEntity), entryValue))
+                if (!TradeManagement.TradeListViewModel.StringEquals(App.Trading.TradeGridViewModel.GetReceiverPhone(tradeEntity), entryValue))
                 {
-                    SetTradeInfoReceiverPhone(tradeInfo, TrimString(GetReceiverPhone(tradeEntity)));
+                    SetTradeInfoReceiverPhone(tradeInfo, App.Orders.TradeFieldAccessors.TrimString(App.Trading.TradeGridViewModel.GetReceiverPhone(tradeEntity)));
                 }
 
                 //省
-                if (GetSelectedState(RegionBingding) != null
-                    && !StringEquals(GetRegionName(GetSelectedState(RegionBingding)), entryValue))
+                if (App.Orders.TradeFieldAccessors.GetSelectedState(RegionBingding) != null
+                    && !TradeManagement.TradeListViewModel.StringEquals(TradeManagement.TradeListViewModel.GetRegionName(App.Orders.TradeFieldAccessors.GetSelectedState(RegionBingding)), entryValue))
                 {
                     // Setting the province also recomputes the region id from the selected
                     // province, city and district names. When no district is picked, an empty
                     // string is passed in its place.
-                    SetTradeInfoReceiverState(tradeInfo, GetRegionName(GetSelectedState(RegionBingding)));
+                    SetTradeInfoReceiverState(tradeInfo, TradeManagement.TradeListViewModel.GetRegionName(App.Orders.TradeFieldAccessors.GetSelectedState(RegionBingding)));
                     string district = "";
-                    if (GetSelectedDistrict(RegionBingding) != null)
+                    if (App.Orders.TradeFieldAccessors.GetSelectedDistrict(RegionBingding) != null)
                     {
-                        district = (string)GetRegionName(GetSelectedDistrict(RegionBingding));
+                        district = (string)TradeManagement.TradeListViewModel.GetRegionName(App.Orders.TradeFieldAccessors.GetSelectedDistrict(RegionBingding));
                     }
-                    SetTradeInfoRegionId(tradeInfo, LookupRegionId(GetRegionName(GetSelectedState(RegionBingding)),
-                        GetRegionName(GetSelectedCity(RegionBingding)), district));
+                    SetTradeInfoRegionId(tradeInfo, LookupRegionId(TradeManagement.TradeListViewModel.GetRegionName(App.Orders.TradeFieldAccessors.GetSelectedState(RegionBingding)),
+                        TradeManagement.TradeListViewModel.GetRegionName(App.Orders.TradeFieldAccessors.GetSelectedCity(RegionBingding)), district));
                 }
                 //市
-                if (GetSelectedCity(RegionBingding) != null
-                    && !StringEquals(GetRegionName(GetSelectedCity(RegionBingding)), entryValue))
+                if (App.Orders.TradeFieldAccessors.GetSelectedCity(RegionBingding) != null
+                    && !TradeManagement.TradeListViewModel.StringEquals(TradeManagement.TradeListViewModel.GetRegionName(App.Orders.TradeFieldAccessors.GetSelectedCity(RegionBingding)), entryValue))
                 {
                     // City and district are written on their own checks, so a new city can be
                     // applied without changing the province or the region id.
-                    SetTradeInfoReceiverCity(tradeInfo, GetRegionName(GetSelectedCity(RegionBingding)));
+                    SetTradeInfoReceiverCity(tradeInfo, TradeManagement.TradeListViewModel.GetRegionName(App.Orders.TradeFieldAccessors.GetSelectedCity(RegionBingding)));
                 }
                 //区
-                if (GetSelectedDistrict(RegionBingding) != null
-                    && !StringEquals(GetRegionName(GetSelectedDistrict(RegionBingding)), entryValue))
+                if (App.Orders.TradeFieldAccessors.GetSelectedDistrict(RegionBingding) != null
+                    && !TradeManagement.TradeListViewModel.StringEquals(TradeManagement.TradeListViewModel.GetRegionName(App.Orders.TradeFieldAccessors.GetSelectedDistrict(RegionBingding)), entryValue))
                 {
-                    SetTradeInfoReceiverDistrict(tradeInfo, GetRegionName(GetSelectedDistrict(RegionBingding)));
+                    SetTradeInfoReceiverDistrict(tradeInfo, TradeManagement.TradeListViewModel.GetRegionName(App.Orders.TradeFieldAccessors.GetSelectedDistrict(RegionBingding)));
                 }
 
-                if (!StringEquals(GetReceiverZip(tradeEntity), entryValue))
+                if (!TradeManagement.TradeListViewModel.StringEquals(TradeSync5.DeliveryFormFilter.GetReceiverZip(tradeEntity), entryValue))
                 {
-                    SetTradeInfoReceiverZip(tradeInfo, TrimString(GetReceiverZip(tradeEntity)));
+                    SetTradeInfoReceiverZip(tradeInfo, App.Orders.TradeFieldAccessors.TrimString(TradeSync5.DeliveryFormFilter.GetReceiverZip(tradeEntity)));
                 }
-                if (!StringEquals(GetReceiverAddress(tradeEntity), entryValue))
+                if (!TradeManagement.TradeListViewModel.StringEquals(TradeManagement.TradeListViewModel.GetReceiverAddress(tradeEntity), entryValue))
                 {
-                    SetTradeInfoReceiverAddress(tradeInfo, TrimString(GetReceiverAddress(tradeEntity)));
+                    SetTradeInfoReceiverAddress(tradeInfo, App.Orders.TradeFieldAccessors.TrimString(TradeManagement.TradeListViewModel.GetReceiverAddress(tradeEntity)));
                 }
 
                 //物流编码
                 if (MDSelectedItem != null
-                    && StringNotEquals(GetCodeNameCode(MDSelectedItem), GetResourceString(59636))
+                    && TradeManagement.TradeListViewModel.StringNotEquals(GetCodeNameCode(MDSelectedItem), GetResourceString(59636))
                     && !IsNullOrEmptyString(GetCodeNameName(MDSelectedItem))
-                    && !StringEquals(GetCodeNameName(MDSelectedItem), entryValue)
-                    && !StringEquals(GetCodeNameName(MDSelectedItem), GetTradeDlyForm(tradeInfo)))
+                    && !TradeManagement.TradeListViewModel.StringEquals(GetCodeNameName(MDSelectedItem), entryValue)
+                    && !TradeManagement.TradeListViewModel.StringEquals(GetCodeNameName(MDSelectedItem), GetTradeDlyForm(tradeInfo)))
                 {
                     // The delivery form is written only when a real choice is selected. That
                     // excludes the entry whose code equals resource string 59636, a blank name,
@@ -150,9 +150,9 @@ namespace OrderFulfillment
                 }
                 //物流名称
                 if (DlyCompanySelectedItem != null
-                    && StringNotEquals(GetCodeNameCode(DlyCompanySelectedItem), GetResourceString(59636))
+                    && TradeManagement.TradeListViewModel.StringNotEquals(GetCodeNameCode(DlyCompanySelectedItem), GetResourceString(59636))
                     && !IsNullOrEmptyString(GetCodeNameName(DlyCompanySelectedItem))
-                    && !StringEquals(GetCodeNameName(DlyCompanySelectedItem), entryValue))
+                    && !TradeManagement.TradeListViewModel.StringEquals(GetCodeNameName(DlyCompanySelectedItem), entryValue))
                 {
                     // The courier follows the same rules as the delivery form, except that it is
                     // written even when it matches the order's current value.
@@ -160,9 +160,9 @@ namespace OrderFulfillment
                 }
 
                 // A seller flag of 0 means the user did not change it, so existing flags are kept.
-                if (!GetTradeInfoSellerFlag(tradeEntity).Equals(0))
+                if (!TradeSync5.DeliveryFormFilter.GetTradeInfoSellerFlag(tradeEntity).Equals(0))
                 {
-                    SetTradeInfoSellerFlag(tradeInfo, GetTradeInfoSellerFlag(tradeEntity));
+                    SetTradeInfoSellerFlag(tradeInfo, TradeSync5.DeliveryFormFilter.GetTradeInfoSellerFlag(tradeEntity));
                 }
                 // For the three status fields, -1 means unchanged. Any other value, including 0,
                 // overwrites every order.
@@ -179,21 +179,21 @@ namespace OrderFulfillment
                     SetTradeInfoShipStatus(tradeInfo, GetTradeInfoShipStatus(tradeEntity));
                 }
 
-                if (!StringEquals(GetDlyBillNo(tradeEntity), entryValue))
+                if (!TradeManagement.TradeListViewModel.StringEquals(PrintDlyAndInvoiceViewModel.GetDlyBillNo(tradeEntity), entryValue))
                 {
-                    SetTradeInfoDlyBillNo(tradeInfo, TrimString(GetDlyBillNo(tradeEntity)));
+                    SetTradeInfoDlyBillNo(tradeInfo, App.Orders.TradeFieldAccessors.TrimString(PrintDlyAndInvoiceViewModel.GetDlyBillNo(tradeEntity)));
                 }
-                if (!StringEquals(GetComboInfo(tradeEntity), entryValue))
+                if (!TradeManagement.TradeListViewModel.StringEquals(App.Orders.TradeFieldAccessors.GetComboInfo(tradeEntity), entryValue))
                 {
-                    SetComboInfo(tradeInfo, TrimString(GetComboInfo(tradeEntity)));
+                    App.Orders.TradeFieldAccessors.SetComboInfo(tradeInfo, App.Orders.TradeFieldAccessors.TrimString(App.Orders.TradeFieldAccessors.GetComboInfo(tradeEntity)));
                 }
-                if (!StringEquals(GetMemo1(tradeEntity), entryValue))
+                if (!TradeManagement.TradeListViewModel.StringEquals(App.Orders.TradeFieldAccessors.GetMemo1(tradeEntity), entryValue))
                 {
-                    SetMemo1(tradeInfo, TrimString(GetMemo1(tradeEntity)));
+                    App.Orders.TradeFieldAccessors.SetMemo1(tradeInfo, App.Orders.TradeFieldAccessors.TrimString(App.Orders.TradeFieldAccessors.GetMemo1(tradeEntity)));
                 }
-                if (!StringEquals(GetMemo2(tradeEntity), entryValue))
+                if (!TradeManagement.TradeListViewModel.StringEquals(App.Orders.TradeFieldAccessors.GetMemo2(tradeEntity), entryValue))
                 {
-                    SetMemo2(tradeInfo, TrimString(GetMemo2(tradeEntity)));
+                    App.Orders.TradeFieldAccessors.SetMemo2(tradeInfo, App.Orders.TradeFieldAccessors.TrimString(App.Orders.TradeFieldAccessors.GetMemo2(tradeEntity)));
                 }
 
                 // Each order is stored once, after all of its fields have been applied.

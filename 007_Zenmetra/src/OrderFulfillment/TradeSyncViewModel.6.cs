@@ -106,7 +106,7 @@ namespace OrderFulfillment
                 case 20:
                 case 21:
                 case 22:
-                    result = (string)ReplaceText(name, GetResourceString(80902), "");
+                    result = (string)App.Orders.TradeFieldAccessors.ReplaceText(name, GetResourceString(80902), "");
                     break;
                 case 23:
                 case 24:
@@ -118,7 +118,7 @@ namespace OrderFulfillment
                     break;
                 case 27:
                 case 28:
-                    result = (string)ReplaceText(name, GetResourceString(80908), "");
+                    result = (string)App.Orders.TradeFieldAccessors.ReplaceText(name, GetResourceString(80908), "");
                     break;
                 case 29:
                     // Here the whole title is replaced, so the result no longer contains any of
@@ -133,7 +133,7 @@ namespace OrderFulfillment
                     break;
                 case 32:
                 case 33:
-                    result = (string)ReplaceText(name, GetResourceString(80918), "");
+                    result = (string)App.Orders.TradeFieldAccessors.ReplaceText(name, GetResourceString(80918), "");
                     break;
                 case 34:
                     result = name;
@@ -147,7 +147,7 @@ namespace OrderFulfillment
         {
             // True only when the shop type matches the second resource text and not the first. Any
             // other shop type, including null, gives false.
-            bool skip = !StringEquals(GetShopType(trade), GetResourceString(92730)) && StringEquals(GetShopType(trade), GetResourceString(130740));
+            bool skip = !TradeManagement.TradeListViewModel.StringEquals(GetShopType(trade), GetResourceString(92730)) && TradeManagement.TradeListViewModel.StringEquals(GetShopType(trade), GetResourceString(130740));
             return skip;
         }
 
@@ -159,7 +159,7 @@ namespace OrderFulfillment
             InitializeServices();
             // The logger is named after the type that declares this constructor, so entries from
             // this class share one logger name.
-            LogSink = GetLogger((Type)GetDeclaringType(GetCurrentMethodInfo()));
+            LogSink = App.Dashboard.MainWindowViewModel.GetLogger((Type)AppState.ShopSyncService.GetDeclaringType(App.Dashboard.MainWindowViewModel.GetCurrentMethodInfo()));
             orderInfos = new Zenmetra.BLL.Order();
             // exportSink and StatsTarget are two separate Trade instances, not one shared object.
             exportSink = new Zenmetra.BLL.Trade();

@@ -48,22 +48,22 @@ namespace OrderImport
         {
             try
             {
-                InvokeLoginCallback(new ShopLoginEventArgs(Login(), "开始抓取订单..."));
+                InvokeLoginCallback(new ShopLoginEventArgs(Login, "开始抓取订单..."));
 
                 // This first query is used only for the total count. The loop below requests page
                 // 1 again.
-                ApiResult<string> tradeIdsResult = ApiCalls.QueryByTimeRange(Login().SellerId, FromDate(), ToDate(), 1);
+                ApiResult<string> tradeIdsResult = ApiCalls.QueryByTimeRange(Login.SellerId, FromDate, ToDate, 1);
                 if (!tradeIdsResult.result)
                 {
                     log.ErrorFormat(ResourceLookup.GetString2(99924), tradeIdsResult.code, tradeIdsResult.msg);
-                    InvokeTradeListHandler(new ShopLoginEventArgs(Login(), string.Format("取订单失败，原因：{0},{1}", tradeIdsResult.code, tradeIdsResult.msg)));
+                    InvokeTradeListHandler(new ShopLoginEventArgs(Login, string.Format("取订单失败，原因：{0},{1}", tradeIdsResult.code, tradeIdsResult.msg)));
                     return;
                 }
 
                 if (string.IsNullOrWhiteSpace(tradeIdsResult.data))
                 {
                     log.Error(ResourceLookup.GetString2(100022));
-                    InvokeTradeListHandler(new ShopLoginEventArgs(Login(), ResourceLookup.GetString2(90596)));
+                    InvokeTradeListHandler(new ShopLoginEventArgs(Login, ResourceLookup.GetString2(90596)));
                     return;
                 }
 
@@ -74,7 +74,7 @@ namespace OrderImport
                 {
                     var errRet = JsonConvert.DeserializeObject<FyErrorResponse>(data);
                     log.ErrorFormat(ResourceLookup.GetString2(100116), errRet.Message);
-                    InvokeTradeListHandler(new ShopLoginEventArgs(Login(), string.Format("{0},{1}", errRet.msg_code, errRet.Message)));
+                    InvokeTradeListHandler(new ShopLoginEventArgs(Login, string.Format("{0},{1}", errRet.msg_code, errRet.Message)));
                     return;
                 }
 
@@ -83,7 +83,7 @@ namespace OrderImport
                 if (!result.result.Equals(ResourceLookup.GetString2(83422)))
                 {
                     log.ErrorFormat(ResourceLookup.GetString2(100198), result.Message);
-                    InvokeTradeListHandler(new ShopLoginEventArgs(Login(), "取订单订单编号列表的数据有错。" + result.Message));
+                    InvokeTradeListHandler(new ShopLoginEventArgs(Login, "取订单订单编号列表的数据有错。" + result.Message));
                     return;
                 }
 
@@ -95,14 +95,14 @@ namespace OrderImport
                     int pageCount = (totalCount + (pageSize - 1)) / pageSize;
                     for (int page = 1; page <= pageCount; page++)
                     {
-                        CheckNewTrades(FromDate(), ToDate(), page);
+                        CheckNewTrades(FromDate, ToDate, page);
                     }
                 }
             }
             catch (Exception ex)
             {
                 log.ErrorFormat(ResourceLookup.GetString2(100358), ex);
-                InvokeTradeListHandler(new ShopLoginEventArgs(Login(), ResourceLookup.GetString2(88894) + ex.Message));
+                InvokeTradeListHandler(new ShopLoginEventArgs(Login, ResourceLookup.GetString2(88894) + ex.Message));
                 return;
             }
             // Reached only when every page call has returned. An early return or an exception
@@ -134,13 +134,13 @@ namespace OrderImport
                             retryCount = 0;
                             DoEachLogic(t);
                             string progress = string.Format("总共 {0}:{1}", current, totalCount);
-                            InvokeLoginCallback(new ShopLoginEventArgs(Login(), ResourceLookup.GetString2(85980) + progress));
+                            InvokeLoginCallback(new ShopLoginEventArgs(Login, ResourceLookup.GetString2(85980) + progress));
                             current++;
                         }
                     }
                     else
                     {
-                        InvokeLoginCallback(new ShopLoginEventArgs(Login(), "等待导入订单..."));
+                        InvokeLoginCallback(new ShopLoginEventArgs(Login, "等待导入订单..."));
                         Thread.Sleep(1500);
                     }
                 }
@@ -159,11 +159,11 @@ namespace OrderImport
                 {
                     msg = string.Format(ResourceLookup.GetString2(85738), totalCount, skippedCount);
                 }
-                InvokeShopChanged(new ShopLoginEventArgs(Login(), msg));
+                InvokeShopChanged(new ShopLoginEventArgs(Login, msg));
             }
             catch (Exception ex)
             {
-                InvokeTradeListHandler(new ShopLoginEventArgs(Login(), ResourceLookup.GetString2(85998)));
+                InvokeTradeListHandler(new ShopLoginEventArgs(Login, ResourceLookup.GetString2(85998)));
                 log.Error(ex);
             }
         }
@@ -190,7 +190,7 @@ namespace OrderImport
                     return;
                 }
 
-                var record = tradeBll.GetByTradeNo(Login().ShopId, tradeNo);
+                var record = tradeBll.GetByTradeNo(Login.ShopId, tradeNo);
 
                 // Excluded orders are counted for the summary, and any stored copy is deleted
                 // outside the saving transaction. They are not written.
@@ -208,9 +208,9 @@ namespace OrderImport
                 {
                     isNew = true;
                     record = new TradeInfo();
-                    record.ShopType = Login().ShopType;
-                    record.ShopIdent = Login().ShopIdent;
-                    record.ShopId = Login().ShopId;
+                    record.ShopType = Login.ShopType;
+                    record.ShopIdent = Login.ShopIdent;
+                    record.ShopId = Login.ShopId;
                 }
                 else if (this.IsForceUpdate == false)
                 {
@@ -441,12 +441,12 @@ namespace OrderImport
                 if (this.retryCount > retryLimit)
                 {
                     this.retryCount = 0;
-                    InvokeLoginCallback(new ShopLoginEventArgs(Login(), string.Format("导入订单{0}处理遇到未知错误{1}", trade.tid, ex.Message)));
+                    InvokeLoginCallback(new ShopLoginEventArgs(Login, string.Format("导入订单{0}处理遇到未知错误{1}", trade.tid, ex.Message)));
                 }
                 else
                 {
                     Thread.Sleep(2000);
-                    InvokeLoginCallback(new ShopLoginEventArgs(Login(), string.Format("重做导入订单{0}处理遇到未知错误，共({1})次", trade.tid, this.retryCount)));
+                    InvokeLoginCallback(new ShopLoginEventArgs(Login, string.Format("重做导入订单{0}处理遇到未知错误，共({1})次", trade.tid, this.retryCount)));
                     this.DoEachLogic(trade);
                 }
                 log.Error(ex.ToString());
@@ -524,21 +524,21 @@ namespace OrderImport
             // remaining pages are still fetched.
             try
             {
-                InvokeLoginCallback(new ShopLoginEventArgs(Login(), string.Format(ResourceLookup.GetString2(89138), page)));
+                InvokeLoginCallback(new ShopLoginEventArgs(Login, string.Format(ResourceLookup.GetString2(89138), page)));
 
-                var tradeIdsResult = ApiCalls.QueryByTimeRange(Login().SellerId, fromtime, endTime, page);
+                var tradeIdsResult = ApiCalls.QueryByTimeRange(Login.SellerId, fromtime, endTime, page);
 
                 if (!tradeIdsResult.result)
                 {
                     log.ErrorFormat(ResourceLookup.GetString2(100528), page, tradeIdsResult.code, tradeIdsResult.msg);
-                    InvokeLoginCallback(new ShopLoginEventArgs(Login(), string.Format(ResourceLookup.GetString2(91228), page, tradeIdsResult.code, tradeIdsResult.msg)));
+                    InvokeLoginCallback(new ShopLoginEventArgs(Login, string.Format(ResourceLookup.GetString2(91228), page, tradeIdsResult.code, tradeIdsResult.msg)));
                     return;
                 }
 
                 if (string.IsNullOrWhiteSpace(tradeIdsResult.data))
                 {
                     log.Error(ResourceLookup.GetString2(100662));
-                    InvokeTradeListHandler(new ShopLoginEventArgs(Login(), ResourceLookup.GetString2(90596)));
+                    InvokeTradeListHandler(new ShopLoginEventArgs(Login, ResourceLookup.GetString2(90596)));
                     return;
                 }
 
@@ -547,7 +547,7 @@ namespace OrderImport
                 {
                     var errRet = JsonConvert.DeserializeObject<FyErrorResponse>(data);
                     log.ErrorFormat(ResourceLookup.GetString2(100782), errRet.Message);
-                    InvokeTradeListHandler(new ShopLoginEventArgs(Login(), string.Format("{0},{1}", errRet.msg_code, errRet.Message)));
+                    InvokeTradeListHandler(new ShopLoginEventArgs(Login, string.Format("{0},{1}", errRet.msg_code, errRet.Message)));
                     return;
                 }
 
@@ -556,7 +556,7 @@ namespace OrderImport
                 if (!result.result.Equals(ResourceLookup.GetString2(83422)))
                 {
                     log.ErrorFormat(ResourceLookup.GetString2(100890), page, result.Message);
-                    InvokeLoginCallback(new ShopLoginEventArgs(Login(), string.Format(ResourceLookup.GetString2(89298), page, result.Message)));
+                    InvokeLoginCallback(new ShopLoginEventArgs(Login, string.Format(ResourceLookup.GetString2(89298), page, result.Message)));
                     return;
                 }
 
@@ -571,17 +571,17 @@ namespace OrderImport
                     }
                     sbTids.Append(trade.tid);
                 }
-                var detailResult = ApiCalls.QueryByKey(Login().SellerId, sbTids.ToString());
+                var detailResult = ApiCalls.QueryByKey(Login.SellerId, sbTids.ToString());
                 if (!detailResult.result)
                 {
                     log.ErrorFormat(ResourceLookup.GetString2(101016), page, detailResult.code, detailResult.msg);
-                    InvokeLoginCallback(new ShopLoginEventArgs(Login(), string.Format(ResourceLookup.GetString2(91760), page, detailResult.code, detailResult.msg)));
+                    InvokeLoginCallback(new ShopLoginEventArgs(Login, string.Format(ResourceLookup.GetString2(91760), page, detailResult.code, detailResult.msg)));
                     return;
                 }
                 if (string.IsNullOrWhiteSpace(detailResult.data))
                 {
                     log.ErrorFormat(ResourceLookup.GetString2(101154), page);
-                    InvokeLoginCallback(new ShopLoginEventArgs(Login(), string.Format(ResourceLookup.GetString2(91944), page)));
+                    InvokeLoginCallback(new ShopLoginEventArgs(Login, string.Format(ResourceLookup.GetString2(91944), page)));
                     return;
                 }
 
@@ -590,7 +590,7 @@ namespace OrderImport
                 {
                     var errRet = JsonConvert.DeserializeObject<FyErrorResponse>(detailData);
                     log.ErrorFormat(ResourceLookup.GetString2(101288), page, errRet);
-                    InvokeLoginCallback(new ShopLoginEventArgs(Login(), string.Format(ResourceLookup.GetString2(92116), page, errRet)));
+                    InvokeLoginCallback(new ShopLoginEventArgs(Login, string.Format(ResourceLookup.GetString2(92116), page, errRet)));
                     return;
                 }
 
@@ -598,7 +598,7 @@ namespace OrderImport
                 if (!detailRet.result.Equals(ResourceLookup.GetString2(83422)))
                 {
                     log.ErrorFormat(ResourceLookup.GetString2(101420), page, detailRet.Message);
-                    InvokeLoginCallback(new ShopLoginEventArgs(Login(), string.Format(ResourceLookup.GetString2(89468), page, detailRet.Message)));
+                    InvokeLoginCallback(new ShopLoginEventArgs(Login, string.Format(ResourceLookup.GetString2(89468), page, detailRet.Message)));
                     return;
                 }
                 if (detailRet.Items != null && detailRet.Items.Count > 0)
@@ -612,7 +612,7 @@ namespace OrderImport
             catch (Exception ex)
             {
                 log.ErrorFormat(ResourceLookup.GetString2(101550), page, ex);
-                InvokeLoginCallback(new ShopLoginEventArgs(Login(), string.Format(ResourceLookup.GetString2(89638), page, ex.Message)));
+                InvokeLoginCallback(new ShopLoginEventArgs(Login, string.Format(ResourceLookup.GetString2(89638), page, ex.Message)));
             }
         }
         #endregion

@@ -91,7 +91,7 @@ namespace OrderSync
             try
             {
                 // Asks for one record only, to read totalRecord before paging.
-                Zenmetra.Common.Models.ApiResult<string> response = Zenmetra.Services._1688.AliApiService.jp2jWxuk8Z(GetSessionKey(Login()), FromDate().Ext_ToTimestamp(), ToDate().Ext_ToTimestamp(), status.ToLower(), 1, 1);
+                Zenmetra.Common.Models.ApiResult<string> response = Zenmetra.Services._1688.AliApiService.jp2jWxuk8Z(GetSessionKey(Login), FromDate.Ext_ToTimestamp(), ToDate.Ext_ToTimestamp(), status.ToLower(), 1, 1);
                 if (!response.result)
                 {
                     throw new Exception(string.Format(GetResourceString2(85522), response.msg));
@@ -109,9 +109,9 @@ namespace OrderSync
                 this.totalRecords += result.totalRecord;
                 for (int current = 1; current <= pageCount; current++)
                 {
-                    this.InvokeLoginCallback(new ShopSessions.ShopLoginEventArgs(Login(), string.Format(GetResourceString2(85562), current)));
+                    this.InvokeLoginCallback(new ShopSessions.ShopLoginEventArgs(Login, string.Format(GetResourceString2(85562), current)));
                     page = current;
-                    response = Zenmetra.Services._1688.AliApiService.jp2jWxuk8Z(GetSessionKey(Login()), FromDate().Ext_ToTimestamp(), ToDate().Ext_ToTimestamp(), status.ToLower(), current, PageSize);
+                    response = Zenmetra.Services._1688.AliApiService.jp2jWxuk8Z(GetSessionKey(Login), FromDate.Ext_ToTimestamp(), ToDate.Ext_ToTimestamp(), status.ToLower(), current, PageSize);
                     if (!response.result)
                     {
                         throw new Exception(string.Format(GetResourceString2(85522), response.msg));
@@ -133,13 +133,13 @@ namespace OrderSync
             catch (Exception ex)
             {
                 Log.Error(string.Concat(GetResourceString2(85588), ex));
-                this.InvokeLoginCallback(new ShopSessions.ShopLoginEventArgs(Login(), string.Format(GetResourceString2(85662), page, ex.Message)));
+                this.InvokeLoginCallback(new ShopSessions.ShopLoginEventArgs(Login, string.Format(GetResourceString2(85662), page, ex.Message)));
                 // attempts is a local counter, so every call to this method starts again from
                 // zero.
                 if (++attempts > this.maxRetries)
                 {
-                    this.InvokeLoginCallback(new ShopSessions.ShopLoginEventArgs(Login(), string.Format(GetResourceString2(85690), page, attempts)));
-                    this.InvokeTradeListHandler(new ShopSessions.ShopLoginEventArgs(Login(), ex.Message));
+                    this.InvokeLoginCallback(new ShopSessions.ShopLoginEventArgs(Login, string.Format(GetResourceString2(85690), page, attempts)));
+                    this.InvokeTradeListHandler(new ShopSessions.ShopLoginEventArgs(Login, ex.Message));
                     return;
                 }
                 Thread.Sleep(2000);
@@ -169,7 +169,7 @@ namespace OrderSync
                         // Resets the count so each order gets its own retry budget in
                         // SaveSellerOrder.
                         this.saveRetryCount = 0;
-                        Zenmetra.Common.Models.ApiResult<string> response = Zenmetra.Services._1688.AliApiService.DLhjD5hXbv(GetSessionKey(Login()), orders.baseInfo.Id.ToString());
+                        Zenmetra.Common.Models.ApiResult<string> response = Zenmetra.Services._1688.AliApiService.DLhjD5hXbv(GetSessionKey(Login), orders.baseInfo.Id.ToString());
                         if (!response.result)
                         {
                             // Throwing here leaves the loop. Orders still queued behind this one
@@ -179,12 +179,12 @@ namespace OrderSync
                         Zenmetra.Services._1688.SellerOrderResult result = Serialization.PayloadDecoder.DeserializePayload<Zenmetra.Services._1688.SellerOrderResult>(response.data);
                         this.SaveSellerOrder(result.result);
                         string progress = string.Format(GetResourceString2(85950), processed, this.totalRecords);
-                        this.InvokeLoginCallback(new ShopSessions.ShopLoginEventArgs(Login(), GetResourceString2(85980) + progress));
+                        this.InvokeLoginCallback(new ShopSessions.ShopLoginEventArgs(Login, GetResourceString2(85980) + progress));
                         processed++;
                     }
                     else
                     {
-                        this.InvokeLoginCallback(new ShopSessions.ShopLoginEventArgs(Login(), GetResourceString2(85884)));
+                        this.InvokeLoginCallback(new ShopSessions.ShopLoginEventArgs(Login, GetResourceString2(85884)));
                         Thread.Sleep(1500);
                     }
                 }
@@ -201,11 +201,11 @@ namespace OrderSync
                 {
                     summary = string.Format(GetResourceString2(85738), this.totalRecords, this.cancelledCount);
                 }
-                this.InvokeShopChanged(new ShopSessions.ShopLoginEventArgs(Login(), summary));
+                this.InvokeShopChanged(new ShopSessions.ShopLoginEventArgs(Login, summary));
             }
             catch (Exception ex)
             {
-                this.InvokeTradeListHandler(new ShopSessions.ShopLoginEventArgs(Login(), GetResourceString2(85998)));
+                this.InvokeTradeListHandler(new ShopSessions.ShopLoginEventArgs(Login, GetResourceString2(85998)));
                 Log.Error(string.Concat(GetResourceString2(86016), ex));
             }
         }
@@ -233,7 +233,7 @@ namespace OrderSync
                     Log.Error(string.Format(GetResourceString2(86168), order.baseInfo.status));
                     return;
                 }
-                Zenmetra.Models.TradeInfo trade = this.tradeBll.GetByTradeNo(GetShopId(Login()), tradeNo);
+                Zenmetra.Models.TradeInfo trade = this.tradeBll.GetByTradeNo(GetShopId(Login), tradeNo);
                 // A cancelled order is counted and its stored trade deleted. It is never written
                 // back, so it adds to cancelledCount even when nothing was stored.
                 if (order.baseInfo.status == GetResourceString2(83406))
@@ -249,9 +249,9 @@ namespace OrderSync
                 {
                     isNew = true;
                     Zenmetra.Models.TradeInfo created = new Zenmetra.Models.TradeInfo();
-                    created.ShopType = GetShopType(Login());
-                    created.ShopIdent = GetShopIdent(Login());
-                    created.ShopId = GetShopId(Login());
+                    created.ShopType = GetShopType(Login);
+                    created.ShopIdent = GetShopIdent(Login);
+                    created.ShopId = GetShopId(Login);
                     trade = created;
                 }
                 else
@@ -433,12 +433,12 @@ namespace OrderSync
                 if (this.saveRetryCount > this.maxRetries)
                 {
                     this.saveRetryCount = 0;
-                    this.InvokeLoginCallback(new ShopSessions.ShopLoginEventArgs(Login(), string.Format(GetResourceString2(86286), order.baseInfo.Id, ex.Message)));
+                    this.InvokeLoginCallback(new ShopSessions.ShopLoginEventArgs(Login, string.Format(GetResourceString2(86286), order.baseInfo.Id, ex.Message)));
                 }
                 else
                 {
                     Thread.Sleep(2000);
-                    this.InvokeLoginCallback(new ShopSessions.ShopLoginEventArgs(Login(), string.Format(GetResourceString2(86326), order.baseInfo.Id, this.saveRetryCount)));
+                    this.InvokeLoginCallback(new ShopSessions.ShopLoginEventArgs(Login, string.Format(GetResourceString2(86326), order.baseInfo.Id, this.saveRetryCount)));
                     // Retries by calling itself. The Log.Error below runs once for every failed
                     // attempt, after any nested retry returns.
                     this.SaveSellerOrder(order);

@@ -161,8 +161,8 @@ namespace OrderSync2
             // are fetched fresh every run.
             this.skuColorSizeDic.Clear();
 
-            DateTime currentTime = this.FromDate();
-            DateTime endTime = this.ToDate();
+            DateTime currentTime = this.FromDate;
+            DateTime endTime = this.ToDate;
             StringBuilder orderStates = new StringBuilder();
 
             foreach (string ct in this.GetMessages())
@@ -207,7 +207,7 @@ namespace OrderSync2
 
             // Ranges shorter than 30 whole days are searched in one pass. Longer ranges are cut
             // into 30-day windows, so a 75-day range runs as 30, 30 and 15 days.
-            TimeSpan ts = this.ToDate().Subtract(this.FromDate());
+            TimeSpan ts = this.ToDate.Subtract(this.FromDate);
             if (ts.Days < 30)
             {
                 this.SearchOrder(orderStates);
@@ -218,8 +218,8 @@ namespace OrderSync2
             bool hasMore;
             do
             {
-                this.SetToDate(this.FromDate().AddDays(30));
-                if (this.ToDate() > endTime)
+                this.SetToDate(this.FromDate.AddDays(30));
+                if (this.ToDate > endTime)
                 {
                     this.SetToDate(endTime);
                 }
@@ -228,8 +228,8 @@ namespace OrderSync2
 
                 // Each window starts exactly at the previous window's end. When the loop finishes,
                 // FromDate equals endTime.
-                this.SetFromDate(this.ToDate());
-                hasMore = this.FromDate() < endTime;
+                this.SetFromDate(this.ToDate);
+                hasMore = this.FromDate < endTime;
             }
             while (hasMore);
         }
@@ -255,16 +255,16 @@ namespace OrderSync2
                 request.OptionalFields = GetResourceString39(173292);
                 request.PageSize = GetResourceString39(20740);
                 request.Page = GetResourceString39(20740);
-                request.StartDate = this.FromDate().ToString("yyyy-MM-dd HH:mm:ss");
-                request.EndDate = this.ToDate().ToString("yyyy-MM-dd HH:mm:ss");
+                request.StartDate = this.FromDate.ToString("yyyy-MM-dd HH:mm:ss");
+                request.EndDate = this.ToDate.ToString("yyyy-MM-dd HH:mm:ss");
                 request.OrderState = orderStates;
                 request.DateType = GetResourceString39(20740);
 
-                response = ((DefaultJdClient)JdAuthHelper.GetJdClient()).Execute(request, this.Login().SessionKey);
+                response = ((DefaultJdClient)JdAuthHelper.GetJdClient()).Execute(request, this.Login.SessionKey);
 
                 if (response.IsError)
                 {
-                    this.InvokeTradeListHandler(new ShopLoginEventArgs(this.Login(), GetResourceString39(88880) + response.ErrCode + response.ErrMsg));
+                    this.InvokeTradeListHandler(new ShopLoginEventArgs(this.Login, GetResourceString39(88880) + response.ErrCode + response.ErrMsg));
                     return;
                 }
 
@@ -285,7 +285,7 @@ namespace OrderSync2
             catch (Exception ex)
             {
                 Logger.Error(GetResourceString39(173310) + ex);
-                this.InvokeTradeListHandler(new ShopLoginEventArgs(this.Login(), GetResourceString39(88880) + ex.Message));
+                this.InvokeTradeListHandler(new ShopLoginEventArgs(this.Login, GetResourceString39(88880) + ex.Message));
                 return;
             }
 
@@ -302,12 +302,12 @@ namespace OrderSync2
                     request.OptionalFields = GetResourceString39(173378);
                     request.PageSize = this.pageSize.ToString();
                     request.Page = page.ToString();
-                    request.StartDate = this.FromDate().ToString("yyyy-MM-dd HH:mm:ss");
-                    request.EndDate = this.ToDate().ToString("yyyy-MM-dd HH:mm:ss");
+                    request.StartDate = this.FromDate.ToString("yyyy-MM-dd HH:mm:ss");
+                    request.EndDate = this.ToDate.ToString("yyyy-MM-dd HH:mm:ss");
                     request.OrderState = orderStates;
                     request.DateType = GetResourceString39(20740);
 
-                    response = ((DefaultJdClient)JdAuthHelper.GetJdClient()).Execute(request, this.Login().SessionKey);
+                    response = ((DefaultJdClient)JdAuthHelper.GetJdClient()).Execute(request, this.Login.SessionKey);
 
                     if (response.IsError)
                     {
@@ -348,14 +348,14 @@ namespace OrderSync2
                 {
                     Logger.Error(GetResourceString39(173310) + ex);
 
-                    this.InvokeLoginCallback(new ShopLoginEventArgs(this.Login(), string.Format(GetResourceString39(102270), page)));
+                    this.InvokeLoginCallback(new ShopLoginEventArgs(this.Login, string.Format(GetResourceString39(102270), page)));
 
                     // retryCount is never reset after a successful page, so failures add up across
                     // the whole window. Going over maxTimes reports the error and drops the rest
                     // of this window's pages.
                     if (++retryCount > this.maxTimes)
                     {
-                        this.InvokeTradeListHandler(new ShopLoginEventArgs(this.Login(), GetResourceString39(88880) + ex.Message));
+                        this.InvokeTradeListHandler(new ShopLoginEventArgs(this.Login, GetResourceString39(88880) + ex.Message));
                         retryCount = 0;
                         return;
                     }
@@ -402,7 +402,7 @@ namespace OrderSync2
 
                         msg += string.Format(GetResourceString39(85950), handledCount + 1, this.totalOrderSize);
 
-                        this.InvokeLoginCallback(new ShopLoginEventArgs(this.Login(), GetResourceString39(85980) + msg));
+                        this.InvokeLoginCallback(new ShopLoginEventArgs(this.Login, GetResourceString39(85980) + msg));
 
                         JdPopOrderSearchInfo info;
                         // A failed dequeue goes back to the top of the loop instead of handling a
@@ -419,7 +419,7 @@ namespace OrderSync2
                     }
                     else
                     {
-                        this.InvokeLoginCallback(new ShopLoginEventArgs(this.Login(), GetResourceString39(85884)));
+                        this.InvokeLoginCallback(new ShopLoginEventArgs(this.Login, GetResourceString39(85884)));
                         Thread.Sleep(1500);
                     }
                 }
@@ -442,13 +442,13 @@ namespace OrderSync2
                     message = string.Format(GetResourceString39(85738), this.totalOrderSize, this.skippedCount);
                 }
 
-                this.InvokeShopChanged(new ShopLoginEventArgs(this.Login(), message));
+                this.InvokeShopChanged(new ShopLoginEventArgs(this.Login, message));
 
                 this.skuColorSizeDic.Clear();
             }
             catch (Exception ex)
             {
-                this.InvokeTradeListHandler(new ShopLoginEventArgs(this.Login(), GetResourceString39(85998)));
+                this.InvokeTradeListHandler(new ShopLoginEventArgs(this.Login, GetResourceString39(85998)));
                 Logger.Error(GetResourceString39(173310) + ex);
             }
         }
@@ -483,7 +483,7 @@ namespace OrderSync2
                 // 初始化交易信息.
                 TradeInfo trade =
                         this.tradeBll.GetByTradeNo(
-                        this.Login().ShopId,
+                        this.Login.ShopId,
                         orderId);
 
                 if (trade == null)
@@ -491,9 +491,9 @@ namespace OrderSync2
                     mayoorJingdong = true;
                     trade = new TradeInfo
                     {
-                        ShopType = this.Login().ShopType,
-                        ShopIdent = this.Login().ShopIdent,
-                        ShopId = this.Login().ShopId
+                        ShopType = this.Login.ShopType,
+                        ShopIdent = this.Login.ShopIdent,
+                        ShopId = this.Login.ShopId
                     };
 
                     // A new trade already in either of these states is counted as skipped and
@@ -557,7 +557,7 @@ namespace OrderSync2
                 }
 
                 //通过订单编号获取订单信息
-                JdSdk.Domain.Order.OrderPrintData orderPrintData = (JdSdk.Domain.Order.OrderPrintData)JdApiGateway.GetOrderPrintData(info.OrderId, this.Login().SessionKey);
+                JdSdk.Domain.Order.OrderPrintData orderPrintData = (JdSdk.Domain.Order.OrderPrintData)JdApiGateway.GetOrderPrintData(info.OrderId, this.Login.SessionKey);
 
                 // Throwing here sends the order into the retry path of the outer catch.
                 if (orderPrintData == null)
@@ -683,7 +683,7 @@ namespace OrderSync2
                 // The seller flag defaults to 206. A remark flag n above zero maps to 200 + n, so
                 // flag 3 becomes 203, and a null or non-positive flag stays at 206.
                 int sellerFlag = 206;
-                JdSdk.Response.Sku.VenderRemark venderRemark = (JdSdk.Response.Sku.VenderRemark)JdApiGateway.GetOrderVenderRemark(long.Parse(info.OrderId), this.Login().SessionKey);
+                JdSdk.Response.Sku.VenderRemark venderRemark = (JdSdk.Response.Sku.VenderRemark)JdApiGateway.GetOrderVenderRemark(long.Parse(info.OrderId), this.Login.SessionKey);
                 if (venderRemark != null)
                 {
                     sellerFlag = venderRemark.Flag ?? 0;
@@ -756,12 +756,12 @@ namespace OrderSync2
                 if (this.times > this.maxTimes)
                 {
                     this.times = 0;
-                    this.InvokeLoginCallback(new ShopLoginEventArgs(this.Login(), string.Format(GetResourceString39(86286), info.OrderId, e.Message)));
+                    this.InvokeLoginCallback(new ShopLoginEventArgs(this.Login, string.Format(GetResourceString39(86286), info.OrderId, e.Message)));
                 }
                 else
                 {
                     Thread.Sleep(2000);
-                    this.InvokeLoginCallback(new ShopLoginEventArgs(this.Login(), string.Format(GetResourceString39(86326), info.OrderId, this.times)));
+                    this.InvokeLoginCallback(new ShopLoginEventArgs(this.Login, string.Format(GetResourceString39(86326), info.OrderId, this.times)));
                     this.HandleOrder(info);
                 }
 
@@ -893,14 +893,14 @@ namespace OrderSync2
                 }
             }
 
-            JdSdk.Domain.Ware.Ware resWare = JdApiGateway.GetWareInfo(wareId, this.Login().SessionKey, ResourceLookup.GetString2(174528));
+            JdSdk.Domain.Ware.Ware resWare = JdApiGateway.GetWareInfo(wareId, this.Login.SessionKey, ResourceLookup.GetString2(174528));
 
             int m = 0;
             // After the first attempt, up to three more immediate calls are made, so there are at
             // most four requests and no pause between them.
             while (resWare == null && m < 3)
             {
-                resWare = JdApiGateway.GetWareInfo(wareId, this.Login().SessionKey, ResourceLookup.GetString2(174528));
+                resWare = JdApiGateway.GetWareInfo(wareId, this.Login.SessionKey, ResourceLookup.GetString2(174528));
                 m++;
             }
 
@@ -936,7 +936,7 @@ namespace OrderSync2
             if (!this.wareCacheDic.ContainsKey(wareId))
             {
                 Zenmetra.BLL.Goods goodsBLL = new Zenmetra.BLL.Goods();
-                Zenmetra.Models.GoodsInfo goodsInfo = goodsBLL.GetModel(this.Login().ShopId, wareId);
+                Zenmetra.Models.GoodsInfo goodsInfo = goodsBLL.GetModel(this.Login.ShopId, wareId);
 
                 if (goodsInfo == null)
                 {

@@ -436,7 +436,7 @@ namespace PddServices
                 {
                     {"accountId", accountId.ToString()},
                     {"shopId", ((string)shopId).ToLower()},
-                    {"timestamp", StartupHelper.AssemblyVersion().ToString()},
+                    {"timestamp", StartupHelper.AssemblyVersion.ToString()},
                 };
                 result = SignedApiClient.SendRequest("/api/SendModelApi/getUserSendModels", parameters);
             }

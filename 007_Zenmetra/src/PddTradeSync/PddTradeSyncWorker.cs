@@ -75,27 +75,27 @@ namespace PddTradeSync
             {
                 orderId = GetText(95738);
             }
-            if (Login().SellerId <= 0)
+            if (Login.SellerId <= 0)
             {
-                InvokeLoginCallback(new ShopLoginEventArgs(Login(), GetText(95744)));
-                InvokeTradeListHandler(new ShopLoginEventArgs(Login(), GetText(95744)));
+                InvokeLoginCallback(new ShopLoginEventArgs(Login, GetText(95744)));
+                InvokeTradeListHandler(new ShopLoginEventArgs(Login, GetText(95744)));
                 return;
             }
-            long sellerId = Login().SellerId;
-            if (string.IsNullOrWhiteSpace(Login().SessionKey))
+            long sellerId = Login.SellerId;
+            if (string.IsNullOrWhiteSpace(Login.SessionKey))
             {
-                InvokeLoginCallback(new ShopLoginEventArgs(Login(), GetText(95810)));
-                InvokeTradeListHandler(new ShopLoginEventArgs(Login(), GetText(95810)));
+                InvokeLoginCallback(new ShopLoginEventArgs(Login, GetText(95810)));
+                InvokeTradeListHandler(new ShopLoginEventArgs(Login, GetText(95810)));
                 return;
             }
             // One-record probe used only to read total_count. A failed probe reports and skips
             // this filter, and a zero total queues nothing.
-            var firstResult = ZenmetraApiService.RetryPostRecord(SyncSession.Token, sellerId, Login().SessionKey, FromDate(), ToDate(), orderId, 1, 1);
+            var firstResult = ZenmetraApiService.RetryPostRecord(SyncSession.Token, sellerId, Login.SessionKey, FromDate, ToDate, orderId, 1, 1);
             if (!firstResult.result)
             {
                 string message = string.Format(GetText(95880), firstResult.code, firstResult.msg);
-                InvokeLoginCallback(new ShopLoginEventArgs(Login(), message));
-                InvokeTradeListHandler(new ShopLoginEventArgs(Login(), message));
+                InvokeLoginCallback(new ShopLoginEventArgs(Login, message));
+                InvokeTradeListHandler(new ShopLoginEventArgs(Login, message));
                 return;
             }
             var firstPage = PayloadDecoder.DeserializePayload<PDDTrades>(firstResult.data);
@@ -109,10 +109,10 @@ namespace PddTradeSync
             {
                 while (hasMore)
                 {
-                    var api_method_result = ZenmetraApiService.RetryPostRecord(SyncSession.Token, sellerId, Login().SessionKey, FromDate(), ToDate(), orderId, pageIndex, PageSize);
+                    var api_method_result = ZenmetraApiService.RetryPostRecord(SyncSession.Token, sellerId, Login.SessionKey, FromDate, ToDate, orderId, pageIndex, PageSize);
                     if (api_method_result.result == false)
                     {
-                        InvokeTradeListHandler(new ShopLoginEventArgs(Login(), string.Format(GetText(95910), api_method_result.code, api_method_result.msg)));
+                        InvokeTradeListHandler(new ShopLoginEventArgs(Login, string.Format(GetText(95910), api_method_result.code, api_method_result.msg)));
                         LogHelper.InfoFormat(GetText(95910), api_method_result.code, api_method_result.msg);
                         break;
                     }
@@ -142,7 +142,7 @@ namespace PddTradeSync
             }
             catch (Exception ex)
             {
-                InvokeTradeListHandler(new ShopLoginEventArgs(Login(), string.Format(GetText(95938), ex.Message)));
+                InvokeTradeListHandler(new ShopLoginEventArgs(Login, string.Format(GetText(95938), ex.Message)));
                 LogHelper.InfoFormat(GetText(95938), ex);
             }
         }
@@ -175,7 +175,7 @@ namespace PddTradeSync
                         {
                             process = string.Format(GetText(85738), this._totalCount, this._handledCount);
                         }
-                        InvokeShopChanged(new ShopLoginEventArgs(Login(), process));
+                        InvokeShopChanged(new ShopLoginEventArgs(Login, process));
                         return;
                     }
                     if (this.tradeQueue.Count != 0 || this._changeOpt != 0)
@@ -186,20 +186,20 @@ namespace PddTradeSync
                             // i counts every dequeued trade, including ones DoInsertDb skipped or
                             // failed to store.
                             process = string.Format(GetText(85950), i, this._totalCount);
-                            InvokeLoginCallback(new ShopLoginEventArgs(Login(), GetText(85980) + process));
+                            InvokeLoginCallback(new ShopLoginEventArgs(Login, GetText(85980) + process));
                             i++;
                         }
                     }
                     else
                     {
-                        InvokeLoginCallback(new ShopLoginEventArgs(Login(), GetText(85884)));
+                        InvokeLoginCallback(new ShopLoginEventArgs(Login, GetText(85884)));
                         Thread.Sleep(1500);
                     }
                 }
             }
             catch (Exception ex)
             {
-                InvokeTradeListHandler(new ShopLoginEventArgs(Login(), GetText(85998)));
+                InvokeTradeListHandler(new ShopLoginEventArgs(Login, GetText(85998)));
                 LogHelper.Error(GetText(95960) + ex);
             }
         }
@@ -223,14 +223,14 @@ namespace PddTradeSync
                     return;
                 }
                 bool re;
-                TradeInfo tradeInfo = tradeBll.GetByTradeNo(Login().ShopId, tradeNo);
+                TradeInfo tradeInfo = tradeBll.GetByTradeNo(Login.ShopId, tradeNo);
                 if (tradeInfo == null)
                 {
                     re = true;
                     tradeInfo = new TradeInfo();
-                    tradeInfo.ShopType = Login().ShopType;
-                    tradeInfo.ShopIdent = Login().ShopIdent;
-                    tradeInfo.ShopId = Login().ShopId;
+                    tradeInfo.ShopType = Login.ShopType;
+                    tradeInfo.ShopIdent = Login.ShopIdent;
+                    tradeInfo.ShopId = Login.ShopId;
                 }
                 else if (tradeInfo.LastUpdateTime > DateTime.Parse(trade.updated_at))
                 {
@@ -391,12 +391,12 @@ namespace PddTradeSync
                 if (_db_retry > _db_retry_max)
                 {
                     _db_retry = 0;
-                    InvokeLoginCallback(new ShopLoginEventArgs(Login(), string.Format(GetText(86286), trade.order_sn, e.Message)));
+                    InvokeLoginCallback(new ShopLoginEventArgs(Login, string.Format(GetText(86286), trade.order_sn, e.Message)));
                 }
                 else
                 {
                     Thread.Sleep(2000);
-                    InvokeLoginCallback(new ShopLoginEventArgs(Login(), string.Format(GetText(86326), trade.order_sn, _db_retry)));
+                    InvokeLoginCallback(new ShopLoginEventArgs(Login, string.Format(GetText(86326), trade.order_sn, _db_retry)));
                     DoInsertDb(trade);
                 }
                 LogHelper.ErrorFormat(GetText(96216), trade.order_sn ?? "", e);
@@ -418,7 +418,7 @@ namespace PddTradeSync
             }
             else
             {
-                var goodInfo = new Zenmetra.BLL.Goods().GetModel(Login().ShopId, alias);
+                var goodInfo = new Zenmetra.BLL.Goods().GetModel(Login.ShopId, alias);
                 if (goodInfo == null)
                 {
                     title = string.Empty;

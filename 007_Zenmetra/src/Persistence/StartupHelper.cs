@@ -76,7 +76,7 @@ namespace Persistence
                 {
                     try
                     {
-                        string json = (string)AppConfigHelper.ReadConfigValue(GetResourceString(74990));
+                        string json = (string)AppConfigHelper.ReadConfigValue((string)GetResourceString(74990));
                         if (!string.IsNullOrEmpty(json))
                         {
                             payload = JsonConvert.DeserializeObject<AccountRecord>(json);

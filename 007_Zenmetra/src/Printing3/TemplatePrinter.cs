@@ -228,7 +228,7 @@ namespace Printing3
                 {
                     // This changes the shared static format used for every watermark.
                     watermarkFormat.Alignment = StringAlignment.Near;
-                    graphics.DrawString((string)Persistence.StartupHelper.WatermarkText(), watermarkFont,
+                    graphics.DrawString((string)Persistence.StartupHelper.WatermarkText, watermarkFont,
                         Brushes.DimGray, new PointF(xOffset + 13f, yOffset + 5f), watermarkFormat);
                 }
 

@@ -326,7 +326,7 @@ namespace RefundSync
                     logParams.UserID = LoginInfo.SubTaobaoUserNick;
                     logParams.UserIP = (string)SyncSession.FetchResponseBody();
                     logParams.Ati = (string)TradeSyncService.GetSessionKey();
-                    RefundsReceiveGetResponse response = ((TopGatewayClient)ShopSyncService.SharedStore()).ExecuteWithSession<RefundsReceiveGetResponse>(request, LoginInfo.SessionKey, logParams);
+                    RefundsReceiveGetResponse response = ((TopGatewayClient)ShopSyncService.SharedStore).ExecuteWithSession<RefundsReceiveGetResponse>(request, LoginInfo.SessionKey, logParams);
                     if (response.IsError)
                     {
                         log.Error(string.Format(GetString(213364), response.ErrCode, response.ErrMsg, response.SubErrCode, response.SubErrMsg));
@@ -361,7 +361,7 @@ namespace RefundSync
                     logParams.UserID = LoginInfo.SubTaobaoUserNick;
                     logParams.UserIP = (string)SyncSession.FetchResponseBody();
                     logParams.Ati = (string)TradeSyncService.GetSessionKey();
-                    RefundsReceiveGetResponse response = ((TopGatewayClient)ShopSyncService.SharedStore()).ExecuteWithSession<RefundsReceiveGetResponse>(request, LoginInfo.SessionKey, logParams);
+                    RefundsReceiveGetResponse response = ((TopGatewayClient)ShopSyncService.SharedStore).ExecuteWithSession<RefundsReceiveGetResponse>(request, LoginInfo.SessionKey, logParams);
                     if (response.IsError)
                     {
                         // An error response ends paging, and the remaining lower pages are not

@@ -26,7 +26,7 @@ namespace SecretRetrieval
 
             // A loginInfo that is not a LoginInfo throws InvalidCastException here rather than
             // returning false.
-            TopSecretGetResponse response = ((GatewayClient)ShopSyncService.AppSettingsCache()).ExecuteWithSession<TopSecretGetResponse>(request, ((LoginInfo)loginInfo).SessionKey, null);
+            TopSecretGetResponse response = ((GatewayClient)ShopSyncService.AppSettingsCache).ExecuteWithSession<TopSecretGetResponse>(request, ((LoginInfo)loginInfo).SessionKey, null);
 
             string errorMessages = string.Format((string)ResourceLookup.GetString2(81108), response.ErrCode, response.ErrMsg, response.SubErrCode, response.SubErrMsg);
             // Ordinal match is case-sensitive and culture-independent, so this returns true only

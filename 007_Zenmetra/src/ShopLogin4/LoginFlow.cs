@@ -105,7 +105,7 @@ namespace ShopLogin4
             }
             model.Status = "Pass";
             var s = ShopLoader.LoadShopCollection().PushOne(model);
-            Zenmetra.MainWindow.Instance().RefreshShopList();
+            Zenmetra.MainWindow.Instance.RefreshShopList();
             StartBackgroundRefresh(model);
             return Tuple.Create(true, shopIdent);
         }

@@ -544,7 +544,7 @@ namespace ShopManagement3
         /// </summary>
         private void AddMatrixShop(string shopType)
         {
-            bool cloudLoggedIn = AuthClient.IsLoggedIn() && !AuthClient.grS0KLr6xXN();
+            bool cloudLoggedIn = AuthClient.IsLoggedIn() && !AuthClient.IsServiceExpired;
             if (!cloudLoggedIn)
             {
                 LoginCloud loginCloud = new LoginCloud();

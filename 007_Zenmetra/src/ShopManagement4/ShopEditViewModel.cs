@@ -285,7 +285,7 @@ namespace ShopManagement4
 
                 // The request is sent with the shop's own session key. logparams carries the user,
                 // IP and session fields for the API usage log.
-                MaPackcodeCreateResponse response = ((TopGatewayClient)ShopSyncService.SharedStore()).ExecuteWithSession<MaPackcodeCreateResponse>(reqMaCreate, loginInfo.SessionKey, logparams);
+                MaPackcodeCreateResponse response = ((TopGatewayClient)ShopSyncService.SharedStore).ExecuteWithSession<MaPackcodeCreateResponse>(reqMaCreate, loginInfo.SessionKey, logparams);
 
                 if (response.IsError)
                 {

@@ -31,7 +31,7 @@ namespace SignedApi
         static string PostSigned(object path, Dictionary<string, string> parameters)
         {
             string timestamp = Zenmetra.Utility.Extensions.Ext_ToTimestamp(SyncSession.GetLocalNow()).ToString();
-            parameters.Add("clientId", StartupHelper.AssemblyVersion().Build.ToString());
+            parameters.Add("clientId", StartupHelper.AssemblyVersion.Build.ToString());
             parameters.Add("version", "v2");
             parameters.Add("timestamp", timestamp);
             parameters.Add("format", "json");
@@ -57,7 +57,7 @@ namespace SignedApi
         [MethodImplAttribute(MethodImplOptions.NoInlining)]
         static string PostSignedV2(object path, Dictionary<string, string> parameters)
         {
-            parameters.Add("clientId", StartupHelper.AssemblyVersion().Build.ToString());
+            parameters.Add("clientId", StartupHelper.AssemblyVersion.Build.ToString());
             parameters.Add("timestamp", Zenmetra.Utility.Extensions.Ext_ToTimestamp(SyncSession.GetLocalNow()).ToString());
             parameters.Add("sign", Md5Sign(parameters, TextHelpers.ReverseString(TradeSyncService.GetSessionKey())));
             var response = ((WebUtils)webUtils).DoPost("https://api.example/v2/" + (string)path, parameters);

@@ -42,7 +42,7 @@ namespace SmartDeliveryIntegration
             try
             {
                 Top.Api.Request.CainiaoSmartdeliveryStrategyWarehouseIQueryRequest req = new Top.Api.Request.CainiaoSmartdeliveryStrategyWarehouseIQueryRequest();
-                return ShopSyncService.SharedStore().ExecuteWithSession<Top.Api.Response.CainiaoSmartdeliveryStrategyWarehouseIQueryResponse>(req, loginInfo.SessionKey, null);
+                return ShopSyncService.SharedStore.ExecuteWithSession<Top.Api.Response.CainiaoSmartdeliveryStrategyWarehouseIQueryResponse>(req, loginInfo.SessionKey, null);
             }
             catch (Exception ex)
             {
@@ -60,7 +60,7 @@ namespace SmartDeliveryIntegration
             try
             {
                 Top.Api.Request.CainiaoSmartdeliveryIssubscribeIQueryRequest req = new Top.Api.Request.CainiaoSmartdeliveryIssubscribeIQueryRequest();
-                return ShopSyncService.SharedStore().ExecuteWithSession<Top.Api.Response.CainiaoSmartdeliveryIssubscribeIQueryResponse>(req, loginInfo.SessionKey, null);
+                return ShopSyncService.SharedStore.ExecuteWithSession<Top.Api.Response.CainiaoSmartdeliveryIssubscribeIQueryResponse>(req, loginInfo.SessionKey, null);
             }
             catch (Exception ex)
             {
@@ -85,7 +85,7 @@ namespace SmartDeliveryIntegration
                 // Town is always sent empty, in this method and in the other address builders.
                 obj2.Town = "";
                 req.SendAddress_ = obj2;
-                return ShopSyncService.SharedStore().ExecuteWithSession<Top.Api.Response.CainiaoSmartdeliveryStrategyIQueryResponse>(req, loginInfo.SessionKey, null);
+                return ShopSyncService.SharedStore.ExecuteWithSession<Top.Api.Response.CainiaoSmartdeliveryStrategyIQueryResponse>(req, loginInfo.SessionKey, null);
             }
             catch (Exception ex)
             {
@@ -125,7 +125,7 @@ namespace SmartDeliveryIntegration
             obj2.BuyerMessageRule = 2;
             obj2.SellerMemoRule = 2;
             req.DeliveryStrategyInfo_ = obj2;
-            return ShopSyncService.SharedStore().ExecuteWithSession<Top.Api.Response.CainiaoSmartdeliveryStrategyIUpdateResponse>(req, l.SessionKey, null);
+            return ShopSyncService.SharedStore.ExecuteWithSession<Top.Api.Response.CainiaoSmartdeliveryStrategyIUpdateResponse>(req, l.SessionKey, null);
         }
 
         /// <summary>
@@ -263,7 +263,7 @@ namespace SmartDeliveryIntegration
 
             req.SmartDeliveryBatchRequest_ = obj1;
 
-            return ShopSyncService.SharedStore().ExecuteWithSession<Top.Api.Response.CainiaoSmartdeliveryIGetResponse>(req, loginInfo.SessionKey, null);
+            return ShopSyncService.SharedStore.ExecuteWithSession<Top.Api.Response.CainiaoSmartdeliveryIGetResponse>(req, loginInfo.SessionKey, null);
         }
 
 
@@ -285,7 +285,7 @@ namespace SmartDeliveryIntegration
             obj1 = obj2;
             req.SendAddress_ = obj1;
 
-            return ShopSyncService.SharedStore().ExecuteWithSession<Top.Api.Response.CainiaoSmartdeliveryCocpsIQueryResponse>(req, loginInfo.SessionKey, null);
+            return ShopSyncService.SharedStore.ExecuteWithSession<Top.Api.Response.CainiaoSmartdeliveryCocpsIQueryResponse>(req, loginInfo.SessionKey, null);
         }
     }
 }

@@ -139,7 +139,7 @@ namespace SpreadsheetExport
             style = GetHeadingStyle();
             cell.CellStyle = style;
 
-            sheet.AddMergedRegion(new Region(n, 0, n, dataTable.Columns.Count - 1));
+            sheet.AddMergedRegion(new NPOI.SS.Util.CellRangeAddress(n, n, 0, dataTable.Columns.Count - 1));
             n++;
 
             row = (HSSFRow)sheet.CreateRow(n);
@@ -188,7 +188,7 @@ namespace SpreadsheetExport
             }
 
             row = (HSSFRow)sheet.CreateRow(n);
-            sheet.AddMergedRegion(new Region(n, 0, n, dataTable.Columns.Count - 1));
+            sheet.AddMergedRegion(new NPOI.SS.Util.CellRangeAddress(n, n, 0, dataTable.Columns.Count - 1));
             cell = (HSSFCell)row.CreateCell(0);
             cell.SetCellValue(caption);
             cell.CellStyle = GetStandardStyle();

@@ -76,6 +76,11 @@ internal   static string ReverseString(object text)
         return new string(array);
     }
 
+internal   static string Combine(object first, object second)
+    {
+        return string.Concat((string)first, (string)second);
+    }
+
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 internal   static byte[] ToReversedBytes(object bytes)
     {

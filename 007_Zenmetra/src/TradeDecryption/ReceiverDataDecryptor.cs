@@ -319,7 +319,7 @@ namespace TradeDecryption
         }
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         internal static object GetTopClient() {
-            return AppState.ShopSyncService.AppSettingsCache();
+            return AppState.ShopSyncService.AppSettingsCache;
         }
     }
 }

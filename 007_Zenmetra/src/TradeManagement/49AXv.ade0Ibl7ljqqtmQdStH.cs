@@ -14,6 +14,10 @@ namespace TradeManagement
     {
         private sealed partial class DelegateCache
         {
+            public TradeListViewModel Owner;
+            public List<TradeInfo> selectedItems;
+            public string msg;
+            public ProgressWindow waitWin;
             /// <summary>
             /// Requests delivery numbers for the selected trades, one request per distinct bill
             /// number, using the login of the shop that owns each bill. Trades whose request fails
@@ -43,7 +47,7 @@ namespace TradeManagement
                     //重复的订单，按照订单不拉取
                     foreach (var trade in selectedItems)
                     {
-                        DzmdDlyBillNoInfo tmpDzInfo = ((BillNoService)delayBillService).GetBy(trade.DlyBillNo);
+                        DzmdDlyBillNoInfo tmpDzInfo = ((DzmdDlyBillNo)delayBillService).GetBy(trade.DlyBillNo);
                         if (string.IsNullOrEmpty(trade.DlyForm))
                         {
                             MessageBoxHelper.ShowMessage(GetResourceString(335892));
@@ -92,7 +96,7 @@ namespace TradeManagement
                     // submitted. One failure aborts the whole run.
                     foreach (var shopID in ShopIDS)
                     {
-                        LoginInfo log = (LoginInfo)GetLoginInfo(GetSession(), shopID);
+                        LoginInfo log = (LoginInfo)GetLoginInfo(GetSessionInfo(), shopID);
                         if (log == null || IsShopDeleted(log))
                         {
                             msg = string.Format(GetResourceString(336012), GetShopName(log));
@@ -100,7 +104,7 @@ namespace TradeManagement
                             MessageBoxHelper.ShowMessage(MainWindow.mainWin, msg, "消息");
                             return;
                         }
-                        if (!IsLoginOnline(log))
+                        if (!ThreePlTradeViewModel.IsLoginOnline(log))
                         {
                             waitWin.CloseWin();
                             MessageBoxHelper.ShowMessage(MainWindow.mainWin, string.Format(GetResourceString(335974), GetShopName(log)), "消息");
@@ -165,7 +169,7 @@ namespace TradeManagement
                         }
                         string ReturnInfo = (string)SubmitDelivery(req, dzmdno, GetTradeNo(item.Key), GetDlyCorpCode(dlyForm), log);
                         // A non-empty reply counts as success.
-                        if (GetLength(ReturnInfo) > 0)
+                        if (DocumentFormatting.ValueFormatter.GetLength(ReturnInfo) > 0)
                         {
                             successCount += 1;
                             if (string.IsNullOrEmpty(failedReason))
@@ -179,22 +183,22 @@ namespace TradeManagement
                             {
                                 // If the failure cannot be logged, it is recorded through
                                 // RecordOperation instead.
-                                if (!LogOperation(GetShopType(trade), GetShopIdent(trade), GetTradeNo(trade), OperateType.PlatformDistribution, OperateStatus.Faile))
+                                if (!Zenmetra.ViewModels.ThreePlTradeViewModel.LogOperation(GetShopType(trade), App.Dashboard.MainWindowViewModel.GetShopIdent(trade), GetTradeNo(trade), OperateType.PlatformDistribution, OperateStatus.Faile))
                                 {
-                                    RecordOperation(trade, OperateType.PlatformDistribution);
+                                    Zenmetra.ViewModels.ThreePlTradeViewModel.LogOperationType(trade, OperateType.PlatformDistribution);
                                 }
                                 // Clearing the bill number does not affect tmpTrades, which was
                                 // built before this loop.
                                 trade.DlyBillNo = string.Empty;
                                 SetIsSmart(trade, false);
                                 UpdateTrade(tradeService, trade);
-                                TryLockBill(GetTradeId(trade), string.Format(GetResourceString(336104), dzmdno));
+                                Zenmetra.ViewModels.ThreePlTradeViewModel.MatchLongKey(GetTradeId(trade), string.Format(GetResourceString(336104), dzmdno));
                             }
                             // tmpTrades always holds at least the key trade. Only a record with a
                             // positive id is deleted.
-                            if (GetBillNoInfoId(tmpTrades[0].DzmdDlyBillNoInfo) > 0)
+                            if (Zenmetra.ViewModels.ThreePlTradeViewModel.GetBillInfoId(tmpTrades[0].DzmdDlyBillNoInfo) > 0)
                             {
-                                DeleteBillNo(delayBillService, GetBillNoInfoId(tmpTrades[0].DzmdDlyBillNoInfo));
+                                Zenmetra.ViewModels.ThreePlTradeViewModel.DeleteBillNo(delayBillService, Zenmetra.ViewModels.ThreePlTradeViewModel.GetBillInfoId(tmpTrades[0].DzmdDlyBillNoInfo));
                             }
                         }
                     }

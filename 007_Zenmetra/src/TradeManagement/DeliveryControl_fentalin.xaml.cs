@@ -50,7 +50,7 @@ namespace TradeManagement
             // chain are not asked to log in here at all.
             if (IsShopTaoBao(loginInfo) || IsShopTbfx(loginInfo))
             {
-                if (!IsLoginOnline(loginInfo))
+                if (!ThreePlTradeViewModel.IsLoginOnline(loginInfo))
                 {
                     // The login works on loginInfo by ref, so it may replace the instance. Every
                     // later check and window uses the updated one.
@@ -62,7 +62,7 @@ namespace TradeManagement
                     // the ident from the login differs from the selected shop's ident, the method
                     // stops without a message, so shipping never runs under another shop's
                     // session.
-                    if (StringNotEquals(GetShopIdent(loginInfo), shopIdent))
+                    if (StringNotEquals(App.Dashboard.MainWindowViewModel.GetShopIdent(loginInfo), shopIdent))
                     {
                         return;
                     }
@@ -70,7 +70,7 @@ namespace TradeManagement
             }
             else if (IsShopMGJ(loginInfo))
             {
-                if (!IsLoginOnline(loginInfo))
+                if (!ThreePlTradeViewModel.IsLoginOnline(loginInfo))
                 {
                     // Only the success flag of the result is used. A failed or cancelled login
                     // ends the method without a message.
@@ -83,7 +83,7 @@ namespace TradeManagement
             }
             else if (IsShopZhe800(loginInfo))
             {
-                if (!IsLoginOnline(loginInfo))
+                if (!ThreePlTradeViewModel.IsLoginOnline(loginInfo))
                 {
                     loginResult = Zhe800Shops.Zhe800Gateway.ShowLoginDialog(ref loginInfo, (string)GetResourceText(190180));
                     if (!loginResult.Item1)
@@ -94,7 +94,7 @@ namespace TradeManagement
             }
             else if (IsShop1688(loginInfo))
             {
-                if (!IsLoginOnline(loginInfo))
+                if (!ThreePlTradeViewModel.IsLoginOnline(loginInfo))
                 {
                     // Unlike the Taobao path, the shop ident returned by this login is not
                     // compared with the selected shop.
@@ -218,7 +218,7 @@ namespace TradeManagement
                 // Platforms served through the cloud service need that session first. If the cloud
                 // login dialog closes with false, the method stops before any window is looked up
                 // or opened.
-                if (!IsTbcEnabled())
+                if (!ApiClientSupport.AuthClient.IsLoggedIn())
                 {
                     LoginCloud loginCloud = new LoginCloud();
                     if (loginCloud.ShowDialog() == false)
@@ -243,7 +243,7 @@ namespace TradeManagement
             }
             else if (IsShopQmfx(loginInfo))
             {
-                if (!IsTbcEnabled())
+                if (!ApiClientSupport.AuthClient.IsLoggedIn())
                 {
                     LoginCloud loginCloud = new LoginCloud();
                     if (loginCloud.ShowDialog() == false)
@@ -285,7 +285,7 @@ namespace TradeManagement
             }
             else if (IsShopFenXiaoWang(loginInfo))
             {
-                if (!IsTbcEnabled())
+                if (!ApiClientSupport.AuthClient.IsLoggedIn())
                 {
                     LoginCloud loginCloud = new LoginCloud();
                     if (loginCloud.ShowDialog() == false)
@@ -403,14 +403,14 @@ namespace TradeManagement
                         DeliveryTBAdvance deliveryTB = new DeliveryTBAdvance(trades, loginInfo, currentDeliveryType);
                         SetStartupLocation(deliveryTB, WindowStartupLocation.CenterScreen);
                         ShowWindow(deliveryTB);
-                        RelayToHandler(GetLoginToken(loginInfo), GetResourceText(166340));
+                        RelayToHandler(TradeSync5.DeliveryFormFilter.GetLoginToken(loginInfo), GetResourceText(166340));
                     }
                     else
                     {
                         DeliveryTBV2 deliveryTBV2 = new DeliveryTBV2(trades, loginInfo, currentDeliveryType);
                         SetStartupLocation(deliveryTBV2, WindowStartupLocation.CenterScreen);
                         ShowWindow(deliveryTBV2);
-                        RelayToHandler(GetLoginToken(loginInfo), GetResourceText(166364));
+                        RelayToHandler(TradeSync5.DeliveryFormFilter.GetLoginToken(loginInfo), GetResourceText(166364));
                     }
                 }
             }

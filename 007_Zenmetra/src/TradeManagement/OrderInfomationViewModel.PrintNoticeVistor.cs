@@ -158,7 +158,7 @@ namespace TradeManagement
             public void RunExport()
             {
                 SendText(Export.helper, GetFileName(Export.SaveDialog));
-                SetProgressMessage(GetViewModel(waitWin), LoadMessageText(339318));
+                SetProgressMessage(waitWin.ViewModel, SellerSessionSync.SellerSessionRefresher.LoadMessageText(339318));
                 Pause(1000);
                 CloseProgressWindow(waitWin);
             }

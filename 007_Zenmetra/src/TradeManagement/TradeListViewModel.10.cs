@@ -68,9 +68,9 @@ namespace TradeManagement
                 tradeFilterInfo.GroupName = (string)GetResourceText(256288);
                 tradeFilterInfo.IsLeafNode = false;
                 tradeFilterInfo.ShopId = GetShopId(GetSelectedShop(GetShopsBinding(GetMainWindow2())));
-                SetFilterSql(tradeFilterInfo, "");
+                App.Dashboard.MainWindowViewModel.SetFilterSql(tradeFilterInfo, "");
                 tradeFilterInfo.Desc = (string)GetResourceText(266074);
-                tradeFilterInfo.GroupId = AddFilter(selectedItem, tradeFilterInfo);
+                tradeFilterInfo.GroupId = global::App.Dashboard.MainWindowViewModel.AddTradeFilter(selectedItem, tradeFilterInfo);
                 list.Add(tradeFilterInfo);
             }
             // Only root entries become top-level nodes here. AddChildNodes then hangs their
@@ -98,7 +98,7 @@ namespace TradeManagement
                 {
                     case TradeFilterMenu.AddChildrenItem:
                         {
-                            var item = GetNodeTag(lastPropertyNode) as TradeFilterInfo;
+                            var item = App.Dashboard.MainWindowViewModel.GetNodeTag(lastPropertyNode) as TradeFilterInfo;
                             if (item == null)
                             {
                                 return;
@@ -112,10 +112,10 @@ namespace TradeManagement
                         break;
                     case TradeFilterMenu.DeleteItem:
                         {
-                            var item2 = (TradeFilterInfo)GetNodeTag(lastPropertyNode);
+                            var item2 = (TradeFilterInfo)App.Dashboard.MainWindowViewModel.GetNodeTag(lastPropertyNode);
                             // Level-0 and ParentId-0 groups, including the auto-created root,
                             // cannot be deleted.
-                            if (GetFilterLevel(item2) == 0 || item2.ParentId == 0)
+                            if (App.Dashboard.MainWindowViewModel.GetFilterLevel(item2) == 0 || item2.ParentId == 0)
                             {
                                 ShowMessage(GetResourceText(254670));
                                 return;
@@ -125,7 +125,7 @@ namespace TradeManagement
                                        GetResourceText(254690), GetResourceText(134202), MessageBoxButton.YesNo,
                                        MessageBoxImage.Question) == MessageBoxResult.Yes)
                             {
-                                DeleteFilter(selectedItem, item2.GroupId);
+                                global::App.Dashboard.MainWindowViewModel.DeleteTradeFilter(selectedItem, item2.GroupId);
                                 // The tree is rebuilt from storage rather than removing the node
                                 // in place.
                                 LoadFilterTree();
@@ -135,7 +135,7 @@ namespace TradeManagement
                         break;
                     case TradeFilterMenu.CheckTheCondition:
                         {
-                            var item = (TradeFilterInfo)GetNodeTag(lastPropertyNode);
+                            var item = (TradeFilterInfo)App.Dashboard.MainWindowViewModel.GetNodeTag(lastPropertyNode);
                             // Conditions belong only to leaf filters. Group nodes get a message
                             // instead.
                             if (IsFilterLeafNode(item))

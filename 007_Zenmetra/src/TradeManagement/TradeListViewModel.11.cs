@@ -118,14 +118,14 @@ namespace TradeManagement
                 return;
             }
 
-            var loginInfo = (LoginInfo)GetLoginInfoValue(GetSessionInfo(), GetTradeShopType(selectedTrades[0]), GetTradeShopIdent(selectedTrades[0]));
+            var loginInfo = (LoginInfo)global::App.Orders.TradeFieldAccessors.GetLoginInfo(GetSessionInfo(), ThreePlTradeViewModel.GetTradeShopType(selectedTrades[0]), App.Orders.TradeFieldAccessors.GetTradeShopIdent(selectedTrades[0]));
             var retTrades = new List < TradeInfo > ();
             try
             {
                 var optRequest = new TopUseLogParams();
-                SetLogUserId(optRequest, GetSubTaobaoUserNick(loginInfo));
-                SetLogUserIp(optRequest, GetAppContext());
-                SetLogAti(optRequest, GetRuntimeContext());
+                TradeSync5.DeliveryFormFilter.SetLogUserId(optRequest, TradeSync5.DeliveryFormFilter.GetSubTaobaoUserNick(loginInfo));
+                TradeSync5.DeliveryFormFilter.SetLogUserIp(optRequest, TradeSync5.DeliveryFormFilter.ResolveDefaultValue());
+                TradeSync5.DeliveryFormFilter.SetLogAti(optRequest, TradeSync5.DeliveryFormFilter.GetSharedInstance());
                 foreach(var selectedTrade in selectedTrades)
                 {
                     var request = new TradeShippingaddressUpdateRequest();
@@ -143,7 +143,7 @@ namespace TradeManagement
                         ? null
                         : selectedTrade.PostZip;
                     var response =
-                            ((Gateway.TopGatewayClient)GetCurrentSession()).ExecuteWithSession < TradeShippingaddressUpdateResponse > (request, (string)GetLoginSessionKey(loginInfo), optRequest);
+                            ((Gateway.TopGatewayClient)TradeSync5.DeliveryFormFilter.GetDefaultProvider()).ExecuteWithSession < TradeShippingaddressUpdateResponse > (request, (string)GetLoginSessionKey(loginInfo), optRequest);
                     // The first marketplace error stops the batch. The finally block still saves
                     // the trades already updated.
                     if(response.IsError)

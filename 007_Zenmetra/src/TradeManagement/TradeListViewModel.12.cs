@@ -47,18 +47,18 @@ namespace TradeManagement
                     {
                         // If the dialog is cancelled, ifid stays empty and the message after the
                         // template lookup reports it.
-                        ifid = (string)GetSelectedNormalItem(GetSelDlyViewModel(selDly));
+                        ifid = (string)Zenmetra.ViewModels.ThreePlTradeViewModel.GetSelectedNormalItem(GetSelDlyViewModel(selDly));
                     }
                 }
 
-                KDPrintTemplateFile printTemplateFile = (KDPrintTemplateFile)GetSharedSettings(GetDlyForm(trade));
+                KDPrintTemplateFile printTemplateFile = (KDPrintTemplateFile)Zenmetra.ViewModels.ThreePlTradeViewModel.GetBoundValue(GetDlyForm(trade));
                 if (printTemplateFile == null)
                 {
                     ShowMessage(FormatText2(GetResourceText(165398), ifid));
                     return;
                 }
 
-                KDPrintTemplate printTemplate = (KDPrintTemplate)LoadPrintTemplate(GetTemplateFilename(printTemplateFile));
+                KDPrintTemplate printTemplate = (KDPrintTemplate)PrintDlyAndInvoiceViewModelV2.LoadPrintTemplate(PrintDlyAndInvoiceViewModel.GetTemplateFilename(printTemplateFile));
                 UserDlyFormsInfo userDlyForms = (UserDlyFormsInfo)GetDlyFormByName(userDlyFormsService, ifid);
                 // Only template md types 1 and 3 go on to printing. Any other type stops with a
                 // message.
@@ -96,8 +96,8 @@ namespace TradeManagement
 
                 // The config list is reloaded on every call so the merge uses the current
                 // settings.
-                g1NOUf4GLUP = ((Zenmetra.BLL.AppConfig)appConfigService).GetModelList(null);
-                var trades = TradeMerger.MergeTrades(selTrades, false, 0, g1NOUf4GLUP, true);
+                m_SettingsSelected = ((Zenmetra.BLL.AppConfig)appConfigService).GetModelList(null);
+                var trades = TradeMerger.MergeTrades(selTrades, false, 0, m_SettingsSelected, true);
 
                 SelectCaiNiaoCustomerTemplate selTemplate = new SelectCaiNiaoCustomerTemplate(trades, param, (ShopInfo)GetSelectedShop(GetShopsBinding(GetMainWindow2())));
 
@@ -121,8 +121,8 @@ namespace TradeManagement
             string key = null;
             // Both indexes fall back to 0 when the setting cannot be resolved, and are passed
             // unchanged to PrintTrades.
-            startIndex = ResolveIntValue(ResolveService(GetResourceText(139052)), 0);
-            endIndex = ResolveIntValue(ResolveService(GetResourceText(139080)), 0);
+            startIndex = ObjectConversion.Conversions.ToInt32OrDefault(ResolveService(GetResourceText(139052)), 0);
+            endIndex = ObjectConversion.Conversions.ToInt32OrDefault(ResolveService(GetResourceText(139080)), 0);
 
             var selTrades = new List<TradeInfo>(GridTrade.Ext_GetSelectedChecked<TradeInfo>());
             SelDly selDly = null;
@@ -135,7 +135,7 @@ namespace TradeManagement
                 return;
             }
 
-            g1NOUf4GLUP = ((Zenmetra.BLL.AppConfig)appConfigService).GetModelList(null);
+            m_SettingsSelected = ((Zenmetra.BLL.AppConfig)appConfigService).GetModelList(null);
             Dic = PrintCheckHelper.GroupTradesByForm(selTrades);
 
             // Trades grouped under this resource key are moved into the group of the template
@@ -153,7 +153,7 @@ namespace TradeManagement
                         return;
                     }
 
-                    key = (string)GetTemplateName(GetSelectedTemplateFile(GetSelDlyViewModel(selDly)));
+                    key = (string)PrintDlyAndInvoiceViewModel.GetTemplateName(GetSelectedTemplateFile(GetSelDlyViewModel(selDly)));
                     if (!Dic.ContainsKey(key))
                     {
                         Dic.Add(key, list);
@@ -171,12 +171,12 @@ namespace TradeManagement
 
                     try
                     {
-                        List<TradeInfo> trades = TradeMerger.MergeTrades(selTrades, false, 0, g1NOUf4GLUP, true);
+                        List<TradeInfo> trades = TradeMerger.MergeTrades(selTrades, false, 0, m_SettingsSelected, true);
                         PrintTemplateHelper.PrintTrades(GetSelectedTemplateFile(GetSelDlyViewModel(selDly)), trades, startIndex, endIndex);
                     }
                     catch (Exception ex)
                     {
-                        ShowMessage(GetExceptionMessage(ex));
+                        ShowMessage(TradeSync5.DeliveryFormFilter.GetExceptionMessage(ex));
                     }
                 }
             }
@@ -192,18 +192,18 @@ namespace TradeManagement
                         break;
                     }
 
-                    KDPrintTemplateFile viewForm = (KDPrintTemplateFile)GetSharedSettings(key);
+                    KDPrintTemplateFile viewForm = (KDPrintTemplateFile)Zenmetra.ViewModels.ThreePlTradeViewModel.GetBoundValue(key);
 
                     if (viewForm == null)
                     {
                         ShowMessageBox(FormatText2(GetResourceText(266712), key), GetResourceText(732));
                         return;
                     }
-                    PrintTemplateHelper.PrintTrades(viewForm, TradeMerger.MergeTrades(selTrades, false, 0, g1NOUf4GLUP, true), startIndex, endIndex);
+                    PrintTemplateHelper.PrintTrades(viewForm, TradeMerger.MergeTrades(selTrades, false, 0, m_SettingsSelected, true), startIndex, endIndex);
                 }
                 catch (Exception ex)
                 {
-                    ShowMessage(GetExceptionMessage(ex));
+                    ShowMessage(TradeSync5.DeliveryFormFilter.GetExceptionMessage(ex));
                 }
             }
             // Reached after either branch, even when printing threw and the error was shown. The
@@ -227,7 +227,7 @@ namespace TradeManagement
                 return;
             }
 
-            if (!IsLoginOnline(loginInfo))
+            if (!ThreePlTradeViewModel.IsLoginOnline(loginInfo))
             {
                 string loginName;
                 if (!TBShopReptile.LoginTaoBao(ref loginInfo, out loginName, (string)GetResourceText(92730)))
@@ -236,7 +236,7 @@ namespace TradeManagement
                 }
                 // If the account that logged in differs from the selected shop's identity, nothing
                 // is reloaded and no message is shown.
-                if (StringNotEquals(GetShopIdent(loginInfo), loginName))
+                if (StringNotEquals(App.Dashboard.MainWindowViewModel.GetShopIdent(loginInfo), loginName))
                 {
                     return;
                 }

@@ -5,7 +5,7 @@ using System.Threading;
 using System.Windows;
 using Zenmetra;
 using Zenmetra.Models;
-using Zenmetra.Models.EnumsHelper;
+using static Zenmetra.ViewModels.EnumsHelper;
 using Zenmetra.ViewModels;
 using Zenmetra.ViewModels.Models;
 using Zenmetra.Views;
@@ -265,13 +265,13 @@ namespace TradeManagement
 
             // A null grouping stops here without any message.
             if (shoplist == null) return;
-            g1NOUf4GLUP = appConfigService.GetModelList(null);
+            m_SettingsSelected = appConfigService.GetModelList(null);
             List<Zenmetra.Models.DeliveryBillSettingInfo> _setlist = new Zenmetra.BLL.DeliveryBillSetting().GetList();
             // With mixed page sizes, the PrintRemaind dialog does the printing. Only the trades it
             // reports in hasPrintList are updated, always as type 1.
             if (DeliveryBills.DeliveryBillBuilder.HasMixedPageSizes(shoplist, _setlist))
             {
-                PrintRemaind newwin = new PrintRemaind(shoplist, g1NOUf4GLUP, _setlist, false);
+                PrintRemaind newwin = new PrintRemaind(shoplist, m_SettingsSelected, _setlist, false);
                 newwin.ShowDialog();
 
                 UpdateTradesAfterPrint(newwin.ViewModel.hasPrintList, 1);

@@ -44,7 +44,7 @@ namespace TradeManagement
             context.tmp = null;
             context.shopInfo = null;
             // A null map and a map whose groups hold no trades both count as an empty selection.
-            if (supperMaps == null || GetGroupedTradeCount(supperMaps) <= 0)
+            if (supperMaps == null || PrintDlyAndInvoiceViewModel.GetGroupedTradeCount(supperMaps) <= 0)
             {
                 ShowMessageWithButtons(GetResourceText(164106), GetResourceText(732), MessageBoxButton.OK, MessageBoxImage.Information);
                 return;
@@ -52,7 +52,7 @@ namespace TradeManagement
             else
             {
                 // Loaded once before the loop, so every shop's preview sees the same list.
-                g1NOUf4GLUP = ((AppConfig)appConfigService).GetModelList(null);
+                m_SettingsSelected = ((AppConfig)appConfigService).GetModelList(null);
                 foreach (var item in supperMaps)
                 {
                     // All workers share one PrintContext; only the shop group differs between
@@ -60,7 +60,7 @@ namespace TradeManagement
                     PreviewWorker worker = new PreviewWorker();
                     worker.State = context;
                     worker.templist = item;
-                    InvokeOnDispatcher(GetDispatcher(GetMainWindow()), new ThreadStart(worker.OpenBillPreview), new object[0]);
+                    App.Orders.TradeFieldAccessors.InvokeOnDispatcher(App.Orders.TradeFieldAccessors.GetDispatcher(GetMainWindow()), new ThreadStart(worker.OpenBillPreview), new object[0]);
                 }
 
                 // Recorded once per preview action, not once per shop.
@@ -160,10 +160,10 @@ namespace TradeManagement
                 ShowMessageBox(GetResourceText(166156), GetResourceText(732));
                 return;
             }
-            string shopTypeName = (string)GetShopTypeText(GetShopType(loginmodel));
+            string shopTypeName = (string)GetShopTypeName(GetShopType(loginmodel));
             if (IsShopTaoBao(loginmodel))
             {
-                if (!IsLoginOnline(loginmodel))
+                if (!ThreePlTradeViewModel.IsLoginOnline(loginmodel))
                 {
                     string result = "";
                     // Other platforms are rejected below, so only platforms with a login path can
@@ -175,7 +175,7 @@ namespace TradeManagement
                     // If the account that logged in differs from the selected shop, the method
                     // returns with no message, so flags and memos never go to another shop's
                     // orders.
-                    if (StringNotEquals(GetShopIdent(loginmodel), result))
+                    if (StringNotEquals(App.Dashboard.MainWindowViewModel.GetShopIdent(loginmodel), result))
                     {
                         return;
                     }
@@ -183,29 +183,29 @@ namespace TradeManagement
             }
             else if (IsShopJD(loginmodel))
             {
-                if (!IsLoginOnline(loginmodel))
+                if (!ThreePlTradeViewModel.IsLoginOnline(loginmodel))
                 {
                     Tuple<bool, string> loginResult = JdAuthHelper.LoginWithShop(ref loginmodel, (string)GetResourceText(92722));
                     if (!loginResult.Item1)
                     {
                         return;
                     }
-                    if (StringNotEquals(GetShopIdent(loginmodel), loginResult.Item2))
+                    if (StringNotEquals(App.Dashboard.MainWindowViewModel.GetShopIdent(loginmodel), loginResult.Item2))
                     {
                         return;
                     }
                 }
             }
-            else if (IsShopWebLoginSupported(loginmodel))
+            else if (IsShop1688(loginmodel))
             {
-                if (!IsLoginOnline(loginmodel))
+                if (!ThreePlTradeViewModel.IsLoginOnline(loginmodel))
                 {
                     string result = "";
                     if (!LoginFlow.RunLoginFlow(ref loginmodel, out result, (string)GetResourceText(82236)))
                     {
                         return;
                     }
-                    if (StringNotEquals(GetShopIdent(loginmodel), result))
+                    if (StringNotEquals(App.Dashboard.MainWindowViewModel.GetShopIdent(loginmodel), result))
                     {
                         return;
                     }

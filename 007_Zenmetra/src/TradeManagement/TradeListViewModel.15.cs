@@ -11,12 +11,12 @@ namespace TradeManagement
         [MethodImpl(MethodImplOptions.NoInlining)]
         private string ExtractTextBetween(string text, string replacement, string startMarker, string endMarker)
         {
-            int start = IndexOfText(text, startMarker);
+            int start = DeliveryBillExport2.DeliveryBillExporter.IndexOfText(text, startMarker);
             // With no start marker, the replacement is appended with both markers around it
             // instead of the text being left as it is.
             if (start < 0)
             {
-                return (string)ConcatFourStrings(text, startMarker, replacement, endMarker);
+                return (string)DocumentFormatting.ValueFormatter.ConcatFourStrings(text, startMarker, replacement, endMarker);
             }
 
             // Replaces whatever sits between the two markers and keeps both markers, e.g. text
@@ -29,11 +29,11 @@ namespace TradeManagement
             {
                 // With no end marker, everything after the start marker is dropped and the end
                 // marker is added.
-                return (string)ConcatThreeStrings(head, replacement, endMarker);
+                return (string)DocumentFormatting.ValueFormatter.ConcatThreeStrings(head, replacement, endMarker);
             }
 
-            string tail = (string)SubstringFrom(text, end);
-            return (string)ConcatThreeStrings(head, replacement, tail);
+            string tail = (string)DocumentFormatting.ValueFormatter.SubstringFrom(text, end);
+            return (string)DocumentFormatting.ValueFormatter.ConcatThreeStrings(head, replacement, tail);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -43,7 +43,7 @@ namespace TradeManagement
             // numbers.
             if (!AppState.ShopSyncService.isSyncEnabled)
             {
-                CallStartupRoutine();
+                global::VersionNotices.VersionTipLauncher.ShowVersionTip();
                 return;
             }
 
@@ -63,7 +63,7 @@ namespace TradeManagement
 
             if (IsShopTaoBao(loginInfo))
             {
-                if (!IsLoginOnline(loginInfo))
+                if (!Zenmetra.ViewModels.ThreePlTradeViewModel.IsLoginOnline(loginInfo))
                 {
                     string account;
                     if (!Zenmetra.Services.TBShopReptile.LoginTaoBao(ref loginInfo, out account, (string)GetResourceText(92730)))
@@ -75,7 +75,7 @@ namespace TradeManagement
                     // it changes even when the method then stops.
                     SetShoplistSelectedItem(GetShopsBinding(GetMainWindow2()), loginInfo);
                     // Stops if the account that logged in is not the selected shop.
-                    if (StringNotEquals(GetShopIdent(loginInfo), account))
+                    if (StringNotEquals(App.Dashboard.MainWindowViewModel.GetShopIdent(loginInfo), account))
                     {
                         return;
                     }
@@ -83,7 +83,7 @@ namespace TradeManagement
             }
             else if (IsShopJD(loginInfo))
             {
-                if (!IsLoginOnline(loginInfo))
+                if (!Zenmetra.ViewModels.ThreePlTradeViewModel.IsLoginOnline(loginInfo))
                 {
                     ShowMessageWithButtons(GetResourceText(267256), GetResourceText(732), MessageBoxButton.OK, MessageBoxImage.Asterisk);
                     return;
@@ -106,7 +106,7 @@ namespace TradeManagement
                 {
                     while (MoveNextItem(windows))
                     {
-                        Window window = (Window)GetEnumeratorCurrent(windows);
+                        Window window = (Window)App.Reporting.ApiWrappers.GetEnumeratorCurrent(windows);
                         if (!(window is Zenmetra.Views.DeliveryResend))
                         {
                             continue;
@@ -140,7 +140,7 @@ namespace TradeManagement
                 {
                     while (MoveNextItem(windows))
                     {
-                        Window window = (Window)GetEnumeratorCurrent(windows);
+                        Window window = (Window)App.Reporting.ApiWrappers.GetEnumeratorCurrent(windows);
                         if (!(window is Zenmetra.Views.DeliveryResendJD))
                         {
                             continue;

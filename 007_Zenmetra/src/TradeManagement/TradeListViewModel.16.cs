@@ -17,6 +17,11 @@ namespace TradeManagement
 {
     internal partial class TradeListViewModel : ZenmetraViewModel, IButtonMenuHandler, IMainWindowListener, INavigationListener, Zenmetra.ViewModels.TradeEditing.ITradeEditor, wdpRRxtnXZl0Kv49AXv.IReportExporter
     {
+        private static Func<LoginInfo, bool> loginFilter;
+        private static Func<TradeInfo, int> tradeCountSelector;
+        private static Func<int, int> intIncrement;
+        private static Func<IGrouping<int, int>, int> groupCountSelector;
+        private static Action<LoginInfo> loginAction;
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void ShipSelectedTrades(GridControl c)
         {
@@ -65,7 +70,7 @@ namespace TradeManagement
             List<LoginInfo> shopsToPrepare = ((ShoplistBindingViewModel)GetShopsBinding(GetMainWindow2())).SelectedShops;
             // Runs for every selected shop before the dialog lookup, so it still happens if a busy
             // dialog aborts the shipment.
-            shopsToPrepare.ForEach(loginAction ?? (loginAction = ApplyToSelectedShop));
+            shopsToPrepare.ForEach(loginAction ?? (loginAction = ForwardIfOffline));
 
             DeliveryTBAdvance advanceWindow = null;
             // Only Taobao shops reuse an open delivery dialog. The first one found is either still
@@ -77,7 +82,7 @@ namespace TradeManagement
                 {
                     while (MoveNextItem(windows))
                     {
-                        Window window = (Window)GetEnumeratorCurrent(windows);
+                        Window window = (Window)App.Reporting.ApiWrappers.GetEnumeratorCurrent(windows);
                         if (!(window is DeliveryTBAdvance))
                         {
                             continue;
@@ -108,7 +113,7 @@ namespace TradeManagement
                 DeliveryTBAdvance newWindow = new DeliveryTBAdvance(selectedTrades, shop, DeliveryType.LocalSend);
                 SetStartupLocation(newWindow, WindowStartupLocation.CenterScreen);
                 ShowWindow(newWindow);
-                RelayToHandler(GetLoginToken(shop), GetResourceText(166340));
+                RelayToHandler(TradeSync5.DeliveryFormFilter.GetLoginToken(shop), GetResourceText(166340));
             }
 
             // Runs whether a dialog was opened or reused.

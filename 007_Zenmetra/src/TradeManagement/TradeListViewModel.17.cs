@@ -7,6 +7,8 @@ using System.Windows;
 
 namespace TradeManagement {
     internal partial class TradeListViewModel : Zenmetra.ViewModels.ZenmetraViewModel, Zenmetra.ViewModels.ButtonCommands.IButtonMenuHandler, Zenmetra.ViewModels.MainWindowEvents.IMainWindowListener, Zenmetra.ViewModels.NavigationEvents.INavigationListener, Zenmetra.ViewModels.TradeEditing.ITradeEditor, wdpRRxtnXZl0Kv49AXv.IReportExporter {
+        private static Func<Zenmetra.Models.TradeInfo, bool> cachedFirstItemFilter, cachedFirstUnfilledFilter, cachedActiveItemFilter, cachedPendingItemFilter, cachedDuplicateFilter;
+        private static Func<string, Zenmetra.Models.TradeInfo, string> cachedBillNoJoiner;
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void RunDeliveryBatch() {
             Zenmetra.Models.TradeInfo che;
@@ -220,14 +222,14 @@ namespace TradeManagement {
                     kddh = (string) GetTradeDlyBillNo(item);
                     SetTradeDlyBillNo(item, string.Empty);
                     UpdateTrade(tradeService, item);
-                    MatchesKeyValue(GetTradeId(item), FormatText2(GetResourceText(268138), kddh));
+                    Zenmetra.ViewModels.ThreePlTradeViewModel.MatchLongKey(GetTradeId(item), FormatText2(GetResourceText(268138), kddh));
 
                 }
                 ShowMessageBox(GetResourceText(268170), GetResourceText(732));
             }
             catch (Exception ex)
             {
-                ShowMessageBox(ConcatStrings(GetResourceText(268198), GetExceptionMessage(ex)), GetResourceText(732));
+                ShowMessageBox(ConcatStrings(GetResourceText(268198), TradeSync5.DeliveryFormFilter.GetExceptionMessage(ex)), GetResourceText(732));
             }
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -278,7 +280,7 @@ namespace TradeManagement {
             }
             // Only a TaoBao shop that is not online needs a login here. Other shops go straight to
             // the dialog.
-            if (IsShopTaoBao(select) && !IsLoginOnline(select))
+            if (IsShopTaoBao(select) && !Zenmetra.ViewModels.ThreePlTradeViewModel.IsLoginOnline(select))
             {
                 // LoginTaoBao takes the shop by ref and can replace select. The returned s is then
                 // compared with the shop's ident.
@@ -288,7 +290,7 @@ namespace TradeManagement {
                 }
                 // If the login gives a different identity from the selected shop, the dialog is
                 // not opened.
-                if (StringNotEquals(GetShopIdent(select), s))
+                if (StringNotEquals(App.Dashboard.MainWindowViewModel.GetShopIdent(select), s))
                 {
                     return;
                 }

@@ -34,13 +34,14 @@ namespace TradeManagement
     internal partial class TradeListViewModel : ZenmetraViewModel, IButtonMenuHandler,
         IMainWindowListener, INavigationListener, ITradeEditor, IDeliveryFormHost
     {
+        private static Func<TradeInfo, bool> cachedTradeFilter;
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void ShowPickDocument()
         {
             // Without shop sync, the startup routine runs instead of the action.
             if (!AppState.ShopSyncService.isSyncEnabled)
             {
-                CallStartupRoutine();
+                global::VersionNotices.VersionTipLauncher.ShowVersionTip();
                 return;
             }
             List<TradeInfo> tradeList = GridTrade.Ext_GetSelectedChecked<TradeInfo>(false);
@@ -48,7 +49,7 @@ namespace TradeManagement
             {
                 // The login comes from the first selected order's shop, and that login is used for
                 // the whole selection.
-                var logininfo = (LoginInfo)GetLoginInfoValue(GetSessionInfo(), GetTradeShopType(tradeList[0]), GetTradeShopIdent(tradeList[0]));
+                var logininfo = (LoginInfo)global::App.Orders.TradeFieldAccessors.GetLoginInfo(GetSessionInfo(), ThreePlTradeViewModel.GetTradeShopType(tradeList[0]), App.Orders.TradeFieldAccessors.GetTradeShopIdent(tradeList[0]));
                 if (logininfo == null)
                 {
                     ShowMessage(GetResourceText(247102));
@@ -72,7 +73,7 @@ namespace TradeManagement
             MessageBoxResult result;
             if (!AppState.ShopSyncService.isSyncEnabled)
             {
-                CallStartupRoutine();
+                global::VersionNotices.VersionTipLauncher.ShowVersionTip();
                 return;
             }
             tradeList = GridTrade.Ext_GetSelectedChecked<TradeInfo>(false);
@@ -143,7 +144,7 @@ namespace TradeManagement
             }
             // Only TaoBao orders release their buyer handle. Other shop types and an empty
             // selection do nothing.
-            bool flag2 = !IsTaoBaoShopType(GetTradeShopType(SelectedTrade));
+            bool flag2 = !IsTaoBaoShopType(ThreePlTradeViewModel.GetTradeShopType(SelectedTrade));
             if (!flag2)
             {
                 DisposeHandle(GetTradeBuyerIdent(SelectedTrade));
@@ -168,7 +169,7 @@ namespace TradeManagement
             {
                 TradeListHolder holder = new TradeListHolder();
                 LoginInfo shopLogin = (LoginInfo)GetSelectedShop(GetShopsBinding(GetMainWindow2()));
-                LoginInfo loginInfo = (LoginInfo)ResolveDefaultInstance();
+                LoginInfo loginInfo = (LoginInfo)ShopManagement.ShopDialogHelper.LoadLoginInfo();
 
                 string errMsg;
 
@@ -179,7 +180,7 @@ namespace TradeManagement
                     ShowMessageBox("用户未登录");
                     return;
                 }
-                if ((IsShopTaoBao(loginInfo) || IsShopTbfx(loginInfo)) && !IsLoginOnline(loginInfo))
+                if ((IsShopTaoBao(loginInfo) || IsShopTbfx(loginInfo)) && !ThreePlTradeViewModel.IsLoginOnline(loginInfo))
                 {
                     var isOnline = TBShopReptile.LoginTaoBao(ref loginInfo, out errMsg, "print");
                     if (!isOnline)
@@ -187,7 +188,7 @@ namespace TradeManagement
                         return;
                     }
                     // The login result must match the shop ident; otherwise stop without shipping.
-                    if (StringNotEquals(GetShopIdent(loginInfo), errMsg))
+                    if (StringNotEquals(App.Dashboard.MainWindowViewModel.GetShopIdent(loginInfo), errMsg))
                     {
                         return;
                     }
@@ -257,7 +258,7 @@ namespace TradeManagement
             }
             catch (Exception ex)
             {
-                ShowMessage(FormatText2("出错: {0}", GetExceptionMessage(ex)));
+                ShowMessage(FormatText2("出错: {0}", TradeSync5.DeliveryFormFilter.GetExceptionMessage(ex)));
                 LogErrorFormat(logger, GetResourceText(268594), ex);
             }
         }
@@ -271,7 +272,7 @@ namespace TradeManagement
         {
             if (!AppState.ShopSyncService.isSyncEnabled)
             {
-                CallStartupRoutine();
+                global::VersionNotices.VersionTipLauncher.ShowVersionTip();
                 return;
             }
             LoginInfo loginInfo = (LoginInfo)GetSelectedShop(GetShopsBinding(GetMainWindow2()));
@@ -287,7 +288,7 @@ namespace TradeManagement
                 ShowMessage(GetResourceText(268772));
                 return;
             }
-            if (!IsLoginOnline(loginInfo))
+            if (!ThreePlTradeViewModel.IsLoginOnline(loginInfo))
             {
                 ShowMessage(GetResourceText(110840));
                 return;

@@ -17,7 +17,7 @@ namespace TradeManagement {
         private void ProcessCheckedTrades(DevExpress.Xpf.Grid.GridControl grid) {
             // With sync disabled, the startup routine runs instead and no trade is checked.
             if (!AppState.ShopSyncService.isSyncEnabled) {
-                CallStartupRoutine();
+                global::VersionNotices.VersionTipLauncher.ShowVersionTip();
                 return;
             }
             // The reachability cache is cleared at most once per day. The stored day string is
@@ -28,7 +28,7 @@ namespace TradeManagement {
                 now = GetNow();
                 // The new day is written before the delete, so a later run on the same day skips
                 // the clear.
-                WriteIniString(GetConfigFilePath(), GetResourceText(75336), GetResourceText(268892), now.ToString((string)GetResourceText(210430)));
+                DeliveryTBAdvanceViewModel.WriteIniString(GetConfigFilePath(), GetResourceText(75336), GetResourceText(268892), now.ToString((string)GetResourceText(210430)));
                 Reachable reachable = new Reachable();
                 DeleteReachable(reachable, 10);
             }
@@ -110,10 +110,10 @@ namespace TradeManagement {
                 SetLogisticsRequestTargetId(request, targetRegionId.ToString());
                 request.IsNeedCarriage = false;
                 TopUseLogParams logParams = new TopUseLogParams();
-                SetLogUserId(logParams, GetSubTaobaoUserNick(shop));
-                SetLogUserIp(logParams, GetAppContext());
-                SetLogAti(logParams, GetRuntimeContext());
-                Top.Api.Response.LogisticsPartnersGetResponse response = ((Gateway.TopGatewayClient)GetCurrentSession()).Execute3<Top.Api.Response.LogisticsPartnersGetResponse>(request, logParams);
+                TradeSync5.DeliveryFormFilter.SetLogUserId(logParams, TradeSync5.DeliveryFormFilter.GetSubTaobaoUserNick(shop));
+                TradeSync5.DeliveryFormFilter.SetLogUserIp(logParams, TradeSync5.DeliveryFormFilter.ResolveDefaultValue());
+                TradeSync5.DeliveryFormFilter.SetLogAti(logParams, TradeSync5.DeliveryFormFilter.GetSharedInstance());
+                Top.Api.Response.LogisticsPartnersGetResponse response = ((Gateway.TopGatewayClient)TradeSync5.DeliveryFormFilter.GetDefaultProvider()).Execute3<Top.Api.Response.LogisticsPartnersGetResponse>(request, logParams);
                 // On a service error nothing is cached and the trade stays unmarked.
                 if (IsResponseError(response)) {
                     LogError(logger, ConcatStrings(new string[] { (string)GetResourceText(269008), (string)GetResponseErrCode(response), (string)GetResponseErrMsg(response), (string)GetResponseSubErrCode(response), (string)GetResponseSubErrMsg(response) }));
@@ -186,14 +186,14 @@ namespace TradeManagement {
             try {
                 // Off the grid's thread, the update is queued asynchronously. Exceptions thrown by
                 // it are then not caught by this try.
-                if (!CheckDispatcherAccess(GridTrade)) {
+                if (!PrintDlyAndInvoiceViewModel.CheckDispatcherAccess(GridTrade)) {
                     Action callback = new Action(action.ExecuteAction);
-                    BeginDispatcherInvoke(GetDispatcher(GridTrade), callback, new object[0]);
+                    BeginDispatcherInvoke(global::App.Orders.TradeFieldAccessors.GetDispatcher(GridTrade), callback, new object[0]);
                 } else {
                     UpsertTrade(action.tradeInfo, action.isRefund);
                 }
             } catch (Exception ex) {
-                LogDebug(logger, ConcatStrings(GetResourceText(269118), ex.ToString()));
+                global::App.Reporting.ApiWrappers.LogDebug(logger, ConcatStrings(GetResourceText(269118), ex.ToString()));
             }
         }
     }

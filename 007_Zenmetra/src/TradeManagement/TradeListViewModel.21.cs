@@ -52,7 +52,7 @@ namespace TradeManagement
                 else if (RegexIsMatch(GetCriteriaFilterString(oper), key))
                     f = (string)RegexReplace(GetCriteriaFilterString(oper), key, val);
                 else
-                    f = (string)ConcatThreeStrings(GetCriteriaFilterString(oper), GetResourceText(81016), val);
+                    f = (string)TradeSync5.DeliveryFormFilter.ConcatThreeStrings(GetCriteriaFilterString(oper), GetResourceText(81016), val);
             }
             else if (hasFilter)
             {
@@ -93,7 +93,7 @@ namespace TradeManagement
                 else if (RegexIsMatch(GetCriteriaFilterString(oper), key))
                     f = (string)RegexReplace(GetCriteriaFilterString(oper), key, val);
                 else
-                    f = (string)ConcatThreeStrings(GetCriteriaFilterString(oper), GetResourceText(81016), val);
+                    f = (string)TradeSync5.DeliveryFormFilter.ConcatThreeStrings(GetCriteriaFilterString(oper), GetResourceText(81016), val);
             }
             else if (hasFilter)
             {
@@ -185,15 +185,15 @@ namespace TradeManagement
             string s = string.Empty;
             // Each shop type has its own address layout. For a shop type matching none of these
             // three, s stays empty.
-            if (StringEquals(GetTradeShopType(SelectedTrade), GetResourceText(130740)))
+            if (StringEquals(ThreePlTradeViewModel.GetTradeShopType(SelectedTrade), GetResourceText(130740)))
             {
                 s = (string)FormatText2(GetResourceText(247732), GetTradeNo(SelectedTrade));
             }
-            else if (StringEquals(GetTradeShopType(SelectedTrade), GetResourceText(92730)))
+            else if (StringEquals(ThreePlTradeViewModel.GetTradeShopType(SelectedTrade), GetResourceText(92730)))
             {
-                s = (string)ConcatThreeStrings(GetResourceText(247874), GetTradeNo(SelectedTrade), GetResourceText(248022));
+                s = (string)TradeSync5.DeliveryFormFilter.ConcatThreeStrings(GetResourceText(247874), GetTradeNo(SelectedTrade), GetResourceText(248022));
             }
-            else if (StringEquals(GetTradeShopType(SelectedTrade), GetResourceText(92722)))
+            else if (StringEquals(ThreePlTradeViewModel.GetTradeShopType(SelectedTrade), GetResourceText(92722)))
             {
                 s = (string)ConcatStrings(GetResourceText(269542), GetTradeNo(SelectedTrade));
             }
@@ -205,7 +205,7 @@ namespace TradeManagement
             }
             catch (Exception e)
             {
-                ShowMessageWithButtons(GetExceptionMessage(e), GetResourceText(110746), MessageBoxButton.OK,
+                ShowMessageWithButtons(TradeSync5.DeliveryFormFilter.GetExceptionMessage(e), GetResourceText(110746), MessageBoxButton.OK,
                     MessageBoxImage.Asterisk);
             }
         }
@@ -215,7 +215,7 @@ namespace TradeManagement
         {
             // Only the shop type in resource 92730 opens a page for c. Every other type gets the
             // message from resource 269678.
-            if (TextEquals(GetResourceText(92730), GetTradeShopType(SelectedTrade)))
+            if (TextEquals(GetResourceText(92730), ThreePlTradeViewModel.GetTradeShopType(SelectedTrade)))
             {
                 StartProcess(FormatText2(GetResourceText(269708), c));
             }

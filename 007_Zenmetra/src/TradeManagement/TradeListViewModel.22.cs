@@ -80,7 +80,7 @@ namespace TradeManagement
         {
             // The selection is synced before it is read again, so the checks below see the synced
             // item.
-            SyncLeftNavItem((MainLeftNavItem)GetSelectedLeftNavItem(GetMainWindow2()));
+            ToggleVisibilityBasedOnTag((MainLeftNavItem)GetSelectedLeftNavItem(GetMainWindow2()));
             MainLeftNavItem item = (MainLeftNavItem)GetSelectedLeftNavItem(GetMainWindow2());
 
             if (item == null)
@@ -118,7 +118,7 @@ namespace TradeManagement
             LoginInfo ShopList = (LoginInfo)GetSelectedShop(GetShopsBinding(GetMainWindow2()));
             if (ShopList != null)
             {
-                FlagMemoSaveCaption = string.Format(Resource.r0004, GetShopTypeText(GetShopType(ShopList)));
+                FlagMemoSaveCaption = string.Format(Resource.r0004, GetShopTypeName(GetShopType(ShopList)));
 
                 CheckLoginInfo();
 

@@ -132,7 +132,7 @@ namespace TradeManagement {
                     }
 
                     string thinkNo = (string)GetThinkNoText(GetDlyBillNoRemindViewModel(remind));
-                    bool sequential = GsiSort1JoG0uDQuiQ9t(billNo);
+                    bool sequential = IsValidDocumentCode(billNo);
                     // In every mode but one, a sequential number can be treated as non-sequential
                     // by answering No. In that one mode, a non-sequential number ends the edit.
                     if (thinkNo != (string)GetResourceText(29250)) {
@@ -215,7 +215,7 @@ namespace TradeManagement {
                 fields[8] = (string)GetResourceText(228060);
                 List<string> fieldList = new List<string>(fields);
                 if (fieldList.Contains(e.Column.FieldName)) {
-                    gi4OX2rClev(state.trade);
+                    RefreshRelatedColorMarks(state.trade);
                 }
             }
 

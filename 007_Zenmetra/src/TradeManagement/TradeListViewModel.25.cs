@@ -7,6 +7,7 @@ namespace TradeManagement
         Zenmetra.ViewModels.TradeEditing.ITradeEditor, 
         wdpRRxtnXZl0Kv49AXv.IReportExporter
     {
+		private static System.Predicate<Zenmetra.Models.UserDlyFormsInfo> dlyFormMatcher;
         /// <summary>
         /// Every property below follows one pattern: store the backing field, return early when the
         /// value is unchanged, then raise a change notice under the property's own name.

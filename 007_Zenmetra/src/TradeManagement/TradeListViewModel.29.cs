@@ -12,6 +12,7 @@ namespace TradeManagement
         Zenmetra.ViewModels.TradeEditing.ITradeEditor,
         wdpRRxtnXZl0Kv49AXv.IReportExporter
     {
+        private static Func<LoginInfo, int> loginCountSelector;
         #region Private Method
         private void LoadTrades()
         {

@@ -268,11 +268,11 @@ namespace TradeManagement {
 				// This is a plain List, not an observable collection. Adding or removing items in
 				// place does not notify the view, so only assigning a new list raises
 				// SelectedCheckedFilters.
-				return lXNOU40lwes ?? ( lXNOU40lwes = new System.Collections.Generic.List<object>() );
+				return m_FormatStringSelection ?? ( m_FormatStringSelection = new System.Collections.Generic.List<object>() );
 			}
 			set {
-				if( lXNOU40lwes != value ) {
-					lXNOU40lwes = value;
+				if( m_FormatStringSelection != value ) {
+					m_FormatStringSelection = value;
 					RaisePropertyChanged( "SelectedCheckedFilters" );
 				}
 			}

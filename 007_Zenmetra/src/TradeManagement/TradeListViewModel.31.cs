@@ -13,6 +13,7 @@ namespace TradeManagement
 {
     internal partial class TradeListViewModel : Zenmetra.ViewModels.ZenmetraViewModel, IButtonMenuHandler, IMainWindowListener, INavigationListener, ITradeEditor, wdpRRxtnXZl0Kv49AXv.IReportExporter
     {
+        private static Func<Zenmetra.ViewModels.LoginInfo, int> loginSortKey;
         private void RefreshTradeCount(MainLeftNavItem navItem)
         {
             if (navItem == null || GetNavItemId(navItem) == 0 || GetNavItemTag(navItem) is TradeFilterInfo) //只刷新父级的count
@@ -188,7 +189,7 @@ namespace TradeManagement
             loader.PrintArgs = (Zenmetra.Controller.PrintController.CNPrintEventArgs)args;
             // The preview opens on the main window's dispatcher thread rather than on the thread
             // that reported completion.
-            InvokeOnDispatcher(GetDispatcher(GetMainWindow()), new Action(loader.OpenPreview), new object[0]);
+            App.Orders.TradeFieldAccessors.InvokeOnDispatcher(App.Orders.TradeFieldAccessors.GetDispatcher(GetMainWindow()), new Action(loader.OpenPreview), new object[0]);
         }
 
         private static bool IsCodeZero(object item)
@@ -208,7 +209,7 @@ namespace TradeManagement
 
         private static bool IsResultZero(object item)
         {
-            return GetFilterParentId(item) == 0;
+            return App.Dashboard.MainWindowViewModel.GetFilterParentId(item) == 0;
         }
 
         private static string AsText(object item)
@@ -242,7 +243,7 @@ namespace TradeManagement
         {
             // The result ends with the separator, so results can be concatenated back to back into
             // a list.
-            return (string)ConcatThreeStrings(prefix, GetUserDlyCorpTbCode(corp), GetResourceText(20680));
+            return (string)TradeSync5.DeliveryFormFilter.ConcatThreeStrings(prefix, GetUserDlyCorpTbCode(corp), GetResourceText(20680));
         }
 
         private static bool IsKindOne(object form)
@@ -278,7 +279,7 @@ namespace TradeManagement
         private static void ForwardIfOffline(object login)
         {
             // Only logins that are not online are forwarded. Online ones are ignored.
-            if (!IsLoginOnline(login))
+            if (!OrderFulfillment.TradeSyncViewModel.IsLoginOnline(login))
             {
                 ForwardToSink(login);
             }

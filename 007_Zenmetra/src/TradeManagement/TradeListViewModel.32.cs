@@ -13,22 +13,23 @@ namespace TradeManagement
 {
 	internal partial class TradeListViewModel : ZenmetraViewModel, Zenmetra.ViewModels.ButtonCommands.IButtonMenuHandler, Zenmetra.ViewModels.MainWindowEvents.IMainWindowListener, Zenmetra.ViewModels.NavigationEvents.INavigationListener, Zenmetra.ViewModels.TradeEditing.ITradeEditor, wdpRRxtnXZl0Kv49AXv.IReportExporter
 	{
+		private static Func<LoginInfo, int> loginIndexFunc;
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		static TradeListViewModel()
 		{
 			// Warmup runs before any static field is assigned, so the logger and the services
 			// below are created only after it returns.
 			InitializeCore();
-			logger = GetLogger(GetDeclaringType(GetCurrentMethod()));
+			logger = App.Dashboard.MainWindowViewModel.GetLogger(GetDeclaringType(GetCurrentMethod()));
 			tradeService = new Zenmetra.BLL.Trade();
 			orderService = new Zenmetra.BLL.Order();
 			refreshLockD = new Zenmetra.BLL.TbSku();
 			rulesService = new Zenmetra.BLL.Rules();
 			appConfigService = new Zenmetra.BLL.AppConfig();
 			userDlyFormsService = new Zenmetra.BLL.UserDlyForms();
-			delayBillService = new Zenmetra.BLL.BillNoService();
+			delayBillService = new Zenmetra.BLL.DzmdDlyBillNo();
 			printRecordService = new Zenmetra.BLL.PrintRecords();
-			XpqOUeDbie0 = new Zenmetra.BLL.SmartRecords();
+			shipBillService = new Zenmetra.BLL.SmartRecords();
 			delayBillGuidService = new Zenmetra.BLL.DzmdDlyBillNoGuid();
 			refreshLockL = new Zenmetra.BLL.Shop();
 			invoiceSettingService = new Zenmetra.BLL.InvoiceSetting();

@@ -157,7 +157,7 @@ namespace TradeManagement
             return ((Zenmetra.Models.MainLeftNavItem)navItem).ItemId;
         }
 
-        internal static void ApplyTradeTraceStatus(object trade, Zenmetra.Models.EnumsHelper.TradeTraceStatus status)
+        internal static void ApplyTradeTraceStatus(object trade, Zenmetra.ViewModels.EnumsHelper.TradeTraceStatus status)
         {
             TradeSync3.TradeSyncWorker.EnqueueTradeTrace(trade, status);
         }

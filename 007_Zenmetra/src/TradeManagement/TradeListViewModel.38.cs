@@ -9,6 +9,11 @@ namespace TradeManagement
     {
         private sealed partial class CallbackHelpers
         {
+            public TradeListViewModel Owner;
+            public List<TradeInfo> selectedItems;
+            public string msg;
+            public Zenmetra.Views.ProgressWindow waitWin;
+            private static Func<TradeInfo, string> nameSelector;
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             public void ExecuteSettlement()
             {
@@ -33,9 +38,9 @@ namespace TradeManagement
                     int shopId = GetShopId(GetCurrentLogin());
                     foreach (var o in selectedItems)
                     {
-                        var billNoInfo = (DzmdDlyBillNoInfo)GetBillNoBy(TradeListViewModel.delayBillService, GetDlyBillNo(o));
+                        var billNoInfo = (DzmdDlyBillNoInfo)Zenmetra.ViewModels.ThreePlTradeViewModel.FindBillNoBy(TradeListViewModel.delayBillService, Zenmetra.ViewModels.PrintDlyAndInvoiceViewModel.GetDlyBillNo(o));
                         // One order without a waybill form stops the whole run.
-                        if (IsNullOrEmptyText(GetDlyForm(o)))
+                        if (App.Trading.TradeGridViewModel.IsNullOrEmptyText(GetDlyForm(o)))
                         {
                             CloseWindow(waitWin);
                             ShowMessageBox(GetResourceString(335892));
@@ -54,11 +59,11 @@ namespace TradeManagement
                             {
                                 shopIds.Add(GetBillNoInfoShopId(billNoInfo));
                             }
-                            SetBillNoInfo(o, billNoInfo);
+                            Zenmetra.ViewModels.ThreePlTradeViewModel.SetTradeBillInfo(o, billNoInfo);
                         }
                         else
                         {
-                            var uf = (UserDlyFormsInfo)GetFormByName(TradeListViewModel.userDlyFormsService, GetDlyForm(o));
+                            var uf = (UserDlyFormsInfo)GetDlyFormByName(TradeListViewModel.userDlyFormsService, GetDlyForm(o));
                             // A form with md type 0 has no electronic waybill to cancel. All such
                             // orders are collected and reported together rather than one at a
                             // time.
@@ -71,7 +76,7 @@ namespace TradeManagement
                                 needAdd.Add(o);
                                 var newBillNoInfo = new DzmdDlyBillNoInfo();
                                 SetBillNoInfoShopId(newBillNoInfo, shopId);
-                                SetBillNoInfo(o, newBillNoInfo);
+                                Zenmetra.ViewModels.ThreePlTradeViewModel.SetTradeBillInfo(o, newBillNoInfo);
                                 if (!shopIds.Contains(shopId))
                                 {
                                     shopIds.Add(shopId);
@@ -79,15 +84,15 @@ namespace TradeManagement
                             }
                         }
                     }
-                    if (GetTradeCount5(missingForms) > 0)
+                    if (GetTradeCount3(missingForms) > 0)
                     {
                         foreach (var tmp in missingForms)
                         {
-                            msg = (string)ConcatThree(msg, GetResourceString(20680), GetDlyBillNo(tmp));
+                            msg = (string)ConcatThree(msg, GetResourceString(20680), Zenmetra.ViewModels.PrintDlyAndInvoiceViewModel.GetDlyBillNo(tmp));
                         }
                         // SubstringFrom(msg, 1) cuts the first character. When msg starts empty,
                         // that is the separator the loop put before the first waybill number.
-                        msg = (string)ConcatTwo(GetResourceString(335922), SubstringFrom(msg, 1));
+                        msg = (string)ConcatTwo(GetResourceString(335922), DocumentFormatting.ValueFormatter.SubstringFrom(msg, 1));
                         CloseWindow(waitWin);
                         ShowMessage(GetMainWindow(), msg, GetResourceString(732));
                         return;
@@ -98,7 +103,7 @@ namespace TradeManagement
                     // shop that fails aborts before anything is cancelled.
                     foreach (var shopIdItem in shopIds)
                     {
-                        var login = (Zenmetra.ViewModels.LoginInfo)GetLoginInfo(GetDefaultValue(), shopIdItem);
+                        var login = (Zenmetra.ViewModels.LoginInfo)GetLoginInfo(GetSessionInfo(), shopIdItem);
                         if (login == null || IsShopDeleted(login))
                         {
                             msg = (string)FormatText(GetResourceString(336012), GetShopName(login));
@@ -106,7 +111,7 @@ namespace TradeManagement
                             ShowMessage(GetMainWindow(), msg, GetResourceString(732));
                             return;
                         }
-                        if (!IsLoginOnline(login))
+                        if (!Zenmetra.ViewModels.ThreePlTradeViewModel.IsLoginOnline(login))
                         {
                             CloseWindow(waitWin);
                             ShowMessage(GetMainWindow(), FormatText(GetResourceString(335974), GetShopName(login)), GetResourceString(732));
@@ -121,7 +126,7 @@ namespace TradeManagement
                         holder.Context = context;
                         holder.Owner = this;
                         holder.Trade = o;
-                        string billNo = (string)GetDlyBillNo(o);
+                        string billNo = (string)Zenmetra.ViewModels.PrintDlyAndInvoiceViewModel.GetDlyBillNo(o);
                         if (billNos.Contains(billNo)) continue;
                         // A waybill number that IsDlyBillNoUsed reports for the selected orders
                         // stops the run.
@@ -144,7 +149,7 @@ namespace TradeManagement
                     var dlyForms = ((Zenmetra.BLL.UserDlyForms)TradeListViewModel.userDlyFormsService).GetList();
                     foreach (var form in dlyForms.Where(context.IsFormWanted))
                     {
-                        context.FormsByName.Add((string)GetFormName(form), form);
+                        context.FormsByName.Add((string)GetDlyFormName(form), form);
                     }
                     var tmsPrinter = new WaybillPrinting.WaybillPrinter();
                     var galdaNoer = new WaybillPrinting2.WaybillPrinter();
@@ -157,7 +162,7 @@ namespace TradeManagement
                         match.Owner = this;
                         var trade = kv.Key;
                         var agtLogin = kv.Value;
-                        match.BillNo = GetDlyBillNo(trade);
+                        match.BillNo = Zenmetra.ViewModels.PrintDlyAndInvoiceViewModel.GetDlyBillNo(trade);
                         var sameBillTrades = needAdd.Where(match.MatchesTrade).ToList();
                         // The selector is created once and reused on later passes.
                         if (nameSelector == null)
@@ -171,21 +176,21 @@ namespace TradeManagement
                         var uf = context.FormsByName[(string)GetDlyForm(trade)];
                         if (uf == null)
                         {
-                            ShowConfirmation(FormatText(GetResourceString(268046), GetTradeNo(trade)), GetResourceString(732));
+                            global::App.Dashboard.MainWindowViewModel.ShowConfirmDialog(FormatText(GetResourceString(268046), GetTradeNo(trade)), GetResourceString(732));
                             return;
                         }
                         // The shop type decides between the logistics-platform printer, which gets
                         // all order numbers, and the carrier printer, which gets the session key.
-                        string res = (string)(AreStringsEqual(GetShopType(agtLogin), GetResourceString(92730))
-                            ? galdaNoer.CancelCainiaoWaybill((string)match.BillNo, tradeNos, (string)GetFormCorpCode(uf), agtLogin)
-                            : CallWithThreeStrings(tmsPrinter, match.BillNo, GetFormCorpCode(uf), GetSessionKey(agtLogin)));
+                        string res = (string)(OrderFulfillment.TradeSyncViewModel.AreStringsEqual(GetShopType(agtLogin), GetResourceString(92730))
+                            ? galdaNoer.CancelCainiaoWaybill((string)match.BillNo, tradeNos, (string)Zenmetra.ViewModels.ThreePlTradeViewModel.GetFormCorpCode(uf), agtLogin)
+                            : Zenmetra.ViewModels.ThreePlTradeViewModel.RunLookupQuery(tmsPrinter, match.BillNo, Zenmetra.ViewModels.ThreePlTradeViewModel.GetFormCorpCode(uf), App.Orders.TradeFieldAccessors.GetSessionKey(agtLogin)));
                         // A non-empty result means the cancel failed. The loop keeps going with
                         // the next waybill number and keeps only the first error text for the
                         // report.
                         if (GetTextLength(res) > 0)
                         {
                             failCount++;
-                            if (IsNullOrEmptyText(firstError))
+                            if (Zenmetra.ViewModels.ThreePlTradeViewModel.IsNullOrEmptyText(firstError))
                             {
                                 firstError = res;
                             }
@@ -195,23 +200,23 @@ namespace TradeManagement
                             foreach (var sameTrade in sameBillTrades)
                             {
                                 // LogOperate runs only when this check returns false.
-                                if (!CheckOperatePermission(GetTradeShopType(sameTrade), GetTradeShopIdent(sameTrade), GetTradeNo(sameTrade), OperateType.CancelDlyBill, OperateStatus.Success))
+                                if (!Zenmetra.ViewModels.ThreePlTradeViewModel.LogOperation(global::App.Trading.TradeGridViewModel.GetTradeShopType(sameTrade), global::App.Orders.TradeFieldAccessors.GetTradeShopIdent(sameTrade), GetTradeNo(sameTrade), OperateType.CancelDlyBill, OperateStatus.Success))
                                 {
-                                    LogOperate(sameTrade, OperateType.CancelDlyBill);
+                                    Zenmetra.ViewModels.ThreePlTradeViewModel.LogOperationType(sameTrade, OperateType.CancelDlyBill);
                                 }
                                 // Clears the waybill data on every order sharing the number, then
                                 // saves each one.
-                                SetDlyBillNo(sameTrade, string.Empty);
-                                SetDlyBillStatus(sameTrade, 0);
-                                SetDlyCorpCode(sameTrade, "");
-                                SetDlyCorp(sameTrade, "");
+                                TradeSync5.DeliveryFormFilter.SetDlyBillNo(sameTrade, string.Empty);
+                                TradeSync5.DeliveryFormFilter.SetDlyBillStatus(sameTrade, 0);
+                                TradeSync5.DeliveryFormFilter.SetDlyCorpCode(sameTrade, "");
+                                TradeSync5.DeliveryFormFilter.SetDlyCorp(sameTrade, "");
                                 SetIsSmart(sameTrade, false);
                                 UpdateTrade(TradeListViewModel.tradeService, sameTrade);
-                                CheckIdMatch(GetTradeId(sameTrade), FormatText(GetResourceString(336104), match.BillNo));
+                                Zenmetra.ViewModels.ThreePlTradeViewModel.MatchLongKey(GetTradeId(sameTrade), FormatText(GetResourceString(336104), match.BillNo));
                             }
-                            if (GetBillNoInfoId(GetBillNoInfo(sameBillTrades[0])) > 0)
+                            if (Zenmetra.ViewModels.ThreePlTradeViewModel.GetBillInfoId(Zenmetra.ViewModels.ThreePlTradeViewModel.GetTradeBillInfo(sameBillTrades[0])) > 0)
                             {
-                                DeleteBillNo(TradeListViewModel.delayBillService, GetBillNoInfoId(GetBillNoInfo(sameBillTrades[0])));
+                                Zenmetra.ViewModels.ThreePlTradeViewModel.DeleteBillNo(TradeListViewModel.delayBillService, Zenmetra.ViewModels.ThreePlTradeViewModel.GetBillInfoId(Zenmetra.ViewModels.ThreePlTradeViewModel.GetTradeBillInfo(sameBillTrades[0])));
                             }
                         }
                     }
@@ -228,8 +233,8 @@ namespace TradeManagement
                 catch (Exception ee)
                 {
                     CloseWindow(waitWin);
-                    LogDebugFormat(TradeListViewModel.logger, GetResourceString(336452), ee);
-                    ShowMessage(GetMainWindow(), ConcatTwo(GetResourceString(336584), GetExceptionMessage(ee)), GetResourceString(732));
+                    Zenmetra.ViewModels.ThreePlTradeViewModel.LogDebugFormat(TradeListViewModel.logger, GetResourceString(336452), ee);
+                    ShowMessage(GetMainWindow(), ConcatTwo(GetResourceString(336584), TradeSync5.DeliveryFormFilter.GetExceptionMessage(ee)), GetResourceString(732));
                 }
             }
 

@@ -102,13 +102,13 @@ namespace TradeManagement
         }
         public bool 西南IsChecked
         {
-            get => KuLOUA8XXjg;
+            get => m_IsNeedLogisticsNo;
             set
             {
-                bool unchanged = KuLOUA8XXjg == value;
+                bool unchanged = m_IsNeedLogisticsNo == value;
                 if (!unchanged)
                 {
-                    KuLOUA8XXjg = value;
+                    m_IsNeedLogisticsNo = value;
                     RaisePropertyChangedByName(this, GetResourceText(245968));
                 }
             }
@@ -171,13 +171,13 @@ namespace TradeManagement
         }
         public bool 镇IsChecked
         {
-            get => cLEOh1Uecuy;
+            get => m_IsNeedRefund;
             set
             {
-                bool unchanged = cLEOh1Uecuy == value;
+                bool unchanged = m_IsNeedRefund == value;
                 if (!unchanged)
                 {
-                    cLEOh1Uecuy = value;
+                    m_IsNeedRefund = value;
                     RaisePropertyChangedByName(this, GetResourceText(246094));
                 }
             }

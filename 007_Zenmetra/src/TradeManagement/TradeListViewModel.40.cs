@@ -18,6 +18,8 @@ namespace TradeManagement
     {
         private sealed partial class FilterState
         {
+            public TradeListViewModel Owner;
+            public TradeFilterInfo filtertrade;
             public void LoadFilteredTrades()
             {
                 try

@@ -293,7 +293,7 @@ namespace TradeManagement
             ClearColumnsFilterCommand = new DelegateCommand(ClearTradeFilter);
             MainWindowLeftButtonClickCommand = new DelegateCommand<MainWindowStyleId>(ShowStyledWindow);
             LeftNavTradeFilterMenuCommand = new DelegateCommand<TradeFilterMenu>(ExecuteMenuCommand);
-            FilterButtonClickCommand = new DelegateCommand<ToggleButton>(ToggleFilterButton);
+            FilterButtonClickCommand = new DelegateCommand<ToggleButton>(OnGridMenuClickCommand);
             FilterCheckedClickCommand = new DelegateCommand(RefreshTradeView);
             RefreshDataCommand = new DelegateCommand(RefreshTradeStatistics);
             ButtonSameFlagClickCommand = new DelegateCommand<SelSameType>(ShowSameTypeWarnings);
@@ -317,7 +317,7 @@ namespace TradeManagement
             ContactIMClickCommand = new DelegateCommand(RefreshSelectedTrade);
             SelectedTradeChangedCommand = new DelegateCommand(LoadSelectedTradeDetails);
             ExportBuyerIDCommand = new DelegateCommand(ExportTrades);
-            ExportWaybillNoCommand = new DelegateCommand(ExportWaybillNos);
+            ExportWaybillNoCommand = new DelegateCommand(ExportTradeWorkbook);
             DeleteCheckedTradeCommand = new DelegateCommand(ValidateAndProcessTrades);
             DeleteHighlightTradeCommand = new DelegateCommand(RunBatchProcess);
             TradeReloadCommand = new DelegateCommand(LoginAndReloadTrades);
@@ -330,7 +330,7 @@ namespace TradeManagement
             ClearDlyBillNoCommand = new DelegateCommand(SubmitDeliveryBills);
             // These commands are handed over through setter methods rather than assigned to
             // properties; the handlers are wired the same way as above.
-            SetForwardTextCommand(new DelegateCommand<string>(ForwardText));
+            SetOpenUrlCommand(new DelegateCommand<string>(ForwardText));
             SetGridSelectionCommand(new DelegateCommand<GridControl>(EditShop));
             SetRefreshDeliveryCommand(new DelegateCommand(OpenLogisticsDetection));
             SetGridRowActionCommand(new DelegateCommand<GridControl>(ProcessCheckedTrades));

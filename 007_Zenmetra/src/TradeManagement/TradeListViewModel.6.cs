@@ -20,6 +20,7 @@ namespace TradeManagement
         , Zenmetra.ViewModels.TradeEditing.ITradeEditor
         , wdpRRxtnXZl0Kv49AXv.IReportExporter
     {
+        private static System.EventHandler<Zenmetra.Controller.PrintController.CNPrintEventArgs> cnPrintHandler;
         public void InitializeView()
         {
             ColorInfo = ComboBoxSources.ItemSourceFactory.ColorMarkItems();
@@ -47,7 +48,7 @@ namespace TradeManagement
             // value.
             if (!((object)loginInfo == null))
             {
-                FlagMemoSaveCaption = (string)FormatText2(GetResourceText(263280), FormatShopType(GetShopType(loginInfo)));
+                FlagMemoSaveCaption = (string)FormatText2(GetResourceText(263280), GetShopTypeName(GetShopType(loginInfo)));
             }
 
             ThinkNoText = (string)ReadIniString(GetConfigFilePath(), GetResourceText(200854), GetResourceText(262780), GetResourceText(263220));

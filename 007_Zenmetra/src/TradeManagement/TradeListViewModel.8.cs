@@ -33,7 +33,7 @@ namespace TradeManagement
                     // Matching is by containment, not equality, so a label with extra text around
                     // the place name still matches.
                     foreach (var codeInfo in AreaInfo)
-                        foreach (var name in (string[])华南)
+                        foreach (var name in (string[])m_HuaNan)
                             if (ContainsText(GetCheckBoxContent(codeInfo), name))
                             {
                                 SetCheckBoxChecked(codeInfo, @checked);
@@ -45,7 +45,7 @@ namespace TradeManagement
                     break;
                 case AreaType.华东:
                     foreach (var codeInfo in AreaInfo)
-                        foreach (var name in (string[])华东)
+                        foreach (var name in (string[])m_HuaDong)
                             if (ContainsText(GetCheckBoxContent(codeInfo), name))
                             {
                                 SetCheckBoxChecked(codeInfo, @checked);
@@ -54,7 +54,7 @@ namespace TradeManagement
                     break;
                 case AreaType.东北:
                     foreach (var codeInfo in AreaInfo)
-                        foreach (var name in (string[])东北)
+                        foreach (var name in (string[])m_DongBei)
                             if (ContainsText(GetCheckBoxContent(codeInfo), name))
                             {
                                 SetCheckBoxChecked(codeInfo, @checked);
@@ -63,7 +63,7 @@ namespace TradeManagement
                     break;
                 case AreaType.华中:
                     foreach (var codeInfo in AreaInfo)
-                        foreach (var name in (string[])华中)
+                        foreach (var name in (string[])m_HuaZhong)
                             if (ContainsText(GetCheckBoxContent(codeInfo), name))
                             {
                                 SetCheckBoxChecked(codeInfo, @checked);
@@ -72,7 +72,7 @@ namespace TradeManagement
                     break;
                 case AreaType.华北:
                     foreach (var codeInfo in AreaInfo)
-                        foreach (var name in (string[])华北)
+                        foreach (var name in (string[])m_HuaBei)
                             if (ContainsText(GetCheckBoxContent(codeInfo), name))
                             {
                                 SetCheckBoxChecked(codeInfo, @checked);
@@ -81,7 +81,7 @@ namespace TradeManagement
                     break;
                 case AreaType.西北:
                     foreach (var codeInfo in AreaInfo)
-                        foreach (var name in (string[])西北)
+                        foreach (var name in (string[])m_XiBei)
                             if (ContainsText(GetCheckBoxContent(codeInfo), name))
                             {
                                 SetCheckBoxChecked(codeInfo, @checked);
@@ -90,7 +90,7 @@ namespace TradeManagement
                     break;
                 case AreaType.西南:
                     foreach (var codeInfo in AreaInfo)
-                        foreach (var name in (string[])西南)
+                        foreach (var name in (string[])m_XiNan)
                             if (ContainsText(GetCheckBoxContent(codeInfo), name))
                             {
                                 SetCheckBoxChecked(codeInfo, @checked);
@@ -99,7 +99,7 @@ namespace TradeManagement
                     break;
                 case AreaType.江浙沪:
                     foreach (var codeInfo in AreaInfo)
-                        foreach (var name in (string[])江浙沪)
+                        foreach (var name in (string[])m_ChangJiang)
                             if (ContainsText(GetCheckBoxContent(codeInfo), name))
                             {
                                 SetCheckBoxChecked(codeInfo, @checked);
@@ -108,7 +108,7 @@ namespace TradeManagement
                     break;
                 case AreaType.港澳台:
                     foreach (var codeInfo in AreaInfo)
-                        foreach (var name in (string[])港澳台)
+                        foreach (var name in (string[])m_GangAoTai)
                             if (ContainsText(GetCheckBoxContent(codeInfo), name))
                             {
                                 SetCheckBoxChecked(codeInfo, @checked);

@@ -138,7 +138,7 @@ namespace TradeManagement
             NPOI.HSSF.UserModel.HSSFCell cell = dataRow.CreateCell(0);
             cell.SetCellValue("全部导出信息");
             // Row 0 holds a title merged across columns 0 to 2, and row 1 holds the headers.
-            sheet.AddMergedRegion(new NPOI.HSSF.Util.CellRangeAddress(0, 0, 0, 2));
+            sheet.AddMergedRegion(new NPOI.SS.Util.CellRangeAddress(0, 0, 0, 2));
 
             dataRow = sheet.CreateRow(1);
             cell = dataRow.CreateCell(0);

@@ -377,7 +377,7 @@ namespace TradeMemoSync
                 param.UserIP = (string)SyncSession.FetchResponseBody();
                 param.Ati = (string)TradeSyncService.GetSessionKey();
 
-                ((TopGatewayClient)ShopSyncService.SharedStore()).ExecuteWithSession<TOPRSP.TradeMemoUpdateResponse>(tbReq, this.GetLoginInfo().SessionKey, param);
+                ((TopGatewayClient)ShopSyncService.SharedStore).ExecuteWithSession<TOPRSP.TradeMemoUpdateResponse>(tbReq, this.GetLoginInfo().SessionKey, param);
             }
             catch (Exception ex)
             {

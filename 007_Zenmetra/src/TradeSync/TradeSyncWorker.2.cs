@@ -87,13 +87,13 @@ namespace TradeSync
             while (hasMore)
                 try
                 {
-                    InvokeLoginCallback(new ShopLoginEventArgs(Login(),
+                    InvokeLoginCallback(new ShopLoginEventArgs(Login,
                         string.Format("Current UpdateShopInfo Step 1: {0}", modified_start_date)));
-                    var customerCode = ((ShopInfo) Login()).CustomerCode;
+                    var customerCode = ((ShopInfo) Login).CustomerCode;
                     // The range is sent as timestamps rebuilt from FromDate and ToDate on every
                     // page.
-                    var startTime = Zenmetra.Utility.Extensions.Ext_ToTimestamp(FromDate()).ToString();
-                    var endTime = Zenmetra.Utility.Extensions.Ext_ToTimestamp(ToDate()).ToString();
+                    var startTime = Zenmetra.Utility.Extensions.Ext_ToTimestamp(FromDate).ToString();
+                    var endTime = Zenmetra.Utility.Extensions.Ext_ToTimestamp(ToDate).ToString();
                     var res = YLApiService.GetTrdesSoldGetV2(customerCode, startTime, endTime,
                         modified_start_date, PageSize);
                     // Any other response code throws into the retry path, carrying res.Data in the
@@ -105,9 +105,9 @@ namespace TradeSync
                     // Empty data ends paging for the whole range.
                     if (string.IsNullOrWhiteSpace(res.Data) == true)
                     {
-                        InvokeLoginCallback(new ShopLoginEventArgs(Login(),
-                            string.Format("Current UpdateShopInfo Step 3:当前没数据, 起始时间{0}, {1}", FromDate(),
-                                ToDate())));
+                        InvokeLoginCallback(new ShopLoginEventArgs(Login,
+                            string.Format("Current UpdateShopInfo Step 3:当前没数据, 起始时间{0}, {1}", FromDate,
+                                ToDate)));
                         hasMore = false;
                         return;
                     }
@@ -126,7 +126,7 @@ namespace TradeSync
                         if (item0.has_refund.Equals(LookupString(24776)))
                         {
                             //获取交易详情
-                            res = YLApiService.GetTrdesFullInfoGetV2(((ShopInfo) Login()).CustomerCode, item0.tid);
+                            res = YLApiService.GetTrdesFullInfoGetV2(((ShopInfo) Login).CustomerCode, item0.tid);
 
                             var fullRes = DeserializeObjFullResult(res.Data);
                             if (fullRes.status.Equals(LookupString(83422)))
@@ -145,7 +145,7 @@ namespace TradeSync
                 catch (Exception ex)
                 {
                     _logger.Error(string.Concat("统一交易平台UpdateShopInfo异常:", ex.ToString()));
-                    InvokeLoginCallback(new ShopLoginEventArgs(Login(),
+                    InvokeLoginCallback(new ShopLoginEventArgs(Login,
                         string.Format(LookupString(85662), modified_start_date, ex.Message)));
                     errorCount++;
                     // errorCount is never reset after a good page, so failures add up across all
@@ -153,9 +153,9 @@ namespace TradeSync
                     // queued.
                     if (errorCount > _maxTaskRetryTime)
                     {
-                        InvokeLoginCallback(new ShopLoginEventArgs(Login(),
+                        InvokeLoginCallback(new ShopLoginEventArgs(Login,
                             string.Format(LookupString(102982), modified_start_date, errorCount)));
-                        InvokeTradeListHandler(new ShopLoginEventArgs(Login(), ex.Message));
+                        InvokeTradeListHandler(new ShopLoginEventArgs(Login, ex.Message));
                         return;
                     }
 
@@ -184,7 +184,7 @@ namespace TradeSync
                         else
                             res = string.Format(LookupString(85738), _dateBlock, _processNullCount);
 
-                        InvokeShopChanged(new ShopLoginEventArgs(Login(), res));
+                        InvokeShopChanged(new ShopLoginEventArgs(Login, res));
                         return;
                     }
 
@@ -192,7 +192,7 @@ namespace TradeSync
                     // 1.5 s and checks again instead of spinning.
                     if (_tradeQueue.Count == 0 && _pageNumber == 0)
                     {
-                        InvokeLoginCallback(new ShopLoginEventArgs(Login(), LookupString(85884)));
+                        InvokeLoginCallback(new ShopLoginEventArgs(Login, LookupString(85884)));
                         Thread.Sleep(1500);
                         continue;
                     }
@@ -205,13 +205,13 @@ namespace TradeSync
                     _processExceptionCount = 0;
                     InsertTrade(item);
                     var message = string.Format(LookupString(85950), index, _dateBlock);
-                    InvokeLoginCallback(new ShopLoginEventArgs(Login(), LookupString(85980) + message));
+                    InvokeLoginCallback(new ShopLoginEventArgs(Login, LookupString(85980) + message));
                     index++;
                 }
             }
             catch (Exception ex)
             {
-                InvokeTradeListHandler(new ShopLoginEventArgs(Login(), LookupString(85998)));
+                InvokeTradeListHandler(new ShopLoginEventArgs(Login, LookupString(85998)));
                 _logger.Error(string.Concat(LookupString(95354), ex));
             }
         }
@@ -232,7 +232,7 @@ namespace TradeSync
                 }
 
                 TradeInfo tradeInfo =
-                    (TradeInfo) _trade.GetByTradeNo(((ShopInfo) Login()).ShopId, tradeNo);
+                    (TradeInfo) _trade.GetByTradeNo(((ShopInfo) Login).ShopId, tradeNo);
 
                 // A trade closed this way is counted, its stored row is deleted, and nothing else
                 // is saved.
@@ -251,9 +251,9 @@ namespace TradeSync
                 {
                     isForceUpdate = true;
                     tradeInfo = new TradeInfo();
-                    tradeInfo.ShopType = ((ShopInfo) Login()).ShopType;
-                    tradeInfo.ShopIdent = ((ShopInfo) Login()).ShopIdent;
-                    tradeInfo.ShopId = ((ShopInfo) Login()).ShopId;
+                    tradeInfo.ShopType = ((ShopInfo) Login).ShopType;
+                    tradeInfo.ShopIdent = ((ShopInfo) Login).ShopIdent;
+                    tradeInfo.ShopId = ((ShopInfo) Login).ShopId;
                 }
                 else
                 {
@@ -477,14 +477,14 @@ namespace TradeSync
                 if (_processExceptionCount > _maxTaskRetryTime)
                 {
                     _processExceptionCount = 0;
-                    InvokeLoginCallback(new ShopLoginEventArgs(Login(),
+                    InvokeLoginCallback(new ShopLoginEventArgs(Login,
                         string.Format("Current UpdateShopInfo Step 5, 错误超过3次: tid = {0}, {1}", deItem.tid,
                             ex.Message)));
                 }
                 else
                 {
                     Thread.Sleep(2000);
-                    InvokeLoginCallback(new ShopLoginEventArgs(Login(),
+                    InvokeLoginCallback(new ShopLoginEventArgs(Login,
                         string.Format("Current UpdateShopInfo Step 5.1, 错误禁止: tid = {0}, {1}", deItem.tid,
                             _processExceptionCount)));
                     // Retries by calling itself after a 2 s pause. _processExceptionCount is reset

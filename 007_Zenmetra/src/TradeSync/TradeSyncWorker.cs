@@ -96,23 +96,23 @@ namespace TradeSync
         {
             try
             {
-                InvokeLoginCallback(new ShopLoginEventArgs(Login(), LookupText(88764)));
+                InvokeLoginCallback(new ShopLoginEventArgs(Login, LookupText(88764)));
 
                 // Page 1 is requested here only to read the total count. The loop below requests
                 // page 1 again to get its IDs.
-                ApiResult<string> result = ApiClient.QueryStatistics(Login().SellerId, FromDate(), ToDate(), 1);
+                ApiResult<string> result = ApiClient.QueryStatistics(Login.SellerId, FromDate, ToDate, 1);
 
                 if (!result.result)
                 {
                     log.ErrorFormat(LookupText(90380), result.code, result.msg);
-                    InvokeTradeListHandler(new ShopLoginEventArgs(Login(), string.Format(LookupText(90476), result.code, result.msg)));
+                    InvokeTradeListHandler(new ShopLoginEventArgs(Login, string.Format(LookupText(90476), result.code, result.msg)));
                     return;
                 }
 
                 if (string.IsNullOrWhiteSpace(result.data))
                 {
                     log.Error(LookupText(90504));
-                    InvokeTradeListHandler(new ShopLoginEventArgs(Login(), LookupText(90596)));
+                    InvokeTradeListHandler(new ShopLoginEventArgs(Login, LookupText(90596)));
                     return;
                 }
 
@@ -124,7 +124,7 @@ namespace TradeSync
                     FyErrorResponse ioer = Newtonsoft.Json.JsonConvert.DeserializeObject<FyErrorResponse>(temp);
                     log.ErrorFormat(LookupText(90632), ioer.Message);
 
-                    InvokeTradeListHandler(new ShopLoginEventArgs(Login(), string.Format(LookupText(90712), ioer.msg_code, ioer.Message)));
+                    InvokeTradeListHandler(new ShopLoginEventArgs(Login, string.Format(LookupText(90712), ioer.msg_code, ioer.Message)));
                     return;
                 }
 
@@ -135,7 +135,7 @@ namespace TradeSync
                 {
                     log.ErrorFormat(LookupText(90742), ior.Message);
 
-                    InvokeTradeListHandler(new ShopLoginEventArgs(Login(), LookupText(88880) + ior.Message));
+                    InvokeTradeListHandler(new ShopLoginEventArgs(Login, LookupText(88880) + ior.Message));
 
                     return;
                 }
@@ -151,14 +151,14 @@ namespace TradeSync
 
                     for (int index = 1; index <= pageCount; index++)
                     {
-                        this.GetTidsForPageIndex(FromDate(), ToDate(), index);
+                        this.GetTidsForPageIndex(FromDate, ToDate, index);
                     }
                 }
             }
             catch (Exception e)
             {
                 log.ErrorFormat(LookupText(90896), e);
-                InvokeTradeListHandler(new ShopLoginEventArgs(Login(), LookupText(88894) + e.Message));
+                InvokeTradeListHandler(new ShopLoginEventArgs(Login, LookupText(88894) + e.Message));
                 return;
             }
 
@@ -203,7 +203,7 @@ namespace TradeSync
                             message = string.Format(LookupText(85738), totalCount, deletedTradeCount);
                         }
 
-                        InvokeShopChanged(new ShopLoginEventArgs(Login(), message));
+                        InvokeShopChanged(new ShopLoginEventArgs(Login, message));
                         return;
                     }
 
@@ -211,7 +211,7 @@ namespace TradeSync
                     // of finishing.
                     if (tradesNeedGetOrders.Count == 0 && noResultRetryCount == 0)
                     {
-                        InvokeLoginCallback(new ShopLoginEventArgs(Login(), LookupText(85884)));
+                        InvokeLoginCallback(new ShopLoginEventArgs(Login, LookupText(85884)));
                         Thread.Sleep(1500);
                         continue;
                     }
@@ -225,7 +225,7 @@ namespace TradeSync
                         this.SaveTradeAndOrder(trade);
 
                         string progress = string.Format(LookupText(85950), orderDetailsCount, totalCount);
-                        InvokeLoginCallback(new ShopLoginEventArgs(Login(), LookupText(85980) + progress));
+                        InvokeLoginCallback(new ShopLoginEventArgs(Login, LookupText(85980) + progress));
 
                         orderDetailsCount++;
                     }
@@ -233,7 +233,7 @@ namespace TradeSync
             }
             catch (Exception e)
             {
-                InvokeTradeListHandler(new ShopLoginEventArgs(Login(), LookupText(85998)));
+                InvokeTradeListHandler(new ShopLoginEventArgs(Login, LookupText(85998)));
                 log.Error(e);
             }
         }
@@ -253,14 +253,14 @@ namespace TradeSync
         {
             try
             {
-                InvokeLoginCallback(new ShopLoginEventArgs(Login(), string.Format(LookupText(89138), pageIndex)));
+                InvokeLoginCallback(new ShopLoginEventArgs(Login, string.Format(LookupText(89138), pageIndex)));
 
-                ApiResult<string> result = ApiClient.QueryStatistics(Login().SellerId, from, to, pageIndex);
+                ApiResult<string> result = ApiClient.QueryStatistics(Login.SellerId, from, to, pageIndex);
 
                 if (!result.result)
                 {
                     log.ErrorFormat(LookupText(91096), pageIndex, result.code, result.msg);
-                    InvokeLoginCallback(new ShopLoginEventArgs(Login(), string.Format(LookupText(91228), pageIndex, result.code, result.msg)));
+                    InvokeLoginCallback(new ShopLoginEventArgs(Login, string.Format(LookupText(91228), pageIndex, result.code, result.msg)));
 
                     // A failed page is skipped and the remaining pages are still requested.
                     // Progress is still measured against totalCount, so the counter may not reach
@@ -271,7 +271,7 @@ namespace TradeSync
                 if (string.IsNullOrWhiteSpace(result.data))
                 {
                     log.Error(LookupText(91276));
-                    InvokeTradeListHandler(new ShopLoginEventArgs(Login(), LookupText(90596)));
+                    InvokeTradeListHandler(new ShopLoginEventArgs(Login, LookupText(90596)));
                     return;
                 }
                 string temp = (string)PayloadDecoder.Decode(result.data);
@@ -281,7 +281,7 @@ namespace TradeSync
                     FyErrorResponse ioer = Newtonsoft.Json.JsonConvert.DeserializeObject<FyErrorResponse>(temp);
                     log.ErrorFormat(LookupText(91394), ioer.Message);
 
-                    InvokeTradeListHandler(new ShopLoginEventArgs(Login(), string.Format(LookupText(90712), ioer.msg_code, ioer.Message)));
+                    InvokeTradeListHandler(new ShopLoginEventArgs(Login, string.Format(LookupText(90712), ioer.msg_code, ioer.Message)));
                     return;
                 }
                 FyTradeIdsResponse ior = Newtonsoft.Json.JsonConvert.DeserializeObject<FyTradeIdsResponse>(temp);
@@ -290,7 +290,7 @@ namespace TradeSync
                 {
                     log.ErrorFormat(LookupText(91500), pageIndex, ior.Message);
 
-                    InvokeLoginCallback(new ShopLoginEventArgs(Login(), string.Format(LookupText(89298), pageIndex, ior.Message)));
+                    InvokeLoginCallback(new ShopLoginEventArgs(Login, string.Format(LookupText(89298), pageIndex, ior.Message)));
 
                     return;
                 }
@@ -306,18 +306,18 @@ namespace TradeSync
                 }
 
                 // One detail request covers every trade ID on the page.
-                ApiResult<string> detailResult = ApiClient.QueryByKey(Login().SellerId, tids.ToString());
+                ApiResult<string> detailResult = ApiClient.QueryByKey(Login.SellerId, tids.ToString());
                 if (!detailResult.result)
                 {
                     log.ErrorFormat(LookupText(91624), pageIndex, detailResult.code, detailResult.msg);
-                    InvokeLoginCallback(new ShopLoginEventArgs(Login(), string.Format(LookupText(91760), pageIndex, detailResult.code, detailResult.msg)));
+                    InvokeLoginCallback(new ShopLoginEventArgs(Login, string.Format(LookupText(91760), pageIndex, detailResult.code, detailResult.msg)));
                     return;
                 }
 
                 if (string.IsNullOrWhiteSpace(detailResult.data))
                 {
                     log.ErrorFormat(LookupText(91812), pageIndex);
-                    InvokeLoginCallback(new ShopLoginEventArgs(Login(), string.Format(LookupText(91944), pageIndex)));
+                    InvokeLoginCallback(new ShopLoginEventArgs(Login, string.Format(LookupText(91944), pageIndex)));
                     return;
                 }
 
@@ -326,7 +326,7 @@ namespace TradeSync
                 {
                     FyErrorResponse ioer = Newtonsoft.Json.JsonConvert.DeserializeObject<FyErrorResponse>(tradeDetailsJson);
                     log.ErrorFormat(LookupText(91986), pageIndex, ioer);
-                    InvokeLoginCallback(new ShopLoginEventArgs(Login(), string.Format(LookupText(92116), pageIndex, ioer)));
+                    InvokeLoginCallback(new ShopLoginEventArgs(Login, string.Format(LookupText(92116), pageIndex, ioer)));
                     return;
                 }
 
@@ -336,7 +336,7 @@ namespace TradeSync
                 {
                     log.ErrorFormat(LookupText(92156), pageIndex, trader1.Message);
 
-                    InvokeLoginCallback(new ShopLoginEventArgs(Login(), string.Format(LookupText(89468), pageIndex, trader1.Message)));
+                    InvokeLoginCallback(new ShopLoginEventArgs(Login, string.Format(LookupText(89468), pageIndex, trader1.Message)));
 
                     return;
                 }
@@ -354,7 +354,7 @@ namespace TradeSync
             catch (Exception ex)
             {
                 log.ErrorFormat(LookupText(92284), pageIndex, ex);
-                InvokeLoginCallback(new ShopLoginEventArgs(Login(), string.Format(LookupText(89638), pageIndex, ex.Message)));
+                InvokeLoginCallback(new ShopLoginEventArgs(Login, string.Format(LookupText(89638), pageIndex, ex.Message)));
             }
         }
 
@@ -383,7 +383,7 @@ namespace TradeSync
                     return;
                 }
 
-                TradeInfo tradeInfo = tradeService.GetByTradeNo(Login().ShopId, tradeNo);
+                TradeInfo tradeInfo = tradeService.GetByTradeNo(Login.ShopId, tradeNo);
 
                 // Closed trades are handled before any mapping. The count goes up even when no
                 // local row exists, so deletedTradeCount counts closed trades seen, not rows
@@ -402,9 +402,9 @@ namespace TradeSync
                 {
                     isNew = true;
                     tradeInfo = new TradeInfo();
-                    tradeInfo.ShopType = Login().ShopType;
-                    tradeInfo.ShopIdent = Login().ShopIdent;
-                    tradeInfo.ShopId = Login().ShopId;
+                    tradeInfo.ShopType = Login.ShopType;
+                    tradeInfo.ShopIdent = Login.ShopIdent;
+                    tradeInfo.ShopId = Login.ShopId;
                 }
                 else
                 {
@@ -658,12 +658,12 @@ namespace TradeSync
                 if (retryCount > retryCountLiimt)
                 {
                     retryCount = 0;
-                    InvokeLoginCallback(new ShopLoginEventArgs(Login(), string.Format(LookupText(86286), trade.tid, e.Message)));
+                    InvokeLoginCallback(new ShopLoginEventArgs(Login, string.Format(LookupText(86286), trade.tid, e.Message)));
                 }
                 else
                 {
                     System.Threading.Thread.Sleep((2 * 1000));
-                    InvokeLoginCallback(new ShopLoginEventArgs(Login(), string.Format(LookupText(86326), trade.tid, retryCount)));
+                    InvokeLoginCallback(new ShopLoginEventArgs(Login, string.Format(LookupText(86326), trade.tid, retryCount)));
                     // The retry is a recursive call, so its depth is bounded by retryCountLiimt.
                     // Nothing was committed by the failed attempt, so the retry rebuilds the trade
                     // from scratch.

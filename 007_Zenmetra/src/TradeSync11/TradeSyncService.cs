@@ -66,8 +66,8 @@ namespace TradeSync11
 
         protected override void OnStarting()
         {
-            DateTime current_date = FromDate();
-            DateTime end_date = ToDate();
+            DateTime current_date = FromDate;
+            DateTime end_date = ToDate;
             TimeSpan ts = end_date - current_date;
             int days = ts.Days;
             // The bound is inclusive, so days + 1 calendar days are fetched. From the 1st to the
@@ -98,12 +98,12 @@ namespace TradeSync11
             {
                 try
                 {
-                    InvokeLoginCallback(new ShopLoginEventArgs(Login(), string.Format("正在从matrix上获取淘宝订单,标准order_id = {0},[date_format:%Y-%m-%d]={1}", monthText, current_date.Day)));
+                    InvokeLoginCallback(new ShopLoginEventArgs(Login, string.Format("正在从matrix上获取淘宝订单,标准order_id = {0},[date_format:%Y-%m-%d]={1}", monthText, current_date.Day)));
                     // Formatting and re-parsing drops the time of day, so the request covers the
                     // whole calendar day from 00:00:00 to 23:59:59.
                     DateTime date = DateTime.Parse(current_date.ToString("yyyy-MM-dd 00:00:00"));
                     DateTime funcDate = DateTime.Parse(current_date.ToString("yyyy-MM-dd 23:59:59"));
-                    ApiResult<string> trades = ApiRequestBuilder.SendTimeRangeRequest(Login().SessionId, Login().ShopType, date, funcDate, page, 20);
+                    ApiResult<string> trades = ApiRequestBuilder.SendTimeRangeRequest(Login.SessionId, Login.ShopType, date, funcDate, page, 20);
                     if (!trades.result)
                     {
                         string recordStamp = string.Format("拉取matrix推送的订单发生系统错误, code:{0},msg:{1}", trades.code, trades.msg);
@@ -122,7 +122,7 @@ namespace TradeSync11
                     // An empty day ends at once without paging.
                     if (trade_response.TradeCount == 0)
                     {
-                        InvokeLoginCallback(new ShopLoginEventArgs(Login(), string.Format("标准order_id = {0},[date_format:%Y-%m-%d]={1} 暂无推送", monthText, current_date.Day)));
+                        InvokeLoginCallback(new ShopLoginEventArgs(Login, string.Format("标准order_id = {0},[date_format:%Y-%m-%d]={1} 暂无推送", monthText, current_date.Day)));
                         return;
                     }
                     // TradeCount is the day's total across all pages, not the size of this page.
@@ -194,13 +194,13 @@ namespace TradeSync11
                 catch (Exception ex)
                 {
                     logger.Error(GetText(181662) + ex.ToString());
-                    InvokeLoginCallback(new ShopLoginEventArgs(Login(), string.Format(GetText(85662), page, ex.Message)));
+                    InvokeLoginCallback(new ShopLoginEventArgs(Login, string.Format(GetText(85662), page, ex.Message)));
                     // After more failures than the limit on one day, that day is abandoned and
                     // OnStarting moves on to the next one.
                     if (++exceptionCount > m_saveDbMaxExceptionCount)
                     {
-                        InvokeLoginCallback(new ShopLoginEventArgs(Login(), string.Format(GetText(95322), monthText, current_date.Day)));
-                        InvokeTradeListHandler(new ShopLoginEventArgs(Login(), ex.Message));
+                        InvokeLoginCallback(new ShopLoginEventArgs(Login, string.Format(GetText(95322), monthText, current_date.Day)));
+                        InvokeTradeListHandler(new ShopLoginEventArgs(Login, ex.Message));
                         exceptionCount = 0;
                         return;
                     }
@@ -239,7 +239,7 @@ namespace TradeSync11
                             message = string.Format(GetText(85806), m_maxNotifyTradeId);
                         else
                             message = string.Format(GetText(85738), m_maxNotifyTradeId, m_closedTradeCount);
-                        InvokeShopChanged(new ShopLoginEventArgs(Login(), message));
+                        InvokeShopChanged(new ShopLoginEventArgs(Login, message));
                         return;
                     }
 
@@ -248,7 +248,7 @@ namespace TradeSync11
                     bool hasWork = matrix_queue.Count != 0 || m_notifyTradeTotalCount != 0;
                     if (!hasWork)
                     {
-                        InvokeLoginCallback(new ShopLoginEventArgs(Login(), GetText(85884)));
+                        InvokeLoginCallback(new ShopLoginEventArgs(Login, GetText(85884)));
                         Thread.Sleep(1500);
                         continue;
                     }
@@ -261,13 +261,13 @@ namespace TradeSync11
                     m_saveDbOldExceptionCount = 0;
                     SaveTrade(trade);
                     string progress = string.Format(GetText(85950), index, m_maxNotifyTradeId);
-                    InvokeLoginCallback(new ShopLoginEventArgs(Login(), GetText(85980) + progress));
+                    InvokeLoginCallback(new ShopLoginEventArgs(Login, GetText(85980) + progress));
                     index++;
                 }
             }
             catch (Exception ex)
             {
-                InvokeTradeListHandler(new ShopLoginEventArgs(Login(), GetText(85998)));
+                InvokeTradeListHandler(new ShopLoginEventArgs(Login, GetText(85998)));
                 logger.Error(GetText(181662) + ex);
             }
         }
@@ -287,7 +287,7 @@ namespace TradeSync11
                     return;
                 }
 
-                TradeInfo trade = m_trade.GetByTradeNo(Login().ShopId, tid);
+                TradeInfo trade = m_trade.GetByTradeNo(Login.ShopId, tid);
                 // Closed trades are counted and removed before the modified-time check, so
                 // IsForceUpdate has no effect on them and they are never inserted.
                 if (item.status == GetText(82842) || item.pay_status == GetText(83064))
@@ -302,9 +302,9 @@ namespace TradeSync11
                 {
                     isNew = true;
                     trade = new TradeInfo();
-                    trade.ShopType = Login().ShopType;
-                    trade.ShopIdent = Login().ShopIdent;
-                    trade.ShopId = Login().ShopId;
+                    trade.ShopType = Login.ShopType;
+                    trade.ShopIdent = Login.ShopIdent;
+                    trade.ShopId = Login.ShopId;
                 }
                 else
                 {
@@ -502,12 +502,12 @@ namespace TradeSync11
                 if (m_saveDbOldExceptionCount > m_saveDbMaxExceptionCount)
                 {
                     m_saveDbOldExceptionCount = 0;
-                    InvokeLoginCallback(new ShopLoginEventArgs(Login(), string.Format(GetText(86286), item.tid, ex.Message)));
+                    InvokeLoginCallback(new ShopLoginEventArgs(Login, string.Format(GetText(86286), item.tid, ex.Message)));
                 }
                 else
                 {
                     Thread.Sleep(2000);
-                    InvokeLoginCallback(new ShopLoginEventArgs(Login(), string.Format(GetText(86326), item.tid, m_saveDbOldExceptionCount)));
+                    InvokeLoginCallback(new ShopLoginEventArgs(Login, string.Format(GetText(86326), item.tid, m_saveDbOldExceptionCount)));
                     SaveTrade(item);
                 }
                 logger.Error(GetText(95520) + ex.ToString());

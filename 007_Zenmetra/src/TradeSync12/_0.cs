@@ -50,13 +50,13 @@ namespace TradeSync12
             Zenmetra.ViewModels.Models.FXWTrades ts = null;
             try
             {
-                InvokeLoginCallback(new ShopSessions.ShopLoginEventArgs(Login(), GetResourceString43(88764)));
+                InvokeLoginCallback(new ShopSessions.ShopLoginEventArgs(Login, GetResourceString43(88764)));
                 //获取订单列表
-                result = ApiGateway.ApiRequests2.SendTimeRangeRequest(((Zenmetra.Models.ShopInfo)Login()).ShopUrl, ((Zenmetra.Models.ShopInfo)Login()).SessionId, FromDate(), ToDate(), 1);
+                result = ApiGateway.ApiRequests2.SendTimeRangeRequest(((Zenmetra.Models.ShopInfo)Login).ShopUrl, ((Zenmetra.Models.ShopInfo)Login).SessionId, FromDate, ToDate, 1);
                 if (!result.result)
                 {
                     log.ErrorFormat(GetResourceString43(88790), result.msg);
-                    InvokeTradeListHandler(new ShopSessions.ShopLoginEventArgs(Login(), GetResourceString43(88880) + result.msg));
+                    InvokeTradeListHandler(new ShopSessions.ShopLoginEventArgs(Login, GetResourceString43(88880) + result.msg));
                     return;
                 }
                 //解析订单列表结果
@@ -64,7 +64,7 @@ namespace TradeSync12
                 if (!ts.result.Equals(GetResourceString43(83422)))
                 {
                     log.ErrorFormat(GetResourceString43(88790), ts.Message);
-                    InvokeTradeListHandler(new ShopSessions.ShopLoginEventArgs(Login(), GetResourceString43(88880) + ts.Message));
+                    InvokeTradeListHandler(new ShopSessions.ShopLoginEventArgs(Login, GetResourceString43(88880) + ts.Message));
                     return;
                 }
                 TotalCount = 0;
@@ -78,14 +78,14 @@ namespace TradeSync12
                     // 7 page requests.
                     for (int pageNo = 1; pageNo <= totalPage; pageNo++)
                     {
-                        LoadData(FromDate(), ToDate(), pageNo);
+                        LoadData(FromDate, ToDate, pageNo);
                     }
                 }
             }
             catch (Exception ex)
             {
                 log.ErrorFormat(GetResourceString43(88790), ex);
-                InvokeTradeListHandler(new ShopSessions.ShopLoginEventArgs(Login(), GetResourceString43(88894) + ex.Message));
+                InvokeTradeListHandler(new ShopSessions.ShopLoginEventArgs(Login, GetResourceString43(88894) + ex.Message));
                 return;
             }
             // Set only after every page has been requested without an exception escaping.
@@ -115,12 +115,12 @@ namespace TradeSync12
                         // index counts every dequeued trade, skipped ones included, against the
                         // TotalCount from the first response.
                         string progress = string.Format(GetResourceString43(85950), index, TotalCount);
-                        InvokeLoginCallback(new ShopSessions.ShopLoginEventArgs(Login(), GetResourceString43(85980) + progress));
+                        InvokeLoginCallback(new ShopSessions.ShopLoginEventArgs(Login, GetResourceString43(85980) + progress));
                         index++;
                     }
                     else
                     {
-                        InvokeLoginCallback(new ShopSessions.ShopLoginEventArgs(Login(), GetResourceString43(85884)));
+                        InvokeLoginCallback(new ShopSessions.ShopLoginEventArgs(Login, GetResourceString43(85884)));
                         Thread.Sleep(1500);
                     }
                 }
@@ -139,11 +139,11 @@ namespace TradeSync12
                 {
                     msg = string.Format(GetResourceString43(85738), TotalCount, skipCount);
                 }
-                InvokeShopChanged(new ShopSessions.ShopLoginEventArgs(Login(), msg));
+                InvokeShopChanged(new ShopSessions.ShopLoginEventArgs(Login, msg));
             }
             catch (Exception ex)
             {
-                InvokeTradeListHandler(new ShopSessions.ShopLoginEventArgs(Login(), GetResourceString43(85998)));
+                InvokeTradeListHandler(new ShopSessions.ShopLoginEventArgs(Login, GetResourceString43(85998)));
                 log.Error(string.Concat(GetResourceString43(88910), ex));
             }
         }
@@ -165,7 +165,7 @@ namespace TradeSync12
                     log.Error(string.Format(GetResourceString43(88972), trade.status));
                     return;
                 }
-                Zenmetra.Models.TradeInfo info = tradeBll.GetByTradeNo(((Zenmetra.Models.ShopInfo)Login()).ShopId, tradeNo);
+                Zenmetra.Models.TradeInfo info = tradeBll.GetByTradeNo(((Zenmetra.Models.ShopInfo)Login).ShopId, tradeNo);
                 // Trades in these states are counted as skipped. Any stored copy is deleted and
                 // nothing is saved.
                 if (trade.status == GetResourceString43(82842) || trade.pay_status == GetResourceString43(83064))
@@ -182,9 +182,9 @@ namespace TradeSync12
                     isNew = true;
                     Zenmetra.Models.TradeInfo newInfo = new Zenmetra.Models.TradeInfo();
                     //店铺信息
-                    newInfo.ShopType = ((Zenmetra.Models.ShopInfo)Login()).ShopType;
-                    newInfo.ShopIdent = ((Zenmetra.Models.ShopInfo)Login()).ShopIdent;
-                    newInfo.ShopId = ((Zenmetra.Models.ShopInfo)Login()).ShopId;
+                    newInfo.ShopType = ((Zenmetra.Models.ShopInfo)Login).ShopType;
+                    newInfo.ShopIdent = ((Zenmetra.Models.ShopInfo)Login).ShopIdent;
+                    newInfo.ShopId = ((Zenmetra.Models.ShopInfo)Login).ShopId;
                     info = newInfo;
                 }
                 else
@@ -413,12 +413,12 @@ namespace TradeSync12
                 if (retryTime > maxRetry)
                 {
                     retryTime = 0;
-                    InvokeLoginCallback(new ShopSessions.ShopLoginEventArgs(Login(), string.Format(GetResourceString43(86286), trade.tid, ex.Message)));
+                    InvokeLoginCallback(new ShopSessions.ShopLoginEventArgs(Login, string.Format(GetResourceString43(86286), trade.tid, ex.Message)));
                 }
                 else
                 {
                     Thread.Sleep(2000);
-                    InvokeLoginCallback(new ShopSessions.ShopLoginEventArgs(Login(), string.Format(GetResourceString43(86326), trade.tid, retryTime)));
+                    InvokeLoginCallback(new ShopSessions.ShopLoginEventArgs(Login, string.Format(GetResourceString43(86326), trade.tid, retryTime)));
                     DownloadTrade(trade); //重新下载
                 }
                 //记录错误和堆栈信息
@@ -481,12 +481,12 @@ namespace TradeSync12
         {
             try
             {
-                InvokeLoginCallback(new ShopSessions.ShopLoginEventArgs(Login(), string.Format(GetResourceString43(89138), pageNo)));
-                Zenmetra.Common.Models.ApiResult<string> result = ApiGateway.ApiRequests2.SendTimeRangeRequest(((Zenmetra.Models.ShopInfo)Login()).ShopUrl, ((Zenmetra.Models.ShopInfo)Login()).SessionId, modifiedBegin, modifiedEnd, pageNo);
+                InvokeLoginCallback(new ShopSessions.ShopLoginEventArgs(Login, string.Format(GetResourceString43(89138), pageNo)));
+                Zenmetra.Common.Models.ApiResult<string> result = ApiGateway.ApiRequests2.SendTimeRangeRequest(((Zenmetra.Models.ShopInfo)Login).ShopUrl, ((Zenmetra.Models.ShopInfo)Login).SessionId, modifiedBegin, modifiedEnd, pageNo);
                 if (!result.result)
                 {
                     log.ErrorFormat(GetResourceString43(89172), pageNo, result.msg);
-                    InvokeLoginCallback(new ShopSessions.ShopLoginEventArgs(Login(), string.Format(GetResourceString43(89298), pageNo, result.msg)));
+                    InvokeLoginCallback(new ShopSessions.ShopLoginEventArgs(Login, string.Format(GetResourceString43(89298), pageNo, result.msg)));
                     return;
                 }
 
@@ -494,7 +494,7 @@ namespace TradeSync12
                 if (!trades.result.Equals(GetResourceString43(83422)))
                 {
                     log.ErrorFormat(GetResourceString43(89172), pageNo, trades.Message);
-                    InvokeLoginCallback(new ShopSessions.ShopLoginEventArgs(Login(), string.Format(GetResourceString43(89298), pageNo, trades.Message)));
+                    InvokeLoginCallback(new ShopSessions.ShopLoginEventArgs(Login, string.Format(GetResourceString43(89298), pageNo, trades.Message)));
                     return;
                 }
 
@@ -519,18 +519,18 @@ namespace TradeSync12
 
                     // A failed batch request abandons the rest of this page, so later batches on
                     // it are not fetched.
-                    Zenmetra.Common.Models.ApiResult<string> detail = ApiGateway.ApiRequests2.SendKeyedRequest(((Zenmetra.Models.ShopInfo)Login()).ShopUrl, ((Zenmetra.Models.ShopInfo)Login()).SessionId, builder.ToString());
+                    Zenmetra.Common.Models.ApiResult<string> detail = ApiGateway.ApiRequests2.SendKeyedRequest(((Zenmetra.Models.ShopInfo)Login).ShopUrl, ((Zenmetra.Models.ShopInfo)Login).SessionId, builder.ToString());
                     if (!detail.result)
                     {
                         log.ErrorFormat(GetResourceString43(89338), pageNo, detail.msg);
-                        InvokeLoginCallback(new ShopSessions.ShopLoginEventArgs(Login(), string.Format(GetResourceString43(89468), pageNo, detail.msg)));
+                        InvokeLoginCallback(new ShopSessions.ShopLoginEventArgs(Login, string.Format(GetResourceString43(89468), pageNo, detail.msg)));
                         return;
                     }
                     Zenmetra.ViewModels.Models.FXWTrades fxwtrades = Serialization.PayloadDecoder.DeserializePayload<Zenmetra.ViewModels.Models.FXWTrades>(detail.data);
                     if (!fxwtrades.result.Equals(GetResourceString43(83422)))
                     {
                         log.ErrorFormat(GetResourceString43(89338), pageNo, fxwtrades.Message);
-                        InvokeLoginCallback(new ShopSessions.ShopLoginEventArgs(Login(), string.Format(GetResourceString43(89468), pageNo, fxwtrades.Message)));
+                        InvokeLoginCallback(new ShopSessions.ShopLoginEventArgs(Login, string.Format(GetResourceString43(89468), pageNo, fxwtrades.Message)));
                         return;
                     }
                     // A batch that returns no trades is skipped and the next batch is requested.
@@ -548,7 +548,7 @@ namespace TradeSync12
             catch (Exception ex)
             {
                 log.ErrorFormat(GetResourceString43(89512), pageNo, ex);
-                InvokeLoginCallback(new ShopSessions.ShopLoginEventArgs(Login(), string.Format(GetResourceString43(89638), pageNo, ex.Message)));
+                InvokeLoginCallback(new ShopSessions.ShopLoginEventArgs(Login, string.Format(GetResourceString43(89638), pageNo, ex.Message)));
             }
         }
     }

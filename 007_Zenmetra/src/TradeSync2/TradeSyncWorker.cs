@@ -66,25 +66,25 @@ namespace TradeSync2
             FyTradeIdsResponse result = null;
             try
             {
-                InvokeLoginCallback(new ShopLoginEventArgs(Login(), LookupMessage(88764)));
-                ret = ApiRequests2.QueryByTimeRange(Login().SellerId, FromDate(), ToDate(), 1);
+                InvokeLoginCallback(new ShopLoginEventArgs(Login, LookupMessage(88764)));
+                ret = ApiRequests2.QueryByTimeRange(Login.SellerId, FromDate, ToDate, 1);
                 if (!ret.result)
                 {
                     log.ErrorFormat(LookupMessage(94238), ret.msg);
-                    InvokeTradeListHandler(new ShopLoginEventArgs(Login(), LookupMessage(88880) + ret.msg));
+                    InvokeTradeListHandler(new ShopLoginEventArgs(Login, LookupMessage(88880) + ret.msg));
                     return;
                 }
                 if (string.IsNullOrWhiteSpace(ret.data))
                 {
                     log.ErrorFormat(LookupMessage(94238), ret.msg);
-                    InvokeTradeListHandler(new ShopLoginEventArgs(Login(), LookupMessage(94358)));
+                    InvokeTradeListHandler(new ShopLoginEventArgs(Login, LookupMessage(94358)));
                     return;
                 }
                 result = PayloadDecoder.DeserializePayload<FyTradeIdsResponse>(ret.data);
                 if (!result.result.Equals(LookupMessage(83422)))
                 {
                     log.ErrorFormat(LookupMessage(90742), result.Message);
-                    InvokeTradeListHandler(new ShopLoginEventArgs(Login(), LookupMessage(88880) + result.Message));
+                    InvokeTradeListHandler(new ShopLoginEventArgs(Login, LookupMessage(88880) + result.Message));
                     return;
                 }
                 // This replaces the initial 200 and is the total shown in the progress message and
@@ -99,7 +99,7 @@ namespace TradeSync2
                     int page = 1;
                     while (page <= pagecnt)
                     {
-                        FetchPage(FromDate(), ToDate(), page);
+                        FetchPage(FromDate, ToDate, page);
                         page++;
                     }
                 }
@@ -107,7 +107,7 @@ namespace TradeSync2
             catch (Exception ex)
             {
                 log.ErrorFormat(LookupMessage(90896), ex);
-                InvokeTradeListHandler(new ShopLoginEventArgs(Login(), LookupMessage(88894) + ex.Message));
+                InvokeTradeListHandler(new ShopLoginEventArgs(Login, LookupMessage(88894) + ex.Message));
                 return;
             }
             // This is reached only when paging finished without an early return or exception, and
@@ -135,14 +135,14 @@ namespace TradeSync2
                         tryNum = 0;
                         CreateOrModify(id);
                         string progress = String.Format(LookupMessage(85950), icnt, totalCnt);
-                        InvokeLoginCallback(new ShopLoginEventArgs(Login(), LookupMessage(85980) + progress));
+                        InvokeLoginCallback(new ShopLoginEventArgs(Login, LookupMessage(85980) + progress));
                         // icnt counts trades handled against totalCnt. Trades on a failed page
                         // still count in totalCnt, so the counter can stop short of it.
                         icnt++;
                     }
                     else
                     {
-                        InvokeLoginCallback(new ShopLoginEventArgs(Login(), LookupMessage(85884)));
+                        InvokeLoginCallback(new ShopLoginEventArgs(Login, LookupMessage(85884)));
                         Thread.Sleep(1500);
                     }
                 }
@@ -161,11 +161,11 @@ namespace TradeSync2
                 {
                     writeStr = String.Format(LookupMessage(85738), totalCnt, createTradeCnt);
                 }
-                InvokeShopChanged(new ShopLoginEventArgs(Login(), writeStr));
+                InvokeShopChanged(new ShopLoginEventArgs(Login, writeStr));
             }
             catch (Exception ex)
             {
-                InvokeTradeListHandler(new ShopLoginEventArgs(Login(), LookupMessage(85998)));
+                InvokeTradeListHandler(new ShopLoginEventArgs(Login, LookupMessage(85998)));
                 log.Error(ex);
             }
         }
@@ -183,7 +183,7 @@ namespace TradeSync2
                     return;
                 }
 
-                TradeInfo info = (TradeInfo)tradeBll.GetByTradeNo(Login().ShopId, tidstr);
+                TradeInfo info = (TradeInfo)tradeBll.GetByTradeNo(Login.ShopId, tidstr);
                 // Trades with this status or pay status are removed locally instead of stored.
                 // This is the only place createTradeCnt grows, so the final summary counts these
                 // removals.
@@ -197,7 +197,7 @@ namespace TradeSync2
                 if (info == null)
                 {
                     isNew = true;
-                    info = new TradeInfo() { ShopType = Login().ShopType, ShopIdent = Login().ShopIdent, ShopId = Login().ShopId };
+                    info = new TradeInfo() { ShopType = Login.ShopType, ShopIdent = Login.ShopIdent, ShopId = Login.ShopId };
                 }
                 else
                 {
@@ -433,7 +433,7 @@ namespace TradeSync2
                 if(tryNum <= tryMaxNum)
                 {
                     Thread.Sleep(2000);//重试2秒
-                    InvokeLoginCallback(new ShopLoginEventArgs(Login(), String.Format(LookupMessage(86326), trade.tid, tryNum)));
+                    InvokeLoginCallback(new ShopLoginEventArgs(Login, String.Format(LookupMessage(86326), trade.tid, tryNum)));
                     // The retry reloads the stored trade, so an insert rolled back on the first
                     // attempt is tried again as a new trade.
                     CreateOrModify(trade);//尝试更新
@@ -441,7 +441,7 @@ namespace TradeSync2
                 else
                 {
                     tryNum = 0;//重置次数
-                    InvokeLoginCallback(new ShopLoginEventArgs(Login(), String.Format(LookupMessage(86286), trade.tid, ex.Message)));
+                    InvokeLoginCallback(new ShopLoginEventArgs(Login, String.Format(LookupMessage(86286), trade.tid, ex.Message)));
                 }
                 log.Error(ex.ToString());
             }
@@ -519,25 +519,25 @@ namespace TradeSync2
             // the next page and the trades of this page are never queued.
             try
             {
-                InvokeLoginCallback(new ShopLoginEventArgs(Login(), String.Format(LookupMessage(89138), page)));
-                ApiResult<string> ret = ApiRequests2.QueryByTimeRange(Login().SellerId, from, to, page);
+                InvokeLoginCallback(new ShopLoginEventArgs(Login, String.Format(LookupMessage(89138), page)));
+                ApiResult<string> ret = ApiRequests2.QueryByTimeRange(Login.SellerId, from, to, page);
                 if (!ret.result)
                 {
                     log.ErrorFormat(LookupMessage(91500), page, ret.msg);
-                    InvokeLoginCallback(new ShopLoginEventArgs(Login(), String.Format(LookupMessage(89298), page, ret.msg)));
+                    InvokeLoginCallback(new ShopLoginEventArgs(Login, String.Format(LookupMessage(89298), page, ret.msg)));
                     return;
                 }
                 if (string.IsNullOrWhiteSpace(ret.data))
                 {
                     log.ErrorFormat(LookupMessage(94238), ret.msg);
-                    InvokeTradeListHandler(new ShopLoginEventArgs(Login(), LookupMessage(94358)));
+                    InvokeTradeListHandler(new ShopLoginEventArgs(Login, LookupMessage(94358)));
                     return;
                 }
                 FyTradeIdsResponse result = PayloadDecoder.DeserializePayload<FyTradeIdsResponse>(ret.data);
                 if (result == null)
                 {
                     log.ErrorFormat(LookupMessage(94384), new object[0]);
-                    InvokeTradeListHandler(new ShopLoginEventArgs(Login(), LookupMessage(94508)));
+                    InvokeTradeListHandler(new ShopLoginEventArgs(Login, LookupMessage(94508)));
                     return;
                 }
 
@@ -553,24 +553,24 @@ namespace TradeSync2
 
                 // All tids of the page go into one detail query, joined by the separator resource.
                 // Only the detailed trades returned by this query are queued.
-                ApiResult<string> ret2 = ApiRequests2.QueryByText(Login().SellerId, sb.ToString());
+                ApiResult<string> ret2 = ApiRequests2.QueryByText(Login.SellerId, sb.ToString());
                 if (!ret2.result)
                 {
                     log.ErrorFormat(LookupMessage(92156), page, ret2.msg);
-                    InvokeLoginCallback(new ShopLoginEventArgs(Login(), String.Format(LookupMessage(89468), page, ret2.msg)));
+                    InvokeLoginCallback(new ShopLoginEventArgs(Login, String.Format(LookupMessage(89468), page, ret2.msg)));
                     return;
                 }
                 if (string.IsNullOrWhiteSpace(ret2.data))
                 {
                     log.ErrorFormat(LookupMessage(94238), ret2.msg);
-                    InvokeTradeListHandler(new ShopLoginEventArgs(Login(), LookupMessage(94358)));
+                    InvokeTradeListHandler(new ShopLoginEventArgs(Login, LookupMessage(94358)));
                     return;
                 }
                 FyTradeDetailsResponse result2 = PayloadDecoder.DeserializePayload<FyTradeDetailsResponse>(ret2.data);
                 if (!result2.result.Equals(LookupMessage(83422)))
                 {
                     log.ErrorFormat(LookupMessage(92156), page, result2.Message);
-                    InvokeLoginCallback(new ShopLoginEventArgs(Login(), String.Format(LookupMessage(89468), page, result2.Message)));
+                    InvokeLoginCallback(new ShopLoginEventArgs(Login, String.Format(LookupMessage(89468), page, result2.Message)));
                     return;
                 }
                 if (result2.Items != null && result2.Items.Count > 0)
@@ -584,7 +584,7 @@ namespace TradeSync2
             catch (Exception ex)
             {
                 log.ErrorFormat(LookupMessage(92284), page, ex);
-                InvokeLoginCallback(new ShopLoginEventArgs(Login(), String.Format(LookupMessage(89638), page, ex.Message)));
+                InvokeLoginCallback(new ShopLoginEventArgs(Login, String.Format(LookupMessage(89638), page, ex.Message)));
             }
         }
     }

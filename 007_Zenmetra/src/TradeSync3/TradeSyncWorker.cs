@@ -33,7 +33,7 @@ namespace TradeSync3
         }
 
         // 队列添加更新物流状态
-        internal static void EnqueueTradeTrace(object tradeInfo, Zenmetra.Models.EnumsHelper.TradeTraceStatus status)
+        internal static void EnqueueTradeTrace(object tradeInfo, Zenmetra.ViewModels.EnumsHelper.TradeTraceStatus status)
         {
             // The context captures the trade and status now, so the queued delegate later runs
             // with these values whatever the caller does afterwards.
@@ -44,7 +44,7 @@ namespace TradeSync3
         }
 
         // 包裹内订单加入物流更新队列
-        internal static void EnqueueTradesForPackage(object package, Zenmetra.Models.EnumsHelper.TradeTraceStatus status)
+        internal static void EnqueueTradesForPackage(object package, Zenmetra.ViewModels.EnumsHelper.TradeTraceStatus status)
         {
             // 获取当前包裹的订单
             List<Zenmetra.Models.TradeInfo> tradeInfos = ((Zenmetra.BLL.Trade)tradeBll).GetModelList((string)FormatText("SELECT * FROM t_trade_i WHERE tag < 22 AND merged_id = {0} LIMIT 20", GetMergedId(package)), false, "", Zenmetra.Models.SMSType.None);
@@ -177,7 +177,7 @@ namespace TradeSync3
             return ((Zenmetra.Models.TradeInfo)tradeInfo).TradeNo;
         }
 
-        internal static void TraceTrade(object tradeInfo, Zenmetra.Models.EnumsHelper.TradeTraceStatus status)
+        internal static void TraceTrade(object tradeInfo, Zenmetra.ViewModels.EnumsHelper.TradeTraceStatus status)
         {
             EnqueueTradeTrace(tradeInfo, status);
         }
@@ -189,7 +189,7 @@ namespace TradeSync3
 
         internal static object GetTopClient()
         {
-            return AppState.ShopSyncService.SharedStore();
+            return AppState.ShopSyncService.SharedStore;
         }
 
         internal static bool HasError(object response)
@@ -244,7 +244,7 @@ namespace TradeSync3
         {
             public Zenmetra.Models.TradeInfo tradeInfo;
 
-            public Zenmetra.Models.EnumsHelper.TradeTraceStatus currentStatus;
+            public Zenmetra.ViewModels.EnumsHelper.TradeTraceStatus currentStatus;
 
             public void ExecuteTrace()
             {
@@ -252,7 +252,7 @@ namespace TradeSync3
                 InvokeTraceRecord(processor, tradeInfo, currentStatus);
             }
 
-            internal static void InvokeTraceRecord(object processor, object tradeInfo, Zenmetra.Models.EnumsHelper.TradeTraceStatus status)
+            internal static void InvokeTraceRecord(object processor, object tradeInfo, Zenmetra.ViewModels.EnumsHelper.TradeTraceStatus status)
             {
                 ((TradeTraceService.TradeTraceProcessor)processor).ProcessTradeTrace((Zenmetra.Models.TradeInfo)tradeInfo, status);
             }

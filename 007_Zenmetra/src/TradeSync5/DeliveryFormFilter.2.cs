@@ -40,13 +40,13 @@ namespace TradeSync5
                 request.PageSize = 1;
 
                 request.PageNo = 1;
-                request.StartCreated = FromDate();
-                request.EndCreated = ToDate();
+                request.StartCreated = FromDate;
+                request.EndCreated = ToDate;
                 request.Type = GetCacheKey();
                 request.Status = status;
 
                 var useLogParams = new TopUseLogParams();
-                SetLogUserId(useLogParams, Login().SubTaobaoUserNick);
+                SetLogUserId(useLogParams, Login.SubTaobaoUserNick);
                 SetLogUserIp(useLogParams, ResolveDefaultValue());
                 SetLogAti(useLogParams, GetSharedInstance());
 
@@ -56,7 +56,7 @@ namespace TradeSync5
                 // without paging.
                 while (attempt < 2)
                 {
-                    response = ((TopGatewayClient)GetDefaultProvider()).ExecuteWithSession<TradesSoldGetResponse>(request, Login().SessionKey, useLogParams);
+                    response = ((TopGatewayClient)GetDefaultProvider()).ExecuteWithSession<TradesSoldGetResponse>(request, Login.SessionKey, useLogParams);
 
                     if (!response.IsError)
                     {
@@ -66,14 +66,14 @@ namespace TradeSync5
                     var msg = BuildPageUrl(response.ErrCode, response.ErrMsg, response.SubErrCode, response.SubErrMsg);
                     if (msg.IndexOf((string)GetResourceString41(207256), StringComparison.Ordinal) >= 0)
                     {
-                        InvokeTradeListHandler(new ShopLoginEventArgs(Login(), string.Concat(new object[] { GetResourceString41(207270), GetAppKey(Login()), GetResourceString41(207288), Login().ShopIdent })));
+                        InvokeTradeListHandler(new ShopLoginEventArgs(Login, string.Concat(new object[] { GetResourceString41(207270), GetAppKey(Login), GetResourceString41(207288), Login.ShopIdent })));
                     }
 
                     if (msg.IndexOf((string)GetResourceString41(81142), StringComparison.Ordinal) >= 0)
                     {
                         // The retry, and any later page request, then goes out with an empty
                         // session key.
-                        Login().SessionKey = string.Empty;
+                        Login.SessionKey = string.Empty;
                     }
 
                     if (attempt == 1)
@@ -81,16 +81,16 @@ namespace TradeSync5
                         var text = "";
                         // Only the first 32 characters of the key are added to the report, and
                         // only when the key has at least that many.
-                        if (Login().SessionKey.Length >= 32)
+                        if (Login.SessionKey.Length >= 32)
                         {
-                            text = (string)GetResourceString41(88880) + msg + (string)GetResourceString41(207312) + Login().SessionKey.Substring(0, 32);
+                            text = (string)GetResourceString41(88880) + msg + (string)GetResourceString41(207312) + Login.SessionKey.Substring(0, 32);
                         }
                         else
                         {
                             text = (string)GetResourceString41(88880) + msg;
                         }
 
-                        InvokeTradeListHandler(new ShopLoginEventArgs(Login(), text));
+                        InvokeTradeListHandler(new ShopLoginEventArgs(Login, text));
                         return;
                     }
 
@@ -113,7 +113,7 @@ namespace TradeSync5
             catch (Exception e)
             {
                 ((ILog)Logger).Error(string.Concat(GetResourceString41(207326), e.ToString()));
-                InvokeTradeListHandler(new ShopLoginEventArgs(Login(), string.Concat(GetResourceString41(88894), GetExceptionMessage(e))));
+                InvokeTradeListHandler(new ShopLoginEventArgs(Login, string.Concat(GetResourceString41(88894), GetExceptionMessage(e))));
                 return;
             }
 
@@ -129,8 +129,8 @@ namespace TradeSync5
                     request.PageSize = lastSyncTicks;
 
                     request.PageNo = pageNo;
-                    request.StartCreated = FromDate();
-                    request.EndCreated = ToDate();
+                    request.StartCreated = FromDate;
+                    request.EndCreated = ToDate;
                     request.Type = GetCacheKey();
                     request.Status = status;
                     // With UseHasNext set, the loop ends on response.HasNext rather than on a
@@ -138,18 +138,18 @@ namespace TradeSync5
                     request.UseHasNext = true;
 
                     var useLogParams = new TopUseLogParams();
-                    SetLogUserId(useLogParams, Login().SubTaobaoUserNick);
+                    SetLogUserId(useLogParams, Login.SubTaobaoUserNick);
                     SetLogUserIp(useLogParams, ResolveDefaultValue());
                     SetLogAti(useLogParams, GetSharedInstance());
 
                     TradesSoldGetResponse response =
-                        ((TopGatewayClient)GetDefaultProvider()).ExecuteWithSession<TradesSoldGetResponse>(request, Login().SessionKey, useLogParams);
+                        ((TopGatewayClient)GetDefaultProvider()).ExecuteWithSession<TradesSoldGetResponse>(request, Login.SessionKey, useLogParams);
 
                     if (response.IsError)
                     {
                         var msg = BuildPageUrl(response.ErrCode, response.ErrMsg, response.SubErrCode, response.SubErrMsg);
                         if (msg.IndexOf((string)GetResourceString41(81142), StringComparison.Ordinal) >= 0)
-                            Login().SessionKey = string.Empty;
+                            Login.SessionKey = string.Empty;
 
                         ((ILog)Logger).Warn(string.Concat(new[] { (string)GetResourceString41(207402), response.ErrCode, response.ErrMsg, response.SubErrCode, response.SubErrMsg }));
                         // An error response repeats the same pageNo straight away, because pageNo
@@ -160,7 +160,7 @@ namespace TradeSync5
 
                     if (response.Trades != null && response.Trades.Count > 0 && response.Trades[0] != null)
                     {
-                        var haveNew = CheckJustSubscribed(Login());
+                        var haveNew = CheckJustSubscribed(Login);
 
                         if (!haveNew)
                         {
@@ -180,7 +180,7 @@ namespace TradeSync5
                                 // is flushed only at the 50th trade and at the last trade of the
                                 // page.
                                 index++;
-                                var dbTrade = (TradeInfo)FindTradeByNo(cache, GetShopId(Login()), trade.Tid.ToString());
+                                var dbTrade = (TradeInfo)FindTradeByNo(cache, GetShopId(Login), trade.Tid.ToString());
                                 // Trades with either of these statuses are counted and their local
                                 // copy is removed instead of being fetched. A merged package entry
                                 // is updated before the local trade is deleted.
@@ -281,13 +281,13 @@ namespace TradeSync5
                 catch (Exception e)
                 {
                     ((ILog)Logger).Error(string.Concat(GetResourceString41(207326), e.ToString()));
-                    InvokeLoginCallback(new ShopLoginEventArgs(Login(), string.Format((string)GetResourceString41(207520), pageNo, GetExceptionMessage(e))));
+                    InvokeLoginCallback(new ShopLoginEventArgs(Login, string.Format((string)GetResourceString41(207520), pageNo, GetExceptionMessage(e))));
                     // errorCount is never reset by a successful page. With maxRetries = 3, the
                     // fourth exception in the whole run ends the sync, and the failed pageNo is
                     // retried after 2 s until then.
                     if (++errorCount > maxRetries)
                     {
-                        InvokeTradeListHandler(new ShopLoginEventArgs(Login(), (string)GetResourceString41(207554)));
+                        InvokeTradeListHandler(new ShopLoginEventArgs(Login, (string)GetResourceString41(207554)));
                         errorCount = 0;
                         return;
                     }
@@ -316,7 +316,7 @@ namespace TradeSync5
                 var resultTrades = new List<Trade>();
                 try
                 {
-                    var batchFull = ZenmetraApiService.GetBatchFullInfo(SyncSession.Token, Login().Token, tids, timeBegin, Login().SubTaobaoUserNick);
+                    var batchFull = ZenmetraApiService.GetBatchFullInfo(SyncSession.Token, Login.Token, tids, timeBegin, Login.SubTaobaoUserNick);
 
                     // A failed batch is reported and thrown into the catch below, so it is retried
                     // even after the shop is marked offline.
@@ -324,10 +324,10 @@ namespace TradeSync5
                     {
                         if (batchFull.msg.Contains(ResourceLookup.GetString2(260)) || batchFull.msg.Contains(ResourceLookup.GetString2(286)))
                         {
-                            Login().IsOnline = false;
-                            ((ILog)Logger).InfoFormat(ResourceLookup.GetString2(207578), "***", Login().ShopIdent);
+                            Login.IsOnline = false;
+                            ((ILog)Logger).InfoFormat(ResourceLookup.GetString2(207578), "***", Login.ShopIdent);
                         }
-                        InvokeLoginCallback(new ShopLoginEventArgs(Login(), batchFull.msg));
+                        InvokeLoginCallback(new ShopLoginEventArgs(Login, batchFull.msg));
                         throw new Exception(batchFull.msg);
                     }
 
@@ -336,7 +336,7 @@ namespace TradeSync5
                     if (batchFull.data.NoFindTids != null && batchFull.data.NoFindTids.Count > 0)
                     {
                         var msg = string.Format(ResourceLookup.GetString2(207768), string.Join(ResourceLookup.GetString2(20680), batchFull.data.NoFindTids.ToArray()));
-                        InvokeLoginCallback(new ShopLoginEventArgs(Login(), msg));
+                        InvokeLoginCallback(new ShopLoginEventArgs(Login, msg));
                         ((ILog)Logger).Error(msg);
                     }
 
@@ -346,7 +346,7 @@ namespace TradeSync5
                     {
                         if (!trade.IsError)
                         {
-                            var newTrade = ReceiverDataDecryptor.DecryptTradeReceiver(trade.Trade, Login().SessionKey);
+                            var newTrade = ReceiverDataDecryptor.DecryptTradeReceiver(trade.Trade, Login.SessionKey);
 
                             // Trades that decrypt to null are dropped without a report.
                             if (newTrade != null)
@@ -373,12 +373,12 @@ namespace TradeSync5
                     ((ILog)Logger).Error(ResourceLookup.GetString2(207882) + e);
                     if (countNum >= maxRetries)
                     {
-                        InvokeLoginCallback(new ShopLoginEventArgs(Login(), string.Format(ResourceLookup.GetString2(207968), tids, timeBegin)));
+                        InvokeLoginCallback(new ShopLoginEventArgs(Login, string.Format(ResourceLookup.GetString2(207968), tids, timeBegin)));
                         res = null;
                         return res;
                     }
 
-                    InvokeLoginCallback(new ShopLoginEventArgs(Login(), string.Format(ResourceLookup.GetString2(208006), tids, timeBegin, countNum)));
+                    InvokeLoginCallback(new ShopLoginEventArgs(Login, string.Format(ResourceLookup.GetString2(208006), tids, timeBegin, countNum)));
 
                     Thread.Sleep(1000);
                     res = FetchTradeDetails(tids, timeBegin, countNum + 1);

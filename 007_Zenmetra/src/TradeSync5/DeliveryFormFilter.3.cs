@@ -63,7 +63,7 @@ namespace TradeSync5
                 // This guard ends the retry recursion, so the retry count must never pass
                 // maxRetries.
                 if (null == trade || invalidCount >= maxRetries) return ret;
-                var existInfo = (TradeInfo)FindTradeByNo(cache, GetShopId(Login()), GetTradeId(trade).ToString());
+                var existInfo = (TradeInfo)FindTradeByNo(cache, GetShopId(Login), GetTradeId(trade).ToString());
 
                 // A trade in either of these statuses has its local copy removed and returns null.
                 // failureCount rises even when there is no local copy.
@@ -87,8 +87,8 @@ namespace TradeSync5
                 if (null == existInfo)
                 {
                     existInfo = new TradeInfo();
-                    SetTradeShopType(existInfo, GetShopType(Login()));
-                    SetShopIdent(existInfo, GetShopIdent(Login()));
+                    SetTradeShopType(existInfo, GetShopType(Login));
+                    SetShopIdent(existInfo, GetShopIdent(Login));
                 }
                 else if (!IsForceUpdate)
                 {
@@ -111,7 +111,7 @@ namespace TradeSync5
                 }
 
                 logPars = new TopUseLogParams();
-                SetLogUserId(logPars, GetSubTaobaoUserNick(Login()));
+                SetLogUserId(logPars, GetSubTaobaoUserNick(Login));
                 SetLogUserIp(logPars, ResolveDefaultValue());
                 SetLogAti(logPars, GetSharedInstance());
 
@@ -120,11 +120,11 @@ namespace TradeSync5
 
                 req.Tid = trade.Tid;
 
-                resp = ((TopGatewayClient)GetDefaultProvider()).ExecuteWithSession<TradeFullinfoGetResponse>(req, (string)GetSessionKey(Login()), logPars);
+                resp = ((TopGatewayClient)GetDefaultProvider()).ExecuteWithSession<TradeFullinfoGetResponse>(req, (string)GetSessionKey(Login), logPars);
 
                 if (!IsResponseError(resp))
                 {
-                    SetFullTrade(resp, InvokeSharedOperation(GetFullTrade(resp), GetSessionKey(Login())));
+                    SetFullTrade(resp, InvokeSharedOperation(GetFullTrade(resp), GetSessionKey(Login)));
                     ret = (Trade)GetFullTrade(resp);
                     return ret;
                 }
@@ -134,11 +134,11 @@ namespace TradeSync5
                 // This error clears the login's session key.
                 if (IndexOfText(str, GetResourceString41(81142), StringComparison.Ordinal) >= 0)
                 {
-                    SetSessionKey(Login(), string.Empty);
+                    SetSessionKey(Login, string.Empty);
                 }
 
                 message = (string)FormatOneArg(GetResourceString41(20818), str);
-                InvokeLoginCallback(new ShopLoginEventArgs(Login(), message));
+                InvokeLoginCallback(new ShopLoginEventArgs(Login, message));
                 message = (string)FormatOneArg(GetResourceString41(207824),
                     BuildPageUrl((string)GetErrorCode(resp), (string)GetErrorMessage(resp), (string)GetSubErrorCode(resp), (string)GetSubErrorMessage(resp)));
                 // Throwing sends API errors into the catch below, so they are logged and retried
@@ -152,13 +152,13 @@ namespace TradeSync5
                 // Each failure waits one second, then calls again with the count raised by one.
                 if (invalidCount < maxRetries)
                 {
-                    InvokeLoginCallback(new ShopLoginEventArgs(Login(), (string)FormatTemplate(GetResourceString41(209860), GetTradeId(trade), invalidCount)));
+                    InvokeLoginCallback(new ShopLoginEventArgs(Login, (string)FormatTemplate(GetResourceString41(209860), GetTradeId(trade), invalidCount)));
                     Thread.Sleep(1000);
                     ret = FetchTradeWithRetry(trade, invalidCount + 1);
                 }
                 else
                 {
-                    InvokeLoginCallback(new ShopLoginEventArgs(Login(), (string)FormatTemplate(GetResourceString41(209820), GetTradeId(trade), GetExceptionMessage(ee))));
+                    InvokeLoginCallback(new ShopLoginEventArgs(Login, (string)FormatTemplate(GetResourceString41(209820), GetTradeId(trade), GetExceptionMessage(ee))));
                     ret = null;
                 }
             }

@@ -6,6 +6,7 @@ namespace TradeSync5
 
 	internal partial class DeliveryFormFilter : BindingBase.ShopSyncBase
 	{
+		private static Func<Zenmetra.Models.UserDlyFormsInfo, bool> userFormFilter;
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		private void ProcessTrade(Top.Api.Domain.Trade c)
 		{
@@ -20,14 +21,14 @@ namespace TradeSync5
 				SyncContext context = new SyncContext();
 				context.Owner = this;
 				// The lookup is by shop id and trade number; no match means a new trade.
-				context.tradeInfo = (Zenmetra.Models.TradeInfo)FindTradeByNo(cache, GetShopId(Login()), GetTradeId(c).ToString());
+				context.tradeInfo = (Zenmetra.Models.TradeInfo)FindTradeByNo(cache, GetShopId(Login), GetTradeId(c).ToString());
 				if (context.tradeInfo == null)
 				{
 					isNew = true;
 					context.tradeInfo = new Zenmetra.Models.TradeInfo();
-					SetTradeShopType(context.tradeInfo, GetShopType(Login()));
-					SetShopIdent(context.tradeInfo, GetShopIdent(Login()));
-					SetShopId(context.tradeInfo, GetShopId(Login()));
+					SetTradeShopType(context.tradeInfo, GetShopType(Login));
+					SetShopIdent(context.tradeInfo, GetShopIdent(Login));
+					SetShopId(context.tradeInfo, GetShopId(Login));
 				}
 				else if (CompareValues(context.tradeInfo, c))
 				{
@@ -203,7 +204,7 @@ namespace TradeSync5
 					}
 				}
 				Zenmetra.Utility.TopUseLogParams log = new Zenmetra.Utility.TopUseLogParams();
-				SetLogUserId(log, GetSubTaobaoUserNick(Login()));
+				SetLogUserId(log, GetSubTaobaoUserNick(Login));
 				SetLogUserIp(log, ResolveDefaultValue());
 				SetLogAti(log, GetSharedInstance());
 				Zenmetra.Utility.TopUseLogParams loginfo = log;
@@ -218,7 +219,7 @@ namespace TradeSync5
 					// number and carrier then stay empty.
 					try
 					{
-						Zenmetra.Common.Models.ApiResult<string> result = PddServices.ZenmetraApiService.GetSubItemList(GetTradeId(c).ToString(), GetLoginToken(Login()));
+						Zenmetra.Common.Models.ApiResult<string> result = PddServices.ZenmetraApiService.GetSubItemList(GetTradeId(c).ToString(), GetLoginToken(Login));
 						if (GetResultSucceeded(result))
 						{
 							if (!IsBlank(result.data))
@@ -333,7 +334,7 @@ namespace TradeSync5
 					// positive id.
 					if (GetLocalTradeId(context.tradeInfo) > 0)
 					{
-						Trades().Add(context.tradeInfo);
+						Trades.Add(context.tradeInfo);
 					}
 				}
 				else
@@ -401,21 +402,21 @@ namespace TradeSync5
 							Zenmetra.Models.OrderInfo orderinfo = new Zenmetra.Models.OrderInfo();
 							SetOrderInfoTradeId(orderinfo, GetLocalTradeId(context.tradeInfo));
 							SetOrderInfoItemName(orderinfo, ConcatFourStrings(text, GetResourceString41(158284), GetPromotionName(promotion), GetResourceString41(158290)));
-							SetOriginalName(orderinfo, ConcatFourStrings(text, GetResourceString41(158284), GetPromotionName(promotion), GetResourceString41(158290)));
-							SetDealPrice(orderinfo, 0d);
-							SetDealCount(orderinfo, IsEmptyString(GetGiftItemNum(promotion)) ? 1 : ParseInt32(TrimString(GetGiftItemNum(promotion))));
-							SetItemCode(orderinfo, IsEmptyString(GetGiftItemId(promotion)) ? "" : GetGiftItemId(promotion));
+							OrderFulfillment.TradeSyncViewModel.SetOriginalName(orderinfo, ConcatFourStrings(text, GetResourceString41(158284), GetPromotionName(promotion), GetResourceString41(158290)));
+							OrderFulfillment.TradeSyncViewModel.SetDealPrice(orderinfo, 0d);
+							OrderFulfillment.TradeSyncViewModel.SetDealCount(orderinfo, IsEmptyString(GetGiftItemNum(promotion)) ? 1 : Zenmetra.ViewModels.CustomTradeImportViewModel.ParseInt32(TrimString(GetGiftItemNum(promotion))));
+							OrderFulfillment.TradeSyncViewModel.SetItemCode(orderinfo, IsEmptyString(GetGiftItemId(promotion)) ? "" : GetGiftItemId(promotion));
 							SetDiscountFee2(orderinfo, IsEmptyString(GetPromotionDiscountFee(promotion)) ? 0d : promotionDiscount);
 							// The first gift line is keyed by promotion id and later ones by an
 							// MD5 of the gift name. Repeated imports therefore hit the same key in
 							// the lookup below and update the line rather than duplicate it.
 							if (promotionIndex == 0)
 							{
-								SetOrderNo(orderinfo, GetPromotionId(promotion));
+								App.Orders.TradeFieldAccessors.SetOrderNo(orderinfo, GetPromotionId(promotion));
 							}
 							else
 							{
-								SetOrderNo(orderinfo, ComputeMd5Hash(GetPromotionGiftItemName(promotion)));
+								App.Orders.TradeFieldAccessors.SetOrderNo(orderinfo, Zenmetra.ViewModels.CustomTradeImportViewModel.ComputeMd5Hash(GetPromotionGiftItemName(promotion)));
 							}
 							promotionIndex++;
 							// Lookup failures are swallowed so the gift line is still saved, just
@@ -427,16 +428,16 @@ namespace TradeSync5
 									Top.Api.Request.ItemSellerGetRequest request = new Top.Api.Request.ItemSellerGetRequest();
 									SetRequestFields(request, GetResourceString41(158296));
 									request.NumIid = new long?(ParseInt642(GetGiftItemId(promotion)));
-									Top.Api.Response.ItemSellerGetResponse itmdetail = ((Gateway.TopGatewayClient)GetDefaultProvider()).ExecuteWithSession<Top.Api.Response.ItemSellerGetResponse>(request, (string)GetSessionKey(Login()), loginfo);
+									Top.Api.Response.ItemSellerGetResponse itmdetail = ((Gateway.TopGatewayClient)GetDefaultProvider()).ExecuteWithSession<Top.Api.Response.ItemSellerGetResponse>(request, (string)GetSessionKey(Login), loginfo);
 									if (!IsResponseError(itmdetail))
 									{
 										string errorText = BuildPageUrl((string)GetErrorCode(itmdetail), (string)GetErrorMessage(itmdetail), (string)GetSubErrorCode(itmdetail), (string)GetSubErrorMessage(itmdetail));
 										if (IndexOfText(errorText, GetResourceString41(81142), StringComparison.Ordinal) >= 0)
 										{
-											SetSessionKey(Login(), string.Empty);
+											SetSessionKey(Login, string.Empty);
 										}
-										SetStockCode(orderinfo, IsEmptyString(GetItemOuterId(GetResponseItem(itmdetail))) || AreEqual(GetItemOuterId(GetResponseItem(itmdetail)), GetResourceString41(158332)) ? "" : GetItemOuterId(GetResponseItem(itmdetail)));
-										SetSellCode(orderinfo, GetStockCode(orderinfo));
+										OrderFulfillment.TradeSyncViewModel.SetStockCode(orderinfo, IsEmptyString(GetItemOuterId(GetResponseItem(itmdetail))) || AreEqual(GetItemOuterId(GetResponseItem(itmdetail)), GetResourceString41(158332)) ? "" : GetItemOuterId(GetResponseItem(itmdetail)));
+										OrderFulfillment.TradeSyncViewModel.SetSellCode(orderinfo, OrderFulfillment.TradeSyncViewModel.GetStockCode(orderinfo));
 									}
 								}
 							}
@@ -445,26 +446,26 @@ namespace TradeSync5
 							}
 							// Insert or update, keyed by local trade id and order number. An
 							// update keeps the existing row id.
-							Zenmetra.Models.OrderInfo info = (Zenmetra.Models.OrderInfo)GetOrderByKey(errorState, GetLocalTradeId(context.tradeInfo), GetOrderNo(orderinfo));
+							Zenmetra.Models.OrderInfo info = (Zenmetra.Models.OrderInfo)GetOrderByKey(errorState, GetLocalTradeId(context.tradeInfo), App.Orders.TradeFieldAccessors.GetOrderNo(orderinfo));
 							if (info == null)
 							{
-								AddOrder(errorState, orderinfo);
+								App.Orders.TradeFieldAccessors.AddOrder(errorState, orderinfo);
 							}
 							else
 							{
-								SetOrderId(orderinfo, GetOrderId(info));
-								UpdateOrder(errorState, orderinfo);
+								App.Orders.TradeFieldAccessors.SetOrderId(orderinfo, App.Orders.TradeFieldAccessors.GetOrderId(info));
+								App.Orders.TradeFieldAccessors.UpdateOrder(errorState, orderinfo);
 							}
 						}
 					}
 				}
 				// The status report runs asynchronously; the import does not wait for it.
 				Action action = new Action(context.ReportTradeStatus);
-				BeginInvokeAction(action, null, null);
+				Zenmetra.ViewModels.PrintDlyAndInvoiceViewModel.BeginInvokeAction(action, null, null);
 				if (AreEqual(GetTradeState(context.tradeInfo), GetResourceString41(103246))
-					|| AreEqual(GetTradeType(context.tradeInfo), GetResourceString41(119760)))
+					|| AreEqual(App.Orders.TradeFieldAccessors.GetTradeType(context.tradeInfo), GetResourceString41(119760)))
 				{
-					SetTradeTraceStatus(context.tradeInfo, default(Zenmetra.Models.EnumsHelper.TradeTraceStatus));
+					SetTradeTraceStatus(context.tradeInfo, default(Zenmetra.ViewModels.EnumsHelper.TradeTraceStatus));
 				}
 				if (isNew && GetIssueStatus(context.tradeInfo) == 1)
 				{
@@ -480,12 +481,12 @@ namespace TradeSync5
 				if (retryCount > maxRetries)
 				{
 					retryCount = 0;
-					InvokeLoginCallback(new ShopSessions.ShopLoginEventArgs(Login(), (string)FormatTemplate(GetResourceString41(86286), GetTradeId(c), GetExceptionMessage(ex))));
+					InvokeLoginCallback(new ShopSessions.ShopLoginEventArgs(Login, (string)FormatTemplate(GetResourceString41(86286), GetTradeId(c), GetExceptionMessage(ex))));
 				}
 				else
 				{
 					SleepMilliseconds(1000);
-					InvokeLoginCallback(new ShopSessions.ShopLoginEventArgs(Login(), (string)FormatTemplate(GetResourceString41(210154), GetTradeId(c), retryCount)));
+					InvokeLoginCallback(new ShopSessions.ShopLoginEventArgs(Login, (string)FormatTemplate(GetResourceString41(210154), GetTradeId(c), retryCount)));
 					// Re-runs from the lookup with a fresh context, so every field set before the
 					// failure is rebuilt.
 					ProcessTrade(c);

@@ -12,7 +12,7 @@ namespace TradeSync5
             int tradeId = GetLocalTradeId(tradeInfo);
             OrderInfo orderInfo = new OrderInfo();
             SetOrderInfoTradeId(orderInfo, tradeId);
-            SetOriginalName(orderInfo, GetOrderTitle(order));
+            OrderFulfillment.TradeSyncViewModel.SetOriginalName(orderInfo, GetOrderTitle(order));
             // The local catalog's short name is preferred, and the order title is used when the
             // catalog has no entry. The second call is served from the cache whenever a name was
             // found.
@@ -22,24 +22,24 @@ namespace TradeSync5
 
             double price;
             // TryParse leaves 0 on failure, so an empty or unparseable price stores 0.
-            double.TryParse((string)GetOrderPrice(order), out price);
-            SetDealPrice(orderInfo, IsEmptyString(GetOrderPrice(order)) ? 0d : price);
-            SetDealCount(orderInfo, (int)GetOrderNum(order));
+            double.TryParse((string)App.Orders.TradeFieldAccessors.GetOrderPrice(order), out price);
+            OrderFulfillment.TradeSyncViewModel.SetDealPrice(orderInfo, IsEmptyString(App.Orders.TradeFieldAccessors.GetOrderPrice(order)) ? 0d : price);
+            OrderFulfillment.TradeSyncViewModel.SetDealCount(orderInfo, (int)GetOrderNum(order));
             // If the SKU outer id is empty or equals this resource value, the stock code falls
             // back to the item's outer id.
-            SetStockCode(orderInfo, IsEmptyString(GetOuterSkuId(order)) || AreEqual(GetOuterSkuId(order), GetResourceString41(158332))
-                ? GetOuterIid(order)
-                : GetOuterSkuId(order));
+            OrderFulfillment.TradeSyncViewModel.SetStockCode(orderInfo, IsEmptyString(OrderFulfillment.TradeSyncViewModel.GetOuterSkuId(order)) || AreEqual(OrderFulfillment.TradeSyncViewModel.GetOuterSkuId(order), GetResourceString41(158332))
+                ? OrderFulfillment.TradeSyncViewModel.GetOuterIid(order)
+                : OrderFulfillment.TradeSyncViewModel.GetOuterSkuId(order));
             // The sell code copies the stock code, so it must follow the line above.
-            SetSellCode(orderInfo, GetStockCode(orderInfo));
-            SetItemMeal(orderInfo, GetItemMealName(order));
-            SetOrderStatus(orderInfo, GetOrderStatus(order));
-            SetItemCode(orderInfo, GetOrderNumIid(order).ToString());
-            SetOrderNo(orderInfo, GetOrderOid(order).ToString());
-            SetRefundState(orderInfo, GetOrderRefundStatus(order));
+            OrderFulfillment.TradeSyncViewModel.SetSellCode(orderInfo, OrderFulfillment.TradeSyncViewModel.GetStockCode(orderInfo));
+            OrderFulfillment.TradeSyncViewModel.SetItemMeal(orderInfo, OrderFulfillment.TradeSyncViewModel.GetItemMealName(order));
+            App.Orders.TradeFieldAccessors.SetOrderStatus(orderInfo, App.Orders.TradeFieldAccessors.GetOrderStatus(order));
+            OrderFulfillment.TradeSyncViewModel.SetItemCode(orderInfo, GetOrderNumIid(order).ToString());
+            App.Orders.TradeFieldAccessors.SetOrderNo(orderInfo, GetOrderOid(order).ToString());
+            OrderFulfillment.TradeSyncViewModel.SetRefundState(orderInfo, GetOrderRefundStatus(order));
 
-            string skuProperties = (string)GetSkuPropertiesName(order);
-            SetStockAttr(orderInfo, skuProperties);
+            string skuProperties = (string)OrderFulfillment.TradeSyncViewModel.GetSkuPropertiesName(order);
+            OrderFulfillment.TradeSyncViewModel.SetStockAttr(orderInfo, skuProperties);
 
             // A failure while saving the SKU row is logged and does not stop the order from
             // syncing.
@@ -64,7 +64,7 @@ namespace TradeSync5
                 }
                 catch (Exception ex)
                 {
-                    LogErrorFormat(Logger, GetResourceString41(210276), ex);
+                    TradeManagement.TradeListViewModel.LogErrorFormat(Logger, GetResourceString41(210276), ex);
                 }
             }
 
@@ -99,8 +99,8 @@ namespace TradeSync5
                             // Gift lines are kept only when their order number equals the
                             // promotion id or the MD5 hash of the gift item name. With no
                             // promotion details, no line matches and all are deleted.
-                            if (AreEqual(GetPromotionId(promotion), GetOrderNo(existing))
-                                || AreEqual(ComputeMd5Hash(GetPromotionGiftItemName(promotion)), GetOrderNo(existing)))
+                            if (AreEqual(GetPromotionId(promotion), App.Orders.TradeFieldAccessors.GetOrderNo(existing))
+                                || AreEqual(Zenmetra.ViewModels.CustomTradeImportViewModel.ComputeMd5Hash(GetPromotionGiftItemName(promotion)), App.Orders.TradeFieldAccessors.GetOrderNo(existing)))
                             {
                                 isGift = true;
                                 break;
@@ -109,7 +109,7 @@ namespace TradeSync5
                     }
                     if (!isGift)
                     {
-                        DeleteOrderBy(errorState, tradeId, GetOrderNo(existing));
+                        DeleteOrderBy(errorState, tradeId, App.Orders.TradeFieldAccessors.GetOrderNo(existing));
                     }
                 }
                 return;
@@ -135,10 +135,10 @@ namespace TradeSync5
 
             // The trade id and order number decide between insert and update. An update keeps the
             // stored row's id.
-            OrderInfo stored = (OrderInfo)GetOrderByKey(errorState, tradeId, GetOrderNo(orderInfo));
+            OrderInfo stored = (OrderInfo)GetOrderByKey(errorState, tradeId, App.Orders.TradeFieldAccessors.GetOrderNo(orderInfo));
             if (stored == null)
             {
-                AddOrder(errorState, orderInfo);
+                App.Orders.TradeFieldAccessors.AddOrder(errorState, orderInfo);
                 return;
             }
 
@@ -148,10 +148,10 @@ namespace TradeSync5
             if (IsNotEqualString(skuProperties, GetStockAttr(stored)) && GetMergedId(tradeInfo) > 0L)
             {
                 Packages.PackageCatalog.SavePackageItems(GetMergedId(tradeInfo), GetLocalTradeId(tradeInfo), GetTradeNo(tradeInfo),
-                    GetOrderId(stored), GetOrderNo(stored), GetStockAttr(stored), skuProperties, null);
+                    App.Orders.TradeFieldAccessors.GetOrderId(stored), App.Orders.TradeFieldAccessors.GetOrderNo(stored), GetStockAttr(stored), skuProperties, null);
             }
-            SetOrderId(orderInfo, GetOrderId(stored));
-            UpdateOrder(errorState, orderInfo);
+            App.Orders.TradeFieldAccessors.SetOrderId(orderInfo, App.Orders.TradeFieldAccessors.GetOrderId(stored));
+            App.Orders.TradeFieldAccessors.UpdateOrder(errorState, orderInfo);
         }
 
         /// <summary>
@@ -168,7 +168,7 @@ namespace TradeSync5
             else
             {
                 Zenmetra.BLL.Goods goods = new Zenmetra.BLL.Goods();
-                GoodsInfo info = (GoodsInfo)GetGoodsModel(goods, GetShopId(Login()), numIid);
+                GoodsInfo info = (GoodsInfo)GetGoodsModel(goods, GetShopId(Login), numIid);
                 if (info == null)
                 {
                     name = string.Empty;
@@ -191,7 +191,7 @@ namespace TradeSync5
                 {
                     // The loop ends only when the sync is enabled, the queue is empty and
                     // pageIndex has passed the last page URL. An empty queue alone just waits.
-                    bool finished = isEnabled && GetTradeQueueCount(tradeQueue) == 0 && pageIndex > CountItems(GetPageUrls());
+                    bool finished = isEnabled && Zenmetra.ViewModels.PrintDlyAndInvoiceViewModel.GetTradeQueueCount(tradeQueue) == 0 && pageIndex > CountItems(GetPageUrls());
                     if (finished)
                     {
                         string msg = "";
@@ -205,22 +205,22 @@ namespace TradeSync5
                             {
                                 msg = (string)FormatOneArg(GetResourceString41(85806), pageCount);
                             }
-                            SetLoginTradeCount(Login(), (int)pageCount);
-                            SetLoginValue(Login(), (int)pageCount);
+                            SetLoginTradeCount(Login, (int)pageCount);
+                            SetLoginValue(Login, (int)pageCount);
                         }
                         else
                         {
                             msg = (string)FormatString(GetResourceString41(85844), new object[0]);
                         }
-                        InvokeShopChanged(new ShopSessions.ShopLoginEventArgs(Login(), msg));
+                        InvokeShopChanged(new ShopSessions.ShopLoginEventArgs(Login, msg));
                         break;
                     }
 
                     // With nothing queued, it waits up to 3000 ms on pauseLock before checking
                     // again.
-                    if (pageCount == 0L || GetTradeQueueCount(tradeQueue) == 0)
+                    if (pageCount == 0L || Zenmetra.ViewModels.PrintDlyAndInvoiceViewModel.GetTradeQueueCount(tradeQueue) == 0)
                     {
-                        InvokeLoginCallback(new ShopSessions.ShopLoginEventArgs(Login(), (string)GetResourceString41(210322)));
+                        InvokeLoginCallback(new ShopSessions.ShopLoginEventArgs(Login, (string)GetResourceString41(210322)));
                         WaitForSignal(pauseLock, 3000, false);
                     }
                     else
@@ -237,9 +237,9 @@ namespace TradeSync5
                         // The count is 1-based and names the trade about to be handled. With 0
                         // processed and 12 trades it shows 1 of 12.
                         progress = (string)ConcatTwoStrings(progress, FormatTemplate(GetResourceString41(85950), processed + 1, pageCount));
-                        InvokeLoginCallback(new ShopSessions.ShopLoginEventArgs(Login(), (string)ConcatTwoStrings(GetResourceString41(85980), progress)));
-                        SetLoginTradeCount(Login(), (int)pageCount);
-                        SetLoginValue(Login(), processed + 1);
+                        InvokeLoginCallback(new ShopSessions.ShopLoginEventArgs(Login, (string)ConcatTwoStrings(GetResourceString41(85980), progress)));
+                        SetLoginTradeCount(Login, (int)pageCount);
+                        SetLoginValue(Login, processed + 1);
 
                         Top.Api.Domain.Trade trade;
                         // A failed dequeue just loops again without counting a trade.
@@ -254,14 +254,14 @@ namespace TradeSync5
             }
             catch (SecurityException ex)
             {
-                InvokeTradeListHandler(new ShopSessions.ShopLoginEventArgs(Login(),
+                InvokeTradeListHandler(new ShopSessions.ShopLoginEventArgs(Login,
                     (string)ConcatThreeStrings(GetResourceString41(210344), GetExceptionMessage(ex), GetResourceString41(198686))));
                 LogError(Logger, ConcatObjects(GetResourceString41(210362), ex));
                 SleepMilliseconds(2000);
             }
             catch (Exception ex)
             {
-                InvokeTradeListHandler(new ShopSessions.ShopLoginEventArgs(Login(), (string)GetResourceString41(85998)));
+                InvokeTradeListHandler(new ShopSessions.ShopLoginEventArgs(Login, (string)GetResourceString41(85998)));
                 LogError(Logger, ConcatObjects(GetResourceString41(210362), ex));
             }
         }
@@ -284,7 +284,7 @@ namespace TradeSync5
         {
             // Warmup runs before the logger is created.
             InitializeLibraries();
-            Logger = GetLogger(GetDeclaringType(GetCurrentMethodInfo()));
+            Logger = App.Dashboard.MainWindowViewModel.GetLogger(AppState.ShopSyncService.GetDeclaringType(App.Dashboard.MainWindowViewModel.GetCurrentMethodInfo()));
         }
 
         internal static void InitializeLibraries()

@@ -49,7 +49,7 @@ namespace TradeSync5
         }
         internal static object GetDefaultProvider()
         {
-            return AppState.ShopSyncService.SharedStore();
+            return AppState.ShopSyncService.SharedStore;
         }
         internal static object GetSessionKey(object c)
         {

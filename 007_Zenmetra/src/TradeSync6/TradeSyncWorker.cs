@@ -80,11 +80,11 @@ namespace TradeSync6
     {
       // Clamps the window to between 90 days ago plus 5 minutes and now minus 3 minutes. The
       // stored dates are overwritten, so every later status uses the clamped range.
-      if (this.FromDate() < DateTime.Now.AddDays(-90.0).AddMinutes(5.0))
+      if (this.FromDate < DateTime.Now.AddDays(-90.0).AddMinutes(5.0))
         this.SetFromDate(DateTime.Now.AddDays(-90.0).AddMinutes(5.0));
-      if (this.ToDate() > DateTime.Now.AddMinutes(-3.0))
+      if (this.ToDate > DateTime.Now.AddMinutes(-3.0))
         this.SetToDate(DateTime.Now.AddMinutes(-3.0));
-      this.FetchTrades(status, this.FromDate(), this.ToDate());
+      this.FetchTrades(status, this.FromDate, this.ToDate);
     }
 
     private void FetchTrades(string status, DateTime from, DateTime to)
@@ -96,21 +96,21 @@ namespace TradeSync6
       {
         // Probe call for page 1 with size 1, used only to read totalNum. A zero total skips paging
         // entirely, and any failure here ends this status without retrying.
-        response = ZenmetraApiService.SendRangeRecord(((ShopInfo) this.Login()).ShopIdent, from, to, status, 1, 1, ((LoginInfo) this.Login()).SessionKey);
+        response = ZenmetraApiService.SendRangeRecord(((ShopInfo) this.Login).ShopIdent, from, to, status, 1, 1, ((LoginInfo) this.Login).SessionKey);
         if (!response.result)
         {
-          this.InvokeTradeListHandler(new ShopLoginEventArgs(this.Login(), string.Format(GetMessageById(101980), response.msg)));
+          this.InvokeTradeListHandler(new ShopLoginEventArgs(this.Login, string.Format(GetMessageById(101980), response.msg)));
           return;
         }
         if (string.IsNullOrWhiteSpace(response.data))
         {
-          this.InvokeTradeListHandler(new ShopLoginEventArgs(this.Login(), GetMessageById(102000)));
+          this.InvokeTradeListHandler(new ShopLoginEventArgs(this.Login, GetMessageById(102000)));
           return;
         }
         result = PayloadDecoder.DeserializePayload<XiaoDianTradeResult>(response.data);
         if (result.status.code.Equals(GetMessageById(102026)) || result.status.msg.Equals(GetMessageById(102044)))
         {
-          this.InvokeTradeListHandler(new ShopLoginEventArgs(this.Login(), GetMessageById(102090)));
+          this.InvokeTradeListHandler(new ShopLoginEventArgs(this.Login, GetMessageById(102090)));
           return;
         }
         this._lastCheckedIndex = this._statusIndex;
@@ -120,7 +120,7 @@ namespace TradeSync6
       catch (Exception ex)
       {
         Log.Error(GetMessageById(102140) + ex);
-        this.InvokeTradeListHandler(new ShopLoginEventArgs(this.Login(), GetMessageById(88880) + ex.Message));
+        this.InvokeTradeListHandler(new ShopLoginEventArgs(this.Login, GetMessageById(88880) + ex.Message));
         return;
       }
       int page = 1;
@@ -131,12 +131,12 @@ namespace TradeSync6
         {
           // A failed page is fetched again with the same page number, because page only advances
           // after success.
-          response = ZenmetraApiService.SendRangeRecord(((ShopInfo) this.Login()).ShopIdent, from, to, status, page, this._pageSize, ((LoginInfo) this.Login()).SessionKey);
+          response = ZenmetraApiService.SendRangeRecord(((ShopInfo) this.Login).ShopIdent, from, to, status, page, this._pageSize, ((LoginInfo) this.Login).SessionKey);
           if (!response.result)
             throw new Exception(string.Format(GetMessageById(102222), response.msg));
           if (string.IsNullOrWhiteSpace(response.data))
           {
-            this.InvokeTradeListHandler(new ShopLoginEventArgs(this.Login(), GetMessageById(102000)));
+            this.InvokeTradeListHandler(new ShopLoginEventArgs(this.Login, GetMessageById(102000)));
             return;
           }
           result = PayloadDecoder.DeserializePayload<XiaoDianTradeResult>(response.data);
@@ -154,12 +154,12 @@ namespace TradeSync6
         catch (Exception ex)
         {
           Log.Error(GetMessageById(102140) + ex);
-          this.InvokeLoginCallback(new ShopLoginEventArgs(this.Login(), string.Format(GetMessageById(102270), (object) page)));
+          this.InvokeLoginCallback(new ShopLoginEventArgs(this.Login, string.Format(GetMessageById(102270), (object) page)));
           // retries is never reset after a successful page, so the limit applies to the whole
           // status, not to each page.
           if (++retries > this._maxRetries)
           {
-            this.InvokeTradeListHandler(new ShopLoginEventArgs(this.Login(), GetMessageById(88880) + ex.Message));
+            this.InvokeTradeListHandler(new ShopLoginEventArgs(this.Login, GetMessageById(88880) + ex.Message));
             return;
           }
           Thread.Sleep(2000);
@@ -178,7 +178,7 @@ namespace TradeSync6
           // Nothing to save yet, so it waits 1.5 s instead of spinning.
           if (this._fetchedCount == 0L || this._tradeQueue.Count == 0)
           {
-            this.InvokeLoginCallback(new ShopLoginEventArgs(this.Login(), GetMessageById(85884)));
+            this.InvokeLoginCallback(new ShopLoginEventArgs(this.Login, GetMessageById(85884)));
             Thread.Sleep(1500);
             continue;
           }
@@ -186,9 +186,9 @@ namespace TradeSync6
           if (this.GetPendingItemIds().Count > 1)
             progress += string.Format(GetMessageById(102296), (object) (this._statusIndex <= this.GetPendingItemIds().Count ? this._statusIndex : this._statusIndex - 1), (object) this.GetPendingItemIds().Count);
           progress += string.Format(GetMessageById(85950), (object) (processed + 1), (object) this._fetchedCount);
-          this.InvokeLoginCallback(new ShopLoginEventArgs(this.Login(), GetMessageById(85980) + progress));
-          ((LoginInfo) this.Login()).TradeCount = (int) this._fetchedCount;
-          ((LoginInfo) this.Login()).Value = processed + 1;
+          this.InvokeLoginCallback(new ShopLoginEventArgs(this.Login, GetMessageById(85980) + progress));
+          ((LoginInfo) this.Login).TradeCount = (int) this._fetchedCount;
+          ((LoginInfo) this.Login).Value = processed + 1;
           XiaoDianTrade trade;
           if (!this._tradeQueue.TryDequeue(out trade))
             continue;
@@ -209,14 +209,14 @@ namespace TradeSync6
             summary = string.Format(GetMessageById(85806), (object) this._fetchedCount);
           else
             summary = string.Format(GetMessageById(85738), (object) this._fetchedCount, (object) this._skippedCount);
-          ((LoginInfo) this.Login()).TradeCount = (int) this._fetchedCount;
-          ((LoginInfo) this.Login()).Value = (int) this._fetchedCount;
+          ((LoginInfo) this.Login).TradeCount = (int) this._fetchedCount;
+          ((LoginInfo) this.Login).Value = (int) this._fetchedCount;
         }
-        this.InvokeShopChanged(new ShopLoginEventArgs(this.Login(), summary));
+        this.InvokeShopChanged(new ShopLoginEventArgs(this.Login, summary));
       }
       catch (Exception ex)
       {
-        this.InvokeTradeListHandler(new ShopLoginEventArgs(this.Login(), GetMessageById(85998)));
+        this.InvokeTradeListHandler(new ShopLoginEventArgs(this.Login, GetMessageById(85998)));
         Log.Error(GetMessageById(102328) + ex);
       }
     }
@@ -234,7 +234,7 @@ namespace TradeSync6
           Log.Error(GetMessageById(102390));
           return;
         }
-        TradeInfo trade = (TradeInfo) this._tradeBll.GetByTradeNo(((ShopInfo) this.Login()).ShopId, tradeNo);
+        TradeInfo trade = (TradeInfo) this._tradeBll.GetByTradeNo(((ShopInfo) this.Login).ShopId, tradeNo);
         // Orders in these statuses are counted as skipped, and any stored copy is deleted.
         if (source.orderStatus == GetMessageById(102460) || source.orderStatus == GetMessageById(102494))
         {
@@ -250,9 +250,9 @@ namespace TradeSync6
         {
           isNew = true;
           trade = new TradeInfo();
-          trade.ShopType = ((ShopInfo) this.Login()).ShopType;
-          trade.ShopIdent = ((ShopInfo) this.Login()).ShopIdent;
-          trade.ShopId = ((ShopInfo) this.Login()).ShopId;
+          trade.ShopType = ((ShopInfo) this.Login).ShopType;
+          trade.ShopIdent = ((ShopInfo) this.Login).ShopIdent;
+          trade.ShopId = ((ShopInfo) this.Login).ShopId;
         }
         else
         {
@@ -445,12 +445,12 @@ namespace TradeSync6
         if (this._saveRetryCount > this._maxRetries)
         {
           this._saveRetryCount = 0;
-          this.InvokeLoginCallback(new ShopLoginEventArgs(this.Login(), string.Format(GetMessageById(86286), (object) source.shopOrderId, (object) ex.Message)));
+          this.InvokeLoginCallback(new ShopLoginEventArgs(this.Login, string.Format(GetMessageById(86286), (object) source.shopOrderId, (object) ex.Message)));
         }
         else
         {
           Thread.Sleep(2000);
-          this.InvokeLoginCallback(new ShopLoginEventArgs(this.Login(), string.Format(GetMessageById(86326), (object) source.shopOrderId, (object) this._saveRetryCount)));
+          this.InvokeLoginCallback(new ShopLoginEventArgs(this.Login, string.Format(GetMessageById(86326), (object) source.shopOrderId, (object) this._saveRetryCount)));
           this.SaveTrade(source);
         }
         // Runs after any nested retry returns, so each failed attempt is logged once.

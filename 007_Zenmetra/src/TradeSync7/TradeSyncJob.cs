@@ -91,17 +91,17 @@ namespace TradeSync7
         {
             // The window is clamped to start no earlier than 90 days ago plus 5 minutes and to end
             // no later than 3 minutes ago. At 12:00 that is from 12:05 ninety days back up to
-            // 11:57 today. The clamp is stored through SetFromDate/SetToDate, so later keys reuse
+            // 11:57 today. The clamp is stored through FromDate/ToDate, so later keys reuse
             // it.
-            if (FromDate() < DateTime.Now.AddDays(-90).AddMinutes(5))
+            if (FromDate < DateTime.Now.AddDays(-90).AddMinutes(5))
             {
-                SetFromDate(DateTime.Now.AddDays(-90).AddMinutes(5));
+                FromDate = DateTime.Now.AddDays(-90).AddMinutes(5);
             }
-            if (ToDate() > DateTime.Now.AddMinutes(-3))
+            if (ToDate > DateTime.Now.AddMinutes(-3))
             {
-                SetToDate(DateTime.Now.AddMinutes(-3));
+                ToDate = DateTime.Now.AddMinutes(-3);
             }
-            SyncTradeByTimeAndOrderStatus(orderStatus, FromDate(), ToDate());
+            SyncTradeByTimeAndOrderStatus(orderStatus, FromDate, ToDate);
         }
 
         private void SyncTradeByTimeAndOrderStatus(string orderStatus, DateTime start, DateTime end)
@@ -113,23 +113,23 @@ namespace TradeSync7
             {
                 // A probe of page 1 with size 1 checks success and totalNum before any paging. A
                 // failure here gives up on this key without retrying.
-                xiaoDianTradeV2PnResult = ZenmetraApiService.SendTimedRecord(Login().ShopIdent, start, end, orderStatus, 1, 1, Login().SessionKey);
+                xiaoDianTradeV2PnResult = ZenmetraApiService.SendTimedRecord(Login.ShopIdent, start, end, orderStatus, 1, 1, Login.SessionKey);
                 var isSuccess = xiaoDianTradeV2PnResult.result;
                 if (!isSuccess)
                 {
-                    InvokeTradeListHandler(new ShopLoginEventArgs(Login(), string.Format("查询蘑菇街交易失败：原因{0}", xiaoDianTradeV2PnResult.msg)));
+                    InvokeTradeListHandler(new ShopLoginEventArgs(Login, string.Format("查询蘑菇街交易失败：原因{0}", xiaoDianTradeV2PnResult.msg)));
                     return;
                 }
                 if (string.IsNullOrWhiteSpace(xiaoDianTradeV2PnResult.data))
                 {
-                    InvokeTradeListHandler(new ShopLoginEventArgs(Login(), "对应订单列表为空-0成功"));
+                    InvokeTradeListHandler(new ShopLoginEventArgs(Login, "对应订单列表为空-0成功"));
                     return;
                 }
                 xiaoDianTradeV2Pn = PayloadDecoder.DeserializePayload<XiaoDianTradeResult>(xiaoDianTradeV2PnResult.data);
                 // Either the stop code or the stop message ends this key's query.
                 if (xiaoDianTradeV2Pn.status.code.Equals(StopStatusCode) || xiaoDianTradeV2Pn.status.msg.Equals(StopStatusMessage))
                 {
-                    InvokeTradeListHandler(new ShopLoginEventArgs(Login(), "查询蘑菇街交易失败"));
+                    InvokeTradeListHandler(new ShopLoginEventArgs(Login, "查询蘑菇街交易失败"));
                     return;
                 }
                 // No data or a zero total skips the paging loop.
@@ -141,7 +141,7 @@ namespace TradeSync7
             catch (Exception e)
             {
                 log.Error("查询蘑菇街交易异常：" + e);
-                InvokeTradeListHandler(new ShopLoginEventArgs(Login(), "同步交易错误超过30次，出队抛弃当前：" + e.Message));
+                InvokeTradeListHandler(new ShopLoginEventArgs(Login, "同步交易错误超过30次，出队抛弃当前：" + e.Message));
                 return;
             }
 
@@ -151,7 +151,7 @@ namespace TradeSync7
             {
                 try
                 {
-                    xiaoDianTradeV2PnResult = ZenmetraApiService.SendTimedRecord(Login().ShopIdent, start, end, orderStatus, page, pageSize, Login().SessionKey);
+                    xiaoDianTradeV2PnResult = ZenmetraApiService.SendTimedRecord(Login.ShopIdent, start, end, orderStatus, page, pageSize, Login.SessionKey);
                     var isSuccess = xiaoDianTradeV2PnResult.result;
                     if (!isSuccess)
                     {
@@ -160,7 +160,7 @@ namespace TradeSync7
                     }
                     if(string.IsNullOrWhiteSpace(xiaoDianTradeV2PnResult.data))
                     {
-                        InvokeTradeListHandler(new ShopLoginEventArgs(Login(), "对应订单列表为空-0成功"));
+                        InvokeTradeListHandler(new ShopLoginEventArgs(Login, "对应订单列表为空-0成功"));
                         return;
                     }
                     xiaoDianTradeV2Pn = PayloadDecoder.DeserializePayload<XiaoDianTradeResult>(xiaoDianTradeV2PnResult.data);
@@ -181,7 +181,7 @@ namespace TradeSync7
                 catch (Exception ex)
                 {
                     log.Error("查询蘑菇街交易异常：" + ex);
-                    InvokeLoginCallback(new ShopLoginEventArgs(Login(), string.Format("同步交易失败{0}", page)));
+                    InvokeLoginCallback(new ShopLoginEventArgs(Login, string.Format("同步交易失败{0}", page)));
 
                     // errorCount counts every failed page for this key, not just consecutive
                     // failures, and success never resets it. Page is not advanced on failure, so
@@ -190,7 +190,7 @@ namespace TradeSync7
                     errorCount++;
                     if(errorCount > trySyncCount)
                     {
-                        InvokeTradeListHandler(new ShopLoginEventArgs(Login(), "同步交易错误超过30次，出队抛弃当前：" + ex.Message));
+                        InvokeTradeListHandler(new ShopLoginEventArgs(Login, "同步交易错误超过30次，出队抛弃当前：" + ex.Message));
                         errorCount = 0;
                         return;
                     }
@@ -230,17 +230,17 @@ namespace TradeSync7
                             else
                                 message = string.Format("本次同步结束 -- 总量：{0} -- {1}", syncTradeCount, deleteCount);
                             // The total is narrowed to int for the session counters.
-                            Login().TradeCount = (int)syncTradeCount;
-                            Login().Value = (int)syncTradeCount;
+                            Login.TradeCount = (int)syncTradeCount;
+                            Login.Value = (int)syncTradeCount;
                         }
-                        InvokeShopChanged(new ShopLoginEventArgs(Login(), message));
+                        InvokeShopChanged(new ShopLoginEventArgs(Login, message));
                         return;
                     }
 
                     // The loop polls every 1.5 seconds while nothing is queued yet.
                     if (syncTradeCount == 0 || tradeNoQueue.Count == 0)
                     {
-                        InvokeLoginCallback(new ShopLoginEventArgs(Login(), "同步中"));
+                        InvokeLoginCallback(new ShopLoginEventArgs(Login, "同步中"));
                         Thread.Sleep(1500);
                         continue;
                     }
@@ -253,9 +253,9 @@ namespace TradeSync7
                         content = content + string.Format("正在同步：{0}/{1} ", lastPage <= ShopIdents.Count ? lastPage : lastPage - 1, ShopIdents.Count);
                     }
                     content = content + string.Format("{0}/{1}", index + 1, syncTradeCount);
-                    InvokeLoginCallback(new ShopLoginEventArgs(Login(), "同步中：" + content));
-                    Login().TradeCount = (int)syncTradeCount;
-                    Login().Value = index + 1;
+                    InvokeLoginCallback(new ShopLoginEventArgs(Login, "同步中：" + content));
+                    Login.TradeCount = (int)syncTradeCount;
+                    Login.Value = index + 1;
 
                     // If another reader emptied the queue, the loop simply goes round again.
                     if (!tradeNoQueue.TryDequeue(out trade)) continue;
@@ -268,7 +268,7 @@ namespace TradeSync7
             }
             catch (Exception ex)
             {
-                InvokeTradeListHandler(new ShopLoginEventArgs(Login(), "同步交易时出错,请检查是否已连接服务器。"));
+                InvokeTradeListHandler(new ShopLoginEventArgs(Login, "同步交易时出错,请检查是否已连接服务器。"));
                 log.Error("同步交易错" + ex);
             }
         }
@@ -293,7 +293,7 @@ namespace TradeSync7
                     return;
                 }
 
-                tradeInfo = (TradeInfo)tradeBll.GetByTradeNo(Login().ShopId, tradeNo);
+                tradeInfo = (TradeInfo)tradeBll.GetByTradeNo(Login.ShopId, tradeNo);
                 // These statuses remove the local copy. deleteCount goes up even when nothing was
                 // stored locally.
                 if(trade.orderStatus == "WAIT_SELLER_SEND_GOODS" || trade.orderStatus == "TRADE_CLOSED" )
@@ -314,9 +314,9 @@ namespace TradeSync7
                 {
                     isNew = true;
                     tradeInfo = new TradeInfo();
-                    tradeInfo.ShopType = Login().ShopType;
-                    tradeInfo.ShopIdent = Login().ShopIdent;
-                    tradeInfo.ShopId = Login().ShopId;
+                    tradeInfo.ShopType = Login.ShopType;
+                    tradeInfo.ShopIdent = Login.ShopIdent;
+                    tradeInfo.ShopId = Login.ShopId;
                 }
                 else
                 {
@@ -550,12 +550,12 @@ namespace TradeSync7
                 {
                     asyncCount = 0;
                     //如果出错30次，仍然抛弃当前，只保留错误信息
-                    InvokeLoginCallback(new ShopLoginEventArgs(Login(), string.Format("同步{0}错误超过30次，出队抛弃当前。{1}", trade.shopOrderId, ex.Message)));
+                    InvokeLoginCallback(new ShopLoginEventArgs(Login, string.Format("同步{0}错误超过30次，出队抛弃当前。{1}", trade.shopOrderId, ex.Message)));
                 }
                 else
                 {
                     Thread.Sleep(2000);
-                    InvokeLoginCallback(new ShopLoginEventArgs(Login(), string.Format("同步{0}出错，重试第{1}次。", trade.shopOrderId, asyncCount)));
+                    InvokeLoginCallback(new ShopLoginEventArgs(Login, string.Format("同步{0}出错，重试第{1}次。", trade.shopOrderId, asyncCount)));
                     StoreSyncKnowledge(trade);
                 }
                 log.Error("同步交易出错：" + ex.ToString());

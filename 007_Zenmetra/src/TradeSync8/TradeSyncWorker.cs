@@ -61,8 +61,8 @@ namespace TradeSync8
         /// </summary>
         protected override void OnStarting()
         {
-            var startTime = FromDate();
-            var endTime = ToDate();
+            var startTime = FromDate;
+            var endTime = ToDate;
             int days = (endTime - startTime).Days;
 
             // The range is inclusive at both ends: from the 1st to the 3rd, Days is 2 and the loop
@@ -95,10 +95,10 @@ namespace TradeSync8
             {
                 try
                 {
-                    InvokeLoginCallback(new ShopLoginEventArgs(Login(), string.Format(GetText(94876), monthText, day.Day)));
+                    InvokeLoginCallback(new ShopLoginEventArgs(Login, string.Format(GetText(94876), monthText, day.Day)));
                     // Each day's request asks for the range from that day to ToDate(), 20 trades
                     // per page.
-                    ApiResult<string> response = ApiRequestBuilder.SendTimeRangeRequest(Login().SessionId, Login().ShopType, day, ToDate(), page, 20);
+                    ApiResult<string> response = ApiRequestBuilder.SendTimeRangeRequest(Login.SessionId, Login.ShopType, day, ToDate, page, 20);
 
                     if (!response.result)
                     {
@@ -120,7 +120,7 @@ namespace TradeSync8
 
                     if (list.TradeCount == 0)
                     {
-                        InvokeLoginCallback(new ShopLoginEventArgs(Login(), string.Format(GetText(95058), monthText, day.Day)));
+                        InvokeLoginCallback(new ShopLoginEventArgs(Login, string.Format(GetText(95058), monthText, day.Day)));
                         return;
                     }
 
@@ -197,7 +197,7 @@ namespace TradeSync8
                 catch (Exception ex)
                 {
                     log.Error(string.Concat(GetText(95222), ex.ToString()));
-                    InvokeLoginCallback(new ShopLoginEventArgs(Login(), string.Format(GetText(85662), page, ex.Message)));
+                    InvokeLoginCallback(new ShopLoginEventArgs(Login, string.Format(GetText(85662), page, ex.Message)));
 
                     // retry is not reset after a page that succeeds, so it counts every failure
                     // for the whole day. Once it passes retryAllCount, the remaining pages of this
@@ -206,8 +206,8 @@ namespace TradeSync8
                     retry++;
                     if (retry > retryAllCount)
                     {
-                        InvokeLoginCallback(new ShopLoginEventArgs(Login(), string.Format(GetText(95322), monthText, day.Day)));
-                        InvokeTradeListHandler(new ShopLoginEventArgs(Login(), ex.Message));
+                        InvokeLoginCallback(new ShopLoginEventArgs(Login, string.Format(GetText(95322), monthText, day.Day)));
+                        InvokeTradeListHandler(new ShopLoginEventArgs(Login, ex.Message));
                         retry = 0;
                         return;
                     }
@@ -247,12 +247,12 @@ namespace TradeSync8
                         failCount = 0;
                         SaveTrade(trade);
                         string progress = string.Format(GetText(85950), index, totalNumber);
-                        InvokeLoginCallback(new ShopLoginEventArgs(Login(), string.Concat(GetText(85980), progress)));
+                        InvokeLoginCallback(new ShopLoginEventArgs(Login, string.Concat(GetText(85980), progress)));
                         index++;
                     }
                     else
                     {
-                        InvokeLoginCallback(new ShopLoginEventArgs(Login(), GetText(85884)));
+                        InvokeLoginCallback(new ShopLoginEventArgs(Login, GetText(85884)));
                         Thread.Sleep(1500);
                     }
                 }
@@ -273,11 +273,11 @@ namespace TradeSync8
                     message = string.Format(GetText(85738), totalNumber, skippedCount);
                 }
 
-                InvokeShopChanged(new ShopLoginEventArgs(Login(), message));
+                InvokeShopChanged(new ShopLoginEventArgs(Login, message));
             }
             catch (Exception ex)
             {
-                InvokeTradeListHandler(new ShopLoginEventArgs(Login(), GetText(85998)));
+                InvokeTradeListHandler(new ShopLoginEventArgs(Login, GetText(85998)));
                 log.Error(string.Concat(GetText(95354), ex));
             }
         }
@@ -301,7 +301,7 @@ namespace TradeSync8
                     return;
                 }
 
-                TradeInfo trade = tradeBll.GetByTradeNo(Login().ShopId, tid);
+                TradeInfo trade = tradeBll.GetByTradeNo(Login.ShopId, tid);
                 // A trade in the excluded status or pay status is counted as skipped. Any row
                 // already stored for it is deleted, so a later import removes trades that have
                 // since changed to these states.
@@ -319,9 +319,9 @@ namespace TradeSync8
                 {
                     isNew = true;
                     trade = new TradeInfo();
-                    trade.ShopType = Login().ShopType;
-                    trade.ShopIdent = Login().ShopIdent;
-                    trade.ShopId = Login().ShopId;
+                    trade.ShopType = Login.ShopType;
+                    trade.ShopIdent = Login.ShopIdent;
+                    trade.ShopId = Login.ShopId;
                 }
                 else
                 {
@@ -540,12 +540,12 @@ namespace TradeSync8
                 if (failCount > retryAllCount)
                 {
                     failCount = 0;
-                    InvokeLoginCallback(new ShopLoginEventArgs(Login(), string.Format(GetText(86286), item.tid, ex.Message)));
+                    InvokeLoginCallback(new ShopLoginEventArgs(Login, string.Format(GetText(86286), item.tid, ex.Message)));
                 }
                 else
                 {
                     Thread.Sleep(2000);
-                    InvokeLoginCallback(new ShopLoginEventArgs(Login(), string.Format(GetText(86326), item.tid, failCount)));
+                    InvokeLoginCallback(new ShopLoginEventArgs(Login, string.Format(GetText(86326), item.tid, failCount)));
                     SaveTrade(item);
                 }
                 log.Error(string.Concat(GetText(95520), ex.ToString()));

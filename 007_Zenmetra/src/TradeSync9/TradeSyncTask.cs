@@ -67,7 +67,7 @@ namespace TradeSync9
             // The status filter is treated as 1-based through m_StatusIndex, so it must start at 1
             // here; at 0 the first lookup would read index -1 and throw. GetStatusFilter() must
             // not return null.
-            DateTime startDateTime = FromDate(), endDateTime = ToDate();
+            DateTime startDateTime = FromDate, endDateTime = ToDate;
             if (GetStatusFilter().Count != 0)
             {
                 while (m_StatusIndex <= GetStatusFilter().Count)
@@ -85,8 +85,8 @@ namespace TradeSync9
 
         void CollectByStatus(int? c, DateTime d, DateTime e)
         {
-            SetFromDate(d); SetToDate(e); var currentTime = ToDate();
-            TimeSpan ts = currentTime.Subtract(FromDate());
+            FromDate = d; ToDate = e; var currentTime = ToDate;
+            TimeSpan ts = currentTime.Subtract(FromDate);
             // Ranges of 30 days or more are split into 30-day chunks. For a 75-day range the
             // chunks are days 0–30, 30–60 and 60–75. Each chunk's end becomes the next chunk's
             // start.
@@ -94,16 +94,16 @@ namespace TradeSync9
             {
                 do
                 {
-                    currentTime = FromDate();
-                    SetToDate(currentTime.AddDays(30d));
-                    if (ToDate() > e)
-                        SetToDate(e);
+                    currentTime = FromDate;
+                    ToDate = currentTime.AddDays(30d);
+                    if (ToDate > e)
+                        ToDate = e;
                     // CollectOrders reads the current FromDate/ToDate, so these must be set before
                     // the call. When the loop ends, both dates are left at e.
                     CollectOrders(c);
-                    SetFromDate(ToDate());
+                    FromDate = ToDate;
                 }
-                while (FromDate() < e);
+                while (FromDate < e);
             }
             else
                 CollectOrders(c);
@@ -118,16 +118,16 @@ namespace TradeSync9
             {
                 // This page-1, size-1 request only reads total_num. If it fails or comes back
                 // empty, the chunk is skipped before any paging.
-                ApiResult<string> resultTaobao = DlyPairSync.DlyPairService.QueryDlyPairData(Login().SessionKey, FromDate(), ToDate(), c, 1, 1);
+                ApiResult<string> resultTaobao = DlyPairSync.DlyPairService.QueryDlyPairData(Login.SessionKey, FromDate, ToDate, c, 1, 1);
                 //检验是否请求获得数据
                 if (!resultTaobao.result)
                 {
-                    InvokeTradeListHandler(new ShopSessions.ShopLoginEventArgs(Login(), string.Format(Resources2.ResourceLookup.GetString2(189768), resultTaobao.msg)));
+                    InvokeTradeListHandler(new ShopSessions.ShopLoginEventArgs(Login, string.Format(Resources2.ResourceLookup.GetString2(189768), resultTaobao.msg)));
                     return;
                 }
                 if (string.IsNullOrWhiteSpace(resultTaobao.data))
                 {
-                    InvokeTradeListHandler(new ShopSessions.ShopLoginEventArgs(Login(), string.Format(Resources2.ResourceLookup.GetString2(189788), new object[0])));
+                    InvokeTradeListHandler(new ShopSessions.ShopLoginEventArgs(Login, string.Format(Resources2.ResourceLookup.GetString2(189788), new object[0])));
                     return;
                 }
                 TradesResult trades = Serialization.PayloadDecoder.DeserializePayload<TradesResult>(resultTaobao.data);
@@ -144,7 +144,7 @@ namespace TradeSync9
             catch (Exception ex)
             {
                 m_Log.Error(Resources2.ResourceLookup.GetString2(189802) + ex);
-                InvokeTradeListHandler(new ShopSessions.ShopLoginEventArgs(Login(), Resources2.ResourceLookup.GetString2(88880) + ex.Message));
+                InvokeTradeListHandler(new ShopSessions.ShopLoginEventArgs(Login, Resources2.ResourceLookup.GetString2(88880) + ex.Message));
                 return;
             }
             int num = 1, errorNum = 0;
@@ -152,12 +152,12 @@ namespace TradeSync9
             {
                 try
                 {
-                    ApiResult<string> result = DlyPairSync.DlyPairService.QueryDlyPairData(Login().SessionKey, FromDate(), ToDate(), c, num, m_PageSize);
+                    ApiResult<string> result = DlyPairSync.DlyPairService.QueryDlyPairData(Login.SessionKey, FromDate, ToDate, c, num, m_PageSize);
                     if (!result.result)
                         throw new Exception(string.Format(Resources2.ResourceLookup.GetString2(189768), result.msg));
                     if (string.IsNullOrWhiteSpace(result.data))
                     {
-                        InvokeTradeListHandler(new ShopSessions.ShopLoginEventArgs(Login(), string.Format(Resources2.ResourceLookup.GetString2(189788), new object[0])));
+                        InvokeTradeListHandler(new ShopSessions.ShopLoginEventArgs(Login, string.Format(Resources2.ResourceLookup.GetString2(189788), new object[0])));
                         return;
                     }
                     TradesResult trades = Serialization.PayloadDecoder.DeserializePayload<TradesResult>(result.data);
@@ -174,13 +174,13 @@ namespace TradeSync9
                 catch (Exception ex)
                 {
                     m_Log.Error(Resources2.ResourceLookup.GetString2(189802) + ex);
-                    InvokeLoginCallback(new ShopSessions.ShopLoginEventArgs(Login(), string.Format(Resources2.ResourceLookup.GetString2(102270), num)));
+                    InvokeLoginCallback(new ShopSessions.ShopLoginEventArgs(Login, string.Format(Resources2.ResourceLookup.GetString2(102270), num)));
                    // num is not advanced on failure, so the same page is retried after the sleep.
                    // errorNum is not reset by a successful page, so the limit applies to the whole
                    // chunk.
                    if (++errorNum > m_MaxErrorCount)
                     {
-                        InvokeTradeListHandler(new ShopSessions.ShopLoginEventArgs(Login(), Resources2.ResourceLookup.GetString2(88880) + ex.Message));
+                        InvokeTradeListHandler(new ShopSessions.ShopLoginEventArgs(Login, Resources2.ResourceLookup.GetString2(88880) + ex.Message));
                         errorNum = 0;
                         return;
                     }
@@ -212,7 +212,7 @@ namespace TradeSync9
                             sLog += string.Format(Resources2.ResourceLookup.GetString2(102296), (m_StatusIndex <= GetStatusFilter().Count ? m_StatusIndex : m_StatusIndex - 1), GetStatusFilter().Count);
                         }
                         sLog += string.Format(Resources2.ResourceLookup.GetString2(85950), index + 1, m_TotalCount);
-                        InvokeLoginCallback(new ShopSessions.ShopLoginEventArgs(Login(), Resources2.ResourceLookup.GetString2(85980) + sLog));
+                        InvokeLoginCallback(new ShopSessions.ShopLoginEventArgs(Login, Resources2.ResourceLookup.GetString2(85980) + sLog));
                         if (m_OrderQueue.TryDequeue(out item))
                         {
                             m_RetryCount = 0;
@@ -222,7 +222,7 @@ namespace TradeSync9
                     }
                     else
                     {
-                        InvokeLoginCallback(new ShopSessions.ShopLoginEventArgs(Login(), Resources2.ResourceLookup.GetString2(85884)));
+                        InvokeLoginCallback(new ShopSessions.ShopLoginEventArgs(Login, Resources2.ResourceLookup.GetString2(85884)));
                         Thread.Sleep(1500);
                     }
                 }
@@ -242,12 +242,12 @@ namespace TradeSync9
                 {
                     sFlag = string.Format(Resources2.ResourceLookup.GetString2(85738), m_TotalCount, m_UpdatedCount);
                 }
-                InvokeShopChanged(new ShopSessions.ShopLoginEventArgs(Login(), sFlag));
+                InvokeShopChanged(new ShopSessions.ShopLoginEventArgs(Login, sFlag));
             }
             catch (Exception ex)
             {
                 // Any exception ends the loop, and orders still in the queue are left unprocessed.
-                InvokeTradeListHandler(new ShopSessions.ShopLoginEventArgs(Login(), Resources2.ResourceLookup.GetString2(85998)));
+                InvokeTradeListHandler(new ShopSessions.ShopLoginEventArgs(Login, Resources2.ResourceLookup.GetString2(85998)));
                 m_Log.Error(Resources2.ResourceLookup.GetString2(189880) + ex);
                 return;
             }

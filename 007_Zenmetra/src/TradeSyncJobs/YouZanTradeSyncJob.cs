@@ -81,28 +81,28 @@ namespace TradeSyncJobs
         {
             // Missing seller id or session key aborts before any request. _runedCount stays 0 and
             // the summary reports nothing synced.
-            if (GetSellerId(Login()) <= 0L)
+            if (GetSellerId(Login) <= 0L)
             {
-                InvokeLoginCallback(new ShopLoginEventArgs(Login(), GetResourceString44(105548)));
-                InvokeTradeListHandler(new ShopLoginEventArgs(Login(), GetResourceString44(105548)));
+                InvokeLoginCallback(new ShopLoginEventArgs(Login, GetResourceString44(105548)));
+                InvokeTradeListHandler(new ShopLoginEventArgs(Login, GetResourceString44(105548)));
                 return;
             }
 
-            long sellerId = GetSellerId(Login());
-            if (string.IsNullOrWhiteSpace(GetSessionKey(Login())))
+            long sellerId = GetSellerId(Login);
+            if (string.IsNullOrWhiteSpace(GetSessionKey(Login)))
             {
-                InvokeLoginCallback(new ShopLoginEventArgs(Login(), GetResourceString44(105616)));
-                InvokeTradeListHandler(new ShopLoginEventArgs(Login(), GetResourceString44(105616)));
+                InvokeLoginCallback(new ShopLoginEventArgs(Login, GetResourceString44(105616)));
+                InvokeTradeListHandler(new ShopLoginEventArgs(Login, GetResourceString44(105616)));
                 return;
             }
 
             // Requests page 1 with size 1 only to learn total_results before paging.
-            ApiResult<string> countResult = ZenmetraApiService.RetryPostLog(SyncSession.Token, sellerId, GetSessionKey(Login()), FromDate(), ToDate(), 1, 1);
+            ApiResult<string> countResult = ZenmetraApiService.RetryPostLog(SyncSession.Token, sellerId, GetSessionKey(Login), FromDate, ToDate, 1, 1);
             if (!countResult.result)
             {
                 var msg = string.Format(GetResourceString44(95880), countResult.code, countResult.msg);
-                InvokeLoginCallback(new ShopLoginEventArgs(Login(), msg));
-                InvokeTradeListHandler(new ShopLoginEventArgs(Login(), msg));
+                InvokeLoginCallback(new ShopLoginEventArgs(Login, msg));
+                InvokeTradeListHandler(new ShopLoginEventArgs(Login, msg));
                 return;
             }
 
@@ -118,10 +118,10 @@ namespace TradeSyncJobs
             {
                 try
                 {
-                    ApiResult<string> pageResult = ZenmetraApiService.RetryPostLog(SyncSession.Token, sellerId, GetSessionKey(Login()), FromDate(), ToDate(), pageNo, PageSize);
+                    ApiResult<string> pageResult = ZenmetraApiService.RetryPostLog(SyncSession.Token, sellerId, GetSessionKey(Login), FromDate, ToDate, pageNo, PageSize);
                     if (!pageResult.result)
                     {
-                        InvokeTradeListHandler(new ShopLoginEventArgs(Login(), string.Format(GetResourceString44(95910), pageResult.code, pageResult.msg)));
+                        InvokeTradeListHandler(new ShopLoginEventArgs(Login, string.Format(GetResourceString44(95910), pageResult.code, pageResult.msg)));
                         logger.InfoFormat(GetResourceString44(95910), pageResult.code, pageResult.msg);
                         return;
                     }
@@ -148,7 +148,7 @@ namespace TradeSyncJobs
                 catch (Exception ex)
                 {
                     // Any failure while paging stops paging but keeps what was queued.
-                    InvokeTradeListHandler(new ShopLoginEventArgs(Login(), string.Format(GetResourceString44(95938), ex.Message)));
+                    InvokeTradeListHandler(new ShopLoginEventArgs(Login, string.Format(GetResourceString44(95938), ex.Message)));
                     logger.InfoFormat(GetResourceString44(95938), ex);
                     return;
                 }
@@ -173,13 +173,13 @@ namespace TradeSyncJobs
                         {
                             SaveTrade(yzTrade);
                             var progress = string.Format(GetResourceString44(85950), index, _runedCount);
-                            InvokeLoginCallback(new ShopLoginEventArgs(Login(), GetResourceString44(85980) + progress));
+                            InvokeLoginCallback(new ShopLoginEventArgs(Login, GetResourceString44(85980) + progress));
                             index++;
                         }
                         continue;
                     }
 
-                    InvokeLoginCallback(new ShopLoginEventArgs(Login(), GetResourceString44(85884)));
+                    InvokeLoginCallback(new ShopLoginEventArgs(Login, GetResourceString44(85884)));
                     Thread.Sleep(1500);
                 }
 
@@ -198,11 +198,11 @@ namespace TradeSyncJobs
                 {
                     msg = string.Format(GetResourceString44(85738), _runedCount, _OnceCount);
                 }
-                InvokeShopChanged(new ShopLoginEventArgs(Login(), msg));
+                InvokeShopChanged(new ShopLoginEventArgs(Login, msg));
             }
             catch (Exception ex)
             {
-                InvokeTradeListHandler(new ShopLoginEventArgs(Login(), GetResourceString44(85998)));
+                InvokeTradeListHandler(new ShopLoginEventArgs(Login, GetResourceString44(85998)));
                 logger.Error(GetResourceString44(105684) + ex);
             }
         }
@@ -221,7 +221,7 @@ namespace TradeSyncJobs
                     return;
                 }
 
-                TradeInfo trade = (TradeInfo)_tradeBll.GetByTradeNo(GetShopId(Login()), tradeNo);
+                TradeInfo trade = (TradeInfo)_tradeBll.GetByTradeNo(GetShopId(Login), tradeNo);
                 // Trades in this status are removed locally and never saved. Their order lines are
                 // not touched here.
                 if (c.status.Equals(GetResourceString44(82842)))
@@ -238,9 +238,9 @@ namespace TradeSyncJobs
                 {
                     isNew = true;
                     var newTrade = new TradeInfo();
-                    newTrade.ShopType = GetShopType(Login());
-                    newTrade.ShopIdent = GetShopIdent(Login());
-                    newTrade.ShopId = GetShopId(Login());
+                    newTrade.ShopType = GetShopType(Login);
+                    newTrade.ShopIdent = GetShopIdent(Login);
+                    newTrade.ShopId = GetShopId(Login);
                     trade = newTrade;
                 }
                 else
@@ -373,12 +373,12 @@ namespace TradeSyncJobs
                 if (_ReTryCount > _ReTryLimit)
                 {
                     _ReTryCount = 0;
-                    InvokeLoginCallback(new ShopLoginEventArgs(Login(), string.Format(GetResourceString44(86286), c.tid, ex.Message)));
+                    InvokeLoginCallback(new ShopLoginEventArgs(Login, string.Format(GetResourceString44(86286), c.tid, ex.Message)));
                 }
                 else
                 {
                     Thread.Sleep(2000);
-                    InvokeLoginCallback(new ShopLoginEventArgs(Login(), string.Format(GetResourceString44(86326), c.tid, _ReTryCount)));
+                    InvokeLoginCallback(new ShopLoginEventArgs(Login, string.Format(GetResourceString44(86326), c.tid, _ReTryCount)));
                     SaveTrade(c);
                 }
                 // Runs for every failed attempt, including the ones that were retried.

@@ -10,7 +10,7 @@ namespace TradeTraceService {
       private static readonly Zenmetra.BLL.TradeTraceStatus tradeTraceStatusBll;
 
       [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-      internal void ProcessTradeTrace( Zenmetra.Models.TradeInfo trade, Zenmetra.Models.EnumsHelper.TradeTraceStatus status ) {
+      internal void ProcessTradeTrace( Zenmetra.Models.TradeInfo trade, Zenmetra.ViewModels.EnumsHelper.TradeTraceStatus status ) {
          try {
             if( (string)trade.ShopType != GetString( 92730 ) ) {
                return;
@@ -41,7 +41,7 @@ namespace TradeTraceService {
                   isLast = true;
                }
 
-               SendTradeTrace( trade, now, Zenmetra.Models.EnumsHelper.GetEnunTradeTraceStatus( next ), exists, isLast );
+               SendTradeTrace( trade, now, Zenmetra.ViewModels.EnumsHelper.GetEnunTradeTraceStatus( next ), exists, isLast );
             }
          }
          catch( Exception ex ) {
@@ -52,7 +52,7 @@ namespace TradeTraceService {
       }
 
       [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-      private void SendTradeTrace( Zenmetra.Models.TradeInfo trade, DateTime time, Zenmetra.Models.EnumsHelper.TradeTraceStatus status, bool exists, bool isLast ) {
+      private void SendTradeTrace( Zenmetra.Models.TradeInfo trade, DateTime time, Zenmetra.ViewModels.EnumsHelper.TradeTraceStatus status, bool exists, bool isLast ) {
          Zenmetra.ViewModels.LoginInfo login = (Zenmetra.ViewModels.LoginInfo)( (Zenmetra.ViewModels.LoginInfoCollection)LoginSupport.ShopLoader.LoadShopCollection() ).Get( trade.ShopId );
          if( login == null ) {
             return;
@@ -76,7 +76,7 @@ namespace TradeTraceService {
          content.Add( GetString( 218490 ), time.ToString( GetString( 20976 ) ) );
          content.Add( GetString( 218516 ), trade.ShopIdent );
          content.Add( GetString( 218536 ), joinedIds.Substring( 1 ) );
-         content.Add( GetString( 218558 ), Zenmetra.Models.EnumsHelper.GetTradeTraceStatusName( status ) );
+         content.Add( GetString( 218558 ), Zenmetra.ViewModels.EnumsHelper.GetTradeTraceStatusName( status ) );
          content.Add( GetString( 218574 ), trade.ShopIdent );
          content.Add( GetString( 134764 ), status.ToString() );
          // A non-numeric TradeNo throws here, and the caller's catch stops the remaining steps.
@@ -85,7 +85,7 @@ namespace TradeTraceService {
          request.Topic = GetString( 218600 );
          request.Content = json;
 
-         Top.Api.Response.TmcMessageProduceResponse response = ( (Gateway.TopGatewayClient)AppState.ShopSyncService.SharedStore() ).ExecuteWithSession<Top.Api.Response.TmcMessageProduceResponse>( request, (string)login.SessionKey, logParams );
+         Top.Api.Response.TmcMessageProduceResponse response = ( (Gateway.TopGatewayClient)AppState.ShopSyncService.SharedStore ).ExecuteWithSession<Top.Api.Response.TmcMessageProduceResponse>( request, (string)login.SessionKey, logParams );
          // A failed step is logged and the loop still sends the later steps.
          if( !response.IsSuccess ) {
             string message = string.Format( GetString( 218646 ) + response.SubErrMsg );

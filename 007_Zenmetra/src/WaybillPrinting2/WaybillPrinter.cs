@@ -51,7 +51,7 @@ namespace WaybillPrinting2 {
 			bool succeeded = true;
 			try {
 				LoginInfo loginInfo = ShopLoader.GetLoginInfo();
-				TopUseLogParams topUseLogParams = new TopUseLogParams { UserID = loginInfo.SubTaobaoUserNick, UserIP = SyncSession.GetClientIp(), Ati = TradeSyncService.GetAti() };
+				TopUseLogParams topUseLogParams = new TopUseLogParams { UserID = loginInfo.SubTaobaoUserNick, UserIP = SyncSession.FetchResponseBody(), Ati = TradeSyncService.GetAti() };
 				WlbWaybillIPrintRequest req = new WlbWaybillIPrintRequest();
 
 				//云打印模板
@@ -133,7 +133,7 @@ namespace WaybillPrinting2 {
 
 				var topUseLogParams = new TopUseLogParams {
 					UserID = loginInfo.SubTaobaoUserNick,
-					UserIP = SyncSession.GetClientIp(),
+					UserIP = SyncSession.FetchResponseBody(),
 					Ati = TradeSyncService.GetAti()
 				};
 
@@ -362,7 +362,7 @@ namespace WaybillPrinting2 {
 
 				var topUseLogParams = new TopUseLogParams {
 					UserID = loginInfo.SubTaobaoUserNick,
-					UserIP = SyncSession.GetClientIp(),
+					UserIP = SyncSession.FetchResponseBody(),
 					Ati = TradeSyncService.GetAti()
 				};
 
@@ -637,7 +637,7 @@ namespace WaybillPrinting2 {
 				//菜鸟
 				var topUseLogParams = new TopUseLogParams {
 					UserID = loginInfo.SubTaobaoUserNick,
-					UserIP = SyncSession.GetClientIp(),
+					UserIP = SyncSession.FetchResponseBody(),
 					Ati = TradeSyncService.GetAti()
 				};
 
@@ -803,7 +803,7 @@ namespace WaybillPrinting2 {
 				//菜鸟
 				var topUseLogParams = new TopUseLogParams {
 					UserID = loginInfo.SubTaobaoUserNick,
-					UserIP = SyncSession.GetClientIp(),
+					UserIP = SyncSession.FetchResponseBody(),
 					Ati = TradeSyncService.GetAti()
 				};
 
@@ -957,7 +957,7 @@ namespace WaybillPrinting2 {
 			LoginInfo loginInfo = ShopLoader.GetLoginInfo();
 			var topUseLogParams = new TopUseLogParams {
 				UserID = loginInfo.SubTaobaoUserNick,
-				UserIP = SyncSession.GetClientIp(),
+				UserIP = SyncSession.FetchResponseBody(),
 				Ati = TradeSyncService.GetAti()
 			};
 			CainiaoWaybillIiSearchRequest req1 = new CainiaoWaybillIiSearchRequest();
@@ -980,7 +980,7 @@ namespace WaybillPrinting2 {
 		internal List<CainiaoWaybillIiSearchResponse.WaybillApplySubscriptionInfoDomain> GetWaybillSubscriptionsForLogin(string cpCode, LoginInfo loginInfo) {
 			var topUseLogParams = new TopUseLogParams {
 				UserID = loginInfo.SubTaobaoUserNick,
-				UserIP = SyncSession.GetClientIp(),
+				UserIP = SyncSession.FetchResponseBody(),
 				Ati = TradeSyncService.GetAti()
 			};
 			CainiaoWaybillIiSearchRequest req1 = new CainiaoWaybillIiSearchRequest();
@@ -1002,7 +1002,7 @@ namespace WaybillPrinting2 {
 				CainiaoWaybillIiCancelRequest req = new CainiaoWaybillIiCancelRequest { CpCode = cpCode, WaybillCode = waybillCode };
 				var topUseLogParams = new TopUseLogParams {
 					UserID = loginInfo.SubTaobaoUserNick,
-					UserIP = SyncSession.GetClientIp(),
+					UserIP = SyncSession.FetchResponseBody(),
 					Ati = TradeSyncService.GetAti()
 				};
 

@@ -6,21 +6,10 @@ namespace Zenmetra
   using Notifications;
   using OrderManagement;
   using Zenmetra.Controls;
-  
-  
-  public class AdvancedSearchForHistory : BaseWindow, System.Windows.Markup.IComponentConnector {
-    
-    [global::System.Diagnostics.CodeAnalysis.SuppressMessageAttribute("Microsoft.Reliability", "CA2006:UseSafeHandleToEncapsulateNativeResources")]
-    internal AdvancedSearchForHistory _win;
-    
-    [global::System.Diagnostics.CodeAnalysis.SuppressMessageAttribute("Microsoft.Reliability", "CA2006:UseSafeHandleToEncapsulateNativeResources")]
-    internal DateEdit dtFromDate;
-    
-    [global::System.Diagnostics.CodeAnalysis.SuppressMessageAttribute("Microsoft.Reliability", "CA2006:UseSafeHandleToEncapsulateNativeResources")]
-    internal DateEdit dtToDate;
-    
+
+  public partial class AdvancedSearchForHistory : BaseWindow {
+
     private StatisticStayView _statisticStayView;
-    private bool _contentLoaded;
     private void OnLoaded(object c, System.Windows.RoutedEventArgs d) {
       this.DataContext = new OrderEditViewModel();
     }
@@ -45,18 +34,7 @@ namespace Zenmetra
       _statisticStayView.Notify("UserHistoryTable");
       base.OnClosed(e);
     }
-    
-    [System.Diagnostics.DebuggerNonUserCodeAttribute()]
-    [System.CodeDom.Compiler.GeneratedCodeAttribute("PresentationBuildTasks", "4.0.0.0")]
-    public void InitializeComponent() {
-      System.Uri c = default;
-      if ((this._contentLoaded == false)) {
-        this._contentLoaded = true;
-        c = new System.Uri("/Zenmetra;component/views/advancedsearchforhistory.xaml", System.UriKind.Relative);
-        System.Windows.Application.LoadComponent(this, c);
-      }
-    }
-    
+
     [System.Diagnostics.DebuggerNonUserCodeAttribute()]
     [System.CodeDom.Compiler.GeneratedCodeAttribute("PresentationBuildTasks", "4.0.0.0")]
     [global::System.Diagnostics.CodeAnalysis.SuppressMessageAttribute("Microsoft.Portability", "CA1900:ValueTypeFieldsShouldBePortable")]
@@ -66,26 +44,5 @@ namespace Zenmetra
       return System.Delegate.CreateDelegate(c, this, d);
     }
     
-    [System.Diagnostics.DebuggerNonUserCodeAttribute()]
-    [System.CodeDom.Compiler.GeneratedCodeAttribute("PresentationBuildTasks", "4.0.0.0")]
-    [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Never)]
-    [global::System.Diagnostics.CodeAnalysis.SuppressMessageAttribute("Microsoft.Portability", "CA1900:ValueTypeFieldsShouldBePortable")]
-    [global::System.Diagnostics.CodeAnalysis.SuppressMessageAttribute("Microsoft.Maintainability", "CA1502:AvoidExcessiveComplexity")]
-    [global::System.Diagnostics.CodeAnalysis.SuppressMessageAttribute("Microsoft.Maintainability", "CA1506:AvoidExcessiveClassCoupling")]
-    void System.Windows.Markup.IComponentConnector.Connect(int connectionId, object target) {
-      switch (connectionId)
-      {
-      case 1:
-      this._win = ((AdvancedSearchForHistory)(target));
-      return;
-      case 2:
-      this.dtFromDate = ((DateEdit)(target));
-      return;
-      case 3:
-      this.dtToDate = ((DateEdit)(target));
-      return;
-      }
-      this._contentLoaded = true;
-    }
   }
 }

@@ -1,5 +1,4 @@
 using System;
-using System.CodeDom.Compiler;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Threading;
@@ -24,13 +23,11 @@ namespace Zenmetra
     /// <summary>
     /// App.xaml 的交互逻辑
     /// </summary>
-    public class App : System.Windows.Application
+    public partial class App : System.Windows.Application
     {
         private static Mutex mutex;
 
         private static readonly ILog logger = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
-
-        private bool _contentLoaded;
 
         public App()
         {
@@ -205,7 +202,7 @@ namespace Zenmetra
             {
                 messageBoxText = messageBoxText + "报错信息:" + ex.Message;
             }
-            logger.ErrorFormat("全局异常：{0}，异常详情：{1}", StartupHelper.AssemblyVersion(), ex);
+            logger.ErrorFormat("全局异常：{0}，异常详情：{1}", StartupHelper.AssemblyVersion, ex);
             MessageBoxHelper.ShowMessage(messageBoxText, "提示", MessageBoxButton.OK, MessageBoxImage.Hand);
         }
 
@@ -217,7 +214,7 @@ namespace Zenmetra
             {
                 d.Handled = true;
             }
-            logger.ErrorFormat("全局异常：{0}，异常详情：{1}", StartupHelper.AssemblyVersion(), message);
+            logger.ErrorFormat("全局异常：{0}，异常详情：{1}", StartupHelper.AssemblyVersion, message);
             d.Handled = true;
         }
 
@@ -229,29 +226,6 @@ namespace Zenmetra
             StartupHelper.RunServiceProcess();
             Application.Current.DispatcherUnhandledException += new DispatcherUnhandledExceptionEventHandler(OnDispatcherUnhandledException);
             AppDomain.CurrentDomain.UnhandledException += new UnhandledExceptionEventHandler(OnDomainUnhandledException);
-        }
-
-        [GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-        [DebuggerNonUserCode]
-        public void InitializeComponent()
-        {
-            if (this._contentLoaded)
-            {
-                return;
-            }
-            this._contentLoaded = true;
-            Uri resourceLocater = new Uri("App.xaml", UriKind.Relative);
-            LoadComponent(this, resourceLocater);
-        }
-
-        [GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-        [DebuggerNonUserCode]
-        [STAThread]
-        public static void Main()
-        {
-            App thisClass = new App();
-            thisClass.InitializeComponent();
-            thisClass.Run();
         }
     }
 }

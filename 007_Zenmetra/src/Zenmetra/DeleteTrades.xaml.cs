@@ -14,10 +14,6 @@ using Zenmetra.DAL;
 using DevExpress.Xpf.Printing;
 using System.Net.Http;
 using log4net.Appender;
-using TopSdk;
-using CUS.Sdk;
-using TopSdk.Domain.BscDomain;
-using Zenmetra.Models.Warehouse;
 
 namespace Zenmetra
 {

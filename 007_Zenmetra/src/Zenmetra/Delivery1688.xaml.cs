@@ -8,7 +8,6 @@ using Zenmetra.Controls;
 using Zenmetra.Models;
 using Zenmetra.Utility;
 using Zenmetra.ViewModels;
-using Zenmetra.Models.Ass;
 
 namespace Zenmetra
 {

@@ -25,12 +25,12 @@ namespace Zenmetra {
                 this.IntColumn = ((global::System.Data.DataColumn)(this.Columns[global::Zenmetra.DeliveryDataSet.DeliveryBillDataTable.GetResourceString(30714)]));
                 this.DecimalColumn01 = ((global::System.Data.DataColumn)(this.Columns[global::Zenmetra.DeliveryDataSet.DeliveryBillDataTable.GetResourceString(30738)]));
                 this.DecimalColumn02 = ((global::System.Data.DataColumn)(this.Columns[global::Zenmetra.DeliveryDataSet.DeliveryBillDataTable.GetResourceString(30772)]));
-                this.AqhSsrDmon = ((global::System.Data.DataColumn)(this.Columns[global::Zenmetra.DeliveryDataSet.DeliveryBillDataTable.GetResourceString(30450)]));
+                this.DecimalColumn03 = ((global::System.Data.DataColumn)(this.Columns[global::Zenmetra.DeliveryDataSet.DeliveryBillDataTable.GetResourceString(30450)]));
                 this.StringColumn12 = ((global::System.Data.DataColumn)(this.Columns[global::Zenmetra.DeliveryDataSet.DeliveryBillDataTable.GetResourceString(30802)]));
                 this.StringColumn13 = ((global::System.Data.DataColumn)(this.Columns[global::Zenmetra.DeliveryDataSet.DeliveryBillDataTable.GetResourceString(30828)]));
                 this.StringColumn14 = ((global::System.Data.DataColumn)(this.Columns[global::Zenmetra.DeliveryDataSet.DeliveryBillDataTable.GetResourceString(30850)]));
                 this.StringColumn15 = ((global::System.Data.DataColumn)(this.Columns[global::Zenmetra.DeliveryDataSet.DeliveryBillDataTable.GetResourceString(30870)]));
-                this.kcASAF2qL6 = ((global::System.Data.DataColumn)(this.Columns[global::Zenmetra.DeliveryDataSet.DeliveryBillDataTable.GetResourceString(30894)]));
+                this.StringColumn16 = ((global::System.Data.DataColumn)(this.Columns[global::Zenmetra.DeliveryDataSet.DeliveryBillDataTable.GetResourceString(30894)]));
                 this.StringColumn17 = ((global::System.Data.DataColumn)(this.Columns[global::Zenmetra.DeliveryDataSet.DeliveryBillDataTable.GetResourceString(30914)]));
                 this.StringColumn18 = ((global::System.Data.DataColumn)(this.Columns[global::Zenmetra.DeliveryDataSet.DeliveryBillDataTable.GetResourceString(30936)]));
                 this.StringColumn19 = ((global::System.Data.DataColumn)(this.Columns[global::Zenmetra.DeliveryDataSet.DeliveryBillDataTable.GetResourceString(30960)]));
@@ -81,8 +81,8 @@ namespace Zenmetra {
                 base.Columns.Add(this.DecimalColumn01);
                 this.DecimalColumn02 = new global::System.Data.DataColumn(global::Zenmetra.DeliveryDataSet.DeliveryBillDataTable.GetResourceString(30772), typeof(decimal), null, global::System.Data.MappingType.Element);
                 base.Columns.Add(this.DecimalColumn02);
-                this.AqhSsrDmon = new global::System.Data.DataColumn(global::Zenmetra.DeliveryDataSet.DeliveryBillDataTable.GetResourceString(30450), typeof(decimal), null, global::System.Data.MappingType.Element);
-                base.Columns.Add(this.AqhSsrDmon);
+                this.DecimalColumn03 = new global::System.Data.DataColumn(global::Zenmetra.DeliveryDataSet.DeliveryBillDataTable.GetResourceString(30450), typeof(decimal), null, global::System.Data.MappingType.Element);
+                base.Columns.Add(this.DecimalColumn03);
                 this.StringColumn12 = new global::System.Data.DataColumn(global::Zenmetra.DeliveryDataSet.DeliveryBillDataTable.GetResourceString(30802), typeof(string), null, global::System.Data.MappingType.Element);
                 base.Columns.Add(this.StringColumn12);
                 this.StringColumn13 = new global::System.Data.DataColumn(global::Zenmetra.DeliveryDataSet.DeliveryBillDataTable.GetResourceString(30828), typeof(string), null, global::System.Data.MappingType.Element);
@@ -91,8 +91,8 @@ namespace Zenmetra {
                 base.Columns.Add(this.StringColumn14);
                 this.StringColumn15 = new global::System.Data.DataColumn(global::Zenmetra.DeliveryDataSet.DeliveryBillDataTable.GetResourceString(30870), typeof(string), null, global::System.Data.MappingType.Element);
                 base.Columns.Add(this.StringColumn15);
-                this.kcASAF2qL6 = new global::System.Data.DataColumn(global::Zenmetra.DeliveryDataSet.DeliveryBillDataTable.GetResourceString(30894), typeof(string), null, global::System.Data.MappingType.Element);
-                base.Columns.Add(this.kcASAF2qL6);
+                this.StringColumn16 = new global::System.Data.DataColumn(global::Zenmetra.DeliveryDataSet.DeliveryBillDataTable.GetResourceString(30894), typeof(string), null, global::System.Data.MappingType.Element);
+                base.Columns.Add(this.StringColumn16);
                 this.StringColumn17 = new global::System.Data.DataColumn(global::Zenmetra.DeliveryDataSet.DeliveryBillDataTable.GetResourceString(30914), typeof(string), null, global::System.Data.MappingType.Element);
                 base.Columns.Add(this.StringColumn17);
                 this.StringColumn18 = new global::System.Data.DataColumn(global::Zenmetra.DeliveryDataSet.DeliveryBillDataTable.GetResourceString(30936), typeof(string), null, global::System.Data.MappingType.Element);

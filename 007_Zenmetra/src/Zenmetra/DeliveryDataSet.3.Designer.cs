@@ -42,9 +42,9 @@ namespace Zenmetra {
 			
 			private DataColumn buyerMemoColumn;
 			
-			private DataColumn buyNumColumn;
+			private DataColumn productURLColumn;
 			
-			private DataColumn buyNumColumn2;
+			private DataColumn buyNumColumn;
 			
 			private DeliveryItemsRowChangeEventHandler rowChangedHandler;
 			
@@ -184,8 +184,8 @@ namespace Zenmetra {
 				this.discountColumn = base.Columns[GetResourceString(30430)];
 				this.totalPriceColumn = base.Columns[GetResourceString(30450)];
 				this.buyerMemoColumn = base.Columns[GetResourceString(30474)];
-				this.buyNumColumn = base.Columns[GetResourceString(30496)];
-				this.buyNumColumn2 = base.Columns[GetResourceString(30520)];
+				this.productURLColumn = base.Columns[GetResourceString(30496)];
+				this.buyNumColumn = base.Columns[GetResourceString(30520)];
 			}
 		}
 	}

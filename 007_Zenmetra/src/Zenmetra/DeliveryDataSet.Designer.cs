@@ -13,22 +13,22 @@ namespace Zenmetra {
             [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "4.0.0.0")]
             public event DeliveryBillRowChangeEventHandler DeliveryBillRowChanging {
                 add {
-                    DeliveryBillRowChangeEventHandler handler = this.oowtN1c4hp;
+                    DeliveryBillRowChangeEventHandler handler = this.deliveryBillRowChangingHandler;
                     DeliveryBillRowChangeEventHandler tempHandler = null;
                     do {
                         tempHandler = handler;
                         DeliveryBillRowChangeEventHandler newHandler = ((DeliveryBillRowChangeEventHandler)(global::System.Delegate.Combine(tempHandler, value)));
-                        handler = global::System.Threading.Interlocked.CompareExchange(ref this.oowtN1c4hp, newHandler, tempHandler);
+                        handler = global::System.Threading.Interlocked.CompareExchange(ref this.deliveryBillRowChangingHandler, newHandler, tempHandler);
                     }
                     while ((handler != tempHandler));
                 }
                 remove {
-                    DeliveryBillRowChangeEventHandler handler = this.oowtN1c4hp;
+                    DeliveryBillRowChangeEventHandler handler = this.deliveryBillRowChangingHandler;
                     DeliveryBillRowChangeEventHandler tempHandler = null;
                     do {
                         tempHandler = handler;
                         DeliveryBillRowChangeEventHandler newHandler = ((DeliveryBillRowChangeEventHandler)(global::System.Delegate.Remove(tempHandler, value)));
-                        handler = global::System.Threading.Interlocked.CompareExchange(ref this.oowtN1c4hp, newHandler, tempHandler);
+                        handler = global::System.Threading.Interlocked.CompareExchange(ref this.deliveryBillRowChangingHandler, newHandler, tempHandler);
                     }
                     while ((handler != tempHandler));
                 }

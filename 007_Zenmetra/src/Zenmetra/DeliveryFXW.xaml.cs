@@ -18,8 +18,6 @@ namespace Zenmetra
 
         private static DeliveryFXW Instance;
 
-        internal DeliveryFXW Win;
-
         public DeliveryFXWViewModel ViewModel { get; set; }
 
         internal static DeliveryFXW GetInstance()
@@ -43,11 +41,6 @@ namespace Zenmetra
 
             ViewModel.Init();
 
-        }
-
-        public void InitializeComponent()
-        {
-            Win = this;
         }
 
         /// <summary>

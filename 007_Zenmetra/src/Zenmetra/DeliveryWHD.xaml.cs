@@ -18,8 +18,6 @@ namespace Zenmetra
 
         private static DeliveryWHD Instance;
 
-        internal DeliveryWHD Win;
-
         public DeliveryWHDViewModel ViewModel { get; set; }
 
         internal static DeliveryWHD GetInstance()
@@ -43,11 +41,6 @@ namespace Zenmetra
 
             ViewModel.Init();
 
-        }
-
-        public void InitializeComponent()
-        {
-            Win = this;
         }
 
         /// <summary>

@@ -6,7 +6,6 @@ using System.Windows.Controls;
 using Zenmetra.Common.Models;
 using Zenmetra.Controls;
 using Zenmetra.Models;
-using Zenmetra.Models.Ass;
 using Zenmetra.Utility;
 using Zenmetra.ViewModels;
 

@@ -18,10 +18,6 @@ using Zenmetra.DAL;
 using DevExpress.Xpf.Printing;
 using System.Net.Http;
 using log4net.Appender;
-using TopSdk;
-using CUS.Sdk;
-using TopSdk.Domain.BscDomain;
-using Zenmetra.Models.Warehouse;
 using System.Web;
 
 namespace Zenmetra

@@ -2,11 +2,9 @@ using System.Windows;
 using Zenmetra.Controls;
 using Zenmetra.Models;
 using Zenmetra.ViewModels;
-using Zenmetra.Models.Http;
 using Zenmetra.Controls;
 using System.Runtime.Serialization.Json;
 using DevExpress.Xpf.Grid;
-using doext = Zenmetra.Models.Http.douyinOrders;
 using System.Windows.Controls;
 using Zenmetra.Utility;
 

@@ -11,29 +11,10 @@ namespace Zenmetra
     /// <summary>
     /// DzmdCancelCloseOrder.xaml 的交互逻辑
     /// </summary>
-    public class DzmdCancelCloseOrder : BaseWindow, IComponentConnector
+    public partial class DzmdCancelCloseOrder : BaseWindow
     {
-        internal DzmdCancelCloseOrder _win;
-
-        private bool _contentLoaded;
 
         public DzmdCancelCloseOrderViewModel ViewModel { get; set; }
-
-        [DebuggerNonUserCode()]
-        [System.CodeDom.Compiler.GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-        public void InitializeComponent()
-        {
-            if ((_contentLoaded == true))
-            {
-                return;
-            }
-            _contentLoaded = true;
-            System.Uri resourceLocater = new System.Uri((string)("/Zenmetra;component/channelorderservice/ui/dzmdcancelcloseorder.xaml"), System.UriKind.Relative);
-
-         
-            System.Windows.Application.LoadComponent(this, resourceLocater);
-
-        }
 
         [DebuggerNonUserCode()]
         [System.CodeDom.Compiler.GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
@@ -42,18 +23,5 @@ namespace Zenmetra
             return System.Delegate.CreateDelegate(delegateType, this, handler);
         }
 
-        [DebuggerNonUserCode()]
-        [System.CodeDom.Compiler.GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-        [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Never)]
-        void IComponentConnector.Connect(int connectionId, object target)
-        {
-            switch (connectionId)
-            {
-                case 1:
-                    this._win = ((DzmdCancelCloseOrder)(target));
-                    return;
-            }
-            this._contentLoaded = true;
-        }
     }
 }

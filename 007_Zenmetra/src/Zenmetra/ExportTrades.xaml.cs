@@ -14,13 +14,9 @@ namespace Zenmetra
     /// <summary>
     /// ExportTrades.xaml 的交互逻辑
     /// </summary>
-    public class ExportTrades : BaseWindow, IComponentConnector
+    public partial class ExportTrades : BaseWindow
     {
         private static ExportTrades _current;
-
-        internal ExportTrades Win;
-
-        private bool _contentLoaded;
 
         internal static ExportTrades GetCurrentInstance()
         {
@@ -43,40 +39,10 @@ namespace Zenmetra
 
         [DebuggerNonUserCode()]
         [System.CodeDom.Compiler.GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-        public void InitializeComponent()
-        {
-            if ((this._contentLoaded == true))
-            {
-                return;
-            }
-            this._contentLoaded = true;
-            System.Uri resourceLocater = new System.Uri((string)("/Zenmetra;component/views/exporttrades.xaml"), System.UriKind.Relative);
-
-            
-            System.Windows.Application.LoadComponent(this, resourceLocater);
-            
-        }
-
-        [DebuggerNonUserCode()]
-        [System.CodeDom.Compiler.GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
         internal System.Delegate CreateEventDelegate(System.Type delegateType, string handler)
         {
             return System.Delegate.CreateDelegate(delegateType, this, handler);
         }
 
-        [DebuggerNonUserCode()]
-        [System.CodeDom.Compiler.GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-        [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Never)]
-        void System.Windows.Markup.IComponentConnector.Connect(int connectionId, object target)
-        {
-
-            switch (connectionId)
-            {
-                case 1:
-                    this.Win = ((ExportTrades)(target));
-                    return;
-            }
-            this._contentLoaded = true;
-        }
     }
 }

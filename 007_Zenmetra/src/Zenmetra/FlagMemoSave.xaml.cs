@@ -14,7 +14,6 @@ using ZXing;
 using ZXing.Common;
 using ZXing.QrCode;
 using Zenmetra.ViewModels;
-using PacSdk.Model;
 using System.Net.Http;
 using Newtonsoft.Json;
 using TradeMemoSync;

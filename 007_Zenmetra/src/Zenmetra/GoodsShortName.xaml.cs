@@ -9,7 +9,6 @@ using Zenmetra.BLL;
 using Zenmetra.Common.Models;
 using Zenmetra.Controls;
 using Zenmetra.Models;
-using Zenmetra.Models.RequestModels.AlibabaRequests;
 using Zenmetra.Utility;
 using Zenmetra.ViewModels;
 using DevExpress.Xpf.Editors;

@@ -17,14 +17,18 @@ namespace Zenmetra
     /// </summary>
     public partial class LockPrinter : BaseWindow
     {
-        public LockPrinter()
+        public LockPrinter() : this(1)
+        {
+        }
+
+        public LockPrinter(int selectedIndex)
         {
             InitializeComponent();
 
             PrinterSettingsViewModel viewModel = new PrinterSettingsViewModel();
             // The view model is fully set up before it becomes the DataContext, so bindings first
             // read initialized values.
-            viewModel.SelectedIndex = 1;
+            viewModel.SelectedIndex = selectedIndex;
             viewModel.Initialize();
             this.DataContext = viewModel;
         }

@@ -16,62 +16,15 @@ namespace Zenmetra
     /// <summary>
     /// Shared shop-list window. Instance and ShowWin always hand out the same static window.
     /// </summary>
-    public class MatrixShopList : BaseWindow, IComponentConnector
+    public partial class MatrixShopList : BaseWindow
     {
         private static MatrixShopList instance = null;
-        internal System.Windows.Controls.Button btnDownload;
-        internal System.Windows.Controls.Button btnDelete;
-        internal Hyperlink linkAddOtherShop;
-        internal GridControl gcShopList;
-        internal TableView gvShops;
-        private bool _contentLoaded;
         private MatrixShopListModel _vm;
-
-        [MethodImpl(MethodImplOptions.NoInlining), DebuggerNonUserCode, GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-        public void InitializeComponent()
-        {
-            if (!this._contentLoaded)
-            {
-                this._contentLoaded = true;
-                System.Uri resourceLocator = new System.Uri("Views/MatrixShopList.xaml", UriKind.Relative);
-                Application.LoadComponent(this, resourceLocator);
-            }
-        }
 
         [MethodImpl(MethodImplOptions.NoInlining), GeneratedCode("PresentationBuildTasks", "4.0.0.0"), DebuggerNonUserCode]
         internal Delegate CreateEventHandler(Type delegateType, string handler)
         {
             return Delegate.CreateDelegate(delegateType, this, handler);
-        }
-
-        [MethodImpl(MethodImplOptions.NoInlining), DebuggerNonUserCode, GeneratedCode("PresentationBuildTasks", "4.0.0.0"), EditorBrowsable(EditorBrowsableState.Never)]
-        void IComponentConnector.Connect(int connectionId, object target)
-        {
-            // Ids 1 to 5 map to the named elements in the markup. Any other id falls through and
-            // marks the content as loaded.
-            switch (connectionId)
-            {
-                case 1:
-                    this.btnDownload = (System.Windows.Controls.Button) target;
-                    return;
-
-                case 2:
-                    this.btnDelete = (System.Windows.Controls.Button) target;
-                    return;
-
-                case 3:
-                    this.linkAddOtherShop = (Hyperlink) target;
-                    return;
-
-                case 4:
-                    this.gcShopList = (GridControl) target;
-                    return;
-
-                case 5:
-                    this.gvShops = (TableView) target;
-                    return;
-            }
-            this._contentLoaded = true;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

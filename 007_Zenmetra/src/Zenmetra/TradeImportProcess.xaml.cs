@@ -7,7 +7,7 @@ namespace Zenmetra
     /// <summary>
     /// TradeImportProcess.xaml 的交互逻辑
     /// </summary>
-    public partial class TradeImportProcess
+    public partial class TradeImportProcess : Zenmetra.Controls.BaseWindow
     {
         /// <summary>
         /// 视图模型

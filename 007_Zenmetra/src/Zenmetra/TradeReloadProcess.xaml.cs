@@ -7,7 +7,7 @@ namespace Zenmetra
     /// <summary>
     /// TradeReloadProcess.xaml 的交互逻辑
     /// </summary>
-    public partial class TradeReloadProcess
+    public partial class TradeReloadProcess : Zenmetra.Controls.BaseWindow
     {
         /// <summary>
         /// 视图模型

@@ -9,7 +9,7 @@ namespace Zenmetra
     /// <summary>
     /// TradeUpdateProcess.xaml 的交互逻辑
     /// </summary>
-    public partial class TradeUpdateProcess
+    public partial class TradeUpdateProcess : Zenmetra.Controls.BaseWindow
     {
         /// <summary>
         /// 视图模型

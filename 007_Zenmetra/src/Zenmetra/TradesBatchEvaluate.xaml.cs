@@ -9,7 +9,7 @@ namespace Zenmetra
     /// <summary>
     /// TradesBatchEvaluate.xaml 的交互逻辑
     /// </summary>
-    public partial class TradesBatchEvaluate
+    public partial class TradesBatchEvaluate : Zenmetra.Controls.BaseWindow
     {
         private TradesBatchEvaluateViewModel ViewModel { get; set; }
 

@@ -27,6 +27,7 @@ namespace App.Dashboard
 {
     internal partial class MainWindowViewModel : ZenmetraViewModel
     {
+        private static Func<LoginInfo, bool> advanceLoginFilter;
         /// <summary>
         /// Any exception thrown here becomes a TypeInitializationException, and the type then stays
         /// unusable for the rest of the AppDomain. Every later static member access fails with it.
@@ -113,7 +114,7 @@ namespace App.Dashboard
 
         internal static object GetMainWindow2()
         {
-            return Zenmetra.MainWindow.GetInstance();
+            return Zenmetra.MainWindow.GetViewModel();
         }
 
         internal static object GetShopsBinding(object viewModel)
@@ -242,7 +243,7 @@ namespace App.Dashboard
 
         internal static object GetServiceInstance()
         {
-            return global::Persistence.StartupHelper.AssemblyVersion();
+            return global::Persistence.StartupHelper.AssemblyVersion;
         }
 
         internal static object GetLoginInfoCollection()

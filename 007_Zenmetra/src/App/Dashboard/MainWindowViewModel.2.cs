@@ -16,6 +16,12 @@ namespace App.Dashboard
 {
     internal partial class MainWindowViewModel : ZenmetraViewModel
     {
+        public MainWindowViewModel()
+        {
+            ShopsBinding = new ShoplistBindingViewModel();
+            RegisterCommands();
+        }
+
         private void RegisterCommands()
         {
             MainWindowLeftButtonClickCommand = new DelegateCommand<MainWindowStyleId>(OpenStyleDialog);

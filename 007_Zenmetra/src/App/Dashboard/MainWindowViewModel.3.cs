@@ -15,6 +15,7 @@ namespace App.Dashboard
 {
     internal partial class MainWindowViewModel:Zenmetra.ViewModels.ZenmetraViewModel
     {
+    private System.Windows.Visibility E6SOTP5vu6r;
 /// <summary>
 /// Each property below keeps one pattern: return early when the value is unchanged, otherwise store
 /// it and then raise the name that GetText returns for that key, so the window only refreshes on

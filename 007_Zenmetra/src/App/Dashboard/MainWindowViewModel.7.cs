@@ -41,7 +41,7 @@ namespace App.Dashboard
             [MethodImpl(MethodImplOptions.NoInlining)]
             public SkinFilter()
             {
-                EnsureInitialized();
+                ObjectConversion.Conversions.EnsureInitialized();
                 RTA5XeQHzHeAT0kBwu3j(this);
             }
         }
@@ -396,7 +396,7 @@ namespace App.Dashboard
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static void RunCleanup()
         {
-            ShopManagement.ShopDialogHelper.AddShop();
+            global::ShopManagement.ShopDialogHelper.AddShop();
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

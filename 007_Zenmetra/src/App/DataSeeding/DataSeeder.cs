@@ -11,6 +11,8 @@ using Zenmetra.BLL;
 using Zenmetra.DAL;
 using Zenmetra.Models;
 using Zenmetra.Utility;
+using DlyCorp = Zenmetra.BLL.DlyCorp;
+using DbAccess = Zenmetra.DAL.DbAccess;
 // ReSharper disable once CheckNamespace
 namespace App.DataSeeding
 {

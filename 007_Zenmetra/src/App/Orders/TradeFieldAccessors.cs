@@ -36,6 +36,7 @@ namespace App.Orders
         object pendingText;
         object fallbackText;
         object selectedRegion;
+        object xy6OyUsioBf;
         Dictionary<string, string> imageLookup = new Dictionary<string, string>();
         object changeNotifier;
         object currentTrade = null;

@@ -98,7 +98,7 @@ namespace App.ProcessLauncher
             {
                 string mobile = "";
                 string shopexId = "";
-                string version = Persistence.StartupHelper.AssemblyVersion().ToString();
+                string version = Persistence.StartupHelper.AssemblyVersion.ToString();
                 // Any blank field yields null rather than a token.
                 if (string.IsNullOrWhiteSpace(mobile) || string.IsNullOrWhiteSpace(shopexId) || string.IsNullOrWhiteSpace(version))
                 {

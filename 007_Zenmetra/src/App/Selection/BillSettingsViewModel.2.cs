@@ -241,7 +241,7 @@ namespace App.Selection
                         {
                             var item = new Zenmetra.Controls.FieldItem();
 
-                            item.FixHeight = true;
+                            item.IsFixHeight = true;
 
                             item.Caption = node.SelectSingleNode("FieldValue").InnerText;
 
@@ -270,7 +270,7 @@ namespace App.Selection
                         foreach (XmlNode node in footerItemsNode.ChildNodes)
                         {
                             var item = new Zenmetra.Controls.FieldItem();
-                            item.FixHeight = true;
+                            item.IsFixHeight = true;
                             item.Caption = node.SelectSingleNode("FieldValue").InnerText;
                             // For this caption, FieldServName supplies both the footer caption and
                             // the image path. The item is drawn and its height is not fixed.
@@ -279,7 +279,7 @@ namespace App.Selection
                                 SetFooterCaption(node.SelectSingleNode("FieldServName").InnerText);
                                 item.ImagePath = node.SelectSingleNode("FieldServName").InnerText;
                                 item.IsDrawing = true;
-                                item.FixHeight = false;
+                                item.IsFixHeight = false;
                             }
 
                             // These two captions get fixed pixel sizes (74×90 and 90×90) that are
@@ -354,7 +354,7 @@ namespace App.Selection
                     // Any failure while reading the template is logged with its message.
                     // Properties and items set before the failure keep their new values, so the
                     // screen can show a partly loaded layout.
-                    LogError(cachedResource, string.Concat((string)LookupString(276086), ex.Message));
+                    Orders.TradeFieldAccessors.LogError(cachedResource, string.Concat((string)LookupString(276086), ex.Message));
                 }
             }
 

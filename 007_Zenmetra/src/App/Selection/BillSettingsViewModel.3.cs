@@ -24,13 +24,13 @@ namespace App.Selection
                 matcher.Item = item;
                 FieldItem labelItem = new FieldItem();
                 SetPrintItemFixHeight(labelItem, true);
-                SetFieldCaption(labelItem, item.Item);
+                SetFieldCaption(labelItem, item.Content);
                 // The two barcode fields get fixed sizes (74x90 and 90x90). Every other field is
                 // 150x20.
-                flag = !item.Item.Equals("快递条码");
+                flag = !item.Content.Equals("快递条码");
                 if (flag)
                 {
-                    flag = !item.Item.Equals("派件条码");
+                    flag = !item.Content.Equals("派件条码");
                     if (flag)
                     {
                         labelItem.Rect = new Rectangle(0, 0, 150, 20);
@@ -44,10 +44,10 @@ namespace App.Selection
                 {
                     labelItem.Rect = new Rectangle(0, 0, 74, 90);
                 }
-                flag = !item.IsEdit;
+                flag = !item.IsChecked;
                 if (flag)
                 {
-                    if (DeleteItem(DesignerFooter, item.Item))
+                    if (DeleteItem(DesignerFooter, item.Content))
                     {
                         removed = true;
                     }
@@ -123,14 +123,14 @@ namespace App.Selection
             foreach (var d in item)
             {
                 // Each selected item must be a FieldItem, or the cast throws.
-                SetCheckBoxChecked(RecInfo, ((FieldItem)d).ItemName, false);
+                SetCheckBoxChecked(RecInfo, ((FieldItem)d).Caption, false);
             }
         }
         private void WriteFooterItems()
         {
             foreach (var d in DesignerFooter.SelectedItems)
             {
-                SetCheckBoxChecked(SendInfo, ((FieldItem)d).ItemName, false);
+                SetCheckBoxChecked(SendInfo, ((FieldItem)d).Caption, false);
             }
         }
         private void ApplyGridVisibility()

@@ -27,7 +27,7 @@ namespace App.Selection
                 // throws, the catch returns false and the previous layout is not restored.
                 if (FileExists(contentFontSizeValue))
                 {
-                    DeleteFile(contentFontSizeValue);
+                    Reporting.ApiWrappers.DeleteFile(contentFontSizeValue);
                 }
                 CloseTextWriter(CreateTextFile(contentFontSizeValue));
                 XmlDocument xmlDocument = new XmlDocument();
@@ -59,18 +59,18 @@ namespace App.Selection
                     // existing one is updated.
                     if (this.GcContent.Columns[i].FieldName == "SerialNumber")
                     {
-                        ShippingSettingInfo info = (ShippingSettingInfo)GetShippingSettingModel(pageLayout, GetShopId(fontSizeSource));
+                        ShippingSettingInfo info = (ShippingSettingInfo)Reporting.ApiWrappers.GetShippingSettingModel(pageLayout, Dashboard.MainWindowViewModel.GetShopId(fontSizeSource));
                         if (info == null)
                         {
                             info = new ShippingSettingInfo();
                             SetShippingSettingProductUrl(info, this.GcContent.Columns[i].Visible);
-                            SetShippingSettingShopId(info, GetShopId(fontSizeSource));
-                            InsertShippingSetting(pageLayout, info);
+                            SetShippingSettingShopId(info, Dashboard.MainWindowViewModel.GetShopId(fontSizeSource));
+                            DeliveryBillSettingViewModel.InsertShippingSetting(pageLayout, info);
                         }
                         else
                         {
                             SetShippingSettingProductUrl(info, this.GcContent.Columns[i].Visible);
-                            UpdateShippingSetting(pageLayout, info);
+                            DeliveryBillSettingViewModel.UpdateShippingSetting(pageLayout, info);
                         }
                     }
 
@@ -154,7 +154,7 @@ namespace App.Selection
                 // comes first in the file. XmlDocument allows only one root element.
                 xmlDocument.AppendChild(xmlLabel);
 
-                SaveXmlDocument(xmlDocument, contentFontSizeValue);
+                Reporting.ApiWrappers.SaveXmlDocument(xmlDocument, contentFontSizeValue);
 
                 // The margins and page size go to headerContent only after the file has been saved
                 // without an exception.
@@ -168,7 +168,7 @@ namespace App.Selection
             catch (Exception ex)
             {
                 // The exception is logged and swallowed, so callers only see false.
-                LogErrorFormat(cachedResource, "设计模板保存失败", ex);
+                Dashboard.MainWindowViewModel.LogErrorFormat(cachedResource, "设计模板保存失败", ex);
                 return false;
             }
 
@@ -208,7 +208,7 @@ namespace App.Selection
         {
             // Multiplying by 10 undoes the divide-by-10 applied when saving. Example: "2.5"
             // becomes 25 before ScaleToInt is applied.
-            int number = ScaleToInt(printScale, RoundToInt(ParseSingle(enterText) * 10f));
+            int number = Units.UnitConverter.ScaleToInt(printScale, Units.UnitConverter.RoundToInt(Reporting.ApiWrappers.ParseSingle(enterText) * 10f));
             return number;
         }
 
@@ -302,7 +302,7 @@ namespace App.Selection
             if ((string)LookupString(61008) == item.Title)
             {
                 labelItemNode = xmlDoc.CreateElement((string)LookupString(276012));
-                labelItemNode.InnerText = CaptionText();
+                labelItemNode.InnerText = CaptionText;
                 labelItem.AppendChild(labelItemNode);
             }
 

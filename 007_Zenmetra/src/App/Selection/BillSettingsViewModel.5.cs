@@ -19,7 +19,7 @@ namespace App.Selection
         static BillSettingsViewModel()
         {
             InitializeDependencies();
-            cachedResource = GetLogger(GetDeclaringType(GetCurrentMethod()));
+            cachedResource = Dashboard.MainWindowViewModel.GetLogger(Orders.TradeFieldAccessors.GetDeclaringType(Reporting.ApiWrappers.GetCurrentMethod()));
         }
 
         /// <summary>
@@ -42,38 +42,38 @@ namespace App.Selection
                 XmlNode visibleNode = (XmlNode)SelectSingleNode4(config, LookupString(276264));
                 XmlNode widthNode = (XmlNode)SelectSingleNode4(config, LookupString(61798));
                 XmlNode indexNode = (XmlNode)SelectSingleNode4(config, LookupString(276284));
-                visibleText = (string)GetInnerText(visibleNode);
-                widthText = (string)GetInnerText(widthNode);
+                visibleText = (string)Reporting.ApiWrappers.GetInnerText(visibleNode);
+                widthText = (string)Reporting.ApiWrappers.GetInnerText(widthNode);
                 // An empty or missing index text keeps -1 rather than being parsed.
-                if (IsEmptyString(GetInnerText(indexNode)))
+                if (IsEmptyString(Reporting.ApiWrappers.GetInnerText(indexNode)))
                     visibleIndex = -1;
                 else
-                    visibleIndex = ParseStringToInt(GetInnerText(indexNode));
+                    visibleIndex = DeliveryBillSettingViewModel.ParseStringToInt(Reporting.ApiWrappers.GetInnerText(indexNode));
             }
 
             // Only an exact match with this one text counts as visible. Any other value, including
             // empty, hides the column.
-            bool visible = StringEquals(visibleText, LookupString(24776));
+            bool visible = TradeManagement.TradeListViewModel.StringEquals(visibleText, LookupString(24776));
 
             // Each listed field name ticks the product option with the same key. Any other column
             // ticks the collapsed option keyed 36176 and leaves the listed ones untouched.
-            if (StringEquals(GetColumnFieldName(column), LookupString(72444)))
+            if (TradeManagement.TradeListViewModel.StringEquals(Trading.TradeGridViewModel.GetColumnFieldName(column), LookupString(72444)))
                 SetCheckBoxChecked(ProductInfo, (string)LookupString(72444), visible);
-            else if (StringEquals(GetColumnFieldName(column), LookupString(106820)))
+            else if (TradeManagement.TradeListViewModel.StringEquals(Trading.TradeGridViewModel.GetColumnFieldName(column), LookupString(106820)))
                 SetCheckBoxChecked(ProductInfo, (string)LookupString(106820), visible);
-            else if (StringEquals(GetColumnFieldName(column), LookupString(276034)))
+            else if (TradeManagement.TradeListViewModel.StringEquals(Trading.TradeGridViewModel.GetColumnFieldName(column), LookupString(276034)))
                 SetCheckBoxChecked(ProductInfo, (string)LookupString(276034), visible);
-            else if (StringEquals(GetColumnFieldName(column), LookupString(276044)))
+            else if (TradeManagement.TradeListViewModel.StringEquals(Trading.TradeGridViewModel.GetColumnFieldName(column), LookupString(276044)))
                 SetCheckBoxChecked(ProductInfo, (string)LookupString(276044), visible);
-            else if (StringEquals(GetColumnFieldName(column), LookupString(30430)))
+            else if (TradeManagement.TradeListViewModel.StringEquals(Trading.TradeGridViewModel.GetColumnFieldName(column), LookupString(30430)))
                 SetCheckBoxChecked(ProductInfo, (string)LookupString(30430), visible);
-            else if (StringEquals(GetColumnFieldName(column), LookupString(30450)))
+            else if (TradeManagement.TradeListViewModel.StringEquals(Trading.TradeGridViewModel.GetColumnFieldName(column), LookupString(30450)))
                 SetCheckBoxChecked(ProductInfo, (string)LookupString(30450), visible);
-            else if (StringEquals(GetColumnFieldName(column), LookupString(30496)))
+            else if (TradeManagement.TradeListViewModel.StringEquals(Trading.TradeGridViewModel.GetColumnFieldName(column), LookupString(30496)))
                 SetCheckBoxChecked(ProductInfo, (string)LookupString(30496), visible);
-            else if (StringEquals(GetColumnFieldName(column), LookupString(276058)))
+            else if (TradeManagement.TradeListViewModel.StringEquals(Trading.TradeGridViewModel.GetColumnFieldName(column), LookupString(276058)))
                 SetCheckBoxChecked(ProductInfo, (string)LookupString(276058), visible);
-            else if (StringEquals(GetColumnFieldName(column), LookupString(276068)))
+            else if (TradeManagement.TradeListViewModel.StringEquals(Trading.TradeGridViewModel.GetColumnFieldName(column), LookupString(276068)))
                 SetCheckBoxChecked(ProductInfo, (string)LookupString(276068), visible);
             else
                 SetCheckBoxChecked(ProductInfo, (string)LookupString(36176), true);
@@ -153,13 +153,13 @@ namespace App.Selection
         /// </summary>
         private static bool FieldItemMatches(object item)
         {
-            bool matches = StringEquals(GetFieldCaption((FieldItem)item), LookupString(61008));
+            bool matches = TradeManagement.TradeListViewModel.StringEquals(GetFieldCaption((FieldItem)item), LookupString(61008));
             return matches;
         }
 
         private static bool FieldItemMatchesAlt(object item)
         {
-            bool matches = StringEquals(GetFieldCaption((FieldItem)item), LookupString(61008));
+            bool matches = TradeManagement.TradeListViewModel.StringEquals(GetFieldCaption((FieldItem)item), LookupString(61008));
             return matches;
         }
 

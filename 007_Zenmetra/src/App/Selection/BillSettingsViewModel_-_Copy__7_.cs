@@ -112,12 +112,12 @@ namespace App.Selection
                 capture.Item = j;
                 FieldItem k = new FieldItem();
                 SetPrintItemFixHeight(k, true);
-                SetFieldCaption(k, GetCheckBoxContent(capture.Item));
+                SetFieldCaption(k, TradeManagement.TradeListViewModel.GetCheckBoxContent(capture.Item));
                 SetPrintItemRect(k, new Rectangle(0, 0, 150, 20));
 
                 if (!GetCheckBoxIsChecked(capture.Item))
                 {
-                    if (DeleteItem(DesignerHeader, (string)GetCheckBoxContent(capture.Item)))
+                    if (DeleteItem(DesignerHeader, (string)TradeManagement.TradeListViewModel.GetCheckBoxContent(capture.Item)))
                         flag = true;
                 }
                 else if (DesignerHeader.LabelItems.FirstOrDefault(capture.Matches) == null)
@@ -221,7 +221,7 @@ namespace App.Selection
 
             // Unticking DMSL also unticks SPJG and ZKSPJG. Ticking it re-ticks nothing, and an
             // indeterminate (null) state changes nothing.
-            if (GetElementTag(c).ToString() == "DMSL")
+            if (TradeManagement.TradeListViewModel.GetElementTag(c).ToString() == "DMSL")
             {
                 if (d.HasValue && !d.Value)
                 {

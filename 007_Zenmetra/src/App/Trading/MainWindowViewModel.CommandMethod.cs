@@ -65,7 +65,7 @@ namespace App.Trading
             {
                 foreach (var selectedArea in AreaInfo)
                 {
-                    SetCheckBoxChecked(selectedArea, false);
+                    TradeManagement.TradeListViewModel.SetCheckBoxChecked(selectedArea, false);
                 }
             }
             #endregion
@@ -156,7 +156,7 @@ namespace App.Trading
             }
 
             // The login is looked up from the first selected row's shop type and ident.
-            var loginInfo = (Zenmetra.ViewModels.LoginInfo)GetLoginInfo(ResolveAppService(), GetTradeShopType(rows[0]), GetTradeShopIdent(rows[0]));
+            var loginInfo = (Zenmetra.ViewModels.LoginInfo)Orders.TradeFieldAccessors.GetLoginInfo(ResolveAppService(), GetTradeShopType(rows[0]), Orders.TradeFieldAccessors.GetTradeShopIdent(rows[0]));
             if (loginInfo == null)
             {
                 ShowMessageBox(GetLocalizedText(247102));
@@ -166,7 +166,7 @@ namespace App.Trading
             var exportSaveDialog = new Zenmetra.PickDocument(rows, loginInfo);
             ShowWindow(exportSaveDialog);
             // The statistic mode switches only after the export window has been shown.
-            ApplyStatisticMode(Zenmetra.ViewModels.Models.StatisticEnums.汇总表);
+            TradeManagement.TradeListViewModel.ApplyStatisticMode(Zenmetra.ViewModels.Models.StatisticEnums.汇总表);
         }
 
         /// <summary>
@@ -197,7 +197,7 @@ namespace App.Trading
 
             Zenmetra.PickTable documentList = new Zenmetra.PickTable(rows);
             documentList.ShowDialog();
-            ApplyStatisticMode(Zenmetra.ViewModels.Models.StatisticEnums.配货单);
+            TradeManagement.TradeListViewModel.ApplyStatisticMode(Zenmetra.ViewModels.Models.StatisticEnums.配货单);
         }
 
         /// <summary>
@@ -232,23 +232,23 @@ namespace App.Trading
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void FlagMemoSave()
         {
-            var loginInfo = (Zenmetra.ViewModels.LoginInfo)GetShoplistSelectedItem(GetShopsBinding(GetMainWindow()));
+            var loginInfo = (Zenmetra.ViewModels.LoginInfo)WaybillQuery.WaybillQueryViewModel.GetShoplistSelectedItem(Dashboard.MainWindowViewModel.GetShopsBinding(GetMainWindow()));
             if (loginInfo == null)
             {
-                ShowConfirmDialog(GetLocalizedText(247234), GetLocalizedText(732));
+                Dashboard.MainWindowViewModel.ShowConfirmDialog(GetLocalizedText(247234), GetLocalizedText(732));
                 return;
             }
 
             // Batch remark editing is limited to Taobao shops.
-            if (!IsTaoBaoShop(loginInfo))
+            if (!WaybillQuery.WaybillQueryViewModel.IsTaoBaoShop(loginInfo))
             {
-                ShowConfirmDialog(GetLocalizedText(247288), GetLocalizedText(732));
+                Dashboard.MainWindowViewModel.ShowConfirmDialog(GetLocalizedText(247288), GetLocalizedText(732));
                 return;
             }
 
             // An offline shop must log in again first. The edit is dropped without a message if
             // the login fails or if the shop ident differs from the value the login returns.
-            if (!IsLoginOnline(loginInfo))
+            if (!Zenmetra.ViewModels.ThreePlTradeViewModel.IsLoginOnline(loginInfo))
             {
                 string webCookies;
                 var flag = Zenmetra.Services.TBShopReptile.LoginTaoBao(ref loginInfo, out webCookies, (string)GetLocalizedText(92730));
@@ -263,7 +263,7 @@ namespace App.Trading
             var rows = Zenmetra.GridControlExtensions.Ext_GetSelectedChecked<Zenmetra.Models.TradeInfo>(GridTrade, false);
             if (rows == null || GetListCount(rows) == 0)
             {
-                ShowConfirmDialog(GetLocalizedText(247308), GetLocalizedText(732));
+                Dashboard.MainWindowViewModel.ShowConfirmDialog(GetLocalizedText(247308), GetLocalizedText(732));
                 return;
             }
 
@@ -302,7 +302,7 @@ namespace App.Trading
                         };
                     }
 
-                    DispatcherBeginInvoke(GetDispatcher(GridTrade), replaceTradeAction, new object[0]);
+                    DispatcherBeginInvoke(Orders.TradeFieldAccessors.GetDispatcher(GridTrade), replaceTradeAction, new object[0]);
                 }
                 else
                 {
@@ -314,7 +314,7 @@ namespace App.Trading
                 // Only exceptions thrown while checking access or queuing are logged here; an
                 // exception inside the queued delegate is raised on the dispatcher, not caught by
                 // this block.
-                LogDebug(logger, ConcatStrings(GetLocalizedText(247364), ex.ToString()));
+                Reporting.ApiWrappers.LogDebug(logger, ConcatStrings(GetLocalizedText(247364), ex.ToString()));
             }
         }
     }

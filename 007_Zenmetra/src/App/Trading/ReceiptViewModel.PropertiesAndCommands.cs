@@ -87,16 +87,16 @@ namespace App.Trading
 					DeleteHighlightText = (string)GetLocalizedText(247018);
 					DeleteCheckedText = (string)GetLocalizedText(247030);
 					// The main window's texts are set too, so both places show the same captions.
-					SetDeleteHighlightText(GetMainWindow(), GetLocalizedText(247018));
-					SetDeleteCheckedText(GetMainWindow(), GetLocalizedText(247030));
+					TradeManagement.TradeListViewModel.SetDeleteHighlightText(GetMainWindow(), GetLocalizedText(247018));
+					TradeManagement.TradeListViewModel.SetDeleteCheckedText(GetMainWindow(), GetLocalizedText(247030));
 				}
 				else
 				{
 					CompletelyRemoveVisibility = Visibility.Collapsed;
 					DeleteHighlightText = (string)GetLocalizedText(246380);
 					DeleteCheckedText = (string)GetLocalizedText(246392);
-					SetDeleteHighlightText(GetMainWindow(), GetLocalizedText(246380));
-					SetDeleteCheckedText(GetMainWindow(), GetLocalizedText(246392));
+					TradeManagement.TradeListViewModel.SetDeleteHighlightText(GetMainWindow(), GetLocalizedText(246380));
+					TradeManagement.TradeListViewModel.SetDeleteCheckedText(GetMainWindow(), GetLocalizedText(246392));
 				}
 			}
 			// These three buttons go through RefreshLoginState; every other button only filters

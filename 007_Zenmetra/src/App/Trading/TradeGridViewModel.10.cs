@@ -197,7 +197,7 @@ namespace App.Trading
             
             get
             {
-                Visibility val = EPIOten1RI0;
+                Visibility val = printVisibility;
                 return val;
             }
             
@@ -205,10 +205,10 @@ namespace App.Trading
             
             set
             {
-                Visibility oldvalue = EPIOten1RI0;
+                Visibility oldvalue = printVisibility;
                 if (oldvalue != value)
                 {
-                    EPIOten1RI0 = value;
+                    printVisibility = value;
                     RaisePropertyChangedOn(this, GetLocalizedText(249774));
                 }
             }
@@ -332,7 +332,7 @@ namespace App.Trading
             tradeService = new Zenmetra.BLL.Trade();
             orderService = new Zenmetra.BLL.Order();
             StatusLockD = new Zenmetra.BLL.Package();
-            YICOSWMEnur = new Zenmetra.BLL.OpLog();
+            refreshLock = new Zenmetra.BLL.OpLog();
         }
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         internal static object GetGridView(object x) {

@@ -55,7 +55,7 @@ namespace App.Trading {
           totalNum++;
           Owner.Owner.TradeList.Remove(trade);
           OpLogFacade.LogPrimaryOp(trade.TradeId, ResourceLookup.GetString2(338470));
-          TradeSyncWorker.EnqueueTradeTrace(trade, Zenmetra.Models.EnumsHelper.TradeTraceStatus.验证商品);
+          TradeSyncWorker.EnqueueTradeTrace(trade, Zenmetra.ViewModels.EnumsHelper.TradeTraceStatus.验证商品);
         }
 
         // Runs after the removals, so selection-dependent state and counts reflect the reduced
@@ -130,11 +130,11 @@ namespace App.Trading {
       /// A ShipStatus of 3 always excludes the row, even when shop and buyer match.
       /// </summary>
       public bool MatchesTradeStatus(TradeInfo o) {
-        return IsShopTypeEqual(GetShopType(o), GetShopType(trade))
-               && IsShopTypeEqual(GetShopIdent(o), GetShopIdent(trade))
-               && IsShopTypeEqual(GetBuyerIdent(o), GetBuyerIdent(trade))
+        return IsShopTypeEqual(Orders.TradeFieldAccessors.GetShopType(o), Orders.TradeFieldAccessors.GetShopType(trade))
+               && IsShopTypeEqual(Dashboard.MainWindowViewModel.GetShopIdent(o), Dashboard.MainWindowViewModel.GetShopIdent(trade))
+               && IsShopTypeEqual(Orders.TradeFieldAccessors.GetBuyerIdent(o), Orders.TradeFieldAccessors.GetBuyerIdent(trade))
                && IsShopIdentDifferent(GetTradeNo(o), GetTradeNo(trade))
-               && !(GetShipStatus(o) == 3);
+               && !(TradeManagement.TradeListViewModel.GetShipStatus(o) == 3);
       }
     }
   }

@@ -112,13 +112,13 @@ namespace App.Trading
             {
                 // This uses a different field from DeleteCheckedText, so the two texts change
                 // independently.
-                return (string)this.YRSOS5bGp3g;
+                return (string)this.currentSearchValue;
             }
             set
             {
-                if ((string)this.YRSOS5bGp3g != value)
+                if ((string)this.currentSearchValue != value)
                 {
-                    this.YRSOS5bGp3g = value;
+                    this.currentSearchValue = value;
                     RaisePropertyChanged("DeleteHighlightText");
                 }
             }
@@ -209,13 +209,13 @@ namespace App.Trading
             get
             {
                 // Kept apart from the region tick boxes, so setting it changes none of them.
-                return this.eiPOSR2OXQ8;
+                return this.isAddEnabled;
             }
             set
             {
-                if (this.eiPOSR2OXQ8 != value)
+                if (this.isAddEnabled != value)
                 {
-                    this.eiPOSR2OXQ8 = value;
+                    this.isAddEnabled = value;
                     RaisePropertyChanged("AreaFilterIsChecked");
                 }
             }
@@ -239,7 +239,7 @@ namespace App.Trading
         /// The county, township, village and town boxes are stored apart from the region boxes and
         /// from each other, so they combine freely.
         /// </summary>
-        public bool 县IsChecked { get { return this.QJNOS6kIncP; } set { if (this.QJNOS6kIncP != value) { this.QJNOS6kIncP = value; RaisePropertyChanged("县IsChecked"); } } }
+        public bool 县IsChecked { get { return this.isDeleteEnabled; } set { if (this.isDeleteEnabled != value) { this.isDeleteEnabled = value; RaisePropertyChanged("县IsChecked"); } } }
         public bool 乡IsChecked { get { return this.isLookEnabled; } set { if (this.isLookEnabled != value) { this.isLookEnabled = value; RaisePropertyChanged("乡IsChecked"); } } }
         public bool 村IsChecked { get { return this.isExportEnabled; } set { if (this.isExportEnabled != value) { this.isExportEnabled = value; RaisePropertyChanged("村IsChecked"); } } }
         public bool 镇IsChecked { get { return this.isAllPaidOnly; } set { if (this.isAllPaidOnly != value) { this.isAllPaidOnly = value; RaisePropertyChanged("镇IsChecked"); } } }

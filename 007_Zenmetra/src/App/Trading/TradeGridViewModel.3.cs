@@ -19,6 +19,7 @@ namespace App.Trading
 {
     internal partial class TradeGridViewModel : ZenmetraViewModel, IButtonMenuHandler, IMainWindowListener, INavigationListener, ITradeEditor
     {
+        private List<string> g7DOtinjeVS;
         #region 反选IsChecked
         /// <summary>
         /// 反选IsChecked
@@ -327,7 +328,7 @@ namespace App.Trading
                 this.OrderList = new ObservableCollection<OrderInfo>(((Order)orderService).GetModelList(SelectedTrade.Tid));
                 // Lines and log are both looked up by the trade's Tid; the log is limited to
                 // OpType.订单 entries.
-                this.OpLogList = new ObservableCollection<OpLogInfo>(((OpLog)YICOSWMEnur).GetByOpId(SelectedTrade.Tid, OpType.订单));
+                this.OpLogList = new ObservableCollection<OpLogInfo>(((OpLog)refreshLock).GetByOpId(SelectedTrade.Tid, OpType.订单));
             }
             else
             {

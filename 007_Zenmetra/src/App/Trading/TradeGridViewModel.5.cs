@@ -48,9 +48,9 @@ namespace App.Trading
             // matching row keeps its current text.
             if (GetTradeStateInt(info) != GetTradeStateInt(selectedTrade))
             {
-                SetTradeState(info, GetTradeState(selectedTrade));
-                SetTradeStateDesc(info, stateDesc);
-                SetTradeStateInt(info, GetTradeStateInt(selectedTrade));
+                Orders.TradeFieldAccessors.SetTradeState(info, Orders.TradeFieldAccessors.GetTradeState(selectedTrade));
+                Orders.TradeFieldAccessors.SetTradeStateDesc(info, stateDesc);
+                TradeManagement.TradeListViewModel.SetTradeStateInt(info, GetTradeStateInt(selectedTrade));
             }
 
             if (close)
@@ -78,7 +78,7 @@ namespace App.Trading
 
             searchState.filterCondition = advancedSearch.filterCondition;
             // A blank condition reloads all trades instead of running a search.
-            if (IsBlankString(searchState.filterCondition))
+            if (TradeStatusLookup.TradeStatusResolver.IsBlankString(searchState.filterCondition))
             {
                 ReloadTradeData();
                 return;
@@ -104,17 +104,17 @@ namespace App.Trading
         private void FilterGridByColor(object c)
         {
             ImageComboBoxItem d = (ImageComboBoxItem)c;
-            string q = GetValueItemValue(d).ToString();
-            SelectedColor = (string)ReplaceString(ReplaceString(GetImageItemImage(d), GetLocalizedText(1158), ""), GetLocalizedText(247450), "");
+            string q = TradeManagement.TradeListViewModel.GetValueItemValue(d).ToString();
+            SelectedColor = (string)Reporting.ApiWrappers.ReplaceString(Reporting.ApiWrappers.ReplaceString(GetImageItemImage(d), GetLocalizedText(1158), ""), GetLocalizedText(247450), "");
 
             string filterDetail = "";
             // These texts are used as regular expressions, so any metacharacters in them act as
             // pattern syntax.
             string pattern = (string)GetLocalizedText(247466);
             string condition = (string)GetLocalizedText(247534) + q;
-            CriteriaOperatorInfo j = (CriteriaOperatorInfo)GetActiveFilterInfo(GridTrade);
-            string currentFilter = j == null ? null : (string)GetCriteriaFilterString(j);
-            bool hasFilter = j != null && !IsBlankString(currentFilter);
+            CriteriaOperatorInfo j = (CriteriaOperatorInfo)TradeManagement.TradeListViewModel.GetActiveFilterInfo(GridTrade);
+            string currentFilter = j == null ? null : (string)TradeManagement.TradeListViewModel.GetCriteriaFilterString(j);
+            bool hasFilter = j != null && !TradeStatusLookup.TradeStatusResolver.IsBlankString(currentFilter);
 
             // Any value except the one at 247562 adds or updates this grid's condition. With no
             // filter the condition stands alone, it is appended with the joiner text when absent,
@@ -148,15 +148,15 @@ namespace App.Trading
         private void FilterGridBySeller(object c)
         {
             ImageComboBoxItem d = (ImageComboBoxItem)c;
-            string q = GetValueItemValue(d).ToString();
-            SelectedSellerFlag = (string)GetValueItemText(d);
+            string q = TradeManagement.TradeListViewModel.GetValueItemValue(d).ToString();
+            SelectedSellerFlag = (string)TradeManagement.TradeListViewModel.GetValueItemText(d);
 
             string filterDetail = "";
             string pattern = (string)GetLocalizedText(247602);
             string condition = (string)GetLocalizedText(247672) + q;
-            CriteriaOperatorInfo j = (CriteriaOperatorInfo)GetActiveFilterInfo(GridTrade);
-            string currentFilter = j == null ? null : (string)GetCriteriaFilterString(j);
-            bool hasFilter = j != null && !IsBlankString(currentFilter);
+            CriteriaOperatorInfo j = (CriteriaOperatorInfo)TradeManagement.TradeListViewModel.GetActiveFilterInfo(GridTrade);
+            string currentFilter = j == null ? null : (string)TradeManagement.TradeListViewModel.GetCriteriaFilterString(j);
+            bool hasFilter = j != null && !TradeStatusLookup.TradeStatusResolver.IsBlankString(currentFilter);
 
             if (q != (string)GetLocalizedText(247562))
             {
@@ -196,7 +196,7 @@ namespace App.Trading
             {
                 case SelSameType.SameFlag:
                     {
-                        FindTradesByField((string)GetLocalizedText(227874), GetTradeSellerFlag(SelectedTrade));
+                        FindTradesByField((string)GetLocalizedText(227874), TradeSync5.DeliveryFormFilter.GetTradeSellerFlag(SelectedTrade));
                     }
                     break;
                 case SelSameType.SameCarrier:

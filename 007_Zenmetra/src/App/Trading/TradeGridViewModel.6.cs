@@ -23,7 +23,7 @@ namespace App.Trading
         {
             // Every flag is reset to hidden first, so menu ids not listed below end with all of
             // these hidden. Nothing here ever shows the audit, unaudit or all-paid buttons.
-            int d = GetNavItemId(c);
+            int d = TradeManagement.TradeListViewModel.GetNavItemId(c);
             ClearValueTextItems(CheckedFilterList);
             UnauditVisibility = Visibility.Collapsed;
             AuditVisibility = Visibility.Collapsed;
@@ -49,86 +49,86 @@ namespace App.Trading
         {
             try
             {
-                var selectedShop = (LoginInfo)GetShoplistSelectedItem(GetShopsBinding(GetMainWindow()));
+                var selectedShop = (LoginInfo)WaybillQuery.WaybillQueryViewModel.GetShoplistSelectedItem(Dashboard.MainWindowViewModel.GetShopsBinding(GetMainWindow()));
                 var where = string.Empty;
-                List<LoginInfo> selectedShops = ((ShoplistBindingViewModel)GetShopsBinding(GetMainWindow())).SelectedShops;
+                List<LoginInfo> selectedShops = ((ShoplistBindingViewModel)Dashboard.MainWindowViewModel.GetShopsBinding(GetMainWindow())).SelectedShops;
                 int[] shopIds = selectedShops.Select(ConvertObjectToInt).ToArray();
                 // The clause lists the ids of every selected shop, but it is added only when the
                 // shop list also has a current item.
                 if (selectedShop != null)
                 {
-                    where = (string)ResolveBinding(where, FormatString(GetLocalizedText(162982), string.Join((string)GetLocalizedText(20680), shopIds)));
+                    where = (string)TradeManagement.TradeListViewModel.ResolveBinding(where, FormatString(GetLocalizedText(162982), string.Join((string)GetLocalizedText(20680), shopIds)));
                 }
                 if (!IsDeletedFilterOn())
                 {
-                    where = (string)ResolveBinding(where, GetLocalizedText(163044));
+                    where = (string)TradeManagement.TradeListViewModel.ResolveBinding(where, GetLocalizedText(163044));
                 }
                 else
                 {
-                    where = (string)ResolveBinding(where, GetLocalizedText(163016));
+                    where = (string)TradeManagement.TradeListViewModel.ResolveBinding(where, GetLocalizedText(163016));
                 }
 
-                MainLeftNavItem navItem = (MainLeftNavItem)GetSelectedLeftNavItem(GetMainWindow());
-                if (navItem != null && GetNavItemId(navItem) != 0)
+                MainLeftNavItem navItem = (MainLeftNavItem)TradeManagement.TradeListViewModel.GetSelectedLeftNavItem(GetMainWindow());
+                if (navItem != null && TradeManagement.TradeListViewModel.GetNavItemId(navItem) != 0)
                 {
-                    int navId = GetNavItemId(navItem);
+                    int navId = TradeManagement.TradeListViewModel.GetNavItemId(navItem);
                     switch (navId)
                     {
                         case 100:
                         case 101:
                         case 102:
-                            where = (string)ResolveBinding(where, FormatString(GetLocalizedText(163114), 1));
+                            where = (string)TradeManagement.TradeListViewModel.ResolveBinding(where, FormatString(GetLocalizedText(163114), 1));
                             AppendQueryParts(ref where);
-                            where = (string)ResolveBinding(where, ConcatObjects(GetLocalizedText(248380), 0));
+                            where = (string)TradeManagement.TradeListViewModel.ResolveBinding(where, Reporting.ApiWrappers.ConcatObjects(GetLocalizedText(248380), 0));
                             break;
                         case 200:
-                            where = (string)ResolveBinding(where, GetLocalizedText(248408));
-                            where = (string)ResolveBinding(where, GetLocalizedText(162962));
-                            where = (string)ResolveBinding(where, ConcatObjects(GetLocalizedText(248380), 0));
+                            where = (string)TradeManagement.TradeListViewModel.ResolveBinding(where, GetLocalizedText(248408));
+                            where = (string)TradeManagement.TradeListViewModel.ResolveBinding(where, GetLocalizedText(162962));
+                            where = (string)TradeManagement.TradeListViewModel.ResolveBinding(where, Reporting.ApiWrappers.ConcatObjects(GetLocalizedText(248380), 0));
                             break;
                         case 201:
-                            where = (string)ResolveBinding(where, GetLocalizedText(248408));
-                            where = (string)ResolveBinding(where, GetLocalizedText(162962));
-                            where = (string)ResolveBinding(where, FormatString(GetLocalizedText(248434), 0));
-                            where = (string)ResolveBinding(where, ConcatObjects(GetLocalizedText(248380), 0));
+                            where = (string)TradeManagement.TradeListViewModel.ResolveBinding(where, GetLocalizedText(248408));
+                            where = (string)TradeManagement.TradeListViewModel.ResolveBinding(where, GetLocalizedText(162962));
+                            where = (string)TradeManagement.TradeListViewModel.ResolveBinding(where, FormatString(GetLocalizedText(248434), 0));
+                            where = (string)TradeManagement.TradeListViewModel.ResolveBinding(where, Reporting.ApiWrappers.ConcatObjects(GetLocalizedText(248380), 0));
                             break;
                         case 202:
-                            where = (string)ResolveBinding(where, GetLocalizedText(248408));
-                            where = (string)ResolveBinding(where, GetLocalizedText(162962));
-                            where = (string)ResolveBinding(where, FormatString(GetLocalizedText(248434), 1));
-                            where = (string)ResolveBinding(where, ConcatObjects(GetLocalizedText(248380), 0));
+                            where = (string)TradeManagement.TradeListViewModel.ResolveBinding(where, GetLocalizedText(248408));
+                            where = (string)TradeManagement.TradeListViewModel.ResolveBinding(where, GetLocalizedText(162962));
+                            where = (string)TradeManagement.TradeListViewModel.ResolveBinding(where, FormatString(GetLocalizedText(248434), 1));
+                            where = (string)TradeManagement.TradeListViewModel.ResolveBinding(where, Reporting.ApiWrappers.ConcatObjects(GetLocalizedText(248380), 0));
                             break;
                         case 203:
-                            where = (string)ResolveBinding(where, GetLocalizedText(248408));
-                            where = (string)ResolveBinding(where, GetLocalizedText(162962));
-                            where = (string)ResolveBinding(where, FormatString(GetLocalizedText(248434), 2));
-                            where = (string)ResolveBinding(where, ConcatObjects(GetLocalizedText(248380), 0));
+                            where = (string)TradeManagement.TradeListViewModel.ResolveBinding(where, GetLocalizedText(248408));
+                            where = (string)TradeManagement.TradeListViewModel.ResolveBinding(where, GetLocalizedText(162962));
+                            where = (string)TradeManagement.TradeListViewModel.ResolveBinding(where, FormatString(GetLocalizedText(248434), 2));
+                            where = (string)TradeManagement.TradeListViewModel.ResolveBinding(where, Reporting.ApiWrappers.ConcatObjects(GetLocalizedText(248380), 0));
                             break;
                         case 300:
-                            where = (string)ResolveBinding(where, GetLocalizedText(163142));
-                            where = (string)ResolveBinding(where, GetLocalizedText(162962));
-                            where = (string)ResolveBinding(where, ConcatObjects(GetLocalizedText(248380), 0));
+                            where = (string)TradeManagement.TradeListViewModel.ResolveBinding(where, GetLocalizedText(163142));
+                            where = (string)TradeManagement.TradeListViewModel.ResolveBinding(where, GetLocalizedText(162962));
+                            where = (string)TradeManagement.TradeListViewModel.ResolveBinding(where, Reporting.ApiWrappers.ConcatObjects(GetLocalizedText(248380), 0));
                             break;
                         case 500:
-                            where = (string)ResolveBinding(where, FormatString(GetLocalizedText(248466), 2));
-                            where = (string)ResolveBinding(where, ConcatObjects(GetLocalizedText(248380), 0));
+                            where = (string)TradeManagement.TradeListViewModel.ResolveBinding(where, FormatString(GetLocalizedText(248466), 2));
+                            where = (string)TradeManagement.TradeListViewModel.ResolveBinding(where, Reporting.ApiWrappers.ConcatObjects(GetLocalizedText(248380), 0));
                             AppendQueryParts(ref where);
                             break;
                         case 1200:
                             where = (string)FormatString(GetLocalizedText(163880), GetLocalizedText(163904));
                             if (!IsDeletedFilterOn())
                             {
-                                where = (string)ResolveBinding(where, GetLocalizedText(163044));
+                                where = (string)TradeManagement.TradeListViewModel.ResolveBinding(where, GetLocalizedText(163044));
                             }
                             else
                             {
-                                where = (string)ResolveBinding(where, GetLocalizedText(163016));
+                                where = (string)TradeManagement.TradeListViewModel.ResolveBinding(where, GetLocalizedText(163016));
                             }
-                            where = (string)ResolveBinding(where, GetLocalizedText(163916));
+                            where = (string)TradeManagement.TradeListViewModel.ResolveBinding(where, GetLocalizedText(163916));
                             break;
                         case 1300:
-                            where = (string)ResolveBinding(where, GetLocalizedText(248524));
-                            where = (string)ResolveBinding(where, ConcatObjects(GetLocalizedText(248380), 1));
+                            where = (string)TradeManagement.TradeListViewModel.ResolveBinding(where, GetLocalizedText(248524));
+                            where = (string)TradeManagement.TradeListViewModel.ResolveBinding(where, Reporting.ApiWrappers.ConcatObjects(GetLocalizedText(248380), 1));
                             break;
                         default:
                             // Unlisted menu ids leave without querying, so the grid keeps whatever
@@ -144,14 +144,14 @@ namespace App.Trading
             catch (Exception x)
             {
                 // Errors are logged and not rethrown, so the grid keeps its previous orders.
-                LogError(logger, GetLocalizedText(248548), x);
+                TradeManagement.TradeListViewModel.LogError(logger, GetLocalizedText(248548), x);
             }
         }
 
         private void AppendQueryParts(ref string query)
         {
-            query = (string)ResolveBinding(query, GetLocalizedText(162902));
-            query = (string)ResolveBinding(query, GetLocalizedText(162962));
+            query = (string)TradeManagement.TradeListViewModel.ResolveBinding(query, GetLocalizedText(162902));
+            query = (string)TradeManagement.TradeListViewModel.ResolveBinding(query, GetLocalizedText(162962));
         }
 
         private void PrepareTradeList(List<TradeInfo> tradeList)

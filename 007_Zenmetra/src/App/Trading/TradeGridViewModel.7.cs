@@ -14,6 +14,8 @@ namespace App.Trading
 {
     internal partial class TradeGridViewModel : Zenmetra.ViewModels.ZenmetraViewModel, IButtonMenuHandler, IMainWindowListener, INavigationListener, Zenmetra.ViewModels.TradeEditing.ITradeEditor
     {
+        private static System.Func<Zenmetra.ViewModels.LoginInfo, int> loginOrderKeyB;
+        private int DgVOtly2ci9;
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void RefreshTradeCount()
         {
@@ -21,23 +23,23 @@ namespace App.Trading
             // start from zero.
             DgVOtly2ci9 = 0;
             System.Action refreshAction = new System.Action(RefreshNavTradeCounts);
-            StartNewTask(GetTaskFactory(), refreshAction);
+            StartNewTask(Orders.TradeFieldAccessors.GetTaskFactory(), refreshAction);
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void RefreshTradeCount(Zenmetra.Models.MainLeftNavItem navItem)
         {
             // A null item or an id of 0 is skipped, leaving its count and label as they were.
-            bool hasNavId = navItem != null && GetNavItemId(navItem) != 0;
+            bool hasNavId = navItem != null && TradeManagement.TradeListViewModel.GetNavItemId(navItem) != 0;
             if (!hasNavId)
             {
                 return;
             }
             try
             {
-                Zenmetra.ViewModels.LoginInfo selectedShop = (Zenmetra.ViewModels.LoginInfo)GetShoplistSelectedItem(GetShopsBinding(GetMainWindow()));
+                Zenmetra.ViewModels.LoginInfo selectedShop = (Zenmetra.ViewModels.LoginInfo)WaybillQuery.WaybillQueryViewModel.GetShoplistSelectedItem(Dashboard.MainWindowViewModel.GetShopsBinding(GetMainWindow()));
                 string text = string.Empty;
-                System.Collections.Generic.List<Zenmetra.ViewModels.LoginInfo> selectedShops = ((Zenmetra.ViewModels.ShoplistBindingViewModel)GetShopsBinding(GetMainWindow())).SelectedShops;
+                System.Collections.Generic.List<Zenmetra.ViewModels.LoginInfo> selectedShops = ((Zenmetra.ViewModels.ShoplistBindingViewModel)Dashboard.MainWindowViewModel.GetShopsBinding(GetMainWindow())).SelectedShops;
                 // The key selector is built once and reused on later calls.
                 if (loginOrderKeyB == null)
                 {
@@ -47,16 +49,16 @@ namespace App.Trading
                 // With no selected shop the query starts with no shop filter.
                 if (selectedShop != null)
                 {
-                    text = (string)ResolveBinding(text, FormatString(GetLocalizedText(162982), string.Join((string)GetLocalizedText(20680), fromShops)));
+                    text = (string)TradeManagement.TradeListViewModel.ResolveBinding(text, FormatString(GetLocalizedText(162982), string.Join((string)GetLocalizedText(20680), fromShops)));
                 }
 
                 Zenmetra.Models.SMSType smsType = Zenmetra.Models.SMSType.None;
                 bool addToTotal = false;
-                bool isUnknownNav = navItem == null || GetNavItemId(navItem) == 0;
+                bool isUnknownNav = navItem == null || TradeManagement.TradeListViewModel.GetNavItemId(navItem) == 0;
                 int navId;
                 if (!isUnknownNav)
                 {
-                    navId = GetNavItemId(navItem);
+                    navId = TradeManagement.TradeListViewModel.GetNavItemId(navItem);
                     // Ids above 300 are matched here and the rest in the switch. An id in neither
                     // keeps only the shop filter, is still counted and labelled, and is not added
                     // to the total.
@@ -64,8 +66,8 @@ namespace App.Trading
                     {
                         if (navId == 500)
                         {
-                            text = (string)ResolveBinding(text, FormatString(GetLocalizedText(248466), (object)2));
-                            text = (string)ResolveBinding(text, ConcatObjects(GetLocalizedText(248380), (object)0));
+                            text = (string)TradeManagement.TradeListViewModel.ResolveBinding(text, FormatString(GetLocalizedText(248466), (object)2));
+                            text = (string)TradeManagement.TradeListViewModel.ResolveBinding(text, Reporting.ApiWrappers.ConcatObjects(GetLocalizedText(248380), (object)0));
                             AppendQueryParts(ref text);
                             addToTotal = true;
                         }
@@ -74,13 +76,13 @@ namespace App.Trading
                             // This assigns rather than appends, so the shop filter built above is
                             // dropped from this item's query.
                             text = (string)FormatString(GetLocalizedText(163880), GetLocalizedText(163904));
-                            text = (string)ResolveBinding(text, GetLocalizedText(163916));
+                            text = (string)TradeManagement.TradeListViewModel.ResolveBinding(text, GetLocalizedText(163916));
                             addToTotal = true;
                         }
                         else if (navId == 1300)
                         {
-                            text = (string)ResolveBinding(text, GetLocalizedText(248524));
-                            text = (string)ResolveBinding(text, ConcatObjects(GetLocalizedText(248380), (object)1));
+                            text = (string)TradeManagement.TradeListViewModel.ResolveBinding(text, GetLocalizedText(248524));
+                            text = (string)TradeManagement.TradeListViewModel.ResolveBinding(text, Reporting.ApiWrappers.ConcatObjects(GetLocalizedText(248380), (object)1));
                             addToTotal = true;
                         }
                     }
@@ -89,14 +91,14 @@ namespace App.Trading
                         switch (navId)
                         {
                             case 100:
-                                text = (string)ResolveBinding(text, FormatString(GetLocalizedText(163114), (object)1));
-                                text = (string)ResolveBinding(text, ConcatObjects(GetLocalizedText(248380), (object)0));
+                                text = (string)TradeManagement.TradeListViewModel.ResolveBinding(text, FormatString(GetLocalizedText(163114), (object)1));
+                                text = (string)TradeManagement.TradeListViewModel.ResolveBinding(text, Reporting.ApiWrappers.ConcatObjects(GetLocalizedText(248380), (object)0));
                                 AppendQueryParts(ref text);
                                 break;
                             case 101:
                             case 102:
-                                text = (string)ResolveBinding(text, FormatString(GetLocalizedText(163114), (object)1));
-                                text = (string)ResolveBinding(text, ConcatObjects(GetLocalizedText(248380), (object)0));
+                                text = (string)TradeManagement.TradeListViewModel.ResolveBinding(text, FormatString(GetLocalizedText(163114), (object)1));
+                                text = (string)TradeManagement.TradeListViewModel.ResolveBinding(text, Reporting.ApiWrappers.ConcatObjects(GetLocalizedText(248380), (object)0));
                                 AppendQueryParts(ref text);
                                 // Only 101 and 102 count with the remind SMS type. Item 100 builds
                                 // the same query with no SMS type and stays out of the total.
@@ -104,35 +106,35 @@ namespace App.Trading
                                 addToTotal = true;
                                 break;
                             case 200:
-                                text = (string)ResolveBinding(text, GetLocalizedText(248408));
-                                text = (string)ResolveBinding(text, GetLocalizedText(162962));
-                                text = (string)ResolveBinding(text, ConcatObjects(GetLocalizedText(248380), (object)0));
+                                text = (string)TradeManagement.TradeListViewModel.ResolveBinding(text, GetLocalizedText(248408));
+                                text = (string)TradeManagement.TradeListViewModel.ResolveBinding(text, GetLocalizedText(162962));
+                                text = (string)TradeManagement.TradeListViewModel.ResolveBinding(text, Reporting.ApiWrappers.ConcatObjects(GetLocalizedText(248380), (object)0));
                                 break;
                             case 201:
-                                text = (string)ResolveBinding(text, GetLocalizedText(248408));
-                                text = (string)ResolveBinding(text, GetLocalizedText(162962));
-                                text = (string)ResolveBinding(text, FormatString(GetLocalizedText(248434), (object)0));
-                                text = (string)ResolveBinding(text, ConcatObjects(GetLocalizedText(248380), (object)0));
+                                text = (string)TradeManagement.TradeListViewModel.ResolveBinding(text, GetLocalizedText(248408));
+                                text = (string)TradeManagement.TradeListViewModel.ResolveBinding(text, GetLocalizedText(162962));
+                                text = (string)TradeManagement.TradeListViewModel.ResolveBinding(text, FormatString(GetLocalizedText(248434), (object)0));
+                                text = (string)TradeManagement.TradeListViewModel.ResolveBinding(text, Reporting.ApiWrappers.ConcatObjects(GetLocalizedText(248380), (object)0));
                                 addToTotal = true;
                                 break;
                             case 202:
-                                text = (string)ResolveBinding(text, GetLocalizedText(248408));
-                                text = (string)ResolveBinding(text, GetLocalizedText(162962));
-                                text = (string)ResolveBinding(text, FormatString(GetLocalizedText(248434), (object)1));
-                                text = (string)ResolveBinding(text, ConcatObjects(GetLocalizedText(248380), (object)0));
+                                text = (string)TradeManagement.TradeListViewModel.ResolveBinding(text, GetLocalizedText(248408));
+                                text = (string)TradeManagement.TradeListViewModel.ResolveBinding(text, GetLocalizedText(162962));
+                                text = (string)TradeManagement.TradeListViewModel.ResolveBinding(text, FormatString(GetLocalizedText(248434), (object)1));
+                                text = (string)TradeManagement.TradeListViewModel.ResolveBinding(text, Reporting.ApiWrappers.ConcatObjects(GetLocalizedText(248380), (object)0));
                                 addToTotal = true;
                                 break;
                             case 203:
-                                text = (string)ResolveBinding(text, GetLocalizedText(248408));
-                                text = (string)ResolveBinding(text, GetLocalizedText(162962));
-                                text = (string)ResolveBinding(text, FormatString(GetLocalizedText(248434), (object)2));
-                                text = (string)ResolveBinding(text, ConcatObjects(GetLocalizedText(248380), (object)0));
+                                text = (string)TradeManagement.TradeListViewModel.ResolveBinding(text, GetLocalizedText(248408));
+                                text = (string)TradeManagement.TradeListViewModel.ResolveBinding(text, GetLocalizedText(162962));
+                                text = (string)TradeManagement.TradeListViewModel.ResolveBinding(text, FormatString(GetLocalizedText(248434), (object)2));
+                                text = (string)TradeManagement.TradeListViewModel.ResolveBinding(text, Reporting.ApiWrappers.ConcatObjects(GetLocalizedText(248380), (object)0));
                                 addToTotal = true;
                                 break;
                             case 300:
-                                text = (string)ResolveBinding(text, GetLocalizedText(163142));
-                                text = (string)ResolveBinding(text, GetLocalizedText(162962));
-                                text = (string)ResolveBinding(text, ConcatObjects(GetLocalizedText(248380), (object)0));
+                                text = (string)TradeManagement.TradeListViewModel.ResolveBinding(text, GetLocalizedText(163142));
+                                text = (string)TradeManagement.TradeListViewModel.ResolveBinding(text, GetLocalizedText(162962));
+                                text = (string)TradeManagement.TradeListViewModel.ResolveBinding(text, Reporting.ApiWrappers.ConcatObjects(GetLocalizedText(248380), (object)0));
                                 addToTotal = true;
                                 break;
                         }
@@ -140,7 +142,7 @@ namespace App.Trading
                 }
 
                 bool countFlag = false;
-                navId = GetNavItemId(navItem);
+                navId = TradeManagement.TradeListViewModel.GetNavItemId(navItem);
                 // Items 101 and 102 build the same query and SMS type, so this flag is the only
                 // thing that tells their counts apart. Every other id passes false.
                 switch (navId)
@@ -168,7 +170,7 @@ namespace App.Trading
             {
                 // A failure before the count is stored leaves this item's count and the total
                 // unchanged. It is only logged and not rethrown.
-                LogError(logger, GetLocalizedText(248548), exception);
+                TradeManagement.TradeListViewModel.LogError(logger, GetLocalizedText(248548), exception);
             }
         }
 
@@ -176,8 +178,8 @@ namespace App.Trading
         private void SubscribeGridEvents()
         {
             AddStartSortingHandler(GridTrade, new RoutedEventHandler(OnGridSortChanged));
-            AddCellValueChangedHandler(FindTradeTableView(), new CellValueChangedEventHandler(OnCellValueChanged));
-            AddShowGridMenuHandler(FindTradeTableView(), new GridMenuEventHandler(OnGridMenuOpening));
+            TradeManagement.TradeListViewModel.AddCellValueChangedHandler(FindTradeTableView(), new CellValueChangedEventHandler(OnCellValueChanged));
+            TradeManagement.TradeListViewModel.AddShowGridMenuHandler(FindTradeTableView(), new GridMenuEventHandler(OnGridMenuOpening));
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -194,14 +196,14 @@ namespace App.Trading
             {
                 return;
             }
-            if (GetMainWindowInstance() == null)
+            if (Zenmetra.MainWindow.GetMainWindowInstance() == null)
             {
                 SyncDeliveryAddrIsEnabled = false;
                 return;
             }
             // Address sync is offered only for a Taobao shop. Otherwise it follows the shop sync
             // setting below.
-            bool notTaoBao = GetSharedService() == null || !IsTaoBaoShop(GetSharedService());
+            bool notTaoBao = GetSharedService() == null || !Dashboard.MainWindowViewModel.IsTaoBaoShop(GetSharedService());
             if (notTaoBao)
             {
                 SyncDeliveryAddrIsEnabled = false;
@@ -226,7 +228,7 @@ namespace App.Trading
             {
                 return;
             }
-            if (!StringEquals(GetGridSortFieldName(((Collection<GridSortInfo>)GetGridSortInfo(GridTrade))[0]), GetLocalizedText(248670)))
+            if (!TradeManagement.TradeListViewModel.StringEquals(GetGridSortFieldName(((Collection<GridSortInfo>)GetGridSortInfo(GridTrade))[0]), GetLocalizedText(248670)))
             {
                 return;
             }

@@ -22,8 +22,8 @@ namespace App.Trading
 			}
 			// Key joins field name, new value and row handle so the same change arriving twice is
 			// handled once. Only the last key is kept, so a repeat after another edit runs again.
-			string cellKey = (string)ConcatStrings(GetColumnFieldName(GetCellValueColumn(e)), GetCellValue(e), ConcatStrings(GetLocalizedText(158284), (object)GetRowEventHandle(e), GetLocalizedText(158290)));
-			if (StringEquals(pendingValue, cellKey))
+			string cellKey = (string)ConcatStrings(GetColumnFieldName(TradeManagement.TradeListViewModel.GetCellValueColumn(e)), GetCellValue(e), ConcatStrings(GetLocalizedText(158284), (object)GetRowEventHandle(e), GetLocalizedText(158290)));
+			if (TradeManagement.TradeListViewModel.StringEquals(pendingValue, cellKey))
 			{
 				return;
 			}
@@ -47,21 +47,21 @@ namespace App.Trading
 			array[8] = (string)GetLocalizedText(228060);
 			List<string> list = new List<string>(array);
 
-			if (list.Contains((string)GetColumnFieldName(GetCellValueColumn(e))))
+			if (list.Contains((string)GetColumnFieldName(TradeManagement.TradeListViewModel.GetCellValueColumn(e))))
 			{
 				ApplySelection(holder.trade);
 			}
 
 			// A column counts as read-only only when both checks agree. Any other edit is saved in
 			// the background, so the grid is not blocked while it saves.
-			bool readOnly = IsColumnReadOnly(GetCellValueColumn(e)) && GetColumnAllowEditing(GetCellValueColumn(e)) == DevExpress.Utils.DefaultBoolean.False;
+			bool readOnly = IsColumnReadOnly(TradeManagement.TradeListViewModel.GetCellValueColumn(e)) && GetColumnAllowEditing(TradeManagement.TradeListViewModel.GetCellValueColumn(e)) == DevExpress.Utils.DefaultBoolean.False;
 			if (!readOnly && (object)holder.trade != null)
 			{
-				object taskFactory = GetTaskFactory();
+				object taskFactory = Orders.TradeFieldAccessors.GetTaskFactory();
 				StartNewTask(taskFactory, new Action(holder.UpdateTrade));
 			}
 
-			if (StringEquals(GetColumnFieldName(GetCellValueColumn(e)), GetLocalizedText(18716)))
+			if (TradeManagement.TradeListViewModel.StringEquals(GetColumnFieldName(TradeManagement.TradeListViewModel.GetCellValueColumn(e)), GetLocalizedText(18716)))
 			{
 				RowSelection selection = new RowSelection();
 				selection.owner = holder;
@@ -79,7 +79,7 @@ namespace App.Trading
 				}
 			}
 
-			if (!StringEquals(GetColumnFieldName(GetCellValueColumn(e)), GetLocalizedText(18838)))
+			if (!TradeManagement.TradeListViewModel.StringEquals(GetColumnFieldName(TradeManagement.TradeListViewModel.GetCellValueColumn(e)), GetLocalizedText(18838)))
 			{
 				return;
 			}

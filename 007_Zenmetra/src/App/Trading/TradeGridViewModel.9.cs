@@ -18,6 +18,7 @@ using Filtering;
 namespace App.Trading {
     internal partial class TradeGridViewModel : ZenmetraViewModel, IButtonMenuHandler, IMainWindowListener, INavigationListener, ITradeEditor
     {
+        private static Predicate<UserDlyFormsInfo> activeFormFilter;
         private bool CheckReceiverFields(TradeInfo trade, out string message)
         {
             message = "";
@@ -335,7 +336,7 @@ namespace App.Trading {
                 // If any keyword occurs in the address, the row is excluded.
                 foreach (string part in parts)
                 {
-                    if (!IsBlankString(part) && StringContains(TrimText(address), TrimText(part)))
+                    if (!TradeStatusLookup.TradeStatusResolver.IsBlankString(part) && TextUtilities2.TextHelpers.StringContains(TrimText(address), TrimText(part)))
                     {
                         excluded = true;
                         break;

@@ -43,12 +43,12 @@ namespace App.Trading
                             // A province matches when its label contains any of the region's
                             // names. The loop stops at the first match, so each province is set
                             // only once per click.
-                            if (StringContains(GetCheckBoxContent(data), model))
+                            if (TextUtilities2.TextHelpers.StringContains(TradeManagement.TradeListViewModel.GetCheckBoxContent(data), model))
                             {
                                 // This copies the region box's state onto the province. Unticking
                                 // a region unticks its provinces even if another ticked region
                                 // also holds them.
-                                SetCheckBoxChecked(data, isCheck);
+                                TradeManagement.TradeListViewModel.SetCheckBoxChecked(data, isCheck);
                                 break;
                             }
                             j++;
@@ -63,9 +63,9 @@ namespace App.Trading
                         while (j < strs.Length)
                         {
                             model = strs[j];
-                            if (StringContains(GetCheckBoxContent(data), model))
+                            if (TextUtilities2.TextHelpers.StringContains(TradeManagement.TradeListViewModel.GetCheckBoxContent(data), model))
                             {
-                                SetCheckBoxChecked(data, isCheck);
+                                TradeManagement.TradeListViewModel.SetCheckBoxChecked(data, isCheck);
                                 break;
                             }
                             j++;
@@ -80,9 +80,9 @@ namespace App.Trading
                         while (j < strs.Length)
                         {
                             model = strs[j];
-                            if (StringContains(GetCheckBoxContent(data), model))
+                            if (TextUtilities2.TextHelpers.StringContains(TradeManagement.TradeListViewModel.GetCheckBoxContent(data), model))
                             {
-                                SetCheckBoxChecked(data, isCheck);
+                                TradeManagement.TradeListViewModel.SetCheckBoxChecked(data, isCheck);
                                 break;
                             }
                             j++;
@@ -97,9 +97,9 @@ namespace App.Trading
                         while (j < strs.Length)
                         {
                             model = strs[j];
-                            if (StringContains(GetCheckBoxContent(data), model))
+                            if (TextUtilities2.TextHelpers.StringContains(TradeManagement.TradeListViewModel.GetCheckBoxContent(data), model))
                             {
-                                SetCheckBoxChecked(data, isCheck);
+                                TradeManagement.TradeListViewModel.SetCheckBoxChecked(data, isCheck);
                                 break;
                             }
                             j++;
@@ -114,9 +114,9 @@ namespace App.Trading
                         while (j < strs.Length)
                         {
                             model = strs[j];
-                            if (StringContains(GetCheckBoxContent(data), model))
+                            if (TextUtilities2.TextHelpers.StringContains(TradeManagement.TradeListViewModel.GetCheckBoxContent(data), model))
                             {
-                                SetCheckBoxChecked(data, isCheck);
+                                TradeManagement.TradeListViewModel.SetCheckBoxChecked(data, isCheck);
                                 break;
                             }
                             j++;
@@ -131,9 +131,9 @@ namespace App.Trading
                         while (j < strs.Length)
                         {
                             model = strs[j];
-                            if (StringContains(GetCheckBoxContent(data), model))
+                            if (TextUtilities2.TextHelpers.StringContains(TradeManagement.TradeListViewModel.GetCheckBoxContent(data), model))
                             {
-                                SetCheckBoxChecked(data, isCheck);
+                                TradeManagement.TradeListViewModel.SetCheckBoxChecked(data, isCheck);
                                 break;
                             }
                             j++;
@@ -148,9 +148,9 @@ namespace App.Trading
                         while (j < strs.Length)
                         {
                             model = strs[j];
-                            if (StringContains(GetCheckBoxContent(data), model))
+                            if (TextUtilities2.TextHelpers.StringContains(TradeManagement.TradeListViewModel.GetCheckBoxContent(data), model))
                             {
-                                SetCheckBoxChecked(data, isCheck);
+                                TradeManagement.TradeListViewModel.SetCheckBoxChecked(data, isCheck);
                                 break;
                             }
                             j++;
@@ -165,9 +165,9 @@ namespace App.Trading
                         while (j < strs.Length)
                         {
                             model = strs[j];
-                            if (StringContains(GetCheckBoxContent(data), model))
+                            if (TextUtilities2.TextHelpers.StringContains(TradeManagement.TradeListViewModel.GetCheckBoxContent(data), model))
                             {
-                                SetCheckBoxChecked(data, isCheck);
+                                TradeManagement.TradeListViewModel.SetCheckBoxChecked(data, isCheck);
                                 break;
                             }
                             j++;
@@ -182,9 +182,9 @@ namespace App.Trading
                         while (j < strs.Length)
                         {
                             model = strs[j];
-                            if (StringContains(GetCheckBoxContent(data), model))
+                            if (TextUtilities2.TextHelpers.StringContains(TradeManagement.TradeListViewModel.GetCheckBoxContent(data), model))
                             {
-                                SetCheckBoxChecked(data, isCheck);
+                                TradeManagement.TradeListViewModel.SetCheckBoxChecked(data, isCheck);
                                 break;
                             }
                             j++;
@@ -215,7 +215,7 @@ namespace App.Trading
         /// </summary>
         void ShowNotice()
         {
-            ShowConfirmDialog(GetLocalizedText(247042), GetLocalizedText(732));
+            Dashboard.MainWindowViewModel.ShowConfirmDialog(GetLocalizedText(247042), GetLocalizedText(732));
         }
         /// <summary>
         /// 区域筛选窗口状态
@@ -242,7 +242,7 @@ namespace App.Trading
                 {
                     // Each ticked province's label must be a string. These labels become the name
                     // filters.
-                    SelectedStateNameFilters.Add((string)GetCheckBoxContent(t));
+                    SelectedStateNameFilters.Add((string)TradeManagement.TradeListViewModel.GetCheckBoxContent(t));
                 }
             }
             // Level filters are rebuilt the same way, always in county, township, village, town

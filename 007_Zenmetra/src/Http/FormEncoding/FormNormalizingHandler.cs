@@ -35,7 +35,7 @@ namespace Http.FormEncoding
 			// Counts per handler instance, so the first request it sends carries 1.
 			request.Headers.Add("toolCR", nonce.ToString());
 			request.Headers.Add("__AA__", HttpUtility.UrlEncode(Dns.GetHostName()));
-			request.Headers.Add("Tools-MSSSBR", StartupHelper.AssemblyVersion().Build.ToString());
+			request.Headers.Add("Tools-MSSSBR", StartupHelper.AssemblyVersion.Build.ToString());
 
 			Task<HttpResponseMessage> izheBj7 = base.SendAsync(request, cancellationToken);
 			return izheBj7;

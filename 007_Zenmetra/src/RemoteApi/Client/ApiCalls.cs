@@ -69,9 +69,9 @@ namespace RemoteApi.Client
                     { ("sessionKey"), SyncSession.Token },
                     { ("shopId"), shopMemberid.ToString() },
                     {
-                        ("startTime"), Extensions.Ext_ToTimestamp(startTime).ToString()
+                        ("startTime"), Zenmetra.Utility.Extensions.Ext_ToTimestamp(startTime).ToString()
                     },
-                    { ("endTime"), Extensions.Ext_ToTimestamp(endTime).ToString() },
+                    { ("endTime"), Zenmetra.Utility.Extensions.Ext_ToTimestamp(endTime).ToString() },
                     { ("status"), status.ToString() }
                 };
 

@@ -8,7 +8,7 @@ namespace Zenmetra.Controls
     /// <summary>
     /// ButtonMenu.xaml 的交互逻辑
     /// </summary>
-    public partial class ButtonMenu
+    public partial class ButtonMenu : System.Windows.Controls.UserControl
     {
         ///<summary>
         /// 按钮鼠标点击样式

@@ -78,7 +78,7 @@ namespace Zenmetra {
             [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
             [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "4.0.0.0")]
             protected override void OnRowDeleting(global::System.Data.DataRowChangeEventArgs e) {
-                RaiseRowDeleting(this, e);
+                base.OnRowDeleting(e);
                 if ((deliveryBuyersRowDeletingHandler != null)) {
                     InvokeRowChangeHandler(deliveryBuyersRowDeletingHandler, this, new DeliveryBuyersRowChangeEvent(((DeliveryBuyersRow)(GetChangedRow(e))), GetRowAction(e)));
                 }
@@ -124,8 +124,8 @@ namespace Zenmetra {
                         global::System.Xml.Schema.XmlSchema schema = null;
                         WriteSchema(dsSchema, s1);
                         global::System.Collections.IEnumerator schemas = ((global::System.Collections.IEnumerator)(GetEnumeratorOf(GetSchemasByNamespace(xs, GetTargetNamespace(dsSchema)))));
-                        while (MoveNextItem(schemas)) {
-                            schema = ((global::System.Xml.Schema.XmlSchema)(GetCurrentItem(schemas)));
+                        while (DeliveryBillExport2.DeliveryBillExporter.MoveNextItem(schemas)) {
+                            schema = ((global::System.Xml.Schema.XmlSchema)(DeliveryBillExport2.DeliveryBillExporter.GetCurrentItem(schemas)));
                             SetStreamLength(s2, 0L);
                             WriteSchema(schema, s2);
                             if ((GetStreamLength(s1) == GetStreamLength(s2))) {

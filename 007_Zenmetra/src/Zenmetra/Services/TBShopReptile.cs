@@ -273,7 +273,7 @@ namespace Zenmetra.Services
                 Top.Api.Request.ShopGetRequest request = new ShopGetRequest();
                 request.Fields = Constant.taobao_shop_response_fields;
                 request.Nick = ShopIdent;
-                shop = ShopSyncService.SharedStore().Execute3<Top.Api.Response.ShopGetResponse>(request, null);
+                shop = ShopSyncService.SharedStore.Execute3<Top.Api.Response.ShopGetResponse>(request, null);
                 if (shop != null)
                 {
                     if (!shop.IsError)

@@ -346,7 +346,7 @@ namespace Zenmetra.ViewModels
             ShopLoader.ResolveShopDirectory(shopType, GetShopIdent());
 
             var shop = new Shop();
-            Models.ShopInfo shopInfo = shop.GetBy(shopType, GetShopIdent());
+            Zenmetra.Models.ShopInfo shopInfo = shop.GetBy(shopType, GetShopIdent());
 
             if (shopInfo != null && !shopInfo.IsDeleted)
             {

@@ -4,8 +4,6 @@ using System.Linq;
 using System.Text;
 using DevExpress.Mvvm;
 using Microsoft.Win32;
-using TopSdk.Request;
-using TopSdk.Response;
 using Zenmetra.Models;
 using Zenmetra.BLL;
 using Zenmetra.Utility;

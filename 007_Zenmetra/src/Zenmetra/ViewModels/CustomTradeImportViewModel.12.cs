@@ -177,7 +177,7 @@ namespace Zenmetra.ViewModels
                     // started.
                     Owner.UpdateImportState(1);
                     Owner.SetStatus(BoxValue(232500));
-                    SleepMilliseconds(1000);
+                    TradeSync5.DeliveryFormFilter.SleepMilliseconds(1000);
 
                     FileStream stream = new FileStream(Owner.FilePath, FileMode.Open, FileAccess.Read);
                     try
@@ -203,7 +203,7 @@ namespace Zenmetra.ViewModels
                                 sheet = (HSSFSheet)GetWorkbookSheet(workbook, GetSheetIndexByName(workbook, sheetName));
                                 rows = (IEnumerator)EnumerateSheetRows(sheet);
 
-                                while (MoveNextItem(rows))
+                                while (AppState.ShopSyncService.MoveNextItem(rows))
                                 {
                                     if (rowIndex < titleRowIndex)
                                     {
@@ -211,7 +211,7 @@ namespace Zenmetra.ViewModels
                                         continue;
                                     }
 
-                                    HSSFRow row = (HSSFRow)GetEnumeratorCurrent(rows);
+                                    HSSFRow row = (HSSFRow)global::App.Reporting.ApiWrappers.GetEnumeratorCurrent(rows);
 
                                     if (rowIndex == titleRowIndex)
                                     {
@@ -239,12 +239,12 @@ namespace Zenmetra.ViewModels
                                         // continuation row of the previous trade and is not
                                         // registered. A row with both empty ends the whole import
                                         // and reports that row's number.
-                                        if (IsEmptyString(tradeNo))
+                                        if (TradeSync5.DeliveryFormFilter.IsEmptyString(tradeNo))
                                         {
-                                            if (IsEmptyString(goodsTitle))
+                                            if (TradeSync5.DeliveryFormFilter.IsEmptyString(goodsTitle))
                                             {
-                                                ShowMessageBox(LoadMainWindowData(), FormatText(BoxValue(338078), GetRowNumber(row)), BoxValue(110746), MessageBoxButton.OK, MessageBoxImage.Question);
-                                                Owner.SetStatus(FormatText(BoxValue(338078), GetRowNumber(row)));
+                                                ShowMessageBoxWithOwner(LoadMainWindowData(), PrintDlyAndInvoiceViewModel.FormatText(BoxValue(338078), GetRowNumber(row)), BoxValue(110746), MessageBoxButton.OK, MessageBoxImage.Question);
+                                                Owner.SetStatus(PrintDlyAndInvoiceViewModel.FormatText(BoxValue(338078), GetRowNumber(row)));
                                                 Owner.UpdateImportState(0);
                                                 return;
                                             }
@@ -259,8 +259,8 @@ namespace Zenmetra.ViewModels
                             }
                             else
                             {
-                                reader = new StreamReader(stream, (Encoding)GetDefaultEncoding());
-                                SeekStream(GetBaseStream(reader), 0L, SeekOrigin.Begin);
+                                reader = new StreamReader(stream, (Encoding)TextUtilities2.TextHelpers.GetDefaultEncoding());
+                                GoodsShortNameViewModel.SeekStream(GoodsShortNameViewModel.GetBaseStream(reader), 0L, SeekOrigin.Begin);
 
                                 while ((line = (string)ReadLineText(reader)) != null)
                                 {
@@ -272,11 +272,11 @@ namespace Zenmetra.ViewModels
 
                                     // Only the first record parsed from the line is used. A line
                                     // that yields no record stops the import.
-                                    string[][] lines = (string[][])ResolveValue(line);
+                                    string[][] lines = CsvParsing.CsvParser.ParseCsv(line);
                                     if (lines.Length == 0)
                                     {
                                         string message = (string)FormatWithArgs(BoxValue(232526), new object[0]);
-                                        ShowMessageBox(LoadMainWindowData(), message, BoxValue(110746), MessageBoxButton.OK, MessageBoxImage.Exclamation);
+                                        ShowMessageBoxWithOwner(LoadMainWindowData(), message, BoxValue(110746), MessageBoxButton.OK, MessageBoxImage.Exclamation);
                                         Owner.SetStatus(message);
                                         Owner.UpdateImportState(0);
                                         return;
@@ -312,11 +312,11 @@ namespace Zenmetra.ViewModels
                                         if (columns.SellCode >= 0)
                                             sellCode = values[columns.SellCode];
 
-                                        if (IsEmptyString(tradeNo))
+                                        if (TradeSync5.DeliveryFormFilter.IsEmptyString(tradeNo))
                                         {
-                                            if (IsEmptyString(goodsTitle))
+                                            if (TradeSync5.DeliveryFormFilter.IsEmptyString(goodsTitle))
                                             {
-                                                ShowMessageBox(LoadMainWindowData(), BoxValue(232590), BoxValue(110746), MessageBoxButton.OK, MessageBoxImage.Question);
+                                                ShowMessageBoxWithOwner(LoadMainWindowData(), BoxValue(232590), BoxValue(110746), MessageBoxButton.OK, MessageBoxImage.Question);
                                                 Owner.SetStatus(BoxValue(232590));
                                                 Owner.UpdateImportState(0);
                                                 return;
@@ -340,23 +340,23 @@ namespace Zenmetra.ViewModels
                                 string repeated = string.Empty;
                                 foreach (string item in repeatedKeys)
                                 {
-                                    repeated = (string)ConcatThreeStrings(repeated, ((object[])SplitByChars(item, new char[] { '|' }))[0], BoxValue(20680));
+                                    repeated = (string)GoodsShortNameViewModel.ConcatThreeStrings(repeated, ((object[])TextUtilities2.TextHelpers.SplitByChars(item, new char[] { '|' }))[0], BoxValue(20680));
                                 }
 
                                 // Each entry is followed by the separator, and the last character
                                 // of the joined list is cut before display.
-                                ShowMessageBox(LoadMainWindowData(), FormatText(BoxValue(232624), SubstringAt(repeated, 0, GetStringLength(repeated) - 1)), BoxValue(110746), MessageBoxButton.OK, MessageBoxImage.Question);
+                                ShowMessageBoxWithOwner(LoadMainWindowData(), PrintDlyAndInvoiceViewModel.FormatText(BoxValue(232624), SubstringAt(repeated, 0, TextUtilities2.TextHelpers.GetStringLength(repeated) - 1)), BoxValue(110746), MessageBoxButton.OK, MessageBoxImage.Question);
                                 Owner.SetStatus(BoxValue(232662));
                                 Owner.UpdateImportState(0);
                                 return;
                             }
 
                             Owner.SetStatus(BoxValue(232684));
-                            SleepMilliseconds(1000);
+                            TradeSync5.DeliveryFormFilter.SleepMilliseconds(1000);
                         }
                         catch (Exception)
                         {
-                            ShowMessageBox(LoadMainWindowData(), FormatText(BoxValue(232706), rowIndex), BoxValue(110746), MessageBoxButton.OK, MessageBoxImage.Question);
+                            ShowMessageBoxWithOwner(LoadMainWindowData(), PrintDlyAndInvoiceViewModel.FormatText(BoxValue(232706), rowIndex), BoxValue(110746), MessageBoxButton.OK, MessageBoxImage.Question);
                             Owner.SetStatus(BoxValue(232742));
                             Owner.UpdateImportState(0);
                             return;
@@ -370,7 +370,7 @@ namespace Zenmetra.ViewModels
                         List<OrderInfo> orders = null;
                         string lastTradeNo = string.Empty;
 
-                        Owner.SetStatus(FormatText(BoxValue(232764), GetSetCount(tradeKeys)));
+                        Owner.SetStatus(PrintDlyAndInvoiceViewModel.FormatText(BoxValue(232764), GetSetCount(tradeKeys)));
                         // The second pass restarts at 0 while the first started at 1, so it skips
                         // titleRowIndex rows: the leading rows plus the title row itself. With
                         // titleRowIndex 3 the first pass reads row 3 as the header, and this pass
@@ -384,7 +384,7 @@ namespace Zenmetra.ViewModels
                         if (!isCsv)
                         {
                             rows = (IEnumerator)EnumerateSheetRows(sheet);
-                            while (MoveNextItem(rows))
+                            while (AppState.ShopSyncService.MoveNextItem(rows))
                             {
                                 try
                                 {
@@ -395,21 +395,21 @@ namespace Zenmetra.ViewModels
                                         continue;
                                     }
 
-                                    HSSFRow row = (HSSFRow)GetEnumeratorCurrent(rows);
+                                    HSSFRow row = (HSSFRow)global::App.Reporting.ApiWrappers.GetEnumeratorCurrent(rows);
                                     string tradeNo = (string)GetCellObject(row, columns.TradeNo);
 
                                     // A row continues the current trade when its trade number is
                                     // empty or equal to the previous row's. Grouping depends only
                                     // on adjacent rows, so the same number appearing again after
                                     // another trade starts a new TradeInfo.
-                                    if (IsEmptyString(tradeNo) || !NotEqualStrings(tradeNo, lastTradeNo))
+                                    if (TradeSync5.DeliveryFormFilter.IsEmptyString(tradeNo) || !NotEqualStrings(tradeNo, lastTradeNo))
                                     {
                                         // A continuation row appends its goods title to the
                                         // trade's title through the same 255 argument as the
                                         // single-title case below, so changes to one should follow
                                         // the other.
                                         if (columns.GoodsTitle >= 0)
-                                            SetGoodsTitle(trade, GetValueWithFlag(ConcatThreeStrings(GetGoodsTitle(trade), BoxValue(20680), GetCellObject(row, columns.GoodsTitle)), 255, true));
+                                            SearchTradeForTradeNoViewModel.SetGoodsTitle(trade, GetValueWithFlag(GoodsShortNameViewModel.ConcatThreeStrings(TradeSync5.DeliveryFormFilter.GetGoodsTitle(trade), BoxValue(20680), GetCellObject(row, columns.GoodsTitle)), 255, true));
                                     }
                                     else
                                     {
@@ -507,7 +507,7 @@ namespace Zenmetra.ViewModels
                                         }
 
                                         if (columns.ReceiverZip >= 0)
-                                            SetReceiverZip(trade, GetCellObject(row, columns.ReceiverZip));
+                                            SearchTradeForTradeNoViewModel.SetReceiverZip(trade, GetCellObject(row, columns.ReceiverZip));
 
                                         if (columns.Mobile >= 0)
                                             SetReceiverMobile(trade, GetCellObject(row, columns.Mobile));
@@ -522,19 +522,19 @@ namespace Zenmetra.ViewModels
                                             SetCodId(trade, GetCellObject(row, columns.CodId));
 
                                         if (columns.PostFee >= 0)
-                                            SetPostFee(trade, GetPriceValue(row, columns.PostFee));
+                                            TradeSync5.DeliveryFormFilter.SetPostFee(trade, GetPriceValue(row, columns.PostFee));
 
                                         if (columns.PayFeeTotal >= 0)
-                                            SetPayFeeTotal(trade, GetPriceValue(row, columns.PayFeeTotal));
+                                            SearchTradeForTradeNoViewModel.SetPayFeeTotal(trade, GetPriceValue(row, columns.PayFeeTotal));
 
                                         if (columns.SellerRecvRefund >= 0)
-                                            SetSellerRecvRefund(trade, GetPriceValue(row, columns.SellerRecvRefund));
+                                            SearchTradeForTradeNoViewModel.SetSellerRecvRefund(trade, GetPriceValue(row, columns.SellerRecvRefund));
 
                                         if (columns.DiscountFee >= 0)
-                                            SetDiscountFee(trade, GetPriceValue(row, columns.DiscountFee));
+                                            TradeSync5.DeliveryFormFilter.SetDiscountFee(trade, GetPriceValue(row, columns.DiscountFee));
 
                                         if (columns.GoodsTitle >= 0)
-                                            SetGoodsTitle(trade, GetValueWithFlag(GetCellObject(row, columns.GoodsTitle), 255, true));
+                                            SearchTradeForTradeNoViewModel.SetGoodsTitle(trade, GetValueWithFlag(GetCellObject(row, columns.GoodsTitle), 255, true));
 
                                         SetSource(trade, 1);
                                         SetShopType(trade, from);
@@ -545,7 +545,7 @@ namespace Zenmetra.ViewModels
                                         if (columns.CreateTime >= 0)
                                             SetCreateTime(trade, GetDateValue(row, columns.CreateTime));
                                         else
-                                            SetCreateTime(trade, GetCurrentTime());
+                                            SetCreateTime(trade, GoodsShortNameViewModel.GetCurrentTime());
 
                                         if (columns.PayTime >= 0)
                                             SetPayTime(trade, GetDateValue(row, columns.PayTime));
@@ -560,33 +560,33 @@ namespace Zenmetra.ViewModels
 
                                     if (columns.GoodsTitle >= 0)
                                     {
-                                        SetItemName(order, GetValueWithFlag(GetCellObject(row, columns.GoodsTitle), 255, true));
-                                        SetOriginalName(order, GetItemName(order));
+                                        OrderFulfillment.TradeSyncViewModel.SetItemName(order, GetValueWithFlag(GetCellObject(row, columns.GoodsTitle), 255, true));
+                                        OrderFulfillment.TradeSyncViewModel.SetOriginalName(order, GetItemName(order));
 
                                         // The order number is the MD5 of the item name, with the
                                         // sku cell appended when that column is mapped. Two rows
                                         // with the same title and sku get the same order number.
                                         string orderKey = (string)GetItemName(order);
                                         if (columns.Sku >= 0)
-                                            orderKey = (string)ConcatTwoStrings(GetItemName(order), GetCellObject(row, columns.Sku));
-                                        SetOrderNo(order, ComputeMd5Hash(orderKey));
+                                            orderKey = (string)TradeSync5.DeliveryFormFilter.ConcatTwoStrings(GetItemName(order), GetCellObject(row, columns.Sku));
+                                        global::App.Orders.TradeFieldAccessors.SetOrderNo(order, ComputeMd5Hash(orderKey));
                                     }
 
                                     if (columns.SellCode >= 0)
-                                        SetSellCode(order, GetValueWithFlag(GetCellObject(row, columns.SellCode), 50, true));
+                                        OrderFulfillment.TradeSyncViewModel.SetSellCode(order, GetValueWithFlag(GetCellObject(row, columns.SellCode), 50, true));
 
                                     if (columns.Sku >= 0)
-                                        SetStockAttr(order, GetValueWithFlag(GetCellObject(row, columns.Sku), 255, true));
+                                        OrderFulfillment.TradeSyncViewModel.SetStockAttr(order, GetValueWithFlag(GetCellObject(row, columns.Sku), 255, true));
 
                                     if (columns.DealPrice >= 0)
-                                        SetDealPrice(order, GetPriceValue(row, columns.DealPrice));
+                                        OrderFulfillment.TradeSyncViewModel.SetDealPrice(order, GetPriceValue(row, columns.DealPrice));
 
                                     if (columns.DealCount >= 0)
-                                        SetDealCount(order, GetIntValue(row, columns.DealCount));
+                                        OrderFulfillment.TradeSyncViewModel.SetDealCount(order, GetIntValue(row, columns.DealCount));
 
                                     // GoodsAmount sums the deal counts of all orders added to the
                                     // trade.
-                                    SetGoodsAmount(trade, GetGoodsAmount(trade) + GetDealCount(order));
+                                    TradeSync5.DeliveryFormFilter.SetGoodsAmount(trade, global::App.Orders.TradeFieldAccessors.GetGoodsAmount(trade) + GetDealCount(order));
                                     orders.Add(order);
 
                                     Owner.ProgressBarValue += 1;
@@ -596,7 +596,7 @@ namespace Zenmetra.ViewModels
                                 catch (Exception ex)
                                 {
                                     string message = (string)FormatThreeArgs(BoxValue(232868), tradeIndex, GetExceptionMessage(ex));
-                                    ShowMessageBox(LoadMainWindowData(), message, BoxValue(110746), MessageBoxButton.OK, MessageBoxImage.Exclamation);
+                                    ShowMessageBoxWithOwner(LoadMainWindowData(), message, BoxValue(110746), MessageBoxButton.OK, MessageBoxImage.Exclamation);
                                     Owner.SetStatus(message);
                                     Owner.UpdateImportState(0);
                                     return;
@@ -607,7 +607,7 @@ namespace Zenmetra.ViewModels
                         {
                             // The second CSV pass rewinds the underlying stream and reuses the
                             // same reader.
-                            SeekStream(GetBaseStream(reader), 0L, SeekOrigin.Begin);
+                            GoodsShortNameViewModel.SeekStream(GoodsShortNameViewModel.GetBaseStream(reader), 0L, SeekOrigin.Begin);
 
                             while ((line = (string)ReadLineText(reader)) != null)
                             {
@@ -622,11 +622,11 @@ namespace Zenmetra.ViewModels
 
                                     // The parse and empty-record check from the first pass are
                                     // repeated here because each line is read again.
-                                    string[][] lines = (string[][])ResolveValue(line);
+                                    string[][] lines = CsvParsing.CsvParser.ParseCsv(line);
                                     if (lines.Length == 0)
                                     {
                                         string message = (string)FormatWithArgs(BoxValue(232526), new object[0]);
-                                        ShowMessageBox(LoadMainWindowData(), message, BoxValue(110746), MessageBoxButton.OK, MessageBoxImage.Exclamation);
+                                        ShowMessageBoxWithOwner(LoadMainWindowData(), message, BoxValue(110746), MessageBoxButton.OK, MessageBoxImage.Exclamation);
                                         Owner.SetStatus(message);
                                         Owner.UpdateImportState(0);
                                         return;
@@ -635,10 +635,10 @@ namespace Zenmetra.ViewModels
                                     string[] values = lines[0];
                                     string tradeNo = values[columns.TradeNo];
 
-                                    if (IsEmptyString(tradeNo) || !NotEqualStrings(tradeNo, lastTradeNo))
+                                    if (TradeSync5.DeliveryFormFilter.IsEmptyString(tradeNo) || !NotEqualStrings(tradeNo, lastTradeNo))
                                     {
                                         if (columns.GoodsTitle >= 0)
-                                            SetGoodsTitle(trade, GetValueWithFlag(ConcatThreeStrings(GetGoodsTitle(trade), BoxValue(20680), values[columns.GoodsTitle]), 255, true));
+                                            SearchTradeForTradeNoViewModel.SetGoodsTitle(trade, GetValueWithFlag(GoodsShortNameViewModel.ConcatThreeStrings(TradeSync5.DeliveryFormFilter.GetGoodsTitle(trade), BoxValue(20680), values[columns.GoodsTitle]), 255, true));
                                     }
                                     else
                                     {
@@ -693,19 +693,19 @@ namespace Zenmetra.ViewModels
                                             {
                                                 SetReceiverAddress(trade, address);
                                             }
-                                            else if (AreStringsEqual(templateName, BoxValue(234112)))
+                                            else if (DeliveryBillSettingViewModel.AreStringsEqual(templateName, BoxValue(234112)))
                                             {
                                                 parts = Owner.SplitAddressParts(address, '.');
                                                 SetAddressParts(trade, parts);
                                                 SetReceiverAddress(trade, parts.Item4);
                                             }
-                                            else if (AreStringsEqual(templateName, BoxValue(234134)) || AreStringsEqual(templateName, BoxValue(234162)))
+                                            else if (DeliveryBillSettingViewModel.AreStringsEqual(templateName, BoxValue(234134)) || DeliveryBillSettingViewModel.AreStringsEqual(templateName, BoxValue(234162)))
                                             {
                                                 parts = Owner.SplitAddressParts(address, ' ');
                                                 SetAddressParts(trade, parts);
                                                 SetReceiverAddress(trade, parts.Item4);
                                             }
-                                            else if (AreStringsEqual(templateName, BoxValue(234320)))
+                                            else if (DeliveryBillSettingViewModel.AreStringsEqual(templateName, BoxValue(234320)))
                                             {
                                                 address = (string)ReplaceByRegex(Owner.mobileRegex, address, BoxValue(1140));
                                                 parts = Owner.SplitAddressParts(address, ' ');
@@ -719,7 +719,7 @@ namespace Zenmetra.ViewModels
                                         }
 
                                         if (columns.ReceiverZip >= 0)
-                                            SetReceiverZip(trade, values[columns.ReceiverZip]);
+                                            SearchTradeForTradeNoViewModel.SetReceiverZip(trade, values[columns.ReceiverZip]);
 
                                         if (columns.Mobile >= 0)
                                         {
@@ -727,15 +727,15 @@ namespace Zenmetra.ViewModels
                                             // Mobile and phone are set only when the cell is not
                                             // empty. Matches of the fixed text are removed before
                                             // storing.
-                                            if (!IsEmptyString(mobile))
-                                                SetReceiverMobile(trade, ReplaceText(mobile, BoxValue(74514), ""));
+                                            if (!TradeSync5.DeliveryFormFilter.IsEmptyString(mobile))
+                                                SetReceiverMobile(trade, SearchTradeForTradeNoViewModel.ReplaceText(mobile, BoxValue(74514), ""));
                                         }
 
                                         if (columns.Phone >= 0)
                                         {
                                             string phone = values[columns.Phone];
-                                            if (!IsEmptyString(phone))
-                                                SetReceiverPhone(trade, ReplaceText(phone, BoxValue(74514), ""));
+                                            if (!TradeSync5.DeliveryFormFilter.IsEmptyString(phone))
+                                                SetReceiverPhone(trade, SearchTradeForTradeNoViewModel.ReplaceText(phone, BoxValue(74514), ""));
                                         }
 
                                         if (columns.SellerRemark >= 0)
@@ -748,19 +748,19 @@ namespace Zenmetra.ViewModels
                                         // ParseDouble, and a parse failure is caught below, ending
                                         // the import with the current row index.
                                         if (columns.PostFee >= 0)
-                                            SetPostFee(trade, IsEmptyString(values[columns.PostFee]) ? 0d : ParseDouble(values[columns.PostFee]));
+                                            TradeSync5.DeliveryFormFilter.SetPostFee(trade, TradeSync5.DeliveryFormFilter.IsEmptyString(values[columns.PostFee]) ? 0d : SearchTradeForTradeNoViewModel.ParseDouble(values[columns.PostFee]));
 
                                         if (columns.PayFeeTotal >= 0)
-                                            SetPayFeeTotal(trade, IsEmptyString(values[columns.PayFeeTotal]) ? 0d : ParseDouble(values[columns.PayFeeTotal]));
+                                            SearchTradeForTradeNoViewModel.SetPayFeeTotal(trade, TradeSync5.DeliveryFormFilter.IsEmptyString(values[columns.PayFeeTotal]) ? 0d : SearchTradeForTradeNoViewModel.ParseDouble(values[columns.PayFeeTotal]));
 
                                         if (columns.SellerRecvRefund >= 0)
-                                            SetSellerRecvRefund(trade, IsEmptyString(values[columns.SellerRecvRefund]) ? 0d : ParseDouble(values[columns.SellerRecvRefund]));
+                                            SearchTradeForTradeNoViewModel.SetSellerRecvRefund(trade, TradeSync5.DeliveryFormFilter.IsEmptyString(values[columns.SellerRecvRefund]) ? 0d : SearchTradeForTradeNoViewModel.ParseDouble(values[columns.SellerRecvRefund]));
 
                                         if (columns.DiscountFee >= 0)
-                                            SetDiscountFee(trade, IsEmptyString(values[columns.DiscountFee]) ? 0d : ParseDouble(values[columns.DiscountFee]));
+                                            TradeSync5.DeliveryFormFilter.SetDiscountFee(trade, TradeSync5.DeliveryFormFilter.IsEmptyString(values[columns.DiscountFee]) ? 0d : SearchTradeForTradeNoViewModel.ParseDouble(values[columns.DiscountFee]));
 
                                         if (columns.GoodsTitle >= 0)
-                                            SetGoodsTitle(trade, GetValueWithFlag(values[columns.GoodsTitle], 255, true));
+                                            SearchTradeForTradeNoViewModel.SetGoodsTitle(trade, GetValueWithFlag(values[columns.GoodsTitle], 255, true));
 
                                         SetSource(trade, 1);
                                         SetShopType(trade, from);
@@ -770,100 +770,100 @@ namespace Zenmetra.ViewModels
                                         // the current time. The current time is used only when the
                                         // column is not mapped.
                                         if (columns.CreateTime >= 0)
-                                            SetCreateTime(trade, IsEmptyString(values[columns.CreateTime]) ? ConstInfo.MySqlMaxDate : ParseDateTime(values[columns.CreateTime]));
+                                            SetCreateTime(trade, TradeSync5.DeliveryFormFilter.IsEmptyString(values[columns.CreateTime]) ? ConstInfo.MySqlMaxDate : SearchTradeForTradeNoViewModel.ParseDateTime(values[columns.CreateTime]));
                                         else
-                                            SetCreateTime(trade, GetCurrentTime());
+                                            SetCreateTime(trade, GoodsShortNameViewModel.GetCurrentTime());
 
                                         if (columns.PayTime >= 0)
-                                            SetPayTime(trade, IsEmptyString(values[columns.PayTime]) ? ConstInfo.MySqlMaxDate : ParseDateTime(values[columns.PayTime]));
+                                            SetPayTime(trade, TradeSync5.DeliveryFormFilter.IsEmptyString(values[columns.PayTime]) ? ConstInfo.MySqlMaxDate : SearchTradeForTradeNoViewModel.ParseDateTime(values[columns.PayTime]));
                                     }
 
                                     // In this template one line holds several goods, with title,
                                     // sku, sell code, price and count each split on '|' and paired
                                     // by position. With titles "A|B" and counts "2", A gets count
                                     // 2 and B keeps its default.
-                                    if (StringEquals(templateName, BoxValue(234184)))
+                                    if (DeliveryBillSettingViewModel.StringEquals(templateName, BoxValue(234184)))
                                     {
-                                        string[] titles = (string[])SplitByChars(values[columns.GoodsTitle], new char[] { '|' });
+                                        string[] titles = (string[])TextUtilities2.TextHelpers.SplitByChars(values[columns.GoodsTitle], new char[] { '|' });
 
                                         string[] skus = null;
                                         if (columns.Sku >= 0)
-                                            skus = (string[])SplitByChars(values[columns.Sku], new char[] { '|' });
+                                            skus = (string[])TextUtilities2.TextHelpers.SplitByChars(values[columns.Sku], new char[] { '|' });
 
                                         string[] sellCodes = null;
                                         if (columns.SellCode >= 0)
-                                            sellCodes = (string[])SplitByChars(values[columns.SellCode], new char[] { '|' });
+                                            sellCodes = (string[])TextUtilities2.TextHelpers.SplitByChars(values[columns.SellCode], new char[] { '|' });
 
                                         string[] prices = null;
                                         if (columns.DealPrice >= 0)
-                                            prices = (string[])SplitByChars(values[columns.DealPrice], new char[] { '|' });
+                                            prices = (string[])TextUtilities2.TextHelpers.SplitByChars(values[columns.DealPrice], new char[] { '|' });
 
                                         string[] counts = null;
                                         if (columns.DealCount >= 0)
-                                            counts = (string[])SplitByChars(values[columns.DealCount], new char[] { '|' });
+                                            counts = (string[])TextUtilities2.TextHelpers.SplitByChars(values[columns.DealCount], new char[] { '|' });
 
                                         for (int itemIndex = 0; itemIndex < titles.Length; itemIndex++)
                                         {
                                             OrderInfo order = new OrderInfo();
-                                            SetItemName(order, GetValueWithFlag(titles[itemIndex], 255, true));
-                                            SetOriginalName(order, GetItemName(order));
+                                            OrderFulfillment.TradeSyncViewModel.SetItemName(order, GetValueWithFlag(titles[itemIndex], 255, true));
+                                            OrderFulfillment.TradeSyncViewModel.SetOriginalName(order, GetItemName(order));
 
                                             // An item gets an order number and stock attribute
                                             // only when a sku exists at its position.
                                             if (skus != null && skus.Length > itemIndex)
                                             {
-                                                string orderKey = (string)ConcatTwoStrings(GetItemName(order), skus[itemIndex]);
-                                                SetOrderNo(order, ComputeMd5Hash(orderKey));
-                                                SetStockAttr(order, GetValueWithFlag(skus[itemIndex], 255, true));
+                                                string orderKey = (string)TradeSync5.DeliveryFormFilter.ConcatTwoStrings(GetItemName(order), skus[itemIndex]);
+                                                global::App.Orders.TradeFieldAccessors.SetOrderNo(order, ComputeMd5Hash(orderKey));
+                                                OrderFulfillment.TradeSyncViewModel.SetStockAttr(order, GetValueWithFlag(skus[itemIndex], 255, true));
                                             }
 
                                             if (sellCodes != null && sellCodes.Length > itemIndex)
-                                                SetSellCode(order, GetValueWithFlag(sellCodes[itemIndex], 50, true));
+                                                OrderFulfillment.TradeSyncViewModel.SetSellCode(order, GetValueWithFlag(sellCodes[itemIndex], 50, true));
 
                                             if (prices != null && prices.Length > itemIndex)
-                                                SetDealPrice(order, ParseDouble(prices[itemIndex]));
+                                                OrderFulfillment.TradeSyncViewModel.SetDealPrice(order, SearchTradeForTradeNoViewModel.ParseDouble(prices[itemIndex]));
 
                                             if (counts != null && counts.Length > itemIndex)
-                                                SetDealCount(order, ParseInt32(counts[itemIndex]));
+                                                OrderFulfillment.TradeSyncViewModel.SetDealCount(order, ParseInt32(counts[itemIndex]));
 
-                                            SetGoodsAmount(trade, GetGoodsAmount(trade) + GetDealCount(order));
+                                            TradeSync5.DeliveryFormFilter.SetGoodsAmount(trade, global::App.Orders.TradeFieldAccessors.GetGoodsAmount(trade) + GetDealCount(order));
                                             orders.Add(order);
                                         }
                                     }
-                                    else if (StringEquals(templateName, BoxValue(234320)))
+                                    else if (DeliveryBillSettingViewModel.StringEquals(templateName, BoxValue(234320)))
                                     {
                                         string[] skus = null;
                                         string[] titles = null;
 
                                         if (columns.GoodsTitle > 0)
-                                            titles = (string[])SplitByChars(values[columns.GoodsTitle], new char[] { '|' });
+                                            titles = (string[])TextUtilities2.TextHelpers.SplitByChars(values[columns.GoodsTitle], new char[] { '|' });
 
                                         if (columns.Sku > 0)
-                                            skus = (string[])SplitByChars(values[columns.Sku], new char[] { '|' });
+                                            skus = (string[])TextUtilities2.TextHelpers.SplitByChars(values[columns.Sku], new char[] { '|' });
 
                                         if (titles != null)
                                         {
                                             for (int itemIndex = 0; itemIndex < titles.Length; itemIndex++)
                                             {
                                                 OrderInfo order = new OrderInfo();
-                                                SetItemName(order, GetValueWithFlag(titles[itemIndex], 255, true));
-                                                SetOriginalName(order, GetItemName(order));
+                                                OrderFulfillment.TradeSyncViewModel.SetItemName(order, GetValueWithFlag(titles[itemIndex], 255, true));
+                                                OrderFulfillment.TradeSyncViewModel.SetOriginalName(order, GetItemName(order));
 
                                                 if (skus == null || skus.Length <= itemIndex)
                                                     continue;
 
-                                                string orderKey = (string)ConcatTwoStrings(GetItemName(order), skus[itemIndex]);
-                                                SetOrderNo(order, ComputeMd5Hash(orderKey));
+                                                string orderKey = (string)TradeSync5.DeliveryFormFilter.ConcatTwoStrings(GetItemName(order), skus[itemIndex]);
+                                                global::App.Orders.TradeFieldAccessors.SetOrderNo(order, ComputeMd5Hash(orderKey));
 
                                                 string sku = skus[itemIndex];
-                                                SetStockAttr(order, GetValueWithFlag(sku, 255, true));
-                                                SetSellCode(order, GetCaptureValue(MatchRegex(sku, BoxValue(338150))));
+                                                OrderFulfillment.TradeSyncViewModel.SetStockAttr(order, GetValueWithFlag(sku, 255, true));
+                                                OrderFulfillment.TradeSyncViewModel.SetSellCode(order, TextUtilities2.TextHelpers.GetCaptureValue(MatchRegex(sku, BoxValue(338150))));
 
-                                                string count = (string)GetCaptureValue(MatchRegexWithOptions(sku, BoxValue(338190), RegexOptions.RightToLeft));
-                                                SetDealCount(order, ParseInt(count));
+                                                string count = (string)TextUtilities2.TextHelpers.GetCaptureValue(MatchRegexWithOptions(sku, BoxValue(338190), RegexOptions.RightToLeft));
+                                                OrderFulfillment.TradeSyncViewModel.SetDealCount(order, PrintDlyAndInvoiceViewModel.ParseInt(count));
 
-                                                SetGoodsAmount(trade, GetGoodsAmount(trade) + GetDealCount(order));
-                                                SetDealPrice(order, 0d);
+                                                TradeSync5.DeliveryFormFilter.SetGoodsAmount(trade, global::App.Orders.TradeFieldAccessors.GetGoodsAmount(trade) + GetDealCount(order));
+                                                OrderFulfillment.TradeSyncViewModel.SetDealPrice(order, 0d);
                                                 orders.Add(order);
                                             }
                                         }
@@ -876,26 +876,26 @@ namespace Zenmetra.ViewModels
 
                                         if (columns.GoodsTitle >= 0)
                                         {
-                                            SetItemName(order, GetValueWithFlag(values[columns.GoodsTitle], 255, true));
-                                            SetOriginalName(order, GetItemName(order));
+                                            OrderFulfillment.TradeSyncViewModel.SetItemName(order, GetValueWithFlag(values[columns.GoodsTitle], 255, true));
+                                            OrderFulfillment.TradeSyncViewModel.SetOriginalName(order, GetItemName(order));
 
                                             string orderKey = (string)GetItemName(order);
                                             if (columns.Sku >= 0)
-                                                orderKey = (string)ConcatTwoStrings(GetItemName(order), values[columns.Sku]);
-                                            SetOrderNo(order, ComputeMd5Hash(orderKey));
+                                                orderKey = (string)TradeSync5.DeliveryFormFilter.ConcatTwoStrings(GetItemName(order), values[columns.Sku]);
+                                            global::App.Orders.TradeFieldAccessors.SetOrderNo(order, ComputeMd5Hash(orderKey));
                                         }
 
                                         if (columns.SellCode >= 0)
-                                            SetSellCode(order, GetValueWithFlag(values[columns.SellCode], 50, true));
+                                            OrderFulfillment.TradeSyncViewModel.SetSellCode(order, GetValueWithFlag(values[columns.SellCode], 50, true));
 
                                         if (columns.Sku >= 0)
-                                            SetStockAttr(order, GetValueWithFlag(values[columns.Sku], 255, true));
+                                            OrderFulfillment.TradeSyncViewModel.SetStockAttr(order, GetValueWithFlag(values[columns.Sku], 255, true));
 
                                         if (columns.DealPrice >= 0)
-                                            SetDealPrice(order, IsEmptyString(values[columns.DealPrice]) ? 0d : ParseDouble(values[columns.DealPrice]));
+                                            OrderFulfillment.TradeSyncViewModel.SetDealPrice(order, TradeSync5.DeliveryFormFilter.IsEmptyString(values[columns.DealPrice]) ? 0d : SearchTradeForTradeNoViewModel.ParseDouble(values[columns.DealPrice]));
 
                                         if (columns.DealCount >= 0)
-                                            SetDealCount(order, IsEmptyString(values[columns.DealCount]) ? 0 : ParseInt32(values[columns.DealCount]));
+                                            OrderFulfillment.TradeSyncViewModel.SetDealCount(order, TradeSync5.DeliveryFormFilter.IsEmptyString(values[columns.DealCount]) ? 0 : ParseInt32(values[columns.DealCount]));
 
                                         orders.Add(order);
                                     }
@@ -909,7 +909,7 @@ namespace Zenmetra.ViewModels
                                 catch (Exception ex)
                                 {
                                     string message = (string)FormatThreeArgs(BoxValue(232868), tradeIndex, GetExceptionMessage(ex));
-                                    ShowMessageBox(LoadMainWindowData(), message, BoxValue(110746), MessageBoxButton.OK, MessageBoxImage.Exclamation);
+                                    ShowMessageBoxWithOwner(LoadMainWindowData(), message, BoxValue(110746), MessageBoxButton.OK, MessageBoxImage.Exclamation);
                                     Owner.SetStatus(message);
                                     Owner.UpdateImportState(0);
                                     return;
@@ -941,7 +941,7 @@ namespace Zenmetra.ViewModels
                         // The early returns inside the try also run this block, so the file is
                         // released on every exit from it.
                         if (stream != null)
-                            DisposeObject(stream);
+                            PrintDlyAndInvoiceViewModel.DisposeObject(stream);
                     }
 
                     Owner.UpdateImportState(0);
@@ -950,7 +950,7 @@ namespace Zenmetra.ViewModels
                 {
                     // Failures outside the inner handlers, such as failing to open the file, are
                     // reported here with the exception message.
-                    ShowMessageBox(LoadMainWindowData(), GetExceptionMessage(ex), BoxValue(110746), MessageBoxButton.OK, MessageBoxImage.Hand);
+                    ShowMessageBoxWithOwner(LoadMainWindowData(), GetExceptionMessage(ex), BoxValue(110746), MessageBoxButton.OK, MessageBoxImage.Hand);
                 }
             }
         }

@@ -28,7 +28,7 @@ namespace Zenmetra.ViewModels
 					this.currentPage = value;
 					// The property name is read from resources. It must match the bound property
 					// exactly, or the screen will not refresh.
-					this.RaisePropertyChanged(GetResourceText(110286));
+					this.RaisePropertyChanged((string)GetResourceText(110286));
 				}
 			}
 		}
@@ -48,7 +48,7 @@ namespace Zenmetra.ViewModels
 				if (flag)
 				{
 					this.progressBarCurrentValue = value;
-					this.RaisePropertyChanged(GetResourceText(110326));
+					this.RaisePropertyChanged((string)GetResourceText(110326));
 				}
 			}
 		}
@@ -68,7 +68,7 @@ namespace Zenmetra.ViewModels
 				if (flag)
 				{
 					this.statusText = value;
-					this.RaisePropertyChanged(GetResourceText(70176));
+					this.RaisePropertyChanged((string)GetResourceText(70176));
 				}
 			}
 		}
@@ -87,7 +87,7 @@ namespace Zenmetra.ViewModels
 				if (!flag)
 				{
 					this.btnEnabledValue = value;
-					this.RaisePropertyChanged(GetResourceText(230440));
+					this.RaisePropertyChanged((string)GetResourceText(230440));
 				}
 			}
 		}
@@ -186,7 +186,7 @@ namespace Zenmetra.ViewModels
 				if (!flag)
 				{
 					this.selectedTrade = value;
-					this.RaisePropertyChanged(GetResourceText(162610));
+					this.RaisePropertyChanged((string)GetResourceText(162610));
 				}
 			}
 		}
@@ -203,7 +203,7 @@ namespace Zenmetra.ViewModels
 				if (flag)
 				{
 					this.orderTFilePathValue = value;
-					this.RaisePropertyChanged(GetResourceText(230464));
+					this.RaisePropertyChanged((string)GetResourceText(230464));
 				}
 			}
 		}
@@ -220,7 +220,7 @@ namespace Zenmetra.ViewModels
 				if (flag)
 				{
 					this.itemTFilePathValue = value;
-					this.RaisePropertyChanged(GetResourceText(230496));
+					this.RaisePropertyChanged((string)GetResourceText(230496));
 				}
 			}
 		}
@@ -254,7 +254,7 @@ namespace Zenmetra.ViewModels
 				if (flag)
 				{
 					this.selectedTemplate = value;
-					this.RaisePropertyChanged(GetResourceText(230542));
+					this.RaisePropertyChanged((string)GetResourceText(230542));
 				}
 			}
 		}
@@ -274,7 +274,7 @@ namespace Zenmetra.ViewModels
 				if (!flag)
 				{
 					this.addTradeVisibility = value;
-					this.RaisePropertyChanged(GetResourceText(230572));
+					this.RaisePropertyChanged((string)GetResourceText(230572));
 				}
 			}
 		}
@@ -294,7 +294,7 @@ namespace Zenmetra.ViewModels
 				if (flag)
 				{
 					this.importedCount = value;
-					this.RaisePropertyChanged(GetResourceText(230620));
+					this.RaisePropertyChanged((string)GetResourceText(230620));
 				}
 			}
 		}
@@ -314,7 +314,7 @@ namespace Zenmetra.ViewModels
 				if (flag)
 				{
 					this.failedCount = value;
-					this.RaisePropertyChanged(GetResourceText(230662));
+					this.RaisePropertyChanged((string)GetResourceText(230662));
 				}
 			}
 		}
@@ -334,7 +334,7 @@ namespace Zenmetra.ViewModels
 				if (!flag)
 				{
 					this.clearDataVisibility = value;
-					this.RaisePropertyChanged(GetResourceText(230700));
+					this.RaisePropertyChanged((string)GetResourceText(230700));
 				}
 			}
 		}
@@ -354,7 +354,7 @@ namespace Zenmetra.ViewModels
 				if (flag)
 				{
 					this.lastError = value;
-					this.RaisePropertyChanged(GetResourceText(230738));
+					this.RaisePropertyChanged((string)GetResourceText(230738));
 				}
 			}
 		}
@@ -413,7 +413,7 @@ namespace Zenmetra.ViewModels
 				if (!flag)
 				{
 					this.currentTrade = value;
-					this.RaisePropertyChanged(GetResourceText(230804));
+					this.RaisePropertyChanged((string)GetResourceText(230804));
 				}
 			}
 		}

@@ -96,7 +96,7 @@ namespace Zenmetra.ViewModels
                     importer.Context = holder;
                     // The trade is stored before its Orders list exists. The returned id is kept
                     // on the importer so each goods row can be tied to it.
-                    importer.tradeId = TradeBll.AddTrade(holder.trade);
+                    importer.tradeId = TradeBll.Add(holder.trade);
                     holder.trade.Orders = new List<OrderInfo>();
                     IEnumerable<ImportModel> items = ImportModels.Where(IsMissing);
                     importer.index = 1;
@@ -122,7 +122,7 @@ namespace Zenmetra.ViewModels
                         // AddTrade, so a batch of 3 yields 3 trades with distinct numbers and
                         // identical buyer and address fields.
                         holder.trade.TradeNo = Guid.NewGuid().ToString();
-                        helpers.tradeId = TradeBll.AddTrade(holder.trade);
+                        helpers.tradeId = TradeBll.Add(holder.trade);
                         holder.trade.Orders = new List<OrderInfo>();
                         IEnumerable<ImportModel> items = ImportModels.Where(IsBlank2);
                         // Row numbering restarts at 1 for every trade in the batch.
@@ -226,7 +226,7 @@ namespace Zenmetra.ViewModels
                 {
                     SplitRowImporter importer = new SplitRowImporter();
                     importer.Context = context;
-                    importer.tradeId = TradeBll.AddTrade(context.trade);
+                    importer.tradeId = TradeBll.Add(context.trade);
                     context.trade.Orders = new List<OrderInfo>();
                     IEnumerable<ImportModel> items = ImportModels.Where(IsEmpty);
                     importer.index = 1;
@@ -249,7 +249,7 @@ namespace Zenmetra.ViewModels
                         // Each pass reuses the same TradeInfo with a fresh Guid before AddTrade,
                         // so every trade in the batch gets its own number.
                         context.trade.TradeNo = Guid.NewGuid().ToString();
-                        importer.tradeId = TradeBll.AddTrade(context.trade);
+                        importer.tradeId = TradeBll.Add(context.trade);
                         context.trade.Orders = new List<OrderInfo>();
                         IEnumerable<ImportModel> items = ImportModels.Where(HasNoData);
                         importer.index = 1;

@@ -23,7 +23,7 @@ namespace Zenmetra.ViewModels
             }
             else
             {
-                MessageBox.Show(GetResourceText(232440), "提示", MessageBoxButton.OK, MessageBoxImage.Exclamation);
+                MessageBox.Show((string)GetResourceText(232440), "提示", MessageBoxButton.OK, MessageBoxImage.Exclamation);
             }
         }
 
@@ -32,7 +32,7 @@ namespace Zenmetra.ViewModels
             // Returns before any state change, so the buttons stay enabled.
             if (TradeTList.Count == 0)
             {
-                MessageBox.Show(GetResourceText(232478), "提示", MessageBoxButton.OK, MessageBoxImage.Asterisk);
+                MessageBox.Show((string)GetResourceText(232478), "提示", MessageBoxButton.OK, MessageBoxImage.Asterisk);
                 return;
             }
             // This catch covers only setup. Errors inside RunTListImport happen on the task.

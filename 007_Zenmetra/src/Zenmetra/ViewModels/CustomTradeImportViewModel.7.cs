@@ -27,14 +27,14 @@ namespace Zenmetra.ViewModels
             {
                 SetImportState(1);
                 SetStatus2(GetResourceText(232500));
-                SleepThread(1000);
+                GoodsShortNameViewModel.SleepThread(1000);
                 using (FileStream orderStream = new FileStream(OrderTFilePath, FileMode.Open, FileAccess.Read))
                 {
                     int lineIndex = 0;
                     List<string> tradeNos = new List<string>();
                     List<string> duplicateTradeNos = new List<string>();
 
-                    // These are zero-based field positions in a row from ResolveValue and must
+                    // These are zero-based field positions in a row from CsvParser.ParseCsv and must
                     // match the exported header layout. The first group indexes the order file.
                     int tradeNoColumn = 0;
                     int receiverNameColumn = 12;
@@ -63,8 +63,8 @@ namespace Zenmetra.ViewModels
                     int itemDealPriceColumn = 9;
                     int itemStockAttrColumn = 8;
 
-                    StreamReader reader = new StreamReader(orderStream, (Encoding)GetDefaultEncoding());
-                    SeekStream(GetReaderBaseStream(reader), 0L, SeekOrigin.Begin);
+                    StreamReader reader = new StreamReader(orderStream, (Encoding)TextUtilities2.TextHelpers.GetDefaultEncoding());
+                    GoodsShortNameViewModel.SeekStream(GetReaderBaseStream(reader), 0L, SeekOrigin.Begin);
                     string line = string.Empty;
                     try
                     {
@@ -77,13 +77,13 @@ namespace Zenmetra.ViewModels
                                 lineIndex++;
                                 continue;
                             }
-                            // Only the first row ResolveValue returns is used. An empty result
+                            // Only the first row CsvParser.ParseCsv returns is used. An empty result
                             // ends the whole import.
-                            string[][] rows = (string[][])ResolveValue(line);
+                            string[][] rows = CsvParsing.CsvParser.ParseCsv(line);
                             if (rows.Length == 0)
                             {
                                 message = (string)FormatStringWithArray(GetResourceText(232526), new object[0]);
-                                ShowMessageBoxWithOwner(GetMainWindow(), message, GetResourceText(110746), MessageBoxButton.OK, MessageBoxImage.Exclamation);
+                                ShowMessageBoxWithOwner(ShopLogin.LoginFlow.GetMainWindow(), message, GetResourceText(110746), MessageBoxButton.OK, MessageBoxImage.Exclamation);
                                 SetStatus2(message);
                                 SetImportState(0);
                                 return;
@@ -92,14 +92,14 @@ namespace Zenmetra.ViewModels
                             if (StringEqualsValue(ToLowerString(fields[tradeNoColumn]), GetResourceText(181756)))
                             {
                                 message = (string)FormatStringWithArray(GetResourceText(232546), new object[0]);
-                                ShowMessageBoxWithOwner(GetMainWindow(), message, GetResourceText(110746), MessageBoxButton.OK, MessageBoxImage.Exclamation);
+                                ShowMessageBoxWithOwner(ShopLogin.LoginFlow.GetMainWindow(), message, GetResourceText(110746), MessageBoxButton.OK, MessageBoxImage.Exclamation);
                                 SetStatus2(message);
                                 SetImportState(0);
                             }
-                            string tradeNo = (string)TrimString(fields[tradeNoColumn]);
-                            if (IsNullOrEmptyString(tradeNo))
+                            string tradeNo = (string)TextUtilities2.TextHelpers.TrimString(fields[tradeNoColumn]);
+                            if (GoodsShortNameViewModel.IsNullOrEmptyString(tradeNo))
                             {
-                                ShowMessageBoxWithOwner(GetMainWindow(), GetResourceText(232590), GetResourceText(110746), MessageBoxButton.OK, MessageBoxImage.Question);
+                                ShowMessageBoxWithOwner(ShopLogin.LoginFlow.GetMainWindow(), GetResourceText(232590), GetResourceText(110746), MessageBoxButton.OK, MessageBoxImage.Question);
                                 SetStatus2(GetResourceText(232590));
                                 SetImportState(0);
                                 return;
@@ -116,29 +116,29 @@ namespace Zenmetra.ViewModels
                             }
                             lineIndex++;
                         }
-                        if (GetStringListCount(duplicateTradeNos) > 0)
+                        if (TradeManagement.TradeListViewModel.GetStringListCount(duplicateTradeNos) > 0)
                         {
                             message = string.Empty;
                             foreach (string duplicateTradeNo in duplicateTradeNos)
                             {
-                                message = (string)ConcatThreeStrings(message, duplicateTradeNo, ",");
+                                message = (string)GoodsShortNameViewModel.ConcatThreeStrings(message, duplicateTradeNo, ",");
                             }
                             // The loop leaves a trailing comma, as in "A,B,", and the substring
                             // removes it. The list is non-empty here, so the message is at least
                             // two characters long.
-                            ShowMessageBoxWithOwner(GetMainWindow(), FormatStringWithArg(GetResourceText(232624), SubstringAt(message, 0, GetStringLength(message) - 1)), GetResourceText(110746), MessageBoxButton.OK, MessageBoxImage.Question);
+                            ShowMessageBoxWithOwner(ShopLogin.LoginFlow.GetMainWindow(), FormatStringWithArg(GetResourceText(232624), SubstringAt(message, 0, TextUtilities2.TextHelpers.GetStringLength(message) - 1)), GetResourceText(110746), MessageBoxButton.OK, MessageBoxImage.Question);
                             SetStatus2(GetResourceText(232662));
                             SetImportState(0);
                             return;
                         }
                         SetStatus(GetResourceText(232684));
-                        SleepThread(1000);
+                        GoodsShortNameViewModel.SleepThread(1000);
                     }
                     catch (Exception)
                     {
                         // lineIndex is zero-based with the header at 0, so adding 1 gives the
                         // file's line number. A failure on the third physical line reports 3.
-                        ShowMessageBoxWithOwner(GetMainWindow(), FormatStringWithArg(GetResourceText(232706), lineIndex + 1), GetResourceText(110746), MessageBoxButton.OK, MessageBoxImage.Question);
+                        ShowMessageBoxWithOwner(ShopLogin.LoginFlow.GetMainWindow(), FormatStringWithArg(GetResourceText(232706), lineIndex + 1), GetResourceText(110746), MessageBoxButton.OK, MessageBoxImage.Question);
                         SetStatus2(GetResourceText(232742));
                         SetImportState(0);
                         return;
@@ -146,15 +146,15 @@ namespace Zenmetra.ViewModels
 
                     // Duplicates abort the first pass, so the distinct count equals the number of
                     // data rows this pass will visit.
-                    ProgressBarTMaximum = GetStringListCount(tradeNos);
+                    ProgressBarTMaximum = TradeManagement.TradeListViewModel.GetStringListCount(tradeNos);
                     TradeInfo trade = null;
                     OrderInfo order = null;
                     List<OrderInfo> orders = null;
-                    SetStatus2(FormatStringWithArg(GetResourceText(232764), GetStringListCount(tradeNos)));
+                    SetStatus2(FormatStringWithArg(GetResourceText(232764), TradeManagement.TradeListViewModel.GetStringListCount(tradeNos)));
                     lineIndex = 0;
                     int tradeIndex = 1;
                     // The second pass rereads the order file from its first line, header included.
-                    SeekStream(GetReaderBaseStream(reader), 0L, SeekOrigin.Begin);
+                    GoodsShortNameViewModel.SeekStream(GetReaderBaseStream(reader), 0L, SeekOrigin.Begin);
                     while ((line = (string)ReadLineFromReader(reader)) != null)
                     {
                         try
@@ -164,11 +164,11 @@ namespace Zenmetra.ViewModels
                                 lineIndex++;
                                 continue;
                             }
-                            string[][] rows = (string[][])ResolveValue(line);
+                            string[][] rows = CsvParsing.CsvParser.ParseCsv(line);
                             if (rows.Length == 0)
                             {
                                 message = (string)FormatStringWithArray(GetResourceText(232526), new object[0]);
-                                ShowMessageBoxWithOwner(GetMainWindow(), message, GetResourceText(110746), MessageBoxButton.OK, MessageBoxImage.Exclamation);
+                                ShowMessageBoxWithOwner(ShopLogin.LoginFlow.GetMainWindow(), message, GetResourceText(110746), MessageBoxButton.OK, MessageBoxImage.Exclamation);
                                 SetStatus2(message);
                                 SetImportState(0);
                                 return;
@@ -176,32 +176,32 @@ namespace Zenmetra.ViewModels
                             string[] fields = rows[0];
                             trade = new TradeInfo();
                             orders = new List<OrderInfo>();
-                            SetTradeNo(trade, TrimString(fields[tradeNoColumn]));
+                            SetTradeNo(trade, TextUtilities2.TextHelpers.TrimString(fields[tradeNoColumn]));
                             SetShopId(trade, -100);
                             SetBuyerIdent(trade, fields[buyerIdentColumn]);
                             // Empty amount fields become 0. Text that fails to convert throws, and
                             // the catch below aborts the import, reporting the one-based line
                             // number.
-                            SetTradeDiscountFee(trade, IsNullOrEmptyString(fields[discountFeeColumn]) ? 0d : ConvertStringToDouble(fields[discountFeeColumn]));
+                            SetTradeDiscountFee(trade, GoodsShortNameViewModel.IsNullOrEmptyString(fields[discountFeeColumn]) ? 0d : ConvertStringToDouble(fields[discountFeeColumn]));
                             SetBuyerRemark(trade, fields[buyerRemarkColumn]);
                             SetReceiverName(trade, fields[receiverNameColumn]);
                             SetReceiverState(trade, fields[receiverStateColumn]);
                             SetReceiverCity(trade, fields[receiverCityColumn]);
                             SetReceiverDistrict(trade, fields[receiverDistrictColumn]);
                             SetReceiverAddress(trade, fields[receiverAddressColumn]);
-                            SetTradePayFeeTotal(trade, IsNullOrEmptyString(fields[payFeeTotalColumn]) ? 0d : ConvertStringToDouble(fields[payFeeTotalColumn]));
-                            SetTradeSellerRecvRefund(trade, IsNullOrEmptyString(fields[sellerRecvRefundColumn]) ? 0d : ConvertStringToDouble(fields[sellerRecvRefundColumn]));
+                            SetTradePayFeeTotal(trade, GoodsShortNameViewModel.IsNullOrEmptyString(fields[payFeeTotalColumn]) ? 0d : ConvertStringToDouble(fields[payFeeTotalColumn]));
+                            global::App.Orders.TradeFieldAccessors.SetTradeSellerRecvRefund(trade, GoodsShortNameViewModel.IsNullOrEmptyString(fields[sellerRecvRefundColumn]) ? 0d : ConvertStringToDouble(fields[sellerRecvRefundColumn]));
                             // A missing create time falls back to the current time.
-                            SetCreateTime(trade, IsNullOrEmptyString(fields[createTimeColumn]) ? GetNow() : ConvertStringToDateTime(fields[createTimeColumn]));
+                            SetCreateTime(trade, GoodsShortNameViewModel.IsNullOrEmptyString(fields[createTimeColumn]) ? GetNow() : ConvertStringToDateTime(fields[createTimeColumn]));
                             SetTradeGoodsTitle(trade, InvokeHelperWithFlag(fields[goodsTitleColumn], 255, true));
                             string mobile = fields[receiverMobileColumn];
                             // The mobile is set only when the field has text. Otherwise the
                             // TradeInfo value is left as constructed.
-                            if (!IsNullOrEmptyString(mobile))
+                            if (!GoodsShortNameViewModel.IsNullOrEmptyString(mobile))
                             {
-                                SetReceiverMobile(trade, ReplaceText(mobile, GetResourceText(74514), ""));
+                                SetReceiverMobile(trade, SearchTradeForTradeNoViewModel.ReplaceText(mobile, GetResourceText(74514), ""));
                             }
-                            SetTradePostFee(trade, IsNullOrEmptyString(fields[postFeeColumn]) ? 0d : ConvertStringToDouble(fields[postFeeColumn]));
+                            SearchTradeForTradeNoViewModel.SetTradePostFee(trade, GoodsShortNameViewModel.IsNullOrEmptyString(fields[postFeeColumn]) ? 0d : ConvertStringToDouble(fields[postFeeColumn]));
                             SetTradeReceiverZip(trade, fields[receiverZipColumn]);
                             SetSellerRemark(trade, fields[sellerRemarkColumn]);
                             SetSource(trade, 1);
@@ -213,8 +213,8 @@ namespace Zenmetra.ViewModels
                             // the work grows as order rows times item lines.
                             using (FileStream itemStream = new FileStream(ItemTFilePath, FileMode.Open, FileAccess.Read))
                             {
-                                StreamReader itemReader = new StreamReader(itemStream, (Encoding)GetDefaultEncoding());
-                                SeekStream(GetReaderBaseStream(itemReader), 0L, SeekOrigin.Begin);
+                                StreamReader itemReader = new StreamReader(itemStream, (Encoding)TextUtilities2.TextHelpers.GetDefaultEncoding());
+                                GoodsShortNameViewModel.SeekStream(GetReaderBaseStream(itemReader), 0L, SeekOrigin.Begin);
                                 string itemLine = string.Empty;
                                 int itemLineIndex = 0;
                                 while ((itemLine = (string)ReadLineFromReader(itemReader)) != null)
@@ -226,11 +226,11 @@ namespace Zenmetra.ViewModels
                                             itemLineIndex++;
                                             continue;
                                         }
-                                        string[][] itemRows = (string[][])ResolveValue(itemLine);
+                                        string[][] itemRows = CsvParsing.CsvParser.ParseCsv(itemLine);
                                         if (itemRows.Length == 0)
                                         {
                                             message = (string)FormatStringWithArray(GetResourceText(232526), new object[0]);
-                                            ShowMessageBoxWithOwner(GetMainWindow(), message, GetResourceText(110746), MessageBoxButton.OK, MessageBoxImage.Exclamation);
+                                            ShowMessageBoxWithOwner(ShopLogin.LoginFlow.GetMainWindow(), message, GetResourceText(110746), MessageBoxButton.OK, MessageBoxImage.Exclamation);
                                             SetStatus2(message);
                                             SetImportState(0);
                                             return;
@@ -240,25 +240,25 @@ namespace Zenmetra.ViewModels
                                         // number was trimmed when set, while the item field is
                                         // compared as read. Trades with no matching items get an
                                         // empty Orders list and a goods amount of 0.
-                                        if (StringEqualsValue(GetTradeNo(trade), itemFields[itemTradeNoColumn]))
+                                        if (StringEqualsValue(ThreePlTradeViewModel.GetTradeNo(trade), itemFields[itemTradeNoColumn]))
                                         {
                                             order = new OrderInfo();
-                                            SetOrderItemName(order, InvokeHelperWithFlag(itemFields[itemNameColumn], 255, true));
+                                            global::App.Orders.TradeFieldAccessors.SetOrderItemName(order, InvokeHelperWithFlag(itemFields[itemNameColumn], 255, true));
                                             // Every item adds the separator and then its name, so
                                             // the result starts with the separator. For items X
                                             // and Y it is separator, X, separator, Y.
-                                            goodsTitle = (string)ConcatThreeStrings(goodsTitle, GetResourceText(20680), GetOrderItemName(order));
-                                            SetOrderOriginalName(order, GetOrderItemName(order));
+                                            goodsTitle = (string)GoodsShortNameViewModel.ConcatThreeStrings(goodsTitle, GetResourceText(20680), GetOrderItemName(order));
+                                            global::App.Orders.TradeFieldAccessors.SetOrderOriginalName(order, GetOrderItemName(order));
                                             // The order number is the MD5 of the stored item name
                                             // plus the raw stock attribute. Two lines in one trade
                                             // with the same name and attribute therefore get the
                                             // same order number.
                                             string orderKey = (string)ConcatStrings(GetOrderItemName(order), itemFields[itemStockAttrColumn]);
-                                            SetOrderNo(order, GetMd5Hash(orderKey));
-                                            SetOrderItemCode(order, InvokeHelperWithFlag(itemFields[itemCodeColumn], 50, true));
-                                            SetOrderStockAttr(order, InvokeHelperWithFlag(itemFields[itemStockAttrColumn], 255, true));
-                                            SetOrderDealPrice(order, IsNullOrEmptyString(itemFields[itemDealPriceColumn]) ? 0d : ConvertStringToDouble(itemFields[itemDealPriceColumn]));
-                                            SetOrderDealCount(order, IsNullOrEmptyString(itemFields[itemDealCountColumn]) ? 0 : ConvertStringToInt(itemFields[itemDealCountColumn]));
+                                            global::App.Orders.TradeFieldAccessors.SetOrderNo(order, GetMd5Hash(orderKey));
+                                            global::App.Orders.TradeFieldAccessors.SetOrderItemCode(order, InvokeHelperWithFlag(itemFields[itemCodeColumn], 50, true));
+                                            global::App.Orders.TradeFieldAccessors.SetOrderStockAttr(order, InvokeHelperWithFlag(itemFields[itemStockAttrColumn], 255, true));
+                                            global::App.Orders.TradeFieldAccessors.SetOrderDealPrice(order, GoodsShortNameViewModel.IsNullOrEmptyString(itemFields[itemDealPriceColumn]) ? 0d : ConvertStringToDouble(itemFields[itemDealPriceColumn]));
+                                            global::App.Orders.TradeFieldAccessors.SetOrderDealCount(order, GoodsShortNameViewModel.IsNullOrEmptyString(itemFields[itemDealCountColumn]) ? 0 : ConvertStringToInt(itemFields[itemDealCountColumn]));
                                             // The goods amount is the sum of deal counts over
                                             // matched items. An empty count contributes 0.
                                             goodsAmount += GetOrderDealCount(order);
@@ -271,7 +271,7 @@ namespace Zenmetra.ViewModels
                                         // itemLineIndex counts the header as 0, so adding 1 gives
                                         // the line number in the item file.
                                         message = (string)FormatStringWithTwoArgs(GetResourceText(232792), itemLineIndex + 1, GetExceptionMessage(ex));
-                                        ShowMessageBoxWithOwner(GetMainWindow(), message, GetResourceText(110746), MessageBoxButton.OK, MessageBoxImage.Exclamation);
+                                        ShowMessageBoxWithOwner(ShopLogin.LoginFlow.GetMainWindow(), message, GetResourceText(110746), MessageBoxButton.OK, MessageBoxImage.Exclamation);
                                         SetStatus2(message);
                                         SetImportState(0);
                                         return;
@@ -287,12 +287,12 @@ namespace Zenmetra.ViewModels
                             // The progress value only ever increases here and is expected to reach
                             // ProgressBarTMaximum after the last row.
                             ProgressBarTValue += 1;
-                            SetStatus2(FormatStringWithTwoArgs(GetResourceText(232836), tradeIndex, GetStringListCount(tradeNos)));
+                            SetStatus2(FormatStringWithTwoArgs(GetResourceText(232836), tradeIndex, TradeManagement.TradeListViewModel.GetStringListCount(tradeNos)));
                         }
                         catch (Exception ex)
                         {
                             message = (string)FormatStringWithTwoArgs(GetResourceText(232868), lineIndex + 1, GetExceptionMessage(ex));
-                            ShowMessageBoxWithOwner(GetMainWindow(), message, GetResourceText(110746), MessageBoxButton.OK, MessageBoxImage.Exclamation);
+                            ShowMessageBoxWithOwner(ShopLogin.LoginFlow.GetMainWindow(), message, GetResourceText(110746), MessageBoxButton.OK, MessageBoxImage.Exclamation);
                             SetStatus2(message);
                             SetImportState(0);
                             return;
@@ -304,7 +304,7 @@ namespace Zenmetra.ViewModels
                         TradeTList.Add(trade);
                     }
                     CloseReader(reader);
-                    SetStatus2(FormatStringWithThreeArgs(GetResourceText(232908), GetStringListCount(tradeNos), GetStringListCount(tradeNos), GetTradeInfoCount(TradeTList)));
+                    SetStatus2(FormatStringWithThreeArgs(GetResourceText(232908), TradeManagement.TradeListViewModel.GetStringListCount(tradeNos), TradeManagement.TradeListViewModel.GetStringListCount(tradeNos), GetTradeInfoCount(TradeTList)));
                     SetImportState(0);
                 }
             }

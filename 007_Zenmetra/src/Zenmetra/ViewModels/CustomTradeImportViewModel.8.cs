@@ -70,12 +70,12 @@ namespace Zenmetra.ViewModels
 
                             // Only the first record parsed from a line is used. A line that yields
                             // no record stops the whole import.
-                            string[][] trs = Normal.GetRecordFromString(lineT);
+                            string[][] trs = CsvParsing.CsvParser.ParseCsv(lineT);
 
                             if(trs.Length == 0)
                             {
                                 string msg = Normal.FormatString(Languag.IDST_String133);
-                                MessageBox.Show((Window)GetMainWindow(), msg, FxResources.Information, MessageBoxButton.OK, MessageBoxImage.Exclamation);
+                                MessageBox.Show((Window)ShopLogin.LoginFlow.GetMainWindow(), msg, FxResources.Information, MessageBoxButton.OK, MessageBoxImage.Exclamation);
                                 StatusMSG = msg;
                                 return;
                             }
@@ -87,7 +87,7 @@ namespace Zenmetra.ViewModels
                             // added to TradeTList.
                             if (StringUtils.IsNullOrEmpty(ttid))
                             {
-                                MessageBox.Show((Window)GetMainWindow(), Languag.IDST_String362, FxResources.Information, MessageBoxButton.OK, MessageBoxImage.Question);
+                                MessageBox.Show((Window)ShopLogin.LoginFlow.GetMainWindow(), Languag.IDST_String362, FxResources.Information, MessageBoxButton.OK, MessageBoxImage.Question);
                                 StatusMSG = Languag.IDST_String362;
                                 return;
                             }
@@ -121,7 +121,7 @@ namespace Zenmetra.ViewModels
                             {
                                 ssMsg += mm + ",";
                             }
-                            MessageBox.Show((Window)GetMainWindow(), Normal.FormatString(Languag.IDST_String363, ssMsg.Substring(0, ssMsg.Length - 1)), FxResources.Information, MessageBoxButton.OK, MessageBoxImage.Question);
+                            MessageBox.Show((Window)ShopLogin.LoginFlow.GetMainWindow(), Normal.FormatString(Languag.IDST_String363, ssMsg.Substring(0, ssMsg.Length - 1)), FxResources.Information, MessageBoxButton.OK, MessageBoxImage.Question);
                             StatusMSG = Languag.IDST_String364;
                             return;
                         }
@@ -131,7 +131,7 @@ namespace Zenmetra.ViewModels
                     }
                     catch (Exception ex)
                     {
-                        MessageBox.Show((Window)GetMainWindow(), "处理订单第" + (i + 1) + "行数据失败！", FxResources.Information, MessageBoxButton.OK, MessageBoxImage.Question);
+                        MessageBox.Show((Window)ShopLogin.LoginFlow.GetMainWindow(), "处理订单第" + (i + 1) + "行数据失败！", FxResources.Information, MessageBoxButton.OK, MessageBoxImage.Question);
                         StatusMSG = "订单文件文件数据解析失败！";
                         return;
                     }
@@ -162,12 +162,12 @@ namespace Zenmetra.ViewModels
 
                         try
                         {
-                            string[][] trs = Normal.GetRecordFromString(lineT);
+                            string[][] trs = CsvParsing.CsvParser.ParseCsv(lineT);
 
                             if (trs.Length == 0)
                             {
                                 string msg = Normal.FormatString(Languag.IDST_String133);
-                                MessageBox.Show((Window)GetMainWindow(), msg, FxResources.Information, MessageBoxButton.OK, MessageBoxImage.Exclamation);
+                                MessageBox.Show((Window)ShopLogin.LoginFlow.GetMainWindow(), msg, FxResources.Information, MessageBoxButton.OK, MessageBoxImage.Exclamation);
                                 StatusMSG = msg;
                                 return;
                             }
@@ -224,12 +224,12 @@ namespace Zenmetra.ViewModels
                                             continue;
                                         }
 
-                                        string[][] trs2 = Normal.GetRecordFromString(lineT2);
+                                        string[][] trs2 = CsvParsing.CsvParser.ParseCsv(lineT2);
 
                                         if(trs2.Length == 0)
                                         {
                                             string msg = Normal.FormatString(Languag.IDST_String133);
-                                            MessageBox.Show((Window)GetMainWindow(), msg, FxResources.Information, MessageBoxButton.OK, MessageBoxImage.Exclamation);
+                                            MessageBox.Show((Window)ShopLogin.LoginFlow.GetMainWindow(), msg, FxResources.Information, MessageBoxButton.OK, MessageBoxImage.Exclamation);
                                             StatusMSG = msg;
                                             // This return leaves the whole import. Trades already
                                             // added to TradeTList stay there.
@@ -265,7 +265,7 @@ namespace Zenmetra.ViewModels
                                         // index3 + 1 is the 1-based line number in the item file,
                                         // counting the header.
                                         string ssMsg = Normal.FormatString(Languag.IDST_String366, index3 + 1, Normal.GetErrorMsg(ex));
-                                        MessageBox.Show((Window)GetMainWindow(), ssMsg, FxResources.Information, MessageBoxButton.OK, MessageBoxImage.Exclamation);
+                                        MessageBox.Show((Window)ShopLogin.LoginFlow.GetMainWindow(), ssMsg, FxResources.Information, MessageBoxButton.OK, MessageBoxImage.Exclamation);
                                         StatusMSG = ssMsg; 
                                         return;
                                     }
@@ -289,7 +289,7 @@ namespace Zenmetra.ViewModels
                             // index counts the header, so index + 1 is the 1-based line number of
                             // the failing order line.
                             string ssMsg = Normal.FormatString(Languag.IDST_String369, index + 1, Normal.GetErrorMsg(ex));
-                            MessageBox.Show((Window)GetMainWindow(), ssMsg, FxResources.Information, MessageBoxButton.OK, MessageBoxImage.Exclamation);
+                            MessageBox.Show((Window)ShopLogin.LoginFlow.GetMainWindow(), ssMsg, FxResources.Information, MessageBoxButton.OK, MessageBoxImage.Exclamation);
                             StatusMSG = ssMsg; 
                             return;
                         }

@@ -59,7 +59,7 @@ namespace Zenmetra.ViewModels
                     int columnDealPrice = 6;
                     int columnStockAttr = 3;
 
-                    System.IO.StreamReader orderStreamReader = new System.IO.StreamReader(orderFileStream, (System.Text.Encoding)GetDefaultEncoding());
+                    System.IO.StreamReader orderStreamReader = new System.IO.StreamReader(orderFileStream, (System.Text.Encoding)TextUtilities2.TextHelpers.GetDefaultEncoding());
                     orderStreamReader.BaseStream.Seek(0, System.IO.SeekOrigin.Begin);
                     string strOrderLine = string.Empty;
                     try
@@ -88,7 +88,7 @@ namespace Zenmetra.ViewModels
                             // The first pass reads column 0 only, so a line with too few columns
                             // gets through here and fails only in the second pass.
                             string tradeNo = arrayOrderColumns[columnTradeNo];
-                            if (IsNullOrEmptyString(tradeNo))
+                            if (GoodsShortNameViewModel.IsNullOrEmptyString(tradeNo))
                             {
                                 MessageBox.Show(Application.Current.MainWindow, (string)Application.Current.FindResource("TradenoNullMsg"), (string)Application.Current.FindResource("ErrorMsgBoxTitle"), MessageBoxButton.OK, MessageBoxImage.Question);
                                 SetStatus2((string)Application.Current.FindResource("TradenoNullMsg"));
@@ -195,15 +195,15 @@ namespace Zenmetra.ViewModels
                             string receiverMobile = arrayOrderColumns[columnReceiverMobile];
                             // With no mobile in the file, ReceiverMobile is left unset instead of
                             // being set to empty.
-                            if (!IsNullOrEmptyString(receiverMobile))
+                            if (!GoodsShortNameViewModel.IsNullOrEmptyString(receiverMobile))
                             {
                                 // The resource text 74514 is removed from the mobile number before
                                 // it is stored.
-                                tradeInfo.ReceiverMobile = (string)ReplaceText(receiverMobile, GetResourceText(74514), "");
+                                tradeInfo.ReceiverMobile = (string)SearchTradeForTradeNoViewModel.ReplaceText(receiverMobile, GetResourceText(74514), "");
                             }
                             // An empty post fee counts as 0, while any other text that fails to
                             // convert throws and aborts at this line.
-                            SetTradePostFee(tradeInfo, IsNullOrEmptyString(arrayOrderColumns[columnPostFee]) ? 0d : ConvertStringToDouble(arrayOrderColumns[columnPostFee]));
+                            SearchTradeForTradeNoViewModel.SetTradePostFee(tradeInfo, GoodsShortNameViewModel.IsNullOrEmptyString(arrayOrderColumns[columnPostFee]) ? 0d : ConvertStringToDouble(arrayOrderColumns[columnPostFee]));
                             SetTradeReceiverZip(tradeInfo, arrayOrderColumns[columnReceiverZip]);
                             tradeInfo.SellerRemark = arrayOrderColumns[columnSellerRemark];
                             tradeInfo.Source = 1;
@@ -216,7 +216,7 @@ namespace Zenmetra.ViewModels
                             // goods lines can appear anywhere and in any order in it.
                             using (System.IO.FileStream itemFileStream = new System.IO.FileStream(ItemTFilePath, System.IO.FileMode.Open, System.IO.FileAccess.Read))
                             {
-                                System.IO.StreamReader itemStreamReader = new System.IO.StreamReader(itemFileStream, (System.Text.Encoding)GetDefaultEncoding());
+                                System.IO.StreamReader itemStreamReader = new System.IO.StreamReader(itemFileStream, (System.Text.Encoding)TextUtilities2.TextHelpers.GetDefaultEncoding());
                                 itemStreamReader.BaseStream.Seek(0, System.IO.SeekOrigin.Begin);
                                 string strItemLine = string.Empty;
                                 int itemRowCount = 0;
@@ -244,31 +244,31 @@ namespace Zenmetra.ViewModels
                                         // Only goods lines whose column 0 matches this trade's
                                         // number are kept. A trade with no matching line gets an
                                         // empty Orders list, goods amount 0 and an empty title.
-                                        if (!StringEqualsValue(GetTradeNo(tradeInfo), arrayItemColumns[columnTradeNo]))
+                                        if (!StringEqualsValue(ThreePlTradeViewModel.GetTradeNo(tradeInfo), arrayItemColumns[columnTradeNo]))
                                         {
                                             itemRowCount++;
                                             continue;// 非当前订单
                                         }
 
                                         orderInfo = new OrderInfo();
-                                        SetOrderItemName(orderInfo, InvokeHelperWithFlag(arrayItemColumns[columnItemName], 255, true));
+                                        global::App.Orders.TradeFieldAccessors.SetOrderItemName(orderInfo, InvokeHelperWithFlag(arrayItemColumns[columnItemName], 255, true));
                                         // Each goods name is prefixed with the text of resource
                                         // 20680, so the title begins with that text whenever there
                                         // is at least one goods line.
                                         goodsTitle = goodsTitle + GetResourceText(20680) + GetOrderItemName(orderInfo);
-                                        SetOrderOriginalName(orderInfo, GetOrderItemName(orderInfo));
+                                        global::App.Orders.TradeFieldAccessors.SetOrderOriginalName(orderInfo, GetOrderItemName(orderInfo));
                                         // The order number is the MD5 of the shortened goods name
                                         // plus the raw stock-attribute column. Two lines of one
                                         // trade with the same name and attribute get the same
                                         // order number.
                                         string orderKey = GetOrderItemName(orderInfo) + arrayItemColumns[columnStockAttr];
-                                        SetOrderNo(orderInfo, GetMd5Hash(orderKey));
-                                        SetOrderSellCode(orderInfo, InvokeHelperWithFlag(arrayItemColumns[columnSellCode], 50, true));
-                                        SetOrderStockAttr(orderInfo, InvokeHelperWithFlag(arrayItemColumns[columnStockAttr], 255, true));
-                                        SetOrderDealPrice(orderInfo, IsNullOrEmptyString(arrayItemColumns[columnDealPrice]) ? 0d : ConvertStringToDouble(arrayItemColumns[columnDealPrice]));
+                                        global::App.Orders.TradeFieldAccessors.SetOrderNo(orderInfo, GetMd5Hash(orderKey));
+                                        global::App.Orders.TradeFieldAccessors.SetOrderSellCode(orderInfo, InvokeHelperWithFlag(arrayItemColumns[columnSellCode], 50, true));
+                                        global::App.Orders.TradeFieldAccessors.SetOrderStockAttr(orderInfo, InvokeHelperWithFlag(arrayItemColumns[columnStockAttr], 255, true));
+                                        global::App.Orders.TradeFieldAccessors.SetOrderDealPrice(orderInfo, GoodsShortNameViewModel.IsNullOrEmptyString(arrayItemColumns[columnDealPrice]) ? 0d : ConvertStringToDouble(arrayItemColumns[columnDealPrice]));
                                         // An empty deal count counts as 0 and adds nothing to
                                         // totalProductCount.
-                                        SetOrderDealCount(orderInfo, IsNullOrEmptyString(arrayItemColumns[columnDealCount]) ? 0 : ConvertStringToInt(arrayItemColumns[columnDealCount]));
+                                        global::App.Orders.TradeFieldAccessors.SetOrderDealCount(orderInfo, GoodsShortNameViewModel.IsNullOrEmptyString(arrayItemColumns[columnDealCount]) ? 0 : ConvertStringToInt(arrayItemColumns[columnDealCount]));
                                         totalProductCount += GetOrderDealCount(orderInfo);
                                         orderInfoList.Add(orderInfo);
                                         itemRowCount++;
@@ -366,7 +366,7 @@ namespace Zenmetra.ViewModels
 
         internal static object WrapObject(object value)
         {
-            return ConfigAccess.AppConfigHelper.ReadConfigValue(value);
+            return ConfigAccess.AppConfigHelper.ReadConfigValue((string)value);
         }
 
         /// <summary>

@@ -29,7 +29,7 @@ namespace Zenmetra.ViewModels
         private List<DlyCorpInfo> dlyCorps;
 
         private static readonly BLL.Trade dsTrade = new BLL.Trade();
-        private static readonly BLL.BillNoService dzmdMgr = new BLL.BillNoService();
+        private static readonly BLL.DzmdDlyBillNo dzmdMgr = new BLL.DzmdDlyBillNo();
         private static readonly BLL.UserDlyForms dlyForms = new BLL.UserDlyForms();
 
         #endregion Business Logic Object

@@ -20,7 +20,7 @@ namespace Zenmetra.ViewModels
         {
             // The main window's shop selection is copied into this screen first, so the read of
             // ShoplistBinding further down sees that shop.
-            var mainSelectedShop = GetShoplistSelectedItem(GetShopsBinding(GetMainWindowInstance()));
+            var mainSelectedShop = WaybillQuery.WaybillQueryViewModel.GetShoplistSelectedItem(global::App.Dashboard.MainWindowViewModel.GetShopsBinding(MainWindow.GetMainWindowInstance()));
             if (mainSelectedShop != null)
             {
                 SetShoplistSelectedItem(ShoplistBinding, mainSelectedShop);
@@ -77,7 +77,7 @@ namespace Zenmetra.ViewModels
 
             BuyerMsgTypeList = new ObservableCollection<string>() { "买家公开", "买家内部", "旺旺" };
 
-            var shopInfo = (LoginInfo)GetShoplistSelectedItem(ShoplistBinding);
+            var shopInfo = (LoginInfo)WaybillQuery.WaybillQueryViewModel.GetShoplistSelectedItem(ShoplistBinding);
             InitializeControls();
             if (shopInfo != null)
             {
@@ -97,7 +97,7 @@ namespace Zenmetra.ViewModels
                 InitializeStartup();
                 return;
             }
-            var shopInfo = (ShopInfo)GetShoplistSelectedItem(ShoplistBinding);
+            var shopInfo = (ShopInfo)WaybillQuery.WaybillQueryViewModel.GetShoplistSelectedItem(ShoplistBinding);
             if (shopInfo == null)
             {
                 MessageBox.Show(string.Format((string)GetStringResource(278554), new object[0]));
@@ -109,14 +109,14 @@ namespace Zenmetra.ViewModels
             try
             {
                 string xml = string.Empty;
-                SellerType shopInfoTarget_Route = GetSellerType((string)GetShopType(shopInfo));
+                SellerType shopInfoTarget_Route = GetSellerType((string)GoodsShortNameViewModel.GetShopType(shopInfo));
                 long size_Insurance = 0;
                 string special_Content = "";
-                string shopInfoName = (string)GetShopIdent(shopInfo);
+                string shopInfoName = (string)Services.YouZan.YZApi.GetShopIdent(shopInfo);
                 // The query is limited to site 1 and config type 5. The shop id is appended as an
                 // Int64, so its text in the query is always a plain number.
                 const string strSqlWhere = "  Site_Id= 1 and Config_Type = 5 ";
-                List<AppConfigInfo> appConfigs = Bm7OoduWPhy.GetModelList(strSqlWhere + "   and Shop_Id=" + Convert.ToInt64(GetShopId(shopInfo)));
+                List<AppConfigInfo> appConfigs = bll.GetModelList(strSqlWhere + "   and Shop_Id=" + Convert.ToInt64(ThreePlTradeViewModel.GetShopId(shopInfo)));
                 ShippingSettingInfo shippingSetting = shippingSettingInfo;
                 DeliveryBillSettingInfo deliveryBillSetting = deliveryBillSettingInfo;
                 // Only XmlException is caught here, so the upload still goes ahead with an empty
@@ -170,9 +170,9 @@ namespace Zenmetra.ViewModels
                     deliveryBillJson, xml, size_Insurance, special_Content);
                 // Local settings are saved only when the service accepts the upload. On an API
                 // error nothing is stored locally.
-                if (IsApiError(apiResult))
+                if (GoodsShortNameViewModel.IsApiError(apiResult))
                 {
-                    MessageBox.Show(string.Format((string)GetStringResource(279010), GetApiErrorMessage(apiResult)));
+                    MessageBox.Show(string.Format((string)GetStringResource(279010), GoodsShortNameViewModel.GetApiErrorMessage(apiResult)));
                     return;
                 }
                 TrySaveBillSettings();

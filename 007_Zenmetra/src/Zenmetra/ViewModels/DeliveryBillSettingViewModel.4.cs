@@ -19,12 +19,12 @@ namespace Zenmetra.ViewModels
         {
             try
             {
-                ShopInfo shopInfo = (ShopInfo)GetShoplistSelectedItem(ShoplistBinding);
+                ShopInfo shopInfo = (ShopInfo)WaybillQuery.WaybillQueryViewModel.GetShoplistSelectedItem(ShoplistBinding);
                 if (shopInfo != null)
                 {
 
-                    SellerType sellerType = GetSellerType((string)GetShopType(shopInfo));
-                    string sessionKey = (string)GetShopIdent(shopInfo);
+                    SellerType sellerType = GetSellerType((string)GoodsShortNameViewModel.GetShopType(shopInfo));
+                    string sessionKey = (string)Services.YouZan.YZApi.GetShopIdent(shopInfo);
                     long shopId = 0;
                     string appKey = "";
                     List<AppConfigInfo> appConfigInfos = null;
@@ -32,9 +32,9 @@ namespace Zenmetra.ViewModels
                     DeliveryBillSettingInfo deliveryBillSetting = null;
                     string template = string.Empty;
                     ApiResult v = (ApiResult)QuerySellerData(sellerType, sessionKey, shopId, appKey);
-                    if (!IsApiError(v))
+                    if (!GoodsShortNameViewModel.IsApiError(v))
                     {
-                        DeliveryBillInfo dbInfo = JsonConvert.DeserializeObject<DeliveryBillInfo>((string)GetApiErrorMessage(v));
+                        DeliveryBillInfo dbInfo = JsonConvert.DeserializeObject<DeliveryBillInfo>((string)GoodsShortNameViewModel.GetApiErrorMessage(v));
                         if (dbInfo != null)
                         {
                             #region 解析
@@ -67,33 +67,33 @@ namespace Zenmetra.ViewModels
                         // An empty template leaves any existing local file untouched.
                         if (!IsStringEmpty(template))
                         {
-                            WriteTextFile(templatePath, template, GetUtf8Encoding());
+                            WriteTextFile(templatePath, template, GoodsShortNameViewModel.GetUtf8Encoding());
                         }
-                        MessageBoxResult mrt = ShowMessageBoxWithOptions(FormatStringWithArg("将列表选择需要改变的店铺数据替换\n确认替换吗", GetUpdateTime(dbInfo)), "确认", MessageBoxButton.YesNo, MessageBoxImage.Question);
+                        MessageBoxResult mrt = ShowMessageBoxWithOptions(CustomTradeImportViewModel.FormatStringWithArg("将列表选择需要改变的店铺数据替换\n确认替换吗", GetUpdateTime(dbInfo)), "确认", MessageBoxButton.YesNo, MessageBoxImage.Question);
                         if (mrt == MessageBoxResult.Yes)
                         {
                             // The tuple order must match the order LoadSettings reads its items
                             // in.
                             LoadSettings(new Tuple<DeliveryBillSettingInfo, ShippingSettingInfo, ShopInfo, List<AppConfigInfo>>(deliveryBillSetting, shippingSetting, shopInfo, appConfigInfos));
-                            ShowMessageBox(GetStringResource(279234));
+                            AddCNTemplateViewModel.ShowMessageBox(GetStringResource(279234));
                         }
                     }
                     else
                     {
-                        ShowMessageBox("调用接口失败 。" + GetApiErrorMessage(v));
+                        AddCNTemplateViewModel.ShowMessageBox("调用接口失败 。" + GoodsShortNameViewModel.GetApiErrorMessage(v));
                     }
                 }
                 else
                 {
-                    ShowMessageBox(FormatStringWithArray(GetStringResource(279102), new object[0]));
+                    AddCNTemplateViewModel.ShowMessageBox(CustomTradeImportViewModel.FormatStringWithArray(GetStringResource(279102), new object[0]));
                 }
             }
             catch (Exception ex)
             {
                 // JSON, file-write and service failures all end here; no settings are applied once
                 // any step throws.
-                LogError(logger, "调用接口失败 。" + GetExceptionMessage(ex));
-                ShowMessageBox("调用接口失败 。" + GetExceptionMessage(ex));
+                GoodsShortNameViewModel.LogError(logger, "调用接口失败 。" + GoodsShortNameViewModel.GetExceptionMessage(ex));
+                AddCNTemplateViewModel.ShowMessageBox("调用接口失败 。" + GoodsShortNameViewModel.GetExceptionMessage(ex));
             }
         }
 
@@ -174,8 +174,8 @@ namespace Zenmetra.ViewModels
 
             // These calls take the class fields shippingSetting and deliveryBillSetting, not the
             // locals of SubmitDeliveryBillSettings, and key them by the shop id.
-            shippingSettingInfo = (ShippingSettingInfo)LoadShippingSetting(shippingSetting, GetShopId(shopInfo));
-            deliveryBillSettingInfo = (DeliveryBillSettingInfo)LoadDeliveryBillSetting(deliveryBillSetting, GetShopId(shopInfo));
+            shippingSettingInfo = (ShippingSettingInfo)LoadShippingSetting(shippingSetting, ThreePlTradeViewModel.GetShopId(shopInfo));
+            deliveryBillSettingInfo = (DeliveryBillSettingInfo)LoadDeliveryBillSetting(deliveryBillSetting, ThreePlTradeViewModel.GetShopId(shopInfo));
             ApplyShopInfo(shopInfo);
         }
 

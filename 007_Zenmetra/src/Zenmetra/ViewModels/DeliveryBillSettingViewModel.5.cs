@@ -9,7 +9,6 @@ using Zenmetra.Utility;
 using System.Windows;
 using System.Windows.Controls;
 using Zenmetra;
-using Zenmetra.Models.Comparer;
 using log4net;
 
 
@@ -83,7 +82,7 @@ namespace Zenmetra.ViewModels
                 TitleSizeSelectItem = GetTitleSize(shippingSettingInfo) == 0 ? "12" : GetTitleSize(shippingSettingInfo).ToString();
                 ContentSizeSelectItem = GetContentSize(shippingSettingInfo) == 0 ? "12" : GetContentSize(shippingSettingInfo).ToString();
                 // A null font style also falls back to 12.
-                BuyerMsgTypeSelectItem = GetFontStyle(shippingSettingInfo) ?? "12";
+                BuyerMsgTypeSelectItem = (string)GetFontStyle(shippingSettingInfo) ?? "12";
             }
 
             // An empty settings object is created so the getters below have something to read. A
@@ -112,17 +111,17 @@ namespace Zenmetra.ViewModels
             }
 
             //更新Position值
-            this.Position = (string.IsNullOrEmpty(GetDecimalPosition(deliveryBillSettingInfo))) ? (string)GetStringResource(63192) : GetDecimalPosition(deliveryBillSettingInfo);
+            this.Position = (string.IsNullOrEmpty((string)GetDecimalPosition(deliveryBillSettingInfo))) ? (string)GetStringResource(63192) : (string)GetDecimalPosition(deliveryBillSettingInfo);
 
             // The file swap happens only for this paper type and only when the selected login's
             // shop differs from the shop being applied.
             if (GetPaperType(deliveryBillSettingInfo) == (string)GetStringResource(96944))
             {
                 //获取登录用户实体对象
-                var userInfo = (LoginInfo)GetShoplistSelectedItem(this.ShoplistBinding);
+                var userInfo = (LoginInfo)WaybillQuery.WaybillQueryViewModel.GetShoplistSelectedItem(this.ShoplistBinding);
 
                 //判断是否改变选中店铺
-                if (userInfo != null && currentSelectedShop != null && GetShopId(userInfo) != GetShopId(currentSelectedShop))
+                if (userInfo != null && currentSelectedShop != null && ThreePlTradeViewModel.GetShopId(userInfo) != ThreePlTradeViewModel.GetShopId(currentSelectedShop))
                 {
                     string userFile = (string)ToObjectValue(userInfo);
                     string shopFile = (string)ToObjectValue(currentSelectedShop);
@@ -170,7 +169,7 @@ namespace Zenmetra.ViewModels
         {
             // The selection is read before InitializeControls runs, so LoadShopBindings receives
             // the selection held beforehand.
-            var c = (LoginInfo)GetShoplistSelectedItem(this.ShoplistBinding);
+            var c = (LoginInfo)WaybillQuery.WaybillQueryViewModel.GetShoplistSelectedItem(this.ShoplistBinding);
             InitializeControls();
             LoadShopBindings(c);
         }

@@ -22,13 +22,13 @@ namespace Zenmetra.ViewModels
             // Stub printing needs a joint choice, and nothing is saved until one is picked.
             if (IsPrintStub && MultiJointIndex < 0)
             {
-                ShowMessageBox(GetStringResource(280322));
+                AddCNTemplateViewModel.ShowMessageBox(GetStringResource(280322));
                 return;
             }
             // When saving fails, the window stays open and the cached template file is kept.
             if (!TrySaveBillSettings())
                 return;
-            LoginInfo loginInfo = (LoginInfo)GetShoplistSelectedItem(ShoplistBinding);
+            LoginInfo loginInfo = (LoginInfo)WaybillQuery.WaybillQueryViewModel.GetShoplistSelectedItem(ShoplistBinding);
             if (loginInfo != null)
             {
                 string directory = (string)ToObjectValue(loginInfo);
@@ -84,7 +84,7 @@ namespace Zenmetra.ViewModels
                     ListBoxPaperType.Items.Remove(firstPaperTypeText);
                 if (ListBoxPaperType.Items.Contains(secondPaperTypeText))
                     ListBoxPaperType.Items.Remove(secondPaperTypeText);
-                LoginInfo loginInfo = (LoginInfo)GetShoplistSelectedItem(ShoplistBinding);
+                LoginInfo loginInfo = (LoginInfo)WaybillQuery.WaybillQueryViewModel.GetShoplistSelectedItem(ShoplistBinding);
                 if (loginInfo != null)
                 {
                     Customize customize = new Customize(deliveryBillSettingInfo, (ShopInfo)loginInfo);
@@ -92,7 +92,7 @@ namespace Zenmetra.ViewModels
                     {
                         // Settings are reloaded only when the designer returns true, so a
                         // cancelled design leaves the current settings and product tick unchanged.
-                        shippingSettingInfo = (ShippingSettingInfo)LoadShippingSetting(shippingSetting, GetShopId(loginInfo));
+                        shippingSettingInfo = (ShippingSettingInfo)LoadShippingSetting(shippingSetting, ThreePlTradeViewModel.GetShopId(loginInfo));
                         if (shippingSettingInfo != null)
                             SetNamedItemChecked(ProductInfo, (string)GetStringResource(30496), GetProductURL(shippingSettingInfo));
                     }
@@ -132,7 +132,7 @@ namespace Zenmetra.ViewModels
         {
             if (c.IsChecked == true && string.Equals(c.Tag.ToString(), (string)GetStringResource(279856)))
             {
-                LoginInfo loginInfo = (LoginInfo)GetShoplistSelectedItem(ShoplistBinding);
+                LoginInfo loginInfo = (LoginInfo)WaybillQuery.WaybillQueryViewModel.GetShoplistSelectedItem(ShoplistBinding);
                 string filePath = string.Format((string)GetStringResource(75284), FormatValue(loginInfo));
                 // An option without its template file is unticked after the message, so it cannot
                 // be left on.
@@ -144,7 +144,7 @@ namespace Zenmetra.ViewModels
             }
             else if (c.IsChecked == true && string.Equals(c.Tag.ToString(), (string)GetStringResource(279872)))
             {
-                LoginInfo loginInfo = (LoginInfo)GetShoplistSelectedItem(ShoplistBinding);
+                LoginInfo loginInfo = (LoginInfo)WaybillQuery.WaybillQueryViewModel.GetShoplistSelectedItem(ShoplistBinding);
                 string filePath = string.Format((string)GetStringResource(280238), FormatValue(loginInfo));
                 if (!File.Exists(filePath))
                 {

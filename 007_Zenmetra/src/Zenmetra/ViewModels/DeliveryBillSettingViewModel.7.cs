@@ -14,7 +14,7 @@ namespace Zenmetra.ViewModels
         /// </summary>
         private bool TrySaveBillSettings()
         {
-            LoginInfo login = (LoginInfo)GetShoplistSelectedItem(this.ShoplistBinding);
+            LoginInfo login = (LoginInfo)WaybillQuery.WaybillQueryViewModel.GetShoplistSelectedItem(this.ShoplistBinding);
             ApplyPropertyValue(GetStringResource(74322), this.InvoiceTitle, login);
             ApplyPropertyValue(GetStringResource(74362), this.Memo, login);
             // MultiJointIndex counts from zero but is stored counting from one, so index 0 is
@@ -82,12 +82,12 @@ namespace Zenmetra.ViewModels
             }
             // The shop id is set before the write, so the row that is updated or inserted belongs
             // to this shop.
-            SetShopId2(this.deliveryBillSettingInfo, GetShopId(login));
+            SetShopId2(this.deliveryBillSettingInfo, ThreePlTradeViewModel.GetShopId(login));
 
             int flag;
             // This is an upsert. An existing row for the shop is updated, and otherwise a new row
             // is inserted.
-            if (LoadDeliveryBillSetting(this.deliveryBillSetting, GetShopId(login)) != null)
+            if (LoadDeliveryBillSetting(this.deliveryBillSetting, ThreePlTradeViewModel.GetShopId(login)) != null)
             {
                 flag = UpdateDeliveryBillSetting(this.deliveryBillSetting, this.deliveryBillSettingInfo);
             }
@@ -148,7 +148,7 @@ namespace Zenmetra.ViewModels
             SetMerchandisePic(shippingSettingInfo, IsNamedItemChecked(this.OtherInfo, (string)GetStringResource(279806)));
             // The shop id must be set before RecordExists, because that check reads
             // shippingSettingInfo.
-            SetShopId(shippingSettingInfo, GetShopId(login));
+            SetShopId(shippingSettingInfo, ThreePlTradeViewModel.GetShopId(login));
 
             int saveRes;
             if (RecordExists(this.shippingSetting, shippingSettingInfo))
@@ -167,7 +167,7 @@ namespace Zenmetra.ViewModels
         /// </summary>
         protected override void CloseCommandExecute(System.Windows.Window win)
         {
-            LoginInfo login = (LoginInfo)GetShoplistSelectedItem(this.ShoplistBinding);
+            LoginInfo login = (LoginInfo)WaybillQuery.WaybillQueryViewModel.GetShoplistSelectedItem(this.ShoplistBinding);
             if (login != null)
             {
                 string settingPath = (string)ToObjectValue(login);
@@ -181,13 +181,13 @@ namespace Zenmetra.ViewModels
                         // copy runs before the delete, so if the copy throws, the backup is still
                         // there.
                         CopyFile(backupPath, settingPath, true);
-                        DeleteFile(backupPath);
+                        global::App.Reporting.ApiWrappers.DeleteFile(backupPath);
                     }
                 }
                 catch (Exception e)
                 {
                     // A failed restore is only logged, and the window still closes.
-                    LogError(logger, JoinStrings(GetStringResource(280752), e.ToString()));
+                    GoodsShortNameViewModel.LogError(logger, JoinStrings(GetStringResource(280752), e.ToString()));
                 }
             }
             base.CloseCommandExecute(win);

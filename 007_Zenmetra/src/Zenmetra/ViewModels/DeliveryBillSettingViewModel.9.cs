@@ -85,7 +85,7 @@ namespace Zenmetra.ViewModels
         }
         internal static object ResolveTemplateValue(object c, object d)
         {
-            return AppConfigHelper.GetConfigValueForShop(c, d);
+            return AppConfigHelper.GetConfigValueForShop((string)c, (ShopInfo)d);
         }
         /// <summary>
         /// A null string gives 0. Text that is not an integer throws FormatException, and a value
@@ -234,11 +234,11 @@ namespace Zenmetra.ViewModels
         /// </summary>
         internal static int GetTitleSize(object c)
         {
-            return ((ShippingSettingInfo)c).TitleSize;
+            return (int)((ShippingSettingInfo)c).TitleSize;
         }
         internal static int GetContentSize(object c)
         {
-            return ((ShippingSettingInfo)c).ContentSize;
+            return (int)((ShippingSettingInfo)c).ContentSize;
         }
         internal static object GetFontStyle(object c)
         {
@@ -367,7 +367,7 @@ namespace Zenmetra.ViewModels
         }
         internal static void ApplyPropertyValue(object c, object d, object e)
         {
-            AppConfigHelper.SetConfigValue(c, d, e);
+            AppConfigHelper.SetConfigValue((string)c, (string)d, (ShopInfo)e);
         }
         /// <summary>
         /// The setters from here to SetPrintMode cast d to string: a non-string value throws

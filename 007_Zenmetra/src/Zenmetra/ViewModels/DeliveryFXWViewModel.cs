@@ -664,7 +664,7 @@ namespace Zenmetra.ViewModels
             if (tradeList.Count == 0)
             {
                 this.PageBaseHandle(0);
-                MessageBoxHelper.ShowMessage(MainWindow.Instance(), "因为通过接口平台发货，建议关闭系统短信,不然卖家会收到两遍相同的发货短信", "提示");
+                MessageBoxHelper.ShowMessage(MainWindow.Instance, "因为通过接口平台发货，建议关闭系统短信,不然卖家会收到两遍相同的发货短信", "提示");
                 return;
             }
 

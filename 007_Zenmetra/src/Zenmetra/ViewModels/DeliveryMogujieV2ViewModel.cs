@@ -37,7 +37,7 @@ namespace Zenmetra.ViewModels
         private static readonly ILog Log = log4net.LogManager.GetLogger(typeof (DeliveryMogujieV2ViewModel));
         private List<DlyCorpInfo> dlyCorpInfos;
         private static readonly Zenmetra.BLL.Trade TradeDal = new Zenmetra.BLL.Trade();
-        private static readonly BillNoService DzmdDlyBillNoDal = new BillNoService();
+        private static readonly DzmdDlyBillNo DzmdDlyBillNoDal = new DzmdDlyBillNo();
         private static readonly UserDlyForms UserDlyFormsDal = new UserDlyForms();
         private static List<TradeInfo> manySendSuccessTrades = new List<TradeInfo>();
         private static DlyCorp DlyCorpDal = new DlyCorp();

@@ -19,7 +19,7 @@ namespace Zenmetra.ViewModels {
     public class DeliveryPDDViewModel : ZenmetraViewModel {
         private static readonly log4net.ILog logger = log4net.LogManager.GetLogger(typeof(DeliveryPDDViewModel));
         private static readonly Zenmetra.BLL.Trade _tradeService = new Zenmetra.BLL.Trade();
-        private static readonly BillNoService dzmdDlyBillNo = new BillNoService();
+        private static readonly DzmdDlyBillNo dzmdDlyBillNo = new DzmdDlyBillNo();
         private static readonly UserDlyForms userDlyForms = new UserDlyForms();
         /// <summary>
         /// These fields are static, so deliveredTrades and deliveredCount are shared by every
@@ -584,7 +584,7 @@ namespace Zenmetra.ViewModels {
                                                                     bool flag19 = mdType == 1;
                                                                     if (flag19) {
                                                                         // Only mdType 1 removes the bill number from
-                                                                        // BillNoService after a successful shipment. A
+                                                                        // DzmdDlyBillNo after a successful shipment. A
                                                                         // failed delete is ignored in DeleteDlyBillNo.
                                                                         this.DeleteDlyBillNo(trade);
                                                                     }

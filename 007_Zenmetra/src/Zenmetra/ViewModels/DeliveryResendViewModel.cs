@@ -42,7 +42,7 @@ namespace Zenmetra.ViewModels
         /// <summary>
         /// 电子面单BLL
         /// </summary>
-        private static readonly BLL.BillNoService DzmdBLL = new BLL.BillNoService();
+        private static readonly BLL.DzmdDlyBillNo DzmdBLL = new BLL.DzmdDlyBillNo();
 
         /// <summary>
         /// 用户快递单BLL
@@ -1073,7 +1073,7 @@ namespace Zenmetra.ViewModels
                 logParams.UserID = this.LoginInfo.SubTaobaoUserNick;
                 logParams.UserIP = (string)Clock.SyncSession.FetchResponseBody();
                 logParams.Ati = (string)TradeSync4.TradeSyncService.GetSessionKey();
-                LogisticsConsignResendResponse response = ((Gateway.TopGatewayClient)AppState.ShopSyncService.SharedStore()).ExecuteWithSession<LogisticsConsignResendResponse>(request, this.LoginInfo.SessionKey, logParams);
+                LogisticsConsignResendResponse response = ((Gateway.TopGatewayClient)AppState.ShopSyncService.SharedStore).ExecuteWithSession<LogisticsConsignResendResponse>(request, this.LoginInfo.SessionKey, logParams);
                 // API errors return false with the four error fields in the reason. The caller
                 // then adds its own failure result, which AddDeliveryResult merges with this one.
                 if (response.IsError)

@@ -74,7 +74,7 @@ namespace Zenmetra.ViewModels
 
         private void LogMessage(string message)
         {
-            weyurDlv6w.ErrorFormat((string)GetResourceString(118964), message);
+            log.ErrorFormat((string)GetResourceString(118964), message);
         }
 
         private void CancelWorkerIfBusy(Window window)
@@ -115,7 +115,7 @@ namespace Zenmetra.ViewModels
                 }
                 catch (Exception err)
                 {
-                    weyurDlv6w.Error(string.Concat(GetResourceString(119106), err.Message));
+                    log.Error(string.Concat(GetResourceString(119106), err.Message));
                     MessageBox.Show(Application.Current.MainWindow, message);
                     return;
                 }
@@ -142,7 +142,7 @@ namespace Zenmetra.ViewModels
             GetBackgroundWorker().RunWorkerAsync();
 
             // Both choices are saved as soon as the worker starts, whatever the run's outcome.
-            WriteIniInt(lastTradeNo, GetResourceString(118880), GetResourceString(118900), LogiTypeSelectedIndex);
+            TradeManagement.TradeListViewModel.WriteIniInt(lastTradeNo, GetResourceString(118880), GetResourceString(118900), LogiTypeSelectedIndex);
             WriteIniString(lastTradeNo, GetResourceString(118880), GetResourceString(118934), RetryIsChecked ? GetResourceString(20740) : GetResourceString(19572));
         }
 
@@ -160,7 +160,7 @@ namespace Zenmetra.ViewModels
                 // five tasks to share.
                 pendingTrades = new ConcurrentQueue<TradeInfo>(tradeList);
                 Task[] tasks = new Task[5];
-                rrbreHU9Iw.Start();
+                runStopwatch.Start();
 
                 Action<object> deliveryAction = new Action<object>(cache.ProcessDelivery);
                 for (int i = 0; i < tasks.Length; i++)
@@ -172,11 +172,11 @@ namespace Zenmetra.ViewModels
                 // after all five tasks have ended. A task exception arrives here as an
                 // AggregateException and is only logged.
                 Task.WaitAll(tasks);
-                weyurDlv6w.Info(GetResourceString(119218));
+                log.Info(GetResourceString(119218));
             }
             catch (Exception err)
             {
-                weyurDlv6w.ErrorFormat((string)GetResourceString(119240), err);
+                log.ErrorFormat((string)GetResourceString(119240), err);
             }
         }
 
@@ -230,7 +230,7 @@ namespace Zenmetra.ViewModels
                 percent = new Random((int)now.Ticks).Next(1, 20);
             }
 
-            string elapsedText = (string)FormatTimeSpan(rrbreHU9Iw.Elapsed);
+            string elapsedText = (string)FormatTimeSpan(runStopwatch.Elapsed);
             DeliveryState = string.Format((string)GetResourceString(119422), elapsedText, percent);
             CancelIsEnabled = false;
         }

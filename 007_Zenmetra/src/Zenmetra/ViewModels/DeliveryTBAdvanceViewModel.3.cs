@@ -37,7 +37,7 @@ namespace Zenmetra.ViewModels
             // Started before validation, so the logged elapsed time covers validation and the
             // platform call.
             sw = new Stopwatch();
-            StartStopwatch(sw);
+            TradeManagement.TradeListViewModel.StartStopwatch(sw);
 
             errMessage = "";
 
@@ -45,19 +45,19 @@ namespace Zenmetra.ViewModels
             // no-logistics request below sets only Tid, so it needs no code.
             if (!hasPendingRetry)
             {
-                if (IsBlankText(GetDeliveryCorpCode(context.tradeInfo)))
+                if (ThreePlTradeViewModel.IsBlankText(global::App.Trading.TradeGridViewModel.GetDeliveryCorpCode(context.tradeInfo)))
                 {
                     errMessage = (string)GetResourceString(117592);
                     return false;
                 }
 
-                if (EqualsText(GetDeliveryCorpCode(context.tradeInfo), GetResourceString(117640)))
+                if (TradeStatusLookup.TradeStatusResolver.EqualsText(global::App.Trading.TradeGridViewModel.GetDeliveryCorpCode(context.tradeInfo), GetResourceString(117640)))
                 {
                     SetDeliveryCorpCode(context.tradeInfo, GetResourceString(29218));
                 }
 
                 // Runs after the first rewrite, so it sees that rewrite's result.
-                if (EqualsText(GetDeliveryCorpCode(context.tradeInfo), GetResourceString(43430)))
+                if (TradeStatusLookup.TradeStatusResolver.EqualsText(global::App.Trading.TradeGridViewModel.GetDeliveryCorpCode(context.tradeInfo), GetResourceString(43430)))
                 {
                     SetDeliveryCorpCode(context.tradeInfo, GetResourceString(119492));
                 }
@@ -69,14 +69,14 @@ namespace Zenmetra.ViewModels
                 {
                     LogisticsDummySendRequest s = new LogisticsDummySendRequest();
 
-                    s.Tid = ParseInt64(GetTradeNo(context.tradeInfo));
+                    s.Tid = ObjectConversion.Conversions.ParseInt64(ThreePlTradeViewModel.GetTradeNo(context.tradeInfo));
 
-                    LogisticsDummySendResponse t = ((TopGatewayClient)GetCurrentLogin()).ExecuteWithSession<LogisticsDummySendResponse>(s, (string)GetSessionKey(context.loginInfo), topUseLogParams);
+                    LogisticsDummySendResponse t = ((TopGatewayClient)GetCurrentLogin()).ExecuteWithSession<LogisticsDummySendResponse>(s, (string)AppState.ShopSyncService.GetSessionKey(context.loginInfo), topUseLogParams);
 
-                    if (IsResponseError(t))
+                    if (TradeSync5.DeliveryFormFilter.IsResponseError(t))
                     {
                         errMessage = (string)FormatWithArray(GetResourceString(119644), new object[] { GetErrCode(t), GetErrMsg(t), GetSubErrCode(t), GetSubErrMsg(t) });
-                        LogMessage((string)FormatTwoArgs(GetResourceString(119702), GetTradeNo(context.tradeInfo), errMessage));
+                        LogMessage((string)FormatTwoArgs(GetResourceString(119702), ThreePlTradeViewModel.GetTradeNo(context.tradeInfo), errMessage));
                         return false;
                     }
 
@@ -84,12 +84,12 @@ namespace Zenmetra.ViewModels
 
                     if (!IsShippingSuccess(shipping))
                     {
-                        LogMessage((string)FormatString(GetResourceString(119590), GetTradeNo(context.tradeInfo)));
+                        LogMessage((string)FormatString(GetResourceString(119590), ThreePlTradeViewModel.GetTradeNo(context.tradeInfo)));
                     }
                     else
                     {
-                        BeginInvokeAction(new Action(context.ReportTradeOnce), null, null);
-                        LogMessage((string)FormatString(GetResourceString(119536), GetTradeNo(context.tradeInfo)));
+                        PrintDlyAndInvoiceViewModel.BeginInvokeAction(new Action(context.ReportTradeOnce), null, null);
+                        LogMessage((string)FormatString(GetResourceString(119536), ThreePlTradeViewModel.GetTradeNo(context.tradeInfo)));
                     }
 
                     // The no-logistics path sets no consign time, saves no record and logs no
@@ -99,13 +99,13 @@ namespace Zenmetra.ViewModels
 
                 // Offline send only when not sending delivery and the trade type does not match.
                 // Every other case goes online.
-                if (!isSendDelivery && !MatchesText(GetTradeType(context.tradeInfo), GetResourceString(119760)))
+                if (!isSendDelivery && !MatchesText(global::App.Orders.TradeFieldAccessors.GetTradeType(context.tradeInfo), GetResourceString(119760)))
                 {
                     LogisticsOfflineSendRequest d = new LogisticsOfflineSendRequest();
 
                     if (!IsDistributionShop(context.loginInfo))
                     {
-                        d.Tid = ParseInt64(GetTradeNo(context.tradeInfo));
+                        d.Tid = ObjectConversion.Conversions.ParseInt64(ThreePlTradeViewModel.GetTradeNo(context.tradeInfo));
                     }
                     else
                     {
@@ -115,7 +115,7 @@ namespace Zenmetra.ViewModels
 
                         if (ret == 0L)
                         {
-                            string logText = (string)FormatTwoArgs(GetResourceString(119822), GetTradeNo(context.tradeInfo), GetLogisticsId(context.tradeInfo));
+                            string logText = (string)FormatTwoArgs(GetResourceString(119822), ThreePlTradeViewModel.GetTradeNo(context.tradeInfo), GetLogisticsId(context.tradeInfo));
                             LogMessage(logText);
                             errMessage = (string)GetResourceString(120344);
                             return false;
@@ -124,25 +124,25 @@ namespace Zenmetra.ViewModels
                         d.Tid = ret;
                     }
 
-                    SetOfflineOutSid(d, GetDeliveryBillNo(context.tradeInfo));
+                    SetOfflineOutSid(d, global::App.Trading.TradeGridViewModel.GetDeliveryBillNo(context.tradeInfo));
                     // This code mapping changes only the request. tradeInfo keeps its own code.
-                    SetOfflineCompanyCode(d, EqualsText(GetDeliveryCorpCode(context.tradeInfo), GetResourceString(43550)) ? GetResourceString(29250) : GetDeliveryCorpCode(context.tradeInfo));
+                    SetOfflineCompanyCode(d, TradeStatusLookup.TradeStatusResolver.EqualsText(global::App.Trading.TradeGridViewModel.GetDeliveryCorpCode(context.tradeInfo), GetResourceString(43550)) ? GetResourceString(29250) : global::App.Trading.TradeGridViewModel.GetDeliveryCorpCode(context.tradeInfo));
 
-                    LogisticsOfflineSendResponse c = ((TopGatewayClient)GetCurrentLogin()).ExecuteWithSession<LogisticsOfflineSendResponse>(d, (string)GetSessionKey(context.loginInfo), topUseLogParams);
+                    LogisticsOfflineSendResponse c = ((TopGatewayClient)GetCurrentLogin()).ExecuteWithSession<LogisticsOfflineSendResponse>(d, (string)AppState.ShopSyncService.GetSessionKey(context.loginInfo), topUseLogParams);
 
-                    if (IsResponseError(c))
+                    if (TradeSync5.DeliveryFormFilter.IsResponseError(c))
                     {
                         string logText = "";
                         // When the sub-error code contains this text, a fixed message is logged
                         // instead of the looked-up status. errMessage still gets the looked-up
                         // status.
-                        if (!ContainsText(GetSubErrCode(c), GetResourceString(120128)))
+                        if (!TradeSync5.DeliveryFormFilter.ContainsText(GetSubErrCode(c), GetResourceString(120128)))
                         {
-                            logText = (string)FormatTwoArgs(GetResourceString(120556), GetTradeNo(context.tradeInfo), LookupStatusText((string)GetErrCode(c), (string)GetErrMsg(c), (string)GetSubErrCode(c), (string)GetSubErrMsg(c)));
+                            logText = (string)FormatTwoArgs(GetResourceString(120556), ThreePlTradeViewModel.GetTradeNo(context.tradeInfo), LookupStatusText((string)GetErrCode(c), (string)GetErrMsg(c), (string)GetSubErrCode(c), (string)GetSubErrMsg(c)));
                         }
                         else
                         {
-                            logText = (string)FormatTwoArgs(GetResourceString(120556), GetTradeNo(context.tradeInfo), GetResourceString(120270));
+                            logText = (string)FormatTwoArgs(GetResourceString(120556), ThreePlTradeViewModel.GetTradeNo(context.tradeInfo), GetResourceString(120270));
                         }
                         LogMessage(logText);
                         errMessage = LookupStatusText((string)GetErrCode(c), (string)GetErrMsg(c), (string)GetSubErrCode(c), (string)GetSubErrMsg(c));
@@ -154,17 +154,17 @@ namespace Zenmetra.ViewModels
 
                     if (!flag)
                     {
-                        LogMessage((string)FormatString(GetResourceString(120498), GetTradeNo(context.tradeInfo)));
+                        LogMessage((string)FormatString(GetResourceString(120498), ThreePlTradeViewModel.GetTradeNo(context.tradeInfo)));
                         return flag;
                     }
 
                     // Queued asynchronously and only after success. Each path queues a different
                     // report method.
-                    BeginInvokeAction(new Action(context.ReportTradeCounted), null, null);
+                    PrintDlyAndInvoiceViewModel.BeginInvokeAction(new Action(context.ReportTradeCounted), null, null);
                     // Falls back to the local time when the response gives no created time.
-                    SetConsignTime(context.tradeInfo, IsEmptyText(GetShippingCreated(shipping)) ? GetNow() : ParseDateTime(GetShippingCreated(shipping)));
-                    StopStopwatch(sw);
-                    LogMessage((string)FormatWithArray(GetResourceString(120388), new object[] { GetTradeNo(context.tradeInfo), GetDeliveryBillNo(context.tradeInfo), GetElapsedMilliseconds(sw), GetOfflineCompanyCode(d) }));
+                    SearchTradeForTradeNoViewModel.SetConsignTime(context.tradeInfo, global::App.Dashboard.MainWindowViewModel.IsEmptyText(GetShippingCreated(shipping)) ? CustomTradeImportViewModel.GetNow() : SearchTradeForTradeNoViewModel.ParseDateTime(GetShippingCreated(shipping)));
+                    TradeManagement.TradeListViewModel.StopStopwatch(sw);
+                    LogMessage((string)FormatWithArray(GetResourceString(120388), new object[] { ThreePlTradeViewModel.GetTradeNo(context.tradeInfo), global::App.Trading.TradeGridViewModel.GetDeliveryBillNo(context.tradeInfo), GetElapsedMilliseconds(sw), GetOfflineCompanyCode(d) }));
                     return flag;
                 }
                 else
@@ -174,7 +174,7 @@ namespace Zenmetra.ViewModels
 
                     if (!IsDistributionShop(context.loginInfo))
                     {
-                        y.Tid = ParseInt64(GetTradeNo(context.tradeInfo));
+                        y.Tid = ObjectConversion.Conversions.ParseInt64(ThreePlTradeViewModel.GetTradeNo(context.tradeInfo));
                     }
                     else
                     {
@@ -183,34 +183,34 @@ namespace Zenmetra.ViewModels
                         if (ret == 0L)
                         {
                             errMessage = (string)FormatString(GetResourceString(119770), GetLogisticsId(context.tradeInfo));
-                            LogMessage((string)FormatTwoArgs(GetResourceString(119822), GetTradeNo(context.tradeInfo), GetLogisticsId(context.tradeInfo)));
+                            LogMessage((string)FormatTwoArgs(GetResourceString(119822), ThreePlTradeViewModel.GetTradeNo(context.tradeInfo), GetLogisticsId(context.tradeInfo)));
                         }
 
                         y.Tid = ret;
                     }
 
-                    SetOutSid(y, GetDeliveryBillNo(context.tradeInfo));
+                    SetOutSid(y, global::App.Trading.TradeGridViewModel.GetDeliveryBillNo(context.tradeInfo));
                     // The same code mapping as the offline send, applied only to the request.
-                    SetCompanyCode(y, EqualsText(GetDeliveryCorpCode(context.tradeInfo), GetResourceString(43550)) ? GetResourceString(29250) : GetDeliveryCorpCode(context.tradeInfo));
+                    SetCompanyCode(y, TradeStatusLookup.TradeStatusResolver.EqualsText(global::App.Trading.TradeGridViewModel.GetDeliveryCorpCode(context.tradeInfo), GetResourceString(43550)) ? GetResourceString(29250) : global::App.Trading.TradeGridViewModel.GetDeliveryCorpCode(context.tradeInfo));
 
                     LogMessage((string)FormatThreeArgs(GetResourceString(119902), (object)y.Tid, GetOutSid(y), GetCompanyCode(y)));
                     // Set before the call, so the state shows the request while the call runs.
                     DeliveryState = (string)FormatThreeArgs(GetResourceString(119902), (object)y.Tid, GetOutSid(y), GetCompanyCode(y));
 
-                    LogisticsOnlineSendResponse b = ((TopGatewayClient)GetCurrentLogin()).ExecuteWithSession<LogisticsOnlineSendResponse>(y, (string)GetSessionKey(context.loginInfo), topUseLogParams);
+                    LogisticsOnlineSendResponse b = ((TopGatewayClient)GetCurrentLogin()).ExecuteWithSession<LogisticsOnlineSendResponse>(y, (string)AppState.ShopSyncService.GetSessionKey(context.loginInfo), topUseLogParams);
 
-                    if (IsResponseError(b))
+                    if (TradeSync5.DeliveryFormFilter.IsResponseError(b))
                     {
                         string logText = "";
                         // The same sub-error text check as the offline send, with different log
                         // formats.
-                        if (!ContainsText(GetSubErrCode(b), GetResourceString(120128)))
+                        if (!TradeSync5.DeliveryFormFilter.ContainsText(GetSubErrCode(b), GetResourceString(120128)))
                         {
                             logText = (string)FormatString(GetResourceString(120074), LookupStatusText((string)GetErrCode(b), (string)GetErrMsg(b), (string)GetSubErrCode(b), (string)GetSubErrMsg(b)));
                         }
                         else
                         {
-                            logText = (string)FormatTwoArgs(GetResourceString(120208), GetTradeNo(context.tradeInfo), GetResourceString(120270));
+                            logText = (string)FormatTwoArgs(GetResourceString(120208), ThreePlTradeViewModel.GetTradeNo(context.tradeInfo), GetResourceString(120270));
                         }
                         LogMessage(logText);
                         errMessage = LookupStatusText((string)GetErrCode(b), (string)GetErrMsg(b), (string)GetSubErrCode(b), (string)GetSubErrMsg(b));
@@ -222,43 +222,43 @@ namespace Zenmetra.ViewModels
 
                     if (!flag)
                     {
-                        LogMessage((string)FormatString(GetResourceString(120074), GetTradeNo(context.tradeInfo)));
+                        LogMessage((string)FormatString(GetResourceString(120074), ThreePlTradeViewModel.GetTradeNo(context.tradeInfo)));
                         return flag;
                     }
 
-                    BeginInvokeAction(new Action(context.ReportTradeChecked), null, null);
+                    PrintDlyAndInvoiceViewModel.BeginInvokeAction(new Action(context.ReportTradeChecked), null, null);
                     // Falls back to the local time when the response has no created time.
-                    SetConsignTime(context.tradeInfo, IsEmptyText(GetShippingCreated(shipping)) ? GetNow() : ParseDateTime(GetShippingCreated(shipping)));
+                    SearchTradeForTradeNoViewModel.SetConsignTime(context.tradeInfo, global::App.Dashboard.MainWindowViewModel.IsEmptyText(GetShippingCreated(shipping)) ? CustomTradeImportViewModel.GetNow() : SearchTradeForTradeNoViewModel.ParseDateTime(GetShippingCreated(shipping)));
 
                     // Built from the shop's state, city and district and stored with the record.
                     // Only the online path saves a record.
-                    long routeValue = ComputeRouteValue(GetShopState(context.loginInfo), GetShopCity(context.loginInfo), GetShopDistrict(context.loginInfo));
+                    long routeValue = ComputeRouteValue(TradeManagement.TradeListViewModel.GetShopState(context.loginInfo), TradeManagement.TradeListViewModel.GetShopCity(context.loginInfo), TradeManagement.TradeListViewModel.GetShopDistrict(context.loginInfo));
 
-                    SaveSendRecord(GetTradeNo(context.tradeInfo),
-                        GetPayFeeTotal(context.tradeInfo).ToString((string)GetResourceString(74830)),
+                    SaveSendRecord(ThreePlTradeViewModel.GetTradeNo(context.tradeInfo),
+                        global::App.Orders.TradeFieldAccessors.GetPayFeeTotal(context.tradeInfo).ToString((string)GetResourceString(74830)),
                         GetSyncedTime(),
                         ToInt32Value(routeValue),
-                        ToInt32Value(GetRegionId(context.tradeInfo)),
+                        ToInt32Value(TradeManagement.TradeListViewModel.GetRegionId(context.tradeInfo)),
                         GetTradeBuyer(context.tradeInfo),
-                        SellerType.Taobao,
-                        GetShopIdent(context.loginInfo),
+                        SellerType.TB,
+                        Services.YouZan.YZApi.GetShopIdent(context.loginInfo),
                         zeroDelay,
-                        GetDeliveryBillNo(context.tradeInfo),
-                        GetShopAddress(context.loginInfo),
-                        GetReceiverAddress(context.tradeInfo));
+                        global::App.Trading.TradeGridViewModel.GetDeliveryBillNo(context.tradeInfo),
+                        LogisticsSync.LogisticsQueryHelper.GetShopAddress(context.loginInfo),
+                        global::App.Trading.TradeGridViewModel.GetReceiverAddress(context.tradeInfo));
 
                     // Stopped only after the record is saved, so the logged time includes the
                     // save.
-                    StopStopwatch(sw);
-                    LogMessage((string)FormatWithArray(GetResourceString(119968), new object[] { GetTradeNo(context.tradeInfo), GetDeliveryBillNo(context.tradeInfo), GetElapsedMilliseconds(sw), GetCompanyCode(y) }));
+                    TradeManagement.TradeListViewModel.StopStopwatch(sw);
+                    LogMessage((string)FormatWithArray(GetResourceString(119968), new object[] { ThreePlTradeViewModel.GetTradeNo(context.tradeInfo), global::App.Trading.TradeGridViewModel.GetDeliveryBillNo(context.tradeInfo), GetElapsedMilliseconds(sw), GetCompanyCode(y) }));
                     return flag;
                 }
             }
             catch (Exception ex)
             {
-                string logText = (string)FormatTwoArgs(GetResourceString(120622), GetTradeNo(context.tradeInfo), GetExceptionMessage(ex));
+                string logText = (string)FormatTwoArgs(GetResourceString(120622), ThreePlTradeViewModel.GetTradeNo(context.tradeInfo), GoodsShortNameViewModel.GetExceptionMessage(ex));
                 LogMessage(logText);
-                errMessage = (string)FormatString(GetResourceString(115352), GetExceptionMessage(ex));
+                errMessage = (string)FormatString(GetResourceString(115352), GoodsShortNameViewModel.GetExceptionMessage(ex));
                 // flag is still false if the exception comes before a shipping result is read. If
                 // it comes after flag was set (consign time, record save, final log), true is
                 // returned with errMessage filled.

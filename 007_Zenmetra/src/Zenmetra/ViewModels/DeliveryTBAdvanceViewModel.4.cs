@@ -61,7 +61,7 @@ namespace Zenmetra.ViewModels
             }
             catch (Exception ex)
             {
-                weyurDlv6w.ErrorFormat((string)GetResourceString(126504), ex);
+                log.ErrorFormat((string)GetResourceString(126504), ex);
             }
         }
 
@@ -74,9 +74,9 @@ namespace Zenmetra.ViewModels
             initializedFlag = 1;
             // The logger is named after DeliveryTBV2ViewModel, so entries from this class appear
             // under that name.
-            weyurDlv6w = LogManager.GetLogger(typeof(DeliveryTBV2ViewModel));
+            log = LogManager.GetLogger(typeof(DeliveryTBV2ViewModel));
             tradeService = new Zenmetra.BLL.Trade();
-            billNoService = new Zenmetra.BLL.BillNoService();
+            billNoService = new Zenmetra.BLL.DzmdDlyBillNo();
             userFormsService = new Zenmetra.BLL.UserDlyForms();
             cachedTrades = new List<TradeInfo>();
             dlyCorpService = new Zenmetra.BLL.DlyCorp();
@@ -99,22 +99,22 @@ namespace Zenmetra.ViewModels
             }
             foreach (var order in t.Orders)
             {
-                if (EqualsText(order.Status, GetResourceString(120670)))
+                if (TradeStatusLookup.TradeStatusResolver.EqualsText(order.Status, GetResourceString(120670)))
                 {
                     message = (string)GetResourceString(120670);
                     break;
                 }
-                if (EqualsText(order.Status, GetResourceString(120708)))
+                if (TradeStatusLookup.TradeStatusResolver.EqualsText(order.Status, GetResourceString(120708)))
                 {
                     message = (string)GetResourceString(120708);
                     break;
                 }
-                if (EqualsText(order.Status, GetResourceString(120750)))
+                if (TradeStatusLookup.TradeStatusResolver.EqualsText(order.Status, GetResourceString(120750)))
                 {
                     message = (string)GetResourceString(120750);
                     break;
                 }
-                if (EqualsText(order.Status, GetResourceString(120766)))
+                if (TradeStatusLookup.TradeStatusResolver.EqualsText(order.Status, GetResourceString(120766)))
                 {
                     message = (string)GetResourceString(120766);
                     break;
@@ -131,7 +131,7 @@ namespace Zenmetra.ViewModels
         {
             try
             {
-                DeleteBillNo(billNoService, GetDeliveryBillNo(t));
+                DeleteBillNo(billNoService, global::App.Trading.TradeGridViewModel.GetDeliveryBillNo(t));
             }
             catch
             {
@@ -147,7 +147,7 @@ namespace Zenmetra.ViewModels
             string abbrDlyCorp;
             // Returns before the table is built, so a blank bill number never triggers the
             // one-time load.
-            if (IsBlankText(dlyBillNo))
+            if (ThreePlTradeViewModel.IsBlankText(dlyBillNo))
             {
                 return (string)FormatWithArray(GetResourceString(81108), new object[] { dlyCorp, shopIdent, dlyBillNo, tid });
             }

@@ -4,8 +4,7 @@ using log4net;
 using Newtonsoft.Json;
 using Zenmetra.DAL;
 using Zenmetra.Models;
-using Zenmetra.Models.EnumsHelper;
-using Zenmetra.Models.Vdian;
+using static Zenmetra.ViewModels.EnumsHelper;
 using System;
 using System.Collections.Concurrent;
 using System.Net.NetworkInformation;
@@ -14,16 +13,10 @@ using System.Windows;
 using System.Windows.Interactivity;
 using Zenmetra.BLL;
 using Zenmetra.Common.Models;
-using Zenmetra.Models.ExPlatform.PAC;
-using Zenmetra.Models.Jd;
-using Zenmetra.Models.ExPlatform.PAC.response;
 using Zenmetra.Utility;
 using System.Diagnostics;
 using Top.Api.Response;
 using Top.Api.Domain;
-using Zenmetra.Models.ExPlatform.PAC.PreOrderCheck;
-using Zenmetra.Models.ExPlatform.PAC.PreOrderPush.SingleOrderPush;
-using Zenmetra.Models.ExPlatform.PAC.PreOrderCheck.Response;
 using Gateway;
 
 namespace Zenmetra.ViewModels
@@ -45,12 +38,12 @@ namespace Zenmetra.ViewModels
                 LogInfoFormat(DeliveryTBAdvanceViewModel.log, LookupObject(332150), o);
                 // The count and the dequeue are separate steps, so TryDequeue can still fail. That
                 // case continues without touching index or reporting progress.
-                while (GetQueueCount(this.Outer.Owner.pendingTrades) > 0)
+                while (PrintDlyAndInvoiceViewModelV2.GetQueueCount(this.Outer.Owner.pendingTrades) > 0)
                 {
                     xxxStopwatch = new Stopwatch();
-                    StartStopwatch(xxxStopwatch);
+                    TradeManagement.TradeListViewModel.StartStopwatch(xxxStopwatch);
                     // Each trade waits 50 ms before the cancellation check and the dequeue.
-                    SleepThread(50);
+                    GoodsShortNameViewModel.SleepThread(50);
                     // Cancellation is checked before dequeuing, so trades not yet taken stay in
                     // pendingTrades.
                     if (IsCancellationPending(this.Outer.Owner.GetBackgroundWorker()))
@@ -70,29 +63,29 @@ namespace Zenmetra.ViewModels
                     }
                     // A fresh TopUseLogParams is built for every trade so each gateway call
                     // carries that trade's shop user.
-                    li = (LoginInfo)GetLoginInfo(GetSessionInfo(), GetTradeShopId(zt));
+                    li = (LoginInfo)TradeManagement.TradeListViewModel.GetLoginInfo(TradeManagement.TradeListViewModel.GetSessionInfo(), TradeManagement.TradeListViewModel.GetTradeShopId(zt));
                     topLog = new Zenmetra.Utility.TopUseLogParams();
-                    SetLogUserId(topLog, GetSubUserNick(li));
-                    SetLogUserIp(topLog, GetServerClock());
-                    SetLogAti(topLog, GetConfigValue());
-                    LogInfoFormat(DeliveryTBAdvanceViewModel.log, LookupObject(332172), GetTradeNo(zt));
-                    SetDeliveryTradeNo(zDAM, GetTradeNo(zt));
+                    TradeSync5.DeliveryFormFilter.SetLogUserId(topLog, global::App.Orders.TradeFieldAccessors.GetSubUserNick(li));
+                    TradeSync5.DeliveryFormFilter.SetLogUserIp(topLog, GetServerClock());
+                    TradeSync5.DeliveryFormFilter.SetLogAti(topLog, GetConfigValue());
+                    LogInfoFormat(DeliveryTBAdvanceViewModel.log, LookupObject(332172), ThreePlTradeViewModel.GetTradeNo(zt));
+                    SetDeliveryTradeNo(zDAM, ThreePlTradeViewModel.GetTradeNo(zt));
                     // A null buyer value is stored as an empty string so the message row never
                     // holds null.
-                    SetBuyerNick(zDAM, GetBuyerIdent(zt) ?? "");
+                    SetBuyerNick(zDAM, global::App.Orders.TradeFieldAccessors.GetBuyerIdent(zt) ?? "");
                     try
                     {
-                        this.Outer.Owner.DeliveryState = (string)FormatText(LookupObject(111980), GetDeliveryTradeNo(zDAM));
+                        this.Outer.Owner.DeliveryState = (string)PrintDlyAndInvoiceViewModel.FormatText(LookupObject(111980), GetDeliveryTradeNo(zDAM));
                         Zenmetra.Models.UserDlyFormsInfo uf = null;
                         // The login is looked up by the trade's shop id. A trade whose shop
                         // differs from the returned shop info is skipped, not sent with another
                         // shop's session.
-                        if (GetTradeShopId(zt) != GetShopInfoId(li))
+                        if (TradeManagement.TradeListViewModel.GetTradeShopId(zt) != GetShopInfoId(li))
                         {
                             SetDeliveryStatus(zDAM, LookupObject(112006));
                             SetFontForeground(zDAM, LookupObject(29408));
                             SetMemo(zDAM, LookupObject(112014));
-                            this.Outer.Owner.LogMessage((string)FormatText(LookupObject(112038), GetTradeNo(zt)));
+                            this.Outer.Owner.LogMessage((string)PrintDlyAndInvoiceViewModel.FormatText(LookupObject(112038), ThreePlTradeViewModel.GetTradeNo(zt)));
                             continue;
                         }
                         Zenmetra.Models.DlyCorpInfo dlyInfo = null;
@@ -101,21 +94,21 @@ namespace Zenmetra.ViewModels
                         // the same flag, or it will throw a NullReferenceException.
                         if (!this.Outer.Owner.hasPendingRetry)
                         {
-                            if (IsBlankText(GetDlyForm(zt)))
+                            if (ThreePlTradeViewModel.IsBlankText(PrintDlyAndInvoiceViewModel.GetDlyForm(zt)))
                             {
                                 SetDeliveryStatus(zDAM, LookupObject(112006));
                                 SetFontForeground(zDAM, LookupObject(29408));
                                 SetMemo(zDAM, LookupObject(107940));
-                                this.Outer.Owner.LogMessage((string)FormatText(LookupObject(112122), GetTradeNo(zt)));
+                                this.Outer.Owner.LogMessage((string)PrintDlyAndInvoiceViewModel.FormatText(LookupObject(112122), ThreePlTradeViewModel.GetTradeNo(zt)));
                                 continue;
                             }
-                            uf = (Zenmetra.Models.UserDlyFormsInfo)GetDlyByName7(DeliveryTBAdvanceViewModel.userFormsService, GetDlyForm(zt));
+                            uf = (Zenmetra.Models.UserDlyFormsInfo)GetDlyByName7(DeliveryTBAdvanceViewModel.userFormsService, PrintDlyAndInvoiceViewModel.GetDlyForm(zt));
                             if (uf == null)
                             {
                                 SetDeliveryStatus(zDAM, LookupObject(112006));
                                 SetFontForeground(zDAM, LookupObject(29408));
                                 SetMemo(zDAM, LookupObject(107960));
-                                this.Outer.Owner.LogMessage((string)FormatText(LookupObject(112152), GetTradeNo(zt)));
+                                this.Outer.Owner.LogMessage((string)PrintDlyAndInvoiceViewModel.FormatText(LookupObject(112152), ThreePlTradeViewModel.GetTradeNo(zt)));
                                 continue;
                             }
                             // The first carrier whose id matches the form's carrier id wins.
@@ -133,30 +126,30 @@ namespace Zenmetra.ViewModels
                                 SetDeliveryStatus(zDAM, LookupObject(112006));
                                 SetFontForeground(zDAM, LookupObject(29408));
                                 SetMemo(zDAM, LookupObject(112182));
-                                this.Outer.Owner.LogMessage((string)FormatText(LookupObject(112204), GetTradeNo(zt)));
+                                this.Outer.Owner.LogMessage((string)PrintDlyAndInvoiceViewModel.FormatText(LookupObject(112204), ThreePlTradeViewModel.GetTradeNo(zt)));
                                 continue;
                             }
-                            if (IsBlankText(GetDlyCorpName(dlyInfo)))
+                            if (ThreePlTradeViewModel.IsBlankText(GetDlyCorpName(dlyInfo)))
                             {
                                 SetDeliveryStatus(zDAM, LookupObject(112006));
                                 SetFontForeground(zDAM, LookupObject(29408));
                                 SetMemo(zDAM, LookupObject(112244));
-                                this.Outer.Owner.LogMessage((string)FormatText(LookupObject(112266), GetTradeNo(zt)));
+                                this.Outer.Owner.LogMessage((string)PrintDlyAndInvoiceViewModel.FormatText(LookupObject(112266), ThreePlTradeViewModel.GetTradeNo(zt)));
                                 continue;
                             }
                             // A trade with no carrier takes the name from its form. A trade whose
                             // carrier differs from the form's carrier is rejected rather than
                             // overwritten.
-                            if (IsBlankText(GetTradeDlyCorp(zt)))
+                            if (ThreePlTradeViewModel.IsBlankText(GetTradeDlyCorp(zt)))
                             {
                                 SetTradeDlyCorp(zt, GetDlyCorpName(dlyInfo));
                             }
-                            else if (!StringEquals(GetTradeDlyCorp(zt), GetDlyCorpName(dlyInfo)))
+                            else if (!DeliveryBillSettingViewModel.StringEquals(GetTradeDlyCorp(zt), GetDlyCorpName(dlyInfo)))
                             {
                                 SetDeliveryStatus(zDAM, LookupObject(112006));
                                 SetFontForeground(zDAM, LookupObject(29408));
                                 SetMemo(zDAM, LookupObject(109214));
-                                this.Outer.Owner.LogMessage((string)FormatText(LookupObject(112298), GetTradeNo(zt)));
+                                this.Outer.Owner.LogMessage((string)PrintDlyAndInvoiceViewModel.FormatText(LookupObject(112298), ThreePlTradeViewModel.GetTradeNo(zt)));
                                 continue;
                             }
                             // The carrier name and code are written to the trade before the
@@ -164,12 +157,12 @@ namespace Zenmetra.ViewModels
                             // memory only, because UpdateTrade is never reached on a skip.
                             SetTradeDlyCorpCode(zt, GetDlyCorpTbCode(dlyInfo));
                             SetDeliveryDlyName(zDAM, GetDlyCorpName(dlyInfo));
-                            if (IsBlankText(GetDlyBillNo(zt)))
+                            if (ThreePlTradeViewModel.IsBlankText(PrintDlyAndInvoiceViewModel.GetDlyBillNo(zt)))
                             {
                                 SetDeliveryStatus(zDAM, LookupObject(112006));
                                 SetFontForeground(zDAM, LookupObject(29408));
                                 SetMemo(zDAM, LookupObject(108000));
-                                this.Outer.Owner.LogMessage((string)FormatText(LookupObject(112336), GetTradeNo(zt)));
+                                this.Outer.Owner.LogMessage((string)PrintDlyAndInvoiceViewModel.FormatText(LookupObject(112336), ThreePlTradeViewModel.GetTradeNo(zt)));
                                 continue;
                             }
                         }
@@ -182,16 +175,16 @@ namespace Zenmetra.ViewModels
                             // The trade type selects the query. One type uses the dealer
                             // requisition query keyed by the wuliu id; every other type uses the
                             // purchase order query.
-                            if (StringEquals(LookupObject(134552), GetTradeType(zt)))
+                            if (DeliveryBillSettingViewModel.StringEquals(LookupObject(134552), global::App.Orders.TradeFieldAccessors.GetTradeType(zt)))
                             {
                                 Top.Api.Request.FenxiaoDealerRequisitionorderQueryRequest dRequst = new Top.Api.Request.FenxiaoDealerRequisitionorderQueryRequest();
                                 SetFenxiaoQueryFields(dRequst, LookupObject(84654));
                                 SetDealerOrderIds(dRequst, GetWuliuId(zt));
-                                var respDe = ((TopGatewayClient)GetIdentityProvider()).ExecuteWithSession<Top.Api.Response.FenxiaoDealerRequisitionorderQueryResponse>(dRequst, (string)GetSessionKey(li), topLog);
+                                var respDe = ((TopGatewayClient)GetIdentityProvider()).ExecuteWithSession<Top.Api.Response.FenxiaoDealerRequisitionorderQueryResponse>(dRequst, (string)AppState.ShopSyncService.GetSessionKey(li), topLog);
                                 // An error response leaves orderStatus null, so the status gate
                                 // below is skipped and the trade goes on to be shipped. The
                                 // non-distribution branch does the opposite and fails the row.
-                                if (IsTopResponseError(respDe))
+                                if (SearchTradeForTradeNoViewModel.IsTopResponseError(respDe))
                                 {
                                     LogErrorFormat(DeliveryTBAdvanceViewModel.log, LookupObject(137866), new object[] { GetTopErrCode(respDe), GetTopErrMsg(respDe), GetTopSubErrCode(respDe), GetTopSubErrMsg(respDe) });
                                 }
@@ -202,9 +195,9 @@ namespace Zenmetra.ViewModels
                                     // failed.
                                     orderStatus = (string)GetDealerOrderStatus(respDe.DealerOrders[0]);
                                     dealerName = (string)GetStatusMapped(orderStatus);
-                                    SetStateInt(zt, (int)GetTradeStatus(respDe.DealerOrders[0]));
+                                    TradeSync5.DeliveryFormFilter.SetStateInt(zt, (int)GetTradeStatus(respDe.DealerOrders[0]));
                                 }
-                                if (!IsEmptyText(orderStatus))
+                                if (!global::App.Dashboard.MainWindowViewModel.IsEmptyText(orderStatus))
                                 {
                                     bool zValied = false;
                                     // These statuses block with ship status 4 and no colour mark.
@@ -213,12 +206,12 @@ namespace Zenmetra.ViewModels
                                     if (AreTextsEqual(orderStatus, LookupObject(134712)) || AreTextsEqual(orderStatus, LookupObject(82882)))
                                     {
                                         zValied = true;
-                                        SetShipStatus(zt, 4);
+                                        TradeSync5.DeliveryFormFilter.SetShipStatus(zt, 4);
                                         // Worked example of the progress arguments. With index 9
                                         // (nine trades finished before this one) and pendingCount
                                         // 6, the third value is 9 + 1 - 6 = 4, which counts this
                                         // trade as the fourth one not sent.
-                                        this.Outer.Owner.LogMessage((string)FormatWithArgs(LookupObject(127322), new object[] { index, DeliveryTBAdvanceViewModel.pendingCount, index + 1 - DeliveryTBAdvanceViewModel.pendingCount, GetTradeListCount(this.Outer.Owner.tradeList), GetTradeNo(zt), orderStatus }));
+                                        this.Outer.Owner.LogMessage((string)FormatWithArgs(LookupObject(127322), new object[] { index, DeliveryTBAdvanceViewModel.pendingCount, index + 1 - DeliveryTBAdvanceViewModel.pendingCount, PrintDlyAndInvoiceViewModel.GetTradeListCount(this.Outer.Owner.tradeList), ThreePlTradeViewModel.GetTradeNo(zt), orderStatus }));
                                         SetDeliveryStatus(zDAM, LookupObject(112006));
                                         SetFontForeground(zDAM, LookupObject(29408));
                                         SetMemo(zDAM, LookupObject(112936));
@@ -226,17 +219,17 @@ namespace Zenmetra.ViewModels
                                     else if (AreTextsEqual(orderStatus, LookupObject(82842)))
                                     {
                                         zValied = true;
-                                        SetColorMark(zt, 203);
-                                        SetShipStatus(zt, 3);
-                                        this.Outer.Owner.LogMessage((string)FormatWithArgs(LookupObject(112948), new object[] { index, DeliveryTBAdvanceViewModel.pendingCount, index + 1 - DeliveryTBAdvanceViewModel.pendingCount, GetTradeListCount(this.Outer.Owner.tradeList), GetTradeNo(zt), orderStatus }));
+                                        TradeManagement.TradeListViewModel.SetColorMark(zt, 203);
+                                        TradeSync5.DeliveryFormFilter.SetShipStatus(zt, 3);
+                                        this.Outer.Owner.LogMessage((string)FormatWithArgs(LookupObject(112948), new object[] { index, DeliveryTBAdvanceViewModel.pendingCount, index + 1 - DeliveryTBAdvanceViewModel.pendingCount, PrintDlyAndInvoiceViewModel.GetTradeListCount(this.Outer.Owner.tradeList), ThreePlTradeViewModel.GetTradeNo(zt), orderStatus }));
                                         SetDeliveryStatus(zDAM, LookupObject(112006));
                                         SetFontForeground(zDAM, LookupObject(29408));
                                         SetMemo(zDAM, LookupObject(128510));
                                     }
                                     if (zValied)
                                     {
-                                        SetTradeState(zt, orderStatus);
-                                        SetTradeStateDesc(zt, dealerName);
+                                        SearchTradeForTradeNoViewModel.SetTradeState(zt, orderStatus);
+                                        SearchTradeForTradeNoViewModel.SetTradeStateDesc(zt, dealerName);
                                         continue;
                                     }
                                 }
@@ -249,10 +242,10 @@ namespace Zenmetra.ViewModels
                                 Top.Api.Request.FenxiaoOrdersGetRequest orderRequst = new Top.Api.Request.FenxiaoOrdersGetRequest();
                                 SetOrdersQueryFields(orderRequst, LookupObject(134764));
                                 orderRequst.PurchaseOrderId = tidLong;
-                                var orderResponse = ((TopGatewayClient)GetIdentityProvider()).ExecuteWithSession<Top.Api.Response.FenxiaoOrdersGetResponse>(orderRequst, (string)GetSessionKey(li), topLog);
-                                if (IsTopResponseError(orderResponse))
+                                var orderResponse = ((TopGatewayClient)GetIdentityProvider()).ExecuteWithSession<Top.Api.Response.FenxiaoOrdersGetResponse>(orderRequst, (string)AppState.ShopSyncService.GetSessionKey(li), topLog);
+                                if (SearchTradeForTradeNoViewModel.IsTopResponseError(orderResponse))
                                 {
-                                    LogError(DeliveryTBAdvanceViewModel.log, ConcatStrings(new string[] { (string)LookupObject(138040), (string)GetTopErrCode(orderResponse), (string)GetTopErrMsg(orderResponse), (string)GetTopSubErrCode(orderResponse), (string)GetTopSubErrMsg(orderResponse) }));
+                                    GoodsShortNameViewModel.LogError(DeliveryTBAdvanceViewModel.log, TradeSync5.DeliveryFormFilter.ConcatStrings(new string[] { (string)LookupObject(138040), (string)GetTopErrCode(orderResponse), (string)GetTopErrMsg(orderResponse), (string)GetTopSubErrCode(orderResponse), (string)GetTopSubErrMsg(orderResponse) }));
                                 }
                                 else
                                 {
@@ -262,16 +255,16 @@ namespace Zenmetra.ViewModels
                                     dealerName = (string)GetMappedObject(orderStatus);
                                     // StateInt is set from the response before the gate, so it
                                     // changes even when the trade goes on to be shipped.
-                                    SetStateInt(zt, (int)GetMappedTradeStatus(orderResponse.PurchaseOrders[0]));
+                                    TradeSync5.DeliveryFormFilter.SetStateInt(zt, (int)GetMappedTradeStatus(orderResponse.PurchaseOrders[0]));
                                 }
-                                if (!IsEmptyText(orderStatus))
+                                if (!global::App.Dashboard.MainWindowViewModel.IsEmptyText(orderStatus))
                                 {
                                     bool zValied = false;
                                     if (AreTextsEqual(orderStatus, LookupObject(103162)) || AreTextsEqual(orderStatus, LookupObject(134898)) || AreTextsEqual(orderStatus, LookupObject(134968)) || AreTextsEqual(orderStatus, LookupObject(82882)) || AreTextsEqual(orderStatus, LookupObject(135024)))
                                     {
                                         zValied = true;
-                                        SetShipStatus(zt, 4);
-                                        this.Outer.Owner.LogMessage((string)FormatWithArgs(LookupObject(127322), new object[] { index, DeliveryTBAdvanceViewModel.pendingCount, index + 1 - DeliveryTBAdvanceViewModel.pendingCount, GetTradeListCount(this.Outer.Owner.tradeList), GetTradeNo(zt), orderStatus }));
+                                        TradeSync5.DeliveryFormFilter.SetShipStatus(zt, 4);
+                                        this.Outer.Owner.LogMessage((string)FormatWithArgs(LookupObject(127322), new object[] { index, DeliveryTBAdvanceViewModel.pendingCount, index + 1 - DeliveryTBAdvanceViewModel.pendingCount, PrintDlyAndInvoiceViewModel.GetTradeListCount(this.Outer.Owner.tradeList), ThreePlTradeViewModel.GetTradeNo(zt), orderStatus }));
                                         SetDeliveryStatus(zDAM, LookupObject(112006));
                                         SetFontForeground(zDAM, LookupObject(29408));
                                         SetMemo(zDAM, LookupObject(112936));
@@ -279,17 +272,17 @@ namespace Zenmetra.ViewModels
                                     else if (AreTextsEqual(orderStatus, LookupObject(82842)))
                                     {
                                         zValied = true;
-                                        SetColorMark(zt, 203);
-                                        SetShipStatus(zt, 3);
-                                        this.Outer.Owner.LogMessage((string)FormatWithArgs(LookupObject(112948), new object[] { index, DeliveryTBAdvanceViewModel.pendingCount, index + 1 - DeliveryTBAdvanceViewModel.pendingCount, GetTradeListCount(this.Outer.Owner.tradeList), GetTradeNo(zt), orderStatus }));
+                                        TradeManagement.TradeListViewModel.SetColorMark(zt, 203);
+                                        TradeSync5.DeliveryFormFilter.SetShipStatus(zt, 3);
+                                        this.Outer.Owner.LogMessage((string)FormatWithArgs(LookupObject(112948), new object[] { index, DeliveryTBAdvanceViewModel.pendingCount, index + 1 - DeliveryTBAdvanceViewModel.pendingCount, PrintDlyAndInvoiceViewModel.GetTradeListCount(this.Outer.Owner.tradeList), ThreePlTradeViewModel.GetTradeNo(zt), orderStatus }));
                                         SetDeliveryStatus(zDAM, LookupObject(112006));
                                         SetFontForeground(zDAM, LookupObject(29408));
                                         SetMemo(zDAM, LookupObject(128510));
                                     }
                                     if (zValied)
                                     {
-                                        SetTradeState(zt, orderStatus);
-                                        SetTradeStateDesc(zt, dealerName);
+                                        SearchTradeForTradeNoViewModel.SetTradeState(zt, orderStatus);
+                                        SearchTradeForTradeNoViewModel.SetTradeStateDesc(zt, dealerName);
                                         continue;
                                     }
                                 }
@@ -299,16 +292,16 @@ namespace Zenmetra.ViewModels
                         {
                             var traceReq = new Top.Api.Request.TradeGetRequest();
                             SetTradeGetFields(traceReq, LookupObject(135086));
-                            traceReq.Tid = ParseLong(GetTradeNo(zt));
-                            var traceResp = ((TopGatewayClient)GetIdentityProvider()).ExecuteWithSession<Top.Api.Response.TradeGetResponse>(traceReq, (string)GetSessionKey(li), topLog);
+                            traceReq.Tid = DocumentFormatting.ValueFormatter.ParseLong(ThreePlTradeViewModel.GetTradeNo(zt));
+                            var traceResp = ((TopGatewayClient)GetIdentityProvider()).ExecuteWithSession<Top.Api.Response.TradeGetResponse>(traceReq, (string)AppState.ShopSyncService.GetSessionKey(li), topLog);
                             Top.Api.Domain.Trade traceOrder = null;
-                            if (!IsTopResponseError(traceResp) && GetTradeFromResponse(traceResp) != null)
+                            if (!SearchTradeForTradeNoViewModel.IsTopResponseError(traceResp) && GetTradeFromResponse(traceResp) != null)
                             {
                                 traceOrder = (Top.Api.Domain.Trade)GetTradeFromResponse(traceResp);
                             }
                             else
                             {
-                                LogErrorFormat(DeliveryTBAdvanceViewModel.log, LookupObject(138190), new object[] { GetTradeNo(zt), GetTopErrCode(traceResp), GetTopErrMsg(traceResp), GetTopSubErrCode(traceResp), GetTopSubErrMsg(traceResp) });
+                                LogErrorFormat(DeliveryTBAdvanceViewModel.log, LookupObject(138190), new object[] { ThreePlTradeViewModel.GetTradeNo(zt), GetTopErrCode(traceResp), GetTopErrMsg(traceResp), GetTopSubErrCode(traceResp), GetTopSubErrMsg(traceResp) });
                             }
                             if (traceOrder != null)
                             {
@@ -319,8 +312,8 @@ namespace Zenmetra.ViewModels
                                     if (AreTextsEqual(traceStatus, LookupObject(82882)) || AreTextsEqual(traceStatus, LookupObject(106236)) || AreTextsEqual(traceStatus, LookupObject(103162)))
                                     {
                                         zValied = true;
-                                        SetShipStatus(zt, 4);
-                                        this.Outer.Owner.LogMessage((string)FormatFourArgs(LookupObject(112814), index, GetTradeNo(zt), GetTradeStatusValue(traceOrder)));
+                                        TradeSync5.DeliveryFormFilter.SetShipStatus(zt, 4);
+                                        this.Outer.Owner.LogMessage((string)FormatThreeArgs(LookupObject(112814), index, ThreePlTradeViewModel.GetTradeNo(zt), GetTradeStatusValue(traceOrder)));
                                         SetDeliveryStatus(zDAM, LookupObject(112006));
                                         SetFontForeground(zDAM, LookupObject(29408));
                                         SetMemo(zDAM, LookupObject(112936));
@@ -328,9 +321,9 @@ namespace Zenmetra.ViewModels
                                     else if (AreTextsEqual(traceStatus, LookupObject(135370)) || AreTextsEqual(traceStatus, LookupObject(82842)))
                                     {
                                         zValied = true;
-                                        SetColorMark(zt, 203);
-                                        SetShipStatus(zt, 3);
-                                        this.Outer.Owner.LogMessage((string)FormatWithArgs(LookupObject(112948), new object[] { index, DeliveryTBAdvanceViewModel.pendingCount, index + 1 - DeliveryTBAdvanceViewModel.pendingCount, GetTradeListCount(this.Outer.Owner.tradeList), GetTradeNo(zt), GetTradeStatusValue(traceOrder) }));
+                                        TradeManagement.TradeListViewModel.SetColorMark(zt, 203);
+                                        TradeSync5.DeliveryFormFilter.SetShipStatus(zt, 3);
+                                        this.Outer.Owner.LogMessage((string)FormatWithArgs(LookupObject(112948), new object[] { index, DeliveryTBAdvanceViewModel.pendingCount, index + 1 - DeliveryTBAdvanceViewModel.pendingCount, PrintDlyAndInvoiceViewModel.GetTradeListCount(this.Outer.Owner.tradeList), ThreePlTradeViewModel.GetTradeNo(zt), GetTradeStatusValue(traceOrder) }));
                                         SetDeliveryStatus(zDAM, LookupObject(112006));
                                         SetFontForeground(zDAM, LookupObject(29408));
                                         SetMemo(zDAM, LookupObject(128510));
@@ -338,8 +331,8 @@ namespace Zenmetra.ViewModels
                                     else if (AreTextsEqual(traceStatus, LookupObject(103214)))
                                     {
                                         zValied = true;
-                                        SetShipStatus(zt, 3);
-                                        this.Outer.Owner.LogMessage((string)FormatWithArgs(LookupObject(113096), new object[] { index, DeliveryTBAdvanceViewModel.pendingCount, index + 1 - DeliveryTBAdvanceViewModel.pendingCount, GetTradeListCount(this.Outer.Owner.tradeList), GetTradeNo(zt), GetTradeStatusValue(traceOrder) }));
+                                        TradeSync5.DeliveryFormFilter.SetShipStatus(zt, 3);
+                                        this.Outer.Owner.LogMessage((string)FormatWithArgs(LookupObject(113096), new object[] { index, DeliveryTBAdvanceViewModel.pendingCount, index + 1 - DeliveryTBAdvanceViewModel.pendingCount, PrintDlyAndInvoiceViewModel.GetTradeListCount(this.Outer.Owner.tradeList), ThreePlTradeViewModel.GetTradeNo(zt), GetTradeStatusValue(traceOrder) }));
                                         SetDeliveryStatus(zDAM, LookupObject(112006));
                                         SetFontForeground(zDAM, LookupObject(29408));
                                         SetMemo(zDAM, LookupObject(113222));
@@ -354,8 +347,8 @@ namespace Zenmetra.ViewModels
                                     if (orderNote != null && AreTextsEqual(orderNote, LookupObject(120670)))
                                     {
                                         zValied = true;
-                                        SetShipStatus(zt, 3);
-                                        this.Outer.Owner.LogMessage((string)FormatWithArgs(LookupObject(135418), new object[] { index, DeliveryTBAdvanceViewModel.pendingCount, index + 1 - DeliveryTBAdvanceViewModel.pendingCount, GetTradeListCount(this.Outer.Owner.tradeList), GetTradeNo(zt), GetTradeStatusValue(traceOrder) }));
+                                        TradeSync5.DeliveryFormFilter.SetShipStatus(zt, 3);
+                                        this.Outer.Owner.LogMessage((string)FormatWithArgs(LookupObject(135418), new object[] { index, DeliveryTBAdvanceViewModel.pendingCount, index + 1 - DeliveryTBAdvanceViewModel.pendingCount, PrintDlyAndInvoiceViewModel.GetTradeListCount(this.Outer.Owner.tradeList), ThreePlTradeViewModel.GetTradeNo(zt), GetTradeStatusValue(traceOrder) }));
                                         SetDeliveryStatus(zDAM, LookupObject(112006));
                                         SetFontForeground(zDAM, LookupObject(29408));
                                         SetMemo(zDAM, LookupObject(135542));
@@ -363,19 +356,19 @@ namespace Zenmetra.ViewModels
                                 }
                                 if (zValied)
                                 {
-                                    SetTradeState(zt, GetTradeStatusValue(traceOrder));
+                                    SearchTradeForTradeNoViewModel.SetTradeState(zt, GetTradeStatusValue(traceOrder));
                                     // dealerName is always empty on this path, so the blocked
                                     // trade gets an empty state description.
-                                    SetTradeStateDesc(zt, dealerName);
+                                    SearchTradeForTradeNoViewModel.SetTradeStateDesc(zt, dealerName);
                                     // StateInt is set here only for blocked trades. A trade that
                                     // passes keeps its value until the success path sets 3.
-                                    SetStateInt(zt, (int)GetTradeStatusByKey(traceOrder));
+                                    TradeSync5.DeliveryFormFilter.SetStateInt(zt, (int)GetTradeStatusByKey(traceOrder));
                                     continue;
                                 }
                             }
                             else
                             {
-                                LogErrorFormatWithException(DeliveryTBAdvanceViewModel.log, LookupObject(138314), GetTradeNo(zt));
+                                LogErrorFormatWithException(DeliveryTBAdvanceViewModel.log, LookupObject(138314), ThreePlTradeViewModel.GetTradeNo(zt));
                                 SetDeliveryStatus(zDAM, LookupObject(112006));
                                 SetFontForeground(zDAM, LookupObject(29408));
                                 SetMemo(zDAM, LookupObject(114686));
@@ -388,12 +381,12 @@ namespace Zenmetra.ViewModels
                         // those zeros instead of values from the form and carrier.
                         if (!this.Outer.Owner.hasPendingRetry)
                         {
-                            v = GetMdType(uf);
+                            v = PrintDlyAndInvoiceViewModel.GetMdType(uf);
                             l = GetDlyCorpTbId(dlyInfo);
-                            this.Outer.Owner.DeliveryState = (string)FormatText(LookupObject(135696), GetDeliveryTradeNo(zDAM));
+                            this.Outer.Owner.DeliveryState = (string)PrintDlyAndInvoiceViewModel.FormatText(LookupObject(135696), GetDeliveryTradeNo(zDAM));
                             // The Delivering trace is written before the send. A send that throws
                             // or fails leaves this trace in place.
-                            WriteTradeTrace(zt, Zenmetra.Models.EnumsHelper.TradeTraceStatus.Delivering);
+                            WriteTradeTrace(zt, Zenmetra.ViewModels.EnumsHelper.TradeTraceStatus.Delivering);
                         }
                         string remark = "";
                         if (this.Outer.Owner.hasPendingRetry)
@@ -413,7 +406,7 @@ namespace Zenmetra.ViewModels
                                     SetDeliveryStatus(zDAM, LookupObject(112006));
                                     SetFontForeground(zDAM, LookupObject(29408));
                                     SetMemo(zDAM, LookupObject(135732));
-                                    this.Outer.Owner.LogMessage((string)FormatText(LookupObject(135758), GetDeliveryTradeNo(zDAM)));
+                                    this.Outer.Owner.LogMessage((string)PrintDlyAndInvoiceViewModel.FormatText(LookupObject(135758), GetDeliveryTradeNo(zDAM)));
                                     continue;
                                 }
                                 if (this.Outer.Owner.SendLogisticsWithFallback(zt, true, l, v, topLog, li, out remark))
@@ -432,14 +425,14 @@ namespace Zenmetra.ViewModels
                                 zFirst = this.Outer.Owner.SendLogisticsWithFallback(zt, false, l, v, topLog, li, out remark);
                             }
                         }
-                        SleepThread(30);
+                        GoodsShortNameViewModel.SleepThread(30);
                         if (zFirst)
                         {
                             SetIsSuccess(zDAM, true);
-                            SetShipStatus(zt, 1);
-                            SetTradeState(zt, LookupObject(103162));
-                            SetTradeStateDesc(zt, LookupObject(127862));
-                            SetStateInt(zt, 3);
+                            TradeSync5.DeliveryFormFilter.SetShipStatus(zt, 1);
+                            SearchTradeForTradeNoViewModel.SetTradeState(zt, LookupObject(103162));
+                            SearchTradeForTradeNoViewModel.SetTradeStateDesc(zt, LookupObject(127862));
+                            TradeSync5.DeliveryFormFilter.SetStateInt(zt, 3);
                             // Incremented only on a successful send. The progress messages
                             // subtract it from index + 1 to get the count not sent. As a static it
                             // is not reset in this method.
@@ -450,10 +443,10 @@ namespace Zenmetra.ViewModels
                             if (!this.Outer.Owner.hasPendingRetry)
                             {
                                 Stopwatch recordStopwatch = new Stopwatch();
-                                StartStopwatch(recordStopwatch);
-                                long regionStamp = ComputeTimestamp(GetShopState(li), GetShopCity(li), GetShopDistrict(li));
-                                SendRecord(GetTradeNo(zt), GetPayFeeTotal(zt).ToString((string)LookupObject(74830)), GetServerNow(), ToInt(regionStamp), ToInt(GetRegionId(zt)), GetTradeDlyCorp(zt), default(Zenmetra.Common.Models.SellerType), GetShopIdent(li), v, GetDlyBillNo(zt), GetShopAddress(li), GetReceiverAddress(zt));
-                                StopStopwatch(recordStopwatch);
+                                TradeManagement.TradeListViewModel.StartStopwatch(recordStopwatch);
+                                long regionStamp = ComputeTimestamp(TradeManagement.TradeListViewModel.GetShopState(li), TradeManagement.TradeListViewModel.GetShopCity(li), TradeManagement.TradeListViewModel.GetShopDistrict(li));
+                                SaveSendRecord(ThreePlTradeViewModel.GetTradeNo(zt), global::App.Orders.TradeFieldAccessors.GetPayFeeTotal(zt).ToString((string)LookupObject(74830)), GetServerNow(), global::App.Dashboard.MainWindowViewModel.ToInt(regionStamp), global::App.Dashboard.MainWindowViewModel.ToInt(TradeManagement.TradeListViewModel.GetRegionId(zt)), GetTradeDlyCorp(zt), default(Zenmetra.Common.Models.SellerType), Services.YouZan.YZApi.GetShopIdent(li), v, PrintDlyAndInvoiceViewModel.GetDlyBillNo(zt), LogisticsSync.LogisticsQueryHelper.GetShopAddress(li), global::App.Trading.TradeGridViewModel.GetReceiverAddress(zt));
+                                TradeManagement.TradeListViewModel.StopStopwatch(recordStopwatch);
                                 LogInfoFormat(DeliveryTBAdvanceViewModel.log, LookupObject(332194), GetElapsedMilliseconds(recordStopwatch));
                             }
                             // Only successfully sent trades are added to cachedTrades.
@@ -463,13 +456,13 @@ namespace Zenmetra.ViewModels
                         {
                             // A failed send gets ship status 3 and colour mark 203, the same
                             // marking as a blocked status, and then waits another 100 ms.
-                            SetShipStatus(zt, 3);
-                            SetColorMark(zt, 203);
-                            SleepThread(100);
+                            TradeSync5.DeliveryFormFilter.SetShipStatus(zt, 3);
+                            TradeManagement.TradeListViewModel.SetColorMark(zt, 203);
+                            GoodsShortNameViewModel.SleepThread(100);
                         }
                         // Only trades that reached a send attempt are saved. Every earlier skip
                         // leaves the stored trade unchanged.
-                        UpdateTrade(DeliveryTBAdvanceViewModel.tradeService, zt);
+                        TradeSync5.DeliveryFormFilter.UpdateTrade(DeliveryTBAdvanceViewModel.tradeService, zt);
                         if (zFirst)
                         {
                             SetDeliveryStatus(zDAM, LookupObject(114824));
@@ -487,8 +480,8 @@ namespace Zenmetra.ViewModels
                     {
                         SetDeliveryStatus(zDAM, LookupObject(112006));
                         SetFontForeground(zDAM, LookupObject(29408));
-                        SetMemo(zDAM, GetExceptionMessage(ex));
-                        this.Outer.Owner.LogMessage((string)FormatText(LookupObject(128712), ex));
+                        SetMemo(zDAM, GoodsShortNameViewModel.GetExceptionMessage(ex));
+                        this.Outer.Owner.LogMessage((string)PrintDlyAndInvoiceViewModel.FormatText(LookupObject(128712), ex));
                     }
                     finally
                     {
@@ -498,13 +491,13 @@ namespace Zenmetra.ViewModels
                         // iteration, so every skip path reports as not successful.
                         index++;
                         SetIsSuccess(zDAM, zFirst);
-                        ReportWorkerProgress(this.Outer.Owner.GetBackgroundWorker(), index, zDAM);
-                        StopStopwatch(xxxStopwatch);
+                        SearchTradeForTradeNoViewModel.ReportWorkerProgress(this.Outer.Owner.GetBackgroundWorker(), index, zDAM);
+                        TradeManagement.TradeListViewModel.StopStopwatch(xxxStopwatch);
                     }
                 }
                 // Reached only when the queue drains. The cancellation return above skips these
                 // lines, so runStopwatch keeps running and baselineSeconds keeps its old value.
-                StopStopwatch(this.Outer.Owner.runStopwatch);
+                TradeManagement.TradeListViewModel.StopStopwatch(this.Outer.Owner.runStopwatch);
                 this.Outer.Owner.baselineSeconds = GetElapsedMilliseconds(this.Outer.Owner.runStopwatch);
             }
         }

@@ -92,7 +92,7 @@ namespace Zenmetra.ViewModels
         /// These services are static, so every instance of this view model shares the same objects.
         /// </summary>
         private static readonly Trade tradeService = new Trade();
-        private static readonly BillNoService billNoService = new BillNoService();
+        private static readonly DzmdDlyBillNo billNoService = new DzmdDlyBillNo();
         private static readonly UserDlyForms userFormsService = new UserDlyForms();
         /// <summary>
         /// This list is static and shared by all instances, so whatever one window leaves here, the
@@ -100,7 +100,7 @@ namespace Zenmetra.ViewModels
         /// </summary>
         private static List<TradeInfo> cachedTrades = new List<TradeInfo>();
 
-        private static DlyCorp dlyCorpService = new DlyCorp();
+        private static Zenmetra.BLL.DlyCorp dlyCorpService = new Zenmetra.BLL.DlyCorp();
 
 
         /// <summary>

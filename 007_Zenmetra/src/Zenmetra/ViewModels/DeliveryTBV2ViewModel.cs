@@ -23,7 +23,7 @@ using System.Windows;
 using Zenmetra.BLL;
 using Zenmetra.Common.Models;
 using Zenmetra.Models;
-using Zenmetra.Models.EnumsHelper;
+using static Zenmetra.ViewModels.EnumsHelper;
 using Zenmetra.Utility;
 using Top.Api.Request;
 using Top.Api.Response;
@@ -40,7 +40,7 @@ namespace Zenmetra.ViewModels
 
         private List<DlyCorpInfo> dlyCorpInfoList;
         private static readonly Zenmetra.BLL.Trade TradeBll = new Zenmetra.BLL.Trade();//订单bll
-        private static readonly BillNoService _dzmdDlyBillNoApp = new BillNoService();
+        private static readonly DzmdDlyBillNo _dzmdDlyBillNoApp = new DzmdDlyBillNo();
 
 
         private static readonly UserDlyForms _userDlyFormsApp = new UserDlyForms();
@@ -735,7 +735,7 @@ namespace Zenmetra.ViewModels
                                 requisitionorderGetRequest.Fields = LookupText9(84654);
                                 requisitionorderGetRequest.DealerOrderIds = trade.WuliuId;
 
-                                FenxiaoDealerRequisitionorderQueryResponse requisitionOrderResult = ShopSyncService.SharedStore().ExecuteWithSession<FenxiaoDealerRequisitionorderQueryResponse>(requisitionorderGetRequest, loginInfo.SessionKey, logParams);
+                                FenxiaoDealerRequisitionorderQueryResponse requisitionOrderResult = ShopSyncService.SharedStore.ExecuteWithSession<FenxiaoDealerRequisitionorderQueryResponse>(requisitionorderGetRequest, loginInfo.SessionKey, logParams);
 
                                 // An error here leaves msgForCustomer null, so the status checks
                                 // below are skipped and the order still goes on to be sent.
@@ -797,7 +797,7 @@ namespace Zenmetra.ViewModels
                                 FenxiaoOrdersGetRequest req = new FenxiaoOrdersGetRequest();
                                 req.Fields = LookupText9(134764);
                                 req.PurchaseOrderId = purchaseOrderId;
-                                FenxiaoOrdersGetResponse result = ShopSyncService.SharedStore().ExecuteWithSession<FenxiaoOrdersGetResponse>(req, loginInfo.SessionKey, logParams);
+                                FenxiaoOrdersGetResponse result = ShopSyncService.SharedStore.ExecuteWithSession<FenxiaoOrdersGetResponse>(req, loginInfo.SessionKey, logParams);
                                 if (result.IsError)
                                 {
                                     log.Error(LookupText9(138040) + result.ErrCode + result.ErrMsg + result.SubErrCode + result.SubErrMsg);
@@ -852,7 +852,7 @@ namespace Zenmetra.ViewModels
                             TradeGetRequest req = new TradeGetRequest();
                             req.Fields = LookupText9(135086);
                             req.Tid = long.Parse(trade.TradeNo);
-                            TradeGetResponse result = ShopSyncService.SharedStore().ExecuteWithSession<TradeGetResponse>(req, loginInfo.SessionKey, logParams);
+                            TradeGetResponse result = ShopSyncService.SharedStore.ExecuteWithSession<TradeGetResponse>(req, loginInfo.SessionKey, logParams);
                             Top.Api.Domain.Trade tt = null;
                             if (!result.IsError && result.Trade != null)
                             {
@@ -943,7 +943,7 @@ namespace Zenmetra.ViewModels
 
                             DeliveryState = string.Format("正在传递完整地址面单-{0}", dm.TradeNo);
                             // The trace is enqueued before the send, whatever its outcome.
-                            TradeSyncWorker.EnqueueTradeTrace(trade, TradeTraceStatus.SearchDst);
+                            TradeSyncWorker.EnqueueTradeTrace(trade, EnumsHelper.TradeTraceStatus.SearchDst);
                         }
 
                         string outMsg = "";
@@ -1088,7 +1088,7 @@ namespace Zenmetra.ViewModels
                 {
                     LogisticsDummySendRequest req = new LogisticsDummySendRequest();
                     req.Tid = Convert.ToInt64(trade.TradeNo);
-                    LogisticsDummySendResponse response = ShopSyncService.SharedStore().ExecuteWithSession<LogisticsDummySendResponse>(req, loginInfo.SessionKey, logParams);
+                    LogisticsDummySendResponse response = ShopSyncService.SharedStore.ExecuteWithSession<LogisticsDummySendResponse>(req, loginInfo.SessionKey, logParams);
                     if (response.IsError)
                     {
                         outMsg = string.Format(LookupText9(119644), response.ErrCode, response.ErrMsg, response.SubErrCode, response.SubErrMsg);
@@ -1140,7 +1140,7 @@ namespace Zenmetra.ViewModels
                     // unchanged.
                     req.CompanyCode = trade.DlyCorpCode.Equals(LookupText9(43550)) ? LookupText9(29250) : trade.DlyCorpCode;
                     WriteInfoLog(string.Format(LookupText9(119902), req.Tid, req.OutSid, req.CompanyCode));
-                    LogisticsOnlineSendResponse response = ShopSyncService.SharedStore().ExecuteWithSession<LogisticsOnlineSendResponse>(req, loginInfo.SessionKey, logParams);
+                    LogisticsOnlineSendResponse response = ShopSyncService.SharedStore.ExecuteWithSession<LogisticsOnlineSendResponse>(req, loginInfo.SessionKey, logParams);
                     if (response.IsError)
                     {
                         // A sub-error code containing this text gets a fixed log line, but outMsg
@@ -1200,7 +1200,7 @@ namespace Zenmetra.ViewModels
                     req.OutSid = trade.DlyBillNo;
                     req.CompanyCode = trade.DlyCorpCode.Equals(LookupText9(43550)) ? LookupText9(29250) : trade.DlyCorpCode;
 
-                    LogisticsOfflineSendResponse response = ShopSyncService.SharedStore().ExecuteWithSession<LogisticsOfflineSendResponse>(req, loginInfo.SessionKey, logParams);
+                    LogisticsOfflineSendResponse response = ShopSyncService.SharedStore.ExecuteWithSession<LogisticsOfflineSendResponse>(req, loginInfo.SessionKey, logParams);
                     if (response.IsError)
                     {
                         if ((response.SubErrCode ?? "").Contains(LookupText9(120128)))

@@ -30,7 +30,7 @@ namespace Zenmetra.ViewModels
         private List<DlyCorpInfo> _dlyCorps;
 
         private static readonly Trade _tradeBll = new Trade();
-        private static readonly BillNoService _billNoBll = new BillNoService();
+        private static readonly DzmdDlyBillNo _billNoBll = new DzmdDlyBillNo();
         private static readonly UserDlyForms _userDlyFormsBll = new UserDlyForms();
         /// <summary>
         /// Static, so every instance of this view model shares the same list.

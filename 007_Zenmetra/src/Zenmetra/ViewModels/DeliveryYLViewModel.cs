@@ -45,7 +45,7 @@ namespace Zenmetra.ViewModels
         private List<DlyCorpInfo> allDlyCorp;
 
         private static readonly Trade tradeBll = new Trade();//交易单业务
-        private static readonly BillNoService dzmdDlyNoBll = new BillNoService();//订单物流信息
+        private static readonly BLL.DzmdDlyBillNo dzmdDlyNoBll = new BLL.DzmdDlyBillNo();//订单物流信息
         private static readonly UserDlyForms userDlyFormsBll = new UserDlyForms();//用户所绑定物流信息
 
         /// <summary>
@@ -769,7 +769,7 @@ namespace Zenmetra.ViewModels
                                 _yuanlieDlyUri++;
 
                                 // For mdType 1 the used bill number is deleted from the
-                                // BillNoService store, and only after a successful send.
+                                // DzmdDlyBillNo store, and only after a successful send.
                                 if (mdType == 1)
                                 {
                                     RemoveBillNo(trade);

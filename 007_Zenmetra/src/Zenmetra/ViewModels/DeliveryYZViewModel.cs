@@ -32,7 +32,7 @@ namespace Zenmetra.ViewModels
         /// These managers are static and are shared by all instances of the view model.
         /// </summary>
         private static readonly Zenmetra.BLL.Trade _tradeManager = new BLL.Trade();
-        private static readonly BillNoService DlyFormIdManager = new BillNoService();
+        private static readonly DzmdDlyBillNo DlyFormIdManager = new DzmdDlyBillNo();
         private static readonly Zenmetra.BLL.UserDlyForms _customerDlfManager = new BLL.UserDlyForms();
         private List<Zenmetra.Models.DlyCorpInfo> _compDeliveryList;
         private static List<Zenmetra.Models.TradeInfo> _processedPacTradeList = new List<TradeInfo>();

@@ -1,7 +1,5 @@
 using System.Windows;
 using DevExpress.Mvvm;
-using OriUtility;
-using zenmetra.DAL;
 using Zenmetra.BLL;
 using Zenmetra.Common;
 using Zenmetra.Common.Models;

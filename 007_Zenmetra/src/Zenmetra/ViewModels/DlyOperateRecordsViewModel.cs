@@ -12,7 +12,6 @@ using System.Windows.Media;
 using System.Windows.Threading;
 using DevExpress.Mvvm.UI.Interactivity;
 using DevExpress.Mvvm;
-using TM.Jui.Upload;
 using DevExpress.Mvvm.Native;
 using DevExpress.Xpf.Core;
 using DevExpress.Xpf.Core.Native;
@@ -65,10 +64,10 @@ namespace Zenmetra.ViewModels
         #region 属性字段
 
         #region 操作记录属性
-        private List<Models.DlyOperateRecordsInfo> _dlyOperateRecordsInfoRange = null;
-        private ObservableCollection<Models.DlyOperateRecordsInfo> _DlyOperateRecordsInfo;
+        private List<Zenmetra.Models.DlyOperateRecordsInfo> _dlyOperateRecordsInfoRange = null;
+        private ObservableCollection<Zenmetra.Models.DlyOperateRecordsInfo> _DlyOperateRecordsInfo;
 
-        public ObservableCollection<Models.DlyOperateRecordsInfo> DlyOperateRecordsInfo
+        public ObservableCollection<Zenmetra.Models.DlyOperateRecordsInfo> DlyOperateRecordsInfo
         {
             get
             {
@@ -247,17 +246,17 @@ namespace Zenmetra.ViewModels
             }
             // Records are reloaded from the BLL on every search. Assigning a new collection drops
             // any ticks made on the previous list.
-            List<Models.DlyOperateRecordsInfo> resultList =dlyOperateRecords.GetDlyOperateRecords(SelectShopItem.ShopType,SelectShopItem.ShopIdent, OperateType.Print);
+            List<Zenmetra.Models.DlyOperateRecordsInfo> resultList =dlyOperateRecords.GetDlyOperateRecords(SelectShopItem.ShopType,SelectShopItem.ShopIdent, OperateType.Print);
             // An empty or null filter shows every print record of the branch.
             if (!string.IsNullOrEmpty(p))
             {
                 // This is a case-sensitive substring match on the order number, so "123" also
                 // matches "A1234". A record whose TradeNo is null throws here.
-                DlyOperateRecordsInfo = new ObservableCollection<Models.DlyOperateRecordsInfo>(resultList.Where(r => r.TradeNo.IndexOf(p) >= 0));
+                DlyOperateRecordsInfo = new ObservableCollection<Zenmetra.Models.DlyOperateRecordsInfo>(resultList.Where(r => r.TradeNo.IndexOf(p) >= 0));
             }
             else
             {
-                DlyOperateRecordsInfo = new ObservableCollection<Models.DlyOperateRecordsInfo>(resultList);
+                DlyOperateRecordsInfo = new ObservableCollection<Zenmetra.Models.DlyOperateRecordsInfo>(resultList);
             }
         }
 

@@ -314,7 +314,7 @@ namespace Zenmetra.ViewModels
         /// </summary>
         private void DownloadSearchTrade(DownPDDOrder conn)
         {
-            SearchTradeForPDDTradeNo ss = new Views.SearchTradeForPDDTradeNo();
+            SearchTradeForPDDTradeNo ss = new SearchTradeForPDDTradeNo();
             conn.Close();
             ss.ShowDialog();
         }

@@ -333,7 +333,7 @@ namespace Zenmetra.ViewModels
 
                     detailApiRequest.WaybillDetailQueryRequest = detailParam;
 
-                    WlbWaybillIQuerydetailResponse detailResponse = ShopSyncService.SharedStore().ExecuteWithSession<WlbWaybillIQuerydetailResponse>(detailApiRequest, Login.SessionKey, null);
+                    WlbWaybillIQuerydetailResponse detailResponse = ShopSyncService.SharedStore.ExecuteWithSession<WlbWaybillIQuerydetailResponse>(detailApiRequest, Login.SessionKey, null);
                     if (!detailResponse.IsError && detailResponse.QuerySuccess)
                     {
                         // Only the first detail is read. An empty detail list throws here and ends
@@ -378,7 +378,7 @@ namespace Zenmetra.ViewModels
                 _logparams.UserIP = SyncSession.FetchResponseBody();
                 _logparams.Ati = TradeSyncService.GetSessionKey();
 
-                WlbWaybillICancelResponse response = ShopSyncService.SharedStore().ExecuteWithSession<WlbWaybillICancelResponse>(apiRequest, Login.SessionKey, _logparams);
+                WlbWaybillICancelResponse response = ShopSyncService.SharedStore.ExecuteWithSession<WlbWaybillICancelResponse>(apiRequest, Login.SessionKey, _logparams);
 
                 // When CancelResult is false, the sub-error code and message are logged and shown
                 // as the step 3 row.

@@ -2,6 +2,21 @@ namespace Zenmetra.ViewModels
 {
     public class EnumsHelper
     {
+        /// <summary>
+        /// A trade's step in the trade trace, stored as a number (TradeTraceStatus.Status) and sent
+        /// in order; the values follow the order in which the program reaches the steps.
+        /// </summary>
+        public enum TradeTraceStatus
+        {
+            None = 0, 生成发货单 = 1, 生成发货单和快递单 = 2, YetPrintDelivery = 3, WaitingDelivery = 4,
+            验证商品 = 5, SearchDst = 6, Delivering = 7
+        }
+
+        public static TradeTraceStatus GetEnunTradeTraceStatus(int value)
+        {
+            return (TradeTraceStatus)value;
+        }
+
         #region SMS
         /// <summary>
         /// Returns the display name of an SMS template type; types with no case give an empty
@@ -13,12 +28,12 @@ namespace Zenmetra.ViewModels
 
             switch (smsType)
             {
-                case Models.SMSType.ACCEPT: typeName = "稍后接单短信模版"; break;
-                case Models.SMSType.SF_PICKED: typeName = "顺丰揽件成功短信模版"; break;
-                case Models.SMSType.ZJS_PICKED: typeName = "宅急送揽件成功短信模版"; break;
-                case Models.SMSType.SF_SENDED: typeName = "顺丰发件成功短信模版"; break;
-                case Models.SMSType.ZJS_SENDED: typeName = "宅急送发件成功短信模版"; break;
-                case Models.SMSType.SIGNED: typeName = "签收短信模版"; break;
+                case Zenmetra.Models.SMSType.ACCEPT: typeName = "稍后接单短信模版"; break;
+                case Zenmetra.Models.SMSType.SF_PICKED: typeName = "顺丰揽件成功短信模版"; break;
+                case Zenmetra.Models.SMSType.ZJS_PICKED: typeName = "宅急送揽件成功短信模版"; break;
+                case Zenmetra.Models.SMSType.SF_SENDED: typeName = "顺丰发件成功短信模版"; break;
+                case Zenmetra.Models.SMSType.ZJS_SENDED: typeName = "宅急送发件成功短信模版"; break;
+                case Zenmetra.Models.SMSType.SIGNED: typeName = "签收短信模版"; break;
                 default: break;
             }
             return typeName;

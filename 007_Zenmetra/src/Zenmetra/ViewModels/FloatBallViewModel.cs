@@ -290,7 +290,7 @@ namespace Zenmetra.ViewModels
                         Zenmetra.Utility.TopUseLogParams logParams = new Zenmetra.Utility.TopUseLogParams()
                         {
                             UserID = loginInfo.SubTaobaoUserNick,
-                            UserIP = Clock.SyncSession.GetClientIp(),
+                            UserIP = Clock.SyncSession.FetchResponseBody(),
                             Ati = TradeSync4.TradeSyncService.GetAti()
                         };
                         TradesSoldGetResponse result = AppState.ShopSyncService.CreateClient().ZExecute<TradesSoldGetResponse>(req, loginInfo.SessionKey, logParams);
@@ -305,7 +305,7 @@ namespace Zenmetra.ViewModels
                             {
                                 // A trade is counted only if no local record exists for this shop
                                 // and trade number, meaning it has not been imported yet.
-                                Models.TradeInfo tradeInfo = getTradeBll.GetByTradeNo(loginInfo.ShopId, item.Tid.ToString());
+                                Zenmetra.Models.TradeInfo tradeInfo = getTradeBll.GetByTradeNo(loginInfo.ShopId, item.Tid.ToString());
                                 if (tradeInfo == null)
                                 {
                                     finaltradeList.Add(item);

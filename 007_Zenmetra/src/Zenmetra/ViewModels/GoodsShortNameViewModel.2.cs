@@ -65,12 +65,12 @@ namespace Zenmetra.ViewModels
                 RunStartupTask();
                 return;
             }
-            if (CurrentLoginInfo() == null)
+            if (CurrentLoginInfo == null)
             {
                 MessageBoxHelper.ShowMessage(LoadString(283500), LoadString(732), MessageBoxButton.OK, MessageBoxImage.Hand);
                 return;
             }
-            MessageBoxResult result = MessageBoxHelper.ShowMessage(string.Format(LoadString(283528), CurrentLoginInfo()), LoadString(278682), MessageBoxButton.YesNo, MessageBoxImage.Question);
+            MessageBoxResult result = MessageBoxHelper.ShowMessage(string.Format(LoadString(283528), CurrentLoginInfo), LoadString(278682), MessageBoxButton.YesNo, MessageBoxImage.Question);
             if (result != MessageBoxResult.Yes)
             {
                 return;
@@ -79,16 +79,16 @@ namespace Zenmetra.ViewModels
             try
             {
 
-                var list = goodsBll.GetModelList(string.Format(LoadString(283618), GetShopId(CurrentLoginInfo())));
+                var list = goodsBll.GetModelList(string.Format(LoadString(283618), GetShopId(CurrentLoginInfo)));
                 if (list == null || list.Count <= 0)
                 {
                     MessageBoxHelper.ShowMessage("没有商品资料可更新", LoadString(278682), MessageBoxButton.OK, MessageBoxImage.Hand);
                     return;
                 }
-                SellerType sellerType = ConvertToSellerType(GetShopType(CurrentLoginInfo()));
+                SellerType sellerType = ConvertToSellerType(GetShopType(CurrentLoginInfo));
                 string d_o_code = "";
                 long stuffId = 0;//默认为0，总店id为0；如果是分店，为分店id
-                string shopIdent = (string)GetShopIdent(CurrentLoginInfo());
+                string shopIdent = (string)GetShopIdent(CurrentLoginInfo);
                 // The payload is serialized to JSON and then zipped, the reverse of the
                 // unzip-then-parse done on fetch.
                 ItemShorts shorts = ConvertForCollection.ConvertGoodes(list);
@@ -121,7 +121,7 @@ namespace Zenmetra.ViewModels
                 RunStartupTask();
                 return;
             }
-            if (CurrentLoginInfo() == null)
+            if (CurrentLoginInfo == null)
             {
                 MessageBoxHelper.ShowMessage(LoadString(283500), LoadString(732), MessageBoxButton.OK, MessageBoxImage.Hand);
                 return;
@@ -136,10 +136,10 @@ namespace Zenmetra.ViewModels
                     MessageBoxHelper.ShowMessage(LoadString(283838), LoadString(283902), MessageBoxButton.OK, MessageBoxImage.Hand);
                     return;
                 }
-                SellerType sellerType = ConvertToSellerType(GetShopType(CurrentLoginInfo()));
+                SellerType sellerType = ConvertToSellerType(GetShopType(CurrentLoginInfo));
                 long stuffId = 0;//默认为0，总店id为0；如果是分店，为分店id
                 string d_o_code = "";
-                string shopIdent = (string)GetShopIdent(CurrentLoginInfo());
+                string shopIdent = (string)GetShopIdent(CurrentLoginInfo);
                 ItemShorts shorts = null;
                 String shortsString = string.Empty;
                 ApiResult apiResult = (ApiResult)InvokeSellerQuery(sellerType, shopIdent, stuffId, d_o_code);

@@ -37,8 +37,8 @@ namespace Zenmetra.ViewModels
 
         private LoginInfo CurrentLoginInfo
         {
-            get { return EAFOabboRCm; }
-            set { EAFOabboRCm = value; }
+            get { return currentLoginInfo; }
+            set { currentLoginInfo = value; }
         }
 
         void ClearFilterState()

@@ -25,9 +25,9 @@ namespace Zenmetra.ViewModels
             var helpers = new GoodsHelpers();
             helpers.waitWin = win;
             helpers.ViewModel = this;
-            SetCurrentLoginInfo((LoginInfo)GetSelectedShoplistItem(ShoplistBinding));
+            SetCurrentLoginInfo((LoginInfo)global::App.Dashboard.MainWindowViewModel.GetSelectedShoplistItem(ShoplistBinding));
             // Without a selected shop nothing is refreshed.
-            if (CurrentLoginInfo() == null)
+            if (CurrentLoginInfo == null)
             {
                 return;
             }
@@ -37,7 +37,7 @@ namespace Zenmetra.ViewModels
             {
                 //弹出等待窗口后在后台执行刷新
                 helpers.waitWin = new Views.ProgressWindow("正在刷新数据，请稍后...");
-                ShowWindow(helpers.waitWin);
+                global::App.Trading.TradeGridViewModel.ShowWindow(helpers.waitWin);
                 Task task = new Task(helpers.RunShortNameUpdate);
                 task.Start();
                 return;
@@ -48,8 +48,8 @@ namespace Zenmetra.ViewModels
                 // Blocks the calling thread for two seconds before the filter words, update time
                 // and goods list are read.
                 System.Threading.Thread.Sleep(2000);
-                MenoFiltertext = GetShopFilterWords(CurrentLoginInfo()).ToString();
-                UpdateTimeText = "更新时间：" + GetLastDownloadTime(CurrentLoginInfo()).ToString();
+                MenoFiltertext = GetShopFilterWords(CurrentLoginInfo).ToString();
+                UpdateTimeText = "更新时间：" + GetLastDownloadTime(CurrentLoginInfo).ToString();
                 RefreshGoodsList();
             }
             catch (Exception ex)
@@ -68,11 +68,11 @@ namespace Zenmetra.ViewModels
             {
                 SetTransferButtons(false);
                 busyFlag = true;
-                SetCurrentLoginInfo((LoginInfo)GetSelectedShoplistItem(ShoplistBinding));
-                if (CurrentLoginInfo() != null)
+                SetCurrentLoginInfo((LoginInfo)global::App.Dashboard.MainWindowViewModel.GetSelectedShoplistItem(ShoplistBinding));
+                if (CurrentLoginInfo != null)
                 {
-                    MenoFiltertext = (string)GetShopFilterWords(CurrentLoginInfo());
-                    LoginToTaobao(CurrentLoginInfo());
+                    MenoFiltertext = (string)GetShopFilterWords(CurrentLoginInfo);
+                    LoginToTaobao(CurrentLoginInfo);
                 }
                 LabinforIsVisible = Visibility.Hidden;
             }
@@ -95,7 +95,7 @@ namespace Zenmetra.ViewModels
         private void RefreshGoodsList()
         {
             var goodsBll = new BLL.Goods();
-            string where = string.Format((string)LoadString(284320), GetShopId(CurrentLoginInfo()));
+            string where = string.Format((string)LoadString(284320), GetShopId(CurrentLoginInfo));
             GcFilterList = new ObservableCollection<GoodsInfo>(goodsBll.GetModelList(where));
         }
 
@@ -109,13 +109,13 @@ namespace Zenmetra.ViewModels
             state.ViewModel = this;
             // With this login status the shop is not logged in again; the user only gets a
             // message.
-            if (AreStringsEqual(GetLoginStatus(state.loginfo), LoadString(285046)))
+            if (DeliveryBillSettingViewModel.AreStringsEqual(GetLoginStatus(state.loginfo), LoadString(285046)))
             {
-                ShowMessageBox(LoadString(285056));
+                AddCNTemplateViewModel.ShowMessageBox(LoadString(285056));
                 return;
             }
 
-            if (IsTaoBaoShop(state.loginfo))
+            if (global::App.Dashboard.MainWindowViewModel.IsTaoBaoShop(state.loginfo))
             {
                 var context = new LoginContext();
                 context.LoginState = state;
@@ -135,10 +135,10 @@ namespace Zenmetra.ViewModels
                     }
                 }
                 context.waitWin = new Views.ProgressWindow((string)LoadString(285080));
-                ShowWindow(context.waitWin);
+                global::App.Trading.TradeGridViewModel.ShowWindow(context.waitWin);
                 Task.Factory.StartNew(context.RunLabelUpdate);
             }
-            else if (IsJdShop(state.loginfo))
+            else if (WaybillQuery.WaybillQueryViewModel.IsJdShop(state.loginfo))
             {
                 var syncTask = new ClearWareListTask();
                 syncTask.LoginState = state;
@@ -150,15 +150,15 @@ namespace Zenmetra.ViewModels
                     }
                 }
                 syncTask.waitWin = new Views.ProgressWindow((string)LoadString(285080));
-                ShowWindow(syncTask.waitWin);
+                global::App.Trading.TradeGridViewModel.ShowWindow(syncTask.waitWin);
                 Task.Factory.StartNew(syncTask.RunSync);
             }
-            else if (IsPddShop(CurrentLoginInfo()))
+            else if (IsPddShop(CurrentLoginInfo))
             {
                 var progress = new ProgressContext();
                 progress.LoginState = state;
                 progress.waitWin = new Views.ProgressWindow((string)LoadString(285080));
-                ShowWindow(progress.waitWin);
+                global::App.Trading.TradeGridViewModel.ShowWindow(progress.waitWin);
                 Task.Factory.StartNew(progress.RunRefresh);
             }
         }
@@ -195,7 +195,7 @@ namespace Zenmetra.ViewModels
                     {
                         bool isNew = false;
                         string itemCode = GetPddGoodsId(goods).ToString();
-                        var info = (GoodsInfo)LoadGoodsModel(goodsBll, GetShopId(CurrentLoginInfo()), itemCode);
+                        var info = (GoodsInfo)LoadGoodsModel(goodsBll, GetShopId(CurrentLoginInfo), itemCode);
                         // Existing goods have their stored short name filtered again; new goods
                         // get a short name filtered from the downloaded name.
                         if (info != null)
@@ -208,10 +208,10 @@ namespace Zenmetra.ViewModels
                             info = new GoodsInfo();
                             SetGoodsShortName(info, ForwardToHelper(MenoFiltertext, GetPddGoodsName(goods)));
                         }
-                        SetShopId(info, GetShopId(CurrentLoginInfo()));
+                        SetShopId(info, GetShopId(CurrentLoginInfo));
                         SetOriginalName(info, GetPddGoodsName(goods));
                         SetItemCode(info, itemCode);
-                        SetGoodsShopIdent(info, GetShopIdent(CurrentLoginInfo()));
+                        SetGoodsShopIdent(info, GetShopIdent(CurrentLoginInfo));
                         // Goods on sale (nonzero flag) are stored with state 0, all others with
                         // state 1.
                         SetGoodsState(info, GetPddGoodsIsOnsale(goods) != 0 ? 0 : 1);
@@ -250,7 +250,7 @@ namespace Zenmetra.ViewModels
                 {
                     // An indeterminate check box (IsChecked null) converts to false and clears
                     // every item.
-                    SetSelected(item, Convert.ToBoolean(box.IsChecked));
+                    TradeManagement.TradeListViewModel.SetSelected(item, Convert.ToBoolean(box.IsChecked));
                 }
             }
         }

@@ -59,7 +59,7 @@ namespace Zenmetra.ViewModels
                         itemCode = ware.WareId.ToString();
                         // Goods are matched by the shop id and the ware id as a string, the same
                         // item code stored below.
-                        goods = LoadGoodsModel(goodsBll, GetShopId(CurrentLoginInfo()), itemCode);
+                        goods = LoadGoodsModel(goodsBll, GetShopId(CurrentLoginInfo), itemCode);
                         if (goods != null)
                         {
                             // An existing item keeps its own short name, passed again through the
@@ -72,10 +72,10 @@ namespace Zenmetra.ViewModels
                             goods = new GoodsInfo();
                             SetGoodsShortName(goods, ForwardToHelper(MenoFiltertext, ware.Title));
                         }
-                        SetShopId(goods, GetShopId(CurrentLoginInfo()));
+                        SetShopId(goods, GetShopId(CurrentLoginInfo));
                         SetOriginalName(goods, ware.Title);
                         SetItemCode(goods, itemCode);
-                        SetGoodsShopIdent(goods, GetShopIdent(CurrentLoginInfo()));
+                        SetGoodsShopIdent(goods, GetShopIdent(CurrentLoginInfo));
                         SetGoodsState(goods, MapStatusCode(ware.WareStatus));
                         // A missing logo is stored as an empty string, not null.
                         SetGoodsPicture(goods, ware.Logo ?? "");
@@ -275,7 +275,7 @@ namespace Zenmetra.ViewModels
             bool go = true;
             List<PddGoods> users = null;
 
-            apiResult = ZenmetraApiService.RetrySendCreateRecord(GetAccessToken(), loginInfo.access_token, GetSellerId(loginInfo), currentPage, 80);
+            apiResult = ZenmetraApiService.RetrySendCreateRecord(SellerSessionSync.SellerSessionRefresher.GetAccessToken(), loginInfo.access_token, PrintDlyAndInvoiceViewModel.GetSellerId(loginInfo), currentPage, 80);
             ret = PayloadDecoder.DeserializePayload<PddResponse>(apiResult.data);
             if (GetApiResultSuccess(apiResult))
             {
@@ -303,8 +303,8 @@ namespace Zenmetra.ViewModels
             }
             else
             {
-                this.LabinforBinding = string.Format(LoadString(285510), GetApiResultMessage(apiResult));
-                logger.Error(string.Format("Error, {0}did not get responsed", GetApiResultCode(apiResult), GetApiResultMessage(apiResult)));
+                this.LabinforBinding = string.Format(LoadString(285510), global::App.Dashboard.MainWindowViewModel.GetApiResultMessage(apiResult));
+                logger.Error(string.Format("Error, {0}did not get responsed", TradeSync5.DeliveryFormFilter.GetApiResultCode(apiResult), global::App.Dashboard.MainWindowViewModel.GetApiResultMessage(apiResult)));
             }
             go = !(currentPage * 80 >= ret.goods_basic_detail_list_get_response.total_count);
             if (go)

@@ -31,11 +31,11 @@ namespace Zenmetra.ViewModels
             request.OrderBy = "list_time:desc";
 
             TopUseLogParams top_uselog = new TopUseLogParams();
-            top_uselog.UserId = CurrentLoginInfo().SubTaobaoUserNick;
-            top_uselog.UserIp = GetUserIdentity();
+            top_uselog.UserID = CurrentLoginInfo.SubTaobaoUserNick;
+            top_uselog.UserIP = GetUserIdentity();
             top_uselog.Ati = GetClientIp();
 
-            var respon = GetCurrentSession().ExecuteWithSession<ItemsOnsaleGetResponse>(request, CurrentLoginInfo().SessionKey, top_uselog);
+            var respon = GetCurrentSession().ExecuteWithSession<ItemsOnsaleGetResponse>(request, CurrentLoginInfo.SessionKey, top_uselog);
 
             //判断响应对象正确
             if (!respon.IsError)
@@ -89,11 +89,11 @@ namespace Zenmetra.ViewModels
             request.OrderBy = "list_time:desc";
 
             TopUseLogParams top_uselog = new TopUseLogParams();
-            top_uselog.UserId = CurrentLoginInfo().SubTaobaoUserNick;
-            top_uselog.UserIp = GetUserIdentity();
+            top_uselog.UserID = CurrentLoginInfo.SubTaobaoUserNick;
+            top_uselog.UserIP = GetUserIdentity();
             top_uselog.Ati = GetClientIp();
 
-            var respon = GetCurrentSession().ExecuteWithSession<ItemsInventoryGetResponse>(request, CurrentLoginInfo().SessionKey, top_uselog);
+            var respon = GetCurrentSession().ExecuteWithSession<ItemsInventoryGetResponse>(request, CurrentLoginInfo.SessionKey, top_uselog);
 
             if (!respon.IsError)
             {
@@ -169,7 +169,7 @@ namespace Zenmetra.ViewModels
 
                         string itemCode = item.NumIid.ToString();
 
-                        GoodsInfo temgoodsinfo = goodsoperation.GetModel(CurrentLoginInfo().ShopId, itemCode);
+                        GoodsInfo temgoodsinfo = goodsoperation.GetModel(CurrentLoginInfo.ShopId, itemCode);
 
                         if (temgoodsinfo != null)
                         {
@@ -184,7 +184,7 @@ namespace Zenmetra.ViewModels
                             temgoodsinfo.ShortName = ForwardToHelper(MenoFiltertext, item.Title);
                         }
 
-                        temgoodsinfo.ShopId = CurrentLoginInfo().ShopId;
+                        temgoodsinfo.ShopId = CurrentLoginInfo.ShopId;
                         // The title, code, status, outer id and picture are refreshed for existing
                         // rows as well as new ones.
                         temgoodsinfo.OriginalName = item.Title;
@@ -202,7 +202,7 @@ namespace Zenmetra.ViewModels
                         }
                         else
                         {
-                            goodsoperation.AddGoods(temgoodsinfo, mysqltransaction);
+                            goodsoperation.Add(temgoodsinfo, mysqltransaction);
                         }
                     }
                     mysqltransaction.Commit();
@@ -216,9 +216,9 @@ namespace Zenmetra.ViewModels
         {
             Shop Shopoperation = new Shop();
 
-            CurrentLoginInfo().LastDownloadTime = DateTime.Now;
+            CurrentLoginInfo.LastDownloadTime = DateTime.Now;
 
-            Shopoperation.Update(CurrentLoginInfo());
+            Shopoperation.Update(CurrentLoginInfo);
         }
 
         private void ReportStartupStatus()
@@ -245,16 +245,16 @@ namespace Zenmetra.ViewModels
         private void SaveShopFilter()
         {
             // Without a logged-in shop the filter words are not saved.
-            if (CurrentLoginInfo() == null)
+            if (CurrentLoginInfo == null)
             {
                 return;
             }
 
-            CurrentLoginInfo().FilterWords = MenoFiltertext;
+            CurrentLoginInfo.FilterWords = MenoFiltertext;
 
             Shop Shopoperation = new Shop();
 
-            Shopoperation.Update(CurrentLoginInfo());
+            Shopoperation.Update(CurrentLoginInfo);
         }
 
         private void SetTransferButtons(bool temvalue)

@@ -22,7 +22,7 @@ namespace Zenmetra.ViewModels
         static GoodsShortNameViewModel()
         {
             // The logger is created once per type, named after the declaring type.
-            logger = (ILog)CreateLogger(GetDeclaringType(GetCurrentMethodBase()));
+            logger = (ILog)DeliveryBillSettingViewModel.CreateLogger(Services.YouZan.YZApi.GetDeclaringType(PrintDlyAndInvoiceViewModelV2.GetCurrentMethodBase()));
         }
 
         ///<summary>
@@ -171,7 +171,7 @@ namespace Zenmetra.ViewModels
         {
             // An item qualifies only if it belongs to one of the three listed platforms and is not
             // a customized shop.
-            return (IsTaoBaoShop(item) || IsJdShop(item) || IsPddShop(item)) && !IsCustomizeShop(item);
+            return (global::App.Dashboard.MainWindowViewModel.IsTaoBaoShop(item) || WaybillQuery.WaybillQueryViewModel.IsJdShop(item) || IsPddShop(item)) && !IsCustomizeShop(item);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -182,7 +182,7 @@ namespace Zenmetra.ViewModels
             Thread.Sleep(1000);
             if (IsTaskCompleted(tasks[0]))
             {
-                SaveState = string.Format("离线数据读取... {0}秒", GetShopName(CurrentLoginInfo()));
+                SaveState = string.Format("离线数据读取... {0}秒", GetShopName(CurrentLoginInfo));
             }
         }
 

@@ -33,15 +33,15 @@ namespace Zenmetra.ViewModels
             {
                 try
                 {
-                    ViewModel.MenoFiltertext = GetFilterWords(ViewModel.CurrentLoginInfo()).ToString();
+                    ViewModel.MenoFiltertext = global::App.Orders.TradeFieldAccessors.GetFilterWords(ViewModel.CurrentLoginInfo).ToString();
                     // Shows a resource prefix followed by the current login's last download time.
-                    ViewModel.UpdateTimeText = (string)ConcatStrings(LoadString(284814), GetLastDownloadTime(ViewModel.CurrentLoginInfo()).ToString());
+                    ViewModel.UpdateTimeText = (string)ConcatStrings(LoadString(284814), GetLastDownloadTime(ViewModel.CurrentLoginInfo).ToString());
                     ViewModel.RefreshGoodsList();
-                    CloseProgressWindow(waitWin);
+                    TradeManagement.TradeListViewModel.CloseProgressWindow(waitWin);
                 }
                 catch (Exception e)
                 {
-                    LogError(GoodsShortNameViewModel.logger, ConcatObjects(LoadString(284854), e));
+                    LogError(GoodsShortNameViewModel.logger, DocumentFormatting.ValueFormatter.ConcatObjects(LoadString(284854), e));
                 }
             }
         }

@@ -3,7 +3,7 @@ using Newtonsoft.Json;
 using Zenmetra.BLL;
 using Zenmetra.Common.Models;
 using Zenmetra.Models;
-using Zenmetra.Models.EnumsHelper;
+using static Zenmetra.ViewModels.EnumsHelper;
 using Zenmetra.Utility;
 using Top.Api.Request;
 using Top.Api.Response;
@@ -39,7 +39,7 @@ namespace Zenmetra.ViewModels
         private static readonly ILog log = LogManager.GetLogger(typeof(DeliveryTBV2ViewModel));
         private List<DlyCorpInfo> dlyCorpList = new List<DlyCorpInfo>();
         private static readonly Zenmetra.BLL.Trade tradeBLL = new Zenmetra.BLL.Trade();
-        private static readonly BillNoService dzmddlybillnoBLL = new BillNoService();
+        private static readonly DzmdDlyBillNo dzmddlybillnoBLL = new DzmdDlyBillNo();
         private static readonly UserDlyForms userDlyFormsBLL = new UserDlyForms();
         private static List<TradeInfo> sendSuccess = new List<TradeInfo>();
         private bool isSetState2Xiugai = false;
@@ -872,7 +872,7 @@ namespace Zenmetra.ViewModels
                             DeliveryState = string.Format(GetResourceText(135696), deliveryMessage.TradeNo);
                             // The trace is queued before sending, so it is recorded whatever the
                             // outcome below.
-                            TradeSyncWorker.EnqueueTradeTrace(tradeInfo, TradeTraceStatus.Delivering);
+                            TradeSyncWorker.EnqueueTradeTrace(tradeInfo, EnumsHelper.TradeTraceStatus.Delivering);
                             string message = "";
                             // Online mode needs a carrier that supports online send. If that send
                             // fails and retry is checked, it is repeated once through the offline
@@ -913,7 +913,7 @@ namespace Zenmetra.ViewModels
                                 // for example at index 4 with 3 successes that is 2.
                                 successCount++;
                                 // For template type 1 the tracking number is released through
-                                // BillNoService, and only after a successful send.
+                                // DzmdDlyBillNo, and only after a successful send.
                                 if (mdType == 1)
                                 {
                                     DeleteBillNo(tradeInfo);
@@ -1270,7 +1270,7 @@ namespace Zenmetra.ViewModels
         /// </summary>
         private static TopGatewayClient GetTopClient()
         {
-            return (TopGatewayClient)ShopSyncService.SharedStore();
+            return (TopGatewayClient)ShopSyncService.SharedStore;
         }
 
         private static string GetResourceText(int id)

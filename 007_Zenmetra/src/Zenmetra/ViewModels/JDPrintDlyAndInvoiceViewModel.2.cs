@@ -5,7 +5,6 @@ using System.Threading;
 using System.Windows;
 using DevExpress.Mvvm.DataAnnotations;
 using DevExpress.Xpf.Printing;
-using JdSdk.Model;
 using log4net;
 using Newtonsoft.Json.Linq;
 using Zenmetra.BLL;
@@ -33,8 +32,8 @@ namespace Zenmetra.ViewModels
             {
                 var thread = new Thread(new ThreadStart(closure.RunPrintWorkflow));
                 // A background thread does not keep the process alive once the window closes.
-                SetThreadBackground(thread, true);
-                StartThread(thread);
+                PrintDlyAndInvoiceViewModel.SetThreadBackground(thread, true);
+                PrintDlyAndInvoiceViewModel.StartThread(thread);
             }
         }
 
@@ -45,9 +44,9 @@ namespace Zenmetra.ViewModels
             closure.ViewModel = this;
             // Off the UI thread, the call re-enters itself on the dispatcher and returns, so the
             // button text is only ever set on the UI thread.
-            if (!HasDispatcherAccess(OwnerWindow))
+            if (!PrintDlyAndInvoiceViewModelV2.HasDispatcherAccess(OwnerWindow))
             {
-                InvokeOnDispatcher(GetDispatcher(OwnerWindow), new Action(closure.InvokeSendKdText), new object[0]);
+                PrintDlyAndInvoiceViewModel.InvokeOnDispatcher(PrintDlyAndInvoiceViewModel.GetDispatcher(OwnerWindow), new Action(closure.InvokeSendKdText), new object[0]);
                 return;
             }
 
@@ -77,13 +76,13 @@ namespace Zenmetra.ViewModels
                     // again, so a paused queue costs no CPU.
                     if (IsStopped)
                     {
-                        WaitForSignal(WorkAvailable);
+                        PrintDlyAndInvoiceViewModelV2.WaitForSignal(WorkAvailable);
                     }
 
                     // The template and printer are rebuilt and their handlers attached on every
                     // pass, before the dequeue, so each trade prints with a fresh job.
-                    VBsatUNT0S = (KDPrintTemplate)LoadTemplateFromFile(GetTemplateFilename(TemplateFile));
-                    PrintJob = new Printing3.TemplatePrinter(VBsatUNT0S, UrsaLii0sM, UOfacG2ibB);
+                    model = (KDPrintTemplate)PrintDlyAndInvoiceViewModel.LoadTemplateFromFile(PrintDlyAndInvoiceViewModel.GetTemplateFilename(TemplateFile));
+                    PrintJob = new Printing3.TemplatePrinter(model, TID, DZMD_TID);
                     PrintJob.PagePrinted += OnPrintProgress;
                     PrintJob.PrintEnded += OnJdPrintCompleted;
                     PrintJob.PageSettingsQueried += OnJdPrintEvent;
@@ -94,12 +93,12 @@ namespace Zenmetra.ViewModels
                     if (pendingTrades.TryDequeue(out task.tradeInfo))
                     {
                         var action = new Action(task.ProcessTrade);
-                        InvokeOnDispatcher(GetDispatcher(OwnerWindow), action, new object[0]);
+                        PrintDlyAndInvoiceViewModel.InvokeOnDispatcher(PrintDlyAndInvoiceViewModel.GetDispatcher(OwnerWindow), action, new object[0]);
                         ii++;
                     }
                     else
                     {
-                        SleepThread(500);
+                        GoodsShortNameViewModel.SleepThread(500);
                     }
                 }
                 catch (Exception e)
@@ -108,8 +107,8 @@ namespace Zenmetra.ViewModels
                     IsStopped = true;
                     // Clearing the signal after a failure makes the next pass block at the stop
                     // check until something sets WorkAvailable again.
-                    ResetEvent(WorkAvailable);
-                    ShowMessageBoxWithOptions(win, GetExceptionMessage(e), LoadResourceText(129454));
+                    PrintDlyAndInvoiceViewModel.ResetEvent(WorkAvailable);
+                    ShowMessageBoxWithOptions(win, CnPrintContext.GetExceptionMessage(e), LoadResourceText(129454));
                 }
 
                 // ii counts only trades actually dequeued, so the pause falls after the 5th, 10th,
@@ -117,7 +116,7 @@ namespace Zenmetra.ViewModels
                 // dequeue, every pass pauses 1000 ms.
                 if (ii % 5 == 0)
                 {
-                    SleepThread(1000);
+                    GoodsShortNameViewModel.SleepThread(1000);
                 }
 
                 // Cancel is checked only at the end of a pass, so the trade already handed to the
@@ -142,7 +141,7 @@ namespace Zenmetra.ViewModels
             var context = new ErrorContext();
             context.ErrorArgs = args;
             context.ViewModel = this;
-            InvokeOnDispatcher(GetDispatcher(OwnerWindow), new Action(context.UpdateStatusMsg), new object[0]);
+            PrintDlyAndInvoiceViewModel.InvokeOnDispatcher(PrintDlyAndInvoiceViewModel.GetDispatcher(OwnerWindow), new Action(context.UpdateStatusMsg), new object[0]);
         }
 
         private void OnDocumentStatus(object o, Zenmetra.Controller.PrintController.DocumentStatusEventArgs args)
@@ -150,7 +149,7 @@ namespace Zenmetra.ViewModels
             var context = new DocumentStatusContext();
             context.StatusArgs = args;
             context.Owner = this;
-            InvokeOnDispatcher(GetDispatcher(OwnerWindow), new Action(context.HandleDocumentStatus), new object[0]);
+            PrintDlyAndInvoiceViewModel.InvokeOnDispatcher(PrintDlyAndInvoiceViewModel.GetDispatcher(OwnerWindow), new Action(context.HandleDocumentStatus), new object[0]);
         }
 
         private void OnCnPrint(object o, Zenmetra.Controller.PrintController.CNPrintEventArgs args)
@@ -158,7 +157,7 @@ namespace Zenmetra.ViewModels
             var context = new CnPrintContext();
             context.PrintEventArgs = args;
             context.Owner = this;
-            InvokeOnDispatcher(GetDispatcher(OwnerWindow), new Action(context.HandlePrintResult), new object[0]);
+            PrintDlyAndInvoiceViewModel.InvokeOnDispatcher(PrintDlyAndInvoiceViewModel.GetDispatcher(OwnerWindow), new Action(context.HandlePrintResult), new object[0]);
         }
 
         /// <summary>
@@ -169,7 +168,7 @@ namespace Zenmetra.ViewModels
             var context = new JdPrintErrContext();
             context.ErrorArgs = args;
             context.ViewModel = this;
-            InvokeOnDispatcher(GetDispatcher(OwnerWindow), new Action(context.UpdatePrintStatus), new object[0]);
+            PrintDlyAndInvoiceViewModel.InvokeOnDispatcher(PrintDlyAndInvoiceViewModel.GetDispatcher(OwnerWindow), new Action(context.UpdatePrintStatus), new object[0]);
         }
 
         private void OnJdPrintEvent(object o, Zenmetra.Controller.PrintController.JDPrintEventArgs args)
@@ -177,7 +176,7 @@ namespace Zenmetra.ViewModels
             var context = new JdPrintEventContext();
             context.EventArgs = args;
             context.ViewModel = this;
-            InvokeOnDispatcher(GetDispatcher(OwnerWindow), new Action(context.UpdatePrintEventStatus), new object[0]);
+            PrintDlyAndInvoiceViewModel.InvokeOnDispatcher(PrintDlyAndInvoiceViewModel.GetDispatcher(OwnerWindow), new Action(context.UpdatePrintEventStatus), new object[0]);
         }
 
         private void OnJdPrintCompleted(object o, Zenmetra.Controller.PrintController.JDPrintEventArgs args)
@@ -185,7 +184,7 @@ namespace Zenmetra.ViewModels
             var context = new JdPrintCompletedContext();
             context.PrintArgs = args;
             context.ViewModel = this;
-            InvokeOnDispatcher(GetDispatcher(OwnerWindow), new Action(context.RunPrintFlow), new object[0]);
+            PrintDlyAndInvoiceViewModel.InvokeOnDispatcher(PrintDlyAndInvoiceViewModel.GetDispatcher(OwnerWindow), new Action(context.RunPrintFlow), new object[0]);
         }
 
         private void OnPrintProgress(object o, Zenmetra.Controller.PrintController.JDPrintEventArgs args)
@@ -193,7 +192,7 @@ namespace Zenmetra.ViewModels
             var worker = new FallbackPrintWorker();
             worker.PrintArgs = args;
             worker.ViewModel = this;
-            InvokeOnDispatcher(GetDispatcher(OwnerWindow), new Action(worker.RunFallbackFlow), new object[0]);
+            PrintDlyAndInvoiceViewModel.InvokeOnDispatcher(PrintDlyAndInvoiceViewModel.GetDispatcher(OwnerWindow), new Action(worker.RunFallbackFlow), new object[0]);
         }
         #endregion
 
@@ -210,7 +209,7 @@ namespace Zenmetra.ViewModels
             try
             {
                 saveTradePrintNo = new ThreadStart(context.SaveTradePrintNo);
-                InvokeOnDispatcher(GetDispatcher(OwnerWindow), saveTradePrintNo, new object[0]);
+                PrintDlyAndInvoiceViewModel.InvokeOnDispatcher(PrintDlyAndInvoiceViewModel.GetDispatcher(OwnerWindow), saveTradePrintNo, new object[0]);
             }
             catch (Exception e)
             {
@@ -218,7 +217,7 @@ namespace Zenmetra.ViewModels
                 failure.ParentSaver = context;
                 failure.Failure = e;
                 saveTradePrintNo = new ThreadStart(failure.HandleSendError);
-                InvokeOnDispatcher(GetDispatcher(OwnerWindow), saveTradePrintNo, new object[0]);
+                PrintDlyAndInvoiceViewModel.InvokeOnDispatcher(PrintDlyAndInvoiceViewModel.GetDispatcher(OwnerWindow), saveTradePrintNo, new object[0]);
             }
         }
         #endregion
@@ -232,7 +231,7 @@ namespace Zenmetra.ViewModels
         {
             var threadStart = new ThreadStart(ProcessTradeQueue);
 
-            InvokeOnDispatcher(GetDispatcher(OwnerWindow), threadStart, new object[0]);
+            PrintDlyAndInvoiceViewModel.InvokeOnDispatcher(PrintDlyAndInvoiceViewModel.GetDispatcher(OwnerWindow), threadStart, new object[0]);
         }
         #endregion
 
@@ -245,7 +244,7 @@ namespace Zenmetra.ViewModels
         {
             var helpers = new BillHelpers();
             helpers.itemDlyBillNo = itemDlyBillNo;
-            var group = tradesByGroup[GetTradeId(itemTrade)].Where(helpers.MatchesBillNo);
+            var group = tradesByGroup[ThreePlTradeViewModel.GetTradeId(itemTrade)].Where(helpers.MatchesBillNo);
             // The join delegate is created once and reused on later calls.
             if (JoinBillNos == null)
             {
@@ -255,7 +254,7 @@ namespace Zenmetra.ViewModels
             var result = group.Aggregate(string.Empty, JoinBillNos);
             // The first character of the aggregate is dropped before it is formatted with the
             // item's own bill number.
-            var billNos = (string)FormatPair(LoadResourceText(129466), helpers.itemDlyBillNo, SubstringFrom(result, 1));
+            var billNos = (string)FormatPair(LoadResourceText(129466), helpers.itemDlyBillNo, PrintDlyAndInvoiceViewModel.SubstringFrom(result, 1));
 
             return TradeHasDlyBillNo(trade, billNos);
         }

@@ -41,23 +41,23 @@ namespace Zenmetra.ViewModels
                 }
                 // An order that already has a bill number is never sent again, whatever its ship
                 // or state values.
-                if ((GetShipStatus(tradeInfo) == 1 || GetStateInt(tradeInfo) == 3 || GetStateInt(tradeInfo) == 5 || GetStateInt(tradeInfo) == 105)
-                    && !IsNullOrEmptyText(GetDlyBillNo(tradeInfo)))
+                if ((PrintDlyAndInvoiceViewModel.GetShipStatus(tradeInfo) == 1 || PrintDlyAndInvoiceViewModelV2.GetStateInt(tradeInfo) == 3 || PrintDlyAndInvoiceViewModelV2.GetStateInt(tradeInfo) == 5 || PrintDlyAndInvoiceViewModelV2.GetStateInt(tradeInfo) == 105)
+                    && !ThreePlTradeViewModel.IsNullOrEmptyText(PrintDlyAndInvoiceViewModel.GetDlyBillNo(tradeInfo)))
                 {
                     return strSendKDCode;
                 }
-                if (!IsNullOrEmptyText(GetDlyBillNo(tradeInfo)))
+                if (!ThreePlTradeViewModel.IsNullOrEmptyText(PrintDlyAndInvoiceViewModel.GetDlyBillNo(tradeInfo)))
                 {
                     return strSendKDCode;
                 }
                 // Without a customer code the courier service is not called, and a resource
                 // message is returned instead.
-                if (IsNullOrEmptyText(GetCustomerCode(loginInfo)))
+                if (ThreePlTradeViewModel.IsNullOrEmptyText(GetCustomerCode(loginInfo)))
                 {
                     return LoadResourceText(139126);
                 }
 
-                du = (ResultInfo)InvokeDynamicPair(tradeInfo, loginInfo);
+                du = (ResultInfo)global::App.JdApi.JdApiGateway.CheckDeliveryRange(tradeInfo, loginInfo);
                 if (du == null)
                 {
                     return LoadResourceText(139156);
@@ -70,14 +70,14 @@ namespace Zenmetra.ViewModels
                     return string.Format(LoadResourceText(139348), GetResultMessage(du));
                 }
 
-                guDTO = (JdSdk.Domain.Delivery.OrderInfoJosService.GetResultInfoDTO)ReadIndexed(loginInfo, 1);
+                guDTO = (JdSdk.Domain.Delivery.OrderInfoJosService.GetResultInfoDTO)global::App.JdApi.JdApiGateway.GetWaybillCode(loginInfo, 1);
                 if (guDTO == null)
                 {
                     return LoadResourceText(139374);
                 }
                 // The DTO code must match resource text 42498 exactly, or the request counts as
                 // rejected.
-                if (!TextEquals(GetDtoCode(guDTO), LoadResourceText(42498)))
+                if (!TradeManagement.TradeListViewModel.TextEquals(GetDtoCode(guDTO), LoadResourceText(42498)))
                 {
                     logger.ErrorFormat(LoadResourceText(139420), GetDtoCode(guDTO), GetDtoMessage(guDTO));
                     return string.Format(LoadResourceText(139614), GetDtoMessage(guDTO));
@@ -90,7 +90,7 @@ namespace Zenmetra.ViewModels
 
                 // Only the first id is used, even if the service returns several.
                 string dlyBillNo = guDTO.DeliveryIdList[0];
-                SetDlyBillNo(tradeInfo, dlyBillNo);
+                PrintDlyAndInvoiceViewModel.SetDlyBillNo(tradeInfo, dlyBillNo);
                 // The routing fields come from the first result (du), not from the DTO that
                 // supplied the bill number.
                 SetSiteId(tradeInfo, GetSiteId(du));
@@ -109,10 +109,10 @@ namespace Zenmetra.ViewModels
             }
             catch (Exception ex)
             {
-                logger.Error(LoadResourceText(139690) + GetExceptionMessage(ex));
+                logger.Error(LoadResourceText(139690) + CnPrintContext.GetExceptionMessage(ex));
                 // An exception is never thrown to the caller; its message becomes the return
                 // value.
-                strSendKDCode = GetExceptionMessage(ex);
+                strSendKDCode = (string)CnPrintContext.GetExceptionMessage(ex);
             }
             return strSendKDCode;
         }
@@ -135,8 +135,8 @@ namespace Zenmetra.ViewModels
                 // Cancelling stops the loop and resets the event, so a waiting worker stays
                 // blocked, and returns without processing this row.
                 IsStopped = true;
-                ResetEvent(WorkAvailable);
-                pKdaGetalX--;
+                PrintDlyAndInvoiceViewModel.ResetEvent(WorkAvailable);
+                fileIndex--;
                 SetSendKDText(LoadResourceText(129442));
                 return;
             }
@@ -175,7 +175,7 @@ namespace Zenmetra.ViewModels
                     SetSendKDText(LoadResourceText(129410));
                     IsStopped = false;
                     // Setting the event releases the worker waiting on WorkAvailable.
-                    SetEvent(WorkAvailable);
+                    PrintDlyAndInvoiceViewModel.SetEvent(WorkAvailable);
                 }
                 catch
                 {
@@ -183,14 +183,14 @@ namespace Zenmetra.ViewModels
                     // together.
                     SetSendKDText(LoadResourceText(129442));
                     IsStopped = true;
-                    ResetEvent(WorkAvailable);
+                    PrintDlyAndInvoiceViewModel.ResetEvent(WorkAvailable);
                 }
             }
             else
             {
                 SetSendKDText(LoadResourceText(129442));
                 IsStopped = true;
-                ResetEvent(WorkAvailable);
+                PrintDlyAndInvoiceViewModel.ResetEvent(WorkAvailable);
             }
         }
         #endregion
@@ -289,11 +289,11 @@ namespace Zenmetra.ViewModels
             }
             if (!isBusy)
             {
-                ShowMessageBox(LoadResourceText(129650));
+                AddCNTemplateViewModel.ShowMessageBox(LoadResourceText(129650));
             }
             if (!isLoaded2)
             {
-                ShowMessageBox(LoadResourceText(129694));
+                AddCNTemplateViewModel.ShowMessageBox(LoadResourceText(129694));
             }
         }
         #endregion
@@ -302,7 +302,7 @@ namespace Zenmetra.ViewModels
         private void CancelSend()
         {
             isCancelled = true;
-            CloseWaitHandle(WorkAvailable);
+            PrintDlyAndInvoiceViewModel.CloseWaitHandle(WorkAvailable);
         }
         #endregion
 
@@ -350,10 +350,10 @@ namespace Zenmetra.ViewModels
                 string isofclosewindow = "";
                 foreach (TradeInfo tradeInfo in tradeInfoList)
                 {
-                    SetDlyForm(tradeInfo, isofclosewindow);
+                    PrintDlyAndInvoiceViewModel.SetDlyForm(tradeInfo, isofclosewindow);
                     // Each collected order gets an empty form and bill status 1 before the handler
                     // is told.
-                    SetDlyBillStatus(tradeInfo, 1);
+                    PrintDlyAndInvoiceViewModel.SetDlyBillStatus(tradeInfo, 1);
                 }
                 if (this.hander != null)
                 {

@@ -16,7 +16,7 @@ namespace Zenmetra.ViewModels
             logger = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
             dlyCorp = new DlyCorp();
             trade = new Trade();
-            dzmdDlyBillNo = new BillNoService();
+            dzmdDlyBillNo = new DzmdDlyBillNo();
             userDlyForms = new UserDlyForms();
         }
 

@@ -203,7 +203,7 @@ namespace Zenmetra.ViewModels {
             public string itemDlyBillNo;
 
             public bool MatchesBillNo(Zenmetra.Models.TradeInfo stritem) {
-                return AreStringsEqual(GetBillNo(stritem), itemDlyBillNo);
+                return DeliveryBillSettingViewModel.AreStringsEqual(GetBillNo(stritem), itemDlyBillNo);
             }
         }
     }

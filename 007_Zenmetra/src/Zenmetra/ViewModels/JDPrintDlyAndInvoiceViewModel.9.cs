@@ -56,7 +56,7 @@ namespace Zenmetra.ViewModels
                         hander(printedTrades, 0);
                     }
                     //本次批量执行完成
-                    if (TradeInfos.Count == outNum + 1)
+                    if (TradeInfos.Count == fileIndex + 1)
                     {
                         isBusy = true;
                         // Garroren batches stay open with sending re-enabled; any other batch closes

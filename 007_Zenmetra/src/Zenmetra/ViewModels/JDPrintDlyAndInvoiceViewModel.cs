@@ -23,7 +23,7 @@ namespace Zenmetra.ViewModels
         /// </summary>
         private static DlyCorp dlyCorp = new DlyCorp();
         private static readonly Trade trade = new Trade();
-        private static readonly BillNoService dzmdDlyBillNo = new BillNoService();
+        private static readonly DzmdDlyBillNo dzmdDlyBillNo = new DzmdDlyBillNo();
         private static readonly UserDlyForms userDlyForms = new UserDlyForms();
         private List<TradeInfo> TradeInfos = null;
         private ConcurrentDictionary<string, TradeInfo> tradesByKey;

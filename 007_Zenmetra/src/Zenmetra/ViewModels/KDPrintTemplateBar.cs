@@ -2,7 +2,6 @@ using DevExpress.Xpf.Printing;
 using System.Resources;
 using System.Windows.Controls;
 using System.Windows;
-using Zenmetra.Models.Console;
 using System.Drawing.Printing;
 using System.Drawing;
 

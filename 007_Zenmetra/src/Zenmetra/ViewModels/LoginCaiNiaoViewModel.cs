@@ -142,7 +142,7 @@ namespace Zenmetra.ViewModels
 
             Dictionary<string, object> dic = new Dictionary<string, object>();
             dic.Add("ident", ident);
-            dic.Add("url", string.Format("{0}{1}", TradeSyncService.GetSessionKey(), StartupHelper.AssemblyVersion()));
+            dic.Add("url", string.Format("{0}{1}", TradeSyncService.GetSessionKey(), StartupHelper.AssemblyVersion));
             dic.Add("RequestTime", Zenmetra.Utility.Extensions.Ext_ToTimestamp(SyncSession.GetLocalNow()));
 
             // JSON, then UTF-8, then Base64, then URL-encoding; Base64 output can contain '+', '/'

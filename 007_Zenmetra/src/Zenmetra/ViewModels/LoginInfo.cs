@@ -22,8 +22,16 @@ using Resources2;
 namespace Zenmetra.ViewModels
 {
     [Serializable]
-    public class LoginInfo : ShopInfo
+    public class LoginInfo : ShopInfo, System.ComponentModel.INotifyPropertyChanged
     {
+        [field: NonSerialized]
+        public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
+
+        public void RaisePropertyChanged(string propertyName)
+        {
+            PropertyChanged?.Invoke(this, new System.ComponentModel.PropertyChangedEventArgs(propertyName));
+        }
+
         private static readonly ILog log = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
 
         /// <summary>

@@ -10,7 +10,6 @@ using Zenmetra.BLL;
 using Zenmetra.Models;
 using Zenmetra.Common.Models;
 using Newtonsoft.Json;
-using Zenmetra.Models.CustomArgs;
 using System.Windows.Interop;
 using Zenmetra.Utility;
 using Zenmetra.ViewModels.Models;

@@ -139,7 +139,7 @@ namespace Zenmetra.ViewModels
                 TopCallbackState stateInfo = new TopCallbackState();
                 stateInfo.StateCode = SyncSession.GetAppKey();
                 stateInfo.AccountId = SyncSession.GetActiveAccount().AccountId;
-                stateInfo.UniquelyIdentified = string.Format(GetResourceText(83692), TradeSyncService.GetSessionKey(), StartupHelper.AssemblyVersion());
+                stateInfo.UniquelyIdentified = string.Format(GetResourceText(83692), TradeSyncService.GetSessionKey(), StartupHelper.AssemblyVersion);
                 stateInfo.AuthTime = Zenmetra.Utility.Extensions.Ext_ToTimestamp(SyncSession.GetLocalNow());
 
                 var stateCode = JsonConvert.SerializeObject(stateInfo);

@@ -126,7 +126,7 @@ namespace Zenmetra.ViewModels {
                 string state = JsonConvert.SerializeObject(new Dictionary<string, object>
                 {
                     { "Token", loginInfo.Token },
-                    { "Secret", string.Format("{0}{1}", TradeSyncService.GetSessionKey(), StartupHelper.AssemblyVersion()) },
+                    { "Secret", string.Format("{0}{1}", TradeSyncService.GetSessionKey(), StartupHelper.AssemblyVersion) },
                     { "Expire", Zenmetra.Utility.Extensions.Ext_ToTimestamp(SyncSession.GetLocalNow()) }
                 });
                 string _state = Convert.ToBase64String(Encoding.UTF8.GetBytes(state));
@@ -297,7 +297,7 @@ namespace Zenmetra.ViewModels {
                             long cid = shop.Cid;
                             ShopcatsListGetRequest catsRequest = new ShopcatsListGetRequest();
                             catsRequest.Fields = "cid,name";
-                            ShopcatsListGetResponse catsResponse = ((TopGatewayClient)ShopSyncService.SharedStore()).Execute3<ShopcatsListGetResponse>(catsRequest, logParams);
+                            ShopcatsListGetResponse catsResponse = ((TopGatewayClient)ShopSyncService.SharedStore).Execute3<ShopcatsListGetResponse>(catsRequest, logParams);
                             if (!catsResponse.IsError) {
                                 // The shop's Cid is matched against the category list and the
                                 // first match wins.
@@ -373,7 +373,7 @@ namespace Zenmetra.ViewModels {
                     long cid = shop.Cid;
                     ShopcatsListGetRequest catsRequest = new ShopcatsListGetRequest();
                     catsRequest.Fields = "cid,name";
-                    ShopcatsListGetResponse catsResponse = ((TopGatewayClient)ShopSyncService.SharedStore()).Execute3<ShopcatsListGetResponse>(catsRequest, logParams);
+                    ShopcatsListGetResponse catsResponse = ((TopGatewayClient)ShopSyncService.SharedStore).Execute3<ShopcatsListGetResponse>(catsRequest, logParams);
                     if (!catsResponse.IsError) {
                         foreach (ShopCat cat in catsResponse.ShopCats) {
                             if (cat.Cid == cid) {
@@ -399,7 +399,7 @@ namespace Zenmetra.ViewModels {
                     }
                 }
                 LogisticsAddressSearchRequest addressRequest = new LogisticsAddressSearchRequest();
-                LogisticsAddressSearchResponse addressResponse = ((TopGatewayClient)ShopSyncService.SharedStore()).ExecuteWithSession<LogisticsAddressSearchResponse>(addressRequest, login.SessionKey, logParams);
+                LogisticsAddressSearchResponse addressResponse = ((TopGatewayClient)ShopSyncService.SharedStore).ExecuteWithSession<LogisticsAddressSearchResponse>(addressRequest, login.SessionKey, logParams);
                 if (!addressResponse.IsError) {
                     List<AddressResult> addresses = addressResponse.Addresses;
                     if (addresses != null && addresses.Count > 0) {

@@ -69,7 +69,7 @@ namespace Zenmetra.ViewModels
         string ver = String.Empty;
         public void Init() {
             {//处理版本号问题
-                Version v = StartupHelper.AssemblyVersion();
+                Version v = StartupHelper.AssemblyVersion;
                 if (v.Build != 0 || v.Revision != 0)
                 {
                     Title = String.Format(zenmetraLogo + " - {0}", v.ToString());

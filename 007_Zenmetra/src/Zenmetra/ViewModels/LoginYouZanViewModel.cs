@@ -122,7 +122,7 @@ namespace Zenmetra.ViewModels
                 TopCallbackState callbackState = new TopCallbackState();
                 callbackState.StateCode = SyncSession.GetAppKey();
                 callbackState.AccountId = SyncSession.GetActiveAccount().AccountId;
-                callbackState.UniquelyIdentified = string.Format("{0}{1}", TradeSyncService.GetSessionKey(), StartupHelper.AssemblyVersion());
+                callbackState.UniquelyIdentified = string.Format("{0}{1}", TradeSyncService.GetSessionKey(), StartupHelper.AssemblyVersion);
                 callbackState.AuthTime = Zenmetra.Utility.Extensions.Ext_ToTimestamp(SyncSession.GetLocalNow());
                 var toEncodingStr = Newtonsoft.Json.JsonConvert.SerializeObject(callbackState);
                 var state = Convert.ToBase64String(Encoding.UTF8.GetBytes(toEncodingStr));

@@ -15,7 +15,6 @@ using Zenmetra.Controller;
 using Zenmetra.Models;
 using Zenmetra.Utility;
 using Zenmetra.Views;
-using TopSdkModel;
 using WaybillPrinting2;
 
 namespace Zenmetra.ViewModels
@@ -28,14 +27,14 @@ namespace Zenmetra.ViewModels
             int num = 0;
             // The loop ends as soon as the queue is empty. Trades enqueued after that need another
             // call to Run.
-            while (zSRidf0mppG.Count > 0)
+            while (_queueTrade.Count > 0)
             {
                 try
                 {
                     TradeInfo tradeInfo;
                     // Template and printer are rebuilt on every pass, and ChangeKDStatus is
                     // subscribed to each new printer.
-                    printTemplate = (KDPrintTemplate)LoadTemplateFromFile(GetTemplateFilename(unvidDc0co0));
+                    printTemplate = (KDPrintTemplate)LoadTemplateFromFile(GetTemplateFilename(m_KdFile));
                     printController =
                         new LabelPrinter(printTemplate, printCopies, invoiceCopies);
                     this.printController.printEndHandler +=
@@ -43,7 +42,7 @@ namespace Zenmetra.ViewModels
 
                     // The count check and the dequeue are separate steps. When nothing comes out,
                     // wait half a second and check the count again.
-                    if (!zSRidf0mppG.TryDequeue(out tradeInfo))
+                    if (!_queueTrade.TryDequeue(out tradeInfo))
                     {
                         Thread.Sleep(500);
                         continue;
@@ -95,7 +94,7 @@ namespace Zenmetra.ViewModels
                 {
                     // Enqueued on the print view's dispatcher thread; Invoke blocks the caller
                     // until this is done.
-                    zSRidf0mppG.Enqueue(row);
+                    _queueTrade.Enqueue(row);
                 }), new object[0]);
             }
             catch (Exception ex)

@@ -132,7 +132,7 @@ namespace Zenmetra.ViewModels
             {
                 return false;
             }
-            AppConfigs = configBLL.GetModelList(null);
+            AppConfigs = appCfgBLL.GetModelList(null);
             List<DeliveryBillSettingInfo> preSettings = new Zenmetra.BLL.DeliveryBillSetting().GetList();
             // With mixed page sizes the PrintRemaind dialog does the printing, and success means
             // it printed at least one trade.
@@ -231,7 +231,7 @@ namespace Zenmetra.ViewModels
             }
             // Nothing is recorded or reported unless there are queued trades, printed bill texts
             // and grouped trades; any one of them being empty ends the close quietly.
-            if (GetTradeQueueCount(printPrintlsit) <= 0 || GetDictionaryCount(BillTexts) <= 0 || tradesByGroup == null || GetGroupedTradeCount(tradesByGroup) <= 0)
+            if (GetTradeQueueCount(_queueTrade) <= 0 || GetDictionaryCount(BillTexts) <= 0 || tradesByGroup == null || GetGroupedTradeCount(tradesByGroup) <= 0)
             {
                 return;
             }
@@ -247,7 +247,7 @@ namespace Zenmetra.ViewModels
                 }
             }
             // Without a courier template the orders get an empty form name.
-            string templateName = kdTemp != null ? (string)GetTemplateName(kdTemp) : "";
+            string templateName = m_KdFile != null ? (string)GetTemplateName(m_KdFile) : "";
             foreach (var trade in list)
             {
                 SetDlyForm(trade, templateName);

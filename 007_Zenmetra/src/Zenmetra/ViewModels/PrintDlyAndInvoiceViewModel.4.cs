@@ -31,7 +31,7 @@ namespace Zenmetra.ViewModels
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static object UnwrapValue(object key)
         {
-            return ConfigAccess.AppConfigHelper.ReadConfigValue(key);
+            return ConfigAccess.AppConfigHelper.ReadConfigValue((string)key);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -53,7 +53,7 @@ namespace Zenmetra.ViewModels
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static void SetBridgedValue(object key, object value)
         {
-            ConfigAccess.AppConfigHelper.SaveConfig(key, value);
+            ConfigAccess.AppConfigHelper.SaveConfig((string)key, (string)value);
         }
 
         /// <summary>

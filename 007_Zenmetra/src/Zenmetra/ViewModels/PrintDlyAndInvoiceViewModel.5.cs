@@ -3,7 +3,6 @@ using DevExpress.Xpf.Core;
 using DevExpress.Xpf.LayoutControl;
 using DevExpress.Xpf.Printing;
 using Dialogs;
-using KDSdk;
 using log4net;
 using LoginSupport;
 using Newtonsoft.Json;
@@ -21,8 +20,6 @@ using Zenmetra.Helper;
 using Zenmetra.Models;
 using Zenmetra.Utility;
 using Zenmetra.Views;
-using Zenmetra.WebSocket;
-using Zenmetra.WebSocket.Models;
 using TemplatePrinting;
 using TradeSync3;
 
@@ -39,7 +36,7 @@ namespace Zenmetra.ViewModels
                     // PendingSendCount is both the index into FileName and the progress count. It
                     // only advances after Run returns, so a cancel or a missing template leaves it
                     // on the file that was not printed.
-                    while (ViewModel.PendingSendCount < ViewModel.TradesByFile.Count)
+                    while (ViewModel.PendingSendCount < ViewModel._mdOrders.Count)
                     {
                         if (ViewModel.IsCancelRequested)
                         {
@@ -48,12 +45,12 @@ namespace Zenmetra.ViewModels
                         string fileName = ViewModel.FileName[ViewModel.PendingSendCount];
                         // The template kind is only worked out from the file name when several
                         // files are queued. With one file, the value already set is kept.
-                        if (ViewModel.TradesByFile.Count > 1)
+                        if (ViewModel._mdOrders.Count > 1)
                         {
                             ViewModel.IsCainiaoTemplate = Regex.IsMatch(fileName, Resources2.ResourceLookup.GetString2(42286));
                         }
-                        ViewModel.CurrentTrades = ViewModel.TradesByFile[fileName];
-                        ViewModel.PrintQueue = ViewModel.BuildTradeQueue(ViewModel.CurrentTrades, ViewModel.genPrintNo, 0);
+                        ViewModel.CurrentTrades = ViewModel._mdOrders[fileName];
+                        ViewModel._queueTrade = ViewModel.BuildTradeQueue(ViewModel.CurrentTrades, ViewModel.genPrintNo, 0);
                         bool hasTemplate;
                         if (ViewModel.IsCainiaoTemplate)
                         {
@@ -64,8 +61,8 @@ namespace Zenmetra.ViewModels
                         }
                         else
                         {
-                            ViewModel.CurrentTemplate = (KDPrintTemplateFile)PrintTemplateHelper.FindTemplateFile(fileName);
-                            hasTemplate = ViewModel.CurrentTemplate != null;
+                            ViewModel.m_KdFile = (KDPrintTemplateFile)PrintTemplateHelper.FindTemplateFile(fileName);
+                            hasTemplate = ViewModel.m_KdFile != null;
                         }
                         // On a missing template, the batch stops as failed. SendCompleteSignal is
                         // reset and the counter is not advanced.

@@ -57,7 +57,7 @@ namespace Zenmetra.ViewModels
                 {
                     // Stamping runs only once the print queue is empty, that is, after every batch
                     // has printed. Otherwise the call does nothing.
-                    if (ViewModel.PrintQueue.Count == 0)
+                    if (ViewModel._queueTrade.Count == 0)
                     {
                         ViewModel.BillTexts.Clear();
                         foreach (var item in ViewModel.TradeList)
@@ -75,7 +75,7 @@ namespace Zenmetra.ViewModels
                         // The window finishes only when the pending count is one less than the
                         // group count. While still busy it re-enables the send and close buttons
                         // instead of closing.
-                        if (ViewModel.PendingSendCount == ViewModel.TradeGroups.Count - 1)
+                        if (ViewModel.PendingSendCount == ViewModel._mdOrders.Count - 1)
                         {
                             ViewModel.PrintFinished = true;
                             if (ViewModel.IsBusy)

@@ -77,10 +77,10 @@ namespace Zenmetra.ViewModels {
 
                     // Runs only once the queue is drained. Every current order is then stamped
                     // with the courier of the last row printed.
-                    if (viewModel.PrintQueue.Count == 0) {
+                    if (viewModel._queueTrade.Count == 0) {
                         viewModel.BillTexts.Clear();
 
-                        var dlyForm = viewModel.UseCustomDlyForm ? viewModel.CustomDlyForm : viewModel.CurrentTemplate.Name;
+                        var dlyForm = viewModel.UseCustomDlyForm ? viewModel.CustomDlyForm : viewModel.m_KdFile.Name;
 
                         foreach (var t in viewModel.CurrentTrades) {
                             t.DlyCorp = row.DlyCorp ?? "";
@@ -93,7 +93,7 @@ namespace Zenmetra.ViewModels {
                         if (viewModel.hander != null) viewModel.hander(viewModel.CurrentTrades, 0);
                         // This finishes at one less than the group count, e.g. at 4 pending with 5
                         // groups.
-                        if (viewModel.PendingSendCount == viewModel.TradeGroups.Count - 1) {
+                        if (viewModel.PendingSendCount == viewModel._mdOrders.Count - 1) {
                             viewModel.PrintFinished = true;
                             // When busy, the buttons are re-enabled and the dialog stays open;
                             // otherwise it closes.

@@ -41,7 +41,7 @@ namespace Zenmetra.ViewModels
         static readonly log4net.ILog Logger = log4net.LogManager.GetLogger(System.Reflection.MethodBase.GetCurrentMethod().DeclaringType);
 
         static readonly Trade TradeBll = new Trade();
-        static readonly BillNoService DlyBillNoBll = new BillNoService();
+        static readonly DzmdDlyBillNo DlyBillNoBll = new DzmdDlyBillNo();
         static readonly UserDlyForms UserDlyFormsBll = new UserDlyForms();
 
         private Dictionary<string, List<TradeInfo>> _mdOrders = null;
@@ -121,7 +121,7 @@ namespace Zenmetra.ViewModels
                 if ((_sendFHVisibility != value))
                 {
                     _sendFHVisibility = value;
-                    this.SendPropertyChanged("SendFHVisibility");
+                    this.RaisePropertyChanged("SendFHVisibility");
                 }
             }
         }
@@ -137,7 +137,7 @@ namespace Zenmetra.ViewModels
                 if ((closeVisibility != value))
                 {
                     closeVisibility = value;
-                    this.SendPropertyChanged("CloseVisibility");
+                    this.RaisePropertyChanged("CloseVisibility");
                 }
             }
         }
@@ -153,7 +153,7 @@ namespace Zenmetra.ViewModels
                 if (btnCancelSendKDText != value)
                 {
                     this.btnCancelSendKDText = value;
-                    this.SendPropertyChanged("BtnCancelSendKDText");
+                    this.RaisePropertyChanged("BtnCancelSendKDText");
                 }
             }
         }
@@ -169,7 +169,7 @@ namespace Zenmetra.ViewModels
                 if ((txtMsg != value))
                 {
                     this.txtMsg = value;
-                    this.SendPropertyChanged("TxtMsg");
+                    this.RaisePropertyChanged("TxtMsg");
                 }
             }
         }
@@ -185,7 +185,7 @@ namespace Zenmetra.ViewModels
                 if ((cancelSendKDEnabled != value))
                 {
                     cancelSendKDEnabled = value;
-                    this.SendPropertyChanged("CancelSendKDEnabled");
+                    this.RaisePropertyChanged("CancelSendKDEnabled");
                 }
             }
         }
@@ -201,7 +201,7 @@ namespace Zenmetra.ViewModels
                 if ((_isSendFHEnabled != value))
                 {
                     this._isSendFHEnabled = value;
-                    this.SendPropertyChanged("SendFHEnabled");
+                    this.RaisePropertyChanged("SendFHEnabled");
                 }
             }
         }
@@ -217,7 +217,7 @@ namespace Zenmetra.ViewModels
                 if ((closeEnabled != value))
                 {
                     closeEnabled = value;
-                    this.SendPropertyChanged("CloseEnabled");
+                    this.RaisePropertyChanged("CloseEnabled");
                 }
             }
         }

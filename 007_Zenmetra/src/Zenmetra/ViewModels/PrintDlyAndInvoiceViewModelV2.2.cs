@@ -21,7 +21,7 @@ namespace Zenmetra.ViewModels
             printSocket.PrintEvent += new EventHandler<Zenmetra.Controller.PrintController.CNPrintEventArgs>(OnPrintEvent);
             printSocket.PrintDocumentStatusEvent += new EventHandler<Zenmetra.Controller.PrintController.DocumentStatusEventArgs>(OnDocumentStatus);
             printSocket.ErrorEvent += new EventHandler<Zenmetra.Controller.PrintController.ErrorEventArgs>(OnPrintError);
-            if (qnizeDAf0T.Count != 0)
+            if (fOrders.Count != 0)
             {
                 ThreadStart workerStart = new ThreadStart(context.PrintAllWaybills);
                 Thread workerThread = new Thread(workerStart);
@@ -77,7 +77,7 @@ namespace Zenmetra.ViewModels
             BatchPrintState batchState = new BatchPrintState();
             batchState.userDlyForms = userDlyForms;
             batchState.ViewModel = this;
-            batchState.Template = KDPrintTemplate.Load(printTemplateFile.Filename);
+            batchState.Template = KDPrintTemplate.LoadFromFile(printTemplateFile.Filename);
             int count = 0;
             batchState.count = 0;
             while (pendingTrades.Count > 0)
@@ -105,7 +105,7 @@ namespace Zenmetra.ViewModels
                     SetSendKDText("等待发件人取消打印操作");
                     hasError = true;
                     completionSignal.Reset();
-                    MessageBox.Show(win, ex.Message, GetResourceString(129454));
+                    MessageBox.Show(win, ex.Message, (string)GetResourceString(129454));
                 }
                 if (count % 5 == 0)
                     Thread.Sleep(500);
@@ -121,7 +121,7 @@ namespace Zenmetra.ViewModels
             billNoState.itemDlyBillNo = d;
             string outTradeNo = tradesByForm[c.TradeId].Where(billNoState.Matches).Aggregate(string.Empty, FormatTradeLabel);
             string sql = string.Format("WHERE delivery_bill_no NOT IN ('{0}') AND out_trade_no IN({1})", EscapeSqlLiteral(billNoState.itemDlyBillNo), outTradeNo.Substring(1));
-            return trade.Exists(sql);
+            return trade.ExistsDlyBillNo(sql);
         }
 
         private static string EscapeSqlLiteral(string value)

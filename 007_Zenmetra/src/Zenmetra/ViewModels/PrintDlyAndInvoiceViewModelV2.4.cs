@@ -28,14 +28,14 @@ namespace Zenmetra.ViewModels
                     // pendingCount indexes FileName and counts finished groups. It only advances
                     // after a group has printed, so each pass resumes at the first unfinished
                     // template.
-                    while (ViewModel.pendingCount < ViewModel.tradeGroups.Count)
+                    while (ViewModel.pendingCount < ViewModel.fOrders.Count)
                     {
                         // Cancellation is checked only between groups. A group that has started
                         // printing runs to the end.
                         if (ViewModel.isCancelled)
                             break;
 
-                        ViewModel.selectedTrades = ViewModel.tradeGroups[ViewModel.FileName[ViewModel.pendingCount]];
+                        ViewModel.selectedTrades = ViewModel.fOrders[ViewModel.FileName[ViewModel.pendingCount]];
 
                         var fileName = ViewModel.FileName[ViewModel.pendingCount];
 
@@ -176,7 +176,7 @@ namespace Zenmetra.ViewModels
                 /// </summary>
                 public bool MatchesProvince(string address)
                 {
-                    return EqualsString(TrimString(Province), TrimString(address));
+                    return DeliveryTBAdvanceViewModel.AreTextsEqual(TextUtilities2.TextHelpers.TrimString(Province), TextUtilities2.TextHelpers.TrimString(address));
                 }
             }
         }

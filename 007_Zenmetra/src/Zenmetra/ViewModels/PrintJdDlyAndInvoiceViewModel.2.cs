@@ -12,7 +12,6 @@ using Zenmetra.Controller.PrintController;
 using Zenmetra.Models;
 using Zenmetra.Utility;
 using Zenmetra.Views;
-using ZenmetraUpUtil;
 
 namespace Zenmetra.ViewModels
 {
@@ -36,7 +35,7 @@ namespace Zenmetra.ViewModels
                 // A background thread does not keep the process alive once the window's foreground
                 // threads end.
                 SetBackground(initializeThread, true);
-                StartThread(initializeThread);
+                PrintDlyAndInvoiceViewModel.StartThread(initializeThread);
             }
         }
 
@@ -47,13 +46,13 @@ namespace Zenmetra.ViewModels
         void OnPrintError(object sender, ErrorEventArgs e)
         {
             var context = new ErrorDispatchContext { Owner = this, Args = e };
-            InvokeOnDispatcher(GetDispatcher(ownerWindow), new Action(context.ReportError), new object[0]);
+            PrintDlyAndInvoiceViewModel.InvokeOnDispatcher(PrintDlyAndInvoiceViewModel.GetDispatcher(ownerWindow), new Action(context.ReportError), new object[0]);
         }
 
         void OnDocumentStatus(object sender, DocumentStatusEventArgs e)
         {
             var context = new DocumentStatusClosure { Owner = this, Args = e };
-            InvokeOnDispatcher(GetDispatcher(ownerWindow), new Action(context.ProcessDocumentStatus), new object[0]);
+            PrintDlyAndInvoiceViewModel.InvokeOnDispatcher(PrintDlyAndInvoiceViewModel.GetDispatcher(ownerWindow), new Action(context.ProcessDocumentStatus), new object[0]);
         }
 
         /// <summary>
@@ -69,7 +68,7 @@ namespace Zenmetra.ViewModels
             else
             {
                 var context = new SendKdTextContext { Owner = this, text = text };
-                InvokeOnDispatcher(GetDispatcher(ownerWindow), new Action(context.InvokeSendKdText), new object[0]);
+                PrintDlyAndInvoiceViewModel.InvokeOnDispatcher(PrintDlyAndInvoiceViewModel.GetDispatcher(ownerWindow), new Action(context.InvokeSendKdText), new object[0]);
             }
         }
 
@@ -82,7 +81,7 @@ namespace Zenmetra.ViewModels
             int count = 0;
             Action callback = null;
             var batchContext = new PrintBatchContext { userDlyForms = userDlyForms, Owner = this };
-            batchContext.Template = (KDPrintTemplate)LoadTemplate(GetTemplateFileName(printTemplateFile));
+            batchContext.Template = (KDPrintTemplate)PrintDlyAndInvoiceViewModel.LoadTemplateFromFile(PrintDlyAndInvoiceViewModel.GetTemplateFilename(printTemplateFile));
             batchContext.count = 0;
             while (CountQueue(PendingTrades) > 0)
             {
@@ -92,14 +91,14 @@ namespace Zenmetra.ViewModels
                     // While paused, the loop blocks here until DoneEvent is set.
                     if (isSendingFh)
                     {
-                        WaitForSignal(DoneEvent);
+                        PrintDlyAndInvoiceViewModelV2.WaitForSignal(DoneEvent);
                     }
                     // The queue is concurrent, so another consumer may empty it between the count
                     // check and the dequeue. A failed dequeue just waits and retries.
                     if (PendingTrades.TryDequeue(out queueContext.tradeInfo))
                     {
                         callback = new Action(queueContext.PrintTradeAndRecord);
-                        InvokeOnDispatcher(GetDispatcher(ownerWindow), callback, new object[0]);
+                        PrintDlyAndInvoiceViewModel.InvokeOnDispatcher(PrintDlyAndInvoiceViewModel.GetDispatcher(ownerWindow), callback, new object[0]);
                         count++;
                     }
                     else
@@ -111,8 +110,8 @@ namespace Zenmetra.ViewModels
                 {
                     SetSendKDText(LookupText14(129442));
                     isSendingFh = true;
-                    ResetEvent(DoneEvent);
-                    ShowMessageBox(win, GetErrorMessage(ex), LookupText14(129454));
+                    PrintDlyAndInvoiceViewModel.ResetEvent(DoneEvent);
+                    PrintDlyAndInvoiceViewModelV2.ShowMessageBox(win, GetErrorMessage(ex), LookupText14(129454));
                 }
 
                 // Throttles dispatching. The loop sleeps 500 ms after the 5th, 10th and every
@@ -137,7 +136,7 @@ namespace Zenmetra.ViewModels
         bool TradeExistsForBill(TradeInfo trade, string dlyBillNo)
         {
             {
-                var strDlyBillArr = TradeGroups[GetTradeId(trade)].Where(a => a.InternalIsSameOrderWith == "Y" && a.RealWaybillCode == dlyBillNo).Aggregate(string.Empty, ((a, b) => (a + "," + b.TID)));
+                var strDlyBillArr = TradeGroups[ThreePlTradeViewModel.GetTradeId(trade)].Where(a => a.InternalIsSameOrderWith == "Y" && a.RealWaybillCode == dlyBillNo).Aggregate(string.Empty, ((a, b) => (a + "," + b.TID)));
                 string itemDlyBillNo = string.Format((string)LookupText14(129466), dlyBillNo, strDlyBillArr.Substring(1));
                 bool strDlyArr = ExistsBillNo(TradeService, itemDlyBillNo);
                 return strDlyArr;
@@ -155,17 +154,17 @@ namespace Zenmetra.ViewModels
             try
             {
                 var formContext = new BillNoFormContext { TradeContext = billContext };
-                formContext.currentDlyFormsInfo = dlyFormsByShop[(string)GetDlyForm(billContext.tradeInfo)];
+                formContext.currentDlyFormsInfo = dlyFormsByShop[(string)PrintDlyAndInvoiceViewModel.GetDlyForm(billContext.tradeInfo)];
                 string dly = "";
-                if (formContext.currentDlyFormsInfo != null && GetMdType(formContext.currentDlyFormsInfo) == 3)
+                if (formContext.currentDlyFormsInfo != null && PrintDlyAndInvoiceViewModel.GetMdType(formContext.currentDlyFormsInfo) == 3)
                 {
                     // Already shipped or in a later state with a bill number: no new waybill is
                     // requested, and the copy loop below is skipped too.
-                    if ((GetShipStatus(billContext.tradeInfo) == 1 || GetStateInt(billContext.tradeInfo) == 3 || GetStateInt(billContext.tradeInfo) == 5 || GetStateInt(billContext.tradeInfo) == 105) && !IsEmptyText(GetDlyBillNo(billContext.tradeInfo)))
+                    if ((PrintDlyAndInvoiceViewModel.GetShipStatus(billContext.tradeInfo) == 1 || PrintDlyAndInvoiceViewModelV2.GetStateInt(billContext.tradeInfo) == 3 || PrintDlyAndInvoiceViewModelV2.GetStateInt(billContext.tradeInfo) == 5 || PrintDlyAndInvoiceViewModelV2.GetStateInt(billContext.tradeInfo) == 105) && !global::App.Dashboard.MainWindowViewModel.IsEmptyText(PrintDlyAndInvoiceViewModel.GetDlyBillNo(billContext.tradeInfo)))
                     {
                         return dly;
                     }
-                    var merger = TradeGroups[GetTradeId(billContext.tradeInfo)];
+                    var merger = TradeGroups[ThreePlTradeViewModel.GetTradeId(billContext.tradeInfo)];
                     var merge = new BillNumbering.JdWaybillGateway();
                     dly = merge.CreateWaybill(billContext.tradeInfo, merger, formContext.currentDlyFormsInfo);
                     // Started without being awaited, so the method returns while this flow may
@@ -177,19 +176,19 @@ namespace Zenmetra.ViewModels
                 // TradeNo can join several trade numbers with '#'. Numbers that resolve to no
                 // trade are dropped, and the rest receive this trade's bill number and
                 // package-centre data.
-                var strDlyBillArr = ((string)GetTradeNo(billContext.tradeInfo)).Split('#').Select(FindTradeByNo).Where(IsNotNull);
+                var strDlyBillArr = ((string)ThreePlTradeViewModel.GetTradeNo(billContext.tradeInfo)).Split('#').Select(FindTradeByNo).Where(IsNotNull);
                 foreach (var itemDlyBillNo in strDlyBillArr)
                 {
-                    SetDlyBillNo(itemDlyBillNo, GetDlyBillNo(billContext.tradeInfo));
-                    SetMailnoPosition(itemDlyBillNo, GetMailnoPosition(billContext.tradeInfo));
-                    SetPackageCenterCode(itemDlyBillNo, GetPackageCenterCode(billContext.tradeInfo));
-                    SetPackageCenterName(itemDlyBillNo, GetPackageCenterName(billContext.tradeInfo));
+                    PrintDlyAndInvoiceViewModel.SetDlyBillNo(itemDlyBillNo, PrintDlyAndInvoiceViewModel.GetDlyBillNo(billContext.tradeInfo));
+                    PrintDlyAndInvoiceViewModel.SetMailnoPosition(itemDlyBillNo, PrintDlyAndInvoiceViewModel.GetMailnoPosition(billContext.tradeInfo));
+                    PrintDlyAndInvoiceViewModel.SetPackageCenterCode(itemDlyBillNo, PrintDlyAndInvoiceViewModel.GetPackageCenterCode(billContext.tradeInfo));
+                    PrintDlyAndInvoiceViewModel.SetPackageCenterName(itemDlyBillNo, PrintDlyAndInvoiceViewModel.GetPackageCenterName(billContext.tradeInfo));
                 }
                 return dly;
             }
             catch (Exception ex)
             {
-                LogError(logger, ConcatText(LookupText14(129548), GetErrorMessage(ex)));
+                GoodsShortNameViewModel.LogError(logger, PrintDlyAndInvoiceViewModel.ConcatText(LookupText14(129548), GetErrorMessage(ex)));
                 return (string)GetErrorMessage(ex);
             }
         }
@@ -201,26 +200,26 @@ namespace Zenmetra.ViewModels
         /// </summary>
         private void WaitForPrintCompletion()
         {
-            if (!TextEquals(BtnCancelSendKDText, "正在停止打印，请等待.."))
+            if (!TradeManagement.TradeListViewModel.TextEquals(BtnCancelSendKDText, "正在停止打印，请等待.."))
             {
                 try
                 {
                     SetSendKDText("正在停止打印，请等待..");
                     isSendingFh = false;
-                    SetEvent(DoneEvent);
+                    PrintDlyAndInvoiceViewModel.SetEvent(DoneEvent);
                 }
                 catch
                 {
                     SetSendKDText(LookupText14(129442));
                     isSendingFh = true;
-                    ResetEvent(DoneEvent);
+                    PrintDlyAndInvoiceViewModel.ResetEvent(DoneEvent);
                 }
             }
             else
             {
                 SetSendKDText(LookupText14(129442));
                 isSendingFh = true;
-                ResetEvent(DoneEvent);
+                PrintDlyAndInvoiceViewModel.ResetEvent(DoneEvent);
             }
         }
 

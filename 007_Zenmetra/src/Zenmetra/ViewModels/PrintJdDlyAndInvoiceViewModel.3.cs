@@ -25,7 +25,7 @@ namespace Zenmetra.ViewModels
             logger = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
             DlyCorpService = new DlyCorp();
             TradeService = new Trade();
-            DzmdDlyBillNoService = new BillNoService();
+            DzmdDlyBillNoService = new DzmdDlyBillNo();
             UserDlyFormsService = new UserDlyForms();
         }
 

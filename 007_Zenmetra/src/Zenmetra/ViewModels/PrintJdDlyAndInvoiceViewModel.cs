@@ -42,7 +42,7 @@ namespace Zenmetra.ViewModels
         /// Static, so these services are shared by every instance of this model.
         /// </summary>
         private static readonly Zenmetra.BLL.Trade TradeService = new Zenmetra.BLL.Trade();
-        private static readonly Zenmetra.BLL.BillNoService DzmdDlyBillNoService = new Zenmetra.BLL.BillNoService();
+        private static readonly Zenmetra.BLL.DzmdDlyBillNo DzmdDlyBillNoService = new Zenmetra.BLL.DzmdDlyBillNo();
         private static readonly Zenmetra.BLL.UserDlyForms UserDlyFormsService = new Zenmetra.BLL.UserDlyForms();
         //将要打印的订单--分组
         private Dictionary<string, List<TradeInfo>> ordersByKey = null;

@@ -194,6 +194,14 @@ namespace Zenmetra.ViewModels
         }
 
 
+        public SaveDlyTemplateViewModel(ActionType actionType, string dlyCorpId, string templateName)
+        {
+            this.actionType = actionType;
+            DlyCorpBinding = new DlyCorpBindingViewModel { InputDlyCorpId = dlyCorpId };
+            InputTemplateName = templateName;
+            Init();
+        }
+
         /// <summary>
         /// 初始化
         /// </summary>

@@ -112,9 +112,9 @@ namespace Zenmetra.ViewModels
                 // The pageNo field picks the page, 50 trades per page.
                 request.PageNo = pageNo;
                 var param = new TopUseLogParams();
-                SetUserId(param, SelectShopItem.user_id.ToString());
-                SetUserIp(param, GetCurrentSettings());
-                SetAti(param, GetClientInfo());
+                TradeSync5.DeliveryFormFilter.SetLogUserId(param, SelectShopItem.user_id.ToString());
+                TradeSync5.DeliveryFormFilter.SetLogUserIp(param, TradeSync5.DeliveryFormFilter.ResolveDefaultValue());
+                TradeSync5.DeliveryFormFilter.SetLogAti(param, TradeSync5.DeliveryFormFilter.GetSharedInstance());
                 return TopGatewayClient.Instance.ExecuteWithSession<TradesSoldGetResponse>(request, SelectShopItem.top_session_getter(), param);
             }
             catch (Exception)

@@ -62,29 +62,29 @@ namespace Zenmetra.ViewModels
                 SetTradeVisible(tradeInfo, true);
                 SetTradeNo(tradeInfo, GetTradeTid(trade).ToString());
                 SetBuyerIdent(tradeInfo, GetBuyerNick(trade));
-                SetGoodsMoney(tradeInfo, IsNullOrEmptyString(GetTotalFee(trade)) ? 0d : ParseDouble(GetTotalFee(trade)));
-                SetTradePostFee(tradeInfo, IsNullOrEmptyString(GetPostFee(trade)) ? 0d : ParseDouble(GetPostFee(trade)));
+                SetGoodsMoney(tradeInfo, GoodsShortNameViewModel.IsNullOrEmptyString(GetTotalFee(trade)) ? 0d : ParseDouble(GetTotalFee(trade)));
+                SetTradePostFee(tradeInfo, GoodsShortNameViewModel.IsNullOrEmptyString(GetPostFee(trade)) ? 0d : ParseDouble(GetPostFee(trade)));
                 // Real point fee is preferred, and the point fee is used only when it is zero.
                 SetPayFeePoint(tradeInfo, (int)(GetRealPointFee(trade) == 0L ? GetPointFee(trade) : GetRealPointFee(trade)));
-                SetTotalCash(tradeInfo, IsNullOrEmptyString(GetPayment(trade)) ? 0d : ParseDouble(GetPayment(trade)));
-                // Total cash and receivable both come from the payment, and an empty payment gives
-                // 0.
-                SetReceivable(tradeInfo, IsNullOrEmptyString(GetPayment(trade)) ? 0d : ParseDouble(GetPayment(trade)));
+                SetTotalCash(tradeInfo, GoodsShortNameViewModel.IsNullOrEmptyString(GetPayment(trade)) ? 0d : ParseDouble(GetPayment(trade)));
+                // Total cash and the pay fee total both come from the payment, and an empty payment
+                // gives 0.
+                SetPayFeeTotal(tradeInfo, GoodsShortNameViewModel.IsNullOrEmptyString(GetPayment(trade)) ? 0d : ParseDouble(GetPayment(trade)));
                 if (AreStringsEqual(GetTradeType(trade), GetResourceString(91062)))
                 {
                     // For this trade type the seller's received amount is the step paid fee. It
                     // falls back to the payment when that fee is missing or zero.
-                    SetSellerRecvRefund(tradeInfo, IsNullOrEmptyString(GetStepPaidFee(trade)) ? 0d : ParseDouble(GetStepPaidFee(trade)));
+                    SetSellerRecvRefund(tradeInfo, GoodsShortNameViewModel.IsNullOrEmptyString(GetStepPaidFee(trade)) ? 0d : ParseDouble(GetStepPaidFee(trade)));
                     double disTotal = GetSellerRecvRefund(tradeInfo);
                     if (disTotal.Equals(0d))
                     {
-                        SetSellerRecvRefund(tradeInfo, IsNullOrEmptyString(GetPayment(trade)) ? 0d : ParseDouble(GetPayment(trade)));
+                        SetSellerRecvRefund(tradeInfo, GoodsShortNameViewModel.IsNullOrEmptyString(GetPayment(trade)) ? 0d : ParseDouble(GetPayment(trade)));
                     }
                     SetStepStatus(tradeInfo, (byte)(int)GetStepTradeStatus(trade));
                 }
                 else
                 {
-                    SetSellerRecvRefund(tradeInfo, IsNullOrEmptyString(GetPayment(trade)) ? 0d : ParseDouble(GetPayment(trade)));
+                    SetSellerRecvRefund(tradeInfo, GoodsShortNameViewModel.IsNullOrEmptyString(GetPayment(trade)) ? 0d : ParseDouble(GetPayment(trade)));
                 }
                 SetTradeState(tradeInfo, GetTradeStatus(trade));
                 SetTradeStateDesc(tradeInfo, ObjectUtils.StatusResolver.GetTradeStatusKey(trade, null));
@@ -98,10 +98,10 @@ namespace Zenmetra.ViewModels
                 SetReceiverMobile(tradeInfo, GetReceiverMobile(trade));
                 // Missing times are stored as MySqlMaxDate rather than null, so readers must treat
                 // that value as "not set".
-                SetCreateTime(tradeInfo, IsNullOrEmptyString(GetCreated(trade)) ? Zenmetra.Models.ConstInfo.MySqlMaxDate : ParseDateTime(GetCreated(trade)));
-                SetPayTime(tradeInfo, IsNullOrEmptyString(GetPayTime(trade)) ? Zenmetra.Models.ConstInfo.MySqlMaxDate : ParseDateTime(GetPayTime(trade)));
-                SetEndTime(tradeInfo, IsNullOrEmptyString(GetEndTime(trade)) ? Zenmetra.Models.ConstInfo.MySqlMaxDate : ParseDateTime(GetEndTime(trade)));
-                SetConsignTime(tradeInfo, IsNullOrEmptyString(GetConsignTime(trade)) ? Zenmetra.Models.ConstInfo.MySqlMaxDate : ParseDateTime(GetConsignTime(trade)));
+                SetCreateTime(tradeInfo, GoodsShortNameViewModel.IsNullOrEmptyString(GetCreated(trade)) ? Zenmetra.Models.ConstInfo.MySqlMaxDate : ParseDateTime(GetCreated(trade)));
+                SetPayTime(tradeInfo, GoodsShortNameViewModel.IsNullOrEmptyString(GetPayTime(trade)) ? Zenmetra.Models.ConstInfo.MySqlMaxDate : ParseDateTime(GetPayTime(trade)));
+                SetEndTime(tradeInfo, GoodsShortNameViewModel.IsNullOrEmptyString(GetEndTime(trade)) ? Zenmetra.Models.ConstInfo.MySqlMaxDate : ParseDateTime(GetEndTime(trade)));
+                SetConsignTime(tradeInfo, GoodsShortNameViewModel.IsNullOrEmptyString(GetConsignTime(trade)) ? Zenmetra.Models.ConstInfo.MySqlMaxDate : ParseDateTime(GetConsignTime(trade)));
                 SetGoodsTitle(tradeInfo, GetGoodsTitle(trade));
                 SetSellerRemark(tradeInfo, ReplaceText(ReplaceText(InvokeWithFlag(GetSellerMemo(trade), 255, true), GetResourceString(60364), ""), GetResourceString(60370), ""));
                 SetInvoiceTitle(tradeInfo, GetInvoiceName(trade));
@@ -109,15 +109,15 @@ namespace Zenmetra.ViewModels
                 SetReceiverState(tradeInfo, GetReceiverState(trade));
                 SetReceiverCity(tradeInfo, GetReceiverCity(trade));
                 SetReceiverDistrict(tradeInfo, GetReceiverDistrict(trade));
-                SetReceiverAddress(tradeInfo, ReplaceText(TrimString(GetReceiverAddress(trade) ?? ""), GetResourceString(157886), ""));
+                SetReceiverAddress(tradeInfo, ReplaceText(TextUtilities2.TextHelpers.TrimString(GetReceiverAddress(trade) ?? ""), GetResourceString(157886), ""));
                 SetTradeType(tradeInfo, GetTradeType(trade));
                 SetTradeTypeDesc(tradeInfo, ResolveTradeCategory(GetTradeType(trade)));
-                SetCodFee(tradeInfo, IsNullOrEmptyString(GetCodFee(trade)) ? 0d : ParseDouble(GetCodFee(trade)));
-                SetLastUpdateTime(tradeInfo, IsNullOrEmptyString(GetModified(trade)) ? Zenmetra.Models.ConstInfo.MySqlMaxDate : ParseDateTime(GetModified(trade)));
+                SetCodFee(tradeInfo, GoodsShortNameViewModel.IsNullOrEmptyString(GetCodFee(trade)) ? 0d : ParseDouble(GetCodFee(trade)));
+                SetLastUpdateTime(tradeInfo, GoodsShortNameViewModel.IsNullOrEmptyString(GetModified(trade)) ? Zenmetra.Models.ConstInfo.MySqlMaxDate : ParseDateTime(GetModified(trade)));
                 SetCodStatus(tradeInfo, GetCodStatus(trade));
                 // A non-empty area id is used directly. Otherwise the region is resolved from
                 // state, city and district.
-                SetTradeRegionId(tradeInfo, IsNullOrEmptyString(GetAreaId(trade)) ? InvokeRemoteLookup(GetReceiverState(trade), GetReceiverCity(trade), GetReceiverDistrict(trade)) : ParseToLong(GetAreaId(trade)));
+                SetTradeRegionId(tradeInfo, GoodsShortNameViewModel.IsNullOrEmptyString(GetAreaId(trade)) ? TradeSync5.DeliveryFormFilter.ResolveRegionId(GetReceiverState(trade), GetReceiverCity(trade), GetReceiverDistrict(trade)) : DeliveryTBAdvanceViewModel.ParseToLong(GetAreaId(trade)));
 
                 string goodsTitle = "";
                 int goodsCount = 0;
@@ -130,13 +130,13 @@ namespace Zenmetra.ViewModels
                     {
                         if (!IsNew && GetTradeMergedId(tradeInfo) > 0L)
                         {
-                            Packages.PackageCatalog.SavePackageItem(GetTradeMergedId(tradeInfo), GetTradeId(tradeInfo), GetTradeNo(tradeInfo), GetOrderOid(order).ToString());
+                            Packages.PackageCatalog.SavePackageItem(GetTradeMergedId(tradeInfo), GetTradeId(tradeInfo), GetTradeNo(tradeInfo), global::App.Orders.TradeFieldAccessors.GetOrderOid(order).ToString());
                         }
                         continue;
                     }
-                    if (AreStringsEqual(GetOrderRefundStatus(order), GetResourceString(120670))
-                        || AreStringsEqual(GetOrderRefundStatus(order), GetResourceString(157898))
-                        || AreStringsEqual(GetOrderRefundStatus(order), GetResourceString(157948)))
+                    if (AreStringsEqual(global::App.Orders.TradeFieldAccessors.GetOrderRefundStatus(order), GetResourceString(120670))
+                        || AreStringsEqual(global::App.Orders.TradeFieldAccessors.GetOrderRefundStatus(order), GetResourceString(157898))
+                        || AreStringsEqual(global::App.Orders.TradeFieldAccessors.GetOrderRefundStatus(order), GetResourceString(157948)))
                     {
                         // Refund status is only ever raised to 1 here, never cleared. The
                         // merged-trade dispatch runs only on the change from another value, so a
@@ -147,39 +147,39 @@ namespace Zenmetra.ViewModels
                             SetTradeRefundStatus(tradeInfo, 1);
                             if (!IsNew && GetTradeMergedId(tradeInfo) > 0L)
                             {
-                                DispatchTradeOperation(GetTradeMergedId(tradeInfo), GetTradeId(tradeInfo), GetTradeNo(tradeInfo), GetOrderOid(order).ToString());
+                                TradeSync5.DeliveryFormFilter.ApplyOrderAttributes(GetTradeMergedId(tradeInfo), GetTradeId(tradeInfo), GetTradeNo(tradeInfo), global::App.Orders.TradeFieldAccessors.GetOrderOid(order).ToString());
                             }
                         }
                     }
                     string goodsName;
-                    if (AreStringsEqual(ResolveCachedGoodsField(GetOrderNumIid(order).ToString()), string.Empty))
+                    if (AreStringsEqual(ResolveCachedGoodsField(global::App.Orders.TradeFieldAccessors.GetOrderNumIid(order).ToString()), string.Empty))
                     {
-                        goodsName = (string)GetOrderTitle(order);
+                        goodsName = (string)global::App.Orders.TradeFieldAccessors.GetOrderTitle(order);
                     }
                     else
                     {
-                        goodsName = (string)ResolveCachedGoodsField(GetOrderNumIid(order).ToString());
+                        goodsName = (string)ResolveCachedGoodsField(global::App.Orders.TradeFieldAccessors.GetOrderNumIid(order).ToString());
                     }
                     goodsTitle = (string)ConcatStrings(goodsTitle, goodsName, GetResourceString(74548));
-                    goodsCount += (int)GetOrderNum(order);
+                    goodsCount += (int)global::App.Orders.TradeFieldAccessors.GetOrderNum(order);
                     // Trade discount is the sum of order discount fees minus the sum of adjust
                     // fees. For example, discount 5 and adjust 2 give 3, and adjust -2 gives 7.
                     // Empty strings add nothing.
-                    if (!IsNullOrEmptyString(GetOrderDiscountFee(order)))
+                    if (!GoodsShortNameViewModel.IsNullOrEmptyString(global::App.Orders.TradeFieldAccessors.GetOrderDiscountFee(order)))
                     {
-                        discountFee += ParseDouble(GetOrderDiscountFee(order));
+                        discountFee += ParseDouble(global::App.Orders.TradeFieldAccessors.GetOrderDiscountFee(order));
                     }
-                    if (!IsNullOrEmptyString(GetOrderAdjustFee(order)))
+                    if (!GoodsShortNameViewModel.IsNullOrEmptyString(global::App.Orders.TradeFieldAccessors.GetOrderAdjustFee(order)))
                     {
-                        discountFee += -1d * ParseDouble(GetOrderAdjustFee(order));
+                        discountFee += -1d * ParseDouble(global::App.Orders.TradeFieldAccessors.GetOrderAdjustFee(order));
                     }
                 }
-                if (GetStringLength(goodsTitle) > 0)
+                if (TextUtilities2.TextHelpers.GetStringLength(goodsTitle) > 0)
                 {
                     // The separator appended at 145 follows every name, so this drops the last
                     // character to remove the trailing one. It relies on that separator being a
                     // single character. For example, names A and B give "A,B," and then "A,B".
-                    goodsTitle = (string)SubstringOf(goodsTitle, 0, GetStringLength(goodsTitle) - 1);
+                    goodsTitle = (string)TextUtilities2.TextHelpers.SubstringOf(goodsTitle, 0, TextUtilities2.TextHelpers.GetStringLength(goodsTitle) - 1);
                 }
                 SetGoodsTitle(tradeInfo, goodsTitle);
                 SetTradeGoodsAmount(tradeInfo, goodsCount);
@@ -189,21 +189,21 @@ namespace Zenmetra.ViewModels
 
                 // When filtering is off, or both markers are empty, the stored order taker is left
                 // as it was.
-                if (filter_order_taker && (GetStringLength(order_taker_prefix) > 0 || GetStringLength(order_taker_suffix) > 0))
+                if (filter_order_taker && (TextUtilities2.TextHelpers.GetStringLength(order_taker_prefix) > 0 || TextUtilities2.TextHelpers.GetStringLength(order_taker_suffix) > 0))
                 {
                     int BIndex = 0;
-                    int EIndex = GetStringLength(GetTradeSellerRemark(tradeInfo));
-                    if (GetStringLength(order_taker_prefix) > 0)
+                    int EIndex = TextUtilities2.TextHelpers.GetStringLength(GetTradeSellerRemark(tradeInfo));
+                    if (TextUtilities2.TextHelpers.GetStringLength(order_taker_prefix) > 0)
                     {
                         BIndex = FindSubstringIndex(GetTradeSellerRemark(tradeInfo), order_taker_prefix);
                         if (BIndex > -1)
                         {
-                            BIndex = BIndex + GetStringLength(order_taker_prefix);
+                            BIndex = BIndex + TextUtilities2.TextHelpers.GetStringLength(order_taker_prefix);
                         }
                     }
-                    if (GetStringLength(order_taker_suffix) > 0)
+                    if (TextUtilities2.TextHelpers.GetStringLength(order_taker_suffix) > 0)
                     {
-                        EIndex = LastIndexOfString(GetTradeSellerRemark(tradeInfo), order_taker_suffix);
+                        EIndex = TradeSync5.DeliveryFormFilter.LastIndexOfText(GetTradeSellerRemark(tradeInfo), order_taker_suffix);
                     }
                     // The order taker is the text after the first prefix and before the last
                     // suffix, cut to 50 characters. With no prefix it starts at 0, and with no
@@ -212,8 +212,8 @@ namespace Zenmetra.ViewModels
                     // that is not found clears the value.
                     if (BIndex > -1 && EIndex > -1 && BIndex < EIndex)
                     {
-                        SetTradeOrderTaker(tradeInfo, SubstringOf(GetTradeSellerRemark(tradeInfo), BIndex, EIndex - BIndex));
-                        if (!IsNullOrEmptyString(GetTradeOrderTaker(tradeInfo)))
+                        SetTradeOrderTaker(tradeInfo, TextUtilities2.TextHelpers.SubstringOf(GetTradeSellerRemark(tradeInfo), BIndex, EIndex - BIndex));
+                        if (!GoodsShortNameViewModel.IsNullOrEmptyString(GetTradeOrderTaker(tradeInfo)))
                         {
                             SetTradeOrderTaker(tradeInfo, InvokeWithFlag(GetTradeOrderTaker(tradeInfo), 50, true));
                         }
@@ -224,9 +224,9 @@ namespace Zenmetra.ViewModels
                     }
                 }
                 var setting = new TopUseLogParams();
-                SetUserId(setting, GetSubTaobaoUserNick(SelectShopItem));
-                SetUserIp(setting, GetCurrentSettings());
-                SetAti(setting, GetClientInfo());
+                TradeSync5.DeliveryFormFilter.SetLogUserId(setting, TradeSync5.DeliveryFormFilter.GetSubTaobaoUserNick(SelectShopItem));
+                TradeSync5.DeliveryFormFilter.SetLogUserIp(setting, TradeSync5.DeliveryFormFilter.ResolveDefaultValue());
+                TradeSync5.DeliveryFormFilter.SetLogAti(setting, TradeSync5.DeliveryFormFilter.GetSharedInstance());
                 string logisticsNo = "";
                 string logisticsCompany = "";
                 // Logistics data is fetched only for these states. An API error or exception is
@@ -238,27 +238,27 @@ namespace Zenmetra.ViewModels
                 {
                     try
                     {
-                        apiResult = PddServices.ZenmetraApiService.GetSubItemList(GetTradeTid(trade).ToString(), GetLoginToken(SelectShopItem));
-                        if (GetApiResultSuccess(apiResult))
+                        apiResult = PddServices.ZenmetraApiService.GetSubItemList(GetTradeTid(trade).ToString(), AppState.ShopSyncService.GetLoginToken(SelectShopItem));
+                        if (GoodsShortNameViewModel.GetApiResultSuccess(apiResult))
                         {
-                            if (!IsBlankString(apiResult.data))
+                            if (!TradeStatusLookup.TradeStatusResolver.IsBlankString(apiResult.data))
                             {
                                 logisticOrder = Serialization.PayloadDecoder.DeserializePayload<Zenmetra.Models.LogisticsOrders>(apiResult.data);
                                 if (logisticOrder != null)
                                 {
-                                    logisticsNo = (string)(GetLogisticsSid(logisticOrder) ?? "");
-                                    logisticsCompany = (string)(GetLogisticsCompanyName(logisticOrder) ?? "");
+                                    logisticsNo = (string)(TradeSync5.DeliveryFormFilter.GetLogisticsSid(logisticOrder) ?? "");
+                                    logisticsCompany = (string)(TradeSync5.DeliveryFormFilter.GetLogisticsCompanyName(logisticOrder) ?? "");
                                 }
                             }
                         }
                         else
                         {
-                            LogError(logger, FormatTextWithArgs(GetResourceString(158044), GetApiResultCode(apiResult), GetApiResultMessage(apiResult)));
+                            GoodsShortNameViewModel.LogError(logger, CustomTradeImportViewModel.FormatStringWithTwoArgs(GetResourceString(158044), TradeSync5.DeliveryFormFilter.GetApiResultCode(apiResult), global::App.Dashboard.MainWindowViewModel.GetApiResultMessage(apiResult)));
                         }
                     }
                     catch (Exception ex)
                     {
-                        LogError(logger, FormatText(GetResourceString(158148), GetExceptionMessage(ex)));
+                        GoodsShortNameViewModel.LogError(logger, FormatText(GetResourceString(158148), GetExceptionMessage(ex)));
                     }
                 }
                 // A raw seller flag of zero or below maps to 206, and any positive value is offset
@@ -270,7 +270,7 @@ namespace Zenmetra.ViewModels
                 #region 保存交易基本信息
                 // This call may return a different instance. Everything saved below uses the
                 // returned object, and it runs before the transaction opens.
-                tradeInfo = (Zenmetra.Models.TradeInfo)InvokeDataQuery(tradeInfo, GetSessionKey(SelectShopItem));
+                tradeInfo = (Zenmetra.Models.TradeInfo)InvokeDataQuery(tradeInfo, AppState.ShopSyncService.GetSessionKey(SelectShopItem));
                 // The trade row, order rows and gift rows are written in one transaction. An
                 // exception before the commit skips it and the finally block disposes the
                 // transaction, so partial rows are not kept.
@@ -281,13 +281,13 @@ namespace Zenmetra.ViewModels
                     {
                         // Logistics values are applied when at least one of number or company is
                         // non-empty.
-                        if (!(IsNullOrEmptyString(logisticsNo) && IsNullOrEmptyString(logisticsCompany)))
+                        if (!(GoodsShortNameViewModel.IsNullOrEmptyString(logisticsNo) && GoodsShortNameViewModel.IsNullOrEmptyString(logisticsCompany)))
                         {
                             SetTradeDlyCorp(tradeInfo, logisticsCompany);
                             SetTradeDlyBillNo(tradeInfo, logisticsNo);
                         }
-                        if (AreStringsEqual(GetTradeState(tradeInfo), GetResourceString(82882))
-                            || AreStringsEqual(GetTradeState(tradeInfo), GetResourceString(103162)))
+                        if (AreStringsEqual(global::App.Orders.TradeFieldAccessors.GetTradeState(tradeInfo), GetResourceString(82882))
+                            || AreStringsEqual(global::App.Orders.TradeFieldAccessors.GetTradeState(tradeInfo), GetResourceString(103162)))
                         {
                             SetTradeDlyBillStatus(tradeInfo, 2);
                             SetTradeShipBillStatus(tradeInfo, 2);
@@ -299,16 +299,16 @@ namespace Zenmetra.ViewModels
                             SetTradeShipBillStatus(tradeInfo, 0);
                             SetTradeShipStatus(tradeInfo, 0);
                         }
-                        SetTradeSellerFlag(tradeInfo, sellerFlag);
+                        TradeSync5.DeliveryFormFilter.SetTradeSellerFlag(tradeInfo, sellerFlag);
                         int tradeId = AddTrade(currentTrade, tradeInfo, transaction);
                         // The new id must be stored before the order and gift rows are saved,
                         // since they reference it.
-                        SetTradeId(tradeInfo, tradeId);
+                        TradeSync5.DeliveryFormFilter.SetTradeId(tradeInfo, tradeId);
                     }
                     else
                     {
-                        SetTradeSellerFlag(tradeInfo, sellerFlag == 0 ? GetTradeInfoSellerFlag(tradeInfo) : sellerFlag);
-                        if (!(IsNullOrEmptyString(logisticsNo) && IsNullOrEmptyString(logisticsCompany)))
+                        TradeSync5.DeliveryFormFilter.SetTradeSellerFlag(tradeInfo, sellerFlag == 0 ? TradeSync5.DeliveryFormFilter.GetTradeInfoSellerFlag(tradeInfo) : sellerFlag);
+                        if (!(GoodsShortNameViewModel.IsNullOrEmptyString(logisticsNo) && GoodsShortNameViewModel.IsNullOrEmptyString(logisticsCompany)))
                         {
                             // For an existing trade, new logistics data resets both bill statuses
                             // to 0.
@@ -336,14 +336,14 @@ namespace Zenmetra.ViewModels
                         var flag = 0;
                         foreach (var current in trade.PromotionDetails)
                         {
-                            if (IsNullOrEmptyString(GetPromotionDetailGiftItemName(current)))
+                            if (GoodsShortNameViewModel.IsNullOrEmptyString(GetPromotionDetailGiftItemName(current)))
                             {
                                 continue;
                             }
                             string giftStr = (string)GetPromotionDetailGiftItemName(current);
                             // Splits on both the ASCII space and the ideographic space U+3000,
                             // dropping empty parts.
-                            string[] arrayStr = (string[])SplitString(giftStr, new char[] { ' ', '\u3000' }, StringSplitOptions.RemoveEmptyEntries);
+                            string[] arrayStr = (string[])TradeSync5.DeliveryFormFilter.SplitText(giftStr, new char[] { ' ', '\u3000' }, StringSplitOptions.RemoveEmptyEntries);
                             if (arrayStr.Length > 0)
                             {
                                 foreach (string itemName in arrayStr)
@@ -351,7 +351,7 @@ namespace Zenmetra.ViewModels
                                     bool excludeFlag = false;
                                     foreach (string str in selectedItems)
                                     {
-                                        if (StringContains(itemName, str))
+                                        if (GoodsShortNameViewModel.StringContains(itemName, str))
                                         {
                                             // A name containing any selected item is removed from
                                             // the gift text, along with its other occurrences.
@@ -363,25 +363,25 @@ namespace Zenmetra.ViewModels
                                     }
                                     if (!excludeFlag)
                                     {
-                                        if (IsRegexMatch(itemName, GetResourceString(158244)) || IsRegexMatch(itemName, GetResourceString(158270)))
+                                        if (TradeSync5.DeliveryFormFilter.MatchesPattern(itemName, GetResourceString(158244)) || TradeSync5.DeliveryFormFilter.MatchesPattern(itemName, GetResourceString(158270)))
                                         {
                                             giftStr = (string)ReplaceText(giftStr, itemName, "");
                                         }
                                     }
                                 }
                             }
-                            giftStr = (string)TrimString(giftStr);
-                            if (GetStringLength(giftStr) > 0)
+                            giftStr = (string)TextUtilities2.TextHelpers.TrimString(giftStr);
+                            if (TextUtilities2.TextHelpers.GetStringLength(giftStr) > 0)
                             {
                                 var giftModel = new Zenmetra.Models.OrderInfo();
-                                SetOrderInfoTradeId(giftModel, GetTradeId(tradeInfo));
-                                SetOrderItemName(giftModel, ConcatFour(giftStr, GetResourceString(158284), GetPromotionDetailPromotionName(current), GetResourceString(158290)));
-                                SetOrderOriginalName(giftModel, ConcatFour(giftStr, GetResourceString(158284), GetPromotionDetailPromotionName(current), GetResourceString(158290)));
-                                SetOrderDealPrice(giftModel, 0d);
+                                TradeSync5.DeliveryFormFilter.SetOrderInfoTradeId(giftModel, GetTradeId(tradeInfo));
+                                global::App.Orders.TradeFieldAccessors.SetOrderItemName(giftModel, TradeSync5.DeliveryFormFilter.ConcatFourStrings(giftStr, GetResourceString(158284), GetPromotionDetailPromotionName(current), GetResourceString(158290)));
+                                global::App.Orders.TradeFieldAccessors.SetOrderOriginalName(giftModel, TradeSync5.DeliveryFormFilter.ConcatFourStrings(giftStr, GetResourceString(158284), GetPromotionDetailPromotionName(current), GetResourceString(158290)));
+                                global::App.Orders.TradeFieldAccessors.SetOrderDealPrice(giftModel, 0d);
                                 // A missing gift count defaults to 1.
-                                SetOrderDealCount(giftModel, IsNullOrEmptyString(GetPromotionGiftItemNum(current)) ? 1 : ConvertToInt(TrimString(GetPromotionGiftItemNum(current))));
-                                SetOrderItemCode(giftModel, IsNullOrEmptyString(GetPromotionGiftItemId(current)) ? "" : GetPromotionGiftItemId(current));
-                                SetOrderDiscountFee(giftModel, IsNullOrEmptyString(GetPromotionDiscountFee(current)) ? 0d : ParseDouble(TrimString(GetPromotionDiscountFee(current))));
+                                global::App.Orders.TradeFieldAccessors.SetOrderDealCount(giftModel, GoodsShortNameViewModel.IsNullOrEmptyString(TradeSync5.DeliveryFormFilter.GetGiftItemNum(current)) ? 1 : DocumentFormatting.ValueFormatter.ConvertToInt(TextUtilities2.TextHelpers.TrimString(TradeSync5.DeliveryFormFilter.GetGiftItemNum(current))));
+                                global::App.Orders.TradeFieldAccessors.SetOrderItemCode(giftModel, GoodsShortNameViewModel.IsNullOrEmptyString(TradeSync5.DeliveryFormFilter.GetGiftItemId(current)) ? "" : TradeSync5.DeliveryFormFilter.GetGiftItemId(current));
+                                global::App.Orders.TradeFieldAccessors.SetOrderDiscountFee(giftModel, GoodsShortNameViewModel.IsNullOrEmptyString(TradeSync5.DeliveryFormFilter.GetPromotionDiscountFee(current)) ? 0d : ParseDouble(TextUtilities2.TextHelpers.TrimString(TradeSync5.DeliveryFormFilter.GetPromotionDiscountFee(current))));
                                 // Only the first gift that survives filtering uses the promotion
                                 // id as its order number. Later gifts use an MD5 of the unfiltered
                                 // gift name. This number is the lookup key at 357, so changing the
@@ -393,25 +393,25 @@ namespace Zenmetra.ViewModels
                                 }
                                 else
                                 {
-                                    SetOrderOrderNo(giftModel, ComputeMd5(GetPromotionDetailGiftItemName(current)));
+                                    SetOrderOrderNo(giftModel, CustomTradeImportViewModel.ComputeMd5Hash(GetPromotionDetailGiftItemName(current)));
                                 }
                                 flag++;
                                 // A failed item lookup leaves the stock and sell codes unset, but
                                 // the gift is still saved.
                                 try
                                 {
-                                    if (!IsNullOrEmptyString(GetPromotionGiftItemId(current)))
+                                    if (!GoodsShortNameViewModel.IsNullOrEmptyString(TradeSync5.DeliveryFormFilter.GetGiftItemId(current)))
                                     {
                                         req = new ItemSellerGetRequest();
                                         SetItemSellerGetFields(req, GetResourceString(158296));
-                                        req.NumIid = ConvertToLong(GetPromotionGiftItemId(current));
-                                        rsp = ((Gateway.TopGatewayClient)GetLogSession()).ExecuteWithSession<ItemSellerGetResponse>(req, (string)GetSessionKey(SelectShopItem), setting);
+                                        req.NumIid = DocumentFormatting.ValueFormatter.ConvertToLong(TradeSync5.DeliveryFormFilter.GetGiftItemId(current));
+                                        rsp = ((Gateway.TopGatewayClient)TradeSync5.DeliveryFormFilter.GetDefaultProvider()).ExecuteWithSession<ItemSellerGetResponse>(req, (string)AppState.ShopSyncService.GetSessionKey(SelectShopItem), setting);
                                         if (!IsTopResponseError(rsp))
                                         {
                                             // An empty outer id, or one equal to this resource
                                             // value, is stored as an empty code.
-                                            SetOrderStockCode(giftModel, IsNullOrEmptyString(GetItemOuterId(GetItemSellerGetResponseItem(rsp))) || AreStringsEqual(GetItemOuterId(GetItemSellerGetResponseItem(rsp)), GetResourceString(158332)) ? "" : GetItemOuterId(GetItemSellerGetResponseItem(rsp)));
-                                            SetOrderSellCode(giftModel, GetOrderStockCode(giftModel));
+                                            global::App.Orders.TradeFieldAccessors.SetOrderStockCode(giftModel, GoodsShortNameViewModel.IsNullOrEmptyString(TradeSync5.DeliveryFormFilter.GetItemOuterId(TradeSync5.DeliveryFormFilter.GetResponseItem(rsp))) || AreStringsEqual(TradeSync5.DeliveryFormFilter.GetItemOuterId(TradeSync5.DeliveryFormFilter.GetResponseItem(rsp)), GetResourceString(158332)) ? "" : TradeSync5.DeliveryFormFilter.GetItemOuterId(TradeSync5.DeliveryFormFilter.GetResponseItem(rsp)));
+                                            global::App.Orders.TradeFieldAccessors.SetOrderSellCode(giftModel, global::App.Orders.TradeFieldAccessors.GetOrderStockCode(giftModel));
                                         }
                                     }
                                 }
@@ -438,31 +438,31 @@ namespace Zenmetra.ViewModels
 
                     CommitTransaction(transaction);
                     CloseConnection(GetTransactionConnection(transaction));
-                    if (AreStringsEqual(GetTradeState(tradeInfo), GetResourceString(103246))
-                        || AreStringsEqual(GetTradeType2(tradeInfo), GetResourceString(119760)))
+                    if (AreStringsEqual(global::App.Orders.TradeFieldAccessors.GetTradeState(tradeInfo), GetResourceString(103246))
+                        || AreStringsEqual(global::App.Orders.TradeFieldAccessors.GetTradeType(tradeInfo), GetResourceString(119760)))
                     {
                         // This is set after the commit, so this method does not persist it.
-                        SetTradeTraceStatus(tradeInfo, default(Zenmetra.Models.EnumsHelper.TradeTraceStatus));
+                        SetTradeTraceStatus(tradeInfo, default(Zenmetra.ViewModels.EnumsHelper.TradeTraceStatus));
                     }
                 }
                 finally
                 {
                     if (transaction != null)
                     {
-                        DisposeObject(transaction);
+                        PrintDlyAndInvoiceViewModel.DisposeObject(transaction);
                     }
                 }
                 // This runs only after a successful commit, since failures jump to the catch.
                 if (IsNew && GetTradeIssueStatus(tradeInfo) == 1)
                 {
-                    CheckRecordExists(GetTradeId(tradeInfo), GetResourceString(158344));
+                    global::App.Trading.TradeGridViewModel.MatchesLongValue(GetTradeId(tradeInfo), GetResourceString(158344));
                 }
             }
             catch (Exception ex)
             {
                 // All failures end here. They are logged and not rethrown, so the caller cannot
                 // tell whether the trade was saved.
-                LogError(logger, ConcatTwo(GetResourceString(158370), ex.ToString()));
+                GoodsShortNameViewModel.LogError(logger, ThreePlTradeViewModel.ConcatTwo(GetResourceString(158370), ex.ToString()));
             }
         }
     }

@@ -89,7 +89,7 @@ namespace Zenmetra.ViewModels
             // updating anything.
             if (ObjectUtils.StatusResolver.GetTradeStatusKey(trade, item) == Resources2.ResourceLookup.GetString2(82870))
             {
-                currentOrder.DeleteOrder(trade_id, item.Oid.ToString(), mySqlTransaction);
+                currentOrder.DeleteBy(trade_id, item.Oid.ToString(), mySqlTransaction);
 
                 //删除不再属于任何促销的赠品订单
                 List<OrderInfo> orderInfos = currentOrder.GetModelList(string.Format(Resources2.ResourceLookup.GetString2(158458), trade_id));
@@ -109,7 +109,7 @@ namespace Zenmetra.ViewModels
                             // A gift order counts as still promoted when its order number equals
                             // the promotion ID or the MD5 of the gift name.
                             if (promotionDetail.PromotionId == giftOrder.OrderNo
-                                || ComputeMd5(promotionDetail.GiftItemName) == giftOrder.OrderNo)
+                                || (string)CustomTradeImportViewModel.ComputeMd5Hash(promotionDetail.GiftItemName) == giftOrder.OrderNo)
                             {
                                 isIn = true;
                                 break;
@@ -118,7 +118,7 @@ namespace Zenmetra.ViewModels
                     }
 
                     if (!isIn)
-                        currentOrder.DeleteOrder(trade_id, giftOrder.OrderNo, mySqlTransaction);
+                        currentOrder.DeleteBy(trade_id, giftOrder.OrderNo, mySqlTransaction);
                 }
                 return;
             }
@@ -131,10 +131,10 @@ namespace Zenmetra.ViewModels
 
             // This read runs inside the same transaction, so it sees rows written earlier in this
             // transaction.
-            OrderInfo oldOrderInfo = currentOrder.GetModel(trade_id, orderInfo.OrderNo, mySqlTransaction);
+            OrderInfo oldOrderInfo = currentOrder.GetBy(trade_id, orderInfo.OrderNo, mySqlTransaction);
             if (oldOrderInfo == null)
             {
-                currentOrder.AddOrder(orderInfo, mySqlTransaction);
+                currentOrder.Add(orderInfo, mySqlTransaction);
                 return;
             }
 
@@ -148,7 +148,7 @@ namespace Zenmetra.ViewModels
             // Keeping the stored OrderID makes the update replace the existing row instead of
             // creating another.
             orderInfo.OrderID = oldOrderInfo.OrderID;
-            currentOrder.UpdateOrder(orderInfo, mySqlTransaction);
+            currentOrder.Update(orderInfo, mySqlTransaction);
         }
 
 

@@ -6,7 +6,6 @@ using System.Linq;
 using log4net;
 using DevExpress.Mvvm;
 using DevExpress.Mvvm.POCO;
-using Zenmetra.Service;
 using System.Windows.Threading;
 using DevExpress.Xpf.Grid;
 using Zenmetra.Views;

@@ -11,7 +11,6 @@ using DevExpress.Mvvm;
 using log4net;
 using Zenmetra.Utility;
 using System.Reflection;
-using TopSdk;
 using ConfigAccess;
 namespace Zenmetra.ViewModels
 {

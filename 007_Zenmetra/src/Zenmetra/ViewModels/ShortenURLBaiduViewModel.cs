@@ -2,7 +2,6 @@ using DevExpress.Mvvm;
 using DevExpress.Xpf.Printing;
 using DevExpress.XtraPrinting;
 using Zenmetra.Models;
-using Zenmetra.Models.Reports;
 using Zenmetra.Utility;
 using NPOI.HSSF.UserModel;
 using System;

@@ -71,7 +71,7 @@ namespace Zenmetra.ViewModels
             {
                 // Failures before the inner try, such as the template dialogs, end up here and are
                 // shown to the user. Those inside it are only logged.
-                ShowConfirmDialog(GetExceptionMessage(e), GetResourceString(164244));
+                global::App.Dashboard.MainWindowViewModel.ShowConfirmDialog(GetExceptionMessage(e), GetResourceString(164244));
             }
         }
 
@@ -334,11 +334,10 @@ namespace Zenmetra.ViewModels
             var sellerFlag = 0;
             var remarkSetting = string.Empty;
             var remarkRegex = new Regex((string)GetResourceString(165252), RegexOptions.IgnoreCase);
-            sellerFlag = ResolveShopValue(AppConfigHelper.GetConfigValueOrEmpty(lists, GetResourceString(165274), GetShopId2(row)), 900);
-            remarkSetting = AppConfigHelper.GetConfigValueOrEmpty(lists, GetResourceString(165314), GetShopId2(row));
+            sellerFlag = ResolveShopValue(AppConfigHelper.GetConfigValueOrEmpty(lists, (string)GetResourceString(165274), GetShopId2(row)), 900);
+            remarkSetting = AppConfigHelper.GetConfigValueOrEmpty(lists, (string)GetResourceString(165314), GetShopId2(row));
 
-            // If the print operation cannot be recorded, the row's state is reset before the
-            // status updates continue.
+            // The print is written to the operation records only when no such record exists yet.
             if (!TryRecordOperation(GetTradeShopType(row), GetShopIdentifier(row), GetTradeNo(row), OperateType.Print, OperateStatus.Success))
             {
                 ResetTradeState(row);
@@ -348,7 +347,7 @@ namespace Zenmetra.ViewModels
             // flag.
             if (type == 1 || type == 2)
             {
-                SetShipBillStatus(row, 1);
+                TradeSync5.DeliveryFormFilter.SetShipBillStatus(row, 1);
             }
 
             // 900 is the default from ResolveShopValue when no flag is configured, and it leaves
@@ -370,27 +369,27 @@ namespace Zenmetra.ViewModels
 
             // The mark combines the print number with whichever of the two printed states are set.
             var printMark = (string)ConcatFourParts(GetResourceString(165360), GetPrintNo(row), statusText, GetResourceString(19578));
-            var remark = (string)(GetSellerRemark(row) ?? "");
+            var remark = (string)(TradeSync5.DeliveryFormFilter.GetSellerRemark(row) ?? "");
             // When the setting differs, any existing mark is stripped. Otherwise the mark is
             // appended once or replaced in place, so the remark never holds two marks.
             if (!IsSameText2(remarkSetting, GetResourceString(23066)))
             {
-                remark = (string)ReplaceByRegex(remarkRegex, remark, "");
+                remark = (string)CustomTradeImportViewModel.ReplaceByRegex(remarkRegex, remark, "");
             }
-            else if (!IsRegexMatch(remarkRegex, remark))
+            else if (!TextUtilities2.TextHelpers.IsRegexMatch(remarkRegex, remark))
             {
                 remark = (string)ConcatTwoParts(remark, printMark);
             }
             else
             {
-                remark = (string)ReplaceByRegex(remarkRegex, remark, printMark);
+                remark = (string)CustomTradeImportViewModel.ReplaceByRegex(remarkRegex, remark, printMark);
             }
 
-            SetSellerRemark(row, remark);
-            UpdateTrade(Fsr0IgwstVS, row);
+            CustomTradeImportViewModel.SetSellerRemark(row, remark);
+            TradeSync5.DeliveryFormFilter.UpdateTrade(bllTrade, row);
             // Type 1 leaves the trade waiting for delivery, and every other type records it as
             // delivery-printed.
-            WriteTradeTrace(row, type == 1 ? EnumsHelper.TradeTraceStatus.WaitingDelivery : EnumsHelper.TradeTraceStatus.YetPrintDelivery);
+            DeliveryTBAdvanceViewModel.WriteTradeTrace(row, type == 1 ? EnumsHelper.TradeTraceStatus.WaitingDelivery : EnumsHelper.TradeTraceStatus.YetPrintDelivery);
         }
     }
 }

@@ -14,7 +14,6 @@ using Zenmetra.Controller;
 using System.Printing;
 using Zenmetra.Common.Models;
 using Zenmetra.Utility;
-using ZenmetraUpUtil;
 namespace Zenmetra.ViewModels
 {
     public partial class ThreePlTradeViewModel : ZenmetraViewModel, ButtonCommands.IButtonMenuHandler, MainWindowEvents.IMainWindowListener
@@ -32,7 +31,7 @@ namespace Zenmetra.ViewModels
             bllTrade = new Trade();
             OrderService = new Order();
             userDlyFormsBll = new UserDlyForms();
-            DelayBillNoService = new BillNoService();
+            DelayBillNoService = new DzmdDlyBillNo();
             PrintRecordService = new PrintRecords();
             AppSettingsService = new AppConfig();
             ActiveRequestCount = 1;
@@ -51,19 +50,19 @@ namespace Zenmetra.ViewModels
             LoginInfo shop = (LoginInfo)GetSelectedShop(ShopsBinding);
             if (shop == null)
             {
-                ShowConfirmDialog(GetResourceString(110538), GetResourceString(732));
+                global::App.Dashboard.MainWindowViewModel.ShowConfirmDialog(GetResourceString(110538), GetResourceString(732));
                 return;
             }
             // Delivery works on one shop at a time. Selecting more than one shop is refused.
-            if (GetLoginCount2(((ShoplistBindingViewModel)GetShopsBinding(GetMainWindow())).SelectedShops) > 1)
+            if (GetLoginCount2(((ShoplistBindingViewModel)global::App.Dashboard.MainWindowViewModel.GetShopsBinding(MainWindow.GetViewModel())).SelectedShops) > 1)
             {
-                ShowConfirmDialog(GetResourceString(166156), GetResourceString(732));
+                global::App.Dashboard.MainWindowViewModel.ShowConfirmDialog(GetResourceString(166156), GetResourceString(732));
                 return;
             }
             // An offline TaoBao or Tbfx login must succeed first. shop is passed by ref and may be
             // replaced. If the login fails or returns a different shop ident, the method exits
             // without a message.
-            if (IsTaoBaoShop(shop) || IsTbfxShop(shop))
+            if (global::App.Dashboard.MainWindowViewModel.IsTaoBaoShop(shop) || IsTbfxShop(shop))
             {
                 if (!IsLoginOnline(shop))
                 {
@@ -72,7 +71,7 @@ namespace Zenmetra.ViewModels
                     {
                         return;
                     }
-                    if (IsDifferentText(GetShopIdent(shop), shopIdent))
+                    if (global::App.Dashboard.MainWindowViewModel.IsDifferentText(GetShopIdent(shop), shopIdent))
                     {
                         return;
                     }
@@ -82,7 +81,7 @@ namespace Zenmetra.ViewModels
             // returns on it. An idle one stays in openWindow, so no second dialog is opened below.
             // A busy one stops the whole action with a warning.
             DeliveryTBV2 openWindow = null;
-            if (IsTaoBaoShop(shop))
+            if (global::App.Dashboard.MainWindowViewModel.IsTaoBaoShop(shop))
             {
                 foreach (Window window in Application.Current.Windows)
                 {
@@ -103,33 +102,33 @@ namespace Zenmetra.ViewModels
             // A null list and an empty list both count as nothing checked.
             if (trades == null || GetTradeCount(trades) == 0)
             {
-                ShowConfirmDialog(GetResourceString(166302), GetResourceString(732));
+                global::App.Dashboard.MainWindowViewModel.ShowConfirmDialog(GetResourceString(166302), GetResourceString(732));
                 return;
             }
             DeliveryType deliveryType = DeliveryType.ThreePl;
             // A new dialog opens only when no DeliveryTBV2 is already open. Tbfx shops never set
             // openWindow, because the search above runs for TaoBao shops only. For any other kind
             // of shop, no dialog opens and only the grid is refreshed.
-            if ((IsTaoBaoShop(shop) || IsTbfxShop(shop)) && openWindow == null)
+            if ((global::App.Dashboard.MainWindowViewModel.IsTaoBaoShop(shop) || IsTbfxShop(shop)) && openWindow == null)
             {
                 if (IsAdvanceLogin(shop))
                 {
                     DeliveryTBAdvance advanceWindow = new DeliveryTBAdvance(trades, shop, deliveryType);
-                    SetWindowStartupLocation(advanceWindow, WindowStartupLocation.CenterScreen);
-                    ShowWindow(advanceWindow);
-                    ApplyValue(GetLoginToken(shop), GetResourceString(166340));
+                    ShopLogin.LoginFlow.SetWindowStartupLocation(advanceWindow, WindowStartupLocation.CenterScreen);
+                    CallSiteCache.ShowWindow(advanceWindow);
+                    ApplyValue(AppState.ShopSyncService.GetLoginToken(shop), GetResourceString(166340));
                 }
                 else
                 {
                     DeliveryTBV2 deliveryWindow = new DeliveryTBV2(trades, shop, deliveryType);
-                    SetWindowStartupLocation(deliveryWindow, WindowStartupLocation.CenterScreen);
-                    ShowWindow(deliveryWindow);
-                    ApplyValue(GetLoginToken(shop), GetResourceString(166364));
+                    ShopLogin.LoginFlow.SetWindowStartupLocation(deliveryWindow, WindowStartupLocation.CenterScreen);
+                    CallSiteCache.ShowWindow(deliveryWindow);
+                    ApplyValue(AppState.ShopSyncService.GetLoginToken(shop), GetResourceString(166364));
                 }
             }
             // This runs on every path that gets this far, including when an idle window already
             // exists and nothing new was opened.
-            RefreshGridData(c);
+            TradeManagement.TradeListViewModel.RefreshGridData(c);
         }
 
         /// <summary>
@@ -140,14 +139,14 @@ namespace Zenmetra.ViewModels
         {
             PrintPreviewRunner runner = new PrintPreviewRunner();
             runner.PrintEventArgs = (Zenmetra.Controller.PrintController.CNPrintEventArgs)e;
-            InvokeOnDispatcher(GetDispatcher(GetActiveWindow()), new Action(runner.RunPrintPreview), new object[0]);
+            PrintDlyAndInvoiceViewModel.InvokeOnDispatcher(PrintDlyAndInvoiceViewModel.GetDispatcher(MainWindow.GetActiveWindow()), new Action(runner.RunPrintPreview), new object[0]);
         }
 
         private static void ApplyTradeAttributes(object c)
         {
             // The trade number is parsed to a long to look up its attributes. When no model is
             // found, the trade keeps its current EsTime.
-            TradeAttrInfo model = (TradeAttrInfo)GetTradeAttrModel(TradeAttributes, ParseLong(GetTradeNo(c)));
+            TradeAttrInfo model = (TradeAttrInfo)GetTradeAttrModel(TradeAttributes, DocumentFormatting.ValueFormatter.ParseLong(GetTradeNo(c)));
             if (model == null)
             {
                 return;
@@ -183,7 +182,7 @@ namespace Zenmetra.ViewModels
 
         private static void ClearDisplayText(object c)
         {
-            SetDlyForm(c, "");
+            PrintDlyAndInvoiceViewModel.SetDlyForm(c, "");
         }
 
         private static bool IsStatusOne(object c)
@@ -198,12 +197,12 @@ namespace Zenmetra.ViewModels
 
         private static bool IsMissingLoginText(object c)
         {
-            return IsNullOrEmptyText(GetDlyBillNo(c));
+            return IsNullOrEmptyText(PrintDlyAndInvoiceViewModel.GetDlyBillNo(c));
         }
 
         private static bool IsMissingTradeNo(object c)
         {
-            return IsNullOrEmptyText(GetDlyForm(c));
+            return IsNullOrEmptyText(PrintDlyAndInvoiceViewModel.GetDlyForm(c));
         }
 
         private static string FormatTradeMessage(object c, object d)
@@ -258,7 +257,7 @@ namespace Zenmetra.ViewModels
 
         internal static object UnwrapValue(object c)
         {
-            return ConfigAccess.AppConfigHelper.ReadConfigValue(c);
+            return ConfigAccess.AppConfigHelper.ReadConfigValue((string)c);
         }
 
         /// <summary>

@@ -16,7 +16,7 @@ namespace Zenmetra.ViewModels {
 				}
 				// The shown list is changed only after the database delete succeeds, so a failure
 				// leaves every order still listed.
-				if (!tradeBll.Delete(ids)) {
+				if (!bllTrade.Delete(ids)) {
 					// On both paths the wait message is cleared only for runs over 100 orders,
 					// before the message box opens.
 					if (processCount > 100) {

@@ -50,7 +50,7 @@ namespace Zenmetra.ViewModels
                     {
                         var dzmdDlyBillNoinfo = (DzmdDlyBillNoInfo)FindBillNoBy(DelayBillNoService, GetTradeBillNo(item));
                         // One order without a delivery form aborts the whole batch.
-                        if (IsTextEmpty(GetDlyForm(item)))
+                        if (IsTextEmpty(PrintDlyAndInvoiceViewModel.GetDlyForm(item)))
                         {
                             CloseProgressWindow(waitWin);
                             ShowMessageBox(GetResourceString(335892));
@@ -73,7 +73,7 @@ namespace Zenmetra.ViewModels
                         }
                         else
                         {
-                            var userDlyFormInfo = (UserDlyFormsInfo)FindDlyByName(userDlyFormsBll, GetDlyForm(item));
+                            var userDlyFormInfo = (UserDlyFormsInfo)FindDlyByName(userDlyFormsBll, PrintDlyAndInvoiceViewModel.GetDlyForm(item));
                             if (GetFormMdType(userDlyFormInfo) != 0)
                             {
                                 tradeListNewInfo.Add(item);
@@ -96,11 +96,11 @@ namespace Zenmetra.ViewModels
                     {
                         foreach (var item in noBillNoList)
                         {
-                            msg = (string)ConcatThree(msg, GetResourceString(20680), GetTradeBillNo(item));
+                            msg = (string)PrintDlyAndInvoiceViewModel.ConcatThree(msg, GetResourceString(20680), GetTradeBillNo(item));
                         }
                         // The loop above puts a separator before each bill number.
                         // SubstringFrom(msg, 1) drops the first character of the joined text.
-                        msg = (string)ConcatTwo(GetResourceString(335922), SubstringFrom(msg, 1));
+                        msg = (string)ConcatTwo(GetResourceString(335922), PrintDlyAndInvoiceViewModel.SubstringFrom(msg, 1));
                         CloseProgressWindow(waitWin);
                         ShowMessage(GetMainWindow(), msg, GetResourceString(732));
                         return;
@@ -113,9 +113,9 @@ namespace Zenmetra.ViewModels
                     foreach (var item in iTempId)
                     {
                         var tempInfo = (LoginInfo)GetLoginByShop(LoadCurrentUserInfo(), item);
-                        if (tempInfo == null || IsShopDeleted(tempInfo))
+                        if (tempInfo == null || ShopLogin.LoginFlow.IsShopDeleted(tempInfo))
                         {
-                            msg = (string)FormatText(GetResourceString(336012), GetShopName(tempInfo));
+                            msg = (string)PrintDlyAndInvoiceViewModel.FormatText(GetResourceString(336012), DeliveryBillExport2.DeliveryBillExporter.GetShopName(tempInfo));
                             CloseProgressWindow(waitWin);
                             ShowMessage(GetMainWindow(), msg, GetResourceString(732));
                             return;
@@ -127,7 +127,7 @@ namespace Zenmetra.ViewModels
                         else
                         {
                             CloseProgressWindow(waitWin);
-                            ShowMessage(GetMainWindow(), FormatText(GetResourceString(335974), GetShopName(tempInfo)), GetResourceString(732));
+                            ShowMessage(GetMainWindow(), PrintDlyAndInvoiceViewModel.FormatText(GetResourceString(335974), DeliveryBillExport2.DeliveryBillExporter.GetShopName(tempInfo)), GetResourceString(732));
                             return;
                         }
                     }
@@ -142,7 +142,7 @@ namespace Zenmetra.ViewModels
                         }
                         if (ViewModel.ExistsDlyBill(selectedItems, waybillCode))
                         {
-                            msg = (string)FormatText(GetResourceString(336052), waybillCode);
+                            msg = (string)PrintDlyAndInvoiceViewModel.FormatText(GetResourceString(336052), waybillCode);
                             CloseProgressWindow(waitWin);
                             ShowMessage(GetMainWindow(), msg, GetResourceString(732));
                             return;
@@ -181,13 +181,13 @@ namespace Zenmetra.ViewModels
                         List<string> tradeNos = tradeListNewModelInfo.Select(billNoSelector).ToList();
 
                         UserDlyFormsInfo userDlyFormsInfo;
-                        dicUserDlyFormsInfo.TryGetValue((string)GetDlyForm(key), out userDlyFormsInfo);
+                        dicUserDlyFormsInfo.TryGetValue((string)PrintDlyAndInvoiceViewModel.GetDlyForm(key), out userDlyFormsInfo);
                         // A missing form stops the loop mid-run. Groups handled earlier stay
                         // printed or rolled back, and no summary is shown.
                         if (userDlyFormsInfo == null)
                         {
                             CloseProgressWindow(waitWin);
-                            ShowConfirmDialog(FormatText(GetResourceString(268046), GetTradeNo(key)), GetResourceString(732));
+                            global::App.Dashboard.MainWindowViewModel.ShowConfirmDialog(PrintDlyAndInvoiceViewModel.FormatText(GetResourceString(268046), GetTradeNo(key)), GetResourceString(732));
                             return;
                         }
 
@@ -195,10 +195,10 @@ namespace Zenmetra.ViewModels
                         // with all trade numbers of the group. Others go through RunLookupQuery
                         // with the shop's session key. A non-empty result counts as a printed
                         // label.
-                        var lastPrintWaybillCode = (string)(AreStringsEqual(GetShopType(loginModelInfo), GetResourceString(92730))
+                        var lastPrintWaybillCode = (string)(DeliveryBillSettingViewModel.AreStringsEqual(GoodsShortNameViewModel.GetShopType(loginModelInfo), GetResourceString(92730))
                             ? galdaNoer.CancelCainiaoWaybill(waybillCode, tradeNos, (string)GetFormCorpCode(userDlyFormsInfo), loginModelInfo)
-                            : RunLookupQuery(tmsPrinter, waybillCode, GetFormCorpCode(userDlyFormsInfo), GetSessionKey(loginModelInfo)));
-                        if (GetTextLength(lastPrintWaybillCode) > 0)
+                            : RunLookupQuery(tmsPrinter, waybillCode, GetFormCorpCode(userDlyFormsInfo), AppState.ShopSyncService.GetSessionKey(loginModelInfo)));
+                        if (PrintDlyAndInvoiceViewModel.GetTextLength(lastPrintWaybillCode) > 0)
                         {
                             printTrueCount++;
                             // Only the first successfully printed code is kept for the summary.
@@ -214,7 +214,7 @@ namespace Zenmetra.ViewModels
                             // and records a note with the waybill code.
                             foreach (var trade in tradeListNewModelInfo)
                             {
-                                if (!LogOperation(GetTradeShopType(trade), GetTradeShopIdent(trade), GetTradeNo(trade), OperateType.Print, OperateStatus.Succeed))
+                                if (!LogOperation(GetTradeShopType(trade), global::App.Orders.TradeFieldAccessors.GetTradeShopIdent(trade), GetTradeNo(trade), OperateType.Print, OperateStatus.Succeed))
                                 {
                                     LogOperationType(trade, OperateType.Print);
                                 }
@@ -223,8 +223,8 @@ namespace Zenmetra.ViewModels
                                 SetTradeCorpCode(trade, "");
                                 SetTradeCorp(trade, "");
                                 SetTradeIsSmart(trade, false);
-                                UpdateTrade(tradeBll, trade);
-                                MatchLongKey(GetTradeId(trade), FormatText(GetResourceString(336104), waybillCode));
+                                TradeSync5.DeliveryFormFilter.UpdateTrade(bllTrade, trade);
+                                MatchLongKey(GetTradeId(trade), PrintDlyAndInvoiceViewModel.FormatText(GetResourceString(336104), waybillCode));
                             }
                             // All orders in a group carry the same bill record, so it is deleted
                             // once, through the first order, and only when its id is positive.

@@ -33,7 +33,7 @@ namespace Zenmetra.ViewModels
                 // Only the first selected trade decides the waybill template and is the only trade
                 // passed to the print call.
                 TradeInfo itemInfo = selectedItems[0];
-                string dlyFormName = (string)GetDlyForm(itemInfo);
+                string dlyFormName = (string)PrintDlyAndInvoiceViewModel.GetDlyForm(itemInfo);
                 //没有运单模板时弹出选择框
                 if (IsNullOrEmptyText(dlyFormName))
                 {
@@ -47,7 +47,7 @@ namespace Zenmetra.ViewModels
                     }
                 }
                 //选择打印模板
-                KDPrintTemplateFile kdPintTemplateFile = (KDPrintTemplateFile)GetBoundValue(GetDlyForm(itemInfo));
+                KDPrintTemplateFile kdPintTemplateFile = (KDPrintTemplateFile)GetBoundValue(PrintDlyAndInvoiceViewModel.GetDlyForm(itemInfo));
                 // The template file is looked up from the first trade's form, not from the name
                 // picked in the dialog; the picked name only appears in this message.
                 if (kdPintTemplateFile == null)
@@ -55,7 +55,7 @@ namespace Zenmetra.ViewModels
                     ShowInfoMessage(FormatTextArray(GetResourceString(165398), dlyFormName));
                     return;
                 }
-                KDPrintTemplate printTemplate = (KDPrintTemplate)LoadPrintTemplate(GetTemplateFilename(kdPintTemplateFile));
+                KDPrintTemplate printTemplate = (KDPrintTemplate)PrintDlyAndInvoiceViewModelV2.LoadPrintTemplate(PrintDlyAndInvoiceViewModel.GetTemplateFilename(kdPintTemplateFile));
                 //读取用户运单模板
                 UserDlyFormsInfo userDlyFormsInfo = (UserDlyFormsInfo)FindDlyFormByName(userDlyFormsBll, dlyFormName);
                 // Printing goes ahead only when the form's md type is 1 or 3; any other value
@@ -131,15 +131,15 @@ namespace Zenmetra.ViewModels
             ProcessScope scope = new ProcessScope();
             scope.ViewModel = selection;
             scope.processCount = GetTradeCount(selection.tradeList);
-            // The shops filter is set only above 100 trades, so exactly 100 does not trigger it.
+            // The wait message is shown only above 100 trades, so exactly 100 does not trigger it.
             if (scope.processCount > 100)
             {
-                SetShopsFilter(GetMainWindow(), GetResourceString(165872));
+                MainWindow.GetViewModel().SetWaitMessage((string)GetResourceString(165872));
             }
             // Deletion runs on the task factory, so the selection is captured in scope before the
             // UI thread returns.
             Action action = new Action(scope.DeleteSelectedTrades);
-            StartTask(GetTaskFactory(), action);
+            GoodsShortNameViewModel.StartTask(GoodsShortNameViewModel.GetTaskFactory(), action);
         }
 
         /// <summary>
@@ -153,7 +153,7 @@ namespace Zenmetra.ViewModels
             //检验是否选中
             if (GetTradeCount(context.selectedItems) == 0)
             {
-                ShowConfirmDialog(GetResourceString(165928), GetResourceString(732));
+                global::App.Dashboard.MainWindowViewModel.ShowConfirmDialog(GetResourceString(165928), GetResourceString(732));
                 return;
             }
             context.msg = (string)FormatTextArray(GetResourceString(165976), GetTradeCount(context.selectedItems));
@@ -165,21 +165,21 @@ namespace Zenmetra.ViewModels
             // opens.
             if (context.selectedItems.FirstOrDefault(IsMissingLoginText) != null)
             {
-                ShowConfirmDialog(GetResourceString(166062), GetResourceString(732));
+                global::App.Dashboard.MainWindowViewModel.ShowConfirmDialog(GetResourceString(166062), GetResourceString(732));
                 return;
             }
             if (context.selectedItems.FirstOrDefault(IsMissingTradeNo) != null)
             {
-                ShowConfirmDialog(GetResourceString(166096), GetResourceString(732));
+                global::App.Dashboard.MainWindowViewModel.ShowConfirmDialog(GetResourceString(166096), GetResourceString(732));
                 return;
             }
             // msg held the confirmation text, so it is cleared before ExecuteTrades starts with
             // it.
             context.msg = string.Empty;
             context.waitWin = new ProgressWindow((string)GetResourceString(166128));
-            ShowWindow(context.waitWin);
+            CallSiteCache.ShowWindow(context.waitWin);
             Action action = new Action(context.ExecuteTrades);
-            RunTask(new Task(action));
+            PrintDlyAndInvoiceViewModel.StartTask(new Task(action));
         }
 
         private void RefreshTrades2()
@@ -204,7 +204,7 @@ namespace Zenmetra.ViewModels
             // Substring(1) drops the first character of the aggregated trade list. When no trade
             // matches, tids is empty and Substring(1) throws ArgumentOutOfRangeException.
             string tmpWhereTid = string.Format(Resources2.ResourceLookup.GetString2(129466), escapedBillNo, tids.Substring(1));
-            bool deliveryInformationState = tradeBll.ExistsDlyBillNo(tmpWhereTid);
+            bool deliveryInformationState = bllTrade.ExistsDlyBillNo(tmpWhereTid);
             return deliveryInformationState;
         }
         #endregion

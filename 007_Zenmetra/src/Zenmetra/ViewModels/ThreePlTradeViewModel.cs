@@ -40,7 +40,7 @@ namespace Zenmetra.ViewModels
         private Zenmetra.BLL.Trade TradeWorker;
         private static readonly Order OrderService = new Order();
         private static readonly UserDlyForms userDlyFormsBll = new UserDlyForms();
-        private static readonly BillNoService DelayBillNoService = new BillNoService();
+        private static readonly DzmdDlyBillNo DelayBillNoService = new DzmdDlyBillNo();
         private static readonly PrintRecords PrintRecordService = new PrintRecords();
         private static readonly AppConfig AppSettingsService = new AppConfig();
         private WebSocketController PrintSocketController;
@@ -257,7 +257,7 @@ namespace Zenmetra.ViewModels
         /// </summary>
         private void ApplySetParams(ref string orderUrl)
         {
-            string jsonText = (string)zenmeTramplement.ReadConfig("SetParam");
+            string jsonText = ConfigAccess.AppConfigHelper.ReadConfigValue("SetParam");
             SetParamInfo setParamInfo = null;
             if (!string.IsNullOrEmpty(jsonText))
             {

@@ -11,7 +11,7 @@ using DevExpress.Mvvm;
 using log4net;
 using Zenmetra.Utility;
 
-using ShopLoginInfo = Zenmetra.Models.LoginInfo;
+using ShopLoginInfo = Zenmetra.ViewModels.LoginInfo;
 using SellerInfo = Top.Api.Domain.User;
 using Zenmetra.BLL;
 using Top.Api.Domain;
@@ -74,8 +74,8 @@ namespace Zenmetra.ViewModels
         private ObservableCollection<MyTrade> _evaluateList;
 
         /// <summary>交易评价列表</summary>
-        private ObservableCollection<Zenmetra.Models.MyTrade> _gcTradesList;
-        public ObservableCollection<Zenmetra.Models.MyTrade> GcTradesList
+        private ObservableCollection<Zenmetra.ViewModels.MyTrade> _gcTradesList;
+        public ObservableCollection<Zenmetra.ViewModels.MyTrade> GcTradesList
         {
             get { return _gcTradesList; }
             set
@@ -149,7 +149,7 @@ namespace Zenmetra.ViewModels
         }
         private LoginInfo _selectedShop;
         /// <summary>当前选中的店铺信息</summary>
-        private Zenmetra.Models.LoginInfo _SelectedShop
+        private Zenmetra.ViewModels.LoginInfo _SelectedShop
         {
             get { return this._selectedShop; }
             set { this._selectedShop = value; }
@@ -194,7 +194,7 @@ namespace Zenmetra.ViewModels
         {
             try
             {
-                _SelectedShop = (Zenmetra.Models.LoginInfo) this.ShoplistBinding.ShoplistSelectedItem;
+                _SelectedShop = (Zenmetra.ViewModels.LoginInfo) this.ShoplistBinding.ShoplistSelectedItem;
                 if (this._SelectedShop==null)
                 {
                     return;
@@ -304,7 +304,7 @@ namespace Zenmetra.ViewModels
             logParams.UserIP = Clock.SyncSession.FetchResponseBody();
             logParams.Ati = TradeSync4.TradeSyncService.GetSessionKey();
 
-            TradesSoldGetResponse response = ((Gateway.TopGatewayClient)AppState.ShopSyncService.SharedStore()).ExecuteWithSession<TradesSoldGetResponse>(req, this._selectedShop.SessionKey, logParams);
+            TradesSoldGetResponse response = ((Gateway.TopGatewayClient)AppState.ShopSyncService.SharedStore).ExecuteWithSession<TradesSoldGetResponse>(req, this._selectedShop.SessionKey, logParams);
             if (response.IsError)
             {
                 this.RunState = string.Format("获取评价列表失败：{0}", response.ErrMsg);
@@ -396,7 +396,7 @@ namespace Zenmetra.ViewModels
 
                 // The shop is read again from the shop list, so rating uses whichever shop is
                 // selected now.
-                this._selectedShop = (Zenmetra.Models.LoginInfo) this.ShoplistBinding.ShoplistSelectedItem;
+                this._selectedShop = (Zenmetra.ViewModels.LoginInfo) this.ShoplistBinding.ShoplistSelectedItem;
                 if (this._selectedShop == null)
                     return;
                 // Only online Taobao shops get the dialog; other shops return without a message.
@@ -410,7 +410,7 @@ namespace Zenmetra.ViewModels
                       
                         var req = new Top.Api.Request.UserSellerGetRequest();
                         req.Fields = "type,liangpin";
-                        var response = ((Gateway.TopGatewayClient)AppState.ShopSyncService.SharedStore()).ExecuteWithSession<UserSellerGetResponse>(req, this._selectedShop.SessionKey, logParams);
+                        var response = ((Gateway.TopGatewayClient)AppState.ShopSyncService.SharedStore).ExecuteWithSession<UserSellerGetResponse>(req, this._selectedShop.SessionKey, logParams);
                         // If the seller lookup fails, the error is only logged and the dialog
                         // still opens.
                         if (response.IsError)
@@ -455,7 +455,7 @@ namespace Zenmetra.ViewModels
         {
             try
             {
-                this._selectedShop = (Zenmetra.Models.LoginInfo) this.ShoplistBinding.ShoplistSelectedItem;
+                this._selectedShop = (Zenmetra.ViewModels.LoginInfo) this.ShoplistBinding.ShoplistSelectedItem;
                 if (this._selectedShop == null)
                     return;
                 if (this._selectedShop.IsTaoBao)

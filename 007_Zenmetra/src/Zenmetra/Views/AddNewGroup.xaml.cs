@@ -9,7 +9,7 @@ namespace Zenmetra.Views
     /// <summary>
     /// AddNewGroup.xaml 的交互逻辑
     /// </summary>
-    public partial class AddNewGroup
+    public partial class AddNewGroup : Zenmetra.Controls.BaseWindow
     {
         /// <summary>
         /// AddNewGroupViewModel ViewModel

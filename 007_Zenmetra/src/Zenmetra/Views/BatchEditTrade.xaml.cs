@@ -8,7 +8,6 @@ using OrderFulfillment;
 using Zenmetra.Controls;
 using Zenmetra.Models;
 using Zenmetra.Utility;
-using ZenmetraUpUtil;
 
 namespace Zenmetra.Views {
     /// <summary>

@@ -8,7 +8,6 @@ using Zenmetra.Controls;
 using Zenmetra.Models;
 using Zenmetra.Utility;
 using Zenmetra.ViewModels;
-using ZenmetraUpUtil;
 using TradeDelay;
 
 namespace Zenmetra.Views {

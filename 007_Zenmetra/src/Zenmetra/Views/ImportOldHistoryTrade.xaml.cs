@@ -2,7 +2,6 @@ using System.Windows;
 using System.Windows.Controls;
 using Zenmetra.Controls;
 using Zenmetra.Common.Models;
-using DAL;
 using System.Windows.Threading;
 using Zenmetra.BLL;
 using Zenmetra.ViewModels;

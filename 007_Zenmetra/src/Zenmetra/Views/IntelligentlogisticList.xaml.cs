@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Windows;
 using Zenmetra.ViewModels;
 using Zenmetra.Models;
-using ZenmetraUpUtil;
 using System.Printing;
 using System.Windows.Controls;
 using Zenmetra.Controls;

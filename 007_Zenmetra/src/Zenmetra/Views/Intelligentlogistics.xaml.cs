@@ -8,7 +8,6 @@ using Zenmetra.Models;
 using Zenmetra.ViewModels;
 using Zenmetra.Utility;
 using WebSocket4Net;
-using TopSdk.Api.Domain;
 
 namespace Zenmetra.Views
 {

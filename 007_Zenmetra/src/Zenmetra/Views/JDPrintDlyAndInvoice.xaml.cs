@@ -1,5 +1,4 @@
 using Gma.QrCodeNet.Encoding;
-using PacSdk;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -10,7 +9,6 @@ using Zenmetra.Common;
 using Zenmetra.Common.Models;
 using Zenmetra.DAL;
 using Zenmetra.Models;
-using Zenmetra.UpUtil;
 using Zenmetra.Utility;
 using Thread = System.Threading.Thread;
 using Zenmetra.Controls;

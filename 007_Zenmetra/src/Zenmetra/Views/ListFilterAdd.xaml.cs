@@ -1,7 +1,6 @@
 using Zenmetra.Controls;
 using Zenmetra.ViewModels;
 using Zenmetra.Models;
-using Zenmetra.Service;
 using Zenmetra.Common.Models;
 
 namespace Zenmetra.Views

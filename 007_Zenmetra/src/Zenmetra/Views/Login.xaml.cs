@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using Zenmetra.Controls;
 using Zenmetra.ViewModels;
-using Zenmetra.Service;
 using Zenmetra.Common.Models;
 
 namespace Zenmetra.Views

@@ -6,7 +6,6 @@ using Zenmetra.Models;
 using Zenmetra.Utility;
 using ShopAuthorization3;
 
-using static Zenmetra.HttpToken.JdToken;
 
 namespace Zenmetra.Views
 {

@@ -1,6 +1,5 @@
 using Zenmetra.Controls;
 using Zenmetra.ViewModels;
-using Zenmetra.Service;
 using Zenmetra.Common.Models;
 using System.ComponentModel;
 

@@ -8,7 +8,7 @@ namespace Zenmetra.Views
     /// <summary>
     /// PrintDlyAndInvoice.xaml 的交互逻辑
     /// </summary>
-    public partial class PrintDlyAndInvoice
+    public partial class PrintDlyAndInvoice : Zenmetra.Controls.BaseWindow
     {
 
         private static PrintDlyAndInvoice _instance;

@@ -5,7 +5,7 @@ namespace Zenmetra.Views
     /// <summary>
     /// PrintItems.xaml 的交互逻辑
     /// </summary>
-    public partial class PrintItems
+    public partial class PrintItems : Zenmetra.Controls.BaseWindow
     {
         public PrintItems()
         {

@@ -5,7 +5,7 @@ namespace Zenmetra.Views
     /// <summary>
     /// PrintTest.xaml 的交互逻辑
     /// </summary>
-    public partial class PrintTest
+    public partial class PrintTest : Zenmetra.Controls.BaseWindow
     {
         public PrintTest()
         {

@@ -11,10 +11,18 @@ namespace Zenmetra.Views
     /// </summary>
     public partial class SaveDlyTemplate : BaseWindow
     {
-        /// <summary>
-        /// This class never assigns it, so it stays null unless set from outside.
-        /// </summary>
         public SaveDlyTemplateViewModel ViewModel { get; set; }
+
+        public SaveDlyTemplate(ActionType actionType, string templateName) : this(actionType, "", templateName)
+        {
+        }
+
+        public SaveDlyTemplate(ActionType actionType, string dlyCorpId, string templateName)
+        {
+            InitializeComponent();
+            ViewModel = new SaveDlyTemplateViewModel(actionType, dlyCorpId, templateName);
+            DataContext = ViewModel;
+        }
       
     }
 }

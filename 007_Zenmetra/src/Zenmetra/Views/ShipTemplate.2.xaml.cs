@@ -155,41 +155,41 @@ namespace Zenmetra.Views
             }
 
             isDragging = true;
-            IqkiSubag3m = e.GetPosition(null);
+            mouseDownPoint = e.GetPosition(null);
 
             // Clicking the element that is already selected skips this reset, so its popups and
             // adorner stay as they are.
-            if (LWlit1rc3Uu != null && LWlit1rc3Uu != ele)
+            if (currentElement != null && currentElement != ele)
             {
                 // Barcode, QR code and image borders keep their own background. Only other
                 // elements are reset to white here and highlighted gray below.
-                if (!(LWlit1rc3Uu is BarCodeBorder || LWlit1rc3Uu is QrCodeBorder || LWlit1rc3Uu is ImageBorder))
+                if (!(currentElement is BarCodeBorder || currentElement is QrCodeBorder || currentElement is ImageBorder))
                 {
-                    LWlit1rc3Uu.SetValue(Control.BackgroundProperty, new System.Windows.Media.SolidColorBrush(Colors.White));
+                    currentElement.SetValue(Control.BackgroundProperty, new System.Windows.Media.SolidColorBrush(Colors.White));
                 }
                 Popup.IsOpen = false;
                 CustomerPopup.IsOpen = false;
-                DetachAdorner(LWlit1rc3Uu);
+                DetachAdorner(currentElement);
             }
 
-            LWlit1rc3Uu = ele;
+            currentElement = ele;
 
-            if (!(LWlit1rc3Uu is BarCodeBorder || LWlit1rc3Uu is QrCodeBorder || LWlit1rc3Uu is ImageBorder))
+            if (!(currentElement is BarCodeBorder || currentElement is QrCodeBorder || currentElement is ImageBorder))
             {
-                LWlit1rc3Uu.SetValue(Control.BackgroundProperty, new System.Windows.Media.SolidColorBrush(Colors.LightGray));
+                currentElement.SetValue(Control.BackgroundProperty, new System.Windows.Media.SolidColorBrush(Colors.LightGray));
             }
 
             // Convert.ToInt32 rounds a fractional size to the nearest even integer, so 10.5
             // selects 10 in the toolbar.
-            SelectValue(ComboBoxFontSize, Convert.ToInt32(LWlit1rc3Uu.GetValue(Control.FontSizeProperty)));
-            SelectValue(ComboBoxFontFamliy, LWlit1rc3Uu.GetValue(Control.FontFamilyProperty).ToString());
-            CheckBoxBlod.IsChecked = (FontWeight)LWlit1rc3Uu.GetValue(Control.FontWeightProperty) == FontWeights.Bold;
-            CheckBoxItaly.IsChecked = (FontStyle)LWlit1rc3Uu.GetValue(Control.FontStyleProperty) == FontStyles.Italic;
-            AttachAdorner(LWlit1rc3Uu, Popup);
+            SelectValue(ComboBoxFontSize, Convert.ToInt32(currentElement.GetValue(Control.FontSizeProperty)));
+            SelectValue(ComboBoxFontFamliy, currentElement.GetValue(Control.FontFamilyProperty).ToString());
+            CheckBoxBlod.IsChecked = (FontWeight)currentElement.GetValue(Control.FontWeightProperty) == FontWeights.Bold;
+            CheckBoxItaly.IsChecked = (FontStyle)currentElement.GetValue(Control.FontStyleProperty) == FontStyles.Italic;
+            AttachAdorner(currentElement, Popup);
             // Capture keeps move and button-up events coming to this element when the pointer
             // leaves it, so DragElement and ReleaseDrag still run.
-            CaptureMouseInput(LWlit1rc3Uu);
-            LWlit1rc3Uu.Cursor = Cursors.SizeAll;
+            CaptureMouseInput(currentElement);
+            currentElement.Cursor = Cursors.SizeAll;
 
             // Marked handled so the mouse-down does not bubble on to parent elements.
             e.Handled = true;
@@ -206,9 +206,9 @@ namespace Zenmetra.Views
 
             // Pointer positions are relative to the window, not the canvas. Only their difference
             // is added to the element's current canvas offset.
-            var toleft = e.GetPosition(null).X - IqkiSubag3m.X + (double)element.GetValue(Canvas.LeftProperty);
+            var toleft = e.GetPosition(null).X - mouseDownPoint.X + (double)element.GetValue(Canvas.LeftProperty);
 
-            var toTop = e.GetPosition(null).Y - IqkiSubag3m.Y + (double)element.GetValue(Canvas.TopProperty);
+            var toTop = e.GetPosition(null).Y - mouseDownPoint.Y + (double)element.GetValue(Canvas.TopProperty);
 
             if (toleft <= 0)
             {
@@ -238,7 +238,7 @@ namespace Zenmetra.Views
 
             // Re-anchor to the current pointer so the next move adds only its own delta. Example:
             // anchor X 100, pointer X 105, left 40 gives left 45 and anchor 105.
-            IqkiSubag3m = e.GetPosition(null);
+            mouseDownPoint = e.GetPosition(null);
         }
 
         private void ReleaseDrag(object sender, MouseButtonEventArgs e)

@@ -239,20 +239,20 @@ namespace Zenmetra.Views
 
         {
             // The canvas itself is never removed, and nothing is removed without a Yes.
-            if (d.Key == Key.Delete && LWlit1rc3Uu != null && !(LWlit1rc3Uu is Canvas) && MessageBox.Show("确定要删除吗?","删除?",MessageBoxButton.YesNo,MessageBoxImage.Question) == MessageBoxResult.Yes)
+            if (d.Key == Key.Delete && currentElement != null && !(currentElement is Canvas) && MessageBox.Show("确定要删除吗?","删除?",MessageBoxButton.YesNo,MessageBoxImage.Question) == MessageBoxResult.Yes)
 
             {
-                Canvas.Children.Remove(LWlit1rc3Uu);
+                Canvas.Children.Remove(currentElement);
             }
         }
 
         private void OnDeleteClick(object c, System.Windows.RoutedEventArgs d)
 
         {
-            if (LWlit1rc3Uu != null && !(LWlit1rc3Uu is Canvas) && MessageBox.Show("确定要删除吗?", "删除?", MessageBoxButton.YesNo, MessageBoxImage.Question) == MessageBoxResult.Yes)
+            if (currentElement != null && !(currentElement is Canvas) && MessageBox.Show("确定要删除吗?", "删除?", MessageBoxButton.YesNo, MessageBoxImage.Question) == MessageBoxResult.Yes)
 
             {
-                Canvas.Children.Remove(LWlit1rc3Uu);
+                Canvas.Children.Remove(currentElement);
             }
         }
         Border FindParentBorder(UIElement c)

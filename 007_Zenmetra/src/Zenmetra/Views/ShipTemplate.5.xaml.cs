@@ -38,11 +38,11 @@ namespace Zenmetra.Views
                         // The cast throws for any sender that is not a Border, and the catch below
                         // only logs it. The field is kept so that DragOver can hand the same
                         // source to IsDropAllowed.
-                        this.ukOiSrUtacp = (Border)sender;
-                        if (this.ukOiSrUtacp != null)
+                        this.dragSourceBorder = (Border)sender;
+                        if (this.dragSourceBorder != null)
                         {
                             // 开始拖放操作 
-                            DragDrop.DoDragDrop(this.ukOiSrUtacp, this.ukOiSrUtacp.Tag, DragDropEffects.Move);
+                            DragDrop.DoDragDrop(this.dragSourceBorder, this.dragSourceBorder.Tag, DragDropEffects.Move);
                         }
                     }
                 }
@@ -71,7 +71,7 @@ namespace Zenmetra.Views
                     // The target is the nearest Border that contains the element under the
                     // pointer, not the element itself.
                     var targetControl = this.FindParentBorder(e.OriginalSource as UIElement);
-                    e.Effects = this.IsDropAllowed(this.ukOiSrUtacp, targetControl) ? DragDropEffects.Move : DragDropEffects.None;
+                    e.Effects = this.IsDropAllowed(this.dragSourceBorder, targetControl) ? DragDropEffects.Move : DragDropEffects.None;
                 }
 
                 // Marked handled so that handlers further along the route do not override the
@@ -102,7 +102,7 @@ namespace Zenmetra.Views
                 e.Handled = true;
 
                 var targetContainer = this.FindParentBorder(e.OriginalSource as UIElement);
-                if (targetContainer != null && this.ukOiSrUtacp != null)
+                if (targetContainer != null && this.dragSourceBorder != null)
                 {
                     e.Effects = DragDropEffects.Move;
                 }
@@ -152,11 +152,11 @@ namespace Zenmetra.Views
         {
             // Only a StackPanel, Label or DataGrid is restyled, and any other type is left
             // unchanged. For a StackPanel, only its direct TextBlock children change.
-            if (this.LWlit1rc3Uu != null)
+            if (this.currentElement != null)
             {
-                if (this.LWlit1rc3Uu is StackPanel)
+                if (this.currentElement is StackPanel)
                 {
-                    StackPanel panel = this.LWlit1rc3Uu as StackPanel;
+                    StackPanel panel = this.currentElement as StackPanel;
                     foreach (var item in panel.Children)
                     {
                         if (item is TextBlock)
@@ -171,17 +171,17 @@ namespace Zenmetra.Views
                         }
                     }
                 }
-                else if (this.LWlit1rc3Uu is Label)
+                else if (this.currentElement is Label)
                 {
-                    var label = this.LWlit1rc3Uu as Label;
+                    var label = this.currentElement as Label;
                     if (this.ComboBoxFontFamliy.SelectedItem != null)
                     {
                         label.FontFamily = new FontFamily(this.ComboBoxFontFamliy.SelectedItem.ToString());
                     }
                 }
-                else if (this.LWlit1rc3Uu is DataGrid)
+                else if (this.currentElement is DataGrid)
                 {
-                    var dataGrid = this.LWlit1rc3Uu as DataGrid;
+                    var dataGrid = this.currentElement as DataGrid;
                     if (this.ComboBoxFontFamliy.SelectedItem != null)
                     {
                         dataGrid.FontFamily = new FontFamily(this.ComboBoxFontFamliy.SelectedItem.ToString());
@@ -199,11 +199,11 @@ namespace Zenmetra.Views
         private void OnFontSizeChanged(object sender, SelectionChangedEventArgs e)
         {
             // Nothing changes until both a target and a size are chosen.
-            if (this.LWlit1rc3Uu != null && this.ComboBoxFontSize.SelectedItem != null)
+            if (this.currentElement != null && this.ComboBoxFontSize.SelectedItem != null)
             {
-                if (this.LWlit1rc3Uu is StackPanel)
+                if (this.currentElement is StackPanel)
                 {
-                    StackPanel panel = this.LWlit1rc3Uu as StackPanel;
+                    StackPanel panel = this.currentElement as StackPanel;
                     foreach (var item in panel.Children)
                     {
                         if (item is TextBlock)
@@ -213,14 +213,14 @@ namespace Zenmetra.Views
                         }
                     }
                 }
-                else if (this.LWlit1rc3Uu is Label)
+                else if (this.currentElement is Label)
                 {
-                    var label = this.LWlit1rc3Uu as Label;
+                    var label = this.currentElement as Label;
                     label.FontSize = Convert.ToDouble(this.ComboBoxFontSize.SelectedItem);
                 }
-                else if (this.LWlit1rc3Uu is DataGrid)
+                else if (this.currentElement is DataGrid)
                 {
-                    var dataGrid = this.LWlit1rc3Uu as DataGrid;
+                    var dataGrid = this.currentElement as DataGrid;
                     dataGrid.FontSize = Convert.ToDouble(this.ComboBoxFontSize.SelectedItem);
                 }
             }
@@ -234,7 +234,7 @@ namespace Zenmetra.Views
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void OnFontColorChanged(object sender, SelectionChangedEventArgs e)
         {
-            if(this.LWlit1rc3Uu != null)
+            if(this.currentElement != null)
             {
             // Each colour item must be a static property that returns a Color. GetValue with a
             // null target reads that static value.
@@ -242,9 +242,9 @@ namespace Zenmetra.Views
 
             if (this.ComboBoxFontColor.SelectedItem != null)
             {
-                if (this.LWlit1rc3Uu is StackPanel)
+                if (this.currentElement is StackPanel)
                 {
-                    StackPanel panel = this.LWlit1rc3Uu as StackPanel;
+                    StackPanel panel = this.currentElement as StackPanel;
                     foreach(var item in panel.Children)
                     {
                         if (item is TextBlock)
@@ -254,14 +254,14 @@ namespace Zenmetra.Views
                         }
                     }
                 }
-                else if (this.LWlit1rc3Uu is Label)
+                else if (this.currentElement is Label)
                 {
-                    var lable = this.LWlit1rc3Uu as Label;
+                    var lable = this.currentElement as Label;
                     lable.Foreground = new SolidColorBrush((Color)color.GetValue(null, null));
                 }
-                else if (this.LWlit1rc3Uu is DataGrid)
+                else if (this.currentElement is DataGrid)
                 {
-                    var dataGrid = this.LWlit1rc3Uu as DataGrid;
+                    var dataGrid = this.currentElement as DataGrid;
                     dataGrid.Foreground = new SolidColorBrush((Color)color.GetValue(null, null));
                 }
             }

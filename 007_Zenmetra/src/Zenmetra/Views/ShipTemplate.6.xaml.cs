@@ -20,8 +20,8 @@ namespace Zenmetra.Views
         private void OnCheckChanged(object sender, RoutedEventArgs e)
         {
             CheckBox button = sender as CheckBox;
-            // With no LWlit1rc3Uu, or a sender that is not a CheckBox, the handler does nothing.
-            if (null != button && null != LWlit1rc3Uu)
+            // With no currentElement, or a sender that is not a CheckBox, the handler does nothing.
+            if (null != button && null != currentElement)
             {
                 string buttonName = button.Name;
                 // IsChecked is a nullable bool, so an indeterminate state counts as unchecked and
@@ -31,9 +31,9 @@ namespace Zenmetra.Views
                 // matches neither string changes nothing.
                 if (GetResourceString(309992).Equals(buttonName))
                 {
-                    if (LWlit1rc3Uu is StackPanel)
+                    if (currentElement is StackPanel)
                     {
-                        StackPanel panel = LWlit1rc3Uu as StackPanel;
+                        StackPanel panel = currentElement as StackPanel;
                         // Only direct TextBlock children are restyled. Nested panels and other
                         // child types keep their current style.
                         foreach (var child in panel.Children)
@@ -45,22 +45,22 @@ namespace Zenmetra.Views
                             }
                         }
                     }
-                    else if (LWlit1rc3Uu is DataGrid)
+                    else if (currentElement is DataGrid)
                     {
-                        DataGrid block = LWlit1rc3Uu as DataGrid;
+                        DataGrid block = currentElement as DataGrid;
                         block.FontWeight = isChecked ? FontWeights.Bold : FontWeights.Normal;
                     }
-                    else if (LWlit1rc3Uu is Label)
+                    else if (currentElement is Label)
                     {
-                        Label block = LWlit1rc3Uu as Label;
+                        Label block = currentElement as Label;
                         block.FontWeight = isChecked ? FontWeights.Bold : FontWeights.Normal;
                     }
                 }
                 else if (GetResourceString(310020).Equals(buttonName))
                 {
-                    if (LWlit1rc3Uu is StackPanel)
+                    if (currentElement is StackPanel)
                     {
-                        StackPanel panel = LWlit1rc3Uu as StackPanel;
+                        StackPanel panel = currentElement as StackPanel;
                         foreach (var child in panel.Children)
                         {
                             if (child is TextBlock)
@@ -70,14 +70,14 @@ namespace Zenmetra.Views
                             }
                         }
                     }
-                    else if (LWlit1rc3Uu is DataGrid)
+                    else if (currentElement is DataGrid)
                     {
-                        DataGrid block = LWlit1rc3Uu as DataGrid;
+                        DataGrid block = currentElement as DataGrid;
                         block.FontStyle = isChecked ? FontStyles.Italic : FontStyles.Normal;
                     }
-                    else if (LWlit1rc3Uu is Label)
+                    else if (currentElement is Label)
                     {
-                        Label block = LWlit1rc3Uu as Label;
+                        Label block = currentElement as Label;
                         block.FontStyle = isChecked ? FontStyles.Italic : FontStyles.Normal;
                     }
                 }
@@ -89,18 +89,18 @@ namespace Zenmetra.Views
         private void OnRadioChanged(object sender, RoutedEventArgs e)
         {
             RadioButton button = sender as RadioButton;
-            // With no LWlit1rc3Uu, or a sender that is not a RadioButton, the handler does
+            // With no currentElement, or a sender that is not a RadioButton, the handler does
             // nothing.
-            if (null != button && null != LWlit1rc3Uu)
+            if (null != button && null != currentElement)
             {
                 string buttonName = button.Name;
                 // IsChecked is a nullable bool, so an indeterminate state counts as unchecked.
                 bool isChecked = button.IsChecked == true;
                 if (GetResourceString(310050).Equals(buttonName))
                 {
-                    if (LWlit1rc3Uu is StackPanel)
+                    if (currentElement is StackPanel)
                     {
-                        StackPanel panel = LWlit1rc3Uu as StackPanel;
+                        StackPanel panel = currentElement as StackPanel;
                         foreach (var child in panel.Children)
                         {
                             if (child is TextBlock)
@@ -111,17 +111,17 @@ namespace Zenmetra.Views
                             }
                         }
                     }
-                    else if (LWlit1rc3Uu is Label)
+                    else if (currentElement is Label)
                     {
-                        Label block = LWlit1rc3Uu as Label;
+                        Label block = currentElement as Label;
                         block.HorizontalContentAlignment = HorizontalAlignment.Left;
                     }
                 }
                 else if (GetResourceString(310078).Equals(buttonName))
                 {
-                    if (LWlit1rc3Uu is StackPanel)
+                    if (currentElement is StackPanel)
                     {
-                        StackPanel panel = LWlit1rc3Uu as StackPanel;
+                        StackPanel panel = currentElement as StackPanel;
                         foreach (var child in panel.Children)
                         {
                             if (child is TextBlock)
@@ -134,17 +134,17 @@ namespace Zenmetra.Views
                             }
                         }
                     }
-                    else if (LWlit1rc3Uu is Label)
+                    else if (currentElement is Label)
                     {
-                        Label block = LWlit1rc3Uu as Label;
+                        Label block = currentElement as Label;
                         block.HorizontalContentAlignment = isChecked ? HorizontalAlignment.Center : HorizontalAlignment.Left;
                     }
                 }
                 else if (GetResourceString(310110).Equals(buttonName))
                 {
-                    if (LWlit1rc3Uu is StackPanel)
+                    if (currentElement is StackPanel)
                     {
-                        StackPanel panel = LWlit1rc3Uu as StackPanel;
+                        StackPanel panel = currentElement as StackPanel;
                         foreach (var child in panel.Children)
                         {
                             if (child is TextBlock)
@@ -156,9 +156,9 @@ namespace Zenmetra.Views
                             }
                         }
                     }
-                    else if (LWlit1rc3Uu is Label)
+                    else if (currentElement is Label)
                     {
-                        Label block = LWlit1rc3Uu as Label;
+                        Label block = currentElement as Label;
                         block.HorizontalContentAlignment = isChecked ? HorizontalAlignment.Right : HorizontalAlignment.Left;
                     }
                 }
@@ -173,24 +173,24 @@ namespace Zenmetra.Views
         {
             //新增测试数据
             var data = new TradeInfo();
-            SetTradeNo(data, GetResourceString(289772));
+            global::App.Orders.TradeFieldAccessors.SetTradeNo(data, GetResourceString(289772));
             SetPrintNo(data, GetResourceString(310140));
-            SetEndTime(data, DateTime.Now);
-            SetBuyerIdent(data, GetResourceString(289882));
-            SetReceiverMobile(data, GetResourceString(289900));
-            SetReceiverAddress(data, GetResourceString(289926));
-            SetPayTime(data, DateTime.Now);
-            SetConsignTime(data, DateTime.Now);
+            TradeSync5.DeliveryFormFilter.SetEndTime(data, DateTime.Now);
+            TradeSync5.DeliveryFormFilter.SetBuyerIdent(data, GetResourceString(289882));
+            TradeSync5.DeliveryFormFilter.SetReceiverMobile(data, GetResourceString(289900));
+            SearchTradeForTradeNoViewModel.SetReceiverAddress(data, GetResourceString(289926));
+            TradeSync5.DeliveryFormFilter.SetPayTime(data, DateTime.Now);
+            TradeSync5.DeliveryFormFilter.SetConsignTime(data, DateTime.Now);
             // Orders must be set before Add is called; a new TradeInfo is not shown to create the
             // list.
             data.Orders = new List<OrderInfo>();
 
             OrderInfo order = new OrderInfo();
-            SetDealCount(order, 2);
-            SetDealPrice(order, 1.5);
+            OrderFulfillment.TradeSyncViewModel.SetDealCount(order, 2);
+            OrderFulfillment.TradeSyncViewModel.SetDealPrice(order, 1.5);
             SetItemName2(order, GetResourceString(310162));
-            SetOrderId(order, 1);
-            SetStockAttr(order, GetResourceString(308320));
+            global::App.Orders.TradeFieldAccessors.SetOrderId(order, 1);
+            OrderFulfillment.TradeSyncViewModel.SetStockAttr(order, GetResourceString(308320));
             SetSellCode2(order, GetResourceString(308346));
             SetItemCode2(order, GetResourceString(308330));
             data.Orders.Add(order);
@@ -201,11 +201,11 @@ namespace Zenmetra.Views
         {
             try
             {
-                // Without PQwit0Ldd7l there is nothing to print with, so the user is told and no
+                // Without hotPrintSetting there is nothing to print with, so the user is told and no
                 // printer is created.
-                if (null != PQwit0Ldd7l)
+                if (null != hotPrintSetting)
                 {
-                    ReceiptPrinter printer = new ReceiptPrinter(PQwit0Ldd7l, 0, 0);
+                    ReceiptPrinter printer = new ReceiptPrinter(hotPrintSetting, 0, 0);
                     ApplyTradeInfo(printer, CreateTradeInfo());
                 }
                 else

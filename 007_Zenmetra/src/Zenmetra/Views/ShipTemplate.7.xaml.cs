@@ -26,10 +26,10 @@ namespace Zenmetra.Views
             try
             {
                 // Printing runs only when print settings are chosen; otherwise nothing is printed.
-                if (HotPrint != null)
+                if (hotPrintSetting != null)
                 {
                     // A new printer is built from the current settings on every click.
-                    ReceiptPrinter printer = new ReceiptPrinter(HotPrint, 0, 0);
+                    ReceiptPrinter printer = new ReceiptPrinter(hotPrintSetting, 0, 0);
                     printer.ReceiveTradeInfo(GetPrintData());
                 }
                 else

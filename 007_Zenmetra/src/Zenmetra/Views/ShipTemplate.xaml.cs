@@ -15,8 +15,6 @@ using Zenmetra.Controls;
 using Zenmetra.Models;
 using Zenmetra.ViewModels;
 
-
-
 namespace Zenmetra.Views
 {
     public partial class ShipTemplate : BasicWindow
@@ -45,26 +43,6 @@ namespace Zenmetra.Views
         private HotPrintSetting hotPrintSetting;
         private string[] cellTexts;
         private bool isLoadingTemplate;
-
-        internal ShipTemplate _win;
-        internal ToolBar ToolBar;
-        internal ComboBox ComboBoxFontColor;
-        internal ComboBox ComboBoxFontFamliy;
-        internal ComboBox ComboBoxFontSize;
-        internal RadioButton CheckBoxLeft;
-        internal RadioButton CheckBoxMiddle;
-        internal RadioButton CheckBoxRight;
-        internal CheckBox CheckBoxBlod;
-        internal CheckBox CheckBoxItaly;
-        internal SpinEdit SpinEditToWidth;
-        internal SpinEdit SpinEditToHeight;
-        internal ComboBox PrintersComboBox;
-        internal TreeView tvParameters;
-        internal Canvas Canvas;
-        internal Popup Popup;
-        internal FlowLayoutControl FlowLayoutControl;
-        internal Popup CustomerPopup;
-        internal TextBox CustomerTextBox;
 
         public ObservableCollection<TextBlockField> SysDlyTemplateList { get; set; }
 
@@ -147,9 +125,6 @@ namespace Zenmetra.Views
                 RemoveControlBorder(childControl);
             }
         }
-
-
-
 
         #region
 

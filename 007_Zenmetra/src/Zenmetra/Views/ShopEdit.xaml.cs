@@ -16,7 +16,7 @@ namespace Zenmetra.Views
     /// <summary>
     /// ShopEdit.xaml 的交互逻辑
     /// </summary>
-    public partial class ShopEdit
+    public partial class ShopEdit : BaseWindow
     {
          private static readonly ILog Logger = LogManager.GetLogger(System.Reflection.MethodBase.GetCurrentMethod().DeclaringType);
          private ShopInfo _shopEmp;
@@ -28,6 +28,32 @@ namespace Zenmetra.Views
            
             // Caps whatever height the markup gave at 540.
             if(Height>540) this.Height = 540;
+            _model = new StatisticStayView(Zenmetra.ViewModels.Models.StatisticStayEnum.店铺信息);
+        }
+
+        public ShopEdit(ActionType actionType, ShopInfo shopInfo) : this()
+        {
+            _shopEmp = shopInfo;
+            var viewModel = new ShopEditViewModel();
+            viewModel.SetActionType(actionType);
+            viewModel.ShopInfo = shopInfo;
+            InitView(viewModel);
+        }
+
+        public ShopEdit(ActionType actionType, bool isCustomized, string shopType) : this()
+        {
+            var viewModel = new ShopEditViewModel();
+            viewModel.SetActionType(actionType);
+            viewModel.SetIsCustomized(isCustomized);
+            viewModel.ShopType = shopType;
+            InitView(viewModel);
+        }
+
+        private void InitView(ShopEditViewModel viewModel)
+        {
+            viewModel.InitializeView();
+            AdjustHeight(viewModel);
+            DataContext = viewModel;
         }
 
         private void AdjustHeight(ShopEditViewModel viewModel)

@@ -3,7 +3,6 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using Zenmetra.Utility;
 using Zenmetra.Controls;
-using Zenmetra.Models.Settings;
 using Zenmetra.Models;
 using DevExpress.Data.Filtering;
 namespace Zenmetra.Views

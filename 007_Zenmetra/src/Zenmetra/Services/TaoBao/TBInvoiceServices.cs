@@ -41,7 +41,7 @@ namespace Zenmetra.Services.TaoBao
                     result.msg   = "订单号不能为空";
                     return result;
                 }
-                var client = ShopSyncService.AppSettingsCache();
+                var client = ShopSyncService.AppSettingsCache;
 
                 var request = new AlibabaEinvoiceApplyGetRequest();
                 request.PlatformTid = tradeNo;
@@ -73,7 +73,7 @@ namespace Zenmetra.Services.TaoBao
             try
             {
                
-                var client = ShopSyncService.AppSettingsCache();
+                var client = ShopSyncService.AppSettingsCache;
 
                 var request = new AlibabaEinvoiceSerialnoGenerateRequest();
                 var response = client.Execute<AlibabaEinvoiceSerialnoGenerateResponse>(request, sessionKey, null);
@@ -107,7 +107,7 @@ namespace Zenmetra.Services.TaoBao
                 var itemList = JsonConvert.DeserializeObject<List<AlibabaEinvoiceCreatereqRequest.InvoiceItemDomain>>(UtilHelper.StringUnZip(invoiceInfo.InvoiceItems));
 
 
-                var client = ShopSyncService.AppSettingsCache();
+                var client = ShopSyncService.AppSettingsCache;
 
                 var request = new AlibabaEinvoiceCreatereqRequest();
                 request.BusinessType = (int)invoiceInfo.BusinessType;
@@ -179,7 +179,7 @@ namespace Zenmetra.Services.TaoBao
             {
               
 
-                var client = ShopSyncService.AppSettingsCache();
+                var client = ShopSyncService.AppSettingsCache;
 
                 var request = new AlibabaEinvoiceCreateResultGetRequest();
                 request.SerialNo = serialNo;

@@ -43,7 +43,7 @@ namespace Zenmetra.Services._1688
                     { "token", SyncSession.Token },//操作人token
                     { "siteCode", "1688" },//站点编码
                     { "memberID", "1688" },//成员ID
-                    { "state", string.Format("{0}{1}", TradeSyncService.GetSessionKey().Substring(0,16), StartupHelper.AssemblyVersion())}
+                    { "state", string.Format("{0}{1}", TradeSyncService.GetSessionKey().Substring(0,16), StartupHelper.AssemblyVersion)}
                 };
 
                 result = SignedApiClient.SendRequest("b2b.AliApiLogin.GetLoginUrl", Dic);

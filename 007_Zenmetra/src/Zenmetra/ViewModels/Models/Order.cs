@@ -1,7 +1,6 @@
 using Zenmetra.Models;
 using Zenmetra.Utility;
 using Newtonsoft.Json;
-using Zenmetra.Models.Freights;
 
 namespace Zenmetra.ViewModels.Models
 {

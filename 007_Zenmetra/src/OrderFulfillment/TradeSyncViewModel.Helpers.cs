@@ -1,0 +1,87 @@
+namespace OrderFulfillment
+{
+    // The one-line wrappers that the numbered pieces of this class call.
+    partial class TradeSyncViewModel
+    {
+        internal static System.DateTime ParseDateString(object c) => System.DateTime.Parse((string)c);
+        internal static int FindTextLastIndex(object c, object d) => ((string)c).LastIndexOf((string)d);
+        internal static int GetTradeInfoDlyBillStatus(object c) => ((global::Zenmetra.Models.TradeInfo)c).DlyBillStatus;
+        internal static int GetTradeInfoShipBillStatus(object c) => ((global::Zenmetra.Models.TradeInfo)c).ShipBillStatus;
+        internal static int GetTradeInfoShipStatus(object c) => ((global::Zenmetra.Models.TradeInfo)c).ShipStatus;
+        internal static long GetTradeInfoMergedId(object c) => ((global::Zenmetra.Models.TradeInfo)c).MergedId;
+        internal static object GetTextSubstring(object c, int d, int e) => ((string)c).Substring(d, e);
+        internal static object JoinThreeStrings(object c, object d, object e) => string.Concat(c, d, e);
+        internal static object JoinTwoStrings(object c, object d) => string.Concat(c, d);
+        internal static string GetCodeNameCode(object c) => ((global::Zenmetra.Helper.CodeNameListItem)c).Code;
+        internal static string GetCodeNameName(object c) => ((global::Zenmetra.Helper.CodeNameListItem)c).Name;
+        internal static string GetTradeAreaId(object c) => ((global::Top.Api.Domain.Trade)c).AreaId;
+        internal static string GetTradeBuyerMemo(object c) => ((global::Top.Api.Domain.Trade)c).BuyerMemo;
+        internal static string GetTradeCodFee(object c) => ((global::Top.Api.Domain.Trade)c).CodFee;
+        internal static string GetTradeCodStatus(object c) => ((global::Top.Api.Domain.Trade)c).CodStatus;
+        internal static string GetTradeCreated(object c) => ((global::Top.Api.Domain.Trade)c).Created;
+        internal static string GetTradeDlyForm(object c) => ((global::Zenmetra.Models.TradeInfo)c).DlyForm;
+        internal static string GetTradeInfoGoodsTitle(object c) => ((global::Zenmetra.Models.TradeInfo)c).GoodsTitle;
+        internal static string GetTradeInfoOrderTaker(object c) => ((global::Zenmetra.Models.TradeInfo)c).OrderTaker;
+        internal static string GetTradeInfoReceiverCity(object c) => ((global::Zenmetra.Models.TradeInfo)c).ReceiverCity;
+        internal static string GetTradeInfoReceiverState(object c) => ((global::Zenmetra.Models.TradeInfo)c).ReceiverState;
+        internal static string GetTradeInfoSellerRemark(object c) => ((global::Zenmetra.Models.TradeInfo)c).SellerRemark;
+        internal static string GetTradeInvoiceName(object c) => ((global::Top.Api.Domain.Trade)c).InvoiceName;
+        internal static string GetTradeModified(object c) => ((global::Top.Api.Domain.Trade)c).Modified;
+        internal static string GetTradePayTime(object c) => ((global::Top.Api.Domain.Trade)c).PayTime;
+        internal static string GetTradeReceiverCity(object c) => ((global::Top.Api.Domain.Trade)c).ReceiverCity;
+        internal static string GetTradeReceiverDistrict(object c) => ((global::Top.Api.Domain.Trade)c).ReceiverDistrict;
+        internal static string GetTradeReceiverState(object c) => ((global::Top.Api.Domain.Trade)c).ReceiverState;
+        internal static string GetTradeReceiverZip(object c) => ((global::Top.Api.Domain.Trade)c).ReceiverZip;
+        internal static string GetTradeSellerMemo(object c) => ((global::Top.Api.Domain.Trade)c).SellerMemo;
+        internal static string GetTradeShippingType(object c) => ((global::Top.Api.Domain.Trade)c).ShippingType;
+        internal static string GetTradeTitle(object c) => ((global::Top.Api.Domain.Trade)c).Title;
+        internal static void SetOrderInfoAdjustPrice(object c, double d) => ((global::Zenmetra.Models.OrderInfo)c).AdjustPrice = d;
+        internal static void SetOrderInfoDiscountFee(object c, double d) => ((global::Zenmetra.Models.OrderInfo)c).DiscountFee = d;
+        internal static void SetOrderInfoGoodsPicUrl(object c, object d) => ((global::Zenmetra.Models.OrderInfo)c).GoodsPicUrl = (string)d;
+        internal static void SetRegionName(object c, object d) => ((global::Zenmetra.Models.RegionInfo)c).Name = (string)d;
+        internal static void SetRegionParentId(object c, long d) => ((global::Zenmetra.Models.RegionInfo)c).ParentId = d;
+        internal static void SetRegionType(object c, int d) => ((global::Zenmetra.Models.RegionInfo)c).Type = d;
+        internal static void SetRegionZipCode(object c, string d) => ((global::Zenmetra.Models.RegionInfo)c).ZipCode = d;
+        internal static void SetTradeDlyForm(object c, object d) => ((global::Zenmetra.Models.TradeInfo)c).DlyForm = (string)d;
+        internal static void SetTradeInfoBuyerIdent(object c, object d) => ((global::Zenmetra.Models.TradeInfo)c).BuyerIdent = (string)d;
+        internal static void SetTradeInfoBuyerRemark(object c, object d) => ((global::Zenmetra.Models.TradeInfo)c).BuyerRemark = (string)d;
+        internal static void SetTradeInfoCodFee(object c, double d) => ((global::Zenmetra.Models.TradeInfo)c).CodFee = d;
+        internal static void SetTradeInfoCodStatus(object c, object d) => ((global::Zenmetra.Models.TradeInfo)c).CodStatus = (string)d;
+        internal static void SetTradeInfoCreateTime(object c, object d) => ((global::Zenmetra.Models.TradeInfo)c).CreateTime = (global::System.DateTime)d;
+        internal static void SetTradeInfoDiscountFee(object c, double d) => ((global::Zenmetra.Models.TradeInfo)c).DiscountFee = d;
+        internal static void SetTradeInfoDlyBillNo(object c, object d) => ((global::Zenmetra.Models.TradeInfo)c).DlyBillNo = (string)d;
+        internal static void SetTradeInfoDlyBillStatus(object c, object d) => ((global::Zenmetra.Models.TradeInfo)c).DlyBillStatus = (int)d;
+        internal static void SetTradeInfoDlyCorp(object c, object d) => ((global::Zenmetra.Models.TradeInfo)c).DlyCorp = (string)d;
+        internal static void SetTradeInfoGoodsAmount(object c, int d) => ((global::Zenmetra.Models.TradeInfo)c).GoodsAmount = d;
+        internal static void SetTradeInfoGoodsMoney(object c, double d) => ((global::Zenmetra.Models.TradeInfo)c).GoodsMoney = d;
+        internal static void SetTradeInfoGoodsTitle(object c, object d) => ((global::Zenmetra.Models.TradeInfo)c).GoodsTitle = (string)d;
+        internal static void SetTradeInfoInvoiceTitle(object c, object d) => ((global::Zenmetra.Models.TradeInfo)c).InvoiceTitle = (string)d;
+        internal static void SetTradeInfoLastUpdateTime(object c, object d) => ((global::Zenmetra.Models.TradeInfo)c).LastUpdateTime = (global::System.DateTime)d;
+        internal static void SetTradeInfoOrderTaker(object c, object d) => ((global::Zenmetra.Models.TradeInfo)c).OrderTaker = (string)d;
+        internal static void SetTradeInfoPayFeePoint(object c, object d) => ((global::Zenmetra.Models.TradeInfo)c).PayFeePoint = (double)d;
+        internal static void SetTradeInfoPayTime(object c, object d) => ((global::Zenmetra.Models.TradeInfo)c).PayTime = (global::System.DateTime)d;
+        internal static void SetTradeInfoPostFee(object c, double d) => ((global::Zenmetra.Models.TradeInfo)c).PostFee = d;
+        internal static void SetTradeInfoReceiverAddress(object c, object d) => ((global::Zenmetra.Models.TradeInfo)c).ReceiverAddress = (string)d;
+        internal static void SetTradeInfoReceiverCity(object c, object d) => ((global::Zenmetra.Models.TradeInfo)c).ReceiverCity = (string)d;
+        internal static void SetTradeInfoReceiverDistrict(object c, object d) => ((global::Zenmetra.Models.TradeInfo)c).ReceiverDistrict = (string)d;
+        internal static void SetTradeInfoReceiverMobile(object c, object d) => ((global::Zenmetra.Models.TradeInfo)c).ReceiverMobile = (string)d;
+        internal static void SetTradeInfoReceiverName(object c, object d) => ((global::Zenmetra.Models.TradeInfo)c).ReceiverName = (string)d;
+        internal static void SetTradeInfoReceiverPhone(object c, object d) => ((global::Zenmetra.Models.TradeInfo)c).ReceiverPhone = (string)d;
+        internal static void SetTradeInfoReceiverState(object c, object d) => ((global::Zenmetra.Models.TradeInfo)c).ReceiverState = (string)d;
+        internal static void SetTradeInfoReceiverZip(object c, object d) => ((global::Zenmetra.Models.TradeInfo)c).ReceiverZip = (string)d;
+        internal static void SetTradeInfoRegionId(object c, object d) => ((global::Zenmetra.Models.TradeInfo)c).RegionId = (long)d;
+        internal static void SetTradeInfoSellerFlag(object c, int d) => ((global::Zenmetra.Models.TradeInfo)c).SellerFlag = d;
+        internal static void SetTradeInfoSellerRecvRefund(object c, double d) => ((global::Zenmetra.Models.TradeInfo)c).SellerRecvRefund = d;
+        internal static void SetTradeInfoSellerRemark(object c, object d) => ((global::Zenmetra.Models.TradeInfo)c).SellerRemark = (string)d;
+        internal static void SetTradeInfoShipBillStatus(object c, object d) => ((global::Zenmetra.Models.TradeInfo)c).ShipBillStatus = (int)d;
+        internal static void SetTradeInfoShipStatus(object c, object d) => ((global::Zenmetra.Models.TradeInfo)c).ShipStatus = (int)d;
+        internal static void SetTradeInfoState(object c, object d) => ((global::Zenmetra.Models.TradeInfo)c).State = (string)d;
+        internal static void SetTradeInfoStateDesc(object c, string d) => ((global::Zenmetra.Models.TradeInfo)c).StateDesc = d;
+        internal static void SetTradeInfoTotalCash(object c, double d) => ((global::Zenmetra.Models.TradeInfo)c).TotalCash = d;
+        internal static void SetTradeInfoTradeNo(object c, string d) => ((global::Zenmetra.Models.TradeInfo)c).TradeNo = d;
+        internal static void SetTradeInfoTransportType(object c, object d) => ((global::Zenmetra.Models.TradeInfo)c).TransportType = (string)d;
+        internal static void SetTradeInfoType(object c, string d) => ((global::Zenmetra.Models.TradeInfo)c).Type = d;
+        internal static void SetTradeInfoTypeDesc(object c, object d) => ((global::Zenmetra.Models.TradeInfo)c).TypeDesc = (string)d;
+        internal static void SetTradeInfoVisible(object c, bool d) => ((global::Zenmetra.Models.TradeInfo)c).Visible = d;
+    }
+}

@@ -1,0 +1,12 @@
+namespace Zenmetra.Views
+{
+    // The one-line wrappers that the numbered pieces of this class call.
+    partial class ShipTemplate
+    {
+        internal static void CaptureMouseInput(object c) => ((global::System.Windows.UIElement)c).CaptureMouse();
+        internal static void ExpandTreeNodes(object c) { foreach (var i in ((global::System.Windows.Controls.TreeView)c).Items) if (((global::System.Windows.Controls.TreeView)c).ItemContainerGenerator.ContainerFromItem(i) is global::System.Windows.Controls.TreeViewItem t) t.IsExpanded = true; }
+        internal static void ReleaseMouseLock(object c) => ((global::System.Windows.UIElement)c).ReleaseMouseCapture();
+        internal static void SelectValue(object c, object d) => ((global::System.Windows.Controls.Primitives.Selector)c).SelectedValue = d;
+        internal static void SetPrintNo(object c, object d) => ((global::Zenmetra.Models.TradeInfo)c).PrintNo = (string)d;
+    }
+}
