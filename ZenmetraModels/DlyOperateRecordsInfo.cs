@@ -16,5 +16,8 @@ namespace Zenmetra.Models
         public string ShopIdent { set; get; } = "";
         public string ShopType { set; get; } = "";
         public string TradeNo { set; get; } = "";
+        public bool IsChecked { set; get; }
+        public string OperateMsg { set; get; } = "";
+        public object ErrBrush { set; get; }
     }
 }

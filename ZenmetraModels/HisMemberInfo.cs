@@ -41,5 +41,9 @@ namespace Zenmetra.Models
         public int RankID { set; get; }
         public int ShopId { set; get; }
         public string ShopIdent { set; get; } = "";
+        public string MemberLastBuyTimeText { get { return MemberLastBuyTime.ToString("yyyy-MM-dd HH:mm:ss"); } }
+        public string IMImage { set; get; } = "";
+        public int SendTimes { set; get; }
+        public bool IsSendSMS { set; get; }
     }
 }

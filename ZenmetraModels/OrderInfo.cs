@@ -25,5 +25,7 @@ namespace Zenmetra.Models
         public string StockAttr { set; get; } = "";
         public string StockCode { set; get; } = "";
         public int TradeId { set; get; }
+        public string outerPlatProductNum { set; get; } = "";
+        public string HandMark { set; get; } = "";
     }
 }

@@ -59,5 +59,6 @@ namespace Zenmetra.Models
         public byte Status { set; get; }
         public decimal TotalCash { set; get; }
         public string Type { set; get; } = "";
+        public bool IsError { set; get; }
     }
 }

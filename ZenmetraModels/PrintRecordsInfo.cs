@@ -18,5 +18,7 @@ namespace Zenmetra.Models
         public string PrintNo { set; get; } = "";
         public string ReceiverAddress { set; get; } = "";
         public string TradeNo { set; get; } = "";
+        public string OldDlyCorp { set; get; } = "";
+        public string OldReceiverAddress { set; get; } = "";
     }
 }

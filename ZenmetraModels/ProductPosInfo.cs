@@ -10,5 +10,6 @@ namespace Zenmetra.Models
         public string BN { set; get; } = "";
         public string Pos { set; get; } = "";
         public int Pos_ID { set; get; }
+        public int Index { set; get; }
     }
 }

@@ -20,5 +20,7 @@ namespace Zenmetra.Models
         public string UncoverRemark { set; get; } = "";
         public DateTime UpdateTime { set; get; }
         public string WangwangId { set; get; } = "";
+        public string FormName { set; get; } = "";
+        public bool IsReachable { set; get; }
     }
 }

@@ -20,7 +20,6 @@ namespace Zenmetra.Models
         public string FilterWords { get; set; } = "";
         public bool IsCustomize { get; set; }
         public bool IsDeleted { get; set; }
-        public bool IsTaoBao { get; set; }
         public DateTime LastDownloadGoods { get; set; }
         public DateTime LastDownloadTrade { get; set; }
         public int OrderByNo { get; set; }
@@ -43,5 +42,16 @@ namespace Zenmetra.Models
         public string ShopName { get; set; } = "";
         public string ShopState { get; set; } = "";
         public string ShopUrl { get; set; } = "";
+
+        // Platform of the shop, from ShopType: the codes the login calls pass for each platform.
+        public bool IsTaoBao { get { return ShopType == "TaoBao"; } }
+        public bool IsJD { get { return ShopType == "JD"; } }
+        public bool IsPDD { get { return ShopType == "PDD"; } }
+        public bool IsZhe800 { get { return ShopType == "Zhe800"; } }
+        public bool IsMGJ { get { return ShopType == "MGJ"; } }
+        public bool IsA1688 { get { return ShopType == "1688"; } }
+        public bool IsCaiNiao { get { return ShopType == "cainiao"; } }
+        public bool IsYZ { get { return ShopType == "yz"; } }
+        public bool IsXiaoDian { get { return ShopType == "xiaodian"; } }
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 
 namespace Zenmetra.Models
 {
@@ -69,5 +70,6 @@ namespace Zenmetra.Models
         public string TypeDesc { set; get; } = "";
         public bool Visible { set; get; }
         public string WuliuId { set; get; } = "";
+        public List<OrderHistoryInfo> OrderList { set; get; }
     }
 }

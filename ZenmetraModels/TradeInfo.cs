@@ -93,5 +93,60 @@ namespace Zenmetra.Models
         public string TypeDesc { set; get; } = "";
         public bool Visible { set; get; }
         public string WuliuId { set; get; } = "";
+
+        // Not columns of table Trade: filled and read by the program's views, printing and imports.
+        public string OrderGoodsDesc { set; get; } = "";
+        public string CreateTimeText { get { return CreateTime.ToString("yyyy-MM-dd HH:mm:ss"); } }
+        public double TotalPostFee { set; get; }
+        public DzmdDlyBillNoInfo DzmdDlyBillNoInfo { set; get; }
+        public string ShippingBranchCode { set; get; } = "";
+        public string ShippingBranchName { set; get; } = "";
+        public string SVC_COD { set; get; } = "";
+        public string SVC_INSURE { set; get; } = "";
+        public string SVC_PRIOR_DELIVERY { set; get; } = "";
+        public string SVC_RECEIVER_PAY { set; get; } = "";
+        public string SVC_VIP { set; get; } = "";
+        public string SVCPROMISEDELIVERY { set; get; } = "";
+        public string PROMISEDELIVERY { set; get; } = "";
+        public string TIMED_DELIVERY { set; get; } = "";
+        public string PAYMENT_TYPE { set; get; } = "";
+        public string DELIVERY_HEAVY { set; get; } = "";
+        public int SiteId { set; get; }
+        public string SiteName { set; get; } = "";
+        public string Road { set; get; } = "";
+        public int SourceSortCenterId { set; get; }
+        public string SourcetSortCenterName { set; get; } = "";
+        public string OriginalCrossCode { set; get; } = "";
+        public string OriginalTabletrolleyCode { set; get; } = "";
+        public int TargetSortCenterId { set; get; }
+        public string TargetSortCenterName { set; get; } = "";
+        public string DestinationCrossCode { set; get; } = "";
+        public string DestinationTabletrolleyCode { set; get; } = "";
+        public int Aging { set; get; }
+        public string AgingName { set; get; } = "";
+        public int EsTime { set; get; }
+        public string InternalIsSameOrderWith { set; get; } = "";
+        public string IMImage { set; get; } = "";
+        public bool IsBlack { set; get; }
+        public bool IsErro { set; get; }
+        public bool IsErroTagA { set; get; }
+        public bool IsErroTagC { set; get; }
+        public bool IsHasError { set; get; }
+        public string ShopNick { set; get; } = "";
+        public string Ucertificate { set; get; } = "";
+        public bool IsFlagGroup { set; get; }
+        public string platformUserID { set; get; } = "";
+        public int srcPlatformID { set; get; }
+        public string orderTime { set; get; } = "";
+        public double FreightTotal { set; get; }
+        public double FreightActual { set; get; }
+        public int IsEhaisoping { set; get; }
+        public int weight { set; get; }
+        public string noteInfo { set; get; } = "";
+
+        public object Clone()
+        {
+            return MemberwiseClone();
+        }
     }
 }

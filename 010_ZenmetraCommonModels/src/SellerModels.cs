@@ -160,6 +160,10 @@ namespace Zenmetra.Common.Models
         YouZan = 10,
         CaiNiao = 11,
         XiaoDian = 12,
+        JX = 13,
+        Main = 14,
+        SINGLE = 15,
+        ShopEx = 16,
         Other = 255,
     }
 }

@@ -163,6 +163,8 @@ namespace AppState
             }
         }
 
+        internal static Gateway.TopGatewayClient CreateClient() => SharedStore;
+
         internal static App.Gateway.GatewayClient AppSettingsCache
         {
             get

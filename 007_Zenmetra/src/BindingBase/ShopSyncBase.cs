@@ -18,8 +18,8 @@ namespace BindingBase {
     /// </summary>
     internal abstract class ShopSyncBase {
         protected bool IsOrderTakerFiltered;
-        protected object OrderPrefix;
-        protected object OrderSuffix;
+        protected string OrderPrefix;
+        protected string OrderSuffix;
 
         public event TradeCallback LoginRaised;
         public event EntryHandler LoginCallback;
@@ -64,6 +64,9 @@ namespace BindingBase {
                 _EndDateTime = value;
             }
         }
+
+        public void SetFromDate(DateTime value) { FromDate = value; }
+        public void SetToDate(DateTime value) { ToDate = value; }
 
         private LoginInfo _Login;
         public LoginInfo Login {

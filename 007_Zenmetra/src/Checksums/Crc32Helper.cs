@@ -4,6 +4,8 @@ namespace Checksums
 {
     internal partial class Crc32Helper
     {
+        // The base-constructor call, moved into a helper by the obfuscation; C# makes it implicitly.
+        private static void egkTDsU8LPfbYyfSjVKc(object instance) { }
         /// <summary>
         /// One Crc32 instance is created in the static constructor and shared by every
         /// ComputeCrcString call.

@@ -29,7 +29,7 @@ namespace CloudPrintTemplates
         /// Shared by every call and used to map the platform courier code (CpCode) to a local
         /// courier record.
         /// </summary>
-        static DlyCorp dlyCorp = new DlyCorp();
+        static Zenmetra.BLL.DlyCorp dlyCorp = new Zenmetra.BLL.DlyCorp();
 
         #region 获取我的云打印模板
 

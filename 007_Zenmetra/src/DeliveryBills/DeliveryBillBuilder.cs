@@ -28,7 +28,7 @@ namespace DeliveryBills
     {
         private static readonly ILog _log = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
 
-        private static Goods _goodsRepo = new Goods();
+        private static Zenmetra.BLL.Goods _goodsRepo = new Zenmetra.BLL.Goods();
 
         #region DllImport API
         /// <summary>
@@ -223,7 +223,7 @@ namespace DeliveryBills
             {
                 int i = 1;
 
-                ShippingSetting ssBLL = new ShippingSetting();
+                Zenmetra.BLL.ShippingSetting ssBLL = new Zenmetra.BLL.ShippingSetting();
                 // Every order in the list is printed with this one shop's settings, so callers
                 // pass orders grouped by shop.
                 ShippingSettingInfo ssModel = ssBLL.GetModel(((ShopInfo)obj).ShopId);
@@ -232,7 +232,7 @@ namespace DeliveryBills
                 {
                     ssModel = new ShippingSettingInfo();
                 }
-                DeliveryBillSettingInfo setting = new DeliveryBillSetting().GetModel(((ShopInfo)obj).ShopId);
+                DeliveryBillSettingInfo setting = new Zenmetra.BLL.DeliveryBillSetting().GetModel(((ShopInfo)obj).ShopId);
                 if (setting == null)
                 {
                     setting = new DeliveryBillSettingInfo();
@@ -340,7 +340,7 @@ namespace DeliveryBills
                     row.DlyNum = "物流单号:" + (String.IsNullOrEmpty(ord.DlyBillNo) ? "" : ord.DlyBillNo);
                     row.CodFee = ord.CodFee;
                     row.InvoiceTitle = "发票:" + ord.InvoiceTitle ?? "";
-                    Order orderRepo = new Order();
+                    Zenmetra.BLL.Order orderRepo = new Zenmetra.BLL.Order();
                     var itemList = orderRepo.GetModelList(String.Format(" TRADE_ID = {0}", ord.TradeId));
                     int itemCount = 0;
                     foreach (OrderInfo item in itemList)

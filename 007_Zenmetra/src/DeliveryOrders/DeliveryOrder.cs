@@ -4,6 +4,8 @@ namespace DeliveryOrders
 {
     internal partial class DeliveryOrder
     {
+        // The base-constructor call, moved into a helper by the obfuscation; C# makes it implicitly.
+        private static void Initialize(object instance) { }
 
         private string buyerId; private string buyerAdd; private string buyerName; private Zenmetra.DeliveryDataSet.DeliveryItemsDataTable itemsTable; private Zenmetra.DeliveryDataSet.DeliveryBillDataTable billTable;
 

@@ -833,7 +833,7 @@ namespace DesignerXml
             ((BarCode)barcode).DrawBarCode((Graphics)graphics, bounds);
         }
 
-        public static void DrawBarCodeWithText(this object graphics, object value, System.Drawing.Rectangle bounds, BarCodeType type, object font, bool showText)
+        public static void DrawBarCodeWithText(this object graphics, object value, System.Drawing.Rectangle bounds, BarcodeLib.BarCodeType type, object font, bool showText)
         {
             // Properties are set before DrawBarCode so the drawing uses them. The font is not
             // disposed here, so it stays owned by the caller.
@@ -844,7 +844,7 @@ namespace DesignerXml
             barCode.DrawBarCode((Graphics)graphics, bounds);
         }
 
-        public static void DrawBarCodeShowingText(this object graphics, object value, System.Drawing.Rectangle bounds, BarCodeType type)
+        public static void DrawBarCodeShowingText(this object graphics, object value, System.Drawing.Rectangle bounds, BarcodeLib.BarCodeType type)
         {
             // Text is always shown, and the type's default font is used.
             BarCode barCode = (BarCode)BarCode.GetBarCode(type);

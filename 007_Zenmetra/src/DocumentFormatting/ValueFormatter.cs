@@ -6,6 +6,8 @@ namespace DocumentFormatting
 {
     partial class ValueFormatter
     {
+        // The base-constructor call, moved into a helper by the obfuscation; C# makes it implicitly.
+        private static void InitializeInstance(object instance) { }
         private static object FullPattern;
         private static object PrefixPattern;
         /// <summary>

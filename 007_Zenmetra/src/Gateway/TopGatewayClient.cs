@@ -40,7 +40,7 @@ namespace Gateway
             : base()
         {
             webUtils = new WebUtils();
-            client = new ClusterTopClient(ShopSyncService.versionTag, ResourceLookup.GetString2(97286), ShopSyncService.legacyHandle, ResourceLookup.GetString2(97274));
+            client = new ClusterTopClient((string)ShopSyncService.versionTag, ResourceLookup.GetString2(97286), (string)ShopSyncService.legacyHandle, ResourceLookup.GetString2(97274));
             (client as Top.Api.DefaultTopClient).SetDisableTrace(true);
         }
 

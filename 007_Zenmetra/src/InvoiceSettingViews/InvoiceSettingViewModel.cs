@@ -23,7 +23,7 @@ namespace InvoiceSettingViews
         private readonly static ILog logger = LogManager.GetLogger(System.Reflection.MethodInfo.GetCurrentMethod().DeclaringType);
 
         private readonly ShopInfo currentShop;
-        private readonly InvoiceSetting invoiceSetting = new InvoiceSetting();
+        private readonly Zenmetra.BLL.InvoiceSetting invoiceSetting = new Zenmetra.BLL.InvoiceSetting();
         private readonly bool isNew;
         private InvoiceSettingInfo invoiceSettingModel;
         private string payeeRegisterNo;

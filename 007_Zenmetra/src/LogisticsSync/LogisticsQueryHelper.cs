@@ -7,6 +7,8 @@ namespace LogisticsSync
 
 internal partial class LogisticsQueryHelper
 {
+    // The base-constructor call, moved into a helper by the obfuscation; C# makes it implicitly.
+    private static void InitializeInstance(object instance) { }
         private static readonly ILog Log;
 
                 /// <summary>

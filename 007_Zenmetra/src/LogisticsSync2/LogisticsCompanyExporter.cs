@@ -118,7 +118,7 @@ namespace LogisticsSync2
 		static LogisticsCompanyExporter()
 		{
 			rootExportPath = CombinePath(GetRootPath(), GetLocalizedText(186232));
-			shop = new Shop();
+			shop = new Zenmetra.BLL.Shop();
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]

@@ -35,8 +35,8 @@ namespace MatrixTradeSync
 
         private long mTotalTradeCount;
         private bool mIsFinishPrepareData;
-        private Zenmetra.BLL.Trade mTradeBLL = Zenmetra.BLL.Trade.GetInstance();
-        private Zenmetra.BLL.Order mOrderBLL = Zenmetra.BLL.Order.GetInstance();
+        private Zenmetra.BLL.Trade mTradeBLL = new Zenmetra.BLL.Trade();
+        private Zenmetra.BLL.Order mOrderBLL = new Zenmetra.BLL.Order();
         private List<string> errLog;
         private int mTotalOrderCount;
         private int mTotalPreparedPages;

@@ -63,7 +63,7 @@ namespace MemberRemarks
 
 
         List<HisMemberInfo> mLstmodels;
-        static readonly HisMember hisMemberBLL = new HisMember();
+        static readonly Zenmetra.BLL.HisMember hisMemberBLL = new Zenmetra.BLL.HisMember();
 
         /// <summary>
         /// 保存按钮

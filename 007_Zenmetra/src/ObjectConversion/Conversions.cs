@@ -4,6 +4,8 @@ namespace ObjectConversion
 {
     internal partial class Conversions
     {
+        // The base-constructor call, moved into a helper by the obfuscation; C# makes it implicitly.
+        private static void VsBNWBU8H7oLiEJyT9bW(object instance) { }
         /// <summary>
         /// Set once in the static constructor. FromUnixSeconds and ToUnixSeconds build their own
         /// 1970 value instead of reading this field, so any change to the epoch must be made in all

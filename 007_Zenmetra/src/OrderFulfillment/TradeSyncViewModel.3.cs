@@ -47,7 +47,7 @@ namespace OrderFulfillment
 	SetTradeInfoSellerRecvRefund(tradeInfo, IsNullOrEmptyString(App.Orders.TradeFieldAccessors.GetTradePayment(trade)) ? 0d : ParseDouble(App.Orders.TradeFieldAccessors.GetTradePayment(trade)));
 	SetTradeInfoState(tradeInfo, App.Orders.TradeFieldAccessors.GetTradeStatus(trade));
 	SetTradeInfoStateDesc(tradeInfo, ObjectUtils.StatusResolver.GetTradeStatusKey(trade, null));
-	SetTradeInfoBuyerRemark(tradeInfo, TradeManagement.TradeListViewModel.ReplaceText(TradeManagement.TradeListViewModel.ReplaceText(InvokeConversionHelper(JoinThreeStrings(App.Orders.TradeFieldAccessors.GetTradeBuyerMessage(trade), GetResourceString(1140), GetTradeBuyerMemo(trade)), 255, true), GetResourceString(60364), ""), GetResourceString(60370), ""));
+	SetTradeInfoBuyerRemark(tradeInfo, TradeManagement.TradeListViewModel.ReplaceText(TradeManagement.TradeListViewModel.ReplaceText(TradeSync5.DeliveryFormFilter.InvokeFormatter(JoinThreeStrings(App.Orders.TradeFieldAccessors.GetTradeBuyerMessage(trade), GetResourceString(1140), GetTradeBuyerMemo(trade)), 255, true), GetResourceString(60364), ""), GetResourceString(60370), ""));
 	SetTradeInfoReceiverName(tradeInfo, TradeDecryption.ReceiverDataDecryptor.GetTradeReceiverName(trade));
 	SetTradeInfoTransportType(tradeInfo, GetTradeShippingType(trade));
 	SetTradeInfoReceiverPhone(tradeInfo, TradeDecryption.ReceiverDataDecryptor.GetTradeReceiverPhone(trade));
@@ -55,7 +55,7 @@ namespace OrderFulfillment
 	SetTradeInfoCreateTime(tradeInfo, IsNullOrEmptyString(GetTradeCreated(trade)) ? DateTime.MaxValue : ParseDateString(GetTradeCreated(trade)));
 	SetTradeInfoPayTime(tradeInfo, IsNullOrEmptyString(GetTradePayTime(trade)) ? DateTime.MinValue : ParseDateString(GetTradePayTime(trade)));
 	SetTradeInfoGoodsTitle(tradeInfo, GetTradeTitle(trade));
-	SetTradeInfoSellerRemark(tradeInfo, TradeManagement.TradeListViewModel.ReplaceText(TradeManagement.TradeListViewModel.ReplaceText(InvokeConversionHelper(GetTradeSellerMemo(trade), 255, true), GetResourceString(60364), ""), GetResourceString(60370), ""));
+	SetTradeInfoSellerRemark(tradeInfo, TradeManagement.TradeListViewModel.ReplaceText(TradeManagement.TradeListViewModel.ReplaceText(TradeSync5.DeliveryFormFilter.InvokeFormatter(GetTradeSellerMemo(trade), 255, true), GetResourceString(60364), ""), GetResourceString(60370), ""));
 	SetTradeInfoInvoiceTitle(tradeInfo, GetTradeInvoiceName(trade));
 	SetTradeInfoReceiverZip(tradeInfo, GetTradeReceiverZip(trade));
 	SetTradeInfoReceiverState(tradeInfo, GetTradeReceiverState(trade));
@@ -63,13 +63,13 @@ namespace OrderFulfillment
 	SetTradeInfoReceiverDistrict(tradeInfo, GetTradeReceiverDistrict(trade));
 	SetTradeInfoReceiverAddress(tradeInfo, TradeDecryption.ReceiverDataDecryptor.GetTradeReceiverAddress(trade));
 	SetTradeInfoType(tradeInfo, Zenmetra.ViewModels.SearchTradeForTradeNoViewModel.GetTradeType(trade));
-	SetTradeInfoTypeDesc(tradeInfo, ResolveTradeValue(Zenmetra.ViewModels.SearchTradeForTradeNoViewModel.GetTradeType(trade)));
+	SetTradeInfoTypeDesc(tradeInfo, Zenmetra.ViewModels.SearchTradeForTradeNoViewModel.ResolveTradeCategory(Zenmetra.ViewModels.SearchTradeForTradeNoViewModel.GetTradeType(trade)));
 	SetTradeInfoCodFee(tradeInfo, IsNullOrEmptyString(GetTradeCodFee(trade)) ? 0d : ParseDouble(GetTradeCodFee(trade)));
 	SetTradeInfoLastUpdateTime(tradeInfo, IsNullOrEmptyString(GetTradeModified(trade)) ? DateTime.MaxValue : ParseDateString(GetTradeModified(trade)));
 	SetTradeInfoCodStatus(tradeInfo, GetTradeCodStatus(trade));
 	// Without a platform area id, the region is looked up from province, city and district.
 	SetTradeInfoRegionId(tradeInfo, IsNullOrEmptyString(GetTradeAreaId(trade))
-		? LookupRegionId(GetTradeReceiverState(trade), GetTradeReceiverCity(trade), GetTradeReceiverDistrict(trade))
+		? TradeManagement.TradeListViewModel.CalculateDuration(GetTradeReceiverState(trade), GetTradeReceiverCity(trade), GetTradeReceiverDistrict(trade))
 		: ParseLong(GetTradeAreaId(trade)));
 
 	goodsTitle = "";
@@ -95,7 +95,7 @@ namespace OrderFulfillment
 			{
 				TradeSync5.DeliveryFormFilter.SetTradeInfoRefundStatus(tradeInfo, 1);
 				if (GetTradeInfoMergedId(tradeInfo) > 0L)
-					NotifyTradeChange(GetTradeInfoMergedId(tradeInfo), GetTradeId(tradeInfo), GetTradeNo(tradeInfo), GetOid(order).ToString());
+					TradeSync5.DeliveryFormFilter.ApplyOrderAttributes(GetTradeInfoMergedId(tradeInfo), GetTradeId(tradeInfo), GetTradeNo(tradeInfo), GetOid(order).ToString());
 			}
 		}
 
@@ -110,7 +110,7 @@ namespace OrderFulfillment
 		goodsTitle = (string)GetTextSubstring(goodsTitle, 0, TradeSync5.DeliveryFormFilter.GetTextLength(goodsTitle) - 1);
 	SetTradeInfoGoodsTitle(tradeInfo, goodsTitle);
 	SetTradeInfoGoodsAmount(tradeInfo, goodsAmount);
-	SetTradeInfoGoodsTitle(tradeInfo, InvokeConversionHelper(GetTradeInfoGoodsTitle(tradeInfo), 255, true));
+	SetTradeInfoGoodsTitle(tradeInfo, TradeSync5.DeliveryFormFilter.InvokeFormatter(GetTradeInfoGoodsTitle(tradeInfo), 255, true));
 
 	// The handler name is the seller-remark text between the end of the first Buffer match and the
 	// last Remainder match. An empty Buffer starts at 0 and an empty Remainder ends at the
@@ -139,7 +139,7 @@ namespace OrderFulfillment
 		{
 			SetTradeInfoOrderTaker(tradeInfo, GetTextSubstring(GetTradeInfoSellerRemark(tradeInfo), startIndex, endIndex - startIndex));
 			if (!IsNullOrEmptyString(GetTradeInfoOrderTaker(tradeInfo)))
-				SetTradeInfoOrderTaker(tradeInfo, InvokeConversionHelper(GetTradeInfoOrderTaker(tradeInfo), 50, true));
+				SetTradeInfoOrderTaker(tradeInfo, TradeSync5.DeliveryFormFilter.InvokeFormatter(GetTradeInfoOrderTaker(tradeInfo), 50, true));
 		}
 	}
 
@@ -151,7 +151,7 @@ namespace OrderFulfillment
 	{
 		tid = App.Orders.TradeFieldAccessors.GetTradeTid(trade);
 		apiResult = PddServices.ZenmetraApiService.GetSubItemList(tid.ToString(), GetToken(SessionKey));
-		if (!GetApiResultOk(apiResult))
+		if (!SellerSessionSync.SellerSessionRefresher.IsSuccess(apiResult))
 		{
 			LogError(LogSink, App.Orders.TradeFieldAccessors.FormatText(GetResourceString(229714), App.Dashboard.MainWindowViewModel.GetApiResultCode(apiResult), App.Orders.TradeFieldAccessors.GetApiResultMessage(apiResult)));
 		}

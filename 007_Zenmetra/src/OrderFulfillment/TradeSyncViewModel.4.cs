@@ -60,15 +60,15 @@ namespace OrderFulfillment
             // Expects at least one trade; GetTrades()[0] throws on an empty list. These calls pick
             // the first trade's region, and FillTradeEntity may then replace the selection with
             // the placeholder.
-            ApplyStateSelection(RegionBingding, GetTradeInfoReceiverState(GetTrades()[0]));
-            ApplyCitySelection(RegionBingding, GetTradeInfoReceiverCity(GetTrades()[0]));
-            ApplyDistrictSelection(RegionBingding, TradeManagement.TradeListViewModel.GetReceiverDistrict(GetTrades()[0]));
+            global::App.Orders.TradeFieldAccessors.SelectRegionState(RegionBingding, GetTradeInfoReceiverState(GetTrades()[0]));
+            global::App.Orders.TradeFieldAccessors.SelectRegionCity(RegionBingding, GetTradeInfoReceiverCity(GetTrades()[0]));
+            global::App.Orders.TradeFieldAccessors.SelectRegionDistrict(RegionBingding, TradeManagement.TradeListViewModel.GetReceiverDistrict(GetTrades()[0]));
         }
 
         private void LoadUserForms()
         {
             UserDlyForms udf = new UserDlyForms();
-            DataTable dt = udf.GetAllDayForms(false);
+            DataTable dt = udf.GetList(false);
             // An empty table returns before Clear, so MD keeps any entries it already had. Column
             // 0 becomes the code and column 1 the name.
             if (dt.Rows.Count <= 0)
@@ -96,7 +96,7 @@ namespace OrderFulfillment
             DlyCompany.Clear();
             foreach (var item in dcList)
             {
-                DlyCompany.Add(new CodeNameListItem(item.ID.ToString(), item.Name));
+                DlyCompany.Add(new CodeNameListItem(item.CorpId.ToString(), item.Name));
             }
         }
 
@@ -160,32 +160,32 @@ namespace OrderFulfillment
 
             if (!differingFields.Contains((string)GetResourceString(141224)))
             {
-                ApplyStateSelection(RegionBingding, GetTradeInfoReceiverState(trade) ?? "");
+                global::App.Orders.TradeFieldAccessors.SelectRegionState(RegionBingding, GetTradeInfoReceiverState(trade) ?? "");
             }
             else
             {
                 RegionBingding.States.Add(rInfo);
-                ApplyStateSelection(RegionBingding, entryValue);
+                global::App.Orders.TradeFieldAccessors.SelectRegionState(RegionBingding, entryValue);
             }
 
             if (!differingFields.Contains((string)GetResourceString(141240)))
             {
-                ApplyCitySelection(RegionBingding, GetTradeInfoReceiverCity(trade) ?? "");
+                global::App.Orders.TradeFieldAccessors.SelectRegionCity(RegionBingding, GetTradeInfoReceiverCity(trade) ?? "");
             }
             else
             {
                 RegionBingding.Citys.Add(rInfo);
-                ApplyCitySelection(RegionBingding, entryValue);
+                global::App.Orders.TradeFieldAccessors.SelectRegionCity(RegionBingding, entryValue);
             }
 
             if (!differingFields.Contains((string)GetResourceString(141254)))
             {
-                ApplyDistrictSelection(RegionBingding, TradeManagement.TradeListViewModel.GetReceiverDistrict(trade) ?? "");
+                global::App.Orders.TradeFieldAccessors.SelectRegionDistrict(RegionBingding, TradeManagement.TradeListViewModel.GetReceiverDistrict(trade) ?? "");
             }
             else
             {
                 RegionBingding.Districts.Add(rInfo);
-                ApplyDistrictSelection(RegionBingding, entryValue);
+                global::App.Orders.TradeFieldAccessors.SelectRegionDistrict(RegionBingding, entryValue);
             }
             #endregion
 

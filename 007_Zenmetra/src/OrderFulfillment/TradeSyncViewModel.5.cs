@@ -67,7 +67,7 @@ namespace OrderFulfillment
         protected override void SaveCommandExecute(System.Windows.Window wd)
         {
             FillExportRows();
-            CloseWindow6(wd);
+            TradeManagement.TradeListViewModel.CloseWindow93(wd);
         }
 
         /// <summary>
@@ -109,7 +109,7 @@ namespace OrderFulfillment
                     {
                         district = (string)TradeManagement.TradeListViewModel.GetRegionName(App.Orders.TradeFieldAccessors.GetSelectedDistrict(RegionBingding));
                     }
-                    SetTradeInfoRegionId(tradeInfo, LookupRegionId(TradeManagement.TradeListViewModel.GetRegionName(App.Orders.TradeFieldAccessors.GetSelectedState(RegionBingding)),
+                    SetTradeInfoRegionId(tradeInfo, TradeManagement.TradeListViewModel.CalculateDuration(TradeManagement.TradeListViewModel.GetRegionName(App.Orders.TradeFieldAccessors.GetSelectedState(RegionBingding)),
                         TradeManagement.TradeListViewModel.GetRegionName(App.Orders.TradeFieldAccessors.GetSelectedCity(RegionBingding)), district));
                 }
                 //市

@@ -168,7 +168,7 @@ namespace OrderFulfillment
 
         #region 仓库
         private ObservableCollection<CodeNameListItem> codeItems;
-        public ObservableCollection<CodeNameListItem> CodeItems
+        public ObservableCollection<CodeNameListItem> MD
         {
             get { return codeItems ?? (codeItems = new ObservableCollection<CodeNameListItem>()); }
             set { if (codeItems != value) { codeItems = value; RaisePropertyChanged("MD"); } }

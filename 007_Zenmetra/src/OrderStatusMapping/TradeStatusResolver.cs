@@ -7,6 +7,8 @@ namespace OrderStatusMapping
 
     internal partial class TradeStatusResolver
     {
+        // The base-constructor call, moved into a helper by the obfuscation; C# makes it implicitly.
+        private static void InitializeInstance(object instance) { }
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         internal static string LookupStatusName(object status)
         {

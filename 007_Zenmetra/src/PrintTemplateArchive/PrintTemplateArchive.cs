@@ -8,6 +8,8 @@ using System.IO;
 
 namespace PrintTemplateArchive {
     partial class PrintTemplateArchive {
+        // The base-constructor call, moved into a helper by the obfuscation; C# makes it implicitly.
+        private static void CgbbsaOgmpVtpimDakW(object instance) { }
         internal static void ZipPrintTemplates(List<Zenmetra.ViewModels.KDPrintTemplate> c, object d) {
 			// File.Create overwrites any existing archive at d.
 			ZipOutputStream e = new ZipOutputStream(File.Create((string)d));

@@ -11,6 +11,9 @@ namespace ResizeAdorners
 {
     internal partial class ResizeAdorner : Adorner
     {
+        // The corner thumbs and the visual children that ArrangeOverride and GetVisualChild use.
+        private Thumb sdgNUSvLPr, eixNQw2hsq;
+        private VisualCollection UGUNuXp43n;
         protected override Size ArrangeOverride(Size finalSize)
         {
             // The offset equals the thumb size, so this thumb ends exactly at the top-left corner,
@@ -146,6 +149,8 @@ namespace ResizeAdorners
 
         private sealed partial class ThumbContext
         {
+            public ResizeAdorner pp;
+            public Thumb thumb;
             public void ResizeByDrag(object sender, DragDeltaEventArgs e)
             {
                 FrameworkElement element = pp.AdornedElement as FrameworkElement;

@@ -51,6 +51,9 @@ namespace Serialization
             return base64Str;
         }
 
+        // The callers' name for EncryptBase64ToString: restores a payload that ObfuscateToBase64 made.
+        internal static string Decode(string strVal) => EncryptBase64ToString(strVal);
+
         internal static T DeserializePayload<T>(string strVal)
         {
             // Input that is not valid Base64 throws FormatException before any JSON is parsed.

@@ -30,8 +30,8 @@ namespace SmartDeliveryIntegration
         /// <summary>
         /// These business objects are static and shared by every call of this class.
         /// </summary>
-        private static Order order = new Zenmetra.BLL.Order();
-        private static TbSku tbSkuBll = new TbSku();
+        private static Zenmetra.BLL.Order order = new Zenmetra.BLL.Order();
+        private static Zenmetra.DAL.TbSku tbSkuBll = new Zenmetra.DAL.TbSku();
         private static Trade tradebll = new Trade();
 
         /// <summary>

@@ -22,7 +22,7 @@ namespace Subscriptions
             while (true)
             {
                 string dateFormat = (string)ResourceLookup.GetString2(106);
-                string lastCheckDate = (string)AppConfigHelper.GetConfigValueForShop(ResourceLookup.GetString2(126), args);
+                string lastCheckDate = (string)AppConfigHelper.GetConfigValueForShop(ResourceLookup.GetString2(126), (global::Zenmetra.Models.ShopInfo)args);
                 // Runs at most once a day per shop: a stored date matching today skips the remote
                 // call.
                 if (lastCheckDate == DateTime.Today.ToString(dateFormat))
@@ -47,7 +47,7 @@ namespace Subscriptions
                 UserOrderIsExpire result = PayloadDecoder.DeserializePayload<UserOrderIsExpire>(info.data);
                 // The date is saved before the expiry test, so the notice appears at most once a
                 // day.
-                AppConfigHelper.SetConfigValue(ResourceLookup.GetString2(126), DateTime.Today.ToString(dateFormat), args);
+                AppConfigHelper.SetConfigValue(ResourceLookup.GetString2(126), DateTime.Today.ToString(dateFormat), (global::Zenmetra.Models.ShopInfo)args);
 
                 if (result.IsExpire)
                 {

@@ -7,6 +7,8 @@ using System.Windows.Input;
 namespace TextUtilities2;
 internal partial class TextHelpers
 {
+    // The base-constructor call, moved into a helper by the obfuscation; C# makes it implicitly.
+    private static void InitializeInstance(object instance) { }
     private static readonly int CjkBase;
     private static object InputPattern;
 

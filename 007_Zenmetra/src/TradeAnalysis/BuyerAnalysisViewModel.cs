@@ -13,6 +13,13 @@ namespace TradeAnalysis
     {
         private int topCount;
 
+        public BuyerAnalysisViewModel(int shopId)
+        {
+            topCount = shopId;
+            SearchCommand = new DelegateCommand(ExecuteSearch);
+            DateChangeCommand = new DelegateCommand<Zenmetra.ViewModels.DateType>(DateChange);
+        }
+
         public DelegateCommand SearchCommand { get; set; }
         public DelegateCommand<Zenmetra.ViewModels.DateType> DateChangeCommand { get; set; }
         private DateTime fromDate;

@@ -6,6 +6,8 @@ using Zenmetra.Models;
 namespace TradeDecryption
 {
     internal partial class ReceiverDataDecryptor : TopUtils {
+        // The base-constructor call, moved into a helper by the obfuscation; C# makes it implicitly.
+        private static void sLY8LxvHlaQdpeu5Pokf(object instance) { }
         /// <summary>
         /// Typed as object and set only by the static constructor. Every decrypt call reads this
         /// one instance, so calls from different threads share it.

@@ -140,10 +140,10 @@ namespace TradeManagement
                     Dictionary<string, UserDlyFormsInfo> dictDzmdDlyLinkedInfo = new Dictionary<string, UserDlyFormsInfo>();
                     var dlyForms = ((UserDlyForms)userDlyFormsService).GetList();
                     // Where is evaluated lazily, so ContainsKey sees earlier additions. The first
-                    // form with a given DlyName wins, and Add never meets a duplicate key.
-                    foreach (var item in dlyForms.Where(p => !dictDzmdDlyLinkedInfo.ContainsKey(p.DlyName)))
+                    // form with a given FormName wins, and Add never meets a duplicate key.
+                    foreach (var item in dlyForms.Where(p => !dictDzmdDlyLinkedInfo.ContainsKey(p.FormName)))
                     {
-                        dictDzmdDlyLinkedInfo.Add(item.DlyName, item);
+                        dictDzmdDlyLinkedInfo.Add(item.FormName, item);
                     }
                     BillNumbering.JdWaybillGateway req = new BillNumbering.JdWaybillGateway();
 

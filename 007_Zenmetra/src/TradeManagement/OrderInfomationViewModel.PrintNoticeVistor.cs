@@ -81,7 +81,7 @@ namespace TradeManagement
                     return;
                 }
 
-                var billReport = new BillReportView(false, ViewModel.OperatorId, State.shopInfo);
+                var billReport = new BillReportView(false, ViewModel.m_SettingsSelected, State.shopInfo);
                 DeliveryBillSettingInfo setting = new Zenmetra.BLL.DeliveryBillSetting().GetModel(shopId);
                 // With no saved setting, the defaults apply and the stub prints only when
                 // PrintStub is "T".
@@ -130,7 +130,7 @@ namespace TradeManagement
                     return;
                 }
 
-                var billReport = new BillReportView(true, State.Owner.OperatorId, State.shopInfo);
+                var billReport = new BillReportView(true, State.Owner.m_SettingsSelected, State.shopInfo);
                 DeliveryBillSettingInfo setting = new Zenmetra.BLL.DeliveryBillSetting().GetModel(shopId);
                 if (setting == null)
                     setting = new DeliveryBillSettingInfo();

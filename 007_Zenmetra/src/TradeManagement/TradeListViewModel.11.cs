@@ -129,26 +129,26 @@ namespace TradeManagement
                 foreach(var selectedTrade in selectedTrades)
                 {
                     var request = new TradeShippingaddressUpdateRequest();
-                    request.Tid = Convert.ToInt64(selectedTrade.Tid);
-                    request.ReceiverName = selectedTrade.PostReceiver;
-                    request.ReceiverPhone = selectedTrade.PostTel;
-                    request.ReceiverMobile = selectedTrade.PostMobile;
-                    request.ReceiverState = selectedTrade.PostState;
-                    request.ReceiverCity = selectedTrade.PostCity;
+                    request.Tid = Convert.ToInt64(selectedTrade.TradeNo);
+                    request.ReceiverName = selectedTrade.ReceiverName;
+                    request.ReceiverPhone = selectedTrade.ReceiverPhone;
+                    request.ReceiverMobile = selectedTrade.ReceiverMobile;
+                    request.ReceiverState = selectedTrade.ReceiverState;
+                    request.ReceiverCity = selectedTrade.ReceiverCity;
                     SetShippingReceiverDistrict(request, GetReceiverDistrict(selectedTrade));
-                    request.ReceiverAddress = selectedTrade.PostAddress;
+                    request.ReceiverAddress = selectedTrade.ReceiverAddress;
                     // The zip is sent only when it is exactly 6 characters long. Otherwise it is
                     // null, so a blank or malformed zip is never passed on.
-                    request.ReceiverZip = selectedTrade.PostZip == null || selectedTrade.PostZip.Length != 6
+                    request.ReceiverZip = selectedTrade.ReceiverZip == null || selectedTrade.ReceiverZip.Length != 6
                         ? null
-                        : selectedTrade.PostZip;
+                        : selectedTrade.ReceiverZip;
                     var response =
                             ((Gateway.TopGatewayClient)TradeSync5.DeliveryFormFilter.GetDefaultProvider()).ExecuteWithSession < TradeShippingaddressUpdateResponse > (request, (string)GetLoginSessionKey(loginInfo), optRequest);
                     // The first marketplace error stops the batch. The finally block still saves
                     // the trades already updated.
                     if(response.IsError)
                     {
-                        ShowMessageBox(String.Format(GetResourceText(266192), response.ErrCode, response.ErrMsg, response.SubErrCode, response.SubErrMsg, selectedTrade.Tid), GetResourceText(266260));
+                        ShowMessageBox(String.Format((string)GetResourceText(266192), response.ErrCode, response.ErrMsg, response.SubErrCode, response.SubErrMsg, selectedTrade.TradeNo), GetResourceText(266260));
                         return;
                     }
                     // An empty Modified value falls back to ConstInfo.MySqlMaxDate instead of

@@ -114,12 +114,12 @@ namespace TradeManagement
             {
                 // Copy of the loop variable, so each lambda uses its own row.
                 int index = i;
-                list = tradeList.Where((TradeInfo trade) => trade.platformID == selRows[index].platformID &&
-                  trade.postFees == selRows[index].postFees &&
-                  trade.receiverAddress == selRows[index].receiverAddress &&
-                  trade.receiverName == selRows[index].receiverName &&
-                  trade.receiverMobile == selRows[index].receiverMobile &&
-                  trade.receiverTelephone == selRows[index].receiverTelephone &&
+                list = tradeList.Where((TradeInfo trade) => trade.ShopId == selRows[index].ShopId &&
+                  trade.PostFee == selRows[index].PostFee &&
+                  trade.ReceiverAddress == selRows[index].ReceiverAddress &&
+                  trade.ReceiverName == selRows[index].ReceiverName &&
+                  trade.ReceiverMobile == selRows[index].ReceiverMobile &&
+                  trade.ReceiverPhone == selRows[index].ReceiverPhone &&
                   trade.status == enumDeliveryStatus.待打印).ToList();
                 if (list.Count > 0)
                 {

@@ -172,7 +172,7 @@ namespace TradeManagement
                 // Only the displayed text is capped; the stored count stays exact. For example,
                 // 999 shows as "999", while 1000 stores 1000 and shows the resource text instead
                 // of the number.
-                SetTradeCountText(navItem, count > 999 ? GetResourceText(248660) : count.ToString());
+                SetTradeCountText(navItem, (string)count > 999 ? GetResourceText(248660) : count.ToString());
             }
             catch (Exception ex)
             {
@@ -194,12 +194,12 @@ namespace TradeManagement
 
         private static bool IsCodeZero(object item)
         {
-            return GetAuditStatus(item) == 0;
+            return GetAuditStatus((global::Zenmetra.Models.TradeInfo)item) == 0;
         }
 
         private static bool IsCodeOne(object item)
         {
-            return GetAuditStatus(item) == 1;
+            return GetAuditStatus((global::Zenmetra.Models.TradeInfo)item) == 1;
         }
 
         private void AddDelayedForm(UserDlyFormsInfo form)
@@ -214,7 +214,7 @@ namespace TradeManagement
 
         private static string AsText(object item)
         {
-            return (string)GetDataJson(item);
+            return (string)GetDataJson((global::Zenmetra.Models.TradeInfo)item);
         }
 
         private static bool IsNotEmptyValue(object value)
@@ -230,7 +230,7 @@ namespace TradeManagement
         private static bool HasNonEmptyValue(object item)
         {
             // A null item counts as having no value instead of throwing.
-            return item != null && !IsNullOrEmptyString(GetMogujieItemTypeTag(item));
+            return item != null && !IsNullOrEmptyString(GetMogujieItemTypeTag((global::Zenmetra.ViewModels.Models.TradeDataJsonModel)item));
         }
 
         private static void ClearValue(object item)

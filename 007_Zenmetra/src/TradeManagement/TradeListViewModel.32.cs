@@ -23,7 +23,7 @@ namespace TradeManagement
 			logger = App.Dashboard.MainWindowViewModel.GetLogger(GetDeclaringType(GetCurrentMethod()));
 			tradeService = new Zenmetra.BLL.Trade();
 			orderService = new Zenmetra.BLL.Order();
-			refreshLockD = new Zenmetra.BLL.TbSku();
+			refreshLockD = new Zenmetra.DAL.TbSku();
 			rulesService = new Zenmetra.BLL.Rules();
 			appConfigService = new Zenmetra.BLL.AppConfig();
 			userDlyFormsService = new Zenmetra.BLL.UserDlyForms();
@@ -57,10 +57,10 @@ namespace TradeManagement
 		/// True only when the trade is smart and already has a delivery bill number.
 		/// </summary>
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		private static bool HasNonBlankValue(object c) => GetIsSmart(c) && !IsNullOrEmptyString(GetTradeDlyBillNo(c));
+		private static bool HasNonBlankValue(object c) => GetIsSmart((global::Zenmetra.Models.TradeInfo)c) && !IsNullOrEmptyString(GetTradeDlyBillNo(c));
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		private static bool IsNotNullSource(object c) => !IsNullOrEmptyString(GetMatchKeyword(c));
+		private static bool IsNotNullSource(object c) => !IsNullOrEmptyString(GetMatchKeyword((global::Zenmetra.Models.UserDlyFormsInfo)c));
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		private void RefreshTradeList()
@@ -112,9 +112,9 @@ namespace TradeManagement
 		private void RefreshShopTrades()
 		{
 			ApplyLeftNavSearch(GetMainWindow2(), GetResourceText(249882));
-			SetTotalTradeCountText(GetMainWindow2(), GetResourceText(19812));
+			SetTotalTradeCountText((global::App.Dashboard.MainWindowViewModel)GetMainWindow2(), (string)GetResourceText(19812));
 
-			MainLeftNavViewModel NavVM = (MainLeftNavViewModel)GetLeftNav(GetMainWindow2());
+			MainLeftNavViewModel NavVM = (MainLeftNavViewModel)GetLeftNav((global::App.Dashboard.MainWindowViewModel)GetMainWindow2());
 			// Only the top-level menu entries and their direct children get refreshed counts;
 			// entries nested deeper are not visited.
 			foreach (var leftNavItem in NavVM.NavList)
@@ -147,12 +147,12 @@ namespace TradeManagement
 			}
 
 			// This total comes from the trade service, not from the filtered TradeList.
-			int Sum = GetTradeCount2(tradeService, ShopID, false, default(SMSType));
+			int Sum = GetTradeCount2((global::Zenmetra.BLL.Trade)tradeService, ShopID, false, default(SMSType));
 			// The full count is stored even when the text below replaces it.
-			SetTotalTradeCount(GetMainWindow2(), Sum);
+			SetTotalTradeCount((global::App.Dashboard.MainWindowViewModel)GetMainWindow2(), Sum);
 			// Totals up to 9999 are shown as digits; 10000 and above show a fixed resource text
 			// instead.
-			SetTotalTradeCountText(GetMainWindow2(), Sum > 9999 ? GetResourceText(249908) : Sum.ToString());
+			SetTotalTradeCountText((global::App.Dashboard.MainWindowViewModel)GetMainWindow2(), (string)Sum > 9999 ? GetResourceText(249908) : Sum.ToString());
 			ApplyLeftNavSearch(GetMainWindow2(), "");
 		}
 
@@ -227,7 +227,7 @@ namespace TradeManagement
 		internal static void AddPreviewRightButtonHandler(object c, object d) => ((System.Windows.UIElement)c).PreviewMouseRightButtonDown += (MouseButtonEventHandler)d;
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		internal static object ResolveService(object c) => ConfigAccess.AppConfigHelper.ReadConfigValue(c);
+		internal static object ResolveService(object c) => ConfigAccess.AppConfigHelper.ReadConfigValue((string)c);
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal static bool IsNullOrEmptyString(object c) => string.IsNullOrEmpty((string)c);
@@ -239,7 +239,7 @@ namespace TradeManagement
 		internal static void ShowWindow(object c) => ((System.Windows.Window)c).Show();
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		internal static void SetDataContext(object c, object d) => ConfigAccess.AppConfigHelper.SaveConfig(c, d);
+		internal static void SetDataContext(object c, object d) => ConfigAccess.AppConfigHelper.SaveConfig((string)c, (string)d);
 
 		/// <summary>
 		/// ErrorFormat is given exactly one format argument, so the format text may only use {0}.

@@ -552,7 +552,7 @@ namespace TradeManagement
 
 		internal static object ResolveTradeValue(object first, object second)
 		{
-			return TextUtilities.TextHelper.JoinNonEmpty(first, second);
+			return TextUtilities.TextHelper.JoinNonEmpty((string)first, (string)second);
 		}
 
 		internal static int GetTradeCountByCode(object trade, object code)

@@ -241,7 +241,7 @@ namespace TradeManagement
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             private static string GetTradeNo(TradeInfo tradeInfo)
             {
-                string tradeNo = (string)GetTradeNo((object)tradeInfo);
+                string tradeNo = (string)TradeListViewModel.GetTradeNo((object)tradeInfo);
                 return tradeNo;
             }
 

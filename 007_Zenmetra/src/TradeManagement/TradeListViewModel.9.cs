@@ -35,7 +35,7 @@ namespace TradeManagement
                 {
                     // Find returns the first match, so when codes repeat in tt only the first
                     // entry gets the form name.
-                    ReachableInfo reachable = tt.Find(p => p.code == form.code);
+                    ReachableInfo reachable = tt.Find(p => p.CompanyCode == form.DlyCorpTBCode);
                     if (reachable != null)
                     { SetReachableFormName(reachable, GetDlyFormName(form)); }
                 }

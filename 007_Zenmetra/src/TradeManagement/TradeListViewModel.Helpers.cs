@@ -149,5 +149,10 @@ namespace TradeManagement
         internal static void BeginDispatcherInvoke(object c, object d, object e) => ((global::System.Windows.Threading.Dispatcher)c).BeginInvoke((global::System.Delegate)d, (object[])e);
         internal static void SendText(object c, object d) => ((global::DeliveryBillExport2.DeliveryBillExporter)c).ExportToFile((string)d);
         internal static void SetProgressMessage(object c, object d) => ((global::Zenmetra.ViewModels.ProgressWindowViewModel)c).SetMsg((string)d);
+        internal static bool IsTaoBaoShopType(object c) => global::Zenmetra.Models.ShopTypeInfo.IsTaoBao((string)c);
+        internal static object ConcatStrings(object c, object d) => string.Concat(c, d);
+        internal static global::System.Windows.MessageBoxResult ShowMessageBox(object c) => global::System.Windows.MessageBox.Show((string)c);
+        internal static void LogError(object c, object d) => ((global::log4net.ILog)c).Error(d);
+        internal static void StartTask(object c) => ((global::System.Threading.Tasks.Task)c).Start();
     }
 }

@@ -36,6 +36,13 @@ namespace TradeStatistics
         private DelegateCommand _searchCommand;
         private DelegateCommand _typeChangedCommand;
         private DelegateCommand<DateType> _dateChangeCommand;
+        public TradeStatisticsViewModel(int shopId)
+        {
+            _shopId = shopId;
+            SearchCommand = new DelegateCommand(Search);
+            TypeChangedCommand = new DelegateCommand(ShowSelectedType);
+            DateChangeCommand = new DelegateCommand<DateType>(ChangeDateRange);
+        }
 public DelegateCommand SearchCommand
 {
             get

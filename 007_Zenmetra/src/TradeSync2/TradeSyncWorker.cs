@@ -67,7 +67,7 @@ namespace TradeSync2
             try
             {
                 InvokeLoginCallback(new ShopLoginEventArgs(Login, LookupMessage(88764)));
-                ret = ApiRequests2.QueryByTimeRange(Login.SellerId, FromDate, ToDate, 1);
+                ret = Api.ApiRequests2.QueryByTimeRange(Login.SellerId, FromDate, ToDate, 1);
                 if (!ret.result)
                 {
                     log.ErrorFormat(LookupMessage(94238), ret.msg);
@@ -520,7 +520,7 @@ namespace TradeSync2
             try
             {
                 InvokeLoginCallback(new ShopLoginEventArgs(Login, String.Format(LookupMessage(89138), page)));
-                ApiResult<string> ret = ApiRequests2.QueryByTimeRange(Login.SellerId, from, to, page);
+                ApiResult<string> ret = Api.ApiRequests2.QueryByTimeRange(Login.SellerId, from, to, page);
                 if (!ret.result)
                 {
                     log.ErrorFormat(LookupMessage(91500), page, ret.msg);
@@ -553,7 +553,7 @@ namespace TradeSync2
 
                 // All tids of the page go into one detail query, joined by the separator resource.
                 // Only the detailed trades returned by this query are queued.
-                ApiResult<string> ret2 = ApiRequests2.QueryByText(Login.SellerId, sb.ToString());
+                ApiResult<string> ret2 = Api.ApiRequests2.QueryByText(Login.SellerId, sb.ToString());
                 if (!ret2.result)
                 {
                     log.ErrorFormat(LookupMessage(92156), page, ret2.msg);

@@ -427,7 +427,7 @@ namespace TradeSync5
 								{
 									Top.Api.Request.ItemSellerGetRequest request = new Top.Api.Request.ItemSellerGetRequest();
 									SetRequestFields(request, GetResourceString41(158296));
-									request.NumIid = new long?(ParseInt642(GetGiftItemId(promotion)));
+									request.NumIid = new long?(ParseInt64(GetGiftItemId(promotion)));
 									Top.Api.Response.ItemSellerGetResponse itmdetail = ((Gateway.TopGatewayClient)GetDefaultProvider()).ExecuteWithSession<Top.Api.Response.ItemSellerGetResponse>(request, (string)GetSessionKey(Login), loginfo);
 									if (!IsResponseError(itmdetail))
 									{
@@ -465,11 +465,11 @@ namespace TradeSync5
 				if (AreEqual(GetTradeState(context.tradeInfo), GetResourceString41(103246))
 					|| AreEqual(App.Orders.TradeFieldAccessors.GetTradeType(context.tradeInfo), GetResourceString41(119760)))
 				{
-					SetTradeTraceStatus(context.tradeInfo, default(Zenmetra.ViewModels.EnumsHelper.TradeTraceStatus));
+					Zenmetra.ViewModels.SearchTradeForTradeNoViewModel.SetTradeTraceStatus(context.tradeInfo, default(Zenmetra.ViewModels.EnumsHelper.TradeTraceStatus));
 				}
 				if (isNew && GetIssueStatus(context.tradeInfo) == 1)
 				{
-					ValidateLongKey(GetLocalTradeId(context.tradeInfo), GetResourceString41(158344));
+					Zenmetra.ViewModels.ThreePlTradeViewModel.MatchLongKey(GetLocalTradeId(context.tradeInfo), GetResourceString41(158344));
 				}
 			}
 			catch (Exception ex)

@@ -277,7 +277,7 @@ namespace TradeSync5
 
         private static bool HasSingleResult(object item)
         {
-            return GetUserDlyMdType(item) == 1;
+            return Zenmetra.ViewModels.ThreePlTradeViewModel.GetFormMdType(item) == 1;
         }
 
         static DeliveryFormFilter()
@@ -304,7 +304,7 @@ namespace TradeSync5
 
         internal static object UnwrapValue(object value)
         {
-            return ConfigAccess.AppConfigHelper.ReadConfigValue(value);
+            return ConfigAccess.AppConfigHelper.ReadConfigValue((string)value);
         }
 
         internal static bool IsEmptyString(object value)

@@ -7,6 +7,7 @@ namespace TradeSync5
     {
         private sealed partial class AttrContext
         {
+            public Zenmetra.Models.TradeAttrInfo tradeAttr;
             [MethodImpl(MethodImplOptions.NoInlining)]
             public bool MatchesDeliveryForm(UserDlyFormsInfo t)
             {

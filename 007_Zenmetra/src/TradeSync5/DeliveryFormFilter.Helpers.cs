@@ -29,5 +29,11 @@ namespace TradeSync5
         internal static void SetTbSkuId(object c, long d) => ((global::Zenmetra.Models.TbSkuInfo)c).SkuId = d;
         internal static void SetTbSkuOid(object c, long d) => ((global::Zenmetra.Models.TbSkuInfo)c).Oid = d;
         internal static void UpdateTbSku(object c, object d) => ((global::Zenmetra.DAL.TbSku)c).Update((global::Zenmetra.Models.TbSkuInfo)d);
+        internal static void SetDiscountFee2(object c, double d) => ((global::Zenmetra.Models.OrderInfo)c).DiscountFee = d;
+        internal static object GetOrderByKey(object c, long d, object e) => ((global::Zenmetra.BLL.Order)c).GetBy(d, (string)e);
+        internal static void DeleteOrderBy(object c, long d, object e) => ((global::Zenmetra.BLL.Order)c).DeleteBy(d, (string)e);
+        internal static int GetIssueStatus(object c) => ((global::Zenmetra.Models.TradeInfo)c).IssueStatus;
+        internal static bool WaitForSignal(object c, int d, bool e) => ((global::System.Threading.WaitHandle)c).WaitOne(d, e);
+        internal static object ConcatObjects(object c, object d) => string.Concat(c, d);
     }
 }

@@ -44,7 +44,7 @@ namespace TradeSync7
         private bool syncOver = false;
 
         private Trade tradeBll = new Trade();
-        private Order orderBll = new Order();
+        private Zenmetra.BLL.Order orderBll = new Zenmetra.BLL.Order();
         private List<string> orderStatus;
         private int deleteCount;
         private int asyncCount;

@@ -5,6 +5,8 @@ using System.Reflection;
 
 namespace TradeTraceService {
    internal partial class TradeTraceProcessor {
+       // The base-constructor call, moved into a helper by the obfuscation; C# makes it implicitly.
+       private static void RegisterInstance(object instance) { }
       private static readonly log4net.ILog logger;
       private static readonly Zenmetra.BLL.Order orderBll;
       private static readonly Zenmetra.BLL.TradeTraceStatus tradeTraceStatusBll;

@@ -7,6 +7,8 @@ namespace UserHelpers
 {
     internal partial class ApiRequestService
     {
+        // The base-constructor call, moved into a helper by the obfuscation; C# makes it implicitly.
+        private static void InitializeInstance(object instance) { }
         /// <summary>
         /// Shared log4net logger, set once by the static constructor.
         /// </summary>

@@ -115,7 +115,7 @@ namespace WaybillPrinting
 
 
                 //生成货物信息
-                List<OrderInfo> orderInfols = new Order().GetModelList(string.Format(@" tradeId in({0})", tradeIds.Substring(1)));
+                List<OrderInfo> orderInfols = new Zenmetra.BLL.Order().GetModelList(string.Format(@" tradeId in({0})", tradeIds.Substring(1)));
                 List<Item> itemsList = new List<Item>{ };
 
                 int itemLineNum = 1;

@@ -13,6 +13,11 @@ namespace Zenmetra
 {
     public partial class Delivery1688 : BaseWindow
     {
+        public Delivery1688()
+        {
+            InitializeComponent();
+        }
+
         static Delivery1688 win;
 
         internal static Delivery1688 GetInstance()

@@ -15,6 +15,11 @@ namespace Zenmetra
     /// </summary>
     public partial class DeliveryFXW : BaseWindow
     {
+        public DeliveryFXW()
+        {
+            InitializeComponent();
+        }
+
 
         private static DeliveryFXW Instance;
 

@@ -9,6 +9,14 @@ namespace Zenmetra
     /// </summary>
     public partial class DeliveryJD:Controls.BaseWindow
     {
+        public DeliveryJD(ViewModels.LoginInfo loginInfo)
+        {
+            InitializeComponent();
+            ViewModel = new ViewModels.DeliveryJDViewModel();
+            ViewModel.LoginInfo = loginInfo;
+            DataContext = ViewModel;
+            ViewModel.Init();
+        }
         public ViewModels.DeliveryJDViewModel ViewModel { get; set; }
 
         private void _win_Closing(object sender, CancelEventArgs e)

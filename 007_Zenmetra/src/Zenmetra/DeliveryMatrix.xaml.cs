@@ -14,6 +14,11 @@ namespace Zenmetra
     /// </summary>
     public partial class DeliveryMatrix : BaseWindow
     {
+        public DeliveryMatrix()
+        {
+            InitializeComponent();
+        }
+
         private static DeliveryMatrix _current;
 
         /// <summary>

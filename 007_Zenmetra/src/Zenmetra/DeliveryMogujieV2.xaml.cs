@@ -27,6 +27,11 @@ namespace Zenmetra
     /// </summary>
     public partial class DeliveryMogujieV2 : BaseWindow
     {
+        public DeliveryMogujieV2()
+        {
+            InitializeComponent();
+        }
+
         /// <summary>
         /// Cleared when the window closes, so GetInstance cannot hand back a closed window.
         /// </summary>

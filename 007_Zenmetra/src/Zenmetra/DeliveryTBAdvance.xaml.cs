@@ -13,6 +13,11 @@ namespace Zenmetra
 {
     public partial class DeliveryTBAdvance : BaseWindow
     {
+        public DeliveryTBAdvance()
+        {
+            InitializeComponent();
+        }
+
         static DeliveryTBAdvance win;
 
         internal static DeliveryTBAdvance GetInstance()

@@ -13,6 +13,11 @@ namespace Zenmetra
     /// </summary>
     public partial class DeliveryTBV2 : BaseWindow
     {
+        public DeliveryTBV2()
+        {
+            InitializeComponent();
+        }
+
         private DeliveryTBV2ViewModel _viewModel;
         private static DeliveryTBV2 _instance;
 

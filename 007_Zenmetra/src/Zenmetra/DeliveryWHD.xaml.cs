@@ -15,6 +15,11 @@ namespace Zenmetra
     /// </summary>
     public partial class DeliveryWHD : BaseWindow
     {
+        public DeliveryWHD()
+        {
+            InitializeComponent();
+        }
+
 
         private static DeliveryWHD Instance;
 

@@ -13,6 +13,11 @@ namespace Zenmetra
 {
     public partial class DeliveryYL : BaseWindow
     {
+        public DeliveryYL()
+        {
+            InitializeComponent();
+        }
+
         static DeliveryYL win;
 
         internal static DeliveryYL GetInstance()

@@ -27,6 +27,11 @@ namespace Zenmetra
     /// </summary>
     public partial class DeliveryYZ : BaseWindow
     {
+        public DeliveryYZ()
+        {
+            InitializeComponent();
+        }
+
         /// <summary>
         /// Cleared when the window closes, so GetInstance cannot hand back a closed window.
         /// </summary>

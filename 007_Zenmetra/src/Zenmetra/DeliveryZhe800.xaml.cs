@@ -31,6 +31,14 @@ namespace Zenmetra
             this.Owner = this.GetTopLevelParent();
         }
 
+        public DeliveryZhe800(LoginInfo loginInfo) : this()
+        {
+            this.ViewModel = new DeliveryZhe800ViewModel();
+            this.ViewModel.LoginInfo = loginInfo;
+            this.DataContext = this.ViewModel;
+            this.ViewModel.Init();
+        }
+
         /// <summary>
         /// ViewModel
         /// </summary>

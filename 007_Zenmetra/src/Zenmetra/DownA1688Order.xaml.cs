@@ -15,8 +15,15 @@ namespace Zenmetra
     /// </summary>
     public partial class DownA1688Order : BaseWindow
     {
+        public DownA1688Order(LoginInfo login)
+        {
+            InitializeComponent();
+            ViewModel = new DownA1688OrderViewModel(login);
+            DataContext = ViewModel;
+            ViewModel.Init();
+        }
         /// <summary>
-        /// Public setter lets outside code supply the view model; it stays null until assigned.
+        /// Public setter lets outside code replace the view model the constructor builds.
         /// </summary>
         public DownA1688OrderViewModel ViewModel { set; get; }
     }

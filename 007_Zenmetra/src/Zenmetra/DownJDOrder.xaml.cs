@@ -15,10 +15,17 @@ namespace Zenmetra
     /// </summary>
     public partial class DownJDOrder : BaseWindow
     {
+        public DownJDOrder(LoginInfo login)
+        {
+            InitializeComponent();
+            ViewModel = new DownJDOrderViewModel(login);
+            DataContext = ViewModel;
+            ViewModel.Init();
+        }
         #region View Model
 
         /// <summary>
-        /// Null until assigned from outside; typed DownJDOrderViewModel, so the Matrix window's
+        /// Built by the constructor; typed DownJDOrderViewModel, so the Matrix window's
         /// view model cannot be reused here.
         /// </summary>
         public DownJDOrderViewModel ViewModel { get; set; }

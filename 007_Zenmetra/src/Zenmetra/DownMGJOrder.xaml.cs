@@ -10,6 +10,13 @@ namespace Zenmetra
     /// </summary>
     public partial class DownMGJOrder : BaseWindow
     {
+        public DownMGJOrder(LoginInfo login)
+        {
+            InitializeComponent();
+            ViewModel = new DownMGJOrderViewModel(login);
+            DataContext = ViewModel;
+            ViewModel.Init();
+        }
 
         /// <summary>
         /// Settable from outside, so another view model can be assigned after construction.

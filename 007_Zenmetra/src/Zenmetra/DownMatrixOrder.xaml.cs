@@ -15,10 +15,17 @@ namespace Zenmetra
     /// </summary>
     public partial class DownMatrixOrder : BaseWindow
     {
+        public DownMatrixOrder(LoginInfo login)
+        {
+            InitializeComponent();
+            ViewModel = new DownMatrixOrderViewModel(login);
+            DataContext = ViewModel;
+            ViewModel.Init();
+        }
         #region View Model
 
         /// <summary>
-        /// Null until assigned from outside; typed DownMatrixOrderViewModel, so a
+        /// Built by the constructor; typed DownMatrixOrderViewModel, so a
         /// DownJDOrderViewModel cannot be passed here despite the matching layout.
         /// </summary>
         public DownMatrixOrderViewModel ViewModel { get; set; }

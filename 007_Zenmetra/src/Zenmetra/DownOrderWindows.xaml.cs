@@ -11,13 +11,15 @@ namespace Zenmetra
     public partial class DownXiaoDianOrder
     {
         /// <summary>
-        /// Only this window pairs the start and end dates with time pickers. ViewModel stays null
-        /// until the caller sets it.
+        /// Only this window pairs the start and end dates with time pickers.
         /// </summary>
-        public DownXiaoDianOrder()
+        public DownXiaoDianOrder(LoginInfo login)
         {
             // Controls named in the XAML are null until this call creates them.
             InitializeComponent();
+            ViewModel = new DownXiaoDianOrderViewModel(login);
+            DataContext = ViewModel;
+            ViewModel.Init();
         }
 
         /// <summary>
@@ -31,9 +33,12 @@ namespace Zenmetra
     /// </summary>
     public partial class DownYZOrder
     {
-        public DownYZOrder()
+        public DownYZOrder(LoginInfo login)
         {
             InitializeComponent();
+            ViewModel = new DownYZOrderViewModel(login);
+            DataContext = ViewModel;
+            ViewModel.Init();
         }
 
         /// <summary>
@@ -51,9 +56,12 @@ namespace Zenmetra
         /// <summary>
         /// Unlike the other two windows, this layout has no force-update option.
         /// </summary>
-        public DownPDDOrder()
+        public DownPDDOrder(LoginInfo login)
         {
             InitializeComponent();
+            ViewModel = new DownPDDOrderViewModel(login);
+            DataContext = ViewModel;
+            ViewModel.Init();
         }
 
         /// <summary>

@@ -12,6 +12,14 @@ namespace Zenmetra
     /// </summary>
     public partial class DownTBOrder : BaseWindow
     {
+        public DownTBOrder(LoginInfo login)
+        {
+            InitializeComponent();
+            ViewModel = new DownTBOrderViewModel(login);
+            DataContext = ViewModel;
+            ViewModel.Init();
+            HiddenForceUpdate();
+        }
 
         public DownTBOrderViewModel ViewModel
         {

@@ -18,11 +18,14 @@ namespace Zenmetra
     /// </summary>
     public partial class DownZhe800Order : Zenmetra.Controls.BaseWindow
     {
-        public DownZhe800Order()
+        public DownZhe800Order(LoginInfo login)
         {
             // InitializeComponent must run first so the named controls such as cmbShops and
             // dtFromDate exist.
             this.InitializeComponent();
+            this.ViewModel = new DownZhe800OrderViewModel(login);
+            this.DataContext = this.ViewModel;
+            this.ViewModel.Init();
         }
 
         /// <summary>

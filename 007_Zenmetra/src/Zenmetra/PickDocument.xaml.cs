@@ -26,6 +26,11 @@ namespace Zenmetra
     /// </summary>
     public partial class PickDocument : BaseWindow
     {
+        public PickDocument()
+        {
+            InitializeComponent();
+        }
+
         /// <summary>
         /// Static, so all PickDocument windows share it; each constructor call replaces it, and
         /// Loaded and OnClosing act on the most recent instance.

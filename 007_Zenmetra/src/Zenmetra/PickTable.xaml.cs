@@ -6,6 +6,11 @@ namespace Zenmetra
 {
     public partial class PickTable
     {
+        public PickTable()
+        {
+            InitializeComponent();
+        }
+
         /// <summary>
         /// Static, so every open PickTable shares one model, and each new window replaces it.
         /// </summary>

@@ -27,6 +27,11 @@ namespace Zenmetra
     /// </summary>
     public partial class PickingPrint : BasicWindow
     {
+        public PickingPrint()
+        {
+            InitializeComponent();
+        }
+
         /// <summary>
         /// Static and replaced by each constructor call, while isRendered below stays per window.
         /// </summary>

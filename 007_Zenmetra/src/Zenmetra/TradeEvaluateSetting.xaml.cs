@@ -22,6 +22,11 @@ namespace Zenmetra
     /// </summary>
     public partial class TradeEvaluateSetting : BaseWindow
     {
+        public TradeEvaluateSetting()
+        {
+            InitializeComponent();
+        }
+
         public TradeEvaluateSettingViewModel ViewModel { get; set; }
         /// <summary>
         /// Chains to this() first, so that constructor finishes before the view model is built and

@@ -9,6 +9,11 @@ namespace Zenmetra
     /// </summary>
     public partial class TradeImportProcess : Zenmetra.Controls.BaseWindow
     {
+        public TradeImportProcess()
+        {
+            InitializeComponent();
+        }
+
         /// <summary>
         /// 视图模型
         /// </summary>

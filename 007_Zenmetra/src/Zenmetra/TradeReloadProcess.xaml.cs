@@ -9,6 +9,11 @@ namespace Zenmetra
     /// </summary>
     public partial class TradeReloadProcess : Zenmetra.Controls.BaseWindow
     {
+        public TradeReloadProcess()
+        {
+            InitializeComponent();
+        }
+
         /// <summary>
         /// 视图模型
         /// </summary>

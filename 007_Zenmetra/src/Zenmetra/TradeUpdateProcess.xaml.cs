@@ -11,6 +11,11 @@ namespace Zenmetra
     /// </summary>
     public partial class TradeUpdateProcess : Zenmetra.Controls.BaseWindow
     {
+        public TradeUpdateProcess()
+        {
+            InitializeComponent();
+        }
+
         /// <summary>
         /// 视图模型
         /// </summary>

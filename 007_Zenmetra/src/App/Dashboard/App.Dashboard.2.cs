@@ -37,10 +37,10 @@ namespace App.Dashboard
             // This runs first, so the session is warmed up before any of the services below are
             // created.
             InitializeSession();
-            Logger = GetLogger(GetDeclaringType(GetCurrentMethodInfo()));
+            Logger = (global::log4net.ILog)GetLogger(GetDeclaringType(GetCurrentMethodInfo()));
             skinLock = new Trade();
             noticeLock = new Order();
-            NoticeService = new Notice();
+            NoticeService = new Zenmetra.BLL.Notice();
             memberService = new HisMember();
             configLock = new TradeHistory();
             orderHistoryService = new OrderHistory();

@@ -65,7 +65,7 @@ namespace App.Dashboard
                     // The shop identifier is URL-encoded as UTF-8 before it goes into the pair.
                     dynamic item = new IdNamePair<int, string>(
                         ToInt(ConvertToSellerType(GetShopType(loginInfo))),
-                        HttpUtility.UrlEncode(GetShopIdent(loginInfo), Encoding.UTF8));
+                        HttpUtility.UrlEncode((string)GetShopIdent(loginInfo), Encoding.UTF8));
                     items.Add(item);
                 }
                 // With no pending logins the shop-add window opens instead and nothing is

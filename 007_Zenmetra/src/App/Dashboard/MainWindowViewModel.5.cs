@@ -32,11 +32,11 @@ namespace App.Dashboard
             var hisMemberSystemRankBLL = new Zenmetra.BLL.HisMemberSystemRank();
             // The shop id goes into the filter text with single quotes doubled. For example, ab'c
             // becomes ab''c.
-            var dicData = hisMemberSystemRankBLL.GetModelList(string.Format(GetText(143452), EscapeSqlValue(GetShopId(GetSelectedShoplistItem(ShopsBinding)))));
+            var dicData = hisMemberSystemRankBLL.GetModelList(string.Format((string)GetText(143452), EscapeSqlValue(GetShopId(GetSelectedShoplistItem(ShopsBinding)))));
 
             var hisMemberNodes = new PropertyNodeItem();
-            hisMemberNodes.DisplayName = GetText(256424);
-            hisMemberNodes.Icon = GetText(256436);
+            hisMemberNodes.DisplayName = (string)GetText(256424);
+            hisMemberNodes.Icon = (string)GetText(256436);
 
             var ChildrenNodes = new List<PropertyNodeItem>();
             foreach (var item in dicData)
@@ -48,13 +48,13 @@ namespace App.Dashboard
                 // The icon comes from matching the rank name against fixed texts. A rank matching
                 // none of them gets no icon.
                 if (item.RankName == GetText(256476))
-                    Node.Icon = GetText(256488);
+                    Node.Icon = (string)GetText(256488);
                 if (item.RankName == GetText(256534))
-                    Node.Icon = GetText(256546);
+                    Node.Icon = (string)GetText(256546);
                 if (item.RankName == GetText(256592))
-                    Node.Icon = GetText(256606);
+                    Node.Icon = (string)GetText(256606);
                 if (item.RankName == GetText(256654))
-                    Node.Icon = GetText(256672);
+                    Node.Icon = (string)GetText(256672);
                 ChildrenNodes.Add(Node);
             }
             hisMemberNodes.Children = new ObservableCollection<PropertyNodeItem>(ChildrenNodes);
@@ -63,11 +63,11 @@ namespace App.Dashboard
 
             #region 将目录添加在树节点
             var rootNode = new PropertyNodeItem();
-            rootNode.DisplayName = GetText(256720);
-            rootNode.Icon = GetText(256732);
+            rootNode.DisplayName = (string)GetText(256720);
+            rootNode.Icon = (string)GetText(256732);
 
             var hisMemberGroup = new Zenmetra.BLL.HisMemberGroup();
-            var dtMenberGroup = hisMemberGroup.GetModelList(string.Format(GetText(143452), EscapeSqlValue(GetShopId(GetSelectedShoplistItem(ShopsBinding)))));
+            var dtMenberGroup = hisMemberGroup.GetModelList(string.Format((string)GetText(143452), EscapeSqlValue(GetShopId(GetSelectedShoplistItem(ShopsBinding)))));
 
             // With no groups, the root node is added without its Children being assigned.
             if (dtMenberGroup != null && dtMenberGroup.Count > 0)
@@ -83,7 +83,7 @@ namespace App.Dashboard
                         var retNode = new PropertyNodeItem();
                         retNode.DisplayName = item.GroupName;
                         retNode.Tag = item;
-                        retNode.Icon = GetText(256778);
+                        retNode.Icon = (string)GetText(256778);
                         retNode.Parent = rootNode;
 
                         ChildrenNodes.Add(retNode);
@@ -95,15 +95,15 @@ namespace App.Dashboard
                 // These two nodes carry a string Tag and no Parent. They are appended after the
                 // groups, and only when at least one group exists.
                 var conditionNode = new PropertyNodeItem();
-                conditionNode.DisplayName = GetText(256832);
+                conditionNode.DisplayName = (string)GetText(256832);
                 conditionNode.Tag = GetText(256842);
-                conditionNode.Icon = GetText(256864);
+                conditionNode.Icon = (string)GetText(256864);
                 ChildrenNodes.Add(conditionNode);
 
                 var extraNode = new PropertyNodeItem();
-                extraNode.DisplayName = GetText(256908);
+                extraNode.DisplayName = (string)GetText(256908);
                 extraNode.Tag = GetText(256926);
-                extraNode.Icon = GetText(256606);
+                extraNode.Icon = (string)GetText(256606);
                 ChildrenNodes.Add(extraNode);
 
                 rootNode.Children = new ObservableCollection<PropertyNodeItem>(ChildrenNodes);
@@ -195,7 +195,7 @@ namespace App.Dashboard
                 var hisMemberGroup = new Zenmetra.BLL.HisMemberGroup();
                 var GroupCondition = new Zenmetra.BLL.GroupCondition();
 
-                var result = System.Windows.MessageBox.Show(GetText(257080), GetText(257068), MessageBoxButton.OKCancel, MessageBoxImage.Question);
+                var result = System.Windows.MessageBox.Show((string)GetText(257080), (string)GetText(257068), MessageBoxButton.OKCancel, MessageBoxImage.Question);
                 if (result == System.Windows.MessageBoxResult.OK)
                 {
                     // The tree changes only after both deletes return. If either throws, the node
@@ -212,7 +212,7 @@ namespace App.Dashboard
             }
             else
             {
-                System.Windows.MessageBox.Show(GetText(257034), GetText(257068), MessageBoxButton.OK, MessageBoxImage.Information);
+                System.Windows.MessageBox.Show((string)GetText(257034), (string)GetText(257068), MessageBoxButton.OK, MessageBoxImage.Information);
             }
 
         }
@@ -255,7 +255,7 @@ namespace App.Dashboard
                 // Registry.GetValue returns null only when the key is missing. A missing value
                 // under an existing key yields the empty default, so the root path is used only
                 // when the key is absent.
-                var DataBase = Registry.GetValue(GetText(21268), GetText(21340), "");
+                var DataBase = Registry.GetValue((string)GetText(21268), (string)GetText(21340), "");
                 if (DataBase != null)
                     AllUsersProfile = DataBase.ToString();
                 else

@@ -219,6 +219,10 @@ namespace App.Dashboard
 
         private static bool HasNoError(object value) => GetFilterParentId(value) == 0;
 
+        private static void InvokeButtonHandler(object c, ButtonId d) => ((IButtonMenuHandler)c).ButtonMenuItemClickCommandExecute(d);
+
+        private static object GetNoticeName(object c) => ((SkinItemViewModel)c).Name;
+
         private void OnTreeViewMouseDown(object sender, MouseButtonEventArgs e)
         {
             TreeViewItem treeViewItem = FindVisualParent<TreeViewItem>(GetOriginalSource(e) as DependencyObject) as TreeViewItem;
@@ -259,7 +263,7 @@ namespace App.Dashboard
                 // prefix.
                 foreach (var userInfo in PendingLogins)
                 {
-                    Notice noticeService = (Notice)NoticeService;
+                    Zenmetra.BLL.Notice noticeService = (Zenmetra.BLL.Notice)NoticeService;
                     string condition = (string)GetText(68748);
                     int shopId = GetShopId(userInfo);
 

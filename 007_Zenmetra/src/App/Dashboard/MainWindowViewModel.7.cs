@@ -36,6 +36,8 @@ namespace App.Dashboard
 
         private sealed partial class SkinFilter
         {
+            // The base-constructor call, moved into a helper by the obfuscation; C# makes it implicitly.
+            private static void RTA5XeQHzHeAT0kBwu3j(object instance) { }
             public string skinKey;
 
             [MethodImpl(MethodImplOptions.NoInlining)]

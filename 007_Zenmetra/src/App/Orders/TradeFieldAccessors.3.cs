@@ -87,9 +87,9 @@ namespace App.Orders
                 bool refunded = IsEqualStrings(GetOrderRefundStatus(order), ToDisplayValue(120670))
                     || IsEqualStrings(GetOrderRefundStatus(order), ToDisplayValue(157898))
                     || IsEqualStrings(GetOrderRefundStatus(order), ToDisplayValue(157948));
-                // The refund flag is only ever set here, never cleared, and is skipped when the
-                // order mode is 1. Refunded items still count toward the title and amount.
-                if (refunded && ReadInfoOrderMode(d) != 1)
+                // The refund flag is only ever set here, never cleared, and is skipped when it is
+                // already 1. Refunded items still count toward the title and amount.
+                if (refunded && ReadInfoRefundStatus(d) != 1)
                 {
                     WriteInfoRefundStatus(d, 1);
                     if (GetTradeMergedId(d) > 0L)

@@ -242,7 +242,7 @@ namespace App.Reporting {
                 }
                 // Reached only if nothing above threw; any earlier exception returns false without
                 // printing.
-                result = PrintBill();
+                result = UpdateDocument();
             } catch (Exception ex) {
                 LogError(Logger, ConcatObjects(ResolveString(61694), ex));
                 result = false;

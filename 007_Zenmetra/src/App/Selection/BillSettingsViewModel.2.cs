@@ -40,7 +40,7 @@ namespace App.Selection
 
                     this.contentPopupOpen = value;
 
-                    this.OnPropertyChanged("ContentPopupIsOpen");
+                    this.RaisePropertyChanged("ContentPopupIsOpen");
 
                 }
 
@@ -64,7 +64,7 @@ namespace App.Selection
 
                     this.footerPopupOpen = value;
 
-                    this.OnPropertyChanged("FooterPopupIsOpen");
+                    this.RaisePropertyChanged("FooterPopupIsOpen");
 
                 }
 
@@ -90,7 +90,7 @@ namespace App.Selection
 
                     this.isDirty = value;
 
-                    OnPropertyChanged("IsShowGrid");
+                    RaisePropertyChanged("IsShowGrid");
 
                 }
 

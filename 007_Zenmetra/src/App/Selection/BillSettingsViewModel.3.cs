@@ -135,8 +135,8 @@ namespace App.Selection
         }
         private void ApplyGridVisibility()
         {
-            DesignerHeader.IsShowGird = IsShowGrid;
-            DesignerFooter.IsShowGird = IsShowGrid;
+            DesignerHeader.IsShowGrid = IsShowGrid;
+            DesignerFooter.IsShowGrid = IsShowGrid;
         }
         /// <summary>
         /// The header is checked first, then the footer. A failed export keeps the window open,

@@ -29,7 +29,7 @@ namespace App.Selection
                 {
                     Reporting.ApiWrappers.DeleteFile(contentFontSizeValue);
                 }
-                CloseTextWriter(CreateTextFile(contentFontSizeValue));
+                TradeManagement.TradeListViewModel.CloseWriter(CreateTextFile(contentFontSizeValue));
                 XmlDocument xmlDocument = new XmlDocument();
                 XmlNode node = xmlDocument.CreateNode(XmlNodeType.XmlDeclaration, "", "");
                 xmlDocument.AppendChild(node);
@@ -82,7 +82,7 @@ namespace App.Selection
                     // reverses this. Example: a scaled width of 250 is stored as "25".
                     // float.ToString() uses the current culture, so the decimal separator depends
                     // on the machine's settings.
-                    xmlCsNode.InnerText = (ScaleFloat(printScale, (int)this.GcContent.Columns[i].ActualWidth) / 10f).ToString();
+                    xmlCsNode.InnerText = (Units.UnitConverter.ToMillimeters(printScale, (int)this.GcContent.Columns[i].ActualWidth) / 10f).ToString();
                     xmlCs.AppendChild(xmlCsNode);
                     xmlCsNode = xmlDocument.CreateElement("ALIGNMENT");
                     // Despite the element name, ALIGNMENT holds the column's VisibleIndex, which
@@ -282,19 +282,19 @@ namespace App.Selection
             labelItemNode = xmlDoc.CreateElement("WIDTH");
             // Field size and position go through the same scale and divide-by-10 as column widths,
             // so a template is read back with one conversion.
-            labelItemNode.InnerText = (ScaleFloat(printScale, item.GetBounds().Width) / 10f).ToString();
+            labelItemNode.InnerText = (Units.UnitConverter.ToMillimeters(printScale, item.GetBounds().Width) / 10f).ToString();
             labelItem.AppendChild(labelItemNode);
 
             labelItemNode = xmlDoc.CreateElement("HEIGHT");
-            labelItemNode.InnerText = (ScaleFloat(printScale, item.GetBounds().Height) / 10f).ToString();
+            labelItemNode.InnerText = (Units.UnitConverter.ToMillimeters(printScale, item.GetBounds().Height) / 10f).ToString();
             labelItem.AppendChild(labelItemNode);
 
             labelItemNode = xmlDoc.CreateElement("X");
-            labelItemNode.InnerText = (ScaleFloat(printScale, item.GetBounds().Left) / 10f).ToString();
+            labelItemNode.InnerText = (Units.UnitConverter.ToMillimeters(printScale, item.GetBounds().Left) / 10f).ToString();
             labelItem.AppendChild(labelItemNode);
 
             labelItemNode = xmlDoc.CreateElement("Y");
-            labelItemNode.InnerText = (ScaleFloat(printScale, item.GetBounds().Top) / 10f).ToString();
+            labelItemNode.InnerText = (Units.UnitConverter.ToMillimeters(printScale, item.GetBounds().Top) / 10f).ToString();
             labelItem.AppendChild(labelItemNode);
 
             // Only the field whose title matches this looked-up string gets the extra element

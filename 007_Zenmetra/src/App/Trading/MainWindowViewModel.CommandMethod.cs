@@ -140,11 +140,11 @@ namespace App.Trading
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void PrintPickDocument()
         {
-            // When shop sync is off, the trade list is refreshed instead and no document is
+            // When shop sync is off, the version tip is shown instead and no document is
             // opened.
             if (!AppState.ShopSyncService.isSyncEnabled)
             {
-                InvokeTradeRefresh();
+                global::VersionNotices.VersionTipLauncher.ShowVersionTip();
                 return;
             }
 
@@ -156,7 +156,7 @@ namespace App.Trading
             }
 
             // The login is looked up from the first selected row's shop type and ident.
-            var loginInfo = (Zenmetra.ViewModels.LoginInfo)Orders.TradeFieldAccessors.GetLoginInfo(ResolveAppService(), GetTradeShopType(rows[0]), Orders.TradeFieldAccessors.GetTradeShopIdent(rows[0]));
+            var loginInfo = (Zenmetra.ViewModels.LoginInfo)Orders.TradeFieldAccessors.GetLoginInfo(TradeManagement.TradeListViewModel.GetSessionInfo(), GetTradeShopType(rows[0]), Orders.TradeFieldAccessors.GetTradeShopIdent(rows[0]));
             if (loginInfo == null)
             {
                 ShowMessageBox(GetLocalizedText(247102));
@@ -177,7 +177,7 @@ namespace App.Trading
         {
             if (!AppState.ShopSyncService.isSyncEnabled)
             {
-                InvokeTradeRefresh();
+                global::VersionNotices.VersionTipLauncher.ShowVersionTip();
                 return;
             }
 
@@ -278,7 +278,7 @@ namespace App.Trading
             if ((object)SelectedTrade == null)
                 return;
 
-            if (!ShopTypeIsTaoBao(GetTradeShopType(SelectedTrade)))
+            if (!TradeManagement.TradeListViewModel.IsTaoBaoShopType(GetTradeShopType(SelectedTrade)))
                 return;
 
             DispatchLoad(GetTradeBuyerIdent(SelectedTrade));
@@ -302,7 +302,7 @@ namespace App.Trading
                         };
                     }
 
-                    DispatcherBeginInvoke(Orders.TradeFieldAccessors.GetDispatcher(GridTrade), replaceTradeAction, new object[0]);
+                    TradeManagement.TradeListViewModel.BeginDispatcherInvoke(Orders.TradeFieldAccessors.GetDispatcher(GridTrade), replaceTradeAction, new object[0]);
                 }
                 else
                 {

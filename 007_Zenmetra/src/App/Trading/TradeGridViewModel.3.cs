@@ -218,7 +218,7 @@ namespace App.Trading
             //DeleteHighlightTradeCommand
             this.DeleteHighlightTradeCommand = new DelegateCommand(ValidateSelectedTrades);
             //ColorMarkOnSelectedIndexChangedCommand
-            this.ColorMarkOnSelectedIndexChangedCommand = new DelegateCommand<object>(ColorMarkOnSelectedIndexChangedCommandExecute);
+            this.ColorMarkOnSelectedIndexChangedCommand = new DelegateCommand<object>(FilterGridByColor);
             //SellerFlagOnSelectedIndexChangedCommand
             this.SellerFlagOnSelectedIndexChangedCommand = new DelegateCommand<object>(FilterGridBySeller);
             //ButtonSameFlagClickCommand
@@ -325,10 +325,10 @@ namespace App.Trading
             if (SelectedTrade != null)
             {
                 //绑定子表数据
-                this.OrderList = new ObservableCollection<OrderInfo>(((Order)orderService).GetModelList(SelectedTrade.Tid));
-                // Lines and log are both looked up by the trade's Tid; the log is limited to
+                this.OrderList = new ObservableCollection<OrderInfo>(((Order)orderService).GetModelList(SelectedTrade.TradeId));
+                // Lines and log are both looked up by the trade's TradeId; the log is limited to
                 // OpType.订单 entries.
-                this.OpLogList = new ObservableCollection<OpLogInfo>(((OpLog)refreshLock).GetByOpId(SelectedTrade.Tid, OpType.订单));
+                this.OpLogList = new ObservableCollection<OpLogInfo>(((OpLog)refreshLock).GetByOpId(SelectedTrade.TradeId, OpType.订单));
             }
             else
             {

@@ -25,7 +25,7 @@ namespace App.Trading
             {
                 // The empty-selection message depends on which view is active, so the user is told
                 // what they failed to pick.
-                string info = IsDeletedFilterOn() ? GetLocalizedText(246712) : GetLocalizedText(246686);
+                string info = (string)IsDeletedFilterOn() ? GetLocalizedText(246712) : GetLocalizedText(246686);
                 MessageBox_Show(info, TStr("StrMsgBoxTitle"), MessageBoxButton.OK, MessageBoxImage.Asterisk);
                 return;
             }
@@ -35,14 +35,14 @@ namespace App.Trading
             {
                 // Any answer other than OK, including closing the box, leaves the service and the
                 // grid untouched.
-                if (!MessageBox_Show(string.Format(GetLocalizedText(246560), tradeList.Count), GetLocalizedText(110746), MessageBoxButton.OKCancel, MessageBoxImage.Question).Equals(MessageBoxResult.OK))
+                if (!MessageBox_Show(string.Format((string)GetLocalizedText(246560), tradeList.Count), GetLocalizedText(110746), MessageBoxButton.OKCancel, MessageBoxImage.Question).Equals(MessageBoxResult.OK))
                 {
                     return;
                 }
                 int[] tradeIds = new int[tradeList.Count];
                 for (int i = 0; i < tradeList.Count; i++)
                 {
-                    tradeIds[i] = tradeList[i].Id;
+                    tradeIds[i] = tradeList[i].TradeId;
                 }
                 // If the call returns false, the method returns with no message and every selected
                 // row stays in the grid.
@@ -59,14 +59,14 @@ namespace App.Trading
             }
             else
             {
-                if (!MessageBox_Show(string.Format(GetLocalizedText(246502), tradeList.Count), TStr("StrMsgBoxTitle"), MessageBoxButton.OKCancel, MessageBoxImage.Question).Equals(MessageBoxResult.OK))
+                if (!MessageBox_Show(string.Format((string)GetLocalizedText(246502), tradeList.Count), TStr("StrMsgBoxTitle"), MessageBoxButton.OKCancel, MessageBoxImage.Question).Equals(MessageBoxResult.OK))
                 {
                     return;
                 }
                 int[] tradeIds = new int[tradeList.Count];
                 for (int i = 0; i < tradeList.Count; i++)
                 {
-                    tradeIds[i] = tradeList[i].Id;
+                    tradeIds[i] = tradeList[i].TradeId;
                 }
                 if (!tradeService.RevertDeleteTrades(tradeIds))
                 {
@@ -98,20 +98,20 @@ namespace App.Trading
             List<TradeInfo> tradeList = GridTrade.Ext_GetSelectedChecked<TradeInfo>(false);
             if (tradeList == null || tradeList.Count <= 0)
             {
-                string info = IsDeletedFilterOn() ? GetLocalizedText(246764) : GetLocalizedText(246738);
+                string info = (string)IsDeletedFilterOn() ? GetLocalizedText(246764) : GetLocalizedText(246738);
                 MessageBox_Show(info, TStr("StrMsgBoxTitle"), MessageBoxButton.OK, MessageBoxImage.Asterisk);
                 return;
             }
             if (!IsDeletedFilterOn())
             {
-                if (!MessageBox_Show(string.Format(GetLocalizedText(246560), tradeList.Count), GetLocalizedText(110746), MessageBoxButton.OKCancel, MessageBoxImage.Question).Equals(MessageBoxResult.OK))
+                if (!MessageBox_Show(string.Format((string)GetLocalizedText(246560), tradeList.Count), GetLocalizedText(110746), MessageBoxButton.OKCancel, MessageBoxImage.Question).Equals(MessageBoxResult.OK))
                 {
                     return;
                 }
                 int[] tradeIds = new int[tradeList.Count];
                 for (int i = 0; i < tradeList.Count; i++)
                 {
-                    tradeIds[i] = tradeList[i].Id;
+                    tradeIds[i] = tradeList[i].TradeId;
                 }
                 if (!tradeService.VirtualDeleteTrades(tradeIds))
                 {
@@ -127,14 +127,14 @@ namespace App.Trading
             }
             else
             {
-                if (!MessageBox_Show(string.Format(GetLocalizedText(246502), tradeList.Count), TStr("StrMsgBoxTitle"), MessageBoxButton.OKCancel, MessageBoxImage.Question).Equals(MessageBoxResult.OK))
+                if (!MessageBox_Show(string.Format((string)GetLocalizedText(246502), tradeList.Count), TStr("StrMsgBoxTitle"), MessageBoxButton.OKCancel, MessageBoxImage.Question).Equals(MessageBoxResult.OK))
                 {
                     return;
                 }
                 int[] tradeIds = new int[tradeList.Count];
                 for (int i = 0; i < tradeList.Count; i++)
                 {
-                    tradeIds[i] = tradeList[i].Id;
+                    tradeIds[i] = tradeList[i].TradeId;
                 }
                 if (!tradeService.RevertDeleteTrades(tradeIds))
                 {
@@ -165,18 +165,18 @@ namespace App.Trading
             List<TradeInfo> tradeList = GridTrade.Ext_GetSelectedChecked<TradeInfo>(false);
             if (tradeList == null || tradeList.Count <= 0)
             {
-                string info = GetLocalizedText(165898);
+                string info = (string)GetLocalizedText(165898);
                 MessageBox_Show(info, TStr("StrMsgBoxTitle"), MessageBoxButton.OK, MessageBoxImage.Asterisk);
                 return;
             }
-            if (!MessageBox_Show(string.Format(GetLocalizedText(165708), tradeList.Count), GetLocalizedText(110746), MessageBoxButton.OKCancel, MessageBoxImage.Question).Equals(MessageBoxResult.OK))
+            if (!MessageBox_Show(string.Format((string)GetLocalizedText(165708), tradeList.Count), GetLocalizedText(110746), MessageBoxButton.OKCancel, MessageBoxImage.Question).Equals(MessageBoxResult.OK))
             {
                 return;
             }
             int[] tradeIds = new int[tradeList.Count];
             for (int i = 0; i < tradeList.Count; i++)
             {
-                tradeIds[i] = tradeList[i].Id;
+                tradeIds[i] = tradeList[i].TradeId;
             }
             // This is the only path here that reports a failed service call to the user.
             if (!tradeService.DeleteTrades(tradeIds))
@@ -218,7 +218,7 @@ namespace App.Trading
                 bool isSuccess = tradeService.UpdateTradeIssueStatus(trade.ShopId, trade.TradeNo, TradeIssueStatus.IgnoreIssue);
                 if (isSuccess)
                 {
-                    TradeHelper.UpdateToOrderProcessStatus(trade.Id, GetLocalizedText(246910));
+                    TradeHelper.UpdateToOrderProcessStatus(trade.TradeId, GetLocalizedText(246910));
                     TradeList.Remove(trade);
                 }
             }

@@ -29,8 +29,8 @@ namespace App.Trading
 
             // A row matches on shop id and trade number together. Only the first match is updated,
             // and nothing happens if there is no match.
-            TradeInfo info = edit.FirstOrDefault(o => o.shopId == selectedTrade.shopId
-            && o.tradeNo == selectedTrade.tradeNo);
+            TradeInfo info = edit.FirstOrDefault(o => o.ShopId == selectedTrade.ShopId
+            && o.TradeNo == selectedTrade.TradeNo);
             if (info == null)
             {
                 return;
@@ -97,7 +97,7 @@ namespace App.Trading
             AreaInfo = new ObservableCollection<CheckBoxData>();
             foreach (var item in areaInfo)
             {
-                AreaInfo.Add(new CheckBoxData((string)ConvertToRegion(item.name), false, item.id.ToString(), item.name, (string)GetLocalizedText(114832)));
+                AreaInfo.Add(new CheckBoxData((string)TradeManagement.TradeListViewModel.ResolveValue2(item.Name), false, item.RegionId.ToString(), item.Name, (string)GetLocalizedText(114832)));
             }
         }
 

@@ -23,7 +23,7 @@ namespace App.Trading
             // start from zero.
             DgVOtly2ci9 = 0;
             System.Action refreshAction = new System.Action(RefreshNavTradeCounts);
-            StartNewTask(Orders.TradeFieldAccessors.GetTaskFactory(), refreshAction);
+            TradeManagement.TradeListViewModel.StartTask(Orders.TradeFieldAccessors.GetTaskFactory(), refreshAction);
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -203,7 +203,7 @@ namespace App.Trading
             }
             // Address sync is offered only for a Taobao shop. Otherwise it follows the shop sync
             // setting below.
-            bool notTaoBao = GetSharedService() == null || !Dashboard.MainWindowViewModel.IsTaoBaoShop(GetSharedService());
+            bool notTaoBao = TradeManagement.TradeListViewModel.GetDefaultContext() == null || !Dashboard.MainWindowViewModel.IsTaoBaoShop(TradeManagement.TradeListViewModel.GetDefaultContext());
             if (notTaoBao)
             {
                 SyncDeliveryAddrIsEnabled = false;

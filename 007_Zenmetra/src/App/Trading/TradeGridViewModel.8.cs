@@ -58,7 +58,7 @@ namespace App.Trading
 			if (!readOnly && (object)holder.trade != null)
 			{
 				object taskFactory = Orders.TradeFieldAccessors.GetTaskFactory();
-				StartNewTask(taskFactory, new Action(holder.UpdateTrade));
+				TradeManagement.TradeListViewModel.StartTask(taskFactory, new Action(holder.UpdateTrade));
 			}
 
 			if (TradeManagement.TradeListViewModel.StringEquals(GetColumnFieldName(TradeManagement.TradeListViewModel.GetCellValueColumn(e)), GetLocalizedText(18716)))

@@ -12,6 +12,8 @@ namespace Receipts.Printing
 {
     internal partial class ReceiptPrinter
     {
+        // The base-constructor call, moved into a helper by the obfuscation; C# makes it implicitly.
+        private static void InitializeDefaults(object instance) { }
         private static readonly ILog Log = LogManager.GetLogger(typeof(ReceiptPrinter));
         private static Font _defaultFont = new Font("宋体", 9f);
         private static StringFormat _sharedFormat = new StringFormat { Alignment = StringAlignment.Center };

@@ -7,6 +7,8 @@ namespace RemoteApi.Client2
 {
     internal partial class ApiCallService
     {
+        // The base-constructor call, moved into a helper by the obfuscation; C# makes it implicitly.
+        private static void InitializeInstance(object instance) { }
         /// <summary>
         /// Created once in the static constructor and shared by every call. It is cast to
         /// log4net.ILog each time it is used.

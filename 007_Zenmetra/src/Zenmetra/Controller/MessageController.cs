@@ -184,7 +184,7 @@ namespace Zenmetra.Controller
                         useLogParams.UserIP = SyncSession.FetchResponseBody();
                         useLogParams.Ati = TradeSyncService.GetSessionKey();
                         //获取订单
-                        TradesSoldGetResponse rsp = ShopSyncService.SharedStore.Execute<TradesSoldGetResponse>(req, loginInfo.SessionKey, useLogParams);
+                        TradesSoldGetResponse rsp = ShopSyncService.SharedStore.ExecuteWithSession<TradesSoldGetResponse>(req, loginInfo.SessionKey, useLogParams);
                         // An error on any page returns null for the whole shop, and pages already
                         // collected are dropped.
                         if (rsp.IsError)

@@ -10,6 +10,7 @@ using Zenmetra.BLL;
 using Clock;
 using PddServices;
 using Serialization;
+using Notice = Zenmetra.Common.Models.Notice;
 namespace Zenmetra.Controller
 {
     public class NoticeController

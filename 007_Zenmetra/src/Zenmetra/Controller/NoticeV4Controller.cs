@@ -24,7 +24,7 @@ namespace Zenmetra.Controller
     public class NoticeV4Controller
     {
         private static readonly log4net.ILog log = log4net.LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
-        private static Notice notice = new Notice();
+        private static Zenmetra.DAL.Notice notice = new Zenmetra.DAL.Notice();
 
         private static NoticeInfo noticeInfo_delete = null;
         public static AutoResetEvent ResetEvent = new AutoResetEvent(false);

@@ -15,11 +15,11 @@ namespace Zenmetra.Converters
             // takes the earliest type.
             if (ShopTypeInfo.IsTaoBao(shopType))
             {
-                type = SellerType.Taobao;
+                type = SellerType.TB;
             }
             else if (ShopTypeInfo.IsMGJ(shopType))
             {
-                type = SellerType.MGJ;
+                type = SellerType.Mogujie;
             }
             else if (ShopTypeInfo.IsJD(shopType))
             {

@@ -30,5 +30,8 @@ namespace Zenmetra
         internal static void SetStreamLength(object c, long d) => ((global::System.IO.Stream)c).SetLength(d);
         internal static void SetStreamPosition(object c, long d) => ((global::System.IO.MemoryStream)c).Position = d;
         internal static void WriteSchema(object c, object d) => ((global::System.Xml.Schema.XmlSchema)c).Write((global::System.IO.Stream)d);
+        internal static void InvokeRowChangeHandler(object c, object d, object e) => ((DeliveryBuyersRowChangeEventHandler)c)(d, (DeliveryBuyersRowChangeEvent)e);
+        internal static void RemoveRow(object c, object d) => ((global::System.Data.DataRowCollection)c).Remove((global::System.Data.DataRow)d);
+        internal static object GetSchemaSnapshot(object c) => ((DeliveryDataSet)c).GetSchemaSerializable();
     }
 }

@@ -398,7 +398,7 @@ namespace Zenmetra.Helper {
         }
 
         private static string LookupString (int id) {
-            return ResourceStrings.ResourceLookup.GetString2 (id);
+            return Resources2.ResourceLookup.GetString2 (id);
         }
     }
 }

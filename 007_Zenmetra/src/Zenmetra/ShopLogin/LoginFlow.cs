@@ -7,6 +7,8 @@ namespace Zenmetra.ShopLogin
 {
 	internal partial class LoginFlow
 	{
+		// The base-constructor call, moved into a helper by the obfuscation; C# makes it implicitly.
+		private static void RegisterInstance(object instance) { }
 		/// <summary>
 		/// Starts with no login info, so the dialog opens empty; the platform name comes from
 		/// resource text rather than the "1688" default.

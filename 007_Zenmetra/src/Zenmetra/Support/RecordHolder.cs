@@ -5,6 +5,8 @@ namespace Zenmetra.Support
 {
 	internal partial class RecordHolder
 	{
+		// The base-constructor call, moved into a helper by the obfuscation; C# makes it implicitly.
+		private static void RegisterInstance(object instance) { }
 		private string label;
 
 		/// <summary>
@@ -42,7 +44,7 @@ namespace Zenmetra.Support
 		}
 
 		/// <summary>
-		/// Warmup runs before registration on every construction; label is null and count zero
+		/// Warmup runs first on every construction; label is null and count zero
 		/// until set.
 		/// </summary>
 		public RecordHolder() {

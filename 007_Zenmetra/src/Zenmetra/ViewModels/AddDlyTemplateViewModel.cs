@@ -85,6 +85,15 @@ namespace Zenmetra.ViewModels
 
         private TemplateListItem blankTemplate;
 
+        public AddDlyTemplateViewModel(ActionType actType, bool alternateMode)
+        {
+            ActType = actType;
+            this.alternateMode = alternateMode;
+            blankTemplate = new TemplateListItem();
+            allTemplates = new ObservableCollection<TemplateListItem>();
+            SearchWordChangedCommand = new DevExpress.Mvvm.DelegateCommand(OnSearchWordChanged);
+        }
+
         /// <summary>
         ///初始化
         /// </summary>

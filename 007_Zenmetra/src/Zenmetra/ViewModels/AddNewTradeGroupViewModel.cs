@@ -37,7 +37,7 @@ namespace Zenmetra.ViewModels
 
         AddNewGroupType _type;
 
-        TradeFilter _tb_TradeFilter;
+        Zenmetra.BLL.TradeFilter _tb_TradeFilter;
 
         /// <summary>
         /// 条件字符串拆分结果
@@ -951,7 +951,7 @@ namespace Zenmetra.ViewModels
         {
             AreaInfo = new ObservableCollection<CheckBoxData>();
 
-            Region _region = new Region();
+            Zenmetra.BLL.Region _region = new Zenmetra.BLL.Region();
             // Only regions with RegionId up to 1 are offered.
             List<RegionInfo> regions = _region.GetModelList("RegionId<=1");
             var areaLists = new string[3];

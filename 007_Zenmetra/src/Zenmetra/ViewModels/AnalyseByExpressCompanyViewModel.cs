@@ -175,6 +175,13 @@ namespace Zenmetra.ViewModels
         DateTime _ToDate;
         ObservableCollection<DlyInfo> _AnalyseList;
         int DlyID;
+
+        public AnalyseByExpressCompanyViewModel(int shopId)
+        {
+            DlyID = shopId;
+            SearchCommand = new DelegateCommand(Search);
+            DateChangeCommand = new DelegateCommand<DateType>(UpdateDate);
+        }
         #endregion
 
         /// <summary>

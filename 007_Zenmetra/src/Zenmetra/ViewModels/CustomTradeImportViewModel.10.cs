@@ -49,7 +49,7 @@ namespace Zenmetra.ViewModels
                     // When no district is matched, the city name and the city's post code stand in
                     // for the district.
                     address.District = regionModel.SelectedDistrict != null ? regionModel.SelectedDistrict.Name : regionModel.SelectedCity.Name;
-                    address.PostCode = regionModel.SelectedDistrict != null ? regionModel.SelectedDistrict.PostCode : regionModel.SelectedCity.PostCode;
+                    address.PostCode = regionModel.SelectedDistrict != null ? regionModel.SelectedDistrict.ZipCode : regionModel.SelectedCity.ZipCode;
                 }
 
                 // This lists the names of addresses whose Mobile is longer than 25 characters.
@@ -164,7 +164,7 @@ namespace Zenmetra.ViewModels
                             trade.ReceiverPhone = grouptemp[i].First().ReceiverMobile.Trim();
                         }
 
-                        trade.OrderInfoList = new List<OrderInfo>();
+                        trade.Orders = new List<OrderInfo>();
 
                         trade.ReceiverAddress = grouptemp[i].First().ReceiverAddress.Trim();
                         if (string.IsNullOrEmpty(trade.ReceiverName))
@@ -180,9 +180,9 @@ namespace Zenmetra.ViewModels
                         // throws, the catch below reports it, and trades stored before then
                         // remain.
                         var tempString = trade.ReceiverAddress.Split('/');
-                        trade.State = tempString[0];
-                        trade.City = tempString[1];
-                        trade.District = tempString.Length < 3 ? null : tempString[2];
+                        trade.ReceiverState = tempString[0];
+                        trade.ReceiverCity = tempString[1];
+                        trade.ReceiverDistrict = tempString.Length < 3 ? null : tempString[2];
                         trade.ReceiverAddress = (tempString.Length < 2 ? null : tempString[tempString.Length - 1]);
                         // The trade is stored first because its id links the order lines below.
                         int tradeId = BLLFactoryZenmetra.CreateTradeConverteBLL().ImportOrders(trade, "CustomOrder");

@@ -1,9 +1,7 @@
 using Zenmetra.Models;
-using Zenmetra.Models.Result;
 using System;
 using System.Windows;
 using System.Windows.Threading;
-using Zenmetra.Models.UserCenter;
 using Zenmetra.Common.Models;
 using Zenmetra.BLL;
 using System.Linq;
@@ -12,16 +10,10 @@ using Zenmetra.Utility;
 using System.Windows.Controls;
 using Zenmetra.Common;
 using Zenmetra.ViewModels.Models;
-using Zenmetra.Models.TaoBao.Result;
-using Zenmetra.Models.TaoBao.Exceptions;
 using System.IO;
-using Zenmetra.Models.CustomException;
 using System.Collections.ObjectModel;
-using Zenmetra.Models.Common;
 using DevExpress.Xpf.Printing;
-using Zenmetra.Models.Order;
 using System.Net.Http;
-using Zenmetra.Models.Print;
 using DevExpress.Data;
 using Microsoft.Win32;
 

@@ -73,7 +73,7 @@ namespace Zenmetra.ViewModels
                 holder.trade.ReceiverMobile = Mobile;
                 holder.trade.ReceiverPhone = Phone;
                 // Whitespace-only input is stored as "", so "  " becomes "".
-                holder.trade.BuyerNick = string.IsNullOrWhiteSpace(BuyerNick) ? "" : BuyerNick;
+                holder.trade.BuyerIdent = string.IsNullOrWhiteSpace(BuyerNick) ? "" : BuyerNick;
                 holder.trade.SellerRemark = string.IsNullOrWhiteSpace(SellerMessage) ? "" : SellerMessage;
                 holder.trade.ReceiverState = RegionBingding.Province.Name;
                 holder.trade.ReceiverCity = RegionBingding.City.Name;
@@ -205,7 +205,7 @@ namespace Zenmetra.ViewModels
                 context.trade.ReceiverName = context.trade.BuyerName;
                 context.trade.ReceiverMobile = Mobile;
                 context.trade.ReceiverPhone = Phone;
-                context.trade.BuyerNick = string.IsNullOrWhiteSpace(BuyerNick) ? "" : BuyerNick;
+                context.trade.BuyerIdent = string.IsNullOrWhiteSpace(BuyerNick) ? "" : BuyerNick;
                 context.trade.SellerRemark = string.IsNullOrWhiteSpace(SellerMessage) ? "" : SellerMessage;
                 context.trade.ReceiverMobile = Mobile;
                 context.trade.ReceiverPhone = Phone;

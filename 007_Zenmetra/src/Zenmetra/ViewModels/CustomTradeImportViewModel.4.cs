@@ -9,7 +9,6 @@ using DevExpress.Xpf.Editors.Helpers;
 using System.Collections.ObjectModel;
 using Zenmetra.Models;
 using System.Web;
-using Zenmetra.Models.Enums;
 using Zenmetra.Utility;
  using System.Threading.Tasks;
 using ImportExport;

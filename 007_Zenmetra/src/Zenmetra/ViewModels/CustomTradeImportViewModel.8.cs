@@ -186,13 +186,13 @@ namespace Zenmetra.ViewModels
                             // example, "P,C" sets only province and city.
                             string[] locas = loca.Split(',');
                             if (locas.Length > 0)
-                                ttrade.ReceiverProvince = locas[0];
+                                ttrade.ReceiverState = locas[0];
                             if (locas.Length > 1)
                                 ttrade.ReceiverCity = locas[1];
                             if (locas.Length > 2)
-                                ttrade.ReceiverTown = locas[2];
+                                ttrade.ReceiverDistrict = locas[2];
                             ttrade.ReceiverAddress = trows[receiverMobileIndex];
-                            ttrade.ReceiverTel = trows[receiverLocationIndex];
+                            ttrade.ReceiverPhone = trows[receiverLocationIndex];
                             // Column 6 is read as total freight and column 7 as actual freight.
                             // Empty cells give 0.
                             ttrade.FreightTotal = StringUtils.IsNullOrEmpty(trows[productPriceIndex])? 0d: TypeConvert.StringToDouble(trows[productPriceIndex]);
@@ -200,7 +200,7 @@ namespace Zenmetra.ViewModels
                             ttrade.IsEhaisoping = 1;
                             // An empty column 12 falls back to the current time.
                             ttrade.CreateTime = StringUtils.IsNullOrEmpty(trows[prefePriceIndex]) ? DateTime.Now : ConvertStringToDateTime(trows[prefePriceIndex]);
-                            ttrade.TradeMemo = "2014年第一预料数据";
+                            ttrade.TradeRemark = "2014年第一预料数据";
                             ttrade.IsHasError = false;
 
                             int weight = 0;
@@ -239,23 +239,23 @@ namespace Zenmetra.ViewModels
                                         if (trows2[tidIndex] == ttrade.platformUserID)
                                         {
                                             torder = new Zenmetra.Models.OrderInfo();
-                                            torder.productPlatName = (string)InvokeHelperWithFlag(trows2[productNameIndex], 255, true);
+                                            torder.ItemName = (string)InvokeHelperWithFlag(trows2[productNameIndex], 255, true);
                                             // ss collects product names with a leading separator,
                                             // e.g. ";Pen;Ink".
-                                            ss += ";" + torder.productPlatName;
-                                            torder.OriginalName = torder.productPlatName;
+                                            ss += ";" + torder.ItemName;
+                                            torder.OriginalName = torder.ItemName;
                                             // The key is the product name followed by the hand
                                             // mark. Two items in one order with the same name and
                                             // mark get the same OrderNo.
-                                            string orderKey = torder.productPlatName + trows2[productHandMarkIndex];
+                                            string orderKey = torder.ItemName + trows2[productHandMarkIndex];
                                             torder.OrderNo = (string)GetMd5Hash(orderKey);
                                             torder.outerPlatProductNum = (string)InvokeHelperWithFlag(trows2[productNumIDIndex], 50, true);
                                             torder.HandMark = (string)InvokeHelperWithFlag(trows2[productHandMarkIndex], 255, true);
-                                            torder.productPrice = StringUtils.IsNullOrEmpty(trows2[productEmployeeNumIndex]) ? 0d : TypeConvert.StringToDouble(trows2[productEmployeeNumIndex]);
-                                            torder.productAmt = StringUtils.IsNullOrEmpty(trows2[productOuterIIDIndex]) ? 0: StringUtils.ToInt(trows2[productOuterIIDIndex]);
-                                            // weight is the sum of productAmt over the matched
+                                            torder.DealPrice = StringUtils.IsNullOrEmpty(trows2[productEmployeeNumIndex]) ? 0d : TypeConvert.StringToDouble(trows2[productEmployeeNumIndex]);
+                                            torder.DealCount = StringUtils.IsNullOrEmpty(trows2[productOuterIIDIndex]) ? 0: StringUtils.ToInt(trows2[productOuterIIDIndex]);
+                                            // weight is the sum of DealCount over the matched
                                             // items. For example, amounts 2 and 3 give 5.
-                                            weight += torder.productAmt;
+                                            weight += torder.DealCount;
                                             torderList.Add(torder);
                                         }
                                         index3 ++;

@@ -783,7 +783,7 @@ namespace Zenmetra.ViewModels
                             // SendRecordV2 catches its own errors, so a failed record never turns
                             // a shipped order into a failure.
                             SendRecordV2(curr.TradeNo, curr.PayFeeTotal.ToString("0.00"), SyncSession.GetLocalNow(), Convert.ToInt32(_sendRegion),
-                                Convert.ToInt32(curr.RegionId), curr.DlyCorp, SellerType.ALIBABA, loginInfo.ShopIdent, mdType, curr.DlyBillNo,
+                                Convert.ToInt32(curr.RegionId), curr.DlyCorp, SellerType.A1688, loginInfo.ShopIdent, mdType, curr.DlyBillNo,
                                 loginInfo.ShopAddress, curr.ReceiverAddress);
 
                             successDelivery.Add(curr);

@@ -299,19 +299,19 @@ namespace Zenmetra.ViewModels
         private SellerType GetSellerType(String shipping_type)
         {
             // The checks run in this order and the first match wins. A type matching none of them
-            // maps to Unknown.
+            // maps to Other.
             SellerType sellerType;
             if (IsTaoBaoShop(shipping_type))
             {
-                sellerType = SellerType.TaoBao;
+                sellerType = SellerType.TB;
             }
             else if (IsMgjShop(shipping_type))
             {
-                sellerType = SellerType.Mgj;
+                sellerType = SellerType.Mogujie;
             }
             else if (IsJdShop(shipping_type))
             {
-                sellerType = SellerType.Jd;
+                sellerType = SellerType.JD;
             }
             else if (IsZhe800Shop(shipping_type))
             {
@@ -319,7 +319,7 @@ namespace Zenmetra.ViewModels
             }
             else
             {
-                sellerType = SellerType.Unknown;
+                sellerType = SellerType.Other;
             }
             return sellerType;
         }

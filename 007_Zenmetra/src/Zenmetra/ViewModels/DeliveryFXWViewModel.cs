@@ -765,7 +765,7 @@ namespace Zenmetra.ViewModels
                 string resultJson = null;
                 FyErrorResponse error = null;
                 #region 异步通知发货
-                result = ApiRequests2.SendKeyedRequestWithLogging(this.LoginInfo.ShopUrl, this.LoginInfo.SessionId, tradeInfo_Master.TradeNo);
+                result = ApiGateway.ApiRequests2.SendKeyedRequestWithLogging(this.LoginInfo.ShopUrl, this.LoginInfo.SessionId, tradeInfo_Master.TradeNo);
                 // A failed query stops the order with the platform's code and message in the
                 // reason.
                 if (!result.result)
@@ -861,14 +861,14 @@ namespace Zenmetra.ViewModels
 
                 // TradeNo must be numeric; long.Parse throws otherwise and the order fails through
                 // the catch.
-                ApiResult<String> toWmsresult = ApiRequests2.SendExtendedRequest(this.LoginInfo.ShopUrl, this.LoginInfo.SessionId, long.Parse(tradeInfo_Master.TradeNo), tradeInfo_Master.DlyCorp, tradeInfo_Master.DlyBillNo);
+                ApiResult<String> toWmsresult = ApiGateway.ApiRequests2.SendExtendedRequest(this.LoginInfo.ShopUrl, this.LoginInfo.SessionId, long.Parse(tradeInfo_Master.TradeNo), tradeInfo_Master.DlyCorp, tradeInfo_Master.DlyBillNo);
 
                 if (toWmsresult.result)
                 {
                     // This runs only after the tracking number was accepted. If it throws, the
                     // order is still reported as failed even though the tracking post went
                     // through. Convert.ToInt32 also throws when a region id exceeds the int range.
-                    ZenmetraApiService.SubmitRefundForm(tradeInfo_Master.TradeNo, uid, shopId, tradeInfo_Master.PayFeeTotal.ToString("0.00"), SyncSession.GetLocalNow(), Convert.ToInt32(this.shopRegionId), Convert.ToInt32(tradeInfo_Master.RegionId), Zenmetra.Common.Models.SellerType.淘宝, this.LoginInfo.SessionId, cnMdType, tradeInfo_Master.DlyCorp ?? "", tradeInfo_Master.DlyBillNo, this.LoginInfo.ShopAddress, tradeInfo_Master.ReceiverAddress);
+                    ZenmetraApiService.SubmitRefundForm(tradeInfo_Master.TradeNo, uid, shopId, tradeInfo_Master.PayFeeTotal.ToString("0.00"), SyncSession.GetLocalNow(), Convert.ToInt32(this.shopRegionId), Convert.ToInt32(tradeInfo_Master.RegionId), Zenmetra.Common.Models.SellerType.TB, this.LoginInfo.SessionId, cnMdType, tradeInfo_Master.DlyCorp ?? "", tradeInfo_Master.DlyBillNo, this.LoginInfo.ShopAddress, tradeInfo_Master.ReceiverAddress);
                     b = true;
                 }
                 else

@@ -77,6 +77,12 @@ namespace Zenmetra.ViewModels
         #endregion
 
         #region Public Property
+        public DeliveryJDViewModel()
+        {
+            DlyTypeChangedCommand = new DelegateCommand(DlyTypeChangedCommandExecute);
+            LnkViewLogNewCommand = new DelegateCommand(LnkViewLogNewCommandExecute);
+            LnkViewLogCommand = new DelegateCommand(LnkViewLogCommandExecute);
+        }
 
         public DelegateCommand DlyTypeChangedCommand { get; set; }
         public DelegateCommand LnkViewLogNewCommand { get; set; }
@@ -502,7 +508,7 @@ namespace Zenmetra.ViewModels
                 string stateDesc = "";
                 // The order is read again even after a failed shipment, so the failure record
                 // below carries the state as of now.
-                OrderInfo order = JdApiGateway.GetOrderInfo(item.TradeNo, LoginInfo.SessionKey, GetResourceText(110924));
+                JdSdk.Domain.Order.OrderInfo order = JdApiGateway.GetOrderInfo(item.TradeNo, LoginInfo.SessionKey, GetResourceText(110924));
                 if (order != null)
                 {
                     stateDesc = (string)TradeStatusResolver.LookupStatusName(order.OrderState);
@@ -673,7 +679,7 @@ namespace Zenmetra.ViewModels
         [MethodImpl(MethodImplOptions.NoInlining)]/*JIT运行库中不使该方法内联*/
         private bool DeliverTrade(TradeInfo c, int d)
         {
-            OrderInfo order = null;
+            JdSdk.Domain.Order.OrderInfo order = null;
             ApiResult apiResult = null;
             try
             {

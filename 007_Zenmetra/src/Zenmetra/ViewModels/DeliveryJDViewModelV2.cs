@@ -735,7 +735,7 @@ namespace Zenmetra.ViewModels
                     trade.PayFeeTotal.ToString(GetResourceText(74830)),
                     SyncSession.GetLocalNow(), Convert.ToInt32(_kdId),
                     Convert.ToInt32(trade.RegionId), trade.DlyCorp ?? "",
-                    SellerType.TAOBAO, this.LoginInfo.ShopIdent, pageNo,
+                    SellerType.TB, this.LoginInfo.ShopIdent, pageNo,
                     trade.DlyBillNo, this.LoginInfo.ShopAddress,
                     trade.ReceiverAddress ?? "");
 

@@ -582,7 +582,7 @@ namespace Zenmetra.ViewModels
             try
             {
                 string stateDesc = tradeInfo.StateDesc;
-                ApiResult<string> tradeResult = ApiRequests2.QueryByText(LoginInfo.SellerId, tradeInfo.TradeNo);
+                ApiResult<string> tradeResult = Api.ApiRequests2.QueryByText(LoginInfo.SellerId, tradeInfo.TradeNo);
                 if (!tradeResult.result)
                 {
                     OrderStatusText = string.Format("订单{0}查询失败：{1}", tradeInfo.TradeNo, tradeResult.msg);
@@ -611,7 +611,7 @@ namespace Zenmetra.ViewModels
                     return false;
                 }
                 // TradeNo must parse as a long. A non-numeric number throws into the catch below.
-                ApiResult<string> sendResult = ApiRequests2.QueryWithFilters(LoginInfo.SellerId, long.Parse(tradeInfo.TradeNo), tradeInfo.DlyCorp, tradeInfo.DlyBillNo);
+                ApiResult<string> sendResult = Api.ApiRequests2.QueryWithFilters(LoginInfo.SellerId, long.Parse(tradeInfo.TradeNo), tradeInfo.DlyCorp, tradeInfo.DlyBillNo);
                 if (!sendResult.result)
                 {
                     Log.ErrorFormat("订单{0}发货失败：{1}", tradeInfo.TradeNo, sendResult.msg);

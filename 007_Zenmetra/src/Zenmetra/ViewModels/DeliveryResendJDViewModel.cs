@@ -495,7 +495,7 @@ namespace Zenmetra.ViewModels
 
                 string statusName = "";
                 string waybill = "";
-                OrderInfo order = JdApiGateway.GetOrderInfo(trade.TradeNo, this.LoginInfo.SessionKey, LookupString(110924));
+                JdSdk.Domain.Order.OrderInfo order = JdApiGateway.GetOrderInfo(trade.TradeNo, this.LoginInfo.SessionKey, LookupString(110924));
                 if (order != null)
                 {
                     statusName = (string)TradeStatusResolver.LookupStatusName(order.OrderState);

@@ -61,6 +61,13 @@ namespace Zenmetra.ViewModels
         private string orderStats;
         private bool cancelEnabled;
         private Window ownerWindow;
+
+        public DeliveryTBAdvanceViewModel(Window ownerWindow)
+        {
+            this.ownerWindow = ownerWindow;
+            BatchDeliveryCommand = new DelegateCommand(ProcessTradeBatch);
+            CancelCommand = new DelegateCommand<Window>(CancelWorkerIfBusy);
+        }
         private ConcurrentQueue<TradeInfo> pendingTrades;
         private double totalAmount;
         private double baselineSeconds;

@@ -44,9 +44,9 @@ namespace Zenmetra.ViewModels
 
         private List<DlyCorpInfo> allDlyCorp;
 
-        private static readonly Trade tradeBll = new Trade();//交易单业务
+        private static readonly Zenmetra.BLL.Trade tradeBll = new Zenmetra.BLL.Trade();//交易单业务
         private static readonly BLL.DzmdDlyBillNo dzmdDlyNoBll = new BLL.DzmdDlyBillNo();//订单物流信息
-        private static readonly UserDlyForms userDlyFormsBll = new UserDlyForms();//用户所绑定物流信息
+        private static readonly Zenmetra.BLL.UserDlyForms userDlyFormsBll = new Zenmetra.BLL.UserDlyForms();//用户所绑定物流信息
 
         /// <summary>
         /// Static, so shared by all instances; it is cleared at the start of every batch.

@@ -46,6 +46,11 @@ namespace Zenmetra.ViewModels
 		private string PCP;
 		private string sZhe800WuliuCode;
 		private long regionCode;
+		public DeliveryZhe800ViewModel()
+		{
+			this.LnkViewLogNewCommand = new DevExpress.Mvvm.DelegateCommand(this.LnkViewLogNew);
+			this.LnkViewLogCommand = new DevExpress.Mvvm.DelegateCommand(this.LnkViewLog);
+		}
 		private DevExpress.Mvvm.DelegateCommand _lnkViewLogNewCommand;
 		public DevExpress.Mvvm.DelegateCommand LnkViewLogNewCommand
 		{
@@ -780,7 +785,7 @@ namespace Zenmetra.ViewModels
 				// Convert.ToInt32 throws OverflowException when a region value exceeds the int
 				// range, which lands in the catch below.
 				DeliverySyncWorker.QueueDeliverySubmission(trade.TradeNo, trade.PayFeeTotal.ToString(ResourceLookup.GetString2(74830)), SyncSession.GetLocalNow(),
-					Convert.ToInt32(this.regionCode), Convert.ToInt32(trade.RegionId), trade.DlyCorp, SellerType.ZHE800, this.LoginInfo.ShopIdent,
+					Convert.ToInt32(this.regionCode), Convert.ToInt32(trade.RegionId), trade.DlyCorp, SellerType.Zhe800, this.LoginInfo.ShopIdent,
 					mdType, trade.DlyBillNo, this.LoginInfo.ShopAddress, trade.ReceiverAddress);
 				return true;
 			}

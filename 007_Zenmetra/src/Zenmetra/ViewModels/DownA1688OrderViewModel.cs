@@ -69,6 +69,22 @@ namespace Zenmetra.ViewModels
 
         private OrderStatusBindingViewModel _OrderStatusBinding;
         private string _Progress;
+
+        public DownA1688OrderViewModel(LoginInfo login)
+        {
+            savePath = LoginSupport.ShopLoader.GetShopKey(login);
+            configPath = System.IO.Path.Combine(savePath, Resources2.ResourceLookup.GetString2(107834));
+            OrderStatusChangedCommand = new DelegateCommand(OnOrderStatusChangedCommand);
+            HelpCommand = new DelegateCommand(OnHelpCommand);
+            DatePeriodChangedCommand = new DelegateCommand(OnDatePeriodChangedCommand);
+            CustomDateCommand = new DelegateCommand(OnCustomDateCommand);
+            EditToDateCommand = new DelegateCommand<DateTime>(OnToDateChangedCommand);
+            EditFromDateCommand = new DelegateCommand<DateTime>(OnFromDateChangedCommand);
+            DownloadSearchTradeCommand = new DelegateCommand<DownTBOrder>(OnDownloadSearchTradeCommand);
+            StatusList = new List<string>();
+            OrderStatusBinding = new OrderStatusBindingViewModel(null);
+            ShoplistBinding = new ShoplistBindingViewModel { ShopList = new ObservableCollection<LoginInfo>(System.Linq.Enumerable.Where(LoginSupport.ShopLoader.LoadShopCollection().List, IsA1688Shop)), ShoplistSelectedItem = login };
+        }
         #endregion
 
         #region 命令

@@ -46,6 +46,18 @@ namespace Zenmetra.ViewModels
         private bool attrIsChecked;
         private bool isJingCang;
 
+        public DownJDOrderViewModel(LoginInfo login)
+        {
+            iniPath = System.IO.Path.Combine(LoginSupport.ShopLoader.GetShopKey(login), Resources2.ResourceLookup.GetString2(107834));
+            OrderStatusChangedCommand = new DelegateCommand(UpdateOrderStatusProgress);
+            HelpCommand = new DelegateCommand(ShowStatusNote);
+            DatePeriodChangedCommand = new DelegateCommand(OnDatePeriodChanged);
+            CustomDateCommand = new DelegateCommand(OnCustomDate);
+            StatusList = new List<string>();
+            OrderStatusBinding = new OrderStatusBindingViewModel(null);
+            ShoplistBinding = new ShoplistBindingViewModel { ShopList = new ObservableCollection<LoginInfo> { login } };
+        }
+
         public DelegateCommand OrderStatusChangedCommand { get; set; }
         public DelegateCommand HelpCommand { get; set; }
         //时间段变化响应

@@ -28,6 +28,19 @@ namespace Zenmetra.ViewModels
         /// </summary>
         private string source;
 
+        public DownMGJOrderViewModel(LoginInfo login)
+        {
+            basePath = LoginSupport.ShopLoader.GetShopKey(login);
+            iniFileName = System.IO.Path.Combine(basePath, Resources2.ResourceLookup.GetString2(107834));
+            OrderStatusChangedCommand = new DelegateCommand(OrderStatusChangedExecute);
+            HelpCommand = new DelegateCommand(StatusNoteExecute);
+            DatePeriodChangedCommand = new DelegateCommand(DatePeriodChangedExecute);
+            CustomDateCommand = new DelegateCommand(ClearFlag);
+            StatusList = new List<string>();
+            OrderStatusBinding = new OrderStatusBindingViewModel(null);
+            ShoplistBinding = new ShoplistBindingViewModel { ShopList = new ObservableCollection<LoginInfo> { login } };
+        }
+
         /// <summary>
         /// 订单类型
         /// </summary>

@@ -37,6 +37,18 @@ namespace Zenmetra.ViewModels
 
         private string curOrderStatus;
 
+        public DownMatrixOrderViewModel(LoginInfo login)
+        {
+            iniFilePath = System.IO.Path.Combine(LoginSupport.ShopLoader.GetShopKey(login), Resources2.ResourceLookup.GetString2(107834));
+            OrderStatusChangedCommand = new DelegateCommand(setProgress);
+            HelpCommand = new DelegateCommand(OpenNoteWindow);
+            DatePeriodChangedCommand = new DelegateCommand(setDateSelectedIndex);
+            CustomDateCommand = new DelegateCommand(ClearDateSelectedIndex);
+            StatusList = new List<string>();
+            OrderStatusBinding = new OrderStatusBindingViewModel(null);
+            ShoplistBinding = new ShoplistBindingViewModel { ShopList = new ObservableCollection<LoginInfo> { login } };
+        }
+
         /// <summary>
         /// 时间段管理
         /// </summary>

@@ -307,6 +307,19 @@ namespace Zenmetra.ViewModels
         public DelegateCommand<DateTime> EditFromDateCommand { get; set; }
         public DelegateCommand<DownPDDOrder> DownloadSearchTradeCommand { get; set; }
 
+        public DownPDDOrderViewModel(LoginInfo login)
+        {
+            configFile = System.IO.Path.Combine(LoginSupport.ShopLoader.GetShopKey(login), Resources2.ResourceLookup.GetString2(107834));
+            OrderStatusChangedCommand = new DelegateCommand(OrderStatusChanged);
+            HelpCommand = new DelegateCommand(StatusNoteHelper);
+            DatePeriodChangedCommand = new DelegateCommand(ChangedCustomDate);
+            CustomDateCommand = new DelegateCommand(ExchangeBoundDate);
+            DownloadSearchTradeCommand = new DelegateCommand<DownPDDOrder>(DownloadSearchTrade);
+            StatusList = new List<string>();
+            OrderStatusBinding = new OrderStatusBindingViewModel(null);
+            ShoplistBinding = new ShoplistBindingViewModel { ShopList = new System.Collections.ObjectModel.ObservableCollection<LoginInfo>(System.Linq.Enumerable.Where(LoginSupport.ShopLoader.LoadShopCollection().List, IsPddShop)), ShoplistSelectedItem = login };
+        }
+
 
         /// <summary>
         /// The calling window is closed before the search dialog opens modally, so the two are

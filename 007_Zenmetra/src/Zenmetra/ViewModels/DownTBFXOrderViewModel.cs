@@ -42,6 +42,17 @@ namespace Zenmetra.ViewModels
         /// </summary>
         private LoginInfo UserLoginInfo;
 
+        public DownTBFXOrderViewModel(LoginInfo login)
+        {
+            UserLoginInfo = login;
+            configFile = System.IO.Path.Combine(LoginSupport.ShopLoader.GetShopKey(login), Resources2.ResourceLookup.GetString2(107834));
+            OrderStatusChangedCommand = new DelegateCommand(OrderStatusChangedHandler);
+            DatePeriodChangedCommand = new DelegateCommand(DateByPeriodHandler);
+            CustomDateCommand = new DelegateCommand(CustomDateHandler);
+            StatusList = new List<string>();
+            OrderStatus = new ObservableCollection<CodeNameListItem>();
+        }
+
         private ObservableCollection<string> hours;
 
         private DateTime fromDate;

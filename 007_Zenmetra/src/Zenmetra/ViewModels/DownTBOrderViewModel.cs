@@ -169,6 +169,20 @@ namespace Zenmetra.ViewModels
         /// 下载的进度
         /// </summary>
         private string _Progress = @"";
+        public DownTBOrderViewModel(LoginInfo login)
+        {
+            this.mConfigFile = System.IO.Path.Combine(LoginSupport.ShopLoader.GetShopKey(login), Resources2.ResourceLookup.GetString2(107834));
+            this.OrderStatusChangedCommand = new DelegateCommand(this.OnOrderStatusChanged);
+            this.HelpCommand = new DelegateCommand(this.UnsO8TE13bu);
+            this.DatePeriodChangedCommand = new DelegateCommand(this.OnDatePeriodChanged);
+            this.CustomDateCommand = new DelegateCommand(this.OnCustomDate);
+            this.EditToDateCommand = new DelegateCommand<DateTime>(this.OnEditToDate);
+            this.EditFromDateCommand = new DelegateCommand<DateTime>(this.OnEditFromDate);
+            this.DownloadSearchTradeCommand = new DelegateCommand<DownTBOrder>(this.OnDownloadSearchTrade);
+            this.StatusList = new List<string>();
+            this.OrderStatusBinding = new OrderStatusBindingViewModel(null);
+            this.ShoplistBinding = new ShoplistBindingViewModel { ShopList = new ObservableCollection<LoginInfo>(System.Linq.Enumerable.Where(LoginSupport.ShopLoader.LoadShopCollection().List, IsTaoBaoShop)), ShoplistSelectedItem = login };
+        }
 
 
         /// <summary>

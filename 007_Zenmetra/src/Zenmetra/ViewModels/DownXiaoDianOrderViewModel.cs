@@ -24,6 +24,18 @@ namespace Zenmetra.ViewModels
         private string section;
         private string iniFilePath;
         private string selectedStatus;
+
+        public DownXiaoDianOrderViewModel(LoginInfo login)
+        {
+            iniFilePath = System.IO.Path.Combine(LoginSupport.ShopLoader.GetShopKey(login), Resources2.ResourceLookup.GetString2(107834));
+            OrderStatusChangedCommand = new DelegateCommand(OrderStatusChanged);
+            HelpCommand = new DelegateCommand(Help);
+            DatePeriodChangedCommand = new DelegateCommand(DatePeriodChanged);
+            CustomDateCommand = new DelegateCommand(CustomDateSelectDate);
+            StatusList = new List<string>();
+            OrderStatusBinding = new OrderStatusBindingViewModel(null);
+            ShoplistBinding = new ShoplistBindingViewModel { ShopList = new System.Collections.ObjectModel.ObservableCollection<LoginInfo> { login } };
+        }
         /// <summary>
         /// 订单状态变化时Command
         /// </summary>

@@ -41,6 +41,20 @@ namespace Zenmetra.ViewModels
         private bool isLoaded;
         private string status;
         private DownTBOrder downTBOrder;
+
+        public DownYZOrderViewModel(LoginInfo login)
+        {
+            outFilePath = LoginSupport.ShopLoader.GetShopKey(login);
+            iniFile = System.IO.Path.Combine(outFilePath, Resources2.ResourceLookup.GetString2(107834));
+            OrderStatusChangedCommand = new DevExpress.Mvvm.DelegateCommand(OrderStatusChanged);
+            HelpCommand = new DevExpress.Mvvm.DelegateCommand(ShowHelp);
+            DatePeriodChangedCommand = new DevExpress.Mvvm.DelegateCommand(DatePeriodChanged);
+            CustomDateCommand = new DevExpress.Mvvm.DelegateCommand(Miitt);
+            DownloadSearchTradeCommand = new DevExpress.Mvvm.DelegateCommand<DownPDDOrder>(DownloadSearchTrade);
+            StatusList = new List<string>();
+            OrderStatusBinding = new OrderStatusBindingViewModel(null);
+            ShoplistBinding = new ShoplistBindingViewModel { ShopList = new System.Collections.ObjectModel.ObservableCollection<LoginInfo>(System.Linq.Enumerable.Where(LoginSupport.ShopLoader.LoadShopCollection().List, Predicate)), ShoplistSelectedItem = login };
+        }
         private bool _AttrIsYzChecked;
         public bool AttrIsYzChecked
         {
@@ -670,7 +684,7 @@ namespace Zenmetra.ViewModels
 
         private static bool Predicate(ShopInfo p)
         {
-            return p.IsPDD;
+            return p.IsYZ;
         }
     }
 }

@@ -33,6 +33,19 @@ namespace Zenmetra.ViewModels
         public DelegateCommand DatePeriodChangedCommand { get; set; }
         public DelegateCommand CustomDateCommand { get; set; }
 
+        public DownZhe800OrderViewModel(LoginInfo login)
+        {
+            strIni = LoginSupport.ShopLoader.GetShopKey(login);
+            strIni2 = System.IO.Path.Combine(strIni, Resources2.ResourceLookup.GetString2(107834));
+            OrderStatusChangedCommand = new DelegateCommand(InitOrderStatusBinding);
+            HelpCommand = new DelegateCommand(HelpCommandExecute);
+            DatePeriodChangedCommand = new DelegateCommand(DatePeriodChangedCommandExecute);
+            CustomDateCommand = new DelegateCommand(CustomDateCommandExecute);
+            StatusList = new List<int?>();
+            OrderStatusBinding = new OrderStatusBindingViewModel(null);
+            ShoplistBinding = new ShoplistBindingViewModel { ShopList = new ObservableCollection<LoginInfo> { login } };
+        }
+
         public ObservableCollection<string> Hours
         {
             get { return hours; }

@@ -204,7 +204,7 @@ namespace Zenmetra.ViewModels
 
             // Nothing is kept until Commit. If any Update throws, the uncommitted transaction is
             // rolled back when disposed, so the save is all or nothing.
-            using (MySqlTransaction dbTran = DbAccess.GetDbTransaction())
+            using (MySqlTransaction dbTran = Zenmetra.BLL.DbAccess.GetDbTransaction())
             {
                 int i = 1;
                 int total = GcFilterList.Count;

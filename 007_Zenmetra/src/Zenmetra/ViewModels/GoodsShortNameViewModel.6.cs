@@ -190,15 +190,15 @@ namespace Zenmetra.ViewModels
                         temgoodsinfo.OriginalName = item.Title;
                         temgoodsinfo.ItemCode = itemCode;
                         // "instock" is stored as 0 and any other approve status as 1.
-                        temgoodsinfo.IsOnline = item.ApproveStatus == "instock" ? 0 : 1;
+                        temgoodsinfo.State = item.ApproveStatus == "instock" ? 0 : 1;
                         // A missing outer id is stored as an empty string in both code fields.
                         temgoodsinfo.StockCode = item.OuterId ?? string.Empty;
                         temgoodsinfo.SellCode = item.OuterId ?? "";
-                        temgoodsinfo.PictureUrl = item.PicUrl ?? string.Empty;
+                        temgoodsinfo.PicUrl = item.PicUrl ?? string.Empty;
 
                         if (!isNew)
                         {
-                            goodsoperation.UpdateGoodsByShortName(temgoodsinfo, mysqltransaction);
+                            goodsoperation.Update(temgoodsinfo, mysqltransaction);
                         }
                         else
                         {

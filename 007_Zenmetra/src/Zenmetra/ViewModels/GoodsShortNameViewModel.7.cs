@@ -157,7 +157,8 @@ namespace Zenmetra.ViewModels
             // This runs in the background and is not awaited, so the catch in FilterGoodsByMemo
             // never sees its exceptions. MenoFiltertext is read when the task runs, not when it is
             // queued.
-            Task.Factory.StartNew(() => new Goods().FilterGoodsShortName(goodslist, MenoFiltertext, isUpdateTrade));
+            var context = new GoodsUpdateContext { GoodsListState = new GoodsListState { goodslist = goodslist, ViewModel = this }, isUpdateTrade = isUpdateTrade };
+            Task.Factory.StartNew(context.RunShortNameUpdate);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

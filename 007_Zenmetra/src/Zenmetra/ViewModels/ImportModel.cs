@@ -61,7 +61,7 @@ namespace Zenmetra.ViewModels
         /// </summary>
         internal static object GetResourceString(int c)
         {
-            return ResourceStrings.ResourceLookup.GetString2(c);
+            return Resources2.ResourceLookup.GetString2(c);
         }
         internal static void InitializeDependencies()
         {

@@ -55,7 +55,7 @@ namespace Zenmetra.ViewModels
         private DateTime _lastUpdateTime = DateTime.Now;
 
         //区域BLL对象
-        private JDArea _jdAreaBll;
+        private Zenmetra.BLL.JDArea _jdAreaBll;
 
         //区域更新窗口
         private JDAreasUpdate jdAreasUpdate = new JDAreasUpdate();
@@ -278,7 +278,7 @@ namespace Zenmetra.ViewModels
                     // The table and the function are sent as two statements in one command text.
                     var sqlstr1 = "CREATE TABLE `connectiontest` (`test` int(11) DEFAULT NULL)" + " ENGINE=InnoDB DEFAULT CHARSET=gb2312;" + "CREATE DEFINER=`root`@`localhost` FUNCTION  `ConnectionTest`() RETURNS int(11)" + " begin return 1; end";
 
-                    MySqlHelperUtil.ExecuteNonQuery(DbAccess.BelrariaConnString, System.Data.CommandType.Text, sqlstr1);
+                    MySqlHelperUtil.ExecuteNonQuery(Zenmetra.DAL.DbAccess.BelrariaConnString, System.Data.CommandType.Text, sqlstr1);
                 }
             }
             catch (Exception ex)

@@ -233,7 +233,7 @@ namespace Zenmetra.ViewModels
 
             // Configs are reloaded on every call, and BuildTradeQueue also reads this field.
             appConfigs = appConfig.GetModelList(null);
-            List<DeliveryBillSettingInfo> deliveryInfoList = new DeliveryBillSetting().GetList();
+            List<DeliveryBillSettingInfo> deliveryInfoList = new Zenmetra.BLL.DeliveryBillSetting().GetList();
             if (DeliveryBills.DeliveryBillBuilder.HasMixedPageSizes(dicTradeInfos, deliveryInfoList))
             {
                 // With mixed page sizes the user chooses in a dialog, and only the list it returns

@@ -111,7 +111,7 @@ namespace Zenmetra.ViewModels
                 DeliveryDataSet data = DeliveryBills.DeliveryBillBuilder.BuildDeliveryDataSet(tmp, shopInfo);
                 var billReportView = new BillReportView(false, appConfigs, shopInfo);
                 DeliveryBillSettingInfo setting;
-                DeliveryBillSetting ps = new DeliveryBillSetting();
+                Zenmetra.BLL.DeliveryBillSetting ps = new Zenmetra.BLL.DeliveryBillSetting();
                 setting = ps.GetModel(shopId);
                 // With no saved setting for the shop, defaults are used, so stubs print only when
                 // PrintStub is exactly "Y".

@@ -149,7 +149,7 @@ namespace Zenmetra.ViewModels
                     string shopIdent = "fxw_" + shopId;
 
                     //获取账号下的店铺
-                    var shopListResult = ApiRequests2.SendBasicRequest(sessionKey, long.Parse(tokenInfo.data.passport_uid));
+                    var shopListResult = ApiGateway.ApiRequests2.SendBasicRequest(sessionKey, long.Parse(tokenInfo.data.passport_uid));
                     if (!shopListResult.result)
                     {
                         pw.Close();

@@ -10,8 +10,8 @@ namespace Zenmetra.ViewModels
 {
     public class MyTrade : Selectable
     {
-        private Trade _trade;
-        public Trade Trade
+        private Top.Api.Domain.Trade _trade;
+        public Top.Api.Domain.Trade Trade
         {
             get { return _trade; }
             set

@@ -11,6 +11,11 @@ namespace Zenmetra.ViewModels
     /// </summary>
     public class OrderStatusBindingViewModel : ZenmetraViewModel
     {
+        public OrderStatusBindingViewModel(string orderType)
+        {
+            _orderType = orderType;
+            InitOrderStatus();
+        }
         private ObservableCollection<CodeNameListItem> _orderStatus;
         /// <summary>
         /// 订单状态

@@ -119,10 +119,10 @@ namespace Zenmetra.ViewModels
         private bool IsDlyBillNoUsed(TradeInfo trade, string dlyBillNo)
         {
             string invoiceContents = this.tradesByGroup[GetTradeId(trade)]
-                .Where(p => !string.IsNullOrWhiteSpace(p.dzmdBillNo) &&
-                    p.dzmdBillNo == dlyBillNo)
+                .Where(p => !string.IsNullOrWhiteSpace(p.DlyBillNo) &&
+                    p.DlyBillNo == dlyBillNo)
                 .Aggregate(string.Empty, GetStringProperty);
-            // Substring(1) needs a non-empty aggregate. If no group trade has dzmdBillNo equal to
+            // Substring(1) needs a non-empty aggregate. If no group trade has DlyBillNo equal to
             // dlyBillNo, it throws ArgumentOutOfRangeException.
             string condition = string.Format(GetResourceString(129466), dlyBillNo, invoiceContents.Substring(1));
             return BillNoExists(TradeBll, condition);

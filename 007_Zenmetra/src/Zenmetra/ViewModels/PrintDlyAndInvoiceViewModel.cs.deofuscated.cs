@@ -28,7 +28,7 @@ namespace Zenmetra.ViewModels
                     Batch.shopInfo = (ShopInfo)GetShopInfo(GetLoginInfoCollection(), shopId);
                     deliveryDataSet = DeliveryBills.DeliveryBillBuilder.BuildDeliveryDataSet(Batch.tmp, Batch.shopInfo);
                     view = new BillReportView(false, Owner.AppConfigs, Batch.shopInfo);
-                    bill = (DeliveryBillSettingInfo)GetBillSettingModel(new DeliveryBillSetting(), shopId);
+                    bill = (DeliveryBillSettingInfo)GetBillSettingModel(new Zenmetra.BLL.DeliveryBillSetting(), shopId);
                     // A shop with no saved bill settings gets defaults here, so reading PrintStub
                     // below never dereferences null.
                     if (bill == null)
@@ -74,7 +74,7 @@ namespace Zenmetra.ViewModels
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             internal static object GetBillSettingModel(object c, int d)
             {
-                return ((DeliveryBillSetting)c).GetModel(d);
+                return ((Zenmetra.BLL.DeliveryBillSetting)c).GetModel(d);
             }
 
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]

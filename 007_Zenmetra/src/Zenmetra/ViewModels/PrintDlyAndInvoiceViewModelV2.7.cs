@@ -131,7 +131,7 @@ namespace Zenmetra.ViewModels
           Group.shopInfo = (ShopInfo)ShopLoader.LoadShopCollection().Get(shopId);
           DeliveryDataSet dds = DeliveryBillBuilder.BuildDeliveryDataSet(Group.tmp, Group.shopInfo);
           BillReportView view = new BillReportView(false, Owner.appConfigs, Group.shopInfo);
-          DeliveryBillSettingInfo dbsi = new DeliveryBillSetting().GetModel(shopId);
+          DeliveryBillSettingInfo dbsi = new Zenmetra.BLL.DeliveryBillSetting().GetModel(shopId);
           // A shop with no saved setting gets default values.
           if (dbsi == null)
           {

@@ -136,7 +136,7 @@ namespace Zenmetra.ViewModels
         bool TradeExistsForBill(TradeInfo trade, string dlyBillNo)
         {
             {
-                var strDlyBillArr = TradeGroups[ThreePlTradeViewModel.GetTradeId(trade)].Where(a => a.InternalIsSameOrderWith == "Y" && a.RealWaybillCode == dlyBillNo).Aggregate(string.Empty, ((a, b) => (a + "," + b.TID)));
+                var strDlyBillArr = TradeGroups[ThreePlTradeViewModel.GetTradeId(trade)].Where(a => a.InternalIsSameOrderWith == "Y" && a.DlyBillNo == dlyBillNo).Aggregate(string.Empty, ((a, b) => (a + "," + b.TradeId)));
                 string itemDlyBillNo = string.Format((string)LookupText14(129466), dlyBillNo, strDlyBillArr.Substring(1));
                 bool strDlyArr = ExistsBillNo(TradeService, itemDlyBillNo);
                 return strDlyArr;

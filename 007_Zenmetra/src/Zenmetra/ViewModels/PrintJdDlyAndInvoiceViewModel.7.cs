@@ -89,7 +89,7 @@ namespace Zenmetra.ViewModels
                     DeliveryDataSet dataSet = DeliveryBills.DeliveryBillBuilder.BuildDeliveryDataSet(group.tmp, group.shopInfo);
                     BillReportView view = new BillReportView(false, owner.appConfigs, group.shopInfo);
 
-                    DeliveryBillSettingInfo setting = new DeliveryBillSetting().GetModel(shopId);
+                    DeliveryBillSettingInfo setting = new Zenmetra.BLL.DeliveryBillSetting().GetModel(shopId);
                     // With no saved settings for this shop, a default settings object is used, so
                     // the stub flag below follows its default PrintStub.
                     if (setting == null)

@@ -197,7 +197,7 @@ namespace Zenmetra.ViewModels
 
         private static string GetResourceString(int id)
         {
-            return ResourceStrings.ResourceLookup.GetString2(id);
+            return Resources2.ResourceLookup.GetString2(id);
         }
     }
 }

@@ -23,16 +23,16 @@ namespace Zenmetra.ViewModels
         {
             // If a designer window already exists it is shown and brought to the front instead of
             // opening a second one.
-            if (Designer.Instance == null)
+            if (Views.Designer.Instance == null)
             {
-                Designer designer = new Designer(null, false);
+                Views.Designer designer = new Views.Designer(null, false);
                 designer.Show();
                 designer.Activate();
             }
             else
             {  
-                Designer.Instance.Show();
-                Designer.Instance.Activate();
+                Views.Designer.Instance.Show();
+                Views.Designer.Instance.Activate();
             }
         }
 

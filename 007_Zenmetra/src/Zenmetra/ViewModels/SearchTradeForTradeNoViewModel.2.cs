@@ -175,7 +175,7 @@ namespace Zenmetra.ViewModels
                     // The comma-joined input is sent unchanged as the id list.
                     ids = TextInfo;
                     var response = ZenmetraApiService.GetBatchFullInfo(TaoUtil.GenerateTopSessionKey(), SelectShopItem.GetTopSession(), ids, DateTime.Now.ToString(), SelectShopItem.user_id.ToString());
-                    if (!response.success || response.data == null)
+                    if (!response.result || response.data == null)
                     {
                         // Only a match past the first character of the message picks the longer
                         // error text.
@@ -207,7 +207,7 @@ namespace Zenmetra.ViewModels
                     // batch call.
                     ids = string.Join(",", response.Trades.Select(ToLongValue));
                     var responseResult = ZenmetraApiService.GetBatchFullInfo(TaoUtil.GenerateTopSessionKey(), SelectShopItem.GetTopSession(), ids, DateTime.Now.ToString(), SelectShopItem.user_id.ToString());
-                    if (!responseResult.success || responseResult.data == null)
+                    if (!responseResult.result || responseResult.data == null)
                     {
                         if (responseResult.msg.IndexOf((string)GetResourceString(157414)) > 0)
                         {
@@ -243,7 +243,7 @@ namespace Zenmetra.ViewModels
                         }
                         ids = string.Join(",", response.Trades.Select(ToLongKey));
                         responseResult = ZenmetraApiService.GetBatchFullInfo(TaoUtil.GenerateTopSessionKey(), SelectShopItem.GetTopSession(), ids, DateTime.Now.ToString(), SelectShopItem.user_id.ToString());
-                        if (!responseResult.success || responseResult.data == null)
+                        if (!responseResult.result || responseResult.data == null)
                         {
                             Text = responseResult.msg;
                             MsgBrush = "Red";

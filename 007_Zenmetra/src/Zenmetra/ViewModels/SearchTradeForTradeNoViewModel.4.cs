@@ -58,9 +58,9 @@ namespace Zenmetra.ViewModels
         /// <param name="mySqlTransaction"></param>
         private void SaveOrderDetails(Trade trade, Order item, TradeInfo zenmetraTrade, MySqlTransaction mySqlTransaction)
         {
-            int trade_id = zenmetraTrade.ID;
+            int trade_id = zenmetraTrade.TradeId;
             OrderInfo orderInfo = new OrderInfo();
-            orderInfo.TradeID = trade_id;
+            orderInfo.TradeId = trade_id;
             orderInfo.OriginalName = item.Title;
             // An empty name means the goods record was not found, so the title is used. The second
             // call is answered from the cache when the first one found the goods.
@@ -140,14 +140,14 @@ namespace Zenmetra.ViewModels
 
             // Package items are updated only for a merged trade whose SKU text changed. The old
             // attribute is passed before it is overwritten below.
-            if (skuPropertiesName != oldOrderInfo.StockAttr && zenmetraTrade.MergedID > 0)
+            if (skuPropertiesName != oldOrderInfo.StockAttr && zenmetraTrade.MergedId > 0)
             {
-                Packages.PackageCatalog.SavePackageItems(zenmetraTrade.MergedID, zenmetraTrade.ID, zenmetraTrade.TradeNo,
-                    oldOrderInfo.OrderID, oldOrderInfo.OrderNo, oldOrderInfo.StockAttr, skuPropertiesName, null);
+                Packages.PackageCatalog.SavePackageItems(zenmetraTrade.MergedId, zenmetraTrade.TradeId, zenmetraTrade.TradeNo,
+                    oldOrderInfo.OrderId, oldOrderInfo.OrderNo, oldOrderInfo.StockAttr, skuPropertiesName, null);
             }
-            // Keeping the stored OrderID makes the update replace the existing row instead of
+            // Keeping the stored OrderId makes the update replace the existing row instead of
             // creating another.
-            orderInfo.OrderID = oldOrderInfo.OrderID;
+            orderInfo.OrderId = oldOrderInfo.OrderId;
             currentOrder.Update(orderInfo, mySqlTransaction);
         }
 

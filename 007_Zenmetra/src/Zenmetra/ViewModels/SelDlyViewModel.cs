@@ -25,6 +25,12 @@ namespace Zenmetra.ViewModels
 
         UserDlyForms dlyBll = new UserDlyForms();
 
+        public SelDlyViewModel()
+        {
+            MouseDoubleClickCommand = new DelegateCommand<Window>(MouseDoubleClickCommandExecute);
+            LstNormal = new ObservableCollection<string>();
+        }
+
 
         #region 属性定义
         public DelegateCommand<Window> MouseDoubleClickCommand { get; set; }

@@ -610,7 +610,7 @@ namespace Zenmetra.ViewModels
             var resut = window.ShowDialog();
             if (resut.GetValueOrDefault() && resut.HasValue && window.ViewModel.SelectedTemplate != null)
             {
-                Designer designer = new Designer(window.ViewModel.SelectedTemplate.TemplateFile, true);
+                Views.Designer designer = new Views.Designer(window.ViewModel.SelectedTemplate.TemplateFile, true);
                 designer.ShowDialog();
                 LoadTemplates();
             }
@@ -714,7 +714,7 @@ namespace Zenmetra.ViewModels
             }
             else
             {
-                Designer window = new Designer(fileName, false);
+                Views.Designer window = new Views.Designer(fileName, false);
                 window.ShowDialog();
             }
             LoadTemplates();

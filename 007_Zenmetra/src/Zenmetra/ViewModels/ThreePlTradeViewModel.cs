@@ -144,13 +144,13 @@ namespace Zenmetra.ViewModels
                     TradePrintRecordList = new ObservableCollection<PrintRecordsInfo>();
                     return;
                 }
-                // An empty Tid returns without touching either list, so the previous trade's rows
+                // An empty TradeNo returns without touching either list, so the previous trade's rows
                 // stay visible.
-                if (string.IsNullOrEmpty(SelectedTrade.Tid))
+                if (string.IsNullOrEmpty(SelectedTrade.TradeNo))
                     return;
                 //重新载入数据
-                OrderList = new ObservableCollection<OrderInfo>(OrderService.GetModelList(SelectedTrade.Tid));
-                TradePrintRecordList = new ObservableCollection<PrintRecordsInfo>(PrintRecordService.GetModelByTradeNo(SelectedTrade.Tid));
+                OrderList = new ObservableCollection<OrderInfo>(OrderService.GetModelList(SelectedTrade.TradeNo));
+                TradePrintRecordList = new ObservableCollection<PrintRecordsInfo>(PrintRecordService.GetModelByTradeNo(SelectedTrade.TradeNo));
             }
             catch (Exception ex) { logger.Error(string.Format("更新订单数据列表出现异常：{0}。", ex.Message), ex); }
         }

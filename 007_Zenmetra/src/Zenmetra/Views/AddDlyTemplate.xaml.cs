@@ -24,7 +24,7 @@ namespace Zenmetra.Views
         /// </summary>
         private GroupBox oldGb;
         public Zenmetra.ViewModels.AddDlyTemplateViewModel ViewModel { get; set; }
-        public AddDlyTemplate()
+        public AddDlyTemplate(ActionType actionType, bool isDz)
         {
             if (LoadViewXaml == false)
             {
@@ -33,6 +33,9 @@ namespace Zenmetra.Views
                 System.Windows.Application.LoadComponent(this, resourceLocater);
                 LoadViewXaml = true;
             }
+            ViewModel = new Zenmetra.ViewModels.AddDlyTemplateViewModel(actionType, isDz);
+            DataContext = ViewModel;
+            ViewModel.Init();
         }
 
 

@@ -16,7 +16,7 @@ namespace Zenmetra.Views
         /// <summary>
         /// Only wires up the XAML date editors and grid; no logic here.
         /// </summary>
-        public AnalyseArea()
+        public AnalyseArea(int shopId)
         {
             InitializeComponent();
         }

@@ -7,5 +7,12 @@ namespace Zenmetra.Views
     /// </summary>
     public partial class AnalyseBuyer : BaseWindow
     {
+        public AnalyseBuyer(int shopId)
+        {
+            InitializeComponent();
+            var viewModel = new TradeAnalysis.BuyerAnalysisViewModel(shopId);
+            DataContext = viewModel;
+            viewModel.LoadDefaultRange();
+        }
     }
 }

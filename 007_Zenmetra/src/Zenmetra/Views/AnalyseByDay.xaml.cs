@@ -14,9 +14,12 @@ namespace Zenmetra.Views
     /// </summary>
     public partial class AnalyseByDay : BaseWindow
     {
-        public AnalyseByDay()
+        public AnalyseByDay(int shopId)
         {
             InitializeComponent();
+            ViewModel = new AnalyseByDayViewModel(shopId);
+            DataContext = ViewModel;
+            ViewModel.Init();
         }
 
         /// <summary>

@@ -17,6 +17,13 @@ namespace Zenmetra.Views
         /// </summary>
         private Zenmetra.ViewModels.AnalyseByExpressCompanyViewModel viewModel;
 
+        public AnalyseByExpressCompany(int shopId) {
+            this.InitializeComponent();
+            this.ViewModel = new Zenmetra.ViewModels.AnalyseByExpressCompanyViewModel(shopId);
+            this.DataContext = this.ViewModel;
+            this.ViewModel.Init();
+        }
+
         /// <summary>
         /// 属性
         /// </summary>

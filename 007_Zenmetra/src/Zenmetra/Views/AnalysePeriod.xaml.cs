@@ -10,6 +10,9 @@ namespace Zenmetra.Views
         public AnalysePeriod(int shopId)
         {
             InitializeComponent();
+            var viewModel = new TradeStatistics.TradeStatisticsViewModel(shopId);
+            DataContext = viewModel;
+            viewModel.LoadDefaultFilters();
         }
     }
 }

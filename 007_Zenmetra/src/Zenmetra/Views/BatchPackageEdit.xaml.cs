@@ -8,6 +8,11 @@ namespace Zenmetra.Views
 
     public partial class BatchPackageEdit : Controls.BaseWindow
     {
+        public BatchPackageEdit()
+        {
+            InitializeComponent();
+        }
+
         private PackageBillingViewModel VM { get; set; }
 
         public BatchPackageEdit(List<PackageInfo> packages) : this()

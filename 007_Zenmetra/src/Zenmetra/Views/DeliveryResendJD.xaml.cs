@@ -22,6 +22,14 @@ using System.ComponentModel;
             this.InitializeComponent();
         }
 
+        public DeliveryResendJD(LoginInfo loginInfo) : this()
+        {
+            this.ViewModel = new DeliveryResendJDViewModel();
+            this.ViewModel.LoginInfo = loginInfo;
+            this.DataContext = this.ViewModel;
+            this.ViewModel.Init();
+        }
+
         /// <summary>
         /// ViewModel
         /// </summary>

@@ -11,6 +11,13 @@ namespace Zenmetra.Views
     /// </summary>
     public partial class DownTBFXOrder : BaseWindow
     {
+        public DownTBFXOrder(LoginInfo login)
+        {
+            InitializeComponent();
+            ViewModel = new DownTBFXOrderViewModel(login);
+            DataContext = ViewModel;
+            ViewModel.Init();
+        }
 
         /// <summary>
         /// Private setter, so only this window can assign its view model.

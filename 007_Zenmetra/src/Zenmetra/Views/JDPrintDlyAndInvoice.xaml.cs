@@ -22,6 +22,11 @@ namespace Zenmetra.Views
     /// </summary>
     public partial class JDPrintDlyAndInvoice : BaseWindow
     {
+        public JDPrintDlyAndInvoice()
+        {
+            InitializeComponent();
+        }
+
         public JDPrintDlyAndInvoiceViewModel ViewModel { get; set; }
 
         public JDPrintDlyAndInvoice(List<TradeInfo> mdOrders,bool genPrintNo, bool isGarroren, bool isReGenerateOld, LoginInfo loginInfo)

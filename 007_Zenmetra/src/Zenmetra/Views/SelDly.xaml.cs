@@ -13,11 +13,17 @@ namespace Zenmetra.Views
     /// </summary>
     public partial class SelDly : BaseWindow
     {
+        public SelDly(int num, int undefinedNum, int type)
+        {
+            InitializeComponent();
+            ViewModel = new SelDlyViewModel();
+            DataContext = ViewModel;
+            ViewModel.Init(this, num, undefinedNum, type);
+            Loaded += _win_Loaded;
+        }
         public SelDlyViewModel ViewModel {get;set;}
         private void _win_Loaded(object sender, RoutedEventArgs e)
         {
-            // ViewModel must be assigned before this handler runs, or the call throws
-            // NullReferenceException.
             ViewModel.BindDlyForms(this);
         }
     }

@@ -51,7 +51,7 @@ namespace Zenmetra.Views
                     CreateBarCode(point, new System.Drawing.Size(100, 30), "其他标志");
                     break;
                 case "CODE":
-                    CreateQrCodeBorder(point, new System.Drawing.Size(100, 100));
+                    CreateQRCode(point, new System.Drawing.Size(100, 100));
                     break;
                 case "备注":
                     CreateCustomerElement(point);
@@ -114,7 +114,7 @@ namespace Zenmetra.Views
             Canvas.SetLeft(image, point.X);
             Canvas.SetTop(image, point.Y);
             Canvas.Children.Add(image);
-            RegisterElement(image);
+            RegisterElementEvents(image);
         }
 
         /// <summary>

@@ -36,7 +36,7 @@ namespace Zenmetra.Views
             b.Width = d.Width;
 
             this.Canvas.Children.Add(b);
-            BringToFront(b);
+            RegisterElementEvents(b);
         }
 
 
@@ -53,7 +53,7 @@ namespace Zenmetra.Views
             b.Width =d.Width;
             b.Height = d.Height;
             this.Canvas.Children.Add(b);
-            BringToFront(b);
+            RegisterElementEvents(b);
 
         }
 
@@ -102,7 +102,7 @@ namespace Zenmetra.Views
             l.SetValue(Canvas.TopProperty, (Double)c.Y);
 
             Canvas.Children.Add(l);
-            BringToFront(l);
+            RegisterElementEvents(l);
 
         }
 
@@ -146,7 +146,7 @@ namespace Zenmetra.Views
                     l.SetValue(Canvas.TopProperty, (Double)rect.Y);
 
                     Canvas.Children.Add(l);
-                    BringToFront(l);
+                    RegisterElementEvents(l);
                 }
             }
         }
@@ -186,7 +186,7 @@ namespace Zenmetra.Views
                     i++;
 
                     Canvas.Children.Add(element);
-                    BringToFront(element);
+                    RegisterElementEvents(element);
 
                 }
             }
@@ -227,7 +227,7 @@ namespace Zenmetra.Views
 
             Canvas.Children.Add(table);
 
-            BringToFront(table);
+            RegisterElementEvents(table);
 
         }
 

@@ -188,11 +188,11 @@ namespace Zenmetra.Views
             OrderInfo order = new OrderInfo();
             OrderFulfillment.TradeSyncViewModel.SetDealCount(order, 2);
             OrderFulfillment.TradeSyncViewModel.SetDealPrice(order, 1.5);
-            SetItemName2(order, GetResourceString(310162));
+            OrderFulfillment.TradeSyncViewModel.SetItemName(order, GetResourceString(310162));
             global::App.Orders.TradeFieldAccessors.SetOrderId(order, 1);
             OrderFulfillment.TradeSyncViewModel.SetStockAttr(order, GetResourceString(308320));
-            SetSellCode2(order, GetResourceString(308346));
-            SetItemCode2(order, GetResourceString(308330));
+            OrderFulfillment.TradeSyncViewModel.SetSellCode(order, GetResourceString(308346));
+            OrderFulfillment.TradeSyncViewModel.SetItemCode(order, GetResourceString(308330));
             data.Orders.Add(order);
             return data;
         }

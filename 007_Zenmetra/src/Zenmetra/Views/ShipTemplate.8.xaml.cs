@@ -55,7 +55,7 @@ namespace Zenmetra.Views
                         int otPt = (int)Convert.ToDouble(grid.GetValue(Canvas.TopProperty)), ofPt = (int)Convert.ToDouble(grid.GetValue(Canvas.LeftProperty));
                         HotTable table = new HotTable();
                         table.Rectangle = new System.Drawing.Rectangle(new System.Drawing.Point(ofPt, otPt), new System.Drawing.Size((int)grid.ActualWidth, (int)grid.ActualHeight));
-                        table.FieldType = GetResourceString(276148);
+                        table.FieldType = (string)GetResourceString(276148);
                         // The grid is typed PRODHEAD only when its Name equals this literal
                         // exactly. Any other name gives PRODBODY.
                         table.Type = string.Equals(grid.Name, "配货明细") ? TableType.PRODHEAD : TableType.PRODBODY;
@@ -74,7 +74,7 @@ namespace Zenmetra.Views
                             var fcol = cols[j] as DataGridTextColumn;
                             if (fcol.Visibility != Visibility.Visible) continue;
                             HotColumn col = new HotColumn();
-                            col.Align = GetResourceString(17208);
+                            col.Align = (string)GetResourceString(17208);
                             col.FontFamily = grid.FontFamily.ToString();
                             col.FontSize = (int)grid.FontSize;
                             col.FontStyle = grid.FontStyle == FontStyles.Italic ? System.Drawing.FontStyle.Italic : System.Drawing.FontStyle.Regular;
@@ -102,7 +102,7 @@ namespace Zenmetra.Views
                         var panel = child as StackPanel;
                         int otPt = (int)Convert.ToDouble(panel.GetValue(Canvas.TopProperty)), ofPt = (int)Convert.ToDouble(panel.GetValue(Canvas.LeftProperty));
                         HotTable table = new HotTable();
-                        table.FieldType = GetResourceString(276148);
+                        table.FieldType = (string)GetResourceString(276148);
                         table.Type = string.Equals(panel.Name, "配货明细") ? TableType.PRODHEAD : TableType.PRODBODY;
                         table.Rows = new ObservableCollection<HotRow>();
                         // Children are read as TextBlocks laid out left to right. For example,
@@ -198,7 +198,7 @@ namespace Zenmetra.Views
                     }
                 }
                 // Success is reported only when CheckValueValid accepts the collected setting.
-                if (CheckValueValid(hotPrintSetting)) { MessageBox.Show("保存打印设置成功！"); }
+                if (global::App.Printing.HotPrintSettingStore.ApplyAndSave(hotPrintSetting)) { MessageBox.Show("保存打印设置成功！"); }
                 else { MessageBox.Show("保存打印设置失败！"); }
             }
             catch (Exception ex)

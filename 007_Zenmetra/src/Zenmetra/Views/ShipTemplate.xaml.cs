@@ -50,7 +50,7 @@ namespace Zenmetra.Views
         {
             // With no saved setting, nothing is drawn; the canvas stays as left by the earlier
             // clearing step.
-            hotPrintSetting = (HotPrintSetting)GetDefaultInstance();
+            hotPrintSetting = (HotPrintSetting)global::App.Printing.HotPrintSettingStore.Load();
             if (hotPrintSetting == null)
             {
                 return;
@@ -99,7 +99,7 @@ namespace Zenmetra.Views
                 foreach (var qrCode in hotPrintSetting.QrCodes)
                 {
                     var point = new System.Windows.Point(qrCode.Position.X, (double)qrCode.Position.Y);
-                    CreateQrCode(point, qrCode.Position.Size);
+                    CreateQRCode(point, qrCode.Position.Size);
                 }
                 foreach (var image in hotPrintSetting.Images)
                 {
@@ -113,7 +113,7 @@ namespace Zenmetra.Views
             {
                 // The error is logged and not rethrown, so anything drawn before the failure stays
                 // on the canvas.
-                logger.ErrorFormat(GetResourceString(308156), e);
+                logger.ErrorFormat((string)GetResourceString(308156), e);
             }
         }
 
@@ -149,22 +149,22 @@ namespace Zenmetra.Views
             // source value can be printed in several formats.
             shipPrintItems = new List<ShipPrintItem>
             {
-                new ShipPrintItem { Name = GetResourceString(308364), Value = GetResourceString(308376), Description = GetResourceString(308428) },
-                new ShipPrintItem { Name = GetResourceString(308478), Value = GetResourceString(308488), Description = GetResourceString(308538) },
-                new ShipPrintItem { Name = GetResourceString(308578), Value = GetResourceString(308588), Description = GetResourceString(308638) },
-                new ShipPrintItem { Name = GetResourceString(308678), Value = GetResourceString(308688), Description = GetResourceString(308738) },
-                new ShipPrintItem { Name = GetResourceString(308778), Value = GetResourceString(308788), Description = GetResourceString(308838) },
-                new ShipPrintItem { Name = GetResourceString(308878), Value = GetResourceString(308890), Description = GetResourceString(308942) },
-                new ShipPrintItem { Name = GetResourceString(43348), Value = GetResourceString(308984), Description = GetResourceString(309034) },
-                new ShipPrintItem { Name = GetResourceString(309076), Value = GetResourceString(309090), Description = GetResourceString(309148) },
-                new ShipPrintItem { Name = GetResourceString(309186), Value = GetResourceString(309090), Description = GetResourceString(309202) },
-                new ShipPrintItem { Name = GetResourceString(309242), Value = GetResourceString(309260), Description = GetResourceString(309310), Format = GetResourceString(18984) },
-                new ShipPrintItem { Name = GetResourceString(309352), Value = GetResourceString(309260), Description = GetResourceString(309368), Format = GetResourceString(19062) },
-                new ShipPrintItem { Name = GetResourceString(309408), Value = GetResourceString(309260), Description = GetResourceString(309426), Format = GetResourceString(19352) },
+                new ShipPrintItem { Name = (string)GetResourceString(308364), Value = (string)GetResourceString(308376), Description = (string)GetResourceString(308428) },
+                new ShipPrintItem { Name = (string)GetResourceString(308478), Value = (string)GetResourceString(308488), Description = (string)GetResourceString(308538) },
+                new ShipPrintItem { Name = (string)GetResourceString(308578), Value = (string)GetResourceString(308588), Description = (string)GetResourceString(308638) },
+                new ShipPrintItem { Name = (string)GetResourceString(308678), Value = (string)GetResourceString(308688), Description = (string)GetResourceString(308738) },
+                new ShipPrintItem { Name = (string)GetResourceString(308778), Value = (string)GetResourceString(308788), Description = (string)GetResourceString(308838) },
+                new ShipPrintItem { Name = (string)GetResourceString(308878), Value = (string)GetResourceString(308890), Description = (string)GetResourceString(308942) },
+                new ShipPrintItem { Name = (string)GetResourceString(43348), Value = (string)GetResourceString(308984), Description = (string)GetResourceString(309034) },
+                new ShipPrintItem { Name = (string)GetResourceString(309076), Value = (string)GetResourceString(309090), Description = (string)GetResourceString(309148) },
+                new ShipPrintItem { Name = (string)GetResourceString(309186), Value = (string)GetResourceString(309090), Description = (string)GetResourceString(309202) },
+                new ShipPrintItem { Name = (string)GetResourceString(309242), Value = (string)GetResourceString(309260), Description = (string)GetResourceString(309310), Format = (string)GetResourceString(18984) },
+                new ShipPrintItem { Name = (string)GetResourceString(309352), Value = (string)GetResourceString(309260), Description = (string)GetResourceString(309368), Format = (string)GetResourceString(19062) },
+                new ShipPrintItem { Name = (string)GetResourceString(309408), Value = (string)GetResourceString(309260), Description = (string)GetResourceString(309426), Format = (string)GetResourceString(19352) },
             };
             // All printable fields sit in this one group, which forms the single root node of the
             // tree.
-            var group = new GroupShipItem { Name = GetResourceString(309468), ShipPrintItems = shipPrintItems };
+            var group = new GroupShipItem { Name = (string)GetResourceString(309468), ShipPrintItems = shipPrintItems };
             groupShipItems.Add(group);
 
             tvParameters.ItemsSource = groupShipItems;

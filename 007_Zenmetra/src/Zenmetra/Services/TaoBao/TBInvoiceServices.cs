@@ -45,8 +45,8 @@ namespace Zenmetra.Services.TaoBao
 
                 var request = new AlibabaEinvoiceApplyGetRequest();
                 request.PlatformTid = tradeNo;
-                var response = client.Execute<AlibabaEinvoiceApplyGetResponse>(request, sessionKey, null);
-                // The result is true whenever Execute returns without throwing. Platform-side
+                var response = client.ExecuteWithSession<AlibabaEinvoiceApplyGetResponse>(request, sessionKey, null);
+                // The result is true whenever ExecuteWithSession returns without throwing. Platform-side
                 // errors stay inside data for the caller to check.
                 result.result = true;
                 result.data = response;
@@ -76,7 +76,7 @@ namespace Zenmetra.Services.TaoBao
                 var client = ShopSyncService.AppSettingsCache;
 
                 var request = new AlibabaEinvoiceSerialnoGenerateRequest();
-                var response = client.Execute<AlibabaEinvoiceSerialnoGenerateResponse>(request, sessionKey, null);
+                var response = client.ExecuteWithSession<AlibabaEinvoiceSerialnoGenerateResponse>(request, sessionKey, null);
                 result.result = true;
                 result.data = response;
                 return result;
@@ -149,7 +149,7 @@ namespace Zenmetra.Services.TaoBao
 
                 request.InvoiceItems_ = items;
               
-                var response = client.Execute<AlibabaEinvoiceCreatereqResponse>(request, sessionKey, null);
+                var response = client.ExecuteWithSession<AlibabaEinvoiceCreatereqResponse>(request, sessionKey, null);
 
                 result.result = true;
                 result.data = response;
@@ -187,7 +187,7 @@ namespace Zenmetra.Services.TaoBao
                 request.PlatformTid = platformTid;
                 request.PayeeRegisterNo = payeeRegisterNo;
 
-                var response = client.Execute<AlibabaEinvoiceCreateResultGetResponse>(request, sessionKey, null);
+                var response = client.ExecuteWithSession<AlibabaEinvoiceCreateResultGetResponse>(request, sessionKey, null);
 
                 result.result = true;
                 result.data = response;

@@ -2,6 +2,8 @@ namespace Zenmetra.Services._1688
 {
 	public partial class AliResult
 	{
+		// The base-constructor call, moved into a helper by the obfuscation; C# makes it implicitly.
+		private static void RegisterInstance(object instance) { }
 		/// <summary>
 		/// Defaults to false, so a result whose success is never set reads as failed.
 		/// </summary>
@@ -42,7 +44,7 @@ namespace Zenmetra.Services._1688
 		}
 
 		/// <summary>
-		/// Warmup runs before the instance is registered.
+		/// Warmup runs first on every construction.
 		/// </summary>
 		public AliResult() {
 			InitializeBase();

@@ -2,6 +2,8 @@ namespace Zenmetra.Services._1688
 {
 	public partial class BuyerContact
 	{
+		// The base-constructor call, moved into a helper by the obfuscation; C# makes it implicitly.
+		private static void RegisterInstance(object instance) { }
 		private string phoneValue;
 
 		private string imInPlatformValue;
@@ -39,8 +41,7 @@ namespace Zenmetra.Services._1688
 		}
 
 		/// <summary>
-		/// All three fields start null and change only through the setters; warmup runs before the
-		/// instance is registered.
+		/// All three fields start null and change only through the setters.
 		/// </summary>
 		public BuyerContact() {
 			InitializeBase();

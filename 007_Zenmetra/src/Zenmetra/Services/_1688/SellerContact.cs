@@ -2,6 +2,8 @@ namespace Zenmetra.Services._1688
 {
 	public partial class SellerContact
 	{
+		// The base-constructor call, moved into a helper by the obfuscation; C# makes it implicitly.
+		private static void RegisterInstance(object instance) { }
 		private string phoneValue;
 
 		private string imInPlatformValue;
@@ -39,8 +41,7 @@ namespace Zenmetra.Services._1688
 		}
 
 		/// <summary>
-		/// Each field is null until its setter runs; warmup always precedes registration of the new
-		/// instance.
+		/// Each field is null until its setter runs.
 		/// </summary>
 		public SellerContact() {
 			InitializeBase();

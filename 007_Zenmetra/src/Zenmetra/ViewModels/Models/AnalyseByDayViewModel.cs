@@ -71,6 +71,15 @@ namespace Zenmetra.ViewModels.Models
 
         private int _tradeType;
 
+        public AnalyseByDayViewModel(int shopId)
+        {
+            this._tradeType = shopId;
+            this.TypeChangedCommand = new DelegateCommand(this.GetDayData);
+            this.TimeBackwardCommand = new DelegateCommand(this.TimeBackward);
+            this.SetCurrentTimePeriodCommand = new DelegateCommand(this.SetCurrentTimePeriod);
+            this.TimeForwardCommand = new DelegateCommand(this.TimeForward);
+        }
+
         private DateTime _StartDatetime;
 
         private DateTime _EndDatetime;
