@@ -1,4 +1,4 @@
-// Stands for WPF's PresentationFramework, for the BackupDb tests under Mono only (Mono has no WPF): the
+// Stands for WPF's PresentationFramework, for the tests under Mono only (Mono has no WPF): the
 // window, the combo box and text box it names, and a message box that writes its text to the console and
 // answers OK, or No to a yes/no question (the tests decline to reopen the program). Built into the test
 // output only.

@@ -1,4 +1,4 @@
-// Stands for WPF's WindowsBase, for the BackupDb tests under Mono only: Mono's own WindowsBase leaves
+// Stands for WPF's WindowsBase, for the tests under Mono only: Mono's own WindowsBase leaves
 // Dispatcher.Invoke/BeginInvoke(Delegate, DispatcherPriority, object[]) unimplemented. One queue per
 // thread, run by PushFrame; Invoke from another thread waits for its turn there, as in WPF. Built into
 // the test output only, where it loads before Mono's copy.

@@ -1,5 +1,6 @@
-// Stands for WPF's PresentationCore, for the BackupDb tests under Mono only (Mono has no WPF): the base
-// of the window and its controls, and the click handler's argument type. Built into the test output only.
+// Stands for WPF's PresentationCore, for the tests under Mono only (Mono has no WPF): the base of the
+// windows and controls, the click handler's argument type, and Visibility, which view models hold in
+// fields. Built into the test output only; on Windows the real assembly loads from the GAC first.
 using System.Reflection;
 using System.Windows.Threading;
 
@@ -17,4 +18,6 @@ namespace System.Windows
     }
 
     public delegate void RoutedEventHandler(object sender, RoutedEventArgs e);
+
+    public enum Visibility { Visible, Hidden, Collapsed }
 }
