@@ -127,6 +127,8 @@ namespace DevExpress.Xpf.Grid
 
     public class GridControl : DataControlBase
     {
+        // The stand-in doesn't sort, so this is never raised.
+        public event RoutedEventHandler StartSorting;
     }
 
     public class TableViewHitInfo

@@ -126,7 +126,7 @@ namespace AccountSettings
             // The file is written before the in-memory settings change, so if saving throws,
             // memory still matches the file and the dialog stays open.
             AppConfigHelper.SaveConfig("配置信息", jsonStr);
-            StartupHelper.SetPayload(pvis);
+            StartupHelper.Payload = pvis;
             MessageBoxHelper.ShowMessage("配置成功！", "提醒", MessageBoxButton.OK, MessageBoxImage.Asterisk);
             p.Close();
         }

@@ -293,13 +293,13 @@ namespace ApiClientSupport
             {
                 LoginMatrixEcshop dialog = new LoginMatrixEcshop();
                 dialog.WindowStartupLocation = WindowStartupLocation.CenterScreen;
-                return CompleteLogin(ref loginInfo, platform, dialog.ShowDialog(), () => dialog.GetViewModel().LoginInfo, 186114);
+                return CompleteLogin(ref loginInfo, platform, dialog.ShowDialog(), () => dialog.ViewModel.LoginInfo, 186114);
             }
             if (platformCode.Equals(ResourceLookup.GetString2(151764)))
             {
                 LoginMatrix485 dialog = new LoginMatrix485();
                 dialog.WindowStartupLocation = WindowStartupLocation.CenterScreen;
-                return CompleteLogin(ref loginInfo, platform, dialog.ShowDialog(), () => dialog.GetViewModel().LoginInfo, 186134);
+                return CompleteLogin(ref loginInfo, platform, dialog.ShowDialog(), () => dialog.ViewModel.LoginInfo, 186134);
             }
             if (platformCode.Equals(ResourceLookup.GetString2(150586)))
             {

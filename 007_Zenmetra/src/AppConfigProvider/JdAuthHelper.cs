@@ -144,14 +144,14 @@ namespace AppConfigProvider
             {
                 return Tuple.Create<bool, string>(false, shopId);
             }
-            string ident = loginWindow.GetViewModel().GetLoginInfo().ShopIdent;
+            string ident = loginWindow.ViewModel.GetLoginInfo().ShopIdent;
             Zenmetra.BLL.Shop shop = new Zenmetra.BLL.Shop();
             Zenmetra.Models.ShopInfo info = shop.GetBy(d, ident);
             if (info == null || info.IsDeleted)
             {
                 throw new Exception(ResourceLookup.GetString2(175378));
             }
-            c = loginWindow.GetViewModel().GetLoginInfo();
+            c = loginWindow.ViewModel.GetLoginInfo();
             shopId = ident;
             c.Status = ResourceLookup.GetString2(83588);
             ShopLoader.LoadShopCollection().PushOne(c);

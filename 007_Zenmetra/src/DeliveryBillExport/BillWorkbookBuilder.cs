@@ -427,7 +427,7 @@ namespace DeliveryBillExport
             // Font height is in 1/20 of a point, so 400 gives a 20-point title.
             font.FontHeight = 400;
             style.SetFont(font);
-            style.Alignment = HSSFCellStyle.ALIGN_CENTER;
+            style.Alignment = NPOI.SS.UserModel.HorizontalAlignment.Center;
             return style;
         }
 
@@ -438,22 +438,22 @@ namespace DeliveryBillExport
         private HSSFCellStyle GetLineStyle(string type)
         {
             HSSFCellStyle style = (HSSFCellStyle)m_book.CreateCellStyle();
-            style.BorderBottom = HSSFCellStyle.BORDER_THIN;
-            style.BorderLeft = HSSFCellStyle.BORDER_THIN;
-            style.BorderRight = HSSFCellStyle.BORDER_THIN;
-            style.BorderTop = HSSFCellStyle.BORDER_THIN;
+            style.BorderBottom = NPOI.SS.UserModel.BorderStyle.Thin;
+            style.BorderLeft = NPOI.SS.UserModel.BorderStyle.Thin;
+            style.BorderRight = NPOI.SS.UserModel.BorderStyle.Thin;
+            style.BorderTop = NPOI.SS.UserModel.BorderStyle.Thin;
             style.WrapText = true;
             if (type.Equals("L"))
             {
-                style.Alignment = HSSFCellStyle.ALIGN_CENTER;
+                style.Alignment = NPOI.SS.UserModel.HorizontalAlignment.Center;
             }
             if (type.Equals("B"))
             {
-                style.Alignment = HSSFCellStyle.ALIGN_LEFT;
+                style.Alignment = NPOI.SS.UserModel.HorizontalAlignment.Left;
             }
             if (type.Equals("T"))
             {
-                style.Alignment = HSSFCellStyle.ALIGN_RIGHT;              
+                style.Alignment = NPOI.SS.UserModel.HorizontalAlignment.Right;              
             }
             return style;
         }

@@ -755,7 +755,7 @@ namespace DeliveryBillExport2
         {
             NPOI.HSSF.UserModel.HSSFCellStyle style = (NPOI.HSSF.UserModel.HSSFCellStyle)CreateCellStyle3(this.workbook);
 
-            SetAlignment(style, NPOI.HSSF.UserModel.HSSFCellStyle.ALIGN_CENTER);
+            SetAlignment(style, NPOI.SS.UserModel.HorizontalAlignment.Center);
 
             NPOI.HSSF.UserModel.HSSFFont font = (NPOI.HSSF.UserModel.HSSFFont)CreateFont3(this.workbook);
 
@@ -777,29 +777,29 @@ namespace DeliveryBillExport2
         {
             NPOI.HSSF.UserModel.HSSFCellStyle style = (NPOI.HSSF.UserModel.HSSFCellStyle)CreateCellStyle3(this.workbook);
 
-            SetBorderBottom(style, NPOI.HSSF.UserModel.HSSFCellStyle.BORDER_THIN);
+            SetBorderBottom(style, NPOI.SS.UserModel.BorderStyle.Thin);
 
-            SetBorderLeft(style, NPOI.HSSF.UserModel.HSSFCellStyle.BORDER_THIN);
+            SetBorderLeft(style, NPOI.SS.UserModel.BorderStyle.Thin);
 
-            SetBorderRight(style, NPOI.HSSF.UserModel.HSSFCellStyle.BORDER_THIN);
+            SetBorderRight(style, NPOI.SS.UserModel.BorderStyle.Thin);
 
-            SetBorderTop(style, NPOI.HSSF.UserModel.HSSFCellStyle.BORDER_THIN);
+            SetBorderTop(style, NPOI.SS.UserModel.BorderStyle.Thin);
 
             SetWrapText(style, true);
 
             if (TextEquals(alignment, GetResourceText(17220)))
             {
-                SetAlignment(style, NPOI.HSSF.UserModel.HSSFCellStyle.ALIGN_CENTER);
+                SetAlignment(style, NPOI.SS.UserModel.HorizontalAlignment.Center);
             }
 
             if (TextEquals(alignment, GetResourceText(17208)))
             {
-                SetAlignment(style, NPOI.HSSF.UserModel.HSSFCellStyle.ALIGN_LEFT);
+                SetAlignment(style, NPOI.SS.UserModel.HorizontalAlignment.Left);
             }
 
             if (TextEquals(alignment, GetResourceText(17236)))
             {
-                SetAlignment(style, NPOI.HSSF.UserModel.HSSFCellStyle.ALIGN_RIGHT);
+                SetAlignment(style, NPOI.SS.UserModel.HorizontalAlignment.Right);
             }
 
             return style;
@@ -851,7 +851,7 @@ namespace DeliveryBillExport2
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static object GetShopProperty(object c, object d)
         {
-            return ConfigAccess.AppConfigHelper.GetConfigValueForShop(c, d);
+            return ConfigAccess.AppConfigHelper.GetConfigValueForShop((string)c, (Zenmetra.Models.ShopInfo)d);
         }
 
         /// <summary>
@@ -1602,7 +1602,7 @@ namespace DeliveryBillExport2
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static void SetAlignment(object c, short d)
+        internal static void SetAlignment(object c, NPOI.SS.UserModel.HorizontalAlignment d)
         {
             ((NPOI.HSSF.UserModel.HSSFCellStyle)c).Alignment = d;
         }
@@ -1626,25 +1626,25 @@ namespace DeliveryBillExport2
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static void SetBorderBottom(object c, short d)
+        internal static void SetBorderBottom(object c, NPOI.SS.UserModel.BorderStyle d)
         {
             ((NPOI.HSSF.UserModel.HSSFCellStyle)c).BorderBottom = d;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static void SetBorderLeft(object c, short d)
+        internal static void SetBorderLeft(object c, NPOI.SS.UserModel.BorderStyle d)
         {
             ((NPOI.HSSF.UserModel.HSSFCellStyle)c).BorderLeft = d;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static void SetBorderRight(object c, short d)
+        internal static void SetBorderRight(object c, NPOI.SS.UserModel.BorderStyle d)
         {
             ((NPOI.HSSF.UserModel.HSSFCellStyle)c).BorderRight = d;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static void SetBorderTop(object c, short d)
+        internal static void SetBorderTop(object c, NPOI.SS.UserModel.BorderStyle d)
         {
             ((NPOI.HSSF.UserModel.HSSFCellStyle)c).BorderTop = d;
         }

@@ -420,8 +420,7 @@ namespace DesignerXml
 
             XmlNode imageNode = xml.CreateNode(XmlNodeType.Element, GetResourceString(25064), xml.DocumentElement.NamespaceURI);
             XmlAttribute imageAttribute = xml.CreateAttribute(GetResourceString(25078));
-            // GetImageDirectory must return a string or null, because of the cast.
-            imageAttribute.Value = (string)image.GetImageDirectory();
+            imageAttribute.Value = image.GetSavedPath();
             imageNode.Attributes.SetNamedItem(imageAttribute);
 
             itemNode.AppendChild(imageNode);

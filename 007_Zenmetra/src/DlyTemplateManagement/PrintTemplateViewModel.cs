@@ -195,7 +195,7 @@ namespace DlyTemplateManagement
         {
             try
             {
-                var printers = PrintQueueNames.GetInstalledPrinters();
+                var printers = PrintQueueNames.GetInstallPrinter();
                 // With no installed printers, Printers and the three selections keep their
                 // previous values.
                 if (printers.Count <= 0) { return; }

@@ -252,7 +252,7 @@ namespace FenxiaoOrderSync
                             for (int temP = 0; temP < rep.PurchaseOrders.Count; temP++)
                             {
                                 FenxiaoOrdersGetResponse.TopDpOrderDoDomain tpd = rep.PurchaseOrders[temP];
-                                tpd = TradeDecryption.ReceiverDataDecryptor.DecryptFenxiaoOrderReceiver(tpd, Login.SessionKey);
+                                tpd = TradeDecryption.ReceiverDataDecryptor.DecryptDpOrderReceiver(tpd, Login.SessionKey);
                                 _listPurchaseOrders.Add(tpd);
                             }
                         }

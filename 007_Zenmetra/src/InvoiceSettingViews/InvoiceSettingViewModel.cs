@@ -3,6 +3,7 @@ using log4net;
 using Newtonsoft.Json;
 using System;
 using System.Collections.ObjectModel;
+using System.Linq;
 using System.Windows;
 using Clock;
 using Dialogs;
@@ -130,6 +131,32 @@ namespace InvoiceSettingViews
                 selectedShopType = value;
                 RaisePropertyChanged(() => SelectedShopType);
             }
+        }
+
+        /// <summary>
+        /// The channels are the advance Taobao logins; the types are those channels' invoice
+        /// platform codes. A stored setting fills the fields, otherwise the current shop's type
+        /// is preselected and saving inserts a new one.
+        /// </summary>
+        public InvoiceSettingViewModel(LoginInfo loginInfo)
+        {
+            currentShop = loginInfo;
+            ShopList = new ObservableCollection<LoginInfo>(global::LoginSupport.ShopLoader.LoadShopCollection().List.Where(IsAdvanceTaoBaoLogin));
+            ShopTypeList = new ObservableCollection<CodeNameListItem>(ShopList.Select(l => l.ShopType).Distinct()
+                .Select(t => new CodeNameListItem(ShopTypeInfo.TBShopTypeInvoice(t), ShopTypeInfo.ShopType2Cn(t))));
+            invoiceSettingModel = invoiceSetting.GetModel(loginInfo.ShopIdent);
+            isNew = invoiceSettingModel == null;
+            if (isNew)
+            {
+                SelectedShopType = ShopTypeList.FirstOrDefault(new LoginFilterContext { owner = this, loginInfo = loginInfo }.MatchesLoginShopType);
+                return;
+            }
+            PayeeRegisterNo = invoiceSettingModel.PayeeRegisterNo;
+            PayeeAddress = invoiceSettingModel.PayeeAddress;
+            PayeeName = invoiceSettingModel.PayeeName;
+            PayeeOperator = invoiceSettingModel.PayeeOperator;
+            SelectShopInfo = ShopList.FirstOrDefault(IsModelInvoiceShop);
+            SelectedShopType = ShopTypeList.FirstOrDefault(IsModelPlatform);
         }
 
         /// <summary>

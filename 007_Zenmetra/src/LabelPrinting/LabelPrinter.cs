@@ -207,7 +207,7 @@ namespace LabelPrinting
                     pd.DocumentName = string.Format(LookupString(19706), tradeinfo.TradeNo);
                     pd.Print();
                     // Delivery sync runs only when Print returned without an exception.
-                    CallForwarder.DeliverySyncWorker.grceJl37vX(tradeinfo, "", false);
+                    CallForwarder.DeliverySyncWorker.AddPrintRecords(tradeinfo, "", false);
                 }
                 catch (Exception e)
                 {

@@ -19,6 +19,10 @@ namespace Notifications
             this.stay = stay;
         }
 
+        // Declared by the class's other piece, which is not in the repository; without it, the
+        // call does nothing.
+        partial void Init();
+
         public void Notify(String LastMax)
         {
         }

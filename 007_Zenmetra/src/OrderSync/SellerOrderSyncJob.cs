@@ -91,7 +91,7 @@ namespace OrderSync
             try
             {
                 // Asks for one record only, to read totalRecord before paging.
-                Zenmetra.Common.Models.ApiResult<string> response = Zenmetra.Services._1688.AliApiService.jp2jWxuk8Z(GetSessionKey(Login), FromDate.Ext_ToTimestamp(), ToDate.Ext_ToTimestamp(), status.ToLower(), 1, 1);
+                Zenmetra.Common.Models.ApiResult<string> response = Zenmetra.Services._1688.AliApiService.GetOrderList(GetSessionKey(Login), FromDate.Ext_ToTimestamp(), ToDate.Ext_ToTimestamp(), status.ToLower(), 1, 1);
                 if (!response.result)
                 {
                     throw new Exception(string.Format(GetResourceString2(85522), response.msg));
@@ -111,7 +111,7 @@ namespace OrderSync
                 {
                     this.InvokeLoginCallback(new ShopSessions.ShopLoginEventArgs(Login, string.Format(GetResourceString2(85562), current)));
                     page = current;
-                    response = Zenmetra.Services._1688.AliApiService.jp2jWxuk8Z(GetSessionKey(Login), FromDate.Ext_ToTimestamp(), ToDate.Ext_ToTimestamp(), status.ToLower(), current, PageSize);
+                    response = Zenmetra.Services._1688.AliApiService.GetOrderList(GetSessionKey(Login), FromDate.Ext_ToTimestamp(), ToDate.Ext_ToTimestamp(), status.ToLower(), current, PageSize);
                     if (!response.result)
                     {
                         throw new Exception(string.Format(GetResourceString2(85522), response.msg));
@@ -169,7 +169,7 @@ namespace OrderSync
                         // Resets the count so each order gets its own retry budget in
                         // SaveSellerOrder.
                         this.saveRetryCount = 0;
-                        Zenmetra.Common.Models.ApiResult<string> response = Zenmetra.Services._1688.AliApiService.DLhjD5hXbv(GetSessionKey(Login), orders.baseInfo.Id.ToString());
+                        Zenmetra.Common.Models.ApiResult<string> response = Zenmetra.Services._1688.AliApiService.GetSiteItem(GetSessionKey(Login), orders.baseInfo.Id.ToString());
                         if (!response.result)
                         {
                             // Throwing here leaves the loop. Orders still queued behind this one

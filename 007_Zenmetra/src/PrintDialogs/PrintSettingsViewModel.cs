@@ -165,7 +165,7 @@ namespace PrintDialogs
                 // A new collection replaces the old one, so calling this again does not duplicate
                 // entries, and the binding gets a single change.
                 Printers = new ObservableCollection<string>();
-                List<string> _PNames = PrintQueueNames.GetPrinterNames();
+                List<string> _PNames = PrintQueueNames.GetInstallPrinter();
                 for (int _Index = 0, _Count = _PNames.Count; _Index < _Count; _Index++)
                 {
                     string p = _PNames[_Index];

@@ -15,6 +15,16 @@ namespace PrintItemShapes
         {
 
         }
+
+        public DashedBorderShape(int x, int y, int width, int height, float weight, DashStyle style)
+        {
+            X = x;
+            Y = y;
+            Width = width;
+            Height = height;
+            Weight = weight;
+            Style = style;
+        }
         /// <summary>
         /// Minimums are enforced before the rectangle is built, and Bounds takes the painted
         /// rectangle, so hit tests use the result of the last paint.

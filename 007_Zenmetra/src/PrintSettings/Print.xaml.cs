@@ -264,7 +264,7 @@ namespace PrintSettings
 
                 string fhPrinterName = (string)AppConfigHelper.ReadConfigValue("FHPrintName");
 
-                List<string> installedPrinters = PrintQueueNames.GetInstalledPrinters();
+                List<string> installedPrinters = PrintQueueNames.GetInstallPrinter();
 
                 // With no printers installed, Printers stays unset and only the prompt is shown.
                 // The print document is still created below.

@@ -45,7 +45,7 @@ namespace PrintSetup
             try
             {
                 // 获取打印机名集合
-                List<String> printers = PrintQueueNames.GetLocalPrinters();
+                List<String> printers = PrintQueueNames.GetInstallPrinter();
                 // 集合不为空
                 if (printers.Count > 0)
                 {

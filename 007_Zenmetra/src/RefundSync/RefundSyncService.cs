@@ -156,7 +156,7 @@ namespace RefundSync
                     // logging; every other failure is only logged.
                     if (result.code == 3114 || result.code == 3121)
                     {
-                        ShopSyncService.HandleSessionError(LoginInfo);
+                        ShopSyncService.RefreshLogin(LoginInfo);
                     }
                     log.ErrorFormat(GetString(212834), string.Concat(result.code, result.msg));
                     return;

@@ -55,6 +55,15 @@ namespace RulesEditor
         private ActionType actionType;
         #endregion
 
+        public RulesEditViewModel(ActionType actionType, int listTemPrommId, RulesInfo rulesInfo)
+        {
+            this.SetActionType(actionType);
+            this.listTemPrommId = listTemPrommId;
+            this.CurrentRulesInfo = rulesInfo;
+            this.RegionBingding = new RegionBindingViewModel();
+            this.PopulateRegionSelection();
+        }
+
         public ActionType GetActionType()
         {
             return this.actionType;
@@ -225,7 +234,7 @@ namespace RulesEditor
                 int existId = 0;
 
                 // Only new rules are checked for duplicates; updates go straight to the database.
-                if (rulesBll.Exsist(this.CurrentRulesInfo, ref existId))
+                if (rulesBll.Exsist(this.CurrentRulesInfo, out existId))
                 {
                     MessageBoxHelper.ShowMessage("该规则已存在", "温馨提示", System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Asterisk);
 

@@ -68,7 +68,7 @@ namespace SellerSessionSync
 				{
 					return true;
 				}
-				ApiResult<string> apiResult2 = PddServices.ZenmetraApiService.hUm0gK8bStr(GetAccessToken(), GetSessionId(c), GetShopIdent(c), GetSellerId(c));
+				ApiResult<string> apiResult2 = PddServices.ZenmetraApiService.GetSignedShopRequest(GetAccessToken(), GetSessionId(c), GetShopIdent(c), GetSellerId(c));
 				if (!IsSuccess(apiResult2))
 				{
 					LogError(Logger, LoadMessageText(96766), GetResultCode(apiResult2), GetResultMessage(apiResult2));

@@ -55,6 +55,21 @@ namespace ShopAuthorization2
         private string _shopType;
         private string _shopIdent;
 
+        /// <summary>
+        /// Wires the commands to their steps, as the other authorization view models do, and starts
+        /// on the unbound view. loginInfo is the shop being re-authorized, or null for a new shop.
+        /// </summary>
+        public ShopAuthorizationViewModel(LoginInfo loginInfo)
+        {
+            SetLoginInfo(loginInfo);
+            GetAuthCodeCommand = new DelegateCommand(OpenUrl);
+            CopyAuthCodeCommand = new DelegateCommand(CopyCode);
+            BackAuthCodeCommand = new DelegateCommand(HiddenBtn);
+            LoginCommand = new DelegateCommand<Window>(Login);
+            IsEnabledOpen = true;
+            HiddenBtn();
+        }
+
         public DelegateCommand<Window> GetCancelCommand()
         {
             return _cancelCommand;
@@ -442,7 +457,7 @@ namespace ShopAuthorization2
                             long cityId;
                             if (areaIdList.Length > 1 && long.TryParse(areaIdList[1], out cityId))
                             {
-                                var cityList = JdApiGateway.GetCityAreaList(provinceId, loginInfo.SessionKey);
+                                var cityList = JdApiGateway.AreaCityGet(provinceId, loginInfo.SessionKey);
                                 if (cityList != null && cityList.Count > 0)
                                 {
                                     var city = cityList.FirstOrDefault(r => r.Id == cityId);

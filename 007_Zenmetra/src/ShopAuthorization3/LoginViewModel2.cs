@@ -380,7 +380,7 @@ namespace ShopAuthorization3
             {
                 return;
             }
-            List<Area> cities = JdApiGateway.GetCityAreaList(provinceId, loginInfo.SessionKey);
+            List<Area> cities = JdApiGateway.AreaCityGet(provinceId, loginInfo.SessionKey);
             if (cities != null && cities.Count > 0)
             {
                 Area city = cities.FirstOrDefault(o => o.Id == cityId);

@@ -89,7 +89,7 @@ namespace ShopLogin
         internal static Tuple<bool,string> LoginToShop(ref LoginInfo loginInfo, string type = "xiaodian" )
         {
             string shopIndentValue = null;
-            var account = new LoginXiaoDian(loginInfo, type);
+            var account = new LoginMgjView(loginInfo, type);
             account.WindowStartupLocation = WindowStartupLocation.CenterScreen;
             var dialogResult = account.ShowDialog();
             // ShowDialog returns a nullable bool; both null and false count as cancelled, leaving

@@ -90,7 +90,7 @@ namespace ShopLogin4
                 return Tuple.Create(false, shopIdent);
             }
 
-            shopIdent = loginView.ConvergeLoginViewModel().LoginInfo.ShopIdent;
+            shopIdent = loginView.GetViewModel().GetLoginInfo().ShopIdent;
             Zenmetra.BLL.Shop bll = new Zenmetra.BLL.Shop();
             var result = bll.GetBy(platform, shopIdent);
             // The shop must already exist locally and not be deleted. Otherwise this throws after
@@ -101,7 +101,7 @@ namespace ShopLogin4
             }
             else
             {
-                model = loginView.ConvergeLoginViewModel().LoginInfo;
+                model = loginView.GetViewModel().GetLoginInfo();
             }
             model.Status = "Pass";
             var s = ShopLoader.LoadShopCollection().PushOne(model);

@@ -63,7 +63,7 @@ namespace ShopManagement
                 }
                 else
                 {
-                    Zenmetra.Models.ShopInfo shopInfo = found.ShopInfo;
+                    Zenmetra.Models.ShopInfo shopInfo = found;
                     flag = shopInfo.IsDeleted;
                 }
             }
@@ -92,7 +92,7 @@ namespace ShopManagement
                 }
                 else
                 {
-                    Zenmetra.Models.ShopInfo shopInfo = saved.ShopInfo;
+                    Zenmetra.Models.ShopInfo shopInfo = saved;
                     isMissing = shopInfo.IsDeleted;
                 }
                 if (!isMissing)

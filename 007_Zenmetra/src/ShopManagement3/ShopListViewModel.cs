@@ -908,7 +908,7 @@ namespace ShopManagement3
                 // and falls through to the generic TradeSyncService at the end.
                 if (c.IsQMFX && c.ShopIdent.StartsWith(GetResourceString(324718)))
                 {
-                    ErntmNVtObnYdeqq4bR.TradeSyncWorker qmfxWorker = new ErntmNVtObnYdeqq4bR.TradeSyncWorker();
+                    TradeSync.FyTradeSyncWorker qmfxWorker = new TradeSync.FyTradeSyncWorker();
                     qmfxWorker.IsForceUpdate = matrixViewModel.IsForceUpdate;
                     qmfxWorker.FromDate = matrixViewModel.StartCreated;
                     qmfxWorker.ToDate = matrixViewModel.EndCreated;
@@ -1021,7 +1021,7 @@ namespace ShopManagement3
                 YouZanTradeSyncJob youZanJob = new YouZanTradeSyncJob();
                 youZanJob.FromDate = yzViewModel.StartCreated;
                 youZanJob.ToDate = yzViewModel.EndCreated;
-                youZanJob.SetTradeIds(yzViewModel.StatusList);
+                youZanJob.TradeIds = yzViewModel.StatusList;
                 youZanJob.Login = (LoginInfo)((ShoplistBindingViewModel)yzViewModel.ShoplistBinding).ShoplistSelectedItem;
                 youZanJob.AttrIsYzChecked = yzViewModel.AttrIsYzChecked;
                 job = youZanJob;

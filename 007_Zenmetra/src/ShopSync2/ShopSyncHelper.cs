@@ -64,7 +64,7 @@ namespace ShopSync2
                 }
 
                 string token = shop.CustomerCode.StartsWith(ResourceLookup.GetString2(81568))
-                    ? PayloadDecoder.DeobfuscateFromBase64(shop.CustomerCode.Substring(3))
+                    ? PayloadDecoder.Decode(shop.CustomerCode.Substring(3))
                     : UtilHelper.StringUnZip(shop.CustomerCode);
 
                 // The decoded value needs at least three comma-separated fields: session key, last
@@ -112,7 +112,7 @@ namespace ShopSync2
                 }
                 else
                 {
-                    ApiResult<string> result = AliApiService.RefreshAliTopSession(shop.SessionId.ToString(), shop.SellerId.ToString(), shop.ApiLicence);
+                    ApiResult<string> result = AliApiService.SubmitSign(shop.SessionId.ToString(), shop.SellerId.ToString(), shop.ApiLicence);
                     if (result.result == false)
                     {
                         Log.Info(string.Format(ResourceLookup.GetString2(82150), shop.ShopType, shop.ShopIdent, result.msg));
@@ -161,7 +161,7 @@ namespace ShopSync2
         {
             try
             {
-                ApiResult<string> result = AliApiService.LoginAliTopNew(o);
+                ApiResult<string> result = AliApiService.GetByCode(o);
                 if (result.result == false)
                 {
                     return false;

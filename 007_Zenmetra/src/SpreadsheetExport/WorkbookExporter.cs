@@ -48,10 +48,10 @@ namespace SpreadsheetExport
             // Paper size 9 is A4 in the Excel paper-size list.
             pt.PaperSize = 9;
             // Margins are in inches: .3937 inch is 1 cm, .5906 inch is 1.5 cm.
-            sheet.SetMargin(NPOI.HSSF.UserModel.HSSFSheet.LeftMargin, .3937007874015748D);
-            sheet.SetMargin(NPOI.HSSF.UserModel.HSSFSheet.RightMargin, .3937007874015748D);
-            sheet.SetMargin(NPOI.HSSF.UserModel.HSSFSheet.TopMargin, .5905511811023623D);
-            sheet.SetMargin(NPOI.HSSF.UserModel.HSSFSheet.BottomMargin, .5905511811023623D);
+            sheet.SetMargin(NPOI.SS.UserModel.MarginType.LeftMargin, .3937007874015748D);
+            sheet.SetMargin(NPOI.SS.UserModel.MarginType.RightMargin, .3937007874015748D);
+            sheet.SetMargin(NPOI.SS.UserModel.MarginType.TopMargin, .5905511811023623D);
+            sheet.SetMargin(NPOI.SS.UserModel.MarginType.BottomMargin, .5905511811023623D);
 
             var f = sheet.Footer;
             f.Center = LookupString(74076);
@@ -225,7 +225,7 @@ namespace SpreadsheetExport
         private HSSFCellStyle GetHeadingStyle()
         {
             HSSFCellStyle style1 = (HSSFCellStyle)hssfworkbook.CreateCellStyle();
-            style1.Alignment = NPOI.HSSF.UserModel.HSSFCellStyle.ALIGN_CENTER;
+            style1.Alignment = NPOI.SS.UserModel.HorizontalAlignment.Center;
             HSSFFont font2 = (HSSFFont)hssfworkbook.CreateFont();
             // FontHeight is in 1/20 point, so 400 is 20 pt.
             font2.FontHeight = 400;
@@ -244,16 +244,16 @@ namespace SpreadsheetExport
         private HSSFCellStyle GetStandardHeadTextStyle(string k)
         {
             HSSFCellStyle style3 = (HSSFCellStyle)hssfworkbook.CreateCellStyle();
-            style3.BorderBottom = NPOI.HSSF.UserModel.HSSFCellStyle.BORDER_THIN;
-            style3.BorderLeft = NPOI.HSSF.UserModel.HSSFCellStyle.BORDER_THIN;
-            style3.BorderRight = NPOI.HSSF.UserModel.HSSFCellStyle.BORDER_THIN;
-            style3.BorderTop = NPOI.HSSF.UserModel.HSSFCellStyle.BORDER_THIN;
+            style3.BorderBottom = NPOI.SS.UserModel.BorderStyle.Thin;
+            style3.BorderLeft = NPOI.SS.UserModel.BorderStyle.Thin;
+            style3.BorderRight = NPOI.SS.UserModel.BorderStyle.Thin;
+            style3.BorderTop = NPOI.SS.UserModel.BorderStyle.Thin;
             style3.WrapText = true;
 
             // Only the heading row passes this same lookup value and gets centered text.
             // GetStandardStyle passes "" instead.
             if (k.Equals(LookupString(17220)))
-                style3.Alignment = NPOI.HSSF.UserModel.HSSFCellStyle.ALIGN_CENTER;
+                style3.Alignment = NPOI.SS.UserModel.HorizontalAlignment.Center;
 
             return style3;
         }

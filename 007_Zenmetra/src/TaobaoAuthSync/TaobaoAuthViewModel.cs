@@ -21,8 +21,13 @@ namespace TaobaoAuthSync
     {
         private static readonly ILog Log = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
 
-        private ShopInfo shop;
+        private LoginInfo shop;
         private List<TaobaoAuthLogin> authLogs;
+
+        public TaobaoAuthViewModel(LoginInfo shop)
+        {
+            this.shop = shop;
+        }
 
         public List<TaobaoAuthLogin> AuthLogs
         {

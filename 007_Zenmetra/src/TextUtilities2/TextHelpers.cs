@@ -530,6 +530,13 @@ internal   static object ComputeHashBytes(object algorithm, object data) {
          return ((HashAlgorithm)algorithm).ComputeHash((byte[])data);
     }
 
+    /// <summary>
+    /// Hex digest (upper case) of text under the named format ("MD5" or "SHA1"); another name throws.
+    /// </summary>
+internal   static string HashString(object text, object format) {
+         return System.Web.Security.FormsAuthentication.HashPasswordForStoringInConfigFile((string)text, (string)format);
+    }
+
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 internal   static object ConvertHashToHex(object hash) {
       return BytesToHex(hash);

@@ -31,7 +31,7 @@ namespace TradeImport
         /// <summary>
         /// 主窗体
         /// </summary>
-        frm_outsIncident _outsIncident;
+        Window _outsIncident;
 
         /// <summary>
         /// 交易业务对象

@@ -32,7 +32,7 @@ using wdpRRxtnXZl0Kv49AXv;
 namespace TradeManagement
 {
     internal partial class TradeListViewModel : ZenmetraViewModel, IButtonMenuHandler,
-        IMainWindowListener, INavigationListener, ITradeEditor, IDeliveryFormHost
+        IMainWindowListener, INavigationListener, ITradeEditor, IReportExporter
     {
         private static Func<TradeInfo, bool> cachedTradeFilter;
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -120,7 +120,7 @@ namespace TradeManagement
                   trade.ReceiverName == selRows[index].ReceiverName &&
                   trade.ReceiverMobile == selRows[index].ReceiverMobile &&
                   trade.ReceiverPhone == selRows[index].ReceiverPhone &&
-                  trade.status == enumDeliveryStatus.待打印).ToList();
+                  trade.DlyBillStatus == 0).ToList();
                 if (list.Count > 0)
                 {
                     foreach (TradeInfo item in list)
@@ -298,7 +298,7 @@ namespace TradeManagement
             if (IsNullOrEmptyString(GetShopState(loginInfo)) || IsNullOrEmptyString(GetShopCity(loginInfo)))
             {
                 ShowMessageBox(GetResourceText(268788), "通知");
-                shopEdit = new ShopEdit(ActionType.Edit, loginInfo.shop);
+                shopEdit = new ShopEdit(ActionType.Edit, loginInfo);
                 shopEdit.ShowDialog();
                 return;
             }

@@ -64,7 +64,7 @@ namespace TradeManagement
             SearchDialogContext context = new SearchDialogContext();
             context.Page = this;
 
-            Zenmetra.AdvancedSearchv2 dialog = new Zenmetra.AdvancedSearchv2();
+            Zenmetra.AdvancedSearch dialog = new Zenmetra.AdvancedSearch();
             SetStartupLocation(dialog, WindowStartupLocation.CenterScreen);
 
             bool? result = dialog.ShowDialog();

@@ -18,7 +18,7 @@ using Zenmetra.ViewModels.TradeEditing;
 
 namespace TradeManagement
 {
-    partial class TradeListViewModel : ZenmetraViewModel, IButtonMenuHandler, IMainWindowListener, INavigationListener, ITradeEditor, INotifyQrcode
+    partial class TradeListViewModel : ZenmetraViewModel, IButtonMenuHandler, IMainWindowListener, INavigationListener, ITradeEditor, wdpRRxtnXZl0Kv49AXv.IReportExporter
     {
 
         #region Commands

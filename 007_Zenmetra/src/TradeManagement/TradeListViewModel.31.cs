@@ -172,7 +172,7 @@ namespace TradeManagement
                 // Only the displayed text is capped; the stored count stays exact. For example,
                 // 999 shows as "999", while 1000 stores 1000 and shows the resource text instead
                 // of the number.
-                SetTradeCountText(navItem, (string)count > 999 ? GetResourceText(248660) : count.ToString());
+                SetTradeCountText(navItem, count > 999 ? (string)GetResourceText(248660) : count.ToString());
             }
             catch (Exception ex)
             {

@@ -20,7 +20,7 @@ namespace TradeManagement
 			// Warmup runs before any static field is assigned, so the logger and the services
 			// below are created only after it returns.
 			InitializeCore();
-			logger = App.Dashboard.MainWindowViewModel.GetLogger(GetDeclaringType(GetCurrentMethod()));
+			logger = (log4net.ILog)App.Dashboard.MainWindowViewModel.GetLogger(GetDeclaringType(GetCurrentMethod()));
 			tradeService = new Zenmetra.BLL.Trade();
 			orderService = new Zenmetra.BLL.Order();
 			refreshLockD = new Zenmetra.DAL.TbSku();
@@ -152,7 +152,7 @@ namespace TradeManagement
 			SetTotalTradeCount((global::App.Dashboard.MainWindowViewModel)GetMainWindow2(), Sum);
 			// Totals up to 9999 are shown as digits; 10000 and above show a fixed resource text
 			// instead.
-			SetTotalTradeCountText((global::App.Dashboard.MainWindowViewModel)GetMainWindow2(), (string)Sum > 9999 ? GetResourceText(249908) : Sum.ToString());
+			SetTotalTradeCountText((global::App.Dashboard.MainWindowViewModel)GetMainWindow2(), Sum > 9999 ? (string)GetResourceText(249908) : Sum.ToString());
 			ApplyLeftNavSearch(GetMainWindow2(), "");
 		}
 

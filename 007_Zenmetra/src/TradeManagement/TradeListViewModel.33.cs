@@ -474,7 +474,7 @@ namespace TradeManagement
 
         internal static object ResolveBinding(object source, object path)
         {
-            return TextUtilities.TextHelper.iSIcgGLLJE(source, path);
+            return TextUtilities.TextHelper.JoinNonEmpty((string)source, (string)path);
         }
 
         internal static int GetFilterCreate(object filter)
@@ -621,7 +621,7 @@ namespace TradeManagement
 
         internal static object ResolveValue(object status)
         {
-            return bo6MJdXpkeSVQorYLdi.StatusResolver.NormalizeStatusName(status);
+            return ObjectUtils.StatusResolver.NormalizeStatusName(status);
         }
 
         internal static object GetMessage(object filter)

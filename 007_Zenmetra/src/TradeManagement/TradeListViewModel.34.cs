@@ -4,7 +4,7 @@ using System.Text;
 
 namespace TradeManagement
 {
-	partial class TradeListViewModel : Zenmetra.ViewModels.ZenmetraViewModel, Zenmetra.ViewModels.ButtonCommands.IButtonMenuHandler, Zenmetra.ViewModels.MainWindowEvents.IMainWindowListener, Zenmetra.ViewModels.NavigationEvents.INavigationListener, TradeEditing.ITradeEditor, wdpRRxtnXZl0Kv49AXv.IReportExporter
+	partial class TradeListViewModel : Zenmetra.ViewModels.ZenmetraViewModel, Zenmetra.ViewModels.ButtonCommands.IButtonMenuHandler, Zenmetra.ViewModels.MainWindowEvents.IMainWindowListener, Zenmetra.ViewModels.NavigationEvents.INavigationListener, Zenmetra.ViewModels.TradeEditing.ITradeEditor, wdpRRxtnXZl0Kv49AXv.IReportExporter
 	{
 		/// <summary>
 		/// Every helper takes object and casts it to one concrete type, so a wrong type throws
@@ -44,7 +44,7 @@ namespace TradeManagement
 
 		internal static object GetAdvancedSearchFilter(object search)
 		{
-			return ((Zenmetra.AdvancedSearchv2)search).FilterCondition;
+			return ((Zenmetra.AdvancedSearch)search).FilterCondition;
 		}
 
 		internal static bool IsBlankText(object text)
@@ -441,7 +441,7 @@ namespace TradeManagement
 
 		internal static object GetLongKeyedValue(object value, long key)
 		{
-			return DocumentFormatting.ValueFormatter.FormatLongValue(value, key);
+			return DocumentFormatting.ValueFormatter.StepCode(value, key);
 		}
 
 		internal static object GetLongKeyedValueOrDefault(object value, long key, bool useDefault)

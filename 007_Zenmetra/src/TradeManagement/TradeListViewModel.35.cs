@@ -53,7 +53,7 @@ namespace TradeManagement
 
         internal static void ForwardToSink(object value)
         {
-            ShopSyncService.Uari92aIroK(value);
+            ShopSyncService.RefreshLogin(value);
         }
 
         internal static bool GetIsSmart(TradeInfo trade)

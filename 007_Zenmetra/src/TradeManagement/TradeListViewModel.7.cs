@@ -66,6 +66,76 @@ namespace TradeManagement
             StartTask(GetTaskFactory(), exeAction);
         }
 
+        /// <summary>
+        /// DeleteHighlightTradeCommand: as ValidateAndProcessTrades, over the highlighted rows.
+        /// </summary>
+        private void RunBatchProcess()
+        {
+            Action exeAction = null;
+            var selection = new BatchSelection();
+            selection.Owner = this;
+            selection.tradeList = GridTrade.Ext_GetSelectedHighlight<TradeInfo>();
+            if (selection.tradeList == null || GetTradeCount3(selection.tradeList) <= 0)
+            {
+                ShowMessageWithButtons(ResolveDeletedChecked() ? GetResourceText(246712) : GetResourceText(246686), GetResourceText(732), MessageBoxButton.OK, MessageBoxImage.Asterisk);
+                return;
+            }
+
+            var state = new BatchProgress();
+            state.Context = selection;
+            state.processCount = GetTradeCount3(selection.tradeList);
+            if (ResolveDeletedChecked())
+            {
+                if (ShowMessageWithButtons(FormatText2(GetResourceText(246502), state.processCount), GetResourceText(732), MessageBoxButton.OKCancel, MessageBoxImage.Question) != MessageBoxResult.OK)
+                    return;
+                if (state.processCount > 100)
+                    ApplyLeftNavSearch(GetMainWindow2(), GetResourceText(264490));
+                exeAction = state.RevertDeletedTrades;
+            }
+            else
+            {
+                if (ShowMessageWithButtons(FormatText2(GetResourceText(246560), state.processCount), GetResourceText(110746), MessageBoxButton.OKCancel, MessageBoxImage.Question) != MessageBoxResult.OK)
+                    return;
+                if (state.processCount > 100)
+                    ApplyLeftNavSearch(GetMainWindow2(), GetResourceText(264512));
+                exeAction = state.VirtualDeleteTrades;
+            }
+            StartTask(GetTaskFactory(), exeAction);
+        }
+
+        /// <summary>
+        /// EditTradeCommand: several highlighted trades open the batch editor, one opens the editor.
+        /// </summary>
+        private void EditSelectedTrades()
+        {
+            var highlightTradeList = GridTrade.Ext_GetSelectedHighlight<TradeInfo>();
+            if (highlightTradeList.Count == 0)
+                return;
+            if (highlightTradeList.Count > 1)
+                new Zenmetra.Views.BatchEditTrade(highlightTradeList).ShowDialog();
+            else
+                new Zenmetra.Views.EditTrade(highlightTradeList[0]).ShowDialog();
+        }
+
+        /// <summary>
+        /// SelectedTradeChangedCommand: reloads the item and print-record lists of SelectedTrade.
+        /// </summary>
+        private void LoadSelectedTradeDetails()
+        {
+            try
+            {
+                if (SelectedTrade == null)
+                {
+                    OrderList = new System.Collections.ObjectModel.ObservableCollection<OrderInfo>();
+                    TradePrintRecordList = new System.Collections.ObjectModel.ObservableCollection<PrintRecordsInfo>();
+                    return;
+                }
+                OrderList = new System.Collections.ObjectModel.ObservableCollection<OrderInfo>(orderService.GetModelList(SelectedTrade.TradeId));
+                TradePrintRecordList = new System.Collections.ObjectModel.ObservableCollection<PrintRecordsInfo>(((Zenmetra.BLL.PrintRecords)printRecordService).GetModelByTradeNo(SelectedTrade.TradeNo));
+            }
+            catch (Exception ex) { logger.Error(ex.Message, ex); }
+        }
+
         private void PrepareTradeProcessing()
         {
             Action exeAction = null;

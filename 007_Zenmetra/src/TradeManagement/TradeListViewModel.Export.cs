@@ -127,29 +127,29 @@ namespace TradeManagement
         public static void WriteTradeWorkbook(List<TradeInfo> list, object FileName)
         {
             HSSFWorkbook hssfWorkbook = new HSSFWorkbook();
-            NPOI.HSSF.UserModel.HSSFSheet sheet = hssfWorkbook.CreateSheet("导出数据EXCEL");
+            NPOI.HSSF.UserModel.HSSFSheet sheet = (NPOI.HSSF.UserModel.HSSFSheet)hssfWorkbook.CreateSheet("导出数据EXCEL");
             // NPOI widths are in 1/256 of a character, so 3930 is about 15 characters.
             sheet.SetColumnWidth(0, 3930);
             sheet.SetColumnWidth(1, 3930);
             sheet.SetColumnWidth(2, 3930);
 
-            NPOI.HSSF.UserModel.HSSFRow dataRow = sheet.CreateRow(0);
+            NPOI.HSSF.UserModel.HSSFRow dataRow = (NPOI.HSSF.UserModel.HSSFRow)sheet.CreateRow(0);
 
-            NPOI.HSSF.UserModel.HSSFCell cell = dataRow.CreateCell(0);
+            NPOI.HSSF.UserModel.HSSFCell cell = (NPOI.HSSF.UserModel.HSSFCell)dataRow.CreateCell(0);
             cell.SetCellValue("全部导出信息");
             // Row 0 holds a title merged across columns 0 to 2, and row 1 holds the headers.
             sheet.AddMergedRegion(new NPOI.SS.Util.CellRangeAddress(0, 0, 0, 2));
 
-            dataRow = sheet.CreateRow(1);
-            cell = dataRow.CreateCell(0);
+            dataRow = (NPOI.HSSF.UserModel.HSSFRow)sheet.CreateRow(1);
+            cell = (NPOI.HSSF.UserModel.HSSFCell)dataRow.CreateCell(0);
             cell.SetCellValue("卖家昵称");
-            cell = dataRow.CreateCell(1);
+            cell = (NPOI.HSSF.UserModel.HSSFCell)dataRow.CreateCell(1);
             cell.SetCellValue("买家账号");
-            cell = dataRow.CreateCell(2);
+            cell = (NPOI.HSSF.UserModel.HSSFCell)dataRow.CreateCell(2);
             cell.SetCellValue("物流公司");
-            NPOI.HSSF.UserModel.HSSFCellStyle style = hssfWorkbook.CreateCellStyle(); //创建格式  
-            NPOI.HSSF.UserModel.HSSFFont font = hssfWorkbook.CreateFont(); //创建字体  
-            font.Boldweight = NPOI.HSSF.UserModel.HSSFFont.BOLDWEIGHT_BOLD; //字体风格  
+            NPOI.HSSF.UserModel.HSSFCellStyle style = (NPOI.HSSF.UserModel.HSSFCellStyle)hssfWorkbook.CreateCellStyle(); //创建格式  
+            NPOI.HSSF.UserModel.HSSFFont font = (NPOI.HSSF.UserModel.HSSFFont)hssfWorkbook.CreateFont(); //创建字体  
+            font.Boldweight = (short)NPOI.SS.UserModel.FontBoldWeight.Bold; //字体风格  
             style.SetFont(font); //将字体风格内容给格式  
             dataRow.RowStyle = style;
 
@@ -157,14 +157,14 @@ namespace TradeManagement
             {
                 // Data starts two rows down, so list item i lands on sheet row i + 2; e.g. the
                 // first trade is on row 2.
-                dataRow = sheet.CreateRow(i + 2);
+                dataRow = (NPOI.HSSF.UserModel.HSSFRow)sheet.CreateRow(i + 2);
                 TradeInfo tradeInfo = list[i];
-                cell = dataRow.CreateCell(0);
+                cell = (NPOI.HSSF.UserModel.HSSFCell)dataRow.CreateCell(0);
                 // Null fields are written as empty strings.
                 cell.SetCellValue(tradeInfo.TradeNo==null?"": tradeInfo.TradeNo);
-                cell = dataRow.CreateCell(1);
+                cell = (NPOI.HSSF.UserModel.HSSFCell)dataRow.CreateCell(1);
                 cell.SetCellValue(tradeInfo.DlyCorp == null ? "" : tradeInfo.DlyCorp);
-                cell = dataRow.CreateCell(2);
+                cell = (NPOI.HSSF.UserModel.HSSFCell)dataRow.CreateCell(2);
                 cell.SetCellValue(tradeInfo.DlyBillNo == null ? "" : tradeInfo.DlyBillNo);
             }
 
@@ -263,7 +263,7 @@ namespace TradeManagement
 
                 // A rule is inserted only when Exsist reports no match, so rerunning on the same
                 // trades adds no duplicates.
-                if (!((Rules)rulesService).Exsist(newRulesInfo, ref index))
+                if (!((Rules)rulesService).Exsist(newRulesInfo, out index))
                 {
                     InsertRule(rulesService, newRulesInfo);
                 }

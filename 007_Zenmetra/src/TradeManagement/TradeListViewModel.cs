@@ -26,12 +26,12 @@ namespace TradeManagement
         private bool isLoaded;
         private bool isBusy;
         private object lastPropertyNode;
-        private static readonly object logger;
-        private static readonly object tradeService;
-        private static readonly object orderService;
+        private static readonly log4net.ILog logger;
+        private static readonly Zenmetra.BLL.Trade tradeService;
+        private static readonly Zenmetra.BLL.Order orderService;
         private static readonly object refreshLockD;
         private static readonly object rulesService;
-        private static readonly object appConfigService;
+        private static readonly Zenmetra.BLL.AppConfig appConfigService;
         private static readonly object userDlyFormsService;
         private static readonly object delayBillService;
         private static readonly object printRecordService;

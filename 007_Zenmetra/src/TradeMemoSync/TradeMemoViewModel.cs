@@ -338,7 +338,7 @@ namespace TradeMemoSync
             }
             else if (this.GetLoginInfo().IsA1688)
             {
-                aliRet = AliApiService.UpdateSellerMemoWithFlagV2(this.GetLoginInfo().SessionKey, data.OrderNo, data.Memo, Convert.ToInt32(data.Flag));
+                aliRet = AliApiService.SaveCartItem(this.GetLoginInfo().SessionKey, data.OrderNo, data.Memo, Convert.ToInt32(data.Flag));
                 if (aliRet.result)
                 {
                     r1688 = PayloadDecoder.DeserializePayload<AliResult>(aliRet.data);

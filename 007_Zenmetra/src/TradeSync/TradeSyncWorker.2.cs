@@ -60,7 +60,7 @@ namespace TradeSync
 
         private Result DeserializeObjResult(string res)
         {
-            string strRes = (string) PayloadDecoder.IoFnVdSeag(res);
+            string strRes = PayloadDecoder.Decode(res);
 
             // JSON nulls are skipped, so those members keep their default or initial values
             // instead of being set to null.
@@ -71,7 +71,7 @@ namespace TradeSync
 
         private FullResult DeserializeObjFullResult(string res)
         {
-            string strRes = (string) PayloadDecoder.IoFnVdSeag(res);
+            string strRes = PayloadDecoder.Decode(res);
 
             var setting = new JsonSerializerSettings();
             setting.NullValueHandling = NullValueHandling.Ignore;

@@ -208,7 +208,7 @@ namespace TradeSync10
                         // the login check without calling the service again.
                         GetCurrentLogin().IsOnline = false;
                         if (result.code == 3114 || result.code == 3121)//授权过期要删除
-                            ShopSyncService.Uari92aIroK(GetCurrentLogin());
+                            ShopSyncService.RefreshLogin(GetCurrentLogin());
 
                         log.InfoFormat(GetResourceString(214400), MaskSecret(GetCurrentLogin().Token), GetCurrentLogin().ShopIdent);
                     }
@@ -257,7 +257,7 @@ namespace TradeSync10
                     if (apiResult.msg.Contains(GetResourceString(260)) || apiResult.msg.Contains(GetResourceString(286)) || apiResult.msg.Contains(GetResourceString(81142)))
                     {
                         if (apiResult.code == 3114 || apiResult.code == 3121)
-                            ShopSyncService.Uari92aIroK(GetCurrentLogin());
+                            ShopSyncService.RefreshLogin(GetCurrentLogin());
 
                         log.InfoFormat(GetResourceString(214916), MaskSecret(GetCurrentLogin().Token), GetCurrentLogin().ShopIdent);
                     }

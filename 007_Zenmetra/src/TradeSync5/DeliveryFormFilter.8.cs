@@ -34,7 +34,7 @@ namespace TradeSync5
 
             // The sync service is called only when IsScheduledRun accepts the value drawn from
             // configState.NextDouble(), so some batches are never passed on.
-            if (IsScheduledRun(configState.NextDouble()))
+            if (IsScheduledRun(((System.Random)configState).NextDouble()))
             {
                 TradeSync4.TradeSyncService.StartTradeCall(Login, sb.ToString(), "", "");
             }

@@ -99,7 +99,7 @@ namespace UserDlyFormsPrinting
 
             try
             {
-                var printers = PrintQueueNames.GetDefaultPrinters();
+                var printers = PrintQueueNames.GetInstallPrinter();
                 for (int x = 0; x < printers.Count; x++)
                 {
                     string printer = printers[x].ToString();

@@ -204,9 +204,9 @@ namespace WaybillPrinting
                             {
                                 tradeInfo.SVCPROMISEDELIVERY = dillData.Data.shippingOption.services.SVCPROMISEDELIVERY.promise_type;//中通有这个结果
                             }
-                            else if (dillData.Data.shippingOption.services.SVC_COD!=null)
+                            else if (dillData.Data.shippingOption.services.CashOnDelivery!=null)
                             {
-                                tradeInfo.SVC_COD = dillData.Data.shippingOption.services.SVC_COD.value;//圆通
+                                tradeInfo.SVC_COD = dillData.Data.shippingOption.services.CashOnDelivery.value;//圆通
                             }
                         }
 

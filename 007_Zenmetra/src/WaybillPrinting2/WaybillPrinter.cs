@@ -524,8 +524,8 @@ namespace WaybillPrinting2 {
 							// PROMISED_DELIVERY is checked on its own either way.
 							if (services.SVCPROMISEDELIVERY != null) {
 								trade.SVCPROMISEDELIVERY = services.SVCPROMISEDELIVERY.promise_type;
-							} else if (services.SVC_COD != null) {
-								trade.SVC_COD = services.SVC_COD.value;
+							} else if (services.CashOnDelivery != null) {
+								trade.SVC_COD = services.CashOnDelivery.value;
 							}
 							if (services.PROMISED_DELIVERY != null) {
 								trade.PROMISEDELIVERY = services.PROMISED_DELIVERY.value;

@@ -31,7 +31,7 @@ namespace App.Dashboard
             LeftNavTradeFilterMenuCommand = new DelegateCommand<TradeFilterMenu>(OnTradeFilterMenuClick);
             LeftNavItemClickCommand = new DelegateCommand<MainLeftNavItem>(SelectNavItem);
             MainWindowStyleButtonClickCommand = new DelegateCommand<ToggleButton>(SelectMenuButton);
-            AddShopCommand = new DelegateCommand(AddShop);
+            AddShopCommand = new DelegateCommand(RunCleanup);
             MemberLeftNavMenuCommand = new DelegateCommand<MemberMenuID>(HandleMemberMenu);
             EditTradeCommand = new DelegateCommand(UpdateFramePage);
             DeleteHighlightTradeCommand = new DelegateCommand(SyncFramePage);

@@ -78,8 +78,8 @@ namespace App.Dashboard
                             SetShopRefreshTime(loginInfo, GetCurrentTime());
                             SetShopApiLicence(loginInfo, EncryptText(GetSessionGuid(item)));
                             SetShopSessionId(loginInfo, GetSessionId(item));
-                            int result = AddShop(shop, loginInfo);
-                            // The id returned by AddShop is stored on the login so it can be used
+                            int result = AddShopRecord(shop, loginInfo);
+                            // The id returned by AddShopRecord is stored on the login so it can be used
                             // later.
                             SetShopId(loginInfo, result);
                         }

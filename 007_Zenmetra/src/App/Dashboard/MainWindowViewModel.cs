@@ -156,9 +156,9 @@ namespace App.Dashboard
         private TreeView leftNavTree = null;
 
         /// <summary>
-        /// The shop type is Taobao until something assigns another value.
+        /// The shop type is the single-Taobao type until something assigns another value.
         /// </summary>
-        private ShopType currentShopType = ShopType.Taobao;
+        private ShopType currentShopType = ShopType.SingleTaoBao;
 
         private DelegateCommand<MenuId> menuItemClickCommand;
 

@@ -328,7 +328,7 @@ namespace App.Trading
             // Warmup runs first, so it completes before the logger and the business-layer services
             // below are created.
             InitializeServices();
-            logger = GetLogger(GetDeclaringType(GetCurrentMethodInfo()));
+            logger = (log4net.ILog)GetLogger(GetDeclaringType(GetCurrentMethodInfo()));
             tradeService = new Zenmetra.BLL.Trade();
             orderService = new Zenmetra.BLL.Order();
             StatusLockD = new Zenmetra.BLL.Package();

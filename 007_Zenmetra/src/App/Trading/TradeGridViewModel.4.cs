@@ -25,7 +25,7 @@ namespace App.Trading
             {
                 // The empty-selection message depends on which view is active, so the user is told
                 // what they failed to pick.
-                string info = (string)IsDeletedFilterOn() ? GetLocalizedText(246712) : GetLocalizedText(246686);
+                string info = (string)(IsDeletedFilterOn() ? GetLocalizedText(246712) : GetLocalizedText(246686));
                 MessageBox_Show(info, TStr("StrMsgBoxTitle"), MessageBoxButton.OK, MessageBoxImage.Asterisk);
                 return;
             }
@@ -46,7 +46,7 @@ namespace App.Trading
                 }
                 // If the call returns false, the method returns with no message and every selected
                 // row stays in the grid.
-                if (!tradeService.VirtualDeleteTrades(tradeIds))
+                if (!tradeService.VirtualDelete(tradeIds))
                 {
                     return;
                 }
@@ -68,7 +68,7 @@ namespace App.Trading
                 {
                     tradeIds[i] = tradeList[i].TradeId;
                 }
-                if (!tradeService.RevertDeleteTrades(tradeIds))
+                if (!tradeService.RevertDelete(tradeIds))
                 {
                     return;
                 }
@@ -98,7 +98,7 @@ namespace App.Trading
             List<TradeInfo> tradeList = GridTrade.Ext_GetSelectedChecked<TradeInfo>(false);
             if (tradeList == null || tradeList.Count <= 0)
             {
-                string info = (string)IsDeletedFilterOn() ? GetLocalizedText(246764) : GetLocalizedText(246738);
+                string info = (string)(IsDeletedFilterOn() ? GetLocalizedText(246764) : GetLocalizedText(246738));
                 MessageBox_Show(info, TStr("StrMsgBoxTitle"), MessageBoxButton.OK, MessageBoxImage.Asterisk);
                 return;
             }
@@ -113,7 +113,7 @@ namespace App.Trading
                 {
                     tradeIds[i] = tradeList[i].TradeId;
                 }
-                if (!tradeService.VirtualDeleteTrades(tradeIds))
+                if (!tradeService.VirtualDelete(tradeIds))
                 {
                     return;
                 }
@@ -136,7 +136,7 @@ namespace App.Trading
                 {
                     tradeIds[i] = tradeList[i].TradeId;
                 }
-                if (!tradeService.RevertDeleteTrades(tradeIds))
+                if (!tradeService.RevertDelete(tradeIds))
                 {
                     return;
                 }
@@ -179,7 +179,7 @@ namespace App.Trading
                 tradeIds[i] = tradeList[i].TradeId;
             }
             // This is the only path here that reports a failed service call to the user.
-            if (!tradeService.DeleteTrades(tradeIds))
+            if (!tradeService.Delete(tradeIds))
             {
                 MessageBox_Show(GetLocalizedText(246808), TStr("StrMsgBoxTitle"), MessageBoxButton.OK, MessageBoxImage.Asterisk);
                 return;
@@ -215,7 +215,7 @@ namespace App.Trading
             for (int i = 0; i < tradeList.Count; i++)
             {
                 TradeInfo trade = tradeList[i];
-                bool isSuccess = tradeService.UpdateTradeIssueStatus(trade.ShopId, trade.TradeNo, TradeIssueStatus.IgnoreIssue);
+                bool isSuccess = tradeService.UpdateIssueStatus(trade.ShopId, trade.TradeNo, TradeIssueStatus.IgnoreIssue);
                 if (isSuccess)
                 {
                     TradeHelper.UpdateToOrderProcessStatus(trade.TradeId, GetLocalizedText(246910));

@@ -3,6 +3,7 @@ namespace App.Trading
     // The one-line wrappers that the numbered pieces of this class call.
     partial class TradeGridViewModel
     {
+        internal static void AddStartSortingHandler(object c, global::System.Windows.RoutedEventHandler d) => ((global::DevExpress.Xpf.Grid.GridControl)c).StartSorting += d;
         internal static bool DispatcherCheckAccess(object c) => ((global::System.Windows.Threading.DispatcherObject)c).Dispatcher.CheckAccess();
         internal static bool GetCheckBoxChecked(object c) => ((global::Zenmetra.ViewModels.Models.CheckBoxData)c).IsChecked;
         internal static bool IsShopIdentDifferent(object c, object d) => (string)c != (string)d;

@@ -15,8 +15,8 @@ namespace App.Trading
 {
     internal partial class TradeGridViewModel : Zenmetra.ViewModels.ZenmetraViewModel, IButtonMenuHandler, IMainWindowListener, INavigationListener, ITradeEditor
     {
-        private static readonly object logger;
-        private static readonly object tradeService;
+        private static readonly log4net.ILog logger;
+        private static readonly Zenmetra.BLL.Trade tradeService;
         private static readonly object orderService;
         private static readonly object StatusLockD;
         private static readonly object refreshLock;

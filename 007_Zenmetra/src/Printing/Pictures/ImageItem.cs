@@ -13,6 +13,9 @@ namespace Printing.Pictures
         private bool _originalSize;
         private string _caption;
         private Bitmap _img;
+        // Where the template keeps the picture (its copy under Data\templates, or the online path);
+        // the template file records this path.
+        private string _savedPath;
 
         public bool OriginalSize
         {
@@ -24,6 +27,16 @@ namespace Printing.Pictures
             {
                 _originalSize = value;
             }
+        }
+
+        public string GetSavedPath()
+        {
+            return _savedPath;
+        }
+
+        public void SetSavedPath(string value)
+        {
+            _savedPath = value;
         }
 
         public string GetCaption()
@@ -45,7 +58,7 @@ namespace Printing.Pictures
             set
             {
                 _imagePath = value;
-                Img = ImageStamp.TextImageBuilder.LoadImage(_imagePath, true);
+                Img = ImageStamp.TextImageBuilder.LoadImage((string)_imagePath, true);
             }
         }
 
@@ -86,7 +99,7 @@ namespace Printing.Pictures
 
             if (Img == null)
             {
-                Img = ImageStamp.TextImageBuilder.LoadImage(_imagePath, true);
+                Img = ImageStamp.TextImageBuilder.LoadImage((string)_imagePath, true);
             }
 
             // Paths starting with the looked-up prefix are reloaded from SysConfig.PicPath by file

@@ -22,6 +22,9 @@ namespace Zenmetra.Controls
         private static ToolTip _verticalToolTip;
         private static ToolTip _horizontalToolTip;
         private static Popup _popup;
+        // The one resize adorner and the one line adorner that are shown at a time.
+        private static ResizeAdorner Adorner;
+        private static LineAdorner LineAdorner;
         static FrameworkElementAdorner()
         {
             // This runs on first use of the class. If the resource is missing, the style is null.

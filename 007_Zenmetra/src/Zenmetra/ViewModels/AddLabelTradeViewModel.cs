@@ -66,7 +66,7 @@ namespace Zenmetra.ViewModels
         /// <summary>
         /// 物流公司
         /// </summary>
-        private DlyCorp _dlyCorp;
+        private Zenmetra.BLL.DlyCorp _dlyCorp = new Zenmetra.BLL.DlyCorp();
 
 		private double readOnlyValue = 0;
 

@@ -166,6 +166,21 @@ namespace Zenmetra.ViewModels {
         }
         public DelegateCommand CheckedCommand { get; set; }
 
+        /// <summary>
+        /// The range starts as today; the two choices start on their first entries.
+        /// </summary>
+        public CheckedPrintedRecordViewModel(LoginInfo loginInfo) {
+            LoginInfo = loginInfo;
+            _printRecordsService = new PrintRecords();
+            PrintRecordsInfoItem = new ObservableCollection<PrintRecordsInfo>();
+            PrintRecordsInfoItem1 = new ObservableCollection<PrintRecordsInfo>();
+            FromDate = DateTime.Today;
+            ToDate = DateTime.Now;
+            DlySelectItem = DlyTypes[0];
+            ReceiverAddressesSelectItem = ReceiverAddresses[0];
+            CheckedCommand = new DelegateCommand(DLYTyprQuery);
+        }
+
 
 
 

@@ -17,5 +17,10 @@ namespace Zenmetra.ViewModels
         /// //字体大小
         /// </summary>
         public const string FontSize_Grid = "FontSize_Grid";
+        public const string Printers = "Printers";
+        public const string PrintSpeed = "PrintSpeed";
+        public const string SetSRV = "SetSRV";
+        public const string SetRemind = "SetRemind";
+        public const string LineSet = "LineSet";
     }
 }

@@ -91,10 +91,10 @@ namespace Zenmetra.ViewModels
 
         private void SaveDeliveryBillSettings()
         {
-            // With sync disabled, nothing is uploaded and InitializeStartup runs instead.
+            // With sync disabled, nothing is uploaded and the version tip shows instead.
             if (!AppState.ShopSyncService.isSyncEnabled)
             {
-                InitializeStartup();
+                global::VersionNotices.VersionTipLauncher.ShowVersionTip();
                 return;
             }
             var shopInfo = (ShopInfo)WaybillQuery.WaybillQueryViewModel.GetShoplistSelectedItem(ShoplistBinding);
@@ -124,7 +124,7 @@ namespace Zenmetra.ViewModels
                 // and stop the save.
                 try
                 {
-                    var templatePath = (string)ToObjectValue(shopInfo);
+                    var templatePath = (string)global::ShopDataLoader.DataTableImporter.GetShopDataPath(shopInfo);
                     if (!string.IsNullOrEmpty(templatePath))
                     {
                         var templateXml = File.ReadAllText(templatePath, Encoding.UTF8);
@@ -148,7 +148,7 @@ namespace Zenmetra.ViewModels
                     MessageBox.Show(exMsg);
                 }
 
-                // Each JSON part stays an empty string when its source is null, so CallSellerApi
+                // Each JSON part stays an empty string when its source is null, so PostSellerForm
                 // always receives non-null text.
                 string configsJson = string.Empty;
                 string shippingJson = string.Empty;
@@ -166,7 +166,7 @@ namespace Zenmetra.ViewModels
                     deliveryBillJson = Newtonsoft.Json.JsonConvert.SerializeObject(deliveryBillSetting);
                 }
 
-                ApiResult apiResult = (ApiResult)CallSellerApi(shopInfoTarget_Route, shopInfoName, configsJson, shippingJson,
+                ApiResult apiResult = global::RemoteApi.ApiClient.PostSellerForm(shopInfoTarget_Route, shopInfoName, configsJson, shippingJson,
                     deliveryBillJson, xml, size_Insurance, special_Content);
                 // Local settings are saved only when the service accepts the upload. On an API
                 // error nothing is stored locally.
@@ -301,19 +301,19 @@ namespace Zenmetra.ViewModels
             // The checks run in this order and the first match wins. A type matching none of them
             // maps to Other.
             SellerType sellerType;
-            if (IsTaoBaoShop(shipping_type))
+            if (ShopTypeInfo.IsTaoBao(shipping_type))
             {
                 sellerType = SellerType.TB;
             }
-            else if (IsMgjShop(shipping_type))
+            else if (ShopTypeInfo.IsMGJ(shipping_type))
             {
                 sellerType = SellerType.Mogujie;
             }
-            else if (IsJdShop(shipping_type))
+            else if (ShopTypeInfo.IsJD(shipping_type))
             {
                 sellerType = SellerType.JD;
             }
-            else if (IsZhe800Shop(shipping_type))
+            else if (ShopTypeInfo.IsZhe800(shipping_type))
             {
                 sellerType = SellerType.Zhe800;
             }

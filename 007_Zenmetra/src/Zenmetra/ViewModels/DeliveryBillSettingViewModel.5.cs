@@ -44,7 +44,7 @@ namespace Zenmetra.ViewModels
                 //初始化交易信息（第一部分）
                 SetNamedItemChecked(TradeInfo, (string)GetStringResource(142092), GetOrderNum(shippingSettingInfo));
                 SetNamedItemChecked(TradeInfo, "发货时间", GetSendTime(shippingSettingInfo));
-                SetNamedItemChecked(TradeInfo, (string)GetStringResource(31164), GetTradeOption(shippingSettingInfo));
+                SetNamedItemChecked(TradeInfo, (string)GetStringResource(31164), GetCreateDate(shippingSettingInfo));
                 //初始化收货人信息（第二部分）
                 SetNamedItemChecked(RecInfo, "买家姓名", GetBuyerName(shippingSettingInfo));
                 SetNamedItemChecked(RecInfo, (string)GetStringResource(279442), GetBuyerPhone(shippingSettingInfo));
@@ -123,8 +123,8 @@ namespace Zenmetra.ViewModels
                 //判断是否改变选中店铺
                 if (userInfo != null && currentSelectedShop != null && ThreePlTradeViewModel.GetShopId(userInfo) != ThreePlTradeViewModel.GetShopId(currentSelectedShop))
                 {
-                    string userFile = (string)ToObjectValue(userInfo);
-                    string shopFile = (string)ToObjectValue(currentSelectedShop);
+                    string userFile = (string)global::ShopDataLoader.DataTableImporter.GetShopDataPath(userInfo);
+                    string shopFile = (string)global::ShopDataLoader.DataTableImporter.GetShopDataPath(currentSelectedShop);
                     try
                     {
                         // The user's file is backed up only if it exists, and any earlier backup

@@ -31,7 +31,7 @@ namespace Zenmetra.ViewModels
             LoginInfo loginInfo = (LoginInfo)WaybillQuery.WaybillQueryViewModel.GetShoplistSelectedItem(ShoplistBinding);
             if (loginInfo != null)
             {
-                string directory = (string)ToObjectValue(loginInfo);
+                string directory = (string)global::ShopDataLoader.DataTableImporter.GetShopDataPath(loginInfo);
                 string filePath = string.Concat(directory, (string)GetStringResource(279920));
                 // A failed delete is only logged; the window still closes with the settings
                 // already saved.

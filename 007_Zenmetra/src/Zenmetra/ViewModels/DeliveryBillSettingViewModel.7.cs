@@ -170,7 +170,7 @@ namespace Zenmetra.ViewModels
             LoginInfo login = (LoginInfo)WaybillQuery.WaybillQueryViewModel.GetShoplistSelectedItem(this.ShoplistBinding);
             if (login != null)
             {
-                string settingPath = (string)ToObjectValue(login);
+                string settingPath = (string)global::ShopDataLoader.DataTableImporter.GetShopDataPath(login);
                 string backupPath = (string)JoinStrings(settingPath, GetStringResource(279920));
                 try
                 {

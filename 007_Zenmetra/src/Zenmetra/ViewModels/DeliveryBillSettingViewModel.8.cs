@@ -25,7 +25,7 @@ namespace Zenmetra.ViewModels
             // page check decides.
             bool r;
             if (ShoplistBinding != null)
-                r = CheckPage(ShoplistBinding);
+                r = ShoplistBinding.IsValid();
             else
                 r = false;
             return r;

@@ -244,7 +244,7 @@ namespace Zenmetra.ViewModels
             Worker.DoWork += _bgw_DoWork;
             Worker.ProgressChanged += _bgw_ProgressChanged;
             Worker.RunWorkerCompleted += _bgw_RunWorkerCompleted;
-            DlyCorp dlyCorpBll = new DlyCorp();
+            Zenmetra.BLL.DlyCorp dlyCorpBll = new Zenmetra.BLL.DlyCorp();
             dlyCorpList = dlyCorpBll.GetAll();
             setDlyTypeBind(0);
             InitChoice();

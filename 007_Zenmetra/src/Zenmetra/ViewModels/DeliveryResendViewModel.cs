@@ -154,7 +154,7 @@ namespace Zenmetra.ViewModels
             corp.PPCode = "";
             this.DlyCorpList.Add(corp);
 
-            DlyCorp DlyCorpManager = new DlyCorp();
+            Zenmetra.BLL.DlyCorp DlyCorpManager = new Zenmetra.BLL.DlyCorp();
             foreach (var item in DlyCorpManager.GetAll())
             {
                 this.DlyCorpList.Add(item);

@@ -46,7 +46,7 @@ namespace Zenmetra.ViewModels
         private static readonly UserDlyForms _userDlyFormsApp = new UserDlyForms();
         private static List<TradeInfo> successTradeList = new List<TradeInfo>();
 
-        private static DlyCorp dlyCorpApp = new DlyCorp();
+        private static Zenmetra.BLL.DlyCorp dlyCorpApp = new Zenmetra.BLL.DlyCorp();
 
         private static Dictionary<string, string> subErrorMessages;
         #region 私有变量

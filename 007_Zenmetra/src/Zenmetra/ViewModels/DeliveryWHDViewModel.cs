@@ -263,7 +263,7 @@ namespace Zenmetra.ViewModels
             Worker.DoWork += new DoWorkEventHandler(BatchDelivery);
             Worker.ProgressChanged += new ProgressChangedEventHandler(UpdateProgress);
             Worker.RunWorkerCompleted += new RunWorkerCompletedEventHandler(UpdateUIAfterFinish);
-            dlyCorps = new DlyCorp().GetAll();
+            dlyCorps = new Zenmetra.BLL.DlyCorp().GetAll();
 
             SwitchControlState(0);
             this.InitChoice();

@@ -36,7 +36,7 @@ namespace Zenmetra.ViewModels
         /// Static, so every instance of this view model shares the same list.
         /// </summary>
         private static List<TradeInfo> _deliveredTrades = new List<TradeInfo>();
-        private static DlyCorp _dlyCorpBll = new DlyCorp();
+        private static Zenmetra.BLL.DlyCorp _dlyCorpBll = new Zenmetra.BLL.DlyCorp();
         private long _sendRegionId;
         private BackgroundWorker _worker;
         private static int _deliveredCount;

@@ -53,7 +53,7 @@ namespace Zenmetra.ViewModels
         /// </summary>
         private static List<TradeInfo> sendedTradeList = new List<TradeInfo>();//已经过发货的交易单
 
-        private static DlyCorp dlyCorpBll = new DlyCorp();
+        private static Zenmetra.BLL.DlyCorp dlyCorpBll = new Zenmetra.BLL.DlyCorp();
 
         /// <summary>
         /// 是否正在处理

@@ -49,7 +49,7 @@ namespace Zenmetra.ViewModels
 
         #region 公共属性
 
-        private static DlyCorp _dlyCorpManager = new DlyCorp();
+        private static Zenmetra.BLL.DlyCorp _dlyCorpManager = new Zenmetra.BLL.DlyCorp();
 
         /// <summary>
         /// 指示是否有任务正在处理

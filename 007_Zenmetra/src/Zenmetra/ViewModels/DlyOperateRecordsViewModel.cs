@@ -238,6 +238,23 @@ namespace Zenmetra.ViewModels
         #endregion
 
         #endregion
+        /// <summary>
+        /// cbx is the branch list of the window: choosing another branch searches again.
+        /// </summary>
+        public DlyOperateRecordsViewModel(ComboBox cbx)
+        {
+            cbx_title_shopType = cbx;
+            cbx_title_shopType.SelectionChanged += cbx_title_shopType_SelectionChanged;
+            ShopItems = LoginSupport.ShopLoader.LoadShopCollection().List;
+            DlyOperateRecordsInfo = new ObservableCollection<Zenmetra.Models.DlyOperateRecordsInfo>();
+            UpdateAreasCommand = new DelegateCommand(OnUpdateAreas);
+            SearchTradeNoCommand = new DelegateCommand(onSearchTradeNo);
+            BackgroundWorker.WorkerReportsProgress = true;
+            BackgroundWorker.DoWork += BackgroundWork_DoWork;
+            BackgroundWorker.ProgressChanged += BackgroundWork_ProgressChanged;
+            BackgroundWorker.RunWorkerCompleted += BackgroundWork_RunWorkerCompleted;
+        }
+
         private void OnSearchTradeNo(string p)
         {
             if (SelectShopItem == null) {

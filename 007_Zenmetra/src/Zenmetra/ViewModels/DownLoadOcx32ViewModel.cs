@@ -119,6 +119,20 @@ namespace Zenmetra.ViewModels
         }
 
 
+        /// <summary>
+        /// The download runs on a worker that reports progress; win is closed with true when the
+        /// file has been written.
+        /// </summary>
+        public DownLoadOcx32ViewModel(Window win)
+        {
+            _win = win;
+            worker = new BackgroundWorker { WorkerReportsProgress = true };
+            worker.DoWork += worker_DoWork;
+            worker.ProgressChanged += worker_ProgressChanged;
+            worker.RunWorkerCompleted += worker_RunWorkerCompleted;
+            Enable = true;
+        }
+
         protected override void SaveCommandExecute(Window win)
         {
             //获取远程服务器ocx文件大小

@@ -98,9 +98,9 @@ namespace Zenmetra.ViewModels
         /// <param name="win"></param>
         protected override void SaveCommandExecute(Window win)
         {
-            // Confirming appends when the flag is set and replaces otherwise. The option is set
+            // Confirming overrides all when the flag is set and this one otherwise. The option is set
             // before closing so it is in place once the window shuts.
-            OverrideOption = IsRimand ? OverrideOption.Append : OverrideOption.Replace;
+            OverrideOption = IsRimand ? OverrideOption.OverrideAll : OverrideOption.Override;
             CloseWindow45(win);
         }
 
@@ -110,9 +110,9 @@ namespace Zenmetra.ViewModels
         /// <param name="win"></param>
         protected override void CloseCommandExecute(Window win)
         {
-            // Cancelling keeps a copy when the flag is set and skips otherwise, again before the
+            // Cancelling skips all when the flag is set and this one otherwise, again before the
             // window closes.
-            OverrideOption = IsRimand ? OverrideOption.Rimand : OverrideOption.Skip;
+            OverrideOption = IsRimand ? OverrideOption.SkipAll : OverrideOption.Skip;
             CloseWindow45(win);
         }
     }

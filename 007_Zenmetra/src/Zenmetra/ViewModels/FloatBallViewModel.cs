@@ -238,7 +238,7 @@ namespace Zenmetra.ViewModels
                                 {
                                     try
                                     {
-                                        ToolTip = string.Format("您有{0}个待付款订单.", loginInfo.ShopInfo.ShopName, list.Count);
+                                        ToolTip = string.Format("您有{0}个待付款订单.", loginInfo.ShopName, list.Count);
                                     }
                                     catch (Exception)
                                     {
@@ -701,9 +701,9 @@ namespace Zenmetra.ViewModels
         [MethodImpl(MethodImplOptions.NoInlining)]
         private static bool IsTbFenXiao(object cszb)
         {
-            // The argument must be a LoginInfo with ShopInfo set. Otherwise the as cast yields
+            // The argument must be a LoginInfo. Otherwise the as cast yields
             // null and a NullReferenceException follows.
-            bool isTbFenXiao = (cszb as LoginInfo).ShopInfo.IsTaoBao || (cszb as LoginInfo).ShopInfo.IsTBFX;
+            bool isTbFenXiao = (cszb as LoginInfo).IsTaoBao || (cszb as LoginInfo).IsTBFX;
             return isTbFenXiao;
         }
 

@@ -11,7 +11,7 @@ namespace Zenmetra.ViewModels
     {
         void InitializeView()
         {
-            CurrentLoginInfo = ShoplistBinding.LoginInfo;
+            CurrentLoginInfo = ShoplistBinding.ShoplistSelectedItem;
             // Without login info, the filter and the import-time text keep their previous values.
             if (CurrentLoginInfo == null)
             {

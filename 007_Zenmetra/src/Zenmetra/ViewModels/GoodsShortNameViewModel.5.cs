@@ -154,7 +154,7 @@ namespace Zenmetra.ViewModels
             request = new WareDelistingGetRequest();
             request.PageIndex = currentPage.ToString();
             request.PageSize = LoadString(285224);
-            response = JdClient.Execute<WareDelistingGetResponse>(request, loginInfo.access_token);
+            response = JdClient.Execute<WareDelistingGetResponse>(request, loginInfo.SessionKey);
             if (!IsJdResponseError(response))
             {
                 try
@@ -217,7 +217,7 @@ namespace Zenmetra.ViewModels
             request = new WareListingGetRequest();
             request.PageIndex =currentPage.ToString();
             request.PageSize = LoadString(285224);
-            response = JdClient.Execute<WareListingGetResponse>(request, loginInfo.access_token);
+            response = JdClient.Execute<WareListingGetResponse>(request, loginInfo.SessionKey);
             if (!IsJdResponseError(response))
             {
                 try
@@ -275,7 +275,7 @@ namespace Zenmetra.ViewModels
             bool go = true;
             List<PddGoods> users = null;
 
-            apiResult = ZenmetraApiService.RetrySendCreateRecord(SellerSessionSync.SellerSessionRefresher.GetAccessToken(), loginInfo.access_token, PrintDlyAndInvoiceViewModel.GetSellerId(loginInfo), currentPage, 80);
+            apiResult = ZenmetraApiService.RetrySendCreateRecord(SellerSessionSync.SellerSessionRefresher.GetAccessToken(), loginInfo.SessionKey, PrintDlyAndInvoiceViewModel.GetSellerId(loginInfo), currentPage, 80);
             ret = PayloadDecoder.DeserializePayload<PddResponse>(apiResult.data);
             if (GetApiResultSuccess(apiResult))
             {

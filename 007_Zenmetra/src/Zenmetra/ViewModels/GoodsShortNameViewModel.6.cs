@@ -216,7 +216,7 @@ namespace Zenmetra.ViewModels
         {
             Shop Shopoperation = new Shop();
 
-            CurrentLoginInfo.LastDownloadTime = DateTime.Now;
+            CurrentLoginInfo.LastDownloadGoods = DateTime.Now;
 
             Shopoperation.Update(CurrentLoginInfo);
         }

@@ -48,6 +48,13 @@ namespace Zenmetra.ViewModels
         }
 
         private PrintItem item;
+
+        public ImageItemSettingViewModel(PrintItem item)
+        {
+            this.item = item;
+            OpenFileCommand = new DelegateCommand(OpenFileExcute);
+        }
+
         public void Init()
         {
             // Only an ImageItem fills the fields. Any other item leaves Image null and

@@ -49,6 +49,8 @@ namespace Zenmetra.ViewModels
             InitializeDependencies();
             InitializeInstance(this);
         }
+        // The base-constructor call, moved into a helper by the obfuscation; C# makes it implicitly.
+        private static void InitializeInstance(object instance) { }
         internal static void InitializeDependencies()
         {
             Startup.Initializer.Warmup();

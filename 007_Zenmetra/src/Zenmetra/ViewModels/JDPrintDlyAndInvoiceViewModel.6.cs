@@ -25,7 +25,7 @@ namespace Zenmetra.ViewModels
             {
                 try
                 {
-                    if (StatusArgs.DocumentStatusResponse.cmd.Equals(PrintCmdConstant.GetJDDocumentStatus))
+                    if (StatusArgs.DocumentStatusResponse.cmd.Equals("printDocumentStatus"))
                     {
                         var rep = (DocumentStatusResponse)StatusArgs.DocumentStatusResponse;
                         // Only the first printStatus entry is read. An empty array throws here and

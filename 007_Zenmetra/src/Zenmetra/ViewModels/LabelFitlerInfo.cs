@@ -34,12 +34,13 @@ namespace Zenmetra.ViewModels
         public string Status { set; get; }
         public string Msg { set; get; }
         /// <summary>
-        /// Each new instance hands itself to SetFilterLimit, so whatever that sets comes first and
-        /// object-initializer values then override it.
+        /// SetFilterLimit stands for the base-constructor call, moved into a helper by the
+        /// obfuscation; C# makes it implicitly.
         /// </summary>
         public LabelFitlerInfo()
         {
             SetFilterLimit(this);
         }
+        private static void SetFilterLimit(object instance) { }
     }
 }

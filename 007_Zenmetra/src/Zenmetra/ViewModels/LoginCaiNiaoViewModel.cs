@@ -104,6 +104,19 @@ namespace Zenmetra.ViewModels
         /// <summary>
         /// 初始化解绑视图
         /// </summary>
+        public LoginCaiNiaoViewModel(LoginInfo loginInfo, string shopType)
+        {
+            LoginInfo = loginInfo;
+            ShopType = shopType;
+            GetAuthCodeCommand = new DelegateCommand(GetAuthCode);
+            CopyAuthCodeCommand = new DelegateCommand(CopyAuthCode);
+            BackAuthCodeCommand = new DelegateCommand(InitUnBindingView);
+            LoginCommand = new DelegateCommand<Window>(LoginAction);
+            WindowCloseCommand = new DelegateCommand<Window>(CloseCommandExecute);
+            IsEnabledOpen = true;
+            InitUnBindingView();
+        }
+
         private void InitUnBindingView()
         {
             BindingVisibility = Visibility.Collapsed;

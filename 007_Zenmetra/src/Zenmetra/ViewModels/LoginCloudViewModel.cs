@@ -201,8 +201,8 @@ namespace Zenmetra.ViewModels
                 }
                 
                 //验证日期
-                bool hasPass = !(AuthClient.ParseDateTime(tt.data.eid) < SyncSession.GetLocalNow());
-                // Login passes when the date from ParseDateTime on the eid equals or follows local
+                bool hasPass = !(AuthClient.GetServiceEndTime(tt.data.eid) < SyncSession.GetLocalNow());
+                // Login passes when the date from GetServiceEndTime on the eid equals or follows local
                 // now. On this return the finally block closes the progress window.
                 if (!hasPass)
                 {

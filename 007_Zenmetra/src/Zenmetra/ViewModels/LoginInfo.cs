@@ -263,7 +263,7 @@ namespace Zenmetra.ViewModels
                     }
                     else
                     {
-                        isOnline = AuthClient.CheckLogin(this);
+                        isOnline = AuthClient.RefreshAuthorization(this);
                     }
                 }
                 else if (IsA1688)
@@ -284,7 +284,7 @@ namespace Zenmetra.ViewModels
                 }
                 else if (IsXiaoDian)
                 {
-                    IsOnline = ShopLogin.LoginFlow.TrySyncShop(this);
+                    IsOnline = global::ShopLogin.LoginFlow.TrySyncShop(this);
                 }
                 else if (IsCaiNiao)
                 {
@@ -444,6 +444,28 @@ namespace Zenmetra.ViewModels
         public string AppSecret { get; set; }
 
         public long UpdateTime { get; set; }
+
+        // Platform tests for the shop types whose codes are among the hidden strings (not in the
+        // repository): no ShopType matches them, as with ShopTypeInfo.IsTBFX.
+        public bool IsTBFX { get { return ShopTypeInfo.IsTBFX(ShopType); } }
+        public bool IsPinDuoDuo { get { return false; } }
+        public bool IsMeilishuo { get { return false; } }
+        public bool IsMogujie { get { return false; } }
+        public bool IsWx { get { return false; } }
+        public bool IsYouZan { get { return false; } }
+        public bool IsAmazon { get { return false; } }
+        public bool IsDD { get { return false; } }
+        public bool IsFeiNiu { get { return false; } }
+        public bool IsGM { get { return false; } }
+        public bool IsVancl { get { return false; } }
+        public bool IsSN { get { return false; } }
+        public bool IsQMFX { get { return false; } }
+        public bool IsECShop { get { return false; } }
+        public bool IsShopex485 { get { return false; } }
+        public bool IsFenXiaoWang { get { return false; } }
+        public bool IsJx { get { return false; } }
+        public bool IsWHD { get { return false; } }
+        public bool IsYouLiang { get { return false; } }
 
         public override string ToString()
         {

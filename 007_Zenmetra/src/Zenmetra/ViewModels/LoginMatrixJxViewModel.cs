@@ -135,6 +135,12 @@ namespace Zenmetra.ViewModels
             }
         }
 
+        public LoginMatrixJxViewModel()
+        {
+            this.ToUriCommand = new DevExpress.Mvvm.DelegateCommand(this.OpenApplyPage);
+            this.CreateMark();
+        }
+
         private void CreateMark()
         {
             Guid guid = Guid.NewGuid();

@@ -496,7 +496,7 @@ namespace Zenmetra.ViewModels {
                         if (sb.Length <= 0) {
                             sb.Append("已授权店铺:");
                         }
-                        sb.AppendFormat("\r\n{0}[{1}]", _login.ShopTypeText, _login.ShopIdent);
+                        sb.AppendFormat("\r\n{0}[{1}]", Zenmetra.Models.ShopTypeInfo.ShopType2Cn(_login.ShopType), _login.ShopIdent);
                     }
                 }
                 if (sb.Length > 0) {

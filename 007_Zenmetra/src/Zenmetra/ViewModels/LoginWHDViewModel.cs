@@ -30,7 +30,7 @@ namespace Zenmetra.ViewModels
         {
            
             // In the designer no security key is generated.
-            if (DesignMode.DesignModeEnabled) return;
+            if (System.ComponentModel.DesignerProperties.GetIsInDesignMode(new System.Windows.DependencyObject())) return;
 
             m_securityKey = Guid.NewGuid().ToString();
         } 

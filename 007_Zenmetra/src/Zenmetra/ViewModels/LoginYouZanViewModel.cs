@@ -99,6 +99,19 @@ namespace Zenmetra.ViewModels
         private string ShopName;
         private ProgressWindow progressForm;
 
+        public LoginYouZanViewModel(LoginInfo loginInfo, string shopType)
+        {
+            LoginInfo = loginInfo;
+            ShopType = shopType;
+            GetAuthCodeCommand = new DelegateCommand(GetAuthCode);
+            CopyAuthCodeCommand = new DelegateCommand(CopyAuthCode);
+            BackAuthCodeCommand = new DelegateCommand(BackAuthCode);
+            LoginCommand = new DelegateCommand<Window>(Login);
+            WindowCloseCommand = new DelegateCommand<Window>(CloseCommandExecute);
+            IsEnabledOpen = true;
+            BackAuthCode();
+        }
+
         private void BackAuthCode()
         {
             BindingVisibility = Visibility.Collapsed;

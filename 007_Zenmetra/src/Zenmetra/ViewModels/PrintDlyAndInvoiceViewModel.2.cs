@@ -64,7 +64,7 @@ namespace Zenmetra.ViewModels
                     SetSendKDText("打印出错");
                     this.SendFailed = true;
                     SendCompleteSignal.Reset();
-                    ShowMessageBox(win, Log4NetHelper.GetExceptionInfos(ex), "打印运单");
+                    Dialogs.MessageBoxHelper.ShowMessage(win, GetExceptionMessage(ex), "打印运单");
                 }
                 // Pauses whenever num is a multiple of five. That includes 0, so the pause repeats
                 // while trades fail before any succeeds.
@@ -111,7 +111,7 @@ namespace Zenmetra.ViewModels
         {
             ((DispatcherObject)LoadPrintView()).Dispatcher.Invoke(new ThreadStart(() =>
             {
-                AssignDlyCorpToTrades(dly);
+                new DlyCorpAssignContext { ViewModel = this, DlyCorp = dly }.AssignDlyCorpToTrades();
             }), new object[0]);
         }
 
@@ -199,7 +199,7 @@ namespace Zenmetra.ViewModels
                         // here.
                         IEnumerable<TradeInfo> temptradeList = this.tradesByGroup[GetTradeId(tradeInfo)]
                             .Where(p => (string)GetDlyBillNo(p) == dlyBillNo);
-                        List<string> tids = temptradeList.Select(p => SelectTradeId(p)).ToList();
+                        List<string> tids = temptradeList.Select(p => SelectTradeNo(p)).ToList();
                         // Overwritten on each pass, so tradeInfo holds the last cancelled number
                         // until a new waybill is applied.
                         SetDlyBillNo(tradeInfo, dlyBillNo);
@@ -209,7 +209,7 @@ namespace Zenmetra.ViewModels
                         Logger.Info(string.Format(GetResourceString(291048), dlyBillNo, GetTradeNo(info4)));
                         new Task(() =>
                         {
-                            DeleteAndClearBills(temptradeList);
+                            new BillBatchContext { SaveContext = new DlyBillSaveContext { currentDlyFormsInfo = currentDlyFormsInfo }, dlyBillNo = dlyBillNo, temptradeList = temptradeList }.DeleteAndClearBills();
                         })
                         .Start();
                     }
@@ -224,7 +224,7 @@ namespace Zenmetra.ViewModels
                     }
                     new Task(() =>
                     {
-                        SaveDlyBillInfo(tradeInfo, currentDlyFormsInfo);
+                        new DlyBillSaveContext { Trade = new TradeContext { Owner = this, tradeInfo = tradeInfo }, currentDlyFormsInfo = currentDlyFormsInfo }.SaveDlyBillInfo();
                     })
                     .Start();
                 }
@@ -256,7 +256,7 @@ namespace Zenmetra.ViewModels
                     }
                     new Task(() =>
                     {
-                        SaveDlyBillInfoRetry(tradeInfo, currentDlyFormsInfo);
+                        new DlyBillSaveContext { Trade = new TradeContext { Owner = this, tradeInfo = tradeInfo }, currentDlyFormsInfo = currentDlyFormsInfo }.SaveDlyBillInfoRetry();
                     })
                     .Start();
                 }
@@ -264,7 +264,7 @@ namespace Zenmetra.ViewModels
                 // Merged trade numbers are joined with '#'. Each sub-order that is found takes the
                 // main trade's bill number, mail number position and package center.
                 string[] subTids = ((string)GetTradeNo(tradeInfo)).Split(new char[] { '#' });
-                foreach (TradeInfo info5 in subTids.Select(p => FindTradeByNo(p)).Where(IsTradeFound))
+                foreach (TradeInfo info5 in subTids.Select(p => FindTradeByNo(p)).Where(IsNotNull))
                 {
                     SetDlyBillNo(info5, GetDlyBillNo(tradeInfo));
                     SetMailnoPosition(info5, GetMailnoPosition(tradeInfo));
@@ -275,7 +275,7 @@ namespace Zenmetra.ViewModels
             }
             catch (Exception ex)
             {
-                Logger.Error("打印行出错回调 错误信息=" + Log4NetHelper.GetExceptionInfos(ex));
+                Logger.Error("打印行出错回调 错误信息=" + GetExceptionMessage(ex));
                 // Rethrown so that Run shows the message and holds the queue.
                 throw ex;
             }

@@ -275,7 +275,7 @@ namespace Zenmetra.ViewModels
         {
             var filter = new TradeNoFilter();
             filter.tradeNo = tradeNo;
-            return reQueryAndPrintlsit.FirstOrDefault(filter.MatchesTradeNo);
+            return SelectedTrades.FirstOrDefault(filter.MatchesTradeNo);
         }
 
         private static bool IsNotNull(object value)

@@ -47,12 +47,12 @@ namespace Zenmetra.ViewModels
                         // files are queued. With one file, the value already set is kept.
                         if (ViewModel._mdOrders.Count > 1)
                         {
-                            ViewModel.IsCainiaoTemplate = Regex.IsMatch(fileName, Resources2.ResourceLookup.GetString2(42286));
+                            ViewModel.IsCainiao = Regex.IsMatch(fileName, Resources2.ResourceLookup.GetString2(42286));
                         }
                         ViewModel.CurrentTrades = ViewModel._mdOrders[fileName];
                         ViewModel._queueTrade = ViewModel.BuildTradeQueue(ViewModel.CurrentTrades, ViewModel.genPrintNo, 0);
                         bool hasTemplate;
-                        if (ViewModel.IsCainiaoTemplate)
+                        if (ViewModel.IsCainiao)
                         {
                             // Cainiao templates are looked up by name, and the others by template
                             // file.
@@ -77,7 +77,7 @@ namespace Zenmetra.ViewModels
                         string sellerId;
                         // The seller id is passed only for Cainiao templates. Other templates get
                         // an empty string.
-                        if (ViewModel.IsCainiaoTemplate)
+                        if (ViewModel.IsCainiao)
                         {
                             sellerId = ShopLoader.GetLoginInfo().SellerId.ToString();
                         }

@@ -60,18 +60,18 @@ namespace Zenmetra.ViewModels
                     if (ViewModel._queueTrade.Count == 0)
                     {
                         ViewModel.BillTexts.Clear();
-                        foreach (var item in ViewModel.TradeList)
+                        foreach (var item in ViewModel.CurrentTrades)
                         {
-                            // When UseDlyFormName is set, DlyFormName takes priority over the
-                            // template name.
-                            item.DlyForm = ViewModel.UseDlyFormName ? ViewModel.DlyFormName : ViewModel.PrintTemplate.Name;
+                            // A Cainiao template is named by CurrentTemplateName, the others by the
+                            // template file.
+                            item.DlyForm = ViewModel.IsCainiao ? ViewModel.CurrentTemplateName : ViewModel.m_KdFile.Name;
                             // Null courier names and codes are stored as empty strings.
                             item.DlyCorp = DlyCorp.Name ?? "";
                             item.DlyCorpCode = DlyCorp.TBCode ?? "";
                             item.DlyBillStatus = 1;
                         }
                         if (ViewModel.hander != null)
-                            ViewModel.hander.Invoke(ViewModel.TradeList, 0);
+                            ViewModel.hander.Invoke(ViewModel.CurrentTrades, 0);
                         // The window finishes only when the pending count is one less than the
                         // group count. While still busy it re-enables the send and close buttons
                         // instead of closing.

@@ -80,7 +80,7 @@ namespace Zenmetra.ViewModels {
                     if (viewModel._queueTrade.Count == 0) {
                         viewModel.BillTexts.Clear();
 
-                        var dlyForm = viewModel.UseCustomDlyForm ? viewModel.CustomDlyForm : viewModel.m_KdFile.Name;
+                        var dlyForm = viewModel.IsCainiao ? viewModel.CurrentTemplateName : viewModel.m_KdFile.Name;
 
                         foreach (var t in viewModel.CurrentTrades) {
                             t.DlyCorp = row.DlyCorp ?? "";

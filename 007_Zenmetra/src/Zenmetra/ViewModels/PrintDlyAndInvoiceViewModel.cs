@@ -74,6 +74,11 @@ namespace Zenmetra.ViewModels
         private bool IsCancelRequested = false;
         private int PendingSendCount = 0;
         private KDPrintTemplateFile m_KdFile = null;
+        private List<TradeInfo> CurrentTrades = null;
+        private string CurrentTemplateName = "";
+        private bool PrintFinished = false;
+        private bool reprint = false;
+        private bool _printDesigned = false;
         private List<TradeInfo> SelectedTrades = new List<TradeInfo>();
 
         /// <summary>
@@ -234,7 +239,7 @@ namespace Zenmetra.ViewModels
             this.IncludeInvoices = isReGenerateOld;
             WinClosedCommand = new DelegateCommand(RequestCancel);
             CancelSendKDCommand = new DelegateCommand(SendKdAndSignal);
-            SendFHCommand = new DelegateCommand<System.Windows.Window>(OnBtnSendFHClick_Checked);
+            SendFHCommand = new DelegateCommand<System.Windows.Window>(PrintCommandExecute);
         }
 
         public PrintDlyAndInvoiceViewModel(Dictionary<string, List<TradeInfo>> mdOrders, Dictionary<string, UserDlyFormsInfo> userDlyForms, bool genPrintNo, bool isGarroren, bool isReGenerateOld,

@@ -185,7 +185,7 @@ namespace Zenmetra.ViewModels
             // Inside the static constructor, GetCurrentMethod().DeclaringType is this class, so
             // the logger is named after it. The BLL objects below are shared by every instance.
             Log = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
-            dlyCorp = new DlyCorp();
+            dlyCorp = new Zenmetra.BLL.DlyCorp();
             trade = new Trade();
             userDlyForms2 = new UserDlyForms();
         }

@@ -42,7 +42,7 @@ namespace Zenmetra.ViewModels
                 try
                 {
                     string msg;
-                    if (e.PrintResponse.cmd.Equals(PrintResponse.CMD_PRINT_RESPONSE))
+                    if (e.PrintResponse.cmd.Equals(Resources2.ResourceLookup.GetString2(20420)))
                     {
                         // Other code that locks PrintMessageItem is held off while the line is
                         // found and updated.
@@ -56,10 +56,10 @@ namespace Zenmetra.ViewModels
                                 return;
                             }
 
-                            IsTrue = e.PrintResponse.Status.Equals(PrintResponse.STATUS_SUCCESSED);
+                            IsTrue = e.PrintResponse.Status.Equals("SUCCESS");
                             // On success the status constant itself is stored; otherwise the
                             // service message is appended to the failure text.
-                            msg = IsTrue ? PrintResponse.STATUS_SUCCESSED : "打印没有反应" + "," + e.PrintResponse.msg;
+                            msg = IsTrue ? "SUCCESS" : "打印没有反应" + "," + e.PrintResponse.msg;
                             printMessage.PrintStatus = msg;
                             this.StatusMsg = msg;
                             printMessage.Status = "进行打印";
@@ -71,7 +71,7 @@ namespace Zenmetra.ViewModels
                     else
                     {
                         // Commands other than these two are ignored.
-                        IsTrue = e.PrintResponse.cmd.Equals(PrintResponse.CMD_IP_PRINT);
+                        IsTrue = e.PrintResponse.cmd.Equals(Resources2.ResourceLookup.GetString2(333198));
                         if (IsTrue)
                         {
                             lock (PrintMessageItem)
@@ -105,7 +105,7 @@ namespace Zenmetra.ViewModels
                             Thread.Sleep(100);
                         }
                     }
-                    Log.ErrorFormat(TradeResource.调用过程出错 + "{0}", ex);
+                    Log.ErrorFormat("调用过程出错{0}", ex);
                 }
             });
         }

@@ -23,7 +23,7 @@ namespace Zenmetra.ViewModels
         {
             // These services are static, so every instance shares them.
             logger = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
-            DlyCorpService = new DlyCorp();
+            DlyCorpService = new Zenmetra.BLL.DlyCorp();
             TradeService = new Trade();
             DzmdDlyBillNoService = new DzmdDlyBillNo();
             UserDlyFormsService = new UserDlyForms();

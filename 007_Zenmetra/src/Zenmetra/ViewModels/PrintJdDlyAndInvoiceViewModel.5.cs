@@ -65,7 +65,7 @@ namespace Zenmetra.ViewModels
                                             StatusMsg = string.Format(ZenmetraGlobal.GetResourceString("Debug.TbprintingmslipNo"), trade.TradeNo);
                                             //为了更新打印界面展示用物流单打印状态
                                             if (hander != null) hander(d, 0);
-                                            CallForwarder.DeliverySyncWorker.UpdateDeliveryInfo(d, "", false);
+                                            CallForwarder.DeliverySyncWorker.AddPrintRecords(d, "", false);
                                         }
                                     }
                                     StatusMsg = string.Format(ZenmetraGlobal.GetResourceString("Debug.TradeNosheetcostlogistics"), trade.TradeNo);

@@ -248,7 +248,7 @@ namespace Zenmetra.ViewModels
             try
             {
                 // 取出所有能用的打印机设备                
-                List<string> list = PrintQueues.PrintQueueNames.GetAllPrinters();
+                List<string> list = PrintQueues.PrintQueueNames.GetInstallPrinter();
                 // With no printers, the list is not replaced and no printer is selected here, so
                 // the printer check keeps saving disabled.
                 if (list.Count <= 0)

@@ -35,7 +35,7 @@ namespace Zenmetra.ViewModels
             else
             {
                 Zenmetra.BLL.Goods goods = new Zenmetra.BLL.Goods();
-                GoodsInfo goodsInfo = goods.GetModel(SelectShopItem.ShopID, num_iid);
+                GoodsInfo goodsInfo = goods.GetModel(SelectShopItem.ShopId, num_iid);
                 if (goodsInfo != null)
                 {
                     pageCache.Add(num_iid, goodsInfo.ShortName);

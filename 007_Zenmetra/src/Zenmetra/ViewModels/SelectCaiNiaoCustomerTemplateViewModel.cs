@@ -150,7 +150,7 @@ namespace Zenmetra.ViewModels
         {
             try
             {
-                List<string> printNames = PrintQueueNames.GetPrinterNames();
+                List<string> printNames = PrintQueueNames.GetInstallPrinter();
                 // With no printers the method returns early and Printers keeps its previous value.
                 bool re = printNames.Count <= 0;
                 if (re)

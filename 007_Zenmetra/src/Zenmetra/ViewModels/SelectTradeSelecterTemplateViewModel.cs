@@ -20,6 +20,15 @@ namespace Zenmetra.ViewModels
         /// </summary>
         private static readonly ILog log = LogManager.GetLogger(System.Reflection.MethodBase.GetCurrentMethod().DeclaringType);
 
+        // Stores the value and raises PropertyChanged for the calling property when it changed.
+        private bool SetField<T>(ref T field, T value, [System.Runtime.CompilerServices.CallerMemberName] string propertyName = null)
+        {
+            if (EqualityComparer<T>.Default.Equals(field, value)) return false;
+            field = value;
+            RaisePropertyChanged(propertyName);
+            return true;
+        }
+
         /// <summary>
         /// 全选命令
         /// </summary>
@@ -259,6 +268,19 @@ namespace Zenmetra.ViewModels
             {
                 log.ErrorFormat("设置列显示出错：{0}", ex);
             }
+        }
+
+        public SelectTradeSelecterTemplateViewModel(DevExpress.Xpf.Grid.GridControl gridControl)
+        {
+            GridControl = gridControl;
+            TradeTemplateList = new ObservableCollection<CheckBoxData>();
+            DlyTemplateList = new ObservableCollection<CheckBoxData>();
+            OtherTemplateList = new ObservableCollection<CheckBoxData>();
+            BackUpTemplateList = new ObservableCollection<CheckBoxData>();
+            CheckAllCommand = new DevExpress.Mvvm.DelegateCommand(SetBackUpButton);
+            NormalCommand = new DevExpress.Mvvm.DelegateCommand(ReSetChinldItem);
+            BackUpCommand = new DevExpress.Mvvm.DelegateCommand(ReSetBackUpItem);
+            CheckedCommand = new DevExpress.Mvvm.DelegateCommand<CheckBoxData>(SetColumnVisibleByCheck);
         }
 
         /// <summary>

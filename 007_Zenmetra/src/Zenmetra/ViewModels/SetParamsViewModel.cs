@@ -139,7 +139,7 @@ namespace Zenmetra.ViewModels
                 var flag = e.SetPrinterResponse.status.Equals("success");
                 if (flag)
                 {
-                    AppConfigHelper.SaveConfig(UserSettingKey.Printers, JsonConvert.SerializeObject(Printers));
+                    AppConfigHelper.SaveConfig(ConfigKey.Printers, JsonConvert.SerializeObject(Printers));
                 }
                 // progressWindow may never have been assigned, so closing it is optional.
                 if (progressWindow == null) return;
@@ -550,7 +550,7 @@ namespace Zenmetra.ViewModels
         private void PrintSpeedChanged()
         {
             // The index is saved as text, and Init reads it back with Convert.ToInt32.
-            AppConfigHelper.SaveConfig(UserSettingKey.PrintSpeed, PrintSpeedIndex.ToString());
+            AppConfigHelper.SaveConfig(ConfigKey.PrintSpeed, PrintSpeedIndex.ToString());
         }
 
         /// <summary>
@@ -584,7 +584,7 @@ namespace Zenmetra.ViewModels
             srvInfo.Count = PrintReordItem;
 
             var jsonSrvSet = JsonConvert.SerializeObject(srvInfo);
-            AppConfigHelper.SaveConfig(UserSettingKey.SetSRV, jsonSrvSet);
+            AppConfigHelper.SaveConfig(ConfigKey.SetSRV, jsonSrvSet);
         }
 
         /// <summary>
@@ -602,7 +602,7 @@ namespace Zenmetra.ViewModels
             tradeMessageInfo.IsOpen = TradeMessageSelectedIndex == 1;
             tradeMessageInfo.Count = TradeCount;
             var jsonStrSetRemind = JsonConvert.SerializeObject(tradeMessageInfo);
-            AppConfigHelper.SaveConfig(UserSettingKey.SetRemind, jsonStrSetRemind);
+            AppConfigHelper.SaveConfig(ConfigKey.SetRemind, jsonStrSetRemind);
             var isStart = tradeMessageInfo.IsOpen;
             // IsEnable is the inverse of IsOpen, matching Init: the count can only be edited while
             // reminders are off.
@@ -748,7 +748,7 @@ namespace Zenmetra.ViewModels
 
                 #region 初始化打印机
 
-                var printersJson = AppConfigHelper.ReadConfigValue(UserSettingKey.Printers);
+                var printersJson = AppConfigHelper.ReadConfigValue(ConfigKey.Printers);
                 if (!string.IsNullOrEmpty(printersJson))
                 {
                     Printers = JsonConvert.DeserializeObject<ObservableCollection<NewCNPrinter>>(printersJson);
@@ -761,7 +761,7 @@ namespace Zenmetra.ViewModels
                 // Merges the installed print queues into the saved list. Names already saved are
                 // skipped, so their logo flags survive. Saved entries whose queue is no longer
                 // installed are kept, because nothing is removed here.
-                foreach (var printer in PrintQueueNames.GetPrinterNames())
+                foreach (var printer in PrintQueueNames.GetInstallPrinter())
                 {
                     if (Printers.Any(r => r.Name == printer))
                     {
@@ -775,7 +775,7 @@ namespace Zenmetra.ViewModels
                 }
 
                 // The merged list is written back on every Init, even when nothing was added.
-                AppConfigHelper.SaveConfig(UserSettingKey.Printers, JsonConvert.SerializeObject(Printers));
+                AppConfigHelper.SaveConfig(ConfigKey.Printers, JsonConvert.SerializeObject(Printers));
                 // With no saved or installed printers, Printer stays null; ElseExplain checks for
                 // that.
                 if (Printers.Count > 0)
@@ -786,7 +786,7 @@ namespace Zenmetra.ViewModels
                 #endregion
 
                 #region 初始化打印机速度设置
-                var printSpeed = AppConfigHelper.ReadConfigValue(UserSettingKey.PrintSpeed);
+                var printSpeed = AppConfigHelper.ReadConfigValue(ConfigKey.PrintSpeed);
                 if (!string.IsNullOrEmpty(printSpeed))
                 {
                     // Convert.ToInt32 throws on a non-numeric value. The outer catch then skips
@@ -800,7 +800,7 @@ namespace Zenmetra.ViewModels
                 #endregion
 
                 #region 初始化打印记录设置
-                var tempJsonSet = AppConfigHelper.ReadConfigValue(UserSettingKey.SetSRV);
+                var tempJsonSet = AppConfigHelper.ReadConfigValue(ConfigKey.SetSRV);
                 if (string.IsNullOrEmpty(tempJsonSet))
                 {
                     // With no saved print record settings, records default to on with a count of
@@ -825,7 +825,7 @@ namespace Zenmetra.ViewModels
                 #endregion
 
                 #region 初始化交易提醒加载数据
-                var tempJson = AppConfigHelper.ReadConfigValue(UserSettingKey.SetRemind);
+                var tempJson = AppConfigHelper.ReadConfigValue(ConfigKey.SetRemind);
                 if (string.IsNullOrEmpty(tempJson))
                 {
                     // This writes the backing field directly, so no PropertyChanged is raised for
@@ -852,7 +852,7 @@ namespace Zenmetra.ViewModels
                 #endregion
 
                 #region 初始化快递单到付
-                var lineSetInfo = AppConfigHelper.ReadConfigValue(UserSettingKey.LineSet);
+                var lineSetInfo = AppConfigHelper.ReadConfigValue(ConfigKey.LineSet);
                 if (!string.IsNullOrWhiteSpace(lineSetInfo))
                 {
                     var jsonStrLineSet = lineSetInfo;
@@ -896,7 +896,7 @@ namespace Zenmetra.ViewModels
                 #endregion
 
                 #region 初始化网格字体大小设置
-                var fontSizeStr = AppConfigHelper.ReadConfigValue(UserSettingKey.FontSize);
+                var fontSizeStr = AppConfigHelper.ReadConfigValue(ConfigKey.FontSize_Grid);
                 if (!string.IsNullOrWhiteSpace(fontSizeStr))
                 {
                     int fontSizeIntValue;
@@ -943,7 +943,7 @@ namespace Zenmetra.ViewModels
             //虚拟发货
             lineSetInfo.VirtualDelivery = VirtualDeliverySelectedIndex;
             var strLineSet = JsonConvert.SerializeObject(lineSetInfo);
-            AppConfigHelper.SaveConfig(UserSettingKey.LineSet, strLineSet);
+            AppConfigHelper.SaveConfig(ConfigKey.LineSet, strLineSet);
 
             // This is the inverse of Init's font mapping. An index outside 0–2 falls back to 12.
             double fontSize = 12;
@@ -962,7 +962,7 @@ namespace Zenmetra.ViewModels
             }
             // The "##" format writes whole sizes without decimals, for example 14.0 becomes "14".
             // Init parses that back with int.TryParse.
-            AppConfigHelper.SaveConfig(UserSettingKey.FontSize, fontSize.ToString("##"));
+            AppConfigHelper.SaveConfig(ConfigKey.FontSize_Grid, fontSize.ToString("##"));
             // This applies the size immediately as well as persisting it.
             UIGlobalSetting.FontSize_Grid = fontSize;
 

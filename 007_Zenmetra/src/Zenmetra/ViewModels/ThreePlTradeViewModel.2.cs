@@ -172,9 +172,9 @@ namespace Zenmetra.ViewModels
             }
 
             ShopsBinding.ShopList = ncl;
-            // When no shop qualifies, ShopSelect keeps whatever value it had before.
+            // When no shop qualifies, ShoplistSelectedItem keeps whatever value it had before.
             if (ShopsBinding.ShopList.Count <= 0) return;
-            ShopsBinding.ShopSelect = ShopsBinding.ShopList[0];
+            ShopsBinding.ShoplistSelectedItem = ShopsBinding.ShopList[0];
         }
 
        
@@ -215,7 +215,7 @@ namespace Zenmetra.ViewModels
             try
             {
                 var selectedTabIndex = GetTradeCode();
-                var select = ShopsBinding.ShopSelect;
+                var select = ShopsBinding.ShoplistSelectedItem;
                 if (select == null) return;
 
                 string snick;

@@ -18,7 +18,7 @@ namespace Zenmetra.ViewModels
                 // config edits are not seen.
                 if (fontSize == null)
                 {
-                    string df = AppSettingConfig.Get("FontSize_Grid");
+                    string df = ConfigAccess.AppConfigHelper.ReadConfigValue(ConfigKey.FontSize_Grid);
                     double dfont = 0;
                     // A missing or non-numeric setting falls back to 12. Parsed values are clamped
                     // to 12–16, so "20" gives 16 and "9" gives 12.

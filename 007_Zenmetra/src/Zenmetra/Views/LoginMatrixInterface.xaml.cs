@@ -10,8 +10,8 @@ namespace Zenmetra.Views
 {
 	public partial class LoginMatrixInterface : BaseWindow
 	{
-		private LoginClient.LoginViewModel2 viewModel;
-		internal LoginClient.LoginViewModel2 ViewModel
+		private ShopAuthorization3.LoginViewModel2 viewModel;
+		internal ShopAuthorization3.LoginViewModel2 ViewModel
 		{
 			get
 			{

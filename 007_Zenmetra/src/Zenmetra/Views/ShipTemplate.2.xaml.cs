@@ -8,6 +8,7 @@ using System.Windows.Media;
 using Zenmetra.Models;
 using System.Windows.Markup;
 using Microsoft.Win32;
+using Zenmetra.Controls;
 
 namespace Zenmetra.Views
 {
@@ -169,7 +170,7 @@ namespace Zenmetra.Views
                 }
                 Popup.IsOpen = false;
                 CustomerPopup.IsOpen = false;
-                DetachAdorner(currentElement);
+                currentElement.RemoveAdorner();
             }
 
             currentElement = ele;
@@ -185,7 +186,7 @@ namespace Zenmetra.Views
             SelectValue(ComboBoxFontFamliy, currentElement.GetValue(Control.FontFamilyProperty).ToString());
             CheckBoxBlod.IsChecked = (FontWeight)currentElement.GetValue(Control.FontWeightProperty) == FontWeights.Bold;
             CheckBoxItaly.IsChecked = (FontStyle)currentElement.GetValue(Control.FontStyleProperty) == FontStyles.Italic;
-            AttachAdorner(currentElement, Popup);
+            currentElement.AddAdorner(Popup);
             // Capture keeps move and button-up events coming to this element when the pointer
             // leaves it, so DragElement and ReleaseDrag still run.
             CaptureMouseInput(currentElement);

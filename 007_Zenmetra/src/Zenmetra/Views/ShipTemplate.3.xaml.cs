@@ -45,7 +45,7 @@ namespace Zenmetra.Views
         /// </summary>
         private void CreateBarCode(Point c, System.Drawing.Size d, string content)
         {
-            BarCodeBorder b = new BarCodeBorder(Resources2.ResourceLookup.GetString2(19860), true);
+            BarCodeBorder b = new BarCodeBorder(Resources2.ResourceLookup.GetString2(19860), true, BarcodeLib.BarCodeType.CODE128);
             b.Tag = content;
             b.SetValue(Canvas.LeftProperty, (Double)c.X);
             b.SetValue(Canvas.TopProperty, (Double)c.Y);
@@ -171,7 +171,7 @@ namespace Zenmetra.Views
 
                     var element = new Label();
 
-                    element.Content = item.Text + ":" + item.Value;
+                    element.Content = item.DisplayName + ":" + item.DisplayValue;
                     element.BorderThickness=new Thickness(0.4);
                     element.BorderBrush = System.Windows.Media.Brushes.Black;
                     element.Padding = new Thickness(5);

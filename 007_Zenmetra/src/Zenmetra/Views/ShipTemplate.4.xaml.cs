@@ -156,11 +156,11 @@ namespace Zenmetra.Views
 
                     Zenmetra.ViewModels.HotColumn b4 = d.Colums.First(a4.FilterHotColumnSecondary);
 
-                    System.Drawing.Rectangle c3 = b4.GetRect();
+                    System.Drawing.Rectangle c3 = b4.Position;
 
                     a4.clumn.Width = c3.Width;
 
-                    a4.clumn.DisplayIndex = b4.HCIndex;
+                    a4.clumn.DisplayIndex = b4.DisplayIndex;
 
                 }
 
@@ -178,18 +178,18 @@ namespace Zenmetra.Views
 
             a.ItemsSource = shipTestValues;
 
-            System.Drawing.Rectangle c2 = d.GetRect();
+            System.Drawing.Rectangle c2 = d.Position;
 
             a.Height = c2.Height;
 
-            a.FontFamily = new System.Windows.Media.FontFamily(d.FontFamily ?? "微软雅黑");
+            a.FontFamily = new System.Windows.Media.FontFamily(d.FontFamliy ?? "微软雅黑");
 
             a.FontSize = d.FontSize;
 
             // Only the Italic value gives italics. Weight comes separately from FontWeight.
             a.FontStyle = d.FontStyle == System.Drawing.FontStyle.Italic ? FontStyles.Italic : FontStyles.Normal;
 
-            a.FontWeight = d.FontWeight;
+            a.FontWeight = d.FontWeights;
 
             Canvas.Children.Add(a);
 

@@ -206,7 +206,7 @@ namespace Zenmetra.Views
                 if (null != hotPrintSetting)
                 {
                     ReceiptPrinter printer = new ReceiptPrinter(hotPrintSetting, 0, 0);
-                    ApplyTradeInfo(printer, CreateTradeInfo());
+                    printer.ShowPrintPreview(CreateTradeInfo());
                 }
                 else
                 {

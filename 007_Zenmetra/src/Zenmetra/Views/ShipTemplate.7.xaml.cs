@@ -30,7 +30,7 @@ namespace Zenmetra.Views
                 {
                     // A new printer is built from the current settings on every click.
                     ReceiptPrinter printer = new ReceiptPrinter(hotPrintSetting, 0, 0);
-                    printer.ReceiveTradeInfo(CreateTradeInfo());
+                    printer.PrintTrade(CreateTradeInfo());
                 }
                 else
                 {

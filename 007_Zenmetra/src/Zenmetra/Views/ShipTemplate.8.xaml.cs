@@ -54,16 +54,16 @@ namespace Zenmetra.Views
                         // as 12.
                         int otPt = (int)Convert.ToDouble(grid.GetValue(Canvas.TopProperty)), ofPt = (int)Convert.ToDouble(grid.GetValue(Canvas.LeftProperty));
                         HotTable table = new HotTable();
-                        table.Rectangle = new System.Drawing.Rectangle(new System.Drawing.Point(ofPt, otPt), new System.Drawing.Size((int)grid.ActualWidth, (int)grid.ActualHeight));
+                        table.Position = new System.Drawing.Rectangle(new System.Drawing.Point(ofPt, otPt), new System.Drawing.Size((int)grid.ActualWidth, (int)grid.ActualHeight));
                         table.FieldType = (string)GetResourceString(276148);
-                        // The grid is typed PRODHEAD only when its Name equals this literal
-                        // exactly. Any other name gives PRODBODY.
-                        table.Type = string.Equals(grid.Name, "配货明细") ? TableType.PRODHEAD : TableType.PRODBODY;
+                        // The grid is typed Header only when its Name equals this literal
+                        // exactly. Any other name gives Orders.
+                        table.TableType = string.Equals(grid.Name, "配货明细") ? TableType.Header : TableType.Orders;
                         table.Colums = new ObservableCollection<HotColumn>();
-                        table.FontFamily = grid.FontFamily.ToString();
+                        table.FontFamliy = grid.FontFamily.ToString();
                         // Only Italic is carried over. Oblique and Normal both become Regular.
                         table.FontStyle = grid.FontStyle == FontStyles.Italic ? System.Drawing.FontStyle.Italic : System.Drawing.FontStyle.Regular;
-                        table.FontWeight = grid.FontWeight;
+                        table.FontWeights = grid.FontWeight;
                         // Fractional sizes are truncated, so 10.5 becomes 10.
                         table.FontSize = (int)grid.FontSize;
                         // Sorting by DisplayIndex matters because each column's x is accumulated
@@ -75,10 +75,10 @@ namespace Zenmetra.Views
                             if (fcol.Visibility != Visibility.Visible) continue;
                             HotColumn col = new HotColumn();
                             col.Align = (string)GetResourceString(17208);
-                            col.FontFamily = grid.FontFamily.ToString();
+                            col.FontFamliy = grid.FontFamily.ToString();
                             col.FontSize = (int)grid.FontSize;
                             col.FontStyle = grid.FontStyle == FontStyles.Italic ? System.Drawing.FontStyle.Italic : System.Drawing.FontStyle.Regular;
-                            col.FontWeight = grid.FontWeight;
+                            col.FontWeights = grid.FontWeight;
                             col.Text = fcol.Header.ToString();
                             col.PropertyName = fcol.SortMemberPath;
                             col.DisplayIndex = fcol.DisplayIndex;
@@ -92,7 +92,7 @@ namespace Zenmetra.Views
                             }
                             // Every column gets the grid's full height. Its top is offset by the
                             // grid's top padding.
-                            col.Rectangle = new System.Drawing.Rectangle(ofPt, otPt + (int)tmargin.Top, (int)fcol.ActualWidth, (int)grid.ActualHeight);
+                            col.Position = new System.Drawing.Rectangle(ofPt, otPt + (int)tmargin.Top, (int)fcol.ActualWidth, (int)grid.ActualHeight);
                             table.Colums.Add(col);
                         }
                         hotPrintSetting.TableItems.Add(table);
@@ -103,7 +103,7 @@ namespace Zenmetra.Views
                         int otPt = (int)Convert.ToDouble(panel.GetValue(Canvas.TopProperty)), ofPt = (int)Convert.ToDouble(panel.GetValue(Canvas.LeftProperty));
                         HotTable table = new HotTable();
                         table.FieldType = (string)GetResourceString(276148);
-                        table.Type = string.Equals(panel.Name, "配货明细") ? TableType.PRODHEAD : TableType.PRODBODY;
+                        table.TableType = string.Equals(panel.Name, "配货明细") ? TableType.Header : TableType.Orders;
                         table.Rows = new ObservableCollection<HotRow>();
                         // Children are read as TextBlocks laid out left to right. For example,
                         // with Left 5 and widths 30 and 45, the rows start at x 5 and 35.
@@ -113,9 +113,9 @@ namespace Zenmetra.Views
                             HotRow hRow = new HotRow();
                             // The lowercased enum name is stored, such as "center".
                             hRow.Align = textBlock.TextAlignment.ToString().ToLower();
-                            hRow.FontFamily = textBlock.FontFamily.ToString();
+                            hRow.FontFamliy = textBlock.FontFamily.ToString();
                             hRow.FontStyle = textBlock.FontStyle == FontStyles.Italic ? System.Drawing.FontStyle.Italic : System.Drawing.FontStyle.Regular;
-                            hRow.FontWeight = textBlock.FontWeight;
+                            hRow.FontWeights = textBlock.FontWeight;
                             hRow.FontSize = (int)textBlock.FontSize;
                             hRow.Text = textBlock.Text;
                             // Every TextBlock needs a Tag. A null Tag throws, and the exception is
@@ -127,7 +127,7 @@ namespace Zenmetra.Views
                                 var prev = panel.Children[i - 1] as TextBlock;
                                 ofPt += (int)prev.ActualWidth;
                             }
-                            hRow.Rectangle = new System.Drawing.Rectangle(ofPt, otPt + (int)tmargin.Top, (int)textBlock.ActualWidth, (int)textBlock.ActualHeight);
+                            hRow.Position = new System.Drawing.Rectangle(ofPt, otPt + (int)tmargin.Top, (int)textBlock.ActualWidth, (int)textBlock.ActualHeight);
                             table.Rows.Add(hRow);
                         }
                         hotPrintSetting.TableItems.Add(table);
@@ -135,7 +135,7 @@ namespace Zenmetra.Views
                     else if (child is Line)
                     {
                         Line line = child as Line;
-                        hotPrintSetting.LineItems.Add(new HotLine(line));
+                        hotPrintSetting.LineItems.Add(new HotLine { X1 = (float)Canvas.GetLeft(line), Y1 = (float)Canvas.GetTop(line), X2 = (float)line.X2, Y2 = (float)(Canvas.GetTop(line) + line.Y2), DashArray = line.StrokeDashArray, StrokeThickness = line.StrokeThickness });
                     }
                     else if (child is Label)
                     {
@@ -144,9 +144,9 @@ namespace Zenmetra.Views
                         // The alignment is stored as the lowercased HorizontalAlignment name:
                         // "left", "center", "right" or "stretch".
                         item.Align = label.HorizontalContentAlignment.ToString().ToLower();
-                        item.FontFamily = label.FontFamily.ToString();
+                        item.FontFamliy = label.FontFamily.ToString();
                         item.FontStyle = label.FontStyle == FontStyles.Italic ? System.Drawing.FontStyle.Italic : System.Drawing.FontStyle.Regular;
-                        item.FontWeight = label.FontWeight;
+                        item.FontWeights = label.FontWeight;
                         item.FontSize = (int)label.FontSize;
                         item.PropertyName = label.Tag.ToString();
                         // A label tagged with this resource key keeps its whole content as Value
@@ -165,7 +165,7 @@ namespace Zenmetra.Views
                             item.Value = temp[1];
                         }
                         int ofPt = (int)Convert.ToDouble(label.GetValue(Canvas.LeftProperty)), otPt = (int)Convert.ToDouble(label.GetValue(Canvas.TopProperty));
-                        item.Rectangle = new System.Drawing.Rectangle(ofPt, otPt, (int)label.ActualWidth, (int)label.ActualHeight);
+                        item.Position = new System.Drawing.Rectangle(ofPt, otPt, (int)label.ActualWidth, (int)label.ActualHeight);
                         hotPrintSetting.FieldItems.Add(item);
                     }
                     else if (child is BarCodeBorder)
@@ -174,9 +174,9 @@ namespace Zenmetra.Views
                         HotBarCode barCode = new HotBarCode();
                         barCode.PropertyName = img.Tag.ToString();
                         int ofPt = (int)Convert.ToDouble(img.GetValue(Canvas.LeftProperty)), otPt = (int)Convert.ToDouble(img.GetValue(Canvas.TopProperty));
-                        barCode.Rectangle = new System.Drawing.Rectangle(ofPt, otPt, (int)img.ActualWidth, (int)img.ActualHeight);
+                        barCode.Position = new System.Drawing.Rectangle(ofPt, otPt, (int)img.ActualWidth, (int)img.ActualHeight);
                         // Every barcode is recorded as CODE128, whatever the element shows.
-                        barCode.Type = BarcodeLib.BarCodeType.CODE128;
+                        barCode.BarCodeType = BarcodeLib.BarCodeType.CODE128;
                         hotPrintSetting.BarCodes.Add(barCode);
                     }
                     else if (child is QrCodeBorder)
@@ -184,7 +184,7 @@ namespace Zenmetra.Views
                         var img = child as QrCodeBorder;
                         HotQrCode qrCode = new HotQrCode();
                         int ofPt = (int)Convert.ToDouble(img.GetValue(Canvas.LeftProperty)), otPt = (int)Convert.ToDouble(img.GetValue(Canvas.TopProperty));
-                        qrCode.Rectangle = new System.Drawing.Rectangle(ofPt, otPt, (int)img.ActualWidth, (int)img.ActualHeight);
+                        qrCode.Position = new System.Drawing.Rectangle(ofPt, otPt, (int)img.ActualWidth, (int)img.ActualHeight);
                         hotPrintSetting.QrCodes.Add(qrCode);
                     }
                     else if (child is ImageBorder)
@@ -192,8 +192,8 @@ namespace Zenmetra.Views
                         var img = child as ImageBorder;
                         HotImage hotImage = new HotImage();
                         int ofPt = (int)Convert.ToDouble(img.GetValue(Canvas.LeftProperty)), otPt = (int)Convert.ToDouble(img.GetValue(Canvas.TopProperty));
-                        hotImage.Rectangle = new System.Drawing.Rectangle(ofPt, otPt, (int)img.ActualWidth, (int)img.ActualHeight);
-                        hotImage.ImagePath = img.ImagePath;
+                        hotImage.Position = new System.Drawing.Rectangle(ofPt, otPt, (int)img.ActualWidth, (int)img.ActualHeight);
+                        hotImage.Path = img.Path;
                         hotPrintSetting.Images.Add(hotImage);
                     }
                 }

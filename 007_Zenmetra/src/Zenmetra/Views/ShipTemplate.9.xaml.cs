@@ -52,6 +52,11 @@ namespace Zenmetra.Views
             logger = log4net.LogManager.GetLogger(System.Reflection.MethodBase.GetCurrentMethod().DeclaringType);;
         }
 
+        public ShipTemplate()
+        {
+            InitializeComponent();
+        }
+
         #endregion
 
         #region Methods
@@ -59,6 +64,30 @@ namespace Zenmetra.Views
         internal static object GetResourceString(int id)
         {
             return global::Resources2.ResourceLookup.GetString2(id);
+        }
+
+        /// <summary>
+        /// Fills the printer, colour and font lists that the toolbar handlers read.
+        /// </summary>
+        private void InitControls()
+        {
+            printServer = new PrintServer();
+            printerNames = new System.Collections.Generic.List<string>();
+            foreach (var queue in printServer.GetPrintQueues())
+            {
+                printerNames.Add(queue.FullName);
+            }
+            PrintersComboBox.ItemsSource = printerNames;
+            propertyInfos = typeof(Colors).GetProperties();
+            ComboBoxFontColor.ItemsSource = propertyInfos;
+            ComboBoxFontColor.DisplayMemberPath = "Name";
+            ComboBoxFontColor.SelectedItem = System.Array.Find(propertyInfos, MatchesDefaultText);
+            var families = new System.Collections.Generic.List<string>();
+            foreach (var family in Fonts.SystemFontFamilies)
+            {
+                families.Add(family.Source);
+            }
+            ComboBoxFontFamliy.ItemsSource = families;
         }
 
         private bool MatchesPrinterName(string content)

@@ -8,6 +8,7 @@ namespace Zenmetra.Views
         internal static void ReleaseMouseLock(object c) => ((global::System.Windows.UIElement)c).ReleaseMouseCapture();
         internal static void SelectValue(object c, object d) => ((global::System.Windows.Controls.Primitives.Selector)c).SelectedValue = d;
         internal static void SetPrintNo(object c, object d) => ((global::Zenmetra.Models.TradeInfo)c).PrintNo = (string)d;
+        internal static object GetMemberName(object c) => ((global::System.Reflection.MemberInfo)c).Name;
         internal static object GetPrinterName(object c) => ((global::Zenmetra.ViewModels.HotPrintSetting)c).PrinterName;
         internal static global::System.Windows.Visibility GetColumnVisibility(object c) => ((global::System.Windows.Controls.DataGridColumn)c).Visibility;
         internal static int GetColumnDisplayIndex(object c) => ((global::System.Windows.Controls.DataGridColumn)c).DisplayIndex;

@@ -104,7 +104,7 @@ namespace Zenmetra.Views
                 foreach (var image in hotPrintSetting.Images)
                 {
                     var point = new System.Windows.Point(image.Position.X, (double)image.Position.Y);
-                    AddImageAt(point, image.ImagePath, image.Position.Size);
+                    AddImageAt(point, image.Path, image.Position.Size);
                 }
                 //解析字段
                 AddHotFieldLabels(hotPrintSetting.FieldItems);
@@ -122,7 +122,7 @@ namespace Zenmetra.Views
             // Every canvas child must be a FrameworkElement, or the cast in this loop throws.
             foreach (FrameworkElement childControl in Canvas.Children)
             {
-                RemoveControlBorder(childControl);
+                childControl.RemoveAdorner();
             }
         }
 

@@ -38,7 +38,7 @@ namespace Zenmetra.ViewModels.DlyPrintViewModels
         private readonly List<TradeInfo> tradeInfoList;
         private readonly AppConfig _appConfigBLL = new AppConfig();
         private readonly Shop _shopBll = new Shop();
-        private readonly DlyCorp _localDlyCorpBLL = new DlyCorp();
+        private readonly Zenmetra.BLL.DlyCorp _localDlyCorpBLL = new Zenmetra.BLL.DlyCorp();
         /// <summary>
         /// Loaded once in the constructor and reused by every run of the worker.
         /// </summary>
