@@ -13,6 +13,7 @@ namespace Zenmetra.Models
         public string PicUrl { set; get; } = "";
         public string SellCode { set; get; } = "";
         public int ShopId { set; get; }
+        public string ShopIdent { set; get; } = "";
         public string ShortName { set; get; } = "";
         public int State { set; get; }
         public string StockCode { set; get; } = "";

@@ -81,7 +81,7 @@ namespace BackupDb
         /// <summary>
         /// MySql目录路径
         /// </summary>
-        private static string mySqlexe = Path.Combine(dbPath, "bin");
+        private static string mySqlexe = Path.Combine(dbPath, "bin\\");
         #endregion
 
         public MainWindow()

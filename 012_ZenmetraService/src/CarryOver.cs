@@ -530,10 +530,11 @@ namespace Zenmetra.Service
                 int totalCount = 0;
                 while (true)
                 {
-                    // Fetches at most 500 rows per pass, filtered on StateInt as written. The loop
-                    // ends on an empty fetch or once 10000 trades are counted. The limit is
-                    // checked only here, so a pass starting at 9999 can bring the total to 10499.
-                    var list = bllTrade.GetTradeList(" StateInt=5  limit 500 ");
+                    // Fetches at most 500 completed rows ended by endTime per pass; rows the pass
+                    // skipped would come back on every fetch. The loop ends on an empty fetch or
+                    // once 10000 trades are counted. The limit is checked only here, so a pass
+                    // starting at 9999 can bring the total to 10499.
+                    var list = bllTrade.GetTradeList(string.Format(" StateInt=5 and `EndTime` <= '{0}' limit 500 ", endTime.ToString("yyyy-MM-dd HH:mm:ss")));
                     if (list.Count==0|| totalCount>=10000)
                     {
                         break;
@@ -547,9 +548,9 @@ namespace Zenmetra.Service
                         var hisMemberSystemRankInfoList = bllHisMemberSystemRank.GetModelList("");
                         foreach (var tradeInfo in list)
                         {
-                            // Rows already carried over, or ended after endTime, are left as they
-                            // are and do not add to totalCount.
-                            if (!tradeInfo.IsCarryOver && tradeInfo.EndTime <= endTime)
+                            // Rows ended after endTime are left as they are and do not add to
+                            // totalCount. A carried-over row is already in history and is cleaned.
+                            if (tradeInfo.EndTime <= endTime)
                             {
                                 var isexist = bllTradeHistory.Exists(tradeInfo.ShopId, tradeInfo.TradeNo);
                                 if (!isexist)

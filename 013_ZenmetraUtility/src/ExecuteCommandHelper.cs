@@ -39,8 +39,10 @@ namespace Zenmetra.Utility
         private static int RunCmd(string workDir, string command, out string output)
         {
             // cmd.exe takes a backslash as it is; Mono on Unix splits the arguments like a POSIX
-            // shell, where a backslash escapes, so there it is doubled.
-            string arguments = "/c " + (System.IO.Path.DirectorySeparatorChar == '/' ? command.Replace("\\", "\\\\") : command);
+            // shell, where a backslash escapes, so there it is doubled, and a working folder written
+            // with backslashes gets the Unix separator.
+            bool unix = System.IO.Path.DirectorySeparatorChar == '/';
+            string arguments = "/c " + (unix ? command.Replace("\\", "\\\\") : command);
             var info = new ProcessStartInfo("cmd.exe", arguments)
             {
                 UseShellExecute = false,
@@ -50,7 +52,7 @@ namespace Zenmetra.Utility
             };
             if (!string.IsNullOrEmpty(workDir))
             {
-                info.WorkingDirectory = workDir;
+                info.WorkingDirectory = unix ? workDir.Replace('\\', '/') : workDir;
             }
             using (var process = Process.Start(info))
             {

@@ -106,8 +106,8 @@ namespace Top.Api.Response
         }
     }
     public class ItemSellerGetResponse : TopResponse { public Item Item { get; set; } }
-    public class ItemsInventoryGetResponse : TopResponse { }
-    public class ItemsOnsaleGetResponse : TopResponse { }
+    public class ItemsInventoryGetResponse : TopResponse { public List<Item> Items { get; set; } public long TotalResults { get; set; } }
+    public class ItemsOnsaleGetResponse : TopResponse { public List<Item> Items { get; set; } public long TotalResults { get; set; } }
     public class LogisticsAddressSearchResponse : TopResponse { public List<AddressResult> Addresses { get; set; } }
     public class LogisticsCompaniesGetResponse : TopResponse { public List<LogisticsCompany> LogisticsCompanies { get; set; } }
     public class LogisticsConsignResendResponse : TopResponse { public Shipping Shipping { get; set; } }

@@ -12,6 +12,18 @@ namespace DlyCorpDialogs
         public DelegateCommand ChkOtherCheckedCommand { get; set; }
         public DelegateCommand TxtNameChangedCommand { get; set; }
 
+        public DlyCorpEditViewModel(ActionType actionType, DlyCorpInfo dlyCorpInfo)
+        {
+            SetActionType(actionType);
+            DlyCorpInfo = dlyCorpInfo;
+            DlyCorpActivity = new DlyCorpActivity();
+            ChkOtherCheckedCommand = new DelegateCommand(OnChkOtherCheckedChanged);
+            TxtNameChangedCommand = new DelegateCommand(TxtNameChanged);
+            ChkOtherIsEnabled = true;
+            TxtTBCodeIsEnabled = true;
+            UpdateControlStates();
+        }
+
         private ActionType _actionType;
         public ActionType GetActionType()
         {

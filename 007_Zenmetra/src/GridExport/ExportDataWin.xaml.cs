@@ -93,6 +93,14 @@ namespace GridExport
             get;
             set;
         }
+        public ExportViewModel(TableView view)
+        {
+            SetGridView(view);
+            CancelCommand = new DelegateCommand<Window>(ExecuteCancelCommand);
+            ExportCommand = new DelegateCommand<Window>(ExecuteExportCommand);
+            InitListControlItemsSource();
+            LoadSettings();
+        }
         public TableView GetGridView()
         {
             return _tableView;

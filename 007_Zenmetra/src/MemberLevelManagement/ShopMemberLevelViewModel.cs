@@ -57,6 +57,14 @@ namespace MemberLevelManagement
         public bool IsEdit { get => _isEdit; set { if(_isEdit != value) { _isEdit = value; RaisePropertyChanged(ResourceLookup.GetString2(261134)); } } }
 
         public string BtnText { get => (string)_btnText; set { if((string)_btnText != value) { _btnText = value; RaisePropertyChanged(ResourceLookup.GetString2(261150)); } } }
+        public ShopMemberLevelViewModel(LoginInfo login)
+        {
+            _currentShop = login;
+            _loginShops = new ObservableCollection<LoginInfo>(LoginSupport.ShopLoader.LoadShopCollection().List);
+            ShoplistBinding = new ShoplistBindingViewModel { ShopList = (ObservableCollection<LoginInfo>)_loginShops };
+            ShopChangedCommand = new DevExpress.Mvvm.DelegateCommand(OnShopChanged);
+            BtnText = ResourceLookup.GetString2(261168);
+        }
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void ApplyShopSelection()
         {

@@ -11,6 +11,13 @@ namespace MemberRegionBinding
 		private string _memberTypeText;
 		private Zenmetra.Models.HisMemberInfo _hisMemberInfo;
 
+		public MemberRegionViewModel(Zenmetra.Models.HisMemberInfo member)
+		{
+			_memberBll = new Zenmetra.BLL.HisMember();
+			HisMemberInfo = member;
+			RegionBingding = new Zenmetra.ViewModels.RegionBindingViewModel();
+		}
+
 		public Zenmetra.Models.HisMemberInfo HisMemberInfo
 		{
 			get { return _hisMemberInfo; }

@@ -206,6 +206,17 @@ namespace OrderFulfillment
 
         public DelegateCommand<Window> ReloadCommand { get; set; }
 
+        public TradeSyncViewModel(Window window)
+        {
+            progressReporter = new BackgroundWorker();
+            SetWorkerReportsProgress(progressReporter, true);
+            SetWorkerSupportsCancellation(progressReporter, true);
+            AddDoWorkHandler(progressReporter, new DoWorkEventHandler(bgw_DoWork));
+            AddProgressChangedHandler(progressReporter, new ProgressChangedEventHandler(OnSyncProgressChanged));
+            AddRunWorkerCompletedHandler(progressReporter, new RunWorkerCompletedEventHandler(OnSyncCompleted));
+            ReloadCommand = new DelegateCommand<Window>(RefreshState);
+        }
+
 
         /// <summary>
         /// This re-enables the screen whenever the worker ends, whether it finished, returned early

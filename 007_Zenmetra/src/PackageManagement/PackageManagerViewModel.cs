@@ -20,6 +20,13 @@ namespace PackageManagement
         private static readonly MergedTrade mergedTradeBll = new Zenmetra.BLL.MergedTrade();
         private static readonly OpLog opLogBll = new Zenmetra.BLL.OpLog();
         
+        public PackageManagerViewModel(string mergedCode, TradeInfo trade)
+        {
+            MergedCode = mergedCode;
+            SetCurrentTrade(trade);
+            SelectedPackageChangedCommand = new DelegateCommand(LoadPackageDetails);
+        }
+
         private ObservableCollection<PackageInfo> packageList;
 
         public ObservableCollection<PackageInfo> PackageList

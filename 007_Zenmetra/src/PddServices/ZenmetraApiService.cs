@@ -931,7 +931,7 @@ namespace PddServices
                 }
                 // The payload is decoded before parsing. An exception from either step lands in
                 // the generic catch and is logged.
-                var tradeJson = PayloadDecoder.DecodePayload(response.data);
+                var tradeJson = PayloadDecoder.Decode(response.data);
                 var trade = SyncSession.TradeResponseParser.Parse(tradeJson);
                 // A parser that returns null is turned into a failure, so data is only set when a
                 // trade was parsed.

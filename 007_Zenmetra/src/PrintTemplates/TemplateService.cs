@@ -326,7 +326,7 @@ namespace PrintTemplates
                 //通过XML文件来读出其中的值。
                 foreach (var item in printItems)
                 {
-                    XmlNode node = DesignerItemRenderer.ToUserDlyForms(item, doc);
+                    XmlNode node = DesignerItemRenderer.BuildItemNode(item, doc);
                     //属性值校验不通过，调过
                     if (node == null)
                     {

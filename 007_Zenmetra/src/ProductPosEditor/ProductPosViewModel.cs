@@ -21,6 +21,15 @@ namespace ProductPosEditor {
         private DelegateCommand _delCommand;
         private DelegateCommand _exportCommand;
 
+        public ProductPosViewModel(BnAndPostion window) {
+            _productPosBll = new Zenmetra.BLL.ProductPos();
+            GridTrade = window.gcTrade;
+            AddCommand = new DelegateCommand(AddItem);
+            DelCommand = new DelegateCommand(DeleteSelected);
+            ExportCommand = new DelegateCommand(ImportFromExcel);
+            LoadProducts();
+        }
+
         public GridControl GridTrade {
             private get {
                 return _gridTrade;

@@ -14,6 +14,15 @@ namespace ResizeAdorners
         // The corner thumbs and the visual children that ArrangeOverride and GetVisualChild use.
         private Thumb sdgNUSvLPr, eixNQw2hsq;
         private VisualCollection UGUNuXp43n;
+
+        public ResizeAdorner(UIElement adornedElement) : base(adornedElement)
+        {
+            UGUNuXp43n = new VisualCollection(this);
+            sdgNUSvLPr = CreateResizeThumb((Cursor)GetSizeWECursor(), HorizontalAlignment.Left, VerticalAlignment.Center);
+            eixNQw2hsq = CreateResizeThumb((Cursor)GetSizeWECursor(), HorizontalAlignment.Right, VerticalAlignment.Center);
+            AddVisualChild(UGUNuXp43n, sdgNUSvLPr);
+            AddVisualChild(UGUNuXp43n, eixNQw2hsq);
+        }
         protected override Size ArrangeOverride(Size finalSize)
         {
             // The offset equals the thumb size, so this thumb ends exactly at the top-left corner,

@@ -454,6 +454,8 @@ namespace ShopManagement3
             invoiceSetting.ShowDialog();
         }
 
+        internal void AddChangedHandler(EventHandler handler) => _shopListChanged += handler;
+
         private void RaiseShopListChanged()
         {
             if (_shopListChanged != null)

@@ -10,6 +10,10 @@ namespace Zenmetra
   public partial class AdvancedSearchForHistory : BaseWindow {
 
     private StatisticStayView _statisticStayView;
+
+    public AdvancedSearchForHistory() {
+      InitializeComponent();
+    }
     private void OnLoaded(object c, System.Windows.RoutedEventArgs d) {
       this.DataContext = new OrderEditViewModel();
     }

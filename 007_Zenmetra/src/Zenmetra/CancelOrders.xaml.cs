@@ -13,6 +13,13 @@ namespace Zenmetra
 
 		public AreaUpdateViewModel ViewModel { get; set; }
 
+		public AreasUpdate(LoginInfo loginInfo)
+		{
+			InitializeComponent();
+			ViewModel = new AreaUpdateViewModel(loginInfo, this);
+			DataContext = ViewModel;
+		}
+
 		[DebuggerNonUserCode()]
 		[System.CodeDom.Compiler.GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
 		internal System.Delegate CreateEventDelegate(System.Type delegateType, string handler)

@@ -31,6 +31,9 @@ namespace Zenmetra
             this.Owner = this.GetTopLevelParent();
         }
 
+        // The program's main window, the top-level parent of every dialog.
+        private Window GetTopLevelParent() => MainWindow.GetInstance();
+
         public DeliveryZhe800(LoginInfo loginInfo) : this()
         {
             this.ViewModel = new DeliveryZhe800ViewModel();

@@ -16,6 +16,14 @@ namespace Zenmetra
 
         public DzmdCancelCloseOrderViewModel ViewModel { get; set; }
 
+        public DzmdCancelCloseOrder()
+        {
+            InitializeComponent();
+            ViewModel = new DzmdCancelCloseOrderViewModel();
+            DataContext = ViewModel;
+            ViewModel.Init();
+        }
+
         [DebuggerNonUserCode()]
         [System.CodeDom.Compiler.GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
         internal System.Delegate CreateEventDelegate(System.Type delegateType, string handler)

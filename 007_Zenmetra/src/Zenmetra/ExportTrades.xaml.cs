@@ -29,6 +29,15 @@ namespace Zenmetra
 
         public Action ExportFinishedAction { get; set; }
 
+        public ExportTrades(TableView view, Action exportFinishedAction)
+        {
+            InitializeComponent();
+            _current = this;
+            ExportFinishedAction = exportFinishedAction;
+            ViewModel = new ExportViewModel(view);
+            DataContext = ViewModel;
+        }
+
         private void ExportTrades_Closed(object sender, EventArgs e)
         {
             if (this.ExportFinishedAction != null)

@@ -14,12 +14,12 @@ namespace Zenmetra
     {
         public ImportBnAndPositionViewModel model;
 
-        /// <summary>
-        /// This constructor only loads the XAML layout and does not assign the model field.
-        /// </summary>
-        public ImportBnAndPosition()
+        public ImportBnAndPosition(HSSFWorkbook workbook)
         {
             InitializeComponent();
+            model = new ImportBnAndPositionViewModel(workbook);
+            DataContext = model;
+            model.Init();
         }
 
 

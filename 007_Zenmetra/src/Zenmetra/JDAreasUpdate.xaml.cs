@@ -8,16 +8,13 @@ namespace Zenmetra
 {
     public partial class JDAreasUpdate : BaseWindow
     {
-        public JDAreasUpdate()
+        public JDAreasUpdate(LoginInfo loginInfo)
         {
-
             InitializeComponent();
-
+            ViewModel = new JDAreaUpdateViewModel(loginInfo, this);
+            DataContext = ViewModel;
         }
 
-        /// <summary>
-        /// Nothing in this class assigns ViewModel or sets DataContext.
-        /// </summary>
         public JDAreaUpdateViewModel ViewModel { get; set; }
 
     }

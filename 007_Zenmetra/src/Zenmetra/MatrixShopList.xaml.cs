@@ -27,6 +27,13 @@ namespace Zenmetra
             return Delegate.CreateDelegate(delegateType, this, handler);
         }
 
+        public MatrixShopList()
+        {
+            InitializeComponent();
+            SetViewModel(new MatrixShopListModel());
+            DataContext = GetViewModel();
+        }
+
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal MatrixShopListModel GetViewModel()
         {

@@ -48,7 +48,7 @@ namespace Zenmetra
             // 拣货单ViewModel
             viewModel = new TradePrintViewModel();
             // 传递订单集合
-            viewModel.TradeList = tradeList;
+            viewModel.SetTrades(tradeList);
             // 传递登录信息
             viewModel.SetLoginUser(loginInfo);
             // 设置表格控件

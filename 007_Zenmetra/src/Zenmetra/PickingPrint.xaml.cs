@@ -51,9 +51,9 @@ namespace Zenmetra
             : this()
         {
             viewModel = new ReportPreviewViewModel();
-            viewModel.IsPreview = isPreview;
+            viewModel.IsReady = isPreview;
             viewModel.ReportData = dataset;
-            viewModel.DlyNoBoxs = dlyNoBoxs;
+            viewModel.ParameterValue = dlyNoBoxs;
             viewModel.SelectedKeys = removeColumnList;
             viewModel.CurrentLogin = loginInfo;
             viewModel.MyReportViewer = PrintReportViewer;

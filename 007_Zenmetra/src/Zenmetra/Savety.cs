@@ -9,6 +9,14 @@ namespace Zenmetra
     public partial class Savety : BaseWindow
     {
 
+        public Savety(LoginInfo loginInfo)
+        {
+            InitializeComponent();
+            ViewModel = new SavetyViewModel(this);
+            DataContext = ViewModel;
+            ViewModel.Init(loginInfo);
+        }
+
         private SavetyViewModel _model;
         internal SavetyViewModel ViewModel
         {

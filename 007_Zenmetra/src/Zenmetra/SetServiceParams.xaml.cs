@@ -9,6 +9,13 @@ namespace Zenmetra
     /// </summary>
     public partial class SetServiceParams : BaseWindow
     {
+        public SetServiceParams(Zenmetra.Models.UserDlyFormsInfo userDlyFormsInfo)
+        {
+            InitializeComponent();
+            ViewModel = new SetServiceParamsViewModel(userDlyFormsInfo);
+            DataContext = ViewModel;
+        }
+
         #region ViewModel
 
         /// <summary>

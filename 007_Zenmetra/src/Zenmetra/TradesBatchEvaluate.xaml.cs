@@ -15,6 +15,13 @@ namespace Zenmetra
 
         #region 构造函数
         /// <summary>
+        /// Opened from the menu with no trades; the view model downloads its own list.
+        /// </summary>
+        public TradesBatchEvaluate() : this(new List<TradeInfo>(), new List<TradeInfo>())
+        {
+        }
+
+        /// <summary>
         /// 批量评价
         /// </summary>
         /// <param name="tradeList">当前页面中的交易列表</param>

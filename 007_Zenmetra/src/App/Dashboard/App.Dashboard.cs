@@ -255,7 +255,7 @@ namespace App.Dashboard
             LoadReptileSettings();
             LoadSkinItems();
             isExportAllowed = false;
-            LoadStartupSettings();
+            AppConfigLoad();
             LoadSystemTip();
         }
     }

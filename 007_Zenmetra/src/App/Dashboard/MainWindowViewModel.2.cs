@@ -27,7 +27,7 @@ namespace App.Dashboard
             MainWindowLeftButtonClickCommand = new DelegateCommand<MainWindowStyleId>(OpenStyleDialog);
             MenuItemClickCommand = new DelegateCommand<MenuId>(HandleMenuCommand);
             TextMenuItemClickCommand = new DelegateCommand<string>(ApplySkin);
-            SystemTipCommand = new DelegateCommand(SystemTipClick);
+            SystemTipCommand = new DelegateCommand(OpenSystemTipLink);
             LeftNavTradeFilterMenuCommand = new DelegateCommand<TradeFilterMenu>(OnTradeFilterMenuClick);
             LeftNavItemClickCommand = new DelegateCommand<MainLeftNavItem>(SelectNavItem);
             MainWindowStyleButtonClickCommand = new DelegateCommand<ToggleButton>(SelectMenuButton);

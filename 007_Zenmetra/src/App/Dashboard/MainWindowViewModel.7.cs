@@ -124,7 +124,7 @@ namespace App.Dashboard
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static object ReadShopListData(object c)
         {
-            return ((ShopList)c).GetViewModel();
+            return ((ShopList)c).ViewModel;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

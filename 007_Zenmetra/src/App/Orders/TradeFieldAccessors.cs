@@ -91,6 +91,14 @@ namespace App.Orders
             currentTrade = c;
         }
 
+        public TradeFieldAccessors(TradeInfo trade)
+        {
+            SetCurrentTrade(trade);
+            PrevCommand = new DelegateCommand<Window>(RunSaveInBackground);
+            NextCommand = new DelegateCommand<Window>(RunRefreshInBackground);
+            OKCommand = new DelegateCommand<Window>(InitializeWindow);
+        }
+
         DelegateCommand<Window> prevCommand;
         DelegateCommand<Window> nextCommand;
         DelegateCommand<Window> saveCommand;

@@ -46,7 +46,7 @@ namespace App.Trading
                 }
                 // If the call returns false, the method returns with no message and every selected
                 // row stays in the grid.
-                if (!tradeService.VirtualDelete(tradeIds))
+                if (!VirtualDeleteTrades(tradeService, tradeIds))
                 {
                     return;
                 }
@@ -68,7 +68,7 @@ namespace App.Trading
                 {
                     tradeIds[i] = tradeList[i].TradeId;
                 }
-                if (!tradeService.RevertDelete(tradeIds))
+                if (!RevertDeleteTrades(tradeService, tradeIds))
                 {
                     return;
                 }
@@ -113,7 +113,7 @@ namespace App.Trading
                 {
                     tradeIds[i] = tradeList[i].TradeId;
                 }
-                if (!tradeService.VirtualDelete(tradeIds))
+                if (!VirtualDeleteTrades(tradeService, tradeIds))
                 {
                     return;
                 }
@@ -136,7 +136,7 @@ namespace App.Trading
                 {
                     tradeIds[i] = tradeList[i].TradeId;
                 }
-                if (!tradeService.RevertDelete(tradeIds))
+                if (!RevertDeleteTrades(tradeService, tradeIds))
                 {
                     return;
                 }
@@ -179,7 +179,7 @@ namespace App.Trading
                 tradeIds[i] = tradeList[i].TradeId;
             }
             // This is the only path here that reports a failed service call to the user.
-            if (!tradeService.Delete(tradeIds))
+            if (!DeleteTrades(tradeService, tradeIds))
             {
                 MessageBox_Show(GetLocalizedText(246808), TStr("StrMsgBoxTitle"), MessageBoxButton.OK, MessageBoxImage.Asterisk);
                 return;
@@ -215,7 +215,7 @@ namespace App.Trading
             for (int i = 0; i < tradeList.Count; i++)
             {
                 TradeInfo trade = tradeList[i];
-                bool isSuccess = tradeService.UpdateIssueStatus(trade.ShopId, trade.TradeNo, TradeIssueStatus.IgnoreIssue);
+                bool isSuccess = UpdateTradeIssueStatus(tradeService, trade.ShopId, trade.TradeNo, TradeIssueStatus.IgnoreIssue);
                 if (isSuccess)
                 {
                     TradeHelper.UpdateToOrderProcessStatus(trade.TradeId, GetLocalizedText(246910));

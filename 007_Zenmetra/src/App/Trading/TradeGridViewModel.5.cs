@@ -233,5 +233,32 @@ namespace App.Trading
                     break;
             }
         }
+
+        /// <summary>
+        /// As TradeListViewModel.SelectMatchingTrades: every trade whose field named by colName
+        /// equals val is selected, every other one unselected.
+        /// </summary>
+        private void FindTradesByField(string colName, object val)
+        {
+            if (TradeList == null || TradeList.Count <= 0 || colName == null)
+                return;
+            foreach (TradeInfo info in TradeList)
+            {
+                if (colName == (string)GetLocalizedText(227874))
+                    info.IsSelected = ((object)info.SellerFlag).Equals(val);
+                else if (colName == (string)GetLocalizedText(247702))
+                    info.IsSelected = Equals(info.TransportType, val);
+                else if (colName == (string)GetLocalizedText(70080))
+                    info.IsSelected = Equals(info.DlyForm, val);
+                else if (colName == (string)GetLocalizedText(72334))
+                    info.IsSelected = Equals(info.DlyCorp, val);
+                else if (colName == (string)GetLocalizedText(69432))
+                    info.IsSelected = ((object)info.DlyBillStatus).Equals(val);
+                else if (colName == (string)GetLocalizedText(69462))
+                    info.IsSelected = ((object)info.ShipBillStatus).Equals(val);
+                else if (colName == (string)GetLocalizedText(191846))
+                    info.IsSelected = ((object)info.ShipStatus).Equals(val);
+            }
+        }
     }
 }

@@ -40,6 +40,17 @@ namespace ShopAuth.ViewModels
         /// </summary>
         private static object _requestUrl;
 
+        public ShopAuthViewModel(LoginInfo loginInfo)
+        {
+            SetLoginInfo(loginInfo);
+            GetAuthCodeCommand = new DelegateCommand(OpenBrowser);
+            CopyAuthCodeCommand = new DelegateCommand(CopyCode);
+            BackAuthCodeCommand = new DelegateCommand(InitBindingShop);
+            LoginCommand = new DelegateCommand<Window>(Login);
+            IsEnabledOpen = true;
+            InitBindingShop();
+        }
+
         #region 属性
 
         /// <summary>

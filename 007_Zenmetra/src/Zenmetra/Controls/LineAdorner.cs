@@ -16,6 +16,27 @@ namespace Zenmetra.Controls
         public event EventHandler<PointEventArgs> DragDeltaForPointEvent;
         public event EventHandler<SizeEventArgs> DragStartEvent;
         public event EventHandler<SizeEventArgs> DragEndEvent;
+
+        public LineAdorner(Shape adornedElement) : base(adornedElement)
+        {
+            VisCollec = new VisualCollection(this);
+            leftThumb = CreateThumb(Cursors.SizeWE, HorizontalAlignment.Left, VerticalAlignment.Center);
+            rightThumb = CreateThumb(Cursors.SizeWE, HorizontalAlignment.Right, VerticalAlignment.Center);
+            foreach (Thumb t in new[] { leftThumb, rightThumb })
+            {
+                // As with the resize adorner, the adorned line is the sender of the start and end events.
+                t.DragStarted += (s, e) => DragStartEvent?.Invoke(AdornedElement, new SizeEventArgs());
+                t.DragCompleted += (s, e) => DragEndEvent?.Invoke(AdornedElement, new SizeEventArgs());
+                VisCollec.Add(t);
+            }
+        }
+
+        protected override Visual GetVisualChild(int index)
+        {
+            return VisCollec[index];
+        }
+
+        protected override int VisualChildrenCount => VisCollec.Count;
         protected override Size ArrangeOverride(Size finalSize)
         {
             // Handles are 60 by 60 to match the thumb size and the square drawn by GetRectFactory.

@@ -12,7 +12,7 @@ namespace Zenmetra.Converters
 
             // A null value throws here. The text goes to the lookup untrimmed.
             string trr = value.ToString();
-            object rst = Logistics.Carriers.CarrierCache.FindCorpName(trr);
+            object rst = global::Logistics.Carriers.CarrierCache.FindCorpName(trr);
             return rst;
         }
         public object ConvertBack(object value, Type targetType, object parameter,

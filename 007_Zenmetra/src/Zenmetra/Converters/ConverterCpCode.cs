@@ -13,7 +13,7 @@ namespace Zenmetra.Converters
     /// </summary>
     public class ConverterCpCode : IValueConverter
     {
-        private DlyCorp DlyCorp;
+        private Zenmetra.BLL.DlyCorp DlyCorp;
         public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
             // A null value and an unknown code both give the same fallback text.
@@ -41,7 +41,7 @@ namespace Zenmetra.Converters
 
         public ConverterCpCode()
         {
-            this.DlyCorp = new DlyCorp();
+            this.DlyCorp = new Zenmetra.BLL.DlyCorp();
         }
     }
 }

@@ -182,9 +182,9 @@ namespace Zenmetra.Services
                 log.Error("访问授权服务异常：" + ex.ToString());
             }
 
-            // Also reached after an exception. ExpiredTime is then DateTime.MinValue unless the
-            // expiry had already been parsed.
-            loginInfo.ExpiredTime = subScribeTime;
+            // Also reached after an exception. ExprieTime is then the timestamp of
+            // DateTime.MinValue unless the expiry had already been parsed.
+            loginInfo.ExprieTime = Zenmetra.Utility.Extensions.Ext_ToTimestamp(subScribeTime);
 
             // The flag is static, so a value set while checking an earlier shop also triggers the
             // switch here.
@@ -199,7 +199,7 @@ namespace Zenmetra.Services
             Zenmetra.Models.SetParamInfo info = null;
             try
             {
-                string jsonInfo = AppConfigHelper.ReadConfigValue(Constant.FileKey.SET_PARAM);
+                string jsonInfo = AppConfigHelper.ReadConfigValue(ConfigKey.LineSet);
                 if(!string.IsNullOrWhiteSpace(jsonInfo))
                 {
                     // info stays null when the setting is blank or unreadable. That null is still
@@ -218,7 +218,7 @@ namespace Zenmetra.Services
                 Action action = null;
                 action = delegate
                 {
-                    MainWindow.GetViewModel().SetSetParamInfo(info);
+                    MainWindow.GetViewModel().SetLeftNav(info);
                 };
                 // Invoke is synchronous and runs on the UI thread, so this blocks the caller until
                 // the settings are applied.
@@ -271,7 +271,7 @@ namespace Zenmetra.Services
             try
             {
                 Top.Api.Request.ShopGetRequest request = new ShopGetRequest();
-                request.Fields = Constant.taobao_shop_response_fields;
+                request.Fields = "sid,cid,title,pic_path,created";
                 request.Nick = ShopIdent;
                 shop = ShopSyncService.SharedStore.Execute3<Top.Api.Response.ShopGetResponse>(request, null);
                 if (shop != null)

@@ -328,6 +328,32 @@ namespace Zenmetra.ViewModels
         /// </summary>
         public TextBox TextBoxGoodsAttr { get; set; }
 
+        public AddLabelTradeViewModel(TradeFilterInfo tradeFilterInfo, LoginInfo loginInfo, bool needNotDeal, TextBox textBoxGoodsAttr)
+        {
+            _tradeFilterInfo = tradeFilterInfo;
+            _loginInfo = loginInfo;
+            _needNotDeal = needNotDeal;
+            _tradelFilter = new TradeFilter();
+            TextBoxGoodsAttr = textBoxGoodsAttr;
+            TextBoxGoodsAttr.SelectionChanged += TextBoxGoodsAttr_SelectionChanged;
+            StateChangedCommand = new DelegateCommand(StateChanged);
+            CityChangedCommand = new DelegateCommand(CityChanged);
+            DistrictChangedCommand = new DelegateCommand(DistrictChanged);
+            SecondChangedCommand = new DelegateCommand(SecondChanged);
+            BuyerRemarkCheckedCommand = new DelegateCommand<int>(BuyerRemarkChanged);
+            SellerRemarkCheckedCommand = new DelegateCommand<int>(SellerRemarkChanged);
+            Memo1CheckedCommand = new DelegateCommand<int>(Memo1Changed);
+            Memo2CheckedCommand = new DelegateCommand<int>(Memo2Changed);
+            InvoiceTitleCheckedCommand = new DelegateCommand(InvoiceTitleChanged);
+            OperaterChangedCommand = new DelegateCommand<OperaterLabel>(OperaterChanged);
+            GoodsNameChangedCommand = new DelegateCommand(GoodsNameChanged);
+            FilterCreateChangedCommand = new DelegateCommand(AddFixedValue);
+            IsPhoneCheckedCommand = new DelegateCommand(IsPhoneChanged);
+            OrderStatusChangedCommand = new DelegateCommand(OrderStatusChanged);
+            // A saved filter is stored zipped in FilterSql, as SaveCommandExecute writes it; a new group has none.
+            LoadFilter(string.IsNullOrEmpty(tradeFilterInfo.FilterSql) ? null : JsonConvert.DeserializeObject<LabelFitlerInfo>(UtilHelper.StringUnZip(tradeFilterInfo.FilterSql)));
+        }
+
         #region 消息前景颜色
         /// <summary>
         ///	消息前景颜色

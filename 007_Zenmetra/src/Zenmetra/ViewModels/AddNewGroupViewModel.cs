@@ -1029,6 +1029,24 @@ namespace Zenmetra.ViewModels
             }
         }
         #endregion
+
+        public AddNewGroupViewModel(PropertyNodeItem editTag, int shopId, AddNewGroupType addType)
+        {
+            _EditTag = editTag;
+            _ShopID = shopId;
+            AddType = addType;
+            _Model = new HisMemberGroupInfo();
+            _GroupConditionList = new List<GroupConditionInfo>();
+            bll = new HisMemberGroup();
+            bllGC = new GroupCondition();
+            LastStepCommand = new DelegateCommand(OnLastStepExecute);
+            IsGroupTitleCheckedCommand = new DelegateCommand(OnIsGroupTitleChecked);
+            OpenPopupCommand = new DelegateCommand(OpenPopupCommandExecute);
+            SaveAreaCommand = new DelegateCommand(SaveAreaCommandExecute);
+            CheckBGroupNameCommand = new DelegateCommand(CheckBGroupNameCommandExecute);
+            OnLastStepExecute();
+            CheckBGroupNameCommandExecute();
+        }
         /// <summary>
         /// Rebuilds the area list first on every call. Only the Lock and Search modes are
         /// configured here. Any other mode keeps the visibilities and button text set by the

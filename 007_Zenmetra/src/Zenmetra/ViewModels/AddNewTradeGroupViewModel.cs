@@ -49,6 +49,24 @@ namespace Zenmetra.ViewModels
         /// </summary>
         TradeFilterInfo _newTradeGroup;
 
+        public AddNewTradeGroupViewModel(TradeFilterInfo tradeGroup, LoginInfo loginInfo, AddNewGroupType type)
+        {
+            _tradeGroup = tradeGroup;
+            _loginInfo = loginInfo;
+            _type = type;
+            _tb_TradeFilter = new Zenmetra.BLL.TradeFilter();
+            LastStepCommand = new DelegateCommand(ShowGroupTitle);
+            IsGroupTitleCheckedCommand = new DelegateCommand(UpdateSaveBtnText);
+            OpenPopupCommand = new DelegateCommand(OpenPopup);
+            SaveAreaCommand = new DelegateCommand(SaveArea);
+            CheckBGroupNameCommand = new DelegateCommand(UpdateGroupNameVisibility);
+            FilterLabels = new ObservableCollection<PropertyNodeItem>();
+            LoadFilterLabels(tradeGroup == null ? 0 : tradeGroup.GroupId);
+            LoadAreas();
+            ShowGroupTitle();
+            UpdateGroupNameVisibility();
+        }
+
         public DelegateCommand LastStepCommand { get; set; }
 
         public DelegateCommand IsGroupTitleCheckedCommand { get; set; }

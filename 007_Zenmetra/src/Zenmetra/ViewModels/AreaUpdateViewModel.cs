@@ -58,6 +58,25 @@ namespace Zenmetra.ViewModels
 
         private AreasUpdate here { get; set; }
 
+        public AreaUpdateViewModel(LoginInfo loginInfo, AreasUpdate window)
+        {
+            userinfo = loginInfo;
+            here = window;
+            areaBLL = new Zenmetra.BLL.Region();
+            Area = new ObservableCollection<Area>();
+            // Read back from the key bgWorker_RunWorkerCompleted saves; missing means never updated.
+            DateTime date;
+            DateTime.TryParse(AppConfigHelper.ReadConfigValue("AreaUpdateDate"), out date);
+            lastdate = date;
+            bgWorker.WorkerReportsProgress = true;
+            bgWorker.DoWork += bgWorker_DoWork;
+            bgWorker.ProgressChanged += bgWorker_ProgressChanged;
+            bgWorker.RunWorkerCompleted += bgWorker_RunWorkerCompleted;
+            here.Closed += Window_Closed;
+            UpdateAreasCommand = new DevExpress.Mvvm.DelegateCommand(UpdateAreaDate);
+            IsAreaEnabled = true;
+        }
+
 
         /// <summary>
         /// 行政区域列表

@@ -43,6 +43,17 @@ namespace Zenmetra.ViewModels
         private bool _isEnabledOpen;
         private DelegateCommand<Window> _closeWindowCommand;
 
+        public AuthCodeLoginViewModel(LoginInfo loginInfo)
+        {
+            SetLoginInfo(loginInfo);
+            GetAuthCodeCommand = new DelegateCommand(OpenAuthUrl);
+            CopyAuthCodeCommand = new DelegateCommand(CopyAuthUrl);
+            BackAuthCodeCommand = new DelegateCommand(InitAuthCodeContent);
+            LoginCommand = new DelegateCommand<Window>(Login);
+            IsEnabledOpen = true;
+            InitAuthCodeContent();
+        }
+
         /// <summary>
         /// 开始授权命令
         /// </summary>

@@ -23,6 +23,14 @@ namespace Zenmetra.ViewModels
         private DateTime m_BeginDate;
         private DateTime m_EndDate;
 
+        public ClearHisTradesProgressViewModel(DateTime beginDate, DateTime endDate)
+        {
+            m_BeginDate = beginDate;
+            m_EndDate = endDate;
+            // One slice per started day; the last slice ends at endDate.
+            ProgressBarMaximum = (int)Math.Ceiling((endDate - beginDate).TotalDays);
+        }
+
         public String MessageInfo
         {
             get

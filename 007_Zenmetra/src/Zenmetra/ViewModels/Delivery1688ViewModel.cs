@@ -571,7 +571,7 @@ namespace Zenmetra.ViewModels
                         // If this call fails, the error is only logged. Status and Order then stay
                         // null, so the status checks below are skipped and SendGoods returns false
                         // with "订单详情为空". The order is still counted and saved as a failure.
-                        ApiResult<string> orderResult = AliApiService.GetSellerOrder(loginInfo.SessionKey, curr.TradeNo);
+                        ApiResult<string> orderResult = AliApiService.GetSiteItem(loginInfo.SessionKey, curr.TradeNo);
 
                         if (!orderResult.result)
                         {
@@ -896,11 +896,11 @@ namespace Zenmetra.ViewModels
                 ApiResult<string> sendResult;
                 if (withLogistics)
                 {
-                    sendResult = AliApiService.SendGoodsWithLogistics(loginInfo.SessionKey, trade.TradeNo, json, trade.DlyCorpCode, trade.DlyBillNo);
+                    sendResult = AliApiService.SaveContent(loginInfo.SessionKey, trade.TradeNo, json, trade.DlyCorpCode, trade.DlyBillNo);
                 }
                 else
                 {
-                    sendResult = AliApiService.SendGoodsNoLogistics(loginInfo.SessionKey, json);
+                    sendResult = AliApiService.SubmitContent(loginInfo.SessionKey, json);
                 }
 
                 if (sendResult.result)

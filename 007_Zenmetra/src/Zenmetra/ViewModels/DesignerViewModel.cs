@@ -29,6 +29,23 @@ namespace Zenmetra.ViewModels
 
         public DesignerViewModel()
         {
+            this.LinktipCommand = new DelegateCommand(this.OpenTipLink);
+            this.AddCommand = new DelegateCommand(this.AddCommandExecute);
+            this.EditCommand = new DelegateCommand(this.EditCommandExecute);
+            this.SysTemplateCommand = new DelegateCommand(this.SysTemplateCommandExecute);
+            this.EditBackPicture = new DelegateCommand(this.EditBackPictureExecute);
+            this.ShowBackPictureCommand = new DelegateCommand(this.ShowBackPictureExecute);
+            this.ShowGridCommand = new DelegateCommand(this.ShowGridExecute);
+            this.MenuItemDeleteCommand = new DelegateCommand(this.MenuItemDeleteExecute);
+            this.EditPrintItemCommand = new DelegateCommand(this.EditPrintItemExecute);
+            this.AddPrintItemCommand = new DelegateCommand<DesignerItemType>(this.AddPrintItemExecute);
+            this.PrintTestCommand = new DelegateCommand(this.PrintTestExecute);
+        }
+
+        public DesignerViewModel(string templateFile, bool hasEdited) : this()
+        {
+            this.templateFile = templateFile;
+            this.hasEdited = hasEdited;
         }
 
         bool hasEdited;

@@ -214,6 +214,26 @@ namespace Zenmetra.ViewModels
         }
 
 
+        public DzmdDesignerViewModel(string fileName)
+        {
+            _templateFile = fileName;
+            _scale = DeviceCapsReader.GetScreenDpi();
+            AddCommand = new DelegateCommand(AddTemplate);
+            EditCommand = new DelegateCommand(EditTemplate);
+            SysTemplateCommand = new DelegateCommand(ShowSysTemplate);
+            ShowGridCommand = new DelegateCommand(ShowGrid);
+            MenuItemDeleteCommand = new DelegateCommand(DeleteSelectedItems);
+            EditPrintItemCommand = new DelegateCommand(EditPrintItem);
+            AddPrintItemCommand = new DelegateCommand<DesignerItemType>(AddPrintItem);
+            AddPrintQrItemCommand = new DelegateCommand<QrType>(AddQrItem);
+            AddPrintBarItemCommand = new DelegateCommand<BarCodeType>(AddBarItem);
+            AddPrintLOGOItemCommand = new DelegateCommand<LOGOType>(AddLogoItem);
+            SizeChangedCommand = new DelegateCommand(SizeChanged);
+            _webSocketController = new WebSocketController();
+            _webSocketController.ErrorEvent += OnWebSocketError;
+            _webSocketController.SetPrinterEvent += OnSetPrinter;
+        }
+
         /// <summary>
         /// 电子面单标签封装对象初始化
         /// </summary>

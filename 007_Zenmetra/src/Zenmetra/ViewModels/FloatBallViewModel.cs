@@ -199,6 +199,24 @@ namespace Zenmetra.ViewModels
         ConcurrentQueue<LoginInfo> logLoginInfoCollection = new ConcurrentQueue<LoginInfo>();
 
         DispatcherTimer statisticsTimer;
+
+        public FloatBallViewModel(Window window, Border border)
+        {
+            mainWindow = window;
+            item = border;
+            item.MouseEnter += item_MouseEnter;
+            item.MouseLeave += item_MouseLeave;
+            item.MouseRightButtonDown += item_MouseRightButtonDown;
+            item.MouseUp += item_MouseUp;
+            item.MouseLeftButtonDown += item_MouseLeftButtonDown;
+            item.MouseMove += item_MouseMove;
+            // A Border has no double-click event, so the window's is used.
+            mainWindow.MouseDoubleClick += item_MouseDoubleClick;
+            mainWindow.LocationChanged += mainWindow_LocationChanged;
+            ClickCommand = new DevExpress.Mvvm.DelegateCommand(item_MouseLeftButtonUp);
+            OpacityCommand = new DevExpress.Mvvm.DelegateCommand<string>(item_Click);
+            InitStatisticsTimer();
+        }
         /// <summary>
         /// DispatcherTimer ticks on the UI thread. The first count happens 30 minutes after start,
         /// not at start.
@@ -293,7 +311,7 @@ namespace Zenmetra.ViewModels
                             UserIP = Clock.SyncSession.FetchResponseBody(),
                             Ati = TradeSync4.TradeSyncService.GetAti()
                         };
-                        TradesSoldGetResponse result = AppState.ShopSyncService.CreateClient().ZExecute<TradesSoldGetResponse>(req, loginInfo.SessionKey, logParams);
+                        TradesSoldGetResponse result = AppState.ShopSyncService.CreateClient().ExecuteWithSession<TradesSoldGetResponse>(req, loginInfo.SessionKey, logParams);
                         if (result.IsError)
                         {
                             isHasNext = false;
@@ -667,6 +685,13 @@ namespace Zenmetra.ViewModels
             e.Handled = true;
             mouserIsDown = false;
             IsOpen = false;
+        }
+
+        // The values OpacityCommand's parameter takes.
+        private static class OpacityEnum
+        {
+            internal const string Half = "Half";
+            internal const string Full = "Full";
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

@@ -19,10 +19,10 @@ namespace Zenmetra.ViewModels
             }
 
             ClearFilterState();
-            menoFiltertext = CurrentLoginInfo.LastMemo;
+            menoFiltertext = CurrentLoginInfo.FilterWords;
 
             // A stored time that cannot be converted is replaced by the current time.
-            object time = CurrentLoginInfo.LastUpdateGoodsShortDate;
+            object time = CurrentLoginInfo.LastDownloadGoods;
             try
             {
                 time = Convert.ToDateTime(time);
@@ -81,7 +81,7 @@ namespace Zenmetra.ViewModels
                 BLL.Goods goodsBLL = new BLL.Goods();
                 string name = Resources2.ResourceLookup.GetString2(284276) + DateTime.Now.ToString(Resources2.ResourceLookup.GetString2(284292)) + Resources2.ResourceLookup.GetString2(232022);
 
-                if (goodsExport.ExportWhat == ExportShopType.Current)
+                if (GetExportType(GetExportViewModel(goodsExport)) == ExportShopType.Current)
                 {
                     if (CurrentLoginInfo == null)
                     {

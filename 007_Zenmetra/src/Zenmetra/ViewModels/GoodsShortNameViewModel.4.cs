@@ -55,7 +55,7 @@ namespace Zenmetra.ViewModels
             catch (Exception ex)
             {
                 // Errors are logged and not rethrown, so the screen keeps its previous data.
-                SystemLog.Error(logger, "自动更新数据错误，" + ex);
+                LogError(logger, "自动更新数据错误，" + ex);
             }
         }
 
@@ -78,7 +78,7 @@ namespace Zenmetra.ViewModels
             }
             catch (Exception ex)
             {
-                SystemLog.Error(logger, "登录错误：" + ex);
+                LogError(logger, "登录错误：" + ex);
             }
             finally
             {

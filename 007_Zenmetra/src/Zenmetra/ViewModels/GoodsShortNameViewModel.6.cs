@@ -232,7 +232,7 @@ namespace Zenmetra.ViewModels
 
             string temresult = "API许可证无效！";
 
-            if (!AppSettings.ShopSyncService.isSyncEnabled)
+            if (!AppState.ShopSyncService.isSyncEnabled)
             {
                 MessageBox.Show(" 系统提示：" + temresult);
             }

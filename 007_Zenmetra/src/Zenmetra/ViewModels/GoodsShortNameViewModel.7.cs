@@ -456,6 +456,11 @@ namespace Zenmetra.ViewModels
             ((GoodsInfo)goods).ShopId = shopId;
         }
 
+        internal static void SetGoodsShopIdent(object goods, object shopIdent)
+        {
+            ((GoodsInfo)goods).ShopIdent = (string)shopIdent;
+        }
+
         internal static void SetItemCode(object goods, object itemCode)
         {
             ((GoodsInfo)goods).ItemCode = (string)itemCode;

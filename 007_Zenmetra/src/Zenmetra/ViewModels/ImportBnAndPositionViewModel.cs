@@ -182,6 +182,14 @@ namespace Zenmetra.ViewModels
 
         #region 初始化
 
+        public ImportBnAndPositionViewModel(HSSFWorkbook workbook)
+        {
+            HSSFWorkbook = workbook;
+            OperFileCommand = new DelegateCommand<Window>(ReadFilePath);
+            CancelCommand = new DelegateCommand<Window>(Cancel);
+            ImportCommand = new DelegateCommand<Window>(Import);
+        }
+
         /// <summary>
         /// 窗口初始化
         /// </summary>

@@ -10,6 +10,13 @@ namespace Zenmetra.ViewModels
     /// </summary>
     public partial class InputCopyTemplateName : BaseWindow
     {
+        public InputCopyTemplateName(string rawName)
+        {
+            InitializeComponent();
+            ViewModel = new InputCopyTemplateNameViewModel(rawName);
+            DataContext = ViewModel;
+        }
+
         /// <summary>
         /// Private setter, so only this window's own code assigns it.
         /// </summary>

@@ -12,6 +12,11 @@ namespace Zenmetra.ViewModels
     {
         private string _rawName;
 
+        public InputCopyTemplateNameViewModel(string rawName)
+        {
+            _rawName = rawName;
+        }
+
         private string _newTemplateName;
         public string InputTemplateName
         {

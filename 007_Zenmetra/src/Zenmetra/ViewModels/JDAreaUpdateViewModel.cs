@@ -58,7 +58,7 @@ namespace Zenmetra.ViewModels
         private Zenmetra.BLL.JDArea _jdAreaBll;
 
         //区域更新窗口
-        private JDAreasUpdate jdAreasUpdate = new JDAreasUpdate();
+        private JDAreasUpdate jdAreasUpdate;
 
         // 数据库表对象
         private ZenmetraTables tables;
@@ -91,6 +91,22 @@ namespace Zenmetra.ViewModels
         ///     更新区域命令按钮
         /// </summary>
         private DelegateCommand _updateAreasCommand;
+
+        public JDAreaUpdateViewModel(LoginInfo loginInfo, JDAreasUpdate window)
+        {
+            _loginInfo = loginInfo;
+            jdAreasUpdate = window;
+            _jdAreaBll = new Zenmetra.BLL.JDArea();
+            tables = new ZenmetraTables();
+            Area = new ObservableCollection<JDAreasInfo>();
+            BackWorker.WorkerReportsProgress = true;
+            BackWorker.DoWork += BackWorker_DoWork;
+            BackWorker.ProgressChanged += BackWorker_ProgressChanged;
+            BackWorker.RunWorkerCompleted += BackWorker_RunWorkerCompleted;
+            jdAreasUpdate.Closed += ConnectionTest;
+            UpdateAreasCommand = new DelegateCommand(UpdateAreasCommandDo);
+            IsAreaEnabled = true;
+        }
 
         private BackgroundWorker BackWorker
         {

@@ -17,6 +17,12 @@ namespace Zenmetra.ViewModels
     {
         private ListIdent _ListIdent ;   // 栏目标识，1产品，2护理人员，3客户管理，4水疗护理
 
+        public ListFilterViewModel(ListIdent listIdent)
+        {
+            _ListIdent = listIdent;
+            DeleteCommand = new DelegateCommand(DeleteCommandExecute);
+        }
+
         private ObservableCollection<ListFilterInfo> _FilterList;
         /// <summary>
         /// 查询列表

@@ -445,6 +445,9 @@ namespace Zenmetra.ViewModels
 
         public long UpdateTime { get; set; }
 
+        // 店铺类型的中文名称
+        public string ShopTypeText { get { return ShopTypeInfo.ShopType2Cn(ShopType); } }
+
         // Platform tests for the shop types whose codes are among the hidden strings (not in the
         // repository): no ShopType matches them, as with ShopTypeInfo.IsTBFX.
         public bool IsTBFX { get { return ShopTypeInfo.IsTBFX(ShopType); } }

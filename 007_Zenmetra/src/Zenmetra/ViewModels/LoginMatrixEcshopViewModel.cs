@@ -6,5 +6,9 @@ namespace Zenmetra.ViewModels
     /// </summary>
     public class LoginMatrixEcshopViewModel : LoginMatrixViewModel
     {
+        // The platform code is the one AuthClient dispatches to this window.
+        public LoginMatrixEcshopViewModel() : base(Resources2.ResourceLookup.GetString2(152838), null)
+        {
+        }
     }
 }

@@ -27,6 +27,16 @@ namespace Zenmetra.ViewModels
         private bool _isEnabledOpen;
         private LoginInfo _loginInfo;
         #endregion
+        public LoginMatrixViewModel(string platformCode, LoginInfo loginInfo)
+        {
+            _token = platformCode;
+            LoginInfo = loginInfo;
+            GetAuthCodeCommand = new DelegateCommand(OnGetAuthCode);
+            CopyAuthCodeCommand = new DelegateCommand(CopyAuthCode);
+            LoginCommand = new DelegateCommand<Window>(Login);
+            SearchBindingInfoCommand = new DelegateCommand<Window>(SearchBindingInfo);
+            IsEnabledOpen = true;
+        }
         #region Public Property
         public LoginInfo LoginInfo
         {

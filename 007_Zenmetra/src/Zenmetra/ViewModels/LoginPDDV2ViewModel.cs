@@ -49,6 +49,18 @@ namespace Zenmetra.ViewModels
 
         private string SubUserNick { get; set; }
 
+        public LoginPDDV2ViewModel(LoginInfo loginInfo, string shopType)
+        {
+            LoginInfo = loginInfo;
+            ShopType = shopType;
+            GetAuthCodeCommand = new DelegateCommand(GetAuthCode);
+            CopyAuthCodeCommand = new DelegateCommand(CopyAuthCode);
+            BackAuthCodeCommand = new DelegateCommand(BackAuthCode);
+            LoginCommand = new DelegateCommand<Window>(LoginTaobao);
+            IsEnabledOpen = true;
+            BackAuthCode();
+        }
+
         public string OpenContent
         {
             get { return _openContent; }

@@ -101,6 +101,16 @@ namespace Zenmetra.ViewModels {
         public string SellerNick { get; set; }
         private string SubUserNick { get; set; }
         #endregion
+
+        public LoginTaoBaoV2ViewModel(LoginInfo loginInfo) {
+            LoginInfo = loginInfo;
+            GetAuthCodeCommand = new DevExpress.Mvvm.DelegateCommand(GetAuthCode);
+            CopyAuthCodeCommand = new DevExpress.Mvvm.DelegateCommand(CopyAuthCode);
+            BackAuthCodeCommand = new DevExpress.Mvvm.DelegateCommand(BackAuthCode);
+            LoginCommand = new DevExpress.Mvvm.DelegateCommand<Window>(Login);
+            IsEnabledOpen = true;
+            BackAuthCode();
+        }
         #region CommandMethod
         private void BackAuthCode() {
             BindingVisibility = Visibility.Collapsed;

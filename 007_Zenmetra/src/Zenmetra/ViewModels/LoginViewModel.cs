@@ -66,6 +66,8 @@ namespace Zenmetra.ViewModels
             }
         }
 
+        // The program's name, as in the main window's title.
+        private const string zenmetraLogo = "Zenmetra";
         string ver = String.Empty;
         public void Init() {
             {//处理版本号问题

@@ -15,6 +15,13 @@ namespace Zenmetra.ViewModels
         private DevExpress.Mvvm.DelegateCommand addTaoBaoShopCommand;
         private DevExpress.Mvvm.DelegateCommand<object> downloadCommand;
 
+        public MatrixShopListModel()
+        {
+            CheckBindingCommand = new DevExpress.Mvvm.DelegateCommand(CheckBinding);
+            AddTaoBaoShopCommand = new DevExpress.Mvvm.DelegateCommand(AddTaoBaoShop);
+            DownloadCommand = new DevExpress.Mvvm.DelegateCommand<object>(Download);
+        }
+
         public DevExpress.Mvvm.DelegateCommand CheckBindingCommand
         {
             get

@@ -881,6 +881,15 @@ namespace Zenmetra.ViewModels
             GetMainWindowContext().SetWaitMessage("");
         }
 
+        // The buttons' texts: the same as the progress titles of JoinTheBlackList and JoinTheVIP.
+        private static class PromptMessage
+        {
+            internal const string SETMEMBERBLACK = "加入黑名单";
+            internal const string CANCEALMEMBERBLACK = "撤销黑名单";
+            internal const string SETMEMBERVIP = "加入VIP客户";
+            internal const string CANCEALMEMBERVIP = "撤销VIP客户";
+        }
+
         /// <summary>
         /// 按会员标记设置黑名单、VIP按钮
         /// </summary>

@@ -538,6 +538,18 @@ namespace Zenmetra.ViewModels
         public DelegateCommand DlyStatisticsCommand { get; set; }
         public DelegateCommand FreePrintCommand { get; set; }
         public DelegateCommand ButtonMenuItemClickCommand { get; set; }
+
+        public OrderHistoryPageViewModel()
+        {
+            SelectedTradeChangedCommand = new DelegateCommand(LoadOrderList);
+            RefreshDataCommand = new DelegateCommand(RefreshData);
+            DataAnalysisCommand = new DelegateCommand(ShowAnalysePeriod);
+            OperationalAnalysisCommand = new DelegateCommand(ShowAnalyseByDay);
+            RegionalStatisticsCommand = new DelegateCommand(ShowAnalyseArea);
+            DlyStatisticsCommand = new DelegateCommand(ShowAnalyseByExpressCompany);
+            FreePrintCommand = new DelegateCommand(ImportCheckedTrade);
+            ButtonMenuItemClickCommand = new DelegateCommand(ButtonMenuItemClickCommandExecute);
+        }
         #endregion
         #region 筛选列表项绑定
         private void ImportCheckedTrade()

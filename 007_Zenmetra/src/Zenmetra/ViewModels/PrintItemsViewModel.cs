@@ -255,6 +255,16 @@ namespace Zenmetra.ViewModels
         /// Must run before saving or toggling, because the four collections stay null until then.
         /// Each call builds new collections, so any earlier ticks are lost.
         /// </summary>
+        public PrintItemsViewModel(bool showLabel)
+        {
+            this._showLabel = showLabel;
+            this.SendInfoCheckAllCommand = new DelegateCommand(this.SendInfoCheckItems);
+            this.RecInfoCheckAllCommand = new DelegateCommand(this.RecInfoCheckItems);
+            this.TradeInfoCheckAllCommand = new DelegateCommand(this.TradeInfoCheckItems);
+            this.OtherInfoCheckAllCommand = new DelegateCommand(this.OtherInfoCheckItems);
+            this.CustomTextCheckCommand = new DelegateCommand(this.CustomTextCheckItems);
+        }
+
         public void Init()
         {
             this.InitSendInfo();

@@ -27,6 +27,11 @@ namespace Zenmetra.ViewModels
 
         #region 方法
 
+        public ProgressWindowViewModel(string msg)
+        {
+            SetMsg(msg);
+        }
+
         public void SetMsg(string msg)
         {
             // Goes through Msg so unchanged text is skipped.

@@ -34,6 +34,16 @@ namespace Zenmetra.ViewModels
         private string _getVerifyCodeContent;
         private string _ActivateVerifyCodeContent;
 
+        public SavetyViewModel(Window window)
+        {
+            _window = window;
+            RegisterActivity = new RegisterActivity();
+            GetVerifyCodeCommand = new DelegateCommand(GetVerifyCodeCommandExecute);
+            ActivateVerifyCodeCommand = new DelegateCommand<Window>(ActivateVerifyCodeCommandExecute);
+            _timerGetCode = new Timer { Interval = 1000 };
+            _timerGetCode.Tick += TimerGetCode_Tick;
+        }
+
 
         /// <summary>
         /// Exceptions thrown here do not reach the caller.

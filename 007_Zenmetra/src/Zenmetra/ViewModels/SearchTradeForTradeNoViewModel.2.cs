@@ -82,7 +82,7 @@ namespace Zenmetra.ViewModels
         {
             // Copied to a local first so an unsubscribe between the null check and the call cannot
             // leave a null delegate to invoke.
-            var handler = completeHandler;
+            var handler = Complate;
             if (handler != null)
                 handler(this, new HandledEventArgs());
         }
@@ -112,10 +112,10 @@ namespace Zenmetra.ViewModels
                 // The pageNo field picks the page, 50 trades per page.
                 request.PageNo = pageNo;
                 var param = new TopUseLogParams();
-                TradeSync5.DeliveryFormFilter.SetLogUserId(param, SelectShopItem.user_id.ToString());
+                TradeSync5.DeliveryFormFilter.SetLogUserId(param, TradeSync5.DeliveryFormFilter.GetSubTaobaoUserNick(SelectShopItem));
                 TradeSync5.DeliveryFormFilter.SetLogUserIp(param, TradeSync5.DeliveryFormFilter.ResolveDefaultValue());
                 TradeSync5.DeliveryFormFilter.SetLogAti(param, TradeSync5.DeliveryFormFilter.GetSharedInstance());
-                return TopGatewayClient.Instance.ExecuteWithSession<TradesSoldGetResponse>(request, SelectShopItem.top_session_getter(), param);
+                return ((TopGatewayClient)TradeSync5.DeliveryFormFilter.GetDefaultProvider()).ExecuteWithSession<TradesSoldGetResponse>(request, (string)AppState.ShopSyncService.GetSessionKey(SelectShopItem), param);
             }
             catch (Exception)
             {
@@ -174,7 +174,7 @@ namespace Zenmetra.ViewModels
                     }
                     // The comma-joined input is sent unchanged as the id list.
                     ids = TextInfo;
-                    var response = ZenmetraApiService.GetBatchFullInfo(TaoUtil.GenerateTopSessionKey(), SelectShopItem.GetTopSession(), ids, DateTime.Now.ToString(), SelectShopItem.user_id.ToString());
+                    var response = ZenmetraApiService.GetBatchFullInfo(Clock.SyncSession.Token, SelectShopItem.Token, ids, DateTime.Now.ToString(), SelectShopItem.SubTaobaoUserNick);
                     if (!response.result || response.data == null)
                     {
                         // Only a match past the first character of the message picks the longer
@@ -205,8 +205,8 @@ namespace Zenmetra.ViewModels
                     }
                     // The first page of the buyer's trades is turned into ids and fetched in one
                     // batch call.
-                    ids = string.Join(",", response.Trades.Select(ToLongValue));
-                    var responseResult = ZenmetraApiService.GetBatchFullInfo(TaoUtil.GenerateTopSessionKey(), SelectShopItem.GetTopSession(), ids, DateTime.Now.ToString(), SelectShopItem.user_id.ToString());
+                    ids = string.Join(",", response.Trades.Select(GetTradeTid));
+                    var responseResult = ZenmetraApiService.GetBatchFullInfo(Clock.SyncSession.Token, SelectShopItem.Token, ids, DateTime.Now.ToString(), SelectShopItem.SubTaobaoUserNick);
                     if (!responseResult.result || responseResult.data == null)
                     {
                         if (responseResult.msg.IndexOf((string)GetResourceString(157414)) > 0)
@@ -241,8 +241,8 @@ namespace Zenmetra.ViewModels
                             MsgBrush = "Red";
                             return;
                         }
-                        ids = string.Join(",", response.Trades.Select(ToLongKey));
-                        responseResult = ZenmetraApiService.GetBatchFullInfo(TaoUtil.GenerateTopSessionKey(), SelectShopItem.GetTopSession(), ids, DateTime.Now.ToString(), SelectShopItem.user_id.ToString());
+                        ids = string.Join(",", response.Trades.Select(GetTradeTid));
+                        responseResult = ZenmetraApiService.GetBatchFullInfo(Clock.SyncSession.Token, SelectShopItem.Token, ids, DateTime.Now.ToString(), SelectShopItem.SubTaobaoUserNick);
                         if (!responseResult.result || responseResult.data == null)
                         {
                             Text = responseResult.msg;
@@ -294,11 +294,11 @@ namespace Zenmetra.ViewModels
 
 
                 // The shop's prefix, filter and suffix are read once, before the task starts.
-                order_taker_prefix = SelectShopItem.order_taker_prefix();
+                order_taker_prefix = SelectShopItem.OrderTakerPrefix;
 
-                filter_order_taker = SelectShopItem.order_taker_filter();
+                filter_order_taker = SelectShopItem.FilterOrderTaker;
 
-                order_taker_suffix = SelectShopItem.order_taker_suffix();
+                order_taker_suffix = SelectShopItem.OrderTakerSuffix;
 
                 // DoWork waits for the task, so the worker counts as finished only after
                 // processing ends. A task exception is rethrown by WaitAll and reaches the catch
@@ -310,7 +310,7 @@ namespace Zenmetra.ViewModels
             }
             catch (Exception ex)
             {
-                OmsDllLogService.Error(logger, "SearchTradeForTradeNo ThreadProc", ex);
+                logger.Error("SearchTradeForTradeNo ThreadProc", ex);
                 Text = " 获取订单失败.原因:" + ex.Message;
                 MsgBrush = "Red";
                 // Progress 0 carries "msgDictionary" as user state.

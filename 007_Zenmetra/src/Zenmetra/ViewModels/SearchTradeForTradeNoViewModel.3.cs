@@ -270,7 +270,7 @@ namespace Zenmetra.ViewModels
                 #region 保存交易基本信息
                 // This call may return a different instance. Everything saved below uses the
                 // returned object, and it runs before the transaction opens.
-                tradeInfo = (Zenmetra.Models.TradeInfo)InvokeDataQuery(tradeInfo, AppState.ShopSyncService.GetSessionKey(SelectShopItem));
+                tradeInfo = TradeDecryption.ReceiverDataDecryptor.DecryptTradeInfoReceiver(tradeInfo, AppState.ShopSyncService.GetSessionKey(SelectShopItem));
                 // The trade row, order rows and gift rows are written in one transaction. An
                 // exception before the commit skips it and the finally block disposes the
                 // transaction, so partial rows are not kept.

@@ -39,6 +39,12 @@ namespace Zenmetra.ViewModels
         }
 
 
+        public SelectCaiNiaoCustomerTemplateViewModel(CnWorkType cnWorkType)
+        {
+            this.cnWorkType = cnWorkType;
+            this.AddTemplateCommand = new DelegateCommand(this.AddTemplateExecute);
+        }
+
         /// <summary>
         /// The chained constructor taking cnWorkType runs first, then the trade list and shop are
         /// stored.

@@ -33,6 +33,13 @@ namespace Zenmetra.ViewModels
         /// </summary>
         private readonly DlyCorp _dlyCorpBll;
 
+        public SetServiceParamsViewModel(UserDlyFormsInfo userDlyFormsInfo)
+        {
+            _userDlyFormsInfo = userDlyFormsInfo;
+            _dlyCorpBll = new DlyCorp();
+            InitServiceParams(userDlyFormsInfo.DlyCorpTBCode);
+        }
+
         /// <summary>
         /// Visibility defaults to Visible, so every panel shows until InitServiceParams is given
         /// one of the listed courier codes.

@@ -21,6 +21,13 @@ namespace Zenmetra.ViewModels
 
         static readonly Shop shopBusiness = new Shop();
 
+        public SmartShipViewModel()
+        {
+            OrderCommand = new DelegateCommand(onOrderMethod);
+            SetCommand = new DelegateCommand<SmartSetType>(SetMethod);
+            SaveCommand = new DelegateCommand<Window>(CloseWindow);
+        }
+
 
         private string _orderMessage;
         /// <summary>

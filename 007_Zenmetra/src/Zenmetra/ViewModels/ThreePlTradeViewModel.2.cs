@@ -158,9 +158,9 @@ namespace Zenmetra.ViewModels
         {
             var ncl = new ObservableCollection<LoginInfo>();
 
-            // Keeps open shops that are not type 5 and pass MatchesExpectedValue, ordered by Rank
+            // Keeps shops that are not customized and pass MatchesExpectedValue, ordered by OrderByNo
             // so the first entry is the default selection.
-            var loginInfos = ((LoginInfoCollection) GetCurrentContext()).List.Where(x => x.IsClose == false && x.Type != 5).Where(MatchesExpectedValue).OrderBy(x => x.Rank).ToList();
+            var loginInfos = ((LoginInfoCollection) GetCurrentContext()).List.Where(IsNotCustomizeShop).Where(MatchesExpectedValue).OrderBy(ToIntValue).ToList();
 
             foreach (var item in loginInfos)
             {
@@ -235,7 +235,7 @@ namespace Zenmetra.ViewModels
             catch (Exception ex)
             {
                 // Reached only for failures outside LoadTrades, such as reading shop ids.
-                string msg = ex.ErrorMessage();
+                string msg = (string)GetExceptionMessage(ex);
                 ShowMessageBox(msg, GetResourceString(129454));
                 LogErrorFormat(logger, "加载销售订单数据出错!", ex);
             }

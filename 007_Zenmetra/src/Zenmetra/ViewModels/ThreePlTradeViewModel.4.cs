@@ -37,6 +37,42 @@ namespace Zenmetra.ViewModels
             ActiveRequestCount = 1;
         }
 
+        public void OnMainWinShown()
+        {
+        }
+
+        // The 3PL list has no edit or highlighted-delete command; deleting the checked trades is
+        // its CompletelyRemove button.
+        public void DeleteHighlightTrade()
+        {
+        }
+
+        public void EditTrade()
+        {
+        }
+
+        public void DeleteCheckedTrade()
+        {
+            ProcessSelectedTrades();
+        }
+
+        public void CheckedTrade(GridViewMenuId c)
+        {
+            switch (c)
+            {
+                case GridViewMenuId.SelectAll: GridTrade.Ext_SelectAll(); break;
+                case GridViewMenuId.UnSelectAll: GridTrade.Ext_UnSelectAll(); break;
+                case GridViewMenuId.SelectHighlight: GridTrade.Ext_SelectHighlight(); break;
+                case GridViewMenuId.UnSelectHighlight: GridTrade.Ext_UnSelectHighlight(); break;
+                case GridViewMenuId.AntielectionhHighlighted: GridTrade.Ext_InvertSelectHighlight(); break;
+            }
+        }
+
+        public void ExportReport()
+        {
+            CallSiteCache.ShowWindow(new ExportTrades((TableView)GridTrade.View, null));
+        }
+
         /// <summary>
         /// 勾选订单发货
         /// </summary>
@@ -116,14 +152,14 @@ namespace Zenmetra.ViewModels
                     DeliveryTBAdvance advanceWindow = new DeliveryTBAdvance(trades, shop, deliveryType);
                     ShopLogin.LoginFlow.SetWindowStartupLocation(advanceWindow, WindowStartupLocation.CenterScreen);
                     CallSiteCache.ShowWindow(advanceWindow);
-                    ApplyValue(AppState.ShopSyncService.GetLoginToken(shop), GetResourceString(166340));
+                    BackgroundTasks.BackgroundTaskRunner.RunPending(AppState.ShopSyncService.GetLoginToken(shop), GetResourceString(166340));
                 }
                 else
                 {
                     DeliveryTBV2 deliveryWindow = new DeliveryTBV2(trades, shop, deliveryType);
                     ShopLogin.LoginFlow.SetWindowStartupLocation(deliveryWindow, WindowStartupLocation.CenterScreen);
                     CallSiteCache.ShowWindow(deliveryWindow);
-                    ApplyValue(AppState.ShopSyncService.GetLoginToken(shop), GetResourceString(166364));
+                    BackgroundTasks.BackgroundTaskRunner.RunPending(AppState.ShopSyncService.GetLoginToken(shop), GetResourceString(166364));
                 }
             }
             // This runs on every path that gets this far, including when an idle window already
@@ -276,7 +312,7 @@ namespace Zenmetra.ViewModels
 
         internal static object ReadProperty(object c, object d)
         {
-            return TextUtilities.TextHelper.ReadProperty(c, d);
+            return TextUtilities.TextHelper.JoinNonEmpty((string)c, (string)d);
         }
 
         internal static object JoinStrings(object c, object d)

@@ -223,6 +223,18 @@ namespace Zenmetra.ViewModels
             }
         }
 
+        public ThreePlTradeViewModel(GridControl gridTrade)
+        {
+            GridTrade = gridTrade;
+            ShopsBinding = new ShoplistBindingViewModel();
+            MarkedDeliveryCommand = new DelegateCommand<GridControl>(DeliverCheckedTrades);
+            RefreshDataCommand = new DelegateCommand(RefreshTrades);
+            SelectedIndexCommand = new DelegateCommand(RefreshTrades);
+            SelectedTradeChangedCommand = new DelegateCommand(OrderDataRefresh);
+            ButtonMenuItemClickCommand = new DelegateCommand<ButtonId>(ButtonMenuItemClickCommandExecute);
+            RefreshShopListData();
+        }
+
         private ShoplistBindingViewModel ShopsBindingModel;
         public ShoplistBindingViewModel ShopsBinding
         {

@@ -189,6 +189,18 @@ namespace Zenmetra.ViewModels
         #endregion
 
         #region 方法
+        public TradesBatchEvaluateViewModel(List<TradeInfo> tradeList, int tradeCount, List<TradeInfo> allTradeList)
+        {
+            _evaluateList = new ObservableCollection<MyTrade>();
+            _queryTime = DateTime.Now;
+            ShoplistBinding = new ShoplistBindingViewModel { ShopList = new ObservableCollection<ShopLoginInfo>(LoginSupport.ShopLoader.LoadShopCollection().List.Where(s => s.IsTaoBao)) };
+            DownLoadProudctCommand = new DelegateCommand(Init);
+            BatchEvaluteCommand = new DevExpress.Mvvm.DelegateCommand(BatchEvalute);
+            SetEvaluteContentCommand = new DelegateCommand(SetEvaluteContent);
+            SetBtnState(true);
+            SetDpState(false);
+        }
+
         /// <summary>初始化店铺下拉框</summary>
         private void Init()
         {

@@ -12,6 +12,12 @@ namespace Zenmetra.Views
   public partial class AddLabelTrade : BaseWindow {
 
     private AddLabelTradeViewModel _viewModel;
+
+    public AddLabelTrade(Zenmetra.Models.TradeFilterInfo tradeFilterInfo, LoginInfo loginInfo, bool needNotDeal) {
+      InitializeComponent();
+      ViewModel = new AddLabelTradeViewModel(tradeFilterInfo, loginInfo, needNotDeal, TextBoxGoodsAttr);
+      DataContext = ViewModel;
+    }
     public AddLabelTradeViewModel ViewModel {
       get {
         AddLabelTradeViewModel c = _viewModel;

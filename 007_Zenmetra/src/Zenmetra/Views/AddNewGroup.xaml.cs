@@ -19,9 +19,12 @@ namespace Zenmetra.Views
         /// <summary>
         /// 初始化AddNewGroup控件
         /// </summary>
-        public AddNewGroup()
+        public AddNewGroup(PropertyNodeItem editTag, int shopId, AddNewGroupType addType)
         {
             InitializeComponent();
+            ViewModel = new AddNewGroupViewModel(editTag, shopId, addType);
+            DataContext = ViewModel;
+            ViewModel.Init();
         }
 
         /// <summary>

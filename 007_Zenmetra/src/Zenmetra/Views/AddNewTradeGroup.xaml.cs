@@ -13,6 +13,12 @@ namespace Zenmetra.Views
   public partial class AddNewTradeGroup : BaseWindow {
 
     private AddNewTradeGroupViewModel _viewModel;
+
+    public AddNewTradeGroup(Zenmetra.Models.TradeFilterInfo tradeGroup, LoginInfo loginInfo, AddNewGroupType type) {
+      InitializeComponent();
+      ViewModel = new AddNewTradeGroupViewModel(tradeGroup, loginInfo, type);
+      DataContext = ViewModel;
+    }
     public AddNewTradeGroupViewModel ViewModel {
       get {
         AddNewTradeGroupViewModel c = _viewModel;

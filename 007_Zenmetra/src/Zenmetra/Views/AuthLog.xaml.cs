@@ -16,6 +16,12 @@ namespace Zenmetra.Views
 
         private TaobaoAuthViewModel vm;
 
+        public AuthLog(Zenmetra.ViewModels.LoginInfo loginInfo) {
+            InitializeComponent();
+            vm = new TaobaoAuthViewModel(loginInfo);
+            DataContext = vm;
+        }
+
         private void Window_Loaded(object sender, RoutedEventArgs e) {
             vm.SyncAuthLogs();
         }

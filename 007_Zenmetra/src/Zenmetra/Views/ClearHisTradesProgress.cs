@@ -18,6 +18,13 @@ namespace Zenmetra.Views
 
         public ClearHisTradesProgressViewModel ViewModel { get; set; } 
 
+        public ClearHisTradesProgress(System.DateTime beginDate, System.DateTime endDate)
+        {
+            InitializeComponent();
+            Instance = this;
+            ViewModel = new ClearHisTradesProgressViewModel(beginDate, endDate);
+        }
+
         internal static ClearHisTradesProgress GetInstance()
         {
             return Instance;

@@ -20,17 +20,16 @@ namespace Zenmetra.Views
 
         public static Designer Instance { get; private set; }
 
-        public Designer()
+        public Designer(string templateFile, bool hasEdited)
         {
             InitializeComponent();
             _win = this;
-            ViewModel = this.DataContext as DesignerViewModel;
-            if (ViewModel != null)
-            {
-                // The control is handed over before Init() runs.
-                ViewModel.MyDesignerControl = this.designerControl;
-                ViewModel.Init();
-            }
+            this.statisticStayView = new StatisticStayView(Zenmetra.ViewModels.Models.StatisticStayEnum.快递单模板编辑器);
+            ViewModel = new DesignerViewModel(templateFile, hasEdited);
+            DataContext = ViewModel;
+            // The control is handed over before Init() runs.
+            ViewModel.MyDesignerControl = this.designerControl;
+            ViewModel.Init();
             // Set last, so each newly built window replaces the previous instance.
             Instance = this;
         }

@@ -13,9 +13,10 @@ namespace Zenmetra.Views
     public partial class DlyCorpEdit : BaseWindow
     {
 
-        public DlyCorpEdit()
+        public DlyCorpEdit(ActionType actionType, DlyCorpInfo dlyCorpInfo)
         {
             InitializeComponent();
+            DataContext = new DlyCorpEditViewModel(actionType, dlyCorpInfo);
         }
 
 

@@ -27,9 +27,13 @@ namespace Zenmetra.Views
     public partial class DzmdDesigner : BasicWindow
     {
         public DzmdDesignerViewModel ViewModel { get; private set; }
-        public DzmdDesigner()
+        public DzmdDesigner(string fileName)
         {
             InitializeComponent();
+            ViewModel = new DzmdDesignerViewModel(fileName);
+            DataContext = ViewModel;
+            ViewModel.MyDesignerControl = designerControl;
+            ViewModel.Init();
         }
 
         private void designerControl_MouseClick(object sender, System.Windows.Forms.MouseEventArgs e)

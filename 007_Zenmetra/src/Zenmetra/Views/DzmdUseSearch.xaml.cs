@@ -14,6 +14,17 @@ namespace Zenmetra.Views
     /// </summary>
     public partial class DzmdUseSearch : BaseWindow
     {
+        public DzmdUseSearch()
+        {
+            InitializeComponent();
+        }
+
+        /// <summary>
+        /// The chosen template is not read yet: the window has no view model to hand it to.
+        /// </summary>
+        public DzmdUseSearch(Zenmetra.Models.UserDlyFormsInfo userDlyForm) : this()
+        {
+        }
 
         [DebuggerNonUserCode()]
         [System.CodeDom.Compiler.GeneratedCode("PresentationBuildTasks", "4.0.0.0")]

@@ -13,6 +13,14 @@ namespace Zenmetra.Views
         /// <summary>
         /// Internal, so only code in this assembly can read or assign it.
         /// </summary>
-        internal App.Orders.TradeFieldAccessors ViewModel { get; set; }
+        internal global::App.Orders.TradeFieldAccessors ViewModel { get; set; }
+
+        public EditTrade(Zenmetra.Models.TradeInfo trade)
+        {
+            InitializeComponent();
+            ViewModel = new global::App.Orders.TradeFieldAccessors(trade);
+            DataContext = ViewModel;
+            ViewModel.LoadOrderDetails();
+        }
     }
 }

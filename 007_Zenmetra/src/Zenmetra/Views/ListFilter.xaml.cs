@@ -10,13 +10,13 @@ namespace Zenmetra.Views
     /// </summary>
     public partial class ListFilter : BaseWindow
     {
-        /// <summary>
-        /// Not assigned here; the caller sets ViewModel before any code reads it.
-        /// </summary>
         public ListFilterViewModel ViewModel { get; set; }
-        public ListFilter()
+        public ListFilter(ListIdent listIdent)
         {
             InitializeComponent();
+            ViewModel = new ListFilterViewModel(listIdent);
+            DataContext = ViewModel;
+            ViewModel.Init();
         }
     }
 }

@@ -1,6 +1,7 @@
 using ShopAuthorization2;
 using Zenmetra.Controls;
 using Zenmetra.Models;
+using Zenmetra.ViewModels;
 
 namespace Zenmetra.Views
 {
@@ -14,12 +15,17 @@ namespace Zenmetra.Views
             get; private set;
         }
 
-        public LoginJDV2()
+        private LoginInfo ShopInfo;
+        private string shopType;
+
+        public LoginJDV2(LoginInfo loginInfo, string shopType)
         {
             InitializeComponent();
-            this.ViewModel = new ShopAuthorizationViewModel(this.ShopInfo);
+            this.ShopInfo = loginInfo;
+            this.shopType = shopType;
+            this.ViewModel = new ShopAuthorizationViewModel(this.ShopInfo) { ShopType = shopType };
             // The title is "登录", then the localized shop type name, then ShopIdent in parentheses.
-            this.ViewModel.Title = string.Format("登录{0}({1})", ShopTypeInfo.ShopType2Cn(this.shopType), this.ShopInfo.ShopIdent);
+            this.ViewModel.Title = string.Format("登录{0}({1})", ShopTypeInfo.ShopType2Cn(this.shopType), this.ShopInfo?.ShopIdent);
             this.DataContext = this.ViewModel;
             // Runs after binding, so it acts on the view model this window shows.
             this.ViewModel.GenerateAuthUrl();

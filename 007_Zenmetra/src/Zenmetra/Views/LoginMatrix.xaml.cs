@@ -20,6 +20,13 @@ namespace Zenmetra.Views
     {
         private LoginMatrixViewModel vmMatrixSDKBase;
 
+        public LoginMatrix(string platformCode, LoginInfo loginInfo)
+        {
+            InitializeComponent();
+            SetViewModel(new LoginMatrixViewModel(platformCode, loginInfo));
+            DataContext = GetViewModel();
+        }
+
         [MethodImpl(MethodImplOptions.NoInlining), GeneratedCode("PresentationBuildTasks", "4.0.0.0"), DebuggerNonUserCode]
         internal Delegate CreateEventHandler(Type delegateType, string handler)
         {

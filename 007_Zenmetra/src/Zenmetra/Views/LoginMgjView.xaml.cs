@@ -15,6 +15,14 @@ namespace Zenmetra.Views
         #region 构造
         private AuthCodeLoginViewModel viewModel;
 
+        public LoginMgjView(LoginInfo loginInfo, string shopType)
+        {
+            InitializeComponent();
+            SetViewModel(new AuthCodeLoginViewModel(loginInfo) { ShopType = shopType });
+            DataContext = viewModel;
+            viewModel.RequestAuthCode();
+        }
+
         /// <summary>
         /// Null until SetViewModel runs; the setter is private, so only this window assigns it.
         /// </summary>

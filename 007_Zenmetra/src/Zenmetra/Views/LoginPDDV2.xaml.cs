@@ -13,6 +13,14 @@ namespace Zenmetra.Views
         /// </summary>
         public LoginPDDV2ViewModel ViewModel { get; private set; }
 
+        public LoginPDDV2(LoginInfo loginInfo, string shopType)
+        {
+            InitializeComponent();
+            ViewModel = new LoginPDDV2ViewModel(loginInfo, shopType);
+            DataContext = ViewModel;
+            ViewModel.Init();
+        }
+
         #endregion
     }
 }

@@ -3,6 +3,7 @@ using Zenmetra.Controls;
 using Zenmetra.Models;
 using Zenmetra.BLL;
 using Zenmetra.Views;
+using Zenmetra.ViewModels;
 using ShopAuth.ViewModels;
 
 namespace Zenmetra.Views
@@ -14,6 +15,14 @@ namespace Zenmetra.Views
     {
         #region 构造
         private ShopAuthViewModel viewModel;
+
+        public LoginZhe800V2(LoginInfo loginInfo, string shopType)
+        {
+            InitializeComponent();
+            SetViewModel(new ShopAuthViewModel(loginInfo) { ShopType = shopType });
+            DataContext = viewModel;
+            viewModel.RequestAuthCode();
+        }
 
         /// <summary>
         /// Stays null until SetViewModel is called; only this window can set it, as the setter is

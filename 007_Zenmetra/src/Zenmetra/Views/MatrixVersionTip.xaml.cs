@@ -8,5 +8,12 @@ namespace Zenmetra.Views
 
     public partial class MatrixVersionTip : BaseWindow
     {
+        /// <summary>
+        /// The page has no element for the tip text yet, so it is not shown.
+        /// </summary>
+        public MatrixVersionTip(string tipText)
+        {
+            InitializeComponent();
+        }
     }
 }

@@ -10,10 +10,13 @@ namespace Zenmetra.Views
         /// <summary>
         /// 初始化MemberEdit控件
         /// </summary>
-        public MemberEdit()
+        public MemberEdit(Zenmetra.Models.HisMemberInfo member)
         {
             // Loads the XAML layout; must run before its elements are touched.
             InitializeComponent();
+            var viewModel = new MemberRegionBinding.MemberRegionViewModel(member);
+            viewModel.SyncRegionFromMember();
+            DataContext = viewModel;
         }
     }
 }

@@ -30,6 +30,14 @@ namespace Zenmetra.Views {
 
         #pragma warning restore 1591
 
+        public OrderHistoryPageView() {
+            InitializeComponent();
+            Instance = this;
+            ViewModel = new OrderHistoryPageViewModel();
+            DataContext = ViewModel;
+            ViewModel.Init();
+        }
+
         internal static OrderHistoryPageView GetInstance() {
             return Instance;
         }

@@ -7,11 +7,11 @@ namespace Zenmetra.Views
     /// </summary>
     public partial class PrintItems : Zenmetra.Controls.BaseWindow
     {
-        public PrintItems()
+        public PrintItems(bool showLabel)
         {
             InitializeComponent();
             // Init runs before DataContext is set, so bindings see the initialised view model.
-            var viewModel = new PrintItemsViewModel();
+            var viewModel = new PrintItemsViewModel(showLabel);
             viewModel.Init();
             DataContext = viewModel;
             ViewModel = viewModel;

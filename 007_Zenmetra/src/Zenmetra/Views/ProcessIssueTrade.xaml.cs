@@ -7,6 +7,12 @@ namespace Zenmetra.Views
     {
         private PackageManagerViewModel _viewModel;
 
+        public ProcessIssueTrade(string mergedCode, Zenmetra.Models.TradeInfo trade)
+        {
+            InitializeComponent();
+            _viewModel = new PackageManagerViewModel(mergedCode, trade);
+        }
+
         private void Window_Loaded(object sender, RoutedEventArgs e)
         {
             this.DataContext = _viewModel;

@@ -12,6 +12,9 @@ namespace Zenmetra.Views
     {
         private ProgressWindowViewModel viewModel;
 
+        // The closing storyboard kept in the window's resources under the key "board".
+        private System.Windows.Media.Animation.Storyboard board => (System.Windows.Media.Animation.Storyboard)this.Resources["board"];
+
         public ProgressWindowViewModel ViewModel
         {
             get { return viewModel; }

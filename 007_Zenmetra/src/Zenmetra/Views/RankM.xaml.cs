@@ -15,9 +15,12 @@ namespace Zenmetra.Views
     /// </summary>
     public partial class RankM: BaseWindow
     {
-        public RankM()
+        public RankM(LoginInfo login)
         {
             InitializeComponent();
+            var viewModel = new ShopMemberLevelViewModel(login);
+            DataContext = viewModel;
+            viewModel.ApplyShopSelection();
         }
 
         /// <summary>

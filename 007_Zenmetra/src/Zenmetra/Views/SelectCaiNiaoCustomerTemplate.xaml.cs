@@ -9,6 +9,10 @@ namespace Zenmetra.Views
     {
         public SelectCaiNiaoCustomerTemplateViewModel ViewModel { get; set; }
 
+        public SelectCaiNiaoCustomerTemplate(CnWorkType cnWorkType) : this(null, cnWorkType, null)
+        {
+        }
+
         public SelectCaiNiaoCustomerTemplate(List<TradeInfo> tradeInfos, CnWorkType cnWorkType, ShopInfo shopInfo)
         {            
             this.InitializeComponent();

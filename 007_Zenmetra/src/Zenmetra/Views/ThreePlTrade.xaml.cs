@@ -13,6 +13,12 @@ namespace Zenmetra.Views {
         // 视图模型对象
         ThreePlTradeViewModel _vm = null;
 
+        public ThreePlTrade() {
+            InitializeComponent();
+            _vm = new ThreePlTradeViewModel(gcTrade);
+            DataContext = _vm;
+        }
+
         private void cmbShopList_EditValueChanged(object sender, DevExpress.Xpf.Editors.EditValueChangedEventArgs e) {
             // 执行刷新命令
             var cb = sender as DevExpress.Xpf.Editors.ComboBoxEdit;

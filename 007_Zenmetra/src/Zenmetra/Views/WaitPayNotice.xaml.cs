@@ -18,7 +18,7 @@ namespace Zenmetra.Views
             var tradelIstH = new OrderListViewModel(tradelist);
             // Runs before DataContext is assigned, so bindings first evaluate against the view
             // model after this call completes.
-            tradelIstH.tigiN6NuqCf();
+            tradelIstH.Init();
             this.DataContext = tradelIstH;
         }
     }

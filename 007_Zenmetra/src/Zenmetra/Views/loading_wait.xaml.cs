@@ -28,6 +28,11 @@ namespace Zenmetra.Views
             timer.Interval = new TimeSpan(0, 0, 0, 0, 90);
         }
 
+        public LoadingWait(string msg) : this()
+        {
+            TxtMsg.Text = msg;
+        }
+
         void StartSpin()
         {
             timer.Tick += new EventHandler(t_Tick);

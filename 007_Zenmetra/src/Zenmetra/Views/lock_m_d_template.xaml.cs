@@ -9,9 +9,9 @@ namespace Zenmetra.Views
 	{
         #region 构造函数
         /// <summary>
-        /// Only loads the XAML; the window holds an empty Grid.
+        /// Only loads the XAML; the window holds an empty Grid. The flag is not read.
         /// </summary>
-        public LockMDTemplate()
+        public LockMDTemplate(bool c)
         {
             this.InitializeComponent();
         }

@@ -167,7 +167,7 @@ namespace Zenmetra.Controller.PrintController
             try
             {
                 // 加载自定义模板
-                var clouddy = CloudPrintTemplates.TemplateLoader.GetMyTemplates(out localCNMyTemplate);
+                var clouddy = CloudPrintTemplates.TemplateLoader.GetCNMyTemplate(out localCNMyTemplate);
 
                 // An empty or null download clears the in-memory list but leaves the saved
                 // "CNMyTemplate" value as it was.

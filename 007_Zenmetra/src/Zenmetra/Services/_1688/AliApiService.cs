@@ -116,7 +116,7 @@ namespace Zenmetra.Services._1688
             {
                 // string.Format takes the raw objects, so a null user name or password formats as
                 // an empty string instead of throwing.
-                var sign = TextHelpers.GetHash(string.Format(ResourceLookup.GetString2(20960), userName, password), ResourceLookup.GetString2(84170));
+                var sign = TextHelpers.HashString(string.Format(ResourceLookup.GetString2(20960), userName, password), ResourceLookup.GetString2(84170));
                 var Dic = new Dictionary<string, string>
                 {
                     { "token", SyncSession.Token },
@@ -140,7 +140,7 @@ namespace Zenmetra.Services._1688
             {
                 // The account goes into the hash and is also sent as its own field. Both must come
                 // from the same value for the pair to match.
-                var sign = TextHelpers.GetHash(string.Format(ResourceLookup.GetString2(74726), account, first, second, third), ResourceLookup.GetString2(84170));
+                var sign = TextHelpers.HashString(string.Format(ResourceLookup.GetString2(74726), account, first, second, third), ResourceLookup.GetString2(84170));
                 var Dic = new Dictionary<string, string>
                 {
                     { "token", SyncSession.Token },

@@ -23,6 +23,13 @@ namespace Zenmetra.ViewModels.DlyPrintViewModels
     {
         private static readonly ILog logger = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
 
+        public WarehouseSettingViewModel(DevExpress.Xpf.Editors.ComboBoxEdit cmbShops, DevExpress.Xpf.Grid.GridControl gridControl, System.Windows.Controls.Button btnSave)
+        {
+            SearchCommand = new DelegateCommand(Search);
+            WriteWareHouseInfoCommand = new DelegateCommand<DeliveryStrategyInfoDomain>(WriteWareHouseInfo);
+            ShoplistBinding = new ShoplistBindingViewModel { ShopList = new ObservableCollection<LoginInfo>(System.Linq.Enumerable.Where(LoginSupport.ShopLoader.LoadShopCollection().List, Is写淘宝)) };
+        }
+
         private ShoplistBindingViewModel _ShoplistBinding;
         public ShoplistBindingViewModel ShoplistBinding
         {

@@ -5,11 +5,12 @@ namespace Zenmetra.Views.DlyPrintViews
     public partial class SmartShip : BasicWindow
     {
 		/// <summary>
-		/// No view model or DataContext is set here, and the XAML holds only an empty grid.
+		/// The XAML holds only an empty grid; the shop is not read.
 		/// </summary>
-		public SmartShip()
+		public SmartShip(Zenmetra.ViewModels.LoginInfo loginInfo)
 		{
 			this.InitializeComponent();
+			this.DataContext = new Zenmetra.ViewModels.SmartShipViewModel();
 		}
 	}
 }
