@@ -15,6 +15,11 @@ namespace Zenmetra.ViewModels
 
         private PrintItem _barCodePrintItem;
 
+        public BarCodeSettingViewModel(PrintItem item)
+        {
+            _barCodePrintItem = item;
+        }
+
         private string content;
 
         public string Content

@@ -628,7 +628,7 @@ namespace Zenmetra.ViewModels
                 }
                 // The decoded text is checked for the error marker before parsing as trade
                 // details, because error replies have a different shape.
-                string queryText = PayloadDecoder.IoFnVdSeag(queryResult.data);
+                string queryText = PayloadDecoder.Decode(queryResult.data);
                 if (queryText.Contains(LookupText(90620)))
                 {
                     FyErrorResponse error = JsonConvert.DeserializeObject<FyErrorResponse>(queryText);
@@ -699,7 +699,7 @@ namespace Zenmetra.ViewModels
                     AddResult(result, true);
                     return false;
                 }
-                string checkText = PayloadDecoder.IoFnVdSeag(checkResult.data);
+                string checkText = PayloadDecoder.Decode(checkResult.data);
                 if (checkText.Contains(LookupText(90620)))
                 {
                     FyErrorResponse error = JsonConvert.DeserializeObject<FyErrorResponse>(checkText);

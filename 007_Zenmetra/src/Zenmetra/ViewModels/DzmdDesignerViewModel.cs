@@ -1001,7 +1001,7 @@ namespace Zenmetra.ViewModels
             {
                 // Items for which the renderer returns null are left out of the layout but still
                 // go into the template file.
-                XmlNode node = (XmlNode)DesignerItemRenderer.ynC3EnewS6(current, doc);
+                XmlNode node = (XmlNode)DesignerItemRenderer.BuildItemNode(current, doc);
                 if (node == null)
                 {
                     continue;

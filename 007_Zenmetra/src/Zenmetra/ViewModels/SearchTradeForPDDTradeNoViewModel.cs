@@ -503,7 +503,7 @@ namespace Zenmetra.ViewModels
                         ExistsTrade.State = SearResult.order_status.ToString();
 
                         //设置交易状态
-                        ExistsTrade.StateInt = (int)AddressSplitter.MIBG0uu9HA(SearResult.order_status.ToString(), SearResult.refund_status.ToString());
+                        ExistsTrade.StateInt = (int)AddressSplitter.GetTradeStatus(SearResult.order_status.ToString(), SearResult.refund_status.ToString());
                         //设置交易状态名称
                         ExistsTrade.StateDesc = AddressSplitter.ExtractDetail(SearResult.order_status.ToString());
 

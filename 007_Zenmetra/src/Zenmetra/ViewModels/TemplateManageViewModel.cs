@@ -656,7 +656,7 @@ namespace Zenmetra.ViewModels
                 return;
             }
             UserDlyFormsInfo template = GcTemplate.SelectedItem as UserDlyFormsInfo;
-            SaveDlyTemplate window = new SaveDlyTemplate(ActionType.Find, template.DlyCorpId.ToString(), template.FormName);
+            SaveDlyTemplate window = new SaveDlyTemplate(ActionType.View, template.DlyCorpId.ToString(), template.FormName);
             window.ViewModel.InputMatchKeyword = template.MatchKeyword;
             window.ViewModel.PrintersSelectedItem = template.PrinterName;
             var result = window.ShowDialog();
@@ -832,7 +832,7 @@ namespace Zenmetra.ViewModels
             {
                 if (cur.FormName == templates[i].FormName)
                 {
-                    DlyHelper.SwapIndexes(templates[i - 1], templates[i]);
+                    DlyHelper.ChangeParam(templates[i - 1], templates[i]);
                     reLoad = true;
                     break;
                 }
@@ -867,7 +867,7 @@ namespace Zenmetra.ViewModels
             {
                 if (cur.FormName == templates[i].FormName)
                 {
-                    DlyHelper.SwapIndexes(templates[i], templates[i + 1]);
+                    DlyHelper.ChangeParam(templates[i], templates[i + 1]);
                     reLoad = true;
                     break;
                 }

@@ -7,6 +7,14 @@ namespace Zenmetra.Views
     /// </summary>
     public partial class BarCodeSetting : Controls.BaseWindow
     {
+        public BarCodeSetting(Controls.PrintItem item)
+        {
+            InitializeComponent();
+            ViewModel = new ViewModels.BarCodeSettingViewModel(item);
+            ViewModel.Init();
+            DataContext = ViewModel;
+        }
+
         /// <summary>
         /// Private setter: callers can read this view model but not replace it.
         /// </summary>

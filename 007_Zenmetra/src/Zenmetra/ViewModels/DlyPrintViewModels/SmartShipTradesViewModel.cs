@@ -150,8 +150,8 @@ namespace Zenmetra.ViewModels.DlyPrintViewModels
                 // opens.
                 var sellerIds =
                   trades.Where(h =>
-                      h.ShopType == ((int)ShopType.淘宝).ToString() ||
-                      h.ShopType == ((int)ShopType.淘宝分销).ToString()).Select(a => a.ShopId).Distinct();
+                      ShopTypeInfo.IsTaoBao(h.ShopType) ||
+                      ShopTypeInfo.IsTBFX(h.ShopType)).Select(a => a.ShopId).Distinct();
 
                 // Materializes the query once so that Any and ForEach do not enumerate it twice.
                 var temps = sellerIds as IList<int> ?? sellerIds.ToList();
