@@ -202,6 +202,15 @@ namespace TradeManagement
             return GetAuditStatus((global::Zenmetra.Models.TradeInfo)item) == 1;
         }
 
+        /// <summary>
+        /// Reloads the courier form names after the template settings change.
+        /// </summary>
+        public void RefreshDlyInfo()
+        {
+            DlyFormList = new System.Collections.ObjectModel.ObservableCollection<string>();
+            ((Zenmetra.BLL.UserDlyForms)userDlyFormsService).GetList().ForEach(AddDelayedForm);
+        }
+
         private void AddDelayedForm(UserDlyFormsInfo form)
         {
             DlyFormList.Add((string)GetDlyFormName(form));

@@ -12,6 +12,20 @@ namespace App.Selection
 {
     internal partial class BillSettingsViewModel : ZenmetraViewModel
     {
+        public BillSettingsViewModel(Zenmetra.Models.DeliveryBillSettingInfo setting, Zenmetra.Models.ShopInfo shop)
+        {
+            headerContent = setting;
+            fontSizeSource = shop;
+            pageLayout = new Zenmetra.BLL.ShippingSetting();
+            printScale = MetricsHost.DeviceCapsReader.GetScreenDpi();
+            OpenPopupCommand = new DelegateCommand<string>(BrowseForLabelImage);
+            ShowGridCommand = new DelegateCommand(ApplyGridVisibility);
+            SaveItemsCommand = new DelegateCommand<string>(ProcessSelection);
+            CloseItemsCommand = new DelegateCommand<string>(ClosePopups);
+            ProductItemCheckedCommand = new DelegateCommand<CheckEdit>(UpdateProductFlags);
+            SetPopupCommand(new DelegateCommand<string>(HandlePopupAction));
+        }
+
         /// <summary>
         /// Command setters raise no change notification. A binding that has already read the
         /// command keeps the old instance, so assign commands before the view binds.

@@ -41,6 +41,26 @@ namespace App.Trading
 				ShowMessageBox(msg, GetLocalizedText(732), MessageBoxButton.OK, MessageBoxImage.Asterisk);
 			}
 		}
+        public void DeleteHighlightTrade()
+        {
+            DeleteHighlightTradeCommand.Execute(null);
+        }
+
+        public void EditTrade()
+        {
+            EditTradeCommand.Execute(null);
+        }
+
+        public void DeleteCheckedTrade()
+        {
+            DeleteCheckedTradeCommand.Execute(null);
+        }
+
+        public void CheckedTrade(GridViewMenuId c)
+        {
+            HandleGridMenu(c);
+        }
+
 		/// <summary>
         /// 选中菜单
         /// </summary>

@@ -538,7 +538,7 @@ namespace Zenmetra.ViewModels
 
                                         SetSource(trade, 1);
                                         SetShopType(trade, from);
-                                        SetIsError(trade, false);
+                                        SetTradeErrorFlag(trade, false);
 
                                         // Without a create-time column the import time is used.
                                         // Pay time is left unset when its column is missing.
@@ -764,7 +764,7 @@ namespace Zenmetra.ViewModels
 
                                         SetSource(trade, 1);
                                         SetShopType(trade, from);
-                                        SetIsError(trade, false);
+                                        SetTradeErrorFlag(trade, false);
 
                                         // An empty date cell becomes ConstInfo.MySqlMaxDate, not
                                         // the current time. The current time is used only when the

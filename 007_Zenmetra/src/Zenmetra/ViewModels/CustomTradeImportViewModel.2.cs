@@ -229,14 +229,14 @@ namespace Zenmetra.ViewModels
 		{
 			get
 			{
-				return this.Oiy06oonroA;
+				return this.templates;
 			}
 			set
 			{
-				bool flag = this.Oiy06oonroA == value;
+				bool flag = this.templates == value;
 				if (!flag)
 				{
-					this.Oiy06oonroA = value;
+					this.templates = value;
 					base.RaisePropertyChanged(Resources2.ResourceLookup.GetString2(230526));
 				}
 			}

@@ -42,7 +42,7 @@ namespace Zenmetra.ViewModels
                 }
                 // Province and City must be set because their Name is read unguarded below. Region
                 // is optional.
-                bool flag3 = RegionBingding.Province != null && RegionBingding.City != null;
+                bool flag3 = RegionBingding.SelectedState != null && RegionBingding.SelectedCity != null;
                 if (flag3 != true)
                 {
                     MessageBox.Show("请选择正确的地址！");
@@ -75,14 +75,14 @@ namespace Zenmetra.ViewModels
                 // Whitespace-only input is stored as "", so "  " becomes "".
                 holder.trade.BuyerIdent = string.IsNullOrWhiteSpace(BuyerNick) ? "" : BuyerNick;
                 holder.trade.SellerRemark = string.IsNullOrWhiteSpace(SellerMessage) ? "" : SellerMessage;
-                holder.trade.ReceiverState = RegionBingding.Province.Name;
-                holder.trade.ReceiverCity = RegionBingding.City.Name;
+                holder.trade.ReceiverState = RegionBingding.SelectedState.Name;
+                holder.trade.ReceiverCity = RegionBingding.SelectedCity.Name;
                 holder.trade.CreateTime = DateTime.Now;
                 holder.trade.PayTime = DateTime.Now;
                 holder.trade.ReceiverAddress = Address;
-                if (RegionBingding.Region != null)
+                if (RegionBingding.SelectedDistrict != null)
                 {
-                    holder.trade.ReceiverDistrict = RegionBingding.Region.Name;
+                    holder.trade.ReceiverDistrict = RegionBingding.SelectedDistrict.Name;
                 }
                 // Only null becomes "" here. Whitespace is kept, unlike BuyerNick and
                 // SellerRemark.
@@ -171,7 +171,7 @@ namespace Zenmetra.ViewModels
                     MessageBox.Show("请输入收件人手机！");
                     return;
                 }
-                bool flag3 = RegionBingding.Province != null && RegionBingding.City != null;
+                bool flag3 = RegionBingding.SelectedState != null && RegionBingding.SelectedCity != null;
                 if (flag3 != true)
                 {
                     MessageBox.Show("请选择正确的地址！");
@@ -209,14 +209,14 @@ namespace Zenmetra.ViewModels
                 context.trade.SellerRemark = string.IsNullOrWhiteSpace(SellerMessage) ? "" : SellerMessage;
                 context.trade.ReceiverMobile = Mobile;
                 context.trade.ReceiverPhone = Phone;
-                context.trade.ReceiverState = RegionBingding.Province.Name;
-                context.trade.ReceiverCity = RegionBingding.City.Name;
+                context.trade.ReceiverState = RegionBingding.SelectedState.Name;
+                context.trade.ReceiverCity = RegionBingding.SelectedCity.Name;
                 context.trade.CreateTime = DateTime.Now;
                 context.trade.PayTime = DateTime.Now;
                 context.trade.ReceiverAddress = Address;
-                if (RegionBingding.Region != null)
+                if (RegionBingding.SelectedDistrict != null)
                 {
-                    context.trade.ReceiverDistrict = RegionBingding.Region.Name;
+                    context.trade.ReceiverDistrict = RegionBingding.SelectedDistrict.Name;
                 }
                 context.trade.BuyerRemark = Message ?? "";
                 context.trade.ShopType = "customMallLipsy";

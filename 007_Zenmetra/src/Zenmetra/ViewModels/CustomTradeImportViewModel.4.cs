@@ -11,7 +11,6 @@ using Zenmetra.Models;
 using System.Web;
 using Zenmetra.Utility;
  using System.Threading.Tasks;
-using ImportExport;
 using Zenmetra.ViewModels.Models;
 namespace Zenmetra.ViewModels
 {
@@ -47,7 +46,7 @@ namespace Zenmetra.ViewModels
 				BuyerName = address.Name;
 				Mobile = address.Mobile;
 				Phone = address.Phone;
-				Address = address.Detail;
+				Address = address.Address;
 				RegionBingding.SelectState(address.State);
 				RegionBingding.SelectCity(address.City);
 				RegionBingding.SelectDistrict(address.District);
@@ -97,8 +96,8 @@ namespace Zenmetra.ViewModels
 				address.City = tempary[1];
 				address.District = tempary[2];
 				// With exactly four tokens the fourth is the detail; with five or more the fifth
-				// is used and the fourth is skipped, so "A B C D E" gives Detail "E".
-				address.Detail = tempary.Length == 4 ? tempary[3] : tempary[4];
+				// is used and the fourth is skipped, so "A B C D E" gives Address "E".
+				address.Address = tempary.Length == 4 ? tempary[3] : tempary[4];
 				newadd = "";
 				return address;
 			}
@@ -147,11 +146,11 @@ namespace Zenmetra.ViewModels
 					address.District = tempary[2];
 					if (tempary.Length == 4)
 					{
-						address.Detail = tempary[3];
+						address.Address = tempary[3];
 					}
 					else if (tempary.Length >= 5)
 					{
-						address.Detail = tempary[4];
+						address.Address = tempary[4];
 					}
 				}
 			}

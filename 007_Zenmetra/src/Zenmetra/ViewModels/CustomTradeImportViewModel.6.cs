@@ -43,7 +43,7 @@ namespace Zenmetra.ViewModels
                 SetImportState(2);
                 SetStatus2("正在读取解析文件中的数据...");
                 context.waitWin = new ProgressWindow("正在读取文件，请稍后....");
-                context.waitWin.ShowWindow();
+                context.waitWin.Show();
                 Action action = new Action(context.RunTListImport);
                 Task t = new Task(action);
                 t.Start();

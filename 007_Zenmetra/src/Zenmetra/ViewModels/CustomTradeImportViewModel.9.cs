@@ -73,9 +73,9 @@ namespace Zenmetra.ViewModels
                                 continue;// 跳过标题行
                             }
 
-                            // Only the first record that ParseCSV returns for the line is used. An
+                            // Only the first record that CsvParser.ParseCsv returns for the line is used. An
                             // empty result stops the whole import.
-                            string[][] arrayOrderRows = strOrderLine.ParseCSV();
+                            string[][] arrayOrderRows = CsvParsing.CsvParser.ParseCsv(strOrderLine);
                             if (arrayOrderRows.Length == 0)
                             {
                                 message = (string)Application.Current.FindResource("CSVParseError");
@@ -166,7 +166,7 @@ namespace Zenmetra.ViewModels
                                 excelRowCount++;
                                 continue;// 跳过标题行
                             }
-                            string[][] arrayOrderRows = strOrderLine.ParseCSV();
+                            string[][] arrayOrderRows = CsvParsing.CsvParser.ParseCsv(strOrderLine);
                             if (arrayOrderRows.Length == 0)
                             {
                                 message = (string)Application.Current.FindResource("CSVParseError");
@@ -230,7 +230,7 @@ namespace Zenmetra.ViewModels
                                             continue;// 跳过标题行
                                         }
 
-                                        string[][] arrayItemRows = strItemLine.ParseCSV();
+                                        string[][] arrayItemRows = CsvParsing.CsvParser.ParseCsv(strItemLine);
                                         if (arrayItemRows.Length == 0)
                                         {
                                             message = (string)Application.Current.FindResource("CSVParseError");
@@ -352,6 +352,11 @@ namespace Zenmetra.ViewModels
         internal static void SetTitle(object viewModel, object title)
         {
             ((ZenmetraViewModel)viewModel).Title = (string)title;
+        }
+
+        internal static void SetTradeErrorFlag(object trade, bool value)
+        {
+            ((TradeInfo)trade).IsHasError = value;
         }
 
         internal static void SetIsAdd(object model, bool value)

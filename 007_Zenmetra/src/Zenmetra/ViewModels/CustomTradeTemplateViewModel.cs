@@ -427,6 +427,18 @@ namespace Zenmetra.ViewModels
             }
         }
 
+        public CustomTradeTemplateViewModel(string filePath)
+        {
+            this.ExcelPath = filePath;
+            this.ExcelFileName = Path.GetFileName(filePath);
+            this.IsCsvFile = Path.GetExtension(filePath).Equals(".csv", StringComparison.OrdinalIgnoreCase);
+            this.CheckSaveCommand = new DelegateCommand(this.CheckSaveChangeCommand);
+            this.TitleRowIndexChangedCommand = new DelegateCommand(this.TitleRowIndexChanged);
+            this.SheetChangedCommand = new DelegateCommand(this.SheetChanged);
+            this.TemplateChangeCommand = new DelegateCommand(this.SelectTemplateChange);
+            this.OpenExcelCommand = new DelegateCommand(this.OpenExcel);
+        }
+
         /// <summary>
         /// 初始化方法
         /// </summary>

@@ -662,7 +662,7 @@ namespace Zenmetra.ViewModels
             try
             {
                 string stateDesc = trade.StateDesc;
-                ApiResult apiResult = (ApiResult)JdApiGateway.SendDelivery(trade.TradeNo, trade.DlyCorpCode, trade.DlyBillNo, this.LoginInfo.SessionKey);
+                ApiResult apiResult = (ApiResult)JdApiGateway.OrderSopWaybillUpdate(trade.TradeNo, trade.DlyCorpCode, trade.DlyBillNo, this.LoginInfo.SessionKey);
                 // A null ApiResult throws here. The catch below logs it and the method returns
                 // false.
                 if (apiResult.IsError)

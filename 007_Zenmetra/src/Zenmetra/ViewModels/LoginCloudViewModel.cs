@@ -150,7 +150,7 @@ namespace Zenmetra.ViewModels
                 }
                 progressWin.Show();
 
-                ApiResult<string> result = AuthClient.DownToken(UserName, PassWord);
+                ApiResult<string> result = AuthClient.PostEncrypted(UserName, PassWord);
 
                 if (!result.result)
                 {

@@ -212,7 +212,7 @@ namespace Zenmetra.ViewModels
 			{
 				shWindow.Show();
 
-				var apiResult = AuthClient.GetShopInfo(UserName, PassWord);
+				var apiResult = AuthClient.PostEncrypted(UserName, PassWord);
 				if (apiResult.result == false)
 				{
 					shWindow.Close();

@@ -163,7 +163,7 @@ namespace Zenmetra.ViewModels
             try
             {
                 w.Show();
-                ApiResult<string> ret = AuthClient.Login(this.UserName, this.PassWord);
+                ApiResult<string> ret = AuthClient.PostEncrypted(this.UserName, this.PassWord);
                 if (!ret.result)
                 {
                     w.Close();

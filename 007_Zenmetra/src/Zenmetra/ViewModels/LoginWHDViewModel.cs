@@ -171,7 +171,7 @@ namespace Zenmetra.ViewModels
 
                 // The data field carries the serialized token decoded below. Empty or whitespace
                 // data is rejected before decoding.
-                ApiResult<string> apiResult = AuthClient.GetLoginURL(UserName, PassWord);
+                ApiResult<string> apiResult = AuthClient.PostEncrypted(UserName, PassWord);
 
                 if (!apiResult.result)
                 {

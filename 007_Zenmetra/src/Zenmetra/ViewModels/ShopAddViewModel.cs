@@ -584,7 +584,7 @@ namespace Zenmetra.ViewModels
 
             // The dialog is closed only after the checks pass, and before the shop login starts.
             this.ViewWindow.Close();
-            global::ApiClientSupport.AuthClient.LoginShop(logType);
+            global::ApiClientSupport.AuthClient.ShowLogin(logType);
         }
     }
 }

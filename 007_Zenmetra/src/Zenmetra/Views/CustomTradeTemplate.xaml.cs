@@ -8,6 +8,14 @@ namespace Zenmetra.Views
     {
         public CustomTradeTemplateViewModel ViewModel { get; set; }
 
+        public CustomTradeTemplate(string filePath)
+        {
+            InitializeComponent();
+            ViewModel = new CustomTradeTemplateViewModel(filePath);
+            DataContext = ViewModel;
+            Loaded += Window_Loaded;
+        }
+
         private void Window_Loaded(object sender, RoutedEventArgs e)
         {
             // ViewModel must already be assigned when this handler runs.

@@ -18,6 +18,17 @@ namespace Zenmetra.Views
 
         private global::Notifications.StatisticStayView _statisticStayView;
 
+        public Customize(Zenmetra.Models.DeliveryBillSettingInfo setting, Zenmetra.Models.ShopInfo shop)
+        {
+            InitializeComponent();
+            this._statisticStayView = new global::Notifications.StatisticStayView(Zenmetra.ViewModels.Models.StatisticStayEnum.自定义发货单);
+            this._vm = new global::App.Selection.BillSettingsViewModel(setting, shop);
+            this._vm.DesignerHeader = this.DesignerContent;
+            this._vm.DesignerFooter = this.DesignerFooter;
+            this._vm.GcContent = this.gcContent;
+            this.Loaded += Window_Loaded;
+        }
+
         private void Window_Loaded(object sender, RoutedEventArgs e)
         {
             // Refresh before binding so the view first shows refreshed values.

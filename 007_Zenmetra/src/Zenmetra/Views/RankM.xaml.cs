@@ -15,7 +15,7 @@ namespace Zenmetra.Views
     /// </summary>
     public partial class RankM: BaseWindow
     {
-        public RankM(LoginInfo login)
+        public RankM(Zenmetra.ViewModels.LoginInfo login)
         {
             InitializeComponent();
             var viewModel = new ShopMemberLevelViewModel(login);

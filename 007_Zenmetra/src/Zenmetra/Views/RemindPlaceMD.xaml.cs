@@ -17,5 +17,12 @@ namespace Zenmetra.Views
         {
             InitializeComponent();
         }
+
+        /// <summary>
+        /// The page has nothing that shows the form name, so it is not kept.
+        /// </summary>
+        public RemindPlaceMD(string formName) : this()
+        {
+        }
     }
 }
