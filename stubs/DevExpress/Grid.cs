@@ -19,6 +19,7 @@ using DevExpress.XtraPrinting;
 namespace DevExpress.Xpf.Grid
 {
     public enum AutoGenerateColumnsMode { None }
+    public enum MultiSelectMode { None, Row, MultipleRow, Cell }
     public enum ShowFilterPanelMode { Never }
     public enum GroupRowDisplayMode { Default, CompleteCheckInfo }
     public enum GridMenuType { RowCell }
@@ -127,6 +128,9 @@ namespace DevExpress.Xpf.Grid
 
     public class GridControl : DataControlBase
     {
+        public bool EnableSmartColumnsGeneration { get; set; }
+        public MultiSelectMode SelectionMode { get; set; }
+
         // The stand-in doesn't sort, so this is never raised.
         public event RoutedEventHandler StartSorting;
     }

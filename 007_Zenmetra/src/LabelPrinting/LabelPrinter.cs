@@ -743,7 +743,7 @@ namespace LabelPrinting
                 case 50: value = GetDataProperty(LookupString(19374)); break;
                 case 51: value = GetDataProperty(LookupString(19406)); break;
                 case 52: value = GetDataProperty(LookupString(19444)); break;
-                case 53: value = (string)TemplatePrinting.PrintTemplateHelper.Cdop6quwd0(GetDataProperty(LookupString(18744))); break;
+                case 53: value = (string)TemplatePrinting.PrintTemplateHelper.ConvertText(GetDataProperty(LookupString(18744))); break;
                 case 54: value = GetDataProperty(LookupString(19406)); break;
             }
             return value;

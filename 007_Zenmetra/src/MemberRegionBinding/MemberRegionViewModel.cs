@@ -81,7 +81,8 @@ namespace MemberRegionBinding
 			RegionBingding.SelectCity(HisMemberInfo.MemberCity);
 			RegionBingding.SelectDistrict(HisMemberInfo.MemberDistrict);
 			LastBuyTimeText = HisMemberInfo.MemberLastBuyTimeText;
-			MemberTypeText = HisMemberInfo.MemberTypeText;
+			// Rebuilt from its name and callers: the shop type's display name (Models cannot reach ShopTypeInfo).
+			MemberTypeText = Zenmetra.Models.ShopTypeInfo.ShopType2Cn(HisMemberInfo.MemberType);
 		}
 
 		protected override void SaveCommandExecute(Window window)
@@ -109,7 +110,8 @@ namespace MemberRegionBinding
 			{
 				return false;
 			}
-			return HisMemberInfo.IsValid();
+			// Rebuilt from its name and callers: the update is keyed on MemberId, so only a stored member can be saved.
+			return HisMemberInfo.MemberId > 0;
 		}
 
 		private static string GetResourceString(int id)

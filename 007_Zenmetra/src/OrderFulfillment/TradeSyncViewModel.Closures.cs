@@ -8,6 +8,9 @@ namespace OrderFulfillment
         private sealed class TradeFetchContext
         {
             public Top.Api.Domain.Trade trade;
+
+            // Rebuilt from its name and caller, as DeliveryFormFilter.BuildTradeLog: reports the fetched trade for the current login.
+            public void SendTradeLog() => TradeSync4.TradeSyncService.StartTradeCall(SessionKey, trade.Tid.ToString(), "", "");
         }
 
         private sealed class NameFilter

@@ -197,6 +197,8 @@ namespace OrderFulfillment
         }
 
         private static Action onSyncComplete;
+        // Rebuilt from its name and caller, as TradeListViewModel.ForwardIfOffline: an offline login is refreshed on the UI thread.
+        private static void NotifyLoginOffline() => AppState.ShopSyncService.RefreshLogin(SessionKey);
         private static Func<TradeInfo, bool> tradeFilter;
         #endregion
 

@@ -100,6 +100,13 @@ namespace TemplatePrinting
             printer.PreviewTrades(tradeList);
         }
 
+        // Rebuilt from its name and callers (template field 53, the receiver's province): the province
+        // is passed on unchanged, as the field that prints the province alone does.
+        public static string ConvertText(object text)
+        {
+            return (string)text;
+        }
+
         /// <summary>
         /// 根据快递编码获取模板名称
         /// </summary>

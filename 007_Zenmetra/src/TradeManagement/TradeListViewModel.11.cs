@@ -227,7 +227,36 @@ namespace TradeManagement
                 if(ShowMessageWithButtons("有一单或者多单含有豆包 请添加预加载工具 ", "确认发货", System.Windows.MessageBoxButton.YesNo, System.Windows.MessageBoxImage.Question) == System.Windows.MessageBoxResult.No)
                     return;
             }
-            gy4ODHAcJf5(selectTrade, loginInfo, isCloud, false);
+            PrintGroupedTrades(selectTrade, loginInfo, isCloud, false);
+        }
+
+        // Rebuilt from its callers (the print step of DeliveryPrinter and SmartShip) after its twin ThreePlTradeViewModel.PrintGroupedTrades: trades without a
+        // template get the one picked in SelDly, then each template group is printed, each printed row going to ProcessSingleTrade.
+        private void PrintGroupedTrades(List<TradeInfo> trades, LoginInfo loginInfo, bool isCloud, bool isSmart)
+        {
+            var groups = PrintTools.PrintCheckHelper.GroupTradesByForm(trades);
+            string noForm = (string)GetResourceText(1146);
+            if (groups.ContainsKey(noForm))
+            {
+                var selDly = new SelDly(trades.Count, groups[noForm].Count, 0);
+                if (selDly.ShowDialog() != true) return;
+                if (GetSelectedTemplateFile(GetSelDlyViewModel(selDly)) == null)
+                {
+                    ShowMessageWithButtons(GetResourceText(266682), GetResourceText(129454), MessageBoxButton.OK, MessageBoxImage.Hand);
+                    return;
+                }
+                string key = (string)PrintDlyAndInvoiceViewModel.GetTemplateName(GetSelectedTemplateFile(GetSelDlyViewModel(selDly)));
+                groups[noForm].ForEach(t => t.DlyForm = key);
+                if (groups.ContainsKey(key)) groups[key].AddRange(groups[noForm]); else groups.Add(key, groups[noForm]);
+                groups.Remove(noForm);
+            }
+            if (groups.Count <= 0 || !PrintTools.PrintCheckHelper.ValidateTradeGroups(0, groups)) return;
+            var userDlyForms = new Dictionary<string, UserDlyFormsInfo>();
+            foreach (var form in new Zenmetra.BLL.UserDlyForms().GetListNoCache().Where(f => !userDlyForms.ContainsKey(f.FormName)))
+                userDlyForms.Add(form.FormName, form);
+            var printDlyAndInvoice = new PrintDlyAndInvoiceV2(groups, userDlyForms, true, false, isCloud, isSmart);
+            printDlyAndInvoice.ViewModel.hander += ProcessSingleTrade;
+            printDlyAndInvoice.ShowDialog();
         }
 
         /// <summary>

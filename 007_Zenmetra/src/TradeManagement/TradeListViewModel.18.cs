@@ -151,6 +151,12 @@ namespace TradeManagement
             }
         }
 
+        // Rebuilt from its caller (ContactIMClickCommand), as MemberPageViewModel.ContactIM: opens the IM link for the buyer.
+        private static void DisposeHandle(object buyerIdent) => App.ProcessLauncher.ShellLauncher.OpenUrl(buyerIdent);
+
+        // Rebuilt from its caller: the logistics strategy query for the login's own send address.
+        private static object ConvertToDisplayValue(LoginInfo loginInfo) => SmartDeliveryIntegration.SmartDeliveryApiHelper.QueryDeliveryStrategy(loginInfo, loginInfo);
+
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void OpenLogisticsDetection()
         {
@@ -158,7 +164,7 @@ namespace TradeManagement
         }
 
         /// <summary>
-        /// Two logins are used: the shop picked in the main window is passed to ShipTrades, while
+        /// Two logins are used: the shop picked in the main window is passed to PrintGroupedTrades, while
         /// the default instance drives the login check, the strategy query and the SmartShip
         /// dialog. Any exception is shown and logged rather than rethrown.
         /// </summary>
@@ -254,7 +260,7 @@ namespace TradeManagement
                     ShowMessage("无FBS发货京东订单");
                     return;
                 }
-                ShipTrades(shipList, shopLogin, isJd, true);
+                PrintGroupedTrades(shipList, shopLogin, isJd, true);
             }
             catch (Exception ex)
             {

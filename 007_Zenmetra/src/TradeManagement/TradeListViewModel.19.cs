@@ -67,6 +67,10 @@ namespace TradeManagement {
             ApplyStatisticMode(Zenmetra.ViewModels.Models.StatisticEnums.物流检测);
         }
 
+        // Rebuilt from its callers: the mark (1 reachable, 2 unreachable, 3 unknown) has no field on TradeInfo and nothing
+        // reads it back, so it is not kept; does nothing visible.
+        private static void SetTradeReachable(TradeInfo trade, int mark) { }
+
         [MethodImpl(MethodImplOptions.NoInlining)]
         public bool QueryLogisticsPartners(long sourceRegionId, TradeInfo trade, LoginInfo shop) {
             // A positive region id on the trade is reused. Otherwise it is computed from the

@@ -337,7 +337,7 @@ namespace TradeManagement
             SetExportDeliveryCommand(new DelegateCommand(ShowUnusedDlyBillNoWindow));
             SetResetFilterCommand(new DelegateCommand(ShowMessage));
             SetShipmentStatusChangedCommand(new DelegateCommand<object>(UpdateDlyInfoFilter));
-            SetItemSelectionChangedCommand(new DelegateCommand<object>(HandleItemSelectionChanged));
+            SetItemSelectionChangedCommand(new DelegateCommand<object>(UpdateShipInfo));
             SetBatchActionCommand(new DelegateCommand<object>(UpdateShipStatusInfo));
             SetRefreshStatusCommand(new DelegateCommand(OpenInvoiceTrades));
         }

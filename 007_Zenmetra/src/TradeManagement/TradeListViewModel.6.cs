@@ -224,6 +224,15 @@ namespace TradeManagement
             ShowNotice(GetMainWindow(), tipText);
         }
 
+        // Rebuilt from its name and caller: loads the stored settings and courier form names the page reads, and the print
+        // controller InitializeView subscribes to right after (nothing else creates it).
+        private void InitializeSettings()
+        {
+            m_SettingsSelected = appConfigService.GetModelList(null);
+            RefreshDlyInfo();
+            webSocketController = new Zenmetra.Controller.PrintController.WebSocketController();
+        }
+
         private void SetDateRanges()
         {
             // Both pickers allow today-91 through today+3, and the default range covers the last

@@ -227,9 +227,9 @@ namespace TradeManagement
             {
                 c += FormatText2(GetResourceText(265498), GetShipStatus(tradeFilter));
             }
-            if (!TextEquals(GetOrgDoc(tradeFilter), GetResourceText(59636)))
+            if (!TextEquals(GetFilterStatus(tradeFilter), GetResourceText(59636)))
             {
-                c += FormatText2(GetResourceText(265534), ResolveValue(GetOrgDoc(tradeFilter)));
+                c += FormatText2(GetResourceText(265534), ResolveValue(GetFilterStatus(tradeFilter)));
             }
             if (!IsNullOrEmptyString(GetMessage(tradeFilter)))
             {

@@ -51,11 +51,25 @@ namespace TradeManagement
         private sealed class AdvanceCheckState
         {
             public bool isNotAdvance;
+
+            // Rebuilt from its name and caller: a shop of the checked trades whose login is not an advance login stops the shipment.
+            public void CheckAdvance(int shopId)
+            {
+                LoginInfo login = ((LoginInfoCollection)LoginSupport.ShopLoader.LoadShopCollection()).Get(shopId);
+                if (login != null && !IsLoginAdvance(login)) isNotAdvance = true;
+            }
         }
 
         private sealed class TradeListHolder
         {
             public List<TradeInfo> tradeList;
+
+            // Rebuilt from its name and caller: a trade saved by smart shipping replaces its entry in the list read after the dialog.
+            public void ApplyTradeUpdate(TradeInfo trade)
+            {
+                int i = tradeList.FindIndex(t => GetTradeShopId(t) == GetTradeShopId(trade) && StringEquals(GetTradeNo(t), GetTradeNo(trade)));
+                if (i >= 0) tradeList[i] = trade;
+            }
         }
 
         private sealed class ShopTradeFilter

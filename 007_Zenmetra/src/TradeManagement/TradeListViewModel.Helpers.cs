@@ -122,6 +122,8 @@ namespace TradeManagement
         internal static bool IsShop1688(object c) => ((global::Zenmetra.ViewModels.LoginInfo)c).IsA1688;
         internal static bool IsShopDd(object c) => ((global::Zenmetra.ViewModels.LoginInfo)c).IsDD;
         internal static bool IsShopAmazon(object c) => ((global::Zenmetra.ViewModels.LoginInfo)c).IsAmazon;
+        // Rebuilt from its name and callers: the matrix-served shop types (as in ShopListViewModel's matrix download) that no other delivery branch takes.
+        internal static bool IsShopMatrixPlatform(object c) { var l = (global::Zenmetra.ViewModels.LoginInfo)c; return l.IsGM || l.IsSN || l.IsVancl; }
         internal static global::Zenmetra.ViewModels.DeliveryTBV2ViewModel GetDeliveryTbV2ViewModel(object c) => ((global::Zenmetra.DeliveryTBV2)c).ViewModel;
         internal static global::Zenmetra.ViewModels.DeliveryMogujieV2ViewModel GetDeliveryMogujieV2ViewModel(object c) => ((global::Zenmetra.DeliveryMogujieV2)c).ViewModel;
         internal static global::Zenmetra.ViewModels.Delivery1688ViewModel GetDelivery1688ViewModel(object c) => ((global::Zenmetra.Delivery1688)c).ViewModel;

@@ -287,6 +287,23 @@ namespace TradeManagement
             ApplyStatisticMode(Zenmetra.ViewModels.Models.StatisticEnums.加买家留言到卖家备注);
         }
 
+        // Rebuilt from its name and caller (审核): the checked trades not yet audited are marked audited and saved.
+        private void ProcessSelectedTrades2() => SetCheckedAuditStatus(IsCodeZero, 1);
+
+        // Rebuilt from its name and caller (反审核): the checked audited trades are marked unaudited and saved.
+        private void UpdateTradeStatuses() => SetCheckedAuditStatus(IsCodeOne, 0);
+
+        private void SetCheckedAuditStatus(System.Func<object, bool> filter, byte status)
+        {
+            foreach (TradeInfo item in GridTrade.Ext_GetSelectedChecked<TradeInfo>(false))
+            {
+                if (!filter(item)) continue;
+                SetAuditStatus(item, status);
+                UpdateTrade(tradeService, item);
+            }
+            RefreshGridData(GridTrade);
+        }
+
         #endregion
     }
 }

@@ -253,6 +253,72 @@ namespace TradeSync9
             }
         }
 
+        // Rebuilt from its name and caller, after the other shops' sync jobs (e.g. TradeSync12 DownloadTrade): one queued
+        // order is written to the local trade, and its products to its orders, in one transaction.
+        void UpdateWeLocal(Order o)
+        {
+            var tradeBll = (Zenmetra.BLL.Trade)m_TradeBll;
+            var shop = (ShopInfo)Login;
+            DateTime updated = ParseTime(o.updated_at);
+            TradeInfo info = tradeBll.GetByTradeNo(shop.ShopId, o.id);
+            bool isNew = info == null;
+            if (isNew)
+                info = new TradeInfo { ShopType = shop.ShopType, ShopIdent = shop.ShopIdent, ShopId = shop.ShopId };
+            else if (!IsForceUpdate && info.LastUpdateTime.Equals(updated))
+                return;
+            info.Visible = true;
+            info.TradeNo = o.id;
+            info.BuyerIdent = info.BuyerName = o.nickname ?? "";
+            info.State = TradeStatusMapping2.TradeStatusMapper.GetStatusMessage(o.status);
+            info.StateInt = (int)TradeStatusMapping2.TradeStatusMapper.ToTradeStatus(o.status);
+            info.CreateTime = ParseTime(o.created_at);
+            info.PayTime = ParseTime(o.pay_time);
+            info.LastUpdateTime = updated;
+            info.PostFee = ToDouble(o.postage);
+            info.DiscountFee = ToDouble(o.discount_price);
+            info.TotalCash = info.PayFeeTotal = ToDouble(o.order_price);
+            info.SellerRemark = o.seller_comment ?? "";
+            info.BuyerRemark = o.buyer_comment ?? "";
+            info.DlyBillNo = o.express_no ?? "";
+            info.DlyCorp = o.express_company ?? "";
+            if (o.address != null)
+            {
+                info.ReceiverName = o.address.name ?? ""; info.ReceiverState = o.address.province ?? "";
+                info.ReceiverCity = o.address.city ?? ""; info.ReceiverDistrict = o.address.county ?? "";
+                info.ReceiverAddress = o.address.address ?? ""; info.ReceiverMobile = o.address.phone ?? "";
+                info.ReceiverPhone = o.address.tel ?? ""; info.ReceiverZip = o.address.postcode ?? "";
+            }
+            var products = o.products ?? new List<Product>();
+            info.GoodsAmount = 0;
+            info.GoodsTitle = "";
+            foreach (Product p in products)
+            {
+                info.GoodsAmount += p.count;
+                string name = string.IsNullOrEmpty(p.num) ? "" : GetGoodsShortName(p.num.Trim());
+                info.GoodsTitle += (info.GoodsTitle.Length > 0 ? " " : "") + (string.IsNullOrEmpty(name) ? p.name : name);
+            }
+            var trans = (MySql.Data.MySqlClient.MySqlTransaction)Zenmetra.BLL.DbAccess.GetDbTransaction();
+            var connection = trans.Connection;
+            try
+            {
+                if (isNew) info.TradeId = tradeBll.Add(info, trans);
+                else tradeBll.Update(info, trans);
+                foreach (Product p in products)
+                    SaveOrder(o, p, info.TradeId, trans);
+                trans.Commit();
+                m_UpdatedCount++;
+            }
+            finally
+            {
+                connection.Close();
+                trans.Dispose();
+            }
+        }
+
+        static DateTime ParseTime(string text) => DateTime.TryParse(text, out DateTime t) ? t : ConstInfo.MySqlMaxDate;
+
+        static double ToDouble(string text) => double.TryParse(text, out double d) ? d : 0.0;
+
         /// <summary>
         /// 订单信息更新
         /// </summary>

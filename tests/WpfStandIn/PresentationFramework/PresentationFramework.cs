@@ -1,5 +1,5 @@
 // Stands for WPF's PresentationFramework, for the tests under Mono only (Mono has no WPF): the
-// window, the combo box and text box it names, and a message box that writes its text to the console and
+// window (with the dialog result a view model sets), the combo box and text box it names, and a message box that writes its text to the console and
 // answers OK, or No to a yes/no question (the tests decline to reopen the program). Built into the test
 // output only.
 using System.Collections;
@@ -12,6 +12,7 @@ namespace System.Windows
     public class Window : UIElement
     {
         public void Close() { }
+        public bool? DialogResult { get; set; }
     }
 
     public enum MessageBoxButton { OK = 0, OKCancel = 1, YesNoCancel = 3, YesNo = 4 }

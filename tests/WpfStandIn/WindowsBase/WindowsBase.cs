@@ -1,5 +1,5 @@
 // Stands for WPF's WindowsBase, for the tests under Mono only: Mono's own WindowsBase leaves
-// Dispatcher.Invoke/BeginInvoke(Delegate, DispatcherPriority, object[]) unimplemented. One queue per
+// Dispatcher.Invoke/BeginInvoke (with or without a priority) unimplemented. One queue per
 // thread, run by PushFrame; Invoke from another thread waits for its turn there, as in WPF. Built into
 // the test output only, where it loads before Mono's copy.
 using System.Collections.Concurrent;
@@ -42,6 +42,8 @@ namespace System.Windows.Threading
             if (error != null) throw error;
             return result;
         }
+
+        public object Invoke(Delegate method, params object[] args) { return Invoke(method, DispatcherPriority.Send, args); }
 
         public DispatcherOperation BeginInvoke(Delegate method, DispatcherPriority priority, params object[] args)
         {

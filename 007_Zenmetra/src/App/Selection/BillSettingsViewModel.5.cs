@@ -214,7 +214,7 @@ namespace App.Selection
 
         internal static object ResolveValue(object value)
         {
-            return ShopDataLoader.DataTableImporter.Ldod8Ems2r(value);
+            return ShopDataLoader.DataTableImporter.GetShopDataPath(value);
         }
 
         /// <summary>

@@ -317,5 +317,93 @@ namespace App.Trading
                 Reporting.ApiWrappers.LogDebug(logger, ConcatStrings(GetLocalizedText(247364), ex.ToString()));
             }
         }
+
+        // Rebuilt from its name and callers; the trade list page's version is empty too.
+        public void OnMainWinShown()
+        {
+        }
+
+        // Rebuilt from its name and callers (as the trade list page does): the buttons follow the menu item, then the list reloads.
+        public void LeftNavItemChange()
+        {
+            Zenmetra.Models.MainLeftNavItem item = (Zenmetra.Models.MainLeftNavItem)TradeManagement.TradeListViewModel.GetSelectedLeftNavItem(GetMainWindow());
+            if (item == null)
+                return;
+            ApplyNavItemVisibility(item);
+            RefreshLoginState();
+        }
+
+        // Rebuilt from its name and callers (as the trade list page does): a selected shop reloads the list and the counts.
+        public void ShopListChange()
+        {
+            if (WaybillQuery.WaybillQueryViewModel.GetShoplistSelectedItem(Dashboard.MainWindowViewModel.GetShopsBinding(GetMainWindow())) == null)
+                return;
+            RefreshLoginState();
+            ButtonMenuItemClickCommand.Execute(Zenmetra.ViewModels.ButtonId.RefreshTradeCount);
+        }
+
+        // Rebuilt from its name and callers (as the member page's ContactIM): opens the buyer's contact link.
+        private void DispatchLoad(string buyerIdent)
+        {
+            ProcessLauncher.ShellLauncher.OpenUrl(buyerIdent);
+        }
+
+        // Rebuilt from its name and callers (as the trade list page's LookTradeItem handler): opens the trade's page for its shop type.
+        private void CopyTradeText()
+        {
+            if ((object)SelectedTrade == null)
+                return;
+            string s = string.Empty;
+            string shopType = GetTradeShopType(SelectedTrade);
+            if (shopType == (string)GetLocalizedText(130740))
+                s = string.Format((string)GetLocalizedText(247732), GetTradeNo(SelectedTrade));
+            else if (shopType == (string)GetLocalizedText(92730))
+                s = string.Concat(GetLocalizedText(247874), GetTradeNo(SelectedTrade), GetLocalizedText(248022));
+            else if (shopType == (string)GetLocalizedText(92722))
+                s = string.Concat(GetLocalizedText(269542), GetTradeNo(SelectedTrade));
+            try
+            {
+                TradeManagement.TradeListViewModel.StartProcess(s);
+            }
+            catch (Exception e)
+            {
+                ShowMessageBox(e.Message, GetLocalizedText(110746), MessageBoxButton.OK, MessageBoxImage.Asterisk);
+            }
+        }
+
+        // Rebuilt from its name and callers (as the trade list page's ExportBuyerID handler): the checked trades' buyer ids, each once, comma-joined into the chosen file.
+        private void ExportBuyerIDCommandExecute()
+        {
+            List<Zenmetra.Models.TradeInfo> trades = Zenmetra.GridControlExtensions.Ext_GetSelectedChecked<Zenmetra.Models.TradeInfo>(GridTrade, false);
+            if (trades.Count == 0)
+            {
+                ShowMessageBox("请勾选要导出的快递单再进行操作", "提示", MessageBoxButton.OK, MessageBoxImage.Asterisk);
+                return;
+            }
+            Microsoft.Win32.SaveFileDialog dialog = new Microsoft.Win32.SaveFileDialog();
+            dialog.Filter = "Excel Files (*.xls)|*.xls";
+            dialog.FileName = (string)GetLocalizedText(248108);
+            if (dialog.ShowDialog() != true)
+                return;
+            System.IO.File.WriteAllText(dialog.FileName, string.Concat(trades.Select(t => t.BuyerIdent).Distinct().Select(b => b + ",")));
+        }
+
+        // Rebuilt from its name and callers: the checked trades are packaged by PackageJob on a task behind a wait window.
+        private void CreatePackage()
+        {
+            PackageSelection selection = new PackageSelection();
+            selection.Owner = this;
+            selection.tradeList = Zenmetra.GridControlExtensions.Ext_GetSelectedChecked<Zenmetra.Models.TradeInfo>(GridTrade, false);
+            if (selection.tradeList == null || GetListCount(selection.tradeList) == 0)
+            {
+                ShowMessageBox(GetLocalizedText(247308), GetLocalizedText(732), MessageBoxButton.OK, MessageBoxImage.Asterisk);
+                return;
+            }
+            PackageJob job = new PackageJob();
+            job.Owner = selection;
+            job.waitWin = new Zenmetra.Views.ProgressWindow(string.Empty);
+            ShowWindow(job.waitWin);
+            System.Threading.Tasks.Task.Factory.StartNew(job.ProcessPackaging);
+        }
     }
 }

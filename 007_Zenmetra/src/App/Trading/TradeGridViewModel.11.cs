@@ -2,6 +2,7 @@ using log4net;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Linq;
 using System.Data;
 using System.Reflection;
 using DevExpress.Utils;
@@ -247,6 +248,29 @@ namespace App.Trading
         {
             // A trade matches only when both the shop id and the trade number agree.
             return trade.ShopId == shopId && trade.TradeNo == tradeNo;
+        }
+
+        // Rebuilt from its name and callers: the trades of the same group (Matches) join the selection.
+        private void SelectSimilarTrades(List<TradeInfo> tradeList)
+        {
+            foreach (TradeInfo selected in tradeList.ToList())
+                tradeList.AddRange(TradeList.Where(t => Matches(t, selected) && !tradeList.Contains(t)).ToList());
+        }
+
+        // Rebuilt from its name and callers: flags receiver names/addresses that differ within one buyer's trades, as the cell edit does.
+        private void MarkTradeErrors(ObservableCollection<TradeInfo> trades)
+        {
+            foreach (TradeInfo trade in trades)
+            {
+                RowCheckContext ctx = new RowCheckContext();
+                ctx.row = trade;
+                List<TradeInfo> sameName = trades.Where(ctx.MatchesShopAndBuyer).ToList();
+                if (GetListCount(sameName) > 1)
+                    SetErrorTagC(trade, IsStringNotEqual(GetReceiverName(trade), GetReceiverName(sameName[0])));
+                List<TradeInfo> sameAddress = trades.Where(ctx.MatchesShopTypeAndAddress).ToList();
+                if (GetListCount(sameAddress) > 1)
+                    SetErrorTagA(trade, IsStringNotEqual(GetReceiverAddress(trade), GetReceiverAddress(sameAddress[0])));
+            }
         }
 
         /// <summary>

@@ -76,7 +76,7 @@ namespace App.Trading
                 return;
             }
 
-            searchState.filterCondition = advancedSearch.filterCondition;
+            searchState.filterCondition = advancedSearch.FilterCondition;
             // A blank condition reloads all trades instead of running a search.
             if (TradeStatusLookup.TradeStatusResolver.IsBlankString(searchState.filterCondition))
             {

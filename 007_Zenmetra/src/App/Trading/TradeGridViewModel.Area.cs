@@ -210,6 +210,13 @@ namespace App.Trading
             RefreshLoginState();
             RefreshTradeCount();
         }
+        // Rebuilt from its name and callers (as the trade list page's CheckLoginInfo): with a shop and a menu item selected, the list reloads on a task.
+        void RefreshLoginState()
+        {
+            if (WaybillQuery.WaybillQueryViewModel.GetShoplistSelectedItem(Dashboard.MainWindowViewModel.GetShopsBinding(GetMainWindow())) == null || TradeManagement.TradeListViewModel.GetSelectedLeftNavItem(GetMainWindow()) == null)
+                return;
+            TradeManagement.TradeListViewModel.StartTask(Orders.TradeFieldAccessors.GetTaskFactory(), new System.Action(RefreshTradeList2));
+        }
         /// <summary>
         /// 显示提示
         /// </summary>

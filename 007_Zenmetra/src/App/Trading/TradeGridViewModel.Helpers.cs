@@ -41,5 +41,11 @@ namespace App.Trading
         internal static int GetTradeCountBySms(object c, object d, bool e, global::Zenmetra.Models.SMSType f) => ((global::Zenmetra.BLL.Trade)c).GetTradeCount((string)d, e, f);
         internal static object ConcatStrings(object c, object d) => string.Concat(c, d);
         internal static global::System.Windows.MessageBoxResult ShowMessageBox(object c) => global::System.Windows.MessageBox.Show((string)c);
+
+        // Rebuilt from its name and callers: the trade's process step is written to its operation log.
+        private static class TradeHelper
+        {
+            internal static bool UpdateToOrderProcessStatus(long tradeId, object text) => global::OpLogging.OpLogFacade.LogPrimaryOp(tradeId, (string)text);
+        }
     }
 }

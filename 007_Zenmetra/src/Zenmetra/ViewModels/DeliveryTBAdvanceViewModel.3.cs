@@ -162,7 +162,7 @@ namespace Zenmetra.ViewModels
                     // report method.
                     PrintDlyAndInvoiceViewModel.BeginInvokeAction(new Action(context.ReportTradeCounted), null, null);
                     // Falls back to the local time when the response gives no created time.
-                    SearchTradeForTradeNoViewModel.SetConsignTime(context.tradeInfo, global::App.Dashboard.MainWindowViewModel.IsEmptyText(GetShippingCreated(shipping)) ? CustomTradeImportViewModel.GetNow() : SearchTradeForTradeNoViewModel.ParseDateTime(GetShippingCreated(shipping)));
+                    SearchTradeForTradeNoViewModel.SetConsignTime(context.tradeInfo, global::App.Dashboard.MainWindowViewModel.IsEmptyText(GetShippingCreated(shipping)) ? global::AppState.ShopSyncService.GetNow() : SearchTradeForTradeNoViewModel.ParseDateTime(GetShippingCreated(shipping)));
                     TradeManagement.TradeListViewModel.StopStopwatch(sw);
                     LogMessage((string)FormatWithArray(GetResourceString(120388), new object[] { ThreePlTradeViewModel.GetTradeNo(context.tradeInfo), global::App.Trading.TradeGridViewModel.GetDeliveryBillNo(context.tradeInfo), GetElapsedMilliseconds(sw), GetOfflineCompanyCode(d) }));
                     return flag;
@@ -228,7 +228,7 @@ namespace Zenmetra.ViewModels
 
                     PrintDlyAndInvoiceViewModel.BeginInvokeAction(new Action(context.ReportTradeChecked), null, null);
                     // Falls back to the local time when the response has no created time.
-                    SearchTradeForTradeNoViewModel.SetConsignTime(context.tradeInfo, global::App.Dashboard.MainWindowViewModel.IsEmptyText(GetShippingCreated(shipping)) ? CustomTradeImportViewModel.GetNow() : SearchTradeForTradeNoViewModel.ParseDateTime(GetShippingCreated(shipping)));
+                    SearchTradeForTradeNoViewModel.SetConsignTime(context.tradeInfo, global::App.Dashboard.MainWindowViewModel.IsEmptyText(GetShippingCreated(shipping)) ? global::AppState.ShopSyncService.GetNow() : SearchTradeForTradeNoViewModel.ParseDateTime(GetShippingCreated(shipping)));
 
                     // Built from the shop's state, city and district and stored with the record.
                     // Only the online path saves a record.

@@ -444,7 +444,8 @@ namespace Zenmetra.ViewModels
                 }
             }
 
-            string orderStatus = Utility.IniAccess.GetString(iniFilePath, "DownMatrixOrderStatus", "OrderStatus", MainWindowViewModel.Date);
+            // Rebuilt from its callers: with no stored status the default is empty, as for the period above.
+            string orderStatus = Utility.IniAccess.GetString(iniFilePath, "DownMatrixOrderStatus", "OrderStatus", "");
 
             // If no status code matches the stored value, the current selection is kept.
             for (int i = 0; i < OrderStatusBinding.OrderStatus.Count; i++)

@@ -17,6 +17,9 @@ namespace Zenmetra.ViewModels
             return (TradeTraceStatus)value;
         }
 
+        // Rebuilt from its name and caller (the trade-trace message): the step's name as the enum declares it.
+        public static string GetTradeTraceStatusName(TradeTraceStatus status) => status.ToString();
+
         #region SMS
         /// <summary>
         /// Returns the display name of an SMS template type; types with no case give an empty

@@ -153,7 +153,7 @@ namespace Zenmetra.ViewModels
 
             try
             {
-                var optInfo = ZenmetraApiService.GetAuthUrl(SyncSession.LoadCachedAccountNode(), _token);
+                var optInfo = ZenmetraApiService.ChooseShop(SyncSession.LoadCachedAccountNode(), _token);
 
                 if (optInfo.result)
                 {

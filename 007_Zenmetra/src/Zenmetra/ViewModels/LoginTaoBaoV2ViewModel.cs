@@ -221,7 +221,7 @@ namespace Zenmetra.ViewModels {
             progressWindow = new ProgressWindow("正在加载数据...");
             progressWindow.Show();
             // The progress window is closed on both the failure path and the success path.
-            ApiResult<string> response = ZenmetraApiService.GetSellerSession(SyncSession.GetAppKey(), SyncSession.Token);
+            ApiResult<string> response = ZenmetraApiService.GetItemImages(SyncSession.Token, SyncSession.GetAppKey());
             if (!response.result) {
                 progressWindow.Close();
                 IsEnabledOpen = true;

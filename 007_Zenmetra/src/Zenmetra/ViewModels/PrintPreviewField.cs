@@ -82,6 +82,11 @@ namespace Zenmetra.ViewModels
         /// 值
         /// </summary>
         public string Value { get; set; }
+
+        /// <summary>
+        /// 字间距 (rebuilt from its name and its reader, ReceiptPrinter; as FieldLabelItemBase.FontSpace)
+        /// </summary>
+        public float FontSpace { get; set; }
     }
 
     /// <summary>

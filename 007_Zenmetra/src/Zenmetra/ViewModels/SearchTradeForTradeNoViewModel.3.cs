@@ -253,7 +253,7 @@ namespace Zenmetra.ViewModels
                         }
                         else
                         {
-                            GoodsShortNameViewModel.LogError(logger, CustomTradeImportViewModel.FormatStringWithTwoArgs(GetResourceString(158044), TradeSync5.DeliveryFormFilter.GetApiResultCode(apiResult), global::App.Dashboard.MainWindowViewModel.GetApiResultMessage(apiResult)));
+                            GoodsShortNameViewModel.LogError(logger, global::TextUtilities2.TextHelpers.FormatStringWithTwoArgs(GetResourceString(158044), TradeSync5.DeliveryFormFilter.GetApiResultCode(apiResult), global::App.Dashboard.MainWindowViewModel.GetApiResultMessage(apiResult)));
                         }
                     }
                     catch (Exception ex)
@@ -393,7 +393,7 @@ namespace Zenmetra.ViewModels
                                 }
                                 else
                                 {
-                                    SetOrderOrderNo(giftModel, CustomTradeImportViewModel.ComputeMd5Hash(GetPromotionDetailGiftItemName(current)));
+                                    SetOrderOrderNo(giftModel, global::TextUtilities2.TextHelpers.ComputeMd5Hash(GetPromotionDetailGiftItemName(current)));
                                 }
                                 flag++;
                                 // A failed item lookup leaves the stock and sell codes unset, but

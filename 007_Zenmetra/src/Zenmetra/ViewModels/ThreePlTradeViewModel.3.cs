@@ -374,7 +374,7 @@ namespace Zenmetra.ViewModels
             // appended once or replaced in place, so the remark never holds two marks.
             if (!IsSameText2(remarkSetting, GetResourceString(23066)))
             {
-                remark = (string)CustomTradeImportViewModel.ReplaceByRegex(remarkRegex, remark, "");
+                remark = (string)global::TextUtilities2.TextHelpers.ReplaceByRegex(remarkRegex, remark, "");
             }
             else if (!TextUtilities2.TextHelpers.IsRegexMatch(remarkRegex, remark))
             {
@@ -382,10 +382,10 @@ namespace Zenmetra.ViewModels
             }
             else
             {
-                remark = (string)CustomTradeImportViewModel.ReplaceByRegex(remarkRegex, remark, printMark);
+                remark = (string)global::TextUtilities2.TextHelpers.ReplaceByRegex(remarkRegex, remark, printMark);
             }
 
-            CustomTradeImportViewModel.SetSellerRemark(row, remark);
+            SearchTradeForTradeNoViewModel.SetSellerRemark(row, remark);
             TradeSync5.DeliveryFormFilter.UpdateTrade(bllTrade, row);
             // Type 1 leaves the trade waiting for delivery, and every other type records it as
             // delivery-printed.

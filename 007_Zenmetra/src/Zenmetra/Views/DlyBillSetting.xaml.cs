@@ -33,9 +33,10 @@ namespace Zenmetra.Views
 
 		protected override void OnClosed(EventArgs e)
 		{
-			// The statistics view gets the memo notice on every close, however the dialog was
-			// closed.
-			this.MemoryBilling.Notify(FilteringDlyBill.Memo);
+			// The statistics view gets the page's name on every close, however the dialog was
+			// closed (rebuilt from its name and callers, as Guide and ShopEdit pass theirs); nothing
+			// attaches a view here, so a missing one is skipped, as DeliveryBillSetting does.
+			this.MemoryBilling?.Notify(nameof(DlyBillSetting));
 			base.OnClosed(e);
 		}
 	}

@@ -45,6 +45,13 @@ namespace Zenmetra.Views
             _instance = this;
         }
 
+        // Rebuilt from its name and caller: a click on the button menu runs the view model's button command for the item's ButtonId tag.
+        void BarItem_ItemClick(object sender, ItemClickEventArgs e)
+        {
+            object tag = sender is FrameworkElement fe ? fe.Tag : (sender as FrameworkContentElement)?.Tag;
+            if (tag is ButtonId id) ViewModel.ButtonMenuItemClickCommand.Execute(id);
+        }
+
 #region 代码自动生成
 
         /// <summary>

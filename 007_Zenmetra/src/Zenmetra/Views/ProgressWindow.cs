@@ -31,6 +31,12 @@ namespace Zenmetra.Views
         }
 
 
+        // Rebuilt from its caller (ShowTimedMessage): a message-only window, without the progress ring.
+        public ProgressWindow(ProgressType type) : this("")
+        {
+            if (type == ProgressType.NoneProgress) Ring.Visibility = Visibility.Collapsed;
+        }
+
         #region ISplashScreen 成员
 
         /// <summary>
@@ -75,4 +81,7 @@ namespace Zenmetra.Views
             }
         }
     }
+
+    // Rebuilt from its caller: whether a ProgressWindow shows its progress ring.
+    public enum ProgressType { Progress, NoneProgress }
 }

@@ -49,7 +49,7 @@ namespace Zenmetra.Views
             // exists.
             if (OrderPageView.CurrentInstance != null)
             {
-                OrderPageView.CurrentInstance.ViewModel.RefreshTemplates();
+                OrderPageView.CurrentInstance.ViewModel.RefreshDlyInfo();
             }
         }
 

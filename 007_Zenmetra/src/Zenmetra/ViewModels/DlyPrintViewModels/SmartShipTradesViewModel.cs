@@ -313,7 +313,7 @@ namespace Zenmetra.ViewModels.DlyPrintViewModels
                         #region
                         // One request covers the representative trade together with all of its
                         // merged members.
-                        var result = SmartDeliveryApiHelper.SubmitSmartDeliveryBatch(trade, dicTradeList[trade.TradeId], ShopLoader.GetLoginInfo());
+                        var result = SmartDeliveryApiHelper.SubmitSmartDeliveryBatch(ShopLoader.GetLoginInfo(), dicTradeList[trade.TradeId], _shopBll.GetModel(trade.ShopId));
 
                         // An API error or an empty response list stops the whole run. Rows and
                         // counts already produced stay as they are.
