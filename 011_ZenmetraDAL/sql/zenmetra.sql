@@ -351,6 +351,8 @@ CREATE TABLE IF NOT EXISTS `dlycorp` (
   `IsRecommendedTB` bit(1) NOT NULL DEFAULT b'0',
   `IsOnlineTB` bit(1) NOT NULL DEFAULT b'0',
   `IsOfflineTB` bit(1) NOT NULL DEFAULT b'0',
+  `IsOnlineWork` bit(1) NOT NULL DEFAULT b'0',
+  `IsOfflineWork` bit(1) NOT NULL DEFAULT b'0',
   `RegDlyNo` varchar(255) DEFAULT NULL,
   `TbId` bigint NOT NULL DEFAULT 0,
   PRIMARY KEY (`CorpId`)
