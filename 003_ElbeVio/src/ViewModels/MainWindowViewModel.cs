@@ -893,7 +893,7 @@ namespace ElbeVio.ViewModels
                     score = Convert.ToInt32((((capacity / 1024 / 1024 / 1024) - 4) * 2) + 60);
                 }
 
-                string capacityStr = string.Format("{0}", HumanReadableFilesize(capacity));
+                string capacityStr = string.Format("{0}", FileHelper.HumanReadableFilesize(capacity));
 
                 if (AccountId > 0)
                 {
@@ -955,7 +955,7 @@ namespace ElbeVio.ViewModels
                 if (!string.IsNullOrWhiteSpace(ssdChar))
                     ssdChar = ssdChar.Substring(0, ssdChar.Length - 1);
 
-                string content = string.IsNullOrWhiteSpace(ssdChar) ? "如果有固态硬盘，会更好" : string.Format("找到了固态硬盘，盘符是：{0}，可用容量：{1}", ssdChar, HumanReadableFilesize(SSDFreeCapacity));
+                string content = string.IsNullOrWhiteSpace(ssdChar) ? "如果有固态硬盘，会更好" : string.Format("找到了固态硬盘，盘符是：{0}，可用容量：{1}", ssdChar, FileHelper.HumanReadableFilesize(SSDFreeCapacity));
                 int score = GetDiskScore(SSDFreeCapacity);
                 // From here ssdChar is no longer used; the returned text is built from content.
                 if (ssdChar.Length <= 0) ssdChar = "none";
