@@ -67,6 +67,7 @@ public class RestoreTests
         // 012 backs up once a day: today's earlier backups go aside, so that this run makes one.
         var aside = Path.Combine(Root, "aside");
         Directory.CreateDirectory(aside);
+        Directory.CreateDirectory(BackupDir);
         foreach (var f in Directory.GetFiles(BackupDir, today + "*.zip")) File.Move(f, Path.Combine(aside, Path.GetFileName(f)));
         try
         {
