@@ -112,6 +112,32 @@ namespace ShopManagement3
             _log = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
         }
 
+        public ShopListViewModel()
+        {
+            _shopService = new Zenmetra.BLL.Shop();
+            _errorList = new ObservableCollection<ErrorMessage>();
+            UpMoveCommand = new DelegateCommand<LoginInfo>(MoveUp);
+            DownMoveCommand = new DelegateCommand<LoginInfo>(MoveDown);
+            AddTaoBaoShopCommand = new DelegateCommand(AddTaoBaoShop);
+            Add1688ShopCommand = new DelegateCommand(TryShopLogin);
+            SetRefreshCommand(new DelegateCommand(Refresh));
+            AddTBFXShopCommand = new DelegateCommand(LoginTaoBaoAccount);
+            AddOtherShopCommand = new DelegateCommand(AddOtherShop);
+            DownloadCommand = new DelegateCommand<object>(Download);
+            DownloadAllCommand = new DelegateCommand(DownloadAll);
+            EditObjectCommand = new DelegateCommand<GridControl>(EditShop);
+            DeleteObjectCommand = new DelegateCommand<GridControl>(DeleteShop);
+            AddJdShopCommand = new DelegateCommand(AddJdShop);
+            AddZhe800ShopCommand = new DelegateCommand(AddZhe800Shop);
+            AuthLogCommand = new DelegateCommand<GridControl>(ShowAuthLog);
+            AddMgjShopCommand = new DelegateCommand(AddMgjShop);
+            InvoiceSettingCommand = new DelegateCommand<LoginInfo>(ShowInvoiceSetting);
+            AddXiaoDianShopCommand = new DelegateCommand(AddXiaoDianShop);
+            AddYouZanShopCommand = new DelegateCommand(AddYouZanShop);
+            AddCaiNiaoShopCommand = new DelegateCommand(PromptPlatformLogin);
+            AddMatrixShopCommand = new DelegateCommand<string>(AddMatrixShop);
+        }
+
         public DelegateCommand<LoginInfo> UpMoveCommand
         {
             get
@@ -446,6 +472,15 @@ namespace ShopManagement3
                     DownloadCommand.Execute(item);
                 }
             }
+        }
+
+        /// <summary>
+        /// Reloads the shops from the database and rebinds the grid, as MoveUp rebinds it.
+        /// </summary>
+        private void Refresh()
+        {
+            ShopLoader.PopulateShops();
+            GetShopGrid().ItemsSource = ShopList;
         }
 
         private void ShowInvoiceSetting(LoginInfo c)

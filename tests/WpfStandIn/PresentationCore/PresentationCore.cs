@@ -1,6 +1,6 @@
 // Stands for WPF's PresentationCore, for the tests under Mono only (Mono has no WPF): the base of the
 // windows and controls, the click handler's argument type, and Visibility, which view models hold in
-// fields. Built into the test output only; on Windows the real assembly loads from the GAC first.
+// fields; ContentElement, the base of content elements (a declaration). Built into the test output only; on Windows the real assembly loads from the GAC first.
 using System.Reflection;
 using System.Windows.Threading;
 
@@ -8,9 +8,13 @@ using System.Windows.Threading;
 
 namespace System.Windows
 {
-    public class UIElement : DispatcherObject
+    public class UIElement : DependencyObject
     {
         public bool Focus() { return true; }
+    }
+
+    public class ContentElement : DependencyObject
+    {
     }
 
     public class RoutedEventArgs : EventArgs

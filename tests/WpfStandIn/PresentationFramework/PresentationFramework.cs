@@ -1,15 +1,50 @@
 // Stands for WPF's PresentationFramework, for the tests under Mono only (Mono has no WPF): the
 // window (with the dialog result a view model sets), the combo box and text box it names, and a message box that writes its text to the console and
-// answers OK, or No to a yes/no question (the tests decline to reopen the program). Built into the test
-// output only.
+// answers OK, or No to a yes/no question (the tests decline to reopen the program); the control, selector
+// and layout types that the DevExpress stand-in's grid derives from or holds (declarations). Built into
+// the test output only.
 using System.Collections;
 using System.Reflection;
+using System.Windows.Threading;
 
 [assembly: AssemblyVersion("4.0.0.0")]
 
 namespace System.Windows
 {
-    public class Window : UIElement
+    public class FrameworkElement : UIElement
+    {
+        public object DataContext { get; set; }
+    }
+
+    public class FrameworkContentElement : ContentElement
+    {
+    }
+
+    public enum HorizontalAlignment { Left, Center, Right, Stretch }
+
+    public struct Thickness
+    {
+        public double Left { get; set; }
+        public double Top { get; set; }
+        public double Right { get; set; }
+        public double Bottom { get; set; }
+    }
+
+    public struct GridLength
+    {
+        public bool IsAbsolute { get; }
+        public double Value { get; }
+    }
+
+    public abstract class FrameworkTemplate : DispatcherObject
+    {
+    }
+
+    public class DataTemplate : FrameworkTemplate
+    {
+    }
+
+    public class Window : Controls.Control
     {
         public void Close() { }
         public bool? DialogResult { get; set; }
@@ -37,12 +72,17 @@ namespace System.Windows.Controls
     {
     }
 
-    public class ItemsControl : UIElement
+    public class Control : FrameworkElement
     {
-        public ItemCollection Items { get; } = new ItemCollection();
     }
 
-    public class TextBox : UIElement
+    public class ItemsControl : Control
+    {
+        public ItemCollection Items { get; } = new ItemCollection();
+        public IEnumerable ItemsSource { get; set; }
+    }
+
+    public class TextBox : Control
     {
         public string Text { get; set; } = "";
         public int SelectionStart { get; set; }
@@ -51,6 +91,12 @@ namespace System.Windows.Controls
     public class ComboBox : Primitives.Selector
     {
     }
+
+    public class SelectionChangedEventArgs : RoutedEventArgs
+    {
+    }
+
+    public delegate void SelectionChangedEventHandler(object sender, SelectionChangedEventArgs e);
 }
 
 namespace System.Windows.Controls.Primitives
@@ -59,5 +105,12 @@ namespace System.Windows.Controls.Primitives
     {
         public object SelectedItem { get; set; }
         public int SelectedIndex { get { return Items.IndexOf(SelectedItem); } set { SelectedItem = value < 0 ? null : Items[value]; } }
+        public event SelectionChangedEventHandler SelectionChanged;
+    }
+
+    public abstract class MultiSelector : Selector
+    {
+        protected bool CanSelectMultipleItems { get; set; }
+        public IList SelectedItems { get; } = new ArrayList();
     }
 }
