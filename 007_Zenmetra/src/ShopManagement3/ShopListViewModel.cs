@@ -510,7 +510,7 @@ namespace ShopManagement3
             {
                 LoginInfoCollection shops = ShopLoader.LoadShopCollection();
                 int index = shops.List.IndexOf(c);
-                if (index == 1 || index == -1)
+                if (index == 0 || index == -1)
                 {
                     return;
                 }
