@@ -22,16 +22,35 @@ public class ShopTests
     /// <summary>The shop list's view model as ShopList creates it, on a grid of its own, with the shops reloaded.</summary>
     static object ShopListVM()
     {
-        // Z.New would also match the static constructor: the instance one is asked for by name.
-        object vm = Activator.CreateInstance(Z.T("ShopManagement3.ShopListViewModel"), true);
+        object vm = Make("ShopManagement3.ShopListViewModel");
         Z.Call(vm, "SetShopGrid", Grid());
         ((ICommand)Z.Call(vm, "GetRefreshCommand")).Execute(null);
         return vm;
     }
 
+    /// <summary>A view model of 007 through its instance constructor (Z.New would also match a static one).</summary>
+    static object Make(string type)
+    {
+        return Activator.CreateInstance(Z.T(type), true);
+    }
+
+    static object Window()
+    {
+        return Activator.CreateInstance(Type.GetType("System.Windows.Window, PresentationFramework, Version=4.0.0.0, Culture=neutral, PublicKeyToken=31bf3856ad364e35", true));
+    }
+
     static object Grid()
     {
         return Activator.CreateInstance(Type.GetType("DevExpress.Xpf.Grid.GridControl, DevExpress", true));
+    }
+
+    /// <summary>The shop of the program's shop collection, reloaded from the database.</summary>
+    static object Shops(int shopId)
+    {
+        Type loader = Z.T("LoginSupport.ShopLoader");
+        Z.Call(loader, "LoadShopCollection");
+        Z.Call(loader, "PopulateShops");
+        return Z.Call(Z.Call(loader, "LoadShopCollection"), "Get", shopId);
     }
 
     static object Find(object vm, string ident)
@@ -62,6 +81,58 @@ public class ShopTests
         }
         finally
         {
+            DropShops(p);
+        }
+    }
+
+    [Fact]
+    public void ShopEdit_SavesTheFieldsAndTheBlacklistOfAShop()
+    {
+        string p = "ed" + Guid.NewGuid().ToString("N").Substring(0, 8);
+        long region = 900000000 + new Random().Next(1000000) * 3;
+        try
+        {
+            int id = AddShop("custom", p, 0);
+            Z.Sql("INSERT INTO region (RegionId, Type, Name, ParentId) VALUES (@p0, 2, @p1, 1), (@p2, 3, @p3, @p0), (@p4, 4, @p5, @p2)",
+                region, p + "S", region + 1, p + "C", region + 2, p + "D");
+            object login = Shops(id);
+            Z.Set(login, "ShopState", p + "S");
+            Z.Set(login, "ShopCity", p + "C");
+
+            // As ShopEdit(ActionType.Edit, shop) makes it: the action, the shop, then InitializeView.
+            object vm = Make("ShopManagement4.ShopEditViewModel");
+            Z.Call(vm, "SetActionType", Enum.Parse(Z.T("Zenmetra.ViewModels.ActionType"), "Edit"));
+            Z.Set(vm, "ShopInfo", login);
+            Z.Call(vm, "InitializeView");
+            object regions = Z.Get(vm, "RegionBingding");
+            Assert.Equal(p + "C", Z.Get(Z.Get(regions, "SelectedCity"), "Name"));
+            Assert.Equal("", Z.Get(regions, "SelectedDistrictName"));
+
+            // What the dialog's fields write, then its OK button.
+            Z.Call(regions, "SelectDistrict", p + "D");
+            Z.Set(login, "ShopName", p + " name");
+            Z.Set(login, "ShopAddress", "1 Test Road");
+            Z.Set(login, "SenderName", "Sender");
+            Z.Set(login, "SenderMobile", "13800000000");
+            Z.Set(vm, "BlackBuyers", "buyer1 buyer2");
+            object window = Window();
+            ((ICommand)Z.Get(vm, "SaveCommand")).Execute(window);
+            Assert.Equal(true, Z.Get(window, "DialogResult"));
+
+            var row = Z.Rows("SELECT * FROM shop WHERE ShopId=@p0", id).Rows[0];
+            Assert.Equal(p + " name", row["ShopName"]);
+            Assert.Equal("1 Test Road", row["ShopAddress"]);
+            Assert.Equal("Sender", row["SenderName"]);
+            Assert.Equal("13800000000", row["SenderMobile"]);
+            Assert.Equal(p + "S", row["ShopState"]);
+            Assert.Equal(p + "C", row["ShopCity"]);
+            Assert.Equal(p + "D", row["ShopDistrict"]);
+            Assert.Equal("buyer1 buyer2", Z.Sql("SELECT CValue FROM appconfig WHERE CKey=@p0 AND ShopId=@p0", id));
+        }
+        finally
+        {
+            Z.Sql("DELETE FROM appconfig WHERE ShopId IN (SELECT ShopId FROM shop WHERE ShopIdent=@p0)", p);
+            Z.Sql("DELETE FROM region WHERE RegionId BETWEEN @p0 AND @p0 + 2", region);
             DropShops(p);
         }
     }

@@ -30,10 +30,10 @@ namespace ShopManagement
             // A null result, such as the window being closed, counts as cancel, the same as false.
             if (!(flag.HasValue && flag.GetValueOrDefault()))
             {
+                Dialogs.MessageBoxHelper.ShowMessage("店铺信息不完整或不正确！", "信息", System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Asterisk);
                 result = false;
                 return result;
             }
-            Dialogs.MessageBoxHelper.ShowMessage("店铺信息不完整或不正确！", "信息", System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Asterisk);
             result = true;
             return result;
         }

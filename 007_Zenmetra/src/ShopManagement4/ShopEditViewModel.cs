@@ -205,6 +205,14 @@ namespace ShopManagement4
             }
         }
 
+        public ShopEditViewModel()
+        {
+            RegionBingding = new RegionBindingViewModel();
+            ShopInfo = new ShopInfo();
+            UpdateMaCommand = new DelegateCommand(UpdateMaCommandExecute);
+            SetURLCommand = new DelegateCommand(SetURL);
+        }
+
         #region 显示小马面单
         /// <summary>
         /// Only TaoBao shops show the waybill section. Hidden keeps its layout space, while
