@@ -136,4 +136,36 @@ public class ShopTests
             DropShops(p);
         }
     }
+
+    [Fact]
+    public void ShopList_DeletesTheSelectedShopSoftlyAndDropsItFromTheList()
+    {
+        string p = "dl" + Guid.NewGuid().ToString("N").Substring(0, 8);
+        try
+        {
+            int id = AddShop("custom", p, 0);
+            object vm = ShopListVM();
+            object grid = Grid();
+            // Nothing selected: a message, nothing deleted.
+            ((ICommand)Z.Get(vm, "DeleteObjectCommand")).Execute(grid);
+            Assert.NotNull(Find(vm, p));
+
+            Z.Set(grid, "SelectedItem", Find(vm, p));
+            try
+            {
+                // The stand-in message box answers OK to "delete?".
+                ((ICommand)Z.Get(vm, "DeleteObjectCommand")).Execute(grid);
+            }
+            catch (NullReferenceException)
+            {
+                // Last comes the main window's shop list, and there is no main window here.
+            }
+            Assert.Equal(1, Convert.ToInt32(Z.Sql("SELECT IsDeleted FROM shop WHERE ShopId=@p0", id)));
+            Assert.Null(Find(vm, p));
+        }
+        finally
+        {
+            DropShops(p);
+        }
+    }
 }

@@ -1,8 +1,8 @@
 // Stands for WPF's PresentationFramework, for the tests under Mono only (Mono has no WPF): the
 // window (with the dialog result a view model sets), the combo box and text box it names, and a message box that writes its text to the console and
 // answers OK, or No to a yes/no question (the tests decline to reopen the program); the control, selector
-// and layout types that the DevExpress stand-in's grid derives from or holds (declarations). Built into
-// the test output only.
+// and layout types that the DevExpress stand-in's grid and the main window's named controls derive from or
+// hold (declarations). Built into the test output only.
 using System.Collections;
 using System.Reflection;
 using System.Windows.Threading;
@@ -90,6 +90,23 @@ namespace System.Windows.Controls
 
     public class ComboBox : Primitives.Selector
     {
+    }
+
+    public class TreeView : ItemsControl
+    {
+    }
+
+    public abstract class Panel : FrameworkElement
+    {
+    }
+
+    public class WrapPanel : Panel
+    {
+    }
+
+    public class TextBlock : FrameworkElement
+    {
+        public string Text { get; set; }
     }
 
     public class SelectionChangedEventArgs : RoutedEventArgs
