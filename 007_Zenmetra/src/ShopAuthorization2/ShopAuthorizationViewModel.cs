@@ -123,7 +123,7 @@ namespace ShopAuthorization2
                 if (this._openContent != value)
                 {
                     this._openContent = value;
-                    this.RaisePropertyChanged("openContent");
+                    this.RaisePropertyChanged("OpenContent");
                 }
             }
         }
@@ -139,7 +139,7 @@ namespace ShopAuthorization2
                 if (this._bindingVisibility != value)
                 {
                     this._bindingVisibility = value;
-                    this.RaisePropertyChanged("bindingVisibility");
+                    this.RaisePropertyChanged("BindingVisibility");
                 }
             }
         }
@@ -156,7 +156,7 @@ namespace ShopAuthorization2
                 if (this._unBindingVisibility != value)
                 {
                     this._unBindingVisibility = value;
-                    this.RaisePropertyChanged("unBindingVisibility");
+                    this.RaisePropertyChanged("UnBindingVisibility");
                 }
             }
         }
@@ -173,7 +173,7 @@ namespace ShopAuthorization2
                 if (this._isEnabledOpen != value)
                 {
                     this._isEnabledOpen = value;
-                    this.RaisePropertyChanged("isEnabledOpen");
+                    this.RaisePropertyChanged("IsEnabledOpen");
                 }
             }
         }

@@ -24,6 +24,13 @@ namespace Zenmetra
         /// </summary>
         private LoginFenXiaoWangViewModel _loginFenXiaoWangMV;
 
+        public LoginFenXiaoWang()
+        {
+            InitializeComponent();
+            _loginFenXiaoWangMV = new LoginFenXiaoWangViewModel();
+            DataContext = _loginFenXiaoWangMV;
+        }
+
         internal LoginFenXiaoWangViewModel GetViewModel()
         {
             return _loginFenXiaoWangMV;

@@ -1,3 +1,5 @@
+using System.Windows;
+using System.Windows.Controls;
 using Zenmetra.Controls;
 using Zenmetra.ViewModels;
 
@@ -19,6 +21,14 @@ namespace Zenmetra
             this.ViewModel = new LoginMatrix485ViewModel();
             // Set after InitializeComponent, so the XAML bindings resolve against this view model.
             this.DataContext = this.ViewModel;
+        }
+
+        /// <summary>
+        /// A PasswordBox cannot be bound, so its text is handed to the view model here.
+        /// </summary>
+        private void OnPasswordChanged(object sender, RoutedEventArgs e)
+        {
+            ViewModel.PassWord = ((PasswordBox)sender).Password;
         }
 	}
 }

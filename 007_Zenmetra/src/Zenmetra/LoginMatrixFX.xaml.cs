@@ -35,8 +35,17 @@ namespace Zenmetra
 
         public LoginMatrixFX()
         {
-            // The constructor leaves viewModel null.
             InitializeComponent();
+            SetViewModel(new LoginMatrixFXViewModel());
+            DataContext = viewModel;
+        }
+
+        /// <summary>
+        /// A PasswordBox cannot be bound, so its text is handed to the view model here.
+        /// </summary>
+        private void OnPasswordChanged(object sender, RoutedEventArgs e)
+        {
+            viewModel.PassWord = ((PasswordBox)sender).Password;
         }
     }
 }

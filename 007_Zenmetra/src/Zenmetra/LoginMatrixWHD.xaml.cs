@@ -13,6 +13,21 @@ namespace Zenmetra
     {
         private LoginWHDViewModel viewModel;
 
+        public LoginMatrixWHD()
+        {
+            InitializeComponent();
+            SetLoginViewModel(new LoginWHDViewModel());
+            DataContext = viewModel;
+        }
+
+        /// <summary>
+        /// A PasswordBox cannot be bound, so its text is handed to the view model here.
+        /// </summary>
+        private void OnPasswordChanged(object sender, RoutedEventArgs e)
+        {
+            viewModel.PassWord = ((PasswordBox)sender).Password;
+        }
+
         /// <summary>
         /// Internal, so only this assembly can read the view model; returns null until
         /// SetLoginViewModel runs.

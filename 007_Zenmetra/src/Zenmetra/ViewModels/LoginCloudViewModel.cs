@@ -32,6 +32,11 @@ namespace Zenmetra.ViewModels
         private string _userName;
         private string _passWord;
 
+        public LoginCloudViewModel()
+        {
+            ToUriCommand = new DelegateCommand(ToUriExecute);
+        }
+
         /// <summary>
         /// 跳转浏览器地址
         /// </summary>
@@ -218,9 +223,9 @@ namespace Zenmetra.ViewModels
                 tt.expires_in = dt.Ext_ToTimestamp();
 
                 string ss = JsonConvert.SerializeObject(tt);
-                // The token is kept as compressed JSON under "AccountLog", so readers must unzip
+                // The token is kept as compressed JSON under "OmniToken", so readers must unzip
                 // it before deserializing.
-                AppConfigHelper.SaveConfig("AccountLog", UtilHelper.StringZip(ss));
+                AppConfigHelper.SaveConfig("OmniToken", UtilHelper.StringZip(ss));
 
                 // A true DialogResult is set only on full success, so the caller can tell a
                 // sign-in from a cancel.

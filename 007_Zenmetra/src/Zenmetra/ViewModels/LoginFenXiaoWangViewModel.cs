@@ -24,6 +24,12 @@ namespace Zenmetra.ViewModels
     public class LoginFenXiaoWangViewModel : ZenmetraViewModel
     {
         private static readonly ILog log = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
+        public LoginFenXiaoWangViewModel()
+        {
+            BindFXWCommand = new DelegateCommand<Window>(Execute_BindFXWCloudCommand);
+            Execute_BindFXWCommand();
+        }
+
         public LoginInfo loginInfo { get; set; }
         public DelegateCommand<Window> BindFXWCommand { get; set; }
         private string fenXiaoWangInfo;
@@ -89,6 +95,7 @@ namespace Zenmetra.ViewModels
                     {
                         return;
                     }
+                    token = AppConfigHelper.ReadConfigValue("OmniToken");
                 }
                 // The saved token is compressed JSON and must be unzipped before it is
                 // deserialised.

@@ -43,6 +43,14 @@ namespace Zenmetra.ViewModels
         private string _certpath;
         private string _shopUrl;
 
+        public LoginMatrix485ViewModel()
+        {
+            ToUriCommand = new DelegateCommand(ToUri);
+            OpenFileCommand = new DelegateCommand(ShowCertPathBetter);
+            QueryBindInfoCommand = new DelegateCommand<Window>(QueryBindInfo);
+            ShowShopName();
+        }
+
         private LoginInfo _loginInfo;
         public LoginInfo LoginInfo
         {
@@ -310,6 +318,7 @@ namespace Zenmetra.ViewModels
                     {
                         return;
                     }
+                    tokenText = (string)AppConfigHelper.ReadConfigValue("OmniToken");
                 }
                 var tokenObject = JsonConvert.DeserializeObject<OmniToken>(UtilHelper.StringUnZip(tokenText));
                 if (tokenObject == null || string.IsNullOrEmpty(tokenObject.access_token) || string.IsNullOrEmpty(tokenObject.data.eid))

@@ -39,6 +39,12 @@ namespace Zenmetra.ViewModels
 		String Uniquekey = "";
 
 
+		public LoginMatrixFXViewModel()
+		{
+			ToUriCommand = new DelegateCommand(VeriflyTmsLicense);
+			initializeParam();
+		}
+
 		#region Login
 		private string _UserName;
 

@@ -33,6 +33,8 @@ namespace Zenmetra.ViewModels
             if (System.ComponentModel.DesignerProperties.GetIsInDesignMode(new System.Windows.DependencyObject())) return;
 
             m_securityKey = Guid.NewGuid().ToString();
+            ToUriCommand = new DelegateCommand(doToURI);
+            QueryBindInfoCommand = new DelegateCommand<System.Windows.Window>(w => queryBindInfo());
         } 
 
         public LoginInfo LoginInfo { get; set; }

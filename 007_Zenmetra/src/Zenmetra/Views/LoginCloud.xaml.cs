@@ -13,6 +13,21 @@ namespace Zenmetra.Views
 
     public partial class LoginCloud : BaseWindow
     {
+        public LoginCloud()
+        {
+            InitializeComponent();
+            SetViewModel(new Zenmetra.ViewModels.LoginCloudViewModel());
+            DataContext = GetViewModel();
+        }
+
+        /// <summary>
+        /// A PasswordBox cannot be bound, so its text is handed to the view model here.
+        /// </summary>
+        private void OnPasswordChanged(object sender, RoutedEventArgs e)
+        {
+            GetViewModel().PassWord = ((PasswordBox)sender).Password;
+        }
+
         /// <summary>
         /// Null until SetViewModel assigns it, so GetViewModel returns null before then.
         /// </summary>
