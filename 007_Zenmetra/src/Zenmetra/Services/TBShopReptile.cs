@@ -62,9 +62,10 @@ namespace Zenmetra.Services
             return isLogin;
         }
         /// <summary>
-        /// Returns true only when the dialog is confirmed and the shop is new or was deleted. Only
-        /// then are loginInfo and loginNickname replaced; otherwise loginInfo stays as passed in
-        /// and loginNickname is null.
+        /// Returns true only when the dialog is confirmed and the signed-in shop is stored under
+        /// shopType and not deleted, as the other platforms' sign-ins do. Only then are loginInfo
+        /// and loginNickname replaced; otherwise loginInfo stays as passed in and loginNickname is
+        /// null.
         /// </summary>
         public static Boolean LoginTaoBao(ref Zenmetra.ViewModels.LoginInfo loginInfo, out String loginNickname, string shopType = "TaoBao")
         {
@@ -82,13 +83,13 @@ namespace Zenmetra.Services
                 //旺铺信息
                 var shop = new Zenmetra.BLL.Shop();
                 var shopInfo = shop.GetBy(shopType, shopIdent);
-                // A deleted record counts as absent, so a removed shop can be registered again
-                // through this path.
+                // The sign-in has already added or updated the record, so a missing or deleted
+                // one means it did not store this shop.
                 if (shopInfo != null && !shopInfo.IsDeleted)
                 {
                     isExistsShop = true;
                 }
-                if (!isExistsShop)
+                if (isExistsShop)
                 {
                     loginInfo = loginWindows.ViewModel.LoginInfo;
                     loginNickname = shopIdent;

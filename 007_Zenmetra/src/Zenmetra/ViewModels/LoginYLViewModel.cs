@@ -214,7 +214,7 @@ namespace Zenmetra.ViewModels
 
                               loginInfoo.ShopType = ApiLiense;
 
-                              loginInfoo.ShopIdent = "云联云API";
+                              loginInfoo.ShopIdent = this.UserName;
                           }
                           else
                           {

@@ -494,7 +494,7 @@ namespace Zenmetra.ViewModels
         {
             this.ViewWindow.Close();
 
-            TBShopReptile.LoginTaoBao("https://buyertrade.taobao.com/trade/itemlist/list_bought_items.htm");
+            TBShopReptile.LoginTaoBao(LookupText(130740));
 
         }
 
