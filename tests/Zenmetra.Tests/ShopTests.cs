@@ -168,4 +168,177 @@ public class ShopTests
             DropShops(p);
         }
     }
+
+    /// <summary>
+    /// A platform's sign-in answered for a shop that is already stored: the view model's store step
+    /// (run with the session values the platform would have given) refreshes the row and closes its
+    /// window with true.
+    /// </summary>
+    static void SignInRefreshesShop(string type, Func<string, object> viewModel, Action<object, object, string> store)
+    {
+        string p = "si" + Guid.NewGuid().ToString("N").Substring(0, 8);
+        try
+        {
+            int id = AddShop(type, p, 0);
+            Z.Sql("UPDATE shop SET RefreshTime=@p0 WHERE ShopId=@p1", DateTime.Now.AddDays(-30), id);
+            Shops(id);
+            object vm = viewModel(p);
+            object window = Window();
+            store(vm, window, p);
+            Assert.Equal(true, Z.Get(window, "DialogResult"));
+            var row = Z.Rows("SELECT * FROM shop WHERE ShopId=@p0", id).Rows[0];
+            Assert.Equal(4242L, Convert.ToInt64(row["SessionId"]));
+            Assert.True((DateTime)row["RefreshTime"] > DateTime.Now.AddMinutes(-5));
+            Assert.Equal(1, Convert.ToInt32(Z.Sql("SELECT COUNT(*) FROM shop WHERE ShopIdent=@p0", p)));
+        }
+        finally
+        {
+            DropShops(p);
+        }
+    }
+
+    [Fact]
+    public void SignIn_Zhe800StoresTheSessionOfItsShop()
+    {
+        // As LoginZhe800V2 makes it; the ident is the seller nick its Login step reads.
+        SignInRefreshesShop("Zhe800", p =>
+        {
+            object vm = Activator.CreateInstance(Z.T("ShopAuth.ViewModels.ShopAuthViewModel"), new object[] { null });
+            Z.Set(vm, "ShopType", "Zhe800");
+            Z.Call(vm, "SetShopIdent", p);
+            return vm;
+        }, (vm, window, p) =>
+        {
+            Z.Call(vm, "SaveShop", window, "zhe800-session", 4242L);
+            Assert.Equal("zhe800-session", Z.Get(Z.Call(vm, "GetLoginInfo"), "SessionKey"));
+        });
+    }
+
+    [Fact]
+    public void SignIn_JdStoresTheSessionOfItsShop()
+    {
+        using (new RefusingServer())
+        {
+            SignInRefreshesShop("JD", p =>
+            {
+                object vm = Activator.CreateInstance(Z.T("ShopAuthorization2.ShopAuthorizationViewModel"), new object[] { null });
+                Z.Set(vm, "ShopType", "JD");
+                Z.Call(vm, "SetShopIdent", p);
+                return vm;
+            }, (vm, window, p) =>
+            {
+                Z.Call(vm, "SaveAuthorization", window, "jd-token", 4242L);
+                Assert.Equal("jd-token", Z.Get(Z.Call(vm, "GetLoginInfo"), "SessionKey"));
+            });
+        }
+    }
+
+    [Fact]
+    public void SignIn_MogujieStoresTheSessionOfItsShop()
+    {
+        SignInRefreshesShop("MGJ", p =>
+        {
+            object vm = Activator.CreateInstance(Z.T("Zenmetra.ViewModels.AuthCodeLoginViewModel"), new object[] { null });
+            Z.Set(vm, "ShopType", "MGJ");
+            Z.Call(vm, "SetShopIdent", p);
+            return vm;
+        }, (vm, window, p) =>
+        {
+            Z.Call(vm, "SaveShop", window, "mgj-token", 4242L, 77L);
+            Assert.Equal(77L, Z.Get(Z.Call(vm, "GetLoginInfo"), "SellerId"));
+        });
+    }
+
+    [Fact]
+    public void SignIn_CainiaoStoresTheSessionOfItsShop()
+    {
+        SignInRefreshesShop("cainiao", p =>
+        {
+            object vm = Activator.CreateInstance(Z.T("Zenmetra.ViewModels.LoginCaiNiaoViewModel"), new object[] { null, "cainiao" });
+            Z.Set(vm, "SellerNick", p);
+            return vm;
+        }, (vm, window, p) =>
+        {
+            Z.Call(vm, "SaveShopLogin", window, "cn-token", 4242L, 77L, "sub");
+            Assert.Equal(77L, Convert.ToInt64(Z.Sql("SELECT SellerId FROM shop WHERE ShopIdent=@p0", p)));
+        });
+    }
+
+    [Fact]
+    public void SignIn_PddStoresTheSessionOfItsShop()
+    {
+        SignInRefreshesShop("PDD", p =>
+        {
+            object vm = Activator.CreateInstance(Z.T("Zenmetra.ViewModels.LoginPDDV2ViewModel"), new object[] { null, "PDD" });
+            Z.Set(vm, "SellerNick", p);
+            return vm;
+        }, (vm, window, p) =>
+        {
+            Z.Call(vm, "UpdateSeller", window, "pdd-token", 4242L, "2030-01-01", 77L);
+            Assert.Equal(77L, Convert.ToInt64(Z.Sql("SELECT SellerIdV2 FROM shop WHERE ShopIdent=@p0", p)));
+        });
+    }
+
+    [Fact]
+    public void SignIn_EcshopStoresTheSessionOfItsShop()
+    {
+        // The ECShop window's view model is the matrix sign-in under the ECShop code, which is a
+        // hidden string (empty here): its shops are stored under that empty type.
+        SignInRefreshesShop("", p => Make("Zenmetra.ViewModels.LoginMatrixEcshopViewModel"), (vm, window, p) =>
+        {
+            object session = Activator.CreateInstance(Type.GetType("Zenmetra.Common.Models.SellerSession, Zenmetra.Common.Models", true));
+            Z.Set(session, "SellerNick", p);
+            Z.Set(session, "SessionId", 4242L);
+            Z.Set(session, "AccessToken", "matrix-token");
+            // SearchShop is the matrix sign-in's own (private) step.
+            try { Z.T("Zenmetra.ViewModels.LoginMatrixViewModel").GetMethod("SearchShop", Z.Any).Invoke(vm, new[] { window, session }); }
+            catch (System.Reflection.TargetInvocationException e) { throw e.InnerException; }
+            Assert.Equal("matrix-token", Z.Get(Z.Get(vm, "LoginInfo"), "SessionKey"));
+        });
+    }
+
+    [Fact]
+    public void ShopList_KeepsTheNewestDownloadErrorsFirstAndClearsAfterTwentyOne()
+    {
+        object vm = Make("ShopManagement3.ShopListViewModel");
+        object shop = Make("Zenmetra.ViewModels.LoginInfo");
+        Z.Set(shop, "ShopIdent", "err-shop");
+        // A sync job's failure callback, as DownloadOrders wires it to TradeListRequested.
+        for (int i = 1; i <= 22; i++)
+        {
+            Z.Call(vm, "OnDownloadFailed", Z.New("ShopSessions.ShopLoginEventArgs", shop, "failure " + i));
+            IList errors = (IList)Z.Get(vm, "ErrorList");
+            Assert.Equal(i <= 21 ? i : 1, errors.Count);
+            Assert.Equal("failure " + i, Z.Get(errors[0], "ErrorMsg"));
+            Assert.Equal("err-shop", Z.Get(errors[0], "ShopIdent"));
+        }
+        Assert.Equal("failure 22", Z.Get(shop, "DownloadStatus"));
+    }
+
+    [Fact]
+    public void SignIn_TaobaoStopsAtTheVendorsRefusalAndStoresNothing()
+    {
+        string p = "tb" + Guid.NewGuid().ToString("N").Substring(0, 8);
+        using (var vendor = new RefusingServer())
+        {
+            try
+            {
+                // As LoginTaoBaoV2 makes it for a new Taobao shop; the seller nick is what the
+                // platform's session answered.
+                object vm = Activator.CreateInstance(Z.T("Zenmetra.ViewModels.LoginTaoBaoV2ViewModel"), new object[] { null });
+                Z.Set(vm, "ShopType", "TaoBao");
+                Z.Set(vm, "SellerNick", p);
+                object window = Window();
+                Z.Call(vm, "LoadShop", window, "tb-access", 4242L, 77L, "tb-token");
+                // The vendor's key service refuses, so the shop is not stored and the window stays open.
+                lock (vendor.Requests) Assert.NotEmpty(vendor.Requests);
+                Assert.Null(Z.Get(window, "DialogResult"));
+                Assert.Equal(0, Convert.ToInt32(Z.Sql("SELECT COUNT(*) FROM shop WHERE ShopIdent=@p0", p)));
+            }
+            finally
+            {
+                DropShops(p);
+            }
+        }
+    }
 }

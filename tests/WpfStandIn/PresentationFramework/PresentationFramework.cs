@@ -14,6 +14,8 @@ namespace System.Windows
     public class FrameworkElement : UIElement
     {
         public object DataContext { get; set; }
+        public virtual void BeginInit() { }
+        public virtual void EndInit() { }
     }
 
     public class FrameworkContentElement : ContentElement
@@ -48,7 +50,14 @@ namespace System.Windows
     {
         public void Close() { }
         public bool? DialogResult { get; set; }
+        public WindowStartupLocation WindowStartupLocation { get; set; }
+        // A window can't be shown here: a test that reaches one fails there.
+        public void Show() { throw new NotSupportedException("no WPF window under Mono"); }
+        public bool? ShowDialog() { throw new NotSupportedException("no WPF window under Mono"); }
+        protected virtual void OnClosed(EventArgs e) { }
     }
+
+    public enum WindowStartupLocation { Manual, CenterScreen, CenterOwner }
 
     public enum MessageBoxButton { OK = 0, OKCancel = 1, YesNoCancel = 3, YesNo = 4 }
     public enum MessageBoxImage { None = 0, Error = 16, Question = 32, Warning = 48, Information = 64 }
@@ -74,6 +83,7 @@ namespace System.Windows.Controls
 
     public class Control : FrameworkElement
     {
+        protected virtual void OnMouseDoubleClick(Input.MouseButtonEventArgs e) { }
     }
 
     public class ItemsControl : Control
@@ -104,6 +114,22 @@ namespace System.Windows.Controls
     {
     }
 
+    public class ContentControl : Control
+    {
+    }
+
+    public class Button : Primitives.ButtonBase
+    {
+    }
+
+    public class CheckBox : Primitives.ToggleButton
+    {
+    }
+
+    public class Image : FrameworkElement
+    {
+    }
+
     public class TextBlock : FrameworkElement
     {
         public string Text { get; set; }
@@ -123,6 +149,18 @@ namespace System.Windows.Controls.Primitives
         public object SelectedItem { get; set; }
         public int SelectedIndex { get { return Items.IndexOf(SelectedItem); } set { SelectedItem = value < 0 ? null : Items[value]; } }
         public event SelectionChangedEventHandler SelectionChanged;
+    }
+
+    public abstract class ButtonBase : ContentControl
+    {
+    }
+
+    public class ToggleButton : ButtonBase
+    {
+    }
+
+    public class Popup : FrameworkElement
+    {
     }
 
     public abstract class MultiSelector : Selector

@@ -1,7 +1,7 @@
 // Stands for WPF's WindowsBase, for the tests under Mono only: Mono's own WindowsBase leaves
 // Dispatcher.Invoke/BeginInvoke (with or without a priority) unimplemented. One queue per
 // thread, run by PushFrame; Invoke from another thread waits for its turn there, as in WPF. DependencyObject
-// is declared as the base of the elements. Built into
+// and DependencyProperty are declared for the elements. Built into
 // the test output only, where it loads before Mono's copy.
 using System.Collections.Concurrent;
 using System.Reflection;
@@ -69,6 +69,10 @@ namespace System.Windows.Threading
 namespace System.Windows
 {
     public class DependencyObject : Threading.DispatcherObject
+    {
+    }
+
+    public sealed class DependencyProperty
     {
     }
 }
