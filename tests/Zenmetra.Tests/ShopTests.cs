@@ -341,4 +341,25 @@ public class ShopTests
             }
         }
     }
+
+    [Fact]
+    public void SignIn_Zhe800AddsANewShopBeforeItsEditorOpens()
+    {
+        string p = "nw" + Guid.NewGuid().ToString("N").Substring(0, 8);
+        try
+        {
+            object vm = Activator.CreateInstance(Z.T("ShopAuth.ViewModels.ShopAuthViewModel"), new object[] { null });
+            Z.Set(vm, "ShopType", "Zhe800");
+            Z.Call(vm, "SetShopIdent", p);
+            // The shop is stored, then its editor (ShopEdit) opens: a window, which Mono can't make.
+            Assert.ThrowsAny<Exception>(() => Z.Call(vm, "SaveShop", Window(), "zhe800-session", 4242L));
+            var row = Z.Rows("SELECT * FROM shop WHERE ShopType='Zhe800' AND ShopIdent=@p0", p).Rows[0];
+            Assert.Equal(4242L, Convert.ToInt64(row["SessionId"]));
+            Assert.Equal(Convert.ToInt32(row["ShopId"]), Z.Get(Z.Call(vm, "GetLoginInfo"), "ShopId"));
+        }
+        finally
+        {
+            DropShops(p);
+        }
+    }
 }
