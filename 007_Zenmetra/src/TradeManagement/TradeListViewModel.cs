@@ -226,6 +226,12 @@ namespace TradeManagement
 
         #endregion
 
+        public TradeListViewModel()
+        {
+            columnLabels = new Dictionary<string, string>();
+            InitializeCommands();
+        }
+
         #region SomeControl
 
         /// <summary>

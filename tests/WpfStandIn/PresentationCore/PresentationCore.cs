@@ -8,7 +8,11 @@ using System.Windows.Threading;
 
 namespace System.Windows
 {
-    public class UIElement : DispatcherObject
+    public class Visual : DependencyObject
+    {
+    }
+
+    public class UIElement : Visual
     {
         public bool Focus() { return true; }
     }

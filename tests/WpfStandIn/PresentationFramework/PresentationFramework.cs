@@ -9,7 +9,13 @@ using System.Reflection;
 
 namespace System.Windows
 {
-    public class Window : UIElement
+    public class FrameworkElement : UIElement
+    {
+        public object DataContext { get; set; }
+        public object Tag { get; set; }
+    }
+
+    public class Window : Controls.ContentControl
     {
         public void Close() { }
         public bool? DialogResult { get; set; }
@@ -37,12 +43,28 @@ namespace System.Windows.Controls
     {
     }
 
-    public class ItemsControl : UIElement
+    public class Control : FrameworkElement
+    {
+    }
+
+    public class ContentControl : Control
+    {
+    }
+
+    public class Page : FrameworkElement
+    {
+    }
+
+    public class ItemsControl : Control
     {
         public ItemCollection Items { get; } = new ItemCollection();
     }
 
-    public class TextBox : UIElement
+    public class TreeView : ItemsControl
+    {
+    }
+
+    public class TextBox : Control
     {
         public string Text { get; set; } = "";
         public int SelectionStart { get; set; }
@@ -51,10 +73,37 @@ namespace System.Windows.Controls
     public class ComboBox : Primitives.Selector
     {
     }
+
+    public class ListBox : Primitives.Selector
+    {
+    }
+
+    public class Button : Primitives.ButtonBase
+    {
+    }
+
+    public class CheckBox : Primitives.ToggleButton
+    {
+    }
 }
 
 namespace System.Windows.Controls.Primitives
 {
+    public class ButtonBase : ContentControl
+    {
+    }
+
+    public class ToggleButton : ButtonBase
+    {
+        public bool? IsChecked { get; set; } = false;
+    }
+
+    public class MultiSelector : Selector
+    {
+        public IList SelectedItems { get; } = new ArrayList();
+        protected bool CanSelectMultipleItems { get; set; }
+    }
+
     public class Selector : ItemsControl
     {
         public object SelectedItem { get; set; }

@@ -64,3 +64,10 @@ namespace System.Windows.Threading
         public Dispatcher Dispatcher { get { return dispatcher; } }
     }
 }
+
+namespace System.Windows
+{
+    public class DependencyObject : Threading.DispatcherObject
+    {
+    }
+}

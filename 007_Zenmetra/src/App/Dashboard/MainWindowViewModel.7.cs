@@ -85,13 +85,19 @@ namespace App.Dashboard
 
         /// <summary>
         /// Registry.GetValue returns null when the key is absent and returns e when only the value
-        /// name is absent. The key path must begin with a valid root name, or it throws
-        /// ArgumentException.
+        /// name is absent. A key path that begins with no valid root name reads as absent.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static object ReadRegistryValue(object c, object d, object e)
         {
-            return Registry.GetValue((string)c, (string)d, e);
+            try
+            {
+                return Registry.GetValue((string)c, (string)d, e);
+            }
+            catch (ArgumentException)
+            {
+                return null;
+            }
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

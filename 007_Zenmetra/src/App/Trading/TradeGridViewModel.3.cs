@@ -184,6 +184,11 @@ namespace App.Trading
                 }
             }
         }
+        public TradeGridViewModel()
+        {
+            IssueStatusList = new List<ValueTextItem>();
+            InitializeCommands();
+        }
         #region ~InitializeCommands()
         /// <summary>
         /// 初始化

@@ -38,6 +38,12 @@ namespace Zenmetra.Views
         {
             InitializeComponent();
 
+            ViewModel = new TradeListViewModel();
+            ViewModel.GridTrade = GridTrade;
+            ViewModel.TradeDetail = TradeDetail;
+            ViewModel.PopupReachable = PopupReachable;
+            ViewModel.SetTradeTree(TradeTree);
+
             this.Loaded += new RoutedEventHandler(OrderPage_Loaded);
             ButtonMenu.ItemClick += new ItemClickEventHandler(BarItem_ItemClick);
 
@@ -74,8 +80,8 @@ namespace Zenmetra.Views
         /// </summary>
         private void RefreshDetailPage()
         {
-            // ViewModel must be assigned before the page loads. It is initialised before it
-            // becomes the DataContext, so bindings first see initialised state.
+            // The view model is initialised before it becomes the DataContext, so bindings first
+            // see initialised state.
             ViewModel.InitializeView();
             this.DataContext = ViewModel;
             ViewModel.LegacyFormatStubOne();

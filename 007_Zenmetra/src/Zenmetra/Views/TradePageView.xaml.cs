@@ -27,6 +27,17 @@ namespace Zenmetra.Views
             get { return _instance; }
         }
 
+        public TradePageView()
+        {
+            InitializeComponent();
+
+            ViewModel = new TradeGridViewModel();
+            ViewModel.GridTrade = gcTrade;
+            ViewModel.TradeDetail = tradeDetail;
+
+            _instance = this;
+        }
+
         private static string LookupString(int id)
         {
             return (string)Resources2.ResourceLookup.GetString2(id);
