@@ -14,7 +14,26 @@ namespace System.Windows
 
     public class UIElement : Visual
     {
+        public static readonly RoutedEvent PreviewKeyDownEvent = new RoutedEvent();
+
         public bool Focus() { return true; }
+        public void AddHandler(RoutedEvent routedEvent, Delegate handler, bool handledEventsToo) { }
+        public event DragEventHandler Drop;
+        public event Input.MouseButtonEventHandler PreviewMouseRightButtonDown;
+    }
+
+    public sealed class RoutedEvent
+    {
+    }
+
+    public class DragEventArgs : RoutedEventArgs
+    {
+    }
+
+    public delegate void DragEventHandler(object sender, DragEventArgs e);
+
+    public class ContentElement : DependencyObject
+    {
     }
 
     public class RoutedEventArgs : EventArgs
@@ -22,6 +41,51 @@ namespace System.Windows
     }
 
     public delegate void RoutedEventHandler(object sender, RoutedEventArgs e);
+}
+
+namespace System.Windows.Input
+{
+    public class InputEventArgs : RoutedEventArgs
+    {
+    }
+
+    public class KeyboardEventArgs : InputEventArgs
+    {
+    }
+
+    public class KeyEventArgs : KeyboardEventArgs
+    {
+    }
+
+    public delegate void KeyEventHandler(object sender, KeyEventArgs e);
+
+    public class MouseEventArgs : InputEventArgs
+    {
+    }
+
+    public class MouseButtonEventArgs : MouseEventArgs
+    {
+    }
+
+    public delegate void MouseButtonEventHandler(object sender, MouseButtonEventArgs e);
+}
+
+namespace System.Windows
+{
 
     public enum Visibility { Visible, Hidden, Collapsed }
+}
+
+namespace System.Windows.Media
+{
+    public abstract class ImageSource : DependencyObject
+    {
+    }
+}
+
+namespace System.Windows.Interop
+{
+    public class HwndSource
+    {
+    }
 }

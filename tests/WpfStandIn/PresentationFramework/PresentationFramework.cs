@@ -15,11 +15,71 @@ namespace System.Windows
         public object Tag { get; set; }
     }
 
+    [Flags]
+    public enum FrameworkPropertyMetadataOptions { None = 0, BindsTwoWayByDefault = 256 }
+
+    public class FrameworkPropertyMetadata : PropertyMetadata
+    {
+        public FrameworkPropertyMetadata() { }
+        public FrameworkPropertyMetadata(object defaultValue) : base(defaultValue) { }
+        public FrameworkPropertyMetadata(object defaultValue, PropertyChangedCallback propertyChangedCallback) : base(defaultValue, propertyChangedCallback) { }
+        public FrameworkPropertyMetadata(object defaultValue, FrameworkPropertyMetadataOptions flags) : base(defaultValue) { }
+        public FrameworkPropertyMetadata(object defaultValue, FrameworkPropertyMetadataOptions flags, PropertyChangedCallback propertyChangedCallback) : base(defaultValue, propertyChangedCallback) { }
+    }
+
+    public class RoutedPropertyChangedEventArgs<T> : RoutedEventArgs
+    {
+        public RoutedPropertyChangedEventArgs(T oldValue, T newValue) { OldValue = oldValue; NewValue = newValue; }
+        public T OldValue { get; }
+        public T NewValue { get; }
+    }
+
+    public delegate void RoutedPropertyChangedEventHandler<T>(object sender, RoutedPropertyChangedEventArgs<T> e);
+
+    public class Application
+    {
+        // The views' generated InitializeComponent loads their XAML through this; nothing is loaded here.
+        public static void LoadComponent(object component, Uri resourceLocator) { }
+    }
+
+    public enum HorizontalAlignment { Left, Center, Right, Stretch }
+
+    public enum GridUnitType { Auto, Pixel, Star }
+
+    public struct GridLength
+    {
+        public GridLength(double value) : this(value, GridUnitType.Pixel) { }
+        public GridLength(double value, GridUnitType type) { Value = value; GridUnitType = type; }
+        public double Value { get; }
+        public GridUnitType GridUnitType { get; }
+        public bool IsAbsolute { get { return GridUnitType == GridUnitType.Pixel; } }
+    }
+
+    public class FrameworkTemplate
+    {
+    }
+
+    public class DataTemplate : FrameworkTemplate
+    {
+    }
+
+    public class FrameworkContentElement : ContentElement
+    {
+        public object DataContext { get; set; }
+        public object Tag { get; set; }
+    }
+
     public class Window : Controls.ContentControl
     {
+        public void Show() { }
+        public bool? ShowDialog() { return DialogResult; }
+        public Window Owner { get; set; }
+        public WindowStartupLocation WindowStartupLocation { get; set; }
         public void Close() { }
         public bool? DialogResult { get; set; }
     }
+
+    public enum WindowStartupLocation { Manual, CenterScreen, CenterOwner }
 
     public enum MessageBoxButton { OK = 0, OKCancel = 1, YesNoCancel = 3, YesNo = 4 }
     public enum MessageBoxImage { None = 0, Error = 16, Question = 32, Warning = 48, Information = 64 }
@@ -39,7 +99,7 @@ namespace System.Windows
 
 namespace System.Windows.Controls
 {
-    public class ItemCollection : ArrayList
+    public class ItemCollection : Data.CollectionView
     {
     }
 
@@ -57,11 +117,22 @@ namespace System.Windows.Controls
 
     public class ItemsControl : Control
     {
+        IEnumerable itemsSource;
+
         public ItemCollection Items { get; } = new ItemCollection();
+
+        // The items are those of the source when it is set.
+        public IEnumerable ItemsSource
+        {
+            get { return itemsSource; }
+            set { itemsSource = value; Items.Clear(); if (value != null) foreach (object item in value) Items.Add(item); }
+        }
     }
 
     public class TreeView : ItemsControl
     {
+        public object SelectedItem { get; set; }
+        public event RoutedPropertyChangedEventHandler<object> SelectedItemChanged;
     }
 
     public class TextBox : Control
@@ -84,6 +155,14 @@ namespace System.Windows.Controls
 
     public class CheckBox : Primitives.ToggleButton
     {
+    }
+}
+
+namespace System.Windows.Data
+{
+    public class CollectionView : ArrayList
+    {
+        public virtual void Refresh() { }
     }
 }
 

@@ -69,5 +69,53 @@ namespace System.Windows
 {
     public class DependencyObject : Threading.DispatcherObject
     {
+        readonly Collections.Generic.Dictionary<DependencyProperty, object> values = new Collections.Generic.Dictionary<DependencyProperty, object>();
+
+        public object GetValue(DependencyProperty dp)
+        {
+            object value;
+            return values.TryGetValue(dp, out value) ? value : dp.DefaultMetadata?.DefaultValue;
+        }
+
+        public void SetValue(DependencyProperty dp, object value)
+        {
+            object old = GetValue(dp);
+            values[dp] = value;
+            if (!Equals(old, value) && dp.DefaultMetadata?.PropertyChangedCallback != null)
+                dp.DefaultMetadata.PropertyChangedCallback(this, new DependencyPropertyChangedEventArgs(dp, old, value));
+        }
+    }
+
+    public sealed class DependencyProperty
+    {
+        public string Name { get; private set; }
+        public Type PropertyType { get; private set; }
+        public PropertyMetadata DefaultMetadata { get; private set; }
+
+        public static DependencyProperty Register(string name, Type propertyType, Type ownerType) { return Register(name, propertyType, ownerType, null); }
+        public static DependencyProperty Register(string name, Type propertyType, Type ownerType, PropertyMetadata typeMetadata)
+        {
+            return new DependencyProperty { Name = name, PropertyType = propertyType, DefaultMetadata = typeMetadata };
+        }
+    }
+
+    public delegate void PropertyChangedCallback(DependencyObject d, DependencyPropertyChangedEventArgs e);
+
+    public class PropertyMetadata
+    {
+        public PropertyMetadata() { }
+        public PropertyMetadata(object defaultValue) { DefaultValue = defaultValue; }
+        public PropertyMetadata(PropertyChangedCallback propertyChangedCallback) { PropertyChangedCallback = propertyChangedCallback; }
+        public PropertyMetadata(object defaultValue, PropertyChangedCallback propertyChangedCallback) { DefaultValue = defaultValue; PropertyChangedCallback = propertyChangedCallback; }
+        public object DefaultValue { get; set; }
+        public PropertyChangedCallback PropertyChangedCallback { get; set; }
+    }
+
+    public struct DependencyPropertyChangedEventArgs
+    {
+        public DependencyPropertyChangedEventArgs(DependencyProperty property, object oldValue, object newValue) { Property = property; OldValue = oldValue; NewValue = newValue; }
+        public DependencyProperty Property { get; }
+        public object OldValue { get; }
+        public object NewValue { get; }
     }
 }
