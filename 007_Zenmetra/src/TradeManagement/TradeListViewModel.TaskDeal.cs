@@ -125,6 +125,7 @@ namespace TradeManagement
                     ShowWindow(newDlyBillNo);
                     break;
                 case ButtonId.Invoice://发票
+                    OpenInvoiceTrades();
                     break;
                 case ButtonId.PickTable://拣货表
                     ShowPickTable();

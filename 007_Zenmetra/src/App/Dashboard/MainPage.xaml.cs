@@ -183,6 +183,9 @@ namespace App.Dashboard {
                         ShowMainWindow(new DeleteTrades());
                     }
                     break;
+                case MenuId.Invoice:
+                    DispatchButton(ButtonId.Invoice);
+                    break;
             }
         }
 

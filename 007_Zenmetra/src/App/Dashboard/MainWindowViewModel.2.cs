@@ -19,7 +19,20 @@ namespace App.Dashboard
         public MainWindowViewModel()
         {
             ShopsBinding = new ShoplistBindingViewModel();
+            tradeFilter = new TradeFilter();
             RegisterCommands();
+            ShopsBinding.PropertyChanged += OnShopChanged;
+        }
+
+        // A shop chosen in the combo is told to the page shown, as a left-nav choice is.
+        private void OnShopChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
+        {
+            if (e.PropertyName != "ShoplistSelectedItem" || FramePageView == null)
+                return;
+
+            object dataContext = GetDataContext(FramePageView);
+            if (dataContext is Zenmetra.ViewModels.NavigationEvents.INavigationListener)
+                ((Zenmetra.ViewModels.NavigationEvents.INavigationListener)dataContext).ShopListChange();
         }
 
         private void RegisterCommands()

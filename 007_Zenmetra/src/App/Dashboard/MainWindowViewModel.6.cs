@@ -173,11 +173,18 @@ namespace App.Dashboard
             UserProImage = userProImage;
         }
 
-        public void HandleInitialize() { }
+        // Trade and refund sync call these from their own threads when they changed trades: the
+        // page shown reloads its trade counts, on the window's thread.
+        public void HandleInitialize() { RefreshPageCounts(); }
 
         public void HandleActivate() { }
 
-        public void HandleDeactivate() { }
+        public void HandleDeactivate() { RefreshPageCounts(); }
+
+        private void RefreshPageCounts()
+        {
+            Zenmetra.MainWindow.GetInstance().Dispatcher.BeginInvoke(new Action<ButtonId>(DispatchButton), ButtonId.RefreshTradeCount);
+        }
 
         public void HandleShutdown() { }
 
