@@ -66,6 +66,11 @@ namespace Zenmetra
             NoticeText.Text = view.SystemTipContent;
         }
 
+        private void MemberTree_SelectedItemChanged(object sender, RoutedPropertyChangedEventArgs<object> e)
+        {
+            view.SetSelectedNode(e.NewValue as Zenmetra.ViewModels.PropertyNodeItem);
+        }
+
         private void LeftNavTree_SelectedItemChanged(object sender, RoutedPropertyChangedEventArgs<object> e)
         {
             ICommand command = view.LeftNavItemClickCommand;

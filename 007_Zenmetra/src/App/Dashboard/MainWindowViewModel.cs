@@ -206,6 +206,8 @@ namespace App.Dashboard
             set
             {
                 this.leftNavTree = value;
+                // A right click on a trade-filter group shows the filter's menu.
+                value.PreviewMouseRightButtonDown += OnTreeViewMouseDown;
             }
         }
 
