@@ -139,7 +139,7 @@ namespace App.Dashboard
                 // Stays true for every style that reads a menu file; only the member style clears
                 // it and builds its tree instead.
                 bool isSuccess = true;
-                var leftNavDataFile = AppDomain.CurrentDomain.BaseDirectory + "/Config/交易中心主菜单.xml";
+                var leftNavDataFile = "/Config/交易中心主菜单.xml";
                 // Defaults apply to any style the switch does not list, which then uses the
                 // trade-centre menu file.
                 IstvLeftNav = Visibility.Visible;
@@ -149,15 +149,15 @@ namespace App.Dashboard
                 {
                     case MainWindowStyleId.Trade:
                         TotalTradeVisibility = Visibility.Visible;
-                        leftNavDataFile = (AppDomain.CurrentDomain.BaseDirectory + "/Config/交易中心主菜单.xml");
+                        leftNavDataFile = ("/Config/交易中心主菜单.xml");
                         break;
                     case MainWindowStyleId.Package:
                         TotalTradeVisibility = Visibility.Visible;
-                        leftNavDataFile = AppDomain.CurrentDomain.BaseDirectory + "/Config/裁剪出货中心菜单.xml";
+                        leftNavDataFile = "/Config/裁剪出货中心菜单.xml";
                         break;
                     case MainWindowStyleId.OrderHistory:
                         TotalTradeVisibility = Visibility.Collapsed;
-                        leftNavDataFile = (AppDomain.CurrentDomain.BaseDirectory + "/Config/历史订单菜单.xml");
+                        leftNavDataFile = ("/Config/历史订单菜单.xml");
                         break;
                     case MainWindowStyleId.Member:
                         {
@@ -178,7 +178,7 @@ namespace App.Dashboard
                         LeftNav = leftNavCache[leftNavDataFile];
                         return;
                     }
-                    var uri = new Uri(leftNavDataFile, UriKind.Absolute);
+                    var uri = new Uri(leftNavDataFile, UriKind.Relative);
                     var stream = Application.GetResourceStream(uri);
                     Task.Factory.StartNew(ResetStatics);
 
