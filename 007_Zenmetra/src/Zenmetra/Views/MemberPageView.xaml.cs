@@ -25,6 +25,13 @@ namespace Zenmetra.Views
         {
 
             InitializeComponent();
+            _instance = this;
+            ViewModel = new MemberPageViewModel();
+            ViewModel.GridMember = gcMember;
+            ViewModel.MemberReceiveDetail = MemberReceiveDetail;
+            ViewModel.MemberTrderDetail = memberTrderDetail;
+            DataContext = ViewModel;
+            ViewModel.Init();
             this.Loaded += this.Page_Loaded_Handler;
 
         }
@@ -37,8 +44,7 @@ namespace Zenmetra.Views
         private void Page_Loaded_Handler(object sender, RoutedEventArgs e)
         {
             // Loaded can fire again each time the page re-enters the visual tree, so columns and
-            // row style are applied only on the first load. ViewModel must be assigned before
-            // then.
+            // row style are applied only on the first load.
             if (!_isDataLoaded)
             {
                 _isDataLoaded = true;
