@@ -64,4 +64,55 @@ public class MainWindowTests
             Z.Sql("DELETE FROM trade WHERE TradeNo LIKE @p0", no + "%");
         }
     }
+
+    // Runs the work with the given global settings (appconfig keys C{key}) as the test leaves
+    // them, and puts back what was there before.
+    static void WithSettings(string[] keys, Action work)
+    {
+        var before = new object[keys.Length];
+        for (int i = 0; i < keys.Length; i++) before[i] = Z.Sql("SELECT CValue FROM appconfig WHERE CKey=@p0", "C" + keys[i]);
+        try { work(); }
+        finally
+        {
+            for (int i = 0; i < keys.Length; i++)
+            {
+                if (before[i] == null) Z.Sql("DELETE FROM appconfig WHERE CKey=@p0", "C" + keys[i]);
+                else Z.Sql("UPDATE appconfig SET CValue=@p1 WHERE CKey=@p0", "C" + keys[i], before[i]);
+            }
+        }
+    }
+
+    [Fact]
+    public void Settings_SaveAndReadBack()
+    {
+        WithSettings(new[] { "PrintSpeed", "LineSet", "FontSize_Grid", "SetSRV", "Printers" }, () =>
+        {
+            // As SetParams opens it: created, then Init reads the stored settings.
+            object vm = Activator.CreateInstance(Z.T("Zenmetra.ViewModels.SetParamsViewModel"));
+            Z.Call(vm, "Init");
+            Z.Set(vm, "PrintSpeedIndex", 2);
+            Z.Call(Z.Get(vm, "PrintSpeedCommand"), "Execute", new object[] { null });
+            Z.Set(vm, "PrintRecordsIndex", 1);
+            Z.Set(vm, "PrintReordItem", 3);
+            Z.Call(Z.Get(vm, "PrintRecordChangedCommand"), "Execute", new object[] { null });
+            Z.Set(vm, "PrepaidDepositSelectedIndex", 1);
+            Z.Set(vm, "CODSelectedIndex", 0);
+            Z.Set(vm, "GridFontSizeIndex", 1);
+            // Closing the window saves the rest.
+            Z.Call(vm, "SaveParams");
+
+            Assert.Equal("2", Z.Sql("SELECT CValue FROM appconfig WHERE CKey='CPrintSpeed'"));
+            Assert.Equal("14", Z.Sql("SELECT CValue FROM appconfig WHERE CKey='CFontSize_Grid'"));
+
+            object again = Activator.CreateInstance(Z.T("Zenmetra.ViewModels.SetParamsViewModel"));
+            Z.Call(again, "Init");
+            Assert.Equal(2, Z.Get(again, "PrintSpeedIndex"));
+            Assert.Equal(1, Z.Get(again, "PrintRecordsIndex"));
+            Assert.Equal(3, Z.Get(again, "PrintReordItem"));
+            Assert.Equal(false, Z.Get(again, "PrintReordIsEnable"));
+            Assert.Equal(1, Z.Get(again, "PrepaidDepositSelectedIndex"));
+            Assert.Equal(0, Z.Get(again, "CODSelectedIndex"));
+            Assert.Equal(1, Z.Get(again, "GridFontSizeIndex"));
+        });
+    }
 }

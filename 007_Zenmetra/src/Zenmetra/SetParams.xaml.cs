@@ -18,6 +18,15 @@ namespace Zenmetra
 	{
 		private StatisticStayView statisticStayView;
 
+		public SetParams()
+		{
+			InitializeComponent();
+			ViewModel = new SetParamsViewModel();
+			DataContext = ViewModel;
+			ViewModel.Init();
+			statisticStayView = new StatisticStayView(Zenmetra.ViewModels.Models.StatisticStayEnum.设置);
+		}
+
 		public SetParamsViewModel ViewModel { get; set; }
 		protected override void OnClosed(EventArgs e)
 		{

@@ -150,6 +150,27 @@ namespace Zenmetra.ViewModels
             }
             
         }
+        public SetParamsViewModel()
+        {
+            PrintSpeedCommand = new DelegateCommand(PrintSpeedChanged);
+            HotDeliveryBillCommand = new DelegateCommand(OnHotDeliveryBillChanged);
+            PrintRecordChangedCommand = new DelegateCommand(PrintRecordChanged);
+            TradeMessageChangedCommand = new DelegateCommand(TradeMessageChanged);
+            AddTBCommand = new DelegateCommand(AddTBCommandOption);
+            ImportTradeCommand = new DelegateCommand(ImportTradeCommandOption);
+            ShopListCommand = new DelegateCommand(ShopListCommandOption);
+            ItemAbbreviateCommand = new DelegateCommand(ItemAbbreviateComandOption);
+            DlyBillSettingCommand = new DelegateCommand(DlyBillSettingCommandOption);
+            DeliveryBillSettingCommand = new DelegateCommand(DeliveryBillSettingCommandOption);
+            BackupTemplateCommand = new DelegateCommand(BackupTemplateCommandOption);
+            LockPrinterCommand = new DelegateCommand(LockPrinter);
+            CalibratePrinterCommand = new DelegateCommand(CalibratePrinter);
+            DlyCorpCommand = new DelegateCommand(DlyCorpCommandOption);
+            ShowRulesCommand = new DelegateCommand(ShowRulesCommandOption);
+            PrepaidDepositChangedCommand = new DelegateCommand(PrepaidDepositChanged);
+            TemplateManageCommand = new DelegateCommand(TemplateManageOption);
+        }
+
         /// <summary>
         /// 打印机假想速度选择命令
         /// </summary>

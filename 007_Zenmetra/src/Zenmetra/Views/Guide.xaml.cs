@@ -12,6 +12,12 @@ namespace Zenmetra.Views {
     public partial class Guide : BaseWindow {
         private StatisticStayView statisticStayView;
 
+        public Guide()
+        {
+            InitializeComponent();
+            statisticStayView = new StatisticStayView(Zenmetra.ViewModels.Models.StatisticStayEnum.初始化向导);
+        }
+
         protected override void OnClosed(EventArgs e)
         {
             // Reports the "Guide" window to statisticStayView before the base close handling runs.
