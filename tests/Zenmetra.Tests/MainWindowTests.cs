@@ -115,4 +115,48 @@ public class MainWindowTests
             Assert.Equal(1, Z.Get(again, "GridFontSizeIndex"));
         });
     }
+
+    [Fact]
+    public void ServiceSettings_SaveAndOpenWithTheSavedChoices()
+    {
+        int formId = 180000 + new Random().Next(10000);
+        string key = "CExpressService_" + formId;
+        object form = Activator.CreateInstance(Z.T("Zenmetra.ViewModels.SetServiceParamsViewModel").GetConstructors()[0].GetParameters()[0].ParameterType);
+        Z.Set(form, "UserFormId", formId);
+        Z.Set(form, "DlyCorpTBCode", "YTO");
+        try
+        {
+            // As the template manager opens it for a courier form.
+            object vm = Activator.CreateInstance(Z.T("Zenmetra.ViewModels.SetServiceParamsViewModel"), form);
+            Assert.Equal("Visible", Z.Get(vm, "PayTypePanelVisibility").ToString());
+            Z.Set(vm, "PayTypeChecked", true);
+            Z.Set(vm, "PayTypeServiceSelectedIndex", 2);
+            Z.Set(vm, "SVCVIPCHECKED", true);
+            object window = Activator.CreateInstance(Type.GetType("System.Windows.Window, PresentationFramework, Version=4.0.0.0, Culture=neutral, PublicKeyToken=31bf3856ad364e35", true));
+            Z.Call(Z.Get(vm, "SaveCommand"), "Execute", window);
+
+            string saved = (string)Z.Sql("SELECT CValue FROM appconfig WHERE CKey=@p0", key);
+            Assert.Contains("\"PAYMENT_TYPE\":\"第三方月结\"", saved);
+            Assert.Contains("\"SVC_VIP\":\"√\"", saved);
+
+            object again = Activator.CreateInstance(Z.T("Zenmetra.ViewModels.SetServiceParamsViewModel"), form);
+            Assert.Equal(true, Z.Get(again, "PayTypeChecked"));
+            Assert.Equal(2, Z.Get(again, "PayTypeServiceSelectedIndex"));
+            Assert.Equal(true, Z.Get(again, "SVCVIPCHECKED"));
+            Assert.Equal(false, Z.Get(again, "SvcCodChecked"));
+        }
+        finally
+        {
+            Z.Sql("DELETE FROM appconfig WHERE CKey=@p0", key);
+        }
+    }
+
+    [Fact]
+    public void Environment_StartsFromTheProgramFolderWithoutTheRegistryKey()
+    {
+        // The registry names no install folder here (its key name is a hidden string): the
+        // repair program is started from the program folder, and the start itself is what fails.
+        object vm = Activator.CreateInstance(Z.T("App.Dashboard.MainWindowViewModel"));
+        Assert.Throws<System.ComponentModel.Win32Exception>(() => Z.Call(vm, "Environment"));
+    }
 }

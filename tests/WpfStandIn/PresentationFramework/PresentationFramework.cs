@@ -11,6 +11,8 @@ namespace System.Windows
 {
     public class FrameworkElement : UIElement
     {
+        protected internal static readonly DependencyProperty DefaultStyleKeyProperty = DependencyProperty.Register("DefaultStyleKey", typeof(object), typeof(FrameworkElement));
+
         public object DataContext { get; set; }
         public object Tag { get; set; }
     }

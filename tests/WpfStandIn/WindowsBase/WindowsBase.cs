@@ -92,6 +92,7 @@ namespace System.Windows
         public Type PropertyType { get; private set; }
         public PropertyMetadata DefaultMetadata { get; private set; }
 
+        public void OverrideMetadata(Type forType, PropertyMetadata typeMetadata) { }
         public static DependencyProperty Register(string name, Type propertyType, Type ownerType) { return Register(name, propertyType, ownerType, null); }
         public static DependencyProperty Register(string name, Type propertyType, Type ownerType, PropertyMetadata typeMetadata)
         {

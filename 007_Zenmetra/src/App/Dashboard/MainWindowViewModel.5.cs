@@ -235,9 +235,9 @@ namespace App.Dashboard
         {
             try
             {
-                // Any failure, including a null backupTarget, is caught and reported by message
-                // instead of propagating.
-                var filepath = (string)CombinePaths(backupTarget.ToString(), GetText(257132));
+                // Any failure is caught and reported by message instead of propagating. Without
+                // the registry key the program folder is used, as Environment does.
+                var filepath = (string)CombinePaths((backupTarget ?? GetRootPath()).ToString(), GetText(257132));
                 StartProcess(filepath);
             }
             catch
@@ -255,7 +255,7 @@ namespace App.Dashboard
                 // Registry.GetValue returns null only when the key is missing. A missing value
                 // under an existing key yields the empty default, so the root path is used only
                 // when the key is absent.
-                var DataBase = Registry.GetValue((string)GetText(21268), (string)GetText(21340), "");
+                var DataBase = ReadRegistryValue(GetText(21268), GetText(21340), "");
                 if (DataBase != null)
                     AllUsersProfile = DataBase.ToString();
                 else

@@ -31,13 +31,28 @@ namespace Zenmetra.ViewModels
         /// <summary>
         /// 用户快递公司服务类
         /// </summary>
-        private readonly DlyCorp _dlyCorpBll;
+        private readonly Zenmetra.BLL.DlyCorp _dlyCorpBll;
 
         public SetServiceParamsViewModel(UserDlyFormsInfo userDlyFormsInfo)
         {
             _userDlyFormsInfo = userDlyFormsInfo;
-            _dlyCorpBll = new DlyCorp();
+            _dlyCorpBll = new Zenmetra.BLL.DlyCorp();
             InitServiceParams(userDlyFormsInfo.DlyCorpTBCode);
+            // The choices saved for this user form are shown again, through the inverses of the
+            // mappings SaveCommandExecute writes with.
+            string saved = AppConfigHelper.ReadConfigValue(String.Format("ExpressService_{0}", userDlyFormsInfo.UserFormId));
+            if (!string.IsNullOrEmpty(saved))
+            {
+                ExpressService service = JsonConvert.DeserializeObject<ExpressService>(saved);
+                SVCVIPCHECKED = service.SVC_VIP == "√";
+                SVCRECEIVERPAYCHECKED = service.SVC_RECEIVER_PAY == "√";
+                SVCPRIORDELIVERYCHECKED = service.SVC_PRIOR_DELIVERY == "√";
+                DELIVERYHEAVYCHECKED = service.DELIVERY_HEAVY == "√";
+                SvcCodChecked = service.SVC_COD == "√";
+                PayTypeChecked = !string.IsNullOrEmpty(service.PAYMENT_TYPE);
+                PayTypeServiceSelectedIndex = GetPayType(service.PAYMENT_TYPE);
+                ExpressServiceSelectedIndex = GetTimedDelivery(service.TIMEDDELIVERY);
+            }
         }
 
         /// <summary>
