@@ -13,6 +13,10 @@ namespace Zenmetra
         {
             // Named elements lblVer, lblBuild and btnClose stay null until this runs.
             this.InitializeComponent();
+            System.Version version = Persistence.StartupHelper.AssemblyVersion;
+            lblVer.Content = version.ToString();
+            lblBuild.Content = version.Build.ToString();
+            btnClose.Click += delegate { Close(); };
         }
     }
 }

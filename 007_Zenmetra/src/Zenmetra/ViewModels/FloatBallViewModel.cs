@@ -54,7 +54,7 @@ namespace Zenmetra.ViewModels
         /// <summary>
         /// 透明值
         /// </summary>
-        float opacityValue;
+        float opacityValue = 1f;
         /// <summary>
         /// 透明
         /// </summary>
@@ -256,7 +256,7 @@ namespace Zenmetra.ViewModels
                                 {
                                     try
                                     {
-                                        ToolTip = string.Format("您有{0}个待付款订单.", loginInfo.ShopName, list.Count);
+                                        ToolTip = string.Format("您有{0}个待付款订单.", list.Count);
                                     }
                                     catch (Exception)
                                     {

@@ -29,7 +29,7 @@ namespace Zenmetra.ViewModels
         private int InitNum = 0;
 
         private RegisterActivity _registerActivity;
-        private bool _getVerifyCodeEnabled;
+        private bool _getVerifyCodeEnabled = true;
         private bool _ActivateVerifyCodeEnabled;
         private string _getVerifyCodeContent;
         private string _ActivateVerifyCodeContent;
