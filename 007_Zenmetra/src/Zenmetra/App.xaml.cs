@@ -128,7 +128,7 @@ namespace Zenmetra
                     }
                     if (needWarning)
                     {
-                        string dirPath = Path.Combine(SysConfig.RootPath, "Temp");
+                        string dirPath = Path.Combine(SysConfig.RootPath, "ZenmetraUpdate.exe");
                         Process.Start(dirPath);
                         Shutdown();
                         return;

@@ -256,6 +256,9 @@ namespace App.Dashboard
             LoadSkinItems();
             isExportAllowed = false;
             AppConfigLoad();
+            // The shops' notices and the trade reminders start with the window.
+            ScheduleInitialization();
+            Zenmetra.Controller.MessageController.InitTimer();
             LoadSystemTip();
         }
     }

@@ -9,11 +9,12 @@ namespace Zenmetra.Views
     public partial class MatrixVersionTip : BaseWindow
     {
         /// <summary>
-        /// The page has no element for the tip text yet, so it is not shown.
+        /// Shows the tip text, as VersionTip shows its message.
         /// </summary>
         public MatrixVersionTip(string tipText)
         {
             InitializeComponent();
+            this.DataContext = new { ContentMsg = tipText };
         }
     }
 }
