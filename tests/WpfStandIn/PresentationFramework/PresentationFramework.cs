@@ -11,6 +11,7 @@ namespace System.Windows
 {
     public class FrameworkElement : UIElement
     {
+        public string Name { get; set; } = "";
         protected internal static readonly DependencyProperty DefaultStyleKeyProperty = DependencyProperty.Register("DefaultStyleKey", typeof(object), typeof(FrameworkElement));
 
         public object DataContext { get; set; }
@@ -105,6 +106,8 @@ namespace System.Windows.Controls
     {
     }
 
+    public enum ScrollBarVisibility { Disabled, Auto, Hidden, Visible }
+
     public class Control : FrameworkElement
     {
     }
@@ -142,6 +145,12 @@ namespace System.Windows.Controls
         public string Text { get; set; } = "";
         public int SelectionStart { get; set; }
     }
+
+    public class SelectionChangedEventArgs : RoutedEventArgs
+    {
+    }
+
+    public delegate void SelectionChangedEventHandler(object sender, SelectionChangedEventArgs e);
 
     public class ComboBox : Primitives.Selector
     {
@@ -188,6 +197,7 @@ namespace System.Windows.Controls.Primitives
     public class Selector : ItemsControl
     {
         public object SelectedItem { get; set; }
+        public event SelectionChangedEventHandler SelectionChanged;
         public int SelectedIndex { get { return Items.IndexOf(SelectedItem); } set { SelectedItem = value < 0 ? null : Items[value]; } }
     }
 }
