@@ -248,6 +248,9 @@ namespace App.Dashboard
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void InitializeMainWindow()
         {
+            // The shops' notices and the trade reminders start with the window.
+            ScheduleInitialization();
+            Zenmetra.Controller.MessageController.InitTimer();
             // The flag lets the null-button call load the default Order page. It is cleared before
             // startup settings, so later clicks must supply a button.
             isExportAllowed = true;
@@ -256,9 +259,6 @@ namespace App.Dashboard
             LoadSkinItems();
             isExportAllowed = false;
             AppConfigLoad();
-            // The shops' notices and the trade reminders start with the window.
-            ScheduleInitialization();
-            Zenmetra.Controller.MessageController.InitTimer();
             LoadSystemTip();
         }
     }
