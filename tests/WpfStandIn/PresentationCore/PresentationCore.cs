@@ -1,6 +1,6 @@
 // Stands for WPF's PresentationCore, for the tests under Mono only (Mono has no WPF): the base of the
 // windows and controls, the click handler's argument type, and Visibility, which view models hold in
-// fields. Built into the test output only; on Windows the real assembly loads from the GAC first.
+// fields; the input and drag event types and ImageSource that view models and windows name. Built into the test output only; on Windows the real assembly loads from the GAC first.
 using System.Reflection;
 using System.Windows.Threading;
 

@@ -1,7 +1,9 @@
 // Stands for WPF's PresentationFramework, for the tests under Mono only (Mono has no WPF): the
 // window (with the dialog result a view model sets), the combo box and text box it names, and a message box that writes its text to the console and
-// answers OK, or No to a yes/no question (the tests decline to reopen the program). Built into the test
-// output only.
+// answers OK, or No to a yes/no question (the tests decline to reopen the program); the element and
+// control bases, pages, tree views, toggle buttons and the multi-selector the grid stand-in derives
+// from (items follow ItemsSource; nothing is drawn), and a LoadComponent that loads nothing. Built into
+// the test output only.
 using System.Collections;
 using System.Reflection;
 

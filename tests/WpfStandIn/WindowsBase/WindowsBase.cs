@@ -1,7 +1,8 @@
 // Stands for WPF's WindowsBase, for the tests under Mono only: Mono's own WindowsBase leaves
 // Dispatcher.Invoke/BeginInvoke (with or without a priority) unimplemented. One queue per
 // thread, run by PushFrame; Invoke from another thread waits for its turn there, as in WPF. Built into
-// the test output only, where it loads before Mono's copy.
+// the test output only, where it loads before Mono's copy. Dependency properties keep their values
+// per object and call their change callback.
 using System.Collections.Concurrent;
 using System.Reflection;
 using System.Threading;
