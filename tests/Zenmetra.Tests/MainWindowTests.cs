@@ -27,7 +27,7 @@ public class MainWindowTests
     }
 
     [Fact]
-    public void OrderPage_AuditButtonMarksTheCheckedTradesAudited()
+    public void OrderPage_AuditButtonsMarkTheCheckedTrades()
     {
         object vm = OrderPage();
         object trades = Z.Get(vm, "TradeList");
@@ -50,12 +50,18 @@ public class MainWindowTests
             Z.Set(grid, "DataContext", vm);
             Z.Set(grid, "ItemsSource", trades);
 
-            Click(vm, "Audit");
+            // The main window's 操作 menu reaches the page shown.
+            object main = Activator.CreateInstance(Z.T("App.Dashboard.MainWindowViewModel"));
+            object page = Activator.CreateInstance(Type.GetType("System.Windows.Controls.Page, PresentationFramework, Version=4.0.0.0, Culture=neutral, PublicKeyToken=31bf3856ad364e35", true));
+            Z.Set(page, "DataContext", vm);
+            Z.Set(main, "FramePageView", page);
+            Click(main, "Audit");
 
             // Only the checked trade is audited.
             Assert.Equal(1, Convert.ToInt32(Z.Sql("SELECT AuditStatus FROM trade WHERE TradeNo=@p0", no + 0)));
             Assert.Equal(0, Convert.ToInt32(Z.Sql("SELECT AuditStatus FROM trade WHERE TradeNo=@p0", no + 1)));
 
+            // The page's own menu.
             Click(vm, "Unaudit");
             Assert.Equal(0, Convert.ToInt32(Z.Sql("SELECT AuditStatus FROM trade WHERE TradeNo=@p0", no + 0)));
         }
