@@ -1,8 +1,9 @@
 // Stands for WPF's PresentationFramework, for the tests under Mono only (Mono has no WPF): the
 // window (with the dialog result a view model sets), the combo box and text box it names, and a message box that writes its text to the console and
-// answers OK, or No to a yes/no question (the tests decline to reopen the program); the control, selector
-// and layout types that the DevExpress stand-in's grid and the main window's named controls derive from or
-// hold (declarations). Built into the test output only.
+// answers OK, or No to a yes/no question (the tests decline to reopen the program); the element and
+// control bases, pages, tree views, toggle buttons and the multi-selector the grid stand-in derives
+// from (items follow ItemsSource; nothing is drawn), a LoadComponent that loads nothing, and the layout
+// types the main window's named controls hold (declarations). Built into the test output only.
 using System.Collections;
 using System.Reflection;
 using System.Windows.Threading;
@@ -13,13 +14,40 @@ namespace System.Windows
 {
     public class FrameworkElement : UIElement
     {
+        public string Name { get; set; } = "";
+        protected internal static readonly DependencyProperty DefaultStyleKeyProperty = DependencyProperty.Register("DefaultStyleKey", typeof(object), typeof(FrameworkElement));
+
         public object DataContext { get; set; }
+        public object Tag { get; set; }
         public virtual void BeginInit() { }
         public virtual void EndInit() { }
     }
 
-    public class FrameworkContentElement : ContentElement
+    [Flags]
+    public enum FrameworkPropertyMetadataOptions { None = 0, BindsTwoWayByDefault = 256 }
+
+    public class FrameworkPropertyMetadata : PropertyMetadata
     {
+        public FrameworkPropertyMetadata() { }
+        public FrameworkPropertyMetadata(object defaultValue) : base(defaultValue) { }
+        public FrameworkPropertyMetadata(object defaultValue, PropertyChangedCallback propertyChangedCallback) : base(defaultValue, propertyChangedCallback) { }
+        public FrameworkPropertyMetadata(object defaultValue, FrameworkPropertyMetadataOptions flags) : base(defaultValue) { }
+        public FrameworkPropertyMetadata(object defaultValue, FrameworkPropertyMetadataOptions flags, PropertyChangedCallback propertyChangedCallback) : base(defaultValue, propertyChangedCallback) { }
+    }
+
+    public class RoutedPropertyChangedEventArgs<T> : RoutedEventArgs
+    {
+        public RoutedPropertyChangedEventArgs(T oldValue, T newValue) { OldValue = oldValue; NewValue = newValue; }
+        public T OldValue { get; }
+        public T NewValue { get; }
+    }
+
+    public delegate void RoutedPropertyChangedEventHandler<T>(object sender, RoutedPropertyChangedEventArgs<T> e);
+
+    public class Application
+    {
+        // The views' generated InitializeComponent loads their XAML through this; nothing is loaded here.
+        public static void LoadComponent(object component, Uri resourceLocator) { }
     }
 
     public enum HorizontalAlignment { Left, Center, Right, Stretch }
@@ -32,10 +60,15 @@ namespace System.Windows
         public double Bottom { get; set; }
     }
 
+    public enum GridUnitType { Auto, Pixel, Star }
+
     public struct GridLength
     {
-        public bool IsAbsolute { get; }
+        public GridLength(double value) : this(value, GridUnitType.Pixel) { }
+        public GridLength(double value, GridUnitType type) { Value = value; GridUnitType = type; }
         public double Value { get; }
+        public GridUnitType GridUnitType { get; }
+        public bool IsAbsolute { get { return GridUnitType == GridUnitType.Pixel; } }
     }
 
     public abstract class FrameworkTemplate : DispatcherObject
@@ -46,14 +79,21 @@ namespace System.Windows
     {
     }
 
-    public class Window : Controls.Control
+    public class FrameworkContentElement : ContentElement
     {
-        public void Close() { }
-        public bool? DialogResult { get; set; }
-        public WindowStartupLocation WindowStartupLocation { get; set; }
+        public object DataContext { get; set; }
+        public object Tag { get; set; }
+    }
+
+    public class Window : Controls.ContentControl
+    {
         // A window can't be shown here: a test that reaches one fails there.
         public void Show() { throw new NotSupportedException("no WPF window under Mono"); }
         public bool? ShowDialog() { throw new NotSupportedException("no WPF window under Mono"); }
+        public Window Owner { get; set; }
+        public WindowStartupLocation WindowStartupLocation { get; set; }
+        public void Close() { }
+        public bool? DialogResult { get; set; }
         protected virtual void OnClosed(EventArgs e) { }
     }
 
@@ -77,19 +117,43 @@ namespace System.Windows
 
 namespace System.Windows.Controls
 {
-    public class ItemCollection : ArrayList
+    public class ItemCollection : Data.CollectionView
     {
     }
+
+    public enum ScrollBarVisibility { Disabled, Auto, Hidden, Visible }
 
     public class Control : FrameworkElement
     {
         protected virtual void OnMouseDoubleClick(Input.MouseButtonEventArgs e) { }
     }
 
+    public class ContentControl : Control
+    {
+    }
+
+    public class Page : FrameworkElement
+    {
+    }
+
     public class ItemsControl : Control
     {
+        IEnumerable itemsSource;
+
         public ItemCollection Items { get; } = new ItemCollection();
-        public IEnumerable ItemsSource { get; set; }
+
+        // The items are those of the source when it is set.
+        public IEnumerable ItemsSource
+        {
+            get { return itemsSource; }
+            set { itemsSource = value; Items.Clear(); if (value != null) foreach (object item in value) Items.Add(item); }
+        }
+    }
+
+    public class TreeView : ItemsControl
+    {
+        public object SelectedItem { get; set; }
+        public event RoutedPropertyChangedEventHandler<object> SelectedItemChanged;
     }
 
     public class TextBox : Control
@@ -98,23 +162,17 @@ namespace System.Windows.Controls
         public int SelectionStart { get; set; }
     }
 
+    public class SelectionChangedEventArgs : RoutedEventArgs
+    {
+    }
+
+    public delegate void SelectionChangedEventHandler(object sender, SelectionChangedEventArgs e);
+
     public class ComboBox : Primitives.Selector
     {
     }
 
-    public class TreeView : ItemsControl
-    {
-    }
-
-    public abstract class Panel : FrameworkElement
-    {
-    }
-
-    public class WrapPanel : Panel
-    {
-    }
-
-    public class ContentControl : Control
+    public class ListBox : Primitives.Selector
     {
     }
 
@@ -126,6 +184,14 @@ namespace System.Windows.Controls
     {
     }
 
+    public abstract class Panel : FrameworkElement
+    {
+    }
+
+    public class WrapPanel : Panel
+    {
+    }
+
     public class Image : FrameworkElement
     {
     }
@@ -134,29 +200,25 @@ namespace System.Windows.Controls
     {
         public string Text { get; set; }
     }
+}
 
-    public class SelectionChangedEventArgs : RoutedEventArgs
+namespace System.Windows.Data
+{
+    public class CollectionView : ArrayList
     {
+        public virtual void Refresh() { }
     }
-
-    public delegate void SelectionChangedEventHandler(object sender, SelectionChangedEventArgs e);
 }
 
 namespace System.Windows.Controls.Primitives
 {
-    public class Selector : ItemsControl
-    {
-        public object SelectedItem { get; set; }
-        public int SelectedIndex { get { return Items.IndexOf(SelectedItem); } set { SelectedItem = value < 0 ? null : Items[value]; } }
-        public event SelectionChangedEventHandler SelectionChanged;
-    }
-
-    public abstract class ButtonBase : ContentControl
+    public class ButtonBase : ContentControl
     {
     }
 
     public class ToggleButton : ButtonBase
     {
+        public bool? IsChecked { get; set; } = false;
     }
 
     public class Popup : FrameworkElement
@@ -165,7 +227,14 @@ namespace System.Windows.Controls.Primitives
 
     public abstract class MultiSelector : Selector
     {
-        protected bool CanSelectMultipleItems { get; set; }
         public IList SelectedItems { get; } = new ArrayList();
+        protected bool CanSelectMultipleItems { get; set; }
+    }
+
+    public class Selector : ItemsControl
+    {
+        public object SelectedItem { get; set; }
+        public event SelectionChangedEventHandler SelectionChanged;
+        public int SelectedIndex { get { return Items.IndexOf(SelectedItem); } set { SelectedItem = value < 0 ? null : Items[value]; } }
     }
 }

@@ -1,0 +1,168 @@
+using System;
+using System.Collections;
+using System.Reflection;
+using Xunit;
+
+// The main window's pages and system items, without a window, under Mono against the local MariaDB.
+public class MainWindowTests
+{
+    static readonly Type GridType = Z.T("App.Trading.TradeGridViewModel").GetProperty("GridTrade").PropertyType;
+
+    // The Order page's view model as OrderPageView makes it: created, then handed the page's
+    // grids, popup grid and label tree.
+    static object OrderPage()
+    {
+        object vm = Activator.CreateInstance(Z.T("TradeManagement.TradeListViewModel"));
+        Z.Set(vm, "GridTrade", Activator.CreateInstance(GridType));
+        Z.Set(vm, "TradeDetail", Activator.CreateInstance(GridType));
+        Z.Set(vm, "PopupReachable", Activator.CreateInstance(GridType));
+        Z.Call(vm, "SetTradeTree", Activator.CreateInstance(Type.GetType("System.Windows.Controls.TreeView, PresentationFramework, Version=4.0.0.0, Culture=neutral, PublicKeyToken=31bf3856ad364e35", true)));
+        return vm;
+    }
+
+    static void Click(object vm, string buttonId)
+    {
+        object command = Z.Get(vm, "ButtonMenuItemClickCommand");
+        Z.Call(command, "Execute", Enum.Parse(Z.T("Zenmetra.ViewModels.ButtonId"), buttonId));
+    }
+
+    [Fact]
+    public void OrderPage_AuditButtonsMarkTheCheckedTrades()
+    {
+        object vm = OrderPage();
+        object trades = Z.Get(vm, "TradeList");
+        Type tradeType = trades.GetType().GetGenericArguments()[0];
+        string no = "T18-" + Guid.NewGuid().ToString("N").Substring(0, 12);
+        object bll = Activator.CreateInstance(Z.T("TradeManagement.TradeListViewModel").GetField("tradeService", Z.Any).FieldType);
+        object[] made = new object[2];
+        try
+        {
+            for (int i = 0; i < 2; i++)
+            {
+                object trade = Activator.CreateInstance(tradeType);
+                Z.Set(trade, "TradeNo", no + i);
+                Z.Set(trade, "TradeId", Z.Call(bll, "Add", trade));
+                Z.Set(trade, "IsSelected", i == 0);
+                ((IList)trades).Add(trade);
+                made[i] = trade;
+            }
+            object grid = Z.Get(vm, "gridTrade");
+            Z.Set(grid, "DataContext", vm);
+            Z.Set(grid, "ItemsSource", trades);
+
+            // The main window's 操作 menu reaches the page shown.
+            object main = Activator.CreateInstance(Z.T("App.Dashboard.MainWindowViewModel"));
+            object page = Activator.CreateInstance(Type.GetType("System.Windows.Controls.Page, PresentationFramework, Version=4.0.0.0, Culture=neutral, PublicKeyToken=31bf3856ad364e35", true));
+            Z.Set(page, "DataContext", vm);
+            Z.Set(main, "FramePageView", page);
+            Click(main, "Audit");
+
+            // Only the checked trade is audited.
+            Assert.Equal(1, Convert.ToInt32(Z.Sql("SELECT AuditStatus FROM trade WHERE TradeNo=@p0", no + 0)));
+            Assert.Equal(0, Convert.ToInt32(Z.Sql("SELECT AuditStatus FROM trade WHERE TradeNo=@p0", no + 1)));
+
+            // The page's own menu.
+            Click(vm, "Unaudit");
+            Assert.Equal(0, Convert.ToInt32(Z.Sql("SELECT AuditStatus FROM trade WHERE TradeNo=@p0", no + 0)));
+        }
+        finally
+        {
+            Z.Sql("DELETE FROM trade WHERE TradeNo LIKE @p0", no + "%");
+        }
+    }
+
+    // Runs the work with the given global settings (appconfig keys C{key}) as the test leaves
+    // them, and puts back what was there before.
+    static void WithSettings(string[] keys, Action work)
+    {
+        var before = new object[keys.Length];
+        for (int i = 0; i < keys.Length; i++) before[i] = Z.Sql("SELECT CValue FROM appconfig WHERE CKey=@p0", "C" + keys[i]);
+        try { work(); }
+        finally
+        {
+            for (int i = 0; i < keys.Length; i++)
+            {
+                if (before[i] == null) Z.Sql("DELETE FROM appconfig WHERE CKey=@p0", "C" + keys[i]);
+                else Z.Sql("UPDATE appconfig SET CValue=@p1 WHERE CKey=@p0", "C" + keys[i], before[i]);
+            }
+        }
+    }
+
+    [Fact]
+    public void Settings_SaveAndReadBack()
+    {
+        WithSettings(new[] { "PrintSpeed", "LineSet", "FontSize_Grid", "SetSRV", "Printers" }, () =>
+        {
+            // As SetParams opens it: created, then Init reads the stored settings.
+            object vm = Activator.CreateInstance(Z.T("Zenmetra.ViewModels.SetParamsViewModel"));
+            Z.Call(vm, "Init");
+            Z.Set(vm, "PrintSpeedIndex", 2);
+            Z.Call(Z.Get(vm, "PrintSpeedCommand"), "Execute", new object[] { null });
+            Z.Set(vm, "PrintRecordsIndex", 1);
+            Z.Set(vm, "PrintReordItem", 3);
+            Z.Call(Z.Get(vm, "PrintRecordChangedCommand"), "Execute", new object[] { null });
+            Z.Set(vm, "PrepaidDepositSelectedIndex", 1);
+            Z.Set(vm, "CODSelectedIndex", 0);
+            Z.Set(vm, "GridFontSizeIndex", 1);
+            // Closing the window saves the rest.
+            Z.Call(vm, "SaveParams");
+
+            Assert.Equal("2", Z.Sql("SELECT CValue FROM appconfig WHERE CKey='CPrintSpeed'"));
+            Assert.Equal("14", Z.Sql("SELECT CValue FROM appconfig WHERE CKey='CFontSize_Grid'"));
+
+            object again = Activator.CreateInstance(Z.T("Zenmetra.ViewModels.SetParamsViewModel"));
+            Z.Call(again, "Init");
+            Assert.Equal(2, Z.Get(again, "PrintSpeedIndex"));
+            Assert.Equal(1, Z.Get(again, "PrintRecordsIndex"));
+            Assert.Equal(3, Z.Get(again, "PrintReordItem"));
+            Assert.Equal(false, Z.Get(again, "PrintReordIsEnable"));
+            Assert.Equal(1, Z.Get(again, "PrepaidDepositSelectedIndex"));
+            Assert.Equal(0, Z.Get(again, "CODSelectedIndex"));
+            Assert.Equal(1, Z.Get(again, "GridFontSizeIndex"));
+        });
+    }
+
+    [Fact]
+    public void ServiceSettings_SaveAndOpenWithTheSavedChoices()
+    {
+        int formId = 180000 + new Random().Next(10000);
+        string key = "CExpressService_" + formId;
+        object form = Activator.CreateInstance(Z.T("Zenmetra.ViewModels.SetServiceParamsViewModel").GetConstructors()[0].GetParameters()[0].ParameterType);
+        Z.Set(form, "UserFormId", formId);
+        Z.Set(form, "DlyCorpTBCode", "YTO");
+        try
+        {
+            // As the template manager opens it for a courier form.
+            object vm = Activator.CreateInstance(Z.T("Zenmetra.ViewModels.SetServiceParamsViewModel"), form);
+            Assert.Equal("Visible", Z.Get(vm, "PayTypePanelVisibility").ToString());
+            Z.Set(vm, "PayTypeChecked", true);
+            Z.Set(vm, "PayTypeServiceSelectedIndex", 2);
+            Z.Set(vm, "SVCVIPCHECKED", true);
+            object window = Activator.CreateInstance(Type.GetType("System.Windows.Window, PresentationFramework, Version=4.0.0.0, Culture=neutral, PublicKeyToken=31bf3856ad364e35", true));
+            Z.Call(Z.Get(vm, "SaveCommand"), "Execute", window);
+
+            string saved = (string)Z.Sql("SELECT CValue FROM appconfig WHERE CKey=@p0", key);
+            Assert.Contains("\"PAYMENT_TYPE\":\"第三方月结\"", saved);
+            Assert.Contains("\"SVC_VIP\":\"√\"", saved);
+
+            object again = Activator.CreateInstance(Z.T("Zenmetra.ViewModels.SetServiceParamsViewModel"), form);
+            Assert.Equal(true, Z.Get(again, "PayTypeChecked"));
+            Assert.Equal(2, Z.Get(again, "PayTypeServiceSelectedIndex"));
+            Assert.Equal(true, Z.Get(again, "SVCVIPCHECKED"));
+            Assert.Equal(false, Z.Get(again, "SvcCodChecked"));
+        }
+        finally
+        {
+            Z.Sql("DELETE FROM appconfig WHERE CKey=@p0", key);
+        }
+    }
+
+    [Fact]
+    public void Environment_StartsFromTheProgramFolderWithoutTheRegistryKey()
+    {
+        // The registry names no install folder here (its key name is a hidden string): the
+        // repair program is started from the program folder, and the start itself is what fails.
+        object vm = Activator.CreateInstance(Z.T("App.Dashboard.MainWindowViewModel"));
+        Assert.Throws<System.ComponentModel.Win32Exception>(() => Z.Call(vm, "Environment"));
+    }
+}
