@@ -24,6 +24,14 @@ namespace BackupTemplates
     /// </summary>
     internal class BackupViewModel : ZenmetraViewModel
     {
+        public BackupViewModel()
+        {
+            BackupCommand = new DelegateCommand(Backup);
+            UpdateBackupCommand = new DelegateCommand(UpdateBackup);
+            DownBackupCommand = new DelegateCommand(DownBackup);
+            DeleteBackupCommand = new DelegateCommand(DeleteBackup);
+        }
+
         #region BackupCommand
         private DelegateCommand backupCommand;
         public DelegateCommand BackupCommand

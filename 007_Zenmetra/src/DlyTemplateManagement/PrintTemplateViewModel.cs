@@ -49,6 +49,15 @@ namespace DlyTemplateManagement
         public DelegateCommand ShopSelectedCommand { get; set; }
         public DelegateCommand OpenJdDzmdServiceCommand { get; set; }
         public DelegateCommand OpenDzmdServiceCommand { get; set; }
+        public PrintTemplateViewModel()
+        {
+            syncRoot = new object();
+            SelectSysTemplateCommand = new DelegateCommand<MdType>(SelectTemplateCommandExecute);
+            ShopSelectedCommand = new DelegateCommand(OpenDzOpenWindow);
+            OpenJdDzmdServiceCommand = new DelegateCommand(OpenJdDzmdServiceCommandExecute);
+            OpenDzmdServiceCommand = new DelegateCommand(OpenDzmdServiceCommandExecute);
+            ShoplistBinding = new ShoplistBindingViewModel { ShopList = new ObservableCollection<LoginInfo>(LoginSupport.ShopLoader.LoadShopCollection().List) };
+        }
         public ShoplistBindingViewModel ShoplistBinding
         {
             get { return (ShoplistBindingViewModel)_ShoplistSelectedItem; }

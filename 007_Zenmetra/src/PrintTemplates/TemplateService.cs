@@ -491,7 +491,7 @@ namespace PrintTemplates
             // _companyTemplates holds only two keys. Any other Company throws
             // KeyNotFoundException, which TryBuildTemplateForm returns as the message.
             string templateName = ResourceLookup.GetString2(23408) + _companyTemplates[cnTemplate.Company];
-            string sourceFile = Path.Combine(SysConfig.TemplateFilePath, templateName + ".text");
+            string sourceFile = Path.Combine(SysConfig.TemplateFilePath, templateName + ResourceLookup.GetString2(42100));
             string destFile = GetTemplateFilePath(cnTemplate.TemplateName);
             // A missing source file returns without registering a form, and the caller still gets
             // "".
@@ -536,7 +536,7 @@ namespace PrintTemplates
             // Same two-key lookup, keyed here by the matched corp's name rather than by a field of
             // the template.
             string templateName = ResourceLookup.GetString2(23408) + _companyTemplates[corp.Name];
-            string sourceFile = Path.Combine(SysConfig.TemplateFilePath, templateName + ".text");
+            string sourceFile = Path.Combine(SysConfig.TemplateFilePath, templateName + ResourceLookup.GetString2(42100));
             string destFile = GetTemplateFilePath(cnTemplate.TemplateName);
             if (!File.Exists(sourceFile))
             {
@@ -566,10 +566,10 @@ namespace PrintTemplates
         {
             string baseDir = Path.GetFullPath(string.IsNullOrEmpty(SysConfig.TemplateFilePath) ? "." : SysConfig.TemplateFilePath);
             string prefix = baseDir.EndsWith(Path.DirectorySeparatorChar.ToString()) ? baseDir : baseDir + Path.DirectorySeparatorChar;
-            string path = Path.GetFullPath(Path.Combine(baseDir, name + ".text"));
+            string path = Path.GetFullPath(Path.Combine(baseDir, name + ResourceLookup.GetString2(42100)));
             // The prefix always ends with a separator, so a sibling folder such as C:\T2 does not
             // pass as being inside C:\T. For example, with base C:\T, the name "..\x" resolves to
-            // C:\x.text and throws, while "a" gives C:\T\a.text.
+            // C:\x plus the template extension and throws, while "a" gives C:\T\a plus that extension.
             if (!path.StartsWith(prefix, StringComparison.OrdinalIgnoreCase))
             {
                 throw new ArgumentException("Invalid template name: " + name);

@@ -27,6 +27,10 @@ namespace TemplateDownloader
         private object _isSelected;
         ObservableCollection<TemplateRecord> _templateInfos;
         public DelegateCommand<GridControl> DownSysTemplateCommand { get; set; }
+        public TemplateDownloadViewModel()
+        {
+            DownSysTemplateCommand = new DelegateCommand<GridControl>(DownSysTemplate);
+        }
         public  ObservableCollection<TemplateRecord> TemplateInfos
         {
             get { return _templateInfos; }
@@ -229,7 +233,7 @@ namespace TemplateDownloader
                         }
                         // The saved file is named after the form name, so the record and its XML
                         // file share a name.
-                        formFileName = string.Format("{0}.xml", udfInfo1.FormName);
+                        formFileName = udfInfo1.FormName + Resources2.ResourceLookup.GetString2(42100);
                         string fileName12 = Path.Combine(templateFilePath, formFileName);
                         File.Copy(tmpNamePath, fileName12, true);
 

@@ -75,8 +75,8 @@ namespace Zenmetra.Helper {
             // The stock layout is the file named by the looked-up prefix plus the new name;
             // without it nothing is copied or inserted.
             string sourceTemplateName = LookupString (23408) + newtemplateName;
-            string userFormsdefaultPath = Path.Combine (SysConfig.TemplateFilePath, sourceTemplateName + ".xml");
-            string userFormsPath = Path.Combine (SysConfig.TemplateFilePath, newtemplateName + ".xml");
+            string userFormsdefaultPath = Path.Combine (SysConfig.TemplateFilePath, sourceTemplateName + LookupString (42100));
+            string userFormsPath = Path.Combine (SysConfig.TemplateFilePath, newtemplateName + LookupString (42100));
             if (!File.Exists (userFormsdefaultPath)) {
                 return;
             }

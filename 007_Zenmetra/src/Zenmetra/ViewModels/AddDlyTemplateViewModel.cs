@@ -111,7 +111,7 @@ namespace Zenmetra.ViewModels
 
             var dirInfo = new DirectoryInfo(SysConfig.TemplateFilePath);
 
-            var fileInfo = dirInfo.GetFiles("*.xml", SearchOption.TopDirectoryOnly);
+            var fileInfo = dirInfo.GetFiles("*" + Resources2.ResourceLookup.GetString2(42100), SearchOption.TopDirectoryOnly);
             // Add lists only files whose name starts with "C"; the other branch lists only files
             // that do not.
             if (ActType == ActionType.Add)

@@ -818,7 +818,7 @@ namespace Zenmetra.ViewModels
             string bgPictureFile;
             // The file name is the template name, which is also the key PrintTestExecute passes as
             // DlyFrom.
-            this.templateFile = Path.Combine(SysConfig.TemplateFilePath, templateName + ".xml");
+            this.templateFile = Path.Combine(SysConfig.TemplateFilePath, templateName + GetLocalizedString(42100));
             if (!isNew)
             {
                 // For an existing record a missing source picture only triggers a warning, and the

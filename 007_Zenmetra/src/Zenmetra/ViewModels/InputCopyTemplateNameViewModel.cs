@@ -42,11 +42,11 @@ namespace Zenmetra.ViewModels
             // blank names.
             var templateName = InputTemplateName.Trim();
             var dir = new DirectoryInfo(SysConfig.TemplateFilePath);
-            var templateFiles = dir.GetFiles("*.tdpt",SearchOption.TopDirectoryOnly);
+            var templateFiles = dir.GetFiles("*" + Resources2.ResourceLookup.GetString2(42100),SearchOption.TopDirectoryOnly);
             foreach (var tf in templateFiles)
             {
-                // The match ignores case and only looks at .tdpt files directly in the template
-                // folder. The trimmed name is compared, so " A " clashes with a.tdpt.
+                // The match ignores case and only looks at template files directly in the template
+                // folder. The trimmed name is compared, so " A " clashes with the template a.
                 if (templateName.Equals(Path.GetFileNameWithoutExtension(tf.Name),StringComparison.OrdinalIgnoreCase))
                 {
                     MessageBoxHelper.ShowMessage("提示", "模版名称已经存在！", MessageBoxButton.OK, MessageBoxImage.Exclamation);

@@ -120,7 +120,7 @@ namespace Zenmetra.ViewModels
             {
                 printTemplate.PaperHeight = Convert.ToSingle(node.Value);
             }
-            node = xe.Attributes["printerMargin"];
+            node = xe.Attributes["margin"];
             if (node != null && node.Value.Length > 0)
             {
                 // Margins use "left:top"; with fewer than two parts both stay 0, and parts after

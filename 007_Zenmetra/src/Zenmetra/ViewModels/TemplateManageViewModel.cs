@@ -73,6 +73,38 @@ namespace Zenmetra.ViewModels
         public DevExpress.Mvvm.DelegateCommand SetPrinterCommand { get; set; }
         public DevExpress.Mvvm.DelegateCommand<Zenmetra.Models.UserDlyFormsInfo> EditServiceCommand { get; set; }
         public DevExpress.Mvvm.DelegateCommand<Zenmetra.Models.UserDlyFormsInfo> DzmdUseSearchCommand { get; set; }
+        public TemplateManageViewModel()
+        {
+            userDlyFormsBll = new UserDlyForms();
+            ws = new WebSocketController();
+            ws.ErrorEvent += OnError;
+            ws.SetPrinterEvent += OnSetPrinter;
+            ShoplistBinding = new ShoplistBindingViewModel { ShopList = new ObservableCollection<LoginInfo>(ShopLoader.LoadShopCollection().List.Where(IsTaoBaoOrCaiNiao)) };
+            ExportCommand = new DevExpress.Mvvm.DelegateCommand(ExportTemplates);
+            ImportCommand = new DevExpress.Mvvm.DelegateCommand(ImportTemplates);
+            CloudSaveCommand = new DevExpress.Mvvm.DelegateCommand(CloudSave);
+            DlyCorpCommand = new DevExpress.Mvvm.DelegateCommand(ShowDlyCorp);
+            SysTemplateCommand = new DevExpress.Mvvm.DelegateCommand(ShowSysTemplate);
+            AddCommand = new DevExpress.Mvvm.DelegateCommand(AddTemplate);
+            AddCNCommand = new DevExpress.Mvvm.DelegateCommand(AddCaiNiaoTemplate);
+            AddNewCNCommand = new DevExpress.Mvvm.DelegateCommand(InstallNewCaiNiao);
+            AddSingleCommand = new DevExpress.Mvvm.DelegateCommand(AddSingleTemplate);
+            AddDzCommand = new DevExpress.Mvvm.DelegateCommand(AddDzTemplate);
+            CheckAllCommand = new DevExpress.Mvvm.DelegateCommand<CheckBox>(CheckAll);
+            UpdateBindingCommand = new DevExpress.Mvvm.DelegateCommand(UpdateBinding);
+            DeleteTemplateCommand = new DevExpress.Mvvm.DelegateCommand(DeleteTemplate);
+            CopyTemplateCommand = new DevExpress.Mvvm.DelegateCommand(CopyTemplate);
+            EditTemplateCommand = new DevExpress.Mvvm.DelegateCommand(EditTemplate);
+            UpMoveCommand = new DevExpress.Mvvm.DelegateCommand(MoveUp);
+            DownMoveCommand = new DevExpress.Mvvm.DelegateCommand(MoveDown);
+            RefreshCommand = new DevExpress.Mvvm.DelegateCommand(LoadTemplates);
+            CheckESelectPrinterCommand = new DevExpress.Mvvm.DelegateCommand(SaveESelectPrinter);
+            SettingPrinterCommand = new DevExpress.Mvvm.DelegateCommand<GridControl>(SettingPrinter);
+            BatchDeleteTemplateCommand = new DevExpress.Mvvm.DelegateCommand<GridControl>(BatchDeleteTemplates);
+            SetPrinterCommand = new DevExpress.Mvvm.DelegateCommand(SetPrinter);
+            EditServiceCommand = new DevExpress.Mvvm.DelegateCommand<UserDlyFormsInfo>(EditService);
+            DzmdUseSearchCommand = new DevExpress.Mvvm.DelegateCommand<UserDlyFormsInfo>(ShowDzmdUseSearch);
+        }
         /// <summary>
         /// The setters on this view model raise change notification only when the value differs.
         /// </summary>

@@ -25,6 +25,9 @@ namespace Zenmetra.Views
                 System.Windows.Application.LoadComponent(this, resourceLocater);
                 LoadViewXaml = true;
             }
+            var viewModel = new BackupTemplates.BackupViewModel();
+            DataContext = viewModel;
+            viewModel.Refresh();
         }
     }
 }

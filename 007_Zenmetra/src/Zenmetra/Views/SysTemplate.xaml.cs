@@ -13,6 +13,9 @@ namespace Zenmetra.Views {
             // Moving or renaming Views/SysTemplate.xaml breaks this path at runtime, not at
             // compile time.
             System.Windows.Application.LoadComponent(this, new System.Uri("Views/SysTemplate.xaml", System.UriKind.Relative));
+            var viewModel = new TemplateDownloader.TemplateDownloadViewModel();
+            DataContext = viewModel;
+            viewModel.LoadTemplateInfos();
         }
     }
 }

@@ -1,4 +1,4 @@
-using System;
+﻿using System;
 using System.ComponentModel;
 using System.Windows;
 
@@ -21,6 +21,12 @@ namespace Zenmetra.Views
         {
 
             InitializeComponent();
+            _Logger = new StatisticStayView(Zenmetra.ViewModels.Models.StatisticStayEnum.我的模板管理);
+            ViewModel = new TemplateManageViewModel();
+            // The grid is handed over before Init runs; the commands read their selection from it.
+            ViewModel.GcTemplate = gcTemplate;
+            DataContext = ViewModel;
+            ViewModel.Init();
         }
 
         #endregion
