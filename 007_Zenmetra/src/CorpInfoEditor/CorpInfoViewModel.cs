@@ -21,6 +21,14 @@ namespace CorpInfoEditor
         private readonly Zenmetra.BLL.DlyCorp _dal = new Zenmetra.BLL.DlyCorp();
         #endregion
 
+        public CorpInfoViewModel()
+        {
+            AddObjectCommand = new DelegateCommand<GridControl>(AddObject);
+            UpdateObjectCommand = new DelegateCommand<GridControl>(UpdateObject);
+            DeleteObjectCommand = new DelegateCommand<GridControl>(DeleteObject);
+            GetData();
+        }
+
         #region 命令
 
         /// <summary>

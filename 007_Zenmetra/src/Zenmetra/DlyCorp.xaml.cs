@@ -7,5 +7,10 @@ namespace Zenmetra
 {
     public partial class DlyCorp : BaseWindow
     {
+        public DlyCorp()
+        {
+            InitializeComponent();
+            DataContext = new CorpInfoEditor.CorpInfoViewModel();
+        }
     }
 }

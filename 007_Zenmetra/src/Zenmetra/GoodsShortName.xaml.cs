@@ -27,6 +27,21 @@ namespace Zenmetra
 
         private GoodsShortNameViewModel ViewModel { get; set; }
 
+        public GoodsShortName()
+        {
+            InitializeComponent();
+            statisticStayView = new StatisticStayView(Zenmetra.ViewModels.Models.StatisticStayEnum.商品简称);
+            ViewModel = new GoodsShortNameViewModel();
+            // The grid is handed over first; the selected goods are read from it.
+            ViewModel.GcFilter = gcFilter;
+            DataContext = ViewModel;
+        }
+
+        private void dpShoplist_SelectedIndexChanged(object sender, RoutedEventArgs e)
+        {
+            ViewModel.ShopChangedCommand.Execute(null);
+        }
+
         private void gvFilter_CellValueChanged(object sender, CellValueChangedEventArgs e)
         {
             // Only ShortName edits reach the database, but a save copies every field from the row,

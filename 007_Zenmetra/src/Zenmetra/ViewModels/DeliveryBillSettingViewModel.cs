@@ -83,6 +83,21 @@ namespace Zenmetra.ViewModels
         private TextBlock secondPaperTypeText;
         #endregion
 
+        public DeliveryBillSettingViewModel()
+        {
+            ShoplistBinding = new ShoplistBindingViewModel { ShopList = new ObservableCollection<LoginInfo>(LoginSupport.ShopLoader.LoadShopCollection().List) };
+            ShopChangedCommand = new DelegateCommand(SubmitShopBinding);
+            CopyDlySettingCommand = new DelegateCommand(ToggleShopPopup);
+            ShoplistItemDoubleClickCommand = new DelegateCommand<SelectShopControl>(SelectShopChange);
+            CloseShopPopupCommand = new DelegateCommand(closeShopPopup);
+            SaveShopPopupCommand = new DelegateCommand<SelectShopControl>(ConfirmShopSelection);
+            PaperTypeChangedCommand = new DelegateCommand(UpdatePageSizeVisibility);
+            PrintTypeChangedCommand = new DelegateCommand(UpdateEnabledStates);
+            ProductItemCheckedCommand = new DelegateCommand<CheckEdit>(UpdateCheckEditState);
+            CloudSaveCommand = new DelegateCommand(SaveDeliveryBillSettings);
+            CloudReductionCommand = new DelegateCommand(SubmitDeliveryBillSettings);
+        }
+
         #region 属性
 
         private ShoplistBindingViewModel shoplistBinding;

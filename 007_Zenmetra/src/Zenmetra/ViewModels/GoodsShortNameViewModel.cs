@@ -102,6 +102,27 @@ namespace Zenmetra.ViewModels
 
         #endregion
 
+        public GoodsShortNameViewModel()
+        {
+            goodsBll = new Zenmetra.BLL.Goods();
+            itemBuffer = new List<Item>();
+            cachedWares = new List<JdSdk.Domain.Ware.Ware>();
+            PendingGoods = new List<PddGoods>();
+            GcFilterList = new ObservableCollection<GoodsInfo>();
+            ShoplistBinding = new ShoplistBindingViewModel { ShopList = new ObservableCollection<LoginInfo>(System.Linq.Enumerable.Where(LoginSupport.ShopLoader.LoadShopCollection().List, IsEligibleItem)) };
+            ShopChangedCommand = new DelegateCommand(InitializeView);
+            DownLoadProudctCommand = new DelegateCommand(Initialize);
+            CheckAllCommand = new DelegateCommand<CheckBox>(ApplyCheckState);
+            MenuItemClickCommand = new DelegateCommand<GridViewMenuId>(MenuItemClickCommandExecute);
+            ListUpdateCommand = new DelegateCommand(FilterGoodsByMemo);
+            MemoFilteringChangeCommand = new DelegateCommand(ComposeFilteredMemo);
+            ImportOutCommand = new DelegateCommand(ExportGoods);
+            ImportInCommand = new DelegateCommand(ImportGoods);
+            CloudSaveCommand = new DelegateCommand(LoadShortNames);
+            CloudReductionCommand = new DelegateCommand(RefreshShortNames);
+            ShowPicUrlCommand = new DelegateCommand<string>(ShowPicPopup);
+        }
+
         #region Command
 
         /// <summary>

@@ -45,6 +45,11 @@ namespace Zenmetra.Views
             this.ViewModel.ShoplistItemDoubleClickCommand.Execute(this.selectShopControl);
         }
 
+        private void cmbShops_SelectedIndexChanged(object sender, System.Windows.RoutedEventArgs e)
+        {
+            this.ViewModel.ShopChangedCommand.Execute(null);
+        }
+
         //当窗口关闭的时候
         protected override void OnClosed(EventArgs e)
         {
