@@ -10,6 +10,11 @@ namespace Zenmetra.ViewModels
 {
     public class DlyCorpBindingViewModel : ZenmetraViewModel, System.ComponentModel.IDataErrorInfo
     {
+        public DlyCorpBindingViewModel()
+        {
+            DlyCorp = new ObservableCollection<Zenmetra.Models.DlyCorpInfo>(new Zenmetra.BLL.DlyCorp().GetAll());
+        }
+
         /// <summary>
         /// 選中的項目
         /// </summary>
