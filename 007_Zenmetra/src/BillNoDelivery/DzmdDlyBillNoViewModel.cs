@@ -26,6 +26,10 @@ namespace BillNoDelivery
         ObservableCollection<Zenmetra.Models.DzmdDlyBillNoGuidInfo> dzmdDlyBillNoList;
         DelegateCommand backOutDzmdDlyBillNoCommand;
         public DevExpress.Mvvm.DelegateCommand BackOutDzmdDlyBillNoCommand { get => backOutDzmdDlyBillNoCommand; set { backOutDzmdDlyBillNoCommand = value; } }
+        public DzmdDlyBillNoViewModel()
+        {
+            BackOutDzmdDlyBillNoCommand = new DelegateCommand(BackOutDzmdDlyBillNo);
+        }
         public ObservableCollection<Zenmetra.Models.DzmdDlyBillNoGuidInfo> DzmdDlyBillNoList
         {
             get

@@ -41,6 +41,18 @@ namespace DzmdShipping
         private System.Collections.ObjectModel.ObservableCollection<DzmdUseInfo> _dzmdUseList;
         private DevExpress.Mvvm.DelegateCommand<DevExpress.Xpf.Grid.GridControl> _WriteShopInfoCommand;
 
+        public DzmdShipViewModel()
+        {
+            _addressModels = new ConcurrentDictionary<string, Top.Api.Response.CainiaoWaybillIiSearchResponse.AddressDtoDomain>();
+            _addressInfoDic = new ConcurrentDictionary<string, AddressDto>();
+            _shop = new Zenmetra.BLL.Shop();
+            _userDlyForms = new Zenmetra.BLL.UserDlyForms();
+            ShoplistBinding = new Zenmetra.ViewModels.ShoplistBindingViewModel { ShopList = new System.Collections.ObjectModel.ObservableCollection<Zenmetra.ViewModels.LoginInfo>(ShopLoader.LoadShopCollection().List) };
+            DlyCorpBinding = new Zenmetra.ViewModels.DlyCorpBindingViewModel();
+            DzmdUseList = new System.Collections.ObjectModel.ObservableCollection<DzmdUseInfo>();
+            WriteShopInfoCommand = new DevExpress.Mvvm.DelegateCommand<DevExpress.Xpf.Grid.GridControl>(WriteShopInfo);
+        }
+
         public Zenmetra.ViewModels.ShoplistBindingViewModel ShoplistBinding
         {
             get => _shoplistBinding; set

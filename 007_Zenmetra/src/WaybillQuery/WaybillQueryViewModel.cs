@@ -22,6 +22,12 @@ namespace WaybillQuery
     /// </summary>
     internal class WaybillQueryViewModel : ZenmetraViewModel
     {
+        public WaybillQueryViewModel()
+        {
+            ShoplistBinding = new ShoplistBindingViewModel { ShopList = new ObservableCollection<LoginInfo>(System.Linq.Enumerable.Where(((LoginInfoCollection)GetSessionInfo()).List, IsSupportedShop)) };
+            DlyCorpBinding = new DlyCorpBindingViewModel();
+            DzmdInfoList = new ObservableCollection<DzmdQueryDetail>();
+        }
 
         #region 字段绑定
 

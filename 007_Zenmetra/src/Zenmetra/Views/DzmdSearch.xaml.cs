@@ -13,5 +13,10 @@ namespace Zenmetra.Views
 
     public partial class DzmdSearch : BaseWindow
     {
+        public DzmdSearch()
+        {
+            InitializeComponent();
+            DataContext = new WaybillQuery.WaybillQueryViewModel();
+        }
     }
 }

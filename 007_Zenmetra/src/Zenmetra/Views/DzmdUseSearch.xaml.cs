@@ -17,13 +17,15 @@ namespace Zenmetra.Views
         public DzmdUseSearch()
         {
             InitializeComponent();
+            DataContext = new DzmdShipping.DzmdShipViewModel();
         }
 
         /// <summary>
-        /// The chosen template is not read yet: the window has no view model to hand it to.
+        /// The chosen template's courier is handed to the courier binding.
         /// </summary>
         public DzmdUseSearch(Zenmetra.Models.UserDlyFormsInfo userDlyForm) : this()
         {
+            ((DzmdShipping.DzmdShipViewModel)DataContext).DlyCorpBinding.InputDlyCorpId = userDlyForm.DlyCorpId.ToString();
         }
 
         [DebuggerNonUserCode()]
