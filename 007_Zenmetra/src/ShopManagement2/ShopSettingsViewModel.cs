@@ -13,6 +13,19 @@ using Zenmetra.Views;
 
 namespace ShopManagement2 {
     internal class ShopSettingsViewModel:ZenmetraViewModel {
+        public ShopSettingsViewModel() {
+            DlyTemplateMCommand = new DelegateCommand(OpenTemplateManager);
+            CopyDlySettingCommand = new DelegateCommand(ToggleShopPopup);
+            ShopChangedCommand = new DelegateCommand(ShopChanged);
+            SetSaveShopPopupCommandValue(new DelegateCommand<SelectShopControl>(SelectShop));
+            CloseShopPopupCommand = new DelegateCommand(CloseShopPopup);
+            SaveShopPopupCommand = new DelegateCommand<SelectShopControl>(SaveShopPopup);
+            FilterWordsCommand = new DelegateCommand(ToggleFilterWordsPopup);
+            SaveFilterWordsCommand = new DelegateCommand(SaveFilterWords);
+            CloseFilterWordsCommand = new DelegateCommand(CloseFilterWords);
+            ShoplistBinding = new ShoplistBindingViewModel { ShopList = new ObservableCollection<LoginInfo>(LoginSupport.ShopLoader.LoadShopCollection().List) };
+        }
+
     public void LoadFlags() {
         FlagInfo = ItemSourceFactory.FlagItems();
         FlagInfo.Insert(0, new ImageComboBoxItem("", 900, ""));

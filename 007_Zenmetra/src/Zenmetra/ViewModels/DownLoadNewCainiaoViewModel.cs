@@ -45,6 +45,17 @@ namespace Zenmetra.ViewModels
 
         #endregion
 
+        public DownLoadNewCainiaoViewModel(Window win)
+        {
+            _win = win;
+            Enable = true;
+            _downloadFileWorker = new BackgroundWorker();
+            _downloadFileWorker.WorkerReportsProgress = true;
+            _downloadFileWorker.DoWork += DownloadFileWorker_DoWork;
+            _downloadFileWorker.ProgressChanged += DownloadFileWorker_ProgressChanged;
+            _downloadFileWorker.RunWorkerCompleted += DownloadFileWorker_RunWorkerCompleted;
+        }
+
         #region 属性
         private int _maximum;
         public int Maximum

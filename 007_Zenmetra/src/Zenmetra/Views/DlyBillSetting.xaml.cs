@@ -22,6 +22,15 @@ namespace Zenmetra.Views
 		public DlyBillSetting()
 		{
 			this.InitializeComponent();
+			this.MemoryBilling = new StatisticStayView(Zenmetra.ViewModels.Models.StatisticStayEnum.快递单设置);
+			this.ViewModel = new ShopSettingsViewModel();
+			this.DataContext = this.ViewModel;
+			this.ViewModel.LoadFlags();
+		}
+
+		private void cmbShops_SelectedIndexChanged(object sender, RoutedEventArgs e)
+		{
+			this.ViewModel.ShopChangedCommand.Execute(null);
 		}
 
 		void SelectShopControl_ItemDoubleClick(object sender, MouseButtonEventArgs e)
@@ -34,8 +43,7 @@ namespace Zenmetra.Views
 		protected override void OnClosed(EventArgs e)
 		{
 			// The statistics view gets the page's name on every close, however the dialog was
-			// closed (rebuilt from its name and callers, as Guide and ShopEdit pass theirs); nothing
-			// attaches a view here, so a missing one is skipped, as DeliveryBillSetting does.
+			// closed (rebuilt from its name and callers, as Guide and ShopEdit pass theirs).
 			this.MemoryBilling?.Notify(nameof(DlyBillSetting));
 			base.OnClosed(e);
 		}

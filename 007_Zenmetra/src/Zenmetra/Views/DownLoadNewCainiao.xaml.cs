@@ -12,6 +12,13 @@ namespace Zenmetra.Views
     /// </summary>
     public partial class DownLoadNewCainiao : BaseWindow
     {           
+        public DownLoadNewCainiao()
+        {
+            InitializeComponent();
+            ViewModel = new DownLoadNewCainiaoViewModel(this);
+            DataContext = ViewModel;
+        }
+
         private DownLoadNewCainiaoViewModel _viewModel;
         public DownLoadNewCainiaoViewModel ViewModel
         {

@@ -10,5 +10,12 @@ namespace Zenmetra.Views
     /// </summary>
     public partial class EmsPrintSetting : Zenmetra.Controls.BaseWindow, System.Windows.Markup.IComponentConnector
     {
+        public EmsPrintSetting()
+        {
+            InitializeComponent();
+            var viewModel = new AccountSettings.AccountViewModel();
+            DataContext = viewModel;
+            viewModel.Initialize();
+        }
     }
 }

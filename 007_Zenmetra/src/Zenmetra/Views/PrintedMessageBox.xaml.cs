@@ -11,7 +11,10 @@ namespace Zenmetra.Views
     /// </summary>
     public partial class PrintedMessageBox : BaseWindow
     {
-      
+        public PrintedMessageBox()
+        {
+            InitializeComponent();
+        }
 
         /// <summary>
         /// Closes the dialog with ShowDialog returning true, which is only valid on a modal window.
