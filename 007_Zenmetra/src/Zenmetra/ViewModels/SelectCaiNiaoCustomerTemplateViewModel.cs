@@ -298,8 +298,18 @@ namespace Zenmetra.ViewModels
             Customer.Add(cNCustomerTemplate);
             SelectTemplateItem = cNCustomerTemplate;
         }
+        /// <summary>
+        /// The chosen printer and courier are kept with the selected template in the customer
+        /// template file.
+        /// </summary>
         protected override void SaveCommandExecute(Window win)
         {
+            SelectTemplateItem.PrinterName = PrintersSelectedItem;
+            SelectTemplateItem.CorpId = DlyCorpInfoSelectItem.CorpId;
+            SelectTemplateItem.UpdateTime = DateTime.Now;
+            CNTemplateHelper.Save();
+            win.DialogResult = true;
+            win.Close();
         }
     }
 }

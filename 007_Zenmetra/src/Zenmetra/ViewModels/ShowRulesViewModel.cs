@@ -35,6 +35,16 @@ namespace Zenmetra.ViewModels
         public DelegateCommand ImportCommand { get; set; }
         public DelegateCommand ImportFromDBCommand { get; set; }
 
+        public ShowRulesViewModel()
+        {
+            AddObjectCommand = new DelegateCommand(AddRule);
+            EditObjectCommand = new DelegateCommand(EditRule);
+            DeleteObjectCommand = new DelegateCommand(DeleteRules);
+            ExportCommand = new DelegateCommand(ExportRules);
+            ImportCommand = new DelegateCommand(ImportRules);
+            ImportFromDBCommand = new DelegateCommand(ImportRulesFromDatabase);
+        }
+
         /// <summary>
         /// One shared instance serves every screen and the import task.
         /// </summary>
