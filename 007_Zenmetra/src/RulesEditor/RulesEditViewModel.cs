@@ -255,7 +255,7 @@ namespace RulesEditor
             string message;
 
             // The wording of the message follows the Title text, not the action type.
-            if (this.Title.Equals("修改快递格式"))
+            if (this.Title == "修改快递格式")
             {
                 message = result > 0 ? "修改成功" : "修改失败";
             }

@@ -1,6 +1,7 @@
 // Stands for WPF's PresentationCore, for the tests under Mono only (Mono has no WPF): the base of the
 // windows and controls, the click handler's argument type, and Visibility, which view models hold in
-// fields. Built into the test output only; on Windows the real assembly loads from the GAC first.
+// fields; ContentElement, ImageSource, HwndSource and the input events that windows
+// hold or override (declarations). Built into the test output only; on Windows the real assembly loads from the GAC first.
 using System.Reflection;
 using System.Windows.Threading;
 
@@ -8,9 +9,16 @@ using System.Windows.Threading;
 
 namespace System.Windows
 {
-    public class UIElement : DispatcherObject
+    public class UIElement : DependencyObject
     {
         public bool Focus() { return true; }
+        protected virtual void OnKeyDown(Input.KeyEventArgs e) { }
+        protected virtual void OnMouseLeftButtonDown(Input.MouseButtonEventArgs e) { }
+        protected virtual void OnMouseMove(Input.MouseEventArgs e) { }
+    }
+
+    public class ContentElement : DependencyObject
+    {
     }
 
     public class RoutedEventArgs : EventArgs
@@ -20,4 +28,37 @@ namespace System.Windows
     public delegate void RoutedEventHandler(object sender, RoutedEventArgs e);
 
     public enum Visibility { Visible, Hidden, Collapsed }
+}
+
+namespace System.Windows.Media
+{
+    public abstract class ImageSource : DependencyObject
+    {
+    }
+}
+
+namespace System.Windows.Interop
+{
+    public class HwndSource
+    {
+    }
+}
+
+namespace System.Windows.Input
+{
+    public class InputEventArgs : RoutedEventArgs
+    {
+    }
+
+    public class KeyEventArgs : InputEventArgs
+    {
+    }
+
+    public class MouseEventArgs : InputEventArgs
+    {
+    }
+
+    public class MouseButtonEventArgs : MouseEventArgs
+    {
+    }
 }

@@ -1,6 +1,7 @@
 // Stands for WPF's WindowsBase, for the tests under Mono only: Mono's own WindowsBase leaves
 // Dispatcher.Invoke/BeginInvoke (with or without a priority) unimplemented. One queue per
-// thread, run by PushFrame; Invoke from another thread waits for its turn there, as in WPF. Built into
+// thread, run by PushFrame; Invoke from another thread waits for its turn there, as in WPF. DependencyObject
+// and DependencyProperty are declared for the elements. Built into
 // the test output only, where it loads before Mono's copy.
 using System.Collections.Concurrent;
 using System.Reflection;
@@ -62,5 +63,16 @@ namespace System.Windows.Threading
         private readonly Dispatcher dispatcher = Dispatcher.CurrentDispatcher;
 
         public Dispatcher Dispatcher { get { return dispatcher; } }
+    }
+}
+
+namespace System.Windows
+{
+    public class DependencyObject : Threading.DispatcherObject
+    {
+    }
+
+    public sealed class DependencyProperty
+    {
     }
 }

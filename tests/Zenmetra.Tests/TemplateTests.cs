@@ -1,0 +1,333 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Windows.Input;
+using Xunit;
+using Zenmetra.Models;
+using Zenmetra.Utility;
+
+// Print templates, couriers, e-waybill numbers, rules and the print settings, run through their view
+// models (and the dialogs' view models) under Mono without a window, against the local MariaDB
+// (scripts/db.sh) and the program's template folder.
+public class TemplateTests
+{
+    static string Unique(string prefix)
+    {
+        return prefix + Guid.NewGuid().ToString("N").Substring(0, 8);
+    }
+
+    static int UniqueShopId()
+    {
+        return -1000000 - new Random().Next(1000000);
+    }
+
+    /// <summary>The one name a template is written and found under: the form name plus the template extension lookup, in the template folder.</summary>
+    static string TemplateFile(string formName)
+    {
+        return Path.Combine(SysConfig.TemplateFilePath, formName + (string)Z.Call(Z.T("Resources2.ResourceLookup"), "GetString2", 42100));
+    }
+
+    static object Window()
+    {
+        return Activator.CreateInstance(Type.GetType("System.Windows.Window, PresentationFramework", true));
+    }
+
+    static object Grid(object dataContext, IList items)
+    {
+        object grid = Activator.CreateInstance(Type.GetType("DevExpress.Xpf.Grid.GridControl, DevExpress", true));
+        Z.Set(grid, "DataContext", dataContext);
+        Z.Set(grid, "ItemsSource", items);
+        foreach (object item in items) ((IList)Z.Get(grid, "Items")).Add(item);
+        return grid;
+    }
+
+    static object Find(IEnumerable items, string member, object value)
+    {
+        return items.Cast<object>().FirstOrDefault(i => Equals(Z.Get(i, member), value));
+    }
+
+    static void Execute(object vm, string command, object parameter = null)
+    {
+        ((ICommand)Z.Get(vm, command)).Execute(parameter);
+    }
+
+    /// <summary>An object of 007 through its instance constructor without arguments (Z.New would also match the static one).</summary>
+    static object Make(string type)
+    {
+        return Activator.CreateInstance(Z.T(type), true);
+    }
+
+    static object Login(int shopId)
+    {
+        object login = Make("Zenmetra.ViewModels.LoginInfo");
+        Z.Set(login, "ShopId", shopId);
+        return login;
+    }
+
+    [Fact]
+    public void TemplateFile_TheStartSyncWritesItUnderTheNameThatPrintingAndCopyFind()
+    {
+        string name = Unique("tf");
+        string skeleton = Path.Combine(SysConfig.DataRootPath, "log.xml");
+        bool madeSkeleton = !File.Exists(skeleton);
+        Directory.CreateDirectory(SysConfig.TemplateFilePath);
+        Directory.CreateDirectory(Path.Combine(SysConfig.DataRootPath, "data"));
+        if (madeSkeleton) File.WriteAllText(skeleton, "<PrintForm />");
+        var form = new UserDlyFormsInfo { UserFormId = 900000000 + new Random().Next(1000000), FormName = name, DlyCorpName = "c" + name };
+        try
+        {
+            // The start's sync writes a cloud-print form's template (it was written as .text, and nothing found it).
+            Assert.Equal("", (string)Z.Call(Z.T("PrintTemplates.TemplateService"), "GenerateFormFiles", form));
+            Assert.True(File.Exists(TemplateFile(name)));
+
+            // The printing code's loader reads it back under that name.
+            object template = Z.Call(Z.T("Zenmetra.ViewModels.KDPrintTemplate"), "LoadFromFile", TemplateFile(name));
+            Assert.Equal(name, Z.Get(template, "TemplateName"));
+
+            // Copying a template refuses a new name that a template file already has (it looked for *.tdpt).
+            object copy = Z.New("Zenmetra.ViewModels.InputCopyTemplateNameViewModel", name + "x");
+            object window = Window();
+            Z.Set(copy, "InputTemplateName", name);
+            Execute(copy, "SaveCommand", window);
+            Assert.Null(Z.Get(window, "DialogResult"));
+            Z.Set(copy, "InputTemplateName", name + "x");
+            Execute(copy, "SaveCommand", window);
+            Assert.Equal(true, Z.Get(window, "DialogResult"));
+        }
+        finally
+        {
+            File.Delete(TemplateFile(name));
+            File.Delete(Path.Combine(SysConfig.DataRootPath, "data", form.UserFormId + ".xml"));
+            if (madeSkeleton) File.Delete(skeleton);
+        }
+    }
+
+    [Fact]
+    public void TemplateArchive_ExportCarriesTheTemplateFileThatImportPutsBack()
+    {
+        string name = Unique("ta");
+        string zip = Path.Combine(Path.GetTempPath(), name + ".zip");
+        string unzipped = Path.Combine(Path.GetTempPath(), name);
+        Directory.CreateDirectory(SysConfig.TemplateFilePath);
+        File.WriteAllText(TemplateFile(name), "<PrintTemplate margin=\"1.00:2.00\"><label><text>x</text></label></PrintTemplate>");
+        try
+        {
+            // What ExportTemplates zips for a selected template, and how ImportTemplates unpacks it: one folder per template.
+            Type archive = Z.T("PrintTemplateArchive.PrintTemplateArchive");
+            object template = Z.Call(Z.T("Zenmetra.ViewModels.KDPrintTemplate"), "LoadFromFile", TemplateFile(name));
+            var list = (IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(template.GetType()));
+            list.Add(template);
+            Z.Call(archive, "ZipPrintTemplates", list, zip);
+            Z.Call(archive, "UnzipTemplates", zip, unzipped);
+            string[] files = Directory.GetFiles(Path.Combine(unzipped, name));
+            Assert.Equal(new[] { Path.GetFileName(TemplateFile(name)) }, files.Select(Path.GetFileName).ToArray());
+            Assert.Equal(File.ReadAllText(TemplateFile(name)), File.ReadAllText(files[0]));
+        }
+        finally
+        {
+            File.Delete(TemplateFile(name));
+            File.Delete(zip);
+            if (Directory.Exists(unzipped)) Directory.Delete(unzipped, true);
+        }
+    }
+
+    [Fact]
+    public void KDPrintTemplate_ReadsTheMarginUnderTheNameTheDesignerWrites()
+    {
+        string file = Path.Combine(Path.GetTempPath(), Unique("km") + ".xml");
+        // The Designer writes (and reads) the margin as margin="left:top".
+        File.WriteAllText(file, "<PrintTemplate width=\"100.00\" height=\"50.00\" margin=\"3.50:2.00\" />");
+        try
+        {
+            object template = Z.Call(Z.T("Zenmetra.ViewModels.KDPrintTemplate"), "LoadFromFile", file);
+            Assert.Equal(3.5f, (float)Z.Get(template, "LeftMargin"));
+            Assert.Equal(2f, (float)Z.Get(template, "TopMargin"));
+        }
+        finally
+        {
+            File.Delete(file);
+        }
+    }
+
+    [Fact]
+    public void Couriers_AddedAndEditedThroughTheEditDialogAreListed()
+    {
+        string name = Unique("dc");
+        try
+        {
+            object action = Z.T("Zenmetra.ViewModels.ActionType");
+            object add = Z.New("DlyCorpDialogs.DlyCorpEditViewModel", Enum.Parse((Type)action, "Add"), new DlyCorpInfo());
+            object activity = Z.Get(add, "DlyCorpActivity");
+            Z.Set(activity, "Name", " " + name + " ");
+            Z.Set(activity, "TBCode", "T" + name);
+            object window = Window();
+            Execute(add, "SaveCommand", window);
+            Assert.Equal(true, Z.Get(window, "DialogResult"));
+            var added = (DlyCorpInfo)Z.Get(add, "DlyCorpInfo");
+            Assert.True(added.CorpId > 0);
+            Assert.Equal(name, Z.Sql("SELECT Name FROM dlycorp WHERE CorpId=@p0", added.CorpId));
+
+            // The courier list opens with it; editing it through the same dialog stores the new name.
+            object list = Make("CorpInfoEditor.CorpInfoViewModel");
+            var listed = (DlyCorpInfo)Find((IEnumerable)Z.Get(list, "DlyCorp"), "CorpId", added.CorpId);
+            Assert.Equal("T" + name, listed.TBCode);
+            object edit = Z.New("DlyCorpDialogs.DlyCorpEditViewModel", Enum.Parse((Type)action, "Edit"), listed);
+            Assert.Equal(name, Z.Get(Z.Get(edit, "DlyCorpActivity"), "Name"));
+            Z.Set(Z.Get(edit, "DlyCorpActivity"), "Name", name + "e");
+            Execute(edit, "SaveCommand", Window());
+            Assert.Equal(name + "e", Z.Sql("SELECT Name FROM dlycorp WHERE CorpId=@p0", added.CorpId));
+            Assert.NotNull(Find((IEnumerable)Z.Get(Make("CorpInfoEditor.CorpInfoViewModel"), "DlyCorp"), "Name", name + "e"));
+        }
+        finally
+        {
+            Z.Sql("DELETE FROM dlycorp WHERE TBCode=@p0", "T" + name);
+        }
+    }
+
+    [Fact]
+    public void GoodsShortNames_TheFilterWordsAreTakenOutOfTheTickedGoodsShortNames()
+    {
+        string code = Unique("gs");
+        Z.Sql("INSERT INTO goods (ShopId, ItemCode, SellCode, StockCode, OriginalName, ShortName, PicUrl) VALUES (0, @p0, '', '', '', @p1, '')", code, "红色大号" + code);
+        int id = Convert.ToInt32(Z.Sql("SELECT GoodId FROM goods WHERE ItemCode=@p0", code));
+        try
+        {
+            object vm = Make("Zenmetra.ViewModels.GoodsShortNameViewModel");
+            var good = new GoodsInfo { GoodId = id, ItemCode = code, ShortName = "红色大号" + code, IsSelected = true };
+            var goods = new System.Collections.ObjectModel.ObservableCollection<GoodsInfo> { good };
+            Z.Set(vm, "GcFilterList", goods);
+            Z.Set(vm, "GcFilter", Grid(vm, goods));
+            Z.Set(vm, "MenoFiltertext", " 大号 ");
+            // The search button: the filter words are taken out of the ticked goods' short names, in the background.
+            Execute(vm, "ListUpdateCommand");
+            Assert.True(Z.WaitFor(() => (string)Z.Sql("SELECT ShortName FROM goods WHERE GoodId=@p0", id) == "红色" + code, 30));
+            Assert.Equal("大号", Z.Get(vm, "MenoFiltertext"));
+        }
+        finally
+        {
+            Z.Sql("DELETE FROM goods WHERE GoodId=@p0", id);
+        }
+    }
+
+    [Fact]
+    public void Rules_AddedAndEditedThroughTheEditDialogAreListedAndExported()
+    {
+        string province = Unique("省");
+        long regionId = 2000000000L + new Random().Next(100000000);
+        string csv = Path.Combine(Path.GetTempPath(), province + ".csv");
+        Z.Sql("INSERT INTO region (RegionId, Type, Name, ParentId) VALUES (@p0, 2, @p1, 1)", regionId, province);
+        try
+        {
+            Type action = Z.T("Zenmetra.ViewModels.ActionType");
+            var rule = new RulesInfo { Priority = 3, NoSendAdd = " 不送 " };
+            object add = Z.New("RulesEditor.RulesEditViewModel", Enum.Parse(action, "Add"), 0, rule);
+            object binding = Z.Get(add, "RegionBingding");
+            Z.Set(binding, "SelectedState", Find((IEnumerable)Z.Get(binding, "States"), "Name", province));
+            Z.Set(add, "MDListSelectedItem", new UserDlyFormsInfo { FormName = "f" + province });
+            object window = Window();
+            Execute(add, "SaveCommand", window);
+            Assert.Equal(true, Z.Get(window, "DialogResult"));
+            Assert.True(rule.ID > 0);
+
+            // The rules window lists it; editing it through the same dialog stores the new priority.
+            object rules = Make("Zenmetra.ViewModels.ShowRulesViewModel");
+            Z.Call(rules, "Init");
+            var listed = (RulesInfo)Find((IEnumerable)Z.Get(rules, "RulesList"), "ID", rule.ID);
+            Assert.Equal("不送", listed.NoSendAdd);
+            Assert.Equal("f" + province, listed.FormName);
+            object edit = Z.New("RulesEditor.RulesEditViewModel", Enum.Parse(action, "Edit"), 0, listed);
+            Z.Set(edit, "MDListSelectedItem", new UserDlyFormsInfo { FormName = "f" + province });
+            listed.Priority = 7;
+            Execute(edit, "SaveCommand", Window());
+            Assert.Equal(7, Convert.ToInt32(Z.Sql("SELECT Priority FROM rules WHERE ID=@p0", rule.ID)));
+
+            // Export writes one line a rule, in the columns the import reads back.
+            Z.Call(rules, "ExportRulesToExcel", new List<RulesInfo> { listed }, csv);
+            string[] lines = File.ReadAllLines(csv);
+            Assert.Equal(2, lines.Length);
+            Assert.Equal(new[] { province, "", "", "f" + province, "7", "不送", "0" }, lines[1].Split(','));
+        }
+        finally
+        {
+            Z.Sql("DELETE FROM rules WHERE ProvinceName=@p0", province);
+            Z.Sql("DELETE FROM region WHERE RegionId=@p0", regionId);
+            File.Delete(csv);
+        }
+    }
+
+    [Fact]
+    public void WaybillSettings_TheShopsFlagsSavedAreReadBackWhenTheShopIsChosen()
+    {
+        int shopId = UniqueShopId();
+        try
+        {
+            object login = Login(shopId);
+            object vm = Make("ShopManagement2.ShopSettingsViewModel");
+            Z.Set(Z.Get(vm, "ShoplistBinding"), "ShoplistSelectedItem", login);
+            Z.Set(vm, "IsGPName", true);
+            Z.Set(vm, "IsMemoPrintNo", true);
+            Z.Set(vm, "MemoFiltering", "过滤");
+            Execute(vm, "SaveActivityCommand", Window());
+            Assert.Equal("1", Z.Sql("SELECT CValue FROM appconfig WHERE ShopId=@p0 AND CKey='IsGPName'", shopId));
+
+            object again = Make("ShopManagement2.ShopSettingsViewModel");
+            Z.Set(Z.Get(again, "ShoplistBinding"), "ShoplistSelectedItem", login);
+            Execute(again, "ShopChangedCommand");
+            Assert.True((bool)Z.Get(again, "IsGPName"));
+            Assert.True((bool)Z.Get(again, "IsMemoPrintNo"));
+            Assert.False((bool)Z.Get(again, "IsGPBn"));
+            Assert.Equal("过滤", Z.Get(again, "MemoFiltering"));
+        }
+        finally
+        {
+            Z.Sql("DELETE FROM appconfig WHERE ShopId=@p0", shopId);
+        }
+    }
+
+    [Fact]
+    public void EmsAccountSettings_AreSavedAndReadBack()
+    {
+        object kept = Z.Sql("SELECT CValue FROM appconfig WHERE CKey=@p0", "C配置信息");
+        string account = Unique("ems");
+        try
+        {
+            object vm = Make("AccountSettings.AccountViewModel");
+            Z.Set(vm, "SysAccount", " " + account + " ");
+            Z.Set(vm, "Password", "pw");
+            Z.Set(vm, "IsPrintItemsThat", true);
+            Execute(vm, "SaveActivityCommand", Window());
+            Assert.Contains(account, (string)Z.Sql("SELECT CValue FROM appconfig WHERE CKey=@p0", "C配置信息"));
+
+            object again = Make("AccountSettings.AccountViewModel");
+            Z.Call(again, "Initialize");
+            Assert.Equal(account, Z.Get(again, "SysAccount"));
+            Assert.True((bool)Z.Get(again, "IsPrintItemsThat"));
+        }
+        finally
+        {
+            if (kept == null) Z.Sql("DELETE FROM appconfig WHERE CKey=@p0", "C配置信息");
+            else Z.Sql("UPDATE appconfig SET CValue=@p1 WHERE CKey=@p0", "C配置信息", kept);
+        }
+    }
+
+    [Fact]
+    public void EWaybillNumbers_TheUnusedNumbersWindowListsTheStoredNumbers()
+    {
+        string number = Unique("dz");
+        Z.Sql("INSERT INTO dzmddlybillnoguid (DlyBillNoGuid, DlyBillNo, TBCode, ShopID, CreateTime) VALUES (@p0, @p1, 'ZTO', 0, NOW())", "g" + number, number);
+        try
+        {
+            object vm = Make("BillNoDelivery.DzmdDlyBillNoViewModel");
+            Z.Call(vm, "LoadBillNos");
+            object listed = Find((IEnumerable)Z.Get(vm, "DzmdDlyBillNoList"), "DlyBillNo", number);
+            Assert.NotNull(listed);
+            Assert.Equal("g" + number, Z.Get(listed, "DlyBillNoGuid"));
+        }
+        finally
+        {
+            Z.Sql("DELETE FROM dzmddlybillnoguid WHERE DlyBillNo=@p0", number);
+        }
+    }
+}
