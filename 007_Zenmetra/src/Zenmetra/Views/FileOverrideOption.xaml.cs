@@ -8,6 +8,13 @@ namespace Zenmetra.Views
     /// </summary>
     public partial class FileOverrideOption : Zenmetra.Controls.BaseWindow, System.Windows.Markup.IComponentConnector
     {
+        public FileOverrideOption()
+        {
+            InitializeComponent();
+            ViewModel = new Zenmetra.ViewModels.FileOverrideOptionViewModel();
+            DataContext = ViewModel;
+        }
+
         /// <summary>
         /// Stays null until some caller assigns it.
         /// </summary>
