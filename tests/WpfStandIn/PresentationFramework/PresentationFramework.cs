@@ -176,6 +176,14 @@ namespace System.Windows.Controls
     {
     }
 
+    public class ListView : ListBox
+    {
+    }
+
+    public class UserControl : ContentControl
+    {
+    }
+
     public class Button : Primitives.ButtonBase
     {
     }
@@ -199,6 +207,14 @@ namespace System.Windows.Controls
     public class TextBlock : FrameworkElement
     {
         public string Text { get; set; }
+    }
+}
+
+namespace System.Windows.Markup
+{
+    public interface IStyleConnector
+    {
+        void Connect(int connectionId, object target);
     }
 }
 
