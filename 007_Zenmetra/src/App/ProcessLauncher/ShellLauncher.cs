@@ -97,10 +97,10 @@ namespace App.ProcessLauncher
             try
             {
                 // The signed-in account's mobile, and the shopex id of the saved cloud-platform
-                // token (compressed JSON under "AccountLog", as LoginCloud stores it).
+                // token (compressed JSON under "OmniToken", as LoginCloud stores it).
                 Zenmetra.Common.Models.Account account = Clock.SyncSession.GetActiveAccount();
                 string mobile = account == null ? "" : account.Mobile;
-                string token = ConfigAccess.AppConfigHelper.ReadConfigValue("AccountLog");
+                string token = ConfigAccess.AppConfigHelper.ReadConfigValue("OmniToken");
                 Zenmetra.ViewModels.Models.OmniToken omniToken = string.IsNullOrEmpty(token) ? null : JsonConvert.DeserializeObject<Zenmetra.ViewModels.Models.OmniToken>(Zenmetra.Utility.UtilHelper.StringUnZip(token));
                 string shopexId = omniToken == null || omniToken.data == null ? "" : omniToken.data.shopexid;
                 string version = Persistence.StartupHelper.AssemblyVersion.ToString();
