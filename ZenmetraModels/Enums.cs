@@ -74,6 +74,8 @@ namespace Zenmetra.Models
     /// </summary>
     public enum IssueStatus
     {
+        NoIssue = 0,
+        Issue = 1
     }
 
     /// <summary>
