@@ -287,6 +287,12 @@ namespace Zenmetra.ViewModels
 
         #region Command
 
+        public Delivery1688ViewModel()
+        {
+            BatchDeliveryCommand = new DelegateCommand(BatchDelivery);
+            CancelCommand = new DelegateCommand<Window>(Cancel);
+        }
+
         public DelegateCommand BatchDeliveryCommand { get; set; }
 
         public DelegateCommand DlyTypeChangedCommand { get; set; }

@@ -264,6 +264,14 @@ namespace Zenmetra.ViewModels
 
         #region    委托事件
 
+        public DeliveryFXWViewModel()
+        {
+            BatchDeliveryCommand = new DelegateCommand(BatchDelivery);
+            CancelCommand = new DelegateCommand<Window>(Cancel);
+            ViewRecordsCommand = new DelegateCommand<Window>(ViewRecords);
+            _resultList = new List<DeliveryResultInfo>();
+        }
+
         public DelegateCommand BatchDeliveryCommand { get; set; }      //执行订单发货命令  
 
 

@@ -271,6 +271,14 @@ namespace Zenmetra.ViewModels
             }
         }
 
+        public DeliveryFYViewModel()
+        {
+            BatchDeliveryCommand = new DevExpress.Mvvm.DelegateCommand(BatchDelivery);
+            CancelCommand = new DevExpress.Mvvm.DelegateCommand<Window>(CloseWindow);
+            ViewRecordsCommand = new DevExpress.Mvvm.DelegateCommand<Window>(ViewRecords);
+            _resultList = new List<DeliveryResultInfo>();
+        }
+
         public DevExpress.Mvvm.DelegateCommand BatchDeliveryCommand
         {
             get;

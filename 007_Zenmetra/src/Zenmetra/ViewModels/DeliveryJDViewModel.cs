@@ -323,6 +323,8 @@ namespace Zenmetra.ViewModels
             // Each shop keeps its own Config.txt. The index read here defaults to 0 and is written
             // back at the end of SaveCommandExecute.
             _configPath = Path.Combine(ShopLoader.GetShopKey(LoginInfo), "Config.txt");
+            // The log file's path is set nowhere else; it is kept beside the settings file.
+            _logFileName = Path.Combine(ShopLoader.GetShopKey(LoginInfo), "DeliveryJD.log");
             DlyCorpSelectedIndex = IniAccess.GetInt(_configPath, "Params", "DlyCorpSelectedIndex", 0);
         }
         #endregion

@@ -214,6 +214,14 @@ namespace Zenmetra.ViewModels
             }
         }
 
+        public DeliveryJXViewModel()
+        {
+            BatchDeliveryCommand = new DelegateCommand(BatchDelivery);
+            CancelCommand = new DelegateCommand<Window>(CloseCommand);
+            ViewRecordsCommand = new DelegateCommand<Window>(ViewRecords);
+            _resultList = new List<DeliveryResultInfo>();
+        }
+
         /// <summary>
         ///     开始批量发货命令
         /// </summary>

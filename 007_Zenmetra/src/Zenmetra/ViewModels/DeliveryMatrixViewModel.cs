@@ -207,6 +207,14 @@ namespace Zenmetra.ViewModels
 
         #endregion
         #region Command
+        public DeliveryMatrixViewModel()
+        {
+            BatchDeliveryCommand = new DelegateCommand(BatchDelivery);
+            CancelCommand = new DelegateCommand<Window>(Cancel);
+            ViewRecordsCommand = new DelegateCommand<Window>(ViewRecords);
+            _resultList = new List<DeliveryResultInfo>();
+        }
+
         public DelegateCommand BatchDeliveryCommand { get; set; }
         public DelegateCommand<Window> CancelCommand { get; set; }
         public DelegateCommand<Window> ViewRecordsCommand { get; set; }

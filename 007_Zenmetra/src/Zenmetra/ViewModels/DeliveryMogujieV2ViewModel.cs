@@ -300,6 +300,12 @@ namespace Zenmetra.ViewModels
             }
         }
 
+        public DeliveryMogujieV2ViewModel()
+        {
+            BatchDeliveryCommand = new DelegateCommand(Processing);
+            CancelCommand = new DelegateCommand<Window>(CancelCommandExecute);
+        }
+
         public DelegateCommand BatchDeliveryCommand
         {
             get { return batchDeliveryCommand; }

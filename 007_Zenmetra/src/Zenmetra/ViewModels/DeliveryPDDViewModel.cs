@@ -216,6 +216,11 @@ namespace Zenmetra.ViewModels {
             }
         }
 
+        public DeliveryPDDViewModel() {
+            BatchDeliveryCommand = new DelegateCommand(HandleDelivery);
+            CancelCommand = new DelegateCommand<Window>(CancelDelivery);
+        }
+
         public DelegateCommand BatchDeliveryCommand { get; set; }
 
         public DelegateCommand DlyTypeChangedCommand { get; set; }

@@ -57,6 +57,14 @@ namespace Zenmetra.ViewModels
         DelegateCommand lnkViewLogCommand;
         LoginInfo loginInfo;
 
+        public DeliveryResendJDViewModel()
+        {
+            LnkViewLogNewCommand = new DelegateCommand(ShowDeliveryLog);
+            LnkViewLogCommand = new DelegateCommand(OpenLogFile);
+            dlyCorps = new Dictionary<string, DlyCorpInfo>();
+            tradeBll = new Trade();
+        }
+
         public DelegateCommand LnkViewLogNewCommand
         {
             get
@@ -370,6 +378,8 @@ namespace Zenmetra.ViewModels
         {
             this.trades = trades;
             iniPath = Path.Combine(ShopLoader.GetShopKey(this.LoginInfo), LookupString(107834));
+            // The log file's path is set nowhere else; it is kept beside the settings file.
+            logFilePath = Path.Combine(ShopLoader.GetShopKey(this.LoginInfo), "DeliveryResendJD.log");
             // Restores the last used company index, defaulting to 0 when none is stored.
             DlyCorpSelectedIndex = IniAccess.GetInt(iniPath, LookupString(250258), LookupString(110622), 0);
         }

@@ -120,6 +120,16 @@ namespace Zenmetra.ViewModels
 
         #region 按钮命令
 
+        public DeliveryResendViewModel()
+        {
+            this.DlyTypeChangeCommand = new DelegateCommand(SetDlyTypeContral);
+            this.LnkViewLogNewCommand = new DelegateCommand(LnkViewLink);
+            this.LnkViewLogCommand = new DelegateCommand(OpenSavePath);
+            this._dlyCorpDict = new Dictionary<string, DlyCorpInfo>();
+            this._tradeBLL = new BLL.Trade();
+            this.Init();
+        }
+
         public DelegateCommand DlyTypeChangeCommand { get; set; }
 
         public DelegateCommand LnkViewLogNewCommand { get; set; }
@@ -538,6 +548,8 @@ namespace Zenmetra.ViewModels
 
             // The settings file is kept per shop key. The three indices default to 0 when absent.
             this.ConfigPath = Path.Combine(LoginSupport.ShopLoader.GetShopKey(this.LoginInfo), LookupString(107834));
+            // The log file's path is set nowhere else; it is kept beside the settings file.
+            this.FilePath = Path.Combine(LoginSupport.ShopLoader.GetShopKey(this.LoginInfo), "DeliveryResend.log");
             this.DlyTypeSelectedIndex = IniAccess.GetInt(this.ConfigPath, "Logistics", "DlyType", 0);
             this.LogiTypeSelectedIndex = IniAccess.GetInt(this.ConfigPath, "Logistics", "LogiType", 0);
             this.DlyCorpSelectedIndex = IniAccess.GetInt(this.ConfigPath, "Logistics", "DlyCorpIndex", 0);

@@ -417,6 +417,12 @@ namespace Zenmetra.ViewModels
         #endregion
 
 
+        public DeliveryTBV2ViewModel()
+        {
+            BatchDeliveryCommand = new DelegateCommand(BatchDelivery);
+            CancelCommand = new DelegateCommand<Window>(CancelDelivery);
+        }
+
         /// <summary>
         /// 批量发货命令
         /// </summary>

@@ -243,6 +243,14 @@ namespace Zenmetra.ViewModels
 
         public List<DeliveryResultInfo> _resultList = null;
 
+        public DeliveryWHDViewModel()
+        {
+            BatchDeliveryCommand = new DelegateCommand(StartDelivery);
+            CancelCommand = new DelegateCommand<Window>(Cancel);
+            ViewRecordsCommand = new DelegateCommand<Window>(ViewRecords);
+            _resultList = new List<DeliveryResultInfo>();
+        }
+
         public DelegateCommand BatchDeliveryCommand { get; set; }
         public DelegateCommand<Window> CancelCommand { get; set; }
         public DelegateCommand<Window> ViewRecordsCommand { get; set; }

@@ -328,6 +328,12 @@ namespace Zenmetra.ViewModels
             }
         }
 
+        public DeliveryXiaoDianViewModel()
+        {
+            BatchDeliveryCommand = new DelegateCommand(BatchDelivery);
+            CancelCommand = new DelegateCommand<Window>(CancelDelivery);
+        }
+
         public DelegateCommand BatchDeliveryCommand
         {
             get

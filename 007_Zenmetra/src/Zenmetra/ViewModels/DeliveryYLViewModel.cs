@@ -377,6 +377,12 @@ namespace Zenmetra.ViewModels
             }
         }
 
+        public DeliveryYLViewModel()
+        {
+            BatchDeliveryCommand = new DelegateCommand(TBDelivery);
+            CancelCommand = new DelegateCommand<Window>(Cancel);
+        }
+
         public DelegateCommand BatchDeliveryCommand { get; set; }
 
         public DelegateCommand DlyTypeChangedCommand { get; set; }

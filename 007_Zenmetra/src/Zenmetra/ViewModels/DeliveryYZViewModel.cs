@@ -335,6 +335,12 @@ namespace Zenmetra.ViewModels
             }
         }
 
+        public DeliveryYZViewModel()
+        {
+            BatchDeliveryCommand = new DelegateCommand(BatchDelivery);
+            CancelCommand = new DelegateCommand<Window>(CloseWindow);
+        }
+
         /// <summary>
         /// 批量发货命令
         /// </summary>

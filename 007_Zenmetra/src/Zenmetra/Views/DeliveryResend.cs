@@ -15,6 +15,13 @@ namespace Zenmetra.Views
     /// </summary>
     public partial class DeliveryResend : BaseWindow
     {
+        public DeliveryResend()
+        {
+            InitializeComponent();
+            ViewModel = new DeliveryResendViewModel();
+            DataContext = ViewModel;
+        }
+
         public DeliveryResendViewModel ViewModel { get; set; }
 
         private void _win_Closing(object sender, System.ComponentModel.CancelEventArgs e)
