@@ -18,6 +18,24 @@ namespace OrderManagement
     /// </summary>
     class OrderEditViewModel : ZenmetraViewModel, IDataErrorInfo
     {
+        public OrderEditViewModel()
+        {
+            FlagInfo = ComboBoxSources.ItemSourceFactory.FlagItems();
+            FlagInfo.Insert(0, new ImageComboBoxItem("", 900, ""));
+            SellerFlag = 900;
+            ComparisonOperatorsMoney = new ObservableCollection<ValueTextItem>();
+            foreach (string op in new[] { "", ">", ">=", "=", "<=", "<" })
+            {
+                ComparisonOperatorsMoney.Add(new ValueTextItem(op, op));
+            }
+            SelectedOperatorMoney = ComparisonOperatorsMoney[0];
+            SelectedOperatorPostFee = ComparisonOperatorsMoney[0];
+            ToDate = ToDateMaxValue = FromDateMaxValue = DateTime.Now;
+            FromDate = ToDate.AddMonths(-1);
+            RegionBingding = new RegionBindingViewModel();
+            InitRegions();
+        }
+
 
         private ObservableCollection<ImageComboBoxItem> _flagInfo;
         public ObservableCollection<ImageComboBoxItem> FlagInfo
@@ -210,7 +228,7 @@ namespace OrderManagement
 
 
         /// <summary>
-        /// Compared against TOTAL in GetFilter. It must not be null once the dialog is confirmed.
+        /// Compared against TotalCash in GetFilter. It must not be null once the dialog is confirmed.
         /// </summary>
         private ValueTextItem _selectedOperatorMoney;
         public ValueTextItem SelectedOperatorMoney
@@ -230,7 +248,7 @@ namespace OrderManagement
         }
 
         /// <summary>
-        /// Compared against TOTAL_POST_FEE in GetFilter. It must not be null once the dialog is
+        /// Compared against PostFee in GetFilter. It must not be null once the dialog is
         /// confirmed.
         /// </summary>
         private ValueTextItem _selectedOperatorPostFee;
@@ -537,8 +555,7 @@ namespace OrderManagement
 
         /// <summary>
         /// Builds the filter from the current inputs. Null or empty text fields add nothing. Text
-        /// fields must match exactly (=), so partial text finds no rows. W.-prefixed columns assume
-        /// the caller's query uses that alias.
+        /// fields must match exactly (=), so partial text finds no rows.
         /// </summary>
         private string GetFilter()
         {
@@ -550,29 +567,29 @@ namespace OrderManagement
             DateTime from = FromDate.Date, to = new DateTime(ToDate.Year, ToDate.Month, ToDate.Day, 23, 59, 59);
             // The date range is always present. Every fragment starts with " AND ", so the caller
             // appends the result after an existing WHERE condition.
-            sb.Append(" AND W.GMT_CREATED >= '"+from.ToString("yyyy-MM-dd HH:mm:ss") +"' AND W.GMT_CREATED <= '"+ to.ToString("yyyy-MM-dd HH:mm:ss") +"' ");
+            sb.Append(" AND CreateTime >= '"+from.ToString("yyyy-MM-dd HH:mm:ss") +"' AND CreateTime <= '"+ to.ToString("yyyy-MM-dd HH:mm:ss") +"' ");
             if (!string.IsNullOrEmpty(this.GoodsTitle))
             {
-                sb.Append(" AND GOODS_TITLE = '" + EscapeSql(GoodsTitle) + "' ");
+                sb.Append(" AND GoodsTitle = '" + EscapeSql(GoodsTitle) + "' ");
             }
             if (!string.IsNullOrEmpty(this.BuyerMemo))
             {
-                sb.Append(" AND BUYER_MEMO = '" + EscapeSql(BuyerMemo) + "' ");
+                sb.Append(" AND BuyerRemark = '" + EscapeSql(BuyerMemo) + "' ");
 
             }
             // The operator text from ItemValue is written straight into the SQL, followed by the
-            // amount with no space, so ">=" and 100 give " AND TOTAL >=100". Negative amounts add
+            // amount with no space, so ">=" and 100 give " AND TotalCash >=100". Negative amounts add
             // no condition, which matches the validation message for them.
             if (!string.IsNullOrEmpty(SelectedOperatorMoney.ItemValue.ToString()) && TotolMoney >= 0)
             {
-                sb.Append(" AND TOTAL ").Append(SelectedOperatorMoney.ItemValue).Append(TotolMoney);
+                sb.Append(" AND TotalCash ").Append(SelectedOperatorMoney.ItemValue).Append(TotolMoney);
             }
 
 
             //与总运费比较
             if (!string.IsNullOrEmpty(SelectedOperatorPostFee.ItemValue.ToString()) && TotalPostFee >= 0)
             {
-                sb.Append(" AND TOTAL_POST_FEE ").Append(SelectedOperatorPostFee.ItemValue).Append(TotalPostFee);
+                sb.Append(" AND PostFee ").Append(SelectedOperatorPostFee.ItemValue).Append(TotalPostFee);
             }
 
 
@@ -580,57 +597,57 @@ namespace OrderManagement
             // a number.
             if (this.SellerFlag > 0 && this.SellerFlag != 900)
             {
-                sb.AppendFormat(" AND W.TRADE_TYPE_FLAG = "+this.SellerFlag);
+                sb.AppendFormat(" AND SellerFlag = "+this.SellerFlag);
             }
 
             if (!string.IsNullOrEmpty(this.SellerMemo))
             {
-                sb.Append(" AND SELLER_MEMO = '" + EscapeSql(SellerMemo) + "' ");
+                sb.Append(" AND SellerRemark = '" + EscapeSql(SellerMemo) + "' ");
             }
             if (!string.IsNullOrEmpty(this.BuyerNick))
             {
-                sb.Append(" AND BUYER_NICK = '" + EscapeSql(BuyerNick) + "' ");
+                sb.Append(" AND BuyerIdent = '" + EscapeSql(BuyerNick) + "' ");
             }
             if (!string.IsNullOrEmpty(this.ReceiverName))
             {
-                sb.Append(" AND RECEIVER_NAME = '" + EscapeSql(ReceiverName) + "' ");
+                sb.Append(" AND ReceiverName = '" + EscapeSql(ReceiverName) + "' ");
             }
             if (!string.IsNullOrEmpty(this.TradeNo))
             {
-                sb.Append(" AND TRADE_NO = '" + EscapeSql(TradeNo) + "' ");
+                sb.Append(" AND TradeNo = '" + EscapeSql(TradeNo) + "' ");
             }
             if (!string.IsNullOrEmpty(this.DlyBillNo))
             {
-                sb.Append(" AND DLY_BILL_NO = '" + EscapeSql(DlyBillNo) + "' ");
+                sb.Append(" AND DlyBillNo = '" + EscapeSql(DlyBillNo) + "' ");
             }
             // The state name goes through RegionResolver.TranslateRegionCode before it is
             // compared. City and district are compared by their names as they are.
             if (RegionBingding.SelectedState != null && RegionBingding.SelectedState.RegionId > 0)
             {
-                sb.Append(" AND RECEIVER_STATE = '" + RegionResolver.TranslateRegionCode(this.RegionBingding.SelectedState.Name) + "' ");
+                sb.Append(" AND ReceiverState = '" + RegionResolver.TranslateRegionCode(this.RegionBingding.SelectedState.Name) + "' ");
             }
             if (RegionBingding.SelectedCity != null && RegionBingding.SelectedCity.RegionId > 0)
             {
-                sb.Append(" AND RECEIVER_CITY = '" + this.RegionBingding.SelectedCity.Name + "' ");
+                sb.Append(" AND ReceiverCity = '" + this.RegionBingding.SelectedCity.Name + "' ");
             }
             if (RegionBingding.SelectedDistrict != null && RegionBingding.SelectedDistrict.RegionId > 0)
             {
-                sb.Append(" AND RECEIVER_DISTRICT = '" + this.RegionBingding.SelectedDistrict.Name + "' ");
+                sb.Append(" AND ReceiverDistrict = '" + this.RegionBingding.SelectedDistrict.Name + "' ");
             }
             if (!string.IsNullOrEmpty(this.ReceiverMobile))//收件人手机
             {
-                sb.Append(" AND RECEIVER_MOBILE = '" + EscapeSql(ReceiverMobile) + "' ");
+                sb.Append(" AND ReceiverMobile = '" + EscapeSql(ReceiverMobile) + "' ");
 
             }
 
             if (!string.IsNullOrEmpty(this.ReceiverPhone))
             {
-                sb.Append(" AND RECEIVER_PHONE = '" + EscapeSql(ReceiverPhone) + "' ");
+                sb.Append(" AND ReceiverPhone = '" + EscapeSql(ReceiverPhone) + "' ");
             }
 
             if(!string.IsNullOrEmpty(this.ReceiverAddress))
             {
-                sb.Append(" AND RECEIVER_ADDRESS = '" + EscapeSql(ReceiverAddress) + "' ");
+                sb.Append(" AND ReceiverAddress = '" + EscapeSql(ReceiverAddress) + "' ");
             }
             return sb.ToString();
         }

@@ -42,9 +42,9 @@ namespace TradeManagement
                 {
                     TradePrintRecordList.Clear();
                 }
-                string condition = string.Empty;
-                // filterCondition is used as given, and the deleted-orders clause is appended
-                // directly after it with no separator added.
+                // The filter's clauses each start with " AND ", so they follow a condition that
+                // always holds; the deleted-orders clause is appended directly after it.
+                string condition = "1=1";
                 condition = (condition + filterCondition);
                 if (ResolveDeletedChecked())
                 {

@@ -16,6 +16,7 @@ namespace Zenmetra
         public AdvancedSearch()
         {
             InitializeComponent();
+            _statisticStayView = new StatisticStayView(Zenmetra.ViewModels.Models.StatisticStayEnum.高级查询);
         }
 
         private void OpenWin_Click(object sender, RoutedEventArgs e)
