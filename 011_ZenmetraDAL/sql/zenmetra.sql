@@ -123,6 +123,7 @@ CREATE TABLE IF NOT EXISTS `trade` (
   `CodeTitle` varchar(100) NOT NULL DEFAULT '',
   `IsSmart` bit(1) DEFAULT b'0',
   `BuyerTaxNo` varchar(64) NOT NULL DEFAULT '',
+  `InputTime` datetime NOT NULL DEFAULT current_timestamp(),
   PRIMARY KEY (`TradeId`),
   KEY `Idx_Trade_TradeNo` (`TradeNo`),
   KEY `Idx_Trade_CreateTime` (`CreateTime`),

@@ -22,11 +22,13 @@ namespace Zenmetra
     /// </summary>
     public partial class DeleteTrades : BaseWindow
     {
+        public DeleteTrades()
+        {
+            InitializeComponent();
+            ViewModel = new DeleteTradesViewModel();
+            DataContext = ViewModel;
+        }
 
-        /// <summary>
-        /// Unlike the delivery windows, this class builds no view model and sets no DataContext.
-        /// The property stays null until it is assigned from outside.
-        /// </summary>
         public DeleteTradesViewModel ViewModel { get; set; } 
     }
 }

@@ -30,6 +30,20 @@ namespace Zenmetra.ViewModels
         private int _ProcessValue = 0;
         private int _Maximum = 0;
         private string _OperMessage;
+        public DeleteTradesViewModel()
+        {
+            DeleteCommand = new DelegateCommand(DoDelete);
+            CancelCommand = new DelegateCommand(DoClear);
+            worker.WorkerReportsProgress = true;
+            worker.WorkerSupportsCancellation = true;
+            worker.DoWork += worker_DoWork;
+            worker.ProgressChanged += worker_ProgressChanged;
+            worker.RunWorkerCompleted += worker_RunWorkerCompleted;
+            ToDate = ToDateMaxValue = FromDateMaxValue = DateTime.Today;
+            FromDate = ToDate.AddMonths(-1);
+            DeleteIsEnabled = true;
+        }
+
         /// <summary>
         /// 操作
         /// </summary>
