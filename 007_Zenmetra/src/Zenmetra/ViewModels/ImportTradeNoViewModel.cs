@@ -455,10 +455,14 @@ namespace Zenmetra.ViewModels
 
 
             InitializeImportTradeNo();
+            // Numbers used by the batch update (DropDeliveryViewModel) leave the store.
+            DeliveryNoDrop.DropDeliveryViewModel.DropDlyHandler += DlyNoListBox_DropDlyNoEvent;
+            DeliveryNoDrop.DropDeliveryViewModel.ComplateHandler += DlyNoListBox_ComplateDropDlyNoEvent;
 
             ClearTradeNoCommand = new DelegateCommand(ClearTradeNo);
             AddDlyFormCommand = new DelegateCommand(AddImportTradeForm);
-            ImportTradeNoCommand = new DelegateCommand(OpenFile);
+            // OpenFile is reached through AddDlyFormCommand; this one hands the selected numbers out.
+            ImportTradeNoCommand = new DelegateCommand(ImportSelectedDlyNo);
 
             // This command starts a drag of the selected numbers.
             SelectedTradeChangedCommand = new DelegateCommand(mouseMoveListEvent);

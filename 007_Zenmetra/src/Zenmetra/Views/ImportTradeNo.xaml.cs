@@ -13,9 +13,6 @@ namespace Zenmetra.Views
     public partial class ImportTradeNo : BaseWindow
     {
         private static ImportTradeNo instance;
-        /// <summary>
-        /// Null until assigned from outside this class.
-        /// </summary>
         public ImportTradeNoViewModel viewModel;
 
         /// <summary>
@@ -31,6 +28,8 @@ namespace Zenmetra.Views
         public ImportTradeNo()
         {
             InitializeComponent();
+            viewModel = new ImportTradeNoViewModel();
+            DataContext = viewModel;
         }
     }
 }
