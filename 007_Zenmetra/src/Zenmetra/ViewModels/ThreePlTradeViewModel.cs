@@ -232,6 +232,10 @@ namespace Zenmetra.ViewModels
             SelectedIndexCommand = new DelegateCommand(RefreshTrades);
             SelectedTradeChangedCommand = new DelegateCommand(OrderDataRefresh);
             ButtonMenuItemClickCommand = new DelegateCommand<ButtonId>(ButtonMenuItemClickCommandExecute);
+            BackOutDzmdDlyBillNoCommand = new DelegateCommand(RunWithProgressWindow);
+            TradeWorker = new Trade();
+            PrintSocketController = new WebSocketController();
+            PrintSocketController.PrintEvent += ArgusKitchenPrint_CallBackEvent;
             RefreshShopListData();
         }
 
