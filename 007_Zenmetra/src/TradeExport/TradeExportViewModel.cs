@@ -303,6 +303,7 @@ namespace TradeExport
 
         public void RefreshData()
         {
+            ByTheOrder(new Zenmetra.BLL.ProductPos().GetList());
             // ByTheGeZiGroup appends to printNos in first-seen order. Export later walks slots by
             // index into printNos, so that order sets the order of the batches.
             tradeLs = ByTheGeZiGroup(TradeList);
@@ -391,6 +392,7 @@ namespace TradeExport
             bool? result = bnWindow.ShowDialog();
             if (result == true)
             {
+                ByTheOrder(new Zenmetra.BLL.ProductPos().GetList());
                 itemDic.Clear();
                 GroupOrders(TradeList);
             }

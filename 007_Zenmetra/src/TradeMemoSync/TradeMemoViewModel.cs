@@ -110,6 +110,11 @@ namespace TradeMemoSync
             }
         }
 
+        public TradeMemoViewModel()
+        {
+            ViewRecordsCommand = new DelegateCommand(ViewRecords);
+        }
+
         public DelegateCommand ViewRecordsCommand { get; set; }
 
         /// <summary>
