@@ -241,10 +241,42 @@ namespace DevExpress.Xpf.Grid
             return new TableViewHitInfo(element == null || DataControl == null ? -1 : DataControl.Items.IndexOf(element.DataContext));
         }
 
-        // Exporting renders the grid into a document, which the stand-in does not do.
-        public void ExportToXlsx(string filePath, XlsxExportOptionsEx options) { throw new NotSupportedException("Export is not available in the DevExpress stand-in."); }
-        public void ExportToXls(string filePath, XlsExportOptionsEx options) { throw new NotSupportedException("Export is not available in the DevExpress stand-in."); }
-        public void ExportToCsv(string filePath, CsvExportOptionsEx options) { throw new NotSupportedException("Export is not available in the DevExpress stand-in."); }
+        // The stand-in exports the rows it holds (only the selected ones with PrintSelectedRowsOnly) under a
+        // header row, one column per visible column with a field name: xlsx and xls through NPOI, csv as text.
+        public void ExportToXlsx(string filePath, XlsxExportOptionsEx options) { ExportToWorkbook(new NPOI.XSSF.UserModel.XSSFWorkbook(), filePath); }
+        public void ExportToXls(string filePath, XlsExportOptionsEx options) { ExportToWorkbook(new NPOI.HSSF.UserModel.HSSFWorkbook(), filePath); }
+        public void ExportToCsv(string filePath, CsvExportOptionsEx options)
+        {
+            System.IO.File.WriteAllLines(filePath, ExportRows().Select(r => string.Join(",", r.Select(v => "\"" + Convert.ToString(v).Replace("\"", "\"\"") + "\""))), System.Text.Encoding.UTF8);
+        }
+
+        void ExportToWorkbook(NPOI.SS.UserModel.IWorkbook workbook, string filePath)
+        {
+            var sheet = workbook.CreateSheet("Sheet1");
+            int rowIndex = 0;
+            foreach (var values in ExportRows())
+            {
+                var row = sheet.CreateRow(rowIndex++);
+                for (int i = 0; i < values.Length; i++)
+                {
+                    var cell = row.CreateCell(i);
+                    if (values[i] is string || values[i] == null || !(values[i] is IConvertible) || values[i] is bool || values[i] is DateTime) cell.SetCellValue(Convert.ToString(values[i]));
+                    else cell.SetCellValue(Convert.ToDouble(values[i]));
+                }
+            }
+            using (var stream = System.IO.File.Create(filePath)) workbook.Write(stream);
+        }
+
+        System.Collections.Generic.IEnumerable<object[]> ExportRows()
+        {
+            var columns = DataControl.Columns.Where(c => c.Visible && !string.IsNullOrEmpty(c.FieldName)).OrderBy(c => c.VisibleIndex).ToList();
+            yield return columns.Select(c => (object)Convert.ToString(c.Header ?? c.FieldName)).ToArray();
+            foreach (var item in PrintSelectedRowsOnly ? (IEnumerable)DataControl.SelectedItems : DataControl.Items)
+            {
+                var properties = TypeDescriptor.GetProperties(item);
+                yield return columns.Select(c => properties[c.FieldName] == null ? null : properties[c.FieldName].GetValue(item)).ToArray();
+            }
+        }
     }
 
     public class GridRowValidationError : DevExpress.Xpf.Editors.Validation.BaseValidationError
