@@ -15,7 +15,7 @@ namespace TradeManagement
     {
         /// <summary>
         /// Backing fields for the trade list commands. Each starts null, so a control bound to one
-        /// does nothing until the matching setter or Set method assigns it.
+        /// does nothing until the matching setter assigns it.
         /// </summary>
         private DelegateCommand tradeReloadCommand;
         private DelegateCommand<TradeFilterMenu> leftNavTradeFilterMenuCommand;
@@ -28,48 +28,16 @@ namespace TradeManagement
         /// </summary>
         public DelegateCommand SyncDeliveryAddrCommand { get { return printSelectedCommand; } set { printSelectedCommand = value; } }
 
-        /// <summary>
-        /// A WPF binding path cannot target a method, so commands exposed through Get/Set pairs can
-        /// only be read or replaced by code that calls them.
-        /// </summary>
-        public DelegateCommand<GridControl> GetGridSelectionCommand()
-        {
-            return exportGridCommand;
-        }
-
-        /// <summary>
-        /// This only assigns the field and raises no change notification, so a binding that has
-        /// already read the old command keeps using it. Passing null leaves the command empty.
-        /// </summary>
-        public void SetGridSelectionCommand(DelegateCommand<GridControl> command)
-        {
-            exportGridCommand = command;
-        }
+        public DelegateCommand<GridControl> GridSelectionCommand { get { return exportGridCommand; } set { exportGridCommand = value; } }
 
         public DelegateCommand<GridControl> SmartShipCommand { get { return copyGridRowsCommand; } set { copyGridRowsCommand = value; } }
 
-        public DelegateCommand GetRefreshDeliveryCommand()
-        {
-            return refreshDeliveryCommand;
-        }
+        public DelegateCommand RefreshDeliveryCommand { get { return refreshDeliveryCommand; } set { refreshDeliveryCommand = value; } }
 
-        public void SetRefreshDeliveryCommand(DelegateCommand command)
-        {
-            refreshDeliveryCommand = command;
-        }
-
-        public DelegateCommand<GridControl> GetGridRowActionCommand()
-        {
-            return gridRowActionCommand;
-        }
-
-        public void SetGridRowActionCommand(DelegateCommand<GridControl> command)
-        {
-            gridRowActionCommand = command;
-        }
+        public DelegateCommand<GridControl> GridRowActionCommand { get { return gridRowActionCommand; } set { gridRowActionCommand = value; } }
 
         /// <summary>
-        /// Property setters work like the Set methods: they replace the field without notifying
+        /// Property setters replace the field without notifying
         /// bindings.
         /// </summary>
         public DelegateCommand<GridControl> MarkedDeliveryCommand { get { return markedDeliveryCommand; } set { markedDeliveryCommand = value; } }
@@ -82,15 +50,7 @@ namespace TradeManagement
         public DelegateCommand BackOutJdDzmdDlyBillNoCommand { get { return backOutJdDlyBillNoCommand; } set { backOutJdDlyBillNoCommand = value; } }
         public DelegateCommand ClearDlyBillNoCommand { get { return clearDlyBillNoCommand; } set { clearDlyBillNoCommand = value; } }
 
-        public DelegateCommand GetExportDeliveryCommand()
-        {
-            return exportDeliveryCommand;
-        }
-
-        public void SetExportDeliveryCommand(DelegateCommand command)
-        {
-            exportDeliveryCommand = command;
-        }
+        public DelegateCommand ExportDeliveryCommand { get { return exportDeliveryCommand; } set { exportDeliveryCommand = value; } }
 
         /// <summary>
         /// PrintOneDlyCommand is stored in openTradeDetailCommand, and FreePrintCommand in
@@ -106,18 +66,7 @@ namespace TradeManagement
         public DelegateCommand FilterCheckedClickCommand { get { return filterCheckedClickCommand; } set { filterCheckedClickCommand = value; } }
         public DelegateCommand ReachableDescClickCommand { get { return reachableDescClickCommand; } set { reachableDescClickCommand = value; } }
 
-        /// <summary>
-        /// The reset-filter pair reads and writes invertSelectionCommand.
-        /// </summary>
-        public DelegateCommand GetResetFilterCommand()
-        {
-            return invertSelectionCommand;
-        }
-
-        public void SetResetFilterCommand(DelegateCommand command)
-        {
-            invertSelectionCommand = command;
-        }
+        public DelegateCommand ResetFilterCommand { get { return invertSelectionCommand; } set { invertSelectionCommand = value; } }
 
         public DelegateCommand AreaFilterCommand { get { return areaFilterCommand; } set { areaFilterCommand = value; } }
         public DelegateCommand TradeFilterCommand { get { return tradeFilterCommand; } set { tradeFilterCommand = value; } }
@@ -137,39 +86,11 @@ namespace TradeManagement
         /// </summary>
         public DelegateCommand<object> SellerFlagOnSelectedIndexChangedCommand { get { return openPrintPreviewCommand; } set { openPrintPreviewCommand = value; } }
 
-        /// <summary>
-        /// Returns openExportDialogCommand, which stays null until SetShipmentStatusChangedCommand
-        /// has run.
-        /// </summary>
-        public DelegateCommand<object> GetShipmentStatusChangedCommand()
-        {
-            return openExportDialogCommand;
-        }
+        public DelegateCommand<object> ShipmentStatusChangedCommand { get { return openExportDialogCommand; } set { openExportDialogCommand = value; } }
 
-        public void SetShipmentStatusChangedCommand(DelegateCommand<object> command)
-        {
-            openExportDialogCommand = command;
-        }
+        public DelegateCommand<object> ItemSelectionChangedCommand { get { return itemSelectionChangedCommand; } set { itemSelectionChangedCommand = value; } }
 
-        public DelegateCommand<object> GetItemSelectionChangedCommand()
-        {
-            return itemSelectionChangedCommand;
-        }
-
-        public void SetItemSelectionChangedCommand(DelegateCommand<object> command)
-        {
-            itemSelectionChangedCommand = command;
-        }
-
-        public DelegateCommand<object> GetBatchActionCommand()
-        {
-            return batchActionCommand;
-        }
-
-        public void SetBatchActionCommand(DelegateCommand<object> command)
-        {
-            batchActionCommand = command;
-        }
+        public DelegateCommand<object> BatchActionCommand { get { return batchActionCommand; } set { batchActionCommand = value; } }
 
         public DelegateCommand<MenuId> MenuItemClickCommand { get { return menuItemClickCommand; } set { menuItemClickCommand = value; } }
         public DelegateCommand<SelSameType> ButtonSameFlagClickCommand { get { return buttonSameFlagClickCommand; } set { buttonSameFlagClickCommand = value; } }
@@ -179,31 +100,9 @@ namespace TradeManagement
         public DelegateCommand LearnRulesCommand { get { return learnRulesCommand; } set { learnRulesCommand = value; } }
         public DelegateCommand<string> GoodsDetialCommand { get { return goodsDetialCommand; } set { goodsDetialCommand = value; } }
 
-        /// <summary>
-        /// The open-URL pair stores its command in filterByTextCommand.
-        /// </summary>
-        public DelegateCommand<string> GetOpenUrlCommand()
-        {
-            return filterByTextCommand;
-        }
+        public DelegateCommand<string> OpenUrlCommand { get { return filterByTextCommand; } set { filterByTextCommand = value; } }
 
-        public void SetOpenUrlCommand(DelegateCommand<string> command)
-        {
-            filterByTextCommand = command;
-        }
-
-        /// <summary>
-        /// The refresh-status pair stores its command in clearFiltersCommand.
-        /// </summary>
-        public DelegateCommand GetRefreshStatusCommand()
-        {
-            return clearFiltersCommand;
-        }
-
-        public void SetRefreshStatusCommand(DelegateCommand command)
-        {
-            clearFiltersCommand = command;
-        }
+        public DelegateCommand RefreshStatusCommand { get { return clearFiltersCommand; } set { clearFiltersCommand = value; } }
 
         /// <summary>
         /// SelectedTradeChangedCommand is stored in navigateToCommand.

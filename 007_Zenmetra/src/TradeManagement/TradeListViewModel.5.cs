@@ -328,18 +328,16 @@ namespace TradeManagement
             CancelBuyTimesFilterCommand = new DelegateCommand(ApplyBuyTimesFilter);
             LearnRulesCommand = new DelegateCommand(ApplyTradeRules);
             ClearDlyBillNoCommand = new DelegateCommand(SubmitDeliveryBills);
-            // These commands are handed over through setter methods rather than assigned to
-            // properties; the handlers are wired the same way as above.
-            SetOpenUrlCommand(new DelegateCommand<string>(ForwardText));
-            SetGridSelectionCommand(new DelegateCommand<GridControl>(EditShop));
-            SetRefreshDeliveryCommand(new DelegateCommand(OpenLogisticsDetection));
-            SetGridRowActionCommand(new DelegateCommand<GridControl>(ProcessCheckedTrades));
-            SetExportDeliveryCommand(new DelegateCommand(ShowUnusedDlyBillNoWindow));
-            SetResetFilterCommand(new DelegateCommand(ShowMessage));
-            SetShipmentStatusChangedCommand(new DelegateCommand<object>(UpdateDlyInfoFilter));
-            SetItemSelectionChangedCommand(new DelegateCommand<object>(UpdateShipInfo));
-            SetBatchActionCommand(new DelegateCommand<object>(UpdateShipStatusInfo));
-            SetRefreshStatusCommand(new DelegateCommand(OpenInvoiceTrades));
+            OpenUrlCommand = new DelegateCommand<string>(ForwardText);
+            GridSelectionCommand = new DelegateCommand<GridControl>(EditShop);
+            RefreshDeliveryCommand = new DelegateCommand(OpenLogisticsDetection);
+            GridRowActionCommand = new DelegateCommand<GridControl>(ProcessCheckedTrades);
+            ExportDeliveryCommand = new DelegateCommand(ShowUnusedDlyBillNoWindow);
+            ResetFilterCommand = new DelegateCommand(ShowMessage);
+            ShipmentStatusChangedCommand = new DelegateCommand<object>(UpdateDlyInfoFilter);
+            ItemSelectionChangedCommand = new DelegateCommand<object>(UpdateShipInfo);
+            BatchActionCommand = new DelegateCommand<object>(UpdateShipStatusInfo);
+            RefreshStatusCommand = new DelegateCommand(OpenInvoiceTrades);
         }
 
     }

@@ -38,17 +38,18 @@ namespace TradeManagement
         private static readonly object shipBillService;
         private static readonly object delayBillGuidService;
         private static readonly object refreshLockL;
-        private object selectedItem;
+        private object selectedItem = new Zenmetra.BLL.TradeFilter();
         private List<AppConfigInfo> m_SettingsSelected;
-        private object m_ChangJiang;
-        private object m_HuaDong;
-        private object m_HuaBei;
-        private object m_HuaZhong;
-        private object m_HuaNan;
-        private object m_DongBei;
-        private object m_XiBei;
-        private object m_XiNan;
-        private object m_GangAoTai;
+        // The provinces of each region box (AreaType), matched by name against the province boxes.
+        private object m_ChangJiang = new string[] { "江苏", "浙江", "上海" };
+        private object m_HuaDong = new string[] { "山东", "江苏", "安徽", "浙江", "福建", "上海", "江西" };
+        private object m_HuaBei = new string[] { "北京", "天津", "河北", "山西", "内蒙古" };
+        private object m_HuaZhong = new string[] { "河南", "湖北", "湖南" };
+        private object m_HuaNan = new string[] { "广东", "广西", "海南" };
+        private object m_DongBei = new string[] { "辽宁", "吉林", "黑龙江" };
+        private object m_XiBei = new string[] { "陕西", "甘肃", "青海", "宁夏", "新疆" };
+        private object m_XiNan = new string[] { "重庆", "四川", "贵州", "云南", "西藏" };
+        private object m_GangAoTai = new string[] { "香港", "澳门", "台湾" };
         private bool isHotPrintShipBill;
         private ButtonId activeButton;
         /// <summary>

@@ -115,6 +115,19 @@ namespace System.Windows.Controls
     {
     }
 
+    public class Panel : FrameworkElement
+    {
+    }
+
+    public class WrapPanel : Panel
+    {
+    }
+
+    public class TextBlock : FrameworkElement
+    {
+        public string Text { get; set; } = "";
+    }
+
     public class ItemsControl : Control
     {
         IEnumerable itemsSource;

@@ -22,18 +22,19 @@ namespace App.Trading
         private static readonly object refreshLock;
 
         private List<AppConfigInfo> appConfigs;
-        private object 江浙沪;
-        private object 华东;
-        private object 华北;
-        private object 华中;
-        private object 华南;
-        private object 东北;
+        // The provinces of each region box (AreaType), matched by name against the province boxes.
+        private object 江浙沪 = new string[] { "江苏", "浙江", "上海" };
+        private object 华东 = new string[] { "山东", "江苏", "安徽", "浙江", "福建", "上海", "江西" };
+        private object 华北 = new string[] { "北京", "天津", "河北", "山西", "内蒙古" };
+        private object 华中 = new string[] { "河南", "湖北", "湖南" };
+        private object 华南 = new string[] { "广东", "广西", "海南" };
+        private object 东北 = new string[] { "辽宁", "吉林", "黑龙江" };
 
-        private object 西北;
+        private object 西北 = new string[] { "陕西", "甘肃", "青海", "宁夏", "新疆" };
 
-        private object 西南;
+        private object 西南 = new string[] { "重庆", "四川", "贵州", "云南", "西藏" };
 
-        private object 港澳台;
+        private object 港澳台 = new string[] { "香港", "澳门", "台湾" };
 
         private ButtonId selectedButton;
         private ObservableCollection<TradeInfo> tradeItems;

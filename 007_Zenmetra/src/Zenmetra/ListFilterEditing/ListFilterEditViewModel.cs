@@ -16,6 +16,15 @@ namespace Zenmetra.ListFilterEditing
     {
         private ListFilterInfo _ListFilterItem;
 
+        public ListFilterEditViewModel()
+        {
+        }
+
+        public ListFilterEditViewModel(ListFilterInfo listFilterItem)
+        {
+            _ListFilterItem = listFilterItem;
+        }
+
         private string _Caption;
         /// <summary>
         /// 查询方案
@@ -95,7 +104,7 @@ namespace Zenmetra.ListFilterEditing
             {
                 if (_ListFilterItem == null)
                 {   // 添加
-                    _ListFilterItem = new ListFilterInfo();
+                    _ListFilterItem = new ListFilterInfo { ListIdent = 1 };
                 }
                 _ListFilterItem.Caption = this.Caption;
                 // The condition is stored trimmed, while the caption is stored exactly as typed.

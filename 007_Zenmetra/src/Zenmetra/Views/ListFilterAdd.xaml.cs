@@ -7,12 +7,12 @@ namespace Zenmetra.Views
 {
 	public partial class ListFilterAdd : BaseWindow
 	{
-		/// <summary>
-		/// Nothing in this window reads the filter yet; its page and save step are missing.
-		/// </summary>
 		public ListFilterAdd(ListFilterInfo listFilterInfo)
 		{
 			InitializeComponent();
+			var viewModel = new Zenmetra.ListFilterEditing.ListFilterEditViewModel(listFilterInfo);
+			DataContext = viewModel;
+			viewModel.LoadEditedFilter();
 		}
 	}
 }
