@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using System.Windows;
 using Zenmetra;
 using Zenmetra.Models;
@@ -72,6 +73,7 @@ namespace TradeManagement
                 case ButtonId.CnDeliveryPrinter:
                     break;
                 case ButtonId.Unmerge:
+                    UnmergeCheckedTrades(GridTrade);
                     break;
                 case ButtonId.ProcessIssue:
                     break;
@@ -286,6 +288,23 @@ namespace TradeManagement
             ShowMessage(ConcatStrings(parts));
             // Recorded after every confirmed run, even when updated is 0.
             ApplyStatisticMode(Zenmetra.ViewModels.Models.StatisticEnums.加买家留言到卖家备注);
+        }
+
+        /// <summary>
+        /// 撤消合并单: the merged trades of the checked rows are undone (MergedTrade.Unmerge), both
+        /// pages' Unmerge button.
+        /// </summary>
+        internal static void UnmergeCheckedTrades(DevExpress.Xpf.Grid.GridControl grid)
+        {
+            List<TradeInfo> trades = grid.Ext_GetSelectedChecked<TradeInfo>(false).FindAll(t => t.MergedId > 0);
+            System.Tuple<bool, string> result = new Zenmetra.BLL.MergedTrade().Unmerge(trades.ConvertAll(t => t.MergedId).Distinct().ToArray());
+            if (!result.Item1)
+            {
+                ShowMessage(result.Item2);
+                return;
+            }
+            trades.ForEach(t => t.MergedId = -1);
+            RefreshGridData(grid);
         }
 
         // Rebuilt from its name and caller (审核): the checked trades not yet audited are marked audited and saved.

@@ -301,6 +301,12 @@ namespace App.Trading
                 IgnoreIssue();
                 return;
             }
+            if (buttonData == ButtonId.Unmerge)
+            {
+                //撤消合并单
+                TradeManagement.TradeListViewModel.UnmergeCheckedTrades(GridTrade);
+                return;
+            }
             if (buttonData == ButtonId.ProcessIssue)
             {
                 //处理问题
