@@ -123,6 +123,10 @@ namespace System.Windows.Controls
     {
     }
 
+    public class Grid : Panel
+    {
+    }
+
     public class TextBlock : FrameworkElement
     {
         public string Text { get; set; } = "";

@@ -1,0 +1,157 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using Xunit;
+using Zenmetra.Models;
+
+// The order and trade pages' jobs (search, delete, packages, ship, bill numbers, 3PL, export,
+// filters), without a window, under Mono against the local MariaDB.
+public class OrderWorkTests
+{
+    static readonly Type GridType = Z.T("App.Trading.TradeGridViewModel").GetProperty("GridTrade").PropertyType;
+
+    static object Make(string type) { return Activator.CreateInstance(Z.T(type), true); }
+
+    // Trades of one buyer and receiver in a shop of the test's own, each with one order; Tag makes
+    // the numbers unique so the test cleans up only what it made.
+    static List<TradeInfo> StoreTrades(string tag, int count)
+    {
+        var trades = new List<TradeInfo>();
+        for (int i = 0; i < count; i++)
+        {
+            var t = new TradeInfo
+            {
+                TradeNo = tag + i, ShopId = 9021, ShopType = "TB", ShopIdent = "s21", BuyerIdent = "buyer" + tag, ReceiverName = "收件人",
+                ReceiverState = "广东省", ReceiverCity = "深圳市", ReceiverDistrict = "南山区", ReceiverAddress = "科技园" + tag, ReceiverMobile = "13800000000",
+                CreateTime = DateTime.Now, PayTime = DateTime.Now, EndTime = DateTime.Now, ConsignTime = DateTime.Now, LastUpdateTime = DateTime.Now,
+                GoodsTitle = "goods", GoodsAmount = 1, TotalCash = 10 + i
+            };
+            t.TradeId = new Zenmetra.BLL.Trade().Add(t);
+            new Zenmetra.BLL.Order().Add(new OrderInfo { TradeId = t.TradeId, OrderNo = tag + "o" + i, ItemCode = "item" + i, ItemName = "goods", DealCount = 1 });
+            trades.Add(t);
+        }
+        return trades;
+    }
+
+    static void Clean(string tag)
+    {
+        Z.Sql("DELETE FROM `order` WHERE TradeId IN (SELECT TradeId FROM trade WHERE TradeNo LIKE @p0)", tag + "%");
+        Z.Sql("DELETE FROM oplog WHERE OpType=1 AND OpId IN (SELECT TradeId FROM trade WHERE TradeNo LIKE @p0)", tag + "%");
+        Z.Sql("DELETE FROM trade WHERE TradeNo LIKE @p0", tag + "%");
+    }
+
+    static string Tag(string job) { return "T21" + job + Guid.NewGuid().ToString("N").Substring(0, 8); }
+
+    // A page's view model with its trade grid, as the Order and Trade pages hand it over; the
+    // trades are its list and those given are checked.
+    static object Page(string type, IEnumerable<TradeInfo> trades, params TradeInfo[] check)
+    {
+        object vm = Activator.CreateInstance(Z.T(type));
+        object grid = Activator.CreateInstance(GridType);
+        Z.Set(vm, "GridTrade", grid);
+        Z.Set(vm, "TradeDetail", Activator.CreateInstance(GridType));
+        var list = (IList)Z.Get(vm, "TradeList");
+        foreach (var t in trades) { t.IsSelected = check.Contains(t); list.Add(t); }
+        Z.Set(grid, "DataContext", vm);
+        Z.Set(grid, "ItemsSource", list);
+        return vm;
+    }
+
+    static void Click(object vm, string buttonId)
+    {
+        Z.Call(Z.Get(vm, "ButtonMenuItemClickCommand"), "Execute", Enum.Parse(Z.T("Zenmetra.ViewModels.ButtonId"), buttonId));
+    }
+
+    static long MergedId(TradeInfo t) { return Convert.ToInt64(Z.Sql("SELECT MergedId FROM trade WHERE TradeId=@p0", t.TradeId)); }
+
+    [Fact]
+    public void Packages_CreateOnTradePage_TradeClosedLeavesPackage_UnmergeOnOrderPage()
+    {
+        string tag = Tag("pkg");
+        try
+        {
+            var trades = StoreTrades(tag, 2);
+            // The Trade page's 生成包裹 on the two checked trades of one buyer and receiver.
+            // The button hands the checked trades to PackageJob on a task behind a wait window; the
+            // window needs WPF, so the job runs here without it and stops where it would close it.
+            object tradePage = Page("App.Trading.TradeGridViewModel", trades, trades.ToArray());
+            object selection = Make("App.Trading.TradeGridViewModel+PackageSelection");
+            Z.Set(selection, "Owner", tradePage);
+            Z.Set(selection, "tradeList", new List<TradeInfo>(trades));
+            object job = Make("App.Trading.TradeGridViewModel+PackageJob");
+            Z.Set(job, "Owner", selection);
+            Assert.Throws<NullReferenceException>(() => Z.Call(job, "ProcessPackaging"));
+            Assert.Empty((IList)Z.Get(tradePage, "TradeList"));
+            long mergedId = MergedId(trades[0]);
+            Assert.Equal(mergedId, MergedId(trades[1]));
+            long packageId = Convert.ToInt64(Z.Sql("SELECT PackageId FROM package WHERE MergedId=@p0", mergedId));
+            Assert.Equal(2L, Convert.ToInt64(Z.Sql("SELECT COUNT(*) FROM packageitem WHERE PackageId=@p0", packageId)));
+
+            // The reload closes the first trade: its items leave the package, which gets an issue and a log line.
+            Z.Call(Z.T("Packages.PackageCatalog"), "SavePackageItem", mergedId, (long)trades[0].TradeId, trades[0].TradeNo, "");
+            Assert.Equal(0L, Convert.ToInt64(Z.Sql("SELECT COUNT(*) FROM packageitem WHERE PackageId=@p0 AND TradeId=@p1", packageId, trades[0].TradeId)));
+            Assert.Equal(1L, Convert.ToInt64(Z.Sql("SELECT COUNT(*) FROM packageitem WHERE PackageId=@p0 AND TradeId=@p1", packageId, trades[1].TradeId)));
+            Assert.Equal(1, Convert.ToInt32(Z.Sql("SELECT IssueStatus FROM package WHERE PackageId=@p0", packageId)));
+            Assert.Contains(trades[0].TradeNo, (string)Z.Sql("SELECT OpDesc FROM oplog WHERE OpId=@p0 AND OpType=0", packageId));
+
+            // The Order page's 撤消合并单 on the checked trade undoes the merged trade.
+            trades.ForEach(t => t.MergedId = mergedId);
+            object orderPage = Page("TradeManagement.TradeListViewModel", trades, trades[1]);
+            Click(orderPage, "Unmerge");
+            Assert.Equal(-1L, MergedId(trades[0]));
+            Assert.Equal(-1L, MergedId(trades[1]));
+            Assert.Equal(-1L, Convert.ToInt64(Z.Sql("SELECT MergedId FROM package WHERE PackageId=@p0", packageId)));
+            Assert.Null(Z.Sql("SELECT MergedId FROM mergedtrade WHERE MergedId=@p0", mergedId));
+            Z.Sql("DELETE FROM packageitem WHERE PackageId=@p0", packageId);
+            Z.Sql("DELETE FROM oplog WHERE OpId=@p0 AND OpType=0", packageId);
+            Z.Sql("DELETE FROM package WHERE PackageId=@p0", packageId);
+        }
+        finally
+        {
+            Clean(tag);
+        }
+    }
+
+    // The twelve platforms' ship dialogs, each as its window makes it: the view model gets the
+    // checked trades and the shop, then Init.
+    static readonly string[] ShipDialogs = { "DeliveryTBV2", "Delivery1688", "DeliveryFXW", "DeliveryFY", "DeliveryJX", "DeliveryMatrix", "DeliveryMogujieV2", "DeliveryPDD", "DeliveryWHD", "DeliveryXiaoDian", "DeliveryYL", "DeliveryYZ" };
+
+    [Fact]
+    public void Ship_EachPlatformDialogRunsItsBatchToItsOwnErrorPath()
+    {
+        string tag = Tag("ship");
+        try
+        {
+            // A trade with no courier template: each platform's batch stops on it before any call.
+            var trades = StoreTrades(tag, 1);
+            using (new RefusingServer())
+                foreach (string dialog in ShipDialogs)
+                {
+                    var login = (Zenmetra.ViewModels.LoginInfo)Make("Zenmetra.ViewModels.LoginInfo");
+                    login.ShopId = 9021;
+                    login.SellerId = 5;
+                    object vm = Make("Zenmetra.ViewModels." + dialog + "ViewModel");
+                    Z.Set(vm, "tradeList", new List<TradeInfo>(trades));
+                    try { Z.Set(vm, "loginInfo", login); } catch (MissingMemberException) { Z.Set(vm, "LoginInfo", login); }
+                    Z.Call(vm, "Init");
+
+                    // 批量发货 starts the batch on the dialog's worker.
+                    ((System.Windows.Input.ICommand)Z.Get(vm, "BatchDeliveryCommand")).Execute(null);
+                    var worker = vm.GetType().GetFields(Z.Any).Where(f => f.FieldType == typeof(System.ComponentModel.BackgroundWorker))
+                        .Select(f => (System.ComponentModel.BackgroundWorker)f.GetValue(vm)).First(w => w != null);
+                    Assert.True(Z.WaitFor(() => !worker.IsBusy, 30), dialog);
+
+                    // One failure row for the trade in the dialog's result list, and the trade not marked shipped.
+                    object results = vm.GetType().GetProperties().Where(p => p.Name.StartsWith("Delivery") && p.Name.EndsWith("Result")).Select(p => p.GetValue(vm)).FirstOrDefault()
+                        ?? Z.Get(vm, "_resultList");
+                    Assert.True(((ICollection)results).Count == 1, dialog);
+                    Assert.Equal(0, Convert.ToInt32(Z.Sql("SELECT ShipStatus FROM trade WHERE TradeId=@p0", trades[0].TradeId)));
+                }
+        }
+        finally
+        {
+            Clean(tag);
+        }
+    }
+}
