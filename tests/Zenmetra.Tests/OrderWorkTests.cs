@@ -25,7 +25,7 @@ public class OrderWorkTests
                 TradeNo = tag + i, ShopId = 9021, ShopType = "TB", ShopIdent = "s21", BuyerIdent = "buyer" + tag, ReceiverName = "收件人",
                 ReceiverState = "广东省", ReceiverCity = "深圳市", ReceiverDistrict = "南山区", ReceiverAddress = "科技园" + tag, ReceiverMobile = "13800000000",
                 CreateTime = DateTime.Now, PayTime = DateTime.Now, EndTime = DateTime.Now, ConsignTime = DateTime.Now, LastUpdateTime = DateTime.Now,
-                GoodsTitle = "goods", GoodsAmount = 1, TotalCash = 10 + i
+                GoodsTitle = "goods", GoodsAmount = 1, TotalCash = 10 + i, Visible = true
             };
             t.TradeId = new Zenmetra.BLL.Trade().Add(t);
             new Zenmetra.BLL.Order().Add(new OrderInfo { TradeId = t.TradeId, OrderNo = tag + "o" + i, ItemCode = "item" + i, ItemName = "goods", DealCount = 1 });
@@ -56,6 +56,11 @@ public class OrderWorkTests
         Z.Set(grid, "DataContext", vm);
         Z.Set(grid, "ItemsSource", list);
         return vm;
+    }
+
+    static object NewWindow()
+    {
+        return Activator.CreateInstance(Type.GetType("System.Windows.Window, PresentationFramework, Version=4.0.0.0, Culture=neutral, PublicKeyToken=31bf3856ad364e35", true));
     }
 
     static void Click(object vm, string buttonId)
@@ -151,6 +156,82 @@ public class OrderWorkTests
         }
         finally
         {
+            Clean(tag);
+        }
+    }
+
+    // Runs the work with the main window's view model in place (the pages show their wait text
+    // through it), and puts back what was there.
+    static void WithMainWindowViewModel(Action work)
+    {
+        Type window = Z.T("Zenmetra.MainWindow");
+        object before = Z.Get(window, "view");
+        Z.Set(window, "view", Activator.CreateInstance(Z.T("App.Dashboard.MainWindowViewModel")));
+        try { work(); }
+        finally { Z.Set(window, "view", before); }
+    }
+
+    [Fact]
+    public void AdvancedSearch_FilterFromTheDialogReloadsTheOrderPage()
+    {
+        string tag = Tag("srch");
+        try
+        {
+            var trades = StoreTrades(tag, 2);
+            // The dialog's view model as AdvancedSearch makes it; OK builds the filter.
+            object dialog = Make("OrderManagement.OrderEditViewModel");
+            Z.Set(dialog, "TradeNo", trades[1].TradeNo);
+            Z.Set(dialog, "ReceiverMobile", "13800000000");
+            object window = NewWindow();
+            Z.Call(dialog, "SaveCommandExecute", window);
+            Assert.Equal(true, Z.Get(window, "DialogResult"));
+            string filter = (string)Z.Call(dialog, "GetStatusText");
+
+            WithMainWindowViewModel(() =>
+            {
+                object page = Page("TradeManagement.TradeListViewModel", new TradeInfo[0]);
+                Z.Call(page, "ReloadTrades", filter);
+                var found = ((IEnumerable)Z.Get(page, "TradeList")).Cast<TradeInfo>().Select(t => t.TradeNo).ToList();
+                Assert.Equal(new[] { trades[1].TradeNo }, found);
+            });
+        }
+        finally
+        {
+            Clean(tag);
+        }
+    }
+
+    [Fact]
+    public void DeleteTradesByDate_RemovesTheTradesEnteredInTheRange()
+    {
+        string tag = Tag("del");
+        var culture = System.Globalization.CultureInfo.DefaultThreadCurrentCulture;
+        try
+        {
+            var trades = StoreTrades(tag, 2);
+            Z.Sql("UPDATE trade SET InputTime='2020-03-10 12:00:00' WHERE TradeId=@p0", trades[0].TradeId);
+            // The window's view model; the range covers 2020-03-10 only.
+            var vm = (Zenmetra.ViewModels.DeleteTradesViewModel)Make("Zenmetra.ViewModels.DeleteTradesViewModel");
+            vm.FromDate = new DateTime(2020, 3, 10);
+            vm.ToDate = new DateTime(2020, 3, 11);
+
+            // 删除 asks first; declined, nothing goes.
+            vm.DeleteCommand.Execute(null);
+            Assert.Equal(2L, Convert.ToInt64(Z.Sql("SELECT COUNT(*) FROM trade WHERE TradeNo LIKE @p0", tag + "%")));
+
+            // Confirmed, the worker deletes day by day. The query writes the dates in the machine's
+            // format, as on the product's Chinese Windows.
+            System.Globalization.CultureInfo.DefaultThreadCurrentCulture = new System.Globalization.CultureInfo("zh-CN");
+            var worker = (System.ComponentModel.BackgroundWorker)Z.Get(vm, "worker");
+            worker.RunWorkerAsync();
+            Assert.True(Z.WaitFor(() => !worker.IsBusy && vm.DeleteIsEnabled, 30));
+            Assert.Null(Z.Sql("SELECT TradeId FROM trade WHERE TradeId=@p0", trades[0].TradeId));
+            Assert.Equal(0L, Convert.ToInt64(Z.Sql("SELECT COUNT(*) FROM `order` WHERE TradeId=@p0", trades[0].TradeId)));
+            Assert.NotNull(Z.Sql("SELECT TradeId FROM trade WHERE TradeId=@p0", trades[1].TradeId));
+        }
+        finally
+        {
+            System.Globalization.CultureInfo.DefaultThreadCurrentCulture = culture;
             Clean(tag);
         }
     }
