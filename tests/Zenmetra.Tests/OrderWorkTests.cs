@@ -235,4 +235,46 @@ public class OrderWorkTests
             Clean(tag);
         }
     }
+
+    [Fact]
+    public void DropBillNumbers_SelectedNumbersGoToTheTradesAndLeaveTheStore()
+    {
+        string tag = Tag("no");
+        string form = "F" + tag;
+        try
+        {
+            var trades = StoreTrades(tag, 2);
+            trades[0].DlyForm = "圆通";
+            trades[1].DlyForm = "";
+            var store = new Zenmetra.BLL.ImportTradeNo();
+            foreach (string no in new[] { "750" + tag, "751" + tag })
+                store.Add(new Zenmetra.Common.Models.DlyNoModel { DlyNo = no, DlyForm = form, IsEnable = true });
+
+            // 弃用当前物流及跟踪号 opens ImportTradeNo with its view model; the form's numbers are chosen
+            // and handed out by its import command.
+            var numbers = (Zenmetra.ViewModels.ImportTradeNoViewModel)Make("Zenmetra.ViewModels.ImportTradeNoViewModel");
+            numbers.ImportTradeSelectItem = numbers.DlyForms.Single(f => f.DlyForm == form);
+            var chosen = (IList)Z.Get(Z.Get(numbers, "DlyNoListBox"), "SelectedItems");
+            foreach (var no in numbers.ImportTradeSelectItem.DlyNoList) chosen.Add(no);
+            List<string> handedOut = null;
+            numbers.ImportDlyNoChangeEvent += (sender, e) => handedOut = e.DlyNoModels;
+            numbers.ImportTradeNoCommand.Execute(null);
+            Assert.Equal(new[] { "750" + tag, "751" + tag }, handedOut);
+
+            // The page hands them to the update window's view model with the checked trades.
+            object[] args = { trades, handedOut, null };
+            object update = Activator.CreateInstance(Z.T("DeliveryNoDrop.DropDeliveryViewModel"), Z.Any, null, args, null);
+            Assert.True(Z.WaitFor(() => (bool)Z.Get(update, "IsEnable"), 30));
+            Assert.Equal("750" + tag, Z.Sql("SELECT DlyBillNo FROM trade WHERE TradeId=@p0", trades[0].TradeId));
+            Assert.Equal(new[] { trades[1] }, (List<TradeInfo>)args[2]);
+            // The used number leaves importtradeno; the one at the refused trade stays.
+            Assert.Null(Z.Sql("SELECT Id FROM importtradeno WHERE DlyNo=@p0", "750" + tag));
+            Assert.NotNull(Z.Sql("SELECT Id FROM importtradeno WHERE DlyNo=@p0", "751" + tag));
+        }
+        finally
+        {
+            Z.Sql("DELETE FROM importtradeno WHERE DlyForm=@p0", form);
+            Clean(tag);
+        }
+    }
 }

@@ -20,6 +20,7 @@ namespace System.Windows
         public void AddHandler(RoutedEvent routedEvent, Delegate handler, bool handledEventsToo) { }
         public event DragEventHandler Drop;
         public event Input.MouseButtonEventHandler PreviewMouseRightButtonDown;
+        public event Input.KeyEventHandler KeyUp;
     }
 
     public sealed class RoutedEvent

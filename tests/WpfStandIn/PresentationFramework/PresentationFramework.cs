@@ -164,7 +164,14 @@ namespace System.Windows.Controls
 
     public class ListBox : Primitives.Selector
     {
+        public IList SelectedItems { get; } = new ArrayList();
     }
+
+    public class SelectionChangedEventArgs : RoutedEventArgs
+    {
+    }
+
+    public delegate void SelectionChangedEventHandler(object sender, SelectionChangedEventArgs e);
 
     public class Button : Primitives.ButtonBase
     {
@@ -202,6 +209,7 @@ namespace System.Windows.Controls.Primitives
 
     public class Selector : ItemsControl
     {
+        public event SelectionChangedEventHandler SelectionChanged;
         public object SelectedItem { get; set; }
         public int SelectedIndex { get { return Items.IndexOf(SelectedItem); } set { SelectedItem = value < 0 ? null : Items[value]; } }
     }
