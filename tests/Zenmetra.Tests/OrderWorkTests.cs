@@ -277,4 +277,27 @@ public class OrderWorkTests
             Clean(tag);
         }
     }
+
+    [Fact]
+    public void ThreePL_RefreshLoadsTheShopsTrades()
+    {
+        string tag = Tag("3pl");
+        try
+        {
+            var trades = StoreTrades(tag, 1);
+            // 三方物流订单 opens ThreePlTrade, which makes its view model on its grid.
+            var vm = (Zenmetra.ViewModels.ThreePlTradeViewModel)Activator.CreateInstance(typeof(Zenmetra.ViewModels.ThreePlTradeViewModel), Activator.CreateInstance(GridType));
+            var login = (Zenmetra.ViewModels.LoginInfo)Make("Zenmetra.ViewModels.LoginInfo");
+            login.ShopId = 9021;
+            vm.ShopsBinding.ShoplistSelectedItem = login;
+            // The third tab; its conditions are hidden strings, so it lists the shop's visible trades.
+            vm.SelectedIndex = 2;
+            vm.RefreshDataCommand.Execute(null);
+            Assert.Contains(vm.TradeList, t => t.TradeNo == trades[0].TradeNo);
+        }
+        finally
+        {
+            Clean(tag);
+        }
+    }
 }
