@@ -300,4 +300,43 @@ public class OrderWorkTests
             Clean(tag);
         }
     }
+
+    [Fact]
+    public void ExportGrid_XlsHoldsTheGridsTradesUnderItsColumns()
+    {
+        string tag = Tag("xls");
+        string file = "export" + DateTime.Now.ToString("-(yyyy-MM-dd)") + ".xls";
+        try
+        {
+            var trades = StoreTrades(tag, 2);
+            // The Order page's trade grid with two of its columns, as 导出订单 hands its view to the export window.
+            var grid = (DevExpress.Xpf.Grid.GridControl)Activator.CreateInstance(GridType);
+            grid.Columns.Add(new DevExpress.Xpf.Grid.GridColumn { FieldName = "TradeNo", Header = "订单号" });
+            grid.Columns.Add(new DevExpress.Xpf.Grid.GridColumn { FieldName = "TotalCash", Header = "金额" });
+            Z.Set(grid, "ItemsSource", trades);
+            var view = new DevExpress.Xpf.Grid.TableView();
+            grid.View = view;
+            object export = Activator.CreateInstance(Z.T("GridExport.ExportViewModel"), Z.Any, null, new object[] { view }, null);
+            Z.Set(export, "FormatsSelectedItem", "XLS");
+            Z.Set(export, "SelectedOnlyIsChecked", false);
+            // XLS through the save dialog (the suggested name) into the grid stand-in's export. The
+            // export window (ExportTrades) isn't made here, so the last step, handing it the file
+            // name, ends in the view model's own error message after the file is written.
+            Z.Call(Z.Get(export, "ExportCommand"), "Execute", NewWindow());
+
+            using (var stream = System.IO.File.OpenRead(file))
+            {
+                var sheet = new NPOI.HSSF.UserModel.HSSFWorkbook(stream).GetSheetAt(0);
+                Assert.Equal("订单号", sheet.GetRow(0).GetCell(0).StringCellValue);
+                Assert.Equal(trades[0].TradeNo, sheet.GetRow(1).GetCell(0).StringCellValue);
+                Assert.Equal(11.0, sheet.GetRow(2).GetCell(1).NumericCellValue);
+                Assert.Equal(2, sheet.LastRowNum);
+            }
+        }
+        finally
+        {
+            System.IO.File.Delete(file);
+            Clean(tag);
+        }
+    }
 }

@@ -75,6 +75,8 @@ namespace System.Windows
 {
 
     public enum Visibility { Visible, Hidden, Collapsed }
+
+    public enum SizeToContent { Manual, Width, Height, WidthAndHeight }
 }
 
 namespace System.Windows.Media

@@ -1,7 +1,7 @@
 // Stands for WPF's PresentationFramework, for the tests under Mono only (Mono has no WPF): the
 // window (with the dialog result a view model sets), the combo box and text box it names, and a message box that writes its text to the console and
-// answers OK, or No to a yes/no question (the tests decline to reopen the program). Built into the test
-// output only.
+// answers OK, or No to a yes/no question (the tests decline to reopen the program), and a save dialog that
+// accepts the suggested file name. Built into the test output only.
 using System.Collections;
 using System.Reflection;
 
@@ -77,9 +77,14 @@ namespace System.Windows
         public WindowStartupLocation WindowStartupLocation { get; set; }
         public void Close() { }
         public bool? DialogResult { get; set; }
+        public SizeToContent SizeToContent { get; set; }
+        public WindowStyle WindowStyle { get; set; }
+        public bool ShowInTaskbar { get; set; }
     }
 
     public enum WindowStartupLocation { Manual, CenterScreen, CenterOwner }
+
+    public enum WindowStyle { None, SingleBorderWindow, ThreeDBorderWindow, ToolWindow }
 
     public enum MessageBoxButton { OK = 0, OKCancel = 1, YesNoCancel = 3, YesNo = 4 }
     public enum MessageBoxImage { None = 0, Error = 16, Question = 32, Warning = 48, Information = 64 }
@@ -109,7 +114,14 @@ namespace System.Windows.Controls
 
     public class ContentControl : Control
     {
+        public object Content { get; set; }
     }
+
+    public class UserControl : ContentControl
+    {
+    }
+
+    public enum ScrollBarVisibility { Disabled, Auto, Hidden, Visible }
 
     public class Page : FrameworkElement
     {
@@ -212,5 +224,26 @@ namespace System.Windows.Controls.Primitives
         public event SelectionChangedEventHandler SelectionChanged;
         public object SelectedItem { get; set; }
         public int SelectedIndex { get { return Items.IndexOf(SelectedItem); } set { SelectedItem = value < 0 ? null : Items[value]; } }
+    }
+}
+
+namespace Microsoft.Win32
+{
+    public abstract class CommonDialog
+    {
+        // The dialog answers as if the user accepted the file name the program suggests.
+        public bool? ShowDialog() { return true; }
+    }
+
+    public abstract class FileDialog : CommonDialog
+    {
+        public string FileName { get; set; } = "";
+        public string Filter { get; set; }
+        public string Title { get; set; }
+        public bool ValidateNames { get; set; }
+    }
+
+    public sealed class SaveFileDialog : FileDialog
+    {
     }
 }
