@@ -339,4 +339,54 @@ public class OrderWorkTests
             Clean(tag);
         }
     }
+
+    [Fact]
+    public void AreaFilter_RegionBoxChecksItsProvincesOnBothPages()
+    {
+        var checkEditType = Type.GetType("DevExpress.Xpf.Editors.CheckEdit, DevExpress", true);
+        foreach (string page in new[] { "TradeManagement.TradeListViewModel", "App.Trading.TradeGridViewModel" })
+        {
+            object vm = Page(page, new TradeInfo[0]);
+            var provinces = new System.Collections.ObjectModel.ObservableCollection<Zenmetra.ViewModels.Models.CheckBoxData>
+            {
+                new Zenmetra.ViewModels.Models.CheckBoxData("广东省", false, "1"),
+                new Zenmetra.ViewModels.Models.CheckBoxData("北京市", false, "2"),
+            };
+            Z.Set(vm, "AreaInfo", provinces);
+            // The 华南 region box, ticked.
+            object box = Activator.CreateInstance(checkEditType);
+            Z.Set(box, "Tag", Enum.Parse(Z.T("Zenmetra.ViewModels.AreaType"), "华南"));
+            Z.Set(box, "IsChecked", (bool?)true);
+            Z.Call(Z.Get(vm, "AreaStateCheckCommand"), "Execute", box);
+            Assert.True(provinces[0].IsChecked, page);
+            Assert.False(provinces[1].IsChecked, page);
+        }
+    }
+
+    [Fact]
+    public void ListFilter_SavedFromTheOrderPageIsOfferedInTheFilterList()
+    {
+        string caption = Tag("flt");
+        try
+        {
+            // 保存筛选 opens ListFilterAdd with the grid's filter under list 1; its view model saves it
+            // under the caption typed in.
+            var info = new ListFilterInfo { FilterString = "[TradeNo] = 'x' ", ListIdent = 1 };
+            object edit = Activator.CreateInstance(Z.T("Zenmetra.ListFilterEditing.ListFilterEditViewModel"), Z.Any, null, new object[] { info }, null);
+            Z.Call(edit, "LoadEditedFilter");
+            Assert.Equal("[TradeNo] = 'x' ", Z.Get(edit, "FilterString"));
+            Z.Set(edit, "Caption", caption);
+            Z.Call(edit, "SaveCommandExecute", NewWindow());
+            Assert.Equal("[TradeNo] = 'x'", Z.Sql("SELECT FilterString FROM listfilter WHERE ListIdent=1 AND Caption=@p0", caption));
+
+            // 载入筛选 lists the main trade list's filters.
+            object choose = Activator.CreateInstance(Z.T("Zenmetra.ViewModels.ListFilterViewModel"), Enum.Parse(Z.T("Zenmetra.ViewModels.ListIdent"), "MainTradeList"));
+            Z.Call(choose, "Init");
+            Assert.Contains(((IEnumerable<ListFilterInfo>)Z.Get(choose, "FilterList")), f => f.Caption == caption);
+        }
+        finally
+        {
+            Z.Sql("DELETE FROM listfilter WHERE Caption=@p0", caption);
+        }
+    }
 }
