@@ -389,4 +389,28 @@ public class OrderWorkTests
             Z.Sql("DELETE FROM listfilter WHERE Caption=@p0", caption);
         }
     }
+
+    [Fact]
+    public void LabelTree_OpensWithTheStoredGroups()
+    {
+        string group = Tag("grp");
+        try
+        {
+            Z.Sql("INSERT INTO tradefilter (ShopId, GroupName, IsLeafNode, ParentId, Level) VALUES (9021, @p0, 0, 0, 1)", group);
+            WithMainWindowViewModel(() =>
+            {
+                var login = (Zenmetra.ViewModels.LoginInfo)Make("Zenmetra.ViewModels.LoginInfo");
+                login.ShopId = 9021;
+                Z.Set(Z.Get(Z.Get(Z.T("Zenmetra.MainWindow"), "view"), "ShopsBinding"), "ShoplistSelectedItem", login);
+                object page = Page("TradeManagement.TradeListViewModel", new TradeInfo[0]);
+                // 标签 opens the label tree, loaded through the page's trade-filter service.
+                ((System.Windows.Input.ICommand)Z.Get(page, "TradeFilterCommand")).Execute(null);
+                Assert.Contains((IEnumerable<object>)Z.Get(page, "LabelTreeNodes"), n => (string)Z.Get(n, "DisplayName") == group);
+            });
+        }
+        finally
+        {
+            Z.Sql("DELETE FROM tradefilter WHERE GroupName=@p0", group);
+        }
+    }
 }
