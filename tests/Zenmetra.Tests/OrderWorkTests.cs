@@ -28,7 +28,7 @@ public class OrderWorkTests
                 GoodsTitle = "goods", GoodsAmount = 1, TotalCash = 10 + i, Visible = true
             };
             t.TradeId = new Zenmetra.BLL.Trade().Add(t);
-            new Zenmetra.BLL.Order().Add(new OrderInfo { TradeId = t.TradeId, OrderNo = tag + "o" + i, ItemCode = "item" + i, ItemName = "goods", DealCount = 1 });
+            new Zenmetra.BLL.Order().Add(new OrderInfo { TradeId = t.TradeId, OrderNo = tag + "o" + i, ItemCode = "item" + i, ItemName = "goods", SellCode = tag + "bn" + i, StockAttr = "红", DealCount = 1 });
             trades.Add(t);
         }
         return trades;
@@ -411,6 +411,35 @@ public class OrderWorkTests
         finally
         {
             Z.Sql("DELETE FROM tradefilter WHERE GroupName=@p0", group);
+        }
+    }
+
+    [Fact]
+    public void PickTable_TableShowsEachGoodsPosition()
+    {
+        string tag = Tag("pick");
+        try
+        {
+            var trades = StoreTrades(tag, 1);
+            trades[0].PrintNo = "1";
+            Z.Sql("INSERT INTO productpos (BN, Pos) VALUES (@p0, 'A7')", tag + "bn0");
+            // 拣货表 opens PickTable with its view model on the checked trades. Export groups them
+            // and builds one table a batch; the workbook's sheet name is a hidden string, which
+            // NPOI refuses, so the table is checked before it is written.
+            object vm = Make("TradeExport.TradeExportViewModel");
+            Z.Set(vm, "TradeList", trades);
+            Z.Call(vm, "RefreshData");
+            Z.Set(vm, "headerLst", Z.Call(vm, "Stata"));
+            Z.Call(vm, "GroupOrders", trades);
+            var table = (System.Data.DataTable)Z.Call(vm, "CreateTable", true, Z.Get(vm, "itemDic"), "坐标");
+            var row = table.Rows.Cast<System.Data.DataRow>().Single();
+            Assert.Contains(tag + "bn0", row.ItemArray);
+            Assert.Contains("A7", row.ItemArray);
+        }
+        finally
+        {
+            Z.Sql("DELETE FROM productpos WHERE BN=@p0", tag + "bn0");
+            Clean(tag);
         }
     }
 }

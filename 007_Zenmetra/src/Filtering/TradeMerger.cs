@@ -18,7 +18,7 @@ namespace Filtering
     internal class TradeMerger
     {
         /// <summary>
-        /// One shared instance serves every method. Item rows are looked up either by a "trade_id="
+        /// One shared instance serves every method. Item rows are looked up either by a "TradeId="
         /// filter string or by the trade id directly.
         /// </summary>
         private static Order BLL = new Order();
@@ -133,7 +133,7 @@ namespace Filtering
                         if (hasShopName || hasProductName || hasProductAttribute || hasDealCount || hasBuyerRemark)
                         {
                             // TradeId is an int, so the filter text contains only digits.
-                            orders = BLL.GetModelList(string.Format("trade_id={0}", model_10.TradeId));
+                            orders = BLL.GetModelList(string.Format("TradeId={0}", model_10.TradeId));
                             if (orders != null && orders.Count > 0)
                             {
                                 foreach (var o in orders)
@@ -253,7 +253,7 @@ namespace Filtering
                         {
                             // The items of the joining trade are used here, not the leader's
                             // items.
-                            orders = BLL.GetModelList(string.Format("trade_id={0}", info.TradeId));
+                            orders = BLL.GetModelList(string.Format("TradeId={0}", info.TradeId));
                             if (orders != null && orders.Count > 0)
                             {
                                 foreach (var o in orders)
@@ -394,7 +394,7 @@ namespace Filtering
 
                         if (hasShopName || hasProductName || hasProductAttribute || hasDealCount || hasBuyerRemark)
                         {
-                            orders = BLL.GetModelList(string.Format("trade_id={0}", model_10.TradeId));
+                            orders = BLL.GetModelList(string.Format("TradeId={0}", model_10.TradeId));
                             if (orders != null && orders.Count > 0)
                             {
                                 foreach (var o in orders)
@@ -481,7 +481,7 @@ namespace Filtering
                         dicMergePrintOrders[key].TradeNo += "&" + info.TradeNo;
                         if (hasShopName || hasProductName || hasProductAttribute || hasDealCount || hasBuyerRemark)
                         {
-                            orders = BLL.GetModelList(string.Format("trade_id={0}", info.TradeId));
+                            orders = BLL.GetModelList(string.Format("TradeId={0}", info.TradeId));
                             if (orders != null && orders.Count > 0)
                             {
                                 foreach (var o in orders)
@@ -606,7 +606,7 @@ namespace Filtering
 
                         if (hasShopName || hasProductName || hasProductAttribute || hasDealCount || hasBuyerRemark)
                         {
-                            orders = BLL.GetModelList(string.Format("trade_id={0}", model_10.TradeId));
+                            orders = BLL.GetModelList(string.Format("TradeId={0}", model_10.TradeId));
                             if (orders != null && orders.Count > 0)
                             {
                                 foreach (var o in orders)
@@ -693,7 +693,7 @@ namespace Filtering
                         dicMergePrintOrders[key].TradeNo += "&" + info.TradeNo;
                         if (hasShopName || hasProductName || hasProductAttribute || hasDealCount || hasBuyerRemark)
                         {
-                            orders = BLL.GetModelList(string.Format("trade_id={0}", info.TradeId));
+                            orders = BLL.GetModelList(string.Format("TradeId={0}", info.TradeId));
                             if (orders != null && orders.Count > 0)
                             {
                                 foreach (var o in orders)

@@ -934,7 +934,7 @@ namespace TradeExport
                     foreach (TradeInfo model in ls)
                     {
                         // One order lookup per trade. Trades without orders add nothing.
-                        List<OrderInfo> olist = new Zenmetra.BLL.Order().GetModelList("trade_id=" + model.TradeId);
+                        List<OrderInfo> olist = new Zenmetra.BLL.Order().GetModelList("TradeId=" + model.TradeId);
                         if (olist != null && olist.Count > 0)
                         {
                             if (olist != null && olist.Count > 0)
