@@ -442,4 +442,43 @@ public class OrderWorkTests
             Clean(tag);
         }
     }
+
+    [Fact]
+    public void Resend_TaobaoDialogRefusesAMissingCarrierAndAnOfflineShop()
+    {
+        string tag = Tag("rs");
+        try
+        {
+            var trades = StoreTrades(tag, 1);
+            trades[0].DlyCorpCode = "OLD";
+            Z.Sql("INSERT INTO dlycorp (Name, TBCode, IsOnlineTB) VALUES (@p0, @p1, 1)", "快递" + tag, "C" + tag);
+            using (new RefusingServer())
+            {
+                // 改运单号 on a Taobao shop: the window makes its view model, the page hands it the shop and trades.
+                var login = (Zenmetra.ViewModels.LoginInfo)Make("Zenmetra.ViewModels.LoginInfo");
+                login.ShopId = 9021;
+                login.ShopType = "TB";
+                var vm = (Zenmetra.ViewModels.DeliveryResendViewModel)Make("Zenmetra.ViewModels.DeliveryResendViewModel");
+                vm.InitChoice(login, trades);
+                Assert.Contains(vm.DlyCorpList, c => c.TBCode == "C" + tag);
+
+                // One carrier for all, left blank: refused.
+                vm.DlyTypeSelectedIndex = 1;
+                vm.DlyCorpSelectedItem = vm.DlyCorpList[0];
+                Z.Call(vm, "SaveCommandExecute", NewWindow());
+                Assert.Equal("OLD", trades[0].DlyCorpCode);
+
+                // A carrier chosen, but the shop is not signed in: stopped before any trade changes.
+                vm.DlyCorpSelectedItem = vm.DlyCorpList.Single(c => c.TBCode == "C" + tag);
+                Z.Call(vm, "SaveCommandExecute", NewWindow());
+                Assert.Equal("OLD", trades[0].DlyCorpCode);
+                Assert.False(vm.IsProcessing);
+            }
+        }
+        finally
+        {
+            Z.Sql("DELETE FROM dlycorp WHERE TBCode=@p0", "C" + tag);
+            Clean(tag);
+        }
+    }
 }
