@@ -20,6 +20,7 @@ namespace System.Windows
         public void AddHandler(RoutedEvent routedEvent, Delegate handler, bool handledEventsToo) { }
         public event DragEventHandler Drop;
         public event Input.MouseButtonEventHandler PreviewMouseRightButtonDown;
+        public event Input.KeyEventHandler KeyUp;
         protected virtual void OnKeyDown(Input.KeyEventArgs e) { }
         protected virtual void OnMouseLeftButtonDown(Input.MouseButtonEventArgs e) { }
         protected virtual void OnMouseMove(Input.MouseEventArgs e) { }
@@ -77,6 +78,8 @@ namespace System.Windows
 {
 
     public enum Visibility { Visible, Hidden, Collapsed }
+
+    public enum SizeToContent { Manual, Width, Height, WidthAndHeight }
 }
 
 namespace System.Windows.Media

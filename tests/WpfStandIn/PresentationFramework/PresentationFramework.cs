@@ -3,7 +3,8 @@
 // answers OK, or No to a yes/no question (the tests decline to reopen the program); the element and
 // control bases, pages, tree views, toggle buttons and the multi-selector the grid stand-in derives
 // from (items follow ItemsSource; nothing is drawn), a LoadComponent that loads nothing, and the layout
-// types the main window's named controls hold (declarations). Built into the test output only.
+// types the main window's named controls hold (declarations), and a save dialog that accepts the suggested
+// file name. Built into the test output only.
 using System.Collections;
 using System.Reflection;
 using System.Windows.Threading;
@@ -87,17 +88,23 @@ namespace System.Windows
 
     public class Window : Controls.ContentControl
     {
-        // A window can't be shown here: a test that reaches one fails there.
-        public void Show() { throw new NotSupportedException("no WPF window under Mono"); }
+        // Nothing is drawn: a window shown beside the work (a wait or splash window) lets it go on, while
+        // a dialog, which waits for a user, can't be answered here: a test that reaches one fails there.
+        public void Show() { }
         public bool? ShowDialog() { throw new NotSupportedException("no WPF window under Mono"); }
         public Window Owner { get; set; }
         public WindowStartupLocation WindowStartupLocation { get; set; }
         public void Close() { }
         public bool? DialogResult { get; set; }
+        public SizeToContent SizeToContent { get; set; }
+        public WindowStyle WindowStyle { get; set; }
+        public bool ShowInTaskbar { get; set; }
         protected virtual void OnClosed(EventArgs e) { }
     }
 
     public enum WindowStartupLocation { Manual, CenterScreen, CenterOwner }
+
+    public enum WindowStyle { None, SingleBorderWindow, ThreeDBorderWindow, ToolWindow }
 
     public enum MessageBoxButton { OK = 0, OKCancel = 1, YesNoCancel = 3, YesNo = 4 }
     public enum MessageBoxImage { None = 0, Error = 16, Question = 32, Warning = 48, Information = 64 }
@@ -130,6 +137,7 @@ namespace System.Windows.Controls
 
     public class ContentControl : Control
     {
+        public object Content { get; set; }
     }
 
     public class Page : FrameworkElement
@@ -174,6 +182,7 @@ namespace System.Windows.Controls
 
     public class ListBox : Primitives.Selector
     {
+        public IList SelectedItems { get; } = new ArrayList();
     }
 
     public class ListView : ListBox
@@ -200,13 +209,17 @@ namespace System.Windows.Controls
     {
     }
 
+    public class Grid : Panel
+    {
+    }
+
     public class Image : FrameworkElement
     {
     }
 
     public class TextBlock : FrameworkElement
     {
-        public string Text { get; set; }
+        public string Text { get; set; } = "";
     }
 }
 
@@ -252,5 +265,26 @@ namespace System.Windows.Controls.Primitives
         public object SelectedItem { get; set; }
         public event SelectionChangedEventHandler SelectionChanged;
         public int SelectedIndex { get { return Items.IndexOf(SelectedItem); } set { SelectedItem = value < 0 ? null : Items[value]; } }
+    }
+}
+
+namespace Microsoft.Win32
+{
+    public abstract class CommonDialog
+    {
+        // The dialog answers as if the user accepted the file name the program suggests.
+        public bool? ShowDialog() { return true; }
+    }
+
+    public abstract class FileDialog : CommonDialog
+    {
+        public string FileName { get; set; } = "";
+        public string Filter { get; set; }
+        public string Title { get; set; }
+        public bool ValidateNames { get; set; }
+    }
+
+    public sealed class SaveFileDialog : FileDialog
+    {
     }
 }

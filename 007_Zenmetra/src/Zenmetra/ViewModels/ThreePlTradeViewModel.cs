@@ -232,6 +232,8 @@ namespace Zenmetra.ViewModels
             SelectedIndexCommand = new DelegateCommand(RefreshTrades);
             SelectedTradeChangedCommand = new DelegateCommand(OrderDataRefresh);
             ButtonMenuItemClickCommand = new DelegateCommand<ButtonId>(ButtonMenuItemClickCommandExecute);
+            BackOutDzmdDlyBillNoCommand = new DelegateCommand(RunWithProgressWindow);
+            TradeWorker = new Trade();
             RefreshShopListData();
         }
 
