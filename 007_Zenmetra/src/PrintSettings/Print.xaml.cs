@@ -249,6 +249,22 @@ namespace PrintSettings
 
         #endregion
 
+        public PrinterSettingsViewModel()
+        {
+            userDlyForms = new Zenmetra.BLL.UserDlyForms();
+            pageSettings = new PageSettings();
+            titleFont = new Font(System.Drawing.FontFamily.GenericSansSerif, 12f);
+            scaleFont = new Font(System.Drawing.FontFamily.GenericSansSerif, 6f);
+            scaleMin = 0;
+            scaleMax = 200;
+            SettingCommand = new DelegateCommand(ShowLockMDGuideLine);
+            SaveAndCloseActivityCommand = new DelegateCommand<Window>(SaveAndCloseExecute, CanSaveCommandExecute);
+            cmbPrinterFHChangedCommand = new DelegateCommand(OnPrinterFHChanged);
+            LoadHelpCommand = new DelegateCommand(LoadHelpDemo);
+            PreviewActivityCommand = new DelegateCommand(ViewDetailData, CanPreview);
+            PrintActivityCommand = new DelegateCommand(SendToPrint, CanPrint);
+        }
+
         public void Initialize()
         {
             InitializeData();
@@ -262,7 +278,7 @@ namespace PrintSettings
                 // PrinterDlySelectedIndex keeps its old value when there is no match.
                 int currentRow = -1;
 
-                string fhPrinterName = (string)AppConfigHelper.ReadConfigValue("FHPrintName");
+                string fhPrinterName = (string)AppConfigHelper.ReadConfigValue("打印机-快递单");
 
                 List<string> installedPrinters = PrintQueueNames.GetInstallPrinter();
 
@@ -569,7 +585,7 @@ namespace PrintSettings
         private void SaveAppSetting()
         {
             // A null selection is stored as an empty string.
-            AppConfigHelper.SaveConfig("FHPrintName", PrinterFHSelectedItem != null ? PrinterFHSelectedItem : "");
+            AppConfigHelper.SaveConfig("打印机-快递单", PrinterFHSelectedItem != null ? PrinterFHSelectedItem : "");
         }
 
         private void ShowLockMDGuideLine()

@@ -231,11 +231,13 @@ namespace TradeManagement
         }
 
         // Rebuilt from its callers (the print step of DeliveryPrinter and SmartShip) after its twin ThreePlTradeViewModel.PrintGroupedTrades: trades without a
-        // template get the one picked in SelDly, then each template group is printed, each printed row going to ProcessSingleTrade.
+        // template (the key GroupTradesByForm writes) get the one picked in SelDly, then each template group goes to the print window of its kind: a JD
+        // shop's to JDPrintDlyAndInvoice, JD e-waybills (MdType 3) to PrintJdDlyAndInvoice, Cainiao forms (MdType 1) to PrintDlyAndInvoiceV2 and paper
+        // templates to PrintDlyAndInvoice; with IsDeliveryPrinted (套打) each window offers the delivery note after the waybills.
         private void PrintGroupedTrades(List<TradeInfo> trades, LoginInfo loginInfo, bool isCloud, bool isSmart)
         {
             var groups = PrintTools.PrintCheckHelper.GroupTradesByForm(trades);
-            string noForm = (string)GetResourceText(1146);
+            string noForm = "空模板";
             if (groups.ContainsKey(noForm))
             {
                 var selDly = new SelDly(trades.Count, groups[noForm].Count, 0);
@@ -254,9 +256,37 @@ namespace TradeManagement
             var userDlyForms = new Dictionary<string, UserDlyFormsInfo>();
             foreach (var form in new Zenmetra.BLL.UserDlyForms().GetListNoCache().Where(f => !userDlyForms.ContainsKey(f.FormName)))
                 userDlyForms.Add(form.FormName, form);
-            var printDlyAndInvoice = new PrintDlyAndInvoiceV2(groups, userDlyForms, true, false, isCloud, isSmart);
-            printDlyAndInvoice.ViewModel.hander += ProcessSingleTrade;
-            printDlyAndInvoice.ShowDialog();
+            if (IsShopJD(loginInfo))
+            {
+                foreach (var group in groups)
+                {
+                    var jdPrint = new JDPrintDlyAndInvoice(group.Value, userDlyForms[group.Key], true, IsDeliveryPrinted, isCloud, loginInfo);
+                    jdPrint.ViewModel.hander += UpdateTradesAfterPrint;
+                    jdPrint.ShowDialog();
+                }
+                return;
+            }
+            var paperGroups = groups.Where(g => userDlyForms[g.Key].MdType != 1 && userDlyForms[g.Key].MdType != 3).ToDictionary(g => g.Key, g => g.Value);
+            if (paperGroups.Count > 0)
+            {
+                var printDlyAndInvoice = new PrintDlyAndInvoice(paperGroups, userDlyForms, true, IsDeliveryPrinted, isCloud, false, trades.Count);
+                printDlyAndInvoice.ViewModel.hander += UpdateTradesAfterPrint;
+                printDlyAndInvoice.ShowDialog();
+            }
+            var cloudGroups = groups.Where(g => userDlyForms[g.Key].MdType == 1).ToDictionary(g => g.Key, g => g.Value);
+            if (cloudGroups.Count > 0)
+            {
+                var printDlyAndInvoiceV2 = new PrintDlyAndInvoiceV2(cloudGroups, userDlyForms, true, IsDeliveryPrinted, isCloud, isSmart);
+                printDlyAndInvoiceV2.ViewModel.hander += ProcessSingleTrade;
+                printDlyAndInvoiceV2.ShowDialog();
+            }
+            var jdGroups = groups.Where(g => userDlyForms[g.Key].MdType == 3).ToDictionary(g => g.Key, g => g.Value);
+            if (jdGroups.Count > 0)
+            {
+                var printJdDlyAndInvoice = new PrintJdDlyAndInvoice(jdGroups, userDlyForms, true, IsDeliveryPrinted, isCloud);
+                printJdDlyAndInvoice.ViewModel.hander += ProcessSingleTrade;
+                printJdDlyAndInvoice.ShowDialog();
+            }
         }
 
         /// <summary>

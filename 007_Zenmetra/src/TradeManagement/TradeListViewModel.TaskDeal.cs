@@ -70,6 +70,7 @@ namespace TradeManagement
                     DeliveryPrinter();
                     break;
                 case ButtonId.CnDeliveryPrinter:
+                    ShowCaiNiaoTemplate(CnWorkType.Print);
                     break;
                 case ButtonId.Unmerge:
                     break;

@@ -37,6 +37,22 @@ namespace TradePrinting
         private List<Zenmetra.Models.TradeInfo> _trades;
         private ListColumnsHelper _columnsHelper;
 
+        public TradePrintViewModel()
+        {
+            _merchandises = new Dictionary<string, Merchandise>();
+            _itemCounts = new Dictionary<string, int>();
+            _orderBll = new Zenmetra.BLL.Order();
+            _productPosBll = new Zenmetra.BLL.ProductPos();
+            _positions = new Hashtable();
+            _seenPrintNos = new Dictionary<string, string>();
+            _printNoIndex = new Hashtable();
+            _orders = new List<Zenmetra.Models.OrderInfo>();
+            OrderByChangedCommand = new DelegateCommand(OnOrderByChanged);
+            UpdateBnAndPostionCommand = new DelegateCommand(UpdateBnAndPosition);
+            PrintPreCommand = new DelegateCommand(PrintPreview);
+            PrintCommand = new DelegateCommand(PrintDirect);
+        }
+
         private LoginInfo GetLoginUser()
         {
             return _loginUser;

@@ -202,6 +202,14 @@ namespace Zenmetra.ViewModels
         static readonly log4net.ILog log =
                    log4net.LogManager.GetLogger(System.Reflection.MethodBase.GetCurrentMethod().DeclaringType);
 
+        public PrintTestViewModel()
+        {
+            OutSizeCommand = new DevExpress.Mvvm.DelegateCommand(OutSize);
+            DesignCommand = new DevExpress.Mvvm.DelegateCommand(Design);
+            PrintCommand = new DevExpress.Mvvm.DelegateCommand(JDA5Print);
+            MutilePrintCommand = new DevExpress.Mvvm.DelegateCommand(SFPrint);
+        }
+
         #endregion 构造函数
     }
 }

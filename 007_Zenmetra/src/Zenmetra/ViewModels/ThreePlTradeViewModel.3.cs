@@ -83,10 +83,9 @@ namespace Zenmetra.ViewModels
             {
                 foreach (var group in tradeGroupByDelyForm)
                 {
-                    if (group.Key != "")
+                    if (group.Key != "空模板")
                     {
-                        var dlyFormFilePath = string.Format(@"{0}{1}.tpl",SysConfig.TemplateFilePath, group.Key);
-                        if (!File.Exists(dlyFormFilePath))
+                        if (TemplatePrinting.PrintTemplateHelper.FindTemplateFile(group.Key) == null)
                         {
                             tradeGroupByDelyForm[group.Key].ForEach(ClearDisplayText);
                             // The whole selection is regrouped once the cleared trades change, and
@@ -101,9 +100,9 @@ namespace Zenmetra.ViewModels
                 List<TradeInfo> noSelDlyList = null;
                 // Only seller forms passing IsStatusOne can supply per-template settings.
                 var sellerFormList = userDlyFormsBll.GetListNoCache().Where(IsStatusOne).ToList();
-                if (tradeGroupByDelyForm.ContainsKey(""))
+                if (tradeGroupByDelyForm.ContainsKey("空模板"))
                 {
-                    noSelDlyList = tradeGroupByDelyForm[""];
+                    noSelDlyList = tradeGroupByDelyForm["空模板"];
                     var selDly = new SelDly(trades.Count, noSelDlyList.Count, 0 );
                     var selDlg = selDly.ShowDialog();
                     if (selDlg != null && selDlg.Value)
@@ -116,7 +115,7 @@ namespace Zenmetra.ViewModels
                             return;
                         }
                         var fileName = selDly.ViewModel.SelectedTemplateFile.Name;
-                        foreach (var trade in tradeGroupByDelyForm[""])
+                        foreach (var trade in tradeGroupByDelyForm["空模板"])
                         {
                             trade.DlyForm = fileName;
                         }
@@ -128,7 +127,7 @@ namespace Zenmetra.ViewModels
                 }
                 // Removing a missing key is a no-op. After this, only named templates remain as
                 // print groups.
-                tradeGroupByDelyForm.Remove("");
+                tradeGroupByDelyForm.Remove("空模板");
 
 
                 try

@@ -15,6 +15,7 @@ namespace Zenmetra.Views
         public PrintDlyAndInvoice()
         {
             InitializeComponent();
+            _instance = this;
         }
         /// <summary>
         /// 获取视图模型

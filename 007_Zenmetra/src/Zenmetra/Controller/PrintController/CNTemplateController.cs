@@ -5,6 +5,7 @@ namespace Zenmetra.Controller.PrintController
     using System;
     using System.Collections.Generic;
     using System.Collections.ObjectModel;
+    using System.IO;
     using System.Linq;
     using System.Reflection;
     using System.Text.RegularExpressions;
@@ -85,9 +86,10 @@ namespace Zenmetra.Controller.PrintController
         /// </summary>
         static CNTemplateController()
         {
-            // The static constructor runs LoadMyTemplate before any member is used. Its errors are
-            // caught inside, so type initialization does not fail.
+            // The static constructor runs LoadMyTemplate, then RefreshStandardTemplate, before any
+            // member is used. Their errors are caught inside, so type initialization does not fail.
             LoadMyTemplate();
+            RefreshStandardTemplate();
         }
 
         /// <summary>
@@ -129,8 +131,8 @@ namespace Zenmetra.Controller.PrintController
         {
             try
             {
-                standardCNTemplates = JsonConvert.DeserializeObject<List<CNTemplate>>(myCnTemplateFileName);
-                slCNTemplates = JsonConvert.DeserializeObject<List<CNTemplate>>(slCnTemplateFileName);
+                standardCNTemplates = JsonConvert.DeserializeObject<List<CNTemplate>>(File.ReadAllText(Path.Combine(SysConfig.DataRootPath, myCnTemplateFileName)));
+                slCNTemplates = JsonConvert.DeserializeObject<List<CNTemplate>>(File.ReadAllText(Path.Combine(SysConfig.DataRootPath, slCnTemplateFileName)));
                 var fileContent = (string)AppConfigHelper.ReadConfigValue("CNMyTemplate");
                 // A missing or whitespace-only setting counts as having no user templates.
                 if (string.IsNullOrWhiteSpace(fileContent))
@@ -245,6 +247,7 @@ namespace Zenmetra.Controller.PrintController
                     templates = JsonConvert.DeserializeObject<List<CNTemplate>>(
                         UtilHelper.StringUnZip((string)AppConfigHelper.ReadConfigValue("MyTemplate")));
                 }
+                standardCNTemplates = templates ?? standardCNTemplates;
             }
             catch (Exception ex)
             {

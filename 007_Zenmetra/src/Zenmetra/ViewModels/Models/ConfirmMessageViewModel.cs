@@ -36,6 +36,12 @@ namespace Zenmetra.ViewModels.Models {
 
         public DelegateCommand<Window> LostPrintCommand { get; set; }
 
+        public ConfirmMessageViewModel() {
+            this.PrintedList = new ObservableCollection<TradeInfo>();
+            this.LostPrintList = new ObservableCollection<TradeInfo>();
+            this.LostPrintCommand = new DelegateCommand<Window>(LostPrintCommandExecute);
+        }
+
         public bool ShowConfirm {
             get {
                 return this.showConfirm;
