@@ -341,7 +341,7 @@ namespace DeliveryBills
                     row.CodFee = ord.CodFee;
                     row.InvoiceTitle = "发票:" + ord.InvoiceTitle ?? "";
                     Zenmetra.BLL.Order orderRepo = new Zenmetra.BLL.Order();
-                    var itemList = orderRepo.GetModelList(String.Format(" TRADE_ID = {0}", ord.TradeId));
+                    var itemList = orderRepo.GetModelList(String.Format(" TradeId = {0}", ord.TradeId));
                     int itemCount = 0;
                     foreach (OrderInfo item in itemList)
                     {

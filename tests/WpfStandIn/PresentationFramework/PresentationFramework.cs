@@ -51,6 +51,14 @@ namespace System.Windows.Controls
     public class ComboBox : Primitives.Selector
     {
     }
+
+    public class ListBox : Primitives.Selector
+    {
+    }
+
+    public class ListView : ListBox
+    {
+    }
 }
 
 namespace System.Windows.Controls.Primitives
@@ -59,5 +67,9 @@ namespace System.Windows.Controls.Primitives
     {
         public object SelectedItem { get; set; }
         public int SelectedIndex { get { return Items.IndexOf(SelectedItem); } set { SelectedItem = value < 0 ? null : Items[value]; } }
+    }
+
+    public class MultiSelector : Selector
+    {
     }
 }
