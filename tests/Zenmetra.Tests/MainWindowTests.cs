@@ -64,4 +64,99 @@ public class MainWindowTests
             Z.Sql("DELETE FROM trade WHERE TradeNo LIKE @p0", no + "%");
         }
     }
+
+    // Runs the work with the given global settings (appconfig keys C{key}) as the test leaves
+    // them, and puts back what was there before.
+    static void WithSettings(string[] keys, Action work)
+    {
+        var before = new object[keys.Length];
+        for (int i = 0; i < keys.Length; i++) before[i] = Z.Sql("SELECT CValue FROM appconfig WHERE CKey=@p0", "C" + keys[i]);
+        try { work(); }
+        finally
+        {
+            for (int i = 0; i < keys.Length; i++)
+            {
+                if (before[i] == null) Z.Sql("DELETE FROM appconfig WHERE CKey=@p0", "C" + keys[i]);
+                else Z.Sql("UPDATE appconfig SET CValue=@p1 WHERE CKey=@p0", "C" + keys[i], before[i]);
+            }
+        }
+    }
+
+    [Fact]
+    public void Settings_SaveAndReadBack()
+    {
+        WithSettings(new[] { "PrintSpeed", "LineSet", "FontSize_Grid", "SetSRV", "Printers" }, () =>
+        {
+            // As SetParams opens it: created, then Init reads the stored settings.
+            object vm = Activator.CreateInstance(Z.T("Zenmetra.ViewModels.SetParamsViewModel"));
+            Z.Call(vm, "Init");
+            Z.Set(vm, "PrintSpeedIndex", 2);
+            Z.Call(Z.Get(vm, "PrintSpeedCommand"), "Execute", new object[] { null });
+            Z.Set(vm, "PrintRecordsIndex", 1);
+            Z.Set(vm, "PrintReordItem", 3);
+            Z.Call(Z.Get(vm, "PrintRecordChangedCommand"), "Execute", new object[] { null });
+            Z.Set(vm, "PrepaidDepositSelectedIndex", 1);
+            Z.Set(vm, "CODSelectedIndex", 0);
+            Z.Set(vm, "GridFontSizeIndex", 1);
+            // Closing the window saves the rest.
+            Z.Call(vm, "SaveParams");
+
+            Assert.Equal("2", Z.Sql("SELECT CValue FROM appconfig WHERE CKey='CPrintSpeed'"));
+            Assert.Equal("14", Z.Sql("SELECT CValue FROM appconfig WHERE CKey='CFontSize_Grid'"));
+
+            object again = Activator.CreateInstance(Z.T("Zenmetra.ViewModels.SetParamsViewModel"));
+            Z.Call(again, "Init");
+            Assert.Equal(2, Z.Get(again, "PrintSpeedIndex"));
+            Assert.Equal(1, Z.Get(again, "PrintRecordsIndex"));
+            Assert.Equal(3, Z.Get(again, "PrintReordItem"));
+            Assert.Equal(false, Z.Get(again, "PrintReordIsEnable"));
+            Assert.Equal(1, Z.Get(again, "PrepaidDepositSelectedIndex"));
+            Assert.Equal(0, Z.Get(again, "CODSelectedIndex"));
+            Assert.Equal(1, Z.Get(again, "GridFontSizeIndex"));
+        });
+    }
+
+    [Fact]
+    public void ServiceSettings_SaveAndOpenWithTheSavedChoices()
+    {
+        int formId = 180000 + new Random().Next(10000);
+        string key = "CExpressService_" + formId;
+        object form = Activator.CreateInstance(Z.T("Zenmetra.ViewModels.SetServiceParamsViewModel").GetConstructors()[0].GetParameters()[0].ParameterType);
+        Z.Set(form, "UserFormId", formId);
+        Z.Set(form, "DlyCorpTBCode", "YTO");
+        try
+        {
+            // As the template manager opens it for a courier form.
+            object vm = Activator.CreateInstance(Z.T("Zenmetra.ViewModels.SetServiceParamsViewModel"), form);
+            Assert.Equal("Visible", Z.Get(vm, "PayTypePanelVisibility").ToString());
+            Z.Set(vm, "PayTypeChecked", true);
+            Z.Set(vm, "PayTypeServiceSelectedIndex", 2);
+            Z.Set(vm, "SVCVIPCHECKED", true);
+            object window = Activator.CreateInstance(Type.GetType("System.Windows.Window, PresentationFramework, Version=4.0.0.0, Culture=neutral, PublicKeyToken=31bf3856ad364e35", true));
+            Z.Call(Z.Get(vm, "SaveCommand"), "Execute", window);
+
+            string saved = (string)Z.Sql("SELECT CValue FROM appconfig WHERE CKey=@p0", key);
+            Assert.Contains("\"PAYMENT_TYPE\":\"第三方月结\"", saved);
+            Assert.Contains("\"SVC_VIP\":\"√\"", saved);
+
+            object again = Activator.CreateInstance(Z.T("Zenmetra.ViewModels.SetServiceParamsViewModel"), form);
+            Assert.Equal(true, Z.Get(again, "PayTypeChecked"));
+            Assert.Equal(2, Z.Get(again, "PayTypeServiceSelectedIndex"));
+            Assert.Equal(true, Z.Get(again, "SVCVIPCHECKED"));
+            Assert.Equal(false, Z.Get(again, "SvcCodChecked"));
+        }
+        finally
+        {
+            Z.Sql("DELETE FROM appconfig WHERE CKey=@p0", key);
+        }
+    }
+
+    [Fact]
+    public void Environment_StartsFromTheProgramFolderWithoutTheRegistryKey()
+    {
+        // The registry names no install folder here (its key name is a hidden string): the
+        // repair program is started from the program folder, and the start itself is what fails.
+        object vm = Activator.CreateInstance(Z.T("App.Dashboard.MainWindowViewModel"));
+        Assert.Throws<System.ComponentModel.Win32Exception>(() => Z.Call(vm, "Environment"));
+    }
 }
