@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.IO;
 using System.Linq;
+using System.Xml.Linq;
 using System.Threading;
 using Xunit;
 using Zenmetra.Models;
@@ -24,7 +25,8 @@ public class PrintingTests : IDisposable
         Z.Sql("DELETE FROM `order` WHERE OrderNo LIKE @p0", "P22" + id + "%");
         Z.Sql("DELETE FROM shop WHERE ShopIdent=@p0", "p22" + id);
         Z.Sql("DELETE FROM dlycorp WHERE Name=@p0", "p22" + id);
-        new Zenmetra.BLL.UserDlyForms().Delete("p22" + id);
+        Z.Sql("DELETE FROM userdlyforms WHERE FormName=@p0", "p22" + id);
+        new Zenmetra.BLL.UserDlyForms().Delete("p22" + id);   // clears the forms cache
         foreach (var f in files) File.Delete(f);
     }
 
@@ -130,130 +132,172 @@ public class PrintingTests : IDisposable
     }
 
     [Fact]
-    public void Explore_PickDocument()
+    public void WaybillPrint_SendsPaperTemplatesToTheTemplatePrintWindow_AndCainiaoFormsToTheCloudWindow()
     {
         var shop = Shop();
-        var a = Trade(shop, "11", "王五");
-        a.PrintNo = "PN" + id; new Zenmetra.BLL.Trade().Update(a);
-        Z.Sql("INSERT INTO `order` (TradeId, OrderNo, ItemName, StockAttr, SellCode, DealCount) VALUES (@p0, @p1, '拣货商品', '', '', 2)", a.TradeId, "P22" + id + "o1");
-        var vm = Z.New("TradePrinting.TradePrintViewModel");
-        Z.Call(vm, "SetTrades", new List<TradeInfo> { a });
-        Z.Call(vm, "SetLoginUser", Z.New("Zenmetra.ViewModels.LoginInfo", shop));
-        try { vm.GetType().GetMethod("ReloadPrintState").Invoke(vm, null); } catch (Exception e) { Console.WriteLine("RELOAD: " + e.InnerException); }
-        Console.WriteLine("TradeList=" + Z.Get(vm, "TradeList") + " printNos=" + string.Join(",", ((System.Collections.IEnumerable)Z.Get(vm, "PrintNoList")).Cast<object>().Select(o => Z.Get(o, "Code"))));
+        var paper = Form(0, "P22CP");
+        // Trades numbered already and printed without renumbering: the day's print number is padded with a
+        // hidden character and never finishes (TextHelpers.LongToPaddedString), so numbering is left out here.
+        var t = Trade(shop, "41", "周八", paper.FormName);
+        t.PrintNo = "PN" + id + "41";
+        // As DeliveryPrinter calls it after the confirmations, for 套打 (waybill and delivery note).
+        var list = Activator.CreateInstance(Z.T("TradeManagement.TradeListViewModel"));
+        Z.Set(list, "IsDeliveryPrinted", true);
+        Z.Call(list, "PrintGroupedTrades", new List<TradeInfo> { t }, Z.New("Zenmetra.ViewModels.LoginInfo", shop), false, false);
+
+        // The paper template opened the local template print window (PrintDlyAndInvoice), with the delivery
+        // note offered after the waybills, and its print thread took the template file and the trade.
+        var vm = Z.Get(Z.Call(Z.T("Zenmetra.Views.PrintDlyAndInvoice"), "GetInstance"), "ViewModel");
+        Assert.Equal(new[] { paper.FormName }, (List<string>)Z.Get(vm, "FileName"));
+        Assert.Same(t, ((List<TradeInfo>)Z.Get(vm, "SelectedTrades")).Single());
+        Assert.True((bool)Z.Get(vm, "IsBusy"));
+        Assert.NotNull(Z.Get(vm, "hander"));
+        Assert.True(Z.WaitFor(() => Z.Get(vm, "m_KdFile") != null, 20));
+        Assert.Equal(paper.FormName, Z.Get(Z.Get(vm, "m_KdFile"), "Name"));
+        Assert.True(Z.WaitFor(() => Z.Get(vm, "tradesByGroup") != null, 20));
+        Assert.Contains(t.TradeId, ((Dictionary<int, List<TradeInfo>>)Z.Get(vm, "tradesByGroup")).Keys);
+
+        // A Cainiao form goes to the cloud window (PrintDlyAndInvoiceV2), whose print controller stops here at
+        // its registry key, read from the hidden strings.
+        new Zenmetra.BLL.UserDlyForms().Update(new UserDlyFormsInfo { UserFormId = paper.UserFormId, FormName = paper.FormName, PrinterName = paper.PrinterName, DlyCorpId = paper.DlyCorpId, MdType = 1 });
+        var thrown = Assert.Throws<System.Reflection.TargetInvocationException>(() => list.GetType().GetMethod("PrintGroupedTrades", Z.Any)
+            .Invoke(list, new object[] { new List<TradeInfo> { t }, Z.New("Zenmetra.ViewModels.LoginInfo", shop), false, false }));
+        var e = Assert.IsType<TypeInitializationException>(thrown.InnerException);
+        Assert.Contains("PrintDlyAndInvoiceViewModelV2", e.StackTrace);
+        Assert.Equal("Zenmetra.Controller.PrintController.WebSocketController", e.TypeName);
     }
 
     [Fact]
-    public void Explore_DeliveryNote()
+    public void DeliveryNote_DataSetHoldsTheTradesBillAndItems_ForTheReportDefinitionThatNamesIt()
     {
         var shop = Shop();
         var a = Trade(shop, "31", "孙七");
         Z.Sql("INSERT INTO `order` (TradeId, OrderNo, ItemName, StockAttr, SellCode, DealCount, DealPrice) VALUES (@p0, @p1, '发货商品', '', 'SC1', 3, 9.5)", a.TradeId, "P22" + id + "o2");
+        // As the delivery-note print builds it for each shop's group (PrintGroupBills).
         var ds = (System.Data.DataSet)Z.Call(Z.T("DeliveryBills.DeliveryBillBuilder"), "BuildDeliveryDataSet", new List<TradeInfo> { a }, shop);
-        foreach (System.Data.DataTable t in ds.Tables)
+
+        var bill = (System.Data.DataTable)Z.Get(ds, "DeliveryBill");
+        Assert.Equal(1, bill.Rows.Count);
+        var b = bill.Rows[0];
+        Assert.Equal(a.TradeNo, (string)Z.Get(b, "OrderNo"));
+        Assert.Equal("收件人:孙七", (string)Z.Get(b, "ShipName"));
+        Assert.Equal("地址:江苏省南京市玄武区中山路31号", (string)Z.Get(b, "ShipAddr"));
+        Assert.Equal("会员名:buyer31", (string)Z.Get(b, "BuyerId"));
+        Assert.Equal(shop.ShopName, (string)Z.Get(b, "ShopName"));
+        var items = (System.Data.DataTable)Z.Get(ds, "DeliveryItems");
+        Assert.Equal(1, items.Rows.Count);
+        var item = items.Rows[0];
+        Assert.Equal("发货商品", (string)Z.Get(item, "ProductName"));
+        Assert.Equal(3, (int)Z.Get(item, "BuyNum"));
+        Assert.Equal(28.5m, (decimal)Z.Get(item, "TotalPrice"));
+        Assert.Equal(1, ((System.Data.DataTable)Z.Get(ds, "DeliveryBuyers")).Rows.Count);
+
+        // The report BillReportViewModel loads: one page per buyer row, each the subreport of that buyer's bill
+        // and items, with the data set names it supplies and fields of the rows built above.
+        var main = System.Xml.Linq.XDocument.Load(Path.Combine(Zenmetra.Utility.SysConfig.RootPath, "TBC", "Bill_Detail.rdlc"));
+        var sub = System.Xml.Linq.XDocument.Load(Path.Combine(Zenmetra.Utility.SysConfig.RootPath, "TBC", "Bill_Detail_Item.rdlc"));
+        Func<System.Xml.Linq.XDocument, string, string[]> fields = (doc, set) => doc.Descendants().Where(x => x.Name.LocalName == "DataSet" && (string)x.Attribute("Name") == set)
+            .Descendants().Where(x => x.Name.LocalName == "DataField").Select(x => x.Value).ToArray();
+        Assert.Equal(new[] { "BuyerId", "ShipAddr", "ShipName" }, fields(main, "DS_DeliveryBuyer"));
+        Assert.Equal("Bill_Detail_Item", main.Descendants().Single(x => x.Name.LocalName == "ReportName").Value);
+        foreach (var f in fields(sub, "DS_DeliveryBill")) Assert.NotNull(b.GetType().GetProperty(f));
+        foreach (var f in fields(sub, "DS_DeliveryItem")) Assert.NotNull(item.GetType().GetProperty(f));
+        Assert.Contains("OrderNo", fields(sub, "DS_DeliveryBill"));
+        Assert.Contains("ProductName", fields(sub, "DS_DeliveryItem"));
+    }
+
+    [Fact]
+    public void PickList_GathersTheTradesPrintNumbersAndItems_UntilTheHiddenColumnNames()
+    {
+        var shop = Shop();
+        var a = Trade(shop, "11", "王五");
+        a.PrintNo = "PN" + id; new Zenmetra.BLL.Trade().Update(a);
+        Z.Sql("INSERT INTO `order` (TradeId, OrderNo, ItemName, StockAttr, SellCode, DealCount) VALUES (@p0, @p1, @p2, '', '', 2)", a.TradeId, "P22" + id + "o1", "拣货" + id);
+        // As PickDocument's constructor sets it up.
+        var vm = Z.New("TradePrinting.TradePrintViewModel");
+        Z.Call(vm, "SetTrades", new List<TradeInfo> { a });
+        Z.Call(vm, "SetLoginUser", Z.New("Zenmetra.ViewModels.LoginInfo", shop));
+        // The pick table's column names are hidden strings, so its first row finds no column.
+        var e = Assert.Throws<ArgumentException>(() => Z.Call(vm, "ReloadPrintState"));
+        Assert.Contains("Column ''", e.Message);
+        // Until then the trades' print numbers and their items were gathered.
+        Assert.Equal(new[] { a.PrintNo }, ((System.Collections.IEnumerable)Z.Get(vm, "PrintNoList")).Cast<object>().Select(o => (string)Z.Get(o, "Code")));
+        var merchandise = ((System.Collections.IDictionary)Z.Get(vm, "_merchandises")).Values.Cast<object>().Single(m => (string)Z.Get(m, "Title") == "拣货" + id);
+        Assert.Equal(2, (int)Z.Get(merchandise, "Count"));
+    }
+
+    [Fact]
+    public void PrinterLock_SavesTheChosenPrinter_WhereTheBillPrintChecksIt()
+    {
+        string saved = (string)Z.Sql("SELECT CValue FROM appconfig WHERE CKey=@p0", "C打印机-快递单");
+        Z.Sql("DELETE FROM appconfig WHERE CKey=@p0", "C打印机-快递单");
+        try
         {
-            Console.WriteLine("TABLE '" + t.TableName + "' rows=" + t.Rows.Count + " cols=" + string.Join(",", t.Columns.Cast<System.Data.DataColumn>().Select(c => c.ColumnName)));
-            foreach (System.Data.DataRow r in t.Rows) Console.WriteLine("  " + string.Join(" | ", r.ItemArray));
+            var validate = Z.T("PrintTools.PrintCheckHelper");
+            Assert.False((bool)Z.Call(validate, "ValidateTradeGroups", 1, null));
+            // As LockPrinter(0) opens it; Mono lists no printers, so the choice is made by hand.
+            var vm = Z.New("PrintSettings.PrinterSettingsViewModel");
+            Z.Set(vm, "SelectedIndex", 0);
+            Z.Call(vm, "Initialize");
+            var ok = (System.Windows.Input.ICommand)Z.Get(vm, "SaveAndCloseActivityCommand");
+            var win = NewWindow();
+            Assert.False(ok.CanExecute(win));
+            Z.Set(vm, "PrinterFHSelectedItem", "p22printer" + id);
+            Assert.True(ok.CanExecute(win));
+            ok.Execute(win);
+            Assert.Equal("p22printer" + id, Z.Sql("SELECT CValue FROM appconfig WHERE CKey=@p0", "C打印机-快递单"));
+            // The delivery-note and pick-list prints now find their printer.
+            Assert.True((bool)Z.Call(validate, "ValidateTradeGroups", 1, null));
+            // Opened again, the window shows the saved choice (when that printer is installed) from the same key.
+            Assert.Equal("p22printer" + id, Z.Call(Z.T("ConfigAccess.AppConfigHelper"), "ReadConfigValue", "打印机-快递单"));
+        }
+        finally
+        {
+            Z.Sql("DELETE FROM appconfig WHERE CKey=@p0", "C打印机-快递单");
+            if (saved != null) Z.Sql("INSERT INTO appconfig (CKey, CValue, ShopId) VALUES (@p0, @p1, -100)", "C打印机-快递单", saved);
         }
     }
 
-    // Runs the window's dispatcher (the test thread's) until the condition holds or the time is up, as WPF's
-    // message loop would while a print window is open.
-    private static bool Pump(Func<bool> done, int seconds)
+    [Fact]
+    public void ThreePl_TradesWhoseTemplateFileIsMissing_AreClearedOnceAndAskedForATemplate()
     {
-        var deadline = DateTime.Now.AddSeconds(seconds);
-        var dispatcherType = Type.GetType("System.Windows.Threading.Dispatcher, WindowsBase", true);
-        var frameType = Type.GetType("System.Windows.Threading.DispatcherFrame, WindowsBase", true);
-        var dispatcher = dispatcherType.GetProperty("CurrentDispatcher").GetValue(null);
-        while (!done() && DateTime.Now < deadline)
-        {
-            var frame = Activator.CreateInstance(frameType);
-            Action stop = () => frameType.GetProperty("Continue").SetValue(frame, false);
-            new Thread(() => { Thread.Sleep(100); dispatcherType.GetMethod("BeginInvoke", new[] { typeof(Delegate), Type.GetType("System.Windows.Threading.DispatcherPriority, WindowsBase"), typeof(object[]) }).Invoke(dispatcher, new object[] { stop, 9, new object[0] }); }).Start();
-            dispatcherType.GetMethod("PushFrame").Invoke(null, new[] { frame });
-        }
-        return done();
+        var shop = Shop();
+        Z.Sql("INSERT INTO userdlyforms (FormName, PrinterName, DlyCorpId, MdType) VALUES (@p0, 'p22printer', 1, 1)", "p22" + id);
+        // A form whose template file is not where the print path looks (PrintTemplateHelper.FindTemplateFile).
+        var t = Trade(shop, "51", "吴九", "p22" + id);
+        var grid = Activator.CreateInstance(Type.GetType("DevExpress.Xpf.Grid.GridControl, DevExpress", true));
+        var vm = Z.New("Zenmetra.ViewModels.ThreePlTradeViewModel", grid);
+        // As DeliveryPrinter calls it: the trade's form is cleared and the regrouped trade goes to the
+        // template picker (SelDly), which here closes without a choice; before, it called itself for ever.
+        Z.Call(vm, "PrintGroupedTrades", new List<TradeInfo> { t }, Z.New("Zenmetra.ViewModels.LoginInfo", shop), true);
+        Assert.Equal("", t.DlyForm);
     }
-}
 
-/// <summary>
-/// Stands for the cloud-print component the program talks to on 127.0.0.1:20250 (a local WebSocket server):
-/// it accepts the program's connection and keeps each text message it is sent.
-/// </summary>
-public sealed class CloudPrintListener : IDisposable
-{
-    private readonly System.Net.Sockets.TcpListener listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 20250);
-    public readonly List<string> Messages = new List<string>();
-
-    public CloudPrintListener()
+    [Fact]
+    public void CloudPrint_StandardTemplateUrlsComeFromTheCachedTemplateList()
     {
-        listener.Server.SetSocketOption(System.Net.Sockets.SocketOptionLevel.Socket, System.Net.Sockets.SocketOptionName.ReuseAddress, true);
-        listener.Start();
-        new Thread(() =>
+        string[] keys = { "CMyTemplate", "CCnTemplateDownloadTime" };
+        var saved = keys.Select(k => (string)Z.Sql("SELECT CValue FROM appconfig WHERE CKey=@p0", k)).ToArray();
+        try
         {
-            while (true)
+            foreach (var k in keys) Z.Sql("DELETE FROM appconfig WHERE CKey=@p0", k);
+            // The list as the last download stored it, today.
+            string json = "[{\"CpCode\":\"P22" + id + "\",\"TemplateName\":\"标准\",\"TemplateUrl\":\"http://cloudprint.example/p22" + id + ".xml\",\"TemplateId\":1}]";
+            Z.Sql("INSERT INTO appconfig (CKey, CValue, ShopId) VALUES ('CMyTemplate', @p0, -100)", Zenmetra.Utility.UtilHelper.StringZip(json));
+            Z.Sql("INSERT INTO appconfig (CKey, CValue, ShopId) VALUES ('CCnTemplateDownloadTime', @p0, -100)", DateTime.Now.ToString());
+            var controller = Z.T("Zenmetra.Controller.PrintController.CNTemplateController");
+            Z.Call(controller, "RefreshStandardTemplate");
+            // The URL the cloud print sends for a Cainiao form of that courier (WebSocketController.Print).
+            var template = Z.Call(controller, "GeTemplate", "P22" + id);
+            Assert.Equal("http://cloudprint.example/p22" + id + ".xml", Z.Get(template, "TemplateUrl"));
+        }
+        finally
+        {
+            for (int i = 0; i < keys.Length; i++)
             {
-                System.Net.Sockets.TcpClient client;
-                try { client = listener.AcceptTcpClient(); } catch { return; }
-                new Thread(() => Serve(client)) { IsBackground = true }.Start();
+                Z.Sql("DELETE FROM appconfig WHERE CKey=@p0", keys[i]);
+                if (saved[i] != null) Z.Sql("INSERT INTO appconfig (CKey, CValue, ShopId) VALUES (@p0, @p1, -100)", keys[i], saved[i]);
             }
-        }) { IsBackground = true }.Start();
-    }
-
-    private void Serve(System.Net.Sockets.TcpClient client)
-    {
-        using (client)
-        {
-            var stream = client.GetStream();
-            var reader = new StreamReader(stream);
-            string line, key = null;
-            while (!string.IsNullOrEmpty(line = reader.ReadLine()))
-                if (line.StartsWith("Sec-WebSocket-Key:", StringComparison.OrdinalIgnoreCase)) key = line.Substring(18).Trim();
-            string accept = Convert.ToBase64String(System.Security.Cryptography.SHA1.Create().ComputeHash(
-                System.Text.Encoding.ASCII.GetBytes(key + "258EAFA5-E914-47DA-95CA-C5AB0DC85B11")));
-            var answer = System.Text.Encoding.ASCII.GetBytes("HTTP/1.1 101 Switching Protocols\r\nUpgrade: websocket\r\nConnection: Upgrade\r\nSec-WebSocket-Accept: " + accept + "\r\n\r\n");
-            stream.Write(answer, 0, answer.Length);
-            try
-            {
-                var text = new List<byte>();
-                while (true)
-                {
-                    int b0 = stream.ReadByte(), b1 = stream.ReadByte();
-                    if (b0 < 0 || b1 < 0) return;
-                    long length = b1 & 0x7f;
-                    if (length == 126) length = (stream.ReadByte() << 8) | stream.ReadByte();
-                    else if (length == 127) { length = 0; for (int i = 0; i < 8; i++) length = (length << 8) | (long)stream.ReadByte(); }
-                    var mask = new byte[4];
-                    if ((b1 & 0x80) != 0) Read(stream, mask);
-                    var payload = new byte[length];
-                    Read(stream, payload);
-                    for (int i = 0; i < payload.Length; i++) payload[i] ^= mask[i % 4];
-                    int opcode = b0 & 0x0f;
-                    if (opcode == 8) return;
-                    if (opcode == 1 || opcode == 0) text.AddRange(payload);
-                    if ((b0 & 0x80) != 0 && (opcode == 1 || opcode == 0))
-                    {
-                        lock (Messages) Messages.Add(System.Text.Encoding.UTF8.GetString(text.ToArray()));
-                        text.Clear();
-                    }
-                }
-            }
-            catch (IOException) { }
         }
-    }
-
-    private static void Read(Stream stream, byte[] buffer)
-    {
-        for (int read = 0; read < buffer.Length; )
-        {
-            int n = stream.Read(buffer, read, buffer.Length - read);
-            if (n <= 0) throw new IOException("closed");
-            read += n;
-        }
-    }
-
-    public void Dispose()
-    {
-        listener.Stop();
     }
 }

@@ -20,6 +20,9 @@ namespace System.Windows
         public void AddHandler(RoutedEvent routedEvent, Delegate handler, bool handledEventsToo) { }
         public event DragEventHandler Drop;
         public event Input.MouseButtonEventHandler PreviewMouseRightButtonDown;
+        protected virtual void OnKeyDown(Input.KeyEventArgs e) { }
+        protected virtual void OnMouseLeftButtonDown(Input.MouseButtonEventArgs e) { }
+        protected virtual void OnMouseMove(Input.MouseEventArgs e) { }
     }
 
     public sealed class RoutedEvent
@@ -80,6 +83,11 @@ namespace System.Windows.Media
 {
     public abstract class ImageSource : DependencyObject
     {
+    }
+
+    public class ImageSourceConverter : System.ComponentModel.TypeConverter
+    {
+        public override object ConvertFrom(System.ComponentModel.ITypeDescriptorContext context, System.Globalization.CultureInfo culture, object value) { return null; }
     }
 }
 

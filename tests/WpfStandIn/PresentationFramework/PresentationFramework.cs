@@ -15,6 +15,11 @@ namespace System.Windows
 
         public object DataContext { get; set; }
         public object Tag { get; set; }
+        public virtual void BeginInit() { }
+        public virtual void EndInit() { }
+        public event RoutedEventHandler Loaded;
+        public double Height { get; set; }
+        public double Width { get; set; }
     }
 
     [Flags]
@@ -79,6 +84,7 @@ namespace System.Windows
         public WindowStartupLocation WindowStartupLocation { get; set; }
         public void Close() { }
         public bool? DialogResult { get; set; }
+        public Media.ImageSource Icon { get; set; }
     }
 
     public enum WindowStartupLocation { Manual, CenterScreen, CenterOwner }
@@ -107,6 +113,7 @@ namespace System.Windows.Controls
 
     public class Control : FrameworkElement
     {
+        protected virtual void OnMouseDoubleClick(Input.MouseButtonEventArgs e) { }
     }
 
     public class ContentControl : Control
@@ -155,6 +162,18 @@ namespace System.Windows.Controls
     {
     }
 
+    public class TabControl : Primitives.Selector
+    {
+    }
+
+    public class HeaderedContentControl : ContentControl
+    {
+    }
+
+    public class TabItem : HeaderedContentControl
+    {
+    }
+
     public class Button : Primitives.ButtonBase
     {
     }
@@ -193,5 +212,24 @@ namespace System.Windows.Controls.Primitives
     {
         public object SelectedItem { get; set; }
         public int SelectedIndex { get { return Items.IndexOf(SelectedItem); } set { SelectedItem = value < 0 ? null : Items[value]; } }
+    }
+}
+
+namespace System.Windows.Documents
+{
+    public class TextElement : FrameworkContentElement
+    {
+    }
+
+    public class Inline : TextElement
+    {
+    }
+
+    public class Span : Inline
+    {
+    }
+
+    public class Hyperlink : Span
+    {
     }
 }
