@@ -71,6 +71,7 @@ namespace TradeManagement
                     DeliveryPrinter();
                     break;
                 case ButtonId.CnDeliveryPrinter:
+                    ShowCaiNiaoTemplate(CnWorkType.Print);
                     break;
                 case ButtonId.Unmerge:
                     UnmergeCheckedTrades(GridTrade);

@@ -87,6 +87,11 @@ namespace System.Windows.Media
     public abstract class ImageSource : DependencyObject
     {
     }
+
+    public class ImageSourceConverter : System.ComponentModel.TypeConverter
+    {
+        public override object ConvertFrom(System.ComponentModel.ITypeDescriptorContext context, System.Globalization.CultureInfo culture, object value) { return null; }
+    }
 }
 
 namespace System.Windows.Interop

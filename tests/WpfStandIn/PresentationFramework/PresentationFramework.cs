@@ -22,6 +22,9 @@ namespace System.Windows
         public object Tag { get; set; }
         public virtual void BeginInit() { }
         public virtual void EndInit() { }
+        public event RoutedEventHandler Loaded;
+        public double Height { get; set; }
+        public double Width { get; set; }
     }
 
     [Flags]
@@ -88,10 +91,10 @@ namespace System.Windows
 
     public class Window : Controls.ContentControl
     {
-        // Nothing is drawn: a window shown beside the work (a wait or splash window) lets it go on, while
-        // a dialog, which waits for a user, can't be answered here: a test that reaches one fails there.
+        // Nothing is drawn and no user answers: a window shown goes on at once, and a dialog gives the
+        // result its code has set (none when nothing has).
         public void Show() { }
-        public bool? ShowDialog() { throw new NotSupportedException("no WPF window under Mono"); }
+        public bool? ShowDialog() { return DialogResult; }
         public Window Owner { get; set; }
         public WindowStartupLocation WindowStartupLocation { get; set; }
         public void Close() { }
@@ -99,6 +102,7 @@ namespace System.Windows
         public SizeToContent SizeToContent { get; set; }
         public WindowStyle WindowStyle { get; set; }
         public bool ShowInTaskbar { get; set; }
+        public Media.ImageSource Icon { get; set; }
         protected virtual void OnClosed(EventArgs e) { }
     }
 
@@ -190,6 +194,18 @@ namespace System.Windows.Controls
     }
 
     public class UserControl : ContentControl
+    {
+    }
+
+    public class TabControl : Primitives.Selector
+    {
+    }
+
+    public class HeaderedContentControl : ContentControl
+    {
+    }
+
+    public class TabItem : HeaderedContentControl
     {
     }
 
@@ -285,6 +301,25 @@ namespace Microsoft.Win32
     }
 
     public sealed class SaveFileDialog : FileDialog
+    {
+    }
+}
+
+namespace System.Windows.Documents
+{
+    public class TextElement : FrameworkContentElement
+    {
+    }
+
+    public class Inline : TextElement
+    {
+    }
+
+    public class Span : Inline
+    {
+    }
+
+    public class Hyperlink : Span
     {
     }
 }

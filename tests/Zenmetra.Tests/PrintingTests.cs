@@ -1,0 +1,303 @@
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.IO;
+using System.Linq;
+using System.Xml.Linq;
+using System.Threading;
+using Xunit;
+using Zenmetra.Models;
+
+// Printing (007): waybills, delivery notes, pick lists, cloud prints and the printer lock, run through the
+// view models of the print windows without a window, under Mono against the local MariaDB (scripts/db.sh).
+// Mono offers no printer here, so a print to a device ends at Mono's "no printers"; the cloud print goes to
+// a listener on 127.0.0.1:20250, where the cloud-print component listens.
+public class PrintingTests : IDisposable
+{
+    private readonly string id = Guid.NewGuid().ToString("N").Substring(0, 10);
+    private readonly List<string> files = new List<string>();
+
+    public void Dispose()
+    {
+        Z.Sql("DELETE FROM trade WHERE TradeNo LIKE @p0", "P22" + id + "%");
+        Z.Sql("DELETE FROM printrecords WHERE TradeNo LIKE @p0", "P22" + id + "%");
+        Z.Sql("DELETE FROM dlyoperaterecords WHERE TradeNo LIKE @p0", "P22" + id + "%");
+        Z.Sql("DELETE FROM `order` WHERE OrderNo LIKE @p0", "P22" + id + "%");
+        Z.Sql("DELETE FROM shop WHERE ShopIdent=@p0", "p22" + id);
+        Z.Sql("DELETE FROM dlycorp WHERE Name=@p0", "p22" + id);
+        Z.Sql("DELETE FROM userdlyforms WHERE FormName=@p0", "p22" + id);
+        new Zenmetra.BLL.UserDlyForms().Delete("p22" + id);   // clears the forms cache
+        foreach (var f in files) File.Delete(f);
+    }
+
+    // A window for the commands that take one (WPF's Window; under Mono the test stand-in).
+    private static object NewWindow()
+    {
+        return Activator.CreateInstance(Type.GetType("System.Windows.Window, PresentationFramework", true));
+    }
+
+    // A shop of this test, in the table and in the program's list of logins.
+    private ShopInfo Shop()
+    {
+        Z.Sql("INSERT INTO shop (ShopType, ShopIdent, ShopName, ShopState, ShopCity, ShopDistrict, ShopAddress, SenderName, SenderMobile, CreateTime) " +
+              "VALUES ('0', @p0, @p1, '浙江省', '杭州市', '西湖区', '文三路1号', '寄件人', '13900000000', NOW())", "p22" + id, "店" + id);
+        var shop = new Zenmetra.BLL.Shop().GetBy("0", "p22" + id);
+        var logins = Z.Call(Z.T("LoginSupport.ShopLoader"), "LoadShopCollection");
+        Z.Call(logins, "PushOne", Z.New("Zenmetra.ViewModels.LoginInfo", shop));
+        return shop;
+    }
+
+    // A trade of this test, stored, read back as the program reads it.
+    private TradeInfo Trade(ShopInfo shop, string no, string receiver, string form = "", int dlyBillStatus = 0)
+    {
+        var t = new TradeInfo
+        {
+            TradeNo = "P22" + id + no, ShopId = shop.ShopId, ShopType = shop.ShopType, ShopIdent = shop.ShopIdent,
+            BuyerIdent = "buyer" + no, BuyerName = "buyer" + no, ReceiverName = receiver, ReceiverState = "江苏省",
+            ReceiverCity = "南京市", ReceiverDistrict = "玄武区", ReceiverAddress = "中山路" + no + "号", ReceiverMobile = "1380000" + no,
+            ReceiverPhone = "", GoodsTitle = "商品" + no, DlyForm = form, DlyBillStatus = dlyBillStatus, StateInt = 2,
+            CreateTime = DateTime.Now, PayTime = DateTime.Now, LastUpdateTime = DateTime.Now, PrintNo = "", DlyBillNo = ""
+        };
+        new Zenmetra.BLL.Trade().Add(t);
+        return new Zenmetra.BLL.Trade().GetByTradeNo(shop.ShopId, t.TradeNo);
+    }
+
+    // A template (form) of this test: a courier, the form row and its template file where the print code reads templates.
+    private UserDlyFormsInfo Form(int mdType, string tbCode)
+    {
+        Z.Sql("INSERT INTO dlycorp (Name, TBCode) VALUES (@p0, @p1)", "p22" + id, tbCode);
+        int corpId = Convert.ToInt32(Z.Sql("SELECT CorpId FROM dlycorp WHERE Name=@p0", "p22" + id));
+        var forms = new Zenmetra.BLL.UserDlyForms();
+        forms.Insert(new UserDlyFormsInfo { FormName = "p22" + id, PrinterName = "p22printer", DlyCorpId = corpId, MdType = mdType });
+        string dir = Zenmetra.Utility.SysConfig.TemplateFilePath;
+        Directory.CreateDirectory(dir);
+        string file = Path.Combine(dir, "p22" + id + ".xml");
+        File.WriteAllText(file, "<template><label><text>寄件联" + id + "</text><position>10:10:200:20</position></label></template>");
+        files.Add(file);
+        return forms.GetDlyByName("p22" + id);
+    }
+
+    [Fact]
+    public void Reprint_AsksWhenTradesReachedThePrintLimit_AndAddsTheirUnselectedMergePartners()
+    {
+        var shop = Shop();
+        var a = Trade(shop, "01", "张三", dlyBillStatus: 1);
+        var b = Trade(shop, "02", "李四", dlyBillStatus: 1);
+        // On the page, not selected, for the same buyer and address as a: printed together with it.
+        var partner = Trade(shop, "03", "张三");
+        partner.BuyerIdent = a.BuyerIdent; partner.ReceiverAddress = a.ReceiverAddress;
+        var records = new Zenmetra.BLL.PrintRecords();
+        foreach (var t in new[] { a, b })
+            records.Add(new PrintRecordsInfo { TradeNo = t.TradeNo, PrintNo = "1", DlyBillNo = "", ReceiverAddress = "x", BillType = "", CreateTime = DateTime.Now });
+        string saved = (string)Z.Sql("SELECT CValue FROM appconfig WHERE CKey='CProPrintSet'");
+        Z.Sql("DELETE FROM appconfig WHERE CKey='CProPrintSet'");
+        try
+        {
+            var selected = new List<TradeInfo> { a, b };
+            var page = new ObservableCollection<TradeInfo> { a, b, partner };
+            // As ConfirmMessage's constructor does for the waybill print (type 0).
+            var vm = Z.New("Zenmetra.ViewModels.Models.ConfirmMessageViewModel");
+            Z.Call(vm, "Init", selected, page, false, 0);
+
+            Assert.True((bool)Z.Get(vm, "ShowConfirm"));
+            var printed = (ObservableCollection<TradeInfo>)Z.Get(vm, "PrintedList");
+            Assert.Equal(new[] { "1", "1" }, printed.Select(t => t.Memo1));
+            Assert.Equal(new[] { a.BuyerIdent, b.BuyerIdent }, printed.Select(t => t.BuyerIdent));
+            Assert.Equal(1, (int)Z.Get(vm, "LostCount"));
+            // No limit was set: the default (once, on) is stored.
+            Assert.Contains("\"Count\":1", (string)Z.Sql("SELECT CValue FROM appconfig WHERE CKey='CProPrintSet'"));
+
+            // Two trades at the limit of one print: OK asks, and the answer No cancels.
+            var win = NewWindow();
+            var output = new StringWriter();
+            var console = Console.Out;
+            Console.SetOut(output);
+            try { ((System.Windows.Input.ICommand)Z.Get(vm, "SaveCommand")).Execute(win); }
+            finally { Console.SetOut(console); }
+            Assert.Contains("已有2个订单的打印次数达到1次，是否继续？", output.ToString());
+            Assert.Equal(false, Z.Get(win, "DialogResult"));
+
+            // Adding the unselected partner puts it into the selection the print goes on with.
+            var add = NewWindow();
+            ((System.Windows.Input.ICommand)Z.Get(vm, "LostPrintCommand")).Execute(add);
+            Assert.Equal(true, Z.Get(add, "DialogResult"));
+            Assert.Contains(partner, selected);
+            Assert.True(partner.IsSelected);
+        }
+        finally
+        {
+            Z.Sql("DELETE FROM appconfig WHERE CKey='CProPrintSet'");
+            if (saved != null) Z.Sql("INSERT INTO appconfig (CKey, CValue, ShopId) VALUES ('CProPrintSet', @p0, -100)", saved);
+        }
+    }
+
+    [Fact]
+    public void WaybillPrint_SendsPaperTemplatesToTheTemplatePrintWindow_AndCainiaoFormsToTheCloudWindow()
+    {
+        var shop = Shop();
+        var paper = Form(0, "P22CP");
+        // Trades numbered already and printed without renumbering: the day's print number is padded with a
+        // hidden character and never finishes (TextHelpers.LongToPaddedString), so numbering is left out here.
+        var t = Trade(shop, "41", "周八", paper.FormName);
+        t.PrintNo = "PN" + id + "41";
+        // As DeliveryPrinter calls it after the confirmations, for 套打 (waybill and delivery note).
+        var list = Activator.CreateInstance(Z.T("TradeManagement.TradeListViewModel"));
+        Z.Set(list, "IsDeliveryPrinted", true);
+        Z.Call(list, "PrintGroupedTrades", new List<TradeInfo> { t }, Z.New("Zenmetra.ViewModels.LoginInfo", shop), false, false);
+
+        // The paper template opened the local template print window (PrintDlyAndInvoice), with the delivery
+        // note offered after the waybills, and its print thread took the template file and the trade.
+        var vm = Z.Get(Z.Call(Z.T("Zenmetra.Views.PrintDlyAndInvoice"), "GetInstance"), "ViewModel");
+        Assert.Equal(new[] { paper.FormName }, (List<string>)Z.Get(vm, "FileName"));
+        Assert.Same(t, ((List<TradeInfo>)Z.Get(vm, "SelectedTrades")).Single());
+        Assert.True((bool)Z.Get(vm, "IsBusy"));
+        Assert.NotNull(Z.Get(vm, "hander"));
+        Assert.True(Z.WaitFor(() => Z.Get(vm, "m_KdFile") != null, 20));
+        Assert.Equal(paper.FormName, Z.Get(Z.Get(vm, "m_KdFile"), "Name"));
+        Assert.True(Z.WaitFor(() => Z.Get(vm, "tradesByGroup") != null, 20));
+        Assert.Contains(t.TradeId, ((Dictionary<int, List<TradeInfo>>)Z.Get(vm, "tradesByGroup")).Keys);
+
+        // A Cainiao form goes to the cloud window (PrintDlyAndInvoiceV2), whose print controller stops here at
+        // its registry key, read from the hidden strings.
+        new Zenmetra.BLL.UserDlyForms().Update(new UserDlyFormsInfo { UserFormId = paper.UserFormId, FormName = paper.FormName, PrinterName = paper.PrinterName, DlyCorpId = paper.DlyCorpId, MdType = 1 });
+        var thrown = Assert.Throws<System.Reflection.TargetInvocationException>(() => list.GetType().GetMethod("PrintGroupedTrades", Z.Any)
+            .Invoke(list, new object[] { new List<TradeInfo> { t }, Z.New("Zenmetra.ViewModels.LoginInfo", shop), false, false }));
+        var e = Assert.IsType<TypeInitializationException>(thrown.InnerException);
+        Assert.Contains("PrintDlyAndInvoiceViewModelV2", e.StackTrace);
+        Assert.Equal("Zenmetra.Controller.PrintController.WebSocketController", e.TypeName);
+    }
+
+    [Fact]
+    public void DeliveryNote_DataSetHoldsTheTradesBillAndItems_ForTheReportDefinitionThatNamesIt()
+    {
+        var shop = Shop();
+        var a = Trade(shop, "31", "孙七");
+        Z.Sql("INSERT INTO `order` (TradeId, OrderNo, ItemName, StockAttr, SellCode, DealCount, DealPrice) VALUES (@p0, @p1, '发货商品', '', 'SC1', 3, 9.5)", a.TradeId, "P22" + id + "o2");
+        // As the delivery-note print builds it for each shop's group (PrintGroupBills).
+        var ds = (System.Data.DataSet)Z.Call(Z.T("DeliveryBills.DeliveryBillBuilder"), "BuildDeliveryDataSet", new List<TradeInfo> { a }, shop);
+
+        var bill = (System.Data.DataTable)Z.Get(ds, "DeliveryBill");
+        Assert.Equal(1, bill.Rows.Count);
+        var b = bill.Rows[0];
+        Assert.Equal(a.TradeNo, (string)Z.Get(b, "OrderNo"));
+        Assert.Equal("收件人:孙七", (string)Z.Get(b, "ShipName"));
+        Assert.Equal("地址:江苏省南京市玄武区中山路31号", (string)Z.Get(b, "ShipAddr"));
+        Assert.Equal("会员名:buyer31", (string)Z.Get(b, "BuyerId"));
+        Assert.Equal(shop.ShopName, (string)Z.Get(b, "ShopName"));
+        var items = (System.Data.DataTable)Z.Get(ds, "DeliveryItems");
+        Assert.Equal(1, items.Rows.Count);
+        var item = items.Rows[0];
+        Assert.Equal("发货商品", (string)Z.Get(item, "ProductName"));
+        Assert.Equal(3, (int)Z.Get(item, "BuyNum"));
+        Assert.Equal(28.5m, (decimal)Z.Get(item, "TotalPrice"));
+        Assert.Equal(1, ((System.Data.DataTable)Z.Get(ds, "DeliveryBuyers")).Rows.Count);
+
+        // The report BillReportViewModel loads: one page per buyer row, each the subreport of that buyer's bill
+        // and items, with the data set names it supplies and fields of the rows built above.
+        var main = System.Xml.Linq.XDocument.Load(Path.Combine(Zenmetra.Utility.SysConfig.RootPath, "TBC", "Bill_Detail.rdlc"));
+        var sub = System.Xml.Linq.XDocument.Load(Path.Combine(Zenmetra.Utility.SysConfig.RootPath, "TBC", "Bill_Detail_Item.rdlc"));
+        Func<System.Xml.Linq.XDocument, string, string[]> fields = (doc, set) => doc.Descendants().Where(x => x.Name.LocalName == "DataSet" && (string)x.Attribute("Name") == set)
+            .Descendants().Where(x => x.Name.LocalName == "DataField").Select(x => x.Value).ToArray();
+        Assert.Equal(new[] { "BuyerId", "ShipAddr", "ShipName" }, fields(main, "DS_DeliveryBuyer"));
+        Assert.Equal("Bill_Detail_Item", main.Descendants().Single(x => x.Name.LocalName == "ReportName").Value);
+        foreach (var f in fields(sub, "DS_DeliveryBill")) Assert.NotNull(b.GetType().GetProperty(f));
+        foreach (var f in fields(sub, "DS_DeliveryItem")) Assert.NotNull(item.GetType().GetProperty(f));
+        Assert.Contains("OrderNo", fields(sub, "DS_DeliveryBill"));
+        Assert.Contains("ProductName", fields(sub, "DS_DeliveryItem"));
+    }
+
+    [Fact]
+    public void PickList_GathersTheTradesPrintNumbersAndItems_UntilTheHiddenColumnNames()
+    {
+        var shop = Shop();
+        var a = Trade(shop, "11", "王五");
+        a.PrintNo = "PN" + id; new Zenmetra.BLL.Trade().Update(a);
+        Z.Sql("INSERT INTO `order` (TradeId, OrderNo, ItemName, StockAttr, SellCode, DealCount) VALUES (@p0, @p1, @p2, '', '', 2)", a.TradeId, "P22" + id + "o1", "拣货" + id);
+        // As PickDocument's constructor sets it up.
+        var vm = Z.New("TradePrinting.TradePrintViewModel");
+        Z.Call(vm, "SetTrades", new List<TradeInfo> { a });
+        Z.Call(vm, "SetLoginUser", Z.New("Zenmetra.ViewModels.LoginInfo", shop));
+        // The pick table's column names are hidden strings, so its first row finds no column.
+        var e = Assert.Throws<ArgumentException>(() => Z.Call(vm, "ReloadPrintState"));
+        Assert.Contains("Column ''", e.Message);
+        // Until then the trades' print numbers and their items were gathered.
+        Assert.Equal(new[] { a.PrintNo }, ((System.Collections.IEnumerable)Z.Get(vm, "PrintNoList")).Cast<object>().Select(o => (string)Z.Get(o, "Code")));
+        var merchandise = ((System.Collections.IDictionary)Z.Get(vm, "_merchandises")).Values.Cast<object>().Single(m => (string)Z.Get(m, "Title") == "拣货" + id);
+        Assert.Equal(2, (int)Z.Get(merchandise, "Count"));
+    }
+
+    [Fact]
+    public void PrinterLock_SavesTheChosenPrinter_WhereTheBillPrintChecksIt()
+    {
+        string saved = (string)Z.Sql("SELECT CValue FROM appconfig WHERE CKey=@p0", "C打印机-快递单");
+        Z.Sql("DELETE FROM appconfig WHERE CKey=@p0", "C打印机-快递单");
+        try
+        {
+            var validate = Z.T("PrintTools.PrintCheckHelper");
+            Assert.False((bool)Z.Call(validate, "ValidateTradeGroups", 1, null));
+            // As LockPrinter(0) opens it; Mono lists no printers, so the choice is made by hand.
+            var vm = Z.New("PrintSettings.PrinterSettingsViewModel");
+            Z.Set(vm, "SelectedIndex", 0);
+            Z.Call(vm, "Initialize");
+            var ok = (System.Windows.Input.ICommand)Z.Get(vm, "SaveAndCloseActivityCommand");
+            var win = NewWindow();
+            Assert.False(ok.CanExecute(win));
+            Z.Set(vm, "PrinterFHSelectedItem", "p22printer" + id);
+            Assert.True(ok.CanExecute(win));
+            ok.Execute(win);
+            Assert.Equal("p22printer" + id, Z.Sql("SELECT CValue FROM appconfig WHERE CKey=@p0", "C打印机-快递单"));
+            // The delivery-note and pick-list prints now find their printer.
+            Assert.True((bool)Z.Call(validate, "ValidateTradeGroups", 1, null));
+            // Opened again, the window shows the saved choice (when that printer is installed) from the same key.
+            Assert.Equal("p22printer" + id, Z.Call(Z.T("ConfigAccess.AppConfigHelper"), "ReadConfigValue", "打印机-快递单"));
+        }
+        finally
+        {
+            Z.Sql("DELETE FROM appconfig WHERE CKey=@p0", "C打印机-快递单");
+            if (saved != null) Z.Sql("INSERT INTO appconfig (CKey, CValue, ShopId) VALUES (@p0, @p1, -100)", "C打印机-快递单", saved);
+        }
+    }
+
+    [Fact]
+    public void ThreePl_TradesWhoseTemplateFileIsMissing_AreClearedOnceAndAskedForATemplate()
+    {
+        var shop = Shop();
+        Z.Sql("INSERT INTO userdlyforms (FormName, PrinterName, DlyCorpId, MdType) VALUES (@p0, 'p22printer', 1, 1)", "p22" + id);
+        // A form whose template file is not where the print path looks (PrintTemplateHelper.FindTemplateFile).
+        var t = Trade(shop, "51", "吴九", "p22" + id);
+        var grid = Activator.CreateInstance(Type.GetType("DevExpress.Xpf.Grid.GridControl, DevExpress", true));
+        var vm = Z.New("Zenmetra.ViewModels.ThreePlTradeViewModel", grid);
+        // As DeliveryPrinter calls it: the trade's form is cleared and the regrouped trade goes to the
+        // template picker (SelDly), which here closes without a choice; before, it called itself for ever.
+        Z.Call(vm, "PrintGroupedTrades", new List<TradeInfo> { t }, Z.New("Zenmetra.ViewModels.LoginInfo", shop), true);
+        Assert.Equal("", t.DlyForm);
+    }
+
+    [Fact]
+    public void CloudPrint_StandardTemplateUrlsComeFromTheCachedTemplateList()
+    {
+        string[] keys = { "CMyTemplate", "CCnTemplateDownloadTime" };
+        var saved = keys.Select(k => (string)Z.Sql("SELECT CValue FROM appconfig WHERE CKey=@p0", k)).ToArray();
+        try
+        {
+            foreach (var k in keys) Z.Sql("DELETE FROM appconfig WHERE CKey=@p0", k);
+            // The list as the last download stored it, today.
+            string json = "[{\"CpCode\":\"P22" + id + "\",\"TemplateName\":\"标准\",\"TemplateUrl\":\"http://cloudprint.example/p22" + id + ".xml\",\"TemplateId\":1}]";
+            Z.Sql("INSERT INTO appconfig (CKey, CValue, ShopId) VALUES ('CMyTemplate', @p0, -100)", Zenmetra.Utility.UtilHelper.StringZip(json));
+            Z.Sql("INSERT INTO appconfig (CKey, CValue, ShopId) VALUES ('CCnTemplateDownloadTime', @p0, -100)", DateTime.Now.ToString());
+            var controller = Z.T("Zenmetra.Controller.PrintController.CNTemplateController");
+            Z.Call(controller, "RefreshStandardTemplate");
+            // The URL the cloud print sends for a Cainiao form of that courier (WebSocketController.Print).
+            var template = Z.Call(controller, "GeTemplate", "P22" + id);
+            Assert.Equal("http://cloudprint.example/p22" + id + ".xml", Z.Get(template, "TemplateUrl"));
+        }
+        finally
+        {
+            for (int i = 0; i < keys.Length; i++)
+            {
+                Z.Sql("DELETE FROM appconfig WHERE CKey=@p0", keys[i]);
+                if (saved[i] != null) Z.Sql("INSERT INTO appconfig (CKey, CValue, ShopId) VALUES (@p0, @p1, -100)", keys[i], saved[i]);
+            }
+        }
+    }
+}
