@@ -91,6 +91,13 @@ namespace DealerOrderSync
 
         private int _lastStatusPos;
 
+        internal DealerOrderSyncJob()
+        {
+            _pageLength = 20;
+            _maxRetryTime = 3;
+            _runStatusPos = 1;
+        }
+
         internal bool IsForceUpdate { get; set; }
 
         internal bool GetEnabled()
@@ -311,60 +318,63 @@ namespace DealerOrderSync
             int savedCount = 0;
             try
             {
-                // This is the finishing pass: the download ran, the queue is drained and
-                // _runStatusPos has passed the last status. OnStarting leaves _runStatusPos at
-                // Count + 1, which is what this test relies on.
-                if (_isDownloadSuccessed && _listDealerOrder.Count == 0 && _runStatusPos > GetOrderStatuses().Count)
+                while (true)
                 {
-                    _isRefresh = false;
-                    string message = "";
-                    if (_srcTradeCount > 0)
+                    // This is the finishing pass: the download ran, the queue is drained and
+                    // _runStatusPos has passed the last status. OnStarting leaves _runStatusPos at
+                    // Count + 1, which is what this test relies on.
+                    if (_isDownloadSuccessed && _listDealerOrder.Count == 0 && _runStatusPos > GetOrderStatuses().Count)
                     {
-                        if (_actualTradeCount > 0)
+                        _isRefresh = false;
+                        string message = "";
+                        if (_srcTradeCount > 0)
                         {
-                            message = string.Format(GetResourceString42(85738), _srcTradeCount, _actualTradeCount);
+                            if (_actualTradeCount > 0)
+                            {
+                                message = string.Format(GetResourceString42(85738), _srcTradeCount, _actualTradeCount);
+                            }
+                            else
+                            {
+                                message = string.Format(GetResourceString42(85806), _srcTradeCount);
+                            }
                         }
                         else
                         {
-                            message = string.Format(GetResourceString42(85806), _srcTradeCount);
+                            message = GetResourceString42(85844);
                         }
+                        InvokeShopChanged(new ShopLoginEventArgs(Login, message));
+                        return;
+                    }
+
+                    if (_srcTradeCount == 0 || _listDealerOrder.Count == 0)
+                    {
+                        // The short pause keeps this message on screen before the next pass.
+                        InvokeLoginCallback(new ShopLoginEventArgs(Login, "没有符合条件的交易！"));
+                        Thread.Sleep(1500);
                     }
                     else
                     {
-                        message = GetResourceString42(85844);
-                    }
-                    InvokeShopChanged(new ShopLoginEventArgs(Login, message));
-                    return;
-                }
+                        string strTemp = "";
+                        if (GetOrderStatuses().Count > 1)
+                        {
+                            // After the last status _runStatusPos is Count + 1, so it is shown one
+                            // lower to stay within the total.
+                            strTemp = strTemp + string.Format("[{0}/{1}]", (_runStatusPos <= GetOrderStatuses().Count) ? _runStatusPos : _runStatusPos - 1, GetOrderStatuses().Count);
+                        }
+                        strTemp = strTemp + string.Format("正在处理:[{0}/{1}]", savedCount + 1, _srcTradeCount);
+                        InvokeLoginCallback(new ShopLoginEventArgs(Login, GetResourceString42(85980) + strTemp));
 
-                if (_srcTradeCount == 0 || _listDealerOrder.Count == 0)
-                {
-                    // The short pause keeps this message on screen before the next pass.
-                    InvokeLoginCallback(new ShopLoginEventArgs(Login, "没有符合条件的交易！"));
-                    Thread.Sleep(1500);
-                }
-                else
-                {
-                    string strTemp = "";
-                    if (GetOrderStatuses().Count > 1)
-                    {
-                        // After the last status _runStatusPos is Count + 1, so it is shown one
-                        // lower to stay within the total.
-                        strTemp = strTemp + string.Format("[{0}/{1}]", (_runStatusPos <= GetOrderStatuses().Count) ? _runStatusPos : _runStatusPos - 1, GetOrderStatuses().Count);
-                    }
-                    strTemp = strTemp + string.Format("正在处理:[{0}/{1}]", savedCount + 1, _srcTradeCount);
-                    InvokeLoginCallback(new ShopLoginEventArgs(Login, GetResourceString42(85980) + strTemp));
-
-                    lock (_listDealerOrder)
-                    {
-                        Top.Api.Domain.DealerOrder deaOrder = _listDealerOrder[0];
-                        _globalRetry = 0;
-                        // Saves only the first queued order per call and then removes it, so each
-                        // pass through this method persists one order. The order is removed even
-                        // when saving finally fails, because SaveDealDealerOrder catches its own
-                        // exceptions.
-                        SaveDealDealerOrder(deaOrder);
-                        _listDealerOrder.Remove(deaOrder);
+                        lock (_listDealerOrder)
+                        {
+                            Top.Api.Domain.DealerOrder deaOrder = _listDealerOrder[0];
+                            _globalRetry = 0;
+                            // Saves the first queued order of each pass and then removes it. The order
+                            // is removed even when saving finally fails, because SaveDealDealerOrder
+                            // catches its own exceptions.
+                            SaveDealDealerOrder(deaOrder);
+                            _listDealerOrder.Remove(deaOrder);
+                            savedCount++;
+                        }
                     }
                 }
             }

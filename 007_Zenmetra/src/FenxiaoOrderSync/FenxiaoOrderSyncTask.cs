@@ -72,6 +72,17 @@ namespace FenxiaoOrderSync
         private int _lastCountedIndex;
         private static Dictionary<string, int> _statusIndexes;
 
+        internal FenxiaoOrderSyncTask()
+        {
+            _listPurchaseOrders = new List<FenxiaoOrdersGetResponse.TopDpOrderDoDomain>();
+            _getTradeCountOnce = 100;
+            _tradeBll = new Zenmetra.BLL.Trade();
+            _orderBll = new Zenmetra.BLL.Order();
+            _exceptionTimes = 3;
+            _dicGoodsRelation = new Dictionary<string, string>();
+            _statusIndex = 1;
+        }
+
         internal bool GetIsEnabled()
         {
             return _isEnabled;
@@ -292,59 +303,64 @@ namespace FenxiaoOrderSync
             int processedCount = 0;
             try
             {
-                // Each call handles at most one queued order. The summary is reported only when
-                // downloading has ended, the queue is empty and every status has been passed.
-                if (_isDownloadFinished && _listPurchaseOrders.Count == 0 && _statusIndex > GetTradeNoList().Count)//全部处理完成
+                while (true)
                 {
-                    _isSyncing = false;
-                    string downLoadDateMassage;
-                    if (_totalResults > 0)
+                    // Each pass handles at most one queued order. The summary is reported only when
+                    // downloading has ended, the queue is empty and every status has been passed.
+                    if (_isDownloadFinished && _listPurchaseOrders.Count == 0 && _statusIndex > GetTradeNoList().Count)//全部处理完成
                     {
-                        if (_closedTradeCount > 0)
+                        _isSyncing = false;
+                        string downLoadDateMassage;
+                        if (_totalResults > 0)
                         {
-                            downLoadDateMassage = string.Format(GetResourceString40(85738), _totalResults, _closedTradeCount);
+                            if (_closedTradeCount > 0)
+                            {
+                                downLoadDateMassage = string.Format(GetResourceString40(85738), _totalResults, _closedTradeCount);
+                            }
+                            else
+                            {
+                                downLoadDateMassage = string.Format(GetResourceString40(85806), _totalResults);
+                            }
                         }
                         else
                         {
-                            downLoadDateMassage = string.Format(GetResourceString40(85806), _totalResults);
+                            downLoadDateMassage = GetResourceString40(85844);
                         }
+                        InvokeShopChanged(new ShopSessions.ShopLoginEventArgs(Login, downLoadDateMassage));
+                        return;
+                    }
+                    else if (_totalResults == 0 || _listPurchaseOrders.Count == 0)//队列里为空的情况
+                    {
+                        InvokeLoginCallback(new ShopSessions.ShopLoginEventArgs(Login, GetResourceString40(85884)));
+                        Thread.Sleep(1500);
                     }
                     else
                     {
-                        downLoadDateMassage = GetResourceString40(85844);
-                    }
-                    InvokeShopChanged(new ShopSessions.ShopLoginEventArgs(Login, downLoadDateMassage));
-                }
-                else if (_totalResults == 0 || _listPurchaseOrders.Count == 0)//队列里为空的情况
-                {
-                    InvokeLoginCallback(new ShopSessions.ShopLoginEventArgs(Login, GetResourceString40(85884)));
-                    Thread.Sleep(1500);
-                }
-                else
-                {
-                    string progressMessage = "";
-                    if (GetTradeNoList().Count > 1)
-                    {
-                        // After the download ends, _statusIndex is Count + 1, so it is clamped to
-                        // show Count.
-                        progressMessage = progressMessage + string.Format(GetResourceString40(102296), _statusIndex <= GetTradeNoList().Count ? _statusIndex : _statusIndex - 1, GetTradeNoList().Count);
-                    }
-                    progressMessage = progressMessage + string.Format(GetResourceString40(85950), processedCount + 1, _totalResults);
-                    InvokeLoginCallback(new ShopSessions.ShopLoginEventArgs(Login, GetResourceString40(85980) + progressMessage));
-                    // The total comes from a long and is narrowed to int.
-                    Login.TradeCount = (int)_totalResults;
-                    Login.Value = processedCount + 1;
-                    // The lock is held while DoDataOp saves the order, so the download loop cannot
-                    // add a page to the queue until this order is finished. The order leaves the
-                    // head of the queue only after DoDataOp returns, and DoDataOp catches its own
-                    // exceptions.
-                    lock (_listPurchaseOrders)//线程锁
-                    {
-                        tpo = _listPurchaseOrders[0];
-                        // Resets the retry counter that DoDataOp uses for this order.
-                        _exceptionNum = 0;
-                        DoDataOp(tpo);
-                        _listPurchaseOrders.Remove(tpo);
+                        string progressMessage = "";
+                        if (GetTradeNoList().Count > 1)
+                        {
+                            // After the download ends, _statusIndex is Count + 1, so it is clamped to
+                            // show Count.
+                            progressMessage = progressMessage + string.Format(GetResourceString40(102296), _statusIndex <= GetTradeNoList().Count ? _statusIndex : _statusIndex - 1, GetTradeNoList().Count);
+                        }
+                        progressMessage = progressMessage + string.Format(GetResourceString40(85950), processedCount + 1, _totalResults);
+                        InvokeLoginCallback(new ShopSessions.ShopLoginEventArgs(Login, GetResourceString40(85980) + progressMessage));
+                        // The total comes from a long and is narrowed to int.
+                        Login.TradeCount = (int)_totalResults;
+                        Login.Value = processedCount + 1;
+                        // The lock is held while DoDataOp saves the order, so the download loop cannot
+                        // add a page to the queue until this order is finished. The order leaves the
+                        // head of the queue only after DoDataOp returns, and DoDataOp catches its own
+                        // exceptions.
+                        lock (_listPurchaseOrders)//线程锁
+                        {
+                            tpo = _listPurchaseOrders[0];
+                            // Resets the retry counter that DoDataOp uses for this order.
+                            _exceptionNum = 0;
+                            DoDataOp(tpo);
+                            _listPurchaseOrders.Remove(tpo);
+                            processedCount++;
+                        }
                     }
                 }
             }

@@ -45,6 +45,12 @@ namespace MatrixTradeSync
         private bool mIsAppendRemark;
         private bool mForceUpdate;
 
+        internal MatrixTradeSyncJob()
+        {
+            mMatrixTradeCquery = new ConcurrentQueue<MatrixTradesV2>();
+            mRetryOrderTimes = 3;
+        }
+
         #region Public interface
 
         internal List<string> ShopIds

@@ -34,6 +34,11 @@ namespace OrderImport
         private int retryLimit;
         private int pendingFetches;
 
+        internal JdOrderState()
+        {
+            pageSize = 20;
+        }
+
         internal List<string> ShippedCorpCodes { get; set; }
 
         internal bool IsForceUpdate { get; set; }
@@ -105,9 +110,12 @@ namespace OrderImport
                 InvokeTradeListHandler(new ShopLoginEventArgs(Login, ResourceLookup.GetString2(88894) + ex.Message));
                 return;
             }
-            // Reached only when every page call has returned. An early return or an exception
-            // above leaves the flag false.
-            startFinished = true;
+            finally
+            {
+                // Set on every way out, an early return or an exception included, so OnStopping
+                // ends once the queue is drained.
+                startFinished = true;
+            }
         }
 
         /// <summary>

@@ -38,6 +38,15 @@ namespace OrderSync
         /// <summary>
         /// Runs once before first use. It warms up the startup initializer and creates the logger.
         /// </summary>
+        internal SellerOrderSyncJob()
+        {
+            this.orderQueue = new ConcurrentQueue<Zenmetra.Services._1688.SellerOrders>();
+            this.tradeBll = new Zenmetra.BLL.Trade();
+            this.orderBll = new Zenmetra.BLL.Order();
+            this.tradeNoIndex = 1;
+            this.maxRetries = 3;
+        }
+
         static SellerOrderSyncJob()
         {
             Startup.Initializer.Warmup();

@@ -115,6 +115,19 @@ namespace OrderSync2
         /// </summary>
         private int countedRound;
 
+        internal JdOrderSyncJob()
+        {
+            this.searchInfos = new ConcurrentQueue<JdPopOrderSearchInfo>();
+            this.wareCacheDic = new ConcurrentDictionary<string, string>();
+            this.tradeExpandBll = new Zenmetra.BLL.TradeExpand();
+            this.pageSize = 40;
+            this.tradeBll = new Zenmetra.BLL.Trade();
+            this.tradeDetailBLL = new Zenmetra.BLL.Order();
+            this.maxTimes = 3;
+            this.skuColorSizeDic = new ConcurrentDictionary<long, Tuple<string, string, string>>();
+            this.searchRound = 1;
+        }
+
         /// <summary>
         /// When set, existing trades are rebuilt even if their modification time has not changed.
         /// </summary>

@@ -70,6 +70,14 @@ namespace TradeSync
 
         #endregion
 
+        internal FyTradeSyncWorker()
+        {
+            tradesNeedGetOrders = new ConcurrentQueue<FYTrade>();
+            tradeService = new Zenmetra.BLL.Trade();
+            orderService = new Zenmetra.BLL.Order();
+            retryCountLiimt = 3;
+        }
+
         #region "Properties"
 
         internal List<string> GetMessages()
@@ -161,11 +169,12 @@ namespace TradeSync
                 InvokeTradeListHandler(new ShopLoginEventArgs(Login, LookupText(88894) + e.Message));
                 return;
             }
-
-            // This flag is set only when every page was requested without an early return or
-            // exception. OnStopping keeps waiting until it is true, so any failure above leaves
-            // the drain loop polling.
-            this.getNextIdsSuccess = true;
+            finally
+            {
+                // Set on every way out, an early return or an exception included. OnStopping keeps
+                // waiting until it is true.
+                this.getNextIdsSuccess = true;
+            }
         }
 
         /// <summary>

@@ -43,6 +43,14 @@ namespace TradeSync11
 
         private List<string> mWareHouseList;
 
+        internal TradeSyncService()
+        {
+            matrix_queue = new ConcurrentQueue<MatrixTrades>();
+            m_trade = new Zenmetra.BLL.Trade();
+            m_order = new Zenmetra.BLL.Order();
+            m_saveDbMaxExceptionCount = 3;
+        }
+
         internal List<string> GetPendingMessages()
         {
             return mWareHouseList;

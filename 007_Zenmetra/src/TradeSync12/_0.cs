@@ -88,9 +88,12 @@ namespace TradeSync12
                 InvokeTradeListHandler(new ShopSessions.ShopLoginEventArgs(Login, GetResourceString43(88894) + ex.Message));
                 return;
             }
-            // Set only after every page has been requested without an exception escaping.
-            // OnStopping keeps looping while this is false.
-            IsInited = true;
+            finally
+            {
+                // Set on every way out, an early return or an exception included. OnStopping
+                // keeps looping while this is false.
+                IsInited = true;
+            }
         }
 
         protected override void OnStopping()

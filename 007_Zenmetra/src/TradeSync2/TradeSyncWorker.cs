@@ -110,9 +110,12 @@ namespace TradeSync2
                 InvokeTradeListHandler(new ShopLoginEventArgs(Login, LookupMessage(88894) + ex.Message));
                 return;
             }
-            // This is reached only when paging finished without an early return or exception, and
-            // OnStopping waits on this flag.
-            isEnd = true;
+            finally
+            {
+                // Set on every way out, an early return or an exception included; OnStopping
+                // waits on this flag.
+                isEnd = true;
+            }
         }
 
         protected override void OnStopping()

@@ -45,6 +45,23 @@ namespace TradeSync5
         private string cacheKey;
         #endregion
 
+        internal DeliveryFormFilter()
+        {
+            queueLock = new Zenmetra.DAL.TbSku();
+            tradeQueue = new ConcurrentQueue<Trade>();
+            lastSyncTicks = 100;
+            userFormsCache = new Zenmetra.BLL.UserDlyForms();
+            tradeCache = new Zenmetra.BLL.TradeAttr();
+            cache = new Zenmetra.BLL.Trade();
+            errorState = new Zenmetra.BLL.Order();
+            maxRetries = 3;
+            configState = new Random();
+            goodsNameCache = new Dictionary<string, string>();
+            pauseLock = new System.Threading.AutoResetEvent(false);
+            clientState = new string[0];
+            pageIndex = 1;
+        }
+
         internal bool IsForceUpdate
         {
             get { return isForceUpdateValue; }

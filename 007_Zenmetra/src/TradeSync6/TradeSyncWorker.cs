@@ -47,6 +47,17 @@ namespace TradeSync6
     private int _lastCheckedIndex;
     private bool _isForceUpdate;
 
+    internal TradeSyncWorker()
+    {
+      this._tradeQueue = new ConcurrentQueue<XiaoDianTrade>();
+      this._pageSize = 50;
+      this._tradeBll = new Zenmetra.BLL.Trade();
+      this._orderBll = new Zenmetra.BLL.Order();
+      this._maxRetries = 3;
+      this._codeMap = new Dictionary<string, string>();
+      this._statusIndex = 1;
+    }
+
     internal List<string> GetPendingItemIds() => this._pendingItemIds;
 
     internal void SetPendingItemIds(List<string> d) => this._pendingItemIds = d;

@@ -40,6 +40,14 @@ namespace TradeSync8
         private int getTotalCount;
         private bool isCheckErr;
 
+        internal TradeSyncWorker()
+        {
+            queue = new ConcurrentQueue<MatrixEcshopTrades>();
+            tradeBll = new Zenmetra.BLL.Trade();
+            orderBll = new Zenmetra.BLL.Order();
+            retryAllCount = 3;
+        }
+
         internal List<string> GetShopCodes()
         {
             return sellerNicks;

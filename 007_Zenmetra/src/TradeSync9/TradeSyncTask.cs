@@ -46,6 +46,17 @@ namespace TradeSync9
 
         int m_LastStatusIndex;
 
+        internal TradeSyncTask()
+        {
+            m_OrderQueue = new ConcurrentQueue<Order>();
+            m_PageSize = 20;
+            m_TradeBll = new Zenmetra.BLL.Trade();
+            m_OrderBll = new Zenmetra.BLL.Order();
+            m_MaxErrorCount = 3;
+            m_ShortNameCache = new Dictionary<string, string>();
+            m_StatusIndex = 1;
+        }
+
         internal List<int?> GetStatusFilter() { var result = m_StatusFilter; return result; }
 
         internal void SetStatusFilter(List<int?> value) { m_StatusFilter = value; }
