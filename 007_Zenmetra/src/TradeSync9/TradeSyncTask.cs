@@ -264,65 +264,105 @@ namespace TradeSync9
             }
         }
 
-        // Rebuilt from its name and caller, after the other shops' sync jobs (e.g. TradeSync12 DownloadTrade): one queued
-        // order is written to the local trade, and its products to its orders, in one transaction.
+        // Rebuilt from its name and caller, after the other shops' sync jobs (TradeSync12 DownloadTrade, PddTradeSyncWorker
+        // DoInsertDb): a closed order removes its local trade; any other order is written to the local trade, and its
+        // products to its orders, in one transaction; a failure retries the order up to m_MaxErrorCount times.
         void UpdateWeLocal(Order o)
         {
-            var tradeBll = (Zenmetra.BLL.Trade)m_TradeBll;
-            var shop = (ShopInfo)Login;
-            DateTime updated = ParseTime(o.updated_at);
-            TradeInfo info = tradeBll.GetByTradeNo(shop.ShopId, o.id);
-            bool isNew = info == null;
-            if (isNew)
-                info = new TradeInfo { ShopType = shop.ShopType, ShopIdent = shop.ShopIdent, ShopId = shop.ShopId };
-            else if (!IsForceUpdate && info.LastUpdateTime.Equals(updated))
+            if (o == null)
                 return;
-            info.Visible = true;
-            info.TradeNo = o.id;
-            info.BuyerIdent = info.BuyerName = o.nickname ?? "";
-            info.State = TradeStatusMapping2.TradeStatusMapper.GetStatusMessage(o.status);
-            info.StateInt = (int)TradeStatusMapping2.TradeStatusMapper.ToTradeStatus(o.status);
-            info.CreateTime = ParseTime(o.created_at);
-            info.PayTime = ParseTime(o.pay_time);
-            info.LastUpdateTime = updated;
-            info.PostFee = ToDouble(o.postage);
-            info.DiscountFee = ToDouble(o.discount_price);
-            info.TotalCash = info.PayFeeTotal = ToDouble(o.order_price);
-            info.SellerRemark = o.seller_comment ?? "";
-            info.BuyerRemark = o.buyer_comment ?? "";
-            info.DlyBillNo = o.express_no ?? "";
-            info.DlyCorp = o.express_company ?? "";
-            if (o.address != null)
-            {
-                info.ReceiverName = o.address.name ?? ""; info.ReceiverState = o.address.province ?? "";
-                info.ReceiverCity = o.address.city ?? ""; info.ReceiverDistrict = o.address.county ?? "";
-                info.ReceiverAddress = o.address.address ?? ""; info.ReceiverMobile = o.address.phone ?? "";
-                info.ReceiverPhone = o.address.tel ?? ""; info.ReceiverZip = o.address.postcode ?? "";
-            }
-            var products = o.products ?? new List<Product>();
-            info.GoodsAmount = 0;
-            info.GoodsTitle = "";
-            foreach (Product p in products)
-            {
-                info.GoodsAmount += p.count;
-                string name = string.IsNullOrEmpty(p.num) ? "" : GetGoodsShortName(p.num.Trim());
-                info.GoodsTitle += (info.GoodsTitle.Length > 0 ? " " : "") + (string.IsNullOrEmpty(name) ? p.name : name);
-            }
-            var trans = (MySql.Data.MySqlClient.MySqlTransaction)Zenmetra.BLL.DbAccess.GetDbTransaction();
-            var connection = trans.Connection;
             try
             {
-                if (isNew) info.TradeId = tradeBll.Add(info, trans);
-                else tradeBll.Update(info, trans);
+                var tradeBll = (Zenmetra.BLL.Trade)m_TradeBll;
+                var shop = (ShopInfo)Login;
+                DateTime updated = ParseTime(o.updated_at);
+                TradeInfo info = tradeBll.GetByTradeNo(shop.ShopId, o.id);
+                var status = TradeStatusMapping2.TradeStatusMapper.ToTradeStatus(o.status);
+                if (status == TradeStatus.TradeClosed)
+                {
+                    if (info != null)
+                        tradeBll.Delete(info.TradeId);
+                    return;
+                }
+                bool isNew = info == null;
+                if (isNew)
+                    info = new TradeInfo { ShopType = shop.ShopType, ShopIdent = shop.ShopIdent, ShopId = shop.ShopId };
+                else if (!IsForceUpdate && info.LastUpdateTime.Equals(updated))
+                    return;
+                info.Visible = true;
+                info.TradeNo = o.id;
+                info.BuyerIdent = info.BuyerName = o.nickname ?? "";
+                info.State = info.StateDesc = TradeStatusMapping2.TradeStatusMapper.GetStatusMessage(o.status);
+                info.StateInt = (int)status;
+                info.CreateTime = ParseTime(o.created_at);
+                info.PayTime = ParseTime(o.pay_time);
+                info.LastUpdateTime = updated;
+                info.PostFee = ToDouble(o.postage);
+                info.DiscountFee = ToDouble(o.discount_price);
+                info.GoodsMoney = o.goods_price;
+                info.TotalCash = info.PayFeeTotal = info.SellerRecvRefund = ToDouble(o.order_price);
+                info.RefundStatus = (int)(o.refund == null ? RefundStatus.UNREFUND : RefundStatus.REFUND_SUCCSESS);
+                info.SellerRemark = o.seller_comment ?? "";
+                info.BuyerRemark = o.buyer_comment ?? "";
+                info.DlyBillNo = o.express_no ?? "";
+                info.DlyCorp = o.express_company ?? "";
+                if (o.address != null)
+                {
+                    info.ReceiverName = o.address.name ?? ""; info.ReceiverState = o.address.province ?? "";
+                    info.ReceiverCity = o.address.city ?? ""; info.ReceiverDistrict = o.address.county ?? "";
+                    info.ReceiverAddress = o.address.address ?? ""; info.ReceiverMobile = o.address.phone ?? "";
+                    info.ReceiverPhone = o.address.tel ?? ""; info.ReceiverZip = o.address.postcode ?? "";
+                }
+                info.RegionId = RegionLookup.RegionResolver.ResolveRegionId(info.ReceiverState, info.ReceiverCity, info.ReceiverDistrict);
+                // OrderTaker is the text of the seller remark between the shop's prefix and suffix.
+                if (IsOrderTakerFiltered && (OrderPrefix.Length > 0 || OrderSuffix.Length > 0))
+                {
+                    int start = OrderPrefix.Length > 0 ? info.SellerRemark.IndexOf(OrderPrefix) : 0;
+                    if (start > -1 && OrderPrefix.Length > 0)
+                        start += OrderPrefix.Length;
+                    int end = OrderSuffix.Length > 0 ? info.SellerRemark.LastIndexOf(OrderSuffix) : info.SellerRemark.Length;
+                    info.OrderTaker = start > -1 && end > -1 && start < end ? (string)TextUtilities2.TextHelpers.TruncateText(info.SellerRemark.Substring(start, end - start), 50, true) : "";
+                }
+                var products = o.products ?? new List<Product>();
+                info.GoodsAmount = 0;
+                info.GoodsTitle = "";
                 foreach (Product p in products)
-                    SaveOrder(o, p, info.TradeId, trans);
-                trans.Commit();
-                m_UpdatedCount++;
+                {
+                    info.GoodsAmount += p.count;
+                    string name = string.IsNullOrEmpty(p.num) ? "" : GetGoodsShortName(p.num.Trim());
+                    info.GoodsTitle += (info.GoodsTitle.Length > 0 ? " " : "") + (string.IsNullOrEmpty(name) ? p.name : name);
+                }
+                var trans = (MySql.Data.MySqlClient.MySqlTransaction)Zenmetra.BLL.DbAccess.GetDbTransaction();
+                var connection = trans.Connection;
+                try
+                {
+                    if (isNew) info.TradeId = tradeBll.Add(info, trans);
+                    else tradeBll.Update(info, trans);
+                    foreach (Product p in products)
+                        SaveOrder(o, p, info.TradeId, trans);
+                    trans.Commit();
+                    m_UpdatedCount++;
+                }
+                finally
+                {
+                    connection.Close();
+                    trans.Dispose();
+                }
             }
-            finally
+            catch (Exception ex)
             {
-                connection.Close();
-                trans.Dispose();
+                if (++m_RetryCount > m_MaxErrorCount)
+                {
+                    m_RetryCount = 0;
+                    InvokeLoginCallback(new ShopSessions.ShopLoginEventArgs(Login, string.Format(Resources2.ResourceLookup.GetString2(86286), o.id, ex.Message)));
+                }
+                else
+                {
+                    Thread.Sleep(2000);
+                    InvokeLoginCallback(new ShopSessions.ShopLoginEventArgs(Login, string.Format(Resources2.ResourceLookup.GetString2(86326), o.id, m_RetryCount)));
+                    UpdateWeLocal(o);
+                }
+                m_Log.Error(Resources2.ResourceLookup.GetString2(89052) + ex);
             }
         }
 

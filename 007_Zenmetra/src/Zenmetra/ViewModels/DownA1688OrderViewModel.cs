@@ -80,7 +80,7 @@ namespace Zenmetra.ViewModels
             CustomDateCommand = new DelegateCommand(OnCustomDateCommand);
             EditToDateCommand = new DelegateCommand<DateTime>(OnToDateChangedCommand);
             EditFromDateCommand = new DelegateCommand<DateTime>(OnFromDateChangedCommand);
-            DownloadSearchTradeCommand = new DelegateCommand<DownTBOrder>(OnDownloadSearchTradeCommand);
+            DownloadSearchTradeCommand = new DelegateCommand<DownA1688Order>(OnDownloadSearchTradeCommand);
             StatusList = new List<string>();
             OrderStatusBinding = new OrderStatusBindingViewModel(null);
             ShoplistBinding = new ShoplistBindingViewModel { ShopList = new ObservableCollection<LoginInfo>(System.Linq.Enumerable.Where(LoginSupport.ShopLoader.LoadShopCollection().List, IsA1688Shop)), ShoplistSelectedItem = login };
@@ -116,7 +116,7 @@ namespace Zenmetra.ViewModels
         /// <summary>
         /// 下载埋单订单
         /// </summary>
-        public DelegateCommand<DownTBOrder> DownloadSearchTradeCommand { get; set; }
+        public DelegateCommand<DownA1688Order> DownloadSearchTradeCommand { get; set; }
 
 
 
@@ -791,7 +791,7 @@ namespace Zenmetra.ViewModels
         /// 打开按订单号查找订单的窗口
         /// </summary>
         /// <param name="win"></param>
-        private void OnDownloadSearchTradeCommand(DownTBOrder win)
+        private void OnDownloadSearchTradeCommand(DownA1688Order win)
         {
             SearchTradeForTradeNo search = new SearchTradeForTradeNo();
             // This dialog closes first, then the search window runs modally.

@@ -34,7 +34,7 @@ namespace Zenmetra.ViewModels
 
         public DevExpress.Mvvm.DelegateCommand<DateTime> EditFromDateCommand { get; set; }
 
-        public DevExpress.Mvvm.DelegateCommand<DownPDDOrder> DownloadSearchTradeCommand { get; set; }
+        public DevExpress.Mvvm.DelegateCommand<DownYZOrder> DownloadSearchTradeCommand { get; set; }
 
         private string outFilePath;
         private string iniFile;
@@ -50,7 +50,7 @@ namespace Zenmetra.ViewModels
             HelpCommand = new DevExpress.Mvvm.DelegateCommand(ShowHelp);
             DatePeriodChangedCommand = new DevExpress.Mvvm.DelegateCommand(DatePeriodChanged);
             CustomDateCommand = new DevExpress.Mvvm.DelegateCommand(Miitt);
-            DownloadSearchTradeCommand = new DevExpress.Mvvm.DelegateCommand<DownPDDOrder>(DownloadSearchTrade);
+            DownloadSearchTradeCommand = new DevExpress.Mvvm.DelegateCommand<DownYZOrder>(DownloadSearchTrade);
             StatusList = new List<string>();
             OrderStatusBinding = new OrderStatusBindingViewModel(null);
             ShoplistBinding = new ShoplistBindingViewModel { ShopList = new System.Collections.ObjectModel.ObservableCollection<LoginInfo>(System.Linq.Enumerable.Where(LoginSupport.ShopLoader.LoadShopCollection().List, Predicate)), ShoplistSelectedItem = login };
@@ -385,7 +385,7 @@ namespace Zenmetra.ViewModels
             }
         }
 
-        private void DownloadSearchTrade(DownPDDOrder downOrder)
+        private void DownloadSearchTrade(DownYZOrder downOrder)
         {
             SearchTradeForPDDTradeNo searchTrade = new SearchTradeForPDDTradeNo();
             // The current dialog is closed before the search dialog opens modally.
