@@ -9,6 +9,13 @@ namespace Zenmetra
     /// </summary>
     public partial class SearchTradeForPDDTradeNo : BaseWindow
     {
+        public SearchTradeForPDDTradeNo()
+        {
+            InitializeComponent();
+            ViewModel = new SearchTradeForPDDTradeNoViewModel(this);
+            DataContext = ViewModel;
+        }
+
         #region ViewModel
 
         /// <summary>

@@ -13,14 +13,13 @@ namespace Zenmetra
     /// </summary>
     public partial class SearchTradeForTradeNo : BaseWindow
     {
-        /// <summary>
-        /// Not assigned by the constructor; stays null until a caller sets it.
-        /// </summary>
         public SearchTradeForTradeNoViewModel ViewModel { get; set; }
 
         public SearchTradeForTradeNo()
         {
             InitializeComponent();
+            ViewModel = new SearchTradeForTradeNoViewModel(this);
+            DataContext = ViewModel;
         }
     }
 }

@@ -199,6 +199,24 @@ namespace Zenmetra.ViewModels
             }
         }
 
+        public SearchTradeForPDDTradeNoViewModel(SearchTradeForPDDTradeNo view)
+        {
+            _SearchView = view;
+            OpenTrade = new Zenmetra.BLL.Trade();
+            OpenOrder = new Zenmetra.BLL.Order();
+            SearchPDDOrderResult = new ObservableCollection<SearchPDDOrderMessage>();
+            ShopInfos = new ObservableCollection<LoginInfo>(LoginSupport.ShopLoader.LoadShopCollection().List.Where(GetIsForPDD));
+            DownloadTradeCommand = new DelegateCommand(DownloadTrade);
+            ReturnCommand = new DelegateCommand(FreshMethod);
+            DownloadSearchTradeCommand = new DelegateCommand(daoruMethod);
+            BackgroundWorker1.WorkerReportsProgress = true;
+            BackgroundWorker1.DoWork += BackgroundWorker1_DoWork;
+            BackgroundWorker1.ProgressChanged += BackgroundWorker1_ProgressChanged;
+            BackgroundWorker1.RunWorkerCompleted += BackgroundWorker1_RunWorkerCompleted;
+            _SearchView.Closed += this_Closed;
+            Freshs(0);
+        }
+
         public DelegateCommand DownloadTradeCommand
         {
             get;

@@ -228,6 +228,23 @@ namespace Zenmetra.ViewModels
                 RaisePropertyChanged("Maximum");
             }
         }
+        public SearchTradeForTradeNoViewModel(SearchTradeForTradeNo window)
+        {
+            searchTradeNoQuery = window;
+            message = window.message;
+            ShopInfos = new ObservableCollection<LoginInfo>(LoginSupport.ShopLoader.LoadShopCollection().List.Where(shop => shop.IsTaoBao));
+            DownloadTradeCommand = new DelegateCommand(RunTradeSearch);
+            DownLoadTradeTypeChangedCommand = new DelegateCommand(RefreshTradeTypeState);
+            ImportTradeNoCommand = new DelegateCommand(PickFileIntoTextInfo);
+            DownloadSearchTradeCommand = new DelegateCommand(OpenDownTBOrderDialog);
+            BackgroundWorker1.WorkerReportsProgress = true;
+            BackgroundWorker1.DoWork += DoWorkLoadOrders;
+            BackgroundWorker1.ProgressChanged += OnWorkerProgressChanged;
+            BackgroundWorker1.RunWorkerCompleted += OnWorkerCompleted;
+            window.Closed += RaiseCompletedEvent;
+            RefreshTradeTypeState();
+        }
+
         public DelegateCommand DownloadTradeCommand { get; set; }
         public DelegateCommand DownLoadTradeTypeChangedCommand { get; set; }
         public DelegateCommand ImportTradeNoCommand { get; set; }
