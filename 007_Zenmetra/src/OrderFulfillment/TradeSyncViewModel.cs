@@ -210,6 +210,7 @@ namespace OrderFulfillment
 
         public TradeSyncViewModel(Window window)
         {
+            shopProvider = window;
             progressReporter = new BackgroundWorker();
             SetWorkerReportsProgress(progressReporter, true);
             SetWorkerSupportsCancellation(progressReporter, true);

@@ -33,6 +33,8 @@ namespace Zenmetra.ViewModels
 
         private static readonly Trade _tradeBll = new Trade();
 
+        private static readonly Order _orderBll = new Order();
+
         public event EventHandler<DropDlyNoEventArgs> ComplateingChangeEvent;
 
         public event EventHandler<ComplateDropDlyNoEventArgs> ComplatedChangeEvent;
@@ -391,6 +393,16 @@ namespace Zenmetra.ViewModels
                                 {
                                     _itemMeal = item.Title;
                                     OrderInfo orderInfo = ConvereOrderInfo(item, tradeList[i].TradeId, _itemMeal);
+                                    // Each line is stored as the download jobs store it: the row with
+                                    // the same order number is updated, otherwise one is added.
+                                    OrderInfo stored = _orderBll.GetBy(tradeList[i].TradeId, orderInfo.OrderNo);
+                                    if (stored == null)
+                                        _orderBll.Add(orderInfo);
+                                    else
+                                    {
+                                        orderInfo.OrderId = stored.OrderId;
+                                        _orderBll.Update(orderInfo);
+                                    }
                                     OrderList.Add(orderInfo);
                                 }
                             }
