@@ -118,6 +118,12 @@ namespace TradeImport
         /// </summary>
         Dictionary<string, int> SysRankDic = null;
 
+        internal TradeImportViewModel(Window window)
+        {
+            _outsIncident = window;
+            OpenFileCommand = new DelegateCommand(SelectFile);
+        }
+
         #region 方法
 
         /// <summary>

@@ -98,6 +98,36 @@ namespace Zenmetra.ViewModels
         /// <summary>
         /// 打开
         /// </summary>
+        public CustomTradeImportViewModel(Window window)
+        {
+            ownerWindow = window;
+            OpenCommand = new DelegateCommand(BrowseFile);
+            SelectTemplateCommand = new DelegateCommand(PreviewTemplate);
+            SelectedTradeChangedCommand = new DelegateCommand(LoadOrders);
+            OpenOrderTCommand = new DelegateCommand(SelectOrderFile);
+            OpenItemTCommand = new DelegateCommand(SelectItemFile);
+            ReadFileTCommand = new DelegateCommand(ImportTrades);
+            ImportTCommand = new DelegateCommand(ImportWithProgress);
+            SelectedTradeTChangedCommand = new DelegateCommand(LoadOrdersForSelectedTrade);
+            DistinguishCommand = new DelegateCommand(ApplyDistinguishText);
+            AddTradeCommnad = new DelegateCommand(AddCustom);
+            AddTradeContinueCommnad = new DelegateCommand(ImportTradesBatch);
+            ClearDataCommnad = new DelegateCommand(ClearForm);
+            CheckDistinguishCommand = new DelegateCommand(OpenDialog);
+            SelectionChangedCommand = new DelegateCommand(LogSelectedIndex);
+            IsAutoCreateCommand = new DelegateCommand(RefreshState);
+            AddOrderCommand = new DelegateCommand(AddCommand);
+            ReduceOrderCommand = new DelegateCommand<ImportModel>(RemoveImportModel);
+            RegionBingding = new RegionBindingViewModel();
+            TradeList = new ObservableCollection<TradeInfo>();
+            OrderList = new ObservableCollection<OrderInfo>();
+            TradeTList = new ObservableCollection<TradeInfo>();
+            OrderTList = new ObservableCollection<OrderInfo>();
+            ClearForm();
+            UpdateImportState(0);
+            Init();
+        }
+
         public DelegateCommand OpenCommand { get { return openCommand; } set { openCommand = value; } }
         /// <summary>
         /// Command properties raise no change notification. A command assigned after the view has

@@ -131,6 +131,12 @@ namespace Zenmetra.ViewModels
         }
         #endregion
 
+        public ImportOrderViewModel()
+        {
+            OpenFileCommand = new DelegateCommand(OpenFile);
+            OpenExcelCommand = new DelegateCommand(OpenExcel);
+        }
+
         #region Methods
         public void Init()
         {

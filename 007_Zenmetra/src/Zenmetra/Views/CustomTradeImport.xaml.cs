@@ -9,6 +9,13 @@ namespace Zenmetra.Views
     {
         public CustomTradeImportViewModel ViewModel { get; set; }
 
+        public CustomTradeImport()
+        {
+            InitializeComponent();
+            ViewModel = new CustomTradeImportViewModel(this);
+            DataContext = ViewModel;
+        }
+
         protected override void OnClosing(CancelEventArgs e)
         {
             // ViewModel must be assigned before the window closes.

@@ -20,6 +20,7 @@ namespace Zenmetra.Views
         public ImportOldHistoryTrade()
         {
             InitializeComponent();
+            DataContext = new TradeImport.TradeImportViewModel(this);
         }
 
     }

@@ -15,6 +15,9 @@ namespace Zenmetra.Views
         public ImportOrder()
         {
             InitializeComponent();
+            ViewModel = new ImportOrderViewModel();
+            DataContext = ViewModel;
+            ViewModel.Init();
         }
         /// <summary>
         /// Refuses to close mid-import. ViewModel must be set beforehand, or reading IsProcessing
