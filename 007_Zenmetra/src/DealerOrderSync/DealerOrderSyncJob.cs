@@ -94,7 +94,6 @@ namespace DealerOrderSync
         internal DealerOrderSyncJob()
         {
             _pageLength = 20;
-            _maxRetryTime = 3;
             _runStatusPos = 1;
         }
 

@@ -78,7 +78,6 @@ namespace FenxiaoOrderSync
             _getTradeCountOnce = 100;
             _tradeBll = new Zenmetra.BLL.Trade();
             _orderBll = new Zenmetra.BLL.Order();
-            _exceptionTimes = 3;
             _dicGoodsRelation = new Dictionary<string, string>();
             _statusIndex = 1;
         }

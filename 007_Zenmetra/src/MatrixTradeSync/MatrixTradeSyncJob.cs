@@ -48,7 +48,6 @@ namespace MatrixTradeSync
         internal MatrixTradeSyncJob()
         {
             mMatrixTradeCquery = new ConcurrentQueue<MatrixTradesV2>();
-            mRetryOrderTimes = 3;
         }
 
         #region Public interface

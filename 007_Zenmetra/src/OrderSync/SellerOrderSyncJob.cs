@@ -44,7 +44,6 @@ namespace OrderSync
             this.tradeBll = new Zenmetra.BLL.Trade();
             this.orderBll = new Zenmetra.BLL.Order();
             this.tradeNoIndex = 1;
-            this.maxRetries = 3;
         }
 
         static SellerOrderSyncJob()

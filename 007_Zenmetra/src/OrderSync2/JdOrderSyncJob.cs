@@ -123,7 +123,6 @@ namespace OrderSync2
             this.pageSize = 40;
             this.tradeBll = new Zenmetra.BLL.Trade();
             this.tradeDetailBLL = new Zenmetra.BLL.Order();
-            this.maxTimes = 3;
             this.skuColorSizeDic = new ConcurrentDictionary<long, Tuple<string, string, string>>();
             this.searchRound = 1;
         }

@@ -48,7 +48,6 @@ namespace TradeSync11
             matrix_queue = new ConcurrentQueue<MatrixTrades>();
             m_trade = new Zenmetra.BLL.Trade();
             m_order = new Zenmetra.BLL.Order();
-            m_saveDbMaxExceptionCount = 3;
         }
 
         internal List<string> GetPendingMessages()

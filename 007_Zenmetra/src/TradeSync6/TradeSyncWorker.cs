@@ -53,7 +53,6 @@ namespace TradeSync6
       this._pageSize = 50;
       this._tradeBll = new Zenmetra.BLL.Trade();
       this._orderBll = new Zenmetra.BLL.Order();
-      this._maxRetries = 3;
       this._codeMap = new Dictionary<string, string>();
       this._statusIndex = 1;
     }
@@ -294,7 +293,7 @@ namespace TradeSync6
         trade.TotalCash = (source.shopOrderPrice + source.shopPromotionAmount + source.platformPromotionAmount) / 100.0;
         trade.PayFeeTotal = source.shopOrderPrice / 100.0;
         trade.State = source.orderStatus ?? "";
-        trade.StateInt = (int) TradeLookups.MapTradeStatus(source.orderStatus);
+        trade.StateInt = (int) TradeLookups.MapTradeStatus(source);
         trade.StateDesc = (string) TradeLookups.ResolveRegionName(source.orderStatus);
         trade.BuyerRemark = ((string) TextHelpers.TruncateText(source.buyerComment ?? "", 255, true)).Replace(GetMessageById(60364), "").Replace(GetMessageById(60370), "");
         trade.ReceiverName = source.receiverName ?? "";

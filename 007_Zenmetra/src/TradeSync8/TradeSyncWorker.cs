@@ -45,7 +45,6 @@ namespace TradeSync8
             queue = new ConcurrentQueue<MatrixEcshopTrades>();
             tradeBll = new Zenmetra.BLL.Trade();
             orderBll = new Zenmetra.BLL.Order();
-            retryAllCount = 3;
         }
 
         internal List<string> GetShopCodes()

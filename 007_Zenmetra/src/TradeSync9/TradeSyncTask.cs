@@ -52,7 +52,6 @@ namespace TradeSync9
             m_PageSize = 20;
             m_TradeBll = new Zenmetra.BLL.Trade();
             m_OrderBll = new Zenmetra.BLL.Order();
-            m_MaxErrorCount = 3;
             m_ShortNameCache = new Dictionary<string, string>();
             m_StatusIndex = 1;
         }

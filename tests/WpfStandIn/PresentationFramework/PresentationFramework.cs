@@ -102,6 +102,10 @@ namespace System.Windows.Controls
     {
     }
 
+    public class Page : FrameworkElement
+    {
+    }
+
     public class TreeView : ItemsControl
     {
     }
