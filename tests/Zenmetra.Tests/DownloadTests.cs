@@ -180,4 +180,208 @@ public class DownloadTests : IDisposable
         Z.Call(job, "UpdateWeLocal", Json("Zenmetra.ViewModels.Models.Zhe800Models.Order, Zenmetra", order.Replace("'status':2", "'status':5")));
         Assert.Equal(0L, Convert.ToInt64(Z.Sql("SELECT COUNT(*) FROM trade WHERE ShopId = @p0", shop.ShopId)));
     }
+
+    // Search by Taobao number (menu, Taobao and 1688 dialogs): the view model as its window makes it. More
+    // than 100 numbers are turned down before any call; a search the vendor refuses ends on its message.
+    [Fact]
+    public void SearchByTaobaoNumber_RefusedSearchEndsOnItsMessage()
+    {
+        LoginInfo shop = Shop("TaoBao");
+        object window = Uninitialized("Zenmetra.SearchTradeForTradeNo");
+        Z.Set(window, "message", Activator.CreateInstance(Type.GetType("System.Windows.Controls.TextBox, PresentationFramework", true)));
+        object vm = New("Zenmetra.ViewModels.SearchTradeForTradeNoViewModel", window);
+        Z.Set(vm, "SelectShopItem", shop);
+        object search = Z.Get(vm, "DownloadTradeCommand");
+
+        Z.Set(vm, "TextInfo", string.Join(",", new string[101]));
+        Z.Call(search, "Execute", (object)null);
+        Assert.Equal("Red", Z.Get(vm, "MsgBrush"));
+        Assert.Equal("", Z.Get(vm, "Text"));
+
+        Z.Set(vm, "TextInfo", "3001,3002");
+        using (new RefusingServer())
+        {
+            Z.Call(search, "Execute", (object)null);
+        }
+        Assert.Equal(" 获取订单失败.", Z.Get(vm, "Text"));
+        Assert.Equal("Red", Z.Get(vm, "MsgBrush"));
+        Assert.Equal(0L, Convert.ToInt64(Z.Sql("SELECT COUNT(*) FROM trade WHERE ShopId = @p0", shop.ShopId)));
+    }
+
+    // Search by PDD number (PDD and Youzan dialogs): a number list with a non-digit entry is turned down; a
+    // valid list runs on the worker, one result row per number, each the refusal of the PDD call.
+    [Fact]
+    public void SearchByPddNumber_WorkerReportsEachRefusedNumber()
+    {
+        LoginInfo shop = Shop("PDD");
+        shop.ApiLicence = "licence";
+        object vm = New("Zenmetra.ViewModels.SearchTradeForPDDTradeNoViewModel", Uninitialized("Zenmetra.SearchTradeForPDDTradeNo"));
+        Z.Set(vm, "SelectShopItem", shop);
+        var results = (System.Collections.IList)Z.Get(vm, "SearchPDDOrderResult");
+        object search = Z.Get(vm, "DownloadTradeCommand");
+
+        Z.Set(vm, "OrderNos", "4001,40x2");
+        Z.Call(search, "Execute", (object)null);
+        Assert.True((bool)Z.Get(vm, "DownloadIsEnable"));
+        Assert.Equal(0, (int)Z.Get(vm, "TabControlSelectedIndex"));
+
+        Z.Set(vm, "OrderNos", "4001,4002,");
+        using (new RefusingServer())
+        {
+            Z.Call(search, "Execute", (object)null);
+            Assert.Equal(1, (int)Z.Get(vm, "TabControlSelectedIndex"));
+            Z.WaitFor(() => (string)Z.Get(vm, "SearchState") == "查询完成", 60);
+        }
+        Assert.True((bool)Z.Get(vm, "DownloadIsEnable"));
+        Assert.Equal(2, results.Count);
+        foreach (object row in results)
+            Assert.StartsWith("通过拼多多接口获取交易数据失败", (string)Z.Get(row, "ErrorMsg"));
+        Assert.Equal(0L, Convert.ToInt64(Z.Sql("SELECT COUNT(*) FROM trade WHERE ShopId = @p0", shop.ShopId)));
+    }
+
+    private static TradeInfo StoredTrade(LoginInfo shop, string tradeNo)
+    {
+        int id = Convert.ToInt32(Z.Sql("INSERT INTO trade (TradeNo, ShopId, ShopType, ShopIdent, BuyerIdent, CreateTime) VALUES (@p0, @p1, @p2, @p3, 'buyer', '2024-05-01 09:00:00'); SELECT LAST_INSERT_ID()", tradeNo, shop.ShopId, shop.ShopType, shop.ShopIdent));
+        return new TradeInfo { TradeId = id, TradeNo = tradeNo, ShopId = shop.ShopId, ShopType = shop.ShopType, ShopIdent = shop.ShopIdent, BuyerIdent = "buyer", CreateTime = new DateTime(2024, 5, 1, 9, 0, 0) };
+    }
+
+    // Reloading checked trades (order page): the view model starts the reload as it is made; a trade the
+    // vendor won't give back ends the batch on its message and is left as it was.
+    [Fact]
+    public void Reload_RefusedTradeEndsTheBatchUnchanged()
+    {
+        LoginInfo shop = Shop("TaoBao");
+        TradeInfo trade = StoredTrade(shop, "5001");
+        object vm;
+        using (new RefusingServer())
+        {
+            vm = New("Zenmetra.ViewModels.TradeReloadProcessViewModel", new List<TradeInfo> { trade }, shop);
+            Z.WaitFor(() => Z.Get(vm, "TextMsg") != null, 60);
+        }
+        Assert.Equal("【5001】处理失败。", Z.Get(vm, "TextMsg"));
+        Assert.Equal(1, (int)Z.Get(vm, "MaxNumber"));
+        Assert.Equal("buyer", Z.Sql("SELECT BuyerIdent FROM trade WHERE TradeId = @p0", trade.TradeId));
+        Assert.Equal(0, Orders(trade.TradeId).Rows.Count);
+    }
+
+    /// <summary>An .xls in the importer's fixed layout: header, then per order a row with its number (column
+    /// 0), buyer, post fee, receiver and goods (13 title, 14 sku, 15 price, 16 count, 17 discount); a goods
+    /// row below an order with no number belongs to it.</summary>
+    private static string OrderSheet(params object[][] rows)
+    {
+        var book = new HSSFWorkbook();
+        var sheet = book.CreateSheet("订单");
+        sheet.CreateRow(0).CreateCell(0).SetCellValue("订单号");
+        for (int r = 0; r < rows.Length; r++)
+        {
+            var row = sheet.CreateRow(r + 1);
+            for (int c = 0; c < rows[r].Length; c++)
+            {
+                if (rows[r][c] is double) row.CreateCell(c).SetCellValue((double)rows[r][c]);
+                else if (rows[r][c] != null) row.CreateCell(c).SetCellValue((string)rows[r][c]);
+            }
+        }
+        string path = Path.Combine(Path.GetTempPath(), "i20-" + Guid.NewGuid().ToString("N") + ".xls");
+        using (var file = File.Create(path)) book.Write(file);
+        return path;
+    }
+
+    private static object ImportOrderViewModel(string path)
+    {
+        // The importer steps its progress through the main window's dispatcher.
+        Z.Set(Z.T("Zenmetra.MainWindow"), "mainWin", Uninitialized("Zenmetra.MainWindow"));
+        object vm = New("Zenmetra.ViewModels.ImportOrderViewModel");
+        Z.Call(vm, "Init");
+        Z.Set(vm, "FilePath", path);
+        return vm;
+    }
+
+    // The fixed-layout .xls importer: the orders of the sheet land in trade (shop -100) with their goods rows
+    // as order lines; a sheet with a row that has a buyer but no order number is turned down whole.
+    [Fact]
+    public void ImportOrder_StoresTheSheetsOrders_AndRejectsARowWithoutNumber()
+    {
+        string a = "i20-" + Guid.NewGuid().ToString("N").Substring(0, 10), b = a + "b";
+        try
+        {
+            object[] order = { a, "buyer-a", 5.0, "", "Li", "浙江", "杭州", "西湖", "文三路1号", "310000", "13800000000", "", "", "Cup", "Red", 12.5, 2.0, 1.0 };
+            object[] goods = new object[18];
+            goods[13] = "Lid"; goods[15] = 5.0; goods[16] = 1.0;
+            object[] other = (object[])order.Clone();
+            other[0] = b; other[13] = "Pen"; other[16] = 3.0; other[17] = null;
+            object vm = ImportOrderViewModel(OrderSheet(order, goods, other));
+            Z.Call(vm, "ProcessData");
+            Assert.Equal("导入成功！", Z.Get(vm, "Status"));
+
+            DataTable trade = Z.Rows("SELECT * FROM trade WHERE ShopId = -100 AND TradeNo = @p0", a);
+            Assert.Equal(1, trade.Rows.Count);
+            Assert.Equal("Cup,Lid", trade.Rows[0]["GoodsTitle"]);
+            Assert.Equal(3, Convert.ToInt32(trade.Rows[0]["GoodsAmount"]));
+            Assert.Equal(29.0, Convert.ToDouble(trade.Rows[0]["TotalCash"]));
+            DataTable orders = Orders(Convert.ToInt32(trade.Rows[0]["TradeId"]));
+            Assert.Equal(2, orders.Rows.Count);
+            Assert.Equal("Red", orders.Rows[0]["StockAttr"]);
+            Assert.Equal(1, Z.Rows("SELECT * FROM trade WHERE ShopId = -100 AND TradeNo = @p0", b).Rows.Count);
+
+            string c = a + "c";
+            object[] unnumbered = (object[])order.Clone();
+            unnumbered[0] = null;
+            other[0] = c;
+            vm = ImportOrderViewModel(OrderSheet(other, unnumbered));
+            Z.Call(vm, "ProcessData");
+            Assert.Equal("订单号不能为空.", Z.Get(vm, "Status"));
+            Assert.False((bool)Z.Get(vm, "IsProcessing"));
+            Assert.Equal(0, Z.Rows("SELECT * FROM trade WHERE ShopId = -100 AND TradeNo = @p0", c).Rows.Count);
+        }
+        finally
+        {
+            Z.Sql("DELETE o FROM `order` o JOIN trade t ON o.TradeId = t.TradeId WHERE t.ShopId = -100 AND t.TradeNo LIKE @p0", a + "%");
+            Z.Sql("DELETE FROM trade WHERE ShopId = -100 AND TradeNo LIKE @p0", a + "%");
+        }
+    }
+
+    // The custom import (menu ImportTrade): the view model as its window makes it, a CSV and the template's
+    // column choices as the template window hands them over. The template's column names come from the hidden
+    // table and are all empty, so every choice maps to the trade number and the goods column stays unmapped:
+    // the first pass stops on the first data row and the import is given back, nothing read or stored.
+    [Fact]
+    public void CustomImport_StopsWhereItsEmptyColumnKeysLeaveTheGoodsUnmapped()
+    {
+        string path = Path.Combine(Path.GetTempPath(), "i20-" + Guid.NewGuid().ToString("N") + ".csv");
+        File.WriteAllText(path, "订单号,商品名称,数量\r\n7001,Cup,2\r\n", System.Text.Encoding.Default);
+        object vm = New("Zenmetra.ViewModels.CustomTradeImportViewModel", Window());
+        Z.Set(vm, "FilePath", path);
+        Type columnType = Z.T("Zenmetra.ViewModels.Models.ComBoxEditData");
+        var columns = (System.Collections.IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(columnType));
+        foreach (string header in new[] { "订单号", "商品名称", "数量" })
+            columns.Add(Activator.CreateInstance(columnType, "", "", new System.Collections.ObjectModel.ObservableCollection<string>(), header, "Black"));
+
+        Z.Call(vm, "StartImport", columns, "csv", "", 1, "", true);
+        Z.WaitFor(() => (bool)Z.Get(vm, "BtnEnabled") && !(bool)Z.Get(vm, "IsImporting"), 30);
+        Assert.False((bool)Z.Get(vm, "IsImporting"));
+        Assert.Equal(0, ((System.Collections.ICollection)Z.Get(vm, "TradeList")).Count);
+        Assert.Equal(0L, Convert.ToInt64(Z.Sql("SELECT COUNT(*) FROM trade WHERE TradeNo = '7001' AND ShopId = -100")));
+    }
+
+    // The Taobao download dialog: a period picked in the list sets the start back from now; OK runs until it
+    // writes the dialog's settings file, whose name comes from the hidden table: empty, so the path names the
+    // shop's folder, the write fails, and the dialog stays open without a result (no job is built).
+    [Fact]
+    public void TaobaoDialog_PeriodSetsTheStart_OkStopsAtTheHiddenSettingsFile()
+    {
+        LoginInfo shop = Shop("TaoBao");
+        object vm = New("Zenmetra.ViewModels.DownTBOrderViewModel", shop);
+        Z.Call(vm, "Init");
+        Z.Set(vm, "DatePeriodSelectedIndex", 4);
+        Z.Call(Z.Get(vm, "DatePeriodChangedCommand"), "Execute", (object)null);
+        Assert.True((DateTime.Now.AddDays(-7) - (DateTime)Z.Get(vm, "FromDate")).Duration() < TimeSpan.FromMinutes(1));
+        Assert.False((bool)Z.Get(vm, "CustomDateIsChecked"));
+
+        object statuses = Z.Get(vm, "OrderStatusBinding");
+        Z.Set(statuses, "SelectItem", ((System.Collections.IList)Z.Get(statuses, "OrderStatus"))[0]);
+        object win = Window();
+        Z.Call(Z.Get(vm, "SaveCommand"), "Execute", win);
+        Assert.Null(Z.Get(win, "DialogResult"));
+        Assert.Equal(default(DateTime), Z.Get(vm, "StartCreated"));
+    }
 }

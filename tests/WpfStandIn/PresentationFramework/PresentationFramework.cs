@@ -55,6 +55,7 @@ namespace System.Windows
         public void Show() { throw new NotSupportedException("no WPF window under Mono"); }
         public bool? ShowDialog() { throw new NotSupportedException("no WPF window under Mono"); }
         protected virtual void OnClosed(EventArgs e) { }
+        public event EventHandler Closed { add { } remove { } }
     }
 
     public enum WindowStartupLocation { Manual, CenterScreen, CenterOwner }
@@ -67,6 +68,7 @@ namespace System.Windows
     {
         public static MessageBoxResult Show(string messageBoxText) { return Show(messageBoxText, "", MessageBoxButton.OK, MessageBoxImage.None); }
         public static MessageBoxResult Show(string messageBoxText, string caption) { return Show(messageBoxText, caption, MessageBoxButton.OK, MessageBoxImage.None); }
+        public static MessageBoxResult Show(Window owner, string messageBoxText, string caption, MessageBoxButton button, MessageBoxImage icon) { return Show(messageBoxText, caption, button, icon); }
         public static MessageBoxResult Show(string messageBoxText, string caption, MessageBoxButton button, MessageBoxImage icon)
         {
             Console.WriteLine(messageBoxText);
@@ -99,6 +101,14 @@ namespace System.Windows.Controls
     }
 
     public class ComboBox : Primitives.Selector
+    {
+    }
+
+    public class ListBox : Primitives.Selector
+    {
+    }
+
+    public class ListView : ListBox
     {
     }
 

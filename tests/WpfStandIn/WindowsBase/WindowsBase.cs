@@ -44,6 +44,8 @@ namespace System.Windows.Threading
             return result;
         }
 
+        public bool CheckAccess() { return Thread.CurrentThread == thread; }
+
         public object Invoke(Delegate method, params object[] args) { return Invoke(method, DispatcherPriority.Send, args); }
 
         public DispatcherOperation BeginInvoke(Delegate method, DispatcherPriority priority, params object[] args)
@@ -63,6 +65,8 @@ namespace System.Windows.Threading
         private readonly Dispatcher dispatcher = Dispatcher.CurrentDispatcher;
 
         public Dispatcher Dispatcher { get { return dispatcher; } }
+
+        public bool CheckAccess() { return dispatcher.CheckAccess(); }
     }
 }
 

@@ -72,7 +72,7 @@ namespace Zenmetra.ViewModels
         internal static double GetPriceValue(object row, int index) => ((HSSFRow)row).GetCell(index).NumericCellValue;
         internal static int GetIntValue(object row, int index) => (int)((HSSFRow)row).GetCell(index).NumericCellValue;
         internal static DateTime GetDateValue(object row, int index) => (DateTime)((HSSFRow)row).GetCell(index).DateCellValue;
-        internal static object GetColumnName(object col) => ((ComBoxEditData)col).Lable;
+        internal static object GetColumnName(object col) => ((ComBoxEditData)col).ColName;
         internal static object GetComboSelectItem(object col) => ((ComBoxEditData)col).ComBoxSelectItem;
         internal static object GetImportModelGoodsName(object item) => ((ImportModel)item).GoodsName;
         internal static int GetSetCount(object set) => ((HashSet<string>)set).Count;
