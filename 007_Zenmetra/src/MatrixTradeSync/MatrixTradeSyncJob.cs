@@ -45,6 +45,11 @@ namespace MatrixTradeSync
         private bool mIsAppendRemark;
         private bool mForceUpdate;
 
+        internal MatrixTradeSyncJob()
+        {
+            mMatrixTradeCquery = new ConcurrentQueue<MatrixTradesV2>();
+        }
+
         #region Public interface
 
         internal List<string> ShopIds

@@ -43,6 +43,13 @@ namespace TradeSync11
 
         private List<string> mWareHouseList;
 
+        internal TradeSyncService()
+        {
+            matrix_queue = new ConcurrentQueue<MatrixTrades>();
+            m_trade = new Zenmetra.BLL.Trade();
+            m_order = new Zenmetra.BLL.Order();
+        }
+
         internal List<string> GetPendingMessages()
         {
             return mWareHouseList;

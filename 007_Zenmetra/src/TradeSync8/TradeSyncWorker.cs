@@ -40,6 +40,13 @@ namespace TradeSync8
         private int getTotalCount;
         private bool isCheckErr;
 
+        internal TradeSyncWorker()
+        {
+            queue = new ConcurrentQueue<MatrixEcshopTrades>();
+            tradeBll = new Zenmetra.BLL.Trade();
+            orderBll = new Zenmetra.BLL.Order();
+        }
+
         internal List<string> GetShopCodes()
         {
             return sellerNicks;

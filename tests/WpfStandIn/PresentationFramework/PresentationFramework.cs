@@ -104,6 +104,7 @@ namespace System.Windows
         public bool ShowInTaskbar { get; set; }
         public Media.ImageSource Icon { get; set; }
         protected virtual void OnClosed(EventArgs e) { }
+        public event EventHandler Closed { add { } remove { } }
     }
 
     public enum WindowStartupLocation { Manual, CenterScreen, CenterOwner }
@@ -118,6 +119,7 @@ namespace System.Windows
     {
         public static MessageBoxResult Show(string messageBoxText) { return Show(messageBoxText, "", MessageBoxButton.OK, MessageBoxImage.None); }
         public static MessageBoxResult Show(string messageBoxText, string caption) { return Show(messageBoxText, caption, MessageBoxButton.OK, MessageBoxImage.None); }
+        public static MessageBoxResult Show(Window owner, string messageBoxText, string caption, MessageBoxButton button, MessageBoxImage icon) { return Show(messageBoxText, caption, button, icon); }
         public static MessageBoxResult Show(string messageBoxText, string caption, MessageBoxButton button, MessageBoxImage icon)
         {
             Console.WriteLine(messageBoxText);

@@ -1,0 +1,387 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.IO;
+using System.Reflection;
+using System.Runtime.Serialization;
+using Newtonsoft.Json;
+using NPOI.HSSF.UserModel;
+using Xunit;
+using Zenmetra.Models;
+using Zenmetra.ViewModels;
+
+// Getting orders in (#20), under Mono against the local MariaDB, without windows: each platform's download
+// job as the shop list builds it after its dialog, run while the vendor's and the marketplaces' servers
+// refuse; the saving side of a job handed a platform trade as its fetch would hand it over; search by
+// number, reload and the batch refresh through their view models; the fixed-layout .xls import and the
+// custom import. View models are made as their windows make them; where a view model keeps its window, the
+// window is an uninitialized instance of its class (WPF can't run here) with the named control it reads.
+public class DownloadTests : IDisposable
+{
+    private const BindingFlags Inst = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+    private readonly List<int> shops = new List<int>();
+
+    public void Dispose()
+    {
+        foreach (int id in shops)
+        {
+            Z.Sql("DELETE o FROM `order` o JOIN trade t ON o.TradeId = t.TradeId WHERE t.ShopId = @p0", id);
+            Z.Sql("DELETE FROM trade WHERE ShopId = @p0", id);
+            Z.Sql("DELETE FROM shop WHERE ShopId = @p0", id);
+        }
+    }
+
+    /// <summary>A shop of the given type in the shop table, and its login as the program loads it (the
+    /// login's online check runs while the servers refuse).</summary>
+    private LoginInfo Shop(string shopType)
+    {
+        string ident = "i20-" + Guid.NewGuid().ToString("N").Substring(0, 12);
+        int id = Convert.ToInt32(Z.Sql("INSERT INTO shop (ShopType, ShopIdent, ShopName, SellerId, SessionId, CreateTime) VALUES (@p0, @p1, @p1, 7020, 7020, NOW()); SELECT LAST_INSERT_ID()", shopType, ident));
+        shops.Add(id);
+        using (new RefusingServer())
+        {
+            var login = new LoginInfo(new Zenmetra.BLL.Shop().GetModel(id));
+            login.SessionKey = "session-" + ident;
+            login.Token = "token-" + ident;
+            return login;
+        }
+    }
+
+    private static object New(string type, params object[] args)
+    {
+        return Activator.CreateInstance(Z.T(type), Inst, null, args, null);
+    }
+
+    /// <summary>An instance of a window class whose constructor isn't run (WPF can't load its XAML here).</summary>
+    private static object Uninitialized(string type)
+    {
+        object o = FormatterServices.GetUninitializedObject(Z.T(type));
+        // The dispatcher the stand-in's DispatcherObject would have taken in its constructor.
+        Type.GetType("System.Windows.Threading.DispatcherObject, WindowsBase", true).GetField("dispatcher", Inst)
+            .SetValue(o, Z.Get(Type.GetType("System.Windows.Threading.Dispatcher, WindowsBase", true), "CurrentDispatcher"));
+        return o;
+    }
+
+    private static object Window()
+    {
+        return Activator.CreateInstance(Type.GetType("System.Windows.Window, PresentationFramework", true));
+    }
+
+    /// <summary>A platform's trade as its API's JSON gives it.</summary>
+    private static object Json(string type, string json)
+    {
+        return JsonConvert.DeserializeObject(json.Replace('\'', '"'), Type.GetType(type, true));
+    }
+
+    private static DataTable Orders(int tradeId)
+    {
+        return Z.Rows("SELECT * FROM `order` WHERE TradeId = @p0 ORDER BY OrderId", tradeId);
+    }
+
+    /// <summary>A job as DownloadOrders builds it after its dialog: its range (the last week), the status list
+    /// its dialog gives (one status; none for the jobs without one) and its login.</summary>
+    private static object Job(string type, LoginInfo shop)
+    {
+        object job = New(type);
+        Z.Set(job, "FromDate", DateTime.Now.AddDays(-7));
+        Z.Set(job, "ToDate", DateTime.Now.AddMinutes(-1));
+        Z.Set(job, "Login", shop);
+        switch (type)
+        {
+            case "TradeSync9.TradeSyncTask": Z.Call(job, "SetStatusFilter", new List<int?> { 2 }); break;
+            case "DealerOrderSync.DealerOrderSyncJob": Z.Call(job, "SetOrderStatuses", new List<long> { 1 }); break;
+            case "FenxiaoOrderSync.FenxiaoOrderSyncTask": Z.Call(job, "SetTradeNoList", new List<string> { "WAIT_SELLER_SEND_GOODS" }); break;
+            case "OrderSync2.JdOrderSyncJob": Z.Call(job, "SetMessages", new List<string> { "WAIT_SELLER_STOCK_OUT" }); break;
+            case "OrderSync.SellerOrderSyncJob": Z.Call(job, "SetTradeNos", new List<string> { "waitsellersend" }); break;
+            case "TradeSync6.TradeSyncWorker": Z.Call(job, "SetPendingItemIds", new List<string> { "2" }); break;
+            case "TradeSync7.TradeSyncJob": Z.Set(job, "ShopIdents", new List<string> { "2" }); break;
+            case "PddTradeSync.PddTradeSyncWorker": Z.Set(job, "OrderIds", new List<string> { "1" }); break;
+            case "TradeSyncJobs.YouZanTradeSyncJob": Z.Set(job, "TradeIds", new List<string> { "WAIT_SELLER_SEND_GOODS" }); break;
+        }
+        return job;
+    }
+
+    /// <summary>The callbacks the shop list attaches to a job before it runs it.</summary>
+    public sealed class JobEvents
+    {
+        public readonly List<string> Failures = new List<string>();
+        public volatile bool Ended;
+
+        public void OnFailed(object e) { lock (Failures) Failures.Add((string)Z.Get(e, "DownloadStatus")); }
+        public void OnCompleted(object e) { Ended = true; }
+    }
+
+    private static void Attach(object job, string eventName, object target, string method)
+    {
+        EventInfo e = job.GetType().GetEvent(eventName);
+        e.AddEventHandler(job, Delegate.CreateDelegate(e.EventHandlerType, target, target.GetType().GetMethod(method)));
+    }
+
+    // Each job built as DownloadOrders builds it ends on its own when its fetch is refused: the refusal
+    // reaches the shop list's failure callback, and the saving side stops and reports (ShopChanged). (The
+    // Taobao job, TradeSync5.DeliveryFormFilter, can't be made here: its type initializer stops in
+    // MainWindowViewModel's, on a registry read under the empty hidden key.)
+    [Theory]
+    [InlineData("TradeSync9.TradeSyncTask", "Zhe800")]
+    [InlineData("DealerOrderSync.DealerOrderSyncJob", "TaoBao")]
+    [InlineData("FenxiaoOrderSync.FenxiaoOrderSyncTask", "TaoBao")]
+    [InlineData("OrderImport.JdOrderState", "whd")]
+    [InlineData("OrderSync2.JdOrderSyncJob", "JD")]
+    [InlineData("OrderSync.SellerOrderSyncJob", "1688")]
+    [InlineData("TradeSync6.TradeSyncWorker", "xiaodian")]
+    [InlineData("TradeSync8.TradeSyncWorker", "ecshop")]
+    [InlineData("MatrixTradeSync.MatrixTradeSyncJob", "meilishuo")]
+    [InlineData("TradeSync.FyTradeSyncWorker", "qmfx")]
+    [InlineData("TradeSync11.TradeSyncService", "mogujie")]
+    [InlineData("PddTradeSync.PddTradeSyncWorker", "PDD")]
+    [InlineData("TradeSyncJobs.YouZanTradeSyncJob", "yz")]
+    [InlineData("TradeSync7.TradeSyncJob", "MGJ")]
+    [InlineData("TradeSync12.TradeSyncWorker", "fxw")]
+    [InlineData("TradeSync2.TradeSyncWorker", "jx")]
+    [InlineData("TradeSync.TradeSyncWorker", "youliang")]
+    public void Job_EndsWhenItsFetchIsRefused(string jobType, string shopType)
+    {
+        LoginInfo shop = Shop(shopType);
+        object job = Job(jobType, shop);
+        var events = new JobEvents();
+        Attach(job, "ShopChanged", events, "OnCompleted");
+        Attach(job, "TradeListRequested", events, "OnFailed");
+        using (new RefusingServer())
+        {
+            Z.Call(job, "RunSync");
+            Z.WaitFor(() => events.Ended, 60);
+        }
+        Assert.True(events.Ended, jobType + " did not end");
+        Assert.NotEmpty(events.Failures);
+    }
+
+    // The Zhe800 job's saving side: an order is stored as a trade with its products as order lines, in line
+    // with the other platforms' jobs (state, money, region); the same order coming back closed removes it.
+    [Fact]
+    public void Zhe800_StoresTheOrderItIsHanded_AndRemovesItWhenClosed()
+    {
+        LoginInfo shop = Shop("Zhe800");
+        object job = Job("TradeSync9.TradeSyncTask", shop);
+        string order = "{'id':'Z1001','status':2,'created_at':'2024-05-01 09:00:00','pay_time':'2024-05-01 09:05:00','updated_at':'2024-05-01 10:00:00','order_price':'30','postage':'5','goods_price':25,'nickname':'buyer','address':{'name':'Li','province':'浙江省','city':'杭州市','county':'西湖区','address':'文三路1号','phone':'13800000000'},'products':[{'id':'P1','name':'Cup','count':2,'price':'12.5','sku_num':'S1'},{'id':'P2','name':'Lid','count':1,'price':'5','sku_num':'S2'}]}";
+        Z.Call(job, "UpdateWeLocal", Json("Zenmetra.ViewModels.Models.Zhe800Models.Order, Zenmetra", order));
+
+        DataTable trade = Z.Rows("SELECT * FROM trade WHERE ShopId = @p0 AND TradeNo = 'Z1001'", shop.ShopId);
+        Assert.Equal(1, trade.Rows.Count);
+        Assert.Equal((int)TradeStatus.WaitSellerSendGoods, Convert.ToInt32(trade.Rows[0]["StateInt"]));
+        Assert.Equal(30.0, Convert.ToDouble(trade.Rows[0]["TotalCash"]));
+        Assert.Equal(30.0, Convert.ToDouble(trade.Rows[0]["SellerRecvRefund"]));
+        Assert.Equal(25.0, Convert.ToDouble(trade.Rows[0]["GoodsMoney"]));
+        Assert.Equal(3, Convert.ToInt32(trade.Rows[0]["GoodsAmount"]));
+        DataTable orders = Orders(Convert.ToInt32(trade.Rows[0]["TradeId"]));
+        Assert.Equal(2, orders.Rows.Count);
+        Assert.Equal("Cup", orders.Rows[0]["ItemName"]);
+        Assert.Equal(2, Convert.ToInt32(orders.Rows[0]["DealCount"]));
+
+        Z.Call(job, "UpdateWeLocal", Json("Zenmetra.ViewModels.Models.Zhe800Models.Order, Zenmetra", order.Replace("'status':2", "'status':5")));
+        Assert.Equal(0L, Convert.ToInt64(Z.Sql("SELECT COUNT(*) FROM trade WHERE ShopId = @p0", shop.ShopId)));
+    }
+
+    // Search by Taobao number (menu, Taobao and 1688 dialogs): the view model as its window makes it. More
+    // than 100 numbers are turned down before any call; a search the vendor refuses ends on its message.
+    [Fact]
+    public void SearchByTaobaoNumber_RefusedSearchEndsOnItsMessage()
+    {
+        LoginInfo shop = Shop("TaoBao");
+        object window = Uninitialized("Zenmetra.SearchTradeForTradeNo");
+        Z.Set(window, "message", Activator.CreateInstance(Type.GetType("System.Windows.Controls.TextBox, PresentationFramework", true)));
+        object vm = New("Zenmetra.ViewModels.SearchTradeForTradeNoViewModel", window);
+        Z.Set(vm, "SelectShopItem", shop);
+        object search = Z.Get(vm, "DownloadTradeCommand");
+
+        Z.Set(vm, "TextInfo", string.Join(",", new string[101]));
+        Z.Call(search, "Execute", (object)null);
+        Assert.Equal("Red", Z.Get(vm, "MsgBrush"));
+        Assert.Equal("", Z.Get(vm, "Text"));
+
+        Z.Set(vm, "TextInfo", "3001,3002");
+        using (new RefusingServer())
+        {
+            Z.Call(search, "Execute", (object)null);
+        }
+        Assert.Equal(" 获取订单失败.", Z.Get(vm, "Text"));
+        Assert.Equal("Red", Z.Get(vm, "MsgBrush"));
+        Assert.Equal(0L, Convert.ToInt64(Z.Sql("SELECT COUNT(*) FROM trade WHERE ShopId = @p0", shop.ShopId)));
+    }
+
+    // Search by PDD number (PDD and Youzan dialogs): a number list with a non-digit entry is turned down; a
+    // valid list runs on the worker, one result row per number, each the refusal of the PDD call.
+    [Fact]
+    public void SearchByPddNumber_WorkerReportsEachRefusedNumber()
+    {
+        LoginInfo shop = Shop("PDD");
+        shop.ApiLicence = "licence";
+        object vm = New("Zenmetra.ViewModels.SearchTradeForPDDTradeNoViewModel", Uninitialized("Zenmetra.SearchTradeForPDDTradeNo"));
+        Z.Set(vm, "SelectShopItem", shop);
+        var results = (System.Collections.IList)Z.Get(vm, "SearchPDDOrderResult");
+        object search = Z.Get(vm, "DownloadTradeCommand");
+
+        Z.Set(vm, "OrderNos", "4001,40x2");
+        Z.Call(search, "Execute", (object)null);
+        Assert.True((bool)Z.Get(vm, "DownloadIsEnable"));
+        Assert.Equal(0, (int)Z.Get(vm, "TabControlSelectedIndex"));
+
+        Z.Set(vm, "OrderNos", "4001,4002,");
+        using (new RefusingServer())
+        {
+            Z.Call(search, "Execute", (object)null);
+            Assert.Equal(1, (int)Z.Get(vm, "TabControlSelectedIndex"));
+            Z.WaitFor(() => (string)Z.Get(vm, "SearchState") == "查询完成", 60);
+        }
+        Assert.True((bool)Z.Get(vm, "DownloadIsEnable"));
+        Assert.Equal(2, results.Count);
+        foreach (object row in results)
+            Assert.StartsWith("通过拼多多接口获取交易数据失败", (string)Z.Get(row, "ErrorMsg"));
+        Assert.Equal(0L, Convert.ToInt64(Z.Sql("SELECT COUNT(*) FROM trade WHERE ShopId = @p0", shop.ShopId)));
+    }
+
+    private static TradeInfo StoredTrade(LoginInfo shop, string tradeNo)
+    {
+        int id = Convert.ToInt32(Z.Sql("INSERT INTO trade (TradeNo, ShopId, ShopType, ShopIdent, BuyerIdent, CreateTime) VALUES (@p0, @p1, @p2, @p3, 'buyer', '2024-05-01 09:00:00'); SELECT LAST_INSERT_ID()", tradeNo, shop.ShopId, shop.ShopType, shop.ShopIdent));
+        return new TradeInfo { TradeId = id, TradeNo = tradeNo, ShopId = shop.ShopId, ShopType = shop.ShopType, ShopIdent = shop.ShopIdent, BuyerIdent = "buyer", CreateTime = new DateTime(2024, 5, 1, 9, 0, 0) };
+    }
+
+    // Reloading checked trades (order page): the view model starts the reload as it is made; a trade the
+    // vendor won't give back ends the batch on its message and is left as it was.
+    [Fact]
+    public void Reload_RefusedTradeEndsTheBatchUnchanged()
+    {
+        LoginInfo shop = Shop("TaoBao");
+        TradeInfo trade = StoredTrade(shop, "5001");
+        object vm;
+        using (new RefusingServer())
+        {
+            vm = New("Zenmetra.ViewModels.TradeReloadProcessViewModel", new List<TradeInfo> { trade }, shop);
+            Z.WaitFor(() => Z.Get(vm, "TextMsg") != null, 60);
+        }
+        Assert.Equal("【5001】处理失败。", Z.Get(vm, "TextMsg"));
+        Assert.Equal(1, (int)Z.Get(vm, "MaxNumber"));
+        Assert.Equal("buyer", Z.Sql("SELECT BuyerIdent FROM trade WHERE TradeId = @p0", trade.TradeId));
+        Assert.Equal(0, Orders(trade.TradeId).Rows.Count);
+    }
+
+    /// <summary>An .xls in the importer's fixed layout: header, then per order a row with its number (column
+    /// 0), buyer, post fee, receiver and goods (13 title, 14 sku, 15 price, 16 count, 17 discount); a goods
+    /// row below an order with no number belongs to it.</summary>
+    private static string OrderSheet(params object[][] rows)
+    {
+        var book = new HSSFWorkbook();
+        var sheet = book.CreateSheet("订单");
+        sheet.CreateRow(0).CreateCell(0).SetCellValue("订单号");
+        for (int r = 0; r < rows.Length; r++)
+        {
+            var row = sheet.CreateRow(r + 1);
+            for (int c = 0; c < rows[r].Length; c++)
+            {
+                if (rows[r][c] is double) row.CreateCell(c).SetCellValue((double)rows[r][c]);
+                else if (rows[r][c] != null) row.CreateCell(c).SetCellValue((string)rows[r][c]);
+            }
+        }
+        string path = Path.Combine(Path.GetTempPath(), "i20-" + Guid.NewGuid().ToString("N") + ".xls");
+        using (var file = File.Create(path)) book.Write(file);
+        return path;
+    }
+
+    private static object ImportOrderViewModel(string path)
+    {
+        // The importer steps its progress through the main window's dispatcher.
+        Z.Set(Z.T("Zenmetra.MainWindow"), "mainWin", Uninitialized("Zenmetra.MainWindow"));
+        object vm = New("Zenmetra.ViewModels.ImportOrderViewModel");
+        Z.Call(vm, "Init");
+        Z.Set(vm, "FilePath", path);
+        return vm;
+    }
+
+    // The fixed-layout .xls importer: the orders of the sheet land in trade (shop -100) with their goods rows
+    // as order lines; a sheet with a row that has a buyer but no order number is turned down whole.
+    [Fact]
+    public void ImportOrder_StoresTheSheetsOrders_AndRejectsARowWithoutNumber()
+    {
+        string a = "i20-" + Guid.NewGuid().ToString("N").Substring(0, 10), b = a + "b";
+        try
+        {
+            object[] order = { a, "buyer-a", 5.0, "", "Li", "浙江", "杭州", "西湖", "文三路1号", "310000", "13800000000", "", "", "Cup", "Red", 12.5, 2.0, 1.0 };
+            object[] goods = new object[18];
+            goods[13] = "Lid"; goods[15] = 5.0; goods[16] = 1.0;
+            object[] other = (object[])order.Clone();
+            other[0] = b; other[13] = "Pen"; other[16] = 3.0; other[17] = null;
+            object vm = ImportOrderViewModel(OrderSheet(order, goods, other));
+            Z.Call(vm, "ProcessData");
+            Assert.Equal("导入成功！", Z.Get(vm, "Status"));
+
+            DataTable trade = Z.Rows("SELECT * FROM trade WHERE ShopId = -100 AND TradeNo = @p0", a);
+            Assert.Equal(1, trade.Rows.Count);
+            Assert.Equal("Cup,Lid", trade.Rows[0]["GoodsTitle"]);
+            Assert.Equal(3, Convert.ToInt32(trade.Rows[0]["GoodsAmount"]));
+            Assert.Equal(29.0, Convert.ToDouble(trade.Rows[0]["TotalCash"]));
+            DataTable orders = Orders(Convert.ToInt32(trade.Rows[0]["TradeId"]));
+            Assert.Equal(2, orders.Rows.Count);
+            Assert.Equal("Red", orders.Rows[0]["StockAttr"]);
+            Assert.Equal(1, Z.Rows("SELECT * FROM trade WHERE ShopId = -100 AND TradeNo = @p0", b).Rows.Count);
+
+            string c = a + "c";
+            object[] unnumbered = (object[])order.Clone();
+            unnumbered[0] = null;
+            other[0] = c;
+            vm = ImportOrderViewModel(OrderSheet(other, unnumbered));
+            Z.Call(vm, "ProcessData");
+            Assert.Equal("订单号不能为空.", Z.Get(vm, "Status"));
+            Assert.False((bool)Z.Get(vm, "IsProcessing"));
+            Assert.Equal(0, Z.Rows("SELECT * FROM trade WHERE ShopId = -100 AND TradeNo = @p0", c).Rows.Count);
+        }
+        finally
+        {
+            Z.Sql("DELETE o FROM `order` o JOIN trade t ON o.TradeId = t.TradeId WHERE t.ShopId = -100 AND t.TradeNo LIKE @p0", a + "%");
+            Z.Sql("DELETE FROM trade WHERE ShopId = -100 AND TradeNo LIKE @p0", a + "%");
+        }
+    }
+
+    // The custom import (menu ImportTrade): the view model as its window makes it, a CSV and the template's
+    // column choices as the template window hands them over. The template's column names come from the hidden
+    // table and are all empty, so every choice maps to the trade number and the goods column stays unmapped:
+    // the first pass stops on the first data row and the import is given back, nothing read or stored.
+    [Fact]
+    public void CustomImport_StopsWhereItsEmptyColumnKeysLeaveTheGoodsUnmapped()
+    {
+        string path = Path.Combine(Path.GetTempPath(), "i20-" + Guid.NewGuid().ToString("N") + ".csv");
+        File.WriteAllText(path, "订单号,商品名称,数量\r\n7001,Cup,2\r\n", System.Text.Encoding.Default);
+        object vm = New("Zenmetra.ViewModels.CustomTradeImportViewModel", Window());
+        Z.Set(vm, "FilePath", path);
+        Type columnType = Z.T("Zenmetra.ViewModels.Models.ComBoxEditData");
+        var columns = (System.Collections.IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(columnType));
+        foreach (string header in new[] { "订单号", "商品名称", "数量" })
+            columns.Add(Activator.CreateInstance(columnType, "", "", new System.Collections.ObjectModel.ObservableCollection<string>(), header, "Black"));
+
+        Z.Call(vm, "StartImport", columns, "csv", "", 1, "", true);
+        Z.WaitFor(() => (bool)Z.Get(vm, "BtnEnabled") && !(bool)Z.Get(vm, "IsImporting"), 30);
+        Assert.False((bool)Z.Get(vm, "IsImporting"));
+        Assert.Equal(0, ((System.Collections.ICollection)Z.Get(vm, "TradeList")).Count);
+        Assert.Equal(0L, Convert.ToInt64(Z.Sql("SELECT COUNT(*) FROM trade WHERE TradeNo = '7001' AND ShopId = -100")));
+    }
+
+    // The Taobao download dialog: a period picked in the list sets the start back from now; OK runs until it
+    // writes the dialog's settings file, whose name comes from the hidden table: empty, so the path names the
+    // shop's folder, the write fails, and the dialog stays open without a result (no job is built).
+    [Fact]
+    public void TaobaoDialog_PeriodSetsTheStart_OkStopsAtTheHiddenSettingsFile()
+    {
+        LoginInfo shop = Shop("TaoBao");
+        object vm = New("Zenmetra.ViewModels.DownTBOrderViewModel", shop);
+        Z.Call(vm, "Init");
+        Z.Set(vm, "DatePeriodSelectedIndex", 4);
+        Z.Call(Z.Get(vm, "DatePeriodChangedCommand"), "Execute", (object)null);
+        Assert.True((DateTime.Now.AddDays(-7) - (DateTime)Z.Get(vm, "FromDate")).Duration() < TimeSpan.FromMinutes(1));
+        Assert.False((bool)Z.Get(vm, "CustomDateIsChecked"));
+
+        object statuses = Z.Get(vm, "OrderStatusBinding");
+        Z.Set(statuses, "SelectItem", ((System.Collections.IList)Z.Get(statuses, "OrderStatus"))[0]);
+        object win = Window();
+        Z.Call(Z.Get(vm, "SaveCommand"), "Execute", win);
+        Assert.Null(Z.Get(win, "DialogResult"));
+        Assert.Equal(default(DateTime), Z.Get(vm, "StartCreated"));
+    }
+}
