@@ -829,12 +829,12 @@ namespace Zenmetra.DAL
                             if (_temp.Contains("M"))
                             {
                                 monthorycount = Convert.ToInt32(_temp.Substring(2, 1));
-                                _temp = "DateAdd('m',-" + monthorycount + ",Date())";
+                                _temp = "DATE_SUB(CURDATE(),INTERVAL " + monthorycount + " MONTH)";
                             }
                             else if (_temp.Contains("Y"))
                             {
                                 monthorycount = Convert.ToInt32(_temp.Substring(2, 1));
-                                _temp = "DateAdd('yyyy',-" + monthorycount + ",Date())";
+                                _temp = "DATE_SUB(CURDATE(),INTERVAL " + monthorycount + " YEAR)";
                             }
                             else
                             {

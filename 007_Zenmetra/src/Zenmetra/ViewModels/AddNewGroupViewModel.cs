@@ -702,7 +702,7 @@ namespace Zenmetra.ViewModels
         }
 
         /// <summary>
-        /// The format is "op&amp;count". For example, index 2 with count 5 gives "&gt;=&amp;5". A
+        /// The format is "op|count". For example, index 2 with count 5 gives "&gt;=|5". A
         /// count of zero or less yields null, which means no order condition is stored. Any index
         /// above 3 maps to "=".
         /// </summary>
@@ -713,7 +713,7 @@ namespace Zenmetra.ViewModels
                 string result = null;
                 if (OrderNum > 0)
                 {
-                    result = (OrderNumCompareSelectedIndex == 0 ? ">" : OrderNumCompareSelectedIndex == 1 ? "<" : OrderNumCompareSelectedIndex == 2 ? ">=" : OrderNumCompareSelectedIndex == 3 ? "<=" : "=") + "&" + OrderNum.ToString();
+                    result = (OrderNumCompareSelectedIndex == 0 ? ">" : OrderNumCompareSelectedIndex == 1 ? "<" : OrderNumCompareSelectedIndex == 2 ? ">=" : OrderNumCompareSelectedIndex == 3 ? "<=" : "=") + "|" + OrderNum.ToString();
                 }
                 else
                 {
@@ -731,14 +731,14 @@ namespace Zenmetra.ViewModels
                     // same pattern.
                     OrderNumForeground = "#0c0c0c";
                     OrderNumIsEnabled = false;
-                    string[] tmparry = value.Split(new string[] { "&" }, StringSplitOptions.None);
+                    string[] tmparry = value.Split(new string[] { "$" }, StringSplitOptions.None);
                     if (tmparry.Length == 1)
                     {
-                        _ConditionParts = tmparry[0].Split(new string[] { "&" }, StringSplitOptions.None);
+                        _ConditionParts = tmparry[0].Split(new string[] { "|" }, StringSplitOptions.None);
                     }
                     else
                     {
-                        _ConditionParts = tmparry[1].Split(new string[] { "&" }, StringSplitOptions.None);
+                        _ConditionParts = tmparry[1].Split(new string[] { "|" }, StringSplitOptions.None);
                     }
                     // Maps the operator back to its combo index: ">" 0, "<" 1, ">=" 2, "<=" 3,
                     // anything else 4. The getter relies on the same order.
@@ -752,7 +752,7 @@ namespace Zenmetra.ViewModels
         }
 
         /// <summary>
-        /// The value is the Area string itself, which holds the '&amp;'-joined names from
+        /// The value is the Area string itself, which holds the '|'-joined names from
         /// SelectArea. The setter ignores null or empty values so that an absent condition leaves
         /// the control editable.
         /// </summary>
@@ -774,9 +774,10 @@ namespace Zenmetra.ViewModels
         }
 
         /// <summary>
-        /// The format is "period&amp;op&amp;count". For example, period 1, "&lt;" and 3 give
-        /// "1&amp;&lt;&amp;3". At save time the period index also picks the stored field: 0 gives
-        /// bf_edate, 1 gives bf_sdate, and anything else gives bf_lastbuytime.
+        /// The format is "period|op|count". For example, period 1, "&lt;" and 3 give
+        /// "1|&lt;|3". At save time the period index also picks the stored field: 0 gives
+        /// MemberBuyFrequencyOneWeek, 1 gives MemberBuyFrequencyOneMonth, and anything else gives
+        /// MemberBuyFrequencyThreeMonth.
         /// </summary>
         public string BuyFrequencyCondition
         {
@@ -785,7 +786,7 @@ namespace Zenmetra.ViewModels
                 string result = null;
                 if (BuyFrequency > 0)
                 {
-                    result = string.Concat(new object[5] { BuyFrequencyPeriodSelectedIndex, "&", BuyFrequencyCompareSelectedIndex == 0 ? ">" : BuyFrequencyCompareSelectedIndex == 1 ? "<" : BuyFrequencyCompareSelectedIndex == 2 ? ">=" : BuyFrequencyCompareSelectedIndex == 3 ? "<=" : "=", "&", BuyFrequency.ToString() });
+                    result = string.Concat(new object[5] { BuyFrequencyPeriodSelectedIndex, "|", BuyFrequencyCompareSelectedIndex == 0 ? ">" : BuyFrequencyCompareSelectedIndex == 1 ? "<" : BuyFrequencyCompareSelectedIndex == 2 ? ">=" : BuyFrequencyCompareSelectedIndex == 3 ? "<=" : "=", "|", BuyFrequency.ToString() });
                 }
                 else
                 {
@@ -802,7 +803,7 @@ namespace Zenmetra.ViewModels
                 BuyFrequencyForeground = "#0c0c0c";
                 BuyFrequencyIsEnabled = false;
                 //格式：周期&比较符&次数
-                string[] tmparr = value.Split(new string[] { "&" }, StringSplitOptions.None);
+                string[] tmparr = value.Split(new string[] { "|" }, StringSplitOptions.None);
 
                 // The value must have at least three parts. Fewer parts throw
                 // IndexOutOfRangeException, and non-numeric parts throw FormatException.
@@ -848,8 +849,8 @@ namespace Zenmetra.ViewModels
         }
 
         /// <summary>
-        /// The format is "min&amp;max". It is emitted when either bound is above zero, so min 100
-        /// with max 0 gives "100&amp;0". When both bounds are zero or less, no condition is stored.
+        /// The format is "min|max". It is emitted when either bound is above zero, so min 100
+        /// with max 0 gives "100|0". When both bounds are zero or less, no condition is stored.
         /// </summary>
         public string IntegralCondition
         {
@@ -860,7 +861,7 @@ namespace Zenmetra.ViewModels
                 bool noMinIntegral = MinIntegral <= 0;
                 if (!noMaxIntegral || !noMinIntegral)
                 {
-                    result = MinIntegral.ToString() + "&" + MaxIntegral.ToString();
+                    result = MinIntegral.ToString() + "|" + MaxIntegral.ToString();
                 }
                 else
                 {
@@ -875,7 +876,7 @@ namespace Zenmetra.ViewModels
                 {
                     IntegralForeground = "#0c0c0c";
                     IntegralIsEnabled = false;
-                    _ConditionParts = value.Split(new string[] { "&" }, StringSplitOptions.None);
+                    _ConditionParts = value.Split(new string[] { "|" }, StringSplitOptions.None);
                     MinIntegral = Convert.ToDouble(_ConditionParts[0]);
                     // Uses the current culture. A stored max of double.MaxValue means "no upper
                     // limit" and leaves MaxIntegral unchanged.
@@ -905,14 +906,14 @@ namespace Zenmetra.ViewModels
                 {
                     minTime = string.IsNullOrEmpty(MinLastBuytime.ToString()) ? DateTime.MinValue : MinLastBuytime;
                     maxTime = string.IsNullOrEmpty(MaxLastBuytime.ToString()) ? ConstInfo.MySqlMaxDate : MaxLastBuytime;
-                    // The output format is "min~max" in the current culture's short date form. It
-                    // is stored as-is in the "lastbuytime" condition.
-                    result = minTime.ToShortDateString() + "~" + maxTime.ToShortDateString();
+                    // The output format is "min|max" in the current culture's short date form. It
+                    // is stored as-is in the "MemberLastBuyTime" condition.
+                    result = minTime.ToShortDateString() + "|" + maxTime.ToShortDateString();
                 }
                 return result;
             }
-            // Accepts the '&'-separated form, not the '~' form the getter builds. Only the second
-            // part decides the mode. If it contains 月 or 年, the single character at index 2 is
+            // Accepts the '|'-separated form the getter builds. Only the second part decides the
+            // mode. If it contains M or Y (as in "M-3"), the single character at index 2 is
             // read as a month or year count, so only one digit is supported. The upper bound then
             // becomes now minus that span and the lower bound becomes DateTime.MinValue.
             set
@@ -928,16 +929,16 @@ namespace Zenmetra.ViewModels
                 }
                 LastBuytimeForeground = "#0c0c0c";
                 LastBuytimeIsEnabled = false;
-                _ConditionParts = value.Split(new string[] { "&" }, StringSplitOptions.None);
+                _ConditionParts = value.Split(new string[] { "|" }, StringSplitOptions.None);
                 dateStr = _ConditionParts[1];
 
-                if (dateStr.Contains("月"))
+                if (dateStr.Contains("M"))
                 {
                     timeLength = Convert.ToInt32(dateStr.Substring(2, 1));//取出数字
                     MinLastBuytime = DateTime.MinValue;
                     MaxLastBuytime = DateTime.Now.AddMonths(-timeLength);
                 }
-                else if (dateStr.Contains("年"))
+                else if (dateStr.Contains("Y"))
                 {
                     timeLength = Convert.ToInt32(dateStr.Substring(2, 1));//取出数字
                     MinLastBuytime = DateTime.MinValue;
@@ -972,7 +973,7 @@ namespace Zenmetra.ViewModels
         /// </summary>
         public string SelectArea
         {
-            // Joins the checked names with '&'. For example, checking A and B gives "A&B". If
+            // Joins the checked names with '|'. For example, checking A and B gives "A|B". If
             // nothing is checked, the result is an empty string. AreaInfo must already be loaded,
             // because a null list throws.
             get
@@ -995,7 +996,7 @@ namespace Zenmetra.ViewModels
                     return result;
                 }
                 //条件组装
-                result = string.Join("&", areaList.ToArray());
+                result = string.Join("|", areaList.ToArray());
 
                 return result;
             }
@@ -1007,7 +1008,7 @@ namespace Zenmetra.ViewModels
                 // in the value collapse through the dictionary.
                 if (!string.IsNullOrEmpty(value))
                 {
-                    string[] arrr = value.Split(new string[] { "&" }, StringSplitOptions.None);
+                    string[] arrr = value.Split(new string[] { "|" }, StringSplitOptions.None);
                     for (int i = 0; i < arrr.Length; i++)
                     {
                         if (!dirRegion.ContainsKey(arrr[i]))
@@ -1108,13 +1109,13 @@ namespace Zenmetra.ViewModels
                 return;
             }
             fieldKey = new Dictionary<string, int>(7);
-            fieldKey.Add("area", 0);
-            fieldKey.Add("order_num", 1);
-            fieldKey.Add("integral", 2);
-            fieldKey.Add("lastbuytime", 3);
-            fieldKey.Add("bf_edate", 4);
-            fieldKey.Add("bf_sdate", 5);
-            fieldKey.Add("bf_lastbuytime", 6);
+            fieldKey.Add("MemberState", 0);
+            fieldKey.Add("MemberOrderNum", 1);
+            fieldKey.Add("MemberIntegral", 2);
+            fieldKey.Add("MemberLastBuyTime", 3);
+            fieldKey.Add("MemberBuyFrequencyOneWeek", 4);
+            fieldKey.Add("MemberBuyFrequencyOneMonth", 5);
+            fieldKey.Add("MemberBuyFrequencyThreeMonth", 6);
 
             foreach (GroupConditionInfo c in cList)
             {
@@ -1258,15 +1259,15 @@ namespace Zenmetra.ViewModels
             //订单次数条件与上级分组的条件合并
             if (!string.IsNullOrEmpty(OrderCondition))
             {
-                // The parent's order condition is read back as only the part after its first '&',
-                // or the whole value when there is none. That value is then split on '&' again and
-                // its second part is read as the parent's count.
+                // The parent's order condition is read back as only the part after its first '$',
+                // or the whole value when there is none. That value is then split on '|' and its
+                // second part is read as the parent's count.
                 parentOrder = GetParentOrderCondition(_Model.ParentID);
                 if (!string.IsNullOrEmpty(parentOrder))
                 {
-                    parentArr = parentOrder.Split(new string[] { "&" }, StringSplitOptions.None);
+                    parentArr = parentOrder.Split(new string[] { "|" }, StringSplitOptions.None);
                     parentNum = Convert.ToInt32(parentArr[1]);
-                    orderArr = OrderCondition.Split(new string[] { "&" }, StringSplitOptions.None);
+                    orderArr = OrderCondition.Split(new string[] { "|" }, StringSplitOptions.None);
                     orderNum = Convert.ToInt32(orderArr[1]);
                     // The counts are compared only when parent and child use the same operator.
                     // With different operators the two conditions are joined without any check.
@@ -1305,7 +1306,7 @@ namespace Zenmetra.ViewModels
                     }
                     // This goes through the OrderCondition setter, so the control is also locked
                     // and the combined value is parsed again before the condition is stored.
-                    OrderCondition = parentOrder + "&" + OrderCondition;
+                    OrderCondition = parentOrder + "$" + OrderCondition;
                 }
             }
 
@@ -1319,8 +1320,7 @@ namespace Zenmetra.ViewModels
             try
             {
                 // A folder group is saved with no conditions. It is read back by parent and name
-                // to obtain the GroupID the store assigned. This is the only path that sets
-                // DialogResult to true.
+                // to obtain the GroupID the store assigned.
                 if (IsGroupTitle)
                 {
                     #region 添加自定义分组
@@ -1370,7 +1370,7 @@ namespace Zenmetra.ViewModels
                 {
                     condition = new GroupConditionInfo();
                     condition.GroupID = Model.GroupID;
-                    condition.Filed = "area";
+                    condition.Filed = "MemberState";
                     condition.Val = AreaCondition;
                     _GroupConditionList.Add(condition);
                 }
@@ -1378,18 +1378,18 @@ namespace Zenmetra.ViewModels
                 {
                     condition = new GroupConditionInfo();
                     condition.GroupID = Model.GroupID;
-                    tmparr = BuyFrequencyCondition.Split(new string[] { "&" }, StringSplitOptions.None);
+                    tmparr = BuyFrequencyCondition.Split(new string[] { "|" }, StringSplitOptions.None);
                     if (tmparr[0].Equals("0"))
                     {
-                        condition.Filed = "bf_edate";
+                        condition.Filed = "MemberBuyFrequencyOneWeek";
                     }
                     else if (tmparr[0].Equals("1"))
                     {
-                        condition.Filed = "bf_sdate";
+                        condition.Filed = "MemberBuyFrequencyOneMonth";
                     }
                     else
                     {
-                        condition.Filed = "bf_lastbuytime";
+                        condition.Filed = "MemberBuyFrequencyThreeMonth";
                     }
 
                     condition.Val = BuyFrequencyCondition;
@@ -1399,7 +1399,7 @@ namespace Zenmetra.ViewModels
                 {
                     condition = new GroupConditionInfo();
                     condition.GroupID = Model.GroupID;
-                    condition.Filed = "integral";
+                    condition.Filed = "MemberIntegral";
                     condition.Val = IntegralCondition;
                     _GroupConditionList.Add(condition);
                 }
@@ -1407,7 +1407,7 @@ namespace Zenmetra.ViewModels
                 {
                     condition = new GroupConditionInfo();
                     condition.GroupID = Model.GroupID;
-                    condition.Filed = "lastbuytime";
+                    condition.Filed = "MemberLastBuyTime";
                     condition.Val = LastBuytimeCondition;
                     _GroupConditionList.Add(condition);
                 }
@@ -1415,7 +1415,7 @@ namespace Zenmetra.ViewModels
                 {
                     condition = new GroupConditionInfo();
                     condition.GroupID = Model.GroupID;
-                    condition.Filed = "order_num";
+                    condition.Filed = "MemberOrderNum";
                     condition.Val = OrderCondition;
                     _GroupConditionList.Add(condition);
                 }
@@ -1463,6 +1463,7 @@ namespace Zenmetra.ViewModels
                 if (AddType == AddNewGroupType.Search)
                 {
                     GroupConditionList = new List<GroupConditionInfo>(_GroupConditionList);
+                    win.DialogResult = true;
                 }
 
                 win.Close();
@@ -1487,9 +1488,9 @@ namespace Zenmetra.ViewModels
         /// </summary>
         private string GetParentOrderCondition(int parentID)
         {
-            // Returns the value of the parent's first "order_num" condition. If that value has an
-            // '&', only the part after the first '&' is returned, so ">&5" gives "5". Returns an
-            // empty string when the parent has no conditions or none of them is "order_num".
+            // Returns the value of the parent's first "MemberOrderNum" condition. If that value has a
+            // '$', only the part after the first '$' is returned, so ">|2$>|5" gives ">|5". Returns
+            // an empty string when the parent has no conditions or none of them is "MemberOrderNum".
             List<GroupConditionInfo> condList = bllGC.GetModelList("groupid=" + parentID);
             string result = string.Empty;
             string[] tmparr;
@@ -1498,11 +1499,11 @@ namespace Zenmetra.ViewModels
 
             foreach (GroupConditionInfo item in condList)
             {
-                if (!item.Filed.Equals("order_num"))
+                if (!item.Filed.Equals("MemberOrderNum"))
                 {
                     continue;
                 }
-                tmparr = item.Val.Split(new string[] { "&" }, StringSplitOptions.None);
+                tmparr = item.Val.Split(new string[] { "$" }, StringSplitOptions.None);
                 if (tmparr.Length > 1)
                 {
                     result = tmparr[1];

@@ -307,6 +307,23 @@ namespace Zenmetra.ViewModels
 
         #region ##### METHODS #####
 
+        public MemberPageViewModel()
+        {
+            ButtonMenuItemClickCommand = new DelegateCommand<MemberButtonId>(ButtonMenuItemClick);
+            ContactIMClickCommand = new DelegateCommand(ContactIM);
+            SelectedMembereChangedCommand = new DelegateCommand(BindTradeData);
+            MemberEditCommand = new DelegateCommand(EditMember);
+            SetMemoCommand = new DelegateCommand(SetMemberMemo);
+            RefreshDataCommand = new DelegateCommand(RefreshData);
+            JoinTheBlackListCommand = new DelegateCommand(JoinTheBlackList);
+            JoinTheVIPCommand = new DelegateCommand(JoinTheVIP);
+            FilterButtonClickCommand = new DelegateCommand(FilterMembers);
+            MemberList = new ObservableCollection<HisMemberInfo>();
+            AddressList = new ObservableCollection<TradeHistoryInfo>();
+            TradeList = new ObservableCollection<TradeHistoryInfo>();
+            SMSList = new ObservableCollection<HisMemberSendSMSInfo>();
+        }
+
         /// <summary>
         /// 主窗口的数据上下文
         /// </summary>
@@ -379,7 +396,7 @@ namespace Zenmetra.ViewModels
         {
             // The order of these entries fixes the indices that FilterListSelectedIndex passes to
             // GetMemberInfoByCondition.
-            this.FilterList = new ObservableCollection<string>(new string[] { "全部", "按姓名", "按电话", "按手机" });
+            this.FilterList = new ObservableCollection<string>(new string[] { "按会员名称", "按手机", "按电话", "按订单编号" });
         }
 
         #region 按钮事件
@@ -605,7 +622,7 @@ namespace Zenmetra.ViewModels
                 this._memberType = MemberType.Default;
                 HisMemberSystemRankInfo bussystem = property.Tag as HisMemberSystemRankInfo;
                 Zenmetra.BLL.HisMemberSystemRank systemRank = new Zenmetra.BLL.HisMemberSystemRank();
-                string condition = string.Format("where recencyFrom ='{0}' and recencyTo ='{1}'and MonetaryMinValue={2}and MonetaryMaxValue={3}",
+                string condition = string.Format("ShopId={0} and MemberLastBuyTime>='{1}' and MemberLastBuyTime<'{2}' and MemberIntegral>={3} and MemberIntegral<={4}",
                     bussystem.ShopId, bussystem.RecencyFrom.ToString("yyyy-MM-dd"), DateTime.Now.AddDays(1.0).ToString("yyyy-MM-dd"), bussystem.MonetaryMinValue, bussystem.MonetaryMaxValue);
                 List<HisMemberSystemRankInfo> bussystemconlist = systemRank.GetModelList("ShopId=" + bussystem.ShopId);
                 MemberList = new ObservableCollection<HisMemberInfo>(bllHisMember.GetModelList(condition, bussystemconlist));
@@ -657,7 +674,7 @@ namespace Zenmetra.ViewModels
             Zenmetra.BLL.HisMemberSystemRank bsll = new Zenmetra.BLL.HisMemberSystemRank();
             // The filter value for MemberDelstate is the numeric value of _memberType, the same
             // value ProcessMemberInfo writes.
-            string con = string.Format("Where MemberType='{0}' and MemberDelstate='{1}'", login.ShopId, (int)this._memberType);
+            string con = string.Format("ShopId='{0}' and MemberDelstate='{1}'", login.ShopId, (int)this._memberType);
             List<HisMemberSystemRankInfo> conlist = bsll.GetModelList("ShopId=" + login.ShopId);
             MemberList = new ObservableCollection<HisMemberInfo>(bllHisMember.GetModelList(con, conlist));
         }

@@ -18,5 +18,19 @@ namespace Zenmetra.Views
             viewModel.SyncRegionFromMember();
             DataContext = viewModel;
         }
+
+        // The pickers cascade only on the user's choice: the member's own region, selected before
+        // the window is loaded, keeps its city and district.
+        private void OnStateChanged(object sender, System.Windows.Controls.SelectionChangedEventArgs e)
+        {
+            if (IsLoaded)
+                ((MemberRegionBinding.MemberRegionViewModel)DataContext).RegionBingding.StateChangedCommand.Execute(null);
+        }
+
+        private void OnCityChanged(object sender, System.Windows.Controls.SelectionChangedEventArgs e)
+        {
+            if (IsLoaded)
+                ((MemberRegionBinding.MemberRegionViewModel)DataContext).RegionBingding.CityChangedCommand.Execute(null);
+        }
     }
 }

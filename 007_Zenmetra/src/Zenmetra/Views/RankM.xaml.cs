@@ -23,6 +23,11 @@ namespace Zenmetra.Views
             viewModel.ApplyShopSelection();
         }
 
+        private void cmbShops_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            ((ShopMemberLevelViewModel)DataContext).ShopChangedCommand.Execute(null);
+        }
+
         /// <summary>
         /// Shared by both key text boxes; setting Handled to true keeps the key out of the box.
         /// </summary>
