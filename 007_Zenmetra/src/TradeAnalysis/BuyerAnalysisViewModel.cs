@@ -6,7 +6,7 @@ using System.Data;
 namespace TradeAnalysis
 {
   /// <summary>
-  /// Screen model that loads trade and refund rows for a date range and folds them into one
+  /// Screen model that loads the history trades of a date range and folds them into one
   /// BuyerRecord per buyer ID.
   /// </summary>
   internal  class BuyerAnalysisViewModel : Zenmetra.ViewModels.ZenmetraViewModel
@@ -27,14 +27,14 @@ namespace TradeAnalysis
         public DateTime FromDate
         {
             get { return fromDate; }
-            set { if (fromDate != value) { fromDate = value; RaisePropertyChanged("SelectedQuickDateType"); } }
+            set { if (fromDate != value) { fromDate = value; RaisePropertyChanged("FromDate"); } }
         }
         private DateTime toDate;
 
         public DateTime ToDate
         {
             get { return toDate; }
-            set { if (toDate != value) { toDate = value; RaisePropertyChanged("SelectedQuickDateType"); } }
+            set { if (toDate != value) { toDate = value; RaisePropertyChanged("ToDate"); } }
         }
         private System.Collections.ObjectModel.ObservableCollection<BuyerRecord> analyseBuyerList;
 
@@ -60,40 +60,7 @@ namespace TradeAnalysis
         {
             string strSql;
             Zenmetra.BLL.TradeHistory bll = new Zenmetra.BLL.TradeHistory();
-            // The second branch of the union reads WV_REFUNDED rows. They carry State 1 and zero
-            // money, so they add to a buyer's order and item counts but not to the money total.
-            DataTable dt = bll.GetTradeHistroyDataTable(topCount, strSql = string.Format(@"(SELECT 0 AS State,
-                           BuyerID,
-                           BuyerName,
-                           BuyerNick,
-                           CreateDate,
-                           PayDate,
-                           PayCount,
-                           Money1,ConsignTime,ConvertState,IsAccountTrade FROM
-(SELECT a.*, b.BuyerID,IFNULL(b.PayState,0) AS State FROM settlebill AS a INNER JOIN tradehistory AS b ON a.TaoBaoID = b.TaoBaoID 
-WHERE a.ETGW = 1 AND a.IsZero = 1) AS h
-                            UNION ALL
-                            SELECT 1 AS State,
-                                   b.BuyerID,
-                                   IFNULL(c.BuyerName, '') BuyerName,
-                                   '',
-                                   a.CreateDate,
-                                   '',
-                                   a.PayCount,
-                                   0,
-                                   '',0,0
-                            FROM WV_REFUNDED a, tradehistory b
-                                   LEFT JOIN settlebill c ON c.TaoBaoID = b.TaoBaoID
-                            WHERE     a.TaoBaoID = b.TaoBaoID                                  
-                            AND a.CreateDate BETWEEN '{0}' AND '{1}') f
-                      LEFT JOIN
-                      (SELECT Buyer_id,
-                              Seller_nick,
-                              User_Nick,
-                              Owner_Nick
-                       FROM buyerinfo)
-                      g
-                              ON f.BuyerID = g.Buyer_id", FromDate.Date.ToString("yyyy-MM-dd 00:00:00"), ToDate.Date.ToString("yyyy-MM-dd 00:00:00")));
+            DataTable dt = bll.GetTradeHistroyDataTable(topCount, strSql = string.Format("CreateTime BETWEEN '{0}' AND '{1}'", FromDate.Date.ToString("yyyy-MM-dd 00:00:00"), ToDate.Date.ToString("yyyy-MM-dd 00:00:00")));
 
             Dictionary<string, BuyerRecord> dicAccount = new Dictionary<string, BuyerRecord>();
 
@@ -101,9 +68,9 @@ WHERE a.ETGW = 1 AND a.IsZero = 1) AS h
             {
                 BuyerRecord analyseBuyer;
                 DateTime payDate;
-                // Rows with no BuyerID are grouped together under the empty string and become a
+                // Rows with no BuyerIdent are grouped together under the empty string and become a
                 // single record.
-                string mark = row["BuyerID"] != DBNull.Value ? row["BuyerID"].ToString() : "";
+                string mark = row["BuyerIdent"] != DBNull.Value ? row["BuyerIdent"].ToString() : "";
 
                 if (!dicAccount.ContainsKey(mark))
                 {
@@ -115,11 +82,11 @@ WHERE a.ETGW = 1 AND a.IsZero = 1) AS h
                 // so every row is counted exactly once.
                 analyseBuyer = dicAccount[mark];
                 analyseBuyer.TradeOrders++;
-                analyseBuyer.TradeMoney += row["Money1"] == DBNull.Value ? 0 : Convert.ToDouble(row["Money1"]);
-                analyseBuyer.TradeCount += row["PayCount"] == DBNull.Value ? 0 : Convert.ToInt32(row["PayCount"]);
-                // A missing PayDate becomes DateTime.MinValue, which the checks below treat as "no
+                analyseBuyer.TradeMoney += row["TotalCash"] == DBNull.Value ? 0 : Convert.ToDouble(row["TotalCash"]);
+                analyseBuyer.TradeCount += row["GoodsAmount"] == DBNull.Value ? 0 : Convert.ToInt32(row["GoodsAmount"]);
+                // A missing PayTime becomes DateTime.MinValue, which the checks below treat as "no
                 // date".
-                payDate = row["PayDate"] != DBNull.Value ? Convert.ToDateTime(row["PayDate"]) : DateTime.MinValue;
+                payDate = row["PayTime"] != DBNull.Value ? Convert.ToDateTime(row["PayTime"]) : DateTime.MinValue;
                 // The first date is taken while none is set yet. After that, only an earlier real
                 // date replaces it, and a MinValue row never moves it.
                 if (analyseBuyer.FirstBuyTime == DateTime.MinValue || (payDate != DateTime.MinValue && analyseBuyer.FirstBuyTime.CompareTo(payDate) > 0))

@@ -13,6 +13,7 @@ namespace Zenmetra
 
     public AdvancedSearchForHistory() {
       InitializeComponent();
+      _statisticStayView = new StatisticStayView(Zenmetra.ViewModels.Models.StatisticStayEnum.高级查询);
     }
     private void OnLoaded(object c, System.Windows.RoutedEventArgs d) {
       this.DataContext = new OrderEditViewModel();

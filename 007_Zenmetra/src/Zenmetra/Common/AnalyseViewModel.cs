@@ -18,8 +18,9 @@ namespace Zenmetra.Common
         private ObservableCollection<AreaInfo> _analyseList;
         public DelegateCommand SearchCommand { get; set; }
         public DelegateCommand<DateType> DateChangeCommand { get; set; }
-        public AnalyseViewModel()
+        public AnalyseViewModel(int shopId)
         {
+            _dateType = shopId;
             DateChangeCommand = new DelegateCommand<DateType>(DateChange);
             SearchCommand = new DelegateCommand(Search);
         }
@@ -105,7 +106,7 @@ namespace Zenmetra.Common
         private void Analyse()
         {
             string dateFormat = Resources2.ResourceLookup.GetString2(20976);
-            string filter = string.Format(@"AddTime>='{0}' and AddTime<'{1}' and IsLocked=1",
+            string filter = string.Format(@"CreateTime>='{0}' and CreateTime<'{1}'",
                 FromDate.Date.ToString(dateFormat), ToDate.Date.ToString(dateFormat));
 
             TradeHistory bll = new TradeHistory();
@@ -115,13 +116,13 @@ namespace Zenmetra.Common
             foreach (DataRow row in result.Rows)
             {
                 string state;
-                if (row["TakeState"] != DBNull.Value)
+                if (row["ReceiverState"] != DBNull.Value)
                 {
-                    state = row["TakeState"].ToString();
+                    state = row["ReceiverState"].ToString();
                 }
                 else
                 {
-                    // Rows without a TakeState are grouped together under an empty area name.
+                    // Rows without a ReceiverState are grouped together under an empty area name.
                     state = "";
                 }
 
@@ -137,13 +138,13 @@ namespace Zenmetra.Common
                     areaResult.Add(state, info);
                 }
                 info.TradeOrders = info.TradeOrders + 1;
-                // A row with no TradeMoney still counts as an order but adds nothing to the value.
-                info.TradeMoney = info.TradeMoney + (row["TradeMoney"] == DBNull.Value ? 0 : Convert.ToDouble(row["TradeMoney"]));
+                // A row with no TotalCash still counts as an order but adds nothing to the value.
+                info.TradeMoney = info.TradeMoney + (row["TotalCash"] == DBNull.Value ? 0 : Convert.ToDouble(row["TotalCash"]));
 
                 string userName;
-                if (row["UserName"] != DBNull.Value)
+                if (row["BuyerIdent"] != DBNull.Value)
                 {
-                    userName = row["UserName"].ToString();
+                    userName = row["BuyerIdent"].ToString();
                 }
                 else
                 {
@@ -169,7 +170,7 @@ namespace Zenmetra.Common
             this.AnalyseList = new ObservableCollection<AreaInfo>(temp);
         }
         /// <summary>
-        /// Totals for one TakeState value; TradeUsers is the number of distinct user names seen.
+        /// Totals for one ReceiverState value; TradeUsers is the number of distinct user names seen.
         /// </summary>
         public class AreaInfo
         {

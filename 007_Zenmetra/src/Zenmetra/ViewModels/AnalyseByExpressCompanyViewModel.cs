@@ -92,13 +92,13 @@ namespace Zenmetra.ViewModels
         {
             TradeHistory tradehistory = new TradeHistory();
             // Only the date parts go into the filter; any time of day on either bound is dropped.
-            DataTable tradehisdt = tradehistory.GetTradeHistroyDataTable(DlyID, string.Format("and time>='{0}' and time<='{1}'", FromDate.Date.ToString("yyyy-MM-dd"), ToDate.Date.ToString("yyyy-MM-dd")));
+            DataTable tradehisdt = tradehistory.GetTradeHistroyDataTable(DlyID, string.Format("CreateTime>='{0}' and CreateTime<='{1}'", FromDate.Date.ToString("yyyy-MM-dd"), ToDate.Date.ToString("yyyy-MM-dd")));
             List<DlyInfo> dlyinfolist = new List<DlyInfo>();
             Dictionary<string, int> dic = new Dictionary<string, int>();
             string dly;
             foreach (DataRow row in tradehisdt.Rows) 
             {
-                dly = row["dly"] == DBNull.Value ? "" : row["dly"].ToString();
+                dly = row["DlyCorp"] == DBNull.Value ? "" : row["DlyCorp"].ToString();
                 // Null, empty or whitespace couriers are all counted under one shared "other" key.
                 if (string.IsNullOrWhiteSpace(dly))
                 {

@@ -210,6 +210,15 @@ namespace Zenmetra.ViewModels
         }
       
         #endregion
+
+        public ClearHistoryTradesViewModel()
+        {
+            CancelCommand = new DelegateCommand<Window>(CancelClear);
+            ClearCommand = new DelegateCommand<Window>(Clear);
+            LinkCommand = new DelegateCommand(OKLink);
+            InitDataSource();
+        }
+
         /// <summary>
         /// 初始化清除月份和倒计时数据源
         /// </summary>

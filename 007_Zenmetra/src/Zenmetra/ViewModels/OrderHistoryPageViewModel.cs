@@ -281,7 +281,7 @@ namespace Zenmetra.ViewModels
                             var accountOfDB = MainWindow.ViewModel.ShopsBinding.ShoplistSelectedItem;
                             if (accountOfDB != null)
                             {
-                                strWhere = strWhere + string.Format(" shop_id={0}", accountOfDB.ShopId);
+                                strWhere = strWhere + string.Format(" ShopId={0}", accountOfDB.ShopId);
                             }
                             strWhere = strWhere + filterCondition;
 
@@ -311,20 +311,20 @@ namespace Zenmetra.ViewModels
             StringBuilder strWhere = new StringBuilder();
             if (_loginLocal != null)
             {
-                strWhere.AppendFormat(" shop_id={0}", _loginLocal.ShopId);
+                strWhere.AppendFormat(" ShopId={0}", _loginLocal.ShopId);
             }
             DateTime oDate1 = new DateTime(this.FromDate.Year, this.FromDate.Month, this.FromDate.Day, FromHouse.Hour, FromHouse.Minute, 0);
             DateTime oDate2 = new DateTime(this.ToDate.Year, this.ToDate.Month, this.ToDate.Day, ToHouse.Hour, ToHouse.Minute, 0);
-            strWhere.AppendFormat(" and ((ts_begintime>='{0}' and ts_begintime<='{1}') or (ts_sendstarttime>='{0}' and ts_sendstarttime<='{1}') or (ts_sendendtime>='{0}' and ts_sendendtime<='{1}')  or (ts_signtime >='{0}' and ts_signtime <='{1}')) ", oDate1.ToString("yyyy-MM-dd HH:mm:ss"), oDate2.ToString("yyyy-MM-dd HH:mm:ss"));
-            if (!string.IsNullOrEmpty(FilterContent.Trim()))
+            strWhere.AppendFormat(" and ((CreateTime>='{0}' and CreateTime<='{1}') or (PayTime>='{0}' and PayTime<='{1}') or (ConsignTime>='{0}' and ConsignTime<='{1}')  or (EndTime >='{0}' and EndTime <='{1}')) ", oDate1.ToString("yyyy-MM-dd HH:mm:ss"), oDate2.ToString("yyyy-MM-dd HH:mm:ss"));
+            if (!string.IsNullOrWhiteSpace(FilterContent))
             {
                 if (FilterListSelectedIndex.Equals(0))
                 {
-                    strWhere.AppendFormat(" and tid='{0}'", EscapeSqlValue(FilterContent.Trim()));
+                    strWhere.AppendFormat(" and TradeNo='{0}'", EscapeSqlValue(FilterContent.Trim()));
                 }
                 else
                 {
-                    strWhere.AppendFormat(" and t_buyer_nick like '%{0}%'", EscapeSqlValue(FilterContent.Trim()));
+                    strWhere.AppendFormat(" and BuyerIdent like '%{0}%'", EscapeSqlValue(FilterContent.Trim()));
                 }
             }
             var list = bllTrade.GetModelList(strWhere.ToString());
@@ -471,7 +471,7 @@ namespace Zenmetra.ViewModels
         {
             if (SelectedTrade != null)
             {
-                OrderList = new ObservableCollection<OrderHistoryInfo>(bllOrder.GetModelList(string.Format("{0}", SelectedTrade.HisTradeId)));
+                OrderList = new ObservableCollection<OrderHistoryInfo>(bllOrder.GetModelList(string.Format("HisTradeId={0}", SelectedTrade.HisTradeId)));
             }
             else
             {
@@ -543,6 +543,7 @@ namespace Zenmetra.ViewModels
         {
             SelectedTradeChangedCommand = new DelegateCommand(LoadOrderList);
             RefreshDataCommand = new DelegateCommand(RefreshData);
+            FilterButtonClickCommand = new DelegateCommand(RefreshData);
             DataAnalysisCommand = new DelegateCommand(ShowAnalysePeriod);
             OperationalAnalysisCommand = new DelegateCommand(ShowAnalyseByDay);
             RegionalStatisticsCommand = new DelegateCommand(ShowAnalyseArea);
@@ -554,7 +555,7 @@ namespace Zenmetra.ViewModels
         #region 筛选列表项绑定
         private void ImportCheckedTrade()
         {
-            var checkedList = new List<TradeHistoryInfo>(_historyTrade.Ext_GetSelectedChecked<TradeHistoryInfo>(false));
+            var checkedList = new List<TradeHistoryInfo>(HistoryTrade.Ext_GetSelectedChecked<TradeHistoryInfo>(false));
             if (checkedList.Count == 0)
             {
                 MessageBoxHelper.ShowMessage("必须选择至少一条要导入的物流订单");

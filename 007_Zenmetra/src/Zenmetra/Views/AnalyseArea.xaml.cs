@@ -13,12 +13,12 @@ namespace Zenmetra.Views
     /// </summary>
     public partial class AnalyseArea : BaseWindow
     {
-        /// <summary>
-        /// Only wires up the XAML date editors and grid; no logic here.
-        /// </summary>
         public AnalyseArea(int shopId)
         {
             InitializeComponent();
+            var viewModel = new Zenmetra.Common.AnalyseViewModel(shopId);
+            DataContext = viewModel;
+            viewModel.Init();
         }
 
     }

@@ -34,6 +34,8 @@ namespace Zenmetra.Views {
             InitializeComponent();
             Instance = this;
             ViewModel = new OrderHistoryPageViewModel();
+            ViewModel.HistoryTrade = gcTrade;
+            ViewModel.SubHistoryTrade = gcSubTrade;
             DataContext = ViewModel;
             ViewModel.Init();
         }
@@ -47,6 +49,10 @@ namespace Zenmetra.Views {
                 _columnsLoaded = true;
                 this.ViewModel.LoadColumns();
             }
+        }
+
+        private void gcTrade_SelectionChanged(object sender, System.Windows.Controls.SelectionChangedEventArgs e) {
+            this.ViewModel.SelectedTradeChangedCommand.Execute(null);
         }
 
         [System.CodeDom.Compiler.GeneratedCodeAttribute("PresentationBuildTasks", "4.0.0.0")]

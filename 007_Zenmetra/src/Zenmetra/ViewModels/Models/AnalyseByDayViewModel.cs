@@ -235,7 +235,7 @@ namespace Zenmetra.ViewModels.Models
         {
             Dictionary<DateTime, DayInfo> temp = new Dictionary<DateTime, DayInfo>();
             List<DayInfo> list = new List<DayInfo>();
-            string sql = string.Format(" AND a.CREATE_TIME BETWEEN '{0}' AND '{1}' AND UNIX_TIMESTAMP(a.CREATE_TIME) - UNIX_TIMESTAMP(b.BUSINESSTIME)>=0 ORDER BY a.CREATE_TIME", sdate.ToString("yyyy-MM-dd HH:mm:ss"), edate.ToString("yyyy-MM-dd HH:mm:ss"));
+            string sql = string.Format("CreateTime BETWEEN '{0}' AND '{1}'", sdate.ToString("yyyy-MM-dd HH:mm:ss"), edate.ToString("yyyy-MM-dd HH:mm:ss"));
             TradeHistory tradeHistory = new TradeHistory();
             DataTable dataTable = tradeHistory.GetTradeHistroyDataTable(this._tradeType, sql);
             DataView dataview = dataTable.DefaultView;
@@ -265,10 +265,10 @@ namespace Zenmetra.ViewModels.Models
                 }
 
                 point.TradeOrders = point.TradeOrders + 1;
-                point.TradeMoney = point.TradeMoney + (item["RECEIVABLE"] == DBNull.Value ? 0 : Convert.ToDouble(item["RECEIVABLE"]));
+                point.TradeMoney = point.TradeMoney + (item["TotalCash"] == DBNull.Value ? 0 : Convert.ToDouble(item["TotalCash"]));
                 // Rows without a user number all share one key, so together they add at most one
                 // customer per day.
-                string usircnm = item["USER_INFO_NO"] == DBNull.Value ? "" : item["USER_INFO_NO"].ToString();
+                string usircnm = item["BuyerIdent"] == DBNull.Value ? "" : item["BuyerIdent"].ToString();
 
                 if (point.TradeUserList.Contains(usircnm) == false)
                 {
@@ -277,7 +277,7 @@ namespace Zenmetra.ViewModels.Models
 
                 // Sums item counts into a double. A null count adds nothing, and the row still
                 // counts as one order.
-                point.TradeCount = point.TradeCount + (item["item_count"] == DBNull.Value ? 0 : Convert.ToInt32(item["item_count"]));
+                point.TradeCount = point.TradeCount + (item["GoodsAmount"] == DBNull.Value ? 0 : Convert.ToInt32(item["GoodsAmount"]));
             }
 
             foreach (DayInfo point in temp.Values)
