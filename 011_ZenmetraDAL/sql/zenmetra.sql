@@ -378,6 +378,7 @@ CREATE TABLE IF NOT EXISTS `region` (
   `Name` varchar(100) DEFAULT NULL,
   `ParentId` bigint NOT NULL DEFAULT 0,
   `ZipCode` varchar(20) DEFAULT NULL,
+  `IsValid` int NOT NULL DEFAULT 1,
   PRIMARY KEY (`RegionId`),
   KEY `Idx_Region_ParentId` (`ParentId`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8;

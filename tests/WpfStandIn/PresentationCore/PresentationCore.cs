@@ -11,6 +11,9 @@ namespace System.Windows
     public class UIElement : DispatcherObject
     {
         public bool Focus() { return true; }
+        protected virtual void OnKeyDown(Input.KeyEventArgs e) { }
+        protected virtual void OnMouseLeftButtonDown(Input.MouseButtonEventArgs e) { }
+        protected virtual void OnMouseMove(Input.MouseEventArgs e) { }
     }
 
     public class RoutedEventArgs : EventArgs
@@ -20,4 +23,33 @@ namespace System.Windows
     public delegate void RoutedEventHandler(object sender, RoutedEventArgs e);
 
     public enum Visibility { Visible, Hidden, Collapsed }
+}
+
+namespace System.Windows.Media
+{
+    public abstract class ImageSource
+    {
+    }
+}
+
+namespace System.Windows.Interop
+{
+    public class HwndSource
+    {
+    }
+}
+
+namespace System.Windows.Input
+{
+    public class MouseEventArgs : RoutedEventArgs
+    {
+    }
+
+    public class MouseButtonEventArgs : MouseEventArgs
+    {
+    }
+
+    public class KeyEventArgs : RoutedEventArgs
+    {
+    }
 }

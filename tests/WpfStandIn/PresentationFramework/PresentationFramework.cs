@@ -9,9 +9,17 @@ using System.Reflection;
 
 namespace System.Windows
 {
-    public class Window : UIElement
+    public class FrameworkElement : UIElement
+    {
+        public virtual void BeginInit() { }
+        public virtual void EndInit() { }
+    }
+
+    public class Window : Controls.ContentControl
     {
         public void Close() { }
+        public void Show() { }
+        public bool? ShowDialog() { return DialogResult; }
         public bool? DialogResult { get; set; }
     }
 
@@ -37,7 +45,16 @@ namespace System.Windows.Controls
     {
     }
 
-    public class ItemsControl : UIElement
+    public class Control : FrameworkElement
+    {
+        protected virtual void OnMouseDoubleClick(Input.MouseButtonEventArgs e) { }
+    }
+
+    public class ContentControl : Control
+    {
+    }
+
+    public class ItemsControl : Control
     {
         public ItemCollection Items { get; } = new ItemCollection();
     }
@@ -51,6 +68,22 @@ namespace System.Windows.Controls
     public class ComboBox : Primitives.Selector
     {
     }
+
+    public class TreeView : ItemsControl
+    {
+    }
+
+    public class TextBlock : FrameworkElement
+    {
+    }
+
+    public abstract class Panel : FrameworkElement
+    {
+    }
+
+    public class WrapPanel : Panel
+    {
+    }
 }
 
 namespace System.Windows.Controls.Primitives
@@ -59,5 +92,9 @@ namespace System.Windows.Controls.Primitives
     {
         public object SelectedItem { get; set; }
         public int SelectedIndex { get { return Items.IndexOf(SelectedItem); } set { SelectedItem = value < 0 ? null : Items[value]; } }
+    }
+
+    public abstract class MultiSelector : Selector
+    {
     }
 }

@@ -29,6 +29,8 @@ namespace System.Windows.Threading
 
         public static Dispatcher CurrentDispatcher { get { return current ?? (current = new Dispatcher()); } }
 
+        public bool CheckAccess() { return Thread.CurrentThread == thread; }
+
         public object Invoke(Delegate method, DispatcherPriority priority, params object[] args)
         {
             if (Thread.CurrentThread == thread) return method.DynamicInvoke(args);
@@ -62,5 +64,14 @@ namespace System.Windows.Threading
         private readonly Dispatcher dispatcher = Dispatcher.CurrentDispatcher;
 
         public Dispatcher Dispatcher { get { return dispatcher; } }
+
+        public bool CheckAccess() { return dispatcher.CheckAccess(); }
+    }
+}
+
+namespace System.Windows
+{
+    public sealed class DependencyProperty
+    {
     }
 }

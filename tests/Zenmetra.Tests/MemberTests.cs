@@ -1,0 +1,410 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Data;
+using System.Linq;
+using System.Reflection;
+using Xunit;
+
+// Members, groups, order history, statistics and invoices (007), without a window: each job runs
+// through the view model the program creates for it, on rows this file stores under a shop of its own.
+// The member page's list loads read the main window's view model, whose type does not initialise on
+// this branch (its registry key name is a hidden string; the main window's owner mends that read):
+// the page's own filter runs here, its lists go through the BLL calls the page makes.
+public class MemberTests : IDisposable
+{
+    const BindingFlags Inst = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance;
+    readonly int shop;
+    readonly string tag = "t" + Guid.NewGuid().ToString("N").Substring(0, 10);
+
+    public MemberTests()
+    {
+        shop = Convert.ToInt32(Z.Sql("INSERT INTO shop (ShopType, ShopIdent, ShopName) VALUES ('', @p0, @p0); SELECT LAST_INSERT_ID()", tag));
+    }
+
+    public void Dispose()
+    {
+        Z.Sql("DELETE o FROM orderhistory o JOIN tradehistory t ON o.HisTradeId = t.HisTradeId WHERE t.ShopId=@p0", shop);
+        Z.Sql("DELETE FROM tradehistory WHERE ShopId=@p0", shop);
+        Z.Sql("DELETE s, m FROM hismembersms m JOIN sms s ON s.SmsID = m.SmsID JOIN hismember h ON h.MemberId = m.MemberID WHERE h.ShopId=@p0", shop);
+        Z.Sql("DELETE FROM hismember WHERE ShopId=@p0", shop);
+        Z.Sql("DELETE c FROM groupcondition c JOIN hismembergroup g ON g.GroupID = c.GroupID WHERE g.ShopID=@p0", shop);
+        Z.Sql("DELETE FROM hismembergroup WHERE ShopID=@p0", shop);
+        Z.Sql("DELETE FROM region WHERE Name LIKE @p0", tag + "%");
+        Z.Sql("DELETE FROM invoice WHERE ShopIdent=@p0", tag);
+        Z.Sql("DELETE FROM invoicesetting WHERE ShopIdent=@p0", tag);
+        Z.Sql("DELETE FROM shop WHERE ShopId=@p0", shop);
+    }
+
+    static Type T(string type)
+    {
+        return type.StartsWith("Zenmetra.Models.") ? Type.GetType(type + ", Zenmetra.Models", true) : Z.T(type);
+    }
+
+    static object New(string type, params object[] args)
+    {
+        return Activator.CreateInstance(T(type), Inst, null, args, null);
+    }
+
+    static IList ListOf(string type)
+    {
+        return (IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(T(type)));
+    }
+
+    static void Run(object vm, string command, object parameter = null)
+    {
+        ((System.Windows.Input.ICommand)Z.Get(vm, command)).Execute(parameter);
+    }
+
+    static List<object> Items(object list)
+    {
+        return list == null ? new List<object>() : ((IEnumerable)list).Cast<object>().ToList();
+    }
+
+    static object Window()
+    {
+        return Activator.CreateInstance(Type.GetType("System.Windows.Window, PresentationFramework", true));
+    }
+
+    static List<string> Idents(object list)
+    {
+        return Items(list).Select(m => (string)Z.Get(m, "MemberIdent")).OrderBy(s => s).ToList();
+    }
+
+    int Member(string ident, string mobile, string phone, int delstate = 0)
+    {
+        return Convert.ToInt32(Z.Sql("INSERT INTO hismember (ShopId, MemberType, MemberIdent, MemberName, MemberMobile, MemberTelephone, MemberState, MemberCity, MemberDistrict, MemberDelstate) " +
+            "VALUES (@p0, '', @p1, @p1, @p2, @p3, '浙江省', '杭州市', '西湖区', @p4); SELECT LAST_INSERT_ID()", shop, ident, mobile, phone, delstate));
+    }
+
+    int Trade(int member, string tradeNo, string buyer, DateTime created, double cash, int goods, string state = "浙江省", string dly = "")
+    {
+        return Convert.ToInt32(Z.Sql("INSERT INTO tradehistory (MemberID, TradeNo, ShopId, ShopType, BuyerIdent, ReceiverName, ReceiverState, ReceiverCity, ReceiverDistrict, ReceiverAddress, " +
+            "ReceiverMobile, ReceiverPhone, ReceiverZip, BuyerEmail, CreateTime, PayTime, TotalCash, GoodsMoney, GoodsAmount, DlyCorp) " +
+            "VALUES (@p0, @p1, @p2, '', @p3, @p3, @p6, '杭州市', '西湖区', '文三路1号', '13800000000', '', '310000', '', @p4, @p4, @p5, @p5, @p7, @p8); SELECT LAST_INSERT_ID()",
+            member, tradeNo, shop, buyer, created, cash, state, goods, dly));
+    }
+
+    /// <summary>The member BLL the member page holds, and the members of this shop by group conditions.</summary>
+    static readonly object Members = Activator.CreateInstance(Z.T("Zenmetra.ViewModels.MemberPageViewModel").GetField("bllHisMember", Z.Any).FieldType);
+
+    object ByConditions(object conditions)
+    {
+        return Z.Call(Members, "GetListByCondition", conditions, shop);
+    }
+
+    // ---- members ----
+
+    [Fact]
+    public void QuickFilter_SearchesTheFieldEachEntryNames()
+    {
+        int a = Member(tag + "a", "13911112222", "0571-1"), b = Member(tag + "b", "13933334444", "0571-2");
+        Trade(a, tag + "1", tag + "a", DateTime.Now.AddDays(-3), 150, 2);
+        Trade(b, tag + "2", tag + "b", DateTime.Now.AddDays(-2), 60, 1);
+        object page = New("Zenmetra.ViewModels.MemberPageViewModel");
+        Z.Call(page, "Init");
+        Z.Set(page, "MemberList", Activator.CreateInstance(Z.Get(page, "MemberList").GetType(), ByConditions(null)));
+        object trades = Z.Call(Z.Get(Z.T("Zenmetra.ViewModels.MemberPageViewModel"), "bllTradeHistory"), "GetModelList", "shopid=" + shop + " and memberid=" + a);
+        Z.Set(page, "TradeList", Activator.CreateInstance(Z.Get(page, "TradeList").GetType(), trades));
+
+        // Its four entries search the member name, the mobile, the telephone and (in the selected
+        // member's trades) the trade number.
+        Assert.Equal(new[] { "按会员名称", "按手机", "按电话", "按订单编号" }, Items(Z.Get(page, "FilterList")).Cast<string>());
+        Func<string, int, List<string>> filter = (text, index) => Idents(Z.Call(page, "GetMemberInfoByCondition", text, index));
+        Assert.Equal(new[] { tag + "b" }, filter(tag + "b", 0));
+        Assert.Equal(new[] { tag + "b" }, filter("3333", 1));
+        Assert.Equal(new[] { tag + "a" }, filter("0571-1", 2));
+        Assert.Equal(new[] { tag + "a" }, filter(tag + "1", 3));
+        Assert.Empty(filter("0571-1", 1));
+    }
+
+    /// <summary>The group dialog's view model as AddNewGroup makes it.</summary>
+    object GroupDialog(object node, string mode)
+    {
+        object vm = New("Zenmetra.ViewModels.AddNewGroupViewModel", node, shop, Enum.Parse(Z.T("Zenmetra.ViewModels.AddNewGroupType"), mode));
+        Z.Call(vm, "Init");
+        return vm;
+    }
+
+    [Fact]
+    public void Group_ConditionsSavedAndReadBackByTheMemberQuery()
+    {
+        int a = Member(tag + "a", "1", ""), b = Member(tag + "b", "2", "");
+        Trade(a, tag + "1", tag + "a", DateTime.Now.AddDays(-3), 150, 1);
+        Trade(a, tag + "2", tag + "a", DateTime.Now.AddDays(-2), 50, 1);
+        Trade(b, tag + "3", tag + "b", DateTime.Now.AddDays(-2), 60, 1);
+
+        // Add a group: its name, then (next page) its conditions, then save.
+        object vm = GroupDialog(null, "Add");
+        Z.Set(vm, "GroupName", tag);
+        object win = Window();
+        Run(vm, "SaveCommand", win);
+        Z.Set(vm, "OrderNumCompareSelectedIndex", 2);
+        Z.Set(vm, "OrderNum", 2);
+        Z.Set(vm, "MinIntegral", 100d);
+        Z.Set(vm, "MaxIntegral", 1000d);
+        Run(vm, "SaveCommand", win);
+        int group = Convert.ToInt32(Z.Sql("SELECT GroupID FROM hismembergroup WHERE ShopID=@p0 AND GroupName=@p1", shop, tag));
+        var stored = Z.Rows("SELECT Filed, Val FROM groupcondition WHERE GroupID=@p0 ORDER BY Filed", group);
+        Assert.Equal("MemberIntegral=100|1000 MemberOrderNum=>=|2", string.Join(" ", stored.Rows.Cast<DataRow>().Select(r => r[0] + "=" + r[1])));
+
+        // The group's members, as its tree node loads them: its stored conditions, through the member query.
+        object groupConditions = Activator.CreateInstance(Z.T("Zenmetra.ViewModels.AddNewGroupViewModel").GetField("bllGC", Z.Any).FieldType);
+        Assert.Equal(new[] { tag + "a" }, Idents(ByConditions(Z.Call(groupConditions, "GetModelList", "GroupID=" + group))));
+
+        // Viewing the group shows its stored conditions, read-only.
+        object info = New("Zenmetra.Models.HisMemberGroupInfo");
+        Z.Set(info, "GroupID", group);
+        object node = New("Zenmetra.ViewModels.PropertyNodeItem");
+        Z.Set(node, "Tag", info);
+        object view = GroupDialog(node, "Lock");
+        Assert.Equal(2, Z.Get(view, "OrderNum"));
+        Assert.Equal(2, Z.Get(view, "OrderNumCompareSelectedIndex"));
+        Assert.Equal(1000d, Z.Get(view, "MaxIntegral"));
+        Assert.False((bool)Z.Get(view, "OrderNumIsEnabled"));
+    }
+
+    [Fact]
+    public void CustomerQuery_ClosesWithTrueAndItsConditionsSelectMembers()
+    {
+        int a = Member(tag + "a", "1", ""), b = Member(tag + "b", "2", "");
+        Z.Sql("UPDATE hismember SET MemberState='', MemberAddr='江苏省南京市' WHERE MemberId=@p0", b);
+
+        // The query dialog (Search mode): an area, then OK.
+        object vm = GroupDialog(null, "Search");
+        Z.Set(vm, "Area", "江苏省|上海市");
+        object win = Window();
+        Run(vm, "SaveCommand", win);
+        Assert.Equal(true, Z.Get(win, "DialogResult"));
+        Assert.Equal(new[] { tag + "b" }, Idents(ByConditions(Z.Get(vm, "GroupConditionList"))));
+        // A query stores nothing.
+        Assert.Null(Z.Sql("SELECT GroupID FROM hismembergroup WHERE ShopID=@p0", shop));
+    }
+
+    [Fact]
+    public void Group_SeededDormantConditionSelectsByLastPurchase()
+    {
+        // The groups a new shop gets store "<=|M-3": members whose last purchase is three months old or more.
+        int a = Member(tag + "a", "1", ""), b = Member(tag + "b", "2", "");
+        Trade(a, tag + "1", tag + "a", DateTime.Now.AddMonths(-4), 10, 1);
+        Trade(b, tag + "2", tag + "b", DateTime.Now.AddDays(-4), 10, 1);
+        object condition = New("Zenmetra.Models.GroupConditionInfo");
+        Z.Set(condition, "Filed", "MemberLastBuyTime");
+        Z.Set(condition, "Val", "<=|M-3");
+        IList list = ListOf("Zenmetra.Models.GroupConditionInfo");
+        list.Add(condition);
+        Assert.Equal(new[] { tag + "a" }, Idents(ByConditions(list)));
+    }
+
+    IList Selected(params int[] ids)
+    {
+        IList members = ListOf("Zenmetra.Models.HisMemberInfo");
+        foreach (object m in Items(ByConditions(null)).Where(m => ids.Contains((int)Z.Get(m, "MemberId")))) members.Add(m);
+        return members;
+    }
+
+    [Fact]
+    public void Remark_ReplacedOrAddedAsUrgent()
+    {
+        int a = Member(tag + "a", "1", ""), b = Member(tag + "b", "2", "");
+
+        // SetMemo's view model on the selected members: the remark replaces theirs ...
+        object vm = New("MemberRemarks.MemberRemarkViewModel", Selected(a, b));
+        Z.Set(vm, "MemberRemark", " 老客户 ");
+        Run(vm, "SaveCommand", Window());
+        Assert.Equal("老客户", Z.Sql("SELECT MemberRemark FROM hismember WHERE MemberId=@p0", b));
+        // ... or, marked urgent, follows it.
+        vm = New("MemberRemarks.MemberRemarkViewModel", Selected(a));
+        Z.Set(vm, "IsEMemo", true);
+        Z.Set(vm, "MemberRemark", "催发货");
+        Run(vm, "SaveCommand", Window());
+        Assert.Equal("老客户[紧急]催发货", Z.Sql("SELECT MemberRemark FROM hismember WHERE MemberId=@p0", a));
+        Assert.Equal("老客户", Z.Sql("SELECT MemberRemark FROM hismember WHERE MemberId=@p0", b));
+    }
+
+    [Fact]
+    public void EditMember_SavesTheRegionPicked()
+    {
+        long id = 990000000L + new Random().Next(1000000) * 10;
+        Z.Sql("INSERT INTO region (RegionId, Type, Name, ParentId) VALUES (@p0, 2, @p1, 1), (@p2, 3, @p3, @p0), (@p4, 4, @p5, @p2), (@p6, 4, @p7, @p2)",
+            id, tag + "省", id + 1, tag + "市", id + 2, tag + "一区", id + 3, tag + "二区");
+        int a = Member(tag + "a", "1", "");
+        Z.Sql("UPDATE hismember SET MemberState=@p1, MemberCity=@p2, MemberDistrict=@p3 WHERE MemberId=@p0", a, tag + "省", tag + "市", tag + "一区");
+
+        // MemberEdit's view model: the member's region is selected, another district is picked, saved.
+        object vm = New("MemberRegionBinding.MemberRegionViewModel", Selected(a)[0]);
+        Z.Call(vm, "SyncRegionFromMember");
+        object region = Z.Get(vm, "RegionBingding");
+        Assert.Equal(tag + "一区", Z.Get(region, "SelectedDistrictName"));
+        Z.Call(region, "SelectDistrict", tag + "二区");
+        Run(vm, "SaveActivityCommand", Window());
+        Assert.Equal(tag + "二区", Z.Sql("SELECT MemberDistrict FROM hismember WHERE MemberId=@p0", a));
+        Assert.Equal(tag + "市", Z.Sql("SELECT MemberCity FROM hismember WHERE MemberId=@p0", a));
+    }
+
+    // ---- order history ----
+
+    [Fact]
+    public void History_ListsTheShopsTradesFiltersThemAndShowsEachOnesOrders()
+    {
+        int one = Trade(0, tag + "1", tag + "甲", DateTime.Now.AddDays(-3), 10, 1);
+        Trade(0, tag + "2", tag + "乙", DateTime.Now.AddDays(-2), 10, 1);
+        Trade(0, tag + "3", tag + "乙", DateTime.Now.AddMonths(-2), 10, 1);
+        int two = Convert.ToInt32(Z.Sql("SELECT HisTradeId FROM tradehistory WHERE TradeNo=@p0", tag + "2"));
+        Z.Sql("INSERT INTO orderhistory (HisTradeId, OrderNo, ItemName) VALUES (@p0, @p1, 'x'), (@p2, @p3, 'y')", one, tag + "o1", two, tag + "o2");
+
+        // The page as OrderHistoryPageView makes it, on this shop (its Refresh reads the shop from
+        // the main window): the last month's trades, with no filter text typed.
+        object page = New("Zenmetra.ViewModels.OrderHistoryPageViewModel");
+        Z.Call(page, "Init");
+        object login = Activator.CreateInstance(Z.T("Zenmetra.ViewModels.LoginInfo"));
+        Z.Set(login, "ShopId", shop);
+        Z.Set(page, "_loginLocal", login);
+        Func<List<string>> list = () => Items(Z.Call(page, "GetHistoryTradeList")).Select(t => (string)Z.Get(t, "TradeNo")).OrderBy(x => x).ToList();
+        Assert.Equal(new[] { tag + "1", tag + "2" }, list());
+        // By trade number, then by buyer.
+        Z.Set(page, "FilterContent", tag + "1");
+        Assert.Equal(new[] { tag + "1" }, list());
+        Z.Set(page, "FilterListSelectedIndex", 1);
+        Z.Set(page, "FilterContent", "乙");
+        Assert.Equal(new[] { tag + "2" }, list());
+
+        // The selected trade's orders, and only its own.
+        Z.Set(page, "TradeList", Activator.CreateInstance(Z.Get(page, "TradeList").GetType(), Z.Call(page, "GetHistoryTradeList")));
+        Z.Set(page, "SelectedTrade", Items(Z.Get(page, "TradeList")).Single());
+        Run(page, "SelectedTradeChangedCommand");
+        Assert.Equal(new[] { tag + "o2" }, Items(Z.Get(page, "OrderList")).Select(o => (string)Z.Get(o, "OrderNo")));
+    }
+
+    [Fact]
+    public void ClearHistory_RemovesTheTradesBeforeTheChosenMonthDayByDay()
+    {
+        int old = Trade(0, tag + "1", tag, DateTime.Now.AddMonths(-13), 10, 1);
+        Trade(0, tag + "2", tag, DateTime.Now.AddMonths(-11), 10, 1);
+        Z.Sql("INSERT INTO orderhistory (HisTradeId, OrderNo, ItemName) VALUES (@p0, @p1, 'x')", old, tag + "o1");
+
+        // The dialog offers its months; "一年之前" clears up to a year ago.
+        object vm = New("Zenmetra.ViewModels.ClearHistoryTradesViewModel");
+        Z.Call(vm, "Init");
+        object year = Items(Z.Get(vm, "ClearMonth")).Single(m => (string)Z.Get(m, "Name") == "一年之前");
+        DateTime end = DateTime.Now.AddMonths(-1 * Convert.ToInt32(Z.Get(year, "Code")));
+
+        // The progress window's view model clears the range a day at a time, then closes that
+        // window, which needs the main window (absent here).
+        object progress = New("Zenmetra.ViewModels.ClearHisTradesProgressViewModel", DateTime.Now.AddMonths(-13).AddDays(-2), end);
+        Assert.Throws<NullReferenceException>(() => Z.Call(progress, "StartClearHis"));
+        Assert.Equal(Z.Get(progress, "ProgressBarMaximum"), Z.Get(progress, "ProgressBarValue"));
+        Assert.Null(Z.Sql("SELECT HisTradeId FROM tradehistory WHERE TradeNo=@p0", tag + "1"));
+        Assert.Null(Z.Sql("SELECT OrderId FROM orderhistory WHERE OrderNo=@p0", tag + "o1"));
+        Assert.NotNull(Z.Sql("SELECT HisTradeId FROM tradehistory WHERE TradeNo=@p0", tag + "2"));
+    }
+
+    // ---- statistics ----
+
+    [Fact]
+    public void ByDay_SumsTodaysTradesOfTheShop()
+    {
+        Trade(0, tag + "1", "甲", DateTime.Today.AddSeconds(1), 10.5, 2);
+        Trade(0, tag + "2", "乙", DateTime.Today.AddSeconds(2), 20, 1);
+        Trade(0, tag + "3", "乙", DateTime.Today.AddSeconds(3), 30, 3);
+        Trade(0, tag + "4", "乙", DateTime.Today.AddMonths(-1).AddDays(-1), 99, 9);
+        object vm = New("Zenmetra.ViewModels.Models.AnalyseByDayViewModel", shop);
+        Z.Call(vm, "Init");
+        object today = Items(Z.Get(vm, "AnalyseByDayPoints")).Single();
+        Assert.Equal(DateTime.Today, Z.Get(today, "CreateTime"));
+        Assert.Equal(60.5, Z.Get(today, "TradeMoney"));
+        Assert.Equal(3, Z.Get(today, "TradeOrders"));
+        Assert.Equal(2, Z.Get(today, "TradeUsers"));
+        Assert.Equal(6d, Z.Get(today, "TradeCount"));
+    }
+
+    [Fact]
+    public void ByCourier_CountsTheLastMonthsTradesPerCourier()
+    {
+        Trade(0, tag + "1", "甲", DateTime.Today.AddDays(-2), 1, 1, dly: "顺丰");
+        Trade(0, tag + "2", "乙", DateTime.Today.AddDays(-3), 1, 1, dly: "顺丰");
+        Trade(0, tag + "3", "丙", DateTime.Today.AddDays(-3), 1, 1);
+        Trade(0, tag + "4", "丙", DateTime.Today.AddMonths(-2), 1, 1, dly: "圆通");
+        object vm = New("Zenmetra.ViewModels.AnalyseByExpressCompanyViewModel", shop);
+        Z.Call(vm, "Init");
+        Assert.Equal(new[] { "顺丰=2", "其它=1" }, Items(Z.Get(vm, "AnalyseList")).Select(d => Z.Get(d, "DlyName") + "=" + Z.Get(d, "OrderCount")));
+    }
+
+    [Fact]
+    public void ByArea_TotalsTheLastMonthsTradesPerProvince()
+    {
+        Trade(0, tag + "1", "甲", DateTime.Today.AddDays(-2), 10, 1, "浙江省");
+        Trade(0, tag + "2", "甲", DateTime.Today.AddDays(-2), 5.25, 1, "浙江省");
+        Trade(0, tag + "3", "乙", DateTime.Today.AddDays(-3), 7, 1, "江苏省");
+        // The window formats its dates with a format string from the hidden table, that is, in the
+        // general pattern of the culture: the program's (Chinese) culture gives dates MySQL reads.
+        var culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+        System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("zh-CN");
+        try
+        {
+            // AnalyseArea's view model, then its "最近一月" button.
+            object vm = New("Zenmetra.Common.AnalyseViewModel", shop);
+            Z.Call(vm, "Init");
+            Run(vm, "DateChangeCommand", Enum.Parse(Z.T("Zenmetra.ViewModels.DateType"), "Month"));
+            Assert.Equal(new[] { "江苏省 7 1/1", "浙江省 15.25 2/1" }, Items(Z.Get(vm, "AnalyseList"))
+                .Select(a => Z.Get(a, "State") + " " + Z.Get(a, "TradeMoney") + " " + Z.Get(a, "TradeOrders") + "/" + Z.Get(a, "TradeUsers")).OrderBy(x => x));
+        }
+        finally
+        {
+            System.Threading.Thread.CurrentThread.CurrentCulture = culture;
+        }
+    }
+
+    [Fact]
+    public void Buyers_TotalsTheLastMonthsTradesPerBuyer()
+    {
+        Trade(0, tag + "1", tag + "甲", DateTime.Today.AddDays(-5), 10, 2);
+        Trade(0, tag + "2", tag + "甲", DateTime.Today.AddDays(-2), 5, 1);
+        Trade(0, tag + "3", tag + "乙", DateTime.Today.AddDays(-3), 7, 1);
+        Trade(0, tag + "4", tag + "乙", DateTime.Today.AddMonths(-2), 70, 1);
+        object vm = New("TradeAnalysis.BuyerAnalysisViewModel", shop);
+        Z.Call(vm, "LoadDefaultRange");
+        var rows = Items(Z.Get(vm, "AnalyseBuyerList")).ToDictionary(b => (string)Z.Get(b, "Account"));
+        Assert.Equal(2, rows.Count);
+        object first = rows[tag + "甲"];
+        Assert.Equal(15d, Z.Get(first, "TradeMoney"));
+        Assert.Equal(2, Z.Get(first, "TradeOrders"));
+        Assert.Equal(3d, Z.Get(first, "TradeCount"));
+        Assert.Equal(DateTime.Today.AddDays(-5), Z.Get(first, "FirstBuyTime"));
+        Assert.Equal(DateTime.Today.AddDays(-2), Z.Get(first, "LastBuyTime"));
+        Assert.Equal(7d, Z.Get(rows[tag + "乙"], "TradeMoney"));
+    }
+
+    // ---- invoices ----
+
+    [Fact]
+    public void Invoices_TheBatchStopsWhereTheShopIsNotTheAdvancedVersion()
+    {
+        Z.Sql("INSERT INTO invoicesetting (ShopIdent, PlatformCode, PayeeAddress, PayeeName, PayeeOperator, PayeeRegisterNo, CreateDate, LastModify, InvoiceShopIdent) " +
+            "VALUES (@p0, 'TB', '', '', '', '', 0, 0, @p0)", tag);
+        Z.Call(Z.T("LoginSupport.ShopLoader"), "LoadShopCollection");
+        Z.Call(Z.T("LoginSupport.ShopLoader"), "PopulateShops");
+        object login = Z.Call(Z.Call(Z.T("LoginSupport.ShopLoader"), "LoadShopCollection"), "Get", shop);
+        IList trades = ListOf("Zenmetra.Models.TradeInfo");
+        object trade = New("Zenmetra.Models.TradeInfo");
+        Z.Set(trade, "TradeNo", tag + "1");
+        Z.Set(trade, "ShopId", shop);
+        trades.Add(trade);
+
+        // The window's view model, as OpenInvoiceTrades opens it on the checked trades; then 开具发票.
+        // The vendor's check leaves the shop without the advanced version: the trade fails there.
+        using (new RefusingServer())
+        {
+            object vm = New("Zenmetra.ViewModels.InvoiceTradesViewModel", trades, login);
+            Assert.Equal("共开具1", Z.Get(vm, "CounterStatusText"));
+            Run(vm, "BatchInvoiceCommand");
+            Assert.True(Z.WaitFor(() => (bool)Z.Get(vm, "BatchInvoiceEnable"), 30));
+            object row = Items(Z.Get(vm, "InvoiceTradesResult")).Single();
+            Assert.Equal(tag + "1", Z.Get(row, "TradeNo"));
+            Assert.Equal("Failed", Z.Get(row, "Status"));
+            Assert.Equal("非高级版账户，不能开具发票", Z.Get(row, "Memo"));
+            Assert.Equal("共开具1张发票,成功0张,失败1张", Z.Get(vm, "InvocieTotal"));
+        }
+        Assert.Null(Z.Sql("SELECT TradeNo FROM invoice WHERE ShopIdent=@p0", tag));
+    }
+}
