@@ -427,7 +427,7 @@ namespace DlyTemplateManagement
         /// </summary>
         static PrintTemplateViewModel()
         {
-            _WmsApiRoute = Microsoft.Win32.Registry.GetValue(Resources2.ResourceLookup.GetString2(21268), Resources2.ResourceLookup.GetString2(21340), "");
+            _WmsApiRoute = global::App.Dashboard.MainWindowViewModel.ReadRegistryValue(Resources2.ResourceLookup.GetString2(21268), Resources2.ResourceLookup.GetString2(21340), "");
             _DataRootPath = (_WmsApiRoute == null || string.IsNullOrEmpty(_WmsApiRoute.ToString()))
                 ? SysConfig.DataRootPath
                 : Path.Combine(_WmsApiRoute.ToString(), Resources2.ResourceLookup.GetString2(21374));

@@ -31,7 +31,7 @@ namespace Zenmetra.Helper {
 
         static Zenmetra.BLL.DlyCorp newCorp = new Zenmetra.BLL.DlyCorp ();
         static private readonly UserDlyForms userDlyFormsBLL = new UserDlyForms ();
-        static private readonly object strUserInfo = Microsoft.Win32.Registry.GetValue (LookupString (21268), LookupString (21340), "");
+        static private readonly object strUserInfo = global::App.Dashboard.MainWindowViewModel.ReadRegistryValue (LookupString (21268), LookupString (21340), "");
         static readonly string userDataPath = strUserInfo == null || string.IsNullOrEmpty (strUserInfo.ToString ()) ? SysConfig.DataRootPath : Path.Combine (strUserInfo.ToString (), LookupString (21374)); //用户数据路径
 
         /// <summary>

@@ -1115,7 +1115,7 @@ namespace Zenmetra.ViewModels
         static DzmdDesignerViewModel()
         {
             Initializer.Warmup();
-            _registryValue = Registry.GetValue(GetResourceString(21268), GetResourceString(21340), "");
+            _registryValue = global::App.Dashboard.MainWindowViewModel.ReadRegistryValue(GetResourceString(21268), GetResourceString(21340), "");
             if (_registryValue == null || string.IsNullOrEmpty(_registryValue.ToString()))
             {
                 _dataPath = Zenmetra.Utility.SysConfig.DataRootPath;

@@ -231,7 +231,7 @@ namespace Zenmetra.Controller.PrintController
         /// </summary>
         static WebSocketController()
         {
-            _installPath = Registry.GetValue(LookupString(21268), LookupString(21340), "");
+            _installPath = global::App.Dashboard.MainWindowViewModel.ReadRegistryValue(LookupString(21268), LookupString(21340), "");
             if (_installPath == null || string.IsNullOrEmpty(_installPath.ToString()))
             {
                 _templateRootPath = SysConfig.DataRootPath;
