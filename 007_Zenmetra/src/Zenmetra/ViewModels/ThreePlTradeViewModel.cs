@@ -234,6 +234,8 @@ namespace Zenmetra.ViewModels
             ButtonMenuItemClickCommand = new DelegateCommand<ButtonId>(ButtonMenuItemClickCommandExecute);
             BackOutDzmdDlyBillNoCommand = new DelegateCommand(RunWithProgressWindow);
             TradeWorker = new Trade();
+            PrintSocketController = new WebSocketController();
+            PrintSocketController.PrintEvent += ArgusKitchenPrint_CallBackEvent;
             RefreshShopListData();
         }
 
