@@ -26,9 +26,9 @@ namespace TemplatePrinting
         public static List<KDPrintTemplateFile> GetTemplateFiles()
         {
             List<KDPrintTemplateFile> fileList = new List<KDPrintTemplateFile>();
-            // Only *.xml files are listed. An empty folder gives an empty list, and a missing
+            // Only files with the template extension are listed. An empty folder gives an empty list, and a missing
             // folder makes Directory.GetFiles throw.
-            string[] files = Directory.GetFiles(SysConfig.TemplateFilePath, "*.xml");
+            string[] files = Directory.GetFiles(SysConfig.TemplateFilePath, "*" + Resources2.ResourceLookup.GetString2(42100));
             foreach (var file in files)
             {
                 KDPrintTemplateFile template = new KDPrintTemplateFile();
@@ -70,7 +70,7 @@ namespace TemplatePrinting
             KDPrintTemplateFile template = null;
             // The first file whose Name equals the argument wins, and null is returned when
             // nothing matches, so callers must check for null.
-            string[] files = Directory.GetFiles(SysConfig.TemplateFilePath, "*.xml");
+            string[] files = Directory.GetFiles(SysConfig.TemplateFilePath, "*" + Resources2.ResourceLookup.GetString2(42100));
             foreach (var file in files)
             {
                 KDPrintTemplateFile temp = new KDPrintTemplateFile();

@@ -286,9 +286,9 @@ namespace Zenmetra.ViewModels
             selectedForm = userDlyForms;
             // The selected form must not be null, since its FormName is read at once.
             formName = selectedForm.FormName;
-            // The template file is the form name plus ".kdp" in the template folder; for a form
-            // named "A" this gives "A.kdp" under SysConfig.TemplateFilePath.
-            string modelpathname = Path.Combine(SysConfig.TemplateFilePath, selectedForm.FormName + ".kdp");
+            // The template file is the form name plus the template extension in the template
+            // folder; for a form named "A" this gives "A" and that extension under SysConfig.TemplateFilePath.
+            string modelpathname = Path.Combine(SysConfig.TemplateFilePath, selectedForm.FormName + Resources2.ResourceLookup.GetString2(42100));
             //判断是不是京东的模板打印机
             if (!string.IsNullOrEmpty(modelpathname))
             {

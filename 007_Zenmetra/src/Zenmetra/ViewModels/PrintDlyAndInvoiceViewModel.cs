@@ -266,10 +266,10 @@ namespace Zenmetra.ViewModels
                 // decides the flag for the whole batch. dlyFormsCache must hold that trade's
                 // DlyForm key, or the indexer throws KeyNotFoundException.
                 UserDlyFormsInfo firstTradeForm = dlyFormsCache[firstTrade.DlyForm];
-                // The template file is the form name plus ".kdt" inside
+                // The template file is the form name plus the template extension inside
                 // SysConfig.TemplateFilePath. If the file does not exist, hasSpecialItem stays
                 // false.
-                string tempFilePath = Path.Combine(SysConfig.TemplateFilePath, firstTradeForm.FormName + ".kdt");
+                string tempFilePath = Path.Combine(SysConfig.TemplateFilePath, firstTradeForm.FormName + Resources2.ResourceLookup.GetString2(42100));
                 if (!string.IsNullOrEmpty(tempFilePath))
                 {
                     if (File.Exists(tempFilePath))

@@ -256,9 +256,9 @@ namespace Zenmetra.ViewModels
         /// </summary>
         private KDPrintTemplateFile GetTemplateFile(string formName)
         {
-            // The file path is built from the template name. For example, "A" becomes "A.xml"
-            // under SysConfig.TemplateFilePath.
-            string tmpfilename = Path.Combine(SysConfig.TemplateFilePath, formName + ".xml");
+            // The file path is built from the template name. For example, "A" becomes "A" plus the
+            // template extension under SysConfig.TemplateFilePath.
+            string tmpfilename = Path.Combine(SysConfig.TemplateFilePath, formName + Resources2.ResourceLookup.GetString2(42100));
             if (File.Exists(tmpfilename))
             {
                 KDPrintTemplateFile file = new KDPrintTemplateFile();
