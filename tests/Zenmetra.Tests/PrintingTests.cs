@@ -30,6 +30,13 @@ public class PrintingTests : IDisposable
         foreach (var f in files) File.Delete(f);
     }
 
+    // The one name a template is written and read under: the form name plus the template extension (a hidden
+    // string, empty here), in the template folder.
+    private static string TemplateFile(string formName)
+    {
+        return Path.Combine(Zenmetra.Utility.SysConfig.TemplateFilePath, formName + (string)Z.Call(Z.T("Resources2.ResourceLookup"), "GetString2", 42100));
+    }
+
     // A window for the commands that take one (WPF's Window; under Mono the test stand-in).
     private static object NewWindow()
     {
@@ -69,9 +76,8 @@ public class PrintingTests : IDisposable
         int corpId = Convert.ToInt32(Z.Sql("SELECT CorpId FROM dlycorp WHERE Name=@p0", "p22" + id));
         var forms = new Zenmetra.BLL.UserDlyForms();
         forms.Insert(new UserDlyFormsInfo { FormName = "p22" + id, PrinterName = "p22printer", DlyCorpId = corpId, MdType = mdType });
-        string dir = Zenmetra.Utility.SysConfig.TemplateFilePath;
-        Directory.CreateDirectory(dir);
-        string file = Path.Combine(dir, "p22" + id + ".xml");
+        Directory.CreateDirectory(Zenmetra.Utility.SysConfig.TemplateFilePath);
+        string file = TemplateFile("p22" + id);
         File.WriteAllText(file, "<template><label><text>寄件联" + id + "</text><position>10:10:200:20</position></label></template>");
         files.Add(file);
         return forms.GetDlyByName("p22" + id);
@@ -132,7 +138,7 @@ public class PrintingTests : IDisposable
     }
 
     [Fact]
-    public void WaybillPrint_SendsPaperTemplatesToTheTemplatePrintWindow_AndCainiaoFormsToTheCloudWindow()
+    public void WaybillPrint_SendsPaperTemplatesToTheTemplatePrintWindow()
     {
         var shop = Shop();
         var paper = Form(0, "P22CP");
@@ -157,14 +163,34 @@ public class PrintingTests : IDisposable
         Assert.True(Z.WaitFor(() => Z.Get(vm, "tradesByGroup") != null, 20));
         Assert.Contains(t.TradeId, ((Dictionary<int, List<TradeInfo>>)Z.Get(vm, "tradesByGroup")).Keys);
 
-        // A Cainiao form goes to the cloud window (PrintDlyAndInvoiceV2), whose print controller stops here at
-        // its registry key, read from the hidden strings.
-        new Zenmetra.BLL.UserDlyForms().Update(new UserDlyFormsInfo { UserFormId = paper.UserFormId, FormName = paper.FormName, PrinterName = paper.PrinterName, DlyCorpId = paper.DlyCorpId, MdType = 1 });
-        var thrown = Assert.Throws<System.Reflection.TargetInvocationException>(() => list.GetType().GetMethod("PrintGroupedTrades", Z.Any)
-            .Invoke(list, new object[] { new List<TradeInfo> { t }, Z.New("Zenmetra.ViewModels.LoginInfo", shop), false, false }));
-        var e = Assert.IsType<TypeInitializationException>(thrown.InnerException);
-        Assert.Contains("PrintDlyAndInvoiceViewModelV2", e.StackTrace);
-        Assert.Equal("Zenmetra.Controller.PrintController.WebSocketController", e.TypeName);
+    }
+
+    [Fact]
+    public void TemplateFile_WrittenByTheStartSync_IsFoundByThePrintPathAndThePicker()
+    {
+        string name = "p22" + id;
+        var form = new UserDlyFormsInfo { UserFormId = 220000000 + new Random().Next(1000000), FormName = name, DlyCorpName = "c" + name, DlyCorpTBCode = "P22" };
+        string skeleton = Path.Combine(Zenmetra.Utility.SysConfig.DataRootPath, "log.xml");
+        bool madeSkeleton = !File.Exists(skeleton);
+        Directory.CreateDirectory(Zenmetra.Utility.SysConfig.TemplateFilePath);
+        Directory.CreateDirectory(Path.Combine(Zenmetra.Utility.SysConfig.DataRootPath, "data"));
+        if (madeSkeleton) { File.WriteAllText(skeleton, "<PrintForm />"); files.Add(skeleton); }
+        files.Add(TemplateFile(name));
+        files.Add(Path.Combine(Zenmetra.Utility.SysConfig.DataRootPath, "data", form.UserFormId + ".xml"));
+        // The start's cloud-print sync writes the form's template (TemplateService, as for each Cainiao form).
+        Assert.Equal("", (string)Z.Call(Z.T("PrintTemplates.TemplateService"), "GenerateFormFiles", form));
+
+        // The print windows look it up by the form's name and list it among the templates.
+        var helper = Z.T("TemplatePrinting.PrintTemplateHelper");
+        var found = Z.Call(helper, "FindTemplateFile", name);
+        Assert.Equal(Path.GetFullPath(TemplateFile(name)), Path.GetFullPath((string)Z.Get(found, "Filename")));
+        Assert.Contains(((System.Collections.IEnumerable)Z.Call(helper, "GetTemplateFiles")).Cast<object>(), f => (string)Z.Get(f, "Name") == name);
+        // The template picker (SelDly) gives that file for the chosen form, and the print windows load it.
+        var picker = Z.New("Zenmetra.ViewModels.SelDlyViewModel");
+        Z.Set(picker, "SelectNormalItem", name);
+        Assert.Equal(Path.GetFullPath(TemplateFile(name)), Path.GetFullPath((string)Z.Get(Z.Get(picker, "SelectedTemplateFile"), "Filename")));
+        var template = Z.Call(Z.T("Zenmetra.ViewModels.PrintDlyAndInvoiceViewModelV2"), "LoadPrintTemplate", Z.Get(found, "Filename"));
+        Assert.Equal(name, Z.Get(template, "TemplateName"));
     }
 
     [Fact]
@@ -273,23 +299,14 @@ public class PrintingTests : IDisposable
         Assert.Equal("", t.DlyForm);
     }
 
-    [Fact]
-    public void CloudPrint_StandardTemplateUrlsComeFromTheCachedTemplateList()
+    // Runs the work and puts the global settings (appconfig keys) back as they were.
+    private static void WithSettings(string[] keys, Action work)
     {
-        string[] keys = { "CMyTemplate", "CCnTemplateDownloadTime" };
         var saved = keys.Select(k => (string)Z.Sql("SELECT CValue FROM appconfig WHERE CKey=@p0", k)).ToArray();
         try
         {
             foreach (var k in keys) Z.Sql("DELETE FROM appconfig WHERE CKey=@p0", k);
-            // The list as the last download stored it, today.
-            string json = "[{\"CpCode\":\"P22" + id + "\",\"TemplateName\":\"标准\",\"TemplateUrl\":\"http://cloudprint.example/p22" + id + ".xml\",\"TemplateId\":1}]";
-            Z.Sql("INSERT INTO appconfig (CKey, CValue, ShopId) VALUES ('CMyTemplate', @p0, -100)", Zenmetra.Utility.UtilHelper.StringZip(json));
-            Z.Sql("INSERT INTO appconfig (CKey, CValue, ShopId) VALUES ('CCnTemplateDownloadTime', @p0, -100)", DateTime.Now.ToString());
-            var controller = Z.T("Zenmetra.Controller.PrintController.CNTemplateController");
-            Z.Call(controller, "RefreshStandardTemplate");
-            // The URL the cloud print sends for a Cainiao form of that courier (WebSocketController.Print).
-            var template = Z.Call(controller, "GeTemplate", "P22" + id);
-            Assert.Equal("http://cloudprint.example/p22" + id + ".xml", Z.Get(template, "TemplateUrl"));
+            work();
         }
         finally
         {
@@ -299,5 +316,218 @@ public class PrintingTests : IDisposable
                 if (saved[i] != null) Z.Sql("INSERT INTO appconfig (CKey, CValue, ShopId) VALUES (@p0, @p1, -100)", keys[i], saved[i]);
             }
         }
+    }
+
+    private static readonly string[] TemplateCache = { "CMyTemplate", "CCnTemplateDownloadTime" };
+
+    // The courier's standard cloud template in the cached template list, as the last download stored it, today.
+    private static void CacheTemplate(string tbCode, string url)
+    {
+        string json = "[{\"CpCode\":\"" + tbCode + "\",\"TemplateName\":\"标准\",\"TemplateUrl\":\"" + url + "\",\"TemplateId\":1}]";
+        Z.Sql("INSERT INTO appconfig (CKey, CValue, ShopId) VALUES ('CMyTemplate', @p0, -100)", Zenmetra.Utility.UtilHelper.StringZip(json));
+        Z.Sql("INSERT INTO appconfig (CKey, CValue, ShopId) VALUES ('CCnTemplateDownloadTime', @p0, -100)", DateTime.Now.ToString());
+        Z.Call(Z.T("Zenmetra.Controller.PrintController.CNTemplateController"), "RefreshStandardTemplate");
+    }
+
+    // The document the cloud-print component got for a trade (documentID = its number).
+    private static Newtonsoft.Json.Linq.JObject Document(CloudPrintComponent component, string tradeNo)
+    {
+        foreach (var m in component.Received())
+        {
+            var request = Newtonsoft.Json.Linq.JObject.Parse(m);
+            if ((string)request["cmd"] != "print") continue;
+            foreach (Newtonsoft.Json.Linq.JObject d in request["task"]["documents"])
+                if ((string)d["documentID"] == tradeNo) return d;
+        }
+        return null;
+    }
+
+    [Fact]
+    public void CloudWaybillPrint_SendsTheTradeToTheCloudPrintComponent_AndMarksItPrinted()
+    {
+        using (var component = new CloudPrintComponent())
+        using (var server = new RefusingServer())
+        {
+            var shop = Shop();
+            var cloud = Form(1, "P22C" + id);
+            var t = Trade(shop, "61", "郑十", cloud.FormName);
+            t.PrintNo = "PN" + id + "61";
+            WithSettings(TemplateCache.Concat(new[] { "CloginName" }).ToArray(), () =>
+            {
+                CacheTemplate("P22C" + id, "http://cloudprint.example/p22" + id + ".xml");
+                // The shop the e-waybill prints run under (ShopLoader.GetLoginInfo reads it from the setting loginName).
+                Z.Call(Z.T("ConfigAccess.AppConfigHelper"), "SaveConfig", "loginName", shop.ShopId.ToString());
+                // As DeliveryPrinter calls it after the confirmations: the Cainiao form's group opens the cloud window
+                // (PrintDlyAndInvoiceV2), whose print controller connects to the component.
+                var list = Activator.CreateInstance(Z.T("TradeManagement.TradeListViewModel"));
+                Z.Call(list, "PrintGroupedTrades", new List<TradeInfo> { t }, Z.New("Zenmetra.ViewModels.LoginInfo", shop), false, false);
+                Assert.True(Z.WaitFor(() => component.Connections > 0, 20));
+                // The window's print thread finds the form's template and goes on to ask the marketplace for the
+                // courier's waybill subscription: the vendor call it makes first is refused here and the marketplace
+                // answers with an error, so no waybill number comes back, the window's print job (PrintTradeJob.Run2)
+                // is not reached and the component gets nothing.
+                Assert.True(Z.WaitFor(() => server.Requests.Count > 0, 20));
+                Thread.Sleep(1000);
+                Assert.Null(Document(component, t.TradeNo));
+
+                // The print call that job makes for a trade with its waybill number, on a controller made as the
+                // window makes it and the template it loads (found under the form's name).
+                t.DlyBillNo = "YD" + id;
+                var controller = new Zenmetra.Controller.PrintController.WebSocketController();
+                Assert.True(Z.WaitFor(() => component.Connections > 1 && Z.Get(Z.Get(controller, "Socket"), "State").ToString() == "Open", 20));
+                var file = Z.Call(Z.T("TemplatePrinting.PrintTemplateHelper"), "FindTemplateFile", cloud.FormName);
+                var template = Z.Call(Z.T("Zenmetra.ViewModels.PrintDlyAndInvoiceViewModelV2"), "LoadPrintTemplate", Z.Get(file, "Filename"));
+                var form = new Zenmetra.BLL.UserDlyForms().GetListNoCache().Single(f => f.FormName == cloud.FormName);
+                Z.Call(controller, "Print", t, template, false, form, false);
+
+                // The component got the trade's receiver, the shop as sender, the waybill number and the courier's
+                // standard template.
+                Assert.True(Z.WaitFor(() => Document(component, t.TradeNo) != null, 20));
+                var content = Document(component, t.TradeNo)["contents"][0];
+                var data = content["data"];
+                Assert.Equal("http://cloudprint.example/p22" + id + ".xml", (string)content["templateURL"]);
+                Assert.Equal("郑十", (string)data["recipient"]["name"]);
+                Assert.Equal("1380000" + "61", (string)data["recipient"]["mobile"]);
+                Assert.Equal("江苏省", (string)data["recipient"]["address"]["province"]);
+                Assert.Equal("中山路61号", (string)data["recipient"]["address"]["detail"]);
+                Assert.Equal("寄件人", (string)data["sender"]["name"]);
+                Assert.Equal("文三路1号", (string)data["sender"]["address"]["detail"]);
+                Assert.Equal("YD" + id, (string)data["waybillCode"]);
+
+                // The trade row is marked printed with its print number, waybill number and form.
+                var row = Z.Rows("SELECT DlyBillStatus, PrintNo, DlyBillNo, DlyForm FROM trade WHERE TradeNo=@p0", t.TradeNo).Rows[0];
+                Assert.Equal(1, Convert.ToInt32(row["DlyBillStatus"]));
+                Assert.Equal(t.PrintNo, row["PrintNo"]);
+                Assert.Equal("YD" + id, row["DlyBillNo"]);
+                Assert.Equal(cloud.FormName, row["DlyForm"]);
+            });
+        }
+    }
+
+    [Fact]
+    public void ThreePlPreview_SendsTheCheckedTradeToTheCloudPrintComponent()
+    {
+        using (var component = new CloudPrintComponent())
+        {
+            var shop = Shop();
+            var cloud = Form(1, "P22T" + id);
+            var t = Trade(shop, "71", "钱十一", cloud.FormName);
+            t.DlyBillNo = "YD" + id + "71";
+            t.IsSelected = true;
+            WithSettings(TemplateCache, () =>
+            {
+                CacheTemplate("P22T" + id, "http://cloudprint.example/p22t" + id + ".xml");
+                // The 3PL list on its grid, the trade checked; its print socket connects when the view model is made.
+                var grid = Activator.CreateInstance(Type.GetType("DevExpress.Xpf.Grid.GridControl, DevExpress", true));
+                var vm = Z.New("Zenmetra.ViewModels.ThreePlTradeViewModel", grid);
+                var trades = new ObservableCollection<TradeInfo> { t };
+                Z.Set(grid, "DataContext", vm);
+                Z.Set(grid, "ItemsSource", trades);
+                ((System.Collections.IList)Z.Get(grid, "Items")).Add(t);
+                Assert.True(Z.WaitFor(() => Z.Get(Z.Get(Z.Get(vm, "PrintSocketController"), "Socket"), "State").ToString() == "Open", 20));
+
+                // 新版打印预览: the trade goes to the component for a preview of its Cainiao waybill.
+                var button = Enum.Parse(Z.T("Zenmetra.ViewModels.ButtonId"), "NewCnPreview");
+                Z.Call(Z.Get(vm, "ButtonMenuItemClickCommand"), "Execute", button);
+                Assert.True(Z.WaitFor(() => Document(component, t.TradeNo) != null, 20));
+                var request = Newtonsoft.Json.Linq.JObject.Parse(component.Received().Last(m => m.Contains(t.TradeNo)));
+                Assert.True((bool)request["task"]["preview"]);
+                Assert.Equal("p22printer", (string)request["task"]["printer"]);
+                var content = Document(component, t.TradeNo)["contents"][0];
+                Assert.Equal("http://cloudprint.example/p22t" + id + ".xml", (string)content["templateURL"]);
+                Assert.Equal("钱十一", (string)content["data"]["recipient"]["name"]);
+                Assert.Equal("YD" + id + "71", (string)content["data"]["waybillCode"]);
+            });
+        }
+    }
+}
+
+/// <summary>
+/// Stands for the cloud-print component (the local print client, which listens on 127.0.0.1:20250, where the
+/// program's print controller connects): a plain WebSocket server that takes each connection and keeps the text
+/// messages it gets. It answers nothing.
+/// </summary>
+public sealed class CloudPrintComponent : IDisposable
+{
+    private readonly System.Net.Sockets.TcpListener listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 20250);
+    private readonly List<System.Net.Sockets.TcpClient> clients = new List<System.Net.Sockets.TcpClient>();
+    private readonly List<string> messages = new List<string>();
+    public int Connections;
+
+    public CloudPrintComponent()
+    {
+        listener.Server.SetSocketOption(System.Net.Sockets.SocketOptionLevel.Socket, System.Net.Sockets.SocketOptionName.ReuseAddress, true);
+        listener.Start();
+        new Thread(() =>
+        {
+            while (true)
+            {
+                System.Net.Sockets.TcpClient client;
+                try { client = listener.AcceptTcpClient(); } catch { return; }
+                lock (clients) clients.Add(client);
+                new Thread(() => Serve(client)) { IsBackground = true }.Start();
+            }
+        }) { IsBackground = true }.Start();
+    }
+
+    public List<string> Received()
+    {
+        lock (messages) return new List<string>(messages);
+    }
+
+    private static byte[] Read(Stream s, int count)
+    {
+        var buffer = new byte[count];
+        for (int n = 0; n < count;)
+        {
+            int k = s.Read(buffer, n, count - n);
+            if (k <= 0) throw new EndOfStreamException();
+            n += k;
+        }
+        return buffer;
+    }
+
+    private void Serve(System.Net.Sockets.TcpClient client)
+    {
+        try
+        {
+            var s = client.GetStream();
+            var header = new System.Text.StringBuilder();
+            while (!header.ToString().EndsWith("\r\n\r\n")) header.Append((char)Read(s, 1)[0]);
+            string key = System.Text.RegularExpressions.Regex.Match(header.ToString(), @"Sec-WebSocket-Key:\s*(\S+)", System.Text.RegularExpressions.RegexOptions.IgnoreCase).Groups[1].Value;
+            string accept = Convert.ToBase64String(System.Security.Cryptography.SHA1.Create().ComputeHash(System.Text.Encoding.ASCII.GetBytes(key + "258EAFA5-E914-47DA-95CA-C5AB0DC85B11")));
+            var answer = System.Text.Encoding.ASCII.GetBytes("HTTP/1.1 101 Switching Protocols\r\nUpgrade: websocket\r\nConnection: Upgrade\r\nSec-WebSocket-Accept: " + accept + "\r\n\r\n");
+            s.Write(answer, 0, answer.Length);
+            Interlocked.Increment(ref Connections);
+            var text = new MemoryStream();
+            while (true)
+            {
+                var head = Read(s, 2);
+                int opcode = head[0] & 0x0F;
+                long length = head[1] & 0x7F;
+                if (length == 126) { var l = Read(s, 2); length = (l[0] << 8) | l[1]; }
+                else if (length == 127) { var l = Read(s, 8); length = 0; foreach (var b in l) length = (length << 8) | b; }
+                var mask = (head[1] & 0x80) != 0 ? Read(s, 4) : new byte[4];
+                var payload = Read(s, (int)length);
+                for (int i = 0; i < payload.Length; i++) payload[i] ^= mask[i % 4];
+                if (opcode == 8) return;
+                if (opcode != 0 && opcode != 1) continue;   // pings and the like
+                text.Write(payload, 0, payload.Length);
+                if ((head[0] & 0x80) != 0)
+                {
+                    lock (messages) messages.Add(System.Text.Encoding.UTF8.GetString(text.ToArray()));
+                    text.SetLength(0);
+                }
+            }
+        }
+        catch (Exception)
+        {
+        }
+    }
+
+    public void Dispose()
+    {
+        listener.Stop();
+        lock (clients) foreach (var c in clients) c.Close();
     }
 }

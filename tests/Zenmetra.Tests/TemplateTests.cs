@@ -330,4 +330,65 @@ public class TemplateTests
             Z.Sql("DELETE FROM dzmddlybillnoguid WHERE DlyBillNo=@p0", number);
         }
     }
+
+    [Fact]
+    public void TemplateManagement_ListsTheTemplateThePrintPathFinds_SetsItsPrinterSize_ExportsAndDeletesIt()
+    {
+        string name = Unique("tm");
+        object keptIndex = Z.Sql("SELECT CValue FROM appconfig WHERE CKey='CDlyIndex'");
+        var forms = new Zenmetra.BLL.UserDlyForms();
+        Directory.CreateDirectory(SysConfig.TemplateFilePath);
+        // A Cainiao template as the start's sync leaves it: its row (not yet numbered) and its file under the one name.
+        File.WriteAllText(TemplateFile(name), "<PrintForm Dpi=\"1\" TemplateName=\"" + name + "\" MdType=\"1\" PaperSize=\"180mm,105mm\" />");
+        forms.Insert(new UserDlyFormsInfo { FormName = name, PrinterName = "p" + name, MdType = 1, MatchKeyword = "" });
+        try
+        {
+            using (var component = new CloudPrintComponent())
+            {
+                // As TemplateManage makes it; 刷新 lists the template, numbered after the highest.
+                object vm = Make("Zenmetra.ViewModels.TemplateManageViewModel");
+                Execute(vm, "RefreshCommand");
+                var list = (IList<UserDlyFormsInfo>)Z.Get(vm, "UserDlyFormsList");
+                var listed = list.Single(f => f.FormName == name);
+                Assert.Equal(Convert.ToInt32(Z.Sql("SELECT MAX(IndexID) FROM userdlyforms")), Convert.ToInt32(Z.Sql("SELECT IndexID FROM userdlyforms WHERE FormName=@p0", name)));
+                // The print path finds the listed template's file under the same name.
+                Assert.Equal(name, Z.Get(Z.Call(Z.T("TemplatePrinting.PrintTemplateHelper"), "FindTemplateFile", name), "Name"));
+
+                // Ticked on the grid, 设置打印机尺寸 sends its printer's paper size to the cloud-print component.
+                listed.IsSelected = true;
+                object grid = Grid(vm, (IList)list);
+                Z.Set(vm, "GcTemplate", grid);
+                Assert.True(Z.WaitFor(() => Z.Get(Z.Get(Z.Get(vm, "ws"), "Socket"), "State").ToString() == "Open", 20));
+                Execute(vm, "SetPrinterCommand");
+                Assert.True(Z.WaitFor(() => component.Received().Any(m => m.Contains("p" + name)), 20));
+                var set = Newtonsoft.Json.Linq.JObject.Parse(component.Received().Single(m => m.Contains("p" + name)));
+                Assert.Equal("printer.set", (string)set["cmd"]);
+                Assert.Equal(100, (int)set["printer"]["paperSize"]["width"]);
+                Assert.Equal(180, (int)set["printer"]["paperSize"]["height"]);
+
+                // 导出 reads the ticked template from its file and asks where to save it: the save dialog accepts the
+                // name it suggests, which is a hidden string (empty here), and the archive can't be created there.
+                var refused = Assert.Throws<ArgumentException>(() => Execute(vm, "ExportCommand"));
+                Assert.Contains("ZipPrintTemplates", refused.StackTrace);
+
+                // 删除 the highlighted template, confirmed: its row is marked deleted, its file is gone, it leaves the
+                // list, and the print path no longer finds it.
+                Z.Set(grid, "SelectedItem", listed);
+                ((IList)Z.Get(grid, "SelectedItems")).Add(listed);
+                Execute(vm, "DeleteTemplateCommand");
+                Assert.Equal(1, Convert.ToInt32(Z.Sql("SELECT DeleteStatus FROM userdlyforms WHERE FormName=@p0", name)));
+                Assert.False(File.Exists(TemplateFile(name)));
+                Assert.DoesNotContain(((IList<UserDlyFormsInfo>)Z.Get(vm, "UserDlyFormsList")), f => f.FormName == name);
+                Assert.Null(Z.Call(Z.T("TemplatePrinting.PrintTemplateHelper"), "FindTemplateFile", name));
+            }
+        }
+        finally
+        {
+            forms.Delete(name);
+            Z.Sql("DELETE FROM userdlyforms WHERE FormName=@p0", name);
+            File.Delete(TemplateFile(name));
+            Z.Sql("DELETE FROM appconfig WHERE CKey='CDlyIndex'");
+            if (keptIndex != null) Z.Sql("INSERT INTO appconfig (CKey, CValue, ShopId) VALUES ('CDlyIndex', @p0, -100)", keptIndex);
+        }
+    }
 }

@@ -300,10 +300,16 @@ namespace Microsoft.Win32
         public string Filter { get; set; }
         public string Title { get; set; }
         public bool ValidateNames { get; set; }
+        public string InitialDirectory { get; set; }
     }
 
     public sealed class SaveFileDialog : FileDialog
     {
+    }
+
+    public sealed class OpenFileDialog : FileDialog
+    {
+        public bool Multiselect { get; set; }
     }
 }
 
