@@ -391,4 +391,43 @@ public class TemplateTests
             if (keptIndex != null) Z.Sql("INSERT INTO appconfig (CKey, CValue, ShopId) VALUES ('CDlyIndex', @p0, -100)", keptIndex);
         }
     }
+
+    [Fact]
+    public void DeliveryBillSettings_ChoosingAShopReadsItsStoredSettings_UntilTheOptionLists()
+    {
+        int shopId = UniqueShopId();
+        string text = Unique("db");
+        foreach (var key in new[] { "invoiceTitle", "memo", "p1" })
+            Z.Sql("INSERT INTO appconfig (CKey, CValue, ShopId) VALUES (@p0, @p1, @p2)", key, key + text, shopId);
+        new Zenmetra.BLL.DeliveryBillSetting().Insert(new DeliveryBillSettingInfo { ShopId = shopId, PaperType = "3", PrintStub = "0" });
+        try
+        {
+            // As DeliveryBillSetting opens it, with the shop chosen in its shop box.
+            object vm = Make("Zenmetra.ViewModels.DeliveryBillSettingViewModel");
+            Z.Set(Z.Get(vm, "ShoplistBinding"), "ShoplistSelectedItem", Login(shopId));
+            // Choosing the shop reads its texts and its stored bill setting, then ticks the option lists by label:
+            // the first label it ticks ("交易号") is on no item of the lists (they carry "显示交易订单号", ...), so it stops there.
+            var stop = Assert.Throws<NullReferenceException>(() => Execute(vm, "ShopChangedCommand"));
+            Assert.Contains("SetNamedItemChecked", stop.StackTrace);
+            Assert.Contains("ApplyShopInfo", stop.StackTrace);
+            Assert.Equal("invoiceTitle" + text, Z.Get(vm, "InvoiceTitle"));
+            Assert.Equal("memo" + text, Z.Get(vm, "Memo"));
+            Assert.Equal("p1" + text, Z.Get(vm, "First"));
+            Assert.Equal("p2", Z.Get(vm, "Second"));
+            Assert.Equal("3", ((DeliveryBillSettingInfo)Z.Get(vm, "deliveryBillSettingInfo")).PaperType);
+
+            // Saving writes the texts under hidden keys and stops at the first option it reads by a hidden name
+            // (the order number's), before the bill setting row is written.
+            Z.Set(vm, "PageTypeSelectedIndex", 0);
+            stop = Assert.Throws<NullReferenceException>(() => Execute(vm, "SaveCommand", Window()));
+            Assert.Contains("IsNamedItemChecked", stop.StackTrace);
+            Assert.Contains("TrySaveBillSettings", stop.StackTrace);
+            Assert.Equal("3", Z.Sql("SELECT PaperType FROM deliverybillsetting WHERE ShopId=@p0", shopId));
+        }
+        finally
+        {
+            Z.Sql("DELETE FROM appconfig WHERE ShopId=@p0", shopId);
+            Z.Sql("DELETE FROM deliverybillsetting WHERE ShopId=@p0", shopId);
+        }
+    }
 }

@@ -4,8 +4,8 @@ using DevExpress.Mvvm;
 namespace Zenmetra.ViewModels.Models
 {
     /// <summary>
-    /// A check box of an option list: the text shown (Content, also its Name), its tick, and the
-    /// key it stands for (Tag), with an optional Label and Group.
+    /// A check box of an option list: the text shown (Content), its tick, and the key it stands
+    /// for (Tag, also its Name, by which the lists look it up), with an optional Label and Group.
     /// </summary>
     public class CheckBoxData : ViewModelBase
     {
@@ -41,7 +41,7 @@ namespace Zenmetra.ViewModels.Models
 
         public string Content { get; set; }
 
-        public string Name { get { return Content; } }
+        public string Name { get { return Tag; } }
 
         public string Tag { get; set; }
 
