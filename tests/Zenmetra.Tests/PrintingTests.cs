@@ -162,7 +162,6 @@ public class PrintingTests : IDisposable
         Assert.Equal(paper.FormName, Z.Get(Z.Get(vm, "m_KdFile"), "Name"));
         Assert.True(Z.WaitFor(() => Z.Get(vm, "tradesByGroup") != null, 20));
         Assert.Contains(t.TradeId, ((Dictionary<int, List<TradeInfo>>)Z.Get(vm, "tradesByGroup")).Keys);
-
     }
 
     [Fact]
