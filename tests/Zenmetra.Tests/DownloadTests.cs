@@ -88,6 +88,7 @@ public class DownloadTests : IDisposable
         Z.Set(job, "Login", shop);
         switch (type)
         {
+            case "TradeSync5.DeliveryFormFilter": Z.Set(job, "IsForceUpdate", true); Z.Call(job, "SetPageUrls", new List<string> { "WAIT_SELLER_SEND_GOODS" }); break;
             case "TradeSync9.TradeSyncTask": Z.Call(job, "SetStatusFilter", new List<int?> { 2 }); break;
             case "DealerOrderSync.DealerOrderSyncJob": Z.Call(job, "SetOrderStatuses", new List<long> { 1 }); break;
             case "FenxiaoOrderSync.FenxiaoOrderSyncTask": Z.Call(job, "SetTradeNoList", new List<string> { "WAIT_SELLER_SEND_GOODS" }); break;
@@ -118,10 +119,9 @@ public class DownloadTests : IDisposable
     }
 
     // Each job built as DownloadOrders builds it ends on its own when its fetch is refused: the refusal
-    // reaches the shop list's failure callback, and the saving side stops and reports (ShopChanged). (The
-    // Taobao job, TradeSync5.DeliveryFormFilter, can't be made here: its type initializer stops in
-    // MainWindowViewModel's, on a registry read under the empty hidden key.)
+    // reaches the shop list's failure callback, and the saving side stops and reports (ShopChanged).
     [Theory]
+    [InlineData("TradeSync5.DeliveryFormFilter", "TaoBao")]
     [InlineData("TradeSync9.TradeSyncTask", "Zhe800")]
     [InlineData("DealerOrderSync.DealerOrderSyncJob", "TaoBao")]
     [InlineData("FenxiaoOrderSync.FenxiaoOrderSyncTask", "TaoBao")]
@@ -262,6 +262,52 @@ public class DownloadTests : IDisposable
         Assert.Equal(1, (int)Z.Get(vm, "MaxNumber"));
         Assert.Equal("buyer", Z.Sql("SELECT BuyerIdent FROM trade WHERE TradeId = @p0", trade.TradeId));
         Assert.Equal(0, Orders(trade.TradeId).Rows.Count);
+    }
+
+    // The batch refresh (BatchEditTrade: its view model on the window, the trades, BeginSync; then 刷新): for
+    // an offline Taobao shop the sign-in refresh is queued on the window's dispatcher, and the trade the vendor
+    // won't give back ends the run on its message, the trade left as it was.
+    [Fact]
+    public void BatchRefresh_QueuesTheSignInOnItsWindow_RefusedTradeEndsTheRun()
+    {
+        LoginInfo shop = Shop("TaoBao");
+        TradeInfo trade = StoredTrade(shop, "5101");
+        object shops;
+        using (new RefusingServer())
+        {
+            shops = Z.Call(Z.T("LoginSupport.ShopLoader"), "LoadShopCollection");
+            Z.Call(shops, "PushOne", shop);
+        }
+        try
+        {
+            object window = Window();
+            object vm = New("OrderFulfillment.TradeSyncViewModel", window);
+            Z.Call(vm, "SetTrades", new List<TradeInfo> { trade });
+            Z.Call(vm, "BeginSync");
+            Assert.True((bool)Z.Get(vm, "IsEnable"));
+            using (var server = new RefusingServer())
+            {
+                Z.Call(Z.Get(vm, "ReloadCommand"), "Execute", window);
+                Assert.True(Z.WaitFor(() => (bool)Z.Get(vm, "IsEnable") && (int)Z.Get(vm, "Value") == 1, 60));
+                int asked = server.Requests.Count;
+
+                // The window's dispatcher runs what was queued on it: the shop's sign-in refresh, which
+                // asks the vendor.
+                object dispatcher = Z.Get(window, "Dispatcher");
+                Type dispatcherType = dispatcher.GetType();
+                object frame = Activator.CreateInstance(Type.GetType("System.Windows.Threading.DispatcherFrame, WindowsBase", true));
+                Action stop = () => Z.Set(frame, "Continue", false);
+                dispatcherType.GetMethod("BeginInvoke", new[] { typeof(Delegate), typeof(object[]) }).Invoke(dispatcher, new object[] { stop, new object[0] });
+                dispatcherType.GetMethod("PushFrame").Invoke(null, new[] { frame });
+                Assert.Equal(asked + 1, server.Requests.Count);
+            }
+            Assert.Equal("buyer", Z.Sql("SELECT BuyerIdent FROM trade WHERE TradeId = @p0", trade.TradeId));
+            Assert.Equal(0, Orders(trade.TradeId).Rows.Count);
+        }
+        finally
+        {
+            Z.Call(shops, "RemoveOne", shop);
+        }
     }
 
     /// <summary>An .xls in the importer's fixed layout: header, then per order a row with its number (column

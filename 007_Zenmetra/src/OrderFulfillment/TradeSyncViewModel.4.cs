@@ -153,7 +153,7 @@ namespace OrderFulfillment
             RegionInfo bindRegion = new RegionInfo();
             SetRegionName(bindRegion, entryValue);
             SetRegionParentId(bindRegion, 0L);
-            TradeSync5.DeliveryFormFilter.SetRegionId(bindRegion, 0L);
+            SetRegionId(bindRegion, 0L);
             SetRegionType(bindRegion, 0);
             SetRegionZipCode(bindRegion, "");
             RegionInfo rInfo = bindRegion;
@@ -191,7 +191,7 @@ namespace OrderFulfillment
 
             if (!differingFields.Contains((string)GetResourceString(18934)))
             {
-                SetTradeInfoReceiverZip(tradeEntity, TradeSync5.DeliveryFormFilter.GetReceiverZip(trade) ?? "");
+                SetTradeInfoReceiverZip(tradeEntity, GetTradeInfoReceiverZip(trade) ?? "");
             }
             else
             {

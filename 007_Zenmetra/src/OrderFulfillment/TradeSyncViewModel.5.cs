@@ -127,9 +127,9 @@ namespace OrderFulfillment
                     SetTradeInfoReceiverDistrict(tradeInfo, TradeManagement.TradeListViewModel.GetRegionName(App.Orders.TradeFieldAccessors.GetSelectedDistrict(RegionBingding)));
                 }
 
-                if (!TradeManagement.TradeListViewModel.StringEquals(TradeSync5.DeliveryFormFilter.GetReceiverZip(tradeEntity), entryValue))
+                if (!TradeManagement.TradeListViewModel.StringEquals(GetTradeInfoReceiverZip(tradeEntity), entryValue))
                 {
-                    SetTradeInfoReceiverZip(tradeInfo, App.Orders.TradeFieldAccessors.TrimString(TradeSync5.DeliveryFormFilter.GetReceiverZip(tradeEntity)));
+                    SetTradeInfoReceiverZip(tradeInfo, App.Orders.TradeFieldAccessors.TrimString(GetTradeInfoReceiverZip(tradeEntity)));
                 }
                 if (!TradeManagement.TradeListViewModel.StringEquals(TradeManagement.TradeListViewModel.GetReceiverAddress(tradeEntity), entryValue))
                 {

@@ -24,6 +24,7 @@ namespace OrderFulfillment
         internal static string GetTradeInfoOrderTaker(object c) => ((global::Zenmetra.Models.TradeInfo)c).OrderTaker;
         internal static string GetTradeInfoReceiverCity(object c) => ((global::Zenmetra.Models.TradeInfo)c).ReceiverCity;
         internal static string GetTradeInfoReceiverState(object c) => ((global::Zenmetra.Models.TradeInfo)c).ReceiverState;
+        internal static string GetTradeInfoReceiverZip(object c) => ((global::Zenmetra.Models.TradeInfo)c).ReceiverZip;
         internal static string GetTradeInfoSellerRemark(object c) => ((global::Zenmetra.Models.TradeInfo)c).SellerRemark;
         internal static string GetTradeInvoiceName(object c) => ((global::Top.Api.Domain.Trade)c).InvoiceName;
         internal static string GetTradeModified(object c) => ((global::Top.Api.Domain.Trade)c).Modified;
@@ -40,6 +41,7 @@ namespace OrderFulfillment
         internal static void SetOrderInfoGoodsPicUrl(object c, object d) => ((global::Zenmetra.Models.OrderInfo)c).GoodsPicUrl = (string)d;
         internal static void SetRegionName(object c, object d) => ((global::Zenmetra.Models.RegionInfo)c).Name = (string)d;
         internal static void SetRegionParentId(object c, long d) => ((global::Zenmetra.Models.RegionInfo)c).ParentId = d;
+        internal static void SetRegionId(object c, long d) => ((global::Zenmetra.Models.RegionInfo)c).RegionId = d;
         internal static void SetRegionType(object c, int d) => ((global::Zenmetra.Models.RegionInfo)c).Type = d;
         internal static void SetRegionZipCode(object c, string d) => ((global::Zenmetra.Models.RegionInfo)c).ZipCode = d;
         internal static void SetTradeDlyForm(object c, object d) => ((global::Zenmetra.Models.TradeInfo)c).DlyForm = (string)d;

@@ -211,6 +211,7 @@ namespace OrderFulfillment
         public TradeSyncViewModel(Window window)
         {
             shopProvider = window;
+            RegionBingding = new RegionBindingViewModel();
             progressReporter = new BackgroundWorker();
             SetWorkerReportsProgress(progressReporter, true);
             SetWorkerSupportsCancellation(progressReporter, true);

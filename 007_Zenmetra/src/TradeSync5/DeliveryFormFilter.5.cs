@@ -191,7 +191,7 @@ namespace TradeSync5
                 {
                     // The loop ends only when the sync is enabled, the queue is empty and
                     // pageIndex has passed the last page URL. An empty queue alone just waits.
-                    bool finished = isEnabled && Zenmetra.ViewModels.PrintDlyAndInvoiceViewModel.GetTradeQueueCount(tradeQueue) == 0 && pageIndex > CountItems(GetPageUrls());
+                    bool finished = isEnabled && tradeQueue.Count == 0 && pageIndex > CountItems(GetPageUrls());
                     if (finished)
                     {
                         string msg = "";
@@ -218,7 +218,7 @@ namespace TradeSync5
 
                     // With nothing queued, it waits up to 3000 ms on pauseLock before checking
                     // again.
-                    if (pageCount == 0L || Zenmetra.ViewModels.PrintDlyAndInvoiceViewModel.GetTradeQueueCount(tradeQueue) == 0)
+                    if (pageCount == 0L || tradeQueue.Count == 0)
                     {
                         InvokeLoginCallback(new ShopSessions.ShopLoginEventArgs(Login, (string)GetResourceString41(210322)));
                         WaitForSignal(pauseLock, 3000, false);

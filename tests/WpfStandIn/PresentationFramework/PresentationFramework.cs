@@ -48,8 +48,14 @@ namespace System.Windows
 
     public delegate void RoutedPropertyChangedEventHandler<T>(object sender, RoutedPropertyChangedEventArgs<T> e);
 
-    public class Application
+    public class Application : DispatcherObject
     {
+        // The one application of the program: made on the thread whose dispatcher it keeps, with the
+        // main window the code reads.
+        public Application() { Current = this; }
+        public static Application Current { get; private set; }
+        public Window MainWindow { get; set; }
+
         // The views' generated InitializeComponent loads their XAML through this; nothing is loaded here.
         public static void LoadComponent(object component, Uri resourceLocator) { }
     }

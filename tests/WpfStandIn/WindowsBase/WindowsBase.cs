@@ -48,6 +48,12 @@ namespace System.Windows.Threading
 
         public object Invoke(Delegate method, params object[] args) { return Invoke(method, DispatcherPriority.Send, args); }
 
+        public void Invoke(Action callback) { Invoke(callback, DispatcherPriority.Send); }
+
+        public TResult Invoke<TResult>(Func<TResult> callback) { return (TResult)Invoke(callback, DispatcherPriority.Send); }
+
+        public DispatcherOperation BeginInvoke(Delegate method, params object[] args) { return BeginInvoke(method, DispatcherPriority.Normal, args); }
+
         public DispatcherOperation BeginInvoke(Delegate method, DispatcherPriority priority, params object[] args)
         {
             queue.Add(() => method.DynamicInvoke(args));
