@@ -173,8 +173,8 @@ namespace TradeManagement
                     // leaves the grid as it was.
                     if (dialogResult.GetValueOrDefault() && dialogResult.HasValue)
                     {
-                        // Clearing the selection first means the rows marked below are the updated
-                        // trades, found by trade number.
+                        // Clearing the selection first means the rows marked below are the trades
+                        // refused their number, found by trade number.
                         UnselectAllRows2(GridTrade);
                         if (GetTradeCount3(updatedTrades) > 0)
                         {

@@ -207,15 +207,15 @@ namespace TradeManagement
                 return;
 
             List<TradeInfo> resultchcos;
-            // The updated trades come back through the out list. It is read only when the dialog
-            // returns true, and a null or false result ends here.
+            // The trades refused their number come back through the out list. It is read only when
+            // the dialog returns true, and a null or false result ends here.
             var f = new TradeUpdateProcess(tlist, queue, out resultchcos);
             var dres = f.ShowDialog();
             if (dres != true) return;
 
             // Selection is cleared first so that the highlighted rows are the only ones marked.
             UnselectAllRows2(GridTrade);
-            // When no trade was updated, the method returns without the success message.
+            // When no trade was refused, the method returns without the message.
             if (GetTradeCount3(resultchcos) <= 0) return;
 
             foreach (var item in resultchcos)
