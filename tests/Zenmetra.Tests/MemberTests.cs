@@ -4,13 +4,14 @@ using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using System.Reflection;
+using System.Threading;
+using System.Threading.Tasks;
 using Xunit;
 
 // Members, groups, order history, statistics and invoices (007), without a window: each job runs
 // through the view model the program creates for it, on rows this file stores under a shop of its own.
-// The member page's list loads read the main window's view model, whose type does not initialise on
-// this branch (its registry key name is a hidden string; the main window's owner mends that read):
-// the page's own filter runs here, its lists go through the BLL calls the page makes.
+// The member page's loads read the main window's view model through the application's dispatcher: they
+// run with the page shown in the main window of a stand-in application made on the test's thread.
 public class MemberTests : IDisposable
 {
     const BindingFlags Inst = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance;
@@ -30,6 +31,7 @@ public class MemberTests : IDisposable
         Z.Sql("DELETE FROM hismember WHERE ShopId=@p0", shop);
         Z.Sql("DELETE c FROM groupcondition c JOIN hismembergroup g ON g.GroupID = c.GroupID WHERE g.ShopID=@p0", shop);
         Z.Sql("DELETE FROM hismembergroup WHERE ShopID=@p0", shop);
+        Z.Sql("DELETE FROM hismembersystemrank WHERE ShopId=@p0", shop);
         Z.Sql("DELETE FROM region WHERE Name LIKE @p0", tag + "%");
         Z.Sql("DELETE FROM invoice WHERE ShopIdent=@p0", tag);
         Z.Sql("DELETE FROM invoicesetting WHERE ShopIdent=@p0", tag);
@@ -116,6 +118,170 @@ public class MemberTests : IDisposable
         Assert.Equal(new[] { tag + "a" }, filter("0571-1", 2));
         Assert.Equal(new[] { tag + "a" }, filter(tag + "1", 3));
         Assert.Empty(filter("0571-1", 1));
+    }
+
+    /// <summary>
+    /// The member page as MemberPageView makes it (its three grids, then Init), shown in the main window of a
+    /// stand-in application made on this thread, with this test's shop chosen in the shop combo.
+    /// </summary>
+    sealed class MemberPage : IDisposable
+    {
+        static readonly Type App = Type.GetType("System.Windows.Application, PresentationFramework", true);
+        static readonly Type Dispatcher = Type.GetType("System.Windows.Threading.Dispatcher, WindowsBase", true);
+        public readonly object Main = Activator.CreateInstance(Z.T("App.Dashboard.MainWindowViewModel"));
+        public readonly object Vm = New("Zenmetra.ViewModels.MemberPageViewModel");
+
+        public MemberPage(int shop, string shopName)
+        {
+            object window = Window();
+            Z.Set(window, "DataContext", Main);
+            Z.Set(Activator.CreateInstance(App), "MainWindow", window);
+            object login = Activator.CreateInstance(Z.T("Zenmetra.ViewModels.LoginInfo"));
+            Z.Set(login, "ShopId", shop);
+            Z.Set(login, "ShopName", shopName);
+            Z.Set(Z.Get(Main, "ShopsBinding"), "ShoplistSelectedItem", login);
+
+            Z.Set(Vm, "GridMember", Activator.CreateInstance(Z.T("Zenmetra.Controls.MyGridControl")));
+            Z.Set(Vm, "MemberReceiveDetail", Activator.CreateInstance(Z.T("Zenmetra.Controls.MyGridControl").BaseType));
+            Z.Set(Vm, "MemberTrderDetail", Activator.CreateInstance(Z.T("Zenmetra.Controls.MyGridControl").BaseType));
+            Z.Call(Vm, "Init");
+            object page = Activator.CreateInstance(Type.GetType("System.Windows.Controls.Page, PresentationFramework", true));
+            Z.Set(page, "DataContext", Vm);
+            Z.Set(Main, "FramePageView", page);
+        }
+
+        /// <summary>Starts the page's work and runs this thread's dispatcher (the page's tasks read the main
+        /// window through it) until the work has cleared the main window's wait text, as each load ends.</summary>
+        public void Load(Action start)
+        {
+            Z.Set(Main, "WaitMsg", null);
+            start();
+            object frame = Activator.CreateInstance(Type.GetType("System.Windows.Threading.DispatcherFrame, WindowsBase", true));
+            object dispatcher = Z.Get(Dispatcher, "CurrentDispatcher");
+            Action stop = () => Z.Set(frame, "Continue", false);
+            new Thread(() =>
+            {
+                Z.WaitFor(() => Equals(Z.Get(Main, "WaitMsg"), ""), 30);
+                Dispatcher.GetMethod("BeginInvoke", new[] { typeof(Delegate), typeof(object[]) }).Invoke(dispatcher, new object[] { stop, new object[0] });
+            }) { IsBackground = true }.Start();
+            Dispatcher.GetMethod("PushFrame").Invoke(null, new[] { frame });
+        }
+
+        /// <summary>A rank's node of the member tree, as the main window builds it.</summary>
+        public object RankNode(int rank)
+        {
+            Z.Call(Main, "BuildMemberTree");
+            return Items(Z.Get(Items(Z.Get(Main, "MemberTreeNodes"))[0], "Children")).Single(n => (int)Z.Get(Z.Get(n, "Tag"), "RankId") == rank);
+        }
+
+        /// <summary>A member-tree node chosen, as the main window's tree hands it over.</summary>
+        public void Select(object node)
+        {
+            Load(() => Z.Call(Main, "SetSelectedNode", node));
+        }
+
+        public void Dispose()
+        {
+            Z.Set(App, "Current", null);
+        }
+    }
+
+    static object Node(object tag)
+    {
+        object node = New("Zenmetra.ViewModels.PropertyNodeItem");
+        Z.Set(node, "Tag", tag);
+        return node;
+    }
+
+    [Fact]
+    public void MemberPage_ARankBlackListOrVipNodeListsItsMembers_AndTurnsTheButtons()
+    {
+        int a = Member(tag + "a", "1", ""), b = Member(tag + "b", "2", ""), c = Member(tag + "c", "3", "");
+        Member(tag + "d", "4", "", 1);
+        Member(tag + "e", "5", "", 2);
+        Trade(a, tag + "1", tag + "a", DateTime.Now.AddDays(-3), 150, 1);
+        Trade(b, tag + "2", tag + "b", DateTime.Now.AddDays(-3), 20, 1);
+        Trade(c, tag + "3", tag + "c", DateTime.Now.AddYears(-2), 300, 1);
+        int rank = Convert.ToInt32(Z.Sql("INSERT INTO hismembersystemrank (RankName, RecencyFrom, MonetaryMinValue, MonetaryMaxValue, ShopId) VALUES (@p0, @p1, 100, 1000, @p2); SELECT LAST_INSERT_ID()",
+            tag + "金", DateTime.Today.AddYears(-1), shop));
+
+        using (var page = new MemberPage(shop, tag))
+        {
+            // A rank of the member tree: the shop's members who bought since the rank's date, with a spend in
+            // its range, named by the rank.
+            page.Select(page.RankNode(rank));
+            object member = Items(Z.Get(page.Vm, "MemberList")).Single();
+            Assert.Equal(tag + "a", Z.Get(member, "MemberIdent"));
+            Assert.Equal(tag + "金", Z.Get(member, "Rank"));
+            Assert.Equal("加入黑名单", Z.Get(page.Vm, "BlackListText"));
+            Assert.Equal("加入VIP客户", Z.Get(page.Vm, "VIPText"));
+            Assert.Equal("Visible", Z.Get(page.Vm, "VIPVisibility").ToString());
+
+            // The black-list and VIP nodes (their tree tags are hidden strings; the page reads "black" and
+            // "vip"): the members flagged so, and the one button that undoes it.
+            page.Select(Node("black"));
+            Assert.Equal(new[] { tag + "d" }, Idents(Z.Get(page.Vm, "MemberList")));
+            Assert.Equal("撤销黑名单", Z.Get(page.Vm, "BlackListText"));
+            Assert.Equal("Collapsed", Z.Get(page.Vm, "VIPVisibility").ToString());
+            page.Select(Node("vip"));
+            Assert.Equal(new[] { tag + "e" }, Idents(Z.Get(page.Vm, "MemberList")));
+            Assert.Equal("撤销VIP客户", Z.Get(page.Vm, "VIPText"));
+            Assert.Equal("Collapsed", Z.Get(page.Vm, "BlackListVisibility").ToString());
+        }
+    }
+
+    [Fact]
+    public void MemberPage_SelectedMemberShowsItsTradesAddressesAndSms()
+    {
+        int a = Member(tag + "a", "13911112222", "");
+        int one = Trade(a, tag + "1", tag + "a", DateTime.Now.AddDays(-3), 150, 2);
+        Trade(a, tag + "2", tag + "a", DateTime.Now.AddDays(-2), 50, 1);
+        Z.Sql("INSERT INTO orderhistory (HisTradeId, OrderNo, ItemName) VALUES (@p0, @p1, 'Cup')", one, tag + "o1");
+        int sms = Convert.ToInt32(Z.Sql("INSERT INTO sms (SmsContent, SmsSendTime, ShopID) VALUES ('{店铺名称}: {用户名}', NOW(), @p0); SELECT LAST_INSERT_ID()", shop));
+        Z.Sql("INSERT INTO hismembersms (MemberID, SmsID, MemberMobile) VALUES (@p0, @p1, '13911112222')", a, sms);
+
+        using (var page = new MemberPage(shop, tag))
+        {
+            Z.Set(page.Vm, "MemberList", Activator.CreateInstance(Z.Get(page.Vm, "MemberList").GetType(), ByConditions(null)));
+            Z.Set(page.Vm, "SelectedMember", Items(Z.Get(page.Vm, "MemberList")).Single());
+            Run(page.Vm, "SelectedMembereChangedCommand");
+
+            // Both trades, each with its own orders; one address (both went to the same receiver); the SMS
+            // with the shop and the member filled in.
+            Assert.Equal(new[] { tag + "1", tag + "2" }, Items(Z.Get(page.Vm, "TradeList")).Select(t => (string)Z.Get(t, "TradeNo")).OrderBy(x => x));
+            Assert.Equal(new[] { tag + "o1" }, Items(Z.Get(Items(Z.Get(page.Vm, "TradeList")).Single(t => (string)Z.Get(t, "TradeNo") == tag + "1"), "OrderList")).Select(o => (string)Z.Get(o, "OrderNo")));
+            Assert.Single(Items(Z.Get(page.Vm, "AddressList")));
+            Assert.Equal(tag + ": " + tag + "a", Z.Get(Items(Z.Get(page.Vm, "SMSList")).Single(), "Message"));
+        }
+    }
+
+    [Fact]
+    public void MemberPage_RefreshReloadsTheNode_FilterSearchesIt()
+    {
+        int a = Member(tag + "a", "13911112222", ""), b = Member(tag + "b", "13933334444", "");
+        Trade(a, tag + "1", tag + "a", DateTime.Now.AddDays(-3), 150, 1);
+        Trade(b, tag + "2", tag + "b", DateTime.Now.AddDays(-3), 160, 1);
+        int rank = Convert.ToInt32(Z.Sql("INSERT INTO hismembersystemrank (RankName, RecencyFrom, MonetaryMinValue, MonetaryMaxValue, ShopId) VALUES (@p0, @p1, 100, 1000, @p2); SELECT LAST_INSERT_ID()",
+            tag, DateTime.Today.AddYears(-1), shop));
+
+        using (var page = new MemberPage(shop, tag))
+        {
+            page.Select(page.RankNode(rank));
+            Assert.Equal(new[] { tag + "a", tag + "b" }, Idents(Z.Get(page.Vm, "MemberList")));
+
+            // Refresh reloads the chosen node: a member who bought since is listed too.
+            int c = Member(tag + "c", "13955556666", "");
+            Trade(c, tag + "3", tag + "c", DateTime.Now.AddDays(-1), 120, 1);
+            page.Load(() => Run(page.Vm, "RefreshDataCommand"));
+            Assert.Equal(new[] { tag + "a", tag + "b", tag + "c" }, Idents(Z.Get(page.Vm, "MemberList")));
+
+            // The quick filter searches the node's members by mobile, and clears its text.
+            Z.Set(page.Vm, "FilterListSelectedIndex", 1);
+            Z.Set(page.Vm, "FilterContent", "3333");
+            page.Load(() => Run(page.Vm, "FilterButtonClickCommand"));
+            Assert.Equal(new[] { tag + "b" }, Idents(Z.Get(page.Vm, "MemberList")));
+            Assert.Equal("", Z.Get(page.Vm, "FilterContent"));
+        }
     }
 
     /// <summary>The group dialog's view model as AddNewGroup makes it.</summary>
@@ -277,6 +443,43 @@ public class MemberTests : IDisposable
     }
 
     [Fact]
+    public void History_AdvancedSearchFiltersTheShopsHistoryOnItsColumns()
+    {
+        int one = Trade(0, tag + "1", tag + "甲", DateTime.Now.AddDays(-3), 120, 1);
+        Trade(0, tag + "2", tag + "甲", DateTime.Now.AddDays(-2), 20, 1);
+        Trade(0, tag + "3", tag + "乙", DateTime.Now.AddDays(-2), 150, 1);
+        Trade(0, tag + "4", tag + "甲", DateTime.Now.AddMonths(-2), 150, 1);
+        Z.Sql("UPDATE tradehistory SET DlyBillNo=@p1, ReceiverName=@p2 WHERE HisTradeId=@p0", one, tag + "d", tag + "收");
+
+        // 高级查询 as the history page opens it: the window makes its view model when it loads; the buyer
+        // and an amount of at least 100 are entered, then OK.
+        object window = New("Zenmetra.AdvancedSearchForHistory");
+        Z.Call(window, "OnLoaded", window, null);
+        object search = Z.Get(window, "DataContext");
+        Z.Set(search, "BuyerNick", tag + "甲");
+        Z.Set(search, "SelectedOperatorMoney", Items(Z.Get(search, "ComparisonOperatorsMoney")).Single(o => (string)Z.Get(o, "ItemValue") == ">="));
+        Z.Set(search, "TotolMoney", 100d);
+        Run(search, "SaveCommand", window);
+        Assert.Equal(true, Z.Get(window, "DialogResult"));
+
+        // The page lists the shop's history trades under the window's filter (its shop clause, then the
+        // filter): in the last month, of that buyer, worth 100 or more.
+        object history = Z.Get(Z.T("Zenmetra.ViewModels.OrderHistoryPageViewModel"), "bllTrade");
+        Func<string> listed = () => string.Join(",", Items(Z.Call(history, "GetModelList", string.Format(" ShopId={0}", shop) + Z.Get(window, "FilterCondition"))).Select(t => (string)Z.Get(t, "TradeNo")).OrderBy(x => x));
+        Assert.Equal(tag + "1", listed());
+
+        // The trade, receiver and waybill numbers name tradehistory's columns too.
+        window = New("Zenmetra.AdvancedSearchForHistory");
+        Z.Call(window, "OnLoaded", window, null);
+        search = Z.Get(window, "DataContext");
+        Z.Set(search, "TradeNo", tag + "1");
+        Z.Set(search, "ReceiverName", tag + "收");
+        Z.Set(search, "DlyBillNo", tag + "d");
+        Run(search, "SaveCommand", window);
+        Assert.Equal(tag + "1", listed());
+    }
+
+    [Fact]
     public void ClearHistory_RemovesTheTradesBeforeTheChosenMonthDayByDay()
     {
         int old = Trade(0, tag + "1", tag, DateTime.Now.AddMonths(-13), 10, 1);
@@ -377,6 +580,29 @@ public class MemberTests : IDisposable
 
     // ---- invoices ----
 
+    /// <summary>Runs each task it is given on a background thread of its own, and ends those threads when
+    /// disposed.</summary>
+    sealed class OwnThreads : TaskScheduler, IDisposable
+    {
+        readonly List<Thread> threads = new List<Thread>();
+
+        protected override void QueueTask(Task task)
+        {
+            var thread = new Thread(() => TryExecuteTask(task)) { IsBackground = true };
+            lock (threads) threads.Add(thread);
+            thread.Start();
+        }
+
+        protected override bool TryExecuteTaskInline(Task task, bool taskWasPreviouslyQueued) { return false; }
+
+        protected override IEnumerable<Task> GetScheduledTasks() { return new Task[0]; }
+
+        public void Dispose()
+        {
+            lock (threads) foreach (Thread thread in threads) thread.Abort();
+        }
+    }
+
     [Fact]
     public void Invoices_TheBatchStopsWhereTheShopIsNotTheAdvancedVersion()
     {
@@ -393,9 +619,13 @@ public class MemberTests : IDisposable
 
         // The window's view model, as OpenInvoiceTrades opens it on the checked trades; then 开具发票.
         // The vendor's check leaves the shop without the advanced version: the trade fails there.
+        // (The view model's result loop polls for as long as its window lives: here it runs on a thread of
+        // the test's own, ended with the test, so that no pool thread of it is left when the runner unloads
+        // the tests, which then can hang under Mono.)
+        using (var loops = new OwnThreads())
         using (new RefusingServer())
         {
-            object vm = New("Zenmetra.ViewModels.InvoiceTradesViewModel", trades, login);
+            object vm = Task.Factory.StartNew(() => New("Zenmetra.ViewModels.InvoiceTradesViewModel", trades, login), CancellationToken.None, TaskCreationOptions.None, loops).Result;
             Assert.Equal("共开具1", Z.Get(vm, "CounterStatusText"));
             Run(vm, "BatchInvoiceCommand");
             Assert.True(Z.WaitFor(() => (bool)Z.Get(vm, "BatchInvoiceEnable"), 30));

@@ -192,6 +192,11 @@ namespace System.Windows.Controls
     {
     }
 
+    public class DatePicker : Control
+    {
+        public DateTime? SelectedDate { get; set; }
+    }
+
     public class ListBox : Primitives.Selector
     {
         public IList SelectedItems { get; } = new ArrayList();
