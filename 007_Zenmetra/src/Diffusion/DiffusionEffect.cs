@@ -567,7 +567,8 @@ namespace Diffusion
         [MethodImpl(MethodImplOptions.NoInlining)] 
         internal static object ReadRegistryValue(object keyName, 
                               object valueName, object defaultValue) {
-            return Registry.GetValue((string)keyName, (string)valueName, defaultValue);
+            // Through the program's registry wrapper: an unreadable key name reads as absent.
+            return global::App.Dashboard.MainWindowViewModel.ReadRegistryValue(keyName, valueName, defaultValue);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)] 
