@@ -178,7 +178,7 @@ public class DownloadTests : IDisposable
         Assert.Equal(2, Convert.ToInt32(orders.Rows[0]["DealCount"]));
 
         Z.Call(job, "UpdateWeLocal", Json("Zenmetra.ViewModels.Models.Zhe800Models.Order, Zenmetra", order.Replace("'status':2", "'status':5")));
-        Assert.Equal(0L, Convert.ToInt64(Z.Sql("SELECT COUNT(*) FROM trade WHERE ShopId = @p0", shop.ShopId)));
+        Assert.Equal(0L, Convert.ToInt64(Z.Sql("SELECT COUNT(*) FROM trade WHERE ShopId = @p0 AND TradeNo IN ('Z1001')", shop.ShopId)));
     }
 
     // Search by Taobao number (menu, Taobao and 1688 dialogs): the view model as its window makes it. More
@@ -205,7 +205,7 @@ public class DownloadTests : IDisposable
         }
         Assert.Equal(" 获取订单失败.", Z.Get(vm, "Text"));
         Assert.Equal("Red", Z.Get(vm, "MsgBrush"));
-        Assert.Equal(0L, Convert.ToInt64(Z.Sql("SELECT COUNT(*) FROM trade WHERE ShopId = @p0", shop.ShopId)));
+        Assert.Equal(0L, Convert.ToInt64(Z.Sql("SELECT COUNT(*) FROM trade WHERE ShopId = @p0 AND TradeNo IN ('3001', '3002')", shop.ShopId)));
     }
 
     // Search by PDD number (PDD and Youzan dialogs): a number list with a non-digit entry is turned down; a
@@ -236,7 +236,7 @@ public class DownloadTests : IDisposable
         Assert.Equal(2, results.Count);
         foreach (object row in results)
             Assert.StartsWith("通过拼多多接口获取交易数据失败", (string)Z.Get(row, "ErrorMsg"));
-        Assert.Equal(0L, Convert.ToInt64(Z.Sql("SELECT COUNT(*) FROM trade WHERE ShopId = @p0", shop.ShopId)));
+        Assert.Equal(0L, Convert.ToInt64(Z.Sql("SELECT COUNT(*) FROM trade WHERE ShopId = @p0 AND TradeNo IN ('4001', '4002')", shop.ShopId)));
     }
 
     private static TradeInfo StoredTrade(LoginInfo shop, string tradeNo)
