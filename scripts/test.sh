@@ -12,10 +12,11 @@ bash scripts/db.sh start || { echo "the local MariaDB did not start"; exit 1; }
 dotnet build Zenmetra.slnx -nologo -v q -clp:ErrorsOnly || { echo "build failed"; exit 1; }
 export MONO_IOMAP=all PATH="$root/stubs/Windows:$PATH"
 runner=$(ls ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe)
-passed=0; failed=0; status=0
+passed=0; failed=0; status=0; report=""
 for dll in tests/*/bin/Debug/*.Tests.dll; do
   out=$(mono "$runner" "$dll" -noshadow 2>&1); rc=$?
   echo "$out" | tail -n 15
+  report="$report$(echo "$out" | grep -A6 '\[FAIL\]')"
   line=$(echo "$out" | grep -E 'Total: [0-9]+' | tail -n 1)
   total=$(echo "$line" | sed -E 's/.*Total: ([0-9]+).*/\1/'); errs=$(echo "$line" | sed -E 's/.*Errors: ([0-9]+).*/\1/')
   fails=$(echo "$line" | sed -E 's/.*Failed: ([0-9]+).*/\1/'); skips=$(echo "$line" | sed -E 's/.*Skipped: ([0-9]+).*/\1/')
@@ -23,5 +24,6 @@ for dll in tests/*/bin/Debug/*.Tests.dll; do
   passed=$((passed + total - fails - skips)); failed=$((failed + fails + errs))
   [ $rc -ne 0 ] && status=1
 done
+[ -n "$report" ] && echo "$report"
 echo "$passed passed, $failed failed"
 [ $failed -eq 0 ] && exit $status || exit 1

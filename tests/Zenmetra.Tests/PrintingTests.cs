@@ -420,7 +420,6 @@ public class PrintingTests : IDisposable
                 var trades = new ObservableCollection<TradeInfo> { t };
                 Z.Set(grid, "DataContext", vm);
                 Z.Set(grid, "ItemsSource", trades);
-                ((System.Collections.IList)Z.Get(grid, "Items")).Add(t);
                 Assert.True(Z.WaitFor(() => Z.Get(Z.Get(Z.Get(vm, "PrintSocketController"), "Socket"), "State").ToString() == "Open", 20));
 
                 // 新版打印预览: the trade goes to the component for a preview of its Cainiao waybill.

@@ -39,7 +39,6 @@ public class TemplateTests
         object grid = Activator.CreateInstance(Type.GetType("DevExpress.Xpf.Grid.GridControl, DevExpress", true));
         Z.Set(grid, "DataContext", dataContext);
         Z.Set(grid, "ItemsSource", items);
-        foreach (object item in items) ((IList)Z.Get(grid, "Items")).Add(item);
         return grid;
     }
 
