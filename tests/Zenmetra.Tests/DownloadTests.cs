@@ -47,11 +47,6 @@ public class DownloadTests : IDisposable
         }
     }
 
-    private static object New(string type, params object[] args)
-    {
-        return Activator.CreateInstance(Z.T(type), Inst, null, args, null);
-    }
-
     /// <summary>An instance of a window class whose constructor isn't run (WPF can't load its XAML here).</summary>
     private static object Uninitialized(string type)
     {
@@ -60,11 +55,6 @@ public class DownloadTests : IDisposable
         Type.GetType("System.Windows.Threading.DispatcherObject, WindowsBase", true).GetField("dispatcher", Inst)
             .SetValue(o, Z.Get(Type.GetType("System.Windows.Threading.Dispatcher, WindowsBase", true), "CurrentDispatcher"));
         return o;
-    }
-
-    private static object Window()
-    {
-        return Activator.CreateInstance(Type.GetType("System.Windows.Window, PresentationFramework", true));
     }
 
     /// <summary>A platform's trade as its API's JSON gives it.</summary>
@@ -82,7 +72,7 @@ public class DownloadTests : IDisposable
     /// its dialog gives (one status; none for the jobs without one) and its login.</summary>
     private static object Job(string type, LoginInfo shop)
     {
-        object job = New(type);
+        object job = Z.New(type);
         Z.Set(job, "FromDate", DateTime.Now.AddDays(-7));
         Z.Set(job, "ToDate", DateTime.Now.AddMinutes(-1));
         Z.Set(job, "Login", shop);
@@ -189,7 +179,7 @@ public class DownloadTests : IDisposable
         LoginInfo shop = Shop("TaoBao");
         object window = Uninitialized("Zenmetra.SearchTradeForTradeNo");
         Z.Set(window, "message", Activator.CreateInstance(Type.GetType("System.Windows.Controls.TextBox, PresentationFramework", true)));
-        object vm = New("Zenmetra.ViewModels.SearchTradeForTradeNoViewModel", window);
+        object vm = Z.New("Zenmetra.ViewModels.SearchTradeForTradeNoViewModel", window);
         Z.Set(vm, "SelectShopItem", shop);
         object search = Z.Get(vm, "DownloadTradeCommand");
 
@@ -215,7 +205,7 @@ public class DownloadTests : IDisposable
     {
         LoginInfo shop = Shop("PDD");
         shop.ApiLicence = "licence";
-        object vm = New("Zenmetra.ViewModels.SearchTradeForPDDTradeNoViewModel", Uninitialized("Zenmetra.SearchTradeForPDDTradeNo"));
+        object vm = Z.New("Zenmetra.ViewModels.SearchTradeForPDDTradeNoViewModel", Uninitialized("Zenmetra.SearchTradeForPDDTradeNo"));
         Z.Set(vm, "SelectShopItem", shop);
         var results = (System.Collections.IList)Z.Get(vm, "SearchPDDOrderResult");
         object search = Z.Get(vm, "DownloadTradeCommand");
@@ -255,7 +245,7 @@ public class DownloadTests : IDisposable
         object vm;
         using (new RefusingServer())
         {
-            vm = New("Zenmetra.ViewModels.TradeReloadProcessViewModel", new List<TradeInfo> { trade }, shop);
+            vm = Z.New("Zenmetra.ViewModels.TradeReloadProcessViewModel", new List<TradeInfo> { trade }, shop);
             Z.WaitFor(() => Z.Get(vm, "TextMsg") != null, 60);
         }
         Assert.Equal("【5001】处理失败。", Z.Get(vm, "TextMsg"));
@@ -280,14 +270,14 @@ public class DownloadTests : IDisposable
         }
         try
         {
-            object window = Window();
-            object vm = New("OrderFulfillment.TradeSyncViewModel", window);
+            object window = Z.Window();
+            object vm = Z.New("OrderFulfillment.TradeSyncViewModel", window);
             Z.Call(vm, "SetTrades", new List<TradeInfo> { trade });
             Z.Call(vm, "BeginSync");
             Assert.True((bool)Z.Get(vm, "IsEnable"));
             using (var server = new RefusingServer())
             {
-                Z.Call(Z.Get(vm, "ReloadCommand"), "Execute", window);
+                Z.Execute(vm, "ReloadCommand", window);
                 Assert.True(Z.WaitFor(() => (bool)Z.Get(vm, "IsEnable") && (int)Z.Get(vm, "Value") == 1, 60));
                 int asked = server.Requests.Count;
 
@@ -336,7 +326,7 @@ public class DownloadTests : IDisposable
     {
         // The importer steps its progress through the main window's dispatcher.
         Z.Set(Z.T("Zenmetra.MainWindow"), "mainWin", Uninitialized("Zenmetra.MainWindow"));
-        object vm = New("Zenmetra.ViewModels.ImportOrderViewModel");
+        object vm = Z.New("Zenmetra.ViewModels.ImportOrderViewModel");
         Z.Call(vm, "Init");
         Z.Set(vm, "FilePath", path);
         return vm;
@@ -395,7 +385,7 @@ public class DownloadTests : IDisposable
     {
         string path = Path.Combine(Path.GetTempPath(), "i20-" + Guid.NewGuid().ToString("N") + ".csv");
         File.WriteAllText(path, "订单号,商品名称,数量\r\n7001,Cup,2\r\n", System.Text.Encoding.Default);
-        object vm = New("Zenmetra.ViewModels.CustomTradeImportViewModel", Window());
+        object vm = Z.New("Zenmetra.ViewModels.CustomTradeImportViewModel", Z.Window());
         Z.Set(vm, "FilePath", path);
         Type columnType = Z.T("Zenmetra.ViewModels.Models.ComBoxEditData");
         var columns = (System.Collections.IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(columnType));
@@ -416,17 +406,17 @@ public class DownloadTests : IDisposable
     public void TaobaoDialog_PeriodSetsTheStart_OkStopsAtTheHiddenSettingsFile()
     {
         LoginInfo shop = Shop("TaoBao");
-        object vm = New("Zenmetra.ViewModels.DownTBOrderViewModel", shop);
+        object vm = Z.New("Zenmetra.ViewModels.DownTBOrderViewModel", shop);
         Z.Call(vm, "Init");
         Z.Set(vm, "DatePeriodSelectedIndex", 4);
-        Z.Call(Z.Get(vm, "DatePeriodChangedCommand"), "Execute", (object)null);
+        Z.Execute(vm, "DatePeriodChangedCommand");
         Assert.True((DateTime.Now.AddDays(-7) - (DateTime)Z.Get(vm, "FromDate")).Duration() < TimeSpan.FromMinutes(1));
         Assert.False((bool)Z.Get(vm, "CustomDateIsChecked"));
 
         object statuses = Z.Get(vm, "OrderStatusBinding");
         Z.Set(statuses, "SelectItem", ((System.Collections.IList)Z.Get(statuses, "OrderStatus"))[0]);
-        object win = Window();
-        Z.Call(Z.Get(vm, "SaveCommand"), "Execute", win);
+        object win = Z.Window();
+        Z.Execute(vm, "SaveCommand", win);
         Assert.Null(Z.Get(win, "DialogResult"));
         Assert.Equal(default(DateTime), Z.Get(vm, "StartCreated"));
     }

@@ -20,12 +20,6 @@ public class MainWindowTests
         return vm;
     }
 
-    static void Click(object vm, string buttonId)
-    {
-        object command = Z.Get(vm, "ButtonMenuItemClickCommand");
-        Z.Call(command, "Execute", Enum.Parse(Z.T("Zenmetra.ViewModels.ButtonId"), buttonId));
-    }
-
     [Fact]
     public void OrderPage_AuditButtonsMarkTheCheckedTrades()
     {
@@ -55,14 +49,14 @@ public class MainWindowTests
             object page = Activator.CreateInstance(Type.GetType("System.Windows.Controls.Page, PresentationFramework, Version=4.0.0.0, Culture=neutral, PublicKeyToken=31bf3856ad364e35", true));
             Z.Set(page, "DataContext", vm);
             Z.Set(main, "FramePageView", page);
-            Click(main, "Audit");
+            Z.Click(main, "Audit");
 
             // Only the checked trade is audited.
             Assert.Equal(1, Convert.ToInt32(Z.Sql("SELECT AuditStatus FROM trade WHERE TradeNo=@p0", no + 0)));
             Assert.Equal(0, Convert.ToInt32(Z.Sql("SELECT AuditStatus FROM trade WHERE TradeNo=@p0", no + 1)));
 
             // The page's own menu.
-            Click(vm, "Unaudit");
+            Z.Click(vm, "Unaudit");
             Assert.Equal(0, Convert.ToInt32(Z.Sql("SELECT AuditStatus FROM trade WHERE TradeNo=@p0", no + 0)));
         }
         finally
@@ -97,10 +91,10 @@ public class MainWindowTests
             object vm = Activator.CreateInstance(Z.T("Zenmetra.ViewModels.SetParamsViewModel"));
             Z.Call(vm, "Init");
             Z.Set(vm, "PrintSpeedIndex", 2);
-            Z.Call(Z.Get(vm, "PrintSpeedCommand"), "Execute", new object[] { null });
+            Z.Execute(vm, "PrintSpeedCommand");
             Z.Set(vm, "PrintRecordsIndex", 1);
             Z.Set(vm, "PrintReordItem", 3);
-            Z.Call(Z.Get(vm, "PrintRecordChangedCommand"), "Execute", new object[] { null });
+            Z.Execute(vm, "PrintRecordChangedCommand");
             Z.Set(vm, "PrepaidDepositSelectedIndex", 1);
             Z.Set(vm, "CODSelectedIndex", 0);
             Z.Set(vm, "GridFontSizeIndex", 1);
@@ -138,8 +132,8 @@ public class MainWindowTests
             Z.Set(vm, "PayTypeChecked", true);
             Z.Set(vm, "PayTypeServiceSelectedIndex", 2);
             Z.Set(vm, "SVCVIPCHECKED", true);
-            object window = Activator.CreateInstance(Type.GetType("System.Windows.Window, PresentationFramework, Version=4.0.0.0, Culture=neutral, PublicKeyToken=31bf3856ad364e35", true));
-            Z.Call(Z.Get(vm, "SaveCommand"), "Execute", window);
+            object window = Z.Window();
+            Z.Execute(vm, "SaveCommand", window);
 
             string saved = (string)Z.Sql("SELECT CValue FROM appconfig WHERE CKey=@p0", key);
             Assert.Contains("\"PAYMENT_TYPE\":\"第三方月结\"", saved);

@@ -53,19 +53,9 @@ public class MemberTests : IDisposable
         return (IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(T(type)));
     }
 
-    static void Run(object vm, string command, object parameter = null)
-    {
-        ((System.Windows.Input.ICommand)Z.Get(vm, command)).Execute(parameter);
-    }
-
     static List<object> Items(object list)
     {
         return list == null ? new List<object>() : ((IEnumerable)list).Cast<object>().ToList();
-    }
-
-    static object Window()
-    {
-        return Activator.CreateInstance(Type.GetType("System.Windows.Window, PresentationFramework", true));
     }
 
     static List<string> Idents(object list)
@@ -133,7 +123,7 @@ public class MemberTests : IDisposable
 
         public MemberPage(int shop, string shopName)
         {
-            object window = Window();
+            object window = Z.Window();
             Z.Set(window, "DataContext", Main);
             Z.Set(Activator.CreateInstance(App), "MainWindow", window);
             object login = Activator.CreateInstance(Z.T("Zenmetra.ViewModels.LoginInfo"));
@@ -244,7 +234,7 @@ public class MemberTests : IDisposable
         {
             Z.Set(page.Vm, "MemberList", Activator.CreateInstance(Z.Get(page.Vm, "MemberList").GetType(), ByConditions(null)));
             Z.Set(page.Vm, "SelectedMember", Items(Z.Get(page.Vm, "MemberList")).Single());
-            Run(page.Vm, "SelectedMembereChangedCommand");
+            Z.Execute(page.Vm, "SelectedMembereChangedCommand");
 
             // Both trades, each with its own orders; one address (both went to the same receiver); the SMS
             // with the shop and the member filled in.
@@ -272,13 +262,13 @@ public class MemberTests : IDisposable
             // Refresh reloads the chosen node: a member who bought since is listed too.
             int c = Member(tag + "c", "13955556666", "");
             Trade(c, tag + "3", tag + "c", DateTime.Now.AddDays(-1), 120, 1);
-            page.Load(() => Run(page.Vm, "RefreshDataCommand"));
+            page.Load(() => Z.Execute(page.Vm, "RefreshDataCommand"));
             Assert.Equal(new[] { tag + "a", tag + "b", tag + "c" }, Idents(Z.Get(page.Vm, "MemberList")));
 
             // The quick filter searches the node's members by mobile, and clears its text.
             Z.Set(page.Vm, "FilterListSelectedIndex", 1);
             Z.Set(page.Vm, "FilterContent", "3333");
-            page.Load(() => Run(page.Vm, "FilterButtonClickCommand"));
+            page.Load(() => Z.Execute(page.Vm, "FilterButtonClickCommand"));
             Assert.Equal(new[] { tag + "b" }, Idents(Z.Get(page.Vm, "MemberList")));
             Assert.Equal("", Z.Get(page.Vm, "FilterContent"));
         }
@@ -303,13 +293,13 @@ public class MemberTests : IDisposable
         // Add a group: its name, then (next page) its conditions, then save.
         object vm = GroupDialog(null, "Add");
         Z.Set(vm, "GroupName", tag);
-        object win = Window();
-        Run(vm, "SaveCommand", win);
+        object win = Z.Window();
+        Z.Execute(vm, "SaveCommand", win);
         Z.Set(vm, "OrderNumCompareSelectedIndex", 2);
         Z.Set(vm, "OrderNum", 2);
         Z.Set(vm, "MinIntegral", 100d);
         Z.Set(vm, "MaxIntegral", 1000d);
-        Run(vm, "SaveCommand", win);
+        Z.Execute(vm, "SaveCommand", win);
         int group = Convert.ToInt32(Z.Sql("SELECT GroupID FROM hismembergroup WHERE ShopID=@p0 AND GroupName=@p1", shop, tag));
         var stored = Z.Rows("SELECT Filed, Val FROM groupcondition WHERE GroupID=@p0 ORDER BY Filed", group);
         Assert.Equal("MemberIntegral=100|1000 MemberOrderNum=>=|2", string.Join(" ", stored.Rows.Cast<DataRow>().Select(r => r[0] + "=" + r[1])));
@@ -339,8 +329,8 @@ public class MemberTests : IDisposable
         // The query dialog (Search mode): an area, then OK.
         object vm = GroupDialog(null, "Search");
         Z.Set(vm, "Area", "江苏省|上海市");
-        object win = Window();
-        Run(vm, "SaveCommand", win);
+        object win = Z.Window();
+        Z.Execute(vm, "SaveCommand", win);
         Assert.Equal(true, Z.Get(win, "DialogResult"));
         Assert.Equal(new[] { tag + "b" }, Idents(ByConditions(Z.Get(vm, "GroupConditionList"))));
         // A query stores nothing.
@@ -377,13 +367,13 @@ public class MemberTests : IDisposable
         // SetMemo's view model on the selected members: the remark replaces theirs ...
         object vm = New("MemberRemarks.MemberRemarkViewModel", Selected(a, b));
         Z.Set(vm, "MemberRemark", " 老客户 ");
-        Run(vm, "SaveCommand", Window());
+        Z.Execute(vm, "SaveCommand", Z.Window());
         Assert.Equal("老客户", Z.Sql("SELECT MemberRemark FROM hismember WHERE MemberId=@p0", b));
         // ... or, marked urgent, follows it.
         vm = New("MemberRemarks.MemberRemarkViewModel", Selected(a));
         Z.Set(vm, "IsEMemo", true);
         Z.Set(vm, "MemberRemark", "催发货");
-        Run(vm, "SaveCommand", Window());
+        Z.Execute(vm, "SaveCommand", Z.Window());
         Assert.Equal("老客户[紧急]催发货", Z.Sql("SELECT MemberRemark FROM hismember WHERE MemberId=@p0", a));
         Assert.Equal("老客户", Z.Sql("SELECT MemberRemark FROM hismember WHERE MemberId=@p0", b));
     }
@@ -403,7 +393,7 @@ public class MemberTests : IDisposable
         object region = Z.Get(vm, "RegionBingding");
         Assert.Equal(tag + "一区", Z.Get(region, "SelectedDistrictName"));
         Z.Call(region, "SelectDistrict", tag + "二区");
-        Run(vm, "SaveActivityCommand", Window());
+        Z.Execute(vm, "SaveActivityCommand", Z.Window());
         Assert.Equal(tag + "二区", Z.Sql("SELECT MemberDistrict FROM hismember WHERE MemberId=@p0", a));
         Assert.Equal(tag + "市", Z.Sql("SELECT MemberCity FROM hismember WHERE MemberId=@p0", a));
     }
@@ -438,7 +428,7 @@ public class MemberTests : IDisposable
         // The selected trade's orders, and only its own.
         Z.Set(page, "TradeList", Activator.CreateInstance(Z.Get(page, "TradeList").GetType(), Z.Call(page, "GetHistoryTradeList")));
         Z.Set(page, "SelectedTrade", Items(Z.Get(page, "TradeList")).Single());
-        Run(page, "SelectedTradeChangedCommand");
+        Z.Execute(page, "SelectedTradeChangedCommand");
         Assert.Equal(new[] { tag + "o2" }, Items(Z.Get(page, "OrderList")).Select(o => (string)Z.Get(o, "OrderNo")));
     }
 
@@ -459,7 +449,7 @@ public class MemberTests : IDisposable
         Z.Set(search, "BuyerNick", tag + "甲");
         Z.Set(search, "SelectedOperatorMoney", Items(Z.Get(search, "ComparisonOperatorsMoney")).Single(o => (string)Z.Get(o, "ItemValue") == ">="));
         Z.Set(search, "TotolMoney", 100d);
-        Run(search, "SaveCommand", window);
+        Z.Execute(search, "SaveCommand", window);
         Assert.Equal(true, Z.Get(window, "DialogResult"));
 
         // The page lists the shop's history trades under the window's filter (its shop clause, then the
@@ -475,7 +465,7 @@ public class MemberTests : IDisposable
         Z.Set(search, "TradeNo", tag + "1");
         Z.Set(search, "ReceiverName", tag + "收");
         Z.Set(search, "DlyBillNo", tag + "d");
-        Run(search, "SaveCommand", window);
+        Z.Execute(search, "SaveCommand", window);
         Assert.Equal(tag + "1", listed());
     }
 
@@ -548,7 +538,7 @@ public class MemberTests : IDisposable
             // AnalyseArea's view model, then its "最近一月" button.
             object vm = New("Zenmetra.Common.AnalyseViewModel", shop);
             Z.Call(vm, "Init");
-            Run(vm, "DateChangeCommand", Enum.Parse(Z.T("Zenmetra.ViewModels.DateType"), "Month"));
+            Z.Execute(vm, "DateChangeCommand", Enum.Parse(Z.T("Zenmetra.ViewModels.DateType"), "Month"));
             Assert.Equal(new[] { "江苏省 7 1/1", "浙江省 15.25 2/1" }, Items(Z.Get(vm, "AnalyseList"))
                 .Select(a => Z.Get(a, "State") + " " + Z.Get(a, "TradeMoney") + " " + Z.Get(a, "TradeOrders") + "/" + Z.Get(a, "TradeUsers")).OrderBy(x => x));
         }
@@ -627,7 +617,7 @@ public class MemberTests : IDisposable
         {
             object vm = Task.Factory.StartNew(() => New("Zenmetra.ViewModels.InvoiceTradesViewModel", trades, login), CancellationToken.None, TaskCreationOptions.None, loops).Result;
             Assert.Equal("共开具1", Z.Get(vm, "CounterStatusText"));
-            Run(vm, "BatchInvoiceCommand");
+            Z.Execute(vm, "BatchInvoiceCommand");
             Assert.True(Z.WaitFor(() => (bool)Z.Get(vm, "BatchInvoiceEnable"), 30));
             object row = Items(Z.Get(vm, "InvoiceTradesResult")).Single();
             Assert.Equal(tag + "1", Z.Get(row, "TradeNo"));

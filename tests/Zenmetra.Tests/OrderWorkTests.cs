@@ -11,8 +11,6 @@ public class OrderWorkTests
 {
     static readonly Type GridType = Z.T("App.Trading.TradeGridViewModel").GetProperty("GridTrade").PropertyType;
 
-    static object Make(string type) { return Activator.CreateInstance(Z.T(type), true); }
-
     // Trades of one buyer and receiver in a shop of the test's own, each with one order; Tag makes
     // the numbers unique so the test cleans up only what it made.
     static List<TradeInfo> StoreTrades(string tag, int count)
@@ -58,16 +56,6 @@ public class OrderWorkTests
         return vm;
     }
 
-    static object NewWindow()
-    {
-        return Activator.CreateInstance(Type.GetType("System.Windows.Window, PresentationFramework, Version=4.0.0.0, Culture=neutral, PublicKeyToken=31bf3856ad364e35", true));
-    }
-
-    static void Click(object vm, string buttonId)
-    {
-        Z.Call(Z.Get(vm, "ButtonMenuItemClickCommand"), "Execute", Enum.Parse(Z.T("Zenmetra.ViewModels.ButtonId"), buttonId));
-    }
-
     static long MergedId(TradeInfo t) { return Convert.ToInt64(Z.Sql("SELECT MergedId FROM trade WHERE TradeId=@p0", t.TradeId)); }
 
     [Fact]
@@ -81,10 +69,10 @@ public class OrderWorkTests
             // The button hands the checked trades to PackageJob on a task behind a wait window; the
             // window needs WPF, so the job runs here without it and stops where it would close it.
             object tradePage = Page("App.Trading.TradeGridViewModel", trades, trades.ToArray());
-            object selection = Make("App.Trading.TradeGridViewModel+PackageSelection");
+            object selection = Z.New("App.Trading.TradeGridViewModel+PackageSelection");
             Z.Set(selection, "Owner", tradePage);
             Z.Set(selection, "tradeList", new List<TradeInfo>(trades));
-            object job = Make("App.Trading.TradeGridViewModel+PackageJob");
+            object job = Z.New("App.Trading.TradeGridViewModel+PackageJob");
             Z.Set(job, "Owner", selection);
             Assert.Throws<NullReferenceException>(() => Z.Call(job, "ProcessPackaging"));
             Assert.Empty((IList)Z.Get(tradePage, "TradeList"));
@@ -103,7 +91,7 @@ public class OrderWorkTests
             // The Order page's 撤消合并单 on the checked trade undoes the merged trade.
             trades.ForEach(t => t.MergedId = mergedId);
             object orderPage = Page("TradeManagement.TradeListViewModel", trades, trades[1]);
-            Click(orderPage, "Unmerge");
+            Z.Click(orderPage, "Unmerge");
             Assert.Equal(-1L, MergedId(trades[0]));
             Assert.Equal(-1L, MergedId(trades[1]));
             Assert.Equal(-1L, Convert.ToInt64(Z.Sql("SELECT MergedId FROM package WHERE PackageId=@p0", packageId)));
@@ -133,16 +121,16 @@ public class OrderWorkTests
             using (new RefusingServer())
                 foreach (string dialog in ShipDialogs)
                 {
-                    var login = (Zenmetra.ViewModels.LoginInfo)Make("Zenmetra.ViewModels.LoginInfo");
+                    var login = (Zenmetra.ViewModels.LoginInfo)Z.New("Zenmetra.ViewModels.LoginInfo");
                     login.ShopId = 9021;
                     login.SellerId = 5;
-                    object vm = Make("Zenmetra.ViewModels." + dialog + "ViewModel");
+                    object vm = Z.New("Zenmetra.ViewModels." + dialog + "ViewModel");
                     Z.Set(vm, "tradeList", new List<TradeInfo>(trades));
                     try { Z.Set(vm, "loginInfo", login); } catch (MissingMemberException) { Z.Set(vm, "LoginInfo", login); }
                     Z.Call(vm, "Init");
 
                     // 批量发货 starts the batch on the dialog's worker.
-                    ((System.Windows.Input.ICommand)Z.Get(vm, "BatchDeliveryCommand")).Execute(null);
+                    Z.Execute(vm, "BatchDeliveryCommand");
                     var worker = vm.GetType().GetFields(Z.Any).Where(f => f.FieldType == typeof(System.ComponentModel.BackgroundWorker))
                         .Select(f => (System.ComponentModel.BackgroundWorker)f.GetValue(vm)).First(w => w != null);
                     Assert.True(Z.WaitFor(() => !worker.IsBusy, 30), dialog);
@@ -179,10 +167,10 @@ public class OrderWorkTests
         {
             var trades = StoreTrades(tag, 2);
             // The dialog's view model as AdvancedSearch makes it; OK builds the filter.
-            object dialog = Make("OrderManagement.OrderEditViewModel");
+            object dialog = Z.New("OrderManagement.OrderEditViewModel");
             Z.Set(dialog, "TradeNo", trades[1].TradeNo);
             Z.Set(dialog, "ReceiverMobile", "13800000000");
-            object window = NewWindow();
+            object window = Z.Window();
             Z.Call(dialog, "SaveCommandExecute", window);
             Assert.Equal(true, Z.Get(window, "DialogResult"));
             string filter = (string)Z.Call(dialog, "GetStatusText");
@@ -211,7 +199,7 @@ public class OrderWorkTests
             var trades = StoreTrades(tag, 2);
             Z.Sql("UPDATE trade SET InputTime='2020-03-10 12:00:00' WHERE TradeId=@p0", trades[0].TradeId);
             // The window's view model; the range covers 2020-03-10 only.
-            var vm = (Zenmetra.ViewModels.DeleteTradesViewModel)Make("Zenmetra.ViewModels.DeleteTradesViewModel");
+            var vm = (Zenmetra.ViewModels.DeleteTradesViewModel)Z.New("Zenmetra.ViewModels.DeleteTradesViewModel");
             vm.FromDate = new DateTime(2020, 3, 10);
             vm.ToDate = new DateTime(2020, 3, 11);
 
@@ -252,7 +240,7 @@ public class OrderWorkTests
 
             // 弃用当前物流及跟踪号 opens ImportTradeNo with its view model; the form's numbers are chosen
             // and handed out by its import command.
-            var numbers = (Zenmetra.ViewModels.ImportTradeNoViewModel)Make("Zenmetra.ViewModels.ImportTradeNoViewModel");
+            var numbers = (Zenmetra.ViewModels.ImportTradeNoViewModel)Z.New("Zenmetra.ViewModels.ImportTradeNoViewModel");
             numbers.ImportTradeSelectItem = numbers.DlyForms.Single(f => f.DlyForm == form);
             var chosen = (IList)Z.Get(Z.Get(numbers, "DlyNoListBox"), "SelectedItems");
             foreach (var no in numbers.ImportTradeSelectItem.DlyNoList) chosen.Add(no);
@@ -287,7 +275,7 @@ public class OrderWorkTests
             var trades = StoreTrades(tag, 1);
             // 三方物流订单 opens ThreePlTrade, which makes its view model on its grid.
             var vm = (Zenmetra.ViewModels.ThreePlTradeViewModel)Activator.CreateInstance(typeof(Zenmetra.ViewModels.ThreePlTradeViewModel), Activator.CreateInstance(GridType));
-            var login = (Zenmetra.ViewModels.LoginInfo)Make("Zenmetra.ViewModels.LoginInfo");
+            var login = (Zenmetra.ViewModels.LoginInfo)Z.New("Zenmetra.ViewModels.LoginInfo");
             login.ShopId = 9021;
             vm.ShopsBinding.ShoplistSelectedItem = login;
             // The third tab; its conditions are hidden strings, so it lists the shop's visible trades.
@@ -322,7 +310,7 @@ public class OrderWorkTests
             // XLS through the save dialog (the suggested name) into the grid stand-in's export. The
             // export window (ExportTrades) isn't made here, so the last step, handing it the file
             // name, ends in the view model's own error message after the file is written.
-            Z.Call(Z.Get(export, "ExportCommand"), "Execute", NewWindow());
+            Z.Execute(export, "ExportCommand", Z.Window());
 
             using (var stream = System.IO.File.OpenRead(file))
             {
@@ -357,7 +345,7 @@ public class OrderWorkTests
             object box = Activator.CreateInstance(checkEditType);
             Z.Set(box, "Tag", Enum.Parse(Z.T("Zenmetra.ViewModels.AreaType"), "华南"));
             Z.Set(box, "IsChecked", (bool?)true);
-            Z.Call(Z.Get(vm, "AreaStateCheckCommand"), "Execute", box);
+            Z.Execute(vm, "AreaStateCheckCommand", box);
             Assert.True(provinces[0].IsChecked, page);
             Assert.False(provinces[1].IsChecked, page);
         }
@@ -376,7 +364,7 @@ public class OrderWorkTests
             Z.Call(edit, "LoadEditedFilter");
             Assert.Equal("[TradeNo] = 'x' ", Z.Get(edit, "FilterString"));
             Z.Set(edit, "Caption", caption);
-            Z.Call(edit, "SaveCommandExecute", NewWindow());
+            Z.Call(edit, "SaveCommandExecute", Z.Window());
             Assert.Equal("[TradeNo] = 'x'", Z.Sql("SELECT FilterString FROM listfilter WHERE ListIdent=1 AND Caption=@p0", caption));
 
             // 载入筛选 lists the main trade list's filters.
@@ -399,12 +387,12 @@ public class OrderWorkTests
             Z.Sql("INSERT INTO tradefilter (ShopId, GroupName, IsLeafNode, ParentId, Level) VALUES (9021, @p0, 0, 0, 1)", group);
             WithMainWindowViewModel(() =>
             {
-                var login = (Zenmetra.ViewModels.LoginInfo)Make("Zenmetra.ViewModels.LoginInfo");
+                var login = (Zenmetra.ViewModels.LoginInfo)Z.New("Zenmetra.ViewModels.LoginInfo");
                 login.ShopId = 9021;
                 Z.Set(Z.Get(Z.Get(Z.T("Zenmetra.MainWindow"), "view"), "ShopsBinding"), "ShoplistSelectedItem", login);
                 object page = Page("TradeManagement.TradeListViewModel", new TradeInfo[0]);
                 // 标签 opens the label tree, loaded through the page's trade-filter service.
-                ((System.Windows.Input.ICommand)Z.Get(page, "TradeFilterCommand")).Execute(null);
+                Z.Execute(page, "TradeFilterCommand");
                 Assert.Contains((IEnumerable<object>)Z.Get(page, "LabelTreeNodes"), n => (string)Z.Get(n, "DisplayName") == group);
             });
         }
@@ -426,7 +414,7 @@ public class OrderWorkTests
             // 拣货表 opens PickTable with its view model on the checked trades. Export groups them
             // and builds one table a batch; the workbook's sheet name is a hidden string, which
             // NPOI refuses, so the table is checked before it is written.
-            object vm = Make("TradeExport.TradeExportViewModel");
+            object vm = Z.New("TradeExport.TradeExportViewModel");
             Z.Set(vm, "TradeList", trades);
             Z.Call(vm, "RefreshData");
             Z.Set(vm, "headerLst", Z.Call(vm, "Stata"));
@@ -455,22 +443,22 @@ public class OrderWorkTests
             using (new RefusingServer())
             {
                 // 改运单号 on a Taobao shop: the window makes its view model, the page hands it the shop and trades.
-                var login = (Zenmetra.ViewModels.LoginInfo)Make("Zenmetra.ViewModels.LoginInfo");
+                var login = (Zenmetra.ViewModels.LoginInfo)Z.New("Zenmetra.ViewModels.LoginInfo");
                 login.ShopId = 9021;
                 login.ShopType = "TB";
-                var vm = (Zenmetra.ViewModels.DeliveryResendViewModel)Make("Zenmetra.ViewModels.DeliveryResendViewModel");
+                var vm = (Zenmetra.ViewModels.DeliveryResendViewModel)Z.New("Zenmetra.ViewModels.DeliveryResendViewModel");
                 vm.InitChoice(login, trades);
                 Assert.Contains(vm.DlyCorpList, c => c.TBCode == "C" + tag);
 
                 // One carrier for all, left blank: refused.
                 vm.DlyTypeSelectedIndex = 1;
                 vm.DlyCorpSelectedItem = vm.DlyCorpList[0];
-                Z.Call(vm, "SaveCommandExecute", NewWindow());
+                Z.Call(vm, "SaveCommandExecute", Z.Window());
                 Assert.Equal("OLD", trades[0].DlyCorpCode);
 
                 // A carrier chosen, but the shop is not signed in: stopped before any trade changes.
                 vm.DlyCorpSelectedItem = vm.DlyCorpList.Single(c => c.TBCode == "C" + tag);
-                Z.Call(vm, "SaveCommandExecute", NewWindow());
+                Z.Call(vm, "SaveCommandExecute", Z.Window());
                 Assert.Equal("OLD", trades[0].DlyCorpCode);
                 Assert.False(vm.IsProcessing);
             }

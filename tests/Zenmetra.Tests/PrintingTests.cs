@@ -37,12 +37,6 @@ public class PrintingTests : IDisposable
         return Path.Combine(Zenmetra.Utility.SysConfig.TemplateFilePath, formName + (string)Z.Call(Z.T("Resources2.ResourceLookup"), "GetString2", 42100));
     }
 
-    // A window for the commands that take one (WPF's Window; under Mono the test stand-in).
-    private static object NewWindow()
-    {
-        return Activator.CreateInstance(Type.GetType("System.Windows.Window, PresentationFramework", true));
-    }
-
     // A shop of this test, in the table and in the program's list of logins.
     private ShopInfo Shop()
     {
@@ -114,18 +108,18 @@ public class PrintingTests : IDisposable
             Assert.Contains("\"Count\":1", (string)Z.Sql("SELECT CValue FROM appconfig WHERE CKey='CProPrintSet'"));
 
             // Two trades at the limit of one print: OK asks, and the answer No cancels.
-            var win = NewWindow();
+            var win = Z.Window();
             var output = new StringWriter();
             var console = Console.Out;
             Console.SetOut(output);
-            try { ((System.Windows.Input.ICommand)Z.Get(vm, "SaveCommand")).Execute(win); }
+            try { Z.Execute(vm, "SaveCommand", win); }
             finally { Console.SetOut(console); }
             Assert.Contains("已有2个订单的打印次数达到1次，是否继续？", output.ToString());
             Assert.Equal(false, Z.Get(win, "DialogResult"));
 
             // Adding the unselected partner puts it into the selection the print goes on with.
-            var add = NewWindow();
-            ((System.Windows.Input.ICommand)Z.Get(vm, "LostPrintCommand")).Execute(add);
+            var add = Z.Window();
+            Z.Execute(vm, "LostPrintCommand", add);
             Assert.Equal(true, Z.Get(add, "DialogResult"));
             Assert.Contains(partner, selected);
             Assert.True(partner.IsSelected);
@@ -263,7 +257,7 @@ public class PrintingTests : IDisposable
             Z.Set(vm, "SelectedIndex", 0);
             Z.Call(vm, "Initialize");
             var ok = (System.Windows.Input.ICommand)Z.Get(vm, "SaveAndCloseActivityCommand");
-            var win = NewWindow();
+            var win = Z.Window();
             Assert.False(ok.CanExecute(win));
             Z.Set(vm, "PrinterFHSelectedItem", "p22printer" + id);
             Assert.True(ok.CanExecute(win));
@@ -423,8 +417,7 @@ public class PrintingTests : IDisposable
                 Assert.True(Z.WaitFor(() => Z.Get(Z.Get(Z.Get(vm, "PrintSocketController"), "Socket"), "State").ToString() == "Open", 20));
 
                 // 新版打印预览: the trade goes to the component for a preview of its Cainiao waybill.
-                var button = Enum.Parse(Z.T("Zenmetra.ViewModels.ButtonId"), "NewCnPreview");
-                Z.Call(Z.Get(vm, "ButtonMenuItemClickCommand"), "Execute", button);
+                Z.Click(vm, "NewCnPreview");
                 Assert.True(Z.WaitFor(() => Document(component, t.TradeNo) != null, 20));
                 var request = Newtonsoft.Json.Linq.JObject.Parse(component.Received().Last(m => m.Contains(t.TradeNo)));
                 Assert.True((bool)request["task"]["preview"]);

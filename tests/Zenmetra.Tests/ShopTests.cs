@@ -22,23 +22,13 @@ public class ShopTests
     /// <summary>The shop list's view model as ShopList creates it, on a grid of its own, with the shops reloaded.</summary>
     static object ShopListVM()
     {
-        object vm = Make("ShopManagement3.ShopListViewModel");
+        object vm = Z.New("ShopManagement3.ShopListViewModel");
         Z.Call(vm, "SetShopGrid", Grid());
         ((ICommand)Z.Call(vm, "GetRefreshCommand")).Execute(null);
         return vm;
     }
 
     /// <summary>A view model of 007 through its instance constructor (Z.New would also match a static one).</summary>
-    static object Make(string type)
-    {
-        return Activator.CreateInstance(Z.T(type), true);
-    }
-
-    static object Window()
-    {
-        return Activator.CreateInstance(Type.GetType("System.Windows.Window, PresentationFramework, Version=4.0.0.0, Culture=neutral, PublicKeyToken=31bf3856ad364e35", true));
-    }
-
     static object Grid()
     {
         return Activator.CreateInstance(Type.GetType("DevExpress.Xpf.Grid.GridControl, DevExpress", true));
@@ -71,12 +61,12 @@ public class ShopTests
             object vm = ShopListVM();
             Assert.Same(Find(vm, p + "b"), ((IList)Z.Get(vm, "ShopList"))[1]);
 
-            ((ICommand)Z.Get(vm, "UpMoveCommand")).Execute(Find(vm, p + "b"));
+            Z.Execute(vm, "UpMoveCommand", Find(vm, p + "b"));
             Func<int, int> order = id => Convert.ToInt32(Z.Sql("SELECT OrderByNo FROM shop WHERE ShopId=@p0", id));
             Assert.True(order(second) < order(first));
             Assert.Same(Find(vm, p + "b"), ((IList)Z.Get(vm, "ShopList"))[0]);
 
-            ((ICommand)Z.Get(vm, "DownMoveCommand")).Execute(Find(vm, p + "b"));
+            Z.Execute(vm, "DownMoveCommand", Find(vm, p + "b"));
             Assert.True(order(first) < order(second));
         }
         finally
@@ -100,7 +90,7 @@ public class ShopTests
             Z.Set(login, "ShopCity", p + "C");
 
             // As ShopEdit(ActionType.Edit, shop) makes it: the action, the shop, then InitializeView.
-            object vm = Make("ShopManagement4.ShopEditViewModel");
+            object vm = Z.New("ShopManagement4.ShopEditViewModel");
             Z.Call(vm, "SetActionType", Enum.Parse(Z.T("Zenmetra.ViewModels.ActionType"), "Edit"));
             Z.Set(vm, "ShopInfo", login);
             Z.Call(vm, "InitializeView");
@@ -115,8 +105,8 @@ public class ShopTests
             Z.Set(login, "SenderName", "Sender");
             Z.Set(login, "SenderMobile", "13800000000");
             Z.Set(vm, "BlackBuyers", "buyer1 buyer2");
-            object window = Window();
-            ((ICommand)Z.Get(vm, "SaveCommand")).Execute(window);
+            object window = Z.Window();
+            Z.Execute(vm, "SaveCommand", window);
             Assert.Equal(true, Z.Get(window, "DialogResult"));
 
             var row = Z.Rows("SELECT * FROM shop WHERE ShopId=@p0", id).Rows[0];
@@ -147,14 +137,14 @@ public class ShopTests
             object vm = ShopListVM();
             object grid = Grid();
             // Nothing selected: a message, nothing deleted.
-            ((ICommand)Z.Get(vm, "DeleteObjectCommand")).Execute(grid);
+            Z.Execute(vm, "DeleteObjectCommand", grid);
             Assert.NotNull(Find(vm, p));
 
             Z.Set(grid, "SelectedItem", Find(vm, p));
             try
             {
                 // The stand-in message box answers OK to "delete?".
-                ((ICommand)Z.Get(vm, "DeleteObjectCommand")).Execute(grid);
+                Z.Execute(vm, "DeleteObjectCommand", grid);
             }
             catch (NullReferenceException)
             {
@@ -183,7 +173,7 @@ public class ShopTests
             Z.Sql("UPDATE shop SET RefreshTime=@p0 WHERE ShopId=@p1", DateTime.Now.AddDays(-30), id);
             Shops(id);
             object vm = viewModel(p);
-            object window = Window();
+            object window = Z.Window();
             store(vm, window, p);
             Assert.Equal(true, Z.Get(window, "DialogResult"));
             var row = Z.Rows("SELECT * FROM shop WHERE ShopId=@p0", id).Rows[0];
@@ -284,7 +274,7 @@ public class ShopTests
     {
         // The ECShop window's view model is the matrix sign-in under the ECShop code, which is a
         // hidden string (empty here): its shops are stored under that empty type.
-        SignInRefreshesShop("", p => Make("Zenmetra.ViewModels.LoginMatrixEcshopViewModel"), (vm, window, p) =>
+        SignInRefreshesShop("", p => Z.New("Zenmetra.ViewModels.LoginMatrixEcshopViewModel"), (vm, window, p) =>
         {
             object session = Activator.CreateInstance(Type.GetType("Zenmetra.Common.Models.SellerSession, Zenmetra.Common.Models", true));
             Z.Set(session, "SellerNick", p);
@@ -300,8 +290,8 @@ public class ShopTests
     [Fact]
     public void ShopList_KeepsTheNewestDownloadErrorsFirstAndClearsAfterTwentyOne()
     {
-        object vm = Make("ShopManagement3.ShopListViewModel");
-        object shop = Make("Zenmetra.ViewModels.LoginInfo");
+        object vm = Z.New("ShopManagement3.ShopListViewModel");
+        object shop = Z.New("Zenmetra.ViewModels.LoginInfo");
         Z.Set(shop, "ShopIdent", "err-shop");
         // A sync job's failure callback, as DownloadOrders wires it to TradeListRequested.
         for (int i = 1; i <= 22; i++)
@@ -328,7 +318,7 @@ public class ShopTests
                 object vm = Activator.CreateInstance(Z.T("Zenmetra.ViewModels.LoginTaoBaoV2ViewModel"), new object[] { null });
                 Z.Set(vm, "ShopType", "TaoBao");
                 Z.Set(vm, "SellerNick", p);
-                object window = Window();
+                object window = Z.Window();
                 Z.Call(vm, "LoadShop", window, "tb-access", 4242L, 77L, "tb-token");
                 // The vendor's key service refuses, so the shop is not stored and the window stays open.
                 lock (vendor.Requests) Assert.NotEmpty(vendor.Requests);
@@ -352,7 +342,7 @@ public class ShopTests
             Z.Set(vm, "ShopType", "Zhe800");
             Z.Call(vm, "SetShopIdent", p);
             // The shop is stored, then its editor (ShopEdit) opens; nobody answers it here.
-            var window = Window();
+            var window = Z.Window();
             Z.Call(vm, "SaveShop", window, "zhe800-session", 4242L);
             Assert.Equal(true, Z.Get(window, "DialogResult"));
             var row = Z.Rows("SELECT * FROM shop WHERE ShopType='Zhe800' AND ShopIdent=@p0", p).Rows[0];

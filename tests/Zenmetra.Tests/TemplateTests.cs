@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Windows.Input;
 using Xunit;
 using Zenmetra.Models;
 using Zenmetra.Utility;
@@ -29,11 +28,6 @@ public class TemplateTests
         return Path.Combine(SysConfig.TemplateFilePath, formName + (string)Z.Call(Z.T("Resources2.ResourceLookup"), "GetString2", 42100));
     }
 
-    static object Window()
-    {
-        return Activator.CreateInstance(Type.GetType("System.Windows.Window, PresentationFramework", true));
-    }
-
     static object Grid(object dataContext, IList items)
     {
         object grid = Activator.CreateInstance(Type.GetType("DevExpress.Xpf.Grid.GridControl, DevExpress", true));
@@ -47,20 +41,9 @@ public class TemplateTests
         return items.Cast<object>().FirstOrDefault(i => Equals(Z.Get(i, member), value));
     }
 
-    static void Execute(object vm, string command, object parameter = null)
-    {
-        ((ICommand)Z.Get(vm, command)).Execute(parameter);
-    }
-
-    /// <summary>An object of 007 through its instance constructor without arguments (Z.New would also match the static one).</summary>
-    static object Make(string type)
-    {
-        return Activator.CreateInstance(Z.T(type), true);
-    }
-
     static object Login(int shopId)
     {
-        object login = Make("Zenmetra.ViewModels.LoginInfo");
+        object login = Z.New("Zenmetra.ViewModels.LoginInfo");
         Z.Set(login, "ShopId", shopId);
         return login;
     }
@@ -87,12 +70,12 @@ public class TemplateTests
 
             // Copying a template refuses a new name that a template file already has (it looked for *.tdpt).
             object copy = Z.New("Zenmetra.ViewModels.InputCopyTemplateNameViewModel", name + "x");
-            object window = Window();
+            object window = Z.Window();
             Z.Set(copy, "InputTemplateName", name);
-            Execute(copy, "SaveCommand", window);
+            Z.Execute(copy, "SaveCommand", window);
             Assert.Null(Z.Get(window, "DialogResult"));
             Z.Set(copy, "InputTemplateName", name + "x");
-            Execute(copy, "SaveCommand", window);
+            Z.Execute(copy, "SaveCommand", window);
             Assert.Equal(true, Z.Get(window, "DialogResult"));
         }
         finally
@@ -161,23 +144,23 @@ public class TemplateTests
             object activity = Z.Get(add, "DlyCorpActivity");
             Z.Set(activity, "Name", " " + name + " ");
             Z.Set(activity, "TBCode", "T" + name);
-            object window = Window();
-            Execute(add, "SaveCommand", window);
+            object window = Z.Window();
+            Z.Execute(add, "SaveCommand", window);
             Assert.Equal(true, Z.Get(window, "DialogResult"));
             var added = (DlyCorpInfo)Z.Get(add, "DlyCorpInfo");
             Assert.True(added.CorpId > 0);
             Assert.Equal(name, Z.Sql("SELECT Name FROM dlycorp WHERE CorpId=@p0", added.CorpId));
 
             // The courier list opens with it; editing it through the same dialog stores the new name.
-            object list = Make("CorpInfoEditor.CorpInfoViewModel");
+            object list = Z.New("CorpInfoEditor.CorpInfoViewModel");
             var listed = (DlyCorpInfo)Find((IEnumerable)Z.Get(list, "DlyCorp"), "CorpId", added.CorpId);
             Assert.Equal("T" + name, listed.TBCode);
             object edit = Z.New("DlyCorpDialogs.DlyCorpEditViewModel", Enum.Parse((Type)action, "Edit"), listed);
             Assert.Equal(name, Z.Get(Z.Get(edit, "DlyCorpActivity"), "Name"));
             Z.Set(Z.Get(edit, "DlyCorpActivity"), "Name", name + "e");
-            Execute(edit, "SaveCommand", Window());
+            Z.Execute(edit, "SaveCommand", Z.Window());
             Assert.Equal(name + "e", Z.Sql("SELECT Name FROM dlycorp WHERE CorpId=@p0", added.CorpId));
-            Assert.NotNull(Find((IEnumerable)Z.Get(Make("CorpInfoEditor.CorpInfoViewModel"), "DlyCorp"), "Name", name + "e"));
+            Assert.NotNull(Find((IEnumerable)Z.Get(Z.New("CorpInfoEditor.CorpInfoViewModel"), "DlyCorp"), "Name", name + "e"));
         }
         finally
         {
@@ -193,14 +176,14 @@ public class TemplateTests
         int id = Convert.ToInt32(Z.Sql("SELECT GoodId FROM goods WHERE ItemCode=@p0", code));
         try
         {
-            object vm = Make("Zenmetra.ViewModels.GoodsShortNameViewModel");
+            object vm = Z.New("Zenmetra.ViewModels.GoodsShortNameViewModel");
             var good = new GoodsInfo { GoodId = id, ItemCode = code, ShortName = "红色大号" + code, IsSelected = true };
             var goods = new System.Collections.ObjectModel.ObservableCollection<GoodsInfo> { good };
             Z.Set(vm, "GcFilterList", goods);
             Z.Set(vm, "GcFilter", Grid(vm, goods));
             Z.Set(vm, "MenoFiltertext", " 大号 ");
             // The search button: the filter words are taken out of the ticked goods' short names, in the background.
-            Execute(vm, "ListUpdateCommand");
+            Z.Execute(vm, "ListUpdateCommand");
             Assert.True(Z.WaitFor(() => (string)Z.Sql("SELECT ShortName FROM goods WHERE GoodId=@p0", id) == "红色" + code, 30));
             Assert.Equal("大号", Z.Get(vm, "MenoFiltertext"));
         }
@@ -225,13 +208,13 @@ public class TemplateTests
             object binding = Z.Get(add, "RegionBingding");
             Z.Set(binding, "SelectedState", Find((IEnumerable)Z.Get(binding, "States"), "Name", province));
             Z.Set(add, "MDListSelectedItem", new UserDlyFormsInfo { FormName = "f" + province });
-            object window = Window();
-            Execute(add, "SaveCommand", window);
+            object window = Z.Window();
+            Z.Execute(add, "SaveCommand", window);
             Assert.Equal(true, Z.Get(window, "DialogResult"));
             Assert.True(rule.ID > 0);
 
             // The rules window lists it; editing it through the same dialog stores the new priority.
-            object rules = Make("Zenmetra.ViewModels.ShowRulesViewModel");
+            object rules = Z.New("Zenmetra.ViewModels.ShowRulesViewModel");
             Z.Call(rules, "Init");
             var listed = (RulesInfo)Find((IEnumerable)Z.Get(rules, "RulesList"), "ID", rule.ID);
             Assert.Equal("不送", listed.NoSendAdd);
@@ -239,7 +222,7 @@ public class TemplateTests
             object edit = Z.New("RulesEditor.RulesEditViewModel", Enum.Parse(action, "Edit"), 0, listed);
             Z.Set(edit, "MDListSelectedItem", new UserDlyFormsInfo { FormName = "f" + province });
             listed.Priority = 7;
-            Execute(edit, "SaveCommand", Window());
+            Z.Execute(edit, "SaveCommand", Z.Window());
             Assert.Equal(7, Convert.ToInt32(Z.Sql("SELECT Priority FROM rules WHERE ID=@p0", rule.ID)));
 
             // Export writes one line a rule, in the columns the import reads back.
@@ -263,17 +246,17 @@ public class TemplateTests
         try
         {
             object login = Login(shopId);
-            object vm = Make("ShopManagement2.ShopSettingsViewModel");
+            object vm = Z.New("ShopManagement2.ShopSettingsViewModel");
             Z.Set(Z.Get(vm, "ShoplistBinding"), "ShoplistSelectedItem", login);
             Z.Set(vm, "IsGPName", true);
             Z.Set(vm, "IsMemoPrintNo", true);
             Z.Set(vm, "MemoFiltering", "过滤");
-            Execute(vm, "SaveActivityCommand", Window());
+            Z.Execute(vm, "SaveActivityCommand", Z.Window());
             Assert.Equal("1", Z.Sql("SELECT CValue FROM appconfig WHERE ShopId=@p0 AND CKey='IsGPName'", shopId));
 
-            object again = Make("ShopManagement2.ShopSettingsViewModel");
+            object again = Z.New("ShopManagement2.ShopSettingsViewModel");
             Z.Set(Z.Get(again, "ShoplistBinding"), "ShoplistSelectedItem", login);
-            Execute(again, "ShopChangedCommand");
+            Z.Execute(again, "ShopChangedCommand");
             Assert.True((bool)Z.Get(again, "IsGPName"));
             Assert.True((bool)Z.Get(again, "IsMemoPrintNo"));
             Assert.False((bool)Z.Get(again, "IsGPBn"));
@@ -292,14 +275,14 @@ public class TemplateTests
         string account = Unique("ems");
         try
         {
-            object vm = Make("AccountSettings.AccountViewModel");
+            object vm = Z.New("AccountSettings.AccountViewModel");
             Z.Set(vm, "SysAccount", " " + account + " ");
             Z.Set(vm, "Password", "pw");
             Z.Set(vm, "IsPrintItemsThat", true);
-            Execute(vm, "SaveActivityCommand", Window());
+            Z.Execute(vm, "SaveActivityCommand", Z.Window());
             Assert.Contains(account, (string)Z.Sql("SELECT CValue FROM appconfig WHERE CKey=@p0", "C配置信息"));
 
-            object again = Make("AccountSettings.AccountViewModel");
+            object again = Z.New("AccountSettings.AccountViewModel");
             Z.Call(again, "Initialize");
             Assert.Equal(account, Z.Get(again, "SysAccount"));
             Assert.True((bool)Z.Get(again, "IsPrintItemsThat"));
@@ -318,7 +301,7 @@ public class TemplateTests
         Z.Sql("INSERT INTO dzmddlybillnoguid (DlyBillNoGuid, DlyBillNo, TBCode, ShopID, CreateTime) VALUES (@p0, @p1, 'ZTO', 0, NOW())", "g" + number, number);
         try
         {
-            object vm = Make("BillNoDelivery.DzmdDlyBillNoViewModel");
+            object vm = Z.New("BillNoDelivery.DzmdDlyBillNoViewModel");
             Z.Call(vm, "LoadBillNos");
             object listed = Find((IEnumerable)Z.Get(vm, "DzmdDlyBillNoList"), "DlyBillNo", number);
             Assert.NotNull(listed);
@@ -345,8 +328,8 @@ public class TemplateTests
             using (var component = new CloudPrintComponent())
             {
                 // As TemplateManage makes it; 刷新 lists the template, numbered after the highest.
-                object vm = Make("Zenmetra.ViewModels.TemplateManageViewModel");
-                Execute(vm, "RefreshCommand");
+                object vm = Z.New("Zenmetra.ViewModels.TemplateManageViewModel");
+                Z.Execute(vm, "RefreshCommand");
                 var list = (IList<UserDlyFormsInfo>)Z.Get(vm, "UserDlyFormsList");
                 var listed = list.Single(f => f.FormName == name);
                 Assert.Equal(Convert.ToInt32(Z.Sql("SELECT MAX(IndexID) FROM userdlyforms")), Convert.ToInt32(Z.Sql("SELECT IndexID FROM userdlyforms WHERE FormName=@p0", name)));
@@ -358,7 +341,7 @@ public class TemplateTests
                 object grid = Grid(vm, (IList)list);
                 Z.Set(vm, "GcTemplate", grid);
                 Assert.True(Z.WaitFor(() => Z.Get(Z.Get(Z.Get(vm, "ws"), "Socket"), "State").ToString() == "Open", 20));
-                Execute(vm, "SetPrinterCommand");
+                Z.Execute(vm, "SetPrinterCommand");
                 Assert.True(Z.WaitFor(() => component.Received().Any(m => m.Contains("p" + name)), 20));
                 var set = Newtonsoft.Json.Linq.JObject.Parse(component.Received().Single(m => m.Contains("p" + name)));
                 Assert.Equal("printer.set", (string)set["cmd"]);
@@ -367,14 +350,14 @@ public class TemplateTests
 
                 // 导出 reads the ticked template from its file and asks where to save it: the save dialog accepts the
                 // name it suggests, which is a hidden string (empty here), and the archive can't be created there.
-                var refused = Assert.Throws<ArgumentException>(() => Execute(vm, "ExportCommand"));
+                var refused = Assert.Throws<ArgumentException>(() => Z.Execute(vm, "ExportCommand"));
                 Assert.Contains("ZipPrintTemplates", refused.StackTrace);
 
                 // 删除 the highlighted template, confirmed: its row is marked deleted, its file is gone, it leaves the
                 // list, and the print path no longer finds it.
                 Z.Set(grid, "SelectedItem", listed);
                 ((IList)Z.Get(grid, "SelectedItems")).Add(listed);
-                Execute(vm, "DeleteTemplateCommand");
+                Z.Execute(vm, "DeleteTemplateCommand");
                 Assert.Equal(1, Convert.ToInt32(Z.Sql("SELECT DeleteStatus FROM userdlyforms WHERE FormName=@p0", name)));
                 Assert.False(File.Exists(TemplateFile(name)));
                 Assert.DoesNotContain(((IList<UserDlyFormsInfo>)Z.Get(vm, "UserDlyFormsList")), f => f.FormName == name);
@@ -402,11 +385,11 @@ public class TemplateTests
         try
         {
             // As DeliveryBillSetting opens it, with the shop chosen in its shop box.
-            object vm = Make("Zenmetra.ViewModels.DeliveryBillSettingViewModel");
+            object vm = Z.New("Zenmetra.ViewModels.DeliveryBillSettingViewModel");
             Z.Set(Z.Get(vm, "ShoplistBinding"), "ShoplistSelectedItem", Login(shopId));
             // Choosing the shop reads its texts and its stored bill setting, then ticks the option lists by label:
             // the first label it ticks ("交易号") is on no item of the lists (they carry "显示交易订单号", ...), so it stops there.
-            var stop = Assert.Throws<NullReferenceException>(() => Execute(vm, "ShopChangedCommand"));
+            var stop = Assert.Throws<NullReferenceException>(() => Z.Execute(vm, "ShopChangedCommand"));
             Assert.Contains("SetNamedItemChecked", stop.StackTrace);
             Assert.Contains("ApplyShopInfo", stop.StackTrace);
             Assert.Equal("invoiceTitle" + text, Z.Get(vm, "InvoiceTitle"));
@@ -418,7 +401,7 @@ public class TemplateTests
             // Saving writes the texts under hidden keys and stops at the first option it reads by a hidden name
             // (the order number's), before the bill setting row is written.
             Z.Set(vm, "PageTypeSelectedIndex", 0);
-            stop = Assert.Throws<NullReferenceException>(() => Execute(vm, "SaveCommand", Window()));
+            stop = Assert.Throws<NullReferenceException>(() => Z.Execute(vm, "SaveCommand", Z.Window()));
             Assert.Contains("IsNamedItemChecked", stop.StackTrace);
             Assert.Contains("TrySaveBillSettings", stop.StackTrace);
             Assert.Equal("3", Z.Sql("SELECT PaperType FROM deliverybillsetting WHERE ShopId=@p0", shopId));

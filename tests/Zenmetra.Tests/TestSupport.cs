@@ -50,10 +50,28 @@ public static class Z
         }
     }
 
-    /// <summary>Creates an object of 007 through any constructor that fits the arguments.</summary>
+    /// <summary>Creates an object of 007 through any instance constructor that fits the arguments.</summary>
     public static object New(string type, params object[] args)
     {
-        return Activator.CreateInstance(T(type), Any, null, args, null);
+        return Activator.CreateInstance(T(type), BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance, null, args, null);
+    }
+
+    /// <summary>A plain window of the WPF stand-in, to own dialogs and view models.</summary>
+    public static object Window()
+    {
+        return Activator.CreateInstance(Type.GetType("System.Windows.Window, PresentationFramework", true));
+    }
+
+    /// <summary>Runs a command of a view model, as a bound control does.</summary>
+    public static void Execute(object vm, string command, object parameter = null)
+    {
+        ((System.Windows.Input.ICommand)Get(vm, command)).Execute(parameter);
+    }
+
+    /// <summary>A toolbar or menu item of a page: its ButtonId through the page's ButtonMenuItemClickCommand.</summary>
+    public static void Click(object vm, string buttonId)
+    {
+        Call(Get(vm, "ButtonMenuItemClickCommand"), "Execute", Enum.Parse(T("Zenmetra.ViewModels.ButtonId"), buttonId));
     }
 
     public static object Call(object target, string method, params object[] args)
