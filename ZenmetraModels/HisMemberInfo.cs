@@ -19,6 +19,7 @@ namespace Zenmetra.Models
         public string MemberEmail { set; get; } = "";
         public double MemberExp { set; get; }
         public DateTime MemberFirstBuyTime { set; get; }
+        public int MemberGoodsNum { set; get; }
         public int MemberId { set; get; }
         public string MemberIdent { set; get; } = "";
         public double MemberIntegral { set; get; }
@@ -42,6 +43,7 @@ namespace Zenmetra.Models
         public int ShopId { set; get; }
         public string ShopIdent { set; get; } = "";
         public string MemberLastBuyTimeText { get { return MemberLastBuyTime.ToString("yyyy-MM-dd HH:mm:ss"); } }
+        public string MemberTypeText { get { return ShopTypeInfo.ShopType2Cn(MemberType); } }
         public string IMImage { set; get; } = "";
         public int SendTimes { set; get; }
         public bool IsSendSMS { set; get; }

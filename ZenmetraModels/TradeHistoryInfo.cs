@@ -70,6 +70,12 @@ namespace Zenmetra.Models
         public string TypeDesc { set; get; } = "";
         public bool Visible { set; get; }
         public string WuliuId { set; get; } = "";
+
+        // Not columns of table TradeHistory: the history and member pages' grids show them.
+        public string LastUpdateTimeText { get { return LastUpdateTime.ToString("yyyy-MM-dd HH:mm:ss"); } }
+        public string EndTimeText { get { return EndTime.ToString("yyyy-MM-dd HH:mm:ss"); } }
+        public string PayTimeText { get { return PayTime.ToString("yyyy-MM-dd HH:mm:ss"); } }
+        public string ConsignTimeText { get { return ConsignTime.ToString("yyyy-MM-dd HH:mm:ss"); } }
         public List<OrderHistoryInfo> OrderList { set; get; }
     }
 }

@@ -97,6 +97,11 @@ namespace Zenmetra.Models
         // Not columns of table Trade: filled and read by the program's views, printing and imports.
         public string OrderGoodsDesc { set; get; } = "";
         public string CreateTimeText { get { return CreateTime.ToString("yyyy-MM-dd HH:mm:ss"); } }
+        public string PayTimeText { get { return PayTime.ToString("yyyy-MM-dd HH:mm:ss"); } }
+        public string LastUpdateTimeText { get { return LastUpdateTime.ToString("yyyy-MM-dd HH:mm:ss"); } }
+        public string EndTimeText { get { return EndTime.ToString("yyyy-MM-dd HH:mm:ss"); } }
+        public string ConsignTimeText { get { return ConsignTime.ToString("yyyy-MM-dd HH:mm:ss"); } }
+        public string ShopTypeText { get { return ShopTypeInfo.ShopType2Cn(ShopType); } }
         public double TotalPostFee { set; get; }
         public DzmdDlyBillNoInfo DzmdDlyBillNoInfo { set; get; }
         public string ShippingBranchCode { set; get; } = "";

@@ -708,6 +708,8 @@ namespace Zenmetra.DAL
                         model.MemberExp = Convert.ToDouble(row["MemberExp"].ToString());
                     if (row["MemberOrderNum"] != null && row["MemberOrderNum"].ToString() != "")
                         model.MemberOrderNum = Convert.ToInt32(row["MemberOrderNum"].ToString());
+                    if (row["MemberGoodsNum"] != null && row["MemberGoodsNum"].ToString() != "")
+                        model.MemberGoodsNum = Convert.ToInt32(row["MemberGoodsNum"].ToString());
                     if (row["MemberBuyFrequencyOneWeek"] != null && row["MemberBuyFrequencyOneWeek"].ToString() != "")
                         model.MemberBuyFrequencyOneWeek = Convert.ToInt32(row["MemberBuyFrequencyOneWeek"].ToString());
                     if (row["MemberBuyFrequencyOneMonth"] != null && row["MemberBuyFrequencyOneMonth"].ToString() != "")

@@ -1117,6 +1117,7 @@ namespace ShopManagement3
             LoginInfo loginInfo = (LoginInfo)c.ShopInfo;
             loginInfo.DownloadStatus = (string)c.DownloadStatus;
             loginInfo.LastDownloadTrade = DateTime.Now;
+            loginInfo.RaisePropertyChanged("LastDownloadTrade");
             // This status differs from the downloading status, so the shop can be downloaded
             // again. It is also persisted through UpdateByTime together with LastDownloadTrade.
             loginInfo.Status = GetResourceString(83588);

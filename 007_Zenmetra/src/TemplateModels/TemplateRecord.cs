@@ -6,8 +6,8 @@ using System.Security;
 namespace TemplateModels
 {
     /// <summary>
-    /// Record of one template's id, times, file size and download count. Only DownloadTimes raises
-    /// PropertyChanged; the other setters store their value silently.
+    /// Record of one template's id, times, file size and download count. Only DownloadTime and
+    /// DownloadTimes raise PropertyChanged; the other setters store their value silently.
     /// </summary>
     internal class TemplateRecord : INotifyPropertyChanged
     {
@@ -140,6 +140,7 @@ namespace TemplateModels
             {
 
                 downloadTime = value;
+                OnPropertyChanged("DownloadTime");
             }
         }
 
@@ -165,7 +166,7 @@ namespace TemplateModels
 
                 downloadTimes = value;
 
-                OnPropertyChanged("ffff");
+                OnPropertyChanged("DownloadTimes");
             }
         }
 

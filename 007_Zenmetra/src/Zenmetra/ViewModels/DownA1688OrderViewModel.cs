@@ -660,9 +660,7 @@ namespace Zenmetra.ViewModels
         {
             Hours = new ObservableCollection<string>();
             Minute = new ObservableCollection<string>();
-            // This is assigned to the field, so no change notification is raised for Seconds. The
-            // Seconds getter still returns the new list.
-            _Seconds = new ObservableCollection<string>();
+            Seconds = new ObservableCollection<string>();
             ToHours = new ObservableCollection<string>();
             ToMinute = new ObservableCollection<string>();
             // ToHours and ToMinute stop at the current hour and minute so the end time cannot be
@@ -698,11 +696,9 @@ namespace Zenmetra.ViewModels
             FromSecondsSelectIndex = curDate.Second;
 
             ToDate = curDate;
-            // These are written to the fields, so no change notification is raised for the end
-            // time here.
-            _ToTimeSelectIndex = curDate.Hour;
-            _ToTimeMinuteSelectIndex = curDate.Minute;
-            _ToTimeSecondsSelectIndex = 59;
+            ToTimeSelectIndex = curDate.Hour;
+            ToTimeMinuteSelectIndex = curDate.Minute;
+            ToTimeSecondsSelectIndex = 59;
 
             DateTime minDate = curDate.AddDays(-days);
             FromDate = curDate.AddDays(-7);

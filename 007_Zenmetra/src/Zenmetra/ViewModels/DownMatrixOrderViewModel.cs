@@ -145,7 +145,7 @@ namespace Zenmetra.ViewModels
                 if (fromDateMaxValue != value)
                 {
                     fromDateMaxValue = value;
-                    RaisePropertyChanged("FromDate");
+                    RaisePropertyChanged("FromDateMaxValue");
                 }
             }
         }
@@ -161,7 +161,7 @@ namespace Zenmetra.ViewModels
                 if (fromDateMinValue != value)
                 {
                     fromDateMinValue = value;
-                    RaisePropertyChanged("FromDate");
+                    RaisePropertyChanged("FromDateMinValue");
                 }
             }
         }
@@ -193,7 +193,7 @@ namespace Zenmetra.ViewModels
                 if (toDateMaxValue != value)
                 {
                     toDateMaxValue = value;
-                    RaisePropertyChanged("ToDate");
+                    RaisePropertyChanged("ToDateMaxValue");
                 }
             }
         }
@@ -209,7 +209,7 @@ namespace Zenmetra.ViewModels
                 if (toDateMinValue != value)
                 {
                     toDateMinValue = value;
-                    RaisePropertyChanged("ToDate");
+                    RaisePropertyChanged("ToDateMinValue");
                 }
             }
         }
@@ -269,7 +269,7 @@ namespace Zenmetra.ViewModels
                 if (fromTimeSelectIndex != value)
                 {
                     fromTimeSelectIndex = value;
-                    RaisePropertyChanged("FromTime");
+                    RaisePropertyChanged("FromTimeSelectIndex");
                 }
             }
         }

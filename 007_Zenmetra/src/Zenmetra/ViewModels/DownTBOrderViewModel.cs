@@ -827,9 +827,7 @@ namespace Zenmetra.ViewModels
         {
             this.Hours = new ObservableCollection<string>();
             this.Minute = new ObservableCollection<string>();
-            // Assigned through the field, so no "Seconds" change notification is raised; the list
-            // is then filled through the property.
-            this.mSeconds = new ObservableCollection<string>();
+            this.Seconds = new ObservableCollection<string>();
             this.ToHours = new ObservableCollection<string>();
             this.ToMinute = new ObservableCollection<string>();
             DateTime now = GetCurrentTime();
@@ -866,12 +864,10 @@ namespace Zenmetra.ViewModels
             this.FromMinuteSelectIndex = now.Minute;
             this.FromSecondsSelectIndex = now.Second;
             this.ToDate = now;
-            // These write the backing fields directly, so no change notification is raised for the
-            // end time indexes here. The end seconds are fixed at 59, so the end time includes its
-            // whole minute.
-            this.mToTimeSelectIndex = now.Hour;
-            this.mToTimeMinuteSelectIndex = now.Minute;
-            this.mToTimeSecondsSelectIndex = 59;
+            // The end seconds are fixed at 59, so the end time includes its whole minute.
+            this.ToTimeSelectIndex = now.Hour;
+            this.ToTimeMinuteSelectIndex = now.Minute;
+            this.ToTimeSecondsSelectIndex = 59;
             DateTime minDate = now.AddDays(-maxDays);
             this.FromDate = now.AddDays(-7);
             this.FromDateMinValue = minDate;

@@ -300,7 +300,9 @@ namespace Zenmetra.ViewModels
             set
             {
                 // Stores the value in the shared cache for this ShopId. Storing true is what lets
-                // the getter check again after a cached false.
+                // the getter check again after a cached false. Only a change is raised: the getter
+                // sets IsOnline itself, and the list re-reads the getter on each notification.
+                bool changed = isOnline != value;
                 isOnline = value;
                 if (isOnlineDic.ContainsKey(this.ShopId))
                 {
@@ -309,6 +311,10 @@ namespace Zenmetra.ViewModels
                 else
                 {
                     isOnlineDic.TryAdd(this.ShopId, isOnline);
+                }
+                if (changed)
+                {
+                    this.RaisePropertyChanged("IsOnline");
                 }
             }
         }
@@ -372,7 +378,7 @@ namespace Zenmetra.ViewModels
                 if (status != value)
                 {
                     status = value;
-                    this.RaisePropertyChanged("StatusText");
+                    this.RaisePropertyChanged("Status");
                 }
             }
         }
