@@ -1,5 +1,7 @@
 using System;
 using System.Collections;
+using System.Linq;
+using Newtonsoft.Json.Linq;
 using System.Reflection;
 using Xunit;
 
@@ -113,6 +115,40 @@ public class MainWindowTests
             Assert.Equal(1, Z.Get(again, "PrepaidDepositSelectedIndex"));
             Assert.Equal(0, Z.Get(again, "CODSelectedIndex"));
             Assert.Equal(1, Z.Get(again, "GridFontSizeIndex"));
+        });
+    }
+
+    [Fact]
+    public void Settings_LogoCheckAsksThePrintComponent_AndSavesThePrintersOnItsAnswer()
+    {
+        WithSettings(new[] { "Printers" }, () =>
+        {
+            string name = "p9" + Guid.NewGuid().ToString("N").Substring(0, 10);
+            Z.Sql("DELETE FROM appconfig WHERE CKey='CPrinters'");
+            Z.Sql("INSERT INTO appconfig (CKey, CValue, ShopId) VALUES ('CPrinters', @p0, -100)", "[{\"Name\":\"" + name + "\"}]");
+            Func<JToken> saved = () => JArray.Parse((string)Z.Sql("SELECT CValue FROM appconfig WHERE CKey='CPrinters'")).Single(p => (string)p["Name"] == name);
+            using (var component = new CloudPrintComponent())
+            {
+                // As SetParams opens it: created, then Init reads the saved printers and chooses the first.
+                object vm = Activator.CreateInstance(Z.T("Zenmetra.ViewModels.SetParamsViewModel"));
+                Z.Call(vm, "Init");
+                Assert.True(Z.WaitFor(() => Z.Get(Z.Get(Z.Get(vm, "webSocketController"), "Socket"), "State").ToString() == "Open", 20));
+
+                // 头部Logo ticked: the chosen printer's logos go to the print component.
+                Z.Set(vm, "TopLogo", true);
+                Z.Execute(vm, "LogoCheckedCommand");
+                Assert.True(Z.WaitFor(() => component.Received().Any(m => m.Contains(name)), 20));
+                var set = JObject.Parse(component.Received().Single(m => m.Contains(name)));
+                Assert.Equal("printer.set", (string)set["cmd"]);
+                Assert.True((bool)set["printer"]["needTopLogo"]);
+                Assert.False((bool)set["printer"]["needBottomLogo"]);
+                Assert.False((bool)saved()["IsShopTopLogo"]);
+
+                // On the component's answer the printers are saved with the logo.
+                component.Answer("{\"cmd\":\"printer.set\",\"requestID\":\"" + (string)set["requestID"] + "\",\"status\":\"success\"}");
+                Assert.True(Z.WaitFor(() => (bool)saved()["IsShopTopLogo"], 20));
+                Assert.False((bool)saved()["IsShopBottomLogo"]);
+            }
         });
     }
 

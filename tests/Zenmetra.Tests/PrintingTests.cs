@@ -434,7 +434,7 @@ public class PrintingTests : IDisposable
 /// <summary>
 /// Stands for the cloud-print component (the local print client, which listens on 127.0.0.1:20250, where the
 /// program's print controller connects): a plain WebSocket server that takes each connection and keeps the text
-/// messages it gets. It answers nothing.
+/// messages it gets. It answers only what a test hands to Answer.
 /// </summary>
 public sealed class CloudPrintComponent : IDisposable
 {
@@ -462,6 +462,17 @@ public sealed class CloudPrintComponent : IDisposable
     public List<string> Received()
     {
         lock (messages) return new List<string>(messages);
+    }
+
+    /// <summary>Sends a text message to every connected client, as the component answers a request.</summary>
+    public void Answer(string text)
+    {
+        var payload = System.Text.Encoding.UTF8.GetBytes(text);
+        var frame = new List<byte> { 0x81 };
+        if (payload.Length < 126) frame.Add((byte)payload.Length);
+        else frame.AddRange(new byte[] { 126, (byte)(payload.Length >> 8), (byte)payload.Length });
+        frame.AddRange(payload);
+        lock (clients) foreach (var c in clients) c.GetStream().Write(frame.ToArray(), 0, frame.Count);
     }
 
     private static byte[] Read(Stream s, int count)

@@ -46,6 +46,9 @@ namespace Zenmetra.ViewModels
         {
             this.templateFile = templateFile;
             this.hasEdited = hasEdited;
+            this.timer = new System.Timers.Timer(10000);
+            this.timer.Elapsed += this.OnTimerElapsed;
+            this.timer.Start();
         }
 
         bool hasEdited;

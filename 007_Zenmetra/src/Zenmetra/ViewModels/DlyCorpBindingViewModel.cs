@@ -34,8 +34,7 @@ namespace Zenmetra.ViewModels
         public string InputDlyCorpId
         {
             get { return _inputDlyCorpId; }
-            // No change notification here, so values set from code do not reach the view.
-            set { _inputDlyCorpId = value; }
+            set { _inputDlyCorpId = value; this.RaisePropertyChanged("InputDlyCorpId"); }
         }
 
         /// <summary>

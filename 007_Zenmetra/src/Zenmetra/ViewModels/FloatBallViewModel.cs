@@ -215,6 +215,8 @@ namespace Zenmetra.ViewModels
             mainWindow.LocationChanged += mainWindow_LocationChanged;
             ClickCommand = new DevExpress.Mvvm.DelegateCommand(item_MouseLeftButtonUp);
             OpacityCommand = new DevExpress.Mvvm.DelegateCommand<string>(item_Click);
+            foreach (LoginInfo login in LoginSupport.ShopLoader.LoadShopCollection().List.Where(IsTbFenXiao))
+                logLoginInfoCollection.Enqueue(login);
             InitStatisticsTimer();
         }
         /// <summary>

@@ -56,7 +56,8 @@ namespace Zenmetra.ViewModels
         #endregion 命令 命令 
 
         #region 事件处理
-        public string DlyFrom { get; set; }
+        string dlyFrom;
+        public string DlyFrom { get { return dlyFrom; } set { dlyFrom = value; RaisePropertyChanged("DlyFrom"); } }
         /// <summary>
         /// 生成测试订单并打开打印窗口
         /// </summary>

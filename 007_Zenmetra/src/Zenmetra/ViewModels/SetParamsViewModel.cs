@@ -169,6 +169,9 @@ namespace Zenmetra.ViewModels
             ShowRulesCommand = new DelegateCommand(ShowRulesCommandOption);
             PrepaidDepositChangedCommand = new DelegateCommand(PrepaidDepositChanged);
             TemplateManageCommand = new DelegateCommand(TemplateManageOption);
+            LogoCheckedCommand = new DelegateCommand(LogoChecked);
+            webSocketController = new WebSocketController();
+            webSocketController.SetPrinterEvent += OnPrintCompleted;
         }
 
         /// <summary>
@@ -575,6 +578,16 @@ namespace Zenmetra.ViewModels
         }
 
         /// <summary>
+        /// Logo改变命令
+        /// </summary>
+        private void LogoChecked()
+        {
+            Printer.IsShopTopLogo = TopLogo;
+            Printer.IsShopBottomLogo = BottomLogo;
+            webSocketController.SetPrinterLogo(Printer.Name, TopLogo, BottomLogo);
+        }
+
+        /// <summary>
         /// 送货单命令
         /// </summary>
         private void OnHotDeliveryBillChanged()
@@ -849,9 +862,7 @@ namespace Zenmetra.ViewModels
                 var tempJson = AppConfigHelper.ReadConfigValue(ConfigKey.SetRemind);
                 if (string.IsNullOrEmpty(tempJson))
                 {
-                    // This writes the backing field directly, so no PropertyChanged is raised for
-                    // TradeMessageSelectedIndex here.
-                    tradeMessageSelectedIndex = 0;
+                    TradeMessageSelectedIndex = 0;
                     // With no saved reminder settings, the count defaults to 5 and the count field
                     // is editable.
                     TradeCount = 5;
@@ -864,8 +875,7 @@ namespace Zenmetra.ViewModels
                     tradeMessageInfo =
                         JsonConvert.DeserializeObject<SetTradeRemindModel>(tempJson);
 
-                    // This also writes the backing field directly, without a change notification.
-                    tradeMessageSelectedIndex = tradeMessageInfo.IsOpen ? 1 : 0;
+                    TradeMessageSelectedIndex = tradeMessageInfo.IsOpen ? 1 : 0;
                     TradeCount = tradeMessageInfo.Count;
                     IsEnable = !tradeMessageInfo.IsOpen;
                 }
