@@ -399,6 +399,44 @@ public class DownloadTests : IDisposable
         Assert.Equal(0L, Convert.ToInt64(Z.Sql("SELECT COUNT(*) FROM trade WHERE TradeNo = '7001' AND ShopId = -100")));
     }
 
+    // 添加 with generated numbers asks SelectTimes how many trades to add: the 3倍 chosen there stores three
+    // trades of the buyer, each under a number of its own and with its goods row.
+    [Fact]
+    public void CustomImport_AddsAsManyTradesAsChosenInSelectTimes()
+    {
+        string buyer = "i27-" + Guid.NewGuid().ToString("N").Substring(0, 8);
+        object vm = Z.New("Zenmetra.ViewModels.CustomTradeImportViewModel", Z.Window());
+        Z.Set(vm, "IsChecked", true);
+        Z.Set(vm, "BuyerName", buyer);
+        Z.Set(vm, "Mobile", "13800000000");
+        Z.Set(vm, "Address", "科技园");
+        object region = Z.Get(vm, "RegionBingding");
+        Z.Set(region, "SelectedState", new RegionInfo { Name = "广东省" });
+        Z.Set(region, "SelectedCity", new RegionInfo { Name = "深圳市" });
+        Z.Set(((System.Collections.IList)Z.Get(vm, "ImportModels"))[0], "GoodsName", "Cup");
+        Z.Answer(dialog =>
+        {
+            object times = Z.Get(dialog, "ViewModel");
+            Z.Set(times, "TimesSelectIndex", 2);
+            Z.Execute(times, "TimesChangedCommand");
+            Z.Execute(times, "SaveCommand", dialog);
+        });
+        try
+        {
+            Z.Execute(vm, "AddTradeCommnad");
+            var trades = Z.Rows("SELECT TradeNo, (SELECT COUNT(*) FROM `order` o WHERE o.TradeId = t.TradeId AND o.ItemName = 'Cup') AS Goods FROM trade t WHERE ShopId = -100 AND BuyerName = @p0", buyer);
+            Assert.Equal(3, trades.Rows.Count);
+            Assert.Equal(3, new HashSet<string>(new[] { (string)trades.Rows[0][0], (string)trades.Rows[1][0], (string)trades.Rows[2][0] }).Count);
+            foreach (DataRow row in trades.Rows) Assert.Equal(1L, Convert.ToInt64(row["Goods"]));
+        }
+        finally
+        {
+            Z.Answer(null);
+            Z.Sql("DELETE o FROM `order` o JOIN trade t ON o.TradeId = t.TradeId WHERE t.ShopId = -100 AND t.BuyerName = @p0", buyer);
+            Z.Sql("DELETE FROM trade WHERE ShopId = -100 AND BuyerName = @p0", buyer);
+        }
+    }
+
     // The Taobao download dialog: a period picked in the list sets the start back from now; OK runs until it
     // writes the dialog's settings file, whose name comes from the hidden table: empty, so the path names the
     // shop's folder, the write fails, and the dialog stays open without a result (no job is built).

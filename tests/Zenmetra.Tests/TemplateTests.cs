@@ -194,6 +194,40 @@ public class TemplateTests
     }
 
     [Fact]
+    public void GoodsShortNames_ExportWritesTheChosenShopsGoodsToItsFile()
+    {
+        int shopId = UniqueShopId();
+        string ident = Unique("gx");
+        Z.Sql("INSERT INTO goods (ShopId, ItemCode, SellCode, StockCode, OriginalName, ShortName, PicUrl) VALUES (@p0, @p1, 'sc', 'st', '红色大号杯子', '红杯', '')", shopId, ident);
+        object login = Login(shopId);
+        Z.Set(login, "ShopType", "TaoBao");
+        Z.Set(login, "ShopIdent", ident);
+        try
+        {
+            // The shop chosen in the window's combo (whose change also reloads the list behind a progress window,
+            // which can't load here); 导出 asks GoodsExport which shops, and 当前店铺 is answered.
+            object vm = Z.New("Zenmetra.ViewModels.GoodsShortNameViewModel");
+            Z.Set(vm, "CurrentLoginInfo", login);
+            Z.Answer(dialog =>
+            {
+                object export = Z.Get(dialog, "ViewModel");
+                Z.Set(export, "SelectIndex", 0);
+                Z.Execute(export, "OKCommand", dialog);
+            });
+            try { Z.Execute(vm, "ImportOutCommand"); }
+            finally { Z.Answer(null); }
+            // The save dialog takes the suggested name: the shop's ident and the minute.
+            string file = Directory.GetFiles(".", "sku简称导出_" + ident + "_*.txt").Single();
+            Assert.Contains("TaoBao," + ident + "," + ident + ",sc,st,红色大号杯子,红杯,,0", File.ReadAllLines(file));
+        }
+        finally
+        {
+            Z.Sql("DELETE FROM goods WHERE ShopId=@p0", shopId);
+            foreach (string file in Directory.GetFiles(".", "sku简称导出_" + ident + "_*.txt")) File.Delete(file);
+        }
+    }
+
+    [Fact]
     public void Rules_AddedAndEditedThroughTheEditDialogAreListedAndExported()
     {
         string province = Unique("省");

@@ -62,6 +62,12 @@ public static class Z
         return Activator.CreateInstance(Type.GetType("System.Windows.Window, PresentationFramework", true));
     }
 
+    /// <summary>Stands for the user of the dialogs the code opens: each is handed to the answer as it is shown (null: nobody answers).</summary>
+    public static void Answer(Action<object> answer)
+    {
+        Set(Type.GetType("System.Windows.Window, PresentationFramework", true), "Answer", answer);
+    }
+
     /// <summary>Runs a command of a view model, as a bound control does.</summary>
     public static void Execute(object vm, string command, object parameter = null)
     {

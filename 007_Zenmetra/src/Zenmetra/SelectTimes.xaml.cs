@@ -15,9 +15,13 @@ namespace Zenmetra
     /// </summary>
     public partial class SelectTimes : BaseWindow
     {
-        /// <summary>
-        /// Public setter lets outside code supply the model; it stays null until assigned.
-        /// </summary>
+        public SelectTimes()
+        {
+            InitializeComponent();
+            ViewModel = new SelectTimesModel();
+            DataContext = ViewModel;
+        }
+
         public SelectTimesModel ViewModel { set; get; }
     }
 }

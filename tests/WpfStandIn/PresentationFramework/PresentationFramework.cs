@@ -97,10 +97,11 @@ namespace System.Windows
 
     public class Window : Controls.ContentControl
     {
-        // Nothing is drawn and no user answers: a window shown goes on at once, and a dialog gives the
-        // result its code has set (none when nothing has).
+        // Nothing is drawn: a window shown goes on at once, and a dialog gives the result its code has set
+        // (none when nothing has). A test may stand for the user: Answer is handed each dialog as it is shown.
+        public static Action<object> Answer;
         public void Show() { }
-        public bool? ShowDialog() { return DialogResult; }
+        public bool? ShowDialog() { Answer?.Invoke(this); return DialogResult; }
         public Window Owner { get; set; }
         public WindowStartupLocation WindowStartupLocation { get; set; }
         public void Close() { }
@@ -111,6 +112,7 @@ namespace System.Windows
         public Media.ImageSource Icon { get; set; }
         protected virtual void OnClosed(EventArgs e) { }
         public event EventHandler Closed { add { } remove { } }
+        public event EventHandler SourceInitialized { add { } remove { } }
     }
 
     public enum WindowStartupLocation { Manual, CenterScreen, CenterOwner }
@@ -312,6 +314,8 @@ namespace Microsoft.Win32
         public string Title { get; set; }
         public bool ValidateNames { get; set; }
         public string InitialDirectory { get; set; }
+        public int FilterIndex { get; set; }
+        public bool RestoreDirectory { get; set; }
     }
 
     public sealed class SaveFileDialog : FileDialog

@@ -41,6 +41,11 @@ namespace Zenmetra.Controls
 
         #endregion //变量
 
+        public BorderlessWindow()
+        {
+            this.SourceInitialized += OnWindowSourceInitialized;
+        }
+
         #region 函数
 
         /// <summary>
@@ -261,8 +266,6 @@ namespace Zenmetra.Controls
         /// <param name="d">未使用</param>
         private void OnWindowSourceInitialized(object c, EventArgs d)
         {
-            // m_hWndSource stays null until this runs, and MaxOrRestore and SendSizeCommand both
-            // dereference it.
             this.m_hWndSource = PresentationSource.FromVisual((System.Windows.Media.Visual)c) as HwndSource;
             this.m_hWndSource.AddHook(new HwndSourceHook(Win32.WindowProc));
         }

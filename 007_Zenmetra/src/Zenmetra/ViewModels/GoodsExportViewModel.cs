@@ -4,6 +4,11 @@ namespace Zenmetra.ViewModels
 {
     public class GoodsExportViewModel : ZenmetraViewModel
     {
+        public GoodsExportViewModel()
+        {
+            OKCommand = new DevExpress.Mvvm.DelegateCommand<Window>(ExportBack);
+        }
+
         public DevExpress.Mvvm.DelegateCommand<Window> OKCommand { 
             get; set; }
 

@@ -19,7 +19,7 @@ namespace Zenmetra.ViewModels
             }
 
             ClearFilterState();
-            menoFiltertext = CurrentLoginInfo.FilterWords;
+            MenoFiltertext = CurrentLoginInfo.FilterWords;
 
             // A stored time that cannot be converted is replaced by the current time.
             object time = CurrentLoginInfo.LastDownloadGoods;
@@ -88,7 +88,7 @@ namespace Zenmetra.ViewModels
                         Dialogs.MessageBoxHelper.ShowMessage(Resources2.ResourceLookup.GetString2(283500), "提示", System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Asterisk);
                         return;
                     }
-                    list = goodsBLL.GetModelList("UserId='" + CurrentLoginInfo.ShopId + "'");
+                    list = goodsBLL.GetModelList("ShopId='" + CurrentLoginInfo.ShopId + "'");
                     dMap.Add(CurrentLoginInfo.ShopId, (ShopInfo)CurrentLoginInfo);
                     // The current-shop name carries the shop ident and a 12-digit minute stamp.
                     name = "sku简称导出_" + CurrentLoginInfo.ShopIdent + "_" + DateTime.Now.ToString("yyyyMMddHHmm") + ".txt";

@@ -19,6 +19,13 @@ namespace Zenmetra.ViewModels
 
         private int coefficient;
 
+        public SelectTimesModel()
+        {
+            TimesChangedCommand = new DelegateCommand(TimesChanged);
+            // The first choice (index 0) is no custom one: its number box stays hidden.
+            Visibility = System.Windows.Visibility.Collapsed;
+        }
+
         public DelegateCommand TimesChangedCommand { get; set; }
 
         public int TimesSelectIndex

@@ -24,6 +24,11 @@ namespace Zenmetra.ViewModels
         private DelegateCommand _CopyCommand;
         #endregion
 
+        public ShortenURLBaiduViewModel()
+        {
+            CopyCommand = new DelegateCommand(CopyCommandExecute);
+        }
+
         #region 属性
         public DelegateCommand CopyCommand
         {

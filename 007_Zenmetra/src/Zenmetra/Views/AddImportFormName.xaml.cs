@@ -13,9 +13,13 @@ namespace Zenmetra.Views
     /// </summary>
     public partial class AddImportFormName : BaseWindow
     {
-        /// <summary>
-        /// Not assigned in this file, so it is null until something sets it.
-        /// </summary>
+        public AddImportFormName()
+        {
+            InitializeComponent();
+            ViewModel = new AddImportFormNameViewModel();
+            DataContext = ViewModel;
+        }
+
         public AddImportFormNameViewModel ViewModel { get; set; }
     }
 }

@@ -10,9 +10,13 @@ namespace Zenmetra.Views
     /// </summary>
     public partial class GoodsExport : Zenmetra.Controls.BaseWindow, System.Windows.Markup.IComponentConnector
     {
-        /// <summary>
-        /// Stays null until some caller assigns it.
-        /// </summary>
+        public GoodsExport()
+        {
+            InitializeComponent();
+            ViewModel = new GoodsExportViewModel();
+            DataContext = ViewModel;
+        }
+
         public Zenmetra.ViewModels.GoodsExportViewModel ViewModel
         {
             // NoInlining keeps each get and set a real call the JIT never inlines.

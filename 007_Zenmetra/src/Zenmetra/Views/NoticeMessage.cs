@@ -53,6 +53,16 @@ namespace Zenmetra.Views
             }
         }
 
+        public NoticeMessage()
+        {
+            InitializeComponent();
+            screenWidth = SystemParameters.WorkArea.Width;
+            screenHeight = SystemParameters.WorkArea.Height;
+            startTop = SystemParameters.PrimaryScreenHeight;
+            winWidth = (int)Width;
+            winHeight = (int)Height;
+        }
+
         internal static NoticeMessage GetInstance()
         {
             if (_instance==null)

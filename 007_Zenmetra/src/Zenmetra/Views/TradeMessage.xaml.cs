@@ -38,6 +38,18 @@ namespace Zenmetra.Views
 
         private static TradeMessage _instance;
 
+        public TradeMessage()
+        {
+            InitializeComponent();
+            _maxWeidth = SystemParameters.WorkArea.Width;
+            _maxHeight = SystemParameters.WorkArea.Height;
+            _currentTop = SystemParameters.PrimaryScreenHeight;
+            _minWeidth = (int)Width;
+            _minHeight = (int)Height;
+            // One entry per item of timeSelected: the reminder's default interval (30 minutes), or off.
+            _timeTicks = new[] { 1800000, -1 };
+        }
+
         /// <summary>
         /// Lazily creates the single notice window. After CloseWin clears _instance, the next call
         /// builds a fresh one.
