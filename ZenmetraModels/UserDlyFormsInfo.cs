@@ -21,5 +21,11 @@ namespace Zenmetra.Models
         public int MdType { set; get; }
         public string PrinterName { set; get; } = "";
         public int UserFormId { set; get; }
+
+        /// <summary>The form's name, as the rule editor matches a rule's FormName against it.</summary>
+        public override string ToString()
+        {
+            return FormName;
+        }
     }
 }

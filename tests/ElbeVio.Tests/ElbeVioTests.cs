@@ -42,10 +42,13 @@ namespace ElbeVio.Tests
         [Fact]
         public void DetectShowsTheActivatedAccountAndWritesTheReport()
         {
-            const string key = "__ZenmetraAccountV2__";
+            // The account as the main program's start stores it when it signs in (Zenmetra.exe's ShopSyncViewModel).
+            const string key = "ClastLogin";
             var config = new Zenmetra.BLL.AppConfig();
             config.DeleteByKey(key);
-            config.Add(new AppConfigInfo { CKey = key, CValue = "{\"AccountId\":7,\"Mobile\":\"13800000000\"}", ShopId = -100 });
+            string account = Newtonsoft.Json.JsonConvert.SerializeObject(new Zenmetra.Common.Models.Account { AccountId = 7, Mobile = "13800000000" });
+            Type.GetType("DataInitialization.ShopSyncViewModel, Zenmetra", true).GetMethod("SetSessionValue", BindingFlags.NonPublic | BindingFlags.Static)
+                .Invoke(null, new object[] { "lastLogin", account });
             try
             {
                 object vm = NewVm();

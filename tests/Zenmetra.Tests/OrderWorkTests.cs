@@ -231,9 +231,10 @@ public class OrderWorkTests
         string form = "F" + tag;
         try
         {
-            var trades = StoreTrades(tag, 2);
+            var trades = StoreTrades(tag, 3);
             trades[0].DlyForm = "圆通";
             trades[1].DlyForm = "";
+            trades[2].DlyForm = "";
             var store = new Zenmetra.BLL.ImportTradeNo();
             foreach (string no in new[] { "750" + tag, "751" + tag })
                 store.Add(new Zenmetra.Common.Models.DlyNoModel { DlyNo = no, DlyForm = form, IsEnable = true });
@@ -254,7 +255,8 @@ public class OrderWorkTests
             object update = Activator.CreateInstance(Z.T("DeliveryNoDrop.DropDeliveryViewModel"), Z.Any, null, args, null);
             Assert.True(Z.WaitFor(() => (bool)Z.Get(update, "IsEnable"), 30));
             Assert.Equal("750" + tag, Z.Sql("SELECT DlyBillNo FROM trade WHERE TradeId=@p0", trades[0].TradeId));
-            Assert.Equal(new[] { trades[1] }, (List<TradeInfo>)args[2]);
+            Assert.Equal(new[] { trades[1], trades[2] }, (List<TradeInfo>)args[2]);
+            Assert.Equal("剩余2个交易单批量更新失败，更新失败原因：物流类型非快递", Z.Get(update, "TextMsg"));
             // The used number leaves importtradeno; the one at the refused trade stays.
             Assert.Null(Z.Sql("SELECT Id FROM importtradeno WHERE DlyNo=@p0", "750" + tag));
             Assert.NotNull(Z.Sql("SELECT Id FROM importtradeno WHERE DlyNo=@p0", "751" + tag));

@@ -240,6 +240,32 @@ public class TemplateTests
     }
 
     [Fact]
+    public void Rules_TheEditDialogOfAStoredRulePreselectsItsFormSoOkCanRun()
+    {
+        string form = Unique("rf");
+        var forms = new Zenmetra.BLL.UserDlyForms();
+        forms.Insert(new UserDlyFormsInfo { FormName = form });
+        Z.Sql("INSERT INTO rules (FormName, ProvinceName) VALUES (@p0, '')", form);
+        try
+        {
+            // 修改 opens the edit dialog on the rule the rules window lists.
+            object rules = Z.New("Zenmetra.ViewModels.ShowRulesViewModel");
+            Z.Call(rules, "Init");
+            object listed = Find((IEnumerable)Z.Get(rules, "RulesList"), "FormName", form);
+            object dialog = Z.New("Zenmetra.Views.SetLogisticsRules", Enum.Parse(Z.T("Zenmetra.ViewModels.ActionType"), "Edit"), 0, listed);
+            object edit = Z.Get(dialog, "ViewModel");
+            Assert.True(((System.Windows.Input.ICommand)Z.Get(edit, "SaveActivityCommand")).CanExecute(dialog));
+            Assert.Equal(form, ((UserDlyFormsInfo)Z.Get(edit, "MDListSelectedItem")).FormName);
+        }
+        finally
+        {
+            Z.Sql("DELETE FROM rules WHERE FormName=@p0", form);
+            Z.Sql("DELETE FROM userdlyforms WHERE FormName=@p0", form);
+            forms.Delete(form);
+        }
+    }
+
+    [Fact]
     public void WaybillSettings_TheShopsFlagsSavedAreReadBackWhenTheShopIsChosen()
     {
         int shopId = UniqueShopId();

@@ -766,11 +766,12 @@ namespace ElbeVio.ViewModels
         /// <returns>返回 AccountId</returns>
         private Tuple<int, string, string> GetBelrariaAccount()
         {
-            // The account is read as JSON from config key "ZenmetraAccountV2". A null result means
-            // the product is not activated, and Item1 is then 0.
+            // The account is read as JSON from the key the main program keeps it under as it signs in
+            // ("lastLogin", stored as "ClastLogin"). A null result means the product is not activated,
+            // and Item1 is then 0.
             try
             {
-                var account = JsonConvert.DeserializeObject<Account>(ConfigController.GetConfigByKey("ZenmetraAccountV2"));
+                var account = JsonConvert.DeserializeObject<Account>(new AppConfig().GetByKey("ClastLogin")?.CValue ?? "");
                 if (account != null)
                 {
                     return new Tuple<int, string, string>(Convert.ToInt32(account.AccountId), account.Mobile, "");

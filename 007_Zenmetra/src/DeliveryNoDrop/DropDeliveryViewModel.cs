@@ -184,7 +184,7 @@ namespace DeliveryNoDrop
                         // MaxNumber at the end.
                         ValueChange = i + 1;
                     }
-                    TextMsg = string.Format("剩余{0}个交易单批量更新失败，更新失败原因：物流类型非快递", tradeList.Count - ErrorTradeList.Count, ErrorTradeList.Count);
+                    TextMsg = string.Format("剩余{1}个交易单批量更新失败，更新失败原因：物流类型非快递", tradeList.Count - ErrorTradeList.Count, ErrorTradeList.Count);
                     // The button becomes usable only after every trade has been handled.
                     IsEnable = true;
                     // Carries only the numbers actually saved, in trade order.

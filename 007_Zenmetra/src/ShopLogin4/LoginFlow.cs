@@ -97,7 +97,7 @@ namespace ShopLogin4
             // the dialog has closed.
             if (result == null || result.IsDeleted == true)
             {
-                throw new Exception(ResourceLookup.GetString2(86952));
+                throw new Exception("唯品会平台门店系统暂不支持，平台支持唯品会商家直连商城由后台创建门店");
             }
             else
             {
