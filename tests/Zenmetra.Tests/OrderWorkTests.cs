@@ -133,12 +133,13 @@ public class OrderWorkTests
                     Z.Execute(vm, "BatchDeliveryCommand");
                     var worker = vm.GetType().GetFields(Z.Any).Where(f => f.FieldType == typeof(System.ComponentModel.BackgroundWorker))
                         .Select(f => (System.ComponentModel.BackgroundWorker)f.GetValue(vm)).First(w => w != null);
-                    Assert.True(Z.WaitFor(() => !worker.IsBusy, 30), dialog);
-
                     // One failure row for the trade in the dialog's result list, and the trade not marked shipped.
-                    object results = vm.GetType().GetProperties().Where(p => p.Name.StartsWith("Delivery") && p.Name.EndsWith("Result")).Select(p => p.GetValue(vm)).FirstOrDefault()
-                        ?? Z.Get(vm, "_resultList");
-                    Assert.True(((ICollection)results).Count == 1, dialog);
+                    // Most dialogs add the row in their progress handler: with no window's dispatcher to run
+                    // it before the end of the work, it may come after IsBusy clears.
+                    var results = (ICollection)(vm.GetType().GetProperties().Where(p => p.Name.StartsWith("Delivery") && p.Name.EndsWith("Result")).Select(p => p.GetValue(vm)).FirstOrDefault()
+                        ?? Z.Get(vm, "_resultList"));
+                    Assert.True(Z.WaitFor(() => !worker.IsBusy && results.Count > 0, 30), dialog);
+                    Assert.True(results.Count == 1, dialog);
                     Assert.Equal(0, Convert.ToInt32(Z.Sql("SELECT ShipStatus FROM trade WHERE TradeId=@p0", trades[0].TradeId)));
                 }
         }
