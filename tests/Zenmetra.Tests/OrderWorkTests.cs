@@ -353,6 +353,49 @@ public class OrderWorkTests
     }
 
     [Fact]
+    public void AllPaidToggle_OrderPageDropsTheBuyersWithAnUnpaidTrade()
+    {
+        string tag = Tag("paid");
+        try
+        {
+            // A buyer with a paid and an unpaid trade, and another buyer with a paid one.
+            var trades = StoreTrades(tag, 3);
+            Z.Sql("UPDATE trade SET StateInt=2 WHERE TradeId IN (@p0, @p1)", trades[0].TradeId, trades[2].TradeId);
+            Z.Sql("UPDATE trade SET BuyerIdent='other' WHERE TradeId=@p0", trades[2].TradeId);
+            WithMainWindowViewModel(() =>
+            {
+                object main = Z.Get(Z.T("Zenmetra.MainWindow"), "view");
+                var login = (Zenmetra.ViewModels.LoginInfo)Z.New("Zenmetra.ViewModels.LoginInfo");
+                login.ShopId = 9021;
+                Z.Set(Z.Get(main, "ShopsBinding"), "ShoplistSelectedItem", login);
+                // The left menu's item 300: the page shows its 全部付款 box.
+                var nav = new Zenmetra.Models.MainLeftNavItem { ItemId = 300 };
+                Z.Set(main, "SelectedLeftNavItem", nav);
+                object page = Page("TradeManagement.TradeListViewModel", new TradeInfo[0]);
+                Z.Call(page, "ToggleVisibilityBasedOnTag", nav);
+                // A click on the box: its binding sets AllPaidTradeChecked, then FilterButtonClickCommand gets
+                // the box and the list reloads on a task.
+                Func<bool, IEnumerable<string>> click = check =>
+                {
+                    object before = Z.Get(page, "TradeList");
+                    Z.Set(page, "AllPaidTradeChecked", (bool?)check);
+                    object box = Activator.CreateInstance(Type.GetType("System.Windows.Controls.CheckBox, PresentationFramework", true));
+                    Z.Set(box, "Tag", Zenmetra.ViewModels.ButtonId.AllPaidTrade);
+                    Z.Execute(page, "FilterButtonClickCommand", box);
+                    Assert.True(Z.WaitFor(() => Z.Get(page, "TradeList") != before));
+                    return ((IEnumerable<TradeInfo>)Z.Get(page, "TradeList")).Select(t => t.TradeNo).Where(no => no.StartsWith(tag)).OrderBy(no => no);
+                };
+                Assert.Equal(new[] { trades[2].TradeNo }, click(true));
+                Assert.Equal(trades.Select(t => t.TradeNo), click(false));
+            });
+        }
+        finally
+        {
+            Clean(tag);
+        }
+    }
+
+    [Fact]
     public void ListFilter_SavedFromTheOrderPageIsOfferedInTheFilterList()
     {
         string caption = Tag("flt");
@@ -428,6 +471,39 @@ public class OrderWorkTests
         finally
         {
             Z.Sql("DELETE FROM productpos WHERE BN=@p0", tag + "bn0");
+            Clean(tag);
+        }
+    }
+
+    [Fact]
+    public void PickButtons_TradePageOpensThePickListAndTableOnTheCheckedTrades()
+    {
+        string tag = Tag("pk");
+        var shops = (Zenmetra.ViewModels.LoginInfoCollection)Z.Call(Z.T("LoginSupport.ShopLoader"), "LoadShopCollection");
+        var login = (Zenmetra.ViewModels.LoginInfo)Z.New("Zenmetra.ViewModels.LoginInfo");
+        login.ShopId = 9021;
+        login.ShopType = "TB";
+        login.ShopIdent = "s21";
+        object sync = Z.Get(Z.T("AppState.ShopSyncService"), "isSyncEnabled");
+        try
+        {
+            var trades = StoreTrades(tag, 1);
+            // The trade's shop is signed in (without it both show the version tip).
+            shops.PushOne(login);
+            Z.Set(Z.T("AppState.ShopSyncService"), "isSyncEnabled", true);
+            object page = Page("App.Trading.TradeGridViewModel", trades, trades[0]);
+            // 拣货表 and 拣货单 open their windows, which make their view models on the checked trades.
+            Z.Click(page, "PickTable");
+            Assert.Equal(trades, Z.Get(Z.Get(Z.T("Zenmetra.PickTable"), "_viewModel"), "TradeList"));
+            // The pick list's load reads every order of the database (its order filter is a hidden
+            // string), so where it stops depends on the rows there.
+            try { Z.Click(page, "PickDocument"); } catch (Exception) { }
+            Assert.Equal(trades, Z.Call(Z.Get(Z.T("Zenmetra.PickDocument"), "viewModel"), "GetTrades"));
+        }
+        finally
+        {
+            Z.Set(Z.T("AppState.ShopSyncService"), "isSyncEnabled", sync);
+            shops.RemoveOne(login);
             Clean(tag);
         }
     }

@@ -323,6 +323,17 @@ namespace App.Trading
                 AdvancedSearch();
                 return;
             }
+            if (buttonData == ButtonId.PickDocument)
+            {
+                PrintPickDocument();
+                return;
+            }
+            if (buttonData == ButtonId.PickTable)
+            {
+                //拣货表
+                OpenPickTable();
+                return;
+            }
         }
         #endregion
         #region ~LoadTradeDetails
