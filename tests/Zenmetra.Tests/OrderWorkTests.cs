@@ -133,12 +133,13 @@ public class OrderWorkTests
                     Z.Execute(vm, "BatchDeliveryCommand");
                     var worker = vm.GetType().GetFields(Z.Any).Where(f => f.FieldType == typeof(System.ComponentModel.BackgroundWorker))
                         .Select(f => (System.ComponentModel.BackgroundWorker)f.GetValue(vm)).First(w => w != null);
-                    Assert.True(Z.WaitFor(() => !worker.IsBusy, 30), dialog);
-
                     // One failure row for the trade in the dialog's result list, and the trade not marked shipped.
-                    object results = vm.GetType().GetProperties().Where(p => p.Name.StartsWith("Delivery") && p.Name.EndsWith("Result")).Select(p => p.GetValue(vm)).FirstOrDefault()
-                        ?? Z.Get(vm, "_resultList");
-                    Assert.True(((ICollection)results).Count == 1, dialog);
+                    // Most dialogs add the row in their progress handler: with no window's dispatcher to run
+                    // it before the end of the work, it may come after IsBusy clears.
+                    var results = (ICollection)(vm.GetType().GetProperties().Where(p => p.Name.StartsWith("Delivery") && p.Name.EndsWith("Result")).Select(p => p.GetValue(vm)).FirstOrDefault()
+                        ?? Z.Get(vm, "_resultList"));
+                    Assert.True(Z.WaitFor(() => !worker.IsBusy && results.Count > 0, 30), dialog);
+                    Assert.True(results.Count == 1, dialog);
                     Assert.Equal(0, Convert.ToInt32(Z.Sql("SELECT ShipStatus FROM trade WHERE TradeId=@p0", trades[0].TradeId)));
                 }
         }
@@ -381,6 +382,49 @@ public class OrderWorkTests
     }
 
     [Fact]
+    public void AllPaidToggle_OrderPageDropsTheBuyersWithAnUnpaidTrade()
+    {
+        string tag = Tag("paid");
+        try
+        {
+            // A buyer with a paid and an unpaid trade, and another buyer with a paid one.
+            var trades = StoreTrades(tag, 3);
+            Z.Sql("UPDATE trade SET StateInt=2 WHERE TradeId IN (@p0, @p1)", trades[0].TradeId, trades[2].TradeId);
+            Z.Sql("UPDATE trade SET BuyerIdent='other' WHERE TradeId=@p0", trades[2].TradeId);
+            WithMainWindowViewModel(() =>
+            {
+                object main = Z.Get(Z.T("Zenmetra.MainWindow"), "view");
+                var login = (Zenmetra.ViewModels.LoginInfo)Z.New("Zenmetra.ViewModels.LoginInfo");
+                login.ShopId = 9021;
+                Z.Set(Z.Get(main, "ShopsBinding"), "ShoplistSelectedItem", login);
+                // The left menu's item 300: the page shows its 全部付款 box.
+                var nav = new Zenmetra.Models.MainLeftNavItem { ItemId = 300 };
+                Z.Set(main, "SelectedLeftNavItem", nav);
+                object page = Page("TradeManagement.TradeListViewModel", new TradeInfo[0]);
+                Z.Call(page, "ToggleVisibilityBasedOnTag", nav);
+                // A click on the box: its binding sets AllPaidTradeChecked, then FilterButtonClickCommand gets
+                // the box and the list reloads on a task.
+                Func<bool, IEnumerable<string>> click = check =>
+                {
+                    object before = Z.Get(page, "TradeList");
+                    Z.Set(page, "AllPaidTradeChecked", (bool?)check);
+                    object box = Activator.CreateInstance(Type.GetType("System.Windows.Controls.CheckBox, PresentationFramework", true));
+                    Z.Set(box, "Tag", Zenmetra.ViewModels.ButtonId.AllPaidTrade);
+                    Z.Execute(page, "FilterButtonClickCommand", box);
+                    Assert.True(Z.WaitFor(() => Z.Get(page, "TradeList") != before));
+                    return ((IEnumerable<TradeInfo>)Z.Get(page, "TradeList")).Select(t => t.TradeNo).Where(no => no.StartsWith(tag)).OrderBy(no => no);
+                };
+                Assert.Equal(new[] { trades[2].TradeNo }, click(true));
+                Assert.Equal(trades.Select(t => t.TradeNo), click(false));
+            });
+        }
+        finally
+        {
+            Clean(tag);
+        }
+    }
+
+    [Fact]
     public void ListFilter_SavedFromTheOrderPageIsOfferedInTheFilterList()
     {
         string caption = Tag("flt");
@@ -456,6 +500,39 @@ public class OrderWorkTests
         finally
         {
             Z.Sql("DELETE FROM productpos WHERE BN=@p0", tag + "bn0");
+            Clean(tag);
+        }
+    }
+
+    [Fact]
+    public void PickButtons_TradePageOpensThePickListAndTableOnTheCheckedTrades()
+    {
+        string tag = Tag("pk");
+        var shops = (Zenmetra.ViewModels.LoginInfoCollection)Z.Call(Z.T("LoginSupport.ShopLoader"), "LoadShopCollection");
+        var login = (Zenmetra.ViewModels.LoginInfo)Z.New("Zenmetra.ViewModels.LoginInfo");
+        login.ShopId = 9021;
+        login.ShopType = "TB";
+        login.ShopIdent = "s21";
+        object sync = Z.Get(Z.T("AppState.ShopSyncService"), "isSyncEnabled");
+        try
+        {
+            var trades = StoreTrades(tag, 1);
+            // The trade's shop is signed in (without it both show the version tip).
+            shops.PushOne(login);
+            Z.Set(Z.T("AppState.ShopSyncService"), "isSyncEnabled", true);
+            object page = Page("App.Trading.TradeGridViewModel", trades, trades[0]);
+            // 拣货表 and 拣货单 open their windows, which make their view models on the checked trades.
+            Z.Click(page, "PickTable");
+            Assert.Equal(trades, Z.Get(Z.Get(Z.T("Zenmetra.PickTable"), "_viewModel"), "TradeList"));
+            // The pick list's load reads every order of the database (its order filter is a hidden
+            // string), so where it stops depends on the rows there.
+            try { Z.Click(page, "PickDocument"); } catch (Exception) { }
+            Assert.Equal(trades, Z.Call(Z.Get(Z.T("Zenmetra.PickDocument"), "viewModel"), "GetTrades"));
+        }
+        finally
+        {
+            Z.Set(Z.T("AppState.ShopSyncService"), "isSyncEnabled", sync);
+            shops.RemoveOne(login);
             Clean(tag);
         }
     }
