@@ -618,7 +618,9 @@ public class MemberTests : IDisposable
             object vm = Task.Factory.StartNew(() => New("Zenmetra.ViewModels.InvoiceTradesViewModel", trades, login), CancellationToken.None, TaskCreationOptions.None, loops).Result;
             Assert.Equal("共开具1", Z.Get(vm, "CounterStatusText"));
             Z.Execute(vm, "BatchInvoiceCommand");
-            Assert.True(Z.WaitFor(() => (bool)Z.Get(vm, "BatchInvoiceEnable"), 30));
+            // The row and the total come from the progress handler: with no window's dispatcher to run it
+            // before the end of the work, it may come after the button is enabled again.
+            Assert.True(Z.WaitFor(() => (bool)Z.Get(vm, "BatchInvoiceEnable") && ((string)Z.Get(vm, "InvocieTotal")).Contains("成功"), 30));
             object row = Items(Z.Get(vm, "InvoiceTradesResult")).Single();
             Assert.Equal(tag + "1", Z.Get(row, "TradeNo"));
             Assert.Equal("Failed", Z.Get(row, "Status"));
