@@ -400,19 +400,21 @@ public class DownloadTests : IDisposable
     }
 
     // 添加 with generated numbers asks SelectTimes how many trades to add: the 3倍 chosen there stores three
-    // trades of the buyer, each under a number of its own and with its goods row.
+    // trades of the buyer, each under a number of its own, with its goods row and the city picked in the combos.
     [Fact]
     public void CustomImport_AddsAsManyTradesAsChosenInSelectTimes()
     {
         string buyer = "i27-" + Guid.NewGuid().ToString("N").Substring(0, 8);
+        long id = 980000000L + new Random().Next(1000000) * 2;
+        Z.Sql("INSERT INTO region (RegionId, Type, Name, ParentId) VALUES (@p0, 2, @p1, 1), (@p2, 3, @p3, @p0)", id, buyer + "省", id + 1, buyer + "市");
         object vm = Z.New("Zenmetra.ViewModels.CustomTradeImportViewModel", Z.Window());
         Z.Set(vm, "IsChecked", true);
         Z.Set(vm, "BuyerName", buyer);
         Z.Set(vm, "Mobile", "13800000000");
         Z.Set(vm, "Address", "科技园");
         object region = Z.Get(vm, "RegionBingding");
-        Z.Set(region, "SelectedState", new RegionInfo { Name = "广东省" });
-        Z.Set(region, "SelectedCity", new RegionInfo { Name = "深圳市" });
+        Z.Call(region, "SelectState", buyer + "省");
+        Z.Call(region, "SelectCity", buyer + "市");
         Z.Set(((System.Collections.IList)Z.Get(vm, "ImportModels"))[0], "GoodsName", "Cup");
         Z.Answer(dialog =>
         {
@@ -424,7 +426,7 @@ public class DownloadTests : IDisposable
         try
         {
             Z.Execute(vm, "AddTradeCommnad");
-            var trades = Z.Rows("SELECT TradeNo, (SELECT COUNT(*) FROM `order` o WHERE o.TradeId = t.TradeId AND o.ItemName = 'Cup') AS Goods FROM trade t WHERE ShopId = -100 AND BuyerName = @p0", buyer);
+            var trades = Z.Rows("SELECT TradeNo, (SELECT COUNT(*) FROM `order` o WHERE o.TradeId = t.TradeId AND o.ItemName = 'Cup') AS Goods FROM trade t WHERE ShopId = -100 AND BuyerName = @p0 AND ReceiverCity = @p1", buyer, buyer + "市");
             Assert.Equal(3, trades.Rows.Count);
             Assert.Equal(3, new HashSet<string>(new[] { (string)trades.Rows[0][0], (string)trades.Rows[1][0], (string)trades.Rows[2][0] }).Count);
             foreach (DataRow row in trades.Rows) Assert.Equal(1L, Convert.ToInt64(row["Goods"]));
@@ -434,6 +436,7 @@ public class DownloadTests : IDisposable
             Z.Answer(null);
             Z.Sql("DELETE o FROM `order` o JOIN trade t ON o.TradeId = t.TradeId WHERE t.ShopId = -100 AND t.BuyerName = @p0", buyer);
             Z.Sql("DELETE FROM trade WHERE ShopId = -100 AND BuyerName = @p0", buyer);
+            Z.Sql("DELETE FROM region WHERE RegionId BETWEEN @p0 AND @p0 + 1", id);
         }
     }
 

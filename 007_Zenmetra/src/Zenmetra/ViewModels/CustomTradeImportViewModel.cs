@@ -119,6 +119,7 @@ namespace Zenmetra.ViewModels
             AddOrderCommand = new DelegateCommand(AddCommand);
             ReduceOrderCommand = new DelegateCommand<ImportModel>(RemoveImportModel);
             RegionBingding = new RegionBindingViewModel();
+            RegionBingding.States = RegionLookup.RegionResolver.GetDefaultRegions();
             TradeList = new ObservableCollection<TradeInfo>();
             OrderList = new ObservableCollection<OrderInfo>();
             TradeTList = new ObservableCollection<TradeInfo>();
