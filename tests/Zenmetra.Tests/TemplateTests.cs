@@ -247,7 +247,7 @@ public class TemplateTests
             Assert.Equal(true, Z.Get(window, "DialogResult"));
             Assert.True(rule.ID > 0);
 
-            // The rules window lists it; editing it through the same dialog stores the new priority.
+            // The rules window lists it; editing it through the same dialog says 修改成功 and stores the new priority.
             object rules = Z.New("Zenmetra.ViewModels.ShowRulesViewModel");
             Z.Call(rules, "Init");
             var listed = (RulesInfo)Find((IEnumerable)Z.Get(rules, "RulesList"), "ID", rule.ID);
@@ -256,7 +256,12 @@ public class TemplateTests
             object edit = Z.New("RulesEditor.RulesEditViewModel", Enum.Parse(action, "Edit"), 0, listed);
             Z.Set(edit, "MDListSelectedItem", new UserDlyFormsInfo { FormName = "f" + province });
             listed.Priority = 7;
-            Z.Execute(edit, "SaveCommand", Z.Window());
+            var output = new StringWriter();
+            var console = Console.Out;
+            Console.SetOut(output);
+            try { Z.Execute(edit, "SaveCommand", Z.Window()); }
+            finally { Console.SetOut(console); }
+            Assert.Contains("修改成功", output.ToString());
             Assert.Equal(7, Convert.ToInt32(Z.Sql("SELECT Priority FROM rules WHERE ID=@p0", rule.ID)));
 
             // Export writes one line a rule, in the columns the import reads back.

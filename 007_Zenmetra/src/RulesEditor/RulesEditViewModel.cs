@@ -158,7 +158,7 @@ namespace RulesEditor
                 return;
             }
 
-            this.Title = "新增快递格式";
+            this.Title = "修改快递格式";
 
             this.RegionBingding.SelectState(this.CurrentRulesInfo.ProvinceName);
 
