@@ -148,6 +148,12 @@ public class MainWindowTests
                 component.Answer("{\"cmd\":\"printer.set\",\"requestID\":\"" + (string)set["requestID"] + "\",\"status\":\"success\"}");
                 Assert.True(Z.WaitFor(() => (bool)saved()["IsShopTopLogo"], 20));
                 Assert.False((bool)saved()["IsShopBottomLogo"]);
+
+                // Settings opened again show the saved logos of the printer they open on.
+                object again = Activator.CreateInstance(Z.T("Zenmetra.ViewModels.SetParamsViewModel"));
+                Z.Call(again, "Init");
+                Assert.True((bool)Z.Get(again, "TopLogo"));
+                Assert.False((bool)Z.Get(again, "BottomLogo"));
             }
         });
     }

@@ -120,6 +120,8 @@ namespace Zenmetra.ViewModels
                 if (printer != value)
                 {
                     printer = value;
+                    TopLogo = printer.IsShopTopLogo;
+                    BottomLogo = printer.IsShopBottomLogo;
                     RaisePropertyChanged("Printer");
                 }
 
