@@ -1,606 +1,431 @@
+using System;
+using System.Collections.Concurrent;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using BindingBase;
 using log4net;
 using MySql.Data.MySqlClient;
 using Newtonsoft.Json;
-using System;
-using System.Collections.Concurrent;
-using System.Collections.Generic;
-using System.Reflection;
-using System.Text;
-using System.Threading;
-using BindingBase;
-using Integration;
-using Mapping2;
 using RegionLookup;
 using Resources2;
 using Serialization;
 using ShopSessions;
-using TextUtilities2;
-
 using Zenmetra.BLL;
-using Zenmetra.Common.Models;
 using Zenmetra.Models;
-using Zenmetra.ViewModels.Models;
-
+using Zenmetra.Services.YL;
+using TextUtilities2;
+using TradeStatusLookup;
 
 namespace TradeSync
 {
-    /// <summary>
-    /// OnStarting fetches trade IDs page by page and queues their details. OnStopping drains the
-    /// queue and saves each trade with its lines.
-    /// </summary>
-    internal class FyTradeSyncWorker : ShopSyncBase
+    internal class TradeSyncWorker : ShopSyncBase
     {
-
-        private static readonly ILog log = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
-        #region "Private Fields"
-
-        private ConcurrentQueue<FYTrade> tradesNeedGetOrders;
-        private int pageSize = 1;
-        private int totalCount = 0;
-        private bool getNextIdsSuccess = false;
-
-        private Zenmetra.BLL.Trade tradeService;
-        private Zenmetra.BLL.Order orderService;
-
-        private List<string> errorTidList;
-
-        /// <summary>
-        /// This counts closed trades seen in this run. It selects the wording of the final message.
-        /// </summary>
-        private int deletedTradeCount = 0;
+        private const int PageSize = 20;
+        private static readonly ILog _logger;
+        private readonly ConcurrentQueue<TradesItem> _tradeQueue = new ConcurrentQueue<TradesItem>();
+        private int _processCount;
+        private long _dateBlock;
+        private bool _taskSuccess;
+        private Zenmetra.BLL.Trade _trade = new Zenmetra.BLL.Trade();
+        private Zenmetra.BLL.Order _order = new Zenmetra.BLL.Order();
+        private int _processNullCount;
+        private int _processExceptionCount;
+        private int _maxTaskRetryTime = 3;
+        private int _pageNumber;
+        private bool _iOnUpdateIng;
+        private bool _stopGatherOrder;
 
         /// <summary>
-        /// This is the attempt counter for the trade currently being saved.
+        /// When true, an existing trade is rewritten even if its modified time is unchanged.
         /// </summary>
-        private int retryCount;
-
-        /// <summary>
-        /// 每次重试的最大次数，之后停止重试获取这个订单详情
-        /// </summary>
-        private int retryCountLiimt;
-
-        private int noResultRetryCount;
-
-        private bool noResultRetryFlag;
-
-        /// <summary>
-        /// 是否强制更新订单，哪怕订单没有更新
-        /// </summary>
-        private bool isForceUpdate;
-
-        #endregion
-
-        internal FyTradeSyncWorker()
-        {
-            tradesNeedGetOrders = new ConcurrentQueue<FYTrade>();
-            tradeService = new Zenmetra.BLL.Trade();
-            orderService = new Zenmetra.BLL.Order();
-            retryCountLiimt = 3;
-        }
-
-        #region "Properties"
-
-        internal List<string> GetMessages()
-        {
-            return errorTidList;
-        }
-
-        internal void SetMessages(List<string> messages)
-        {
-            errorTidList = messages;
-        }
-
         internal bool IsForceUpdate
         {
-            get { return isForceUpdate; }
-            set { isForceUpdate = value; }
+            get { return _stopGatherOrder; }
+            set { _stopGatherOrder = value; }
         }
-
-        #endregion
-
-        #region "ShopSyncBase members"
 
         protected override void OnStarting()
         {
-            try
-            {
-                InvokeLoginCallback(new ShopLoginEventArgs(Login, LookupText(88764)));
-
-                // Page 1 is requested here only to read the total count. The loop below requests
-                // page 1 again to get its IDs.
-                ApiResult<string> result = ApiClient.QueryStatistics(Login.SellerId, FromDate, ToDate, 1);
-
-                if (!result.result)
-                {
-                    log.ErrorFormat(LookupText(90380), result.code, result.msg);
-                    InvokeTradeListHandler(new ShopLoginEventArgs(Login, string.Format(LookupText(90476), result.code, result.msg)));
-                    return;
-                }
-
-                if (string.IsNullOrWhiteSpace(result.data))
-                {
-                    log.Error(LookupText(90504));
-                    InvokeTradeListHandler(new ShopLoginEventArgs(Login, LookupText(90596)));
-                    return;
-                }
-
-                string temp = (string)PayloadDecoder.Decode(result.data);
-                // Error responses have a different shape from success responses, so they are
-                // detected by substring before the typed parse.
-                if (temp.Contains("\"success\":false"))
-                {
-                    FyErrorResponse ioer = Newtonsoft.Json.JsonConvert.DeserializeObject<FyErrorResponse>(temp);
-                    log.ErrorFormat(LookupText(90632), ioer.Message);
-
-                    InvokeTradeListHandler(new ShopLoginEventArgs(Login, string.Format(LookupText(90712), ioer.msg_code, ioer.Message)));
-                    return;
-                }
-
-                FyTradeIdsResponse ior = Newtonsoft.Json.JsonConvert.DeserializeObject<FyTradeIdsResponse>(temp);
-
-                // result is compared as the string "true".
-                if (!ior.result.Equals("true"))
-                {
-                    log.ErrorFormat(LookupText(90742), ior.Message);
-
-                    InvokeTradeListHandler(new ShopLoginEventArgs(Login, LookupText(88880) + ior.Message));
-
-                    return;
-                }
-
-                this.totalCount = ior.Info.count;
-
-                if (totalCount > 0)
-                {
-                    // This is ceiling division. With pageSize 1 the page count equals totalCount:
-                    // 7 trades give 7 pages. With a size of 20, 7 trades would give (7 + 19) / 20
-                    // = 1 page.
-                    int pageCount = (totalCount + (pageSize - 1)) / pageSize;
-
-                    for (int index = 1; index <= pageCount; index++)
-                    {
-                        this.GetTidsForPageIndex(FromDate, ToDate, index);
-                    }
-                }
-            }
-            catch (Exception e)
-            {
-                log.ErrorFormat(LookupText(90896), e);
-                InvokeTradeListHandler(new ShopLoginEventArgs(Login, LookupText(88894) + e.Message));
-                return;
-            }
-            finally
-            {
-                // Set on every way out, an early return or an exception included. OnStopping keeps
-                // waiting until it is true.
-                this.getNextIdsSuccess = true;
-            }
+            UpdateShopInfo();
+            // UpdateShopInfo runs to completion first. _taskSuccess is set even when paging gave
+            // up, so OnStopping can still finish.
+            _taskSuccess = true;
         }
 
-        /// <summary>
-        /// 循环读取订单详情
-        /// </summary>
+        private static string LookupString(int id)
+        {
+            return (string) ResourceLookup.GetString2(id);
+        }
+
+        private Result DeserializeObjResult(string res)
+        {
+            string strRes = PayloadDecoder.Decode(res);
+
+            // JSON nulls are skipped, so those members keep their default or initial values
+            // instead of being set to null.
+            var setting = new JsonSerializerSettings();
+            setting.NullValueHandling = NullValueHandling.Ignore;
+            return JsonConvert.DeserializeObject<Result>(strRes, setting);
+        }
+
+        private FullResult DeserializeObjFullResult(string res)
+        {
+            string strRes = PayloadDecoder.Decode(res);
+
+            var setting = new JsonSerializerSettings();
+            setting.NullValueHandling = NullValueHandling.Ignore;
+            return JsonConvert.DeserializeObject<FullResult>(strRes, setting);
+        }
+
+        private void UpdateShopInfo()
+        {
+            bool hasMore = true;
+            var modified_start_date = 1;
+
+            int errorCount = 0;
+            while (hasMore)
+                try
+                {
+                    InvokeLoginCallback(new ShopLoginEventArgs(Login,
+                        string.Format("Current UpdateShopInfo Step 1: {0}", modified_start_date)));
+                    var customerCode = ((ShopInfo) Login).CustomerCode;
+                    // The range is sent as timestamps rebuilt from FromDate and ToDate on every
+                    // page.
+                    var startTime = Zenmetra.Utility.Extensions.Ext_ToTimestamp(FromDate).ToString();
+                    var endTime = Zenmetra.Utility.Extensions.Ext_ToTimestamp(ToDate).ToString();
+                    var res = YLApiService.GetTrdesSoldGetV2(customerCode, startTime, endTime,
+                        modified_start_date, PageSize);
+                    // Any other response code throws into the retry path, carrying res.Data in the
+                    // message.
+                    if (res.Rsp.Equals(LookupString(90620)) == false)
+                        throw new Exception(string.Format("Step: 2, CheckFail {0}",
+                            res.Data));
+
+                    // Empty data ends paging for the whole range.
+                    if (string.IsNullOrWhiteSpace(res.Data) == true)
+                    {
+                        InvokeLoginCallback(new ShopLoginEventArgs(Login,
+                            string.Format("Current UpdateShopInfo Step 3:当前没数据, 起始时间{0}, {1}", FromDate,
+                                ToDate)));
+                        hasMore = false;
+                        return;
+                    }
+
+                    var trdes = DeserializeObjResult(res.Data);
+                    hasMore = trdes.data.has_next;
+
+                    foreach (var item0 in trdes.data.trades)
+                    {
+                        _dateBlock++;
+
+                        var item = item0;
+                        // Trades with a refund are fetched again in full. The full record replaces
+                        // the summary only when its status matches; otherwise the summary is
+                        // queued.
+                        if (item0.has_refund.Equals(LookupString(24776)))
+                        {
+                            //获取交易详情
+                            res = YLApiService.GetTrdesFullInfoGetV2(((ShopInfo) Login).CustomerCode, item0.tid);
+
+                            var fullRes = DeserializeObjFullResult(res.Data);
+                            if (fullRes.status.Equals(LookupString(83422)))
+                                item = fullRes.data;
+                        }
+
+                        //将抓取正常的订单暂存队列后统一处理
+                        _tradeQueue.Enqueue(item);
+                    }
+
+                    // The page number moves on only after a full page succeeds. A failed page is
+                    // fetched again from its first trade. InsertTrade matches trades by trade
+                    // number, so a trade queued twice lands on the same row.
+                    modified_start_date++;
+                }
+                catch (Exception ex)
+                {
+                    _logger.Error(string.Concat("统一交易平台UpdateShopInfo异常:", ex.ToString()));
+                    InvokeLoginCallback(new ShopLoginEventArgs(Login,
+                        string.Format(LookupString(85662), modified_start_date, ex.Message)));
+                    errorCount++;
+                    // errorCount is never reset after a good page, so failures add up across all
+                    // pages. The fourth failure (more than 3) ends paging. Pages already read stay
+                    // queued.
+                    if (errorCount > _maxTaskRetryTime)
+                    {
+                        InvokeLoginCallback(new ShopLoginEventArgs(Login,
+                            string.Format(LookupString(102982), modified_start_date, errorCount)));
+                        InvokeTradeListHandler(new ShopLoginEventArgs(Login, ex.Message));
+                        return;
+                    }
+
+                    Thread.Sleep(2000);
+                }
+        }
+
         protected override void OnStopping()
         {
-            // This starts at 1 and is incremented after each save, so the progress text shows the
-            // 1-based position of the trade just saved, out of totalCount.
-            int orderDetailsCount = 1;
-
+            int index = 1;
             try
             {
                 while (true)
                 {
-                    // The loop ends only when all ID pages have been requested and the queue has
-                    // been fully drained. Both conditions are needed, because trades enter the
-                    // queue while pages are still being fetched.
-                    bool isPending = !getNextIdsSuccess || tradesNeedGetOrders.Count != 0;
-                    if (!isPending)
+                    // Keeps draining until _taskSuccess is set and the queue is empty.
+                    bool more = !_taskSuccess || _tradeQueue.Count != 0;
+                    if (more == false)
                     {
-                        string message;
-                        // There are three outcomes: nothing found, trades synced with none closed,
-                        // or trades synced with some closed.
-                        if (totalCount <= 0)
-                        {
-                            message = LookupText(85844);
-                        }
-                        else if (deletedTradeCount <= 0)
-                        {
-                            message = string.Format(LookupText(85806), totalCount);
-                        }
+                        string res = "";
+                        // Picks the summary: no trades queued, trades with none closed, or trades
+                        // with the closed count from _processNullCount.
+                        if (_dateBlock <= 0)
+                            res = LookupString(85844);
+                        else if (_processNullCount <= 0)
+                            res = string.Format(LookupString(85806), _dateBlock);
                         else
-                        {
-                            message = string.Format(LookupText(85738), totalCount, deletedTradeCount);
-                        }
+                            res = string.Format(LookupString(85738), _dateBlock, _processNullCount);
 
-                        InvokeShopChanged(new ShopLoginEventArgs(Login, message));
+                        InvokeShopChanged(new ShopLoginEventArgs(Login, res));
                         return;
                     }
 
-                    // Trades are still being queued, so this waits 1.5 s and checks again instead
-                    // of finishing.
-                    if (tradesNeedGetOrders.Count == 0 && noResultRetryCount == 0)
+                    // Reached only while _taskSuccess is false and the queue is empty. It waits
+                    // 1.5 s and checks again instead of spinning.
+                    if (_tradeQueue.Count == 0 && _pageNumber == 0)
                     {
-                        InvokeLoginCallback(new ShopLoginEventArgs(Login, LookupText(85884)));
+                        InvokeLoginCallback(new ShopLoginEventArgs(Login, LookupString(85884)));
                         Thread.Sleep(1500);
                         continue;
                     }
 
-                    FYTrade trade;
-                    if (tradesNeedGetOrders.TryDequeue(out trade))
-                    {
-                        // Each trade starts with a fresh retry budget.
-                        retryCount = 0;
+                    TradesItem item;
+                    if (!_tradeQueue.TryDequeue(out item))
+                        continue;
 
-                        this.SaveTradeAndOrder(trade);
-
-                        string progress = string.Format(LookupText(85950), orderDetailsCount, totalCount);
-                        InvokeLoginCallback(new ShopLoginEventArgs(Login, LookupText(85980) + progress));
-
-                        orderDetailsCount++;
-                    }
+                    // Gives every trade a fresh retry budget in InsertTrade.
+                    _processExceptionCount = 0;
+                    InsertTrade(item);
+                    var message = string.Format(LookupString(85950), index, _dateBlock);
+                    InvokeLoginCallback(new ShopLoginEventArgs(Login, LookupString(85980) + message));
+                    index++;
                 }
-            }
-            catch (Exception e)
-            {
-                InvokeTradeListHandler(new ShopLoginEventArgs(Login, LookupText(85998)));
-                log.Error(e);
-            }
-        }
-
-        #endregion
-
-
-        #region "Thread Methods"
-
-        /// <summary>
-        /// 分页获取订单号列表
-        /// </summary>
-        /// <param name="from"></param>
-        /// <param name="to"></param>
-        /// <param name="pageIndex"></param>
-        private void GetTidsForPageIndex(DateTime from, DateTime to, int pageIndex)
-        {
-            try
-            {
-                InvokeLoginCallback(new ShopLoginEventArgs(Login, string.Format(LookupText(89138), pageIndex)));
-
-                ApiResult<string> result = ApiClient.QueryStatistics(Login.SellerId, from, to, pageIndex);
-
-                if (!result.result)
-                {
-                    log.ErrorFormat(LookupText(91096), pageIndex, result.code, result.msg);
-                    InvokeLoginCallback(new ShopLoginEventArgs(Login, string.Format(LookupText(91228), pageIndex, result.code, result.msg)));
-
-                    // A failed page is skipped and the remaining pages are still requested.
-                    // Progress is still measured against totalCount, so the counter may not reach
-                    // it.
-                    return;
-                }
-
-                if (string.IsNullOrWhiteSpace(result.data))
-                {
-                    log.Error(LookupText(91276));
-                    InvokeTradeListHandler(new ShopLoginEventArgs(Login, LookupText(90596)));
-                    return;
-                }
-                string temp = (string)PayloadDecoder.Decode(result.data);
-
-                if (temp.Contains("\"success\":false"))
-                {
-                    FyErrorResponse ioer = Newtonsoft.Json.JsonConvert.DeserializeObject<FyErrorResponse>(temp);
-                    log.ErrorFormat(LookupText(91394), ioer.Message);
-
-                    InvokeTradeListHandler(new ShopLoginEventArgs(Login, string.Format(LookupText(90712), ioer.msg_code, ioer.Message)));
-                    return;
-                }
-                FyTradeIdsResponse ior = Newtonsoft.Json.JsonConvert.DeserializeObject<FyTradeIdsResponse>(temp);
-
-                if (!ior.result.Equals("true"))
-                {
-                    log.ErrorFormat(LookupText(91500), pageIndex, ior.Message);
-
-                    InvokeLoginCallback(new ShopLoginEventArgs(Login, string.Format(LookupText(89298), pageIndex, ior.Message)));
-
-                    return;
-                }
-
-                StringBuilder tids = new StringBuilder();
-                foreach (FYTrade trade in ior.Info.Trades)
-                {
-                    if (tids.Length > 0)
-                    {
-                        tids.Append(LookupText(20680));
-                    }
-                    tids.Append(trade.tid);
-                }
-
-                // One detail request covers every trade ID on the page.
-                ApiResult<string> detailResult = ApiClient.QueryByKey(Login.SellerId, tids.ToString());
-                if (!detailResult.result)
-                {
-                    log.ErrorFormat(LookupText(91624), pageIndex, detailResult.code, detailResult.msg);
-                    InvokeLoginCallback(new ShopLoginEventArgs(Login, string.Format(LookupText(91760), pageIndex, detailResult.code, detailResult.msg)));
-                    return;
-                }
-
-                if (string.IsNullOrWhiteSpace(detailResult.data))
-                {
-                    log.ErrorFormat(LookupText(91812), pageIndex);
-                    InvokeLoginCallback(new ShopLoginEventArgs(Login, string.Format(LookupText(91944), pageIndex)));
-                    return;
-                }
-
-                string tradeDetailsJson = (string)PayloadDecoder.Decode(detailResult.data);
-                if (tradeDetailsJson.Contains("\"success\":false"))
-                {
-                    FyErrorResponse ioer = Newtonsoft.Json.JsonConvert.DeserializeObject<FyErrorResponse>(tradeDetailsJson);
-                    log.ErrorFormat(LookupText(91986), pageIndex, ioer);
-                    InvokeLoginCallback(new ShopLoginEventArgs(Login, string.Format(LookupText(92116), pageIndex, ioer)));
-                    return;
-                }
-
-                FyTradeDetailsResponse trader1 = Newtonsoft.Json.JsonConvert.DeserializeObject<FyTradeDetailsResponse>(tradeDetailsJson);
-
-                if (!trader1.result.Equals("true"))
-                {
-                    log.ErrorFormat(LookupText(92156), pageIndex, trader1.Message);
-
-                    InvokeLoginCallback(new ShopLoginEventArgs(Login, string.Format(LookupText(89468), pageIndex, trader1.Message)));
-
-                    return;
-                }
-
-                // A page with no detail items queues nothing.
-                if (trader1.Items != null && trader1.Items.Count > 0)
-                {
-                    foreach (FYTrade trade in trader1.Items)
-                    {
-                        this.tradesNeedGetOrders.Enqueue(trade);
-                    }
-                }
-
             }
             catch (Exception ex)
             {
-                log.ErrorFormat(LookupText(92284), pageIndex, ex);
-                InvokeLoginCallback(new ShopLoginEventArgs(Login, string.Format(LookupText(89638), pageIndex, ex.Message)));
+                InvokeTradeListHandler(new ShopLoginEventArgs(Login, LookupString(85998)));
+                _logger.Error(string.Concat(LookupString(95354), ex));
             }
         }
 
-        #endregion
-
-        #region "Private Methods"
-
-        /// <summary>
-        /// 保存订单详情和保存订单
-        /// </summary>
-        /// <param name="trade"></param>
-        private void SaveTradeAndOrder(FYTrade trade)
+        private void InsertTrade(TradesItem deItem)
         {
-            if (trade == null)
-            {
-                return;
-            }
-
-            bool isNew = false;
+            if (deItem == null) return;
+            // true means the trade is new and gets inserted; false means an existing row is
+            // updated.
+            var isForceUpdate = false;
             try
             {
-                string tradeNo = trade.tid.ToString();
+                string tradeNo = deItem.tid;
                 if (string.IsNullOrEmpty(tradeNo))
                 {
-                    log.Error(string.Format(LookupText(90984), trade.status));
+                    _logger.Error(string.Format("Current Trade Step 1: {0}", deItem.status));
                     return;
                 }
 
-                TradeInfo tradeInfo = tradeService.GetByTradeNo(Login.ShopId, tradeNo);
+                TradeInfo tradeInfo =
+                    (TradeInfo) _trade.GetByTradeNo(((ShopInfo) Login).ShopId, tradeNo);
 
-                // Closed trades are handled before any mapping. The count goes up even when no
-                // local row exists, so deletedTradeCount counts closed trades seen, not rows
-                // deleted.
-                if (trade.status == LookupText(82842) || trade.pay_status == LookupText(83064))
+                // A trade closed this way is counted, its stored row is deleted, and nothing else
+                // is saved.
+                if (deItem.status == "TRADE_CLOSED_BY_TAOBAO")
                 {
-                    deletedTradeCount++;
+                    _processNullCount++;
+
                     if (tradeInfo != null)
-                    {
-                        tradeService.Delete(tradeInfo.TradeId);
-                    }
+                        _trade.Delete(tradeInfo.TradeId);
+
                     return;
                 }
 
+                //订单信息
                 if (tradeInfo == null)
                 {
-                    isNew = true;
+                    isForceUpdate = true;
                     tradeInfo = new TradeInfo();
-                    tradeInfo.ShopType = Login.ShopType;
-                    tradeInfo.ShopIdent = Login.ShopIdent;
-                    tradeInfo.ShopId = Login.ShopId;
+                    tradeInfo.ShopType = ((ShopInfo) Login).ShopType;
+                    tradeInfo.ShopIdent = ((ShopInfo) Login).ShopIdent;
+                    tradeInfo.ShopId = ((ShopInfo) Login).ShopId;
                 }
                 else
                 {
-                    if (!IsForceUpdate)
+                    if (IsForceUpdate == false)
                     {
-                        // A missing modified time maps to MySqlMaxDate, the same value stored on
-                        // earlier syncs. Two syncs without a modified time therefore compare
-                        // equal, and the trade is skipped.
-                        DateTime lastUpdateTime = string.IsNullOrEmpty(trade.modified) ? ConstInfo.MySqlMaxDate : DateTime.Parse(trade.modified);
-
-                        if (tradeInfo.LastUpdateTime.Equals(lastUpdateTime)) //如果日期相同
+                        var modifyTime =
+                            string.IsNullOrEmpty(deItem.modified) ? ConstInfo.MySqlMaxDate : DateTime.Parse(deItem.modified);
+                        if (tradeInfo.LastUpdateTime.Equals(modifyTime))
                         {
-                            // An unchanged trade is not rewritten. It is only made visible again
-                            // if it had been hidden.
                             if (!tradeInfo.Visible)
                             {
                                 tradeInfo.Visible = true;
-                                tradeService.Update(tradeInfo);
+                                _trade.Update(tradeInfo);
                             }
+
                             return;
                         }
                     }
-                    isNew = false;
+
+                    isForceUpdate = false;
                 }
 
+                if (deItem.payments != null && deItem.payments.Count > 0)
+                {
+                    var temp = deItem.payments[0];
+                    tradeInfo.PayTime = DateTime.Parse(temp.pay_time);
+                }
 
                 tradeInfo.Visible = true;
                 tradeInfo.TradeNo = tradeNo;
-                tradeInfo.WuliuId = trade.shipping_tid;
-                tradeInfo.BuyerIdent = trade.buyer_uname ?? "";
-                tradeInfo.BuyerName = trade.buyer_uname ?? "";
-                tradeInfo.BuyerEmail = trade.buyer_email ?? "";
-                tradeInfo.Type = trade.trade_type ?? "fixed";
-                tradeInfo.TypeDesc = (string)TradeStatusFormatter.FormatMatrixV2Label(tradeInfo.Type);
-                tradeInfo.PostFee = 0;
-                tradeInfo.PayFeePoint = 0;
-                tradeInfo.TotalCash = Convert.ToDouble(trade.total_trade_fee);
-                tradeInfo.PayFeeTotal = Convert.ToDouble(trade.payed_fee);
-                // For this trade type, the received amount is step_paid_fee, and payed_fee is used
-                // when that is empty or zero. Example: step_paid_fee "0" and payed_fee "50" give
-                // 50.
-                if (tradeInfo.Type == LookupText(91062))
-                {
-                    tradeInfo.SellerRecvRefund = string.IsNullOrEmpty(trade.step_paid_fee) ? 0.0 : Convert.ToDouble(trade.step_paid_fee);
-                    if (tradeInfo.SellerRecvRefund.Equals(0.0))
-                    {
-                        tradeInfo.SellerRecvRefund = Convert.ToDouble(trade.payed_fee);
-                    }
-                    tradeInfo.StepStatus = (byte)TradeStatusFormatter.ResolveFyStepStatus(trade);
-                }
-                else
-                {
-                    tradeInfo.SellerRecvRefund = Convert.ToDouble(trade.payed_fee);
-                }
-                tradeInfo.State = trade.status;
-                tradeInfo.StateInt = (int)TradeStatusFormatter.ResolveFyTradeStatus(trade);
-                tradeInfo.StateDesc = (string)TradeStatusFormatter.FormatFyTradeLabel(trade);
-                // The removals run after truncation, so the stored remark can be shorter than 255
-                // characters.
-                tradeInfo.BuyerRemark = ((string)TextHelpers.TruncateText(trade.buyer_memo ?? "", 255, true)).Replace(LookupText(60364), "").Replace(LookupText(60370), "");
-                tradeInfo.ReceiverName = trade.receiver_name;
-                tradeInfo.PostFee = Convert.ToDouble(trade.shipping_fee);
-                tradeInfo.ReceiverPhone = trade.receiver_phone;
-                tradeInfo.ReceiverMobile = trade.receiver_mobile;
-                // A missing timestamp is stored as MySqlMaxDate rather than null. Unparseable text
-                // makes DateTime.Parse throw, which sends the whole trade into the retry path.
-                tradeInfo.CreateTime = string.IsNullOrEmpty(trade.created) ? ConstInfo.MySqlMaxDate : DateTime.Parse(trade.created);
-                tradeInfo.PayTime = string.IsNullOrEmpty(trade.pay_time) ? ConstInfo.MySqlMaxDate : DateTime.Parse(trade.pay_time);
-                tradeInfo.EndTime = string.IsNullOrEmpty(trade.end_time) ? ConstInfo.MySqlMaxDate : DateTime.Parse(trade.end_time);
-                tradeInfo.ConsignTime = string.IsNullOrEmpty(trade.consign_time) ? ConstInfo.MySqlMaxDate : DateTime.Parse(trade.consign_time);
-                tradeInfo.SellerRemark = ((string)TextHelpers.TruncateText(trade.trade_memo, 255, true)).Replace(LookupText(60364), "").Replace(LookupText(60370), "");
-                tradeInfo.TransportType = trade.shipping_type ?? "";
-                tradeInfo.InvoiceTitle = trade.invoice_title ?? "";
+                tradeInfo.BuyerIdent = deItem.receiver.receiver_name ?? "";
+                tradeInfo.BuyerName = deItem.receiver.receiver_name ?? "";
+                tradeInfo.Type = deItem.trade_type ?? "B2C";
+                tradeInfo.TypeDesc = (string) TradeStatusResolver.NormalizeStatusText(tradeInfo.Type);
+
+                tradeInfo.PostFee = string.IsNullOrEmpty(deItem.shipping_fee) ? 0.00 : double.Parse(deItem.shipping_fee);
+
+                tradeInfo.PayFeePoint = 0.00;
+                tradeInfo.TotalCash = string.IsNullOrEmpty(deItem.total_goods_fee) ? 0.00 : Convert.ToDouble(deItem.total_goods_fee);
+                tradeInfo.PayFeeTotal =
+                    string.IsNullOrEmpty(deItem.total_trade_fee) ? 0.00 : Convert.ToDouble(deItem.total_trade_fee);
+                tradeInfo.SellerRecvRefund =
+                    string.IsNullOrEmpty(deItem.total_goods_fee) ? 0.00 : Convert.ToDouble(deItem.total_goods_fee);
+
+                tradeInfo.State = deItem.status;
+                tradeInfo.StateInt = (int) TradeStatusResolver.ResolveTradesItemStatus(deItem);
+                tradeInfo.StateDesc = (string) TradeStatusResolver.GetTradesItemLabel(deItem);
+                tradeInfo.BuyerRemark = ((string) TextHelpers.TruncateText(deItem.buyer_memo ?? "", 255, true))
+                    .Replace(LookupString(60364), "")
+                    .Replace(LookupString(60370), "");
+
+                tradeInfo.ReceiverName = deItem.receiver.receiver_name ?? "";
+                // PostFee is assigned a second time here. This later value is the one stored.
+                tradeInfo.PostFee = double.Parse(deItem.shipping_fee ?? "0");
+                tradeInfo.ReceiverPhone = deItem.receiver.receiver_phone;
+                tradeInfo.ReceiverMobile = deItem.receiver.receiver_mobile;
+
+                tradeInfo.CreateTime = string.IsNullOrEmpty(deItem.created)
+                    ? ConstInfo.MySqlMaxDate
+                    : DateTime.Parse(deItem.created);
+                tradeInfo.EndTime = string.IsNullOrEmpty(deItem.end_time)
+                    ? ConstInfo.MySqlMaxDate
+                    : DateTime.Parse(deItem.end_time); //交易结束时间
+                tradeInfo.ConsignTime = string.IsNullOrEmpty(deItem.consign_time)
+                    ? ConstInfo.MySqlMaxDate
+                    : DateTime.Parse(deItem.consign_time); //卖家发货时间
+                tradeInfo.SellerRemark = deItem.supplier_memo;
+                tradeInfo.TransportType = "";
+                tradeInfo.InvoiceTitle = "";
                 tradeInfo.InvoiceContent = "";
-                tradeInfo.ReceiverZip = trade.receiver_zip ?? "";
-                tradeInfo.ReceiverState = (string)RegionResolver.NormalizeRegionCode(trade.receiver_state ?? "");
-                tradeInfo.ReceiverCity = trade.receiver_city ?? "";
-                tradeInfo.ReceiverDistrict = trade.receiver_district ?? "";
-                // The region prefix is built from the normalized state plus city and district,
-                // then removed from the full address so the address does not repeat it. If the
-                // text does not match exactly, the address is kept whole.
-                string regionText = string.Format(LookupText(91074), tradeInfo.ReceiverState, tradeInfo.ReceiverCity, tradeInfo.ReceiverDistrict);
-                string receiverAddress = trade.receiver_address ?? "";
-                tradeInfo.ReceiverAddress = receiverAddress.Replace(regionText, "");
-                tradeInfo.CodFee = 0;
-                tradeInfo.LastUpdateTime = string.IsNullOrEmpty(trade.modified) ? ConstInfo.MySqlMaxDate : DateTime.Parse(trade.modified);
-                tradeInfo.CodStatus = trade.cod_status ?? "";
-                // This must come after the three receiver region fields are assigned.
-                tradeInfo.RegionId = RegionResolver.ResolveRegionId(tradeInfo.ReceiverState, tradeInfo.ReceiverCity, tradeInfo.ReceiverDistrict);
+                tradeInfo.ReceiverZip = deItem.receiver.receiver_zip ?? "";
+                tradeInfo.ReceiverState =
+                    (string) RegionResolver.NormalizeRegionCode(deItem.receiver.receiver_state ?? "");
+                tradeInfo.ReceiverCity = deItem.receiver.receiver_city ?? "";
+                tradeInfo.ReceiverDistrict = deItem.receiver.receiver_district ?? "";
+                tradeInfo.ReceiverAddress = deItem.receiver.receiver_address ?? "";
+                tradeInfo.CodFee = 0.00;
+                tradeInfo.LastUpdateTime = string.IsNullOrEmpty(deItem.modified)
+                    ? ConstInfo.MySqlMaxDate
+                    : DateTime.Parse(deItem.modified);
+                tradeInfo.CodStatus = "";
 
-                if (trade.pay_status == LookupText(83016) || trade.pay_status == LookupText(83042))
+                tradeInfo.RegionId = RegionResolver.ResolveRegionId(tradeInfo.ReceiverState, tradeInfo.ReceiverCity,
+                    tradeInfo.ReceiverDistrict);
+                tradeInfo.RefundStatus = deItem.has_refund == LookupString(24776) ? 1 : 0;
+
+                var blogs = "";
+                int totalCount = 0;
+                double totalMoney = 0.00;
+                // Sums sale_price once per line, not times num. For example, lines ("10.5", num 2)
+                // and ("4", num 1) give GoodsMoney 14.5 and GoodsAmount 3. The same sum is stored
+                // as DiscountFee.
+                foreach (var order in deItem.order_items)
                 {
-                    tradeInfo.RefundStatus = 1;
-                }
-                else
-                {
-                    tradeInfo.RefundStatus = 0;
-                }
-
-                string goodsTitles = "";
-                int productCount = 0;
-                double discountFee = 0;
-
-                // A null result, or no order list, leaves the totals at zero and saves no lines.
-                FYOrders orders = Newtonsoft.Json.JsonConvert.DeserializeObject<FYOrders>(trade.orders);
-
-                if (orders != null && orders.order != null)
-                {
-                    foreach (FYOrder order in orders.order)
-                    {
-                        goodsTitles = goodsTitles + order.title + LookupText(74548);
-
-                        productCount = productCount + order.items_num;
-
-                        discountFee += Convert.ToDouble(order.discount_fee);
-                    }
-                }
-                tradeInfo.GoodsMoney = discountFee;
-
-                if (goodsTitles.Length > 0)
-                {
-                    // This drops the last character, which is the trailing separator. It removes
-                    // the separator fully only when the separator is one character long.
-                    goodsTitles = goodsTitles.Substring(0, goodsTitles.Length - 1);
+                    blogs = blogs + (order.title + LookupString(74548));
+                    totalCount += order.num;
+                    var tempCash = string.IsNullOrEmpty(order.sale_price)
+                        ? 0.00
+                        : Convert.ToDouble(order.sale_price);
+                    totalMoney += tempCash;
                 }
 
-                tradeInfo.GoodsAmount = productCount;
-                tradeInfo.DiscountFee = discountFee;
-                tradeInfo.GoodsTitle = (string)TextHelpers.TruncateText(goodsTitles, 255, true);
+                tradeInfo.GoodsMoney = totalMoney;
+                // Drops the last character of the joined titles.
+                if (blogs.Length > 0) blogs = blogs.Substring(0, blogs.Length - 1);
+                tradeInfo.GoodsAmount = totalCount;
+                tradeInfo.DiscountFee = totalMoney;
+                tradeInfo.GoodsTitle = (string) TextHelpers.TruncateText(blogs, 255, true);
 
+                // OrderTaker is the text between the first prefix and the last suffix in the
+                // seller remark. An unset prefix means start of text; an unset suffix means end of
+                // text. Example: prefix "[", suffix "]", remark "x[Ann]y" gives start 2, end 5, so
+                // "Ann". A prefix that is set but not found leaves OrderTaker empty. When
+                // filtering is off, OrderTaker is left as loaded.
                 if (IsOrderTakerFiltered && (OrderPrefix.Length > 0 || OrderSuffix.Length > 0))
                 {
-                    // The taker is the text between the end of the first prefix and the last
-                    // suffix. An empty prefix starts at 0, and an empty suffix ends at the remark
-                    // length. Example: "abc[Tom]xyz" with "[" and "]" gives start 4 and end 7, so
-                    // "Tom".
-                    int returnIndex = 0;
-                    int tradeIndex = tradeInfo.SellerRemark.Length;
+                    var sellerRemark = tradeInfo.SellerRemark ?? "";
+                    var indexStart = 0;
+                    var indexEnd = sellerRemark.Length;
                     if (OrderPrefix.Length > 0)
                     {
-                        returnIndex = tradeInfo.SellerRemark.IndexOf(OrderPrefix);
-                        if (returnIndex > -1)
-                            returnIndex += OrderPrefix.Length;
+                        indexStart = sellerRemark.IndexOf(OrderPrefix);
+                        if (indexStart > -1)
+                            indexStart += OrderPrefix.Length;
                     }
-                    if (OrderSuffix.Length > 0)
-                        tradeIndex = tradeInfo.SellerRemark.LastIndexOf(OrderSuffix);
 
-                    // A prefix that is not found, or a suffix at or before the start, clears the
-                    // taker.
-                    if (returnIndex > -1 && tradeIndex > -1 && tradeIndex > returnIndex)
+                    if (OrderSuffix.Length > 0)
+                        indexEnd = sellerRemark.LastIndexOf(OrderSuffix);
+
+                    if (indexStart > -1 && indexEnd > -1 && indexStart < indexEnd)
                     {
-                        tradeInfo.OrderTaker = tradeInfo.SellerRemark.Substring(returnIndex, tradeIndex - returnIndex);
+                        tradeInfo.OrderTaker = sellerRemark.Substring(indexStart,
+                            indexEnd - indexStart);
                         if (!string.IsNullOrEmpty(tradeInfo.OrderTaker))
-                        {
-                            tradeInfo.OrderTaker = (string)TextHelpers.TruncateText(tradeInfo.OrderTaker, 50, true);
-                        }
+                            tradeInfo.OrderTaker = (string) TextHelpers.TruncateText(tradeInfo.OrderTaker, 50, true);
                     }
                     else
+                    {
                         tradeInfo.OrderTaker = "";
+                    }
                 }
 
-                string dlyBillNo = "";
-                string dlyCorp = trade.shipping_type ?? "";
-                int sellerFlag = 206;
+                var shippingCode = "";
+                var shippingExpress = "";
+                if (deItem.shippings != null && deItem.shippings.Count > 0)
+                {
+                    // Uses the shipping entry with the greatest modified value.
+                    var shipping = deItem.shippings.OrderByDescending(t => t.modified).ToList()[0];
+                    shippingCode = shipping.company_name ?? "";
+                    shippingExpress = shipping.logistics_no;
+                }
 
+                // status is 206 at this point, so SellerFlag becomes 206 on update as on insert.
+                int status = 206;
                 tradeInfo.ComboInfo = "";
 
-                // The trade row and all its item lines share one transaction. Commit is the last
-                // step, so a failure in any line leaves nothing committed for this trade.
-                MySqlTransaction tran = DbAccess.GetDbTransaction();
-                try
+                using (var conn = (MySqlTransaction) DbAccess.GetDbTransaction())
                 {
                     try
                     {
-                        if (isNew)
+                        // New trades take their ship statuses from the state. Updates keep the
+                        // stored ones. Delivery corp and bill number are overwritten only when
+                        // some shipping info came in.
+                        if (isForceUpdate)
                         {
-                            // Carrier fields are copied only when at least one of them is
-                            // non-empty, so an existing carrier is not blanked.
-                            if (!(string.IsNullOrEmpty(dlyBillNo) && string.IsNullOrEmpty(dlyCorp)))
+                            if (!string.IsNullOrEmpty(shippingExpress) || !string.IsNullOrEmpty(shippingCode))
                             {
-                                tradeInfo.DlyCorp = dlyCorp;
-                                tradeInfo.DlyBillNo = dlyBillNo;
+                                tradeInfo.DlyCorp = shippingCode;
+                                tradeInfo.DlyBillNo = shippingExpress;
                             }
 
-                            // Shipping statuses are set only for new trades. Updates leave the
-                            // stored shipping state untouched.
-                            if (tradeInfo.State == LookupText(82882) || trade.ship_status == LookupText(83194))
+                            if (tradeInfo.State == "TRADE_BUYER_SIGNED")
                             {
                                 tradeInfo.DlyBillStatus = 2;
                                 tradeInfo.ShipBillStatus = 2;
@@ -612,166 +437,123 @@ namespace TradeSync
                                 tradeInfo.ShipBillStatus = 0;
                                 tradeInfo.ShipStatus = 0;
                             }
+                            tradeInfo.SellerFlag = status;
 
-                            tradeInfo.SellerFlag = sellerFlag;
-                            // Add returns the new key, and SaveOrder below needs it as the lines'
-                            // TradeId. This is why lines are saved only after the trade.
-                            int tradeId = tradeService.Add(tradeInfo, tran);
-                            tradeInfo.TradeId = tradeId;
+                            // Add returns the new TradeId. It must be set before the order lines
+                            // are saved, because they are keyed by it.
+                            var res = _trade.Add(tradeInfo, conn);
+                            tradeInfo.TradeId = res;
                         }
                         else
                         {
-                            // A zero flag would keep the stored flag. Any other value overwrites
-                            // it.
-                            tradeInfo.SellerFlag = sellerFlag == 0 ? tradeInfo.SellerFlag : sellerFlag;
-
-                            if (!(string.IsNullOrEmpty(dlyBillNo) && string.IsNullOrEmpty(dlyCorp)))
+                            tradeInfo.SellerFlag = status == 0 ? tradeInfo.SellerFlag : status;
+                            if (!string.IsNullOrEmpty(shippingExpress) || !string.IsNullOrEmpty(shippingCode))
                             {
-                                tradeInfo.DlyCorp = dlyCorp;
-                                tradeInfo.DlyBillNo = dlyBillNo;
+                                tradeInfo.DlyCorp = shippingCode;
+                                tradeInfo.DlyBillNo = shippingExpress;
                             }
 
-                            tradeService.Update(tradeInfo, tran);
+                            _trade.Update(tradeInfo, conn);
                         }
 
-                        if (orders != null && orders.order != null)
-                        {
-                            foreach (FYOrder order in orders.order)
-                            {
-                                this.SaveOrder(order, tradeInfo.TradeId, tran);
-                            }
-                        }
+                        foreach (var item_ord in deItem.order_items)
+                            AddOrderByTrade(item_ord, tradeInfo.TradeId, conn);
 
-                        tran.Commit();
+                        // The trade and all its lines commit together. If any step throws, Commit
+                        // is skipped and disposing the transaction rolls it back.
+                        conn.Commit();
                     }
                     finally
                     {
-                        // The connection is closed whether or not Commit was reached.
-                        tran.Connection.Close();
-                    }
-                }
-                finally
-                {
-                    if (tran != null)
-                    {
-                        tran.Dispose();
+                        // Closes the connection even when the save fails, before the exception
+                        // reaches the retry logic.
+                        conn.Connection.Close();
                     }
                 }
             }
-            catch (Exception e)
+            catch (Exception ex)
             {
-                // The retry budget is per trade: retryCount is reset before each dequeue. With
-                // retryCountLiimt = 3, failures 1 to 3 sleep 2 s and retry, and the 4th failure
-                // gives up, so there are at most 4 attempts.
-                retryCount++;
-                if (retryCount > retryCountLiimt)
+                _processExceptionCount++;
+                if (_processExceptionCount > _maxTaskRetryTime)
                 {
-                    retryCount = 0;
-                    InvokeLoginCallback(new ShopLoginEventArgs(Login, string.Format(LookupText(86286), trade.tid, e.Message)));
+                    _processExceptionCount = 0;
+                    InvokeLoginCallback(new ShopLoginEventArgs(Login,
+                        string.Format("Current UpdateShopInfo Step 5, 错误超过3次: tid = {0}, {1}", deItem.tid,
+                            ex.Message)));
                 }
                 else
                 {
-                    System.Threading.Thread.Sleep((2 * 1000));
-                    InvokeLoginCallback(new ShopLoginEventArgs(Login, string.Format(LookupText(86326), trade.tid, retryCount)));
-                    // The retry is a recursive call, so its depth is bounded by retryCountLiimt.
-                    // Nothing was committed by the failed attempt, so the retry rebuilds the trade
-                    // from scratch.
-                    this.SaveTradeAndOrder(trade);
+                    Thread.Sleep(2000);
+                    InvokeLoginCallback(new ShopLoginEventArgs(Login,
+                        string.Format("Current UpdateShopInfo Step 5.1, 错误禁止: tid = {0}, {1}", deItem.tid,
+                            _processExceptionCount)));
+                    // Retries by calling itself after a 2 s pause. _processExceptionCount is reset
+                    // only in OnStopping before each trade, so one trade gets at most
+                    // _maxTaskRetryTime retries (4 attempts in total). After that the counter is
+                    // cleared and the trade is dropped with a message. Each failed attempt logs
+                    // once, after its inner retry returns.
+                    InsertTrade(deItem);
                 }
 
-                // This runs after the recursive retry returns, so the failures of one trade are
-                // logged innermost first.
-                log.Error(e.ToString());
+                _logger.Error(string.Concat("Current SaveTrade Step 6: ", ex.ToString()));
             }
         }
 
-        private void SaveOrder(FYOrder order, int tradeId, MySqlTransaction tran)
+        private void AddOrderByTrade(Order_itemsItem order, int tradeId, MySqlTransaction transaction)
         {
-            List<FYOrderItem> items = ((FYOrderItems)order.order_items).item;
-
-            // An order with item lines is stored as one row per item, and the order-level row is
-            // not written. Without items, the order itself becomes a single row.
-            if (items != null && items.Count > 0)
-            {
-                items.ForEach(item => this.SaveOrderItem(order, item, tradeId, tran));
-                return;
-            }
-
             OrderInfo orderInfo = new OrderInfo();
             orderInfo.TradeId = tradeId;
             orderInfo.OriginalName = order.title ?? "";
-            orderInfo.ItemName = order.title ?? "";//宝贝名称
-            orderInfo.DealPrice = Convert.ToDouble(order.sale_price);
-            orderInfo.DealCount = order.items_num;
-
-            if (string.IsNullOrEmpty(orderInfo.SellCode))
+            orderInfo.ItemName = order.title ?? "";
+            orderInfo.DealPrice = string.IsNullOrEmpty(order.sale_price) ? 0.00 : Convert.ToDouble(order.sale_price);
+            orderInfo.DealCount = order.num;
+            orderInfo.StockCode = order.sku_id;
+            orderInfo.SellCode = order.sku_code;
+            if (order.sku_properties != null)
             {
-                orderInfo.SellCode = order.OrderCode;
-            }
-
-            orderInfo.Status = order.status;
-            orderInfo.ItemCode = order.InternalId.ToString();
-            // OrderNo is the key used to find an existing row within the trade. Two lines with the
-            // same key collapse into one row, and the later one wins.
-            orderInfo.OrderNo = string.Format(LookupText(89112), order.OrderId, order.InternalId, order.OrderCode);
-            orderInfo.DiscountFee = Convert.ToDouble(order.discount_fee);
-
-            // The lookup runs inside the open transaction, so rows added earlier for the same
-            // trade are found. Lines are only added or updated here: a line that disappears from
-            // the trade stays in the database.
-            OrderInfo orderInfoDb = orderService.GetBy(tradeId, orderInfo.OrderNo, tran);
-
-            if (orderInfoDb != null)
-            {
-                orderInfo.OrderId = orderInfoDb.OrderId;
-                orderService.Update(orderInfo, tran);
+                foreach (var sku_temp in order.sku_properties)
+                {
+                    // StockAttr starts as null, and concatenating null adds nothing. Properties
+                    // (color, red), (size, L) give ",color:red;,size:L;".
+                    orderInfo.StockAttr = orderInfo.StockAttr +
+                                          $",{sku_temp.name}:{sku_temp.label};";
+                }
             }
             else
             {
-                orderService.Add(orderInfo, tran);
+                orderInfo.StockAttr = "";
             }
-        }
 
-        private void SaveOrderItem(FYOrder order, FYOrderItem item, int tradeId, MySqlTransaction tran)
-        {
-            OrderInfo orderInfo = new OrderInfo();
-            orderInfo.Status = order.status;
-            orderInfo.ItemCode = item.ItemId.ToString();
-            // The key takes the same form as the order-level key, but uses the item's id and code.
-            orderInfo.OrderNo = string.Format(LookupText(89112), order.OrderId, item.ItemId, item.ItemCode);
-            orderInfo.DiscountFee = Convert.ToDouble(item.discount_fee);
-            orderInfo.TradeId = tradeId;
-            orderInfo.OriginalName = item.name ?? "";
-            orderInfo.ItemName = item.name ?? "";//宝贝名称
-            orderInfo.DealCount = item.num;
-            orderInfo.StockCode = "";
-            orderInfo.SellCode = item.ItemCode ?? "";
-            orderInfo.StockAttr = item.sku_properties ?? "";
-            orderInfo.DealPrice = Convert.ToDouble(item.price);
+            orderInfo.ItemCode = order.ItemId;
+            orderInfo.OrderNo = string.Format(LookupString(86446), order.OrderId, order.ItemId);
+            orderInfo.DiscountFee = string.IsNullOrEmpty(order.adjust_price) ? 0.00 : Convert.ToDouble(order.adjust_price);
+            // Looks the line up by trade id and OrderNo inside the same transaction, so lines
+            // added earlier in this trade are found.
+            OrderInfo orderInfo1 =
+                (OrderInfo) _order.GetBy(tradeId, orderInfo.OrderNo, transaction);
 
-            OrderInfo orderInfoDb = orderService.GetBy(tradeId, orderInfo.OrderNo, tran);
-
-            if (orderInfoDb != null)
+            // Lines with a matching refund_status are removed rather than saved.
+            if (order.refund_status.Equals(LookupString(103026)))
             {
-                orderInfo.OrderId = orderInfoDb.OrderId;
-                orderService.Update(orderInfo, tran);
+                if (orderInfo1 != null)
+                    _order.Delete(orderInfo1.OrderId);
             }
             else
             {
-                orderService.Add(orderInfo, tran);
+                if (orderInfo1 == null)
+                    _order.Add(orderInfo, transaction);
+                else
+                {
+                    orderInfo.OrderId = orderInfo1.OrderId;
+                    _order.Update(orderInfo, transaction);
+                }
             }
         }
 
-        /// <summary>
-        /// Both the status values compared against and all message formats come from this id-based
-        /// lookup.
-        /// </summary>
-        private static string LookupText(int id)
+        static TradeSyncWorker()
         {
-            return (string)ResourceLookup.GetString2(id);
+            // One logger shared by all instances, named after this class.
+            _logger = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
         }
-
-        #endregion
-
     }
 }
