@@ -79,13 +79,13 @@ public class DownloadTests : IDisposable
         switch (type)
         {
             case "TradeSync5.DeliveryFormFilter": Z.Set(job, "IsForceUpdate", true); Z.Call(job, "SetPageUrls", new List<string> { "WAIT_SELLER_SEND_GOODS" }); break;
-            case "TradeSync9.TradeSyncTask": Z.Call(job, "SetStatusFilter", new List<int?> { 2 }); break;
+            case "Zhe800TradeSync.TradeSyncTask": Z.Call(job, "SetStatusFilter", new List<int?> { 2 }); break;
             case "DealerOrderSync.DealerOrderSyncJob": Z.Call(job, "SetOrderStatuses", new List<long> { 1 }); break;
             case "FenxiaoOrderSync.FenxiaoOrderSyncTask": Z.Call(job, "SetTradeNoList", new List<string> { "WAIT_SELLER_SEND_GOODS" }); break;
             case "OrderSync2.JdOrderSyncJob": Z.Call(job, "SetMessages", new List<string> { "WAIT_SELLER_STOCK_OUT" }); break;
             case "OrderSync.SellerOrderSyncJob": Z.Call(job, "SetTradeNos", new List<string> { "waitsellersend" }); break;
-            case "TradeSync6.TradeSyncWorker": Z.Call(job, "SetPendingItemIds", new List<string> { "2" }); break;
-            case "TradeSync7.TradeSyncJob": Z.Set(job, "ShopIdents", new List<string> { "2" }); break;
+            case "XiaoDianTradeSync.TradeSyncWorker": Z.Call(job, "SetPendingItemIds", new List<string> { "2" }); break;
+            case "MgjTradeSync.TradeSyncJob": Z.Set(job, "ShopIdents", new List<string> { "2" }); break;
             case "PddTradeSync.PddTradeSyncWorker": Z.Set(job, "OrderIds", new List<string> { "1" }); break;
             case "TradeSyncJobs.YouZanTradeSyncJob": Z.Set(job, "TradeIds", new List<string> { "WAIT_SELLER_SEND_GOODS" }); break;
         }
@@ -112,22 +112,22 @@ public class DownloadTests : IDisposable
     // reaches the shop list's failure callback, and the saving side stops and reports (ShopChanged).
     [Theory]
     [InlineData("TradeSync5.DeliveryFormFilter", "TaoBao")]
-    [InlineData("TradeSync9.TradeSyncTask", "Zhe800")]
+    [InlineData("Zhe800TradeSync.TradeSyncTask", "Zhe800")]
     [InlineData("DealerOrderSync.DealerOrderSyncJob", "TaoBao")]
     [InlineData("FenxiaoOrderSync.FenxiaoOrderSyncTask", "TaoBao")]
     [InlineData("OrderImport.JdOrderState", "whd")]
     [InlineData("OrderSync2.JdOrderSyncJob", "JD")]
     [InlineData("OrderSync.SellerOrderSyncJob", "1688")]
-    [InlineData("TradeSync6.TradeSyncWorker", "xiaodian")]
-    [InlineData("TradeSync8.TradeSyncWorker", "ecshop")]
+    [InlineData("XiaoDianTradeSync.TradeSyncWorker", "xiaodian")]
+    [InlineData("ECShopTradeSync.TradeSyncWorker", "ecshop")]
     [InlineData("MatrixTradeSync.MatrixTradeSyncJob", "meilishuo")]
     [InlineData("TradeSync.FyTradeSyncWorker", "qmfx")]
-    [InlineData("TradeSync11.TradeSyncService", "mogujie")]
+    [InlineData("MatrixPushedTradeSync.TradeSyncService", "mogujie")]
     [InlineData("PddTradeSync.PddTradeSyncWorker", "PDD")]
     [InlineData("TradeSyncJobs.YouZanTradeSyncJob", "yz")]
-    [InlineData("TradeSync7.TradeSyncJob", "MGJ")]
-    [InlineData("TradeSync12.TradeSyncWorker", "fxw")]
-    [InlineData("TradeSync2.TradeSyncWorker", "jx")]
+    [InlineData("MgjTradeSync.TradeSyncJob", "MGJ")]
+    [InlineData("FenXiaoWangTradeSync.TradeSyncWorker", "fxw")]
+    [InlineData("JxTradeSync.TradeSyncWorker", "jx")]
     [InlineData("TradeSync.TradeSyncWorker", "youliang")]
     public void Job_EndsWhenItsFetchIsRefused(string jobType, string shopType)
     {
@@ -151,7 +151,7 @@ public class DownloadTests : IDisposable
     public void Zhe800_StoresTheOrderItIsHanded_AndRemovesItWhenClosed()
     {
         LoginInfo shop = Shop("Zhe800");
-        object job = Job("TradeSync9.TradeSyncTask", shop);
+        object job = Job("Zhe800TradeSync.TradeSyncTask", shop);
         string order = "{'id':'Z1001','status':2,'created_at':'2024-05-01 09:00:00','pay_time':'2024-05-01 09:05:00','updated_at':'2024-05-01 10:00:00','order_price':'30','postage':'5','goods_price':25,'nickname':'buyer','address':{'name':'Li','province':'浙江省','city':'杭州市','county':'西湖区','address':'文三路1号','phone':'13800000000'},'products':[{'id':'P1','name':'Cup','count':2,'price':'12.5','sku_num':'S1'},{'id':'P2','name':'Lid','count':1,'price':'5','sku_num':'S2'}]}";
         Z.Call(job, "UpdateWeLocal", Json("Zenmetra.ViewModels.Models.Zhe800Models.Order, Zenmetra", order));
 

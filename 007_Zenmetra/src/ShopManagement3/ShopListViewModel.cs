@@ -33,10 +33,10 @@ using Zenmetra.Services.YouZan;
 using Zenmetra.ViewModels;
 using Zenmetra.Views;
 using TradeManagement;
-using TradeSync11;
+using MatrixPushedTradeSync;
 using TradeSync5;
-using TradeSync7;
-using TradeSync9;
+using MgjTradeSync;
+using Zhe800TradeSync;
 using TradeSyncJobs;
 using VersionNotices;
 using Zhe800Shops;
@@ -924,7 +924,7 @@ namespace ShopManagement3
                     return;
                 }
                 DownXiaoDianOrderViewModel xiaoDianViewModel = (DownXiaoDianOrderViewModel)downXiaoDianOrder.ViewModel;
-                TradeSync6.TradeSyncWorker xiaoDianWorker = new TradeSync6.TradeSyncWorker();
+                XiaoDianTradeSync.TradeSyncWorker xiaoDianWorker = new XiaoDianTradeSync.TradeSyncWorker();
                 xiaoDianWorker.IsForceUpdate = xiaoDianViewModel.IsForceUpdate;
                 xiaoDianWorker.FromDate = xiaoDianViewModel.StartCreated;
                 xiaoDianWorker.ToDate = xiaoDianViewModel.EndCreated;
@@ -961,7 +961,7 @@ namespace ShopManagement3
                 }
                 else if (c.IsJx)
                 {
-                    TradeSync2.TradeSyncWorker jxWorker = new TradeSync2.TradeSyncWorker();
+                    JxTradeSync.TradeSyncWorker jxWorker = new JxTradeSync.TradeSyncWorker();
                     jxWorker.IsForceUpdate = matrixViewModel.IsForceUpdate;
                     jxWorker.FromDate = matrixViewModel.StartCreated;
                     jxWorker.ToDate = matrixViewModel.EndCreated;
@@ -969,7 +969,7 @@ namespace ShopManagement3
                 }
                 else if (c.IsFenXiaoWang)
                 {
-                    TradeSync12.TradeSyncWorker fenXiaoWangWorker = new TradeSync12.TradeSyncWorker();
+                    FenXiaoWangTradeSync.TradeSyncWorker fenXiaoWangWorker = new FenXiaoWangTradeSync.TradeSyncWorker();
                     fenXiaoWangWorker.IsForceUpdate = matrixViewModel.IsForceUpdate;
                     fenXiaoWangWorker.FromDate = matrixViewModel.StartCreated;
                     fenXiaoWangWorker.ToDate = matrixViewModel.EndCreated;
@@ -985,7 +985,7 @@ namespace ShopManagement3
                 }
                 else if (c.IsECShop)
                 {
-                    TradeSync8.TradeSyncWorker ecShopWorker = new TradeSync8.TradeSyncWorker();
+                    ECShopTradeSync.TradeSyncWorker ecShopWorker = new ECShopTradeSync.TradeSyncWorker();
                     ecShopWorker.IsForceUpdate = matrixViewModel.IsForceUpdate;
                     ecShopWorker.FromDate = matrixViewModel.StartCreated;
                     ecShopWorker.ToDate = matrixViewModel.EndCreated;

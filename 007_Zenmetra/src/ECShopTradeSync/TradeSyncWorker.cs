@@ -21,7 +21,7 @@ using Zenmetra.Models;
 using Zenmetra.ViewModels.Models;
 using TextUtilities2;
 
-namespace TradeSync8
+namespace ECShopTradeSync
 {
     internal class TradeSyncWorker : ShopSyncBase
     {

@@ -4,7 +4,7 @@ using System.Linq;
 using System.Text;
 using System.Threading;
 
-namespace TradeSync12
+namespace FenXiaoWangTradeSync
 {
     /// <summary>
     /// Two-phase sync. OnStarting reads the trade count and pages through the range, queueing full

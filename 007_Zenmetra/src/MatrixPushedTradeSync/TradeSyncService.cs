@@ -21,7 +21,7 @@ using ApiRequests2;
 using Mapping2;
 using Resources2;
 
-namespace TradeSync11
+namespace MatrixPushedTradeSync
 {
     /// <summary>
     /// Fetches pushed trades day by day into a queue in OnStarting. OnStopping drains that queue

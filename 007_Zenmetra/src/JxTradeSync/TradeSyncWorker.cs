@@ -21,7 +21,7 @@ using Serialization;
 using ShopSessions;
 using TextUtilities2;
 
-namespace TradeSync2
+namespace JxTradeSync
 {
     class TradeSyncWorker : ShopSyncBase
     {

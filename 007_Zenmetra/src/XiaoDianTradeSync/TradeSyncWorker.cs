@@ -20,7 +20,7 @@ using Zenmetra.ViewModels;
 using Zenmetra.ViewModels.Models;
 using TextUtilities2;
 
-namespace TradeSync6
+namespace XiaoDianTradeSync
 {
   /// <summary>
   /// Orders flow through _tradeQueue: OnStarting fetches and enqueues them, and OnStopping dequeues

@@ -17,7 +17,7 @@ using Zenmetra.Utilities.Lookup;
 using Zenmetra.ViewModels.Models;
 using TextUtilities2;
 
-namespace TradeSync7
+namespace MgjTradeSync
 {
     internal class TradeSyncJob : ShopSyncBase
     {

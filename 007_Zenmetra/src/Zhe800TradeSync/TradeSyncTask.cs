@@ -9,7 +9,7 @@ using System.Collections.Concurrent;
 using System.Threading;
 using log4net;
 
-namespace TradeSync9
+namespace Zhe800TradeSync
 {
     internal partial class TradeSyncTask : BindingBase.ShopSyncBase
     {
@@ -263,7 +263,7 @@ namespace TradeSync9
             }
         }
 
-        // Rebuilt from its name and caller, after the other shops' sync jobs (TradeSync12 DownloadTrade, PddTradeSyncWorker
+        // Rebuilt from its name and caller, after the other shops' sync jobs (FenXiaoWangTradeSync DownloadTrade, PddTradeSyncWorker
         // DoInsertDb): a closed order removes its local trade; any other order is written to the local trade, and its
         // products to its orders, in one transaction; a failure retries the order up to m_MaxErrorCount times.
         void UpdateWeLocal(Order o)
