@@ -13,7 +13,7 @@ using Newtonsoft.Json;
 using LoginSupport;
 using AppState;
 using Clock;
-using TradeSync4;
+using RiskControl;
 
 namespace CloudPrintTemplates
 {

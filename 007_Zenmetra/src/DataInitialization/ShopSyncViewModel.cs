@@ -174,7 +174,7 @@ namespace DataInitialization
         }
         private static string GetMachineKey()
         {
-            return (string)TradeSync4.TradeSyncService.GetSessionKey();
+            return (string)RiskControl.TradeSyncService.GetSessionKey();
         }
         private static string GetResourceString(int c)
         {
@@ -410,7 +410,7 @@ namespace DataInitialization
                 {
                     foreach (var kr in keepRec)
                     {
-                        TradeSync3.TradeSyncWorker.SendTradeUserAdd(kr.ShopIdent, kr.SessionKey);
+                        TradeTraceQueue.TradeSyncWorker.SendTradeUserAdd(kr.ShopIdent, kr.SessionKey);
                         if ((Clock.SyncSession.GetLocalNow() - kr.RefreshTime).Days > 20)
                         {
                             kr.IsDeleted = true;

@@ -11,7 +11,7 @@ using Top.Api.Response;
 using Persistence;
 using Clock;
 using SignedApi;
-using TradeSync4;
+using RiskControl;
 using Serialization;
 namespace PddServices
 {

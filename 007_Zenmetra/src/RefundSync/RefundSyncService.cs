@@ -24,7 +24,7 @@ using Zenmetra.Views;
 using Top.Api.Request;
 using Top.Api.Response;
 using TradeManagement;
-using TradeSync4;
+using RiskControl;
 
 namespace RefundSync
 {

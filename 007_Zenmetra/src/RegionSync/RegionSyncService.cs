@@ -10,7 +10,7 @@ using AppState;
 using Gateway;
 using LoginSupport;
 using Clock;
-using TradeSync4;
+using RiskControl;
 using RegionLookup2;
 
 namespace RegionSync

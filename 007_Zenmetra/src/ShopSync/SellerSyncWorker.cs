@@ -8,7 +8,7 @@ namespace ShopSync
     {
         internal static void StartWorker()
         {
-            TradeSync3.TradeSyncWorker.StartWorker();
+            TradeTraceQueue.TradeSyncWorker.StartWorker();
             CallForwarder.DeliverySyncWorker.StartWorker();
         }
     }

@@ -12,7 +12,7 @@ using Top.Api.Util;
 using Clock;
 using Persistence;
 using TextUtilities2;
-using TradeSync4;
+using RiskControl;
 
 namespace SignedApi
 {

@@ -98,7 +98,7 @@ namespace TradeManagement
             }
             foreach (TradeInfo item in list)
             {
-                TradeSync3.TradeSyncWorker.EnqueueTradeTrace(item, _traceStatus);
+                TradeTraceQueue.TradeSyncWorker.EnqueueTradeTrace(item, _traceStatus);
             }
         }
         #endregion
@@ -161,7 +161,7 @@ namespace TradeManagement
             {
                 _traceStatus = TradeTraceStatus.生成发货单和快递单;
             }
-            TradeSync3.TradeSyncWorker.EnqueueTradeTrace(trade, _traceStatus);
+            TradeTraceQueue.TradeSyncWorker.EnqueueTradeTrace(trade, _traceStatus);
         }
 
         /// <summary>

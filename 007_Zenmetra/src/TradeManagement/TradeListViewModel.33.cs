@@ -159,7 +159,7 @@ namespace TradeManagement
 
         internal static void ApplyTradeTraceStatus(object trade, Zenmetra.ViewModels.EnumsHelper.TradeTraceStatus status)
         {
-            TradeSync3.TradeSyncWorker.EnqueueTradeTrace(trade, status);
+            TradeTraceQueue.TradeSyncWorker.EnqueueTradeTrace(trade, status);
         }
 
         /// <summary>

@@ -41,7 +41,7 @@ namespace TradeSync5
         }
         internal static object GetSharedInstance()
         {
-            return TradeSync4.TradeSyncService.GetSessionKey();
+            return RiskControl.TradeSyncService.GetSessionKey();
         }
         internal static void SetLogAti(object c, object d)
         {

@@ -36,7 +36,7 @@ namespace TradeSync5
             // configState.NextDouble(), so some batches are never passed on.
             if (IsScheduledRun(((System.Random)configState).NextDouble()))
             {
-                TradeSync4.TradeSyncService.StartTradeCall(Login, sb.ToString(), "", "");
+                RiskControl.TradeSyncService.StartTradeCall(Login, sb.ToString(), "", "");
             }
         }
 
@@ -52,7 +52,7 @@ namespace TradeSync5
             // If the parse fails, unixTime stays 0 and that 0 is still reported.
             long.TryParse(tradeInfo.CreateTime.ToString("yyyymmdd"), out unixTime);
 
-            TradeSync3.TradeSyncWorker.SendEventProduce(QiMenStatus.FHPass, tradeInfo.TradeNo, QiMenPlatform.PlatformTaoBao, unixTime, tradeInfo.BuyerIdent, Login.SessionKey);
+            TradeTraceQueue.TradeSyncWorker.SendEventProduce(QiMenStatus.FHPass, tradeInfo.TradeNo, QiMenPlatform.PlatformTaoBao, unixTime, tradeInfo.BuyerIdent, Login.SessionKey);
         }
 
 

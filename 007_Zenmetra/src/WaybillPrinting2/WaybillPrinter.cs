@@ -23,7 +23,7 @@ using LoginSupport;
 using Resources2;
 using TextUtilities2;
 using TimeAndSigning;
-using TradeSync4;
+using RiskControl;
 
 namespace WaybillPrinting2 {
 	/// <summary>

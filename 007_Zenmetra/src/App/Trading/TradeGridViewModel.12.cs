@@ -21,7 +21,7 @@ using Filtering;
 using Dialogs;
 using OpLogging;
 using Resources2;
-using TradeSync3;
+using TradeTraceQueue;
 using Zenmetra.ViewModels.ButtonCommands;
 using Zenmetra.ViewModels.MainWindowEvents;
 using Zenmetra.ViewModels.NavigationEvents;

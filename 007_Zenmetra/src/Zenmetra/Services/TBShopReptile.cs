@@ -110,7 +110,7 @@ namespace Zenmetra.Services
         /// <param name="loginInfo"></param>
         public static void StartupCheckTrade(Zenmetra.ViewModels.LoginInfo loginInfo)
         {
-            var taobaoMessageValidate = new TradeSync10.TradeSyncWorker(loginInfo);
+            var taobaoMessageValidate = new TaobaoChangedTradeSync.TradeSyncWorker(loginInfo);
             taobaoMessageValidate.Start2();
 
             var pddMessageService = new RefundSyncService(loginInfo);

@@ -16,7 +16,7 @@ using System.ComponentModel;
 using Zenmetra.Utility;
 using System.Collections;
 using AppState;
-using TradeSync4;
+using RiskControl;
 using Clock;
 using Dialogs;
 using ConfigAccess;

@@ -1084,7 +1084,7 @@ namespace Zenmetra.ViewModels
                 TopUseLogParams logParams = new TopUseLogParams();
                 logParams.UserID = this.LoginInfo.SubTaobaoUserNick;
                 logParams.UserIP = (string)Clock.SyncSession.FetchResponseBody();
-                logParams.Ati = (string)TradeSync4.TradeSyncService.GetSessionKey();
+                logParams.Ati = (string)RiskControl.TradeSyncService.GetSessionKey();
                 LogisticsConsignResendResponse response = ((Gateway.TopGatewayClient)AppState.ShopSyncService.SharedStore).ExecuteWithSession<LogisticsConsignResendResponse>(request, this.LoginInfo.SessionKey, logParams);
                 // API errors return false with the four error fields in the reason. The caller
                 // then adds its own failure result, which AddDeliveryResult merges with this one.

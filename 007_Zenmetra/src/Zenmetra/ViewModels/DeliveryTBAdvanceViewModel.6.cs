@@ -52,7 +52,7 @@ namespace Zenmetra.ViewModels
                     DateTime createTime = tradeInfo.CreateTime;
                     // If the parse fails, shopId stays 0 and that value is still sent.
                     long.TryParse(createTime.ToString(ResourceHelper.GetString("DateTimeFormat")), out shopId);
-                    TradeSync3.TradeSyncWorker.SendEventProduce(QiMenStatus.Remark, tradeInfo.TradeNo, QiMenPlatform.TradeRemark, shopId, tradeInfo.BuyerIdent, loginInfo.SessionKey);
+                    TradeTraceQueue.TradeSyncWorker.SendEventProduce(QiMenStatus.Remark, tradeInfo.TradeNo, QiMenPlatform.TradeRemark, shopId, tradeInfo.BuyerIdent, loginInfo.SessionKey);
                 }
                 catch(Exception ex) {
                     // Errors are logged and swallowed, so one failed report does not stop the
@@ -66,7 +66,7 @@ namespace Zenmetra.ViewModels
                 try {
                     DateTime createTime = tradeInfo.CreateTime;
                     long.TryParse(createTime.ToString(ResourceHelper.GetString("DateTimeFormat")), out shopId);
-                    TradeSync3.TradeSyncWorker.SendEventProduce(QiMenStatus.Remark, tradeInfo.TradeNo, QiMenPlatform.TradeRemark, shopId, tradeInfo.BuyerIdent, loginInfo.SessionKey);
+                    TradeTraceQueue.TradeSyncWorker.SendEventProduce(QiMenStatus.Remark, tradeInfo.TradeNo, QiMenPlatform.TradeRemark, shopId, tradeInfo.BuyerIdent, loginInfo.SessionKey);
                 }
                 catch(Exception ex) {
                     log.ErrorFormat(ResourceHelper.GetString("FSCommandFormat"), ex);
@@ -78,7 +78,7 @@ namespace Zenmetra.ViewModels
                 try {
                     DateTime createTime = tradeInfo.CreateTime;
                     long.TryParse(createTime.ToString(ResourceHelper.GetString("DateTimeFormat")), out shopId);
-                    TradeSync3.TradeSyncWorker.SendEventProduce(QiMenStatus.Remark, tradeInfo.TradeNo, QiMenPlatform.TradeRemark, shopId, tradeInfo.BuyerIdent, loginInfo.SessionKey);
+                    TradeTraceQueue.TradeSyncWorker.SendEventProduce(QiMenStatus.Remark, tradeInfo.TradeNo, QiMenPlatform.TradeRemark, shopId, tradeInfo.BuyerIdent, loginInfo.SessionKey);
                 }
                 catch(Exception ex) {
                     log.ErrorFormat(ResourceHelper.GetString("FSCommandFormat"), ex);

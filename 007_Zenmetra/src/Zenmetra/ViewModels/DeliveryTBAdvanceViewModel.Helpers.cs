@@ -109,7 +109,7 @@ namespace Zenmetra.ViewModels
         internal static DateTime GetSyncedTime() => Clock.SyncSession.GetLocalNow();
         internal static DateTime GetServerNow() => Clock.SyncSession.GetLocalNow();
         internal static object GetServerClock() => Clock.SyncSession.FetchResponseBody();
-        internal static object GetConfigValue() => TradeSync4.TradeSyncService.GetSessionKey();
+        internal static object GetConfigValue() => RiskControl.TradeSyncService.GetSessionKey();
         internal static bool IsDistributionShop(object c) => ((LoginInfo)c).IsTBFX;
         internal static bool IsShopTbfx(object c) => ((LoginInfo)c).IsTBFX;
         internal static long ComputeRouteValue(object state, object city, object district) => RegionLookup.RegionResolver.ResolveRegionId(state, city, district);
@@ -121,7 +121,7 @@ namespace Zenmetra.ViewModels
         internal static object GetMappedObject(object status) => FenxiaoOrderSync.FenxiaoOrderSyncTask.MapStateDescription(status);
         internal static TradeStatus GetMappedTradeStatus(object order) => FenxiaoOrderSync.FenxiaoOrderSyncTask.MapTradeStatus(order);
         internal static TradeStatus GetTradeStatusByKey(object trade) => ObjectUtils.StatusResolver.ResolveTradeStatus(trade);
-        internal static void WriteTradeTrace(object trade, EnumsHelper.TradeTraceStatus status) => TradeSync3.TradeSyncWorker.EnqueueTradeTrace(trade, status);
+        internal static void WriteTradeTrace(object trade, EnumsHelper.TradeTraceStatus status) => TradeTraceQueue.TradeSyncWorker.EnqueueTradeTrace(trade, status);
         internal static void DeleteBillNo(object c, object d) => ((Zenmetra.BLL.DzmdDlyBillNo)c).Delete((string)d);
     }
 }

@@ -27,8 +27,8 @@ using static Zenmetra.ViewModels.EnumsHelper;
 using Zenmetra.Utility;
 using Top.Api.Request;
 using Top.Api.Response;
-using TradeSync3;
-using TradeSync4;
+using TradeTraceQueue;
+using RiskControl;
 
 namespace Zenmetra.ViewModels
 {

@@ -24,7 +24,7 @@ using ShopManagement;
 using Gateway;
 using AppState;
 using Clock;
-using TradeSync4;
+using RiskControl;
 using PddServices;
 
 namespace Zenmetra.ViewModels

@@ -311,7 +311,7 @@ namespace Zenmetra.ViewModels
                         {
                             UserID = loginInfo.SubTaobaoUserNick,
                             UserIP = Clock.SyncSession.FetchResponseBody(),
-                            Ati = TradeSync4.TradeSyncService.GetAti()
+                            Ati = RiskControl.TradeSyncService.GetAti()
                         };
                         TradesSoldGetResponse result = AppState.ShopSyncService.CreateClient().ExecuteWithSession<TradesSoldGetResponse>(req, loginInfo.SessionKey, logParams);
                         if (result.IsError)

@@ -28,8 +28,8 @@ using ObjectUtils;
 using PddServices;
 using RegionLookup;
 using Resources2;
-using TradeSync3;
-using TradeSync4;
+using TradeTraceQueue;
+using RiskControl;
 
 namespace Zenmetra.ViewModels
 {

@@ -13,7 +13,7 @@ using Dialogs;
 using LoginSupport;
 using Persistence;
 using Serialization;
-using TradeSync4;
+using RiskControl;
 
 namespace Zenmetra.ViewModels
 {

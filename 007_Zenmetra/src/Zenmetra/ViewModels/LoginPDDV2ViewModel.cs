@@ -17,7 +17,7 @@ using Zenmetra.Common.Models;
 using Zenmetra.Models;
 using Zenmetra.Utility;
 using Zenmetra.Views;
-using TradeSync4;
+using RiskControl;
 
 namespace Zenmetra.ViewModels
 {

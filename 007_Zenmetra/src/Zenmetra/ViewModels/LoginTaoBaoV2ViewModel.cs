@@ -28,7 +28,7 @@ using MachineCodeStore;
 using Persistence;
 using PddServices;
 using Serialization;
-using TradeSync4;
+using RiskControl;
 using WaybillPrinting2;
 
 namespace Zenmetra.ViewModels {

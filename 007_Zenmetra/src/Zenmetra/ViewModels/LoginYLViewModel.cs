@@ -11,7 +11,7 @@ using Zenmetra.BLL;
 using Zenmetra.Models;
 using Dialogs;
 using LoginSupport;
-using TradeSync4;
+using RiskControl;
 
 
 namespace Zenmetra.ViewModels

@@ -18,7 +18,7 @@ using MachineCodeStore;
 using PddServices;
 using Persistence;
 using Serialization;
-using TradeSync4;
+using RiskControl;
 
 namespace Zenmetra.ViewModels
 {

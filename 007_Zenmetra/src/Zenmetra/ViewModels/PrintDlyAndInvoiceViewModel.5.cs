@@ -21,7 +21,7 @@ using Zenmetra.Models;
 using Zenmetra.Utility;
 using Zenmetra.Views;
 using TemplatePrinting;
-using TradeSync3;
+using TradeTraceQueue;
 
 namespace Zenmetra.ViewModels
 {

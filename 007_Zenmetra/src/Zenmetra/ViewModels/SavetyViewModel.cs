@@ -7,7 +7,7 @@ using Zenmetra.Models;
 using System.Windows.Forms;
 using log4net;
 using Clock;
-using TradeSync4;
+using RiskControl;
 using Dialogs;
 
 namespace Zenmetra.ViewModels

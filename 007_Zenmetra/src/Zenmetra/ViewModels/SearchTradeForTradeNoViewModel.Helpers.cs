@@ -40,6 +40,6 @@ namespace Zenmetra.ViewModels
         internal static object GetOrderByKey(object c, long tradeId, object orderNo, object trans) => ((Zenmetra.BLL.Order)c).GetBy(tradeId, (string)orderNo, (MySql.Data.MySqlClient.MySqlTransaction)trans);
         internal static void AddOrder(object c, object order, object trans) => ((Zenmetra.BLL.Order)c).Add((OrderInfo)order, (MySql.Data.MySqlClient.MySqlTransaction)trans);
         internal static void UpdateOrder(object c, object order, object trans) => ((Zenmetra.BLL.Order)c).Update((OrderInfo)order, (MySql.Data.MySqlClient.MySqlTransaction)trans);
-        internal static void SetTradeTraceStatus(object trade, EnumsHelper.TradeTraceStatus status) => TradeSync3.TradeSyncWorker.EnqueueTradeTrace(trade, status);
+        internal static void SetTradeTraceStatus(object trade, EnumsHelper.TradeTraceStatus status) => TradeTraceQueue.TradeSyncWorker.EnqueueTradeTrace(trade, status);
     }
 }

@@ -11,7 +11,7 @@ using Persistence;
 using Resources2;
 using SignedApi;
 using TextUtilities2;
-using TradeSync4;
+using RiskControl;
 
 namespace Zenmetra.Services._1688
 {

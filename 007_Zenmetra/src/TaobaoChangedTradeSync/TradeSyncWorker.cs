@@ -23,7 +23,7 @@ using Serialization;
 using TradeDecryption;
 using TradeManagement;
 
-namespace TradeSync10
+namespace TaobaoChangedTradeSync
 {
     /// <summary>
     /// Per-login worker that pulls changed trades in one-hour windows and applies them to local

@@ -8,7 +8,7 @@ using Top.Api;
 using Top.Api.Request;
 using Top.Api.Response;
 
-namespace TradeSync3
+namespace TradeTraceQueue
 {
     /// <summary>
     /// Static worker: callers enqueue trace jobs, and one long-running task started by StartWorker
