@@ -78,7 +78,7 @@ public class DownloadTests : IDisposable
         Z.Set(job, "Login", shop);
         switch (type)
         {
-            case "TradeSync5.DeliveryFormFilter": Z.Set(job, "IsForceUpdate", true); Z.Call(job, "SetPageUrls", new List<string> { "WAIT_SELLER_SEND_GOODS" }); break;
+            case "TaobaoTradeSync.DeliveryFormFilter": Z.Set(job, "IsForceUpdate", true); Z.Call(job, "SetPageUrls", new List<string> { "WAIT_SELLER_SEND_GOODS" }); break;
             case "Zhe800TradeSync.TradeSyncTask": Z.Call(job, "SetStatusFilter", new List<int?> { 2 }); break;
             case "DealerOrderSync.DealerOrderSyncJob": Z.Call(job, "SetOrderStatuses", new List<long> { 1 }); break;
             case "FenxiaoOrderSync.FenxiaoOrderSyncTask": Z.Call(job, "SetTradeNoList", new List<string> { "WAIT_SELLER_SEND_GOODS" }); break;
@@ -111,7 +111,7 @@ public class DownloadTests : IDisposable
     // Each job built as DownloadOrders builds it ends on its own when its fetch is refused: the refusal
     // reaches the shop list's failure callback, and the saving side stops and reports (ShopChanged).
     [Theory]
-    [InlineData("TradeSync5.DeliveryFormFilter", "TaoBao")]
+    [InlineData("TaobaoTradeSync.DeliveryFormFilter", "TaoBao")]
     [InlineData("Zhe800TradeSync.TradeSyncTask", "Zhe800")]
     [InlineData("DealerOrderSync.DealerOrderSyncJob", "TaoBao")]
     [InlineData("FenxiaoOrderSync.FenxiaoOrderSyncTask", "TaoBao")]

@@ -47,7 +47,7 @@ namespace OrderFulfillment
 	SetTradeInfoSellerRecvRefund(tradeInfo, IsNullOrEmptyString(App.Orders.TradeFieldAccessors.GetTradePayment(trade)) ? 0d : ParseDouble(App.Orders.TradeFieldAccessors.GetTradePayment(trade)));
 	SetTradeInfoState(tradeInfo, App.Orders.TradeFieldAccessors.GetTradeStatus(trade));
 	SetTradeInfoStateDesc(tradeInfo, ObjectUtils.StatusResolver.GetTradeStatusKey(trade, null));
-	SetTradeInfoBuyerRemark(tradeInfo, TradeManagement.TradeListViewModel.ReplaceText(TradeManagement.TradeListViewModel.ReplaceText(TradeSync5.DeliveryFormFilter.InvokeFormatter(JoinThreeStrings(App.Orders.TradeFieldAccessors.GetTradeBuyerMessage(trade), GetResourceString(1140), GetTradeBuyerMemo(trade)), 255, true), GetResourceString(60364), ""), GetResourceString(60370), ""));
+	SetTradeInfoBuyerRemark(tradeInfo, TradeManagement.TradeListViewModel.ReplaceText(TradeManagement.TradeListViewModel.ReplaceText(TaobaoTradeSync.DeliveryFormFilter.InvokeFormatter(JoinThreeStrings(App.Orders.TradeFieldAccessors.GetTradeBuyerMessage(trade), GetResourceString(1140), GetTradeBuyerMemo(trade)), 255, true), GetResourceString(60364), ""), GetResourceString(60370), ""));
 	SetTradeInfoReceiverName(tradeInfo, TradeDecryption.ReceiverDataDecryptor.GetTradeReceiverName(trade));
 	SetTradeInfoTransportType(tradeInfo, GetTradeShippingType(trade));
 	SetTradeInfoReceiverPhone(tradeInfo, TradeDecryption.ReceiverDataDecryptor.GetTradeReceiverPhone(trade));
@@ -55,7 +55,7 @@ namespace OrderFulfillment
 	SetTradeInfoCreateTime(tradeInfo, IsNullOrEmptyString(GetTradeCreated(trade)) ? DateTime.MaxValue : ParseDateString(GetTradeCreated(trade)));
 	SetTradeInfoPayTime(tradeInfo, IsNullOrEmptyString(GetTradePayTime(trade)) ? DateTime.MinValue : ParseDateString(GetTradePayTime(trade)));
 	SetTradeInfoGoodsTitle(tradeInfo, GetTradeTitle(trade));
-	SetTradeInfoSellerRemark(tradeInfo, TradeManagement.TradeListViewModel.ReplaceText(TradeManagement.TradeListViewModel.ReplaceText(TradeSync5.DeliveryFormFilter.InvokeFormatter(GetTradeSellerMemo(trade), 255, true), GetResourceString(60364), ""), GetResourceString(60370), ""));
+	SetTradeInfoSellerRemark(tradeInfo, TradeManagement.TradeListViewModel.ReplaceText(TradeManagement.TradeListViewModel.ReplaceText(TaobaoTradeSync.DeliveryFormFilter.InvokeFormatter(GetTradeSellerMemo(trade), 255, true), GetResourceString(60364), ""), GetResourceString(60370), ""));
 	SetTradeInfoInvoiceTitle(tradeInfo, GetTradeInvoiceName(trade));
 	SetTradeInfoReceiverZip(tradeInfo, GetTradeReceiverZip(trade));
 	SetTradeInfoReceiverState(tradeInfo, GetTradeReceiverState(trade));
@@ -91,11 +91,11 @@ namespace OrderFulfillment
 		{
 			// The flag is only ever set here, never cleared, and merged records are notified only
 			// on the first change to 1.
-			if (TradeSync5.DeliveryFormFilter.GetTradeInfoRefundStatus(tradeInfo) != 1)
+			if (TaobaoTradeSync.DeliveryFormFilter.GetTradeInfoRefundStatus(tradeInfo) != 1)
 			{
-				TradeSync5.DeliveryFormFilter.SetTradeInfoRefundStatus(tradeInfo, 1);
+				TaobaoTradeSync.DeliveryFormFilter.SetTradeInfoRefundStatus(tradeInfo, 1);
 				if (GetTradeInfoMergedId(tradeInfo) > 0L)
-					TradeSync5.DeliveryFormFilter.ApplyOrderAttributes(GetTradeInfoMergedId(tradeInfo), GetTradeId(tradeInfo), GetTradeNo(tradeInfo), GetOid(order).ToString());
+					TaobaoTradeSync.DeliveryFormFilter.ApplyOrderAttributes(GetTradeInfoMergedId(tradeInfo), GetTradeId(tradeInfo), GetTradeNo(tradeInfo), GetOid(order).ToString());
 			}
 		}
 
@@ -106,11 +106,11 @@ namespace OrderFulfillment
 
 	// This cuts the final character, which removes the separator appended after the last title
 	// only when that separator is one character long.
-	if (TradeSync5.DeliveryFormFilter.GetTextLength(goodsTitle) > 0)
-		goodsTitle = (string)GetTextSubstring(goodsTitle, 0, TradeSync5.DeliveryFormFilter.GetTextLength(goodsTitle) - 1);
+	if (TaobaoTradeSync.DeliveryFormFilter.GetTextLength(goodsTitle) > 0)
+		goodsTitle = (string)GetTextSubstring(goodsTitle, 0, TaobaoTradeSync.DeliveryFormFilter.GetTextLength(goodsTitle) - 1);
 	SetTradeInfoGoodsTitle(tradeInfo, goodsTitle);
 	SetTradeInfoGoodsAmount(tradeInfo, goodsAmount);
-	SetTradeInfoGoodsTitle(tradeInfo, TradeSync5.DeliveryFormFilter.InvokeFormatter(GetTradeInfoGoodsTitle(tradeInfo), 255, true));
+	SetTradeInfoGoodsTitle(tradeInfo, TaobaoTradeSync.DeliveryFormFilter.InvokeFormatter(GetTradeInfoGoodsTitle(tradeInfo), 255, true));
 
 	// The handler name is the seller-remark text between the end of the first Buffer match and the
 	// last Remainder match. An empty Buffer starts at 0 and an empty Remainder ends at the
@@ -139,7 +139,7 @@ namespace OrderFulfillment
 		{
 			SetTradeInfoOrderTaker(tradeInfo, GetTextSubstring(GetTradeInfoSellerRemark(tradeInfo), startIndex, endIndex - startIndex));
 			if (!IsNullOrEmptyString(GetTradeInfoOrderTaker(tradeInfo)))
-				SetTradeInfoOrderTaker(tradeInfo, TradeSync5.DeliveryFormFilter.InvokeFormatter(GetTradeInfoOrderTaker(tradeInfo), 50, true));
+				SetTradeInfoOrderTaker(tradeInfo, TaobaoTradeSync.DeliveryFormFilter.InvokeFormatter(GetTradeInfoOrderTaker(tradeInfo), 50, true));
 		}
 	}
 
@@ -160,20 +160,20 @@ namespace OrderFulfillment
 			logisticsOrders = Serialization.PayloadDecoder.DeserializePayload<Zenmetra.Models.LogisticsOrders>(apiResult.data);
 			if ((object)logisticsOrders != null)
 			{
-				dlyBillNo = (string)(TradeSync5.DeliveryFormFilter.GetLogisticsSid(logisticsOrders) ?? "");
-				dlyCorp = (string)(TradeSync5.DeliveryFormFilter.GetLogisticsCompanyName(logisticsOrders) ?? "");
+				dlyBillNo = (string)(TaobaoTradeSync.DeliveryFormFilter.GetLogisticsSid(logisticsOrders) ?? "");
+				dlyCorp = (string)(TaobaoTradeSync.DeliveryFormFilter.GetLogisticsCompanyName(logisticsOrders) ?? "");
 			}
 		}
 	}
 
 	// Platform flags are stored offset by 200, so flag 3 becomes 203. A zero keeps the locally set
 	// flag.
-	sellerFlag = (int)(TradeSync5.DeliveryFormFilter.GetTradeSellerFlag(trade) > 0L ? 200L + TradeSync5.DeliveryFormFilter.GetTradeSellerFlag(trade) : 0L);
-	SetTradeInfoDiscountFee(tradeInfo, IsNullOrEmptyString(TradeSync5.DeliveryFormFilter.GetTradeDiscountFee(trade)) ? 0d : ParseDouble(TradeSync5.DeliveryFormFilter.GetTradeDiscountFee(trade)));
+	sellerFlag = (int)(TaobaoTradeSync.DeliveryFormFilter.GetTradeSellerFlag(trade) > 0L ? 200L + TaobaoTradeSync.DeliveryFormFilter.GetTradeSellerFlag(trade) : 0L);
+	SetTradeInfoDiscountFee(tradeInfo, IsNullOrEmptyString(TaobaoTradeSync.DeliveryFormFilter.GetTradeDiscountFee(trade)) ? 0d : ParseDouble(TaobaoTradeSync.DeliveryFormFilter.GetTradeDiscountFee(trade)));
 	SetTradeInfoDlyBillStatus(tradeInfo, GetTradeInfoDlyBillStatus(tradeInfo));
 	SetTradeInfoShipBillStatus(tradeInfo, GetTradeInfoShipBillStatus(tradeInfo));
 	SetTradeInfoShipStatus(tradeInfo, GetTradeInfoShipStatus(tradeInfo));
-	SetTradeInfoSellerFlag(tradeInfo, sellerFlag == 0 ? TradeSync5.DeliveryFormFilter.GetTradeInfoSellerFlag(tradeInfo) : sellerFlag);
+	SetTradeInfoSellerFlag(tradeInfo, sellerFlag == 0 ? TaobaoTradeSync.DeliveryFormFilter.GetTradeInfoSellerFlag(tradeInfo) : sellerFlag);
 
 	// Tracking is overwritten only when at least one value came back. A failed lookup or another
 	// status leaves the stored tracking as it was.

@@ -235,7 +235,7 @@ namespace OrderFulfillment
 
             if (!differingFields.Contains((string)GetResourceString(227874)))
             {
-                SetTradeInfoSellerFlag(tradeEntity, TradeSync5.DeliveryFormFilter.GetTradeInfoSellerFlag(trade));
+                SetTradeInfoSellerFlag(tradeEntity, TaobaoTradeSync.DeliveryFormFilter.GetTradeInfoSellerFlag(trade));
             }
             else
             {

@@ -160,9 +160,9 @@ namespace OrderFulfillment
                 }
 
                 // A seller flag of 0 means the user did not change it, so existing flags are kept.
-                if (!TradeSync5.DeliveryFormFilter.GetTradeInfoSellerFlag(tradeEntity).Equals(0))
+                if (!TaobaoTradeSync.DeliveryFormFilter.GetTradeInfoSellerFlag(tradeEntity).Equals(0))
                 {
-                    SetTradeInfoSellerFlag(tradeInfo, TradeSync5.DeliveryFormFilter.GetTradeInfoSellerFlag(tradeEntity));
+                    SetTradeInfoSellerFlag(tradeInfo, TaobaoTradeSync.DeliveryFormFilter.GetTradeInfoSellerFlag(tradeEntity));
                 }
                 // For the three status fields, -1 means unchanged. Any other value, including 0,
                 // overwrites every order.

@@ -34,7 +34,7 @@ using Zenmetra.ViewModels;
 using Zenmetra.Views;
 using TradeManagement;
 using MatrixPushedTradeSync;
-using TradeSync5;
+using TaobaoTradeSync;
 using MgjTradeSync;
 using Zhe800TradeSync;
 using TradeSyncJobs;

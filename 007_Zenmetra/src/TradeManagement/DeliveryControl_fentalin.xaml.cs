@@ -403,14 +403,14 @@ namespace TradeManagement
                         DeliveryTBAdvance deliveryTB = new DeliveryTBAdvance(trades, loginInfo, currentDeliveryType);
                         SetStartupLocation(deliveryTB, WindowStartupLocation.CenterScreen);
                         ShowWindow(deliveryTB);
-                        BackgroundTasks.BackgroundTaskRunner.RunPending(TradeSync5.DeliveryFormFilter.GetLoginToken(loginInfo), GetResourceText(166340));
+                        BackgroundTasks.BackgroundTaskRunner.RunPending(TaobaoTradeSync.DeliveryFormFilter.GetLoginToken(loginInfo), GetResourceText(166340));
                     }
                     else
                     {
                         DeliveryTBV2 deliveryTBV2 = new DeliveryTBV2(trades, loginInfo, currentDeliveryType);
                         SetStartupLocation(deliveryTBV2, WindowStartupLocation.CenterScreen);
                         ShowWindow(deliveryTBV2);
-                        BackgroundTasks.BackgroundTaskRunner.RunPending(TradeSync5.DeliveryFormFilter.GetLoginToken(loginInfo), GetResourceText(166364));
+                        BackgroundTasks.BackgroundTaskRunner.RunPending(TaobaoTradeSync.DeliveryFormFilter.GetLoginToken(loginInfo), GetResourceText(166364));
                     }
                 }
             }

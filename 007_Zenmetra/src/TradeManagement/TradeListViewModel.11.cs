@@ -123,9 +123,9 @@ namespace TradeManagement
             try
             {
                 var optRequest = new TopUseLogParams();
-                TradeSync5.DeliveryFormFilter.SetLogUserId(optRequest, TradeSync5.DeliveryFormFilter.GetSubTaobaoUserNick(loginInfo));
-                TradeSync5.DeliveryFormFilter.SetLogUserIp(optRequest, TradeSync5.DeliveryFormFilter.ResolveDefaultValue());
-                TradeSync5.DeliveryFormFilter.SetLogAti(optRequest, TradeSync5.DeliveryFormFilter.GetSharedInstance());
+                TaobaoTradeSync.DeliveryFormFilter.SetLogUserId(optRequest, TaobaoTradeSync.DeliveryFormFilter.GetSubTaobaoUserNick(loginInfo));
+                TaobaoTradeSync.DeliveryFormFilter.SetLogUserIp(optRequest, TaobaoTradeSync.DeliveryFormFilter.ResolveDefaultValue());
+                TaobaoTradeSync.DeliveryFormFilter.SetLogAti(optRequest, TaobaoTradeSync.DeliveryFormFilter.GetSharedInstance());
                 foreach(var selectedTrade in selectedTrades)
                 {
                     var request = new TradeShippingaddressUpdateRequest();
@@ -143,7 +143,7 @@ namespace TradeManagement
                         ? null
                         : selectedTrade.ReceiverZip;
                     var response =
-                            ((Gateway.TopGatewayClient)TradeSync5.DeliveryFormFilter.GetDefaultProvider()).ExecuteWithSession < TradeShippingaddressUpdateResponse > (request, (string)GetLoginSessionKey(loginInfo), optRequest);
+                            ((Gateway.TopGatewayClient)TaobaoTradeSync.DeliveryFormFilter.GetDefaultProvider()).ExecuteWithSession < TradeShippingaddressUpdateResponse > (request, (string)GetLoginSessionKey(loginInfo), optRequest);
                     // The first marketplace error stops the batch. The finally block still saves
                     // the trades already updated.
                     if(response.IsError)

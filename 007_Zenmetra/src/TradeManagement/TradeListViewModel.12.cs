@@ -176,7 +176,7 @@ namespace TradeManagement
                     }
                     catch (Exception ex)
                     {
-                        ShowMessage(TradeSync5.DeliveryFormFilter.GetExceptionMessage(ex));
+                        ShowMessage(TaobaoTradeSync.DeliveryFormFilter.GetExceptionMessage(ex));
                     }
                 }
             }
@@ -203,7 +203,7 @@ namespace TradeManagement
                 }
                 catch (Exception ex)
                 {
-                    ShowMessage(TradeSync5.DeliveryFormFilter.GetExceptionMessage(ex));
+                    ShowMessage(TaobaoTradeSync.DeliveryFormFilter.GetExceptionMessage(ex));
                 }
             }
             // Reached after either branch, even when printing threw and the error was shown. The

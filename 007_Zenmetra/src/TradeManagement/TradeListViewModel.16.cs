@@ -113,7 +113,7 @@ namespace TradeManagement
                 DeliveryTBAdvance newWindow = new DeliveryTBAdvance(selectedTrades, shop, DeliveryType.LocalSend);
                 SetStartupLocation(newWindow, WindowStartupLocation.CenterScreen);
                 ShowWindow(newWindow);
-                BackgroundTasks.BackgroundTaskRunner.RunPending(TradeSync5.DeliveryFormFilter.GetLoginToken(shop), GetResourceText(166340));
+                BackgroundTasks.BackgroundTaskRunner.RunPending(TaobaoTradeSync.DeliveryFormFilter.GetLoginToken(shop), GetResourceText(166340));
             }
 
             // Runs whether a dialog was opened or reused.

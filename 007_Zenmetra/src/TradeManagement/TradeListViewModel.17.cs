@@ -229,7 +229,7 @@ namespace TradeManagement {
             }
             catch (Exception ex)
             {
-                ShowMessageBox(ConcatStrings(GetResourceText(268198), TradeSync5.DeliveryFormFilter.GetExceptionMessage(ex)), GetResourceText(732));
+                ShowMessageBox(ConcatStrings(GetResourceText(268198), TaobaoTradeSync.DeliveryFormFilter.GetExceptionMessage(ex)), GetResourceText(732));
             }
         }
         [MethodImpl(MethodImplOptions.NoInlining)]

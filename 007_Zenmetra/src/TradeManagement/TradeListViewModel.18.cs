@@ -264,7 +264,7 @@ namespace TradeManagement
             }
             catch (Exception ex)
             {
-                ShowMessage(FormatText2("出错: {0}", TradeSync5.DeliveryFormFilter.GetExceptionMessage(ex)));
+                ShowMessage(FormatText2("出错: {0}", TaobaoTradeSync.DeliveryFormFilter.GetExceptionMessage(ex)));
                 LogErrorFormat(logger, GetResourceText(268594), ex);
             }
         }

@@ -114,10 +114,10 @@ namespace TradeManagement {
                 SetLogisticsRequestTargetId(request, targetRegionId.ToString());
                 request.IsNeedCarriage = false;
                 TopUseLogParams logParams = new TopUseLogParams();
-                TradeSync5.DeliveryFormFilter.SetLogUserId(logParams, TradeSync5.DeliveryFormFilter.GetSubTaobaoUserNick(shop));
-                TradeSync5.DeliveryFormFilter.SetLogUserIp(logParams, TradeSync5.DeliveryFormFilter.ResolveDefaultValue());
-                TradeSync5.DeliveryFormFilter.SetLogAti(logParams, TradeSync5.DeliveryFormFilter.GetSharedInstance());
-                Top.Api.Response.LogisticsPartnersGetResponse response = ((Gateway.TopGatewayClient)TradeSync5.DeliveryFormFilter.GetDefaultProvider()).Execute3<Top.Api.Response.LogisticsPartnersGetResponse>(request, logParams);
+                TaobaoTradeSync.DeliveryFormFilter.SetLogUserId(logParams, TaobaoTradeSync.DeliveryFormFilter.GetSubTaobaoUserNick(shop));
+                TaobaoTradeSync.DeliveryFormFilter.SetLogUserIp(logParams, TaobaoTradeSync.DeliveryFormFilter.ResolveDefaultValue());
+                TaobaoTradeSync.DeliveryFormFilter.SetLogAti(logParams, TaobaoTradeSync.DeliveryFormFilter.GetSharedInstance());
+                Top.Api.Response.LogisticsPartnersGetResponse response = ((Gateway.TopGatewayClient)TaobaoTradeSync.DeliveryFormFilter.GetDefaultProvider()).Execute3<Top.Api.Response.LogisticsPartnersGetResponse>(request, logParams);
                 // On a service error nothing is cached and the trade stays unmarked.
                 if (IsResponseError(response)) {
                     LogError(logger, ConcatStrings(new string[] { (string)GetResourceText(269008), (string)GetResponseErrCode(response), (string)GetResponseErrMsg(response), (string)GetResponseSubErrCode(response), (string)GetResponseSubErrMsg(response) }));

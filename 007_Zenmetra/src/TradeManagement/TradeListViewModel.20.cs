@@ -147,7 +147,7 @@ namespace TradeManagement
                         filter = (string)RegexReplace(GetCriteriaFilterString(filterInfo), pattern, condition);
                     }
                     else {
-                        filter = (string)TradeSync5.DeliveryFormFilter.ConcatThreeStrings(GetCriteriaFilterString(filterInfo), GetResourceText(81016), condition);
+                        filter = (string)TaobaoTradeSync.DeliveryFormFilter.ConcatThreeStrings(GetCriteriaFilterString(filterInfo), GetResourceText(81016), condition);
                     }
                 }
                 else {
@@ -187,7 +187,7 @@ namespace TradeManagement
                         filter = (string)RegexReplace(GetCriteriaFilterString(filterInfo), pattern, condition);
                     }
                     else {
-                        filter = (string)TradeSync5.DeliveryFormFilter.ConcatThreeStrings(GetCriteriaFilterString(filterInfo), GetResourceText(81016), condition);
+                        filter = (string)TaobaoTradeSync.DeliveryFormFilter.ConcatThreeStrings(GetCriteriaFilterString(filterInfo), GetResourceText(81016), condition);
                     }
                 }
                 else {
@@ -225,7 +225,7 @@ namespace TradeManagement
                         filter = (string)RegexReplace(GetCriteriaFilterString(filterInfo), pattern, condition);
                     }
                     else {
-                        filter = (string)TradeSync5.DeliveryFormFilter.ConcatThreeStrings(GetCriteriaFilterString(filterInfo), GetResourceText(81016), condition);
+                        filter = (string)TaobaoTradeSync.DeliveryFormFilter.ConcatThreeStrings(GetCriteriaFilterString(filterInfo), GetResourceText(81016), condition);
                     }
                 }
                 else {

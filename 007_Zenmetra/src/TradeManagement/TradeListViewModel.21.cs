@@ -52,7 +52,7 @@ namespace TradeManagement
                 else if (RegexIsMatch(GetCriteriaFilterString(oper), key))
                     f = (string)RegexReplace(GetCriteriaFilterString(oper), key, val);
                 else
-                    f = (string)TradeSync5.DeliveryFormFilter.ConcatThreeStrings(GetCriteriaFilterString(oper), GetResourceText(81016), val);
+                    f = (string)TaobaoTradeSync.DeliveryFormFilter.ConcatThreeStrings(GetCriteriaFilterString(oper), GetResourceText(81016), val);
             }
             else if (hasFilter)
             {
@@ -93,7 +93,7 @@ namespace TradeManagement
                 else if (RegexIsMatch(GetCriteriaFilterString(oper), key))
                     f = (string)RegexReplace(GetCriteriaFilterString(oper), key, val);
                 else
-                    f = (string)TradeSync5.DeliveryFormFilter.ConcatThreeStrings(GetCriteriaFilterString(oper), GetResourceText(81016), val);
+                    f = (string)TaobaoTradeSync.DeliveryFormFilter.ConcatThreeStrings(GetCriteriaFilterString(oper), GetResourceText(81016), val);
             }
             else if (hasFilter)
             {
@@ -191,7 +191,7 @@ namespace TradeManagement
             }
             else if (StringEquals(ThreePlTradeViewModel.GetTradeShopType(SelectedTrade), GetResourceText(92730)))
             {
-                s = (string)TradeSync5.DeliveryFormFilter.ConcatThreeStrings(GetResourceText(247874), GetTradeNo(SelectedTrade), GetResourceText(248022));
+                s = (string)TaobaoTradeSync.DeliveryFormFilter.ConcatThreeStrings(GetResourceText(247874), GetTradeNo(SelectedTrade), GetResourceText(248022));
             }
             else if (StringEquals(ThreePlTradeViewModel.GetTradeShopType(SelectedTrade), GetResourceText(92722)))
             {
@@ -205,7 +205,7 @@ namespace TradeManagement
             }
             catch (Exception e)
             {
-                ShowMessageWithButtons(TradeSync5.DeliveryFormFilter.GetExceptionMessage(e), GetResourceText(110746), MessageBoxButton.OK,
+                ShowMessageWithButtons(TaobaoTradeSync.DeliveryFormFilter.GetExceptionMessage(e), GetResourceText(110746), MessageBoxButton.OK,
                     MessageBoxImage.Asterisk);
             }
         }

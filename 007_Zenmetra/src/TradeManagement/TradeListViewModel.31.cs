@@ -252,7 +252,7 @@ namespace TradeManagement
         {
             // The result ends with the separator, so results can be concatenated back to back into
             // a list.
-            return (string)TradeSync5.DeliveryFormFilter.ConcatThreeStrings(prefix, GetUserDlyCorpTbCode(corp), GetResourceText(20680));
+            return (string)TaobaoTradeSync.DeliveryFormFilter.ConcatThreeStrings(prefix, GetUserDlyCorpTbCode(corp), GetResourceText(20680));
         }
 
         private static bool IsKindOne(object form)

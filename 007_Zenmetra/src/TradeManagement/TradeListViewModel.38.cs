@@ -206,10 +206,10 @@ namespace TradeManagement
                                 }
                                 // Clears the waybill data on every order sharing the number, then
                                 // saves each one.
-                                TradeSync5.DeliveryFormFilter.SetDlyBillNo(sameTrade, string.Empty);
-                                TradeSync5.DeliveryFormFilter.SetDlyBillStatus(sameTrade, 0);
-                                TradeSync5.DeliveryFormFilter.SetDlyCorpCode(sameTrade, "");
-                                TradeSync5.DeliveryFormFilter.SetDlyCorp(sameTrade, "");
+                                TaobaoTradeSync.DeliveryFormFilter.SetDlyBillNo(sameTrade, string.Empty);
+                                TaobaoTradeSync.DeliveryFormFilter.SetDlyBillStatus(sameTrade, 0);
+                                TaobaoTradeSync.DeliveryFormFilter.SetDlyCorpCode(sameTrade, "");
+                                TaobaoTradeSync.DeliveryFormFilter.SetDlyCorp(sameTrade, "");
                                 SetIsSmart(sameTrade, false);
                                 UpdateTrade(TradeListViewModel.tradeService, sameTrade);
                                 Zenmetra.ViewModels.ThreePlTradeViewModel.MatchLongKey(GetTradeId(sameTrade), FormatText(GetResourceString(336104), match.BillNo));
@@ -234,7 +234,7 @@ namespace TradeManagement
                 {
                     CloseWindow(waitWin);
                     Zenmetra.ViewModels.ThreePlTradeViewModel.LogDebugFormat(TradeListViewModel.logger, GetResourceString(336452), ee);
-                    ShowMessage(GetMainWindow(), ConcatTwo(GetResourceString(336584), TradeSync5.DeliveryFormFilter.GetExceptionMessage(ee)), GetResourceString(732));
+                    ShowMessage(GetMainWindow(), ConcatTwo(GetResourceString(336584), TaobaoTradeSync.DeliveryFormFilter.GetExceptionMessage(ee)), GetResourceString(732));
                 }
             }
 

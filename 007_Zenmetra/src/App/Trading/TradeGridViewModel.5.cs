@@ -196,7 +196,7 @@ namespace App.Trading
             {
                 case SelSameType.SameFlag:
                     {
-                        FindTradesByField((string)GetLocalizedText(227874), TradeSync5.DeliveryFormFilter.GetTradeSellerFlag(SelectedTrade));
+                        FindTradesByField((string)GetLocalizedText(227874), TaobaoTradeSync.DeliveryFormFilter.GetTradeSellerFlag(SelectedTrade));
                     }
                     break;
                 case SelSameType.SameCarrier:

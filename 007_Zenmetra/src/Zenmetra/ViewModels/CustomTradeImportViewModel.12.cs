@@ -177,7 +177,7 @@ namespace Zenmetra.ViewModels
                     // started.
                     Owner.UpdateImportState(1);
                     Owner.SetStatus(BoxValue(232500));
-                    TradeSync5.DeliveryFormFilter.SleepMilliseconds(1000);
+                    TaobaoTradeSync.DeliveryFormFilter.SleepMilliseconds(1000);
 
                     FileStream stream = new FileStream(Owner.FilePath, FileMode.Open, FileAccess.Read);
                     try
@@ -239,9 +239,9 @@ namespace Zenmetra.ViewModels
                                         // continuation row of the previous trade and is not
                                         // registered. A row with both empty ends the whole import
                                         // and reports that row's number.
-                                        if (TradeSync5.DeliveryFormFilter.IsEmptyString(tradeNo))
+                                        if (TaobaoTradeSync.DeliveryFormFilter.IsEmptyString(tradeNo))
                                         {
-                                            if (TradeSync5.DeliveryFormFilter.IsEmptyString(goodsTitle))
+                                            if (TaobaoTradeSync.DeliveryFormFilter.IsEmptyString(goodsTitle))
                                             {
                                                 ShowMessageBoxWithOwner(LoadMainWindowData(), PrintDlyAndInvoiceViewModel.FormatText(BoxValue(338078), GetRowNumber(row)), BoxValue(110746), MessageBoxButton.OK, MessageBoxImage.Question);
                                                 Owner.SetStatus(PrintDlyAndInvoiceViewModel.FormatText(BoxValue(338078), GetRowNumber(row)));
@@ -312,9 +312,9 @@ namespace Zenmetra.ViewModels
                                         if (columns.SellCode >= 0)
                                             sellCode = values[columns.SellCode];
 
-                                        if (TradeSync5.DeliveryFormFilter.IsEmptyString(tradeNo))
+                                        if (TaobaoTradeSync.DeliveryFormFilter.IsEmptyString(tradeNo))
                                         {
-                                            if (TradeSync5.DeliveryFormFilter.IsEmptyString(goodsTitle))
+                                            if (TaobaoTradeSync.DeliveryFormFilter.IsEmptyString(goodsTitle))
                                             {
                                                 ShowMessageBoxWithOwner(LoadMainWindowData(), BoxValue(232590), BoxValue(110746), MessageBoxButton.OK, MessageBoxImage.Question);
                                                 Owner.SetStatus(BoxValue(232590));
@@ -352,7 +352,7 @@ namespace Zenmetra.ViewModels
                             }
 
                             Owner.SetStatus(BoxValue(232684));
-                            TradeSync5.DeliveryFormFilter.SleepMilliseconds(1000);
+                            TaobaoTradeSync.DeliveryFormFilter.SleepMilliseconds(1000);
                         }
                         catch (Exception)
                         {
@@ -402,14 +402,14 @@ namespace Zenmetra.ViewModels
                                     // empty or equal to the previous row's. Grouping depends only
                                     // on adjacent rows, so the same number appearing again after
                                     // another trade starts a new TradeInfo.
-                                    if (TradeSync5.DeliveryFormFilter.IsEmptyString(tradeNo) || !NotEqualStrings(tradeNo, lastTradeNo))
+                                    if (TaobaoTradeSync.DeliveryFormFilter.IsEmptyString(tradeNo) || !NotEqualStrings(tradeNo, lastTradeNo))
                                     {
                                         // A continuation row appends its goods title to the
                                         // trade's title through the same 255 argument as the
                                         // single-title case below, so changes to one should follow
                                         // the other.
                                         if (columns.GoodsTitle >= 0)
-                                            SearchTradeForTradeNoViewModel.SetGoodsTitle(trade, GetValueWithFlag(GoodsShortNameViewModel.ConcatThreeStrings(TradeSync5.DeliveryFormFilter.GetGoodsTitle(trade), BoxValue(20680), GetCellObject(row, columns.GoodsTitle)), 255, true));
+                                            SearchTradeForTradeNoViewModel.SetGoodsTitle(trade, GetValueWithFlag(GoodsShortNameViewModel.ConcatThreeStrings(TaobaoTradeSync.DeliveryFormFilter.GetGoodsTitle(trade), BoxValue(20680), GetCellObject(row, columns.GoodsTitle)), 255, true));
                                     }
                                     else
                                     {
@@ -522,7 +522,7 @@ namespace Zenmetra.ViewModels
                                             SetCodId(trade, GetCellObject(row, columns.CodId));
 
                                         if (columns.PostFee >= 0)
-                                            TradeSync5.DeliveryFormFilter.SetPostFee(trade, GetPriceValue(row, columns.PostFee));
+                                            TaobaoTradeSync.DeliveryFormFilter.SetPostFee(trade, GetPriceValue(row, columns.PostFee));
 
                                         if (columns.PayFeeTotal >= 0)
                                             SearchTradeForTradeNoViewModel.SetPayFeeTotal(trade, GetPriceValue(row, columns.PayFeeTotal));
@@ -531,7 +531,7 @@ namespace Zenmetra.ViewModels
                                             SearchTradeForTradeNoViewModel.SetSellerRecvRefund(trade, GetPriceValue(row, columns.SellerRecvRefund));
 
                                         if (columns.DiscountFee >= 0)
-                                            TradeSync5.DeliveryFormFilter.SetDiscountFee(trade, GetPriceValue(row, columns.DiscountFee));
+                                            TaobaoTradeSync.DeliveryFormFilter.SetDiscountFee(trade, GetPriceValue(row, columns.DiscountFee));
 
                                         if (columns.GoodsTitle >= 0)
                                             SearchTradeForTradeNoViewModel.SetGoodsTitle(trade, GetValueWithFlag(GetCellObject(row, columns.GoodsTitle), 255, true));
@@ -568,7 +568,7 @@ namespace Zenmetra.ViewModels
                                         // with the same title and sku get the same order number.
                                         string orderKey = (string)GetItemName(order);
                                         if (columns.Sku >= 0)
-                                            orderKey = (string)TradeSync5.DeliveryFormFilter.ConcatTwoStrings(GetItemName(order), GetCellObject(row, columns.Sku));
+                                            orderKey = (string)TaobaoTradeSync.DeliveryFormFilter.ConcatTwoStrings(GetItemName(order), GetCellObject(row, columns.Sku));
                                         global::App.Orders.TradeFieldAccessors.SetOrderNo(order, ComputeMd5Hash(orderKey));
                                     }
 
@@ -586,7 +586,7 @@ namespace Zenmetra.ViewModels
 
                                     // GoodsAmount sums the deal counts of all orders added to the
                                     // trade.
-                                    TradeSync5.DeliveryFormFilter.SetGoodsAmount(trade, global::App.Orders.TradeFieldAccessors.GetGoodsAmount(trade) + GetDealCount(order));
+                                    TaobaoTradeSync.DeliveryFormFilter.SetGoodsAmount(trade, global::App.Orders.TradeFieldAccessors.GetGoodsAmount(trade) + GetDealCount(order));
                                     orders.Add(order);
 
                                     Owner.ProgressBarValue += 1;
@@ -635,10 +635,10 @@ namespace Zenmetra.ViewModels
                                     string[] values = lines[0];
                                     string tradeNo = values[columns.TradeNo];
 
-                                    if (TradeSync5.DeliveryFormFilter.IsEmptyString(tradeNo) || !NotEqualStrings(tradeNo, lastTradeNo))
+                                    if (TaobaoTradeSync.DeliveryFormFilter.IsEmptyString(tradeNo) || !NotEqualStrings(tradeNo, lastTradeNo))
                                     {
                                         if (columns.GoodsTitle >= 0)
-                                            SearchTradeForTradeNoViewModel.SetGoodsTitle(trade, GetValueWithFlag(GoodsShortNameViewModel.ConcatThreeStrings(TradeSync5.DeliveryFormFilter.GetGoodsTitle(trade), BoxValue(20680), values[columns.GoodsTitle]), 255, true));
+                                            SearchTradeForTradeNoViewModel.SetGoodsTitle(trade, GetValueWithFlag(GoodsShortNameViewModel.ConcatThreeStrings(TaobaoTradeSync.DeliveryFormFilter.GetGoodsTitle(trade), BoxValue(20680), values[columns.GoodsTitle]), 255, true));
                                     }
                                     else
                                     {
@@ -727,14 +727,14 @@ namespace Zenmetra.ViewModels
                                             // Mobile and phone are set only when the cell is not
                                             // empty. Matches of the fixed text are removed before
                                             // storing.
-                                            if (!TradeSync5.DeliveryFormFilter.IsEmptyString(mobile))
+                                            if (!TaobaoTradeSync.DeliveryFormFilter.IsEmptyString(mobile))
                                                 SetReceiverMobile(trade, SearchTradeForTradeNoViewModel.ReplaceText(mobile, BoxValue(74514), ""));
                                         }
 
                                         if (columns.Phone >= 0)
                                         {
                                             string phone = values[columns.Phone];
-                                            if (!TradeSync5.DeliveryFormFilter.IsEmptyString(phone))
+                                            if (!TaobaoTradeSync.DeliveryFormFilter.IsEmptyString(phone))
                                                 SetReceiverPhone(trade, SearchTradeForTradeNoViewModel.ReplaceText(phone, BoxValue(74514), ""));
                                         }
 
@@ -748,16 +748,16 @@ namespace Zenmetra.ViewModels
                                         // ParseDouble, and a parse failure is caught below, ending
                                         // the import with the current row index.
                                         if (columns.PostFee >= 0)
-                                            TradeSync5.DeliveryFormFilter.SetPostFee(trade, TradeSync5.DeliveryFormFilter.IsEmptyString(values[columns.PostFee]) ? 0d : SearchTradeForTradeNoViewModel.ParseDouble(values[columns.PostFee]));
+                                            TaobaoTradeSync.DeliveryFormFilter.SetPostFee(trade, TaobaoTradeSync.DeliveryFormFilter.IsEmptyString(values[columns.PostFee]) ? 0d : SearchTradeForTradeNoViewModel.ParseDouble(values[columns.PostFee]));
 
                                         if (columns.PayFeeTotal >= 0)
-                                            SearchTradeForTradeNoViewModel.SetPayFeeTotal(trade, TradeSync5.DeliveryFormFilter.IsEmptyString(values[columns.PayFeeTotal]) ? 0d : SearchTradeForTradeNoViewModel.ParseDouble(values[columns.PayFeeTotal]));
+                                            SearchTradeForTradeNoViewModel.SetPayFeeTotal(trade, TaobaoTradeSync.DeliveryFormFilter.IsEmptyString(values[columns.PayFeeTotal]) ? 0d : SearchTradeForTradeNoViewModel.ParseDouble(values[columns.PayFeeTotal]));
 
                                         if (columns.SellerRecvRefund >= 0)
-                                            SearchTradeForTradeNoViewModel.SetSellerRecvRefund(trade, TradeSync5.DeliveryFormFilter.IsEmptyString(values[columns.SellerRecvRefund]) ? 0d : SearchTradeForTradeNoViewModel.ParseDouble(values[columns.SellerRecvRefund]));
+                                            SearchTradeForTradeNoViewModel.SetSellerRecvRefund(trade, TaobaoTradeSync.DeliveryFormFilter.IsEmptyString(values[columns.SellerRecvRefund]) ? 0d : SearchTradeForTradeNoViewModel.ParseDouble(values[columns.SellerRecvRefund]));
 
                                         if (columns.DiscountFee >= 0)
-                                            TradeSync5.DeliveryFormFilter.SetDiscountFee(trade, TradeSync5.DeliveryFormFilter.IsEmptyString(values[columns.DiscountFee]) ? 0d : SearchTradeForTradeNoViewModel.ParseDouble(values[columns.DiscountFee]));
+                                            TaobaoTradeSync.DeliveryFormFilter.SetDiscountFee(trade, TaobaoTradeSync.DeliveryFormFilter.IsEmptyString(values[columns.DiscountFee]) ? 0d : SearchTradeForTradeNoViewModel.ParseDouble(values[columns.DiscountFee]));
 
                                         if (columns.GoodsTitle >= 0)
                                             SearchTradeForTradeNoViewModel.SetGoodsTitle(trade, GetValueWithFlag(values[columns.GoodsTitle], 255, true));
@@ -770,12 +770,12 @@ namespace Zenmetra.ViewModels
                                         // the current time. The current time is used only when the
                                         // column is not mapped.
                                         if (columns.CreateTime >= 0)
-                                            SetCreateTime(trade, TradeSync5.DeliveryFormFilter.IsEmptyString(values[columns.CreateTime]) ? ConstInfo.MySqlMaxDate : SearchTradeForTradeNoViewModel.ParseDateTime(values[columns.CreateTime]));
+                                            SetCreateTime(trade, TaobaoTradeSync.DeliveryFormFilter.IsEmptyString(values[columns.CreateTime]) ? ConstInfo.MySqlMaxDate : SearchTradeForTradeNoViewModel.ParseDateTime(values[columns.CreateTime]));
                                         else
                                             SetCreateTime(trade, GoodsShortNameViewModel.GetCurrentTime());
 
                                         if (columns.PayTime >= 0)
-                                            SetPayTime(trade, TradeSync5.DeliveryFormFilter.IsEmptyString(values[columns.PayTime]) ? ConstInfo.MySqlMaxDate : SearchTradeForTradeNoViewModel.ParseDateTime(values[columns.PayTime]));
+                                            SetPayTime(trade, TaobaoTradeSync.DeliveryFormFilter.IsEmptyString(values[columns.PayTime]) ? ConstInfo.MySqlMaxDate : SearchTradeForTradeNoViewModel.ParseDateTime(values[columns.PayTime]));
                                     }
 
                                     // In this template one line holds several goods, with title,
@@ -812,7 +812,7 @@ namespace Zenmetra.ViewModels
                                             // only when a sku exists at its position.
                                             if (skus != null && skus.Length > itemIndex)
                                             {
-                                                string orderKey = (string)TradeSync5.DeliveryFormFilter.ConcatTwoStrings(GetItemName(order), skus[itemIndex]);
+                                                string orderKey = (string)TaobaoTradeSync.DeliveryFormFilter.ConcatTwoStrings(GetItemName(order), skus[itemIndex]);
                                                 global::App.Orders.TradeFieldAccessors.SetOrderNo(order, ComputeMd5Hash(orderKey));
                                                 OrderFulfillment.TradeSyncViewModel.SetStockAttr(order, GetValueWithFlag(skus[itemIndex], 255, true));
                                             }
@@ -826,7 +826,7 @@ namespace Zenmetra.ViewModels
                                             if (counts != null && counts.Length > itemIndex)
                                                 OrderFulfillment.TradeSyncViewModel.SetDealCount(order, ParseInt32(counts[itemIndex]));
 
-                                            TradeSync5.DeliveryFormFilter.SetGoodsAmount(trade, global::App.Orders.TradeFieldAccessors.GetGoodsAmount(trade) + GetDealCount(order));
+                                            TaobaoTradeSync.DeliveryFormFilter.SetGoodsAmount(trade, global::App.Orders.TradeFieldAccessors.GetGoodsAmount(trade) + GetDealCount(order));
                                             orders.Add(order);
                                         }
                                     }
@@ -852,7 +852,7 @@ namespace Zenmetra.ViewModels
                                                 if (skus == null || skus.Length <= itemIndex)
                                                     continue;
 
-                                                string orderKey = (string)TradeSync5.DeliveryFormFilter.ConcatTwoStrings(GetItemName(order), skus[itemIndex]);
+                                                string orderKey = (string)TaobaoTradeSync.DeliveryFormFilter.ConcatTwoStrings(GetItemName(order), skus[itemIndex]);
                                                 global::App.Orders.TradeFieldAccessors.SetOrderNo(order, ComputeMd5Hash(orderKey));
 
                                                 string sku = skus[itemIndex];
@@ -862,7 +862,7 @@ namespace Zenmetra.ViewModels
                                                 string count = (string)TextUtilities2.TextHelpers.GetCaptureValue(MatchRegexWithOptions(sku, BoxValue(338190), RegexOptions.RightToLeft));
                                                 OrderFulfillment.TradeSyncViewModel.SetDealCount(order, PrintDlyAndInvoiceViewModel.ParseInt(count));
 
-                                                TradeSync5.DeliveryFormFilter.SetGoodsAmount(trade, global::App.Orders.TradeFieldAccessors.GetGoodsAmount(trade) + GetDealCount(order));
+                                                TaobaoTradeSync.DeliveryFormFilter.SetGoodsAmount(trade, global::App.Orders.TradeFieldAccessors.GetGoodsAmount(trade) + GetDealCount(order));
                                                 OrderFulfillment.TradeSyncViewModel.SetDealPrice(order, 0d);
                                                 orders.Add(order);
                                             }
@@ -881,7 +881,7 @@ namespace Zenmetra.ViewModels
 
                                             string orderKey = (string)GetItemName(order);
                                             if (columns.Sku >= 0)
-                                                orderKey = (string)TradeSync5.DeliveryFormFilter.ConcatTwoStrings(GetItemName(order), values[columns.Sku]);
+                                                orderKey = (string)TaobaoTradeSync.DeliveryFormFilter.ConcatTwoStrings(GetItemName(order), values[columns.Sku]);
                                             global::App.Orders.TradeFieldAccessors.SetOrderNo(order, ComputeMd5Hash(orderKey));
                                         }
 
@@ -892,10 +892,10 @@ namespace Zenmetra.ViewModels
                                             OrderFulfillment.TradeSyncViewModel.SetStockAttr(order, GetValueWithFlag(values[columns.Sku], 255, true));
 
                                         if (columns.DealPrice >= 0)
-                                            OrderFulfillment.TradeSyncViewModel.SetDealPrice(order, TradeSync5.DeliveryFormFilter.IsEmptyString(values[columns.DealPrice]) ? 0d : SearchTradeForTradeNoViewModel.ParseDouble(values[columns.DealPrice]));
+                                            OrderFulfillment.TradeSyncViewModel.SetDealPrice(order, TaobaoTradeSync.DeliveryFormFilter.IsEmptyString(values[columns.DealPrice]) ? 0d : SearchTradeForTradeNoViewModel.ParseDouble(values[columns.DealPrice]));
 
                                         if (columns.DealCount >= 0)
-                                            OrderFulfillment.TradeSyncViewModel.SetDealCount(order, TradeSync5.DeliveryFormFilter.IsEmptyString(values[columns.DealCount]) ? 0 : ParseInt32(values[columns.DealCount]));
+                                            OrderFulfillment.TradeSyncViewModel.SetDealCount(order, TaobaoTradeSync.DeliveryFormFilter.IsEmptyString(values[columns.DealCount]) ? 0 : ParseInt32(values[columns.DealCount]));
 
                                         orders.Add(order);
                                     }

@@ -73,7 +73,7 @@ namespace Zenmetra.ViewModels
 
                     LogisticsDummySendResponse t = ((TopGatewayClient)GetCurrentLogin()).ExecuteWithSession<LogisticsDummySendResponse>(s, (string)AppState.ShopSyncService.GetSessionKey(context.loginInfo), topUseLogParams);
 
-                    if (TradeSync5.DeliveryFormFilter.IsResponseError(t))
+                    if (TaobaoTradeSync.DeliveryFormFilter.IsResponseError(t))
                     {
                         errMessage = (string)FormatWithArray(GetResourceString(119644), new object[] { GetErrCode(t), GetErrMsg(t), GetSubErrCode(t), GetSubErrMsg(t) });
                         LogMessage((string)FormatTwoArgs(GetResourceString(119702), ThreePlTradeViewModel.GetTradeNo(context.tradeInfo), errMessage));
@@ -130,13 +130,13 @@ namespace Zenmetra.ViewModels
 
                     LogisticsOfflineSendResponse c = ((TopGatewayClient)GetCurrentLogin()).ExecuteWithSession<LogisticsOfflineSendResponse>(d, (string)AppState.ShopSyncService.GetSessionKey(context.loginInfo), topUseLogParams);
 
-                    if (TradeSync5.DeliveryFormFilter.IsResponseError(c))
+                    if (TaobaoTradeSync.DeliveryFormFilter.IsResponseError(c))
                     {
                         string logText = "";
                         // When the sub-error code contains this text, a fixed message is logged
                         // instead of the looked-up status. errMessage still gets the looked-up
                         // status.
-                        if (!TradeSync5.DeliveryFormFilter.ContainsText(GetSubErrCode(c), GetResourceString(120128)))
+                        if (!TaobaoTradeSync.DeliveryFormFilter.ContainsText(GetSubErrCode(c), GetResourceString(120128)))
                         {
                             logText = (string)FormatTwoArgs(GetResourceString(120556), ThreePlTradeViewModel.GetTradeNo(context.tradeInfo), LookupStatusText((string)GetErrCode(c), (string)GetErrMsg(c), (string)GetSubErrCode(c), (string)GetSubErrMsg(c)));
                         }
@@ -199,12 +199,12 @@ namespace Zenmetra.ViewModels
 
                     LogisticsOnlineSendResponse b = ((TopGatewayClient)GetCurrentLogin()).ExecuteWithSession<LogisticsOnlineSendResponse>(y, (string)AppState.ShopSyncService.GetSessionKey(context.loginInfo), topUseLogParams);
 
-                    if (TradeSync5.DeliveryFormFilter.IsResponseError(b))
+                    if (TaobaoTradeSync.DeliveryFormFilter.IsResponseError(b))
                     {
                         string logText = "";
                         // The same sub-error text check as the offline send, with different log
                         // formats.
-                        if (!TradeSync5.DeliveryFormFilter.ContainsText(GetSubErrCode(b), GetResourceString(120128)))
+                        if (!TaobaoTradeSync.DeliveryFormFilter.ContainsText(GetSubErrCode(b), GetResourceString(120128)))
                         {
                             logText = (string)FormatString(GetResourceString(120074), LookupStatusText((string)GetErrCode(b), (string)GetErrMsg(b), (string)GetSubErrCode(b), (string)GetSubErrMsg(b)));
                         }

@@ -65,9 +65,9 @@ namespace Zenmetra.ViewModels
                     // carries that trade's shop user.
                     li = (LoginInfo)TradeManagement.TradeListViewModel.GetLoginInfo(TradeManagement.TradeListViewModel.GetSessionInfo(), TradeManagement.TradeListViewModel.GetTradeShopId(zt));
                     topLog = new Zenmetra.Utility.TopUseLogParams();
-                    TradeSync5.DeliveryFormFilter.SetLogUserId(topLog, global::App.Orders.TradeFieldAccessors.GetSubUserNick(li));
-                    TradeSync5.DeliveryFormFilter.SetLogUserIp(topLog, GetServerClock());
-                    TradeSync5.DeliveryFormFilter.SetLogAti(topLog, GetConfigValue());
+                    TaobaoTradeSync.DeliveryFormFilter.SetLogUserId(topLog, global::App.Orders.TradeFieldAccessors.GetSubUserNick(li));
+                    TaobaoTradeSync.DeliveryFormFilter.SetLogUserIp(topLog, GetServerClock());
+                    TaobaoTradeSync.DeliveryFormFilter.SetLogAti(topLog, GetConfigValue());
                     LogInfoFormat(DeliveryTBAdvanceViewModel.log, LookupObject(332172), ThreePlTradeViewModel.GetTradeNo(zt));
                     SetDeliveryTradeNo(zDAM, ThreePlTradeViewModel.GetTradeNo(zt));
                     // A null buyer value is stored as an empty string so the message row never
@@ -195,7 +195,7 @@ namespace Zenmetra.ViewModels
                                     // failed.
                                     orderStatus = (string)GetDealerOrderStatus(respDe.DealerOrders[0]);
                                     dealerName = (string)GetStatusMapped(orderStatus);
-                                    TradeSync5.DeliveryFormFilter.SetStateInt(zt, (int)GetTradeStatus(respDe.DealerOrders[0]));
+                                    TaobaoTradeSync.DeliveryFormFilter.SetStateInt(zt, (int)GetTradeStatus(respDe.DealerOrders[0]));
                                 }
                                 if (!global::App.Dashboard.MainWindowViewModel.IsEmptyText(orderStatus))
                                 {
@@ -206,7 +206,7 @@ namespace Zenmetra.ViewModels
                                     if (AreTextsEqual(orderStatus, LookupObject(134712)) || AreTextsEqual(orderStatus, LookupObject(82882)))
                                     {
                                         zValied = true;
-                                        TradeSync5.DeliveryFormFilter.SetShipStatus(zt, 4);
+                                        TaobaoTradeSync.DeliveryFormFilter.SetShipStatus(zt, 4);
                                         // Worked example of the progress arguments. With index 9
                                         // (nine trades finished before this one) and pendingCount
                                         // 6, the third value is 9 + 1 - 6 = 4, which counts this
@@ -220,7 +220,7 @@ namespace Zenmetra.ViewModels
                                     {
                                         zValied = true;
                                         TradeManagement.TradeListViewModel.SetColorMark(zt, 203);
-                                        TradeSync5.DeliveryFormFilter.SetShipStatus(zt, 3);
+                                        TaobaoTradeSync.DeliveryFormFilter.SetShipStatus(zt, 3);
                                         this.Outer.Owner.LogMessage((string)FormatWithArgs(LookupObject(112948), new object[] { index, DeliveryTBAdvanceViewModel.pendingCount, index + 1 - DeliveryTBAdvanceViewModel.pendingCount, PrintDlyAndInvoiceViewModel.GetTradeListCount(this.Outer.Owner.tradeList), ThreePlTradeViewModel.GetTradeNo(zt), orderStatus }));
                                         SetDeliveryStatus(zDAM, LookupObject(112006));
                                         SetFontForeground(zDAM, LookupObject(29408));
@@ -245,7 +245,7 @@ namespace Zenmetra.ViewModels
                                 var orderResponse = ((TopGatewayClient)GetIdentityProvider()).ExecuteWithSession<Top.Api.Response.FenxiaoOrdersGetResponse>(orderRequst, (string)AppState.ShopSyncService.GetSessionKey(li), topLog);
                                 if (SearchTradeForTradeNoViewModel.IsTopResponseError(orderResponse))
                                 {
-                                    GoodsShortNameViewModel.LogError(DeliveryTBAdvanceViewModel.log, TradeSync5.DeliveryFormFilter.ConcatStrings(new string[] { (string)LookupObject(138040), (string)GetTopErrCode(orderResponse), (string)GetTopErrMsg(orderResponse), (string)GetTopSubErrCode(orderResponse), (string)GetTopSubErrMsg(orderResponse) }));
+                                    GoodsShortNameViewModel.LogError(DeliveryTBAdvanceViewModel.log, TaobaoTradeSync.DeliveryFormFilter.ConcatStrings(new string[] { (string)LookupObject(138040), (string)GetTopErrCode(orderResponse), (string)GetTopErrMsg(orderResponse), (string)GetTopSubErrCode(orderResponse), (string)GetTopSubErrMsg(orderResponse) }));
                                 }
                                 else
                                 {
@@ -255,7 +255,7 @@ namespace Zenmetra.ViewModels
                                     dealerName = (string)GetMappedObject(orderStatus);
                                     // StateInt is set from the response before the gate, so it
                                     // changes even when the trade goes on to be shipped.
-                                    TradeSync5.DeliveryFormFilter.SetStateInt(zt, (int)GetMappedTradeStatus(orderResponse.PurchaseOrders[0]));
+                                    TaobaoTradeSync.DeliveryFormFilter.SetStateInt(zt, (int)GetMappedTradeStatus(orderResponse.PurchaseOrders[0]));
                                 }
                                 if (!global::App.Dashboard.MainWindowViewModel.IsEmptyText(orderStatus))
                                 {
@@ -263,7 +263,7 @@ namespace Zenmetra.ViewModels
                                     if (AreTextsEqual(orderStatus, LookupObject(103162)) || AreTextsEqual(orderStatus, LookupObject(134898)) || AreTextsEqual(orderStatus, LookupObject(134968)) || AreTextsEqual(orderStatus, LookupObject(82882)) || AreTextsEqual(orderStatus, LookupObject(135024)))
                                     {
                                         zValied = true;
-                                        TradeSync5.DeliveryFormFilter.SetShipStatus(zt, 4);
+                                        TaobaoTradeSync.DeliveryFormFilter.SetShipStatus(zt, 4);
                                         this.Outer.Owner.LogMessage((string)FormatWithArgs(LookupObject(127322), new object[] { index, DeliveryTBAdvanceViewModel.pendingCount, index + 1 - DeliveryTBAdvanceViewModel.pendingCount, PrintDlyAndInvoiceViewModel.GetTradeListCount(this.Outer.Owner.tradeList), ThreePlTradeViewModel.GetTradeNo(zt), orderStatus }));
                                         SetDeliveryStatus(zDAM, LookupObject(112006));
                                         SetFontForeground(zDAM, LookupObject(29408));
@@ -273,7 +273,7 @@ namespace Zenmetra.ViewModels
                                     {
                                         zValied = true;
                                         TradeManagement.TradeListViewModel.SetColorMark(zt, 203);
-                                        TradeSync5.DeliveryFormFilter.SetShipStatus(zt, 3);
+                                        TaobaoTradeSync.DeliveryFormFilter.SetShipStatus(zt, 3);
                                         this.Outer.Owner.LogMessage((string)FormatWithArgs(LookupObject(112948), new object[] { index, DeliveryTBAdvanceViewModel.pendingCount, index + 1 - DeliveryTBAdvanceViewModel.pendingCount, PrintDlyAndInvoiceViewModel.GetTradeListCount(this.Outer.Owner.tradeList), ThreePlTradeViewModel.GetTradeNo(zt), orderStatus }));
                                         SetDeliveryStatus(zDAM, LookupObject(112006));
                                         SetFontForeground(zDAM, LookupObject(29408));
@@ -312,7 +312,7 @@ namespace Zenmetra.ViewModels
                                     if (AreTextsEqual(traceStatus, LookupObject(82882)) || AreTextsEqual(traceStatus, LookupObject(106236)) || AreTextsEqual(traceStatus, LookupObject(103162)))
                                     {
                                         zValied = true;
-                                        TradeSync5.DeliveryFormFilter.SetShipStatus(zt, 4);
+                                        TaobaoTradeSync.DeliveryFormFilter.SetShipStatus(zt, 4);
                                         this.Outer.Owner.LogMessage((string)FormatThreeArgs(LookupObject(112814), index, ThreePlTradeViewModel.GetTradeNo(zt), GetTradeStatusValue(traceOrder)));
                                         SetDeliveryStatus(zDAM, LookupObject(112006));
                                         SetFontForeground(zDAM, LookupObject(29408));
@@ -322,7 +322,7 @@ namespace Zenmetra.ViewModels
                                     {
                                         zValied = true;
                                         TradeManagement.TradeListViewModel.SetColorMark(zt, 203);
-                                        TradeSync5.DeliveryFormFilter.SetShipStatus(zt, 3);
+                                        TaobaoTradeSync.DeliveryFormFilter.SetShipStatus(zt, 3);
                                         this.Outer.Owner.LogMessage((string)FormatWithArgs(LookupObject(112948), new object[] { index, DeliveryTBAdvanceViewModel.pendingCount, index + 1 - DeliveryTBAdvanceViewModel.pendingCount, PrintDlyAndInvoiceViewModel.GetTradeListCount(this.Outer.Owner.tradeList), ThreePlTradeViewModel.GetTradeNo(zt), GetTradeStatusValue(traceOrder) }));
                                         SetDeliveryStatus(zDAM, LookupObject(112006));
                                         SetFontForeground(zDAM, LookupObject(29408));
@@ -331,7 +331,7 @@ namespace Zenmetra.ViewModels
                                     else if (AreTextsEqual(traceStatus, LookupObject(103214)))
                                     {
                                         zValied = true;
-                                        TradeSync5.DeliveryFormFilter.SetShipStatus(zt, 3);
+                                        TaobaoTradeSync.DeliveryFormFilter.SetShipStatus(zt, 3);
                                         this.Outer.Owner.LogMessage((string)FormatWithArgs(LookupObject(113096), new object[] { index, DeliveryTBAdvanceViewModel.pendingCount, index + 1 - DeliveryTBAdvanceViewModel.pendingCount, PrintDlyAndInvoiceViewModel.GetTradeListCount(this.Outer.Owner.tradeList), ThreePlTradeViewModel.GetTradeNo(zt), GetTradeStatusValue(traceOrder) }));
                                         SetDeliveryStatus(zDAM, LookupObject(112006));
                                         SetFontForeground(zDAM, LookupObject(29408));
@@ -347,7 +347,7 @@ namespace Zenmetra.ViewModels
                                     if (orderNote != null && AreTextsEqual(orderNote, LookupObject(120670)))
                                     {
                                         zValied = true;
-                                        TradeSync5.DeliveryFormFilter.SetShipStatus(zt, 3);
+                                        TaobaoTradeSync.DeliveryFormFilter.SetShipStatus(zt, 3);
                                         this.Outer.Owner.LogMessage((string)FormatWithArgs(LookupObject(135418), new object[] { index, DeliveryTBAdvanceViewModel.pendingCount, index + 1 - DeliveryTBAdvanceViewModel.pendingCount, PrintDlyAndInvoiceViewModel.GetTradeListCount(this.Outer.Owner.tradeList), ThreePlTradeViewModel.GetTradeNo(zt), GetTradeStatusValue(traceOrder) }));
                                         SetDeliveryStatus(zDAM, LookupObject(112006));
                                         SetFontForeground(zDAM, LookupObject(29408));
@@ -362,7 +362,7 @@ namespace Zenmetra.ViewModels
                                     SearchTradeForTradeNoViewModel.SetTradeStateDesc(zt, dealerName);
                                     // StateInt is set here only for blocked trades. A trade that
                                     // passes keeps its value until the success path sets 3.
-                                    TradeSync5.DeliveryFormFilter.SetStateInt(zt, (int)GetTradeStatusByKey(traceOrder));
+                                    TaobaoTradeSync.DeliveryFormFilter.SetStateInt(zt, (int)GetTradeStatusByKey(traceOrder));
                                     continue;
                                 }
                             }
@@ -429,10 +429,10 @@ namespace Zenmetra.ViewModels
                         if (zFirst)
                         {
                             SetIsSuccess(zDAM, true);
-                            TradeSync5.DeliveryFormFilter.SetShipStatus(zt, 1);
+                            TaobaoTradeSync.DeliveryFormFilter.SetShipStatus(zt, 1);
                             SearchTradeForTradeNoViewModel.SetTradeState(zt, LookupObject(103162));
                             SearchTradeForTradeNoViewModel.SetTradeStateDesc(zt, LookupObject(127862));
-                            TradeSync5.DeliveryFormFilter.SetStateInt(zt, 3);
+                            TaobaoTradeSync.DeliveryFormFilter.SetStateInt(zt, 3);
                             // Incremented only on a successful send. The progress messages
                             // subtract it from index + 1 to get the count not sent. As a static it
                             // is not reset in this method.
@@ -456,13 +456,13 @@ namespace Zenmetra.ViewModels
                         {
                             // A failed send gets ship status 3 and colour mark 203, the same
                             // marking as a blocked status, and then waits another 100 ms.
-                            TradeSync5.DeliveryFormFilter.SetShipStatus(zt, 3);
+                            TaobaoTradeSync.DeliveryFormFilter.SetShipStatus(zt, 3);
                             TradeManagement.TradeListViewModel.SetColorMark(zt, 203);
                             GoodsShortNameViewModel.SleepThread(100);
                         }
                         // Only trades that reached a send attempt are saved. Every earlier skip
                         // leaves the stored trade unchanged.
-                        TradeSync5.DeliveryFormFilter.UpdateTrade(DeliveryTBAdvanceViewModel.tradeService, zt);
+                        TaobaoTradeSync.DeliveryFormFilter.UpdateTrade(DeliveryTBAdvanceViewModel.tradeService, zt);
                         if (zFirst)
                         {
                             SetDeliveryStatus(zDAM, LookupObject(114824));

@@ -304,7 +304,7 @@ namespace Zenmetra.ViewModels
             else
             {
                 this.LabinforBinding = string.Format(LoadString(285510), global::App.Dashboard.MainWindowViewModel.GetApiResultMessage(apiResult));
-                logger.Error(string.Format("Error, {0}did not get responsed", TradeSync5.DeliveryFormFilter.GetApiResultCode(apiResult), global::App.Dashboard.MainWindowViewModel.GetApiResultMessage(apiResult)));
+                logger.Error(string.Format("Error, {0}did not get responsed", TaobaoTradeSync.DeliveryFormFilter.GetApiResultCode(apiResult), global::App.Dashboard.MainWindowViewModel.GetApiResultMessage(apiResult)));
             }
             go = !(currentPage * 80 >= ret.goods_basic_detail_list_get_response.total_count);
             if (go)

@@ -112,10 +112,10 @@ namespace Zenmetra.ViewModels
                 // The pageNo field picks the page, 50 trades per page.
                 request.PageNo = pageNo;
                 var param = new TopUseLogParams();
-                TradeSync5.DeliveryFormFilter.SetLogUserId(param, TradeSync5.DeliveryFormFilter.GetSubTaobaoUserNick(SelectShopItem));
-                TradeSync5.DeliveryFormFilter.SetLogUserIp(param, TradeSync5.DeliveryFormFilter.ResolveDefaultValue());
-                TradeSync5.DeliveryFormFilter.SetLogAti(param, TradeSync5.DeliveryFormFilter.GetSharedInstance());
-                return ((TopGatewayClient)TradeSync5.DeliveryFormFilter.GetDefaultProvider()).ExecuteWithSession<TradesSoldGetResponse>(request, (string)AppState.ShopSyncService.GetSessionKey(SelectShopItem), param);
+                TaobaoTradeSync.DeliveryFormFilter.SetLogUserId(param, TaobaoTradeSync.DeliveryFormFilter.GetSubTaobaoUserNick(SelectShopItem));
+                TaobaoTradeSync.DeliveryFormFilter.SetLogUserIp(param, TaobaoTradeSync.DeliveryFormFilter.ResolveDefaultValue());
+                TaobaoTradeSync.DeliveryFormFilter.SetLogAti(param, TaobaoTradeSync.DeliveryFormFilter.GetSharedInstance());
+                return ((TopGatewayClient)TaobaoTradeSync.DeliveryFormFilter.GetDefaultProvider()).ExecuteWithSession<TradesSoldGetResponse>(request, (string)AppState.ShopSyncService.GetSessionKey(SelectShopItem), param);
             }
             catch (Exception)
             {

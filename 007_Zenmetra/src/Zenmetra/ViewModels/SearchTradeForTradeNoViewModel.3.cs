@@ -117,7 +117,7 @@ namespace Zenmetra.ViewModels
                 SetCodStatus(tradeInfo, GetCodStatus(trade));
                 // A non-empty area id is used directly. Otherwise the region is resolved from
                 // state, city and district.
-                SetTradeRegionId(tradeInfo, GoodsShortNameViewModel.IsNullOrEmptyString(GetAreaId(trade)) ? TradeSync5.DeliveryFormFilter.ResolveRegionId(GetReceiverState(trade), GetReceiverCity(trade), GetReceiverDistrict(trade)) : DeliveryTBAdvanceViewModel.ParseToLong(GetAreaId(trade)));
+                SetTradeRegionId(tradeInfo, GoodsShortNameViewModel.IsNullOrEmptyString(GetAreaId(trade)) ? TaobaoTradeSync.DeliveryFormFilter.ResolveRegionId(GetReceiverState(trade), GetReceiverCity(trade), GetReceiverDistrict(trade)) : DeliveryTBAdvanceViewModel.ParseToLong(GetAreaId(trade)));
 
                 string goodsTitle = "";
                 int goodsCount = 0;
@@ -147,7 +147,7 @@ namespace Zenmetra.ViewModels
                             SetTradeRefundStatus(tradeInfo, 1);
                             if (!IsNew && GetTradeMergedId(tradeInfo) > 0L)
                             {
-                                TradeSync5.DeliveryFormFilter.ApplyOrderAttributes(GetTradeMergedId(tradeInfo), GetTradeId(tradeInfo), GetTradeNo(tradeInfo), global::App.Orders.TradeFieldAccessors.GetOrderOid(order).ToString());
+                                TaobaoTradeSync.DeliveryFormFilter.ApplyOrderAttributes(GetTradeMergedId(tradeInfo), GetTradeId(tradeInfo), GetTradeNo(tradeInfo), global::App.Orders.TradeFieldAccessors.GetOrderOid(order).ToString());
                             }
                         }
                     }
@@ -203,7 +203,7 @@ namespace Zenmetra.ViewModels
                     }
                     if (TextUtilities2.TextHelpers.GetStringLength(order_taker_suffix) > 0)
                     {
-                        EIndex = TradeSync5.DeliveryFormFilter.LastIndexOfText(GetTradeSellerRemark(tradeInfo), order_taker_suffix);
+                        EIndex = TaobaoTradeSync.DeliveryFormFilter.LastIndexOfText(GetTradeSellerRemark(tradeInfo), order_taker_suffix);
                     }
                     // The order taker is the text after the first prefix and before the last
                     // suffix, cut to 50 characters. With no prefix it starts at 0, and with no
@@ -224,9 +224,9 @@ namespace Zenmetra.ViewModels
                     }
                 }
                 var setting = new TopUseLogParams();
-                TradeSync5.DeliveryFormFilter.SetLogUserId(setting, TradeSync5.DeliveryFormFilter.GetSubTaobaoUserNick(SelectShopItem));
-                TradeSync5.DeliveryFormFilter.SetLogUserIp(setting, TradeSync5.DeliveryFormFilter.ResolveDefaultValue());
-                TradeSync5.DeliveryFormFilter.SetLogAti(setting, TradeSync5.DeliveryFormFilter.GetSharedInstance());
+                TaobaoTradeSync.DeliveryFormFilter.SetLogUserId(setting, TaobaoTradeSync.DeliveryFormFilter.GetSubTaobaoUserNick(SelectShopItem));
+                TaobaoTradeSync.DeliveryFormFilter.SetLogUserIp(setting, TaobaoTradeSync.DeliveryFormFilter.ResolveDefaultValue());
+                TaobaoTradeSync.DeliveryFormFilter.SetLogAti(setting, TaobaoTradeSync.DeliveryFormFilter.GetSharedInstance());
                 string logisticsNo = "";
                 string logisticsCompany = "";
                 // Logistics data is fetched only for these states. An API error or exception is
@@ -246,14 +246,14 @@ namespace Zenmetra.ViewModels
                                 logisticOrder = Serialization.PayloadDecoder.DeserializePayload<Zenmetra.Models.LogisticsOrders>(apiResult.data);
                                 if (logisticOrder != null)
                                 {
-                                    logisticsNo = (string)(TradeSync5.DeliveryFormFilter.GetLogisticsSid(logisticOrder) ?? "");
-                                    logisticsCompany = (string)(TradeSync5.DeliveryFormFilter.GetLogisticsCompanyName(logisticOrder) ?? "");
+                                    logisticsNo = (string)(TaobaoTradeSync.DeliveryFormFilter.GetLogisticsSid(logisticOrder) ?? "");
+                                    logisticsCompany = (string)(TaobaoTradeSync.DeliveryFormFilter.GetLogisticsCompanyName(logisticOrder) ?? "");
                                 }
                             }
                         }
                         else
                         {
-                            GoodsShortNameViewModel.LogError(logger, global::TextUtilities2.TextHelpers.FormatStringWithTwoArgs(GetResourceString(158044), TradeSync5.DeliveryFormFilter.GetApiResultCode(apiResult), global::App.Dashboard.MainWindowViewModel.GetApiResultMessage(apiResult)));
+                            GoodsShortNameViewModel.LogError(logger, global::TextUtilities2.TextHelpers.FormatStringWithTwoArgs(GetResourceString(158044), TaobaoTradeSync.DeliveryFormFilter.GetApiResultCode(apiResult), global::App.Dashboard.MainWindowViewModel.GetApiResultMessage(apiResult)));
                         }
                     }
                     catch (Exception ex)
@@ -299,15 +299,15 @@ namespace Zenmetra.ViewModels
                             SetTradeShipBillStatus(tradeInfo, 0);
                             SetTradeShipStatus(tradeInfo, 0);
                         }
-                        TradeSync5.DeliveryFormFilter.SetTradeSellerFlag(tradeInfo, sellerFlag);
+                        TaobaoTradeSync.DeliveryFormFilter.SetTradeSellerFlag(tradeInfo, sellerFlag);
                         int tradeId = AddTrade(currentTrade, tradeInfo, transaction);
                         // The new id must be stored before the order and gift rows are saved,
                         // since they reference it.
-                        TradeSync5.DeliveryFormFilter.SetTradeId(tradeInfo, tradeId);
+                        TaobaoTradeSync.DeliveryFormFilter.SetTradeId(tradeInfo, tradeId);
                     }
                     else
                     {
-                        TradeSync5.DeliveryFormFilter.SetTradeSellerFlag(tradeInfo, sellerFlag == 0 ? TradeSync5.DeliveryFormFilter.GetTradeInfoSellerFlag(tradeInfo) : sellerFlag);
+                        TaobaoTradeSync.DeliveryFormFilter.SetTradeSellerFlag(tradeInfo, sellerFlag == 0 ? TaobaoTradeSync.DeliveryFormFilter.GetTradeInfoSellerFlag(tradeInfo) : sellerFlag);
                         if (!(GoodsShortNameViewModel.IsNullOrEmptyString(logisticsNo) && GoodsShortNameViewModel.IsNullOrEmptyString(logisticsCompany)))
                         {
                             // For an existing trade, new logistics data resets both bill statuses
@@ -343,7 +343,7 @@ namespace Zenmetra.ViewModels
                             string giftStr = (string)GetPromotionDetailGiftItemName(current);
                             // Splits on both the ASCII space and the ideographic space U+3000,
                             // dropping empty parts.
-                            string[] arrayStr = (string[])TradeSync5.DeliveryFormFilter.SplitText(giftStr, new char[] { ' ', '\u3000' }, StringSplitOptions.RemoveEmptyEntries);
+                            string[] arrayStr = (string[])TaobaoTradeSync.DeliveryFormFilter.SplitText(giftStr, new char[] { ' ', '\u3000' }, StringSplitOptions.RemoveEmptyEntries);
                             if (arrayStr.Length > 0)
                             {
                                 foreach (string itemName in arrayStr)
@@ -363,7 +363,7 @@ namespace Zenmetra.ViewModels
                                     }
                                     if (!excludeFlag)
                                     {
-                                        if (TradeSync5.DeliveryFormFilter.MatchesPattern(itemName, GetResourceString(158244)) || TradeSync5.DeliveryFormFilter.MatchesPattern(itemName, GetResourceString(158270)))
+                                        if (TaobaoTradeSync.DeliveryFormFilter.MatchesPattern(itemName, GetResourceString(158244)) || TaobaoTradeSync.DeliveryFormFilter.MatchesPattern(itemName, GetResourceString(158270)))
                                         {
                                             giftStr = (string)ReplaceText(giftStr, itemName, "");
                                         }
@@ -374,14 +374,14 @@ namespace Zenmetra.ViewModels
                             if (TextUtilities2.TextHelpers.GetStringLength(giftStr) > 0)
                             {
                                 var giftModel = new Zenmetra.Models.OrderInfo();
-                                TradeSync5.DeliveryFormFilter.SetOrderInfoTradeId(giftModel, GetTradeId(tradeInfo));
-                                global::App.Orders.TradeFieldAccessors.SetOrderItemName(giftModel, TradeSync5.DeliveryFormFilter.ConcatFourStrings(giftStr, GetResourceString(158284), GetPromotionDetailPromotionName(current), GetResourceString(158290)));
-                                global::App.Orders.TradeFieldAccessors.SetOrderOriginalName(giftModel, TradeSync5.DeliveryFormFilter.ConcatFourStrings(giftStr, GetResourceString(158284), GetPromotionDetailPromotionName(current), GetResourceString(158290)));
+                                TaobaoTradeSync.DeliveryFormFilter.SetOrderInfoTradeId(giftModel, GetTradeId(tradeInfo));
+                                global::App.Orders.TradeFieldAccessors.SetOrderItemName(giftModel, TaobaoTradeSync.DeliveryFormFilter.ConcatFourStrings(giftStr, GetResourceString(158284), GetPromotionDetailPromotionName(current), GetResourceString(158290)));
+                                global::App.Orders.TradeFieldAccessors.SetOrderOriginalName(giftModel, TaobaoTradeSync.DeliveryFormFilter.ConcatFourStrings(giftStr, GetResourceString(158284), GetPromotionDetailPromotionName(current), GetResourceString(158290)));
                                 global::App.Orders.TradeFieldAccessors.SetOrderDealPrice(giftModel, 0d);
                                 // A missing gift count defaults to 1.
-                                global::App.Orders.TradeFieldAccessors.SetOrderDealCount(giftModel, GoodsShortNameViewModel.IsNullOrEmptyString(TradeSync5.DeliveryFormFilter.GetGiftItemNum(current)) ? 1 : DocumentFormatting.ValueFormatter.ConvertToInt(TextUtilities2.TextHelpers.TrimString(TradeSync5.DeliveryFormFilter.GetGiftItemNum(current))));
-                                global::App.Orders.TradeFieldAccessors.SetOrderItemCode(giftModel, GoodsShortNameViewModel.IsNullOrEmptyString(TradeSync5.DeliveryFormFilter.GetGiftItemId(current)) ? "" : TradeSync5.DeliveryFormFilter.GetGiftItemId(current));
-                                global::App.Orders.TradeFieldAccessors.SetOrderDiscountFee(giftModel, GoodsShortNameViewModel.IsNullOrEmptyString(TradeSync5.DeliveryFormFilter.GetPromotionDiscountFee(current)) ? 0d : ParseDouble(TextUtilities2.TextHelpers.TrimString(TradeSync5.DeliveryFormFilter.GetPromotionDiscountFee(current))));
+                                global::App.Orders.TradeFieldAccessors.SetOrderDealCount(giftModel, GoodsShortNameViewModel.IsNullOrEmptyString(TaobaoTradeSync.DeliveryFormFilter.GetGiftItemNum(current)) ? 1 : DocumentFormatting.ValueFormatter.ConvertToInt(TextUtilities2.TextHelpers.TrimString(TaobaoTradeSync.DeliveryFormFilter.GetGiftItemNum(current))));
+                                global::App.Orders.TradeFieldAccessors.SetOrderItemCode(giftModel, GoodsShortNameViewModel.IsNullOrEmptyString(TaobaoTradeSync.DeliveryFormFilter.GetGiftItemId(current)) ? "" : TaobaoTradeSync.DeliveryFormFilter.GetGiftItemId(current));
+                                global::App.Orders.TradeFieldAccessors.SetOrderDiscountFee(giftModel, GoodsShortNameViewModel.IsNullOrEmptyString(TaobaoTradeSync.DeliveryFormFilter.GetPromotionDiscountFee(current)) ? 0d : ParseDouble(TextUtilities2.TextHelpers.TrimString(TaobaoTradeSync.DeliveryFormFilter.GetPromotionDiscountFee(current))));
                                 // Only the first gift that survives filtering uses the promotion
                                 // id as its order number. Later gifts use an MD5 of the unfiltered
                                 // gift name. This number is the lookup key at 357, so changing the
@@ -400,17 +400,17 @@ namespace Zenmetra.ViewModels
                                 // the gift is still saved.
                                 try
                                 {
-                                    if (!GoodsShortNameViewModel.IsNullOrEmptyString(TradeSync5.DeliveryFormFilter.GetGiftItemId(current)))
+                                    if (!GoodsShortNameViewModel.IsNullOrEmptyString(TaobaoTradeSync.DeliveryFormFilter.GetGiftItemId(current)))
                                     {
                                         req = new ItemSellerGetRequest();
                                         SetItemSellerGetFields(req, GetResourceString(158296));
-                                        req.NumIid = DocumentFormatting.ValueFormatter.ConvertToLong(TradeSync5.DeliveryFormFilter.GetGiftItemId(current));
-                                        rsp = ((Gateway.TopGatewayClient)TradeSync5.DeliveryFormFilter.GetDefaultProvider()).ExecuteWithSession<ItemSellerGetResponse>(req, (string)AppState.ShopSyncService.GetSessionKey(SelectShopItem), setting);
+                                        req.NumIid = DocumentFormatting.ValueFormatter.ConvertToLong(TaobaoTradeSync.DeliveryFormFilter.GetGiftItemId(current));
+                                        rsp = ((Gateway.TopGatewayClient)TaobaoTradeSync.DeliveryFormFilter.GetDefaultProvider()).ExecuteWithSession<ItemSellerGetResponse>(req, (string)AppState.ShopSyncService.GetSessionKey(SelectShopItem), setting);
                                         if (!IsTopResponseError(rsp))
                                         {
                                             // An empty outer id, or one equal to this resource
                                             // value, is stored as an empty code.
-                                            global::App.Orders.TradeFieldAccessors.SetOrderStockCode(giftModel, GoodsShortNameViewModel.IsNullOrEmptyString(TradeSync5.DeliveryFormFilter.GetItemOuterId(TradeSync5.DeliveryFormFilter.GetResponseItem(rsp))) || AreStringsEqual(TradeSync5.DeliveryFormFilter.GetItemOuterId(TradeSync5.DeliveryFormFilter.GetResponseItem(rsp)), GetResourceString(158332)) ? "" : TradeSync5.DeliveryFormFilter.GetItemOuterId(TradeSync5.DeliveryFormFilter.GetResponseItem(rsp)));
+                                            global::App.Orders.TradeFieldAccessors.SetOrderStockCode(giftModel, GoodsShortNameViewModel.IsNullOrEmptyString(TaobaoTradeSync.DeliveryFormFilter.GetItemOuterId(TaobaoTradeSync.DeliveryFormFilter.GetResponseItem(rsp))) || AreStringsEqual(TaobaoTradeSync.DeliveryFormFilter.GetItemOuterId(TaobaoTradeSync.DeliveryFormFilter.GetResponseItem(rsp)), GetResourceString(158332)) ? "" : TaobaoTradeSync.DeliveryFormFilter.GetItemOuterId(TaobaoTradeSync.DeliveryFormFilter.GetResponseItem(rsp)));
                                             global::App.Orders.TradeFieldAccessors.SetOrderSellCode(giftModel, global::App.Orders.TradeFieldAccessors.GetOrderStockCode(giftModel));
                                         }
                                     }

@@ -346,7 +346,7 @@ namespace Zenmetra.ViewModels
             // flag.
             if (type == 1 || type == 2)
             {
-                TradeSync5.DeliveryFormFilter.SetShipBillStatus(row, 1);
+                TaobaoTradeSync.DeliveryFormFilter.SetShipBillStatus(row, 1);
             }
 
             // 900 is the default from ResolveShopValue when no flag is configured, and it leaves
@@ -368,7 +368,7 @@ namespace Zenmetra.ViewModels
 
             // The mark combines the print number with whichever of the two printed states are set.
             var printMark = (string)ConcatFourParts(GetResourceString(165360), GetPrintNo(row), statusText, GetResourceString(19578));
-            var remark = (string)(TradeSync5.DeliveryFormFilter.GetSellerRemark(row) ?? "");
+            var remark = (string)(TaobaoTradeSync.DeliveryFormFilter.GetSellerRemark(row) ?? "");
             // When the setting differs, any existing mark is stripped. Otherwise the mark is
             // appended once or replaced in place, so the remark never holds two marks.
             if (!IsSameText2(remarkSetting, GetResourceString(23066)))
@@ -385,7 +385,7 @@ namespace Zenmetra.ViewModels
             }
 
             SearchTradeForTradeNoViewModel.SetSellerRemark(row, remark);
-            TradeSync5.DeliveryFormFilter.UpdateTrade(bllTrade, row);
+            TaobaoTradeSync.DeliveryFormFilter.UpdateTrade(bllTrade, row);
             // Type 1 leaves the trade waiting for delivery, and every other type records it as
             // delivery-printed.
             DeliveryTBAdvanceViewModel.WriteTradeTrace(row, type == 1 ? EnumsHelper.TradeTraceStatus.WaitingDelivery : EnumsHelper.TradeTraceStatus.YetPrintDelivery);

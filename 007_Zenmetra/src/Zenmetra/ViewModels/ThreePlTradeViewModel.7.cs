@@ -223,7 +223,7 @@ namespace Zenmetra.ViewModels
                                 SetTradeCorpCode(trade, "");
                                 SetTradeCorp(trade, "");
                                 SetTradeIsSmart(trade, false);
-                                TradeSync5.DeliveryFormFilter.UpdateTrade(bllTrade, trade);
+                                TaobaoTradeSync.DeliveryFormFilter.UpdateTrade(bllTrade, trade);
                                 MatchLongKey(GetTradeId(trade), PrintDlyAndInvoiceViewModel.FormatText(GetResourceString(336104), waybillCode));
                             }
                             // All orders in a group carry the same bill record, so it is deleted

@@ -175,12 +175,12 @@ namespace Zenmetra.Views
             var data = new TradeInfo();
             global::App.Orders.TradeFieldAccessors.SetTradeNo(data, GetResourceString(289772));
             SetPrintNo(data, GetResourceString(310140));
-            TradeSync5.DeliveryFormFilter.SetEndTime(data, DateTime.Now);
-            TradeSync5.DeliveryFormFilter.SetBuyerIdent(data, GetResourceString(289882));
-            TradeSync5.DeliveryFormFilter.SetReceiverMobile(data, GetResourceString(289900));
+            TaobaoTradeSync.DeliveryFormFilter.SetEndTime(data, DateTime.Now);
+            TaobaoTradeSync.DeliveryFormFilter.SetBuyerIdent(data, GetResourceString(289882));
+            TaobaoTradeSync.DeliveryFormFilter.SetReceiverMobile(data, GetResourceString(289900));
             SearchTradeForTradeNoViewModel.SetReceiverAddress(data, GetResourceString(289926));
-            TradeSync5.DeliveryFormFilter.SetPayTime(data, DateTime.Now);
-            TradeSync5.DeliveryFormFilter.SetConsignTime(data, DateTime.Now);
+            TaobaoTradeSync.DeliveryFormFilter.SetPayTime(data, DateTime.Now);
+            TaobaoTradeSync.DeliveryFormFilter.SetConsignTime(data, DateTime.Now);
             // Orders must be set before Add is called; a new TradeInfo is not shown to create the
             // list.
             data.Orders = new List<OrderInfo>();

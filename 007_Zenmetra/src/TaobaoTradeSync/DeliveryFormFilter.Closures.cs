@@ -1,6 +1,6 @@
-namespace TradeSync5
+namespace TaobaoTradeSync
 {
-    // The compiler-generated closure whose declaration the numbered pieces of this class lost,
+    // The compiler-generated closure whose declaration the other pieces of this class lost,
     // and the field AttrContext lost.
     internal partial class DeliveryFormFilter
     {

@@ -18,7 +18,7 @@ using ShopSessions;
 using TradeDecryption;
 using Trade = Top.Api.Domain.Trade;
 
-namespace TradeSync5
+namespace TaobaoTradeSync
 {
     internal partial class DeliveryFormFilter : ShopSyncBase
     {

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Security;
 using Zenmetra.Models;
 
-namespace TradeSync5
+namespace TaobaoTradeSync
 {
     internal partial class DeliveryFormFilter : BindingBase.ShopSyncBase
     {

@@ -1,4 +1,4 @@
-namespace TradeSync5
+namespace TaobaoTradeSync
 {
 	using System;
 	using System.Collections.Generic;

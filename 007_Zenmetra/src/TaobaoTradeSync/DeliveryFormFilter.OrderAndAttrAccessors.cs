@@ -2,7 +2,7 @@ using System;
 using System.Text.RegularExpressions;
 using Zenmetra.Models;
 
-namespace TradeSync5
+namespace TaobaoTradeSync
 {
     internal partial class DeliveryFormFilter : BindingBase.ShopSyncBase
     {

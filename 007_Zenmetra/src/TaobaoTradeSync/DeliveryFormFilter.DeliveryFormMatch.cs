@@ -1,7 +1,7 @@
 using System.Runtime.CompilerServices;
 using BindingBase;
 using Zenmetra.Models;
-namespace TradeSync5
+namespace TaobaoTradeSync
 {
     internal partial class DeliveryFormFilter : ShopSyncBase
     {

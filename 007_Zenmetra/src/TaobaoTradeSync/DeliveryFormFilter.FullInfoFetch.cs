@@ -10,7 +10,7 @@ using Top.Api.Domain;
 using Top.Api.Request;
 using Top.Api.Response;
 
-namespace TradeSync5
+namespace TaobaoTradeSync
 {
     internal partial class DeliveryFormFilter : ShopSyncBase
     {

@@ -10,7 +10,7 @@ using System.Threading;
 using log4net;
 using Zenmetra.Utility;
 
-namespace TradeSync5
+namespace TaobaoTradeSync
 {
     internal partial class DeliveryFormFilter : BindingBase.ShopSyncBase
     {

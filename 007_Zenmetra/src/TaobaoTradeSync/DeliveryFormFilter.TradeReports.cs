@@ -9,7 +9,7 @@ using Zenmetra.Utility;
 using Top.Api.Util;
 using Zenmetra.ViewModels;
 using System.Collections.Concurrent;
-namespace TradeSync5
+namespace TaobaoTradeSync
 {
     internal partial class DeliveryFormFilter
     {

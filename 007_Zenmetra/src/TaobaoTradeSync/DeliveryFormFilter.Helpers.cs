@@ -1,6 +1,6 @@
-namespace TradeSync5
+namespace TaobaoTradeSync
 {
-    // The one-line wrappers that the numbered pieces of this class call.
+    // The one-line wrappers that the other pieces of this class call.
     partial class DeliveryFormFilter
     {
         internal static bool IsNotEqualString(object c, object d) => (string)c != (string)d;
