@@ -211,7 +211,7 @@ public class ShopTests
         {
             SignInRefreshesShop("JD", p =>
             {
-                object vm = Activator.CreateInstance(Z.T("ShopAuthorization2.ShopAuthorizationViewModel"), new object[] { null });
+                object vm = Activator.CreateInstance(Z.T("JdAuthorization.ShopAuthorizationViewModel"), new object[] { null });
                 Z.Set(vm, "ShopType", "JD");
                 Z.Call(vm, "SetShopIdent", p);
                 return vm;

@@ -624,7 +624,7 @@ namespace ShopManagement3
 
         private void PromptPlatformLogin()
         {
-            ShopLogin3.LoginFlow.PromptLogin();
+            CainiaoLogin.LoginFlow.PromptLogin();
         }
 
         private void TryShopLogin()
@@ -641,7 +641,7 @@ namespace ShopManagement3
             List<LoginInfo> list = ShopLoader.LoadShopCollection().GetList(GetResourceString(198966));
             if (list.Count <= 0)
             {
-                ShopLogin4.LoginFlow.PromptLogin();
+                MgjLogin.LoginFlow.PromptLogin();
                 return;
             }
             MessageBoxHelper.ShowMessage(string.Format(GetResourceString(244560), ShopTypeInfo.ShopType2Cn(GetResourceString(198966))));
@@ -889,7 +889,7 @@ namespace ShopManagement3
             {
                 if (!c.IsOnline)
                 {
-                    loginResult = ShopLogin4.LoginFlow.ShowLoginWindow(ref c, GetResourceString(132876));
+                    loginResult = MgjLogin.LoginFlow.ShowLoginWindow(ref c, GetResourceString(132876));
                     if (!loginResult.Item1 || c.ShopIdent != loginResult.Item2)
                     {
                         return;

@@ -74,7 +74,7 @@ namespace TradeManagement
                 {
                     // Only the success flag of the result is used. A failed or cancelled login
                     // ends the method without a message.
-                    loginResult = ShopLogin4.LoginFlow.ShowLoginWindow(ref loginInfo, (string)GetResourceText(132876));
+                    loginResult = MgjLogin.LoginFlow.ShowLoginWindow(ref loginInfo, (string)GetResourceText(132876));
                     if (!loginResult.Item1)
                     {
                         return;

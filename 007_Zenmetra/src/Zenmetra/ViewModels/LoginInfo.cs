@@ -12,7 +12,7 @@ using AppState;
 using AppConfigProvider;
 using Zhe800Shops;
 using ApiClientSupport;
-using ShopSync2;
+using A1688ShopSession;
 using SellerSessionSync;
 using PddServices;
 using Serialization;
@@ -259,7 +259,7 @@ namespace Zenmetra.ViewModels
                 {
                     if (IsMGJ)
                     {
-                        isOnline = ShopLogin4.LoginFlow.ValidateSession(this);
+                        isOnline = MgjLogin.LoginFlow.ValidateSession(this);
                     }
                     else
                     {
@@ -288,7 +288,7 @@ namespace Zenmetra.ViewModels
                 }
                 else if (IsCaiNiao)
                 {
-                    IsOnline = ShopLogin3.LoginFlow.ValidateShop(this);
+                    IsOnline = CainiaoLogin.LoginFlow.ValidateShop(this);
                 }
 
                 // A platform matched by no branch keeps its previous isOnline value, which is

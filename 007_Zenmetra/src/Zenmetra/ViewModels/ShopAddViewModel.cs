@@ -525,7 +525,7 @@ namespace Zenmetra.ViewModels
             }
 
             this.ViewWindow.Close();
-            global::ShopLogin4.LoginFlow.PromptLogin();
+            global::MgjLogin.LoginFlow.PromptLogin();
         }
 
         /// <summary>
@@ -552,7 +552,7 @@ namespace Zenmetra.ViewModels
         private void okAddShopCaiNiao()
         {
             this.ViewWindow.Close();
-            global::ShopLogin3.LoginFlow.PromptLogin();
+            global::CainiaoLogin.LoginFlow.PromptLogin();
         }
 
         /// <summary>

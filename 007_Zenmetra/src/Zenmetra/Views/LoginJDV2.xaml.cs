@@ -1,4 +1,4 @@
-using ShopAuthorization2;
+using JdAuthorization;
 using Zenmetra.Controls;
 using Zenmetra.Models;
 using Zenmetra.ViewModels;

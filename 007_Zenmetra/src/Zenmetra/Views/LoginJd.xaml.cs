@@ -4,7 +4,7 @@ using Zenmetra.BLL;
 using Zenmetra.Controls;
 using Zenmetra.Models;
 using Zenmetra.Utility;
-using ShopAuthorization3;
+using ProxyAuthorization;
 
 
 namespace Zenmetra.Views

@@ -10,8 +10,8 @@ namespace Zenmetra.Views
 {
 	public partial class LoginMatrixInterface : BaseWindow
 	{
-		private ShopAuthorization3.LoginViewModel2 viewModel;
-		internal ShopAuthorization3.LoginViewModel2 ViewModel
+		private ProxyAuthorization.LoginViewModel2 viewModel;
+		internal ProxyAuthorization.LoginViewModel2 ViewModel
 		{
 			get
 			{

@@ -18,7 +18,7 @@ using Zenmetra.Properties;
 using Zenmetra.ViewModels;
 using Zenmetra.Views;
 
-namespace ShopLogin2
+namespace MogujieAuthLogin
 {
     class ShopLoginViewModel : ZenmetraViewModel
     {

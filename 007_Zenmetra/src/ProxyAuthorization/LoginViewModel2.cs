@@ -27,7 +27,7 @@ using Zenmetra.Models;
 using Zenmetra.ViewModels;
 using Zenmetra.Views;
 
-namespace ShopAuthorization3
+namespace ProxyAuthorization
 {
     /// <summary>
     /// View model for the store authorization dialog. It builds the authorization link, checks the

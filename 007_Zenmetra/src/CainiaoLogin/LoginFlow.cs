@@ -8,7 +8,7 @@ using Zenmetra.Common.Models;
 using Zenmetra.Views;
 using Zenmetra.Services;
 using Zenmetra;
-namespace ShopLogin3
+namespace CainiaoLogin
 {
     internal class LoginFlow
     {

@@ -26,7 +26,7 @@ using RegionLookup;
 using Resources2;
 using Serialization;
 
-namespace ShopAuthorization2
+namespace JdAuthorization
 {
     /// <summary>
     /// 开放平台授权视图模型

@@ -13,7 +13,7 @@ using System;
 using System.Reflection;
 using System.Threading.Tasks;
 
-namespace ShopSync2
+namespace A1688ShopSession
 {
     internal static class ShopSyncHelper
     {

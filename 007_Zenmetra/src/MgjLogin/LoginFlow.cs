@@ -19,7 +19,7 @@ using Serialization;
 using Clock;
 using Resources2;
 
-namespace ShopLogin4
+namespace MgjLogin
 {
     internal class LoginFlow
     {
