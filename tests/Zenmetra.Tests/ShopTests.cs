@@ -22,7 +22,7 @@ public class ShopTests
     /// <summary>The shop list's view model as ShopList creates it, on a grid of its own, with the shops reloaded.</summary>
     static object ShopListVM()
     {
-        object vm = Z.New("ShopManagement3.ShopListViewModel");
+        object vm = Z.New("ShopListing.ShopListViewModel");
         Z.Call(vm, "SetShopGrid", Grid());
         ((ICommand)Z.Call(vm, "GetRefreshCommand")).Execute(null);
         return vm;
@@ -90,7 +90,7 @@ public class ShopTests
             Z.Set(login, "ShopCity", p + "C");
 
             // As ShopEdit(ActionType.Edit, shop) makes it: the action, the shop, then InitializeView.
-            object vm = Z.New("ShopManagement4.ShopEditViewModel");
+            object vm = Z.New("ShopEditing.ShopEditViewModel");
             Z.Call(vm, "SetActionType", Enum.Parse(Z.T("Zenmetra.ViewModels.ActionType"), "Edit"));
             Z.Set(vm, "ShopInfo", login);
             Z.Call(vm, "InitializeView");
@@ -290,7 +290,7 @@ public class ShopTests
     [Fact]
     public void ShopList_KeepsTheNewestDownloadErrorsFirstAndClearsAfterTwentyOne()
     {
-        object vm = Z.New("ShopManagement3.ShopListViewModel");
+        object vm = Z.New("ShopListing.ShopListViewModel");
         object shop = Z.New("Zenmetra.ViewModels.LoginInfo");
         Z.Set(shop, "ShopIdent", "err-shop");
         // A sync job's failure callback, as DownloadOrders wires it to TradeListRequested.

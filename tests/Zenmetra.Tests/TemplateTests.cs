@@ -311,7 +311,7 @@ public class TemplateTests
         try
         {
             object login = Login(shopId);
-            object vm = Z.New("ShopManagement2.ShopSettingsViewModel");
+            object vm = Z.New("DeliveryBillSettings.ShopSettingsViewModel");
             Z.Set(Z.Get(vm, "ShoplistBinding"), "ShoplistSelectedItem", login);
             Z.Set(vm, "IsGPName", true);
             Z.Set(vm, "IsMemoPrintNo", true);
@@ -319,7 +319,7 @@ public class TemplateTests
             Z.Execute(vm, "SaveActivityCommand", Z.Window());
             Assert.Equal("1", Z.Sql("SELECT CValue FROM appconfig WHERE ShopId=@p0 AND CKey='IsGPName'", shopId));
 
-            object again = Z.New("ShopManagement2.ShopSettingsViewModel");
+            object again = Z.New("DeliveryBillSettings.ShopSettingsViewModel");
             Z.Set(Z.Get(again, "ShoplistBinding"), "ShoplistSelectedItem", login);
             Z.Execute(again, "ShopChangedCommand");
             Assert.True((bool)Z.Get(again, "IsGPName"));

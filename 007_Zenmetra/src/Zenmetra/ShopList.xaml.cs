@@ -4,7 +4,7 @@ using System.Windows.Controls;
 
 using Zenmetra.ViewModels;
 using Zenmetra.Controls;
-using ShopManagement3;
+using ShopListing;
 using DevExpress.Xpf.Grid;
 using DevExpress.Mvvm;
 

@@ -136,7 +136,7 @@ namespace App.Dashboard
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static void SubscribeChanged(object c, object d)
         {
-            ((ShopManagement3.ShopListViewModel)c).AddChangedHandler((EventHandler)d);
+            ((ShopListing.ShopListViewModel)c).AddChangedHandler((EventHandler)d);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

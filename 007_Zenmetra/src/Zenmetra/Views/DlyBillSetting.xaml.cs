@@ -8,7 +8,7 @@ using Zenmetra.Models;
 using DevExpress.Mvvm;
 using System.Windows.Interactivity;
 using Zenmetra.Utility;
-using ShopManagement2;
+using DeliveryBillSettings;
 using Notifications;
 
 namespace Zenmetra.Views

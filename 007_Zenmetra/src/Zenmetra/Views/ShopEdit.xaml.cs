@@ -9,7 +9,7 @@ using Zenmetra.ViewModels;
 using Zenmetra.Controls;
 using LoginSupport;
 using Notifications;
-using ShopManagement4;
+using ShopEditing;
 
 namespace Zenmetra.Views
 {

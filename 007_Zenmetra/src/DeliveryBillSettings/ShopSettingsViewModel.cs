@@ -11,7 +11,7 @@ using Zenmetra.Models;
 using Zenmetra.ViewModels;
 using Zenmetra.Views;
 
-namespace ShopManagement2 {
+namespace DeliveryBillSettings {
     internal class ShopSettingsViewModel:ZenmetraViewModel {
         public ShopSettingsViewModel() {
             DlyTemplateMCommand = new DelegateCommand(OpenTemplateManager);

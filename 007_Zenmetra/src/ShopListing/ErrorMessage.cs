@@ -1,4 +1,4 @@
-namespace ShopManagement3
+namespace ShopListing
 {
     /// <summary>
     /// One failed download in the shop list's error list.

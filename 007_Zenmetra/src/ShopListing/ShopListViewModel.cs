@@ -41,7 +41,7 @@ using TradeSyncJobs;
 using VersionNotices;
 using Zhe800Shops;
 
-namespace ShopManagement3
+namespace ShopListing
 {
     /// <summary>
     /// View model for the shop list. It handles ordering, adding, editing and deleting shops, opens

@@ -28,7 +28,7 @@ using RiskControl;
 using Dialogs;
 using Resources2;
 using Clock;
-namespace ShopManagement4
+namespace ShopEditing
 {
     /// <summary>
     /// View model for the add/edit shop dialog. Call SetActionType, and assign ShopInfo for Edit or
