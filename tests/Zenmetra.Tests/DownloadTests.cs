@@ -82,7 +82,7 @@ public class DownloadTests : IDisposable
             case "Zhe800TradeSync.TradeSyncTask": Z.Call(job, "SetStatusFilter", new List<int?> { 2 }); break;
             case "DealerOrderSync.DealerOrderSyncJob": Z.Call(job, "SetOrderStatuses", new List<long> { 1 }); break;
             case "FenxiaoOrderSync.FenxiaoOrderSyncTask": Z.Call(job, "SetTradeNoList", new List<string> { "WAIT_SELLER_SEND_GOODS" }); break;
-            case "OrderSync2.JdOrderSyncJob": Z.Call(job, "SetMessages", new List<string> { "WAIT_SELLER_STOCK_OUT" }); break;
+            case "JdOrderSync.JdOrderSyncJob": Z.Call(job, "SetMessages", new List<string> { "WAIT_SELLER_STOCK_OUT" }); break;
             case "OrderSync.SellerOrderSyncJob": Z.Call(job, "SetTradeNos", new List<string> { "waitsellersend" }); break;
             case "XiaoDianTradeSync.TradeSyncWorker": Z.Call(job, "SetPendingItemIds", new List<string> { "2" }); break;
             case "MgjTradeSync.TradeSyncJob": Z.Set(job, "ShopIdents", new List<string> { "2" }); break;
@@ -116,7 +116,7 @@ public class DownloadTests : IDisposable
     [InlineData("DealerOrderSync.DealerOrderSyncJob", "TaoBao")]
     [InlineData("FenxiaoOrderSync.FenxiaoOrderSyncTask", "TaoBao")]
     [InlineData("OrderImport.JdOrderState", "whd")]
-    [InlineData("OrderSync2.JdOrderSyncJob", "JD")]
+    [InlineData("JdOrderSync.JdOrderSyncJob", "JD")]
     [InlineData("OrderSync.SellerOrderSyncJob", "1688")]
     [InlineData("XiaoDianTradeSync.TradeSyncWorker", "xiaodian")]
     [InlineData("ECShopTradeSync.TradeSyncWorker", "ecshop")]

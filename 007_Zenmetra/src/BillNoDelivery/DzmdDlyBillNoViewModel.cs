@@ -61,7 +61,7 @@ namespace BillNoDelivery
             System.Action DeleteSelectedBillNos = () => {
                 try
                 {
-                    WaybillPrinting2.WaybillPrinter printer = new WaybillPrinting2.WaybillPrinter();
+                    CainiaoWaybillApi.WaybillPrinter printer = new CainiaoWaybillApi.WaybillPrinter();
                     List<Zenmetra.Models.DzmdDlyBillNoGuidInfo> cancelledList = new List<Zenmetra.Models.DzmdDlyBillNoGuidInfo>();
                     foreach (Zenmetra.Models.DzmdDlyBillNoGuidInfo billNo in Owner.DzmdDlyBillNoList)
                     {

@@ -24,7 +24,7 @@ namespace DzmdShipping
         private static readonly log4net.ILog log = log4net.LogManager.GetLogger(System.Reflection.MethodBase.GetCurrentMethod().DeclaringType);
 
         /// <summary>
-        /// Address lookups for rows from the WaybillPrinting2 query. Keys are built from corp name,
+        /// Address lookups for rows from the CainiaoWaybillApi query. Keys are built from corp name,
         /// branch and formatted address, so they must use the same format resource as the lookup in
         /// WriteShopInfo.
         /// </summary>
@@ -326,7 +326,7 @@ namespace DzmdShipping
                 }
                 else
                 {
-                    List<Top.Api.Response.CainiaoWaybillIiSearchResponse.WaybillApplySubscriptionInfoDomain> subscriptionInfos = new WaybillPrinting2.WaybillPrinter().GetWaybillSubscriptionsForLogin(da.TBCode, uLoginInfo);
+                    List<Top.Api.Response.CainiaoWaybillIiSearchResponse.WaybillApplySubscriptionInfoDomain> subscriptionInfos = new CainiaoWaybillApi.WaybillPrinter().GetWaybillSubscriptionsForLogin(da.TBCode, uLoginInfo);
                     if (subscriptionInfos == null || subscriptionInfos.Count == 0)
                     {
                         ShowMessage(string.Format(GetResourceString(195914), uLoginInfo.ShopName, da.Name));

@@ -13,7 +13,7 @@ using log4net;
 using LoginSupport;
 using MatrixTradeSync;
 using OrderSync;
-using OrderSync2;
+using JdOrderSync;
 using PddServices;
 using PddTradeSync;
 using Resources2;

@@ -9,7 +9,7 @@ using Zenmetra.Models;
 using Zenmetra.Views;
 using Zenmetra.ViewModels;
 using App.Printing;
-using DeliveryBillExport2;
+using ShopDeliveryBillExport;
 using DeliveryBills;
 using Dialogs;
 using Filtering;

@@ -22,7 +22,7 @@ using Zenmetra.ViewModels.NavigationEvents;
 using Zenmetra.Views;
 using Zenmetra.ViewModels.TradeEditing;
 using AppConfigProvider;
-using DeliveryBillExport2;
+using ShopDeliveryBillExport;
 
 namespace TradeManagement
 {

@@ -11,7 +11,7 @@ namespace TradeManagement
         [MethodImpl(MethodImplOptions.NoInlining)]
         private string ExtractTextBetween(string text, string replacement, string startMarker, string endMarker)
         {
-            int start = DeliveryBillExport2.DeliveryBillExporter.IndexOfText(text, startMarker);
+            int start = ShopDeliveryBillExport.DeliveryBillExporter.IndexOfText(text, startMarker);
             // With no start marker, the replacement is appended with both markers around it
             // instead of the text being left as it is.
             if (start < 0)

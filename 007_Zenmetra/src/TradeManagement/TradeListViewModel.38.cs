@@ -152,7 +152,7 @@ namespace TradeManagement
                         context.FormsByName.Add((string)GetDlyFormName(form), form);
                     }
                     var tmsPrinter = new WaybillPrinting.WaybillPrinter();
-                    var galdaNoer = new WaybillPrinting2.WaybillPrinter();
+                    var galdaNoer = new CainiaoWaybillApi.WaybillPrinter();
                     var failCount = 0;
                     var firstError = string.Empty;
                     foreach (var kv in tradeLogins)

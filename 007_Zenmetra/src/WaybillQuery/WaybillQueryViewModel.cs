@@ -400,7 +400,7 @@ namespace WaybillQuery
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static object SendApiRequest(object waybillCode, object cpCode, object loginInfo)
         {
-            return WaybillPrinting2.WaybillPrinter.QueryWaybillDetail(waybillCode, cpCode, loginInfo);
+            return CainiaoWaybillApi.WaybillPrinter.QueryWaybillDetail(waybillCode, cpCode, loginInfo);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

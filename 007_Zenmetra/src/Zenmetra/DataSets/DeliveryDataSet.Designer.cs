@@ -124,8 +124,8 @@ namespace Zenmetra {
                         global::System.Xml.Schema.XmlSchema schema = null;
                         WriteSchema(dsSchema, s1);
                         global::System.Collections.IEnumerator schemas = ((global::System.Collections.IEnumerator)(GetEnumeratorOf(GetSchemasByNamespace(xs, GetTargetNamespace(dsSchema)))));
-                        while (DeliveryBillExport2.DeliveryBillExporter.MoveNextItem(schemas)) {
-                            schema = ((global::System.Xml.Schema.XmlSchema)(DeliveryBillExport2.DeliveryBillExporter.GetCurrentItem(schemas)));
+                        while (ShopDeliveryBillExport.DeliveryBillExporter.MoveNextItem(schemas)) {
+                            schema = ((global::System.Xml.Schema.XmlSchema)(ShopDeliveryBillExport.DeliveryBillExporter.GetCurrentItem(schemas)));
                             SetStreamLength(s2, 0L);
                             WriteSchema(schema, s2);
                             if ((GetStreamLength(s1) == GetStreamLength(s2))) {

@@ -82,7 +82,7 @@ namespace Zenmetra.ViewModels
                     // The template and printer are rebuilt and their handlers attached on every
                     // pass, before the dequeue, so each trade prints with a fresh job.
                     model = (KDPrintTemplate)PrintDlyAndInvoiceViewModel.LoadTemplateFromFile(PrintDlyAndInvoiceViewModel.GetTemplateFilename(TemplateFile));
-                    PrintJob = new Printing3.TemplatePrinter(model, TID, DZMD_TID);
+                    PrintJob = new JdTemplatePrinting.TemplatePrinter(model, TID, DZMD_TID);
                     PrintJob.PagePrinted += OnPrintProgress;
                     PrintJob.PrintEnded += OnJdPrintCompleted;
                     PrintJob.PageSettingsQueried += OnJdPrintEvent;

@@ -31,7 +31,7 @@ namespace Zenmetra.ViewModels
         private string formName = "";
         private Window OwnerWindow;
         private KDPrintTemplate model = null;
-        private Printing3.TemplatePrinter PrintJob = null;
+        private JdTemplatePrinting.TemplatePrinter PrintJob = null;
         private LoginInfo loginInfo;
         private bool isGarroren = false;
         private bool hasMatchingElement;

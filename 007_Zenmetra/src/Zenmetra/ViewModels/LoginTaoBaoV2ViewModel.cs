@@ -29,7 +29,7 @@ using Persistence;
 using PddServices;
 using Serialization;
 using RiskControl;
-using WaybillPrinting2;
+using CainiaoWaybillApi;
 
 namespace Zenmetra.ViewModels {
     /// <summary>

@@ -15,7 +15,7 @@ using Zenmetra.Controller;
 using Zenmetra.Models;
 using Zenmetra.Utility;
 using Zenmetra.Views;
-using WaybillPrinting2;
+using CainiaoWaybillApi;
 
 namespace Zenmetra.ViewModels
 {

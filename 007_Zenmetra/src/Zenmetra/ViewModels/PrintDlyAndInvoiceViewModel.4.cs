@@ -330,7 +330,7 @@ namespace Zenmetra.ViewModels
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static long ComputeMatchScore(object first, object second, object third)
         {
-            return WaybillPrinting2.WaybillPrinter.GetRealUserId(first, second, third);
+            return CainiaoWaybillApi.WaybillPrinter.GetRealUserId(first, second, third);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -342,7 +342,7 @@ namespace Zenmetra.ViewModels
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static bool MatchDlyForm(object printer, object trade, object dlyForm, long userId)
         {
-            return ((WaybillPrinting2.WaybillPrinter)printer).PrintWlbWaybill((Zenmetra.Models.TradeInfo)trade, (Zenmetra.Models.UserDlyFormsInfo)dlyForm, userId);
+            return ((CainiaoWaybillApi.WaybillPrinter)printer).PrintWlbWaybill((Zenmetra.Models.TradeInfo)trade, (Zenmetra.Models.UserDlyFormsInfo)dlyForm, userId);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

@@ -140,7 +140,7 @@ namespace Zenmetra.ViewModels
                 {
                     if ((tradeInfo.ShipStatus == 1 || tradeInfo.StateInt == 3 || tradeInfo.StateInt == 5 || tradeInfo.StateInt == 105) && !string.IsNullOrEmpty(tradeInfo.DlyBillNo))
                         return result;
-                    WaybillPrinting2.WaybillPrinter galdaNoer = new WaybillPrinting2.WaybillPrinter();
+                    CainiaoWaybillApi.WaybillPrinter galdaNoer = new CainiaoWaybillApi.WaybillPrinter();
                     WaybillPrinting.WaybillPrinter tmsPrinter = new WaybillPrinting.WaybillPrinter();
                     List<TradeInfo> formTrades = tradesByForm[tradeInfo.TradeId];
                     result = isGarrorenOrder ? tmsPrinter.PrintWaybill(tradeInfo, formTrades, userForms) : galdaNoer.ApplyCainiaoWaybillByForm(tradeInfo, formTrades, userForms, includeDetails);

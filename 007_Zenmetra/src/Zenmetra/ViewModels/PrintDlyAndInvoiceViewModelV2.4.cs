@@ -69,7 +69,7 @@ namespace Zenmetra.ViewModels
                         ViewModel.isGarrorenOrder = LoginSupport.ShopLoader.GetLoginInfo().IsCaiNiao;
                         if (!ViewModel.isGarrorenOrder)
                         {
-                            var waybillPrinter = new WaybillPrinting2.WaybillPrinter();
+                            var waybillPrinter = new CainiaoWaybillApi.WaybillPrinter();
                             var waybillApplySubscriptionCols = waybillPrinter.GetWaybillSubscriptions(ViewModel.currentUserForm.DlyCorpTBCode);
 
                             // Only the first subscription is read. On the CpType 1 path no

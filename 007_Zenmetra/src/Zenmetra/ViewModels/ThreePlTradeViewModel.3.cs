@@ -19,7 +19,7 @@ using LoginSupport;
 using PrintTools;
 using SecretRetrieval;
 using ShopManagement;
-using WaybillPrinting2;
+using CainiaoWaybillApi;
 using ConfigAccess;
 
 namespace Zenmetra.ViewModels

@@ -115,7 +115,7 @@ namespace Zenmetra.ViewModels
                         var tempInfo = (LoginInfo)GetLoginByShop(LoadCurrentUserInfo(), item);
                         if (tempInfo == null || ShopLogin.LoginFlow.IsShopDeleted(tempInfo))
                         {
-                            msg = (string)PrintDlyAndInvoiceViewModel.FormatText(GetResourceString(336012), DeliveryBillExport2.DeliveryBillExporter.GetShopName(tempInfo));
+                            msg = (string)PrintDlyAndInvoiceViewModel.FormatText(GetResourceString(336012), ShopDeliveryBillExport.DeliveryBillExporter.GetShopName(tempInfo));
                             CloseProgressWindow(waitWin);
                             ShowMessage(GetMainWindow(), msg, GetResourceString(732));
                             return;
@@ -127,7 +127,7 @@ namespace Zenmetra.ViewModels
                         else
                         {
                             CloseProgressWindow(waitWin);
-                            ShowMessage(GetMainWindow(), PrintDlyAndInvoiceViewModel.FormatText(GetResourceString(335974), DeliveryBillExport2.DeliveryBillExporter.GetShopName(tempInfo)), GetResourceString(732));
+                            ShowMessage(GetMainWindow(), PrintDlyAndInvoiceViewModel.FormatText(GetResourceString(335974), ShopDeliveryBillExport.DeliveryBillExporter.GetShopName(tempInfo)), GetResourceString(732));
                             return;
                         }
                     }
@@ -163,7 +163,7 @@ namespace Zenmetra.ViewModels
                         dicUserDlyFormsInfo.Add((string)GetFormName(item), item);
                     }
                     var tmsPrinter = new WaybillPrinting.WaybillPrinter();
-                    var galdaNoer = new WaybillPrinting2.WaybillPrinter();
+                    var galdaNoer = new CainiaoWaybillApi.WaybillPrinter();
                     var printTrueCount = 0;
                     var printTrueCountIds = string.Empty;
                     foreach (var item in userLoginInfo)

@@ -14,7 +14,7 @@ using Top.Api.Domain;
 using Top.Api.Request;
 using Top.Api.Response;
 
-namespace LogisticsSync2
+namespace LogisticsCompanyExport
 {
 	internal class LogisticsCompanyExporter
 	{

@@ -1,4 +1,4 @@
-namespace OrderSync2
+namespace JdOrderSync
 {
     using System;
     using System.Collections.Concurrent;

@@ -25,7 +25,7 @@ using TextUtilities2;
 using TimeAndSigning;
 using RiskControl;
 
-namespace WaybillPrinting2 {
+namespace CainiaoWaybillApi {
 	/// <summary>
 	/// Wraps the waybill API calls for a trade: applying for a label, updating it, cancelling it,
 	/// the print check, detail lookup and subscription search. Apply and update methods write

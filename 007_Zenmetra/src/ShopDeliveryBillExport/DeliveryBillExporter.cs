@@ -4,7 +4,7 @@ using System.Data;
 using System.Runtime.CompilerServices;
 using DeliveryOrders;
 
-namespace DeliveryBillExport2
+namespace ShopDeliveryBillExport
 {
     /// <summary>
     /// Writes one sheet per shop. Each shop's trades are grouped into DeliveryOrder objects, one

@@ -12,7 +12,7 @@ using Zenmetra.Models;
 using Zenmetra.Utility;
 using Zenmetra.ViewModels;
 
-namespace Printing3
+namespace JdTemplatePrinting
 {
     internal class TemplatePrinter
     {
