@@ -13,7 +13,7 @@ namespace ApiClientSupport
     using LoginSupport;
     using SignedApi;
     using Serialization;
-    using TextUtilities2;
+    using StringOperations;
     using Clock;
     using Resources2;
 

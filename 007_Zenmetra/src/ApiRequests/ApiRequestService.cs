@@ -6,7 +6,7 @@ using Zenmetra.Common.Models;
 using Zenmetra.Utility;
 using System.Runtime.CompilerServices;
 using SignedApi;
-using TextUtilities2;
+using StringOperations;
 
 namespace ApiRequests
 {

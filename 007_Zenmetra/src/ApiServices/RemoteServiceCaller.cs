@@ -78,7 +78,7 @@ namespace ApiServices
                 {
                     {"secret", Clock.SyncSession.Token },
                     {"outTradeNo", outTradeNo.ToString() },
-                    {"sign", TextUtilities2.TextHelpers.HashString((string)signSource, "").ToLower() },
+                    {"sign", StringOperations.TextHelpers.HashString((string)signSource, "").ToLower() },
                 };
 
                 ret = SignedApi.SignedApiClient.SendRequest("", dic);
@@ -110,7 +110,7 @@ namespace ApiServices
                 {
                     {"secret", Clock.SyncSession.Token },
                     {"outTradeNo", outTradeNo.ToString() },
-                    {"sign", TextUtilities2.TextHelpers.HashString((string)signSource, "").ToLower() },
+                    {"sign", StringOperations.TextHelpers.HashString((string)signSource, "").ToLower() },
                 };
 
                 ret = SignedApi.SignedApiClient.SendRequest("isPayCompleted", dic);

@@ -21,7 +21,7 @@ using Clock;
 using ConfigAccess;
 using LoginSupport;
 using Resources2;
-using TextUtilities2;
+using StringOperations;
 using TimeAndSigning;
 using RiskControl;
 

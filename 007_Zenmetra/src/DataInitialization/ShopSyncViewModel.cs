@@ -275,7 +275,7 @@ namespace DataInitialization
                     {
                         var id = GetMachineKey();
                         var p = ComputeMd5(id).ToUpper();
-                        p = ComputeMd5((string)TextUtilities2.TextHelpers.Combine(id, p)).ToLower();
+                        p = ComputeMd5((string)StringOperations.TextHelpers.Combine(id, p)).ToLower();
                         var rb = PddServices.ZenmetraApiService.GetProductById(p);
                         if (!rb.result)
                         {

@@ -16,7 +16,7 @@ using RiskControl;
 using Clock;
 using Packages;
 using TradeDecryption;
-using TextUtilities2;
+using StringOperations;
 using ShopSessions;
 using OpLogging;
 using Resources2;

@@ -20,7 +20,7 @@ using System.Runtime.InteropServices;
 using ConfigAccess;
 using Filtering;
 using PrintTools;
-using TextUtilities2;
+using StringOperations;
 
 namespace DeliveryBills
 {

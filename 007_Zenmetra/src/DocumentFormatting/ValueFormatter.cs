@@ -605,7 +605,7 @@ namespace DocumentFormatting
         }
         internal static object PadNumber(int c, int d)
         {
-            return TextUtilities2.TextHelpers.IntToPaddedString(c, d);
+            return StringOperations.TextHelpers.IntToPaddedString(c, d);
         }
         internal static object SubstringFrom(object c, int d)
         {
@@ -633,7 +633,7 @@ namespace DocumentFormatting
         }
         internal static object FormatWithWidth(long c, int d)
         {
-            return TextUtilities2.TextHelpers.LongToPaddedString(c, d);
+            return StringOperations.TextHelpers.LongToPaddedString(c, d);
         }
         internal static object ConcatObjects(object c, object d)
         {
@@ -649,7 +649,7 @@ namespace DocumentFormatting
         }
         internal static bool HasValidChecksum(object c)
         {
-            return TextUtilities2.TextHelpers.ContainsDigit(c);
+            return StringOperations.TextHelpers.ContainsDigit(c);
         }
         internal static long ConvertToLong(object c)
         {

@@ -8,7 +8,7 @@ using System.Threading;
 using ApiRequests2;
 using BindingBase;
 using log4net;
-using Mapping2;
+using MatrixTradeStatusMapping;
 using Microsoft.CSharp.RuntimeBinder;
 using MySql.Data.MySqlClient;
 using Newtonsoft.Json;
@@ -19,7 +19,7 @@ using ShopSessions;
 using Zenmetra.Common.Models;
 using Zenmetra.Models;
 using Zenmetra.ViewModels.Models;
-using TextUtilities2;
+using StringOperations;
 
 namespace ECShopTradeSync
 {

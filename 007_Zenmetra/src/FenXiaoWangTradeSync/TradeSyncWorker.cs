@@ -223,18 +223,18 @@ namespace FenXiaoWangTradeSync
                 info.BuyerEmail = trade.buyer_email ?? "";
                 //交易基本信息
                 info.Type = GetResourceString43(82338);
-                info.TypeDesc = (string)Mapping2.TradeStatusFormatter.FormatMatrixV2Label(info.Type);
+                info.TypeDesc = (string)MatrixTradeStatusMapping.TradeStatusFormatter.FormatMatrixV2Label(info.Type);
                 info.PostFee = 0;
                 info.PayFeePoint = 0;
                 info.TotalCash = System.Convert.ToDouble(trade.total_trade_fee);
                 info.PayFeeTotal = System.Convert.ToDouble(trade.payed_fee);
                 info.SellerRecvRefund = System.Convert.ToDouble(trade.payed_fee);
                 info.State = trade.status;
-                info.StateInt = (int)Mapping2.TradeStatusFormatter.ResolveFxwTradeStatus(trade.status);
-                info.StateDesc = (string)Mapping2.TradeStatusFormatter.FormatFxwTradeLabel(trade.status);
+                info.StateInt = (int)MatrixTradeStatusMapping.TradeStatusFormatter.ResolveFxwTradeStatus(trade.status);
+                info.StateDesc = (string)MatrixTradeStatusMapping.TradeStatusFormatter.FormatFxwTradeLabel(trade.status);
                 // The two strings are removed after truncating to 255, so the result can be
                 // shorter than 255.
-                info.BuyerRemark = ((string)TextUtilities2.TextHelpers.TruncateText(trade.buyer_memo ?? "", 255, true)).Replace(GetResourceString43(60364), "").Replace(GetResourceString43(60370), "");
+                info.BuyerRemark = ((string)StringOperations.TextHelpers.TruncateText(trade.buyer_memo ?? "", 255, true)).Replace(GetResourceString43(60364), "").Replace(GetResourceString43(60370), "");
                 //物流信息
                 info.ReceiverName = trade.receiver_name;
                 // Replaces the 0 set above with the trade's shipping fee.
@@ -247,7 +247,7 @@ namespace FenXiaoWangTradeSync
                 info.EndTime = Zenmetra.Models.ConstInfo.MySqlMaxDate;
                 info.ConsignTime = Zenmetra.Models.ConstInfo.MySqlMaxDate;
                 //备注
-                info.SellerRemark = ((string)TextUtilities2.TextHelpers.TruncateText(trade.trade_memo, 255, true)).Replace(GetResourceString43(60364), "").Replace(GetResourceString43(60370), "");
+                info.SellerRemark = ((string)StringOperations.TextHelpers.TruncateText(trade.trade_memo, 255, true)).Replace(GetResourceString43(60364), "").Replace(GetResourceString43(60370), "");
                 info.TransportType = trade.shipping_type ?? "";
                 //发票抬头
                 info.InvoiceTitle = trade.invoice_title ?? "";
@@ -289,7 +289,7 @@ namespace FenXiaoWangTradeSync
 
                 info.DiscountFee = DiscountFee;
 
-                info.GoodsTitle = (string)TextUtilities2.TextHelpers.TruncateText(goodsTitle, 255, true);
+                info.GoodsTitle = (string)StringOperations.TextHelpers.TruncateText(goodsTitle, 255, true);
 
                 // OrderTaker is the text between the first prefix and the last suffix in the
                 // seller remark. For example, with remark "note#Li$end", prefix "#" and suffix
@@ -318,7 +318,7 @@ namespace FenXiaoWangTradeSync
                         info.OrderTaker = info.SellerRemark.Substring(iIndex, iLength - iIndex);
                         if (!string.IsNullOrEmpty(info.OrderTaker))
                         {
-                            info.OrderTaker = (string)TextUtilities2.TextHelpers.TruncateText(info.OrderTaker, 50, true);
+                            info.OrderTaker = (string)StringOperations.TextHelpers.TruncateText(info.OrderTaker, 50, true);
                         }
                     }
                     else

@@ -462,7 +462,7 @@ namespace FenxiaoOrderSync
                 tradeBll.StateInt = (int)MapTradeStatus(tpoResult);                                            //标准状态
                 tradeBll.State = tpoResult.Status.ToString();
                 tradeBll.StateDesc = MapStateDescription(tpoResult.Status);
-                tradeBll.BuyerRemark = TextUtilities2.TextHelpers.TruncateText(tpoResult.Memo ?? "", 255, true).Replace(GetResourceString40(60364), "").Replace(GetResourceString40(60370), "");
+                tradeBll.BuyerRemark = StringOperations.TextHelpers.TruncateText(tpoResult.Memo ?? "", 255, true).Replace(GetResourceString40(60364), "").Replace(GetResourceString40(60370), "");
                 tradeBll.ReceiverName = tpoResult.Receiver.Name; //收货人姓名
                 tradeBll.ReceiverPhone = tpoResult.Receiver.Phone;
                 tradeBll.ReceiverMobile = tpoResult.Receiver.MobilePhone;
@@ -471,7 +471,7 @@ namespace FenxiaoOrderSync
                 tradeBll.PayTime = (string.IsNullOrEmpty(tpoResult.PayTime) ? ConstInfo.MySqlMaxDate : DateTime.Parse(tpoResult.PayTime));
                 tradeBll.EndTime = (string.IsNullOrEmpty(tpoResult.EndTime) ? ConstInfo.MySqlMaxDate : DateTime.Parse(tpoResult.EndTime));
                 tradeBll.ConsignTime = (string.IsNullOrEmpty(tpoResult.ConsignTime) ? ConstInfo.MySqlMaxDate : DateTime.Parse(tpoResult.ConsignTime));
-                tradeBll.SellerRemark = TextUtilities2.TextHelpers.TruncateText(tpoResult.SupplierMemo ?? "", 255, true).Replace(GetResourceString40(60364), "").Replace(GetResourceString40(60370), "");
+                tradeBll.SellerRemark = StringOperations.TextHelpers.TruncateText(tpoResult.SupplierMemo ?? "", 255, true).Replace(GetResourceString40(60364), "").Replace(GetResourceString40(60370), "");
                 tradeBll.TransportType = tpoResult.Shipping;
                 tradeBll.InvoiceTitle = "";
                 tradeBll.ReceiverZip = tpoResult.Receiver.Zip; //邮编
@@ -556,7 +556,7 @@ namespace FenxiaoOrderSync
                 tradeBll.GoodsTitle = goodsTitles;
                 tradeBll.GoodsAmount = goodsCount;
                 tradeBll.DiscountFee = goodsMoney - payMoney;
-                tradeBll.GoodsTitle = TextUtilities2.TextHelpers.TruncateText(tradeBll.GoodsTitle, 255, true);
+                tradeBll.GoodsTitle = StringOperations.TextHelpers.TruncateText(tradeBll.GoodsTitle, 255, true);
                 //设置交易的卖家标记
                 int sellerFlag = (int)(tpoResult.SupplierFlag <= 0 ? 206L : 200L + tpoResult.SupplierFlag);
 

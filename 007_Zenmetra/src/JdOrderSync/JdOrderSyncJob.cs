@@ -23,7 +23,7 @@ namespace JdOrderSync
     using Resources2;
     using ShopSessions;
     using Zenmetra.Models;
-    using TextUtilities2;
+    using StringOperations;
 
     /// <summary>
     /// 获取京东订单信息.

@@ -14,12 +14,12 @@ using Zenmetra.Models;
 using MySql.Data.MySqlClient;
 using Api;
 using BindingBase;
-using Mapping2;
+using MatrixTradeStatusMapping;
 using RegionLookup;
 using Resources2;
 using Serialization;
 using ShopSessions;
-using TextUtilities2;
+using StringOperations;
 
 namespace JxTradeSync
 {

@@ -15,10 +15,10 @@ using MySql.Data.MySqlClient;
 using BindingBase;
 using ShopSessions;
 using Serialization;
-using TextUtilities2;
+using StringOperations;
 using RegionLookup;
 using ApiRequests2;
-using Mapping2;
+using MatrixTradeStatusMapping;
 using Resources2;
 
 namespace MatrixPushedTradeSync

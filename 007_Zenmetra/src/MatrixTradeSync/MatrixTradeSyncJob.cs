@@ -14,12 +14,12 @@ using log4net;
 using MySql.Data.MySqlClient;
 using BindingBase;
 using ApiRequests2;
-using Mapping2;
+using MatrixTradeStatusMapping;
 using RegionLookup;
 using Resources2;
 using Serialization;
 using ShopSessions;
-using TextUtilities2;
+using StringOperations;
 
 namespace MatrixTradeSync
 {

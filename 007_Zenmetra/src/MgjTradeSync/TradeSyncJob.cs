@@ -15,7 +15,7 @@ using Zenmetra.Models;
 using Zenmetra.Services.MGJ;
 using Zenmetra.Utilities.Lookup;
 using Zenmetra.ViewModels.Models;
-using TextUtilities2;
+using StringOperations;
 
 namespace MgjTradeSync
 {

@@ -1,7 +1,7 @@
 using log4net;
 using Zenmetra.DAL;
 using Zenmetra.Models;
-using TextUtilities2;
+using StringOperations;
 
 namespace OpLogging
 {

@@ -10,13 +10,13 @@ using Zenmetra.Models;
 using Zenmetra.Common.Models;
 using Zenmetra.ViewModels.Models;
 using BindingBase;
-using Mapping2;
+using MatrixTradeStatusMapping;
 using RegionLookup;
 using RemoteApi.Client;
 using Resources2;
 using Serialization;
 using ShopSessions;
-using TextUtilities2;
+using StringOperations;
 
 namespace OrderImport
 {

@@ -300,7 +300,7 @@ namespace OrderSync
                 trade.StateDesc = (string)OrderStatusMapper.DescribeBaseInfoStatus(order);
                 // Truncates to 255 characters before removing the two strings, so the stored
                 // remark can end up shorter than 255.
-                trade.BuyerRemark = ((string)TextUtilities2.TextHelpers.TruncateText(order.baseInfo.remark ?? "", 255, true)).Replace(GetResourceString2(60364), "").Replace(GetResourceString2(60370), "");
+                trade.BuyerRemark = ((string)StringOperations.TextHelpers.TruncateText(order.baseInfo.remark ?? "", 255, true)).Replace(GetResourceString2(60364), "").Replace(GetResourceString2(60370), "");
                 trade.ReceiverName = order.nativeLogistics.contactPerson ?? "";
                 trade.ReceiverPhone = order.nativeLogistics.telephone ?? "";
                 trade.ReceiverMobile = order.nativeLogistics.mobile;
@@ -363,7 +363,7 @@ namespace OrderSync
                 }
                 trade.GoodsAmount = amount;
                 trade.DiscountFee = money;
-                trade.GoodsTitle = (string)TextUtilities2.TextHelpers.TruncateText(title, 255, true);
+                trade.GoodsTitle = (string)StringOperations.TextHelpers.TruncateText(title, 255, true);
                 trade.OrderTaker = "";
                 int sellerFlag;
                 // The icon number is shifted by 200, e.g. "3" gives 203. An unparsable icon gives

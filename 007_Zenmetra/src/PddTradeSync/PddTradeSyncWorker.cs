@@ -13,7 +13,7 @@ using RegionLookup;
 using Resources2;
 using Serialization;
 using ShopSessions;
-using TextUtilities2;
+using StringOperations;
 
 namespace PddTradeSync
 {

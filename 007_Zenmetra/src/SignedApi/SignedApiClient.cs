@@ -11,7 +11,7 @@ using Zenmetra.Utility;
 using Top.Api.Util;
 using Clock;
 using Persistence;
-using TextUtilities2;
+using StringOperations;
 using RiskControl;
 
 namespace SignedApi

@@ -12,7 +12,7 @@ using Zenmetra.ViewModels;
 using AppState;
 using ConfigAccess;
 using LoginSupport;
-using TextUtilities2;
+using StringOperations;
 using Clock;
 using Resources2;
 

@@ -100,7 +100,7 @@ namespace TaobaoTradeSync
                             // promotion id or the MD5 hash of the gift item name. With no
                             // promotion details, no line matches and all are deleted.
                             if (AreEqual(GetPromotionId(promotion), App.Orders.TradeFieldAccessors.GetOrderNo(existing))
-                                || AreEqual(global::TextUtilities2.TextHelpers.ComputeMd5Hash(GetPromotionGiftItemName(promotion)), App.Orders.TradeFieldAccessors.GetOrderNo(existing)))
+                                || AreEqual(global::StringOperations.TextHelpers.ComputeMd5Hash(GetPromotionGiftItemName(promotion)), App.Orders.TradeFieldAccessors.GetOrderNo(existing)))
                             {
                                 isGift = true;
                                 break;

@@ -445,7 +445,7 @@ namespace TaobaoTradeSync
         }
         internal static object InvokeFormatter(object c, int d, bool e)
         {
-            return TextUtilities2.TextHelpers.TruncateText(c, d, e);
+            return StringOperations.TextHelpers.TruncateText(c, d, e);
         }
         /// <summary>
         /// Throws when d is null or empty. A null e removes every match instead of replacing it.

@@ -404,7 +404,7 @@ namespace TaobaoTradeSync
 							SetOrderInfoItemName(orderinfo, ConcatFourStrings(text, GetResourceString41(158284), GetPromotionName(promotion), GetResourceString41(158290)));
 							OrderFulfillment.TradeSyncViewModel.SetOriginalName(orderinfo, ConcatFourStrings(text, GetResourceString41(158284), GetPromotionName(promotion), GetResourceString41(158290)));
 							OrderFulfillment.TradeSyncViewModel.SetDealPrice(orderinfo, 0d);
-							OrderFulfillment.TradeSyncViewModel.SetDealCount(orderinfo, IsEmptyString(GetGiftItemNum(promotion)) ? 1 : global::TextUtilities2.TextHelpers.ParseInt32(TrimString(GetGiftItemNum(promotion))));
+							OrderFulfillment.TradeSyncViewModel.SetDealCount(orderinfo, IsEmptyString(GetGiftItemNum(promotion)) ? 1 : global::StringOperations.TextHelpers.ParseInt32(TrimString(GetGiftItemNum(promotion))));
 							OrderFulfillment.TradeSyncViewModel.SetItemCode(orderinfo, IsEmptyString(GetGiftItemId(promotion)) ? "" : GetGiftItemId(promotion));
 							SetDiscountFee2(orderinfo, IsEmptyString(GetPromotionDiscountFee(promotion)) ? 0d : promotionDiscount);
 							// The first gift line is keyed by promotion id and later ones by an
@@ -416,7 +416,7 @@ namespace TaobaoTradeSync
 							}
 							else
 							{
-								App.Orders.TradeFieldAccessors.SetOrderNo(orderinfo, global::TextUtilities2.TextHelpers.ComputeMd5Hash(GetPromotionGiftItemName(promotion)));
+								App.Orders.TradeFieldAccessors.SetOrderNo(orderinfo, global::StringOperations.TextHelpers.ComputeMd5Hash(GetPromotionGiftItemName(promotion)));
 							}
 							promotionIndex++;
 							// Lookup failures are swallowed so the gift line is still saved, just

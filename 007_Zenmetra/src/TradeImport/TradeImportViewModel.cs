@@ -14,7 +14,7 @@ using Zenmetra.DAL;
 using Zenmetra.Models;
 using Zenmetra.Utility;
 using Zenmetra.ViewModels;
-using TextUtilities2;
+using StringOperations;
 
 namespace TradeImport
 {

@@ -399,7 +399,7 @@ namespace TradeManagement
 
 		internal static object ResolveDlyValue(object value)
 		{
-			return TextUtilities2.TextHelpers.ToHalfWidth(value);
+			return StringOperations.TextHelpers.ToHalfWidth(value);
 		}
 
 		internal static object GetDlyBillNoRemindViewModel(object window)
@@ -419,7 +419,7 @@ namespace TradeManagement
 
 		internal static bool IsDlyEligible(object value)
 		{
-			return TextUtilities2.TextHelpers.ContainsDigit(value);
+			return StringOperations.TextHelpers.ContainsDigit(value);
 		}
 
 		internal static long ToInt64Value(object value)

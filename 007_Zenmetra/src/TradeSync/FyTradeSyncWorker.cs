@@ -9,12 +9,12 @@ using System.Text;
 using System.Threading;
 using BindingBase;
 using Integration;
-using Mapping2;
+using MatrixTradeStatusMapping;
 using RegionLookup;
 using Resources2;
 using Serialization;
 using ShopSessions;
-using TextUtilities2;
+using StringOperations;
 
 using Zenmetra.BLL;
 using Zenmetra.Common.Models;

@@ -14,7 +14,7 @@ using ShopSessions;
 using Zenmetra.BLL;
 using Zenmetra.Models;
 using Zenmetra.Services.YL;
-using TextUtilities2;
+using StringOperations;
 using TradeStatusLookup;
 
 namespace TradeSync

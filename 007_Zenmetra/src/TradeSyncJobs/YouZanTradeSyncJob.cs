@@ -17,7 +17,7 @@ using Zenmetra.Common.Models;
 using Zenmetra.Models;
 using Zenmetra.Services.YouZan;
 using Zenmetra.ViewModels;
-using TextUtilities2;
+using StringOperations;
 using TradeStatusMapping;
 
 namespace TradeSyncJobs

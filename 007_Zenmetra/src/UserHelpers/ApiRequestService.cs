@@ -103,7 +103,7 @@ namespace UserHelpers
                 // The conversion happens before the token is read or any fields are built. A
                 // conversion error therefore aborts the call before anything is assembled, and it
                 // is logged by the general catch.
-                q = TextUtilities2.TextHelpers.HashString(d, Resources2.ResourceLookup.GetString2(189414)).ToLower();
+                q = StringOperations.TextHelpers.HashString(d, Resources2.ResourceLookup.GetString2(189414)).ToLower();
                 System.Collections.Generic.Dictionary<string, string> i = new System.Collections.Generic.Dictionary<string, string>();
                 i.Add(Resources2.ResourceLookup.GetString2(83598), Clock.SyncSession.Token);
                 i.Add(Resources2.ResourceLookup.GetString2(84238), c.ToString());
@@ -139,7 +139,7 @@ namespace UserHelpers
                 System.Collections.Generic.Dictionary<string, string> i = new System.Collections.Generic.Dictionary<string, string>();
                 i.Add(Resources2.ResourceLookup.GetString2(83598), Clock.SyncSession.Token);
                 i.Add(Resources2.ResourceLookup.GetString2(84238), c.ToString());
-                i.Add(Resources2.ResourceLookup.GetString2(99002), TextUtilities2.TextHelpers.HashString(d, Resources2.ResourceLookup.GetString2(189414)).ToLower());
+                i.Add(Resources2.ResourceLookup.GetString2(99002), StringOperations.TextHelpers.HashString(d, Resources2.ResourceLookup.GetString2(189414)).ToLower());
                 b = i;
                 g = b;
                 f = SignedApi.SignedApiClient.SendRequest(Resources2.ResourceLookup.GetString2(189636), g);

@@ -17,7 +17,7 @@ using Zenmetra.ViewModels.Models;
 using Newtonsoft.Json;
 using System.Reflection;
 using LoginSupport;
-using TextUtilities2;
+using StringOperations;
 
 namespace WaybillPrinting
 {

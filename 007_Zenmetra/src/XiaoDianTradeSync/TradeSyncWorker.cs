@@ -18,7 +18,7 @@ using Zenmetra.Services.MGJ;
 using Zenmetra.Utilities.Lookup;
 using Zenmetra.ViewModels;
 using Zenmetra.ViewModels.Models;
-using TextUtilities2;
+using StringOperations;
 
 namespace XiaoDianTradeSync
 {

@@ -12,7 +12,7 @@ using Zenmetra.Models;
 using Zenmetra.Utility;
 using Zenmetra.ViewModels;
 using DevExpress.Xpf.Editors;
-using TextUtilities2;
+using StringOperations;
 
 namespace Zenmetra
 {

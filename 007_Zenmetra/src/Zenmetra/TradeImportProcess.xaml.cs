@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using Zenmetra.Models;
-using TradeImport2;
+using TradeCopying;
 
 namespace Zenmetra
 {

@@ -276,7 +276,7 @@ namespace Zhe800TradeSync
                 var shop = (ShopInfo)Login;
                 DateTime updated = ParseTime(o.updated_at);
                 TradeInfo info = tradeBll.GetByTradeNo(shop.ShopId, o.id);
-                var status = TradeStatusMapping2.TradeStatusMapper.ToTradeStatus(o.status);
+                var status = Zhe800StatusMapping.TradeStatusMapper.ToTradeStatus(o.status);
                 if (status == TradeStatus.TradeClosed)
                 {
                     if (info != null)
@@ -291,7 +291,7 @@ namespace Zhe800TradeSync
                 info.Visible = true;
                 info.TradeNo = o.id;
                 info.BuyerIdent = info.BuyerName = o.nickname ?? "";
-                info.State = info.StateDesc = TradeStatusMapping2.TradeStatusMapper.GetStatusMessage(o.status);
+                info.State = info.StateDesc = Zhe800StatusMapping.TradeStatusMapper.GetStatusMessage(o.status);
                 info.StateInt = (int)status;
                 info.CreateTime = ParseTime(o.created_at);
                 info.PayTime = ParseTime(o.pay_time);
@@ -320,7 +320,7 @@ namespace Zhe800TradeSync
                     if (start > -1 && OrderPrefix.Length > 0)
                         start += OrderPrefix.Length;
                     int end = OrderSuffix.Length > 0 ? info.SellerRemark.LastIndexOf(OrderSuffix) : info.SellerRemark.Length;
-                    info.OrderTaker = start > -1 && end > -1 && start < end ? (string)TextUtilities2.TextHelpers.TruncateText(info.SellerRemark.Substring(start, end - start), 50, true) : "";
+                    info.OrderTaker = start > -1 && end > -1 && start < end ? (string)StringOperations.TextHelpers.TruncateText(info.SellerRemark.Substring(start, end - start), 50, true) : "";
                 }
                 var products = o.products ?? new List<Product>();
                 info.GoodsAmount = 0;

@@ -32,7 +32,7 @@ namespace App.Orders
         /// </summary>
         internal static object ConvertValue(object c, int d, bool e)
         {
-            return TextUtilities2.TextHelpers.TruncateText(c, d, e);
+            return StringOperations.TextHelpers.TruncateText(c, d, e);
         }
 
         /// <summary>

@@ -336,7 +336,7 @@ namespace App.Trading {
                 // If any keyword occurs in the address, the row is excluded.
                 foreach (string part in parts)
                 {
-                    if (!TradeStatusLookup.TradeStatusResolver.IsBlankString(part) && TextUtilities2.TextHelpers.StringContains(TrimText(address), TrimText(part)))
+                    if (!TradeStatusLookup.TradeStatusResolver.IsBlankString(part) && StringOperations.TextHelpers.StringContains(TrimText(address), TrimText(part)))
                     {
                         excluded = true;
                         break;

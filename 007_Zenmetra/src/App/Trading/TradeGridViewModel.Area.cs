@@ -43,7 +43,7 @@ namespace App.Trading
                             // A province matches when its label contains any of the region's
                             // names. The loop stops at the first match, so each province is set
                             // only once per click.
-                            if (TextUtilities2.TextHelpers.StringContains(TradeManagement.TradeListViewModel.GetCheckBoxContent(data), model))
+                            if (StringOperations.TextHelpers.StringContains(TradeManagement.TradeListViewModel.GetCheckBoxContent(data), model))
                             {
                                 // This copies the region box's state onto the province. Unticking
                                 // a region unticks its provinces even if another ticked region
@@ -63,7 +63,7 @@ namespace App.Trading
                         while (j < strs.Length)
                         {
                             model = strs[j];
-                            if (TextUtilities2.TextHelpers.StringContains(TradeManagement.TradeListViewModel.GetCheckBoxContent(data), model))
+                            if (StringOperations.TextHelpers.StringContains(TradeManagement.TradeListViewModel.GetCheckBoxContent(data), model))
                             {
                                 TradeManagement.TradeListViewModel.SetCheckBoxChecked(data, isCheck);
                                 break;
@@ -80,7 +80,7 @@ namespace App.Trading
                         while (j < strs.Length)
                         {
                             model = strs[j];
-                            if (TextUtilities2.TextHelpers.StringContains(TradeManagement.TradeListViewModel.GetCheckBoxContent(data), model))
+                            if (StringOperations.TextHelpers.StringContains(TradeManagement.TradeListViewModel.GetCheckBoxContent(data), model))
                             {
                                 TradeManagement.TradeListViewModel.SetCheckBoxChecked(data, isCheck);
                                 break;
@@ -97,7 +97,7 @@ namespace App.Trading
                         while (j < strs.Length)
                         {
                             model = strs[j];
-                            if (TextUtilities2.TextHelpers.StringContains(TradeManagement.TradeListViewModel.GetCheckBoxContent(data), model))
+                            if (StringOperations.TextHelpers.StringContains(TradeManagement.TradeListViewModel.GetCheckBoxContent(data), model))
                             {
                                 TradeManagement.TradeListViewModel.SetCheckBoxChecked(data, isCheck);
                                 break;
@@ -114,7 +114,7 @@ namespace App.Trading
                         while (j < strs.Length)
                         {
                             model = strs[j];
-                            if (TextUtilities2.TextHelpers.StringContains(TradeManagement.TradeListViewModel.GetCheckBoxContent(data), model))
+                            if (StringOperations.TextHelpers.StringContains(TradeManagement.TradeListViewModel.GetCheckBoxContent(data), model))
                             {
                                 TradeManagement.TradeListViewModel.SetCheckBoxChecked(data, isCheck);
                                 break;
@@ -131,7 +131,7 @@ namespace App.Trading
                         while (j < strs.Length)
                         {
                             model = strs[j];
-                            if (TextUtilities2.TextHelpers.StringContains(TradeManagement.TradeListViewModel.GetCheckBoxContent(data), model))
+                            if (StringOperations.TextHelpers.StringContains(TradeManagement.TradeListViewModel.GetCheckBoxContent(data), model))
                             {
                                 TradeManagement.TradeListViewModel.SetCheckBoxChecked(data, isCheck);
                                 break;
@@ -148,7 +148,7 @@ namespace App.Trading
                         while (j < strs.Length)
                         {
                             model = strs[j];
-                            if (TextUtilities2.TextHelpers.StringContains(TradeManagement.TradeListViewModel.GetCheckBoxContent(data), model))
+                            if (StringOperations.TextHelpers.StringContains(TradeManagement.TradeListViewModel.GetCheckBoxContent(data), model))
                             {
                                 TradeManagement.TradeListViewModel.SetCheckBoxChecked(data, isCheck);
                                 break;
@@ -165,7 +165,7 @@ namespace App.Trading
                         while (j < strs.Length)
                         {
                             model = strs[j];
-                            if (TextUtilities2.TextHelpers.StringContains(TradeManagement.TradeListViewModel.GetCheckBoxContent(data), model))
+                            if (StringOperations.TextHelpers.StringContains(TradeManagement.TradeListViewModel.GetCheckBoxContent(data), model))
                             {
                                 TradeManagement.TradeListViewModel.SetCheckBoxChecked(data, isCheck);
                                 break;
@@ -182,7 +182,7 @@ namespace App.Trading
                         while (j < strs.Length)
                         {
                             model = strs[j];
-                            if (TextUtilities2.TextHelpers.StringContains(TradeManagement.TradeListViewModel.GetCheckBoxContent(data), model))
+                            if (StringOperations.TextHelpers.StringContains(TradeManagement.TradeListViewModel.GetCheckBoxContent(data), model))
                             {
                                 TradeManagement.TradeListViewModel.SetCheckBoxChecked(data, isCheck);
                                 break;

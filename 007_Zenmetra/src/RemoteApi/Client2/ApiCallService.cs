@@ -109,7 +109,7 @@ namespace RemoteApi.Client2
                 i.Add(Resources2.ResourceLookup.GetString2(84238), c.ToString());
                 // The value is lower-cased with the current culture, so the server receives it in
                 // lower case whatever form the caller passed.
-                i.Add(Resources2.ResourceLookup.GetString2(99002), TextUtilities2.TextHelpers.HashString(d, Resources2.ResourceLookup.GetString2(188906)).ToLower());
+                i.Add(Resources2.ResourceLookup.GetString2(99002), StringOperations.TextHelpers.HashString(d, Resources2.ResourceLookup.GetString2(188906)).ToLower());
                 b = i;
                 g = b;
                 f = SignedApi.SignedApiClient.SendRequest(Resources2.ResourceLookup.GetString2(188974), g);
@@ -142,7 +142,7 @@ namespace RemoteApi.Client2
                 System.Collections.Generic.Dictionary<string, string> i = new System.Collections.Generic.Dictionary<string, string>();
                 i.Add(Resources2.ResourceLookup.GetString2(83598), Clock.SyncSession.Token);
                 i.Add(Resources2.ResourceLookup.GetString2(84238), c.ToString());
-                i.Add(Resources2.ResourceLookup.GetString2(99002), TextUtilities2.TextHelpers.HashString(d, Resources2.ResourceLookup.GetString2(188906)).ToLower());
+                i.Add(Resources2.ResourceLookup.GetString2(99002), StringOperations.TextHelpers.HashString(d, Resources2.ResourceLookup.GetString2(188906)).ToLower());
                 b = i;
                 g = b;
                 f = SignedApi.SignedApiClient.SendRequest(Resources2.ResourceLookup.GetString2(189132), g);

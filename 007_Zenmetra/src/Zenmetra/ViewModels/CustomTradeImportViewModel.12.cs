@@ -259,7 +259,7 @@ namespace Zenmetra.ViewModels
                             }
                             else
                             {
-                                reader = new StreamReader(stream, (Encoding)TextUtilities2.TextHelpers.GetDefaultEncoding());
+                                reader = new StreamReader(stream, (Encoding)StringOperations.TextHelpers.GetDefaultEncoding());
                                 GoodsShortNameViewModel.SeekStream(GoodsShortNameViewModel.GetBaseStream(reader), 0L, SeekOrigin.Begin);
 
                                 while ((line = (string)ReadLineText(reader)) != null)
@@ -340,12 +340,12 @@ namespace Zenmetra.ViewModels
                                 string repeated = string.Empty;
                                 foreach (string item in repeatedKeys)
                                 {
-                                    repeated = (string)GoodsShortNameViewModel.ConcatThreeStrings(repeated, ((object[])TextUtilities2.TextHelpers.SplitByChars(item, new char[] { '|' }))[0], BoxValue(20680));
+                                    repeated = (string)GoodsShortNameViewModel.ConcatThreeStrings(repeated, ((object[])StringOperations.TextHelpers.SplitByChars(item, new char[] { '|' }))[0], BoxValue(20680));
                                 }
 
                                 // Each entry is followed by the separator, and the last character
                                 // of the joined list is cut before display.
-                                ShowMessageBoxWithOwner(LoadMainWindowData(), PrintDlyAndInvoiceViewModel.FormatText(BoxValue(232624), SubstringAt(repeated, 0, TextUtilities2.TextHelpers.GetStringLength(repeated) - 1)), BoxValue(110746), MessageBoxButton.OK, MessageBoxImage.Question);
+                                ShowMessageBoxWithOwner(LoadMainWindowData(), PrintDlyAndInvoiceViewModel.FormatText(BoxValue(232624), SubstringAt(repeated, 0, StringOperations.TextHelpers.GetStringLength(repeated) - 1)), BoxValue(110746), MessageBoxButton.OK, MessageBoxImage.Question);
                                 Owner.SetStatus(BoxValue(232662));
                                 Owner.UpdateImportState(0);
                                 return;
@@ -784,23 +784,23 @@ namespace Zenmetra.ViewModels
                                     // 2 and B keeps its default.
                                     if (DeliveryBillSettingViewModel.StringEquals(templateName, BoxValue(234184)))
                                     {
-                                        string[] titles = (string[])TextUtilities2.TextHelpers.SplitByChars(values[columns.GoodsTitle], new char[] { '|' });
+                                        string[] titles = (string[])StringOperations.TextHelpers.SplitByChars(values[columns.GoodsTitle], new char[] { '|' });
 
                                         string[] skus = null;
                                         if (columns.Sku >= 0)
-                                            skus = (string[])TextUtilities2.TextHelpers.SplitByChars(values[columns.Sku], new char[] { '|' });
+                                            skus = (string[])StringOperations.TextHelpers.SplitByChars(values[columns.Sku], new char[] { '|' });
 
                                         string[] sellCodes = null;
                                         if (columns.SellCode >= 0)
-                                            sellCodes = (string[])TextUtilities2.TextHelpers.SplitByChars(values[columns.SellCode], new char[] { '|' });
+                                            sellCodes = (string[])StringOperations.TextHelpers.SplitByChars(values[columns.SellCode], new char[] { '|' });
 
                                         string[] prices = null;
                                         if (columns.DealPrice >= 0)
-                                            prices = (string[])TextUtilities2.TextHelpers.SplitByChars(values[columns.DealPrice], new char[] { '|' });
+                                            prices = (string[])StringOperations.TextHelpers.SplitByChars(values[columns.DealPrice], new char[] { '|' });
 
                                         string[] counts = null;
                                         if (columns.DealCount >= 0)
-                                            counts = (string[])TextUtilities2.TextHelpers.SplitByChars(values[columns.DealCount], new char[] { '|' });
+                                            counts = (string[])StringOperations.TextHelpers.SplitByChars(values[columns.DealCount], new char[] { '|' });
 
                                         for (int itemIndex = 0; itemIndex < titles.Length; itemIndex++)
                                         {
@@ -836,10 +836,10 @@ namespace Zenmetra.ViewModels
                                         string[] titles = null;
 
                                         if (columns.GoodsTitle > 0)
-                                            titles = (string[])TextUtilities2.TextHelpers.SplitByChars(values[columns.GoodsTitle], new char[] { '|' });
+                                            titles = (string[])StringOperations.TextHelpers.SplitByChars(values[columns.GoodsTitle], new char[] { '|' });
 
                                         if (columns.Sku > 0)
-                                            skus = (string[])TextUtilities2.TextHelpers.SplitByChars(values[columns.Sku], new char[] { '|' });
+                                            skus = (string[])StringOperations.TextHelpers.SplitByChars(values[columns.Sku], new char[] { '|' });
 
                                         if (titles != null)
                                         {
@@ -857,9 +857,9 @@ namespace Zenmetra.ViewModels
 
                                                 string sku = skus[itemIndex];
                                                 OrderFulfillment.TradeSyncViewModel.SetStockAttr(order, GetValueWithFlag(sku, 255, true));
-                                                OrderFulfillment.TradeSyncViewModel.SetSellCode(order, TextUtilities2.TextHelpers.GetCaptureValue(MatchRegex(sku, BoxValue(338150))));
+                                                OrderFulfillment.TradeSyncViewModel.SetSellCode(order, StringOperations.TextHelpers.GetCaptureValue(MatchRegex(sku, BoxValue(338150))));
 
-                                                string count = (string)TextUtilities2.TextHelpers.GetCaptureValue(MatchRegexWithOptions(sku, BoxValue(338190), RegexOptions.RightToLeft));
+                                                string count = (string)StringOperations.TextHelpers.GetCaptureValue(MatchRegexWithOptions(sku, BoxValue(338190), RegexOptions.RightToLeft));
                                                 OrderFulfillment.TradeSyncViewModel.SetDealCount(order, PrintDlyAndInvoiceViewModel.ParseInt(count));
 
                                                 TaobaoTradeSync.DeliveryFormFilter.SetGoodsAmount(trade, global::App.Orders.TradeFieldAccessors.GetGoodsAmount(trade) + GetDealCount(order));

@@ -63,7 +63,7 @@ namespace Zenmetra.ViewModels
                     int itemDealPriceColumn = 9;
                     int itemStockAttrColumn = 8;
 
-                    StreamReader reader = new StreamReader(orderStream, (Encoding)TextUtilities2.TextHelpers.GetDefaultEncoding());
+                    StreamReader reader = new StreamReader(orderStream, (Encoding)StringOperations.TextHelpers.GetDefaultEncoding());
                     GoodsShortNameViewModel.SeekStream(GetReaderBaseStream(reader), 0L, SeekOrigin.Begin);
                     string line = string.Empty;
                     try
@@ -96,7 +96,7 @@ namespace Zenmetra.ViewModels
                                 SetStatus2(message);
                                 SetImportState(0);
                             }
-                            string tradeNo = (string)TextUtilities2.TextHelpers.TrimString(fields[tradeNoColumn]);
+                            string tradeNo = (string)StringOperations.TextHelpers.TrimString(fields[tradeNoColumn]);
                             if (GoodsShortNameViewModel.IsNullOrEmptyString(tradeNo))
                             {
                                 ShowMessageBoxWithOwner(ShopLogin.LoginFlow.GetMainWindow(), GetResourceText(232590), GetResourceText(110746), MessageBoxButton.OK, MessageBoxImage.Question);
@@ -126,7 +126,7 @@ namespace Zenmetra.ViewModels
                             // The loop leaves a trailing comma, as in "A,B,", and the substring
                             // removes it. The list is non-empty here, so the message is at least
                             // two characters long.
-                            ShowMessageBoxWithOwner(ShopLogin.LoginFlow.GetMainWindow(), FormatStringWithArg(GetResourceText(232624), SubstringAt(message, 0, TextUtilities2.TextHelpers.GetStringLength(message) - 1)), GetResourceText(110746), MessageBoxButton.OK, MessageBoxImage.Question);
+                            ShowMessageBoxWithOwner(ShopLogin.LoginFlow.GetMainWindow(), FormatStringWithArg(GetResourceText(232624), SubstringAt(message, 0, StringOperations.TextHelpers.GetStringLength(message) - 1)), GetResourceText(110746), MessageBoxButton.OK, MessageBoxImage.Question);
                             SetStatus2(GetResourceText(232662));
                             SetImportState(0);
                             return;
@@ -176,7 +176,7 @@ namespace Zenmetra.ViewModels
                             string[] fields = rows[0];
                             trade = new TradeInfo();
                             orders = new List<OrderInfo>();
-                            SetTradeNo(trade, TextUtilities2.TextHelpers.TrimString(fields[tradeNoColumn]));
+                            SetTradeNo(trade, StringOperations.TextHelpers.TrimString(fields[tradeNoColumn]));
                             SetShopId(trade, -100);
                             SetBuyerIdent(trade, fields[buyerIdentColumn]);
                             // Empty amount fields become 0. Text that fails to convert throws, and
@@ -213,7 +213,7 @@ namespace Zenmetra.ViewModels
                             // the work grows as order rows times item lines.
                             using (FileStream itemStream = new FileStream(ItemTFilePath, FileMode.Open, FileAccess.Read))
                             {
-                                StreamReader itemReader = new StreamReader(itemStream, (Encoding)TextUtilities2.TextHelpers.GetDefaultEncoding());
+                                StreamReader itemReader = new StreamReader(itemStream, (Encoding)StringOperations.TextHelpers.GetDefaultEncoding());
                                 GoodsShortNameViewModel.SeekStream(GetReaderBaseStream(itemReader), 0L, SeekOrigin.Begin);
                                 string itemLine = string.Empty;
                                 int itemLineIndex = 0;

@@ -59,7 +59,7 @@ namespace Zenmetra.ViewModels
                     int columnDealPrice = 6;
                     int columnStockAttr = 3;
 
-                    System.IO.StreamReader orderStreamReader = new System.IO.StreamReader(orderFileStream, (System.Text.Encoding)TextUtilities2.TextHelpers.GetDefaultEncoding());
+                    System.IO.StreamReader orderStreamReader = new System.IO.StreamReader(orderFileStream, (System.Text.Encoding)StringOperations.TextHelpers.GetDefaultEncoding());
                     orderStreamReader.BaseStream.Seek(0, System.IO.SeekOrigin.Begin);
                     string strOrderLine = string.Empty;
                     try
@@ -216,7 +216,7 @@ namespace Zenmetra.ViewModels
                             // goods lines can appear anywhere and in any order in it.
                             using (System.IO.FileStream itemFileStream = new System.IO.FileStream(ItemTFilePath, System.IO.FileMode.Open, System.IO.FileAccess.Read))
                             {
-                                System.IO.StreamReader itemStreamReader = new System.IO.StreamReader(itemFileStream, (System.Text.Encoding)TextUtilities2.TextHelpers.GetDefaultEncoding());
+                                System.IO.StreamReader itemStreamReader = new System.IO.StreamReader(itemFileStream, (System.Text.Encoding)StringOperations.TextHelpers.GetDefaultEncoding());
                                 itemStreamReader.BaseStream.Seek(0, System.IO.SeekOrigin.Begin);
                                 string strItemLine = string.Empty;
                                 int itemRowCount = 0;

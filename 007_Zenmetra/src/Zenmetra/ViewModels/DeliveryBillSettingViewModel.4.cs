@@ -69,7 +69,7 @@ namespace Zenmetra.ViewModels
                         {
                             WriteTextFile(templatePath, template, GoodsShortNameViewModel.GetUtf8Encoding());
                         }
-                        MessageBoxResult mrt = ShowMessageBoxWithOptions(global::TextUtilities2.TextHelpers.FormatStringWithArg("将列表选择需要改变的店铺数据替换\n确认替换吗", GetUpdateTime(dbInfo)), "确认", MessageBoxButton.YesNo, MessageBoxImage.Question);
+                        MessageBoxResult mrt = ShowMessageBoxWithOptions(global::StringOperations.TextHelpers.FormatStringWithArg("将列表选择需要改变的店铺数据替换\n确认替换吗", GetUpdateTime(dbInfo)), "确认", MessageBoxButton.YesNo, MessageBoxImage.Question);
                         if (mrt == MessageBoxResult.Yes)
                         {
                             // The tuple order must match the order LoadSettings reads its items
@@ -85,7 +85,7 @@ namespace Zenmetra.ViewModels
                 }
                 else
                 {
-                    AddCNTemplateViewModel.ShowMessageBox(global::TextUtilities2.TextHelpers.FormatStringWithArray(GetStringResource(279102), new object[0]));
+                    AddCNTemplateViewModel.ShowMessageBox(global::StringOperations.TextHelpers.FormatStringWithArray(GetStringResource(279102), new object[0]));
                 }
             }
             catch (Exception ex)

@@ -22,7 +22,7 @@ using DlyPairSync;
 using LoginSupport;
 using RegionLookup;
 using Serialization;
-using TradeStatusMapping2;
+using Zhe800StatusMapping;
 using Order = Zenmetra.ViewModels.Models.Zhe800Models.Order;
 using ResourceLookup = Resources2.ResourceLookup;
 using DeliverySyncWorker = CallForwarder.DeliverySyncWorker;

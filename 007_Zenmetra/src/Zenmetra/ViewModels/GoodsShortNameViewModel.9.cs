@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Windows;
 using Clock;
-using TextUtilities2;
+using StringOperations;
 using Zenmetra.Common.Models;
 using Zenmetra.Models;
 using Zenmetra.Views;

@@ -28,7 +28,7 @@ namespace Zenmetra.ViewModels
         internal static int GetPddGoodsIsOnsale(object c) => ((PddGoods)c).is_onsale;
         internal static string GetPddGoodsImageUrl(object c) => ((PddGoods)c).image_url;
         internal static GoodsInfo LoadGoodsModel(object c, int shopId, object itemCode) => ((Zenmetra.BLL.Goods)c).GetModel(shopId, (string)itemCode);
-        internal static string ForwardToHelper(object tokens, object text) => TextUtilities2.TextHelpers.ExtractTokenValue(tokens, text);
+        internal static string ForwardToHelper(object tokens, object text) => StringOperations.TextHelpers.ExtractTokenValue(tokens, text);
         internal static void SetGoodsImageUrl(object c, object d) => ((GoodsInfo)c).PicUrl = (string)d;
         internal static void SetGoodsPicture(object c, object d) => ((GoodsInfo)c).PicUrl = (string)d;
         internal static void AddGoodsInTransaction(object c, object goods, object trans) => ((Zenmetra.BLL.Goods)c).Add((GoodsInfo)goods, (MySql.Data.MySqlClient.MySqlTransaction)trans);

@@ -11,7 +11,7 @@ using System.IO;
 using System.Threading;
 using System.Diagnostics;
 using Dialogs;
-using TextUtilities2;
+using StringOperations;
 
 namespace Zenmetra.ViewModels
 {

@@ -176,7 +176,7 @@ namespace Zenmetra.ViewModels
                 /// </summary>
                 public bool MatchesProvince(string address)
                 {
-                    return DeliveryTBAdvanceViewModel.AreTextsEqual(TextUtilities2.TextHelpers.TrimString(Province), TextUtilities2.TextHelpers.TrimString(address));
+                    return DeliveryTBAdvanceViewModel.AreTextsEqual(StringOperations.TextHelpers.TrimString(Province), StringOperations.TextHelpers.TrimString(address));
                 }
             }
         }

@@ -19,7 +19,7 @@ using Dialogs;
 using PddServices;
 using RegionLookup;
 using Serialization;
-using TextUtilities2;
+using StringOperations;
 
 namespace Zenmetra.ViewModels
 {

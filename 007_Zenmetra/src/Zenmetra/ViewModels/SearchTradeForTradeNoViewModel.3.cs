@@ -109,7 +109,7 @@ namespace Zenmetra.ViewModels
                 SetReceiverState(tradeInfo, GetReceiverState(trade));
                 SetReceiverCity(tradeInfo, GetReceiverCity(trade));
                 SetReceiverDistrict(tradeInfo, GetReceiverDistrict(trade));
-                SetReceiverAddress(tradeInfo, ReplaceText(TextUtilities2.TextHelpers.TrimString(GetReceiverAddress(trade) ?? ""), GetResourceString(157886), ""));
+                SetReceiverAddress(tradeInfo, ReplaceText(StringOperations.TextHelpers.TrimString(GetReceiverAddress(trade) ?? ""), GetResourceString(157886), ""));
                 SetTradeType(tradeInfo, GetTradeType(trade));
                 SetTradeTypeDesc(tradeInfo, ResolveTradeCategory(GetTradeType(trade)));
                 SetCodFee(tradeInfo, GoodsShortNameViewModel.IsNullOrEmptyString(GetCodFee(trade)) ? 0d : ParseDouble(GetCodFee(trade)));
@@ -174,12 +174,12 @@ namespace Zenmetra.ViewModels
                         discountFee += -1d * ParseDouble(global::App.Orders.TradeFieldAccessors.GetOrderAdjustFee(order));
                     }
                 }
-                if (TextUtilities2.TextHelpers.GetStringLength(goodsTitle) > 0)
+                if (StringOperations.TextHelpers.GetStringLength(goodsTitle) > 0)
                 {
                     // The separator appended at 145 follows every name, so this drops the last
                     // character to remove the trailing one. It relies on that separator being a
                     // single character. For example, names A and B give "A,B," and then "A,B".
-                    goodsTitle = (string)TextUtilities2.TextHelpers.SubstringOf(goodsTitle, 0, TextUtilities2.TextHelpers.GetStringLength(goodsTitle) - 1);
+                    goodsTitle = (string)StringOperations.TextHelpers.SubstringOf(goodsTitle, 0, StringOperations.TextHelpers.GetStringLength(goodsTitle) - 1);
                 }
                 SetGoodsTitle(tradeInfo, goodsTitle);
                 SetTradeGoodsAmount(tradeInfo, goodsCount);
@@ -189,19 +189,19 @@ namespace Zenmetra.ViewModels
 
                 // When filtering is off, or both markers are empty, the stored order taker is left
                 // as it was.
-                if (filter_order_taker && (TextUtilities2.TextHelpers.GetStringLength(order_taker_prefix) > 0 || TextUtilities2.TextHelpers.GetStringLength(order_taker_suffix) > 0))
+                if (filter_order_taker && (StringOperations.TextHelpers.GetStringLength(order_taker_prefix) > 0 || StringOperations.TextHelpers.GetStringLength(order_taker_suffix) > 0))
                 {
                     int BIndex = 0;
-                    int EIndex = TextUtilities2.TextHelpers.GetStringLength(GetTradeSellerRemark(tradeInfo));
-                    if (TextUtilities2.TextHelpers.GetStringLength(order_taker_prefix) > 0)
+                    int EIndex = StringOperations.TextHelpers.GetStringLength(GetTradeSellerRemark(tradeInfo));
+                    if (StringOperations.TextHelpers.GetStringLength(order_taker_prefix) > 0)
                     {
                         BIndex = FindSubstringIndex(GetTradeSellerRemark(tradeInfo), order_taker_prefix);
                         if (BIndex > -1)
                         {
-                            BIndex = BIndex + TextUtilities2.TextHelpers.GetStringLength(order_taker_prefix);
+                            BIndex = BIndex + StringOperations.TextHelpers.GetStringLength(order_taker_prefix);
                         }
                     }
-                    if (TextUtilities2.TextHelpers.GetStringLength(order_taker_suffix) > 0)
+                    if (StringOperations.TextHelpers.GetStringLength(order_taker_suffix) > 0)
                     {
                         EIndex = TaobaoTradeSync.DeliveryFormFilter.LastIndexOfText(GetTradeSellerRemark(tradeInfo), order_taker_suffix);
                     }
@@ -212,7 +212,7 @@ namespace Zenmetra.ViewModels
                     // that is not found clears the value.
                     if (BIndex > -1 && EIndex > -1 && BIndex < EIndex)
                     {
-                        SetTradeOrderTaker(tradeInfo, TextUtilities2.TextHelpers.SubstringOf(GetTradeSellerRemark(tradeInfo), BIndex, EIndex - BIndex));
+                        SetTradeOrderTaker(tradeInfo, StringOperations.TextHelpers.SubstringOf(GetTradeSellerRemark(tradeInfo), BIndex, EIndex - BIndex));
                         if (!GoodsShortNameViewModel.IsNullOrEmptyString(GetTradeOrderTaker(tradeInfo)))
                         {
                             SetTradeOrderTaker(tradeInfo, InvokeWithFlag(GetTradeOrderTaker(tradeInfo), 50, true));
@@ -253,7 +253,7 @@ namespace Zenmetra.ViewModels
                         }
                         else
                         {
-                            GoodsShortNameViewModel.LogError(logger, global::TextUtilities2.TextHelpers.FormatStringWithTwoArgs(GetResourceString(158044), TaobaoTradeSync.DeliveryFormFilter.GetApiResultCode(apiResult), global::App.Dashboard.MainWindowViewModel.GetApiResultMessage(apiResult)));
+                            GoodsShortNameViewModel.LogError(logger, global::StringOperations.TextHelpers.FormatStringWithTwoArgs(GetResourceString(158044), TaobaoTradeSync.DeliveryFormFilter.GetApiResultCode(apiResult), global::App.Dashboard.MainWindowViewModel.GetApiResultMessage(apiResult)));
                         }
                     }
                     catch (Exception ex)
@@ -370,8 +370,8 @@ namespace Zenmetra.ViewModels
                                     }
                                 }
                             }
-                            giftStr = (string)TextUtilities2.TextHelpers.TrimString(giftStr);
-                            if (TextUtilities2.TextHelpers.GetStringLength(giftStr) > 0)
+                            giftStr = (string)StringOperations.TextHelpers.TrimString(giftStr);
+                            if (StringOperations.TextHelpers.GetStringLength(giftStr) > 0)
                             {
                                 var giftModel = new Zenmetra.Models.OrderInfo();
                                 TaobaoTradeSync.DeliveryFormFilter.SetOrderInfoTradeId(giftModel, GetTradeId(tradeInfo));
@@ -379,9 +379,9 @@ namespace Zenmetra.ViewModels
                                 global::App.Orders.TradeFieldAccessors.SetOrderOriginalName(giftModel, TaobaoTradeSync.DeliveryFormFilter.ConcatFourStrings(giftStr, GetResourceString(158284), GetPromotionDetailPromotionName(current), GetResourceString(158290)));
                                 global::App.Orders.TradeFieldAccessors.SetOrderDealPrice(giftModel, 0d);
                                 // A missing gift count defaults to 1.
-                                global::App.Orders.TradeFieldAccessors.SetOrderDealCount(giftModel, GoodsShortNameViewModel.IsNullOrEmptyString(TaobaoTradeSync.DeliveryFormFilter.GetGiftItemNum(current)) ? 1 : DocumentFormatting.ValueFormatter.ConvertToInt(TextUtilities2.TextHelpers.TrimString(TaobaoTradeSync.DeliveryFormFilter.GetGiftItemNum(current))));
+                                global::App.Orders.TradeFieldAccessors.SetOrderDealCount(giftModel, GoodsShortNameViewModel.IsNullOrEmptyString(TaobaoTradeSync.DeliveryFormFilter.GetGiftItemNum(current)) ? 1 : DocumentFormatting.ValueFormatter.ConvertToInt(StringOperations.TextHelpers.TrimString(TaobaoTradeSync.DeliveryFormFilter.GetGiftItemNum(current))));
                                 global::App.Orders.TradeFieldAccessors.SetOrderItemCode(giftModel, GoodsShortNameViewModel.IsNullOrEmptyString(TaobaoTradeSync.DeliveryFormFilter.GetGiftItemId(current)) ? "" : TaobaoTradeSync.DeliveryFormFilter.GetGiftItemId(current));
-                                global::App.Orders.TradeFieldAccessors.SetOrderDiscountFee(giftModel, GoodsShortNameViewModel.IsNullOrEmptyString(TaobaoTradeSync.DeliveryFormFilter.GetPromotionDiscountFee(current)) ? 0d : ParseDouble(TextUtilities2.TextHelpers.TrimString(TaobaoTradeSync.DeliveryFormFilter.GetPromotionDiscountFee(current))));
+                                global::App.Orders.TradeFieldAccessors.SetOrderDiscountFee(giftModel, GoodsShortNameViewModel.IsNullOrEmptyString(TaobaoTradeSync.DeliveryFormFilter.GetPromotionDiscountFee(current)) ? 0d : ParseDouble(StringOperations.TextHelpers.TrimString(TaobaoTradeSync.DeliveryFormFilter.GetPromotionDiscountFee(current))));
                                 // Only the first gift that survives filtering uses the promotion
                                 // id as its order number. Later gifts use an MD5 of the unfiltered
                                 // gift name. This number is the lookup key at 357, so changing the
@@ -393,7 +393,7 @@ namespace Zenmetra.ViewModels
                                 }
                                 else
                                 {
-                                    SetOrderOrderNo(giftModel, global::TextUtilities2.TextHelpers.ComputeMd5Hash(GetPromotionDetailGiftItemName(current)));
+                                    SetOrderOrderNo(giftModel, global::StringOperations.TextHelpers.ComputeMd5Hash(GetPromotionDetailGiftItemName(current)));
                                 }
                                 flag++;
                                 // A failed item lookup leaves the stock and sell codes unset, but

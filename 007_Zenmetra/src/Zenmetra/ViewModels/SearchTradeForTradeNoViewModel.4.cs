@@ -109,7 +109,7 @@ namespace Zenmetra.ViewModels
                             // A gift order counts as still promoted when its order number equals
                             // the promotion ID or the MD5 of the gift name.
                             if (promotionDetail.PromotionId == giftOrder.OrderNo
-                                || (string)global::TextUtilities2.TextHelpers.ComputeMd5Hash(promotionDetail.GiftItemName) == giftOrder.OrderNo)
+                                || (string)global::StringOperations.TextHelpers.ComputeMd5Hash(promotionDetail.GiftItemName) == giftOrder.OrderNo)
                             {
                                 isIn = true;
                                 break;

@@ -107,7 +107,7 @@ namespace Zenmetra.ViewModels
         /// </summary>
         internal static object InvokeWithFlag(object text, int length, bool flag)
         {
-            return TextUtilities2.TextHelpers.TruncateText(text, length, flag);
+            return StringOperations.TextHelpers.TruncateText(text, length, flag);
         }
 
         /// <summary>

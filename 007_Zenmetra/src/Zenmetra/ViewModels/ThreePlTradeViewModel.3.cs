@@ -373,15 +373,15 @@ namespace Zenmetra.ViewModels
             // appended once or replaced in place, so the remark never holds two marks.
             if (!IsSameText2(remarkSetting, GetResourceString(23066)))
             {
-                remark = (string)global::TextUtilities2.TextHelpers.ReplaceByRegex(remarkRegex, remark, "");
+                remark = (string)global::StringOperations.TextHelpers.ReplaceByRegex(remarkRegex, remark, "");
             }
-            else if (!TextUtilities2.TextHelpers.IsRegexMatch(remarkRegex, remark))
+            else if (!StringOperations.TextHelpers.IsRegexMatch(remarkRegex, remark))
             {
                 remark = (string)ConcatTwoParts(remark, printMark);
             }
             else
             {
-                remark = (string)global::TextUtilities2.TextHelpers.ReplaceByRegex(remarkRegex, remark, printMark);
+                remark = (string)global::StringOperations.TextHelpers.ReplaceByRegex(remarkRegex, remark, printMark);
             }
 
             SearchTradeForTradeNoViewModel.SetSellerRemark(row, remark);

@@ -10,7 +10,7 @@ using ObjectUtils;
 using RegionLookup;
 using TradeDecryption;
 using Serialization;
-using TextUtilities2;
+using StringOperations;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

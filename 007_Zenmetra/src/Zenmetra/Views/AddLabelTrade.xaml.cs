@@ -7,7 +7,7 @@ namespace Zenmetra.Views
   using System.Windows.Input;
   using Zenmetra.Controls;
   using Zenmetra.ViewModels;
-  using TextUtilities2;
+  using StringOperations;
 
   public partial class AddLabelTrade : BaseWindow {
 

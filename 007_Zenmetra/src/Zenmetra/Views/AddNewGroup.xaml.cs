@@ -2,7 +2,7 @@ using System.Windows;
 using System.Windows.Input;
 using DevExpress.Xpf.Editors;
 using Zenmetra.ViewModels;
-using TextUtilities2;
+using StringOperations;
 
 namespace Zenmetra.Views
 {

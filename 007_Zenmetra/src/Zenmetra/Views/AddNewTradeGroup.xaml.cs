@@ -8,7 +8,7 @@ namespace Zenmetra.Views
   using Zenmetra.Common.Models;
   using Zenmetra.Controls;
   using Zenmetra.ViewModels;
-  using TextUtilities2;
+  using StringOperations;
 
   public partial class AddNewTradeGroup : BaseWindow {
 

@@ -68,7 +68,7 @@ namespace Zenmetra.Views
         {
             var txt = sender as TextEdit;
             // When the helper returns true, the key is swallowed.
-            e.Handled = global::TextUtilities2.TextHelpers.IsAllowedNumericKey(txt.Text, e);
+            e.Handled = global::StringOperations.TextHelpers.IsAllowedNumericKey(txt.Text, e);
         }
 
         protected override void OnClosed(EventArgs e)

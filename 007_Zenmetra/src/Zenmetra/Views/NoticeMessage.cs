@@ -11,7 +11,7 @@ using PddServices;
 using Zenmetra.Common.Models;
 using Zenmetra.Controller;
 using Zenmetra.Controls;
-using TextUtilities2;
+using StringOperations;
 
 namespace Zenmetra.Views
 {

@@ -17,7 +17,7 @@ using System.Reflection;
 using Zenmetra.Common.Models;
 using App.ProcessLauncher;
 using LoginSupport;
-using TextUtilities2;
+using StringOperations;
 
 namespace Zenmetra.Views {
     /// <summary>

@@ -5,7 +5,7 @@ using DevExpress.Xpf.Editors;
 using Zenmetra.Models;
 using Zenmetra.Controls;
 using MemberLevelManagement;
-using TextUtilities2;
+using StringOperations;
 
 
 namespace Zenmetra.Views

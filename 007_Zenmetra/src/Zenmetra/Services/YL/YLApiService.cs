@@ -39,7 +39,7 @@ namespace Zenmetra.Services.YL
                 };
                 string bizCotent = Security.AesEncryptHex(Newtonsoft.Json.JsonConvert.SerializeObject(ylScrt), RiskControl.TradeSyncService.GetSessionKey().Substring(0, 16), RiskControl.TradeSyncService.GetSessionKey().Substring(16));
                 string signText = string.Format("biz_content={0}&from={1}&timestamp={2}", bizCotent, RiskControl.TradeSyncService.GetSessionKey(), Extensions.Ext_ToTimestamp(Clock.SyncSession.GetLocalNow()));
-                string sign = Security.AesEncryptHex(signText, TextUtilities2.TextHelpers.ReverseString(Clock.SyncSession.Token), Clock.SyncSession.Token);
+                string sign = Security.AesEncryptHex(signText, StringOperations.TextHelpers.ReverseString(Clock.SyncSession.Token), Clock.SyncSession.Token);
                 var parameters = new System.Collections.Generic.Dictionary<string, string>();
                 parameters.Add("method", "ylmf.token.grant");
                 parameters.Add("v", "2.0");
@@ -80,7 +80,7 @@ namespace Zenmetra.Services.YL
                 var deBizContent = Security.AesDecrypt(secrect, RiskControl.TradeSyncService.GetSessionKey().Substring(0, 16), RiskControl.TradeSyncService.GetSessionKey().Substring(16));
                 var enBizContent = Security.AesEncryptHex(deBizContent, RiskControl.TradeSyncService.GetSessionKey().Substring(0, 16), RiskControl.TradeSyncService.GetSessionKey().Substring(16));
                 string signText = string.Format("biz_content={0}&from={1}&timestamp={2}", enBizContent, RiskControl.TradeSyncService.GetSessionKey(), Extensions.Ext_ToTimestamp(Clock.SyncSession.GetLocalNow()));
-                string sign = Security.AesEncryptHex(signText, TextUtilities2.TextHelpers.ReverseString(Clock.SyncSession.Token), Clock.SyncSession.Token);
+                string sign = Security.AesEncryptHex(signText, StringOperations.TextHelpers.ReverseString(Clock.SyncSession.Token), Clock.SyncSession.Token);
                 var parameters = new System.Collections.Generic.Dictionary<string, string>();
                 parameters.Add("index", index.ToString());
                 parameters.Add("count", count.ToString());
@@ -121,7 +121,7 @@ namespace Zenmetra.Services.YL
                 var deBizContent = Security.AesDecrypt(secrect, RiskControl.TradeSyncService.GetSessionKey().Substring(0, 16), RiskControl.TradeSyncService.GetSessionKey().Substring(16));
                 var enBizContent = Security.AesEncryptHex(deBizContent, RiskControl.TradeSyncService.GetSessionKey().Substring(0, 16), RiskControl.TradeSyncService.GetSessionKey().Substring(16));
                 string signText = string.Format("biz_content={0}&from={1}&timestamp={2}", enBizContent, RiskControl.TradeSyncService.GetSessionKey(), Extensions.Ext_ToTimestamp(Clock.SyncSession.GetLocalNow()));
-                string sign = Security.AesEncryptHex(signText, TextUtilities2.TextHelpers.ReverseString(Clock.SyncSession.Token), Clock.SyncSession.Token);
+                string sign = Security.AesEncryptHex(signText, StringOperations.TextHelpers.ReverseString(Clock.SyncSession.Token), Clock.SyncSession.Token);
                 var parameters = new System.Collections.Generic.Dictionary<string, string>();
                 parameters.Add("tid", tid);
                 parameters.Add("msg_type", "GetTrdesFullInfo");
@@ -175,7 +175,7 @@ namespace Zenmetra.Services.YL
                 var deBizContent = Zenmetra.Utility.Security.AesDecrypt(secrect, RiskControl.TradeSyncService.GetSessionKey().Substring(0, 16), RiskControl.TradeSyncService.GetSessionKey().Substring(16));
                 var enBizContent = Zenmetra.Utility.Security.AesEncryptHex(deBizContent, RiskControl.TradeSyncService.GetSessionKey().Substring(0, 16), RiskControl.TradeSyncService.GetSessionKey().Substring(16));
                 string signText = string.Format("biz_content={0}&from={1}&timestamp={2}", enBizContent, RiskControl.TradeSyncService.GetSessionKey(), Extensions.Ext_ToTimestamp(Clock.SyncSession.GetLocalNow()));
-                string sign = Zenmetra.Utility.Security.AesEncryptHex(signText, TextUtilities2.TextHelpers.ReverseString(Clock.SyncSession.Token), Clock.SyncSession.Token);
+                string sign = Zenmetra.Utility.Security.AesEncryptHex(signText, StringOperations.TextHelpers.ReverseString(Clock.SyncSession.Token), Clock.SyncSession.Token);
 
                 var parameters = new System.Collections.Generic.Dictionary<string, string>();
                 parameters.Add("tid", tradeInfo.TradeNo);

@@ -10,7 +10,7 @@ using Clock;
 using Persistence;
 using Resources2;
 using SignedApi;
-using TextUtilities2;
+using StringOperations;
 using RiskControl;
 
 namespace Zenmetra.Services._1688

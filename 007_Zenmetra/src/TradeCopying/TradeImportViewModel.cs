@@ -11,7 +11,7 @@ using System.Threading;
 using Zenmetra.Utility;
 using Zenmetra.ViewModels;
 
-namespace TradeImport2
+namespace TradeCopying
 {
     /// <summary>
     /// 生单/面单打印Model

@@ -4,7 +4,7 @@ using System.Text;
 using System.Text.RegularExpressions;
 using System.Windows.Input;
 
-namespace TextUtilities2;
+namespace StringOperations;
 internal partial class TextHelpers
 {
     // The base-constructor call, moved into a helper by the obfuscation; C# makes it implicitly.

@@ -1,4 +1,4 @@
-namespace TextUtilities2;
+namespace StringOperations;
 
 // Small text helpers that view models of several folders call.
 internal partial class TextHelpers

@@ -2,7 +2,7 @@ using Zenmetra.ViewModels.Models.Zhe800Models;
 using Zenmetra.Models;
 using Resources2;
 
-namespace TradeStatusMapping2
+namespace Zhe800StatusMapping
 {
     /// <summary>
     /// Maps the marketplace's order status codes 1 to 5 to trade states and display texts; both

@@ -3,7 +3,7 @@ using System;
 using Zenmetra.Models;
 using Zenmetra.ViewModels.Models;
 
-namespace Mapping2
+namespace MatrixTradeStatusMapping
 {
     /// <summary>
     /// Static helpers that map raw order codes of MatrixTradesV2, MatrixTrades, MatrixEcshopTrades,

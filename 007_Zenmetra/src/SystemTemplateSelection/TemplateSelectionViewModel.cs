@@ -15,7 +15,7 @@ using Zenmetra.ViewModels;
 using Zenmetra.ViewModels.Models;
 using Zenmetra.Views;
 
-namespace TemplateSelection2
+namespace SystemTemplateSelection
 {
     internal class TemplateSelectionViewModel : ZenmetraViewModel
 	{

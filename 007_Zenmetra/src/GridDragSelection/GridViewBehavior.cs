@@ -4,7 +4,7 @@ using System.Windows;
 using System.Windows.Input;
 using System.Windows.Interactivity;
 using DevExpress.Xpf.Grid;
-namespace GridBehaviors2
+namespace GridDragSelection
 {
 	/// <summary>
 	/// Lets the user hold the left button and drag across rows to select every row between the
