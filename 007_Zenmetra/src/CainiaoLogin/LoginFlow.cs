@@ -31,7 +31,7 @@ namespace CainiaoLogin
                 Log.Info(Resources2.ResourceLookup.GetString2(86556));
                 return false;
             }
-            ApiResult<string> result = b28Eo2VoNIrYseFDDm5.ZenmetraPurifyApi.PostSignedRequest(shop.SessionId, shop.SellerId, shop.ShopIdent);
+            ApiResult<string> result = PurifyApi.ZenmetraPurifyApi.PostSignedRequest(shop.SessionId, shop.SellerId, shop.ShopIdent);
             if (!result.result)
             {
                 Log.ErrorFormat(Resources2.ResourceLookup.GetString2(86622), result.code, result.msg);
@@ -41,7 +41,7 @@ namespace CainiaoLogin
             // by then, so the fetch is not repeated.
             if (string.IsNullOrWhiteSpace(((LoginInfo)c).SessionKey))
             {
-                ApiResult<string> accessResult = b28Eo2VoNIrYseFDDm5.ZenmetraPurifyApi.PostSignedRequestExtended(shop.SessionId, shop.SellerId, shop.ShopIdent);
+                ApiResult<string> accessResult = PurifyApi.ZenmetraPurifyApi.PostSignedRequestExtended(shop.SessionId, shop.SellerId, shop.ShopIdent);
                 if (!accessResult.result)
                 {
                     Log.ErrorFormat(Resources2.ResourceLookup.GetString2(86726), accessResult.code, accessResult.msg);

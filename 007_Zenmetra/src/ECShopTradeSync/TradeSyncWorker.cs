@@ -5,7 +5,7 @@ using System.Runtime.CompilerServices;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Threading;
-using ApiRequests2;
+using MatrixShopApi;
 using BindingBase;
 using log4net;
 using MatrixTradeStatusMapping;

@@ -17,7 +17,7 @@ using ShopSessions;
 using Serialization;
 using StringOperations;
 using RegionLookup;
-using ApiRequests2;
+using MatrixShopApi;
 using MatrixTradeStatusMapping;
 using Resources2;
 

@@ -13,7 +13,7 @@ using Newtonsoft.Json;
 using log4net;
 using MySql.Data.MySqlClient;
 using BindingBase;
-using ApiRequests2;
+using MatrixShopApi;
 using MatrixTradeStatusMapping;
 using RegionLookup;
 using Resources2;

@@ -14,7 +14,7 @@ using log4net;
 using System.Reflection;
 using AppState;
 using LoginSupport;
-using RemoteApi.Client2;
+using RemoteApi.AuthorizationCalls;
 using Serialization;
 using Clock;
 using Resources2;

@@ -10,7 +10,7 @@ using App.ProcessLauncher;
 using Clock;
 using Dialogs;
 using LoginSupport;
-using RemoteApi.Client2;
+using RemoteApi.AuthorizationCalls;
 using Resources2;
 using Serialization;
 using Zenmetra.BLL;

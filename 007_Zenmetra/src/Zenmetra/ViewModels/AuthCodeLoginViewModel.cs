@@ -15,7 +15,7 @@ using Newtonsoft.Json;
 using Zenmetra.Common.Models;
 using Clock;
 using Dialogs;
-using RemoteApi.Client2;
+using RemoteApi.AuthorizationCalls;
 using Serialization;
 using LoginSupport;
 using App.ProcessLauncher;

@@ -552,7 +552,7 @@ namespace Zenmetra.ViewModels
                 string text = tradeInfo.StateDesc;
                 // First request: reads the order's current status from the platform before
                 // anything is submitted.
-                ApiResult<string> apiResult = ApiRequests2.ApiRequestBuilder.SendTimestampedRequest(this.LoginInfo.SessionId, this.LoginInfo.ShopType, tradeInfo.CreateTime, tradeInfo.TradeNo);
+                ApiResult<string> apiResult = MatrixShopApi.ApiRequestBuilder.SendTimestampedRequest(this.LoginInfo.SessionId, this.LoginInfo.ShopType, tradeInfo.CreateTime, tradeInfo.TradeNo);
                 if (apiResult.result)
                 {
                     string text2 = (string)Serialization.PayloadDecoder.Decode(apiResult.data);
@@ -567,7 +567,7 @@ namespace Zenmetra.ViewModels
                         // failure row.
                         if (matrixTrades.pay_status.Equals("PAY_FINISH", StringComparison.OrdinalIgnoreCase) && matrixTrades.ship_status.Equals(GetString(83176), StringComparison.OrdinalIgnoreCase))
                         {
-                            ApiResult<string> apiResult2 = ApiRequests2.ApiRequestBuilder.SendEidRequest(this.LoginInfo.SessionId, tradeInfo.CreateTime, tradeInfo.TradeNo, tradeInfo.DlyCorp, tradeInfo.DlyBillNo, this.LoginInfo.ShopType);
+                            ApiResult<string> apiResult2 = MatrixShopApi.ApiRequestBuilder.SendEidRequest(this.LoginInfo.SessionId, tradeInfo.CreateTime, tradeInfo.TradeNo, tradeInfo.DlyCorp, tradeInfo.DlyBillNo, this.LoginInfo.ShopType);
                             if (!apiResult2.result)
                             {
                                 DeliveryMatrixViewModel.log.ErrorFormat("订单 {0} 发货失败 code:{1} msg:{2}", tradeInfo.TradeNo, apiResult2.code, apiResult2.msg);

@@ -204,7 +204,7 @@ namespace Zenmetra.ViewModels
                 return;
             }
 
-            var result = b28Eo2VoNIrYseFDDm5.ZenmetraPurifyApi.PostWithToken(SyncSession.GetSessionKey());
+            var result = PurifyApi.ZenmetraPurifyApi.PostWithToken(SyncSession.GetSessionKey());
 
             if (result.result == true)
             {

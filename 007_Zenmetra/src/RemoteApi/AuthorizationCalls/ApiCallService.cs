@@ -3,7 +3,7 @@ using System.Reflection;
 using Zenmetra.Common.Models;
 using log4net;
 
-namespace RemoteApi.Client2
+namespace RemoteApi.AuthorizationCalls
 {
     internal partial class ApiCallService
     {

@@ -7,7 +7,7 @@ using SignedApi;
 using Zenmetra.Common.Models;
 using Zenmetra.Utility;
 
-namespace ApiRequests2
+namespace MatrixShopApi
 {
     /// <summary>
     /// Matrix-shop calls to the signed vendor backend, built like Api/ApiGateway.ApiRequests2's:

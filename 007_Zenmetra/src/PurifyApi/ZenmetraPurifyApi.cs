@@ -1,7 +1,7 @@
 using log4net;
 using Zenmetra.Common.Models;
 
-namespace b28Eo2VoNIrYseFDDm5
+namespace PurifyApi
 {
     /// <summary>
     /// 打水专属API
