@@ -11,7 +11,7 @@ using Gateway;
 using LoginSupport;
 using Clock;
 using RiskControl;
-using RegionLookup2;
+using RegionNameLookup;
 
 namespace RegionSync
 {
@@ -95,7 +95,7 @@ namespace RegionSync
     }
 }
 
-namespace RegionLookup2
+namespace RegionNameLookup
 {
    static class RegionListExtensions
 	{

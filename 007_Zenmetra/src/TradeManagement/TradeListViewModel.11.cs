@@ -18,7 +18,7 @@ using Zenmetra.ViewModels.MainWindowEvents;
 using Zenmetra.ViewModels.Models;
 using Zenmetra.ViewModels.NavigationEvents;
 using Zenmetra.Views;
-using wdpRRxtnXZl0Kv49AXv;
+using ReportExport;
 using Zenmetra.ViewModels.TradeEditing;
 
 #endregion

@@ -15,7 +15,7 @@ using PrintTools;
 using TemplatePrinting;
 namespace TradeManagement
 {
-    internal partial class TradeListViewModel : ZenmetraViewModel, IButtonMenuHandler, IMainWindowListener, INavigationListener, Zenmetra.ViewModels.TradeEditing.ITradeEditor, wdpRRxtnXZl0Kv49AXv.IReportExporter
+    internal partial class TradeListViewModel : ZenmetraViewModel, IButtonMenuHandler, IMainWindowListener, INavigationListener, Zenmetra.ViewModels.TradeEditing.ITradeEditor, ReportExport.IReportExporter
     {
 
         #region 按钮事件

@@ -20,7 +20,7 @@ namespace TradeManagement
         Zenmetra.ViewModels.MainWindowEvents.IMainWindowListener,
         Zenmetra.ViewModels.NavigationEvents.INavigationListener,
         Zenmetra.ViewModels.TradeEditing.ITradeEditor,
-        wdpRRxtnXZl0Kv49AXv.IReportExporter
+        ReportExport.IReportExporter
     {
         #region 发货信息相关
         /// <summary>

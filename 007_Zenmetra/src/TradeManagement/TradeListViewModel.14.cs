@@ -26,7 +26,7 @@ using ShopDeliveryBillExport;
 
 namespace TradeManagement
 {
-    partial class TradeListViewModel : Zenmetra.ViewModels.ZenmetraViewModel, IButtonMenuHandler, IMainWindowListener, INavigationListener, ITradeEditor, wdpRRxtnXZl0Kv49AXv.IReportExporter
+    partial class TradeListViewModel : Zenmetra.ViewModels.ZenmetraViewModel, IButtonMenuHandler, IMainWindowListener, INavigationListener, ITradeEditor, ReportExport.IReportExporter
     {
         private void PreviewPrintShipBill()
         {

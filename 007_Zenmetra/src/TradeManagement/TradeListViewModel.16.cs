@@ -15,7 +15,7 @@ using Zenmetra.ViewModels.Models;
 using Zenmetra.ViewModels.NavigationEvents;
 namespace TradeManagement
 {
-    internal partial class TradeListViewModel : ZenmetraViewModel, IButtonMenuHandler, IMainWindowListener, INavigationListener, Zenmetra.ViewModels.TradeEditing.ITradeEditor, wdpRRxtnXZl0Kv49AXv.IReportExporter
+    internal partial class TradeListViewModel : ZenmetraViewModel, IButtonMenuHandler, IMainWindowListener, INavigationListener, Zenmetra.ViewModels.TradeEditing.ITradeEditor, ReportExport.IReportExporter
     {
         private static Func<LoginInfo, bool> loginFilter;
         private static Func<TradeInfo, int> tradeCountSelector;

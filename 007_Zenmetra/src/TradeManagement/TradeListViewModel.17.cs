@@ -6,7 +6,7 @@ using System.Threading.Tasks;
 using System.Windows;
 
 namespace TradeManagement {
-    internal partial class TradeListViewModel : Zenmetra.ViewModels.ZenmetraViewModel, Zenmetra.ViewModels.ButtonCommands.IButtonMenuHandler, Zenmetra.ViewModels.MainWindowEvents.IMainWindowListener, Zenmetra.ViewModels.NavigationEvents.INavigationListener, Zenmetra.ViewModels.TradeEditing.ITradeEditor, wdpRRxtnXZl0Kv49AXv.IReportExporter {
+    internal partial class TradeListViewModel : Zenmetra.ViewModels.ZenmetraViewModel, Zenmetra.ViewModels.ButtonCommands.IButtonMenuHandler, Zenmetra.ViewModels.MainWindowEvents.IMainWindowListener, Zenmetra.ViewModels.NavigationEvents.INavigationListener, Zenmetra.ViewModels.TradeEditing.ITradeEditor, ReportExport.IReportExporter {
         private static Func<Zenmetra.Models.TradeInfo, bool> cachedFirstItemFilter, cachedFirstUnfilledFilter, cachedActiveItemFilter, cachedPendingItemFilter, cachedDuplicateFilter;
         private static Func<string, Zenmetra.Models.TradeInfo, string> cachedBillNoJoiner;
         [MethodImpl(MethodImplOptions.NoInlining)]

@@ -11,7 +11,7 @@ namespace TradeManagement {
     using Zenmetra.ViewModels;
     using Zenmetra.Views;
 
-    internal partial class TradeListViewModel : Zenmetra.ViewModels.ZenmetraViewModel, Zenmetra.ViewModels.ButtonCommands.IButtonMenuHandler, Zenmetra.ViewModels.MainWindowEvents.IMainWindowListener, Zenmetra.ViewModels.NavigationEvents.INavigationListener, Zenmetra.ViewModels.TradeEditing.ITradeEditor, wdpRRxtnXZl0Kv49AXv.IReportExporter {
+    internal partial class TradeListViewModel : Zenmetra.ViewModels.ZenmetraViewModel, Zenmetra.ViewModels.ButtonCommands.IButtonMenuHandler, Zenmetra.ViewModels.MainWindowEvents.IMainWindowListener, Zenmetra.ViewModels.NavigationEvents.INavigationListener, Zenmetra.ViewModels.TradeEditing.ITradeEditor, ReportExport.IReportExporter {
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void ProcessCheckedTrades(DevExpress.Xpf.Grid.GridControl grid) {

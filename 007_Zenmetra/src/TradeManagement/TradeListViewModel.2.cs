@@ -11,7 +11,7 @@ namespace TradeManagement
                            Zenmetra.ViewModels.MainWindowEvents.IMainWindowListener,
                            Zenmetra.ViewModels.NavigationEvents.INavigationListener,
                            Zenmetra.ViewModels.TradeEditing.ITradeEditor,
-                           wdpRRxtnXZl0Kv49AXv.IReportExporter
+                           ReportExport.IReportExporter
     {
         /// <summary>
         /// Backing fields for the trade list commands. Each starts null, so a control bound to one

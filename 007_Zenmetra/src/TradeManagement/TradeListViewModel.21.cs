@@ -20,7 +20,7 @@ namespace TradeManagement
         IMainWindowListener,
         INavigationListener,
         Zenmetra.ViewModels.TradeEditing.ITradeEditor,
-        wdpRRxtnXZl0Kv49AXv.IReportExporter
+        ReportExport.IReportExporter
     {
 
         [MethodImpl(MethodImplOptions.NoInlining)]

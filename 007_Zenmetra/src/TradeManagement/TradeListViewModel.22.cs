@@ -13,12 +13,12 @@ using Zenmetra.ViewModels.ButtonCommands;
 using Zenmetra.ViewModels.MainWindowEvents;
 using Zenmetra.ViewModels.NavigationEvents;
 using Zenmetra.Views;
-using wdpRRxtnXZl0Kv49AXv;
+using ReportExport;
 using Zenmetra.ViewModels.TradeEditing;
 
 namespace TradeManagement
 {
-    partial class TradeListViewModel : ZenmetraViewModel, IButtonMenuHandler, IMainWindowListener, INavigationListener, ITradeEditor, wdpRRxtnXZl0Kv49AXv.IReportExporter
+    partial class TradeListViewModel : ZenmetraViewModel, IButtonMenuHandler, IMainWindowListener, INavigationListener, ITradeEditor, ReportExport.IReportExporter
     {
 
         #region Commands

@@ -13,7 +13,7 @@ using Zenmetra.ViewModels;
 using Zenmetra.Views;
 
 namespace TradeManagement {
-    internal partial class TradeListViewModel : ZenmetraViewModel, Zenmetra.ViewModels.ButtonCommands.IButtonMenuHandler, Zenmetra.ViewModels.MainWindowEvents.IMainWindowListener, Zenmetra.ViewModels.NavigationEvents.INavigationListener, Zenmetra.ViewModels.TradeEditing.ITradeEditor, wdpRRxtnXZl0Kv49AXv.IReportExporter {
+    internal partial class TradeListViewModel : ZenmetraViewModel, Zenmetra.ViewModels.ButtonCommands.IButtonMenuHandler, Zenmetra.ViewModels.MainWindowEvents.IMainWindowListener, Zenmetra.ViewModels.NavigationEvents.INavigationListener, Zenmetra.ViewModels.TradeEditing.ITradeEditor, ReportExport.IReportExporter {
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void HandleCellValueChanged(object sender, CellValueChangedEventArgs e) {
             TradeEditState state = new TradeEditState();

@@ -13,7 +13,7 @@ namespace TradeManagement
         Zenmetra.ViewModels.MainWindowEvents.IMainWindowListener,
         Zenmetra.ViewModels.NavigationEvents.INavigationListener,
         Zenmetra.ViewModels.TradeEditing.ITradeEditor,
-        wdpRRxtnXZl0Kv49AXv.IReportExporter
+        ReportExport.IReportExporter
     {
 
         private void HandleGridCellEdit(object parameter, EditorEventArgs e)

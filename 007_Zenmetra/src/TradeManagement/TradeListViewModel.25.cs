@@ -5,7 +5,7 @@ namespace TradeManagement
         Zenmetra.ViewModels.MainWindowEvents.IMainWindowListener, 
         Zenmetra.ViewModels.NavigationEvents.INavigationListener, 
         Zenmetra.ViewModels.TradeEditing.ITradeEditor, 
-        wdpRRxtnXZl0Kv49AXv.IReportExporter
+        ReportExport.IReportExporter
     {
 		private static System.Predicate<Zenmetra.Models.UserDlyFormsInfo> dlyFormMatcher;
         /// <summary>

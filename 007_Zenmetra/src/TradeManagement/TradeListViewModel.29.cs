@@ -10,7 +10,7 @@ namespace TradeManagement
         Zenmetra.ViewModels.MainWindowEvents.IMainWindowListener,
         Zenmetra.ViewModels.NavigationEvents.INavigationListener,
         Zenmetra.ViewModels.TradeEditing.ITradeEditor,
-        wdpRRxtnXZl0Kv49AXv.IReportExporter
+        ReportExport.IReportExporter
     {
         private static Func<LoginInfo, int> loginCountSelector;
         #region Private Method

@@ -13,7 +13,7 @@ namespace TradeManagement
     using Persistence;
     using Resources2;
     using Zenmetra.ViewModels.TradeEditing;
-    using wdpRRxtnXZl0Kv49AXv;
+    using ReportExport;
 
     internal partial class TradeListViewModel : ZenmetraViewModel, IButtonMenuHandler, IMainWindowListener, INavigationListener, ITradeEditor, IReportExporter
     {

@@ -11,7 +11,7 @@ using Zenmetra.ViewModels.TradeEditing;
 
 namespace TradeManagement
 {
-    internal partial class TradeListViewModel : Zenmetra.ViewModels.ZenmetraViewModel, IButtonMenuHandler, IMainWindowListener, INavigationListener, ITradeEditor, wdpRRxtnXZl0Kv49AXv.IReportExporter
+    internal partial class TradeListViewModel : Zenmetra.ViewModels.ZenmetraViewModel, IButtonMenuHandler, IMainWindowListener, INavigationListener, ITradeEditor, ReportExport.IReportExporter
     {
         private static Func<Zenmetra.ViewModels.LoginInfo, int> loginSortKey;
         private void RefreshTradeCount(MainLeftNavItem navItem)

@@ -9,7 +9,7 @@ namespace TradeManagement
     internal partial class TradeListViewModel : Zenmetra.ViewModels.ZenmetraViewModel,
         Zenmetra.ViewModels.ButtonCommands.IButtonMenuHandler, Zenmetra.ViewModels.MainWindowEvents.IMainWindowListener,
         Zenmetra.ViewModels.NavigationEvents.INavigationListener, Zenmetra.ViewModels.TradeEditing.ITradeEditor,
-        wdpRRxtnXZl0Kv49AXv.IReportExporter
+        ReportExport.IReportExporter
     {
         private void ShowTimedMessage(string txt)
         {

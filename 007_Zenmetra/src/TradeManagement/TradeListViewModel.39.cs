@@ -13,7 +13,7 @@ using Zenmetra.ViewModels.ButtonCommands;
 using Zenmetra.ViewModels.MainWindowEvents;
 using Zenmetra.ViewModels.NavigationEvents;
 using Zenmetra.ViewModels.TradeEditing;
-using wdpRRxtnXZl0Kv49AXv;
+using ReportExport;
 using Resources2;
 using System.Windows.Threading;
 using Zenmetra.BLL;

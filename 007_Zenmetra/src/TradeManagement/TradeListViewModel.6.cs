@@ -18,7 +18,7 @@ namespace TradeManagement
         , Zenmetra.ViewModels.MainWindowEvents.IMainWindowListener
         , Zenmetra.ViewModels.NavigationEvents.INavigationListener
         , Zenmetra.ViewModels.TradeEditing.ITradeEditor
-        , wdpRRxtnXZl0Kv49AXv.IReportExporter
+        , ReportExport.IReportExporter
     {
         private static System.EventHandler<Zenmetra.Controller.PrintController.CNPrintEventArgs> cnPrintHandler;
         public void InitializeView()

@@ -14,7 +14,7 @@ using Zenmetra.ViewModels.ButtonCommands;
 using Zenmetra.ViewModels.MainWindowEvents;
 using Zenmetra.ViewModels.NavigationEvents;
 using Zenmetra.ViewModels.TradeEditing;
-using wdpRRxtnXZl0Kv49AXv;
+using ReportExport;
 
 namespace TradeManagement
 {

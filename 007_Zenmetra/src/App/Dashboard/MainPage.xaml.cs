@@ -9,7 +9,7 @@ using Zenmetra.Models;
 using Zenmetra.Utility;
 using Zenmetra.ViewModels;
 using Zenmetra.ViewModels.NavigationEvents;
-using wdpRRxtnXZl0Kv49AXv;
+using ReportExport;
 using Views = Zenmetra.Views;
 
 namespace App.Dashboard {

@@ -157,7 +157,7 @@ namespace App.Dashboard
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static void InvokeExportReport(object c)
         {
-            ((wdpRRxtnXZl0Kv49AXv.IReportExporter)c).ExportReport();
+            ((ReportExport.IReportExporter)c).ExportReport();
         }
 
         /// <summary>

@@ -17,7 +17,7 @@ using Zenmetra.Utility;
 namespace Zenmetra.ViewModels
 {
     public partial class ThreePlTradeViewModel : ZenmetraViewModel, ButtonCommands.IButtonMenuHandler, MainWindowEvents.IMainWindowListener
-        , Zenmetra.ViewModels.TradeEditing.ITradeEditor, wdpRRxtnXZl0Kv49AXv.IReportExporter
+        , Zenmetra.ViewModels.TradeEditing.ITradeEditor, ReportExport.IReportExporter
     {
         /// <summary>
         /// Warmup runs first, before the logger and the service objects are created. A static

@@ -16,7 +16,7 @@ using Zenmetra.Utility;
 
 namespace Zenmetra.ViewModels
 {
-    public partial class ThreePlTradeViewModel : ZenmetraViewModel, ButtonCommands.IButtonMenuHandler, MainWindowEvents.IMainWindowListener, Zenmetra.ViewModels.TradeEditing.ITradeEditor, wdpRRxtnXZl0Kv49AXv.IReportExporter
+    public partial class ThreePlTradeViewModel : ZenmetraViewModel, ButtonCommands.IButtonMenuHandler, MainWindowEvents.IMainWindowListener, Zenmetra.ViewModels.TradeEditing.ITradeEditor, ReportExport.IReportExporter
     {
         private static readonly ILog logger = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
         /// <summary>

@@ -1,4 +1,4 @@
-namespace wdpRRxtnXZl0Kv49AXv
+namespace ReportExport
 {
     internal interface IReportExporter
     {

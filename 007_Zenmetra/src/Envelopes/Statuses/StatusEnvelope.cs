@@ -1,4 +1,4 @@
-namespace Envelopes.Status2
+namespace Envelopes.Statuses
 {
     internal class StatusEnvelope : EnvelopeBase
     {

@@ -1,10 +1,10 @@
 using System.Windows;
 using System.IO;
 using System.Windows.Media.Imaging;
-using UOh7OXpBDMo32nt7WSQ;
+using BitmapConversion;
 using System.Windows.Media; 
 
-namespace UOh7OXpBDMo32nt7WSQ
+namespace BitmapConversion
 {
     /// <summary>
     /// Converts a WPF bitmap into a GDI+ Bitmap by encoding it as BMP in memory and reading it
