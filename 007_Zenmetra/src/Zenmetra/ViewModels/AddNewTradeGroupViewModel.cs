@@ -862,14 +862,14 @@ namespace Zenmetra.ViewModels
                                    where filter.ParentId == 0
                                    select filter)
             {
-                PropertyNodeItem PropertyNodeItem1 = new PropertyNodeItem();
-                PropertyNodeItem1.DisplayName = filter.GroupName;
-                PropertyNodeItem1.Parent = null;
-                PropertyNodeItem1.Tag = filter;
-                FilterLabels.Add(PropertyNodeItem1);
+                PropertyNodeItem rootItem = new PropertyNodeItem();
+                rootItem.DisplayName = filter.GroupName;
+                rootItem.Parent = null;
+                rootItem.Tag = filter;
+                FilterLabels.Add(rootItem);
 
                 //递归添加子节点进去
-                AddChildLabels(filterList, PropertyNodeItem1);
+                AddChildLabels(filterList, rootItem);
             }
 
             // Group id 0 selects the first node, or leaves the selection unchanged when the list

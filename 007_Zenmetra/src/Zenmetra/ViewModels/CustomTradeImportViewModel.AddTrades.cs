@@ -54,9 +54,9 @@ namespace Zenmetra.ViewModels
                     MessageBox.Show("请输入收件人地址！");
                     return;
                 }
-                // Passes unless every row satisfies HasContent. An empty ImportModels makes All
+                // Passes unless every row satisfies IsGoodsNameBlank. An empty ImportModels makes All
                 // return true, so it stops here.
-                bool flag5 = !ImportModels.All(HasContent);
+                bool flag5 = !ImportModels.All(IsGoodsNameBlank);
                 if (flag5 != true)
                 {
                     MessageBox.Show("请选择货品！");
@@ -98,7 +98,7 @@ namespace Zenmetra.ViewModels
                     // on the importer so each goods row can be tied to it.
                     importer.tradeId = TradeBll.Add(holder.trade);
                     holder.trade.Orders = new List<OrderInfo>();
-                    IEnumerable<ImportModel> items = ImportModels.Where(IsMissing);
+                    IEnumerable<ImportModel> items = ImportModels.Where(IsGoodsRow);
                     importer.index = 1;
                     items.ForEach(importer.ImportGoodsRow);
                 }
@@ -124,7 +124,7 @@ namespace Zenmetra.ViewModels
                         holder.trade.TradeNo = Guid.NewGuid().ToString();
                         helpers.tradeId = TradeBll.Add(holder.trade);
                         holder.trade.Orders = new List<OrderInfo>();
-                        IEnumerable<ImportModel> items = ImportModels.Where(IsBlank2);
+                        IEnumerable<ImportModel> items = ImportModels.Where(HasGoodsName);
                         // Row numbering restarts at 1 for every trade in the batch.
                         helpers.index = 1;
                         items.ForEach(helpers.ProcessOrder);
@@ -183,7 +183,7 @@ namespace Zenmetra.ViewModels
                     MessageBox.Show("请输入收件人地址！");
                     return;
                 }
-                bool flag5 = !ImportModels.All(HasData);
+                bool flag5 = !ImportModels.All(IsGoodsNameEmpty);
                 if (flag5 != true)
                 {
                     MessageBox.Show("请选择货品！");
@@ -228,7 +228,7 @@ namespace Zenmetra.ViewModels
                     importer.Context = context;
                     importer.tradeId = TradeBll.Add(context.trade);
                     context.trade.Orders = new List<OrderInfo>();
-                    IEnumerable<ImportModel> items = ImportModels.Where(IsEmpty);
+                    IEnumerable<ImportModel> items = ImportModels.Where(IsNamedRow);
                     importer.index = 1;
                     items.ForEach(importer.ImportGoodsRowSplit);
                 }
@@ -251,7 +251,7 @@ namespace Zenmetra.ViewModels
                         context.trade.TradeNo = Guid.NewGuid().ToString();
                         importer.tradeId = TradeBll.Add(context.trade);
                         context.trade.Orders = new List<OrderInfo>();
-                        IEnumerable<ImportModel> items = ImportModels.Where(HasNoData);
+                        IEnumerable<ImportModel> items = ImportModels.Where(IsFilledRow);
                         importer.index = 1;
                         items.ForEach(importer.ImportGoodsRowAlt);
                     }

@@ -258,7 +258,7 @@ namespace Zenmetra.ViewModels
 
 		void StartImport(List<ComBoxEditData> cols, string templateName, string from, int titleRowIndex, string sheetName, bool isCsv)
 		{
-			var context = new ApiCallSites();
+			var context = new TemplateImportContext();
 			context.cols = cols;
 			context.templateName = templateName;
 			context.from = from;

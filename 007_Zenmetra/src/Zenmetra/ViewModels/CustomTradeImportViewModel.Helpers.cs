@@ -13,7 +13,7 @@ namespace Zenmetra.ViewModels
     // The closure fields and one-line wrappers that the numbered pieces of this class use.
     partial class CustomTradeImportViewModel
     {
-        private sealed partial class ApiCallSites
+        private sealed partial class TemplateImportContext
         {
             public List<ComBoxEditData> cols;
             public string templateName;

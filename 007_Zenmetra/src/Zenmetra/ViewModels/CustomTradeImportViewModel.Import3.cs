@@ -10,7 +10,7 @@ namespace Zenmetra.ViewModels
     {
         private bool IsBusy { set { SetImportState(value ? 1 : 0); } }
 
-        private string StatusMSG { set { SetStatus2(value); } }
+        private string StatusMSG { set { SetStatusT(value); } }
 
         private static class Languag
         {

@@ -7,15 +7,14 @@ namespace Zenmetra.ViewModels
 {
 	public partial class CustomTradeImportViewModel : ZenmetraViewModel
 	{
-		private sealed partial class ApiCallSites
+		private sealed partial class TemplateImportContext
 		{
 			private sealed partial class TradeNoCapture
 			{
-				public bool IsMatch2(TradeInfo c)
+				public bool MatchesTradeNo(TradeInfo c)
 				{
 					// Ordinal, case-sensitive comparison; a null TradeNo throws here.
-					bool d = c.TradeNo.Equals((string)tradeNo);
-					return d;
+					return c.TradeNo.Equals(tradeNo);
 				}
 			}
 		}
@@ -54,7 +53,7 @@ namespace Zenmetra.ViewModels
 			{
 				var result = TradeBll.Add(Owner.TradeTList.ToList());
 				waitWin.ViewModel.SetMsg(global::Resources2.ResourceLookup.GetString2(338232));
-				Owner.SetStatus2(string.Format(global::Resources2.ResourceLookup.GetString2(338250),
+				Owner.SetStatusT(string.Format(global::Resources2.ResourceLookup.GetString2(338250),
 					Owner.TradeTList.Count,
 					result.Item1,
 					result.Item2));

@@ -41,7 +41,7 @@ namespace Zenmetra.ViewModels
                 ImportContext context = new ImportContext();
                 context.Owner = this;
                 SetImportState(2);
-                SetStatus2("正在读取解析文件中的数据...");
+                SetStatusT("正在读取解析文件中的数据...");
                 context.waitWin = new ProgressWindow("正在读取文件，请稍后....");
                 context.waitWin.Show();
                 Action action = new Action(context.RunTListImport);
@@ -93,7 +93,7 @@ namespace Zenmetra.ViewModels
             }
         }
 
-        private void SetStatus2(Object c)
+        private void SetStatusT(Object c)
         {
             // A null argument throws here.
             StatusT = c.ToString();
@@ -104,33 +104,33 @@ namespace Zenmetra.ViewModels
             InvokeHandler(GetResourceText(231168), SelectedIndex.ToString());
         }
 
-        private static bool HasContent(object item)
+        private static bool IsGoodsNameBlank(object item)
         {
             // True when the goods name is blank.
             return IsBlank(GetImportModelGoodsName(item));
         }
 
-        private static bool IsBlank2(object item)
+        private static bool HasGoodsName(object item)
         {
             return !IsBlank(GetImportModelGoodsName(item));
         }
 
-        private static bool IsMissing(object item)
+        private static bool IsGoodsRow(object item)
         {
             return !IsBlank(GetImportModelGoodsName(item));
         }
 
-        private static bool HasData(object item)
+        private static bool IsGoodsNameEmpty(object item)
         {
             return IsBlank(GetImportModelGoodsName(item));
         }
 
-        private static bool HasNoData(object item)
+        private static bool IsFilledRow(object item)
         {
             return !IsBlank(GetImportModelGoodsName(item));
         }
 
-        private static bool IsEmpty(object item)
+        private static bool IsNamedRow(object item)
         {
             return !IsBlank(GetImportModelGoodsName(item));
         }

@@ -26,7 +26,7 @@ namespace Zenmetra.ViewModels
             try
             {
                 SetImportState(1);
-                SetStatus2(GetResourceText(232500));
+                SetStatusT(GetResourceText(232500));
                 GoodsShortNameViewModel.SleepThread(1000);
                 using (FileStream orderStream = new FileStream(OrderTFilePath, FileMode.Open, FileAccess.Read))
                 {
@@ -84,7 +84,7 @@ namespace Zenmetra.ViewModels
                             {
                                 message = (string)FormatStringWithArray(GetResourceText(232526), new object[0]);
                                 ShowMessageBoxWithOwner(ShopLogin.LoginFlow.GetMainWindow(), message, GetResourceText(110746), MessageBoxButton.OK, MessageBoxImage.Exclamation);
-                                SetStatus2(message);
+                                SetStatusT(message);
                                 SetImportState(0);
                                 return;
                             }
@@ -93,14 +93,14 @@ namespace Zenmetra.ViewModels
                             {
                                 message = (string)FormatStringWithArray(GetResourceText(232546), new object[0]);
                                 ShowMessageBoxWithOwner(ShopLogin.LoginFlow.GetMainWindow(), message, GetResourceText(110746), MessageBoxButton.OK, MessageBoxImage.Exclamation);
-                                SetStatus2(message);
+                                SetStatusT(message);
                                 SetImportState(0);
                             }
                             string tradeNo = (string)TextUtilities2.TextHelpers.TrimString(fields[tradeNoColumn]);
                             if (GoodsShortNameViewModel.IsNullOrEmptyString(tradeNo))
                             {
                                 ShowMessageBoxWithOwner(ShopLogin.LoginFlow.GetMainWindow(), GetResourceText(232590), GetResourceText(110746), MessageBoxButton.OK, MessageBoxImage.Question);
-                                SetStatus2(GetResourceText(232590));
+                                SetStatusT(GetResourceText(232590));
                                 SetImportState(0);
                                 return;
                             }
@@ -127,7 +127,7 @@ namespace Zenmetra.ViewModels
                             // removes it. The list is non-empty here, so the message is at least
                             // two characters long.
                             ShowMessageBoxWithOwner(ShopLogin.LoginFlow.GetMainWindow(), FormatStringWithArg(GetResourceText(232624), SubstringAt(message, 0, TextUtilities2.TextHelpers.GetStringLength(message) - 1)), GetResourceText(110746), MessageBoxButton.OK, MessageBoxImage.Question);
-                            SetStatus2(GetResourceText(232662));
+                            SetStatusT(GetResourceText(232662));
                             SetImportState(0);
                             return;
                         }
@@ -139,7 +139,7 @@ namespace Zenmetra.ViewModels
                         // lineIndex is zero-based with the header at 0, so adding 1 gives the
                         // file's line number. A failure on the third physical line reports 3.
                         ShowMessageBoxWithOwner(ShopLogin.LoginFlow.GetMainWindow(), FormatStringWithArg(GetResourceText(232706), lineIndex + 1), GetResourceText(110746), MessageBoxButton.OK, MessageBoxImage.Question);
-                        SetStatus2(GetResourceText(232742));
+                        SetStatusT(GetResourceText(232742));
                         SetImportState(0);
                         return;
                     }
@@ -150,7 +150,7 @@ namespace Zenmetra.ViewModels
                     TradeInfo trade = null;
                     OrderInfo order = null;
                     List<OrderInfo> orders = null;
-                    SetStatus2(FormatStringWithArg(GetResourceText(232764), TradeManagement.TradeListViewModel.GetStringListCount(tradeNos)));
+                    SetStatusT(FormatStringWithArg(GetResourceText(232764), TradeManagement.TradeListViewModel.GetStringListCount(tradeNos)));
                     lineIndex = 0;
                     int tradeIndex = 1;
                     // The second pass rereads the order file from its first line, header included.
@@ -169,7 +169,7 @@ namespace Zenmetra.ViewModels
                             {
                                 message = (string)FormatStringWithArray(GetResourceText(232526), new object[0]);
                                 ShowMessageBoxWithOwner(ShopLogin.LoginFlow.GetMainWindow(), message, GetResourceText(110746), MessageBoxButton.OK, MessageBoxImage.Exclamation);
-                                SetStatus2(message);
+                                SetStatusT(message);
                                 SetImportState(0);
                                 return;
                             }
@@ -231,7 +231,7 @@ namespace Zenmetra.ViewModels
                                         {
                                             message = (string)FormatStringWithArray(GetResourceText(232526), new object[0]);
                                             ShowMessageBoxWithOwner(ShopLogin.LoginFlow.GetMainWindow(), message, GetResourceText(110746), MessageBoxButton.OK, MessageBoxImage.Exclamation);
-                                            SetStatus2(message);
+                                            SetStatusT(message);
                                             SetImportState(0);
                                             return;
                                         }
@@ -272,7 +272,7 @@ namespace Zenmetra.ViewModels
                                         // the line number in the item file.
                                         message = (string)FormatStringWithTwoArgs(GetResourceText(232792), itemLineIndex + 1, GetExceptionMessage(ex));
                                         ShowMessageBoxWithOwner(ShopLogin.LoginFlow.GetMainWindow(), message, GetResourceText(110746), MessageBoxButton.OK, MessageBoxImage.Exclamation);
-                                        SetStatus2(message);
+                                        SetStatusT(message);
                                         SetImportState(0);
                                         return;
                                     }
@@ -287,13 +287,13 @@ namespace Zenmetra.ViewModels
                             // The progress value only ever increases here and is expected to reach
                             // ProgressBarTMaximum after the last row.
                             ProgressBarTValue += 1;
-                            SetStatus2(FormatStringWithTwoArgs(GetResourceText(232836), tradeIndex, TradeManagement.TradeListViewModel.GetStringListCount(tradeNos)));
+                            SetStatusT(FormatStringWithTwoArgs(GetResourceText(232836), tradeIndex, TradeManagement.TradeListViewModel.GetStringListCount(tradeNos)));
                         }
                         catch (Exception ex)
                         {
                             message = (string)FormatStringWithTwoArgs(GetResourceText(232868), lineIndex + 1, GetExceptionMessage(ex));
                             ShowMessageBoxWithOwner(ShopLogin.LoginFlow.GetMainWindow(), message, GetResourceText(110746), MessageBoxButton.OK, MessageBoxImage.Exclamation);
-                            SetStatus2(message);
+                            SetStatusT(message);
                             SetImportState(0);
                             return;
                         }
@@ -304,7 +304,7 @@ namespace Zenmetra.ViewModels
                         TradeTList.Add(trade);
                     }
                     CloseReader(reader);
-                    SetStatus2(FormatStringWithThreeArgs(GetResourceText(232908), TradeManagement.TradeListViewModel.GetStringListCount(tradeNos), TradeManagement.TradeListViewModel.GetStringListCount(tradeNos), GetTradeInfoCount(TradeTList)));
+                    SetStatusT(FormatStringWithThreeArgs(GetResourceText(232908), TradeManagement.TradeListViewModel.GetStringListCount(tradeNos), TradeManagement.TradeListViewModel.GetStringListCount(tradeNos), GetTradeInfoCount(TradeTList)));
                     SetImportState(0);
                 }
             }

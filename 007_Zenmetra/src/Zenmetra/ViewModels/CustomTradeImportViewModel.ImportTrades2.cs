@@ -26,7 +26,7 @@ namespace Zenmetra.ViewModels
             try
             {
                 SetImportState(1);
-                SetStatus2(GetResourceText(232500));
+                SetStatusT(GetResourceText(232500));
 
                 #region 获取Excel中的数据
                 System.Threading.Thread.Sleep(1000);
@@ -80,7 +80,7 @@ namespace Zenmetra.ViewModels
                             {
                                 message = (string)Application.Current.FindResource("CSVParseError");
                                 MessageBox.Show(Application.Current.MainWindow, message, (string)Application.Current.FindResource("ErrorMsgBoxTitle"), MessageBoxButton.OK, MessageBoxImage.Warning);
-                                SetStatus2(message);
+                                SetStatusT(message);
                                 SetImportState(0);
                                 return;
                             }
@@ -91,7 +91,7 @@ namespace Zenmetra.ViewModels
                             if (GoodsShortNameViewModel.IsNullOrEmptyString(tradeNo))
                             {
                                 MessageBox.Show(Application.Current.MainWindow, (string)Application.Current.FindResource("TradenoNullMsg"), (string)Application.Current.FindResource("ErrorMsgBoxTitle"), MessageBoxButton.OK, MessageBoxImage.Question);
-                                SetStatus2((string)Application.Current.FindResource("TradenoNullMsg"));
+                                SetStatusT((string)Application.Current.FindResource("TradenoNullMsg"));
                                 SetImportState(0);
                                 return;
                             }
@@ -126,7 +126,7 @@ namespace Zenmetra.ViewModels
                             }
 
                             MessageBox.Show(Application.Current.MainWindow, string.Format((string)Application.Current.FindResource("TradenoRepeatMsg"), message.Substring(0, message.Length - 1)), (string)Application.Current.FindResource("ErrorMsgBoxTitle"), MessageBoxButton.OK, MessageBoxImage.Question);
-                            SetStatus2((string)Application.Current.FindResource("TradenoRepeatMsg"));
+                            SetStatusT((string)Application.Current.FindResource("TradenoRepeatMsg"));
                             SetImportState(0);
                             return;
                         }
@@ -136,7 +136,7 @@ namespace Zenmetra.ViewModels
                     catch (Exception)
                     {
                         MessageBox.Show(Application.Current.MainWindow, string.Format((string)Application.Current.FindResource("ReadFileError"), (excelRowCount + 1)), (string)Application.Current.FindResource("ErrorMsgBoxTitle"), MessageBoxButton.OK, MessageBoxImage.Question);
-                        SetStatus2((string)Application.Current.FindResource("CSVContentError"));
+                        SetStatusT((string)Application.Current.FindResource("CSVContentError"));
                         SetImportState(0);
                         return;
                     }
@@ -149,7 +149,7 @@ namespace Zenmetra.ViewModels
                     Zenmetra.Models.TradeInfo tradeInfo = null;
                     Zenmetra.Models.OrderInfo orderInfo = null;
                     List<Zenmetra.Models.OrderInfo> orderInfoList = null;
-                    SetStatus2(string.Format((string)Application.Current.FindResource("StartImport"), tradeNoSampleList.Count));
+                    SetStatusT(string.Format((string)Application.Current.FindResource("StartImport"), tradeNoSampleList.Count));
                     // Reset so the second pass skips the header line again and reports the same
                     // 1-based line numbers.
                     excelRowCount = 0;
@@ -171,7 +171,7 @@ namespace Zenmetra.ViewModels
                             {
                                 message = (string)Application.Current.FindResource("CSVParseError");
                                 MessageBox.Show(Application.Current.MainWindow, message, (string)Application.Current.FindResource("ErrorMsgBoxTitle"), MessageBoxButton.OK, MessageBoxImage.Warning);
-                                SetStatus2(message);
+                                SetStatusT(message);
                                 SetImportState(0);
                                 return;
                             }
@@ -235,7 +235,7 @@ namespace Zenmetra.ViewModels
                                         {
                                             message = (string)Application.Current.FindResource("CSVParseError");
                                             MessageBox.Show(Application.Current.MainWindow, message, (string)Application.Current.FindResource("ErrorMsgBoxTitle"), MessageBoxButton.OK, MessageBoxImage.Warning);
-                                            SetStatus2(message);
+                                            SetStatusT(message);
                                             SetImportState(0);
                                             return;
                                         }
@@ -279,7 +279,7 @@ namespace Zenmetra.ViewModels
                                         // in the goods-line file, header included.
                                         message = string.Format((string)GetResourceText(232792), (itemRowCount + 1), ex.Message);
                                         MessageBox.Show(Application.Current.MainWindow, message, (string)Application.Current.FindResource("ErrorMsgBoxTitle"), MessageBoxButton.OK, MessageBoxImage.Warning);
-                                        SetStatus2(message);
+                                        SetStatusT(message);
                                         SetImportState(0);
                                         return;
                                     }
@@ -294,13 +294,13 @@ namespace Zenmetra.ViewModels
                             #endregion
 
                             ProgressBarTValue += 1;
-                            SetStatus2(string.Format((string)Application.Current.FindResource("ImportComplate"), rowIndex, tradeNoSampleList.Count));
+                            SetStatusT(string.Format((string)Application.Current.FindResource("ImportComplate"), rowIndex, tradeNoSampleList.Count));
                         }
                         catch (Exception ex)
                         {
                             message = string.Format((string)Application.Current.FindResource("ReadFileRowError"), (excelRowCount + 1), ex.Message);
                             MessageBox.Show(Application.Current.MainWindow, message, (string)Application.Current.FindResource("ErrorMsgBoxTitle"), MessageBoxButton.OK, MessageBoxImage.Warning);
-                            SetStatus2(message);
+                            SetStatusT(message);
                             SetImportState(0);
                             return;
                         }
@@ -313,7 +313,7 @@ namespace Zenmetra.ViewModels
                     orderStreamReader.Close();
                     // The number of distinct trade numbers is passed for both of the first two
                     // placeholders.
-                    SetStatus2(string.Format((string)Application.Current.FindResource("ImportComplateMsg"), tradeNoSampleList.Count, tradeNoSampleList.Count, TradeTList.Count));
+                    SetStatusT(string.Format((string)Application.Current.FindResource("ImportComplateMsg"), tradeNoSampleList.Count, tradeNoSampleList.Count, TradeTList.Count));
                     SetImportState(0);
                     #endregion
                 }
@@ -335,7 +335,7 @@ namespace Zenmetra.ViewModels
             return Resources2.ResourceLookup.GetString2(id);
         }
 
-        internal static void NotifyPropertyChanged23(object viewModel, object propertyName)
+        internal static void NotifyPropertyChanged(object viewModel, object propertyName)
         {
             ((CustomTradeImportViewModel)viewModel).RaisePropertyChanged((string)propertyName);
         }

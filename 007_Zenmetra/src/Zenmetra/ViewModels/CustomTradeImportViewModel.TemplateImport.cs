@@ -18,7 +18,7 @@ namespace Zenmetra.ViewModels
 {
     public partial class CustomTradeImportViewModel : ZenmetraViewModel
     {
-        private sealed partial class ApiCallSites
+        private sealed partial class TemplateImportContext
         {
             /// <summary>
             /// A key's position in this array is its case number in MapColumns. Inserting, removing

@@ -361,7 +361,7 @@ namespace Zenmetra.ViewModels
         /// Closing raises the Closing event, where a handler can cancel. Once closed, the same
         /// Window instance cannot be shown again.
         /// </summary>
-        internal static void CloseWindow23(object c)
+        internal static void CloseWindow(object c)
         {
             ((Window)c).Close();
         }

@@ -19,7 +19,7 @@ namespace Zenmetra.ViewModels
             public DeliveryTBAdvanceViewModel Owner;
         }
 
-        private sealed partial class CallSiteCache
+        private sealed partial class DeliveryTaskState
         {
             public DoWorkClosure Outer;
             public int index;

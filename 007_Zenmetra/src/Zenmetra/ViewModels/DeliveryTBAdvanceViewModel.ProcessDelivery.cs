@@ -23,7 +23,7 @@ namespace Zenmetra.ViewModels
 {
     public partial class DeliveryTBAdvanceViewModel : ZenmetraViewModel
     {
-        private sealed partial class CallSiteCache
+        private sealed partial class DeliveryTaskState
         {
             [MethodImpl(MethodImplOptions.NoInlining)]
             public void ProcessDelivery(object o)

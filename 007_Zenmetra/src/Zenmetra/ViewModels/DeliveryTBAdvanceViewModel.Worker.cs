@@ -153,7 +153,7 @@ namespace Zenmetra.ViewModels
             closure.Owner = this;
             try
             {
-                CallSiteCache cache = new CallSiteCache();
+                DeliveryTaskState cache = new DeliveryTaskState();
                 cache.Outer = closure;
                 cache.index = 0;
                 // Each run gets a fresh thread-safe queue holding a snapshot of tradeList for the

@@ -400,18 +400,18 @@ namespace Zenmetra.ViewModels
                     try
                     {
                         string tmp = datePeriodTag.Substring(1);
-                        int addY2DateSpanHours = Convert.ToInt32(tmp);
+                        int totalHours = Convert.ToInt32(tmp);
                         // A zero, negative or unparsable hour count is ignored. In that case the
                         // default seven-day start stays.
-                        if (addY2DateSpanHours > 0)
+                        if (totalHours > 0)
                         {
                             // The saved value is a total span in hours, ending at the restored end
                             // hour. For example, "h30" with end index 3 gives hourSpan 6 and 1
                             // day. Since 6 > 3, the start index is 24-(6-3) = 21, and the day
                             // count becomes 2. That runs from 21:00 two days back to 03:00, which
                             // is 30 hours.
-                            int hourSpan = addY2DateSpanHours % 24;
-                            int addY2DateSpanDays = addY2DateSpanHours / 24;
+                            int hourSpan = totalHours % 24;
+                            int spanDays = totalHours / 24;
 
                             // When the hour part reaches back past midnight, the start hour wraps
                             // to the previous day. In that branch the start index is always
@@ -427,10 +427,10 @@ namespace Zenmetra.ViewModels
 
                             if (FromTimeSelectIndex > ToTimeSelectIndex)
                             {
-                                addY2DateSpanDays++;
+                                spanDays++;
                             }
 
-                            FromDate = this.ToDate.Date.AddDays(addY2DateSpanDays * -1);
+                            FromDate = this.ToDate.Date.AddDays(spanDays * -1);
                             // Only the date is clamped; the hour indices computed above are kept.
                             // A clamped start therefore gives a shorter span than the saved one.
                             if (FromDate < FromDateMinValue)

@@ -173,7 +173,7 @@ namespace Zenmetra.ViewModels
         {
             this.mConfigFile = System.IO.Path.Combine(LoginSupport.ShopLoader.GetShopKey(login), Resources2.ResourceLookup.GetString2(107834));
             this.OrderStatusChangedCommand = new DelegateCommand(this.OnOrderStatusChanged);
-            this.HelpCommand = new DelegateCommand(this.UnsO8TE13bu);
+            this.HelpCommand = new DelegateCommand(this.ShowStatusNote);
             this.DatePeriodChangedCommand = new DelegateCommand(this.OnDatePeriodChanged);
             this.CustomDateCommand = new DelegateCommand(this.OnCustomDate);
             this.EditToDateCommand = new DelegateCommand<DateTime>(this.OnEditToDate);
@@ -919,7 +919,7 @@ namespace Zenmetra.ViewModels
         /// <summary>
         /// 查看状态改变的注释
         /// </summary>
-        private void UnsO8TE13bu()
+        private void ShowStatusNote()
         { 
             StatusNote win = new StatusNote();
             win.ShowDialog();

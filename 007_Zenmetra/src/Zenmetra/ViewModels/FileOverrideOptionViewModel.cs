@@ -17,7 +17,7 @@ namespace Zenmetra.ViewModels
         {
             return Resources2.ResourceLookup.GetString2(c);
         }
-        internal static void NotifyPropertyChanged42(object c, object d)
+        internal static void NotifyPropertyChanged(object c, object d)
         {
             ((FileOverrideOptionViewModel)c).RaisePropertyChanged((string)d);
         }
@@ -25,7 +25,7 @@ namespace Zenmetra.ViewModels
         {
             ((ZenmetraViewModel)c).Title = (string)d;
         }
-        internal static void CloseWindow45(object c)
+        internal static void CloseWindow(object c)
         {
             ((Window)c).Close();
         }
@@ -49,7 +49,7 @@ namespace Zenmetra.ViewModels
                 if (!StringsDiffer(msgInfo, value))
                     return;
                 msgInfo = value;
-                NotifyPropertyChanged42(this, GetLocalizedText(273500));
+                NotifyPropertyChanged(this, GetLocalizedText(273500));
             }
         }
 
@@ -70,7 +70,7 @@ namespace Zenmetra.ViewModels
                 if (isRimand == value)
                     return;
                 isRimand = value;
-                NotifyPropertyChanged42(this, GetLocalizedText(282874));
+                NotifyPropertyChanged(this, GetLocalizedText(282874));
             }
         }
 
@@ -101,7 +101,7 @@ namespace Zenmetra.ViewModels
             // Confirming overrides all when the flag is set and this one otherwise. The option is set
             // before closing so it is in place once the window shuts.
             OverrideOption = IsRimand ? OverrideOption.OverrideAll : OverrideOption.Override;
-            CloseWindow45(win);
+            CloseWindow(win);
         }
 
         /// <summary>
@@ -113,7 +113,7 @@ namespace Zenmetra.ViewModels
             // Cancelling skips all when the flag is set and this one otherwise, again before the
             // window closes.
             OverrideOption = IsRimand ? OverrideOption.SkipAll : OverrideOption.Skip;
-            CloseWindow45(win);
+            CloseWindow(win);
         }
     }
 }

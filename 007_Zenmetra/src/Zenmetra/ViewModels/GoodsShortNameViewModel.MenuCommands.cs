@@ -194,7 +194,7 @@ namespace Zenmetra.ViewModels
             return (string)first != (string)second;
         }
 
-        internal static void NotifyPropertyChanged43(object viewModel, object propertyName)
+        internal static void NotifyPropertyChanged(object viewModel, object propertyName)
         {
             ((GoodsShortNameViewModel)viewModel).RaisePropertyChanged((string)propertyName);
         }

@@ -359,7 +359,7 @@ namespace Zenmetra.ViewModels
                 // The name passed here must match the property name exactly. WPF bindings only
                 // refresh on a matching name, so renaming the property means updating this string
                 // too.
-                NotifyPropertyChanged43(this,"PopPicUrl");
+                NotifyPropertyChanged(this,"PopPicUrl");
             }
         }
 
@@ -382,7 +382,7 @@ namespace Zenmetra.ViewModels
                     return;
                 }
                 openFlag = value;
-                NotifyPropertyChanged43(this,"IsOpen");
+                NotifyPropertyChanged(this,"IsOpen");
             }
         }
 
@@ -402,7 +402,7 @@ namespace Zenmetra.ViewModels
                     return;
                 }
                 saveStateText = value;
-                NotifyPropertyChanged43(this,"SaveState");
+                NotifyPropertyChanged(this,"SaveState");
             }
         }
 
@@ -419,7 +419,7 @@ namespace Zenmetra.ViewModels
                     return;
                 }
                 menoFiltertext = value;
-                NotifyPropertyChanged43(this,"MenoFiltertext");
+                NotifyPropertyChanged(this,"MenoFiltertext");
             }
         }
 
@@ -436,7 +436,7 @@ namespace Zenmetra.ViewModels
                     return;
                 }
                 updateTimeValue = value;
-                NotifyPropertyChanged43(this,"UpdateTimeText");
+                NotifyPropertyChanged(this,"UpdateTimeText");
             }
         }
 
@@ -453,7 +453,7 @@ namespace Zenmetra.ViewModels
                     return;
                 }
                 labinforText = value;
-                NotifyPropertyChanged43(this,"LabinforBinding");
+                NotifyPropertyChanged(this,"LabinforBinding");
             }
         }
 
@@ -476,7 +476,7 @@ namespace Zenmetra.ViewModels
                     return;
                 }
                 shoplistValue = value;
-                NotifyPropertyChanged43(this,"ShoplistBinding");
+                NotifyPropertyChanged(this,"ShoplistBinding");
             }
         }
 
@@ -500,7 +500,7 @@ namespace Zenmetra.ViewModels
                 }
                 gcFilterItems = value;
                 // This is the only property here that raises through RaisePropertyChanged instead
-                // of NotifyPropertyChanged43. The "GcFilterList" string still has to match the
+                // of NotifyPropertyChanged. The "GcFilterList" string still has to match the
                 // property name for the grid binding to pick up a new collection.
                 RaisePropertyChanged("GcFilterList");
             }
@@ -521,7 +521,7 @@ namespace Zenmetra.ViewModels
                     return;
                 }
                 downloadEnabledFlag = value;
-                NotifyPropertyChanged43(this,"BtnDownloadIsEnabled");
+                NotifyPropertyChanged(this,"BtnDownloadIsEnabled");
             }
         }
 
@@ -541,7 +541,7 @@ namespace Zenmetra.ViewModels
                     return;
                 }
                 listUpdateEnabledFlag = value;
-                NotifyPropertyChanged43(this,"BtnListUpdateEnabled");
+                NotifyPropertyChanged(this,"BtnListUpdateEnabled");
             }
         }
 
@@ -563,7 +563,7 @@ namespace Zenmetra.ViewModels
                     return;
                 }
                 labinforVisibility = value;
-                NotifyPropertyChanged43(this,"LabinforIsVisible");
+                NotifyPropertyChanged(this,"LabinforIsVisible");
             }
         }
 
@@ -580,7 +580,7 @@ namespace Zenmetra.ViewModels
                     return;
                 }
                 shoplistEnabledFlag = value;
-                NotifyPropertyChanged43(this,"DpShoplistIsEnabled");
+                NotifyPropertyChanged(this,"DpShoplistIsEnabled");
             }
         }
 
@@ -600,7 +600,7 @@ namespace Zenmetra.ViewModels
                     return;
                 }
                 orderCheckedFlag = value;
-                NotifyPropertyChanged43(this,"ChkSynchUpdateOrderIsChecked");
+                NotifyPropertyChanged(this,"ChkSynchUpdateOrderIsChecked");
             }
         }
 
@@ -622,7 +622,7 @@ namespace Zenmetra.ViewModels
                     return;
                 }
                 gcFilter = value;
-                NotifyPropertyChanged43(this,"GcFilter");
+                NotifyPropertyChanged(this,"GcFilter");
             }
         }
         #endregion

@@ -8,7 +8,7 @@ namespace Zenmetra.ViewModels
     // The closure fields and one-line wrappers that the numbered pieces of this class use.
     partial class JDPrintDlyAndInvoiceViewModel
     {
-        private List<TradeInfo> yokas0Tiu1;
+        private List<TradeInfo> printableTrades;
 
         private sealed partial class PrintClosure
         {
@@ -24,7 +24,7 @@ namespace Zenmetra.ViewModels
         internal static object FormatSingle(object format, object arg) => string.Format((string)format, arg);
         internal static object FormatPair(object format, object c, object d) => string.Format((string)format, c, d);
         internal static object GetBillNo(object c) => ((TradeInfo)c).DlyBillNo;
-        internal static void CloseWindow53(object window) => ((Window)window).Close();
+        internal static void CloseWindow(object window) => ((Window)window).Close();
         internal static MessageBoxResult ShowMessageBoxWithOptions(object owner, object text, object caption) => MessageBox.Show((Window)owner, (string)text, (string)caption);
         internal static int GetFormMdType(object c) => ((UserDlyFormsInfo)c).MdType;
         internal static string GetCustomerCode(object c) => ((LoginInfo)c).CustomerCode;

@@ -210,7 +210,7 @@ namespace Zenmetra.ViewModels
                 {
                     // Mode 1 passes the prepared list; WindowClosing calls the same handler with
                     // mode 0.
-                    hander(yokas0Tiu1, 1);
+                    hander(printableTrades, 1);
                 }
             }
         }
@@ -240,8 +240,8 @@ namespace Zenmetra.ViewModels
                 // is printed. A null or empty choice gives false.
                 PrintRemaind prremind = new PrintRemaind(dicTradeInfos, appConfigs, deliveryInfoList, false);
                 prremind.ShowDialog();
-                yokas0Tiu1 = prremind.ViewModel.hasPrintList;
-                if (yokas0Tiu1 != null && yokas0Tiu1.Count > 0)
+                printableTrades = prremind.ViewModel.hasPrintList;
+                if (printableTrades != null && printableTrades.Count > 0)
                 {
                     return true;
                 }
@@ -266,7 +266,7 @@ namespace Zenmetra.ViewModels
                 }
 
                 // In this branch every passed trade counts as printed.
-                yokas0Tiu1 = tradesInfoList;
+                printableTrades = tradesInfoList;
                 return true;
             }
             return false;
@@ -284,7 +284,7 @@ namespace Zenmetra.ViewModels
             bool canClose = isLoaded2 ? isBusy : false;
             if (canClose)
             {
-                CloseWindow53(win);
+                CloseWindow(win);
                 return;
             }
             if (!isBusy)

@@ -442,7 +442,7 @@ namespace Zenmetra.ViewModels
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static void CloseWindow71(object window)
+        internal static void CloseWindow(object window)
         {
             ((System.Windows.Window)window).Close();
         }

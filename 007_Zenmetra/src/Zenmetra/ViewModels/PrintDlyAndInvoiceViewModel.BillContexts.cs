@@ -91,7 +91,7 @@ namespace Zenmetra.ViewModels
                 }
                 catch (System.Exception ex)
                 {
-                    PrintDlyAndInvoiceViewModel.Logger.Error("RHbnwsc6HzYAZU06yqTKAAAqiY9jFA6tKtgIINc", ex);
+                    PrintDlyAndInvoiceViewModel.Logger.Error("AssignDlyCorpToTrades", ex);
                     // Unlike the save methods, this rethrows after logging, so the caller sees the
                     // failure.
                     throw;

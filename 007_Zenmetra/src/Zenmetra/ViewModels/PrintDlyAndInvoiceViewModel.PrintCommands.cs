@@ -117,7 +117,7 @@ namespace Zenmetra.ViewModels
             // While sending is still busy the window stays open so it can finish.
             if (!IsBusy)
             {
-                CloseWindow71(win);
+                CloseWindow(win);
             }
         }
 
@@ -173,7 +173,7 @@ namespace Zenmetra.ViewModels
             // stays open.
             if (IsPrinted && reprint)
             {
-                CloseWindow71(win);
+                CloseWindow(win);
                 return;
             }
             if (!reprint && !_printDesigned)

@@ -33,7 +33,7 @@ namespace Zenmetra.ViewModels
             bool canClose = isPrintBusy && isAutoInvoice;
             if (canClose)
             {
-                CloseWindow72(win);
+                CloseWindow(win);
                 return;
             }
 
@@ -187,7 +187,7 @@ namespace Zenmetra.ViewModels
             Log = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
             dlyCorp = new Zenmetra.BLL.DlyCorp();
             trade = new Trade();
-            userDlyForms2 = new UserDlyForms();
+            userDlyFormsBll = new UserDlyForms();
         }
 
 
@@ -569,7 +569,7 @@ namespace Zenmetra.ViewModels
 
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static void CloseWindow72(object window)
+        internal static void CloseWindow(object window)
         {
             ((Window)window).Close();
         }

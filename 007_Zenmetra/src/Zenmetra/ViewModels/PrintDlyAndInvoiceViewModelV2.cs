@@ -43,7 +43,7 @@ namespace Zenmetra.ViewModels
         /// </summary>
         private static Zenmetra.BLL.DlyCorp dlyCorp = new Zenmetra.BLL.DlyCorp();
         private static readonly Zenmetra.BLL.Trade trade = new Zenmetra.BLL.Trade();
-        private static readonly Zenmetra.BLL.UserDlyForms userDlyForms2 = new Zenmetra.BLL.UserDlyForms();
+        private static readonly Zenmetra.BLL.UserDlyForms userDlyFormsBll = new Zenmetra.BLL.UserDlyForms();
 
         Dictionary<string, List<TradeInfo>> fOrders = null;
         private ConcurrentDictionary<string, TradeInfo> tradesByKey;

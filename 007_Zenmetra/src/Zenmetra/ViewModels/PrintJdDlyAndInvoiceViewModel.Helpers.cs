@@ -11,6 +11,6 @@ namespace Zenmetra.ViewModels
         internal static int CountQueue(object c) => ((System.Collections.Concurrent.ConcurrentQueue<TradeInfo>)c).Count;
         internal static void SetBackground(object c, bool d) => ((System.Threading.Thread)c).IsBackground = d;
         internal static bool ExistsBillNo(object c, object where) => ((Zenmetra.BLL.Trade)c).ExistsDlyBillNo((string)where);
-        internal static void CloseWindow74(object c) => ((System.Windows.Window)c).Close();
+        internal static void CloseWindow(object c) => ((System.Windows.Window)c).Close();
     }
 }

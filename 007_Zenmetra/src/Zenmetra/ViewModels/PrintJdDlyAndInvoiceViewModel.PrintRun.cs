@@ -241,7 +241,7 @@ namespace Zenmetra.ViewModels
             }
             if (!isGarroren)
             {
-                CloseWindow74(winOrPage);
+                CloseWindow(winOrPage);
             }
         }
 

@@ -147,9 +147,9 @@ namespace Zenmetra.ViewModels
             // rethrown, so the test screen stays usable.
             try
             {
-                UserDlyForms userDlyForms1 = new UserDlyForms();
+                UserDlyForms userDlyFormsBll = new UserDlyForms();
                 Dictionary<string, UserDlyFormsInfo> dic = new Dictionary<string, UserDlyFormsInfo>();
-                List<UserDlyFormsInfo> listsInfo = userDlyForms1.GetList();
+                List<UserDlyFormsInfo> listsInfo = userDlyFormsBll.GetList();
                 // Where is evaluated lazily, so each item is checked against the dictionary as it
                 // is filled. When several forms share a FormName, the first one is kept and the
                 // rest are skipped, so Add never throws on a duplicate key.

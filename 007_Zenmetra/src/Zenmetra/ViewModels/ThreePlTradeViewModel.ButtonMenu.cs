@@ -70,7 +70,7 @@ namespace Zenmetra.ViewModels
 
         public void ExportReport()
         {
-            CallSiteCache.ShowWindow(new ExportTrades((TableView)GridTrade.View, null));
+            PrintJobContext.ShowWindow(new ExportTrades((TableView)GridTrade.View, null));
         }
 
         /// <summary>
@@ -151,14 +151,14 @@ namespace Zenmetra.ViewModels
                 {
                     DeliveryTBAdvance advanceWindow = new DeliveryTBAdvance(trades, shop, deliveryType);
                     ShopLogin.LoginFlow.SetWindowStartupLocation(advanceWindow, WindowStartupLocation.CenterScreen);
-                    CallSiteCache.ShowWindow(advanceWindow);
+                    PrintJobContext.ShowWindow(advanceWindow);
                     BackgroundTasks.BackgroundTaskRunner.RunPending(AppState.ShopSyncService.GetLoginToken(shop), GetResourceString(166340));
                 }
                 else
                 {
                     DeliveryTBV2 deliveryWindow = new DeliveryTBV2(trades, shop, deliveryType);
                     ShopLogin.LoginFlow.SetWindowStartupLocation(deliveryWindow, WindowStartupLocation.CenterScreen);
-                    CallSiteCache.ShowWindow(deliveryWindow);
+                    PrintJobContext.ShowWindow(deliveryWindow);
                     BackgroundTasks.BackgroundTaskRunner.RunPending(AppState.ShopSyncService.GetLoginToken(shop), GetResourceString(166364));
                 }
             }

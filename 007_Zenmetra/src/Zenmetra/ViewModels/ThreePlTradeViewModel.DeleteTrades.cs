@@ -38,7 +38,7 @@ namespace Zenmetra.ViewModels {
 			}
 		}
 
-		private sealed partial class CallSiteCache {
+		private sealed partial class PrintJobContext {
 			public List<TradeInfo> selectedItems;
 			public string msg;
 			public ProgressWindow waitWin;

@@ -20,7 +20,7 @@ namespace Zenmetra.ViewModels
     {
         #region Method
 
-        private sealed partial class CallSiteCache
+        private sealed partial class PrintJobContext
         {
             /// <summary>
             /// Runs the whole print job for the selected orders. It checks every order, then every

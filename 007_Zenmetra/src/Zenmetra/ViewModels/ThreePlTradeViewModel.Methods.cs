@@ -147,7 +147,7 @@ namespace Zenmetra.ViewModels
         /// </summary>
         private void RunWithProgressWindow()
         {
-            CallSiteCache context = new CallSiteCache();
+            PrintJobContext context = new PrintJobContext();
             context.ViewModel = this;
             context.selectedItems = GridTrade.Ext_GetSelectedChecked<TradeInfo>(false);
             //检验是否选中
@@ -177,7 +177,7 @@ namespace Zenmetra.ViewModels
             // it.
             context.msg = string.Empty;
             context.waitWin = new ProgressWindow((string)GetResourceString(166128));
-            CallSiteCache.ShowWindow(context.waitWin);
+            PrintJobContext.ShowWindow(context.waitWin);
             Action action = new Action(context.ExecuteTrades);
             PrintDlyAndInvoiceViewModel.StartTask(new Task(action));
         }
