@@ -50,9 +50,9 @@ namespace Zenmetra.ViewModels
         private ShopInfo _shopInfo=null;
         private bool _PrintStub=false;
 
-        private string _BillTitle = LookupText8(74352);
-        private string _CustomText1 = LookupText8(74390);
-        private string _PaperType = LookupText8(19572);
+        private string _BillTitle = LookupText(74352);
+        private string _CustomText1 = LookupText(74390);
+        private string _PaperType = LookupText(19572);
 
         #endregion
 
@@ -191,7 +191,7 @@ namespace Zenmetra.ViewModels
             {
                 // In print mode the window shrinks to a progress box and printing starts at once,
                 // so SetUIData must already have supplied the buyers.
-                Title = LookupText8(274686);
+                Title = LookupText(274686);
                 this.Win.Width = 320;
                 this.Win.Height = 240;
                 ReportViewerVisibility = Visibility.Hidden;
@@ -211,15 +211,15 @@ namespace Zenmetra.ViewModels
                 // Without a shop, the default title, text and paper type from the field
                 // initialisers stay in place.
                 if (_shopInfo == null) { return; }
-                _BillTitle = Convert.ToString(AppConfigHelper.GetConfigValueForShop(LookupText8(74322), _shopInfo));
+                _BillTitle = Convert.ToString(AppConfigHelper.GetConfigValueForShop(LookupText(74322), _shopInfo));
                 if (string.IsNullOrEmpty(_BillTitle))
                 {
-                    _BillTitle = LookupText8(74352);
+                    _BillTitle = LookupText(74352);
                 }
-                _CustomText1 = Convert.ToString(AppConfigHelper.GetConfigValueForShop(LookupText8(74362), _shopInfo));
+                _CustomText1 = Convert.ToString(AppConfigHelper.GetConfigValueForShop(LookupText(74362), _shopInfo));
                 if (string.IsNullOrEmpty(_CustomText1))
                 {
-                    _CustomText1 = LookupText8(74390);
+                    _CustomText1 = LookupText(74390);
                 }
                 shipModel = (ShippingSettingInfo)ShipBLL.GetModel(_shopInfo.ShopId);
                 if (shipModel == null)
@@ -246,11 +246,11 @@ namespace Zenmetra.ViewModels
                     {
                         printHelper = new ShippingLabelBuilder(_shopInfo);
                         // A stored size of 0 means unset and falls back to the default text.
-                        printHelper.TitleSize = (shipModel.TitleSize == 0) ? LookupText8(60720) : shipModel.TitleSize.ToString();
-                        printHelper.SetPrefix((shipModel.ContentSize == 0) ? LookupText8(60728) : shipModel.ContentSize.ToString());
+                        printHelper.TitleSize = (shipModel.TitleSize == 0) ? LookupText(60720) : shipModel.TitleSize.ToString();
+                        printHelper.SetPrefix((shipModel.ContentSize == 0) ? LookupText(60728) : shipModel.ContentSize.ToString());
                     }
 
-                    bool result = printHelper.GenerateShippingLabels(printMode, _PaperType, billCountPerPage, settingModel.PrintBarcode.Equals(LookupText8(23066)), printStub);
+                    bool result = printHelper.GenerateShippingLabels(printMode, _PaperType, billCountPerPage, settingModel.PrintBarcode.Equals(LookupText(23066)), printStub);
                     if (!result)
                     {
                         MessageBoxHelper.ShowMessage("操作失败", "提示", MessageBoxButton.OK, MessageBoxImage.Error);
@@ -328,24 +328,24 @@ namespace Zenmetra.ViewModels
             _PageDic[pageKey] = pageIndex;
 
             var dsDelivery = new DeliveryDataSet();
-            string separator = LookupText8(74466);
+            string separator = LookupText(74466);
             // LastIndexOf returns -1 when the separator is missing, so the +1 keeps the whole
             // string.
             string orderNo = buyerId.Substring(buyerId.LastIndexOf(separator) + 1);
             string shipNo = shipName.Substring(shipName.LastIndexOf(separator) + 1);
-            if (string.IsNullOrEmpty(shipNo) || shipNo.Contains(LookupText8(74472)))
+            if (string.IsNullOrEmpty(shipNo) || shipNo.Contains(LookupText(74472)))
             {
-                shipNo = LookupText8(19572);
+                shipNo = LookupText(19572);
             }
 
             DeliveryDataSet.DeliveryBillRow[] billRows;
-            if (!shipNo.Equals(LookupText8(19572)))
+            if (!shipNo.Equals(LookupText(19572)))
             {
-                billRows = (DeliveryDataSet.DeliveryBillRow[])_dsDelivery.DeliveryBill.Select(LookupText8(74520) + shipNo + LookupText8(74514));
+                billRows = (DeliveryDataSet.DeliveryBillRow[])_dsDelivery.DeliveryBill.Select(LookupText(74520) + shipNo + LookupText(74514));
             }
             else
             {
-                billRows = (DeliveryDataSet.DeliveryBillRow[])_dsDelivery.DeliveryBill.Select(LookupText8(74492) + orderNo + LookupText8(74514));
+                billRows = (DeliveryDataSet.DeliveryBillRow[])_dsDelivery.DeliveryBill.Select(LookupText(74492) + orderNo + LookupText(74514));
             }
 
             List<string> orderNos = new List<string>();
@@ -383,18 +383,18 @@ namespace Zenmetra.ViewModels
                 totalPrice += billRow.TotalPrice;
                 // The first non-empty memo is taken as is. Later non-empty memos are joined with
                 // the separator, and empty ones are skipped.
-                sellerMemo += string.IsNullOrEmpty(sellerMemo) ? billRow.SellerMemo : (string.IsNullOrEmpty(billRow.SellerMemo) ? "" : LookupText8(74548) + billRow.SellerMemo);
+                sellerMemo += string.IsNullOrEmpty(sellerMemo) ? billRow.SellerMemo : (string.IsNullOrEmpty(billRow.SellerMemo) ? "" : LookupText(74548) + billRow.SellerMemo);
                 // The separator goes in whenever earlier text exists, even if this row's title is
                 // empty.
                 if (!string.IsNullOrEmpty(invoiceTitle))
                 {
-                    invoiceTitle += LookupText8(20680);
+                    invoiceTitle += LookupText(20680);
                 }
                 invoiceTitle += billRow.InvoiceTitle;
 
                 // Items come sorted by RecID, so ItemSN below follows that order across all merged
                 // orders.
-                DataRow[] itemRows = _dsDelivery.DeliveryItems.Select(LookupText8(74492) + billRow.OrderNo + LookupText8(74514), "RecID");
+                DataRow[] itemRows = _dsDelivery.DeliveryItems.Select(LookupText(74492) + billRow.OrderNo + LookupText(74514), "RecID");
                 foreach (DeliveryDataSet.DeliveryItemsRow itemRow in itemRows)
                 {
                     dsDelivery.DeliveryItems.ImportRow(itemRow);
@@ -407,12 +407,12 @@ namespace Zenmetra.ViewModels
             if (dsDelivery.DeliveryBill.Count > 0)
             {
                 DeliveryDataSet.DeliveryBillRow bill = dsDelivery.DeliveryBill[0];
-                bill.OrderNos = LookupText8(74616) + string.Join(LookupText8(74548), orderNos.ToArray());
+                bill.OrderNos = LookupText(74616) + string.Join(LookupText(74548), orderNos.ToArray());
                 bill.ItemsCount = itemsCount;
                 bill.TotalFreightFee = totalFreightFee;
                 bill.TotalDiscount = totalDiscount;
                 bill.TotalPrice = totalPrice;
-                bill.SellerMemo = LookupText8(74630) + (string.IsNullOrEmpty(sellerMemo) ? "" : sellerMemo);
+                bill.SellerMemo = LookupText(74630) + (string.IsNullOrEmpty(sellerMemo) ? "" : sellerMemo);
                 bill.InvoiceTitle = invoiceTitle;
 
                 // On "command" paper the code is always kept as both the print code and the
@@ -421,14 +421,14 @@ namespace Zenmetra.ViewModels
                 if (_PaperType.Equals("command"))
                 {
                     bill.PrintCode = bill.DeliveryNO;
-                    bill.DeliveryNO = LookupText8(74644) + bill.DeliveryNO;
+                    bill.DeliveryNO = LookupText(74644) + bill.DeliveryNO;
                 }
                 else
                 {
-                    if (settingModel.PrintMode == LookupText8(75882) || !settingModel.PrintBarcode.Equals(LookupText8(23066)))
+                    if (settingModel.PrintMode == LookupText(75882) || !settingModel.PrintBarcode.Equals(LookupText(23066)))
                     {
                         bill.PrintCode = "";
-                        bill.DeliveryNO = LookupText8(74644) + bill.DeliveryNO;
+                        bill.DeliveryNO = LookupText(74644) + bill.DeliveryNO;
                     }
                     else
                     {
@@ -436,7 +436,7 @@ namespace Zenmetra.ViewModels
                         bill.DeliveryNO = "";
                     }
 
-                    if (!settingModel.OrderNo.Equals(LookupText8(23066)) || settingModel.PrintMode.Equals(LookupText8(75882)))
+                    if (!settingModel.OrderNo.Equals(LookupText(23066)) || settingModel.PrintMode.Equals(LookupText(75882)))
                     {
                         bill.OrderNo = "";
                     }
@@ -459,36 +459,36 @@ namespace Zenmetra.ViewModels
                     switch (pageIndex)
                     {
                         case 1:
-                            bill.StubName = LookupText8(275024) + AppConfigHelper.GetConfigValueOrEmpty(_appConfigList, LookupText8(275030), _shopInfo.ShopId);
+                            bill.StubName = LookupText(275024) + AppConfigHelper.GetConfigValueOrEmpty(_appConfigList, LookupText(275030), _shopInfo.ShopId);
                             break;
                         case 2:
-                            bill.StubName = LookupText8(275052) + AppConfigHelper.GetConfigValueOrEmpty(_appConfigList, LookupText8(275058), _shopInfo.ShopId);
+                            bill.StubName = LookupText(275052) + AppConfigHelper.GetConfigValueOrEmpty(_appConfigList, LookupText(275058), _shopInfo.ShopId);
                             break;
                         case 3:
-                            bill.StubName = LookupText8(275082) + AppConfigHelper.GetConfigValueOrEmpty(_appConfigList, LookupText8(275088), _shopInfo.ShopId);
+                            bill.StubName = LookupText(275082) + AppConfigHelper.GetConfigValueOrEmpty(_appConfigList, LookupText(275088), _shopInfo.ShopId);
                             break;
                         case 4:
-                            bill.StubName = LookupText8(275110) + AppConfigHelper.GetConfigValueOrEmpty(_appConfigList, LookupText8(275116), _shopInfo.ShopId);
+                            bill.StubName = LookupText(275110) + AppConfigHelper.GetConfigValueOrEmpty(_appConfigList, LookupText(275116), _shopInfo.ShopId);
                             break;
                     }
                 }
 
                 bill.BillTitle = _BillTitle;
                 bill.CustomText1 = _CustomText1;
-                bill.ShopName = LookupText8(74658) + (_shopInfo.ShopName ?? "");
+                bill.ShopName = LookupText(74658) + (_shopInfo.ShopName ?? "");
                 if (shipModel.ShopURL)
                 {
-                    bill.ShopUrl = string.IsNullOrEmpty(_shopInfo.ShopUrl) ? "" : LookupText8(74668) + _shopInfo.ShopUrl;
+                    bill.ShopUrl = string.IsNullOrEmpty(_shopInfo.ShopUrl) ? "" : LookupText(74668) + _shopInfo.ShopUrl;
                 }
                 else
                 {
                     bill.ShopUrl = "";
                 }
-                bill.SellerName = LookupText8(74682) + (_shopInfo.SenderName ?? "");
-                bill.SellerMobile = LookupText8(74696) + (_shopInfo.SenderMobile ?? "");
-                bill.SellerPhone = LookupText8(74706) + (_shopInfo.SenderPhone ?? "");
+                bill.SellerName = LookupText(74682) + (_shopInfo.SenderName ?? "");
+                bill.SellerMobile = LookupText(74696) + (_shopInfo.SenderMobile ?? "");
+                bill.SellerPhone = LookupText(74706) + (_shopInfo.SenderPhone ?? "");
                 string Region = "{0}{1}{2}{3}";
-                bill.SellerAdd = LookupText8(74716) + string.Format(Region, _shopInfo.ShopState, _shopInfo.ShopCity, _shopInfo.ShopDistrict, _shopInfo.ShopAddress);
+                bill.SellerAdd = LookupText(74716) + string.Format(Region, _shopInfo.ShopState, _shopInfo.ShopCity, _shopInfo.ShopDistrict, _shopInfo.ShopAddress);
             }
 
             // Numbers the items 1..n across every order merged onto this page.
@@ -501,7 +501,7 @@ namespace Zenmetra.ViewModels
             e.DataSources.Add(new ReportDataSource("DS_DeliveryItem", (DataTable)dsDelivery.DeliveryItems));
             _CurrentReportIndex++;
             // Queues one print record per rendered page, after its data sources are attached.
-            CallForwarder.DeliverySyncWorker.QueuePrintRecord("", "", "", shipAddr.Replace(LookupText8(210582), ""), "", false, shipNo, orderNo);
+            CallForwarder.DeliverySyncWorker.QueuePrintRecord("", "", "", shipAddr.Replace(LookupText(210582), ""), "", false, shipNo, orderNo);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -511,7 +511,7 @@ namespace Zenmetra.ViewModels
             _CurrentReportIndex = 0;
             _dsDelivery = dsDelivery;
             _PrintStub = printStub;
-            string copies = AppConfigHelper.GetConfigValueOrEmpty(_appConfigList, LookupText8(275198), _shopInfo.ShopId);
+            string copies = AppConfigHelper.GetConfigValueOrEmpty(_appConfigList, LookupText(275198), _shopInfo.ShopId);
             // Walks backwards so rows inserted at index land before the current buyer and never
             // shift the buyers not yet visited. With copies "3" and buyers [A, B], B gets two
             // copies, then A gets two, giving six rows in buyer order.
@@ -528,7 +528,7 @@ namespace Zenmetra.ViewModels
                 for (int copy = 0; copy < Convert.ToInt32(copies) - 1; copy++)
                 {
                     DeliveryDataSet.DeliveryBuyersRow newRow = _dsDelivery.DeliveryBuyers.NewDeliveryBuyersRow();
-                    newRow.BuyerId = _dsDelivery.DeliveryBuyers[index].BuyerId + LookupText8(143360) + (copy + 1);
+                    newRow.BuyerId = _dsDelivery.DeliveryBuyers[index].BuyerId + LookupText(143360) + (copy + 1);
                     newRow.ShipAddr = _dsDelivery.DeliveryBuyers[index].ShipAddr;
                     newRow.ShipName = _dsDelivery.DeliveryBuyers[index].ShipName;
                     _dsDelivery.DeliveryBuyers.Rows.InsertAt(newRow, index);
@@ -563,7 +563,7 @@ namespace Zenmetra.ViewModels
             }
             try
             {
-                _document.DocumentName = LookupText8(74352);
+                _document.DocumentName = LookupText(74352);
                 _document.EndPrint += new System.Drawing.Printing.PrintEventHandler(printDoc_EndPrint);
                 _document.PrintPage += new System.Drawing.Printing.PrintPageEventHandler(printDoc_PrintPage);
                 // Both handlers are attached before printing. EndPrint closes the window with a
@@ -605,7 +605,7 @@ namespace Zenmetra.ViewModels
             MsgInfo = "正在打印第" + _pageNum + "页";
         }
 
-        private static string LookupText8(int id)
+        private static string LookupText(int id)
         {
             return Resources2.ResourceLookup.GetString2(id);
         }

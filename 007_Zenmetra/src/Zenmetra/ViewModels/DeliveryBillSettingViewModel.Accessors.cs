@@ -448,7 +448,7 @@ namespace Zenmetra.ViewModels
         {
             ((DeliveryBillSettingInfo)c).PrintMode = (string)d;
         }
-        internal static void SetShopId2(object c, int d)
+        internal static void SetBillSettingShopId(object c, int d)
         {
             ((DeliveryBillSettingInfo)c).ShopId = d;
         }

@@ -157,14 +157,14 @@ namespace Zenmetra.ViewModels
         public string PageSize
         {
             [MethodImpl(MethodImplOptions.NoInlining)]
-            get { return pageSize2; }
+            get { return pageSizeText; }
             [MethodImpl(MethodImplOptions.NoInlining)]
             set
             {
                 // The text form of a custom size is kept apart from PageTypeSelectedIndex. Setting
                 // one never raises a change for the other.
-                if (!IsStringDifferent(pageSize2, value)) return;
-                pageSize2 = value;
+                if (!IsStringDifferent(pageSizeText, value)) return;
+                pageSizeText = value;
                 NotifyPropertyChangedOf(this, GetStringResource(278124));
             }
         }

@@ -82,7 +82,7 @@ namespace Zenmetra.ViewModels
             }
             // The shop id is set before the write, so the row that is updated or inserted belongs
             // to this shop.
-            SetShopId2(this.deliveryBillSettingInfo, ThreePlTradeViewModel.GetShopId(login));
+            SetBillSettingShopId(this.deliveryBillSettingInfo, ThreePlTradeViewModel.GetShopId(login));
 
             int flag;
             // This is an upsert. An existing row for the shop is updated, and otherwise a new row

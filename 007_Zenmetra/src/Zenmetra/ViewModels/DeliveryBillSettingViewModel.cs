@@ -56,7 +56,7 @@ namespace Zenmetra.ViewModels
         /// Collapsed.
         /// </summary>
         private Visibility perPageVisibility;
-        private string pageSize2;
+        private string pageSizeText;
         /// <summary>
         /// Like perPageVisibility, this defaults to Visible until assigned.
         /// </summary>

@@ -54,7 +54,7 @@ namespace Zenmetra.ViewModels
         private long shopRegionId;
 
         private bool isProcessing;
-        private List<TradeInfo> tradeList1;
+        private List<TradeInfo> tradeItems;
         private LoginInfo loginInfo;
         private DeliveryType deliveryType;
         private string orderStatusText;
@@ -75,8 +75,8 @@ namespace Zenmetra.ViewModels
 
         public List<TradeInfo> tradeList
         {
-            get { return this.tradeList1; }
-            set { this.tradeList1 = value; }
+            get { return this.tradeItems; }
+            set { this.tradeItems = value; }
         }
         /// <summary>
         ///用户信息

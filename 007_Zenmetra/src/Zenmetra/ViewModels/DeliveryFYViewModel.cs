@@ -574,16 +574,16 @@ namespace Zenmetra.ViewModels
                         scs.Add(tradeList[index]);          // 发货成功的订单集合
                         this.OrderStatusText = "订单发货成功..." + tradeList[index].TradeNo + "";
 
-                        var tempresultInfo1 = new DeliveryResultInfo();
+                        var successInfo = new DeliveryResultInfo();
 
-                        tempresultInfo1.TradeNo = tradeList[index].TradeNo;
-                        tempresultInfo1.BuyerIdent = tradeList[index].BuyerIdent;
-                        tempresultInfo1.IsSucc = true;
+                        successInfo.TradeNo = tradeList[index].TradeNo;
+                        successInfo.BuyerIdent = tradeList[index].BuyerIdent;
+                        successInfo.IsSucc = true;
                         // statusDesc is always empty here. With updateStatusDesc false, the stored
                         // StatusDesc is never changed.
-                        tempresultInfo1.StatusDesc = statusDesc;
-                        tempresultInfo1.Reason = "订单发货成功。";
-                        AddRecord(tempresultInfo1, false);
+                        successInfo.StatusDesc = statusDesc;
+                        successInfo.Reason = "订单发货成功。";
+                        AddRecord(successInfo, false);
                     }
                     else
                     {

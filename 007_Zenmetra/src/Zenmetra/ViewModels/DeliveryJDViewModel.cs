@@ -778,13 +778,13 @@ namespace Zenmetra.ViewModels
             }
             catch (Exception e0)
             {
-                string[] textArray3 = new string[5];
-                textArray3[0] = GetResourceText(111078);
-                textArray3[1] = c.TradeNo;
-                textArray3[2] = GetResourceText(1140);
-                textArray3[3] = e0.Message;
-                textArray3[4] = GetResourceText(111386);
-                WriteLog(string.Concat(textArray3));
+                string[] failureParts = new string[5];
+                failureParts[0] = GetResourceText(111078);
+                failureParts[1] = c.TradeNo;
+                failureParts[2] = GetResourceText(1140);
+                failureParts[3] = e0.Message;
+                failureParts[4] = GetResourceText(111386);
+                WriteLog(string.Concat(failureParts));
                 return false;
             }
         }

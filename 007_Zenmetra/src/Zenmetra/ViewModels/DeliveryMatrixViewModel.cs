@@ -567,17 +567,17 @@ namespace Zenmetra.ViewModels
                         // failure row.
                         if (matrixTrades.pay_status.Equals("PAY_FINISH", StringComparison.OrdinalIgnoreCase) && matrixTrades.ship_status.Equals(GetString(83176), StringComparison.OrdinalIgnoreCase))
                         {
-                            ApiResult<string> apiResult2 = ApiRequests2.ApiRequestBuilder.SendEidRequest(this.LoginInfo.SessionId, tradeInfo.CreateTime, tradeInfo.TradeNo, tradeInfo.DlyCorp, tradeInfo.DlyBillNo, this.LoginInfo.ShopType);
-                            if (!apiResult2.result)
+                            ApiResult<string> sendResult = ApiRequests2.ApiRequestBuilder.SendEidRequest(this.LoginInfo.SessionId, tradeInfo.CreateTime, tradeInfo.TradeNo, tradeInfo.DlyCorp, tradeInfo.DlyBillNo, this.LoginInfo.ShopType);
+                            if (!sendResult.result)
                             {
-                                DeliveryMatrixViewModel.log.ErrorFormat("订单 {0} 发货失败 code:{1} msg:{2}", tradeInfo.TradeNo, apiResult2.code, apiResult2.msg);
+                                DeliveryMatrixViewModel.log.ErrorFormat("订单 {0} 发货失败 code:{1} msg:{2}", tradeInfo.TradeNo, sendResult.code, sendResult.msg);
                                 this.MergeResult(new DeliveryResultInfo
                                 {
                                     TradeNo = tradeInfo.TradeNo,
                                     BuyerIdent = tradeInfo.BuyerIdent,
                                     IsSucc = false,
                                     StatusDesc = text,
-                                    Reason = apiResult2.code + GetString(20680) + apiResult2.msg
+                                    Reason = sendResult.code + GetString(20680) + sendResult.msg
                                 }, true);
                                 result = false;
                             }

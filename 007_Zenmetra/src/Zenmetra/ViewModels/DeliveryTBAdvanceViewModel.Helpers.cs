@@ -52,7 +52,7 @@ namespace Zenmetra.ViewModels
         internal static int GetShopInfoId(object c) => ((ShopInfo)c).ShopId;
         internal static bool IsOnlineTb(object c) => ((DlyCorpInfo)c).IsOnlineTB;
         internal static object GetDlyCorpTbCode(object c) => ((DlyCorpInfo)c).TBCode;
-        internal static object GetDlyByName7(object c, object name) => ((Zenmetra.BLL.UserDlyForms)c).GetDlyByName((string)name);
+        internal static object GetDlyByName(object c, object name) => ((Zenmetra.BLL.UserDlyForms)c).GetDlyByName((string)name);
         internal static bool IsShippingSuccess(object c) => ((Top.Api.Domain.Shipping)c).IsSuccess;
         internal static object GetTradeFromResponse(object c) => ((Top.Api.Response.TradeGetResponse)c).Trade;
         internal static object GetTradeStatusValue(object c) => ((Top.Api.Domain.Trade)c).Status;
@@ -104,7 +104,7 @@ namespace Zenmetra.ViewModels
         internal static void SetOrdersQueryFields(object c, object d) => ((Top.Api.Request.FenxiaoOrdersGetRequest)c).Fields = (string)d;
         internal static string GetDpOrderStatus(object c) => ((Top.Api.Response.FenxiaoOrdersGetResponse.TopDpOrderDoDomain)c).Status;
         internal static void SetTradeGetFields(object c, object d) => ((Top.Api.Request.TradeGetRequest)c).Fields = (string)d;
-        internal static object UnwrapObject2(object key) => ConfigAccess.AppConfigHelper.ReadConfigValue((string)key);
+        internal static object ReadAppConfigValue(object key) => ConfigAccess.AppConfigHelper.ReadConfigValue((string)key);
         internal static int GetVirtualDeliveryFlag(object c) => ((SetParamInfo)c).VirtualDelivery;
         internal static DateTime GetSyncedTime() => Clock.SyncSession.GetLocalNow();
         internal static DateTime GetServerNow() => Clock.SyncSession.GetLocalNow();

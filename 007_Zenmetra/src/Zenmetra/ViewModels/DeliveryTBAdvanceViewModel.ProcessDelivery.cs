@@ -102,7 +102,7 @@ namespace Zenmetra.ViewModels
                                 this.Outer.Owner.LogMessage((string)PrintDlyAndInvoiceViewModel.FormatText(LookupObject(112122), ThreePlTradeViewModel.GetTradeNo(zt)));
                                 continue;
                             }
-                            uf = (Zenmetra.Models.UserDlyFormsInfo)GetDlyByName7(DeliveryTBAdvanceViewModel.userFormsService, PrintDlyAndInvoiceViewModel.GetDlyForm(zt));
+                            uf = (Zenmetra.Models.UserDlyFormsInfo)GetDlyByName(DeliveryTBAdvanceViewModel.userFormsService, PrintDlyAndInvoiceViewModel.GetDlyForm(zt));
                             if (uf == null)
                             {
                                 SetDeliveryStatus(zDAM, LookupObject(112006));

@@ -229,7 +229,7 @@ namespace Zenmetra.ViewModels
             return (string)left != (string)right;
         }
 
-        internal static object UnwrapObject(object value)
+        internal static object GetShopKey(object value)
         {
             return LoginSupport.ShopLoader.GetShopKey(value);
         }
@@ -253,7 +253,7 @@ namespace Zenmetra.ViewModels
             return string.Format((string)format, arg);
         }
 
-        internal static object ConcatStrings2(object first, object second)
+        internal static object ConcatStrings(object first, object second)
         {
             // string.Concat treats a null argument as empty, so the result is never null.
             return string.Concat(first, second);

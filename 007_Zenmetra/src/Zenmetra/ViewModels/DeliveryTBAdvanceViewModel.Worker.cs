@@ -21,7 +21,7 @@ namespace Zenmetra.ViewModels
         /// </summary>
         public void Init()
         {
-            lastTradeNo = (string)CombinePath(UnwrapObject(_loginInfo), GetResourceString(107834));
+            lastTradeNo = (string)CombinePath(GetShopKey(_loginInfo), GetResourceString(107834));
 
             DeliveryTBV2Result = new ObservableCollection<DeliveryAdvancelMessage>();
 
@@ -100,7 +100,7 @@ namespace Zenmetra.ViewModels
                 string message = (string)GetResourceString(119038);
                 try
                 {
-                    string paramText = (string)UnwrapObject2(GetResourceString(119076));
+                    string paramText = (string)ReadAppConfigValue(GetResourceString(119076));
                     if (string.IsNullOrWhiteSpace(paramText))
                     {
                         MessageBox.Show(Application.Current.MainWindow, message);

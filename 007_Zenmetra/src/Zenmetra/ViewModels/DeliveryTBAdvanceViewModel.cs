@@ -74,7 +74,7 @@ namespace Zenmetra.ViewModels
         private Stopwatch stopwatch;
         private bool processingFlag;
         private List<TradeInfo> tradeItems;
-        private LoginInfo loginInfo2;
+        private LoginInfo loginInfo;
         private DeliveryType deliveryKind;
 
         private BackgroundWorker GetBackgroundWorker()
@@ -134,8 +134,8 @@ namespace Zenmetra.ViewModels
 
         public LoginInfo _loginInfo
         {
-            get { return loginInfo2; }
-            set { loginInfo2 = value; }
+            get { return loginInfo; }
+            set { loginInfo = value; }
         }
 
         public DeliveryType dlyType { get { return deliveryKind; } set { deliveryKind = value; } }

@@ -447,8 +447,8 @@ namespace Zenmetra.ViewModels
             DeliveryTBV2Result = new ObservableCollection<DeliveryMessage>();
             DeliveryState = "";
             ProcessValue = 0;
-            WriteInfoLog(string.Format(LookupText9(111810), tradeList.Count));
-            CounterStatusText = LookupText9(107872) + tradeList.Count;
+            WriteInfoLog(string.Format(LookupText(111810), tradeList.Count));
+            CounterStatusText = LookupText(107872) + tradeList.Count;
             Worker.WorkerReportsProgress = true;
             Worker.WorkerSupportsCancellation = true;
             // The worker handlers are attached only here, so Init must run before BatchDelivery
@@ -490,7 +490,7 @@ namespace Zenmetra.ViewModels
         /// </summary>
         private void WriteInfoLog(string message)
         {
-            log.InfoFormat(LookupText9(118964), message);
+            log.InfoFormat(LookupText(118964), message);
         }
 
         /// <summary>
@@ -518,10 +518,10 @@ namespace Zenmetra.ViewModels
             isDummySend = DlyTypeSelectedIndex == 1;
             if (isDummySend)
             {
-                string message = LookupText9(119038);
+                string message = LookupText(119038);
                 try
                 {
-                    string en = AppConfigHelper.ReadConfigValue(LookupText9(119076));
+                    string en = AppConfigHelper.ReadConfigValue(LookupText(119076));
                     if (string.IsNullOrWhiteSpace(en))
                     {
                         MessageBoxHelper.ShowMessage(MainWindow.GetInstance(), message);
@@ -536,7 +536,7 @@ namespace Zenmetra.ViewModels
                 }
                 catch (Exception ex)
                 {
-                    log.Error(LookupText9(119106) + ex.Message);
+                    log.Error(LookupText(119106) + ex.Message);
                     MessageBoxHelper.ShowMessage(MainWindow.GetInstance(), message);
                     return;
                 }
@@ -546,11 +546,11 @@ namespace Zenmetra.ViewModels
             // takes precedence.
             if (tradeList == null || tradeList.Count <= 0)
             {
-                MessageBoxHelper.ShowMessage(MainWindow.GetInstance(), LookupText9(111924));
+                MessageBoxHelper.ShowMessage(MainWindow.GetInstance(), LookupText(111924));
                 return;
             }
 
-            OrderStatistics = LookupText9(111946) + tradeList.Count + LookupText9(111952);
+            OrderStatistics = LookupText(111946) + tradeList.Count + LookupText(111952);
             failNum = 0;
             successNum = 0;
             // Index 0 is online sending; any other index sends offline.
@@ -574,13 +574,13 @@ namespace Zenmetra.ViewModels
                     bool isonline = loginInfo.IsOnline;
                     if (n == 1)
                     {
-                        log.ErrorFormat(LookupText9(137562), "****", loginInfo.ShopIdent);
+                        log.ErrorFormat(LookupText(137562), "****", loginInfo.ShopIdent);
                     }
                 }
             }
             catch (Exception ex)
             {
-                log.ErrorFormat(LookupText9(137752), ex);
+                log.ErrorFormat(LookupText(137752), ex);
             }
 
             CancelIsEnabled = true;
@@ -592,7 +592,7 @@ namespace Zenmetra.ViewModels
             Worker.RunWorkerAsync();
             Zenmetra.Utility.IniAccess.WriteInt(this.storDir, "打印", "默认发货类型", LogiTypeSelectedIndex);
             // Init reads only "1" as enabled, so any other stored value means retry is off.
-            Zenmetra.Utility.IniAccess.WriteString(this.storDir, "打印", "默认重试", RetryIsChecked ? "1" : LookupText9(19572));
+            Zenmetra.Utility.IniAccess.WriteString(this.storDir, "打印", "默认重试", RetryIsChecked ? "1" : LookupText(19572));
         }
 
         private void backgroundWorker1_doWork(object sender, DoWorkEventArgs e)
@@ -638,8 +638,8 @@ namespace Zenmetra.ViewModels
                         // Orders of another shop are rejected before any API call.
                         if (trade.ShopId != loginInfo.ShopId)
                         {
-                            dm.DeliveryStatus = LookupText9(112006);
-                            dm.FontForeground = LookupText9(29408);
+                            dm.DeliveryStatus = LookupText(112006);
+                            dm.FontForeground = LookupText(29408);
                             dm.Memo = "无权操作";
                             WriteInfoLog(string.Format("第{0}笔非本店铺订单", trade.TradeNo));
                             continue;
@@ -651,8 +651,8 @@ namespace Zenmetra.ViewModels
                         {
                             if (string.IsNullOrWhiteSpace(trade.DlyForm))
                             {
-                                dm.DeliveryStatus = LookupText9(112006);
-                                dm.FontForeground = LookupText9(29408);
+                                dm.DeliveryStatus = LookupText(112006);
+                                dm.FontForeground = LookupText(29408);
                                 dm.Memo = "无发货单,无法匹配物流公司";
                                 WriteInfoLog(string.Format("第{0}笔匹配不到物流公司", trade.TradeNo));
                                 continue;
@@ -660,8 +660,8 @@ namespace Zenmetra.ViewModels
                             userDlyForm = _userDlyFormsApp.GetDlyByName(trade.DlyForm);
                             if (userDlyForm == null)
                             {
-                                dm.DeliveryStatus = LookupText9(112006);
-                                dm.FontForeground = LookupText9(29408);
+                                dm.DeliveryStatus = LookupText(112006);
+                                dm.FontForeground = LookupText(29408);
                                 dm.Memo = "匹配面单失败，无法匹配物流公司";
                                 WriteInfoLog(string.Format("第{0}笔匹配不到发货面单", trade.TradeNo));
                                 continue;
@@ -677,8 +677,8 @@ namespace Zenmetra.ViewModels
                             }
                             if (dlyCorpInfo == null)
                             {
-                                dm.DeliveryStatus = LookupText9(112006);
-                                dm.FontForeground = LookupText9(29408);
+                                dm.DeliveryStatus = LookupText(112006);
+                                dm.FontForeground = LookupText(29408);
                                 dm.Memo = "匹配面单失败，无法匹配物流公司";
                                 WriteInfoLog(string.Format("第{0}笔配送方式异常", trade.TradeNo));
                                 continue;
@@ -687,8 +687,8 @@ namespace Zenmetra.ViewModels
                             // compared with DlyCorp and copied into it.
                             if (dlyCorpInfo == null || string.IsNullOrWhiteSpace(dlyCorpInfo.Name))
                             {
-                                dm.DeliveryStatus = LookupText9(112006);
-                                dm.FontForeground = LookupText9(29408);
+                                dm.DeliveryStatus = LookupText(112006);
+                                dm.FontForeground = LookupText(29408);
                                 dm.Memo = "匹配面单失败，无法匹配物流公司";
                                 WriteInfoLog(string.Format("第{0}笔配送方式异常", trade.TradeNo));
                                 continue;
@@ -699,8 +699,8 @@ namespace Zenmetra.ViewModels
                             {
                                 if (trade.DlyCorp != dlyCorpInfo.Name)
                                 {
-                                    dm.DeliveryStatus = LookupText9(112006);
-                                    dm.FontForeground = LookupText9(29408);
+                                    dm.DeliveryStatus = LookupText(112006);
+                                    dm.FontForeground = LookupText(29408);
                                     dm.Memo = "发货单对应物流与配送物流不一致，无法发货";
                                     WriteInfoLog(string.Format("第{0}笔配送方式与面单匹配物流不一致", trade.TradeNo));
                                     continue;
@@ -718,8 +718,8 @@ namespace Zenmetra.ViewModels
                             // A waybill number is required for any non-virtual send.
                             if (string.IsNullOrWhiteSpace(trade.DlyBillNo))
                             {
-                                dm.DeliveryStatus = LookupText9(112006);
-                                dm.FontForeground = LookupText9(29408);
+                                dm.DeliveryStatus = LookupText(112006);
+                                dm.FontForeground = LookupText(29408);
                                 dm.Memo = "匹配面单失败，无法匹配物流公司";
                                 WriteInfoLog(string.Format("第{0}笔异常情况", trade.TradeNo));
                                 continue;
@@ -735,10 +735,10 @@ namespace Zenmetra.ViewModels
                         {
                             string msgForCustomer = null;
 
-                            if (LookupText9(134552).Equals(trade.Type))
+                            if (LookupText(134552).Equals(trade.Type))
                             {
                                 FenxiaoDealerRequisitionorderQueryRequest requisitionorderGetRequest = new FenxiaoDealerRequisitionorderQueryRequest();
-                                requisitionorderGetRequest.Fields = LookupText9(84654);
+                                requisitionorderGetRequest.Fields = LookupText(84654);
                                 requisitionorderGetRequest.DealerOrderIds = trade.WuliuId;
 
                                 FenxiaoDealerRequisitionorderQueryResponse requisitionOrderResult = ShopSyncService.SharedStore.ExecuteWithSession<FenxiaoDealerRequisitionorderQueryResponse>(requisitionorderGetRequest, loginInfo.SessionKey, logParams);
@@ -747,7 +747,7 @@ namespace Zenmetra.ViewModels
                                 // below are skipped and the order still goes on to be sent.
                                 if (requisitionOrderResult.IsError)
                                 {
-                                    log.ErrorFormat(LookupText9(137866), requisitionOrderResult.ErrCode, requisitionOrderResult.ErrMsg, requisitionOrderResult.SubErrCode, requisitionOrderResult.SubErrMsg);
+                                    log.ErrorFormat(LookupText(137866), requisitionOrderResult.ErrCode, requisitionOrderResult.ErrMsg, requisitionOrderResult.SubErrCode, requisitionOrderResult.SubErrMsg);
                                 }
                                 else
                                 {
@@ -764,24 +764,24 @@ namespace Zenmetra.ViewModels
                                     // ShipStatus 4; the second sets ShipStatus 3 and ColorMark
                                     // 203, the same marks as a failed send.
                                     bool sign = false;
-                                    if (msgForCustomer == LookupText9(134712) || msgForCustomer == LookupText9(82882))
+                                    if (msgForCustomer == LookupText(134712) || msgForCustomer == LookupText(82882))
                                     {
                                         sign = true;
                                         trade.ShipStatus = 4;
-                                        WriteInfoLog(string.Format(LookupText9(127322), i, count, (i + 1 - count), tradeList.Count, trade.TradeNo, msgForCustomer));
-                                        dm.DeliveryStatus = LookupText9(112006);
-                                        dm.FontForeground = LookupText9(29408);
-                                        dm.Memo = LookupText9(112936);
+                                        WriteInfoLog(string.Format(LookupText(127322), i, count, (i + 1 - count), tradeList.Count, trade.TradeNo, msgForCustomer));
+                                        dm.DeliveryStatus = LookupText(112006);
+                                        dm.FontForeground = LookupText(29408);
+                                        dm.Memo = LookupText(112936);
                                     }
-                                    else if (msgForCustomer == LookupText9(82842))
+                                    else if (msgForCustomer == LookupText(82842))
                                     {
                                         sign = true;
                                         trade.ColorMark = 203;
                                         trade.ShipStatus = 3;
-                                        WriteInfoLog(string.Format(LookupText9(112948), i, count, (i + 1 - count), tradeList.Count, trade.TradeNo, msgForCustomer));
-                                        dm.DeliveryStatus = LookupText9(112006);
-                                        dm.FontForeground = LookupText9(29408);
-                                        dm.Memo = LookupText9(128510);
+                                        WriteInfoLog(string.Format(LookupText(112948), i, count, (i + 1 - count), tradeList.Count, trade.TradeNo, msgForCustomer));
+                                        dm.DeliveryStatus = LookupText(112006);
+                                        dm.FontForeground = LookupText(29408);
+                                        dm.Memo = LookupText(128510);
                                     }
 
                                     if (sign)
@@ -801,12 +801,12 @@ namespace Zenmetra.ViewModels
                                 // row.
                                 long purchaseOrderId = Convert.ToInt64(trade.BuyerEmail);
                                 FenxiaoOrdersGetRequest req = new FenxiaoOrdersGetRequest();
-                                req.Fields = LookupText9(134764);
+                                req.Fields = LookupText(134764);
                                 req.PurchaseOrderId = purchaseOrderId;
                                 FenxiaoOrdersGetResponse result = ShopSyncService.SharedStore.ExecuteWithSession<FenxiaoOrdersGetResponse>(req, loginInfo.SessionKey, logParams);
                                 if (result.IsError)
                                 {
-                                    log.Error(LookupText9(138040) + result.ErrCode + result.ErrMsg + result.SubErrCode + result.SubErrMsg);
+                                    log.Error(LookupText(138040) + result.ErrCode + result.ErrMsg + result.SubErrCode + result.SubErrMsg);
                                 }
                                 else
                                 {
@@ -818,28 +818,28 @@ namespace Zenmetra.ViewModels
                                 if (!string.IsNullOrEmpty(msgForCustomer))
                                 {
                                     bool sign = false;
-                                    if (msgForCustomer == LookupText9(103162)
-                                    || msgForCustomer == LookupText9(134898)
-                                    || msgForCustomer == LookupText9(134968)
-                                    || msgForCustomer == LookupText9(82882)
-                                    || msgForCustomer == LookupText9(135024))
+                                    if (msgForCustomer == LookupText(103162)
+                                    || msgForCustomer == LookupText(134898)
+                                    || msgForCustomer == LookupText(134968)
+                                    || msgForCustomer == LookupText(82882)
+                                    || msgForCustomer == LookupText(135024))
                                     {
                                         sign = true;
                                         trade.ShipStatus = 4;
-                                        WriteInfoLog(string.Format(LookupText9(127322), i, count, (i + 1 - count), tradeList.Count, trade.TradeNo, msgForCustomer));
-                                        dm.DeliveryStatus = LookupText9(112006);
-                                        dm.FontForeground = LookupText9(29408);
-                                        dm.Memo = LookupText9(112936);
+                                        WriteInfoLog(string.Format(LookupText(127322), i, count, (i + 1 - count), tradeList.Count, trade.TradeNo, msgForCustomer));
+                                        dm.DeliveryStatus = LookupText(112006);
+                                        dm.FontForeground = LookupText(29408);
+                                        dm.Memo = LookupText(112936);
                                     }
-                                    else if (msgForCustomer == LookupText9(82842))
+                                    else if (msgForCustomer == LookupText(82842))
                                     {
                                         sign = true;
                                         trade.ColorMark = 203;
                                         trade.ShipStatus = 3;
-                                        WriteInfoLog(string.Format(LookupText9(112948), i, count, (i + 1 - count), tradeList.Count, trade.TradeNo, msgForCustomer));
-                                        dm.DeliveryStatus = LookupText9(112006);
-                                        dm.FontForeground = LookupText9(29408);
-                                        dm.Memo = LookupText9(128510);
+                                        WriteInfoLog(string.Format(LookupText(112948), i, count, (i + 1 - count), tradeList.Count, trade.TradeNo, msgForCustomer));
+                                        dm.DeliveryStatus = LookupText(112006);
+                                        dm.FontForeground = LookupText(29408);
+                                        dm.Memo = LookupText(128510);
                                     }
 
                                     if (sign)
@@ -856,7 +856,7 @@ namespace Zenmetra.ViewModels
                             // long.Parse throws on a non-numeric TradeNo, and the per-order catch
                             // records it.
                             TradeGetRequest req = new TradeGetRequest();
-                            req.Fields = LookupText9(135086);
+                            req.Fields = LookupText(135086);
                             req.Tid = long.Parse(trade.TradeNo);
                             TradeGetResponse result = ShopSyncService.SharedStore.ExecuteWithSession<TradeGetResponse>(req, loginInfo.SessionKey, logParams);
                             Top.Api.Domain.Trade tt = null;
@@ -866,7 +866,7 @@ namespace Zenmetra.ViewModels
                             }
                             else
                             {
-                                log.ErrorFormat(LookupText9(138190), trade.TradeNo, result.ErrCode, result.ErrMsg, result.SubErrCode, result.SubErrMsg);
+                                log.ErrorFormat(LookupText(138190), trade.TradeNo, result.ErrCode, result.ErrMsg, result.SubErrCode, result.SubErrMsg);
                             }
                             // In this branch an order whose live data cannot be fetched is never
                             // sent, unlike the distribution branch above.
@@ -876,33 +876,33 @@ namespace Zenmetra.ViewModels
                                 string msgForCustomer = tt.Status;
                                 if (msgForCustomer != null)
                                 {
-                                    if (msgForCustomer == LookupText9(82882) || msgForCustomer == LookupText9(106236) || msgForCustomer == LookupText9(103162))
+                                    if (msgForCustomer == LookupText(82882) || msgForCustomer == LookupText(106236) || msgForCustomer == LookupText(103162))
                                     {
                                         sign = true;
                                         trade.ShipStatus = 4;
-                                        WriteInfoLog(string.Format(LookupText9(112814), i, trade.TradeNo, tt.Status));
-                                        dm.DeliveryStatus = LookupText9(112006);
-                                        dm.FontForeground = LookupText9(29408);
-                                        dm.Memo = LookupText9(112936);
+                                        WriteInfoLog(string.Format(LookupText(112814), i, trade.TradeNo, tt.Status));
+                                        dm.DeliveryStatus = LookupText(112006);
+                                        dm.FontForeground = LookupText(29408);
+                                        dm.Memo = LookupText(112936);
                                     }
-                                    else if (msgForCustomer == LookupText9(135370) || msgForCustomer == LookupText9(82842))
+                                    else if (msgForCustomer == LookupText(135370) || msgForCustomer == LookupText(82842))
                                     {
                                         sign = true;
                                         trade.ColorMark = 203;
                                         trade.ShipStatus = 3;
-                                        WriteInfoLog(string.Format(LookupText9(112948), i, count, (i + 1 - count), tradeList.Count, trade.TradeNo, tt.Status));
-                                        dm.DeliveryStatus = LookupText9(112006);
-                                        dm.FontForeground = LookupText9(29408);
-                                        dm.Memo = LookupText9(128510);
+                                        WriteInfoLog(string.Format(LookupText(112948), i, count, (i + 1 - count), tradeList.Count, trade.TradeNo, tt.Status));
+                                        dm.DeliveryStatus = LookupText(112006);
+                                        dm.FontForeground = LookupText(29408);
+                                        dm.Memo = LookupText(128510);
                                     }
-                                    else if (msgForCustomer == LookupText9(103214))
+                                    else if (msgForCustomer == LookupText(103214))
                                     {
                                         sign = true;
                                         trade.ShipStatus = 3;
-                                        WriteInfoLog(string.Format(LookupText9(113096), i, count, (i + 1 - count), tradeList.Count, trade.TradeNo, tt.Status));
-                                        dm.DeliveryStatus = LookupText9(112006);
-                                        dm.FontForeground = LookupText9(29408);
-                                        dm.Memo = LookupText9(113222);
+                                        WriteInfoLog(string.Format(LookupText(113096), i, count, (i + 1 - count), tradeList.Count, trade.TradeNo, tt.Status));
+                                        dm.DeliveryStatus = LookupText(112006);
+                                        dm.FontForeground = LookupText(29408);
+                                        dm.Memo = LookupText(113222);
                                     }
                                 }
                                 // The refund check runs after the status checks, so when both
@@ -910,14 +910,14 @@ namespace Zenmetra.ViewModels
                                 if (this.RefundIsChecked == false)
                                 {
                                     string refundStatus = TradeRefundState(tt);
-                                    if (refundStatus != null && refundStatus == LookupText9(120670))
+                                    if (refundStatus != null && refundStatus == LookupText(120670))
                                     {
                                         sign = true;
                                         trade.ShipStatus = 3;
-                                        WriteInfoLog(string.Format(LookupText9(135418), i, count, (i + 1 - count), tradeList.Count, trade.TradeNo, tt.Status));
-                                        dm.DeliveryStatus = LookupText9(112006);
-                                        dm.FontForeground = LookupText9(29408);
-                                        dm.Memo = LookupText9(135542);
+                                        WriteInfoLog(string.Format(LookupText(135418), i, count, (i + 1 - count), tradeList.Count, trade.TradeNo, tt.Status));
+                                        dm.DeliveryStatus = LookupText(112006);
+                                        dm.FontForeground = LookupText(29408);
+                                        dm.Memo = LookupText(135542);
                                     }
                                 }
 
@@ -931,10 +931,10 @@ namespace Zenmetra.ViewModels
                             }
                             else
                             {
-                                log.ErrorFormat(LookupText9(138314), trade.TradeNo);
-                                dm.DeliveryStatus = LookupText9(112006);
-                                dm.FontForeground = LookupText9(29408);
-                                dm.Memo = LookupText9(114686);
+                                log.ErrorFormat(LookupText(138314), trade.TradeNo);
+                                dm.DeliveryStatus = LookupText(112006);
+                                dm.FontForeground = LookupText(29408);
+                                dm.Memo = LookupText(114686);
                                 continue;
                             }
                         }
@@ -965,10 +965,10 @@ namespace Zenmetra.ViewModels
                             // here without any call, and retry is not attempted.
                             if (!dlyCorpInfo.IsOnlineTB)
                             {
-                                dm.DeliveryStatus = LookupText9(112006);
-                                dm.FontForeground = LookupText9(29408);
-                                dm.Memo = LookupText9(135732);
-                                WriteInfoLog(string.Format(LookupText9(135758), dm.TradeNo));
+                                dm.DeliveryStatus = LookupText(112006);
+                                dm.FontForeground = LookupText(29408);
+                                dm.Memo = LookupText(135732);
+                                WriteInfoLog(string.Format(LookupText(135758), dm.TradeNo));
                                 continue;
                             }
                             if (SendRecord(trade, true, tbId, mdType, logParams, out outMsg))
@@ -991,15 +991,15 @@ namespace Zenmetra.ViewModels
                         {
                             dm.IsSuccess = true;
                             trade.ShipStatus = 1;
-                            trade.State = LookupText9(103162);
-                            trade.StateDesc = LookupText9(127862);
+                            trade.State = LookupText(103162);
+                            trade.StateDesc = LookupText(127862);
                             trade.StateInt = 3;
                             count++;
                             // Virtual shipments get no submission here; SendRecord already
                             // submitted one at its start.
                             if (!isDummySend)
                             {
-                                SendRecordV2(trade.TradeNo, trade.PayFeeTotal.ToString(LookupText9(74830)), SyncSession.GetLocalNow(), Convert.ToInt32(shopRegionId), Convert.ToInt32(trade.RegionId), trade.DlyCorp, default(Zenmetra.Common.Models.SellerType), loginInfo.ShopIdent, mdType, trade.DlyBillNo, loginInfo.ShopAddress, trade.ReceiverAddress);
+                                SendRecordV2(trade.TradeNo, trade.PayFeeTotal.ToString(LookupText(74830)), SyncSession.GetLocalNow(), Convert.ToInt32(shopRegionId), Convert.ToInt32(trade.RegionId), trade.DlyCorp, default(Zenmetra.Common.Models.SellerType), loginInfo.ShopIdent, mdType, trade.DlyBillNo, loginInfo.ShopAddress, trade.ReceiverAddress);
                             }
 
                             successTradeList.Add(trade);
@@ -1016,14 +1016,14 @@ namespace Zenmetra.ViewModels
                         TradeBll.Update(trade);
                         if (flag)
                         {
-                            dm.DeliveryStatus = LookupText9(114824);
-                            dm.FontForeground = LookupText9(114832);
+                            dm.DeliveryStatus = LookupText(114824);
+                            dm.FontForeground = LookupText(114832);
                             dm.Memo = "";
                         }
                         else
                         {
-                            dm.DeliveryStatus = LookupText9(112006);
-                            dm.FontForeground = LookupText9(29408);
+                            dm.DeliveryStatus = LookupText(112006);
+                            dm.FontForeground = LookupText(29408);
                             dm.Memo = outMsg;
                         }
 
@@ -1032,10 +1032,10 @@ namespace Zenmetra.ViewModels
                     {
                         // Any exception within one order becomes a failed row, and the loop moves
                         // on to the next order.
-                        dm.DeliveryStatus = LookupText9(112006);
-                        dm.FontForeground = LookupText9(29408);
+                        dm.DeliveryStatus = LookupText(112006);
+                        dm.FontForeground = LookupText(29408);
                         dm.Memo = ex.Message;
-                        WriteInfoLog(string.Format(LookupText9(128712), ex));
+                        WriteInfoLog(string.Format(LookupText(128712), ex));
                     }
                     finally
                     {
@@ -1047,7 +1047,7 @@ namespace Zenmetra.ViewModels
             {
                 // An exception outside the per-order block, such as while building logParams, ends
                 // the whole batch; RunWorkerCompleted still runs.
-                log.ErrorFormat(LookupText9(119240), ex);
+                log.ErrorFormat(LookupText(119240), ex);
             }
         }
 
@@ -1060,7 +1060,7 @@ namespace Zenmetra.ViewModels
             Stopwatch sendSw = new Stopwatch();
             sendSw.Start();
             // This submission runs before any check, so it happens for sends that fail as well.
-            SendRecordV2(trade.TradeNo, trade.PayFeeTotal.ToString(LookupText9(74830)), SyncSession.GetLocalNow(), Convert.ToInt32(shopRegionId), Convert.ToInt32(trade.RegionId), trade.DlyCorp, default(Zenmetra.Common.Models.SellerType), loginInfo.ShopIdent, mdType, trade.DlyBillNo, loginInfo.ShopAddress, trade.ReceiverAddress);
+            SendRecordV2(trade.TradeNo, trade.PayFeeTotal.ToString(LookupText(74830)), SyncSession.GetLocalNow(), Convert.ToInt32(shopRegionId), Convert.ToInt32(trade.RegionId), trade.DlyCorp, default(Zenmetra.Common.Models.SellerType), loginInfo.ShopIdent, mdType, trade.DlyBillNo, loginInfo.ShopAddress, trade.ReceiverAddress);
             outMsg = "";
 
             if (!isDummySend)
@@ -1068,18 +1068,18 @@ namespace Zenmetra.ViewModels
                 // An empty code fails before any request is made.
                 if (string.IsNullOrWhiteSpace(trade.DlyCorpCode))
                 {
-                    outMsg = LookupText9(117592);
+                    outMsg = LookupText(117592);
                     return false;
                 }
                 // These replacements change trade.DlyCorpCode itself, and TradeBll.Update later
                 // stores the replaced code.
-                if (trade.DlyCorpCode.Equals(LookupText9(117640)))
+                if (trade.DlyCorpCode.Equals(LookupText(117640)))
                 {
-                    trade.DlyCorpCode = LookupText9(29218);
+                    trade.DlyCorpCode = LookupText(29218);
                 }
-                if (trade.DlyCorpCode.Equals(LookupText9(43430)))
+                if (trade.DlyCorpCode.Equals(LookupText(43430)))
                 {
-                    trade.DlyCorpCode = LookupText9(119492);
+                    trade.DlyCorpCode = LookupText(119492);
                 }
             }
 
@@ -1097,8 +1097,8 @@ namespace Zenmetra.ViewModels
                     LogisticsDummySendResponse response = ShopSyncService.SharedStore.ExecuteWithSession<LogisticsDummySendResponse>(req, loginInfo.SessionKey, logParams);
                     if (response.IsError)
                     {
-                        outMsg = string.Format(LookupText9(119644), response.ErrCode, response.ErrMsg, response.SubErrCode, response.SubErrMsg);
-                        WriteInfoLog(string.Format(LookupText9(119702), trade.TradeNo, outMsg));
+                        outMsg = string.Format(LookupText(119644), response.ErrCode, response.ErrMsg, response.SubErrCode, response.SubErrMsg);
+                        WriteInfoLog(string.Format(LookupText(119702), trade.TradeNo, outMsg));
                         return false;
                     }
                     shipping = response.Shipping;
@@ -1109,18 +1109,18 @@ namespace Zenmetra.ViewModels
                         // calls EndInvoke.
                         Action sendAction = () => SendRecordToQiMen(trade);
                         sendAction.BeginInvoke(null, null);
-                        WriteInfoLog(string.Format(LookupText9(119536), trade.TradeNo));
+                        WriteInfoLog(string.Format(LookupText(119536), trade.TradeNo));
                     }
                     else
                     {
-                        WriteInfoLog(string.Format(LookupText9(119590), trade.TradeNo));
+                        WriteInfoLog(string.Format(LookupText(119590), trade.TradeNo));
                     }
                     return shipping.IsSuccess;
                 }
 
                 // A trade whose Type matches this value always goes online. The retry call with
                 // forceOnline false therefore still takes this path for such trades.
-                if (forceOnline || trade.Type == LookupText9(119760))
+                if (forceOnline || trade.Type == LookupText(119760))
                 { //在线
                     LogisticsOnlineSendRequest req = new LogisticsOnlineSendRequest();
                     if (!loginInfo.IsTBFX)
@@ -1136,28 +1136,28 @@ namespace Zenmetra.ViewModels
                         long.TryParse(trade.WuliuId, out wuliuId);
                         if (wuliuId == 0)
                         {
-                            outMsg = string.Format(LookupText9(119770), trade.WuliuId);
-                            WriteInfoLog(string.Format(LookupText9(119822), trade.TradeNo, trade.WuliuId));
+                            outMsg = string.Format(LookupText(119770), trade.WuliuId);
+                            WriteInfoLog(string.Format(LookupText(119822), trade.TradeNo, trade.WuliuId));
                         }
                         req.Tid = wuliuId;
                     }
                     req.OutSid = trade.DlyBillNo;
                     // This substitution applies to the request only and leaves trade.DlyCorpCode
                     // unchanged.
-                    req.CompanyCode = trade.DlyCorpCode.Equals(LookupText9(43550)) ? LookupText9(29250) : trade.DlyCorpCode;
-                    WriteInfoLog(string.Format(LookupText9(119902), req.Tid, req.OutSid, req.CompanyCode));
+                    req.CompanyCode = trade.DlyCorpCode.Equals(LookupText(43550)) ? LookupText(29250) : trade.DlyCorpCode;
+                    WriteInfoLog(string.Format(LookupText(119902), req.Tid, req.OutSid, req.CompanyCode));
                     LogisticsOnlineSendResponse response = ShopSyncService.SharedStore.ExecuteWithSession<LogisticsOnlineSendResponse>(req, loginInfo.SessionKey, logParams);
                     if (response.IsError)
                     {
                         // A sub-error code containing this text gets a fixed log line, but outMsg
                         // still comes from GetErrorMessage.
-                        if ((response.SubErrCode ?? "").Contains(LookupText9(120128)))
+                        if ((response.SubErrCode ?? "").Contains(LookupText(120128)))
                         {
-                            resultStr = string.Format(LookupText9(120208), trade.TradeNo, LookupText9(120270));
+                            resultStr = string.Format(LookupText(120208), trade.TradeNo, LookupText(120270));
                         }
                         else
                         {
-                            resultStr = string.Format(LookupText9(120074), GetErrorMessage(response.ErrCode, response.ErrMsg, response.SubErrCode, response.SubErrMsg));
+                            resultStr = string.Format(LookupText(120074), GetErrorMessage(response.ErrCode, response.ErrMsg, response.SubErrCode, response.SubErrMsg));
                         }
                         WriteInfoLog(resultStr);
                         outMsg = GetErrorMessage(response.ErrCode, response.ErrMsg, response.SubErrCode, response.SubErrMsg);
@@ -1168,7 +1168,7 @@ namespace Zenmetra.ViewModels
                     isSuccess = shipping.IsSuccess;
                     if (!isSuccess)
                     {
-                        WriteInfoLog(string.Format(LookupText9(120074), trade.TradeNo));
+                        WriteInfoLog(string.Format(LookupText(120074), trade.TradeNo));
                         return isSuccess;
                     }
 
@@ -1177,9 +1177,9 @@ namespace Zenmetra.ViewModels
                     // DateTime.Parse follows the current culture and throws on text it cannot
                     // read. That lands in the catch below with isSuccess already true.
                     trade.ConsignTime = string.IsNullOrEmpty(shipping.Created) ? DateTime.Now : DateTime.Parse(shipping.Created);
-                    SendRecordV2(trade.TradeNo, trade.PayFeeTotal.ToString(LookupText9(74830)), SyncSession.GetLocalNow(), Convert.ToInt32(shopRegionId), Convert.ToInt32(trade.RegionId), trade.DlyCorp, default(Zenmetra.Common.Models.SellerType), loginInfo.ShopIdent, mdType, trade.DlyBillNo, loginInfo.ShopAddress, trade.ReceiverAddress);
+                    SendRecordV2(trade.TradeNo, trade.PayFeeTotal.ToString(LookupText(74830)), SyncSession.GetLocalNow(), Convert.ToInt32(shopRegionId), Convert.ToInt32(trade.RegionId), trade.DlyCorp, default(Zenmetra.Common.Models.SellerType), loginInfo.ShopIdent, mdType, trade.DlyBillNo, loginInfo.ShopAddress, trade.ReceiverAddress);
                     sendSw.Stop();
-                    WriteInfoLog(string.Format(LookupText9(138414), trade.TradeNo, trade.DlyBillNo, sendSw.ElapsedMilliseconds, req.CompanyCode));
+                    WriteInfoLog(string.Format(LookupText(138414), trade.TradeNo, trade.DlyBillNo, sendSw.ElapsedMilliseconds, req.CompanyCode));
                     isReturnSuccess = isSuccess;
                 }
                 else
@@ -1196,26 +1196,26 @@ namespace Zenmetra.ViewModels
                         long.TryParse(trade.WuliuId, out wuliuId);
                         if (wuliuId == 0)
                         {
-                            resultStr = string.Format(LookupText9(119822), trade.TradeNo, trade.WuliuId);
+                            resultStr = string.Format(LookupText(119822), trade.TradeNo, trade.WuliuId);
                             WriteInfoLog(resultStr);
-                            outMsg = LookupText9(120344);
+                            outMsg = LookupText(120344);
                             return false;
                         }
                         req.Tid = wuliuId;
                     }
                     req.OutSid = trade.DlyBillNo;
-                    req.CompanyCode = trade.DlyCorpCode.Equals(LookupText9(43550)) ? LookupText9(29250) : trade.DlyCorpCode;
+                    req.CompanyCode = trade.DlyCorpCode.Equals(LookupText(43550)) ? LookupText(29250) : trade.DlyCorpCode;
 
                     LogisticsOfflineSendResponse response = ShopSyncService.SharedStore.ExecuteWithSession<LogisticsOfflineSendResponse>(req, loginInfo.SessionKey, logParams);
                     if (response.IsError)
                     {
-                        if ((response.SubErrCode ?? "").Contains(LookupText9(120128)))
+                        if ((response.SubErrCode ?? "").Contains(LookupText(120128)))
                         {
-                            resultStr = string.Format(LookupText9(120556), trade.TradeNo, LookupText9(120270));
+                            resultStr = string.Format(LookupText(120556), trade.TradeNo, LookupText(120270));
                         }
                         else
                         {
-                            resultStr = string.Format(LookupText9(120556), trade.TradeNo, GetErrorMessage(response.ErrCode, response.ErrMsg, response.SubErrCode, response.SubErrMsg));
+                            resultStr = string.Format(LookupText(120556), trade.TradeNo, GetErrorMessage(response.ErrCode, response.ErrMsg, response.SubErrCode, response.SubErrMsg));
                         }
                         WriteInfoLog(resultStr);
                         outMsg = GetErrorMessage(response.ErrCode, response.ErrMsg, response.SubErrCode, response.SubErrMsg);
@@ -1226,7 +1226,7 @@ namespace Zenmetra.ViewModels
                     isSuccess = shipping.IsSuccess;
                     if (!isSuccess)
                     {
-                        WriteInfoLog(string.Format(LookupText9(120074), trade.TradeNo));
+                        WriteInfoLog(string.Format(LookupText(120074), trade.TradeNo));
                         return isSuccess;
                     }
 
@@ -1234,16 +1234,16 @@ namespace Zenmetra.ViewModels
                     sendAction.BeginInvoke(null, null);
                     trade.ConsignTime = string.IsNullOrEmpty(shipping.Created) ? DateTime.Now : DateTime.Parse(shipping.Created);
                     sendSw.Stop();
-                    WriteInfoLog(string.Format(LookupText9(138414), trade.TradeNo, trade.DlyBillNo, sendSw.ElapsedMilliseconds, req.CompanyCode));
+                    WriteInfoLog(string.Format(LookupText(138414), trade.TradeNo, trade.DlyBillNo, sendSw.ElapsedMilliseconds, req.CompanyCode));
                     isReturnSuccess = isSuccess;
                 }
             }
             catch (Exception ex)
             {
-                resultStr = string.Format(LookupText9(120622), trade.TradeNo, ex.Message);
+                resultStr = string.Format(LookupText(120622), trade.TradeNo, ex.Message);
                 WriteInfoLog(resultStr);
 
-                outMsg = string.Format(LookupText9(115352), ex.Message);
+                outMsg = string.Format(LookupText(115352), ex.Message);
                 // If an exception comes after the platform has already reported success, isSuccess
                 // is true here. The order then still counts as shipped, and only outMsg carries
                 // the error text.
@@ -1263,12 +1263,12 @@ namespace Zenmetra.ViewModels
                 DateTime created = trade.CreateTime;
                 // TryParse leaves createTime at 0 if the formatted date is not a whole number, and
                 // the event is still produced.
-                long.TryParse(created.ToString(LookupText9(332222)), out createTime);
+                long.TryParse(created.ToString(LookupText(332222)), out createTime);
                 TradeSyncWorker.SendEventProduce(QiMenStatus.Consign, trade.TradeNo, default(QiMenPlatform), createTime, trade.BuyerIdent, loginInfo.SessionKey);
             }
             catch (Exception ex)
             {
-                log.ErrorFormat(LookupText9(332240), ex);
+                log.ErrorFormat(LookupText(332240), ex);
             }
         }
 
@@ -1285,24 +1285,24 @@ namespace Zenmetra.ViewModels
             {
                 foreach (var o in trade.Orders)
                 {
-                    if (o.RefundStatus.Equals(LookupText9(120670)))
+                    if (o.RefundStatus.Equals(LookupText(120670)))
                     {
-                        state = LookupText9(120670);
+                        state = LookupText(120670);
                         break;
                     }
-                    else if (o.RefundStatus.Equals(LookupText9(120708)))
+                    else if (o.RefundStatus.Equals(LookupText(120708)))
                     {
-                        state = LookupText9(120708);
+                        state = LookupText(120708);
                         break;
                     }
-                    else if (o.RefundStatus.Equals(LookupText9(120750)))
+                    else if (o.RefundStatus.Equals(LookupText(120750)))
                     {
-                        state = LookupText9(120750);
+                        state = LookupText(120750);
                         break;
                     }
-                    else if (o.RefundStatus.Equals(LookupText9(120766)))
+                    else if (o.RefundStatus.Equals(LookupText(120766)))
                     {
-                        state = LookupText9(120766);
+                        state = LookupText(120766);
                         break;
                     }
                 }
@@ -1325,41 +1325,41 @@ namespace Zenmetra.ViewModels
                     // share one message, and the capacity of 35 equals the number of entries.
                     subErrorMessages = new Dictionary<string, string>(35)
                     {
-                        { LookupText9(120784), LookupText9(123584) },
-                        { LookupText9(120866), LookupText9(123726) },
-                        { LookupText9(120948), LookupText9(123856) },
-                        { LookupText9(121030), LookupText9(124086) },
-                        { LookupText9(121112), LookupText9(124218) },
-                        { LookupText9(121194), LookupText9(124320) },
-                        { LookupText9(121276), LookupText9(124472) },
-                        { LookupText9(121322), LookupText9(124524) },
-                        { LookupText9(121404), LookupText9(124606) },
-                        { LookupText9(121488), LookupText9(124734) },
-                        { LookupText9(121570), LookupText9(124790) },
-                        { LookupText9(121652), LookupText9(124836) },
-                        { LookupText9(121734), LookupText9(124892) },
-                        { LookupText9(121816), LookupText9(125038) },
-                        { LookupText9(121898), LookupText9(125236) },
-                        { LookupText9(121980), LookupText9(123584) },
-                        { LookupText9(122060), LookupText9(123726) },
-                        { LookupText9(122140), LookupText9(123856) },
-                        { LookupText9(122220), LookupText9(124086) },
-                        { LookupText9(122300), LookupText9(124218) },
-                        { LookupText9(122380), LookupText9(124320) },
-                        { LookupText9(122460), LookupText9(124606) },
-                        { LookupText9(122542), LookupText9(124524) },
-                        { LookupText9(122622), LookupText9(125442) },
-                        { LookupText9(122702), LookupText9(125490) },
-                        { LookupText9(122782), LookupText9(125620) },
-                        { LookupText9(122862), LookupText9(125674) },
-                        { LookupText9(122942), LookupText9(125730) },
-                        { LookupText9(123022), LookupText9(125876) },
-                        { LookupText9(123102), LookupText9(126018) },
-                        { LookupText9(123182), LookupText9(126206) },
-                        { LookupText9(123264), LookupText9(125038) },
-                        { LookupText9(123344), LookupText9(126352) },
-                        { LookupText9(123424), LookupText9(126426) },
-                        { LookupText9(123500), LookupText9(126478) }
+                        { LookupText(120784), LookupText(123584) },
+                        { LookupText(120866), LookupText(123726) },
+                        { LookupText(120948), LookupText(123856) },
+                        { LookupText(121030), LookupText(124086) },
+                        { LookupText(121112), LookupText(124218) },
+                        { LookupText(121194), LookupText(124320) },
+                        { LookupText(121276), LookupText(124472) },
+                        { LookupText(121322), LookupText(124524) },
+                        { LookupText(121404), LookupText(124606) },
+                        { LookupText(121488), LookupText(124734) },
+                        { LookupText(121570), LookupText(124790) },
+                        { LookupText(121652), LookupText(124836) },
+                        { LookupText(121734), LookupText(124892) },
+                        { LookupText(121816), LookupText(125038) },
+                        { LookupText(121898), LookupText(125236) },
+                        { LookupText(121980), LookupText(123584) },
+                        { LookupText(122060), LookupText(123726) },
+                        { LookupText(122140), LookupText(123856) },
+                        { LookupText(122220), LookupText(124086) },
+                        { LookupText(122300), LookupText(124218) },
+                        { LookupText(122380), LookupText(124320) },
+                        { LookupText(122460), LookupText(124606) },
+                        { LookupText(122542), LookupText(124524) },
+                        { LookupText(122622), LookupText(125442) },
+                        { LookupText(122702), LookupText(125490) },
+                        { LookupText(122782), LookupText(125620) },
+                        { LookupText(122862), LookupText(125674) },
+                        { LookupText(122942), LookupText(125730) },
+                        { LookupText(123022), LookupText(125876) },
+                        { LookupText(123102), LookupText(126018) },
+                        { LookupText(123182), LookupText(126206) },
+                        { LookupText(123264), LookupText(125038) },
+                        { LookupText(123344), LookupText(126352) },
+                        { LookupText(123424), LookupText(126426) },
+                        { LookupText(123500), LookupText(126478) }
                     };
                 }
                 return subErrorMessages;
@@ -1376,7 +1376,7 @@ namespace Zenmetra.ViewModels
             // fields are formatted together.
             if (string.IsNullOrWhiteSpace(subErrCode) || !SubErrorMessages.TryGetValue(subErrCode, out result))
             {
-                result = string.Format(LookupText9(81108), errCode, errMsg, subErrCode, subErrMsg);
+                result = string.Format(LookupText(81108), errCode, errMsg, subErrCode, subErrMsg);
             }
             return result;
         }
@@ -1395,7 +1395,7 @@ namespace Zenmetra.ViewModels
             }
             catch (Exception ex)
             {
-                log.ErrorFormat(LookupText9(126504), ex);
+                log.ErrorFormat(LookupText(126504), ex);
             }
         }
 
@@ -1435,7 +1435,7 @@ namespace Zenmetra.ViewModels
                 failNum++;
             }
 
-            OrderStatistics = string.Format(LookupText9(114986), tradeList.Count, successNum, failNum);
+            OrderStatistics = string.Format(LookupText(114986), tradeList.Count, successNum, failNum);
         }
         #endregion
 
@@ -1458,7 +1458,7 @@ namespace Zenmetra.ViewModels
         /// Every message, status value and courier code compared in this class comes from this
         /// lookup, so changing a resource entry changes the matching.
         /// </summary>
-        private static string LookupText9(int id)
+        private static string LookupText(int id)
         {
             return Resources2.ResourceLookup.GetString2(id);
         }

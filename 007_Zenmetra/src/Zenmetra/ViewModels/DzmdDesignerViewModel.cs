@@ -590,8 +590,8 @@ namespace Zenmetra.ViewModels
             if (num == count)
             {
                 var itemSetting = new FieldLabelItemSetting(MyDesignerControl.SelectedItems, true);
-                var showDialog1 = itemSetting.ShowDialog();
-                if (showDialog1.HasValue && (bool)showDialog1)
+                var dialogResult = itemSetting.ShowDialog();
+                if (dialogResult.HasValue && (bool)dialogResult)
                     this.MyDesignerControl.Invalidate();
             }
             else if (count > 1)

@@ -435,7 +435,7 @@ namespace Zenmetra.ViewModels
         /// <summary>
         /// This returns null at end of stream, not an empty string.
         /// </summary>
-        internal static object ReadLine2(object reader)
+        internal static object ReadLine(object reader)
         {
             return ((TextReader)reader).ReadLine();
         }

@@ -392,14 +392,14 @@ namespace Zenmetra.ViewModels
                                                    };
                     Text = string.Format("正在获取省级地区：{0}", provinceArea.AreaName);
                     _allAreasData.Add(provinceArea);
-                    var areaResult1 = JdApiGateway.GetCityAreas(_loginInfo.SessionKey, provinceArea.AreaId);
-                    if (areaResult1.IsError)
+                    var cityResult = JdApiGateway.GetCityAreas(_loginInfo.SessionKey, provinceArea.AreaId);
+                    if (cityResult.IsError)
                     {
-                        Text = string.Format("获取信息错误{0}", areaResult1.ErrMsg);
+                        Text = string.Format("获取信息错误{0}", cityResult.ErrMsg);
                         return;
                     }
 
-                    foreach (Area b in areaResult1.Data)
+                    foreach (Area b in cityResult.Data)
                     {
                         JDAreasInfo cityArea = new JDAreasInfo
                                                    {
@@ -410,22 +410,22 @@ namespace Zenmetra.ViewModels
                                                    };
                         Text = string.Format("正在获取下级地区：{0}", cityArea.AreaName);
                         _allAreasData.Add(cityArea);
-                        var areaResult2 = JdApiGateway.GetCountyAreas(_loginInfo.SessionKey, b.Id);
-                        if (areaResult2.IsError)
+                        var countyResult = JdApiGateway.GetCountyAreas(_loginInfo.SessionKey, b.Id);
+                        if (countyResult.IsError)
                         {
-                            Text = string.Format("获取信息错误{0}", areaResult2.ErrMsg);
+                            Text = string.Format("获取信息错误{0}", countyResult.ErrMsg);
                             return;
                         }
 
                         // A city whose district lookup returns no data stays in the list without
                         // children.
-                        if (areaResult2.Data == null)
+                        if (countyResult.Data == null)
                         {
                             continue;
                         }
 
                         JDAreasInfo areaModel;
-                        foreach (Area c in areaResult2.Data)
+                        foreach (Area c in countyResult.Data)
                         {
                             areaModel = new JDAreasInfo
                                             {

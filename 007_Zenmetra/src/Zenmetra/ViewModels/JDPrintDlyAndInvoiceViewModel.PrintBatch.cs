@@ -205,7 +205,7 @@ namespace Zenmetra.ViewModels
             {
                 SendFHEnabled = false;
                 // CloseCommandExecute checks this flag before it lets the window close.
-                isLoaded2 = true;
+                isBatchPrepared = true;
                 if (hander != null)
                 {
                     // Mode 1 passes the prepared list; WindowClosing calls the same handler with
@@ -279,9 +279,9 @@ namespace Zenmetra.ViewModels
         /// <param name="win"></param>
         protected override void CloseCommandExecute(Window win)
         {
-            // Closing needs both isLoaded2 and isBusy; otherwise one message is shown for each
+            // Closing needs both isBatchPrepared and isBusy; otherwise one message is shown for each
             // missing condition, and both may appear.
-            bool canClose = isLoaded2 ? isBusy : false;
+            bool canClose = isBatchPrepared ? isBusy : false;
             if (canClose)
             {
                 CloseWindow(win);
@@ -291,7 +291,7 @@ namespace Zenmetra.ViewModels
             {
                 AddCNTemplateViewModel.ShowMessageBox(LoadResourceText(129650));
             }
-            if (!isLoaded2)
+            if (!isBatchPrepared)
             {
                 AddCNTemplateViewModel.ShowMessageBox(LoadResourceText(129694));
             }

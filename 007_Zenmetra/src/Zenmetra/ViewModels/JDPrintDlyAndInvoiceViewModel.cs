@@ -75,7 +75,7 @@ namespace Zenmetra.ViewModels
         private List<AppConfigInfo> appConfigs = null;
         private Dictionary<int, List<TradeInfo>> tradesByGroup;
         private bool isBusy = false;
-        private bool isLoaded2 = false;
+        private bool isBatchPrepared = false;
         private int pageIndex;
         private List<TradeInfo> pendingPrintTrades = null;
 

@@ -297,11 +297,11 @@ namespace Zenmetra.ViewModels
         #endregion
 
         #region 页面列设置
-        public ListColumnsHelper _listColumns1 { get; set; }
+        public ListColumnsHelper _memberColumns { get; set; }
 
-        public ListColumnsHelper _listColumns2 { get; set; }
+        public ListColumnsHelper _receiveDetailColumns { get; set; }
 
-        public ListColumnsHelper _listColumns3 { get; set; }
+        public ListColumnsHelper _tradeDetailColumns { get; set; }
         #endregion
         #endregion
 
@@ -342,9 +342,9 @@ namespace Zenmetra.ViewModels
         {
             // All three grids must be set before this runs. Each grid's Name is passed along with
             // it.
-            _listColumns2 = new ListColumnsHelper(this.MemberReceiveDetail, this.MemberReceiveDetail.Name);
-            _listColumns1 = new ListColumnsHelper(this.GridMember, this.GridMember.Name);
-            _listColumns3 = new ListColumnsHelper(this.MemberTrderDetail, this.MemberTrderDetail.Name);
+            _receiveDetailColumns = new ListColumnsHelper(this.MemberReceiveDetail, this.MemberReceiveDetail.Name);
+            _memberColumns = new ListColumnsHelper(this.GridMember, this.GridMember.Name);
+            _tradeDetailColumns = new ListColumnsHelper(this.MemberTrderDetail, this.MemberTrderDetail.Name);
         }
 
         /// <summary>
@@ -353,11 +353,11 @@ namespace Zenmetra.ViewModels
         public void SaveColumns()
         {
             // LoadColumns must run first, or these helpers are null.
-            _listColumns1.SaveLayout();
+            _memberColumns.SaveLayout();
 
-            _listColumns2.SaveLayout();
+            _receiveDetailColumns.SaveLayout();
 
-            _listColumns3.SaveLayout();
+            _tradeDetailColumns.SaveLayout();
         }
 
         /// <summary>
@@ -474,8 +474,8 @@ namespace Zenmetra.ViewModels
             // The shop and the left-nav selection are read again after the dialog closes. Nothing
             // loads unless both are set.
             MainWindowViewModel mainContext = GetMainWindowContext();
-            LoginInfo loginInfo1 = ((ShoplistBindingViewModel)mainContext.ShopsBinding).ShoplistSelectedItem;
-            if (loginInfo1 == null || mainContext.SelectedMemberLeftNavItem == null || mainContext.SelectedMemberLeftNavItem.Tag == null)
+            LoginInfo loginInfo = ((ShoplistBindingViewModel)mainContext.ShopsBinding).ShoplistSelectedItem;
+            if (loginInfo == null || mainContext.SelectedMemberLeftNavItem == null || mainContext.SelectedMemberLeftNavItem.Tag == null)
             {
                 return;
             }
@@ -486,7 +486,7 @@ namespace Zenmetra.ViewModels
                 Task task = new Task(() =>
                 {
                     mainContext.SetWaitMessage("正在加载数据...");
-                    this.MemberList = new ObservableCollection<HisMemberInfo>(bllHisMember.GetListByCondition(((AddNewGroupViewModel)recorAddNewGroup.ViewModel).GroupConditionList, loginInfo1.ShopId));
+                    this.MemberList = new ObservableCollection<HisMemberInfo>(bllHisMember.GetListByCondition(((AddNewGroupViewModel)recorAddNewGroup.ViewModel).GroupConditionList, loginInfo.ShopId));
                     this.MarkSendSmsMembers();
                     mainContext.SetWaitMessage("");
                 });

@@ -572,8 +572,8 @@ namespace Zenmetra.ViewModels
         /// </summary>
         public void LoadColumns()
         {
-            _listColumns1 = new ListColumnsHelper(HistoryTrade, "HistoryTrade");
-            _listColumns2 = new ListColumnsHelper(SubHistoryTrade, "SubHistoryTrade");
+            _historyTradeColumns = new ListColumnsHelper(HistoryTrade, "HistoryTrade");
+            _subHistoryTradeColumns = new ListColumnsHelper(SubHistoryTrade, "SubHistoryTrade");
         }
 
         /// <summary>
@@ -581,8 +581,8 @@ namespace Zenmetra.ViewModels
         /// </summary>
         public void SaveColumns()
         {
-            _listColumns1.SaveLayout();
-            _listColumns2.SaveLayout();
+            _historyTradeColumns.SaveLayout();
+            _subHistoryTradeColumns.SaveLayout();
         }
         #endregion
         #region 绑界面事件
@@ -601,8 +601,8 @@ namespace Zenmetra.ViewModels
         /// <summary>
         /// 数据表格控制帮助类型，主要用于保存列宽
         /// </summary>
-        public Zenmetra.Helper.ListColumnsHelper _listColumns1 { get; set; }
-        public Zenmetra.Helper.ListColumnsHelper _listColumns2 { get; set; }
+        public Zenmetra.Helper.ListColumnsHelper _historyTradeColumns { get; set; }
+        public Zenmetra.Helper.ListColumnsHelper _subHistoryTradeColumns { get; set; }
         #endregion
         /// <summary>
         /// 初始化

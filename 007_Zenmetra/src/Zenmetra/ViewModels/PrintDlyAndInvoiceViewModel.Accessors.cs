@@ -260,7 +260,7 @@ namespace Zenmetra.ViewModels
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static object GetDlyByName13(object userDlyForms, object name)
+        internal static object GetDlyByName(object userDlyForms, object name)
         {
             return ((Zenmetra.BLL.UserDlyForms)userDlyForms).GetDlyByName((string)name);
         }

@@ -166,7 +166,7 @@ namespace Zenmetra.ViewModels
                         flag = true;
                         continue;
                     }
-                    itemDlyForm = (UserDlyFormsInfo)GetDlyByName13(UserDlyFormsBll, GetDlyForm(info3));
+                    itemDlyForm = (UserDlyFormsInfo)GetDlyByName(UserDlyFormsBll, GetDlyForm(info3));
                     if (itemDlyForm == null)
                     {
                         itemDlyForm = (UserDlyFormsInfo)GetCnTemplateForms(GetDlyForm(info3));

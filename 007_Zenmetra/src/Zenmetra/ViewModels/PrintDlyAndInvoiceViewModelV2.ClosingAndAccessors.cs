@@ -396,7 +396,7 @@ namespace Zenmetra.ViewModels
 
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static object FormatString3(object format, object arg0, object arg1)
+        internal static object FormatStringWithArgs(object format, object arg0, object arg1)
         {
             // The format may use only {0} and {1}.
             object result = string.Format((string)format, arg0, arg1);

@@ -96,7 +96,7 @@ namespace Zenmetra.ViewModels
                     {
                         if (job.tradeInfo.ShopType == GetResourceString(92730) || job.tradeInfo.ShopType == GetResourceString(130740))
                             new Action(job.ReportStatus).BeginInvoke(null, null);
-                        ownerWindow.Dispatcher.Invoke(new Action(job.Run2));
+                        ownerWindow.Dispatcher.Invoke(new Action(job.PrintTrade));
                         count++;
                     }
                 }
@@ -145,12 +145,12 @@ namespace Zenmetra.ViewModels
                     List<TradeInfo> formTrades = tradesByForm[tradeInfo.TradeId];
                     result = isGarrorenOrder ? tmsPrinter.PrintWaybill(tradeInfo, formTrades, userForms) : galdaNoer.ApplyCainiaoWaybillByForm(tradeInfo, formTrades, userForms, includeDetails);
                     string[] tradeNos = tradeInfo.TradeNo.Split('#');
-                    foreach (TradeInfo tradeInfo1 in tradeNos.Select(FindTradeByNo).Where(IsNotNull))
+                    foreach (TradeInfo partTrade in tradeNos.Select(FindTradeByNo).Where(IsNotNull))
                     {
-                        tradeInfo1.DlyBillNo = tradeInfo.DlyBillNo;
-                        tradeInfo1.MailnoPosition = tradeInfo.MailnoPosition;
-                        tradeInfo1.PackageCenterCode = tradeInfo.PackageCenterCode;
-                        tradeInfo1.PackageCenterName = tradeInfo.PackageCenterName;
+                        partTrade.DlyBillNo = tradeInfo.DlyBillNo;
+                        partTrade.MailnoPosition = tradeInfo.MailnoPosition;
+                        partTrade.PackageCenterCode = tradeInfo.PackageCenterCode;
+                        partTrade.PackageCenterName = tradeInfo.PackageCenterName;
                     }
                 }
                 return result;
@@ -189,12 +189,12 @@ namespace Zenmetra.ViewModels
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void HandleClose(Window c)
         {
-            if (!ConfirmPrintRemind(selectedTrades2))
+            if (!ConfirmPrintRemind(allSelectedTrades))
                 return;
             SendFHEnabled = false;
             isPrintBusy = true;
             if (hander != null)
-                selectedTrades2.ForEach(NotifyTradeClosed);
+                allSelectedTrades.ForEach(NotifyTradeClosed);
             if (!isGarrorenMode)
                 c.Close();
         }

@@ -16,7 +16,7 @@ namespace Zenmetra.ViewModels
     /// </summary>
     private sealed partial class PrintTradeJob
     {
-      public void Run2()
+      public void PrintTrade()
       {
         try
         {

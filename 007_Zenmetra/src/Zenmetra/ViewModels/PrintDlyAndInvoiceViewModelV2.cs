@@ -90,7 +90,7 @@ namespace Zenmetra.ViewModels
 
         int retryCount;
 
-        List<TradeInfo> selectedTrades2 = new List<TradeInfo>();
+        List<TradeInfo> allSelectedTrades = new List<TradeInfo>();
 
         private Zenmetra.BLL.AppConfig appConfigService = new Zenmetra.BLL.AppConfig();
 
@@ -412,7 +412,7 @@ namespace Zenmetra.ViewModels
             PrintMessageItem = new ObservableCollection<PrintMessage>();
             tradesByKey = new ConcurrentDictionary<string, TradeInfo>();
             // Flattens the groups in the dictionary's enumeration order. For example
-            // {"A":[t1,t2],"B":[t3]} gives FileName ["A","B"] and selectedTrades2 [t1,t2,t3]. Both
+            // {"A":[t1,t2],"B":[t3]} gives FileName ["A","B"] and allSelectedTrades [t1,t2,t3]. Both
             // lists are only appended to, so a second Init call adds every key and trade again,
             // while PrintMessageItem and tradesByKey above are replaced. A null fOrders throws
             // here.
@@ -421,7 +421,7 @@ namespace Zenmetra.ViewModels
                 FileName.Add(aModel.Key);
                 foreach (var model in aModel.Value)
                 {
-                    selectedTrades2.Add(model);
+                    allSelectedTrades.Add(model);
                 }
             }
 

@@ -6,7 +6,7 @@ namespace Zenmetra.ViewModels
     partial class PrintJdDlyAndInvoiceViewModel
     {
         internal static string GetErrorMessage(object c) => ((System.Exception)c).Message;
-        internal static object LookupText14(int id) => Resources2.ResourceLookup.GetString2(id);
+        internal static object LookupText(int id) => Resources2.ResourceLookup.GetString2(id);
         internal static int CountGroups(object c) => ((System.Collections.Generic.Dictionary<string, System.Collections.Generic.List<TradeInfo>>)c).Count;
         internal static int CountQueue(object c) => ((System.Collections.Concurrent.ConcurrentQueue<TradeInfo>)c).Count;
         internal static void SetBackground(object c, bool d) => ((System.Threading.Thread)c).IsBackground = d;

@@ -108,10 +108,10 @@ namespace Zenmetra.ViewModels
                 }
                 catch (Exception ex)
                 {
-                    SetSendKDText(LookupText14(129442));
+                    SetSendKDText(LookupText(129442));
                     isSendingFh = true;
                     PrintDlyAndInvoiceViewModel.ResetEvent(DoneEvent);
-                    PrintDlyAndInvoiceViewModelV2.ShowMessageBox(win, GetErrorMessage(ex), LookupText14(129454));
+                    PrintDlyAndInvoiceViewModelV2.ShowMessageBox(win, GetErrorMessage(ex), LookupText(129454));
                 }
 
                 // Throttles dispatching. The loop sleeps 500 ms after the 5th, 10th and every
@@ -137,7 +137,7 @@ namespace Zenmetra.ViewModels
         {
             {
                 var strDlyBillArr = TradeGroups[ThreePlTradeViewModel.GetTradeId(trade)].Where(a => a.InternalIsSameOrderWith == "Y" && a.DlyBillNo == dlyBillNo).Aggregate(string.Empty, ((a, b) => (a + "," + b.TradeId)));
-                string itemDlyBillNo = string.Format((string)LookupText14(129466), dlyBillNo, strDlyBillArr.Substring(1));
+                string itemDlyBillNo = string.Format((string)LookupText(129466), dlyBillNo, strDlyBillArr.Substring(1));
                 bool strDlyArr = ExistsBillNo(TradeService, itemDlyBillNo);
                 return strDlyArr;
             }
@@ -188,7 +188,7 @@ namespace Zenmetra.ViewModels
             }
             catch (Exception ex)
             {
-                GoodsShortNameViewModel.LogError(logger, PrintDlyAndInvoiceViewModel.ConcatText(LookupText14(129548), GetErrorMessage(ex)));
+                GoodsShortNameViewModel.LogError(logger, PrintDlyAndInvoiceViewModel.ConcatText(LookupText(129548), GetErrorMessage(ex)));
                 return (string)GetErrorMessage(ex);
             }
         }
@@ -210,14 +210,14 @@ namespace Zenmetra.ViewModels
                 }
                 catch
                 {
-                    SetSendKDText(LookupText14(129442));
+                    SetSendKDText(LookupText(129442));
                     isSendingFh = true;
                     PrintDlyAndInvoiceViewModel.ResetEvent(DoneEvent);
                 }
             }
             else
             {
-                SetSendKDText(LookupText14(129442));
+                SetSendKDText(LookupText(129442));
                 isSendingFh = true;
                 PrintDlyAndInvoiceViewModel.ResetEvent(DoneEvent);
             }

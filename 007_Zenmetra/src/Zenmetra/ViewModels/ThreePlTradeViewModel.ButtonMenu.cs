@@ -90,7 +90,7 @@ namespace Zenmetra.ViewModels
                 return;
             }
             // Delivery works on one shop at a time. Selecting more than one shop is refused.
-            if (GetLoginCount2(((ShoplistBindingViewModel)global::App.Dashboard.MainWindowViewModel.GetShopsBinding(MainWindow.GetViewModel())).SelectedShops) > 1)
+            if (GetLoginListCount(((ShoplistBindingViewModel)global::App.Dashboard.MainWindowViewModel.GetShopsBinding(MainWindow.GetViewModel())).SelectedShops) > 1)
             {
                 global::App.Dashboard.MainWindowViewModel.ShowConfirmDialog(GetResourceString(166156), GetResourceString(732));
                 return;
@@ -392,7 +392,7 @@ namespace Zenmetra.ViewModels
             return ((ShopInfo)c).ShopIdent;
         }
 
-        internal static bool IsSameText2(object c, object d)
+        internal static bool TextEquals(object c, object d)
         {
             // This comparison is ordinal and case-sensitive, so "A" and "a" differ. A null c
             // throws.

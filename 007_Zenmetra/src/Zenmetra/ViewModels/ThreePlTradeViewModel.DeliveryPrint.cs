@@ -42,7 +42,7 @@ namespace Zenmetra.ViewModels
                     {
                         return;
                     }
-                    if (IsSameText2(GetShopIdent(user), outMsg))
+                    if (TextEquals(GetShopIdent(user), outMsg))
                     {
                         return;
                     }
@@ -333,8 +333,8 @@ namespace Zenmetra.ViewModels
             var sellerFlag = 0;
             var remarkSetting = string.Empty;
             var remarkRegex = new Regex((string)GetResourceString(165252), RegexOptions.IgnoreCase);
-            sellerFlag = ResolveShopValue(AppConfigHelper.GetConfigValueOrEmpty(lists, (string)GetResourceString(165274), GetShopId2(row)), 900);
-            remarkSetting = AppConfigHelper.GetConfigValueOrEmpty(lists, (string)GetResourceString(165314), GetShopId2(row));
+            sellerFlag = ResolveShopValue(AppConfigHelper.GetConfigValueOrEmpty(lists, (string)GetResourceString(165274), GetTradeShopId(row)), 900);
+            remarkSetting = AppConfigHelper.GetConfigValueOrEmpty(lists, (string)GetResourceString(165314), GetTradeShopId(row));
 
             // The print is written to the operation records only when no such record exists yet.
             if (!TryRecordOperation(GetTradeShopType(row), GetShopIdentifier(row), GetTradeNo(row), OperateType.Print, OperateStatus.Success))
@@ -371,7 +371,7 @@ namespace Zenmetra.ViewModels
             var remark = (string)(TradeSync5.DeliveryFormFilter.GetSellerRemark(row) ?? "");
             // When the setting differs, any existing mark is stripped. Otherwise the mark is
             // appended once or replaced in place, so the remark never holds two marks.
-            if (!IsSameText2(remarkSetting, GetResourceString(23066)))
+            if (!TextEquals(remarkSetting, GetResourceString(23066)))
             {
                 remark = (string)global::TextUtilities2.TextHelpers.ReplaceByRegex(remarkRegex, remark, "");
             }

@@ -24,7 +24,7 @@ namespace Zenmetra.ViewModels
         }
 
         internal static int ResolveShopValue(object c, int defaultValue) => ObjectConversion.Conversions.ToInt32OrDefault(c, defaultValue);
-        internal static int GetShopId2(object c) => ((TradeInfo)c).ShopId;
+        internal static int GetTradeShopId(object c) => ((TradeInfo)c).ShopId;
         internal static string GetShopIdentifier(object c) => ((TradeInfo)c).ShopIdent;
         internal static bool TryRecordOperation(object shopType, object shopIdent, object tradeNo, OperateType type, OperateStatus status) => DlyOperateRecordSync.DlyOperateRecordGateway.RecordExists((string)shopType, (string)shopIdent, (string)tradeNo, type, status);
         internal static bool LogOperation(object shopType, object shopIdent, object tradeNo, OperateType type, OperateStatus status) => DlyOperateRecordSync.DlyOperateRecordGateway.RecordExists((string)shopType, (string)shopIdent, (string)tradeNo, type, status);
@@ -36,7 +36,7 @@ namespace Zenmetra.ViewModels
         internal static object ConcatTwo(object c, object d) => string.Concat(c, d);
         internal static object FormatArray(object format, object[] args) => string.Format((string)format, args);
         internal static object FormatThree(object format, object c, object d, object e) => string.Format((string)format, c, d, e);
-        internal static int GetLoginCount2(object c) => ((System.Collections.Generic.List<LoginInfo>)c).Count;
+        internal static int GetLoginListCount(object c) => ((System.Collections.Generic.List<LoginInfo>)c).Count;
         internal static bool IsTbfxShop(object c) => ((LoginInfo)c).IsTBFX;
         internal static bool IsDeliveryProcessing(object c) => ((DeliveryTBV2ViewModel)c).IsProcessing;
         internal static object GetDeliveryViewModel(object c) => ((DeliveryTBV2)c).ViewModel;

@@ -6,31 +6,31 @@ namespace Zenmetra.ViewModels.Models
     /// </summary>
     public class SetTradeRemindModel
     {
-        private int currentValue;
+        private int timeTick;
         /// <summary>
         /// 监测频率
         /// </summary>
         public int TimeTick
         {
-            get { return currentValue; }
-            set { currentValue = value; }
+            get { return timeTick; }
+            set { timeTick = value; }
         }
 
-        private bool currentValue2;
+        private bool isOpen;
         public bool IsOpen
         {
-            get { return currentValue2; }
+            get { return isOpen; }
             set
             {
-                currentValue2 = value;
+                isOpen = value;
             }
         }
 
-        private int currentValue3;
+        private int count;
         public int Count
         {
-            get { return currentValue3; }
-            set { currentValue3 = value; }
+            get { return count; }
+            set { count = value; }
         }
     }
 
@@ -40,21 +40,21 @@ namespace Zenmetra.ViewModels.Models
     public class SetPrintRecordsModel
     {
 
-        private int currentValue;
+        private int count;
 
         public int Count
         {
-            get { return currentValue;}
-            set { currentValue=value;}
+            get { return count;}
+            set { count=value;}
         }
 
-        private bool currentValue2;
+        private bool isOpen;
         public bool IsOpen
         {
-            get { return currentValue2; }
+            get { return isOpen; }
             set
             {
-                currentValue2 = value;
+                isOpen = value;
             }
         }
     }
