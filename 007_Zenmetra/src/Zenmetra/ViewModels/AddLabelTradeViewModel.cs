@@ -1895,8 +1895,7 @@ namespace Zenmetra.ViewModels
             // value is accepted.
             get
             { 
-                string message = ValidateProperty(propertyName);
-                return message;
+                return ValidateProperty(propertyName);
             }
         }
 
@@ -1916,8 +1915,7 @@ namespace Zenmetra.ViewModels
         /// <returns>错误信息</returns>
         private string ValidateProperty(string columnName)
         {
-            string message = null;
-            return message;
+            return null;
         }
         
         #endregion

@@ -958,8 +958,7 @@ namespace Zenmetra.ViewModels
         protected override bool CanSaveCommandExecute(System.Windows.Window win)
         {
             // Save is enabled only while GroupName passes validation.
-            bool b = IsValid();
-            return b;
+            return IsValid();
         }
 
         /// <summary>
@@ -1023,8 +1022,7 @@ namespace Zenmetra.ViewModels
 
         public bool IsValid()
         {
-            bool str = string.IsNullOrEmpty(this.GetValidationError("GroupName"));
-            return str;
+            return string.IsNullOrEmpty(this.GetValidationError("GroupName"));
         }
 
         #endregion

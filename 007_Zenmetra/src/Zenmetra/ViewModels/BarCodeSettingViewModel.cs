@@ -163,8 +163,7 @@ namespace Zenmetra.ViewModels
         /// </summary>
         protected override bool CanSaveCommandExecute(Window win)
         {
-            var returnResult = IsValid();
-            return returnResult;
+            return IsValid();
         }
 
         //IDataErrorInfo

@@ -2,7 +2,7 @@ using Zenmetra.Models;
 
 namespace Zenmetra.ViewModels
 {
-    // The compiler-generated closures whose declarations the numbered pieces of this class lost.
+    // The compiler-generated closures whose declarations the other pieces of this class lost.
     // Each goods row becomes one order line of the trade, as CreateTradeOrderExcute builds them.
     partial class CustomTradeImportViewModel
     {

@@ -10,7 +10,7 @@ using Zenmetra.ViewModels.Models;
 
 namespace Zenmetra.ViewModels
 {
-    // The closure fields and one-line wrappers that the numbered pieces of this class use.
+    // The closure fields and one-line wrappers that the other pieces of this class use.
     partial class CustomTradeImportViewModel
     {
         private sealed partial class TemplateImportContext

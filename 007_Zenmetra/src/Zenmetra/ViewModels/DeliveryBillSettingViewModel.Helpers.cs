@@ -1,7 +1,7 @@
 using System.Windows;
 namespace Zenmetra.ViewModels
 {
-    // One-line wrappers that the numbered pieces of this class use.
+    // One-line wrappers that the other pieces of this class use.
     partial class DeliveryBillSettingViewModel
     {
         internal static void NotifyPropertyChangedOf(object viewModel, object propertyName) => ((DeliveryBillSettingViewModel)viewModel).RaisePropertyChanged((string)propertyName);

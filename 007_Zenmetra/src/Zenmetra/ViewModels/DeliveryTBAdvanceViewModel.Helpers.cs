@@ -7,7 +7,7 @@ using Zenmetra.Models;
 
 namespace Zenmetra.ViewModels
 {
-    // The fields and one-line wrappers that the numbered pieces of this class use.
+    // The fields and one-line wrappers that the other pieces of this class use.
     partial class DeliveryTBAdvanceViewModel
     {
         private static ILog log;

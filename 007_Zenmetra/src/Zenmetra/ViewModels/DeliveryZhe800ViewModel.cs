@@ -603,8 +603,7 @@ namespace Zenmetra.ViewModels
 			DeliveryResultInfo oldDrsinfo = this.deliveryResult.Find(
 					o =>
 					{
-						bool b = (o.TradeNo == drsinfo.TradeNo);
-						return b;
+						return (o.TradeNo == drsinfo.TradeNo);
 					});
 			if (oldDrsinfo == null)
 			{

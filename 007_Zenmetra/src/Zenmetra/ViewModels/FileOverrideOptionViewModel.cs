@@ -39,8 +39,7 @@ namespace Zenmetra.ViewModels
         {
             get
             {
-                string c = msgInfo;
-                return c;
+                return msgInfo;
             }
             set
             {
@@ -61,8 +60,7 @@ namespace Zenmetra.ViewModels
         {
             get
             {
-                bool c = isRimand;
-                return c;
+                return isRimand;
             }
             set
             {
@@ -82,8 +80,7 @@ namespace Zenmetra.ViewModels
         {
             get
             {
-                OverrideOption c = overrideOption;
-                return c;
+                return overrideOption;
             }
             set
             {

@@ -344,8 +344,7 @@ namespace Zenmetra.ViewModels
                 return finaltradeList;
             });
             Task.WaitAll(task);
-            var taskre = task.Result;
-            return taskre;
+            return task.Result;
         }
 
         #region 命令
@@ -730,8 +729,7 @@ namespace Zenmetra.ViewModels
         {
             // The argument must be a LoginInfo. Otherwise the as cast yields
             // null and a NullReferenceException follows.
-            bool isTbFenXiao = (cszb as LoginInfo).IsTaoBao || (cszb as LoginInfo).IsTBFX;
-            return isTbFenXiao;
+            return (cszb as LoginInfo).IsTaoBao || (cszb as LoginInfo).IsTBFX;
         }
 
     }

@@ -84,8 +84,7 @@ namespace Zenmetra.ViewModels
         {
             // The selection is copied into a new list, so callers can remove these items from
             // GcFilterList while looping over the result.
-            List<GoodsInfo> goodslist = new List<GoodsInfo>((IEnumerable<GoodsInfo>)GridControlExtensions.Ext_GetSelectedChecked<GoodsInfo>(GcFilter, false));
-            return goodslist;
+            return new List<GoodsInfo>((IEnumerable<GoodsInfo>)GridControlExtensions.Ext_GetSelectedChecked<GoodsInfo>(GcFilter, false));
         }
 
         ///<summary>

@@ -5,7 +5,7 @@ using Zenmetra.Models;
 
 namespace Zenmetra.ViewModels
 {
-    // The closure fields and one-line wrappers that the numbered pieces of this class use.
+    // The closure fields and one-line wrappers that the other pieces of this class use.
     partial class JDPrintDlyAndInvoiceViewModel
     {
         private List<TradeInfo> printableTrades;

@@ -51,8 +51,7 @@ namespace Zenmetra.ViewModels
         private static string BuildTradeKey(string prefix, TradeInfo tradeInfo)
         {
             // Prefix "JD" and TradeId 42 give "JD_42"; a null tradeInfo throws.
-            string key = string.Concat(prefix, "_", tradeInfo.TradeId);
-            return key;
+            return string.Concat(prefix, "_", tradeInfo.TradeId);
         }
     }
 }

@@ -395,8 +395,7 @@ namespace Zenmetra.ViewModels
         {
             // Enum.Parse accepts any integer string, so a number with no named DashStyle member
             // still yields a DashStyle value.
-            DashStyle dashStyle = (DashStyle)Enum.Parse(typeof(DashStyle), dashInt.ToString());
-            return dashStyle;
+            return (DashStyle)Enum.Parse(typeof(DashStyle), dashInt.ToString());
         }
 
         /// <summary>
@@ -408,8 +407,7 @@ namespace Zenmetra.ViewModels
         {
             // As with the dash style, any integer string is accepted, including numbers with no
             // named BarCodeType member.
-            BarcodeLib.BarCodeType barCodeType = (BarcodeLib.BarCodeType)Enum.Parse(typeof(BarcodeLib.BarCodeType), barCodeInt.ToString());
-            return barCodeType;
+            return (BarcodeLib.BarCodeType)Enum.Parse(typeof(BarcodeLib.BarCodeType), barCodeInt.ToString());
         }
     }
 }

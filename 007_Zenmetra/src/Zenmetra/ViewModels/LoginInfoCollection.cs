@@ -77,8 +77,7 @@ namespace Zenmetra.ViewModels
         {
             get
             {
-                var retVal = this.Dictionary.Count;
-                return retVal;
+                return this.Dictionary.Count;
             }
         }
 
@@ -86,33 +85,28 @@ namespace Zenmetra.ViewModels
         {
             get
             {
-                ObservableCollection<LoginInfo> retVal = this.ObservableCollection;
-                return retVal;
+                return this.ObservableCollection;
             }
         }
 
         public bool Exists(LoginInfo loginInfo)
         {
-            var retVal = this.Exists(loginInfo.ShopType, loginInfo.ShopIdent);
-            return retVal;
+            return this.Exists(loginInfo.ShopType, loginInfo.ShopIdent);
         }
 
         public bool Exists(string shopType, string shopIdent)
         {
-            var retVal = this.Dictionary.ContainsKey(shopType + shopIdent);
-            return retVal;
+            return this.Dictionary.ContainsKey(shopType + shopIdent);
         }
 
         public LoginInfo Get(string shopType, string shopIdent)
         {
-            var retVal = this[shopType, shopIdent];
-            return retVal;
+            return this[shopType, shopIdent];
         }
 
         public List<LoginInfo> GetList(string shopType)
         {
-            var retVal = this.List.Where(o => o.ShopType.Equals(shopType)).ToList();
-            return retVal;
+            return this.List.Where(o => o.ShopType.Equals(shopType)).ToList();
         }
 
         /// <summary>
@@ -139,8 +133,7 @@ namespace Zenmetra.ViewModels
 
         public LoginInfo Get(int shopId)
         {
-            var retVal = this.ObservableCollection.FirstOrDefault(o => o.ShopId == shopId);
-            return retVal;
+            return this.ObservableCollection.FirstOrDefault(o => o.ShopId == shopId);
         }
 
         /// <summary>
@@ -148,8 +141,7 @@ namespace Zenmetra.ViewModels
         /// </summary>
         public LoginInfo Get(string shopIdent)
         {
-            var retVal = this.ObservableCollection.FirstOrDefault(o => o.ShopIdent.Equals(shopIdent));
-            return retVal;
+            return this.ObservableCollection.FirstOrDefault(o => o.ShopIdent.Equals(shopIdent));
         }
 
         /// <summary>

@@ -327,8 +327,7 @@ namespace Zenmetra.ViewModels
                     strWhere.AppendFormat(" and BuyerIdent like '%{0}%'", EscapeSqlValue(FilterContent.Trim()));
                 }
             }
-            var list = bllTrade.GetModelList(strWhere.ToString());
-            return list;
+            return bllTrade.GetModelList(strWhere.ToString());
         }
 
         /// <summary>

@@ -148,8 +148,7 @@ namespace Zenmetra.ViewModels
         {
             // Concatenation of prefix, resource text and trade id. For prefix "P", resource text
             // "#" and TradeId 42, the result is "P#42". A null part is treated as empty.
-            string label = (string)ConcatThree(prefix, GetResourceString(20680), GetTradeId(tradeInfo));
-            return label;
+            return (string)ConcatThree(prefix, GetResourceString(20680), GetTradeId(tradeInfo));
         }
 
 
@@ -159,16 +158,14 @@ namespace Zenmetra.ViewModels
             PrintDlyAndInvoiceViewModelV2.TradeNoFilter filter = new PrintDlyAndInvoiceViewModelV2.TradeNoFilter();
             filter.tradeNo = tradeNo;
             // Returns the first match, or default when no selected trade matches.
-            TradeInfo found = selectedTrades.FirstOrDefault(filter.Matches);
-            return found;
+            return selectedTrades.FirstOrDefault(filter.Matches);
         }
 
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         private static bool IsNotNull(object value)
         {
-            bool result = value != null;
-            return result;
+            return value != null;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -199,16 +196,14 @@ namespace Zenmetra.ViewModels
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static bool IsStringNotEqual(object left, object right)
         {
-            bool result = (string)left != (string)right;
-            return result;
+            return (string)left != (string)right;
         }
 
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static object GetResourceString(int id)
         {
-            object result = Resources2.ResourceLookup.GetString2(id);
-            return result;
+            return Resources2.ResourceLookup.GetString2(id);
         }
 
 
@@ -229,8 +224,7 @@ namespace Zenmetra.ViewModels
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static int GetDictionaryCount(object dictionary)
         {
-            int result = ((Dictionary<string, List<TradeInfo>>)dictionary).Count;
-            return result;
+            return ((Dictionary<string, List<TradeInfo>>)dictionary).Count;
         }
 
 
@@ -251,8 +245,7 @@ namespace Zenmetra.ViewModels
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static object GetDispatcher(object dispatcherObject)
         {
-            object result = ((DispatcherObject)dispatcherObject).Dispatcher;
-            return result;
+            return ((DispatcherObject)dispatcherObject).Dispatcher;
         }
 
 
@@ -261,8 +254,7 @@ namespace Zenmetra.ViewModels
         {
             // Blocks the caller until the delegate has run on the dispatcher's thread, then
             // returns its result.
-            object result = ((Dispatcher)dispatcher).Invoke((Delegate)method, (object[])args);
-            return result;
+            return ((Dispatcher)dispatcher).Invoke((Delegate)method, (object[])args);
         }
 
 
@@ -270,8 +262,7 @@ namespace Zenmetra.ViewModels
         internal static bool HasDispatcherAccess(object dispatcherObject)
         {
             // True only on the thread that owns the dispatcher.
-            bool result = ((DispatcherObject)dispatcherObject).CheckAccess();
-            return result;
+            return ((DispatcherObject)dispatcherObject).CheckAccess();
         }
 
 
@@ -279,24 +270,21 @@ namespace Zenmetra.ViewModels
         internal static object FormatString(object format, object arg)
         {
             // The format may use only {0}. A {1} throws FormatException.
-            object result = string.Format((string)format, arg);
-            return result;
+            return string.Format((string)format, arg);
         }
 
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static object GetTemplateFilename(object templateFile)
         {
-            object result = ((KDPrintTemplateFile)templateFile).Filename;
-            return result;
+            return ((KDPrintTemplateFile)templateFile).Filename;
         }
 
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static object LoadPrintTemplate(object fileName)
         {
-            object result = KDPrintTemplate.LoadFromFile((string)fileName);
-            return result;
+            return KDPrintTemplate.LoadFromFile((string)fileName);
         }
 
 
@@ -304,16 +292,14 @@ namespace Zenmetra.ViewModels
         internal static bool WaitForSignal(object waitHandle)
         {
             // Waits with no timeout, so the caller blocks until the handle is set.
-            bool result = ((WaitHandle)waitHandle).WaitOne();
-            return result;
+            return ((WaitHandle)waitHandle).WaitOne();
         }
 
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static object GetShopType(object tradeInfo)
         {
-            object result = ((TradeInfo)tradeInfo).ShopType;
-            return result;
+            return ((TradeInfo)tradeInfo).ShopType;
         }
 
 
@@ -322,8 +308,7 @@ namespace Zenmetra.ViewModels
         {
             // Ordinal comparison. A null left argument throws NullReferenceException, unlike
             // IsStringNotEqual.
-            bool result = ((string)left).Equals((string)right);
-            return result;
+            return ((string)left).Equals((string)right);
         }
 
 
@@ -331,8 +316,7 @@ namespace Zenmetra.ViewModels
         internal static object BeginInvokeAction(object action, object callback, object state)
         {
             // Runs the action on a thread-pool thread and returns the IAsyncResult as an object.
-            object result = ((Action)action).BeginInvoke((AsyncCallback)callback, state);
-            return result;
+            return ((Action)action).BeginInvoke((AsyncCallback)callback, state);
         }
 
 
@@ -348,40 +332,35 @@ namespace Zenmetra.ViewModels
         {
             // Puts the event back into the non-signalled state, so later waits block until Set is
             // called.
-            bool result = ((EventWaitHandle)waitHandle).Reset();
-            return result;
+            return ((EventWaitHandle)waitHandle).Reset();
         }
 
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static object GetExceptionMessage(object exception)
         {
-            object result = ((Exception)exception).Message;
-            return result;
+            return ((Exception)exception).Message;
         }
 
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static MessageBoxResult ShowMessageBox(object message, object caption, object button)
         {
-            MessageBoxResult result = Dialogs.MessageBoxHelper.ShowMessage(message, caption, button);
-            return result;
+            return Dialogs.MessageBoxHelper.ShowMessage(message, caption, button);
         }
 
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static int GetQueueCount(object queue)
         {
-            int result = ((ConcurrentQueue<TradeInfo>)queue).Count;
-            return result;
+            return ((ConcurrentQueue<TradeInfo>)queue).Count;
         }
 
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static int GetTradeId(object tradeInfo)
         {
-            int result = ((TradeInfo)tradeInfo).TradeId;
-            return result;
+            return ((TradeInfo)tradeInfo).TradeId;
         }
 
 
@@ -390,8 +369,7 @@ namespace Zenmetra.ViewModels
         {
             // startIndex must lie between 0 and the length, or ArgumentOutOfRangeException is
             // thrown.
-            object result = ((string)text).Substring(startIndex);
-            return result;
+            return ((string)text).Substring(startIndex);
         }
 
 
@@ -399,72 +377,63 @@ namespace Zenmetra.ViewModels
         internal static object FormatStringWithArgs(object format, object arg0, object arg1)
         {
             // The format may use only {0} and {1}.
-            object result = string.Format((string)format, arg0, arg1);
-            return result;
+            return string.Format((string)format, arg0, arg1);
         }
 
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static bool TradeExistsDlyBillNo(object tradeBll, object dlyBillNo)
         {
-            bool result = ((Trade)tradeBll).ExistsDlyBillNo((string)dlyBillNo);
-            return result;
+            return ((Trade)tradeBll).ExistsDlyBillNo((string)dlyBillNo);
         }
 
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static object GetDlyForm(object tradeInfo)
         {
-            object result = ((TradeInfo)tradeInfo).DlyForm;
-            return result;
+            return ((TradeInfo)tradeInfo).DlyForm;
         }
 
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static int GetMdType(object dlyForm)
         {
-            int result = ((UserDlyFormsInfo)dlyForm).MdType;
-            return result;
+            return ((UserDlyFormsInfo)dlyForm).MdType;
         }
 
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static int GetShipStatus(object tradeInfo)
         {
-            int result = ((TradeInfo)tradeInfo).ShipStatus;
-            return result;
+            return ((TradeInfo)tradeInfo).ShipStatus;
         }
 
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static int GetStateInt(object tradeInfo)
         {
-            int result = ((TradeInfo)tradeInfo).StateInt;
-            return result;
+            return ((TradeInfo)tradeInfo).StateInt;
         }
 
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static object GetDlyBillNo(object tradeInfo)
         {
-            object result = ((TradeInfo)tradeInfo).DlyBillNo;
-            return result;
+            return ((TradeInfo)tradeInfo).DlyBillNo;
         }
 
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static bool IsNullOrEmptyString(object text)
         {
-            bool result = string.IsNullOrEmpty((string)text);
-            return result;
+            return string.IsNullOrEmpty((string)text);
         }
 
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static object GetTradeNo(object tradeInfo)
         {
-            object result = ((TradeInfo)tradeInfo).TradeNo;
-            return result;
+            return ((TradeInfo)tradeInfo).TradeNo;
         }
 
 
@@ -472,8 +441,7 @@ namespace Zenmetra.ViewModels
         internal static object SplitString(object text, object separators)
         {
             // Empty entries are kept. Splitting "a,,b" on ',' gives three parts.
-            object result = ((string)text).Split((char[])separators);
-            return result;
+            return ((string)text).Split((char[])separators);
         }
 
 
@@ -487,8 +455,7 @@ namespace Zenmetra.ViewModels
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static object GetMailnoPosition(object tradeInfo)
         {
-            object result = ((TradeInfo)tradeInfo).MailnoPosition;
-            return result;
+            return ((TradeInfo)tradeInfo).MailnoPosition;
         }
 
 
@@ -502,8 +469,7 @@ namespace Zenmetra.ViewModels
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static object GetPackageCenterCode(object tradeInfo)
         {
-            object result = ((TradeInfo)tradeInfo).PackageCenterCode;
-            return result;
+            return ((TradeInfo)tradeInfo).PackageCenterCode;
         }
 
 
@@ -517,8 +483,7 @@ namespace Zenmetra.ViewModels
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static object GetPackageCenterName(object tradeInfo)
         {
-            object result = ((TradeInfo)tradeInfo).PackageCenterName;
-            return result;
+            return ((TradeInfo)tradeInfo).PackageCenterName;
         }
 
 
@@ -532,8 +497,7 @@ namespace Zenmetra.ViewModels
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static bool MoveNextEnumerator(object enumerator)
         {
-            bool result = ((IEnumerator)enumerator).MoveNext();
-            return result;
+            return ((IEnumerator)enumerator).MoveNext();
         }
 
 
@@ -547,8 +511,7 @@ namespace Zenmetra.ViewModels
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static object ConcatStrings(object first, object second)
         {
-            object result = string.Concat((string)first, (string)second);
-            return result;
+            return string.Concat((string)first, (string)second);
         }
 
 
@@ -563,8 +526,7 @@ namespace Zenmetra.ViewModels
         internal static bool SignalEvent(object waitHandle)
         {
             // Signals the event and releases waiters on it.
-            bool result = ((EventWaitHandle)waitHandle).Set();
-            return result;
+            return ((EventWaitHandle)waitHandle).Set();
         }
 
 
@@ -578,8 +540,7 @@ namespace Zenmetra.ViewModels
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static MessageBoxResult ShowMessageText(object message)
         {
-            MessageBoxResult result = Dialogs.MessageBoxHelper.ShowMessage(message);
-            return result;
+            return Dialogs.MessageBoxHelper.ShowMessage(message);
         }
 
 
@@ -593,16 +554,14 @@ namespace Zenmetra.ViewModels
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static int GetFormNameCount(object dictionary)
         {
-            int result = ((Dictionary<int, string>)dictionary).Count;
-            return result;
+            return ((Dictionary<int, string>)dictionary).Count;
         }
 
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static int GetTradesByFormCount(object dictionary)
         {
-            int result = ((Dictionary<int, List<TradeInfo>>)dictionary).Count;
-            return result;
+            return ((Dictionary<int, List<TradeInfo>>)dictionary).Count;
         }
 
 
@@ -630,8 +589,7 @@ namespace Zenmetra.ViewModels
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static object ConcatThree(object first, object second, object third)
         {
-            object result = string.Concat(first, second, third);
-            return result;
+            return string.Concat(first, second, third);
         }
 
 
@@ -640,8 +598,7 @@ namespace Zenmetra.ViewModels
         {
             // Because inlining is disabled, this returns this helper's own MethodBase, not its
             // caller's.
-            object result = MethodBase.GetCurrentMethod();
-            return result;
+            return MethodBase.GetCurrentMethod();
         }
     }
 }

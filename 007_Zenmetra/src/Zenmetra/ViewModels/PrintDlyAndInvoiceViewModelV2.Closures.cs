@@ -4,7 +4,7 @@ using Zenmetra.Models;
 
 namespace Zenmetra.ViewModels
 {
-    // The compiler-generated closures whose declarations the numbered pieces of this class lost;
+    // The compiler-generated closures whose declarations the other pieces of this class lost;
     // their bodies are the methods this class holds for them, or those of their twins in
     // PrintDlyAndInvoiceViewModel.
     public partial class PrintDlyAndInvoiceViewModelV2

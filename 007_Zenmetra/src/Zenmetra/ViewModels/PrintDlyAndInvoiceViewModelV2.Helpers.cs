@@ -2,7 +2,7 @@ using Zenmetra.Models;
 
 namespace Zenmetra.ViewModels
 {
-    // The closure fields that the numbered pieces of this class use.
+    // The closure fields that the other pieces of this class use.
     partial class PrintDlyAndInvoiceViewModelV2
     {
         private sealed partial class PrintTradeJob

@@ -2,7 +2,7 @@ using Zenmetra.Models;
 
 namespace Zenmetra.ViewModels
 {
-    // One-line wrappers that the numbered pieces of this class use.
+    // One-line wrappers that the other pieces of this class use.
     partial class PrintJdDlyAndInvoiceViewModel
     {
         internal static string GetErrorMessage(object c) => ((System.Exception)c).Message;

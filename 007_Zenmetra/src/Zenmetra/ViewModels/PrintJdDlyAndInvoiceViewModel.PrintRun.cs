@@ -138,8 +138,7 @@ namespace Zenmetra.ViewModels
             {
                 var strDlyBillArr = TradeGroups[ThreePlTradeViewModel.GetTradeId(trade)].Where(a => a.InternalIsSameOrderWith == "Y" && a.DlyBillNo == dlyBillNo).Aggregate(string.Empty, ((a, b) => (a + "," + b.TradeId)));
                 string itemDlyBillNo = string.Format((string)LookupText(129466), dlyBillNo, strDlyBillArr.Substring(1));
-                bool strDlyArr = ExistsBillNo(TradeService, itemDlyBillNo);
-                return strDlyArr;
+                return ExistsBillNo(TradeService, itemDlyBillNo);
             }
         }
 

@@ -2,7 +2,7 @@ using Zenmetra.Models;
 
 namespace Zenmetra.ViewModels
 {
-    // One-line wrappers that the numbered pieces of this class use.
+    // One-line wrappers that the other pieces of this class use.
     partial class SearchTradeForTradeNoViewModel
     {
         internal static void SetTradeRegionId(object c, long d) => ((TradeInfo)c).RegionId = d;

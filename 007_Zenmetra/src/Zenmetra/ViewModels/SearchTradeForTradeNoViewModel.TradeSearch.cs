@@ -67,8 +67,7 @@ namespace Zenmetra.ViewModels
             }
             // Comma-joined because RunTradeSearch splits on the same comma. A cancelled dialog or
             // a file with no usable lines yields an empty string.
-            var fileNames = string.Join(",", no);
-            return fileNames;
+            return string.Join(",", no);
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]

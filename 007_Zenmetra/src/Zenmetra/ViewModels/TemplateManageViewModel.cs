@@ -607,8 +607,7 @@ namespace Zenmetra.ViewModels
         }
         public List<UserDlyFormsInfo> GetSelectedTemplates()
         {
-            var items = new List<UserDlyFormsInfo>(GridControlExtensions.Ext_GetSelectedChecked<UserDlyFormsInfo>(GcTemplate, false));
-            return items;
+            return new List<UserDlyFormsInfo>(GridControlExtensions.Ext_GetSelectedChecked<UserDlyFormsInfo>(GcTemplate, false));
         }
         private void ShowDlyCorp()
         {

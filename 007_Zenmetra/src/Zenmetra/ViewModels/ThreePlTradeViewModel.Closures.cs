@@ -4,7 +4,7 @@ using Zenmetra.Models;
 
 namespace Zenmetra.ViewModels
 {
-    // The compiler-generated closures whose declarations the numbered pieces of this class lost,
+    // The compiler-generated closures whose declarations the other pieces of this class lost,
     // written after their twins in PrintDlyAndInvoiceViewModel and TradeListViewModel.
     public partial class ThreePlTradeViewModel
     {

@@ -3,7 +3,7 @@ using Zenmetra.Models;
 
 namespace Zenmetra.ViewModels
 {
-    // One-line wrappers that the numbered pieces of this class use.
+    // One-line wrappers that the other pieces of this class use.
     partial class ThreePlTradeViewModel
     {
         internal static string GetTradeShopType(object c) => ((TradeInfo)c).ShopType;

@@ -258,8 +258,7 @@ namespace Zenmetra.ViewModels
 
             private static string SelectBillNo(TradeInfo tradeInfo)
             {
-                var tradeNo = (string)GetTradeNo(tradeInfo);
-                return tradeNo;
+                return (string)GetTradeNo(tradeInfo);
             }
 
             internal static object GetCurrentLogin()

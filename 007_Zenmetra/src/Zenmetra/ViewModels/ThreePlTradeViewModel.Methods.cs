@@ -204,8 +204,7 @@ namespace Zenmetra.ViewModels
             // Substring(1) drops the first character of the aggregated trade list. When no trade
             // matches, tids is empty and Substring(1) throws ArgumentOutOfRangeException.
             string tmpWhereTid = string.Format(Resources2.ResourceLookup.GetString2(129466), escapedBillNo, tids.Substring(1));
-            bool deliveryInformationState = bllTrade.ExistsDlyBillNo(tmpWhereTid);
-            return deliveryInformationState;
+            return bllTrade.ExistsDlyBillNo(tmpWhereTid);
         }
         #endregion
 

@@ -15,8 +15,7 @@ namespace Zenmetra.ViewModels.Models
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get
             {
-                System.Collections.Generic.List<MatrixOrder> c = this._order;
-                return c;
+                return this._order;
             }
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             set
