@@ -296,13 +296,13 @@ namespace Zenmetra.ViewModels
                     this.GetAreaList();
                     // If the download failed and Area0 is still null, this copy throws and the
                     // outer catch logs it.
-                    items = new List<Area>((IEnumerable<Area>)Area0);
+                    items = new List<Area>(Area0);
                 }
                 else
                 {
                     // The tasks iterate this copy, not Area itself, because they append failed
                     // regions to Area while running.
-                    items = new List<Area>((IEnumerable<Area>)Area);
+                    items = new List<Area>(Area);
                     // A retry resets the progress range to the number of failed regions.
                     Maximum = items.Count;
                     PValue = 0;

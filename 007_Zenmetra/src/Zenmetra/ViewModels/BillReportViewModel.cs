@@ -221,12 +221,12 @@ namespace Zenmetra.ViewModels
                 {
                     _CustomText1 = LookupText(74390);
                 }
-                shipModel = (ShippingSettingInfo)ShipBLL.GetModel(_shopInfo.ShopId);
+                shipModel = ShipBLL.GetModel(_shopInfo.ShopId);
                 if (shipModel == null)
                 {
                     shipModel = new ShippingSettingInfo();
                 }
-                settingModel = (DeliveryBillSettingInfo)settingBLL.GetModel(_shopInfo.ShopId);
+                settingModel = settingBLL.GetModel(_shopInfo.ShopId);
                 if (settingModel == null)
                 {
                     settingModel = new DeliveryBillSettingInfo();
@@ -497,8 +497,8 @@ namespace Zenmetra.ViewModels
             {
                 row.ItemSN = itemSn++;
             }
-            e.DataSources.Add(new ReportDataSource("DS_DeliveryBill", (DataTable)dsDelivery.DeliveryBill));
-            e.DataSources.Add(new ReportDataSource("DS_DeliveryItem", (DataTable)dsDelivery.DeliveryItems));
+            e.DataSources.Add(new ReportDataSource("DS_DeliveryBill", dsDelivery.DeliveryBill));
+            e.DataSources.Add(new ReportDataSource("DS_DeliveryItem", dsDelivery.DeliveryItems));
             _CurrentReportIndex++;
             // Queues one print record per rendered page, after its data sources are attached.
             CallForwarder.DeliverySyncWorker.QueuePrintRecord("", "", "", shipAddr.Replace(LookupText(210582), ""), "", false, shipNo, orderNo);
@@ -535,7 +535,7 @@ namespace Zenmetra.ViewModels
                 }
             }
             // The buyer table, including the added copies, drives one subreport page per row.
-            MyReportViewer.LocalReport.DataSources.Add(new ReportDataSource("DS_DeliveryBuyer", (DataTable)_dsDelivery.DeliveryBuyers));
+            MyReportViewer.LocalReport.DataSources.Add(new ReportDataSource("DS_DeliveryBuyer", _dsDelivery.DeliveryBuyers));
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

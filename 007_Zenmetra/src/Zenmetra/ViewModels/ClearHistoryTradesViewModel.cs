@@ -252,7 +252,7 @@ namespace Zenmetra.ViewModels
         public void Init()
         {
             //取出提示信息
-            var notice = (ConfigPayload)ConfigDownloader.FetchConfig("ClearHistoryTrades");
+            var notice = ConfigDownloader.FetchConfig("ClearHistoryTrades");
             if (notice == null)
             {
                 _notice = null;

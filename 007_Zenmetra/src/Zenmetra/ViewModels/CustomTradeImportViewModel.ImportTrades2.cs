@@ -199,7 +199,7 @@ namespace Zenmetra.ViewModels
                             {
                                 // The resource text 74514 is removed from the mobile number before
                                 // it is stored.
-                                tradeInfo.ReceiverMobile = (string)SearchTradeForTradeNoViewModel.ReplaceText(receiverMobile, GetResourceText(74514), "");
+                                tradeInfo.ReceiverMobile = SearchTradeForTradeNoViewModel.ReplaceText(receiverMobile, GetResourceText(74514), "");
                             }
                             // An empty post fee counts as 0, while any other text that fails to
                             // convert throws and aborts at this line.

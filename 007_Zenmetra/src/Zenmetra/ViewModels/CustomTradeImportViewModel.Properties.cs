@@ -182,7 +182,7 @@ namespace Zenmetra.ViewModels
 				// Casting both sides to object forces a reference comparison, so any == overload
 				// on TradeInfo is bypassed. Assigning a different but equal instance still raises
 				// the notice.
-				bool flag = (object)this.selectedTrade == (object)value;
+				bool flag = this.selectedTrade == value;
 				if (!flag)
 				{
 					this.selectedTrade = value;
@@ -409,7 +409,7 @@ namespace Zenmetra.ViewModels
 			{
 				// Reference comparison, as in SelectedTrade: only the same instance counts as
 				// unchanged.
-				bool flag = (object)this.currentTrade == (object)value;
+				bool flag = this.currentTrade == value;
 				if (!flag)
 				{
 					this.currentTrade = value;

@@ -566,7 +566,7 @@ namespace Zenmetra.ViewModels
                                         // The order number is the MD5 of the item name, with the
                                         // sku cell appended when that column is mapped. Two rows
                                         // with the same title and sku get the same order number.
-                                        string orderKey = (string)GetItemName(order);
+                                        string orderKey = GetItemName(order);
                                         if (columns.Sku >= 0)
                                             orderKey = (string)TradeSync5.DeliveryFormFilter.ConcatTwoStrings(GetItemName(order), GetCellObject(row, columns.Sku));
                                         global::App.Orders.TradeFieldAccessors.SetOrderNo(order, ComputeMd5Hash(orderKey));
@@ -879,7 +879,7 @@ namespace Zenmetra.ViewModels
                                             OrderFulfillment.TradeSyncViewModel.SetItemName(order, GetValueWithFlag(values[columns.GoodsTitle], 255, true));
                                             OrderFulfillment.TradeSyncViewModel.SetOriginalName(order, GetItemName(order));
 
-                                            string orderKey = (string)GetItemName(order);
+                                            string orderKey = GetItemName(order);
                                             if (columns.Sku >= 0)
                                                 orderKey = (string)TradeSync5.DeliveryFormFilter.ConcatTwoStrings(GetItemName(order), values[columns.Sku]);
                                             global::App.Orders.TradeFieldAccessors.SetOrderNo(order, ComputeMd5Hash(orderKey));

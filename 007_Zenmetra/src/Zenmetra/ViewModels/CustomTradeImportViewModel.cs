@@ -205,7 +205,7 @@ namespace Zenmetra.ViewModels
                 // The object casts force a reference comparison, so any == overload on
                 // RegionBindingViewModel is bypassed. Only a different instance raises the change;
                 // reassigning the same instance does nothing.
-                if ((object)this.regionBinding != (object)value)
+                if (this.regionBinding != value)
                 {
                     this.regionBinding = value;
                     // The string keeps the property's spelling, RegionBingding, and must change

@@ -570,7 +570,7 @@ namespace Zenmetra.ViewModels
                                         // Blank header cells are skipped, so positions in the list
                                         // do not match column positions. Mappings are matched by
                                         // header text, not by index.
-                                        string cell = (string)ExcelCellReader.GetCellText(row, i);
+                                        string cell = ExcelCellReader.GetCellText(row, i);
                                         if (!string.IsNullOrEmpty(cell))
                                         {
                                             list.Add(cell);
@@ -601,7 +601,7 @@ namespace Zenmetra.ViewModels
                                     // record supplies the headers. If the line yields no records,
                                     // the loop runs on to the end of the file without matching
                                     // again and no headers are collected.
-                                    string[][] headerRows = (string[][])CsvParser.ParseCsv(strLine);
+                                    string[][] headerRows = CsvParser.ParseCsv(strLine);
                                     if (headerRows.Length > 0)
                                     {
                                         var rows = headerRows[0];

@@ -469,7 +469,7 @@ namespace Zenmetra.ViewModels
                         }
 
                         // Looks the template up by the name stored on the order.
-                        dlyType = (UserDlyFormsInfo)dlyForms.GetDlyByName(curr.DlyForm);
+                        dlyType = dlyForms.GetDlyByName(curr.DlyForm);
 
                         // 模板不存在
                         if (dlyType == null)

@@ -63,7 +63,7 @@ namespace Zenmetra.ViewModels
                         }
                         // The template file is written before the confirmation prompt, so it is
                         // replaced even when the user answers No.
-                        string templatePath = (string)global::ShopDataLoader.DataTableImporter.GetShopDataPath(shopInfo);
+                        string templatePath = global::ShopDataLoader.DataTableImporter.GetShopDataPath(shopInfo);
                         // An empty template leaves any existing local file untouched.
                         if (!IsStringEmpty(template))
                         {

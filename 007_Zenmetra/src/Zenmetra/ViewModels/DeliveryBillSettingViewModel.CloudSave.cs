@@ -28,24 +28,24 @@ namespace Zenmetra.ViewModels
 
             string[] paperTypes =
             {
-                (string)GetStringResource(278502), (string)GetStringResource(278512),
-                (string)GetStringResource(278522), (string)GetStringResource(238530)
+                GetStringResource(278502), GetStringResource(278512),
+                GetStringResource(278522), GetStringResource(238530)
             };
             string[] titleSizes =
             {
-                (string)GetStringResource(60728), (string)GetStringResource(76640),
-                (string)GetStringResource(239164), (string)GetStringResource(239172),
-                (string)GetStringResource(239188), (string)GetStringResource(239196),
-                (string)GetStringResource(60720), (string)GetStringResource(239204),
-                (string)GetStringResource(239212), (string)GetStringResource(81142),
-                (string)GetStringResource(239228)
+                GetStringResource(60728), GetStringResource(76640),
+                GetStringResource(239164), GetStringResource(239172),
+                GetStringResource(239188), GetStringResource(239196),
+                GetStringResource(60720), GetStringResource(239204),
+                GetStringResource(239212), GetStringResource(81142),
+                GetStringResource(239228)
             };
             // These are the first five entries of the title size list, in the same order.
             string[] contentSizes =
             {
-                (string)GetStringResource(60728), (string)GetStringResource(76640),
-                (string)GetStringResource(239164), (string)GetStringResource(239172),
-                (string)GetStringResource(239188)
+                GetStringResource(60728), GetStringResource(76640),
+                GetStringResource(239164), GetStringResource(239172),
+                GetStringResource(239188)
             };
 
             PaperTypeList = new ObservableCollection<string>();
@@ -100,7 +100,7 @@ namespace Zenmetra.ViewModels
             var shopInfo = (ShopInfo)WaybillQuery.WaybillQueryViewModel.GetShoplistSelectedItem(ShoplistBinding);
             if (shopInfo == null)
             {
-                MessageBox.Show(string.Format((string)GetStringResource(278554), new object[0]));
+                MessageBox.Show(string.Format(GetStringResource(278554), new object[0]));
                 return;
             }
             // Nothing is uploaded or saved unless the user answers Yes.
@@ -124,7 +124,7 @@ namespace Zenmetra.ViewModels
                 // and stop the save.
                 try
                 {
-                    var templatePath = (string)global::ShopDataLoader.DataTableImporter.GetShopDataPath(shopInfo);
+                    var templatePath = global::ShopDataLoader.DataTableImporter.GetShopDataPath(shopInfo);
                     if (!string.IsNullOrEmpty(templatePath))
                     {
                         var templateXml = File.ReadAllText(templatePath, Encoding.UTF8);
@@ -132,7 +132,7 @@ namespace Zenmetra.ViewModels
                         // then carries an empty template string.
                         if (!IsValidXml(templateXml))
                         {
-                            MessageBox.Show((string)GetStringResource(278764), (string)GetStringResource(278844), MessageBoxButton.OK, MessageBoxImage.Hand);
+                            MessageBox.Show(GetStringResource(278764), GetStringResource(278844), MessageBoxButton.OK, MessageBoxImage.Hand);
                             File.Delete(templatePath);
                         }
                         else
@@ -143,8 +143,8 @@ namespace Zenmetra.ViewModels
                 }
                 catch (XmlException ex)
                 {
-                    string exMsg = string.Format((string)GetStringResource(278860), ex.Message);
-                    logger.Error((string)GetStringResource(278898) + exMsg);
+                    string exMsg = string.Format(GetStringResource(278860), ex.Message);
+                    logger.Error(GetStringResource(278898) + exMsg);
                     MessageBox.Show(exMsg);
                 }
 
@@ -172,7 +172,7 @@ namespace Zenmetra.ViewModels
                 // error nothing is stored locally.
                 if (GoodsShortNameViewModel.IsApiError(apiResult))
                 {
-                    MessageBox.Show(string.Format((string)GetStringResource(279010), GoodsShortNameViewModel.GetApiErrorMessage(apiResult)));
+                    MessageBox.Show(string.Format(GetStringResource(279010), GoodsShortNameViewModel.GetApiErrorMessage(apiResult)));
                     return;
                 }
                 TrySaveBillSettings();
@@ -180,8 +180,8 @@ namespace Zenmetra.ViewModels
             }
             catch (Exception e)
             {
-                string exMsg = string.Format((string)GetStringResource(279068), e.Message);
-                logger.Error((string)GetStringResource(278898) + exMsg);
+                string exMsg = string.Format(GetStringResource(279068), e.Message);
+                logger.Error(GetStringResource(278898) + exMsg);
                 MessageBox.Show(exMsg);
             }
         }

@@ -160,7 +160,7 @@ namespace Zenmetra.ViewModels
         {
             // The lookup result is cast to string, so a non-string resource throws
             // InvalidCastException here.
-            return (string)ResourceLookup.GetString2(id);
+            return ResourceLookup.GetString2(id);
         }
     }
 }

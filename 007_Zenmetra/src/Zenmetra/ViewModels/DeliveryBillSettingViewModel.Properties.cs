@@ -266,7 +266,7 @@ namespace Zenmetra.ViewModels
                 // The casts to object make this a reference comparison, so only the exact same
                 // ListBoxEdit instance is skipped. Any == overload on the control type is
                 // bypassed, and a different instance always raises a change.
-                if ((object)listBoxPaperType == (object)value) return;
+                if (listBoxPaperType == value) return;
                 listBoxPaperType = value;
                 NotifyPropertyChangedOf(this, GetStringResource(278296));
             }

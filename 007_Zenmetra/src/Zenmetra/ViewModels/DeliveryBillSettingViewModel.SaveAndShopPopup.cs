@@ -60,7 +60,7 @@ namespace Zenmetra.ViewModels
             SetPrintPageNo(this.deliveryBillSettingInfo, GetStringResource(20746));
             // The barcode option is switched on only when PrintNum is exactly 1.
             SetPrintBarcode(this.deliveryBillSettingInfo, this.PrintNum == 1 ? GetStringResource(23066) : GetStringResource(20746));
-            SetOrderNo(this.deliveryBillSettingInfo, IsNamedItemChecked(this.TradeInfo, (string)GetStringResource(30248)) ? GetStringResource(23066) : GetStringResource(20746));
+            SetOrderNo(this.deliveryBillSettingInfo, IsNamedItemChecked(this.TradeInfo, GetStringResource(30248)) ? GetStringResource(23066) : GetStringResource(20746));
             SetDecimalPosition(this.deliveryBillSettingInfo, ConcatObjects(ResolveInteger(this.Position, 2)));
             // Indices other than 0 and 1 leave the stored bill count unchanged. The print mode
             // below follows the same rule.
@@ -102,50 +102,50 @@ namespace Zenmetra.ViewModels
             {
                 this.shippingSettingInfo = new ShippingSettingInfo();
             }
-            SetOrderNum(shippingSettingInfo, IsNamedItemChecked(this.TradeInfo, (string)GetStringResource(142092)));
-            SetSendTime(shippingSettingInfo, IsNamedItemChecked(this.TradeInfo, (string)GetStringResource(73132)));
-            SetCreateDate(shippingSettingInfo, IsNamedItemChecked(this.TradeInfo, (string)GetStringResource(31164)));
-            SetBuyerID(shippingSettingInfo, IsNamedItemChecked(this.RecInfo, (string)GetStringResource(280490)));
-            SetBuyerName(shippingSettingInfo, IsNamedItemChecked(this.RecInfo, (string)GetStringResource(230170)));
-            SetBuyerPhone(shippingSettingInfo, IsNamedItemChecked(this.RecInfo, (string)GetStringResource(279442)));
-            SetBuyerTelephone(shippingSettingInfo, IsNamedItemChecked(this.RecInfo, (string)GetStringResource(279466)));
-            SetBuyerAddress(shippingSettingInfo, IsNamedItemChecked(this.RecInfo, (string)GetStringResource(279498)));
-            SetBuyerMessage(shippingSettingInfo, IsNamedItemChecked(this.RecInfo, (string)GetStringResource(279518)));
-            SetSellerName(shippingSettingInfo, IsNamedItemChecked(this.SendInfo, (string)GetStringResource(30936)));
-            SetSellerID(shippingSettingInfo, IsNamedItemChecked(this.SendInfo, (string)GetStringResource(76368)));
-            SetSellerPhone(shippingSettingInfo, IsNamedItemChecked(this.SendInfo, (string)GetStringResource(30988)));
-            SetSellerTelephone(shippingSettingInfo, IsNamedItemChecked(this.SendInfo, (string)GetStringResource(279546)));
-            SetSellerAddress(shippingSettingInfo, IsNamedItemChecked(this.SendInfo, (string)GetStringResource(31014)));
-            SetSellerMessage(shippingSettingInfo, IsNamedItemChecked(this.SendInfo, (string)GetStringResource(230140)));
-            SetProductURL(shippingSettingInfo, IsNamedItemChecked(this.ProductInfo, (string)GetStringResource(30496)));
-            SetMerchandiseIndex(shippingSettingInfo, IsNamedItemChecked(this.ProductInfo, (string)GetStringResource(280508)));
-            SetMerchandiseNum(shippingSettingInfo, IsNamedItemChecked(this.ProductInfo, (string)GetStringResource(280544)));
-            SetMerchandiseCount(shippingSettingInfo, IsNamedItemChecked(this.ProductInfo, (string)GetStringResource(280576)));
-            SetMerchandiseName(shippingSettingInfo, IsNamedItemChecked(this.ProductInfo, (string)GetStringResource(36230)));
-            SetMerchandiseAtt(shippingSettingInfo, IsNamedItemChecked(this.ProductInfo, (string)GetStringResource(36264)));
-            SetMerchandisePrice(shippingSettingInfo, IsNamedItemChecked(this.ProductInfo, (string)GetStringResource(280612)));
-            SetMerchandisePostPrice(shippingSettingInfo, IsNamedItemChecked(this.ProductInfo, (string)GetStringResource(279580)));
-            SetMerchandiseAllPrice(shippingSettingInfo, IsNamedItemChecked(this.ProductInfo, (string)GetStringResource(280648)));
-            SetMerchandiseAllCount(shippingSettingInfo, IsNamedItemChecked(this.ProductInfo, (string)GetStringResource(279624)));
-            SetMerchandiseAllPostPrice(shippingSettingInfo, IsNamedItemChecked(this.ProductInfo, (string)GetStringResource(279666)));
-            SetMerchandiseAllDisCount(shippingSettingInfo, IsNamedItemChecked(this.ProductInfo, (string)GetStringResource(279716)));
-            SetMerchandiseAllPostAndAllPrice(shippingSettingInfo, IsNamedItemChecked(this.ProductInfo, (string)GetStringResource(280690)));
-            SetCodFee(shippingSettingInfo, IsNamedItemChecked(this.ProductInfo, (string)GetStringResource(31148)));
-            SetInvoiceTitle(shippingSettingInfo, IsNamedItemChecked(this.ProductInfo, (string)GetStringResource(19324)));
-            SetShopName(shippingSettingInfo, IsNamedItemChecked(this.ShopsInfo, (string)GetStringResource(30624)));
-            SetShopURL(shippingSettingInfo, IsNamedItemChecked(this.ShopsInfo, (string)GetStringResource(279838)));
-            SetQRCode(shippingSettingInfo, IsNamedItemChecked(this.ShopsInfo, (string)GetStringResource(279856)));
-            SetPackageQRCode(shippingSettingInfo, IsNamedItemChecked(this.ShopsInfo, (string)GetStringResource(279872)));
+            SetOrderNum(shippingSettingInfo, IsNamedItemChecked(this.TradeInfo, GetStringResource(142092)));
+            SetSendTime(shippingSettingInfo, IsNamedItemChecked(this.TradeInfo, GetStringResource(73132)));
+            SetCreateDate(shippingSettingInfo, IsNamedItemChecked(this.TradeInfo, GetStringResource(31164)));
+            SetBuyerID(shippingSettingInfo, IsNamedItemChecked(this.RecInfo, GetStringResource(280490)));
+            SetBuyerName(shippingSettingInfo, IsNamedItemChecked(this.RecInfo, GetStringResource(230170)));
+            SetBuyerPhone(shippingSettingInfo, IsNamedItemChecked(this.RecInfo, GetStringResource(279442)));
+            SetBuyerTelephone(shippingSettingInfo, IsNamedItemChecked(this.RecInfo, GetStringResource(279466)));
+            SetBuyerAddress(shippingSettingInfo, IsNamedItemChecked(this.RecInfo, GetStringResource(279498)));
+            SetBuyerMessage(shippingSettingInfo, IsNamedItemChecked(this.RecInfo, GetStringResource(279518)));
+            SetSellerName(shippingSettingInfo, IsNamedItemChecked(this.SendInfo, GetStringResource(30936)));
+            SetSellerID(shippingSettingInfo, IsNamedItemChecked(this.SendInfo, GetStringResource(76368)));
+            SetSellerPhone(shippingSettingInfo, IsNamedItemChecked(this.SendInfo, GetStringResource(30988)));
+            SetSellerTelephone(shippingSettingInfo, IsNamedItemChecked(this.SendInfo, GetStringResource(279546)));
+            SetSellerAddress(shippingSettingInfo, IsNamedItemChecked(this.SendInfo, GetStringResource(31014)));
+            SetSellerMessage(shippingSettingInfo, IsNamedItemChecked(this.SendInfo, GetStringResource(230140)));
+            SetProductURL(shippingSettingInfo, IsNamedItemChecked(this.ProductInfo, GetStringResource(30496)));
+            SetMerchandiseIndex(shippingSettingInfo, IsNamedItemChecked(this.ProductInfo, GetStringResource(280508)));
+            SetMerchandiseNum(shippingSettingInfo, IsNamedItemChecked(this.ProductInfo, GetStringResource(280544)));
+            SetMerchandiseCount(shippingSettingInfo, IsNamedItemChecked(this.ProductInfo, GetStringResource(280576)));
+            SetMerchandiseName(shippingSettingInfo, IsNamedItemChecked(this.ProductInfo, GetStringResource(36230)));
+            SetMerchandiseAtt(shippingSettingInfo, IsNamedItemChecked(this.ProductInfo, GetStringResource(36264)));
+            SetMerchandisePrice(shippingSettingInfo, IsNamedItemChecked(this.ProductInfo, GetStringResource(280612)));
+            SetMerchandisePostPrice(shippingSettingInfo, IsNamedItemChecked(this.ProductInfo, GetStringResource(279580)));
+            SetMerchandiseAllPrice(shippingSettingInfo, IsNamedItemChecked(this.ProductInfo, GetStringResource(280648)));
+            SetMerchandiseAllCount(shippingSettingInfo, IsNamedItemChecked(this.ProductInfo, GetStringResource(279624)));
+            SetMerchandiseAllPostPrice(shippingSettingInfo, IsNamedItemChecked(this.ProductInfo, GetStringResource(279666)));
+            SetMerchandiseAllDisCount(shippingSettingInfo, IsNamedItemChecked(this.ProductInfo, GetStringResource(279716)));
+            SetMerchandiseAllPostAndAllPrice(shippingSettingInfo, IsNamedItemChecked(this.ProductInfo, GetStringResource(280690)));
+            SetCodFee(shippingSettingInfo, IsNamedItemChecked(this.ProductInfo, GetStringResource(31148)));
+            SetInvoiceTitle(shippingSettingInfo, IsNamedItemChecked(this.ProductInfo, GetStringResource(19324)));
+            SetShopName(shippingSettingInfo, IsNamedItemChecked(this.ShopsInfo, GetStringResource(30624)));
+            SetShopURL(shippingSettingInfo, IsNamedItemChecked(this.ShopsInfo, GetStringResource(279838)));
+            SetQRCode(shippingSettingInfo, IsNamedItemChecked(this.ShopsInfo, GetStringResource(279856)));
+            SetPackageQRCode(shippingSettingInfo, IsNamedItemChecked(this.ShopsInfo, GetStringResource(279872)));
             // Empty size selections fall back to resource defaults before parsing, so
             // ParseStringToInt never receives an empty string.
             SetTitleSize(shippingSettingInfo, ParseStringToInt(IsStringEmpty(this.TitleSizeSelectItem) ? GetStringResource(60720) : this.TitleSizeSelectItem));
             SetContentSize(shippingSettingInfo, ParseStringToInt(IsStringEmpty(this.ContentSizeSelectItem) ? GetStringResource(60728) : this.ContentSizeSelectItem));
             // Only null falls back to the default here. An empty string is saved as it is.
             SetFontStyle(shippingSettingInfo, this.BuyerMsgTypeSelectItem ?? GetStringResource(29500));
-            SetDlyCompany(shippingSettingInfo, IsNamedItemChecked(this.OtherInfo, (string)GetStringResource(31108)));
-            SetDlyNum(shippingSettingInfo, IsNamedItemChecked(this.OtherInfo, (string)GetStringResource(31132)));
-            SetMerchandiseDiscount(shippingSettingInfo, IsNamedItemChecked(this.OtherInfo, (string)GetStringResource(279764)));
-            SetMerchandisePic(shippingSettingInfo, IsNamedItemChecked(this.OtherInfo, (string)GetStringResource(279806)));
+            SetDlyCompany(shippingSettingInfo, IsNamedItemChecked(this.OtherInfo, GetStringResource(31108)));
+            SetDlyNum(shippingSettingInfo, IsNamedItemChecked(this.OtherInfo, GetStringResource(31132)));
+            SetMerchandiseDiscount(shippingSettingInfo, IsNamedItemChecked(this.OtherInfo, GetStringResource(279764)));
+            SetMerchandisePic(shippingSettingInfo, IsNamedItemChecked(this.OtherInfo, GetStringResource(279806)));
             // The shop id must be set before RecordExists, because that check reads
             // shippingSettingInfo.
             SetShopId(shippingSettingInfo, ThreePlTradeViewModel.GetShopId(login));
@@ -170,7 +170,7 @@ namespace Zenmetra.ViewModels
             LoginInfo login = (LoginInfo)WaybillQuery.WaybillQueryViewModel.GetShoplistSelectedItem(this.ShoplistBinding);
             if (login != null)
             {
-                string settingPath = (string)global::ShopDataLoader.DataTableImporter.GetShopDataPath(login);
+                string settingPath = global::ShopDataLoader.DataTableImporter.GetShopDataPath(login);
                 string backupPath = (string)JoinStrings(settingPath, GetStringResource(279920));
                 try
                 {

@@ -31,8 +31,8 @@ namespace Zenmetra.ViewModels
             LoginInfo loginInfo = (LoginInfo)WaybillQuery.WaybillQueryViewModel.GetShoplistSelectedItem(ShoplistBinding);
             if (loginInfo != null)
             {
-                string directory = (string)global::ShopDataLoader.DataTableImporter.GetShopDataPath(loginInfo);
-                string filePath = string.Concat(directory, (string)GetStringResource(279920));
+                string directory = global::ShopDataLoader.DataTableImporter.GetShopDataPath(loginInfo);
+                string filePath = string.Concat(directory, GetStringResource(279920));
                 // A failed delete is only logged; the window still closes with the settings
                 // already saved.
                 try
@@ -87,14 +87,14 @@ namespace Zenmetra.ViewModels
                 LoginInfo loginInfo = (LoginInfo)WaybillQuery.WaybillQueryViewModel.GetShoplistSelectedItem(ShoplistBinding);
                 if (loginInfo != null)
                 {
-                    Customize customize = new Customize(deliveryBillSettingInfo, (ShopInfo)loginInfo);
+                    Customize customize = new Customize(deliveryBillSettingInfo, loginInfo);
                     if (customize.ShowDialog() == true)
                     {
                         // Settings are reloaded only when the designer returns true, so a
                         // cancelled design leaves the current settings and product tick unchanged.
                         shippingSettingInfo = (ShippingSettingInfo)LoadShippingSetting(shippingSetting, ThreePlTradeViewModel.GetShopId(loginInfo));
                         if (shippingSettingInfo != null)
-                            SetNamedItemChecked(ProductInfo, (string)GetStringResource(30496), GetProductURL(shippingSettingInfo));
+                            SetNamedItemChecked(ProductInfo, GetStringResource(30496), GetProductURL(shippingSettingInfo));
                     }
                 }
             }
@@ -130,10 +130,10 @@ namespace Zenmetra.ViewModels
 
         private void UpdateCheckEditState(CheckEdit c)
         {
-            if (c.IsChecked == true && string.Equals(c.Tag.ToString(), (string)GetStringResource(279856)))
+            if (c.IsChecked == true && string.Equals(c.Tag.ToString(), GetStringResource(279856)))
             {
                 LoginInfo loginInfo = (LoginInfo)WaybillQuery.WaybillQueryViewModel.GetShoplistSelectedItem(ShoplistBinding);
-                string filePath = string.Format((string)GetStringResource(75284), FormatValue(loginInfo));
+                string filePath = string.Format(GetStringResource(75284), FormatValue(loginInfo));
                 // An option without its template file is unticked after the message, so it cannot
                 // be left on.
                 if (!File.Exists(filePath))
@@ -142,10 +142,10 @@ namespace Zenmetra.ViewModels
                     c.IsChecked = new bool?(false);
                 }
             }
-            else if (c.IsChecked == true && string.Equals(c.Tag.ToString(), (string)GetStringResource(279872)))
+            else if (c.IsChecked == true && string.Equals(c.Tag.ToString(), GetStringResource(279872)))
             {
                 LoginInfo loginInfo = (LoginInfo)WaybillQuery.WaybillQueryViewModel.GetShoplistSelectedItem(ShoplistBinding);
-                string filePath = string.Format((string)GetStringResource(280238), FormatValue(loginInfo));
+                string filePath = string.Format(GetStringResource(280238), FormatValue(loginInfo));
                 if (!File.Exists(filePath))
                 {
                     MessageBox.Show("240062", "240093");

@@ -42,41 +42,41 @@ namespace Zenmetra.ViewModels
             else
             {
                 //初始化交易信息（第一部分）
-                SetNamedItemChecked(TradeInfo, (string)GetStringResource(142092), GetOrderNum(shippingSettingInfo));
+                SetNamedItemChecked(TradeInfo, GetStringResource(142092), GetOrderNum(shippingSettingInfo));
                 SetNamedItemChecked(TradeInfo, "发货时间", GetSendTime(shippingSettingInfo));
-                SetNamedItemChecked(TradeInfo, (string)GetStringResource(31164), GetCreateDate(shippingSettingInfo));
+                SetNamedItemChecked(TradeInfo, GetStringResource(31164), GetCreateDate(shippingSettingInfo));
                 //初始化收货人信息（第二部分）
                 SetNamedItemChecked(RecInfo, "买家姓名", GetBuyerName(shippingSettingInfo));
-                SetNamedItemChecked(RecInfo, (string)GetStringResource(279442), GetBuyerPhone(shippingSettingInfo));
-                SetNamedItemChecked(RecInfo, (string)GetStringResource(279466), GetBuyerTelephone(shippingSettingInfo));
-                SetNamedItemChecked(RecInfo, (string)GetStringResource(279498), GetBuyerAddress(shippingSettingInfo));
-                SetNamedItemChecked(RecInfo, (string)GetStringResource(279518), GetBuyerMessage(shippingSettingInfo));
+                SetNamedItemChecked(RecInfo, GetStringResource(279442), GetBuyerPhone(shippingSettingInfo));
+                SetNamedItemChecked(RecInfo, GetStringResource(279466), GetBuyerTelephone(shippingSettingInfo));
+                SetNamedItemChecked(RecInfo, GetStringResource(279498), GetBuyerAddress(shippingSettingInfo));
+                SetNamedItemChecked(RecInfo, GetStringResource(279518), GetBuyerMessage(shippingSettingInfo));
                 //初始化发货人信息（第三部分）
                 SetNamedItemChecked(SendInfo, "发货人姓名", GetSellerName(shippingSettingInfo));
-                SetNamedItemChecked(SendInfo, (string)GetStringResource(76368), GetSellerId(shippingSettingInfo));
-                SetNamedItemChecked(SendInfo, (string)GetStringResource(30988), GetSellerPhone(shippingSettingInfo));
-                SetNamedItemChecked(SendInfo, (string)GetStringResource(279546), GetSellerTelephone(shippingSettingInfo));
-                SetNamedItemChecked(SendInfo, (string)GetStringResource(31014), GetSellerAddress(shippingSettingInfo));
-                SetNamedItemChecked(SendInfo, (string)GetStringResource(230140), GetSellerMessage(shippingSettingInfo));
+                SetNamedItemChecked(SendInfo, GetStringResource(76368), GetSellerId(shippingSettingInfo));
+                SetNamedItemChecked(SendInfo, GetStringResource(30988), GetSellerPhone(shippingSettingInfo));
+                SetNamedItemChecked(SendInfo, GetStringResource(279546), GetSellerTelephone(shippingSettingInfo));
+                SetNamedItemChecked(SendInfo, GetStringResource(31014), GetSellerAddress(shippingSettingInfo));
+                SetNamedItemChecked(SendInfo, GetStringResource(230140), GetSellerMessage(shippingSettingInfo));
                 //初始化商品信息（第四部分）
-                SetNamedItemChecked(ProductInfo, (string)GetStringResource(36264), GetMerchandiseAtt(shippingSettingInfo));
-                SetNamedItemChecked(ProductInfo, (string)GetStringResource(279580), GetMerchandisePostPrice(shippingSettingInfo));
-                SetNamedItemChecked(ProductInfo, (string)GetStringResource(279624), GetMerchandiseAllCount(shippingSettingInfo));
-                SetNamedItemChecked(ProductInfo, (string)GetStringResource(279666), GetMerchandiseAllPostPrice(shippingSettingInfo));
-                SetNamedItemChecked(ProductInfo, (string)GetStringResource(279716), GetMerchandiseAllDisCount(shippingSettingInfo));
-                SetNamedItemChecked(ProductInfo, (string)GetStringResource(31148), GetCodFee(shippingSettingInfo));
-                SetNamedItemChecked(ProductInfo, (string)GetStringResource(19324), GetInvoiceTitle(shippingSettingInfo));
-                SetNamedItemChecked(ProductInfo, (string)GetStringResource(30496), GetProductURL(shippingSettingInfo));
+                SetNamedItemChecked(ProductInfo, GetStringResource(36264), GetMerchandiseAtt(shippingSettingInfo));
+                SetNamedItemChecked(ProductInfo, GetStringResource(279580), GetMerchandisePostPrice(shippingSettingInfo));
+                SetNamedItemChecked(ProductInfo, GetStringResource(279624), GetMerchandiseAllCount(shippingSettingInfo));
+                SetNamedItemChecked(ProductInfo, GetStringResource(279666), GetMerchandiseAllPostPrice(shippingSettingInfo));
+                SetNamedItemChecked(ProductInfo, GetStringResource(279716), GetMerchandiseAllDisCount(shippingSettingInfo));
+                SetNamedItemChecked(ProductInfo, GetStringResource(31148), GetCodFee(shippingSettingInfo));
+                SetNamedItemChecked(ProductInfo, GetStringResource(19324), GetInvoiceTitle(shippingSettingInfo));
+                SetNamedItemChecked(ProductInfo, GetStringResource(30496), GetProductURL(shippingSettingInfo));
                 //初始化其他信息（第六部分）
-                SetNamedItemChecked(OtherInfo, (string)GetStringResource(279764), GetMerchandiseDiscount(shippingSettingInfo));
-                SetNamedItemChecked(OtherInfo, (string)GetStringResource(279806), GetMerchandisePic(shippingSettingInfo));
+                SetNamedItemChecked(OtherInfo, GetStringResource(279764), GetMerchandiseDiscount(shippingSettingInfo));
+                SetNamedItemChecked(OtherInfo, GetStringResource(279806), GetMerchandisePic(shippingSettingInfo));
                 SetNamedItemChecked(OtherInfo, "快递公司", GetDlyCompany(shippingSettingInfo));
                 SetNamedItemChecked(OtherInfo, "物流单号", GetDlyNum(shippingSettingInfo));
                 //初始化店铺信息（第五部分）
                 SetNamedItemChecked(ShopsInfo, "店铺名称", GetShopName(shippingSettingInfo));
-                SetNamedItemChecked(ShopsInfo, (string)GetStringResource(279838), GetShopURL(shippingSettingInfo));
-                SetNamedItemChecked(ShopsInfo, (string)GetStringResource(279856), GetQRCode(shippingSettingInfo));
-                SetNamedItemChecked(ShopsInfo, (string)GetStringResource(279872), GetPackageQRCode(shippingSettingInfo));
+                SetNamedItemChecked(ShopsInfo, GetStringResource(279838), GetShopURL(shippingSettingInfo));
+                SetNamedItemChecked(ShopsInfo, GetStringResource(279856), GetQRCode(shippingSettingInfo));
+                SetNamedItemChecked(ShopsInfo, GetStringResource(279872), GetPackageQRCode(shippingSettingInfo));
 
                 // A stored size of 0 counts as unset and shows as 12.
                 TitleSizeSelectItem = GetTitleSize(shippingSettingInfo) == 0 ? "12" : GetTitleSize(shippingSettingInfo).ToString();
@@ -111,7 +111,7 @@ namespace Zenmetra.ViewModels
             }
 
             //更新Position值
-            this.Position = (string.IsNullOrEmpty((string)GetDecimalPosition(deliveryBillSettingInfo))) ? (string)GetStringResource(63192) : (string)GetDecimalPosition(deliveryBillSettingInfo);
+            this.Position = (string.IsNullOrEmpty((string)GetDecimalPosition(deliveryBillSettingInfo))) ? GetStringResource(63192) : (string)GetDecimalPosition(deliveryBillSettingInfo);
 
             // The file swap happens only for this paper type and only when the selected login's
             // shop differs from the shop being applied.
@@ -123,8 +123,8 @@ namespace Zenmetra.ViewModels
                 //判断是否改变选中店铺
                 if (userInfo != null && currentSelectedShop != null && ThreePlTradeViewModel.GetShopId(userInfo) != ThreePlTradeViewModel.GetShopId(currentSelectedShop))
                 {
-                    string userFile = (string)global::ShopDataLoader.DataTableImporter.GetShopDataPath(userInfo);
-                    string shopFile = (string)global::ShopDataLoader.DataTableImporter.GetShopDataPath(currentSelectedShop);
+                    string userFile = global::ShopDataLoader.DataTableImporter.GetShopDataPath(userInfo);
+                    string shopFile = global::ShopDataLoader.DataTableImporter.GetShopDataPath(currentSelectedShop);
                     try
                     {
                         // The user's file is backed up only if it exists, and any earlier backup
@@ -132,7 +132,7 @@ namespace Zenmetra.ViewModels
                         bool copy = !File.Exists(userFile);
                         if (!copy)
                         {
-                            string backupFile = userFile + (string)GetStringResource(279920);
+                            string backupFile = userFile + GetStringResource(279920);
                             File.Copy(userFile, backupFile, true);
                         }
                         File.Copy(shopFile, userFile, true);

@@ -287,7 +287,7 @@ namespace Zenmetra.ViewModels
         public void Init()
         {
             #region
-            Path.Combine((string)ShopLoader.GetShopKey(this.LoginInfo), GetText(107834));
+            Path.Combine(ShopLoader.GetShopKey(this.LoginInfo), GetText(107834));
 
             OrderStatusText = "";
 
@@ -343,7 +343,7 @@ namespace Zenmetra.ViewModels
         #region FunctionPart
         public  void InitChoice()
         {
-            Path.Combine((string)ShopLoader.GetShopKey(this.LoginInfo), GetText(107834));
+            Path.Combine(ShopLoader.GetShopKey(this.LoginInfo), GetText(107834));
         }
 
 
@@ -365,7 +365,7 @@ namespace Zenmetra.ViewModels
             long uid = 0;
             string shopid = null;
 
-            token = (string)AppConfigHelper.ReadConfigValue(GetText(107880));
+            token = AppConfigHelper.ReadConfigValue(GetText(107880));
             if (string.IsNullOrEmpty(token))
             {
                 // Run-level failure: no order is touched and the counters stay at zero.
@@ -441,7 +441,7 @@ namespace Zenmetra.ViewModels
 
                     // The delivery form name must map to a user courier mapping; unmapped orders
                     // fail without calling the platform.
-                    UserDlyFormsInfo udf = (UserDlyFormsInfo)_userDlyFormsBll.GetDlyByName(tradeInfo.DlyForm);
+                    UserDlyFormsInfo udf = _userDlyFormsBll.GetDlyByName(tradeInfo.DlyForm);
 
                     if (udf == null)
                     {
@@ -807,7 +807,7 @@ namespace Zenmetra.ViewModels
                     return false;
                 }
 
-                resultJson = (string)PayloadDecoder.Decode(result.data);
+                resultJson = PayloadDecoder.Decode(result.data);
                 // An error payload is recognised only by this substring. Anything else is parsed
                 // as a trade list.
                 if (resultJson.Contains("backorder"))
@@ -919,7 +919,7 @@ namespace Zenmetra.ViewModels
         /// </summary>
         private static string GetText(int id)
         {
-            return (string)Resources2.ResourceLookup.GetString2(id);
+            return Resources2.ResourceLookup.GetString2(id);
         }
 
 

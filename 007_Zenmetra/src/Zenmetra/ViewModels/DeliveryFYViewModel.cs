@@ -1011,7 +1011,7 @@ namespace Zenmetra.ViewModels
         private static string GetLocalizedString(int id)
         {
             // Most status, reason and log text in this class comes from this lookup by numeric id.
-            return (string)Resources2.ResourceLookup.GetString2(id);
+            return Resources2.ResourceLookup.GetString2(id);
         }
     }
 }

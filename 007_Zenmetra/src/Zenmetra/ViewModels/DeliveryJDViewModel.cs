@@ -149,7 +149,7 @@ namespace Zenmetra.ViewModels
             get { return _dlyCorpSelectedItem; }
             set
             {
-                if ((object)_dlyCorpSelectedItem != (object)value)
+                if (_dlyCorpSelectedItem != value)
                 {
                     _dlyCorpSelectedItem = value;
                     this.RaisePropertyChanged("DlyCorpSelectedItem");
@@ -487,7 +487,7 @@ namespace Zenmetra.ViewModels
                 int mdType = 0; //标准类型发货
                 UserDlyFormsInfo userKdTemplateInfo = null;
                 // If no template matches the form name, mdType stays 0 (standard).
-                userKdTemplateInfo = (UserDlyFormsInfo)userDlyForms.GetUserKDFormInfo((string)item.DlyForm);
+                userKdTemplateInfo = userDlyForms.GetUserKDFormInfo(item.DlyForm);
 
                 if (userKdTemplateInfo != null)
                 {
@@ -513,7 +513,7 @@ namespace Zenmetra.ViewModels
                 JdSdk.Domain.Order.OrderInfo order = JdApiGateway.GetOrderInfo(item.TradeNo, LoginInfo.SessionKey, GetResourceText(110924));
                 if (order != null)
                 {
-                    stateDesc = (string)TradeStatusResolver.LookupStatusName(order.OrderState);
+                    stateDesc = TradeStatusResolver.LookupStatusName(order.OrderState);
                     WriteLog(string.Concat(GetResourceText(110992), item.TradeNo, GetResourceText(111002), stateDesc));
                     item.State = order.OrderState;
                     item.StateInt = (int)TradeStatusResolver.MapTradeStatus(order.OrderState);
@@ -703,7 +703,7 @@ namespace Zenmetra.ViewModels
                     return false;
                 }
 
-                statusDesc = (string)TradeStatusResolver.LookupStatusName(order.OrderState);
+                statusDesc = TradeStatusResolver.LookupStatusName(order.OrderState);
                 c.State = order.OrderState;
                 c.StateInt = (int)TradeStatusResolver.MapTradeStatus(order.OrderState);
                 c.StateDesc = statusDesc;
@@ -731,7 +731,7 @@ namespace Zenmetra.ViewModels
 
                 // Uses the courier code assigned in SaveCommandExecute and the bill number, which
                 // may have just been replaced by the platform's waybill.
-                apiResult = (ApiResult)JdApiGateway.SopOutstorage(c.TradeNo, c.DlyCorpCode, c.DlyBillNo, LoginInfo.SessionKey);
+                apiResult = JdApiGateway.SopOutstorage(c.TradeNo, c.DlyCorpCode, c.DlyBillNo, LoginInfo.SessionKey);
 
                 if (apiResult.IsError)
                 {
@@ -873,7 +873,7 @@ namespace Zenmetra.ViewModels
 
         private static string GetResourceText(int id)
         {
-            return (string)ResourceLookup.GetString2(id);
+            return ResourceLookup.GetString2(id);
         }
         #endregion
     }

@@ -448,7 +448,7 @@ namespace Zenmetra.ViewModels
             if (DlyTypeSelectedIndex == 0)
             {
                 _shopTypeCode = DlyCorpSelectedItem.Name;
-                _dlyCorpCode = (string)DlyCorpSelectedItem.Code;
+                _dlyCorpCode = DlyCorpSelectedItem.Code;
             }
 
             // The online check comes after validation but before any control state or trade is

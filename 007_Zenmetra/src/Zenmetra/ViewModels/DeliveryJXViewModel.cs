@@ -365,7 +365,7 @@ namespace Zenmetra.ViewModels
                         MergeResult(entity, false);
                         continue;
                     }
-                    UserDlyFormsInfo userDly = (UserDlyFormsInfo)UserDlyBll.GetDlyByName(tradeList[i].DlyForm);
+                    UserDlyFormsInfo userDly = UserDlyBll.GetDlyByName(tradeList[i].DlyForm);
                     if (userDly == null)
                     {
                         DeliveryResultInfo entity = new DeliveryResultInfo();

@@ -239,7 +239,7 @@ namespace Zenmetra.ViewModels
 
         private static string GetString(int id)
         {
-            return (string)Resources2.ResourceLookup.GetString2(id);
+            return Resources2.ResourceLookup.GetString2(id);
         }
 
         /// <summary>
@@ -273,7 +273,7 @@ namespace Zenmetra.ViewModels
             this.IsProcessing = true;
             DeliveryMatrixViewModel.succCount = 0;
             DeliveryMatrixViewModel.failCount = 0;
-            text = (string)ConfigAccess.AppConfigHelper.ReadConfigValue("c7713c9387be3ea8c53503f049609e2b");
+            text = ConfigAccess.AppConfigHelper.ReadConfigValue("c7713c9387be3ea8c53503f049609e2b");
             if (string.IsNullOrEmpty(text))
             {
                 // An empty TradeNo means this row is not tied to any order; a later row with an
@@ -555,7 +555,7 @@ namespace Zenmetra.ViewModels
                 ApiResult<string> apiResult = ApiRequests2.ApiRequestBuilder.SendTimestampedRequest(this.LoginInfo.SessionId, this.LoginInfo.ShopType, tradeInfo.CreateTime, tradeInfo.TradeNo);
                 if (apiResult.result)
                 {
-                    string text2 = (string)Serialization.PayloadDecoder.Decode(apiResult.data);
+                    string text2 = Serialization.PayloadDecoder.Decode(apiResult.data);
                     Zenmetra.ViewModels.Models.MatrixTrades matrixTrades = JsonConvert.DeserializeObject<Zenmetra.ViewModels.Models.MatrixTrades>(text2, new JsonSerializerSettings
                     {
                         NullValueHandling = NullValueHandling.Ignore

@@ -491,7 +491,7 @@ namespace Zenmetra.ViewModels
                         }
                         // The order's DlyForm name must map to a local courier form. The form's
                         // DlyCorpId then selects the courier from the list loaded in Init.
-                        userDlyFormsInfo = (UserDlyFormsInfo) (UserDlyFormsDal).GetDlyByName(tradeInfo.DlyForm);
+                        userDlyFormsInfo = (UserDlyFormsDal).GetDlyByName(tradeInfo.DlyForm);
                         if (userDlyFormsInfo == null)
                         {
                             deliveryMessage.DeliveryStatus = "发货异常";

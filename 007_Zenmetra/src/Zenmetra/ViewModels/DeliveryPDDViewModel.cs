@@ -358,7 +358,7 @@ namespace Zenmetra.ViewModels {
                                         this.WriteLog(string.Format("未找到物流公司模板：订单【{0}】", trade.TradeNo));
                                     }
                                     else {
-                                        userDlyFormsInfo = (UserDlyFormsInfo)userDlyForms.GetDlyByName(trade.DlyForm);
+                                        userDlyFormsInfo = userDlyForms.GetDlyByName(trade.DlyForm);
                                         bool flag5 = userDlyFormsInfo == null;
                                         if (flag5) {
                                             deliveryMessage.DeliveryStatus = "发送失败";
@@ -447,7 +447,7 @@ namespace Zenmetra.ViewModels {
                                                         else {
                                                             pddTrade = PayloadDecoder.DeserializePayload<PDDTrade>(result.data);
                                                             text = pddTrade.order_status.ToString();
-                                                            stateDesc = (string)AddressSplitter.ExtractDetail(pddTrade.order_status.ToString());
+                                                            stateDesc = AddressSplitter.ExtractDetail(pddTrade.order_status.ToString());
                                                             // StateInt is set from the live order and refund
                                                             // status before deciding whether to ship. A shipped
                                                             // order later gets 3 again.
@@ -581,7 +581,7 @@ namespace Zenmetra.ViewModels {
                                                                     deliveryMessage.IsSuccess = true;
                                                                     trade.ShipStatus = 1;
                                                                     trade.State = "发货成功";
-                                                                    trade.StateDesc = (string)AddressSplitter.ExtractDetail("发货成功");
+                                                                    trade.StateDesc = AddressSplitter.ExtractDetail("发货成功");
                                                                     // The state fields are overwritten locally after
                                                                     // success. The live status is not fetched again.
                                                                     trade.StateInt = 3;

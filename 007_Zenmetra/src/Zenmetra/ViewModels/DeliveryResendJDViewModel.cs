@@ -121,7 +121,7 @@ namespace Zenmetra.ViewModels
             }
             set
             {
-                if ((object)dlyCorpList != (object)value)
+                if (dlyCorpList != value)
                 {
                     dlyCorpList = value;
 
@@ -138,7 +138,7 @@ namespace Zenmetra.ViewModels
             }
             set
             {
-                if ((object)dlyCorpSelectedItem != (object)value)
+                if (dlyCorpSelectedItem != value)
                 {
                     dlyCorpSelectedItem = value;
 
@@ -508,7 +508,7 @@ namespace Zenmetra.ViewModels
                 JdSdk.Domain.Order.OrderInfo order = JdApiGateway.GetOrderInfo(trade.TradeNo, this.LoginInfo.SessionKey, LookupString(110924));
                 if (order != null)
                 {
-                    statusName = (string)TradeStatusResolver.LookupStatusName(order.OrderState);
+                    statusName = TradeStatusResolver.LookupStatusName(order.OrderState);
                     waybill = order.Waybill;
                 }
                 // The marketplace's waybill decides the outcome: when it equals the trade's
@@ -672,7 +672,7 @@ namespace Zenmetra.ViewModels
             try
             {
                 string stateDesc = trade.StateDesc;
-                ApiResult apiResult = (ApiResult)JdApiGateway.OrderSopWaybillUpdate(trade.TradeNo, trade.DlyCorpCode, trade.DlyBillNo, this.LoginInfo.SessionKey);
+                ApiResult apiResult = JdApiGateway.OrderSopWaybillUpdate(trade.TradeNo, trade.DlyCorpCode, trade.DlyBillNo, this.LoginInfo.SessionKey);
                 // A null ApiResult throws here. The catch below logs it and the method returns
                 // false.
                 if (apiResult.IsError)

@@ -808,10 +808,10 @@ namespace Zenmetra.ViewModels
                 {
                     // The user form is tried first and the CN template second. If neither is
                     // found, mdType stays 0 and the pattern check applies.
-                    UserDlyFormsInfo formInfo = (UserDlyFormsInfo)UserDlyFormsBLL.GetUserKDFormInfo(trade.DlyForm);
+                    UserDlyFormsInfo formInfo = UserDlyFormsBLL.GetUserKDFormInfo(trade.DlyForm);
                     if (formInfo == null)
                     {
-                        formInfo = (UserDlyFormsInfo)CNTemplateHelper.GetDlyFormsInfoToCNTemplate(trade.DlyForm);
+                        formInfo = CNTemplateHelper.GetDlyFormsInfoToCNTemplate(trade.DlyForm);
                     }
                     if (formInfo != null)
                     {
@@ -1083,9 +1083,9 @@ namespace Zenmetra.ViewModels
                 request.CompanyCode = trade.DlyCorpCode;
                 TopUseLogParams logParams = new TopUseLogParams();
                 logParams.UserID = this.LoginInfo.SubTaobaoUserNick;
-                logParams.UserIP = (string)Clock.SyncSession.FetchResponseBody();
-                logParams.Ati = (string)TradeSync4.TradeSyncService.GetSessionKey();
-                LogisticsConsignResendResponse response = ((Gateway.TopGatewayClient)AppState.ShopSyncService.SharedStore).ExecuteWithSession<LogisticsConsignResendResponse>(request, this.LoginInfo.SessionKey, logParams);
+                logParams.UserIP = Clock.SyncSession.FetchResponseBody();
+                logParams.Ati = TradeSync4.TradeSyncService.GetSessionKey();
+                LogisticsConsignResendResponse response = AppState.ShopSyncService.SharedStore.ExecuteWithSession<LogisticsConsignResendResponse>(request, this.LoginInfo.SessionKey, logParams);
                 // API errors return false with the four error fields in the reason. The caller
                 // then adds its own failure result, which AddDeliveryResult merges with this one.
                 if (response.IsError)

@@ -193,7 +193,7 @@ namespace Zenmetra.ViewModels
                                     // This assumes at least one dealer order came back. An empty
                                     // list throws here, and the catch at the bottom marks the row
                                     // failed.
-                                    orderStatus = (string)GetDealerOrderStatus(respDe.DealerOrders[0]);
+                                    orderStatus = GetDealerOrderStatus(respDe.DealerOrders[0]);
                                     dealerName = (string)GetStatusMapped(orderStatus);
                                     TradeSync5.DeliveryFormFilter.SetStateInt(zt, (int)GetTradeStatus(respDe.DealerOrders[0]));
                                 }
@@ -245,13 +245,13 @@ namespace Zenmetra.ViewModels
                                 var orderResponse = ((TopGatewayClient)GetIdentityProvider()).ExecuteWithSession<Top.Api.Response.FenxiaoOrdersGetResponse>(orderRequst, (string)AppState.ShopSyncService.GetSessionKey(li), topLog);
                                 if (SearchTradeForTradeNoViewModel.IsTopResponseError(orderResponse))
                                 {
-                                    GoodsShortNameViewModel.LogError(DeliveryTBAdvanceViewModel.log, TradeSync5.DeliveryFormFilter.ConcatStrings(new string[] { (string)LookupObject(138040), (string)GetTopErrCode(orderResponse), (string)GetTopErrMsg(orderResponse), (string)GetTopSubErrCode(orderResponse), (string)GetTopSubErrMsg(orderResponse) }));
+                                    GoodsShortNameViewModel.LogError(DeliveryTBAdvanceViewModel.log, TradeSync5.DeliveryFormFilter.ConcatStrings(new string[] { (string)LookupObject(138040), GetTopErrCode(orderResponse), GetTopErrMsg(orderResponse), GetTopSubErrCode(orderResponse), GetTopSubErrMsg(orderResponse) }));
                                 }
                                 else
                                 {
                                     // This assumes at least one purchase order came back. An empty
                                     // list throws, and the catch marks the row failed.
-                                    orderStatus = (string)GetDpOrderStatus(orderResponse.PurchaseOrders[0]);
+                                    orderStatus = GetDpOrderStatus(orderResponse.PurchaseOrders[0]);
                                     dealerName = (string)GetMappedObject(orderStatus);
                                     // StateInt is set from the response before the gate, so it
                                     // changes even when the trade goes on to be shipped.

@@ -138,14 +138,14 @@ namespace Zenmetra.ViewModels
                         // status.
                         if (!TradeSync5.DeliveryFormFilter.ContainsText(GetSubErrCode(c), GetResourceString(120128)))
                         {
-                            logText = (string)FormatTwoArgs(GetResourceString(120556), ThreePlTradeViewModel.GetTradeNo(context.tradeInfo), LookupStatusText((string)GetErrCode(c), (string)GetErrMsg(c), (string)GetSubErrCode(c), (string)GetSubErrMsg(c)));
+                            logText = (string)FormatTwoArgs(GetResourceString(120556), ThreePlTradeViewModel.GetTradeNo(context.tradeInfo), LookupStatusText(GetErrCode(c), GetErrMsg(c), GetSubErrCode(c), GetSubErrMsg(c)));
                         }
                         else
                         {
                             logText = (string)FormatTwoArgs(GetResourceString(120556), ThreePlTradeViewModel.GetTradeNo(context.tradeInfo), GetResourceString(120270));
                         }
                         LogMessage(logText);
-                        errMessage = LookupStatusText((string)GetErrCode(c), (string)GetErrMsg(c), (string)GetSubErrCode(c), (string)GetSubErrMsg(c));
+                        errMessage = LookupStatusText(GetErrCode(c), GetErrMsg(c), GetSubErrCode(c), GetSubErrMsg(c));
                         return false;
                     }
 
@@ -193,9 +193,9 @@ namespace Zenmetra.ViewModels
                     // The same code mapping as the offline send, applied only to the request.
                     SetCompanyCode(y, TradeStatusLookup.TradeStatusResolver.EqualsText(global::App.Trading.TradeGridViewModel.GetDeliveryCorpCode(context.tradeInfo), GetResourceString(43550)) ? GetResourceString(29250) : global::App.Trading.TradeGridViewModel.GetDeliveryCorpCode(context.tradeInfo));
 
-                    LogMessage((string)FormatThreeArgs(GetResourceString(119902), (object)y.Tid, GetOutSid(y), GetCompanyCode(y)));
+                    LogMessage((string)FormatThreeArgs(GetResourceString(119902), y.Tid, GetOutSid(y), GetCompanyCode(y)));
                     // Set before the call, so the state shows the request while the call runs.
-                    DeliveryState = (string)FormatThreeArgs(GetResourceString(119902), (object)y.Tid, GetOutSid(y), GetCompanyCode(y));
+                    DeliveryState = (string)FormatThreeArgs(GetResourceString(119902), y.Tid, GetOutSid(y), GetCompanyCode(y));
 
                     LogisticsOnlineSendResponse b = ((TopGatewayClient)GetCurrentLogin()).ExecuteWithSession<LogisticsOnlineSendResponse>(y, (string)AppState.ShopSyncService.GetSessionKey(context.loginInfo), topUseLogParams);
 
@@ -206,14 +206,14 @@ namespace Zenmetra.ViewModels
                         // formats.
                         if (!TradeSync5.DeliveryFormFilter.ContainsText(GetSubErrCode(b), GetResourceString(120128)))
                         {
-                            logText = (string)FormatString(GetResourceString(120074), LookupStatusText((string)GetErrCode(b), (string)GetErrMsg(b), (string)GetSubErrCode(b), (string)GetSubErrMsg(b)));
+                            logText = (string)FormatString(GetResourceString(120074), LookupStatusText(GetErrCode(b), GetErrMsg(b), GetSubErrCode(b), GetSubErrMsg(b)));
                         }
                         else
                         {
                             logText = (string)FormatTwoArgs(GetResourceString(120208), ThreePlTradeViewModel.GetTradeNo(context.tradeInfo), GetResourceString(120270));
                         }
                         LogMessage(logText);
-                        errMessage = LookupStatusText((string)GetErrCode(b), (string)GetErrMsg(b), (string)GetSubErrCode(b), (string)GetSubErrMsg(b));
+                        errMessage = LookupStatusText(GetErrCode(b), GetErrMsg(b), GetSubErrCode(b), GetSubErrMsg(b));
                         return false;
                     }
 

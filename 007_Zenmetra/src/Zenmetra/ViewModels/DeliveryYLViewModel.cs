@@ -568,7 +568,7 @@ namespace Zenmetra.ViewModels
                                 continue;
                             }
 
-                            userDlyFormsInfo = (UserDlyFormsInfo)userDlyFormsBll.GetDlyByName(trade.DlyForm);
+                            userDlyFormsInfo = userDlyFormsBll.GetDlyByName(trade.DlyForm);
                             if (userDlyFormsInfo == null)
                             {
                                 result.DeliveryStatus = "失败~/~/";
@@ -660,7 +660,7 @@ namespace Zenmetra.ViewModels
                             else
                             {
                                 state = fullResult.data.status;
-                                stateDesc = (string)TradeStatusResolver.GetTradesItemLabel(fullResult.data);
+                                stateDesc = TradeStatusResolver.GetTradesItemLabel(fullResult.data);
 
                                 trade.StateInt = (int)TradeStatusResolver.ResolveTradesItemStatus(fullResult.data);
                             }

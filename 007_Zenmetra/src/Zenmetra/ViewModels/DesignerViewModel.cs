@@ -514,7 +514,7 @@ namespace Zenmetra.ViewModels
             // Items are cleared once the dialog is confirmed, before it is known whether the
             // chosen template file exists.
             this.designer.LabelItems.Clear();
-            TemplateListItem item = ((AddDlyTemplateViewModel)editWindow.ViewModel).SelectedTemplate;
+            TemplateListItem item = editWindow.ViewModel.SelectedTemplate;
             bool exist = item != null && File.Exists(item.TemplateFile);
             if (exist)
             {
@@ -538,7 +538,7 @@ namespace Zenmetra.ViewModels
             if (editWindow.ShowDialog() == true)
             {
                 this.designer.LabelItems.Clear();
-                TemplateListItem item = ((Zenmetra.ViewModels.AddDlyTemplateViewModel)editWindow.ViewModel).SelectedTemplate;
+                TemplateListItem item = editWindow.ViewModel.SelectedTemplate;
                 OpenTemplate(item);
                 this.actionType = ActionType.Edit;
                 this.SetWindowTitle(string.Format("自定义模版[{0}]", item.TemplateName));
@@ -605,7 +605,7 @@ namespace Zenmetra.ViewModels
                     f = new PrintItems(false);
                     if (f.ShowDialog() == true)
                     {
-                        MyDesignerControl.LabelItems.AddRange(((PrintItemsViewModel)f.ViewModel).LabelItems);
+                        MyDesignerControl.LabelItems.AddRange(f.ViewModel.LabelItems);
                         haveItem = true;
                     }
                     break;
@@ -815,7 +815,7 @@ namespace Zenmetra.ViewModels
 
             foreach (PrintItem item in MyDesignerControl.LabelItems)
             {
-                root.AppendChild((XmlNode)global::DesignerXml.DesignerItemRenderer.BuildItemContentNode(item, doc));
+                root.AppendChild(global::DesignerXml.DesignerItemRenderer.BuildItemContentNode(item, doc));
             }
 
             string bgPictureFile;
@@ -866,7 +866,7 @@ namespace Zenmetra.ViewModels
 
         private static string GetLocalizedString(int id)
         {
-            return (string)global::Resources2.ResourceLookup.GetString2(id);
+            return global::Resources2.ResourceLookup.GetString2(id);
         }
         #endregion
     }

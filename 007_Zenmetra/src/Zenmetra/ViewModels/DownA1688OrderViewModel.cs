@@ -640,7 +640,7 @@ namespace Zenmetra.ViewModels
             for (int i = 0; i < OrderStatusBinding.OrderStatus.Count; i++)
             {
                 Zenmetra.Helper.CodeNameListItem item = OrderStatusBinding.OrderStatus[i];
-                if ((string)item.Code == status)
+                if (item.Code == status)
                 {
                     OrderStatusBinding.SelectItem = OrderStatusBinding.OrderStatus[i];
                     break;
@@ -807,8 +807,8 @@ namespace Zenmetra.ViewModels
             }
             // Takes the second entry of the progress text for the code. A code missing from
             // DicOrderStatusProgress throws before the switch is reached.
-            string progress = OrderStatusBinding.DicOrderStatusProgress[(string)item.Code][1];
-            string code = (string)item.Code;
+            string progress = OrderStatusBinding.DicOrderStatusProgress[item.Code][1];
+            string code = item.Code;
             // Only these six codes update Progress; any other code leaves the previous text.
             switch (code)
             {
@@ -962,7 +962,7 @@ namespace Zenmetra.ViewModels
                 // With no status selected, reading Code throws. The error is logged and the dialog
                 // stays open.
                 Zenmetra.Helper.CodeNameListItem code = OrderStatusBinding.SelectItem;
-                _SQLSTR = (string)code.Code;
+                _SQLSTR = code.Code;
                 IniAccess.WriteString(configPath, "Order", "SearchStatusValue", _SQLSTR);
                 IniAccess.WriteInt(configPath, "Order", "IsDowloadMJValue", IsDownloadMJS == true ? 1 : 0);
                 BuildStatusList(_SQLSTR);

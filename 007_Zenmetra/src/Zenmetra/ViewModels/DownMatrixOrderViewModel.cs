@@ -451,7 +451,7 @@ namespace Zenmetra.ViewModels
             for (int i = 0; i < OrderStatusBinding.OrderStatus.Count; i++)
             {
                 var item = OrderStatusBinding.OrderStatus[i];
-                if ((string)item.Code == orderStatus)
+                if (item.Code == orderStatus)
                 {
                     OrderStatusBinding.SelectItem = OrderStatusBinding.OrderStatus[i];
                     break;
@@ -605,7 +605,7 @@ namespace Zenmetra.ViewModels
                 // Takes the second entry of the progress list for the selected code. A code
                 // missing from the dictionary throws. With nothing selected, Progress is
                 // unchanged.
-                Progress = OrderStatusBinding.DicOrderStatusProgress[(string)selectedItem.Code][1];
+                Progress = OrderStatusBinding.DicOrderStatusProgress[selectedItem.Code][1];
             }
         }
 
@@ -666,8 +666,8 @@ namespace Zenmetra.ViewModels
                     // A null SelectItem, or one that is not a CodeNameListItem, throws here. Like
                     // every failure in this block, it is only logged. The period setting is
                     // already written at that point, but the status and query times are not.
-                    CodeNameListItem selectedItem = (CodeNameListItem)OrderStatusBinding.SelectItem;
-                    curOrderStatus = (string)selectedItem.Code;
+                    CodeNameListItem selectedItem = OrderStatusBinding.SelectItem;
+                    curOrderStatus = selectedItem.Code;
                     Utility.IniAccess.WriteString(iniFilePath, "DownMatrixOrderStatus", "OrderStatus", curOrderStatus);
                     GetStatus(curOrderStatus);
                     // WPF allows DialogResult only on a window shown with ShowDialog. Otherwise it

@@ -1154,7 +1154,7 @@ namespace Zenmetra.ViewModels
 
         private static bool IsTaoBaoShop(ShopInfo shop)
         {
-            return (bool)shop.IsTaoBao;
+            return shop.IsTaoBao;
         }
     }
 }

@@ -357,7 +357,7 @@ namespace Zenmetra.ViewModels
             OrderStatusChangedCommand.Execute(null);
 
             //默认下载天数
-            string date = (string)Zenmetra.Utility.IniAccess.GetString(iniFilePath, "downExtractOrderInfo", "DatePeriodSelectedIndex", "");
+            string date = Zenmetra.Utility.IniAccess.GetString(iniFilePath, "downExtractOrderInfo", "DatePeriodSelectedIndex", "");
             // A missing or empty key leaves custom mode on, with the defaults from InitUI.
             if (date.Length <= 0)
             {
@@ -370,7 +370,7 @@ namespace Zenmetra.ViewModels
                 try
                 {
                     // A suffix that is not a number is caught below, and the InitUI dates stay.
-                    string daydate = (string)date.Substring(1);
+                    string daydate = date.Substring(1);
                     intervalHours = Convert.ToInt32(daydate);
                     // Zero or a negative count leaves the defaults unchanged.
                     if (intervalHours > 0)
@@ -439,7 +439,7 @@ namespace Zenmetra.ViewModels
             {
                 CodeNameListItem codeListItem = OrderStatusBinding.OrderStatus[i];
                 bool flag;
-                flag = (string)codeListItem.Code == shopStatus;
+                flag = codeListItem.Code == shopStatus;
 
                 if (flag)
                 {
@@ -518,7 +518,7 @@ namespace Zenmetra.ViewModels
         {
             CodeNameListItem selectItem = OrderStatusBinding.SelectItem;
             if (selectItem != null)
-                Progress = OrderStatusBinding.DicOrderStatusProgress[(string)selectItem.Code][1];
+                Progress = OrderStatusBinding.DicOrderStatusProgress[selectItem.Code][1];
         }
         private void Help()
         {
@@ -648,7 +648,7 @@ namespace Zenmetra.ViewModels
                 }
 
                 CodeNameListItem codeNameListItemStatus = OrderStatusBinding.SelectItem;
-                selectedStatus = (string)codeNameListItemStatus.Code;
+                selectedStatus = codeNameListItemStatus.Code;
                 IniAccess.WriteString(iniFilePath, "downExtractOrderInfo", "StatusList", selectedStatus);
                 // Query parameters are built before the dialog closes, so a caller that sees
                 // DialogResult true can read StartCreated, EndCreated and StatusList.

@@ -625,7 +625,7 @@ namespace Zenmetra.ViewModels
                     return;
                 }
 
-                LoginInfo logininfo = (LoginInfo)ShoplistBinding.ShoplistSelectedItem;
+                LoginInfo logininfo = ShoplistBinding.ShoplistSelectedItem;
                 if (CustomDateIsChecked)
                 {
                     try

@@ -514,7 +514,7 @@ namespace Zenmetra.ViewModels
             // Items are cleared only after the dialog is confirmed, so cancelling keeps the
             // current design.
             this.MyDesignerControl.LabelItems.Clear();
-            var selected = (TemplateListItem)((AddDlyTemplateViewModel)viewSelectOrAdd.ViewModel).SelectedTemplate;
+            var selected = viewSelectOrAdd.ViewModel.SelectedTemplate;
             if (selected != null && File.Exists(selected.TemplateFile))
             {
                 this.LoadTemplate(selected);
@@ -544,7 +544,7 @@ namespace Zenmetra.ViewModels
                 return;
             }
             this.MyDesignerControl.LabelItems.Clear();
-            var selected = (TemplateListItem)((AddDlyTemplateViewModel)viewSelectOrAdd.ViewModel).SelectedTemplate;
+            var selected = viewSelectOrAdd.ViewModel.SelectedTemplate;
             this.LoadTemplate(selected);
             _actionType = ActionType.Edit;
             SetWindowTitle(string.Format(GetResourceString(238334), selected.TemplateName));
@@ -661,7 +661,7 @@ namespace Zenmetra.ViewModels
                         var rs = addItems.ShowDialog();
                         if (rs.HasValue && (bool)rs)
                         {
-                            MyDesignerControl.LabelItems.AddRange(((PrintItemsViewModel)addItems.ViewModel).LabelItems);
+                            MyDesignerControl.LabelItems.AddRange(addItems.ViewModel.LabelItems);
                             isAdded = true;
                         }
                         break;
@@ -868,7 +868,7 @@ namespace Zenmetra.ViewModels
             if (!string.IsNullOrEmpty(_templateFile) && File.Exists(_templateFile))
             {
                 formName = Path.GetFileNameWithoutExtension(_templateFile);
-                userDlyFormsInfo = (UserDlyFormsInfo)userDly.GetUserKDFormInfo(formName);
+                userDlyFormsInfo = userDly.GetUserKDFormInfo(formName);
                 if (userDlyFormsInfo == null)
                 {
                     saveDlyTemplate = new SaveDlyTemplate(_actionType, formName);
@@ -876,7 +876,7 @@ namespace Zenmetra.ViewModels
                 else
                 {
                     saveDlyTemplate = new SaveDlyTemplate(_actionType, userDlyFormsInfo.DlyCorpId.ToString(), formName);
-                    var editViewModel = (SaveDlyTemplateViewModel)saveDlyTemplate.ViewModel;
+                    var editViewModel = saveDlyTemplate.ViewModel;
                     editViewModel.InputMatchKeyword = userDlyFormsInfo.MatchKeyword;
                     editViewModel.PrintersSelectedItem = userDlyFormsInfo.PrinterName;
                 }
@@ -895,15 +895,15 @@ namespace Zenmetra.ViewModels
                 return;
             }
 
-            var saveViewModel = (SaveDlyTemplateViewModel)saveDlyTemplate.ViewModel;
-            var dlyCorpBinding = (DlyCorpBindingViewModel)saveViewModel.DlyCorpBinding;
+            var saveViewModel = saveDlyTemplate.ViewModel;
+            var dlyCorpBinding = saveViewModel.DlyCorpBinding;
             formName = saveViewModel.InputTemplateName;
-            dlyCorpName = ((DlyCorpInfo)dlyCorpBinding.DlyCorpSelectedItem).Name;
+            dlyCorpName = dlyCorpBinding.DlyCorpSelectedItem.Name;
 
             // Looked up again by the name typed in the dialog, not the loaded file's name.
             // Entering a new name therefore inserts a new record instead of updating the one that
             // was loaded.
-            userDlyFormsInfo = (UserDlyFormsInfo)userDly.GetUserKDFormInfo(formName);
+            userDlyFormsInfo = userDly.GetUserKDFormInfo(formName);
             if (userDlyFormsInfo == null)
             {
                 userDlyFormsInfo = new UserDlyFormsInfo();
@@ -1001,7 +1001,7 @@ namespace Zenmetra.ViewModels
             {
                 // Items for which the renderer returns null are left out of the layout but still
                 // go into the template file.
-                XmlNode node = (XmlNode)DesignerItemRenderer.BuildItemNode(current, doc);
+                XmlNode node = DesignerItemRenderer.BuildItemNode(current, doc);
                 if (node == null)
                 {
                     continue;
@@ -1058,7 +1058,7 @@ namespace Zenmetra.ViewModels
 
             foreach (PrintItem current in this.MyDesignerControl.LabelItems)
             {
-                node.AppendChild((XmlNode)DesignerItemRenderer.BuildItemContentNode(current, doc));
+                node.AppendChild(DesignerItemRenderer.BuildItemContentNode(current, doc));
             }
 
             // Writes to TemplateFilePath under the entered name, replacing any file of that name.
@@ -1132,7 +1132,7 @@ namespace Zenmetra.ViewModels
         /// </summary>
         private static string GetResourceString(int id)
         {
-            return (string)ResourceLookup.GetString2(id);
+            return ResourceLookup.GetString2(id);
         }
     }
 }

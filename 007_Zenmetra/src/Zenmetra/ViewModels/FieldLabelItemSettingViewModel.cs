@@ -313,7 +313,7 @@ namespace Zenmetra.ViewModels
             // their defaults.
             if (_items.Count == 1)
             {
-                PrintItem item = (PrintItem)_items[0];
+                PrintItem item = _items[0];
 
                 this.FontFamily = ((FieldLabelItemBase)item).FontFamily;
                 this.FontSize = ((FieldLabelItemBase)item).FontSize.ToString();
@@ -321,9 +321,9 @@ namespace Zenmetra.ViewModels
                 this.IsUnderLine = ((FieldLabelItemBase)item).IsUnderLine;
                 this.FontSpace = ((FieldLabelItemBase)item).FontSpace.ToString();
                 this.Align = ((FieldLabelItemBase)item).Align;
-                this.Width = ((PrintItem)item).Width;
+                this.Width = item.Width;
                 this.IsItalic = ((FieldLabelItemBase)item).IsItalic;
-                this.Height = ((PrintItem)item).Height;
+                this.Height = item.Height;
 
                 if (item is LabelItem)
                 {

@@ -95,7 +95,7 @@ namespace Zenmetra.ViewModels
         private void RefreshGoodsList()
         {
             var goodsBll = new BLL.Goods();
-            string where = string.Format((string)LoadString(284320), GetShopId(CurrentLoginInfo));
+            string where = string.Format(LoadString(284320), GetShopId(CurrentLoginInfo));
             GcFilterList = new ObservableCollection<GoodsInfo>(goodsBll.GetModelList(where));
         }
 
@@ -123,7 +123,7 @@ namespace Zenmetra.ViewModels
                 {
                     string shopIdent;
                     // A failed login stops here before any progress window is shown.
-                    if (!TBShopReptile.LoginTaoBao(ref state.loginfo, out shopIdent, (string)LoadString(92730)))
+                    if (!TBShopReptile.LoginTaoBao(ref state.loginfo, out shopIdent, LoadString(92730)))
                     {
                         return;
                     }
@@ -134,7 +134,7 @@ namespace Zenmetra.ViewModels
                         return;
                     }
                 }
-                context.waitWin = new Views.ProgressWindow((string)LoadString(285080));
+                context.waitWin = new Views.ProgressWindow(LoadString(285080));
                 global::App.Trading.TradeGridViewModel.ShowWindow(context.waitWin);
                 Task.Factory.StartNew(context.RunLabelUpdate);
             }
@@ -144,12 +144,12 @@ namespace Zenmetra.ViewModels
                 syncTask.LoginState = state;
                 if (!GetIsOnline(state.loginfo))
                 {
-                    if (!AppConfigProvider.JdAuthHelper.LoginWithShop(ref state.loginfo, (string)LoadString(92722)).Item1)
+                    if (!AppConfigProvider.JdAuthHelper.LoginWithShop(ref state.loginfo, LoadString(92722)).Item1)
                     {
                         return;
                     }
                 }
-                syncTask.waitWin = new Views.ProgressWindow((string)LoadString(285080));
+                syncTask.waitWin = new Views.ProgressWindow(LoadString(285080));
                 global::App.Trading.TradeGridViewModel.ShowWindow(syncTask.waitWin);
                 Task.Factory.StartNew(syncTask.RunSync);
             }
@@ -157,7 +157,7 @@ namespace Zenmetra.ViewModels
             {
                 var progress = new ProgressContext();
                 progress.LoginState = state;
-                progress.waitWin = new Views.ProgressWindow((string)LoadString(285080));
+                progress.waitWin = new Views.ProgressWindow(LoadString(285080));
                 global::App.Trading.TradeGridViewModel.ShowWindow(progress.waitWin);
                 Task.Factory.StartNew(progress.RunRefresh);
             }
@@ -188,14 +188,14 @@ namespace Zenmetra.ViewModels
                     count++;
                 }
 
-                var trans = (MySqlTransaction)BeginDbTransaction();
+                var trans = BeginDbTransaction();
                 try
                 {
                     foreach (var goods in batch)
                     {
                         bool isNew = false;
                         string itemCode = GetPddGoodsId(goods).ToString();
-                        var info = (GoodsInfo)LoadGoodsModel(goodsBll, GetShopId(CurrentLoginInfo), itemCode);
+                        var info = LoadGoodsModel(goodsBll, GetShopId(CurrentLoginInfo), itemCode);
                         // Existing goods have their stored short name filtered again; new goods
                         // get a short name filtered from the downloaded name.
                         if (info != null)

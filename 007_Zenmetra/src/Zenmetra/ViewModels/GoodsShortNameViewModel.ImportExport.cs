@@ -89,7 +89,7 @@ namespace Zenmetra.ViewModels
                         return;
                     }
                     list = goodsBLL.GetModelList("ShopId='" + CurrentLoginInfo.ShopId + "'");
-                    dMap.Add(CurrentLoginInfo.ShopId, (ShopInfo)CurrentLoginInfo);
+                    dMap.Add(CurrentLoginInfo.ShopId, CurrentLoginInfo);
                     // The current-shop name carries the shop ident and a 12-digit minute stamp.
                     name = "sku简称导出_" + CurrentLoginInfo.ShopIdent + "_" + DateTime.Now.ToString("yyyyMMddHHmm") + ".txt";
                 }

@@ -163,7 +163,7 @@ namespace Zenmetra.ViewModels
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void ComposeFilteredMemo()
         {
-            MemoFiltered = (string)ForwardToHelper(MenoFiltertext, MemoFiltering);
+            MemoFiltered = ForwardToHelper(MenoFiltertext, MemoFiltering);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

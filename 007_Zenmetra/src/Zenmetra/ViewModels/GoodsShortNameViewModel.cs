@@ -471,7 +471,7 @@ namespace Zenmetra.ViewModels
                 // This compares references, so assigning a different but equivalent view model
                 // still notifies. Reassigning the same instance after changing its contents raises
                 // nothing here.
-                if ((object)shoplistValue == (object)value)
+                if (shoplistValue == value)
                 {
                     return;
                 }
@@ -494,7 +494,7 @@ namespace Zenmetra.ViewModels
                 // This is a reference check. Adding or removing rows in the current collection is
                 // reported by the ObservableCollection's own CollectionChanged event, not by this
                 // property. Only swapping in a new instance raises GcFilterList.
-                if ((object)gcFilterItems == (object)value)
+                if (gcFilterItems == value)
                 {
                     return;
                 }
@@ -617,7 +617,7 @@ namespace Zenmetra.ViewModels
             {
                 // The grid control is compared by reference. Only handing in a different control
                 // instance raises GcFilter.
-                if ((object)gcFilter == (object)value)
+                if (gcFilter == value)
                 {
                     return;
                 }

@@ -393,7 +393,7 @@ namespace Zenmetra.ViewModels
         {
             // Settings are kept in an ini file under the shop's key folder, so each shop keeps its
             // own choices.
-            this.mdCodeFilePath = Path.Combine((string)ShopLoader.GetShopKey(loginInfo), GetResourceText(107834));
+            this.mdCodeFilePath = Path.Combine(ShopLoader.GetShopKey(loginInfo), GetResourceText(107834));
 
             #region 消息记录
             this.DeliveryTBV2Result = new ObservableCollection<DeliveryMessage>();
@@ -490,7 +490,7 @@ namespace Zenmetra.ViewModels
                 string message = "打单模板不存在!";
                 try
                 {
-                    string setSetting = (string)AppConfigHelper.ReadConfigValue("SET_PARAM");
+                    string setSetting = AppConfigHelper.ReadConfigValue("SET_PARAM");
                     if (string.IsNullOrWhiteSpace(setSetting))
                     {
                         MessageBoxHelper.ShowMessage(MainWindow.PXpixxgxWyd(), message);
@@ -539,8 +539,8 @@ namespace Zenmetra.ViewModels
             {
                 TopUseLogParams useLogParams = new TopUseLogParams();
                 useLogParams.UserID = loginInfo.SubTaobaoUserNick;
-                useLogParams.UserIP = (string)SyncSession.FetchResponseBody();
-                useLogParams.Ati = (string)TradeSyncService.GetSessionKey();
+                useLogParams.UserIP = SyncSession.FetchResponseBody();
+                useLogParams.Ati = TradeSyncService.GetSessionKey();
                 TradeInfo tradeInfo;
                 DeliveryMessage deliveryMessage;
                 for (int i = 0; i < tradeList.Count; i++)
@@ -670,7 +670,7 @@ namespace Zenmetra.ViewModels
                                     {
                                         // Only the first returned order's status is used.
                                         status = (string)rsp.DealerOrders[0].OrderStatus;
-                                        stateDesc = (string)DealerOrderSyncJob.GetStatusCode(status);
+                                        stateDesc = DealerOrderSyncJob.GetStatusCode(status);
                                         // StateInt is overwritten from the query even when the
                                         // order is then shipped; a successful send sets it to 3
                                         // afterwards.
@@ -723,7 +723,7 @@ namespace Zenmetra.ViewModels
                                     else
                                     {
                                         status = (string)rsp.PurchaseOrders[0].Status;
-                                        stateDesc = (string)FenxiaoOrderSyncTask.MapStateDescription(status);
+                                        stateDesc = FenxiaoOrderSyncTask.MapStateDescription(status);
                                         tradeInfo.StateInt = (int)FenxiaoOrderSyncTask.MapTradeStatus(rsp.PurchaseOrders[0]);
                                     }
                                     if (!string.IsNullOrEmpty(status))
@@ -1270,12 +1270,12 @@ namespace Zenmetra.ViewModels
         /// </summary>
         private static TopGatewayClient GetTopClient()
         {
-            return (TopGatewayClient)ShopSyncService.SharedStore;
+            return ShopSyncService.SharedStore;
         }
 
         private static string GetResourceText(int id)
         {
-            return (string)ResourceLookup.GetString2(id);
+            return ResourceLookup.GetString2(id);
         }
     }
 }

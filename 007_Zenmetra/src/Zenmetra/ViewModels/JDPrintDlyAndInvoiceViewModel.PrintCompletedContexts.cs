@@ -101,7 +101,7 @@ namespace Zenmetra.ViewModels {
                 return r.TradeNo.Equals(PrintArgs.TradeInfo.TradeNo);
             }
             internal static string GetResourceText(int c) {
-                return (string)Resources2.ResourceLookup.GetString2(c);
+                return Resources2.ResourceLookup.GetString2(c);
             }
         }
         private sealed class FallbackPrintWorker {
@@ -137,7 +137,7 @@ namespace Zenmetra.ViewModels {
                 return r.TradeNo.Equals(PrintArgs.TradeInfo.TradeNo);
             }
             internal static string GetResourceText(int c) {
-                return (string)Resources2.ResourceLookup.GetString2(c);
+                return Resources2.ResourceLookup.GetString2(c);
             }
         }
         private sealed class PrintingNoticeContext {
@@ -152,7 +152,7 @@ namespace Zenmetra.ViewModels {
                     if (ViewModel.indexedNames.ContainsKey(row.TradeId)) {
                         return;
                     }
-                    ViewModel.indexedNames.Add(row.TradeId, (string)Filtering.TradeMerger.BuildGroupKey(row));
+                    ViewModel.indexedNames.Add(row.TradeId, Filtering.TradeMerger.BuildGroupKey(row));
                     if (!ViewModel.tradesByGroup.ContainsKey(row.TradeId)) {
                         return;
                     }
@@ -176,7 +176,7 @@ namespace Zenmetra.ViewModels {
             private static void IgnoreTradeInfo(Zenmetra.Models.TradeInfo r) {
             }
             internal static string GetLogText(int c) {
-                return (string)Resources2.ResourceLookup.GetString2(c);
+                return Resources2.ResourceLookup.GetString2(c);
             }
         }
         /// <summary>
@@ -196,7 +196,7 @@ namespace Zenmetra.ViewModels {
                 ParentSaver.ViewModel.StatusMsg = Failure.Message;
             }
             internal static string GetResourceText(int c) {
-                return (string)Resources2.ResourceLookup.GetString2(c);
+                return Resources2.ResourceLookup.GetString2(c);
             }
         }
         private sealed partial class BillHelpers {

@@ -337,7 +337,7 @@ namespace Zenmetra.ViewModels
             }
 
             // The cast makes the compiler pick the string overload of GetModelList.
-            appConfigs = appConfig.GetModelList((string)null);
+            appConfigs = appConfig.GetModelList(null);
 
             // The worker is started last, after the message collection, the key map and the trade
             // copy exist, so it never sees them unset.

@@ -270,7 +270,7 @@ namespace Zenmetra.ViewModels
 
             Shop shop = new Shop();
 
-            var shopInfo = (ShopInfo)shop.GetBy(shopType, SellerNick);
+            var shopInfo = shop.GetBy(shopType, SellerNick);
             // Only a live record is updated in place; a deleted or missing one leads to a new
             // record being added and the setup dialog being shown.
             if (shopInfo != null && !shopInfo.IsDeleted)
@@ -287,7 +287,7 @@ namespace Zenmetra.ViewModels
                 {
                     // The record exists but no LoginInfo was given, so the loaded shop collection
                     // supplies it by type and ident.
-                    this.LoginInfo = (LoginInfo)ShopLoader.LoadShopCollection()[shopInfo.ShopType, shopInfo.ShopIdent];
+                    this.LoginInfo = ShopLoader.LoadShopCollection()[shopInfo.ShopType, shopInfo.ShopIdent];
                 }
 
                 this.LoginInfo.SellerId = userId;
@@ -331,7 +331,7 @@ namespace Zenmetra.ViewModels
                 // carried over to the new instance.
                 if (edit.ShowDialog() == true)
                 {
-                    var saved = (ShopInfo)shop.GetBy(info.ShopType, info.ShopIdent);
+                    var saved = shop.GetBy(info.ShopType, info.ShopIdent);
                     this.LoginInfo = new LoginInfo(saved);
                     this.LoginInfo.SessionKey = info.SessionKey;
                 }

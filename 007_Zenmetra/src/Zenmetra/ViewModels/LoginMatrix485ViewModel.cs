@@ -306,7 +306,7 @@ namespace Zenmetra.ViewModels
                     return;
                 }
                 // 拿到token和eid
-                var tokenText = (string)AppConfigHelper.ReadConfigValue("OmniToken");
+                var tokenText = AppConfigHelper.ReadConfigValue("OmniToken");
                 if (string.IsNullOrEmpty(tokenText))
                 {
                     ProgressWindow.Close();
@@ -318,7 +318,7 @@ namespace Zenmetra.ViewModels
                     {
                         return;
                     }
-                    tokenText = (string)AppConfigHelper.ReadConfigValue("OmniToken");
+                    tokenText = AppConfigHelper.ReadConfigValue("OmniToken");
                 }
                 var tokenObject = JsonConvert.DeserializeObject<OmniToken>(UtilHelper.StringUnZip(tokenText));
                 if (tokenObject == null || string.IsNullOrEmpty(tokenObject.access_token) || string.IsNullOrEmpty(tokenObject.data.eid))

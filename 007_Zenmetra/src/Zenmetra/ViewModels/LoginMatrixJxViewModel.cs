@@ -196,7 +196,7 @@ namespace Zenmetra.ViewModels
 
                             w.Close();
                             Zenmetra.BLL.Shop sbll = new Zenmetra.BLL.Shop();
-                            ShopInfo existing = (Zenmetra.Models.ShopInfo)sbll.GetBy(appSecret, appkey);
+                            ShopInfo existing = sbll.GetBy(appSecret, appkey);
 
                             // A shop marked deleted is handled like a missing one. Its record
                             // seeds a new LoginInfo that goes through Add and the setup dialog
@@ -214,14 +214,14 @@ namespace Zenmetra.ViewModels
                                 info.RefreshTime = System.DateTime.Now;
                                 // In this branch the licence is the encrypted SessionKey. The
                                 // update branch encrypts a separate new GUID.
-                                info.ApiLicence = Security.EncryptDES((string)info.SessionKey);
+                                info.ApiLicence = Security.EncryptDES(info.SessionKey);
                                 info.SessionId = 0L;
                                 int id = sbll.Add(info);
                                 info.ShopId = id;
 
                                 this.LoginInfo = info;
 
-                                Zenmetra.Views.ShopEdit dlg = new Zenmetra.Views.ShopEdit(ActionType.Initialize, (Zenmetra.Models.ShopInfo)info);
+                                Zenmetra.Views.ShopEdit dlg = new Zenmetra.Views.ShopEdit(ActionType.Initialize, info);
                                 dlg.WindowStartupLocation = System.Windows.WindowStartupLocation.CenterScreen;
                                 bool? retdlg = dlg.ShowDialog();
                                 // On confirmation the shop is reloaded from storage to pick up the
@@ -230,7 +230,7 @@ namespace Zenmetra.ViewModels
                                 // the login window still closes.
                                 if (retdlg.GetValueOrDefault() && retdlg.HasValue)
                                 {
-                                    ShopInfo shop = (Zenmetra.Models.ShopInfo)sbll.GetBy(info.ShopType, info.ShopIdent);
+                                    ShopInfo shop = sbll.GetBy(info.ShopType, info.ShopIdent);
                                     this.LoginInfo = new LoginInfo(shop);
                                     this.LoginInfo.SessionKey = info.SessionKey;
                                 }

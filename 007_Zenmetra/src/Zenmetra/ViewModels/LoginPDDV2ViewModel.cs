@@ -114,7 +114,7 @@ namespace Zenmetra.ViewModels
 
         private static string GetResourceText(int id)
         {
-            return (string)ResourceLookup.GetString2(id);
+            return ResourceLookup.GetString2(id);
         }
 
         private void BackAuthCode()

@@ -121,7 +121,7 @@ namespace Zenmetra.ViewModels {
 
         public void Init() {
             try {
-                string machineCode = (string)RegistryMachineCode.NewGuidString();
+                string machineCode = RegistryMachineCode.NewGuidString();
                 ApiResult<string> response = ZenmetraApiService.GetDeliveryTemplate(machineCode);
                 if (!response.result) {
                     MessageBoxHelper.ShowMessage(string.Format("初始化失败，[{0}]", response.msg), "", MessageBoxButton.OK, MessageBoxImage.Error);
@@ -274,13 +274,13 @@ namespace Zenmetra.ViewModels {
             // AppSecret is decrypted with the first 8 characters of the token and the next 8. A
             // token shorter than 16 characters makes Substring throw, and Login's catch around
             // LoadShop only logs that.
-            taobaoKey.AppSecret = Security.Decrypt(taobaoKey.AppSecret, ((string)SyncSession.Token).Substring(0, 8), ((string)SyncSession.Token).Substring(8, 8));
+            taobaoKey.AppSecret = Security.Decrypt(taobaoKey.AppSecret, SyncSession.Token.Substring(0, 8), SyncSession.Token.Substring(8, 8));
             Zenmetra.BLL.Shop shopBll = new Zenmetra.BLL.Shop();
-            ShopInfo shopInfo = (ShopInfo)shopBll.GetBy(shopType, SellerNick);
+            ShopInfo shopInfo = shopBll.GetBy(shopType, SellerNick);
             TopUseLogParams logParams = new TopUseLogParams();
             logParams.UserID = SubUserNick;
-            logParams.UserIP = (string)SyncSession.FetchResponseBody();
-            logParams.Ati = (string)TradeSyncService.GetSessionKey();
+            logParams.UserIP = SyncSession.FetchResponseBody();
+            logParams.Ati = TradeSyncService.GetSessionKey();
             bool isNewShop = false;
             // A live, non-deleted record takes the refresh path. A missing or deleted record takes
             // the new-shop path, which reuses the deleted record's data when there is one.
@@ -288,7 +288,7 @@ namespace Zenmetra.ViewModels {
                 if (LoginInfo == null) {
                     // With no chosen login, the cached entry is looked up by the record's type and
                     // ident.
-                    LoginInfo = ((LoginInfoCollection)ShopLoader.LoadShopCollection())[shopInfo.ShopType, shopInfo.ShopIdent];
+                    LoginInfo = ShopLoader.LoadShopCollection()[shopInfo.ShopType, shopInfo.ShopIdent];
                 }
                 // Shop details are fetched from TOP only while the category is empty. If no
                 // category matches, the fetch is tried again on the next login. Errors in this
@@ -307,7 +307,7 @@ namespace Zenmetra.ViewModels {
                             long cid = shop.Cid;
                             ShopcatsListGetRequest catsRequest = new ShopcatsListGetRequest();
                             catsRequest.Fields = "cid,name";
-                            ShopcatsListGetResponse catsResponse = ((TopGatewayClient)ShopSyncService.SharedStore).Execute3<ShopcatsListGetResponse>(catsRequest, logParams);
+                            ShopcatsListGetResponse catsResponse = ShopSyncService.SharedStore.Execute3<ShopcatsListGetResponse>(catsRequest, logParams);
                             if (!catsResponse.IsError) {
                                 // The shop's Cid is matched against the category list and the
                                 // first match wins.
@@ -321,7 +321,7 @@ namespace Zenmetra.ViewModels {
                             if (!string.IsNullOrWhiteSpace(shop.PicPath)) {
                                 string logoUrl = "https://logo.taobao.com/shop-logo" + shop.PicPath;
                                 Zenmetra.BLL.AppConfig appConfig = new Zenmetra.BLL.AppConfig();
-                                AppConfigInfo config = (AppConfigInfo)appConfig.GetByKey("ShopLogo");
+                                AppConfigInfo config = appConfig.GetByKey("ShopLogo");
                                 // There is one ShopLogo entry with ShopId 0, shared by every shop.
                                 // It is written only when missing or changed, so the last shop to
                                 // sign in sets it.
@@ -383,7 +383,7 @@ namespace Zenmetra.ViewModels {
                     long cid = shop.Cid;
                     ShopcatsListGetRequest catsRequest = new ShopcatsListGetRequest();
                     catsRequest.Fields = "cid,name";
-                    ShopcatsListGetResponse catsResponse = ((TopGatewayClient)ShopSyncService.SharedStore).Execute3<ShopcatsListGetResponse>(catsRequest, logParams);
+                    ShopcatsListGetResponse catsResponse = ShopSyncService.SharedStore.Execute3<ShopcatsListGetResponse>(catsRequest, logParams);
                     if (!catsResponse.IsError) {
                         foreach (ShopCat cat in catsResponse.ShopCats) {
                             if (cat.Cid == cid) {
@@ -395,7 +395,7 @@ namespace Zenmetra.ViewModels {
                     if (!string.IsNullOrWhiteSpace(shop.PicPath)) {
                         string logoUrl = "https://logo.taobao.com/shop-logo" + shop.PicPath;
                         Zenmetra.BLL.AppConfig appConfig = new Zenmetra.BLL.AppConfig();
-                        AppConfigInfo config = (AppConfigInfo)appConfig.GetByKey("ShopLogo");
+                        AppConfigInfo config = appConfig.GetByKey("ShopLogo");
                         if (config == null) {
                             config = new AppConfigInfo();
                             config.CKey = "ShopLogo";
@@ -409,7 +409,7 @@ namespace Zenmetra.ViewModels {
                     }
                 }
                 LogisticsAddressSearchRequest addressRequest = new LogisticsAddressSearchRequest();
-                LogisticsAddressSearchResponse addressResponse = ((TopGatewayClient)ShopSyncService.SharedStore).ExecuteWithSession<LogisticsAddressSearchResponse>(addressRequest, login.SessionKey, logParams);
+                LogisticsAddressSearchResponse addressResponse = ShopSyncService.SharedStore.ExecuteWithSession<LogisticsAddressSearchResponse>(addressRequest, login.SessionKey, logParams);
                 if (!addressResponse.IsError) {
                     List<AddressResult> addresses = addressResponse.Addresses;
                     if (addresses != null && addresses.Count > 0) {
@@ -448,7 +448,7 @@ namespace Zenmetra.ViewModels {
                 // record is read again so the dialog's saved edits are used, and the session key
                 // is copied onto the new object.
                 if (shopEdit.ShowDialog() == true) {
-                    ShopInfo savedShop = (ShopInfo)shopBll.GetBy(login.ShopType, login.ShopIdent);
+                    ShopInfo savedShop = shopBll.GetBy(login.ShopType, login.ShopIdent);
                     LoginInfo = new LoginInfo(savedShop);
                     LoginInfo.SessionKey = login.SessionKey;
                     WaybillPrinter waybillPrinter = new WaybillPrinter();
@@ -484,7 +484,7 @@ namespace Zenmetra.ViewModels {
                         }
                     }
                 }
-                ((LoginInfoCollection)ShopLoader.LoadShopCollection()).PushOne(login);
+                ShopLoader.LoadShopCollection().PushOne(login);
             }
             TradeSyncService.StartLoginCall(LoginInfo);
             LoginInfo.Token = token;
@@ -498,7 +498,7 @@ namespace Zenmetra.ViewModels {
                 StringBuilder sb = new StringBuilder();
                 // The duplicate check lists other Taobao shops with the same SellerId and skips
                 // this ShopId. It only logs and warns, and check failures are just logged.
-                List<LoginInfo> loginList = ((LoginInfoCollection)ShopLoader.LoadShopCollection()).GetListBySellerId(LoginInfo.SellerId);
+                List<LoginInfo> loginList = ShopLoader.LoadShopCollection().GetListBySellerId(LoginInfo.SellerId);
                 IEnumerable<LoginInfo> taobaoLogins = loginList.Where(l => l.IsTaoBao);
                 if (taobaoLogins != null && taobaoLogins.Count() > 0) {
                     foreach (LoginInfo _login in taobaoLogins) {

@@ -198,7 +198,7 @@ namespace Zenmetra.ViewModels
 
                     // The same type and id string is used for the lookup, for Add and for the
                     // reload after the setup form, so these calls must keep matching.
-                    string shopId = (string)Resources2.ResourceLookup.GetString2(147420) + token.data.shopexid;
+                    string shopId = Resources2.ResourceLookup.GetString2(147420) + token.data.shopexid;
                     string shopType = "1";
                     ShopLoader.ResolveShopDirectory(shopType, shopId);
                     pw.Close();

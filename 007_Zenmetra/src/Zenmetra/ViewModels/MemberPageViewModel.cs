@@ -409,7 +409,7 @@ namespace Zenmetra.ViewModels
             {
                 return;
             }
-            LoginInfo loginInfo = ((ShoplistBindingViewModel)GetMainWindowContext().ShopsBinding).ShoplistSelectedItem;
+            LoginInfo loginInfo = GetMainWindowContext().ShopsBinding.ShoplistSelectedItem;
             if (loginInfo == null)
             {
                 return;
@@ -463,7 +463,7 @@ namespace Zenmetra.ViewModels
                 return;
             }
             property = property.Children[0];
-            var recorAddNewGroup = new Zenmetra.Views.AddNewGroup(property, ((ShoplistBindingViewModel)GetMainWindowContext().ShopsBinding).ShoplistSelectedItem.ShopId, AddNewGroupType.Search);
+            var recorAddNewGroup = new Zenmetra.Views.AddNewGroup(property, GetMainWindowContext().ShopsBinding.ShoplistSelectedItem.ShopId, AddNewGroupType.Search);
             var result = recorAddNewGroup.ShowDialog();
             // Loading happens only when the dialog returns true. Cancel or close returns false or
             // null.
@@ -474,7 +474,7 @@ namespace Zenmetra.ViewModels
             // The shop and the left-nav selection are read again after the dialog closes. Nothing
             // loads unless both are set.
             MainWindowViewModel mainContext = GetMainWindowContext();
-            LoginInfo loginInfo = ((ShoplistBindingViewModel)mainContext.ShopsBinding).ShoplistSelectedItem;
+            LoginInfo loginInfo = mainContext.ShopsBinding.ShoplistSelectedItem;
             if (loginInfo == null || mainContext.SelectedMemberLeftNavItem == null || mainContext.SelectedMemberLeftNavItem.Tag == null)
             {
                 return;
@@ -486,7 +486,7 @@ namespace Zenmetra.ViewModels
                 Task task = new Task(() =>
                 {
                     mainContext.SetWaitMessage("正在加载数据...");
-                    this.MemberList = new ObservableCollection<HisMemberInfo>(bllHisMember.GetListByCondition(((AddNewGroupViewModel)recorAddNewGroup.ViewModel).GroupConditionList, loginInfo.ShopId));
+                    this.MemberList = new ObservableCollection<HisMemberInfo>(bllHisMember.GetListByCondition(recorAddNewGroup.ViewModel.GroupConditionList, loginInfo.ShopId));
                     this.MarkSendSmsMembers();
                     mainContext.SetWaitMessage("");
                 });
@@ -508,7 +508,7 @@ namespace Zenmetra.ViewModels
                 return;
             }
             MainWindowViewModel mainContext = GetMainWindowContext();
-            LoginInfo loginInfo = ((ShoplistBindingViewModel)mainContext.ShopsBinding).ShoplistSelectedItem;
+            LoginInfo loginInfo = mainContext.ShopsBinding.ShoplistSelectedItem;
             if (loginInfo == null || mainContext.SelectedMemberLeftNavItem == null || mainContext.SelectedMemberLeftNavItem.Tag == null)
             {
                 return;
@@ -616,7 +616,7 @@ namespace Zenmetra.ViewModels
             // The node's Tag decides what is loaded. A rank, a group, "black" or "vip" each set
             // _memberType, which later drives the button texts and the toggles in JoinTheBlackList
             // and JoinTheVIP. The cast throws if the selected item is not a PropertyNodeItem.
-            PropertyNodeItem property = (PropertyNodeItem)GetMainWindowContext().SelectedMemberLeftNavItem;
+            PropertyNodeItem property = GetMainWindowContext().SelectedMemberLeftNavItem;
             if (property.Tag is HisMemberSystemRankInfo)
             {
                 this._memberType = MemberType.Default;
@@ -670,7 +670,7 @@ namespace Zenmetra.ViewModels
         /// </summary>
         private void LoadMembersByType()
         {
-            LoginInfo login = ((ShoplistBindingViewModel)GetMainWindowContext().ShopsBinding).ShoplistSelectedItem;
+            LoginInfo login = GetMainWindowContext().ShopsBinding.ShoplistSelectedItem;
             Zenmetra.BLL.HisMemberSystemRank bsll = new Zenmetra.BLL.HisMemberSystemRank();
             // The filter value for MemberDelstate is the numeric value of _memberType, the same
             // value ProcessMemberInfo writes.
@@ -867,7 +867,7 @@ namespace Zenmetra.ViewModels
         public void BindData()
         {
             MainWindowViewModel mainContext = GetMainWindowContext();
-            LoginInfo login = ((ShoplistBindingViewModel)mainContext.ShopsBinding).ShoplistSelectedItem;
+            LoginInfo login = mainContext.ShopsBinding.ShoplistSelectedItem;
             // With no shop or no left-nav selection, the list is emptied at once and no task
             // starts.
             if (login == null || mainContext.SelectedMemberLeftNavItem == null || mainContext.SelectedMemberLeftNavItem.Tag == null)
@@ -949,7 +949,7 @@ namespace Zenmetra.ViewModels
 
             if (this.SelectedMember != null)
             {
-                LoginInfo login = ((ShoplistBindingViewModel)GetMainWindowContext().ShopsBinding).ShoplistSelectedItem;
+                LoginInfo login = GetMainWindowContext().ShopsBinding.ShoplistSelectedItem;
                 List<string> existList = new List<string>();
                 List<TradeHistoryInfo> list = bllTradeHistory.GetModelList("shopid=" + this.SelectedMember.ShopId + " and memberid=" + this.SelectedMember.MemberId);
                 if (list != null && list.Count > 0)

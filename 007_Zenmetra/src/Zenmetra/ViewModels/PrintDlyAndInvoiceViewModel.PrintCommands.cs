@@ -285,7 +285,7 @@ namespace Zenmetra.ViewModels
 
         internal static string GetResourceString(int id)
         {
-            return (string)Resources2.ResourceLookup.GetString2(id);
+            return Resources2.ResourceLookup.GetString2(id);
         }
 
         internal static void RaisePropertyChangedOn(object target, object propertyName)

@@ -67,7 +67,7 @@ namespace Zenmetra.ViewModels {
                     // BillTexts is keyed by TradeId, so the group key and the print-number update
                     // happen once per trade even when several rows share it.
                     if (!viewModel.BillTexts.ContainsKey(row.TradeId)) {
-                        viewModel.BillTexts.Add(row.TradeId, (string)TradeMerger.BuildGroupKey(row));
+                        viewModel.BillTexts.Add(row.TradeId, TradeMerger.BuildGroupKey(row));
 
                         if (viewModel.tradesByGroup.ContainsKey(row.TradeId)) {
                             var templist = viewModel.tradesByGroup[row.TradeId];

@@ -61,7 +61,7 @@ namespace Zenmetra.ViewModels
                         }
                         else
                         {
-                            ViewModel.m_KdFile = (KDPrintTemplateFile)PrintTemplateHelper.FindTemplateFile(fileName);
+                            ViewModel.m_KdFile = PrintTemplateHelper.FindTemplateFile(fileName);
                             hasTemplate = ViewModel.m_KdFile != null;
                         }
                         // On a missing template, the batch stops as failed. SendCompleteSignal is

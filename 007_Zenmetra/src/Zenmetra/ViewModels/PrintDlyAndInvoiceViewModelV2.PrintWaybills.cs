@@ -142,7 +142,7 @@ namespace Zenmetra.ViewModels
                             }
                         }
                         ViewModel.StatusMsg = "获取物流电子面单领取数量成功";
-                        var dlyCorpInfo = (DlyCorpInfo)dlyCorp.GetByTBCode(ViewModel.currentUserForm.DlyCorpTBCode);
+                        var dlyCorpInfo = dlyCorp.GetByTBCode(ViewModel.currentUserForm.DlyCorpTBCode);
                         ViewModel.DzmdMsg = string.Format("{0}可领取数量{1}个", dlyCorpInfo.Name, WayBillQuantity);
                         ViewModel.StatusMsg = "开始逐个执行打印任务";
                         foreach (var trade in ViewModel.pendingTrades)

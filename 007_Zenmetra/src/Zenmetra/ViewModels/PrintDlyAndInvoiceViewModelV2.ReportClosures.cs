@@ -31,7 +31,7 @@ namespace Zenmetra.ViewModels
               Zenmetra.Controller.PrintController.CNPrintEventArgs args = new Zenmetra.Controller.PrintController.CNPrintEventArgs();
               Zenmetra.Controller.PrintController.PrintResponse mm = new Zenmetra.Controller.PrintController.PrintResponse();
               mm.requestID = tradeInfo.TradeNo;
-              mm.cmd = (string)Resources2.ResourceLookup.GetString2(333198);
+              mm.cmd = Resources2.ResourceLookup.GetString2(333198);
               mm.Status = billNo;
               args.PrintResponse = mm;
               // Added before the event is raised, so the entry already exists when the handler
@@ -68,17 +68,17 @@ namespace Zenmetra.ViewModels
             Zenmetra.Controller.PrintController.CNPrintEventArgs args = new Zenmetra.Controller.PrintController.CNPrintEventArgs();
             Zenmetra.Controller.PrintController.PrintResponse mm = new Zenmetra.Controller.PrintController.PrintResponse();
             mm.requestID = tradeInfo.TradeNo;
-            mm.cmd = (string)Resources2.ResourceLookup.GetString2(333198);
-            mm.Status = (string)Resources2.ResourceLookup.GetString2(334980);
+            mm.cmd = Resources2.ResourceLookup.GetString2(333198);
+            mm.Status = Resources2.ResourceLookup.GetString2(334980);
             args.PrintResponse = mm;
-            BatchState.ViewModel.pendingFileMap.TryAdd(tradeInfo.TradeNo, (string)Resources2.ResourceLookup.GetString2(335026));
+            BatchState.ViewModel.pendingFileMap.TryAdd(tradeInfo.TradeNo, Resources2.ResourceLookup.GetString2(335026));
             BatchState.ViewModel.OnPrintEvent(args.PrintResponse.cmd, args);
           }
         }
         catch (Exception ex)
         {
           // Logged and swallowed, so the caller never sees this order fail.
-          Log.ErrorFormat((string)Resources2.ResourceLookup.GetString2(335102), ex);
+          Log.ErrorFormat(Resources2.ResourceLookup.GetString2(335102), ex);
         }
       }
     }
@@ -128,7 +128,7 @@ namespace Zenmetra.ViewModels
           // The key must be numeric: a non-number throws, and null becomes 0.
           int shopId = Convert.ToInt32(Group.key);
           Group.tmp = templist.Value;
-          Group.shopInfo = (ShopInfo)ShopLoader.LoadShopCollection().Get(shopId);
+          Group.shopInfo = ShopLoader.LoadShopCollection().Get(shopId);
           DeliveryDataSet dds = DeliveryBillBuilder.BuildDeliveryDataSet(Group.tmp, Group.shopInfo);
           BillReportView view = new BillReportView(false, Owner.appConfigs, Group.shopInfo);
           DeliveryBillSettingInfo dbsi = new Zenmetra.BLL.DeliveryBillSetting().GetModel(shopId);
@@ -137,7 +137,7 @@ namespace Zenmetra.ViewModels
           {
             dbsi = new DeliveryBillSettingInfo();
           }
-          view.ViewModel.SetUIData(dds, true, dbsi.PrintStub == (string)Resources2.ResourceLookup.GetString2(23066));
+          view.ViewModel.SetUIData(dds, true, dbsi.PrintStub == Resources2.ResourceLookup.GetString2(23066));
           // Modal, so this call blocks until the report window closes.
           view.ShowDialog();
         }

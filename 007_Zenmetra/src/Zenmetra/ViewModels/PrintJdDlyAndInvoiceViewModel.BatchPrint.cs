@@ -34,7 +34,7 @@ namespace Zenmetra.ViewModels
             {
                 try
                 {
-                    Owner.StatusMsg = (string)Resources2.ResourceLookup.GetString2(332274);
+                    Owner.StatusMsg = Resources2.ResourceLookup.GetString2(332274);
                     Thread.Sleep(300);
                     // Resumes from sentCount, which indexes FileName. It only advances after Run
                     // finishes, so any return or exception leaves it on the group that stopped the
@@ -48,7 +48,7 @@ namespace Zenmetra.ViewModels
                         Owner.TradeList = Owner.ordersByKey[Owner.FileName[Owner.sentCount]];
                         string fileName = Owner.FileName[Owner.sentCount];
                         Owner.PendingTrades = Owner.FilterTrades(Owner.TradeList, Owner.genPrintNo, 0);
-                        Owner.printTemplateFile = (KDPrintTemplateFile)PrintTemplateHelper.FindTemplateFile(fileName);
+                        Owner.printTemplateFile = PrintTemplateHelper.FindTemplateFile(fileName);
                         // A missing template ends the whole batch, not just this group. It sets
                         // isSendingFh and resets DoneEvent before returning.
                         if (Owner.printTemplateFile == null)
@@ -61,7 +61,7 @@ namespace Zenmetra.ViewModels
                         }
                         int amount = 0;
                         Owner.currentUserForm = Owner.dlyFormsByShop[fileName];
-                        Owner.StatusMsg = (string)Resources2.ResourceLookup.GetString2(332340);
+                        Owner.StatusMsg = Resources2.ResourceLookup.GetString2(332340);
                         // Stock is only queried for carrier codes that CarrierCache does not
                         // recognise.
                         if (!CarrierCache.IsKnownDeliveryCode(Owner.currentUserForm.DlyCorpTBCode))
@@ -87,7 +87,7 @@ namespace Zenmetra.ViewModels
                             }
                             Owner.StatusMsg = "收件人信息For……";
                             DlyCorpInfo corp = DlyCorpService.GetByTBCode(Owner.currentUserForm.DlyCorpTBCode);
-                            Owner.DzmdMsg = string.Format((string)Resources2.ResourceLookup.GetString2(332514), corp.Name, amount);
+                            Owner.DzmdMsg = string.Format(Resources2.ResourceLookup.GetString2(332514), corp.Name, amount);
                         }
                         else
                             Owner.DzmdMsg = "您未设置一个连接地址用于快递查询";
@@ -110,7 +110,7 @@ namespace Zenmetra.ViewModels
                 catch (Exception ex)
                 {
                     // Errors are logged but not shown, and the batch stops at the current group.
-                    logger.Error((string)Resources2.ResourceLookup.GetString2(332624), ex);
+                    logger.Error(Resources2.ResourceLookup.GetString2(332624), ex);
                 }
             }
 
@@ -125,10 +125,10 @@ namespace Zenmetra.ViewModels
                 public void BuildPrintMessage()
                 {
                     PrintMessage message = new PrintMessage();
-                    message.TradeNoInfo = string.Format((string)Resources2.ResourceLookup.GetString2(332704), Trade.TradeNo);
-                    message.PrintInfo = string.Format((string)Resources2.ResourceLookup.GetString2(332730), Trade.GoodsTitle);
+                    message.TradeNoInfo = string.Format(Resources2.ResourceLookup.GetString2(332704), Trade.TradeNo);
+                    message.PrintInfo = string.Format(Resources2.ResourceLookup.GetString2(332730), Trade.GoodsTitle);
                     message.PrintStatus = "等待中";
-                    message.Status = (string)Resources2.ResourceLookup.GetString2(29600);
+                    message.Status = Resources2.ResourceLookup.GetString2(29600);
                     message.TradeNo = Trade.TradeNo;
                     Owner.Owner.PrintMessageItem.Add(message);
                     Thread.Sleep(100);
@@ -149,8 +149,8 @@ namespace Zenmetra.ViewModels
                 string msg;
                 // Only this one error text is replaced for display. The log always keeps the
                 // original message.
-                if (Args.ErrorMsg.Equals((string)Resources2.ResourceLookup.GetString2(238658)))
-                    msg = (string)Resources2.ResourceLookup.GetString2(238778);
+                if (Args.ErrorMsg.Equals(Resources2.ResourceLookup.GetString2(238658)))
+                    msg = Resources2.ResourceLookup.GetString2(238778);
                 else
                     msg = Args.ErrorMsg;
                 Owner.StatusMsg = msg;

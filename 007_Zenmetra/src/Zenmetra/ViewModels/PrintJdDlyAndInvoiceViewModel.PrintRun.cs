@@ -188,7 +188,7 @@ namespace Zenmetra.ViewModels
             catch (Exception ex)
             {
                 GoodsShortNameViewModel.LogError(logger, PrintDlyAndInvoiceViewModel.ConcatText(LookupText(129548), GetErrorMessage(ex)));
-                return (string)GetErrorMessage(ex);
+                return GetErrorMessage(ex);
             }
         }
 
@@ -256,7 +256,7 @@ namespace Zenmetra.ViewModels
             var newTradeList = DeliveryBills.DeliveryBillBuilder.GroupTradesByShop(waitSendTrade);
             if (newTradeList != null)
             {
-                appConfigs = appConfigService.GetModelList((string)null);
+                appConfigs = appConfigService.GetModelList(null);
                 var deliveryBillSettingList = new Zenmetra.BLL.DeliveryBillSetting().GetList();
                 if (DeliveryBills.DeliveryBillBuilder.HasMixedPageSizes(newTradeList, deliveryBillSettingList))
                 {

@@ -99,7 +99,7 @@ namespace Zenmetra.ViewModels
 
                     // The stub is shown only when PrintStub equals the looked-up resource string
                     // exactly; the string comparison is ordinal and case-sensitive.
-                    view.ViewModel.SetUIData(dataSet, true, setting.PrintStub == (string)Resources2.ResourceLookup.GetString2(23066));
+                    view.ViewModel.SetUIData(dataSet, true, setting.PrintStub == Resources2.ResourceLookup.GetString2(23066));
                     view.ShowDialog();
                 }
                 catch (Exception ex)

@@ -129,7 +129,7 @@ namespace Zenmetra.ViewModels
             {
                 // Keys must be numeric shop ids; Convert.ToInt32 throws on anything else.
                 int shopId = Convert.ToInt32(item.Key);
-                var shopInfo = (ShopInfo)((LoginInfoCollection)LoginSupport.ShopLoader.LoadShopCollection()).Get(shopId);
+                var shopInfo = (ShopInfo)LoginSupport.ShopLoader.LoadShopCollection().Get(shopId);
                 // ShopList must be assigned before Init, since it starts null.
                 this.ShopList.Add(shopInfo);
             }

@@ -206,7 +206,7 @@ namespace Zenmetra.ViewModels
                 return;
             }
             // The guard above ensures RegionId is not negative here.
-            Citys = RegionResolver.GetChildRegions((long)SelectedState.RegionId);
+            Citys = RegionResolver.GetChildRegions(SelectedState.RegionId);
             if (IsShowAllItem)
             {
                 var item = new RegionInfo();
@@ -236,12 +236,12 @@ namespace Zenmetra.ViewModels
                 SelectedDistrict = null;
                 return;
             }
-            Districts = RegionResolver.GetChildRegions((long)SelectedCity.RegionId);
+            Districts = RegionResolver.GetChildRegions(SelectedCity.RegionId);
             if (IsShowAllItem)
             {
                 var item = new RegionInfo();
                 item.Name = "全部区域";
-                item.ParentId = (long)SelectedCity.RegionId;
+                item.ParentId = SelectedCity.RegionId;
                 item.RegionId = -1;
                 item.Type = 0;
                 item.ZipCode = "";

@@ -321,7 +321,7 @@ namespace Zenmetra.ViewModels
             //保存默认模板名称
             ConfigAccess.AppConfigHelper.SaveConfig(Resources2.ResourceLookup.GetString2(266380), IsChecked ? InputTemplateName : "");
             //记录选中的物流公司
-            DlyCorpBinding.InputDlyCorpId = ((DlyCorpInfo)DlyCorpBinding.DlyCorpSelectedItem).CorpId.ToString();
+            DlyCorpBinding.InputDlyCorpId = DlyCorpBinding.DlyCorpSelectedItem.CorpId.ToString();
             // The caller of ShowDialog receives true only after any overwrite prompts were
             // accepted.
             win.DialogResult = true;

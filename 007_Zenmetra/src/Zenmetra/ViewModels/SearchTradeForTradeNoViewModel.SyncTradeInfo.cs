@@ -158,9 +158,9 @@ namespace Zenmetra.ViewModels
                     }
                     else
                     {
-                        goodsName = (string)ResolveCachedGoodsField(global::App.Orders.TradeFieldAccessors.GetOrderNumIid(order).ToString());
+                        goodsName = ResolveCachedGoodsField(global::App.Orders.TradeFieldAccessors.GetOrderNumIid(order).ToString());
                     }
-                    goodsTitle = (string)ConcatStrings(goodsTitle, goodsName, GetResourceString(74548));
+                    goodsTitle = ConcatStrings(goodsTitle, goodsName, GetResourceString(74548));
                     goodsCount += (int)global::App.Orders.TradeFieldAccessors.GetOrderNum(order);
                     // Trade discount is the sum of order discount fees minus the sum of adjust
                     // fees. For example, discount 5 and adjust 2 give 3, and adjust -2 gives 7.
@@ -340,7 +340,7 @@ namespace Zenmetra.ViewModels
                             {
                                 continue;
                             }
-                            string giftStr = (string)GetPromotionDetailGiftItemName(current);
+                            string giftStr = GetPromotionDetailGiftItemName(current);
                             // Splits on both the ASCII space and the ideographic space U+3000,
                             // dropping empty parts.
                             string[] arrayStr = (string[])TradeSync5.DeliveryFormFilter.SplitText(giftStr, new char[] { ' ', '\u3000' }, StringSplitOptions.RemoveEmptyEntries);
@@ -356,7 +356,7 @@ namespace Zenmetra.ViewModels
                                             // A name containing any selected item is removed from
                                             // the gift text, along with its other occurrences.
                                             // Only the outer ends are trimmed at 319.
-                                            giftStr = (string)ReplaceText(giftStr, itemName, "");
+                                            giftStr = ReplaceText(giftStr, itemName, "");
                                             excludeFlag = true;
                                             break;
                                         }
@@ -365,7 +365,7 @@ namespace Zenmetra.ViewModels
                                     {
                                         if (TradeSync5.DeliveryFormFilter.MatchesPattern(itemName, GetResourceString(158244)) || TradeSync5.DeliveryFormFilter.MatchesPattern(itemName, GetResourceString(158270)))
                                         {
-                                            giftStr = (string)ReplaceText(giftStr, itemName, "");
+                                            giftStr = ReplaceText(giftStr, itemName, "");
                                         }
                                     }
                                 }

@@ -43,9 +43,9 @@ namespace Zenmetra.ViewModels
                         no2.TradeNo = oldFiles[i];
                         // A line matching the pattern in resource 157000 stops the whole read
                         // after the message box; numbers kept before it are still returned.
-                        if (Regex.IsMatch(no2.TradeNo.Trim(), (string)GetResourceString(157000)))
+                        if (Regex.IsMatch(no2.TradeNo.Trim(), GetResourceString(157000)))
                         {
-                            MessageBox.Show((string)GetResourceString(157036));
+                            MessageBox.Show(GetResourceString(157036));
                             break;
                         }
                         // Blank or whitespace-only lines are skipped; the trim is used only for
@@ -129,12 +129,12 @@ namespace Zenmetra.ViewModels
         {
             if (string.IsNullOrEmpty(TextInfo))
             {
-                MessageBox.Show((string)GetResourceString(157318));
+                MessageBox.Show(GetResourceString(157318));
                 return;
             }
             if (SelectShopItem == null)
             {
-                MessageBox.Show((string)GetResourceString(157348));
+                MessageBox.Show(GetResourceString(157348));
                 return;
             }
             // Results and counters are reset on every search so a previous search's orders are not
@@ -143,7 +143,7 @@ namespace Zenmetra.ViewModels
             currentPage = 0;
             pageOffset = 0;
             message.Text = "";
-            MsgBrush = (string)GetResourceString(114832);
+            MsgBrush = GetResourceString(114832);
             try
             {
                 string ids = "";
@@ -154,20 +154,20 @@ namespace Zenmetra.ViewModels
                         string[] tradeNos = TextInfo.Split(new char[] { ',' });
                         if (tradeNos == null || tradeNos.Length == 0)
                         {
-                            throw new Exception((string)GetResourceString(157372));
+                            throw new Exception(GetResourceString(157372));
                         }
                         // At most 100 numbers per batch request. Split keeps empty pieces, so
                         // "a,,b" counts as 3.
                         if (tradeNos.Length > 100)
                         {
-                            Text = (string)GetResourceString(156358);
+                            Text = GetResourceString(156358);
                             MsgBrush = "Red";
                             return;
                         }
                     }
                     catch (Exception)
                     {
-                        Text = (string)GetResourceString(157392);
+                        Text = GetResourceString(157392);
                         MsgBrush = "Red";
                         return;
                     }
@@ -178,7 +178,7 @@ namespace Zenmetra.ViewModels
                     {
                         // Only a match past the first character of the message picks the longer
                         // error text.
-                        if (response.msg.IndexOf((string)GetResourceString(157414)) > 0)
+                        if (response.msg.IndexOf(GetResourceString(157414)) > 0)
                         {
                             Text = " 获取订单失败.异常原因";
                             MsgBrush = "Red";
@@ -208,7 +208,7 @@ namespace Zenmetra.ViewModels
                     var responseResult = ZenmetraApiService.GetBatchFullInfo(Clock.SyncSession.Token, SelectShopItem.Token, ids, DateTime.Now.ToString(), SelectShopItem.SubTaobaoUserNick);
                     if (!responseResult.result || responseResult.data == null)
                     {
-                        if (responseResult.msg.IndexOf((string)GetResourceString(157414)) > 0)
+                        if (responseResult.msg.IndexOf(GetResourceString(157414)) > 0)
                         {
                             Text = " 获取订单失败.异常原因";
                             MsgBrush = "Red";

@@ -59,7 +59,7 @@ namespace Zenmetra.ViewModels
             List<LoginInfo> fourth = new List<LoginInfo>();
             // The loader's result must be a LoginInfoCollection, or this cast throws before any
             // shop node is built.
-            foreach (var info in (LoginInfoCollection)ShopLoader.LoadShopCollection())
+            foreach (var info in ShopLoader.LoadShopCollection())
             {
                 if (info.IsCustomize)
                 {

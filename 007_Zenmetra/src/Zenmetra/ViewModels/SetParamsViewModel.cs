@@ -667,7 +667,7 @@ namespace Zenmetra.ViewModels
         /// </summary>
         private void ImportTradeCommandOption()
         {
-            ((MainWindowViewModel) MainWindow.GetViewModel()).MenuItemClickCommand.Execute(MenuId.ImportTrade);
+            MainWindow.GetViewModel().MenuItemClickCommand.Execute(MenuId.ImportTrade);
         }
 
         /// <summary>
@@ -683,7 +683,7 @@ namespace Zenmetra.ViewModels
         /// </summary>
         private void ItemAbbreviateComandOption()
         {
-            ((MainWindowViewModel) MainWindow.GetViewModel()).MenuItemClickCommand.Execute(MenuId.GoodsShortName);
+            MainWindow.GetViewModel().MenuItemClickCommand.Execute(MenuId.GoodsShortName);
         }
 
         /// <summary>
@@ -691,7 +691,7 @@ namespace Zenmetra.ViewModels
         /// </summary>
         private void DlyBillSettingCommandOption()
         {
-            ((MainWindowViewModel) MainWindow.GetViewModel()).MenuItemClickCommand.Execute(MenuId.DlyBillSetting);
+            MainWindow.GetViewModel().MenuItemClickCommand.Execute(MenuId.DlyBillSetting);
         }
 
         /// <summary>
@@ -699,7 +699,7 @@ namespace Zenmetra.ViewModels
         /// </summary>
         private void DeliveryBillSettingCommandOption()
         {
-            ((MainWindowViewModel) MainWindow.GetViewModel()).MenuItemClickCommand.Execute(MenuId.DeliveryBillSetting);
+            MainWindow.GetViewModel().MenuItemClickCommand.Execute(MenuId.DeliveryBillSetting);
         }
 
         /// <summary>

@@ -253,7 +253,7 @@ namespace Zenmetra.ViewModels
 
         private static string LookupText(int id)
         {
-            return (string)global::Resources2.ResourceLookup.GetString2(id);
+            return global::Resources2.ResourceLookup.GetString2(id);
         }
 
         /// <summary>

@@ -312,7 +312,7 @@ namespace Zenmetra.ViewModels
 
                             // Each batch has its own transaction, so the rows of one batch are
                             // saved together and committed batches stay saved.
-                            using (MySqlTransaction tran = (MySqlTransaction)DbAccess.GetDbTransaction())
+                            using (MySqlTransaction tran = DbAccess.GetDbTransaction())
                             {
                                 foreach (RulesInfo rule in list)
                                 {
@@ -323,7 +323,7 @@ namespace Zenmetra.ViewModels
 
                                     // Translate the province before the lookup so it is compared
                                     // in the same form the stored rules use.
-                                    rule.ProvinceName = (string)RegionResolver.TranslateRegionCode(rule.ProvinceName);
+                                    rule.ProvinceName = RegionResolver.TranslateRegionCode(rule.ProvinceName);
                                     // Province, city, area and display name identify a rule; a
                                     // match is updated rather than duplicated.
                                     RulesInfo tmpRule = ruleDal.GetBy(rule.ProvinceName, rule.CityName, rule.AreaName, rule.FormName, tran);

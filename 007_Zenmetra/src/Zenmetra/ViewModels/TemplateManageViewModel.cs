@@ -273,17 +273,17 @@ namespace Zenmetra.ViewModels
             progress = new ProgressWindow(GetResourceString(296930));
             progress.Show();
             LoadTemplates();
-            var PrinterNmae = (string)AppConfigHelper.ReadConfigValue(GetResourceString(294468));
+            var PrinterNmae = AppConfigHelper.ReadConfigValue(GetResourceString(294468));
             // The config value reads as true only when it equals the same resource string that
             // SaveESelectPrinter writes for true. Any other value reads as false.
             IsESelectPrinter = PrinterNmae.Equals(GetResourceString(24776));
             ShoplistBinding.ShoplistSelectedItem = null;
-            dzmdShop = (LoginInfo)ShopDialogHelper.ResolveLoginInfo();
+            dzmdShop = ShopDialogHelper.ResolveLoginInfo();
             if (dzmdShop != null)
             {
                 ShoplistBinding.ShoplistSelectedItem = ShoplistBinding.ShopList.FirstOrDefault(o => o.ShopId.Equals(dzmdShop.ShopId));
             }
-            shopInfo = (ShopInfo)ShoplistBinding.ShoplistSelectedItem;
+            shopInfo = ShoplistBinding.ShoplistSelectedItem;
             progress.CloseWin();
         }
         /// <summary>
@@ -302,7 +302,7 @@ namespace Zenmetra.ViewModels
                 var unordered = templates.Where(o => o.IndexID == 0);
                 // The transaction is committed and its connection closed even when no row needed a
                 // new index. The empty loop then simply writes nothing.
-                using (var tran = (MySqlTransaction)DbAccess.GetDbTransaction())
+                using (var tran = DbAccess.GetDbTransaction())
                 {
                     foreach (var t in unordered)
                     {
@@ -387,7 +387,7 @@ namespace Zenmetra.ViewModels
                     MessageBoxHelper.ShowMessage(string.Format(GetResourceString(297602), item.FormName), GetResourceString(732), MessageBoxButton.OK, MessageBoxImage.Information);
                     return;
                 }
-                var template = (KDPrintTemplate)KDPrintTemplate.LoadFromFile(strPath);
+                var template = KDPrintTemplate.LoadFromFile(strPath);
                 exportTemplates.Add(template);
             }
             ExportAndSaveTemplate(exportTemplates);

@@ -243,7 +243,7 @@ namespace Zenmetra.ViewModels
 
         private static string FormatTradeMessage(object c, object d)
         {
-            return (string)ConcatThreeParts(c, GetResourceString(20680), (object)GetTradeId(d));
+            return (string)ConcatThreeParts(c, GetResourceString(20680), GetTradeId(d));
         }
 
         internal static object GetResourceString(int c)

@@ -158,9 +158,9 @@ namespace Zenmetra.ViewModels
                     List<UserDlyFormsInfo> listUserDlyFormsInfos = userDlyFormsBll.GetList();
                     // The Where filter runs while the dictionary fills, so the first form with a
                     // given name wins. Later duplicates are skipped rather than making Add throw.
-                    foreach (var item in listUserDlyFormsInfos.Where(o => !dicUserDlyFormsInfo.ContainsKey((string)GetFormName(o))))
+                    foreach (var item in listUserDlyFormsInfos.Where(o => !dicUserDlyFormsInfo.ContainsKey(GetFormName(o))))
                     {
-                        dicUserDlyFormsInfo.Add((string)GetFormName(item), item);
+                        dicUserDlyFormsInfo.Add(GetFormName(item), item);
                     }
                     var tmsPrinter = new WaybillPrinting.WaybillPrinter();
                     var galdaNoer = new WaybillPrinting2.WaybillPrinter();

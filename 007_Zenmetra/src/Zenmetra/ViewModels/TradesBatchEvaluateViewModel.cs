@@ -206,7 +206,7 @@ namespace Zenmetra.ViewModels
         {
             try
             {
-                _SelectedShop = (Zenmetra.ViewModels.LoginInfo) this.ShoplistBinding.ShoplistSelectedItem;
+                _SelectedShop = this.ShoplistBinding.ShoplistSelectedItem;
                 if (this._SelectedShop==null)
                 {
                     return;
@@ -316,7 +316,7 @@ namespace Zenmetra.ViewModels
             logParams.UserIP = Clock.SyncSession.FetchResponseBody();
             logParams.Ati = TradeSync4.TradeSyncService.GetSessionKey();
 
-            TradesSoldGetResponse response = ((Gateway.TopGatewayClient)AppState.ShopSyncService.SharedStore).ExecuteWithSession<TradesSoldGetResponse>(req, this._selectedShop.SessionKey, logParams);
+            TradesSoldGetResponse response = AppState.ShopSyncService.SharedStore.ExecuteWithSession<TradesSoldGetResponse>(req, this._selectedShop.SessionKey, logParams);
             if (response.IsError)
             {
                 this.RunState = string.Format("获取评价列表失败：{0}", response.ErrMsg);
@@ -408,7 +408,7 @@ namespace Zenmetra.ViewModels
 
                 // The shop is read again from the shop list, so rating uses whichever shop is
                 // selected now.
-                this._selectedShop = (Zenmetra.ViewModels.LoginInfo) this.ShoplistBinding.ShoplistSelectedItem;
+                this._selectedShop = this.ShoplistBinding.ShoplistSelectedItem;
                 if (this._selectedShop == null)
                     return;
                 // Only online Taobao shops get the dialog; other shops return without a message.
@@ -422,7 +422,7 @@ namespace Zenmetra.ViewModels
                       
                         var req = new Top.Api.Request.UserSellerGetRequest();
                         req.Fields = "type,liangpin";
-                        var response = ((Gateway.TopGatewayClient)AppState.ShopSyncService.SharedStore).ExecuteWithSession<UserSellerGetResponse>(req, this._selectedShop.SessionKey, logParams);
+                        var response = AppState.ShopSyncService.SharedStore.ExecuteWithSession<UserSellerGetResponse>(req, this._selectedShop.SessionKey, logParams);
                         // If the seller lookup fails, the error is only logged and the dialog
                         // still opens.
                         if (response.IsError)
@@ -445,7 +445,7 @@ namespace Zenmetra.ViewModels
                     var evaluatereSetting = new TradeEvaluateSetting(evaluatedList,_selectedShop, tradeList);
                         if (evaluatereSetting.ShowDialog() == true)
                         {
-                            var tradeSettingViewModel = (TradeEvaluateSettingViewModel)evaluatereSetting.ViewModel;
+                            var tradeSettingViewModel = evaluatereSetting.ViewModel;
                             //提交成功后在列表中删除该评价记录 
                             foreach (var resultItem in tradeSettingViewModel.SuccessTradeList)
                             {
@@ -467,7 +467,7 @@ namespace Zenmetra.ViewModels
         {
             try
             {
-                this._selectedShop = (Zenmetra.ViewModels.LoginInfo) this.ShoplistBinding.ShoplistSelectedItem;
+                this._selectedShop = this.ShoplistBinding.ShoplistSelectedItem;
                 if (this._selectedShop == null)
                     return;
                 if (this._selectedShop.IsTaoBao)
@@ -478,7 +478,7 @@ namespace Zenmetra.ViewModels
                     var evaluatereSetting = new TradeEvaluateSetting(evaluatedList, _selectedShop, (List<MyTrade>)null);
                     if (evaluatereSetting.ShowDialog() == true)
                     {
-                        var tradeSettingViewModel = (TradeEvaluateSettingViewModel)evaluatereSetting.ViewModel;
+                        var tradeSettingViewModel = evaluatereSetting.ViewModel;
                         //评价成功后ＵＩ删掉这条，只留下失败的
                         foreach (var resultItem in tradeSettingViewModel.SuccessTradeList)
                         {

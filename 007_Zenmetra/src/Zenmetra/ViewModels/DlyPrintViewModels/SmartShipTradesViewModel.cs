@@ -173,7 +173,7 @@ namespace Zenmetra.ViewModels.DlyPrintViewModels
             _isReGenerateOld = isReGenerateOld;
             dicTradeList = new Dictionary<int, List<TradeInfo>>();
             //获取数据
-            appConfigs = _appConfigBLL.GetModelList((string)null);
+            appConfigs = _appConfigBLL.GetModelList(null);
             _backgroundWorker = new BackgroundWorker();
 
             _backgroundWorker.WorkerReportsProgress = true;

@@ -104,7 +104,7 @@ namespace Zenmetra.ViewModels.DlyPrintViewModels
                 }
                 // A null selection casts to null and is caught below; an item of another type
                 // throws InvalidCastException, which is only logged.
-                var selectedShopInfo = (LoginInfo)(ShoplistBinding.ShoplistSelectedItem);
+                var selectedShopInfo = ShoplistBinding.ShoplistSelectedItem;
 
                 if (selectedShopInfo == null)
                 {
@@ -134,7 +134,7 @@ namespace Zenmetra.ViewModels.DlyPrintViewModels
         {
             try
             {
-                var shopInfo = (LoginInfo)(ShoplistBinding.ShoplistSelectedItem);
+                var shopInfo = ShoplistBinding.ShoplistSelectedItem;
 
                 bool hasShop = !(shopInfo == null);
 

@@ -15,12 +15,12 @@ namespace Zenmetra.ViewModels.Upgrade
         {
             // The (string) cast throws InvalidCastException if the looked-up resource is not a
             // string.
-            ShellLauncher.TryStartProcess((string)ResourceLookup.GetString2(300286));
+            ShellLauncher.TryStartProcess(ResourceLookup.GetString2(300286));
         }
 
         private void SelAdvantage()
         {
-            ShellLauncher.TryStartProcess((string)ResourceLookup.GetString2(300568));
+            ShellLauncher.TryStartProcess(ResourceLookup.GetString2(300568));
         }
     }
 }
