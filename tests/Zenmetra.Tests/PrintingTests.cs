@@ -355,7 +355,7 @@ public class PrintingTests : IDisposable
                 Assert.True(Z.WaitFor(() => component.Connections > 0, 20));
                 // The window's print thread finds the form's template and goes on to ask the marketplace for the
                 // courier's waybill subscription: the vendor call it makes first is refused here and the marketplace
-                // answers with an error, so no waybill number comes back, the window's print job (PrintTradeJob.Run2)
+                // answers with an error, so no waybill number comes back, the window's print job (PrintTradeJob.PrintTrade)
                 // is not reached and the component gets nothing.
                 Assert.True(Z.WaitFor(() => server.Requests.Count > 0, 20));
                 Thread.Sleep(1000);
