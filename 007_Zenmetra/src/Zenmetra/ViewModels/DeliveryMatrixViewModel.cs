@@ -239,7 +239,7 @@ namespace Zenmetra.ViewModels
 
         private static string GetString(int id)
         {
-            return (string)Resources2.ResourceLookup.GetString2(id);
+            return Resources2.ResourceLookup.GetString2(id);
         }
 
         /// <summary>
@@ -273,7 +273,7 @@ namespace Zenmetra.ViewModels
             this.IsProcessing = true;
             DeliveryMatrixViewModel.succCount = 0;
             DeliveryMatrixViewModel.failCount = 0;
-            text = (string)ConfigAccess.AppConfigHelper.ReadConfigValue("c7713c9387be3ea8c53503f049609e2b");
+            text = ConfigAccess.AppConfigHelper.ReadConfigValue("c7713c9387be3ea8c53503f049609e2b");
             if (string.IsNullOrEmpty(text))
             {
                 // An empty TradeNo means this row is not tied to any order; a later row with an
@@ -555,7 +555,7 @@ namespace Zenmetra.ViewModels
                 ApiResult<string> apiResult = MatrixShopApi.ApiRequestBuilder.SendTimestampedRequest(this.LoginInfo.SessionId, this.LoginInfo.ShopType, tradeInfo.CreateTime, tradeInfo.TradeNo);
                 if (apiResult.result)
                 {
-                    string text2 = (string)Serialization.PayloadDecoder.Decode(apiResult.data);
+                    string text2 = Serialization.PayloadDecoder.Decode(apiResult.data);
                     Zenmetra.ViewModels.Models.MatrixTrades matrixTrades = JsonConvert.DeserializeObject<Zenmetra.ViewModels.Models.MatrixTrades>(text2, new JsonSerializerSettings
                     {
                         NullValueHandling = NullValueHandling.Ignore
@@ -567,17 +567,17 @@ namespace Zenmetra.ViewModels
                         // failure row.
                         if (matrixTrades.pay_status.Equals("PAY_FINISH", StringComparison.OrdinalIgnoreCase) && matrixTrades.ship_status.Equals(GetString(83176), StringComparison.OrdinalIgnoreCase))
                         {
-                            ApiResult<string> apiResult2 = MatrixShopApi.ApiRequestBuilder.SendEidRequest(this.LoginInfo.SessionId, tradeInfo.CreateTime, tradeInfo.TradeNo, tradeInfo.DlyCorp, tradeInfo.DlyBillNo, this.LoginInfo.ShopType);
-                            if (!apiResult2.result)
+                            ApiResult<string> sendResult = MatrixShopApi.ApiRequestBuilder.SendEidRequest(this.LoginInfo.SessionId, tradeInfo.CreateTime, tradeInfo.TradeNo, tradeInfo.DlyCorp, tradeInfo.DlyBillNo, this.LoginInfo.ShopType);
+                            if (!sendResult.result)
                             {
-                                DeliveryMatrixViewModel.log.ErrorFormat("订单 {0} 发货失败 code:{1} msg:{2}", tradeInfo.TradeNo, apiResult2.code, apiResult2.msg);
+                                DeliveryMatrixViewModel.log.ErrorFormat("订单 {0} 发货失败 code:{1} msg:{2}", tradeInfo.TradeNo, sendResult.code, sendResult.msg);
                                 this.MergeResult(new DeliveryResultInfo
                                 {
                                     TradeNo = tradeInfo.TradeNo,
                                     BuyerIdent = tradeInfo.BuyerIdent,
                                     IsSucc = false,
                                     StatusDesc = text,
-                                    Reason = apiResult2.code + GetString(20680) + apiResult2.msg
+                                    Reason = sendResult.code + GetString(20680) + sendResult.msg
                                 }, true);
                                 result = false;
                             }

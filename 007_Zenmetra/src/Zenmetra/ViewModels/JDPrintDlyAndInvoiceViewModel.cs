@@ -75,7 +75,7 @@ namespace Zenmetra.ViewModels
         private List<AppConfigInfo> appConfigs = null;
         private Dictionary<int, List<TradeInfo>> tradesByGroup;
         private bool isBusy = false;
-        private bool isLoaded2 = false;
+        private bool isBatchPrepared = false;
         private int pageIndex;
         private List<TradeInfo> pendingPrintTrades = null;
 
@@ -337,7 +337,7 @@ namespace Zenmetra.ViewModels
             }
 
             // The cast makes the compiler pick the string overload of GetModelList.
-            appConfigs = appConfig.GetModelList((string)null);
+            appConfigs = appConfig.GetModelList(null);
 
             // The worker is started last, after the message collection, the key map and the trade
             // copy exist, so it never sees them unset.

@@ -147,7 +147,7 @@ namespace Zenmetra.ViewModels
         /// </summary>
         private void RunWithProgressWindow()
         {
-            CallSiteCache context = new CallSiteCache();
+            PrintJobContext context = new PrintJobContext();
             context.ViewModel = this;
             context.selectedItems = GridTrade.Ext_GetSelectedChecked<TradeInfo>(false);
             //检验是否选中
@@ -177,7 +177,7 @@ namespace Zenmetra.ViewModels
             // it.
             context.msg = string.Empty;
             context.waitWin = new ProgressWindow((string)GetResourceString(166128));
-            CallSiteCache.ShowWindow(context.waitWin);
+            PrintJobContext.ShowWindow(context.waitWin);
             Action action = new Action(context.ExecuteTrades);
             PrintDlyAndInvoiceViewModel.StartTask(new Task(action));
         }
@@ -204,8 +204,7 @@ namespace Zenmetra.ViewModels
             // Substring(1) drops the first character of the aggregated trade list. When no trade
             // matches, tids is empty and Substring(1) throws ArgumentOutOfRangeException.
             string tmpWhereTid = string.Format(Resources2.ResourceLookup.GetString2(129466), escapedBillNo, tids.Substring(1));
-            bool deliveryInformationState = bllTrade.ExistsDlyBillNo(tmpWhereTid);
-            return deliveryInformationState;
+            return bllTrade.ExistsDlyBillNo(tmpWhereTid);
         }
         #endregion
 
