@@ -1,6 +1,6 @@
 namespace Zenmetra.Views
 {
-    // The one-line wrappers that the numbered pieces of this class call.
+    // The one-line wrappers that the other pieces of this class call.
     partial class ShipTemplate
     {
         internal static void CaptureMouseInput(object c) => ((global::System.Windows.UIElement)c).CaptureMouse();
