@@ -1,6 +1,6 @@
 namespace Zenmetra
 {
-    // The one-line wrappers that the numbered pieces of this class call.
+    // The one-line wrappers that the other pieces of this class call.
     partial class DeliveryDataSet
     {
         internal static bool ContainsSchemaNamespace(object c, object d) => ((global::System.Xml.Schema.XmlSchemaSet)c).Contains((string)d);
