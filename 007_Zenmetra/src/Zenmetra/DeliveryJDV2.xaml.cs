@@ -6,7 +6,7 @@ namespace Zenmetra
     using Zenmetra.ViewModels;
 
     /// <summary>
-    /// Interaction logic for DeliveryJD.2.xaml
+    /// Interaction logic for DeliveryJDV2.xaml
     /// </summary>
     public partial class DeliveryJDV2 : Zenmetra.Controls.BaseWindow
     {
