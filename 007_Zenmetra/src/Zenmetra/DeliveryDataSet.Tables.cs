@@ -42,11 +42,11 @@ namespace Zenmetra
 
         public partial class DeliveryBillDataTable
         {
-            private DataColumn StringColumn01, StringColumn02, StringColumn03, StringColumn04, StringColumn05, StringColumn06, StringColumn07,
-                StringColumn08, StringColumn09, StringColumn10, StringColumn11, StringColumn12, StringColumn13, StringColumn14, StringColumn15,
-                StringColumn16, StringColumn17, StringColumn18, StringColumn19, StringColumn20, StringColumn21, StringColumn22, StringColumn23,
-                StringColumn24, StringColumn25, StringColumn26, StringColumn27, StringColumn28,
-                DateColumn, IntColumn, DecimalColumn01, DecimalColumn02, DecimalColumn03, DoubleColumn, LongColumn;
+            private DataColumn billNoColumn, orderNosColumn, orderNoColumn, buyerIdColumn, shipAddrColumn, shipNameColumn, sellerIdColumn,
+                shopNameColumn, shopUrlColumn, sellerMemoColumn, buyerMemoColumn, customText1Column, billTitleColumn, stubNameColumn, deliveryNOColumn,
+                buyerTelColumn, printCodeColumn, sellerNameColumn, sellerMobileColumn, sellerPhoneColumn, sellerAddColumn, destinationColumn, sellerPostColumn,
+                buyerPostColumn, dlyCompanyColumn, dlyNumColumn, invoiceTitleColumn, createDateColumn,
+                deliveryDateColumn, itemsCountColumn, totalFreightFeeColumn, totalDiscountColumn, totalPriceColumn, codFeeColumn, mergedIdColumn;
             private DeliveryBillRowChangeEventHandler deliveryBillRowChangingHandler, deliveryBillRowChangedHandler,
                 deliveryBillRowDeletingHandler, deliveryBillRowDeletedHandler;
 
@@ -61,38 +61,38 @@ namespace Zenmetra
             public int Count { get { return this.Rows.Count; } }
             public DeliveryBillRow this[int index] { get { return (DeliveryBillRow)this.Rows[index]; } }
 
-            public DataColumn OrderNosColumn { get { return this.StringColumn02; } }
-            public DataColumn OrderNoColumn { get { return this.StringColumn03; } }
-            public DataColumn BuyerIdColumn { get { return this.StringColumn04; } }
-            public DataColumn ShipAddrColumn { get { return this.StringColumn05; } }
-            public DataColumn ShipNameColumn { get { return this.StringColumn06; } }
-            public DataColumn SellerIdColumn { get { return this.StringColumn07; } }
-            public DataColumn ShopNameColumn { get { return this.StringColumn08; } }
-            public DataColumn ShopUrlColumn { get { return this.StringColumn09; } }
-            public DataColumn SellerMemoColumn { get { return this.StringColumn10; } }
-            public DataColumn BuyerMemoColumn { get { return this.StringColumn11; } }
-            public DataColumn ItemsCountColumn { get { return this.IntColumn; } }
-            public DataColumn TotalFreightFeeColumn { get { return this.DecimalColumn01; } }
-            public DataColumn TotalDiscountColumn { get { return this.DecimalColumn02; } }
-            public DataColumn TotalPriceColumn { get { return this.DecimalColumn03; } }
-            public DataColumn CustomText1Column { get { return this.StringColumn12; } }
-            public DataColumn BillTitleColumn { get { return this.StringColumn13; } }
-            public DataColumn StubNameColumn { get { return this.StringColumn14; } }
-            public DataColumn DeliveryNOColumn { get { return this.StringColumn15; } }
-            public DataColumn BuyerTelColumn { get { return this.StringColumn16; } }
-            public DataColumn PrintCodeColumn { get { return this.StringColumn17; } }
-            public DataColumn SellerNameColumn { get { return this.StringColumn18; } }
-            public DataColumn SellerMobileColumn { get { return this.StringColumn19; } }
-            public DataColumn SellerPhoneColumn { get { return this.StringColumn20; } }
-            public DataColumn SellerAddColumn { get { return this.StringColumn21; } }
-            public DataColumn DestinationColumn { get { return this.StringColumn22; } }
-            public DataColumn SellerPostColumn { get { return this.StringColumn23; } }
-            public DataColumn BuyerPostColumn { get { return this.StringColumn24; } }
-            public DataColumn DlyCompanyColumn { get { return this.StringColumn25; } }
-            public DataColumn DlyNumColumn { get { return this.StringColumn26; } }
-            public DataColumn CodFeeColumn { get { return this.DoubleColumn; } }
-            public DataColumn InvoiceTitleColumn { get { return this.StringColumn27; } }
-            public DataColumn CreateDateColumn { get { return this.StringColumn28; } }
+            public DataColumn OrderNosColumn { get { return this.orderNosColumn; } }
+            public DataColumn OrderNoColumn { get { return this.orderNoColumn; } }
+            public DataColumn BuyerIdColumn { get { return this.buyerIdColumn; } }
+            public DataColumn ShipAddrColumn { get { return this.shipAddrColumn; } }
+            public DataColumn ShipNameColumn { get { return this.shipNameColumn; } }
+            public DataColumn SellerIdColumn { get { return this.sellerIdColumn; } }
+            public DataColumn ShopNameColumn { get { return this.shopNameColumn; } }
+            public DataColumn ShopUrlColumn { get { return this.shopUrlColumn; } }
+            public DataColumn SellerMemoColumn { get { return this.sellerMemoColumn; } }
+            public DataColumn BuyerMemoColumn { get { return this.buyerMemoColumn; } }
+            public DataColumn ItemsCountColumn { get { return this.itemsCountColumn; } }
+            public DataColumn TotalFreightFeeColumn { get { return this.totalFreightFeeColumn; } }
+            public DataColumn TotalDiscountColumn { get { return this.totalDiscountColumn; } }
+            public DataColumn TotalPriceColumn { get { return this.totalPriceColumn; } }
+            public DataColumn CustomText1Column { get { return this.customText1Column; } }
+            public DataColumn BillTitleColumn { get { return this.billTitleColumn; } }
+            public DataColumn StubNameColumn { get { return this.stubNameColumn; } }
+            public DataColumn DeliveryNOColumn { get { return this.deliveryNOColumn; } }
+            public DataColumn BuyerTelColumn { get { return this.buyerTelColumn; } }
+            public DataColumn PrintCodeColumn { get { return this.printCodeColumn; } }
+            public DataColumn SellerNameColumn { get { return this.sellerNameColumn; } }
+            public DataColumn SellerMobileColumn { get { return this.sellerMobileColumn; } }
+            public DataColumn SellerPhoneColumn { get { return this.sellerPhoneColumn; } }
+            public DataColumn SellerAddColumn { get { return this.sellerAddColumn; } }
+            public DataColumn DestinationColumn { get { return this.destinationColumn; } }
+            public DataColumn SellerPostColumn { get { return this.sellerPostColumn; } }
+            public DataColumn BuyerPostColumn { get { return this.buyerPostColumn; } }
+            public DataColumn DlyCompanyColumn { get { return this.dlyCompanyColumn; } }
+            public DataColumn DlyNumColumn { get { return this.dlyNumColumn; } }
+            public DataColumn CodFeeColumn { get { return this.codFeeColumn; } }
+            public DataColumn InvoiceTitleColumn { get { return this.invoiceTitleColumn; } }
+            public DataColumn CreateDateColumn { get { return this.createDateColumn; } }
 
             public DeliveryBillRow NewDeliveryBillRow() { return (DeliveryBillRow)this.NewRow(); }
 
