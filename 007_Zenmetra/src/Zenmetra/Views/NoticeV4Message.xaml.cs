@@ -190,7 +190,7 @@ namespace Zenmetra.Views {
                 }
             }
             catch (Exception ex) {
-                logger.Error("NoticeV4Controller:lP1iTF9foFE" + ex.Message);
+                logger.Error("NoticeV4Controller:Timer_Tick" + ex.Message);
                 // On any failure the window snaps straight to the final position instead of
                 // staying partly off screen.
                 _win.Top = (DisappearBottomSite);
@@ -213,7 +213,7 @@ namespace Zenmetra.Views {
                 }
             }
             catch (Exception ex) {
-                logger.Error("NoticeV4Controller:lP1iTF9foFE" + ex.Message);
+                logger.Error("NoticeV4Controller:FastTimer_Tick" + ex.Message);
                 _win.Top = (DisappearBottomSite);
             }
         }
