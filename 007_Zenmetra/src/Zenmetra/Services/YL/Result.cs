@@ -8,9 +8,9 @@ namespace Zenmetra.Services.YL;
 /// </summary>
 public class Result<T>
 {
-    private string statusValue2;
-    private T dataValue2;
-    private string msgValue2;
+    private string statusValue;
+    private T dataValue;
+    private string msgValue;
     private string codeValue;
 
     public string status
@@ -18,14 +18,14 @@ public class Result<T>
         [MethodImpl(MethodImplOptions.NoInlining)]
         get
         {
-            string text = statusValue2;
+            string text = statusValue;
             return text;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         set
         {
-            statusValue2 = value;
+            statusValue = value;
         }
     }
 
@@ -37,12 +37,12 @@ public class Result<T>
         [MethodImpl(MethodImplOptions.NoInlining)]
         get
         {
-            return dataValue2;
+            return dataValue;
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
         set
         {
-            dataValue2 = value;
+            dataValue = value;
         }
     }
 
@@ -51,14 +51,14 @@ public class Result<T>
         [MethodImpl(MethodImplOptions.NoInlining)]
         get
         {
-            string text = msgValue2;
+            string text = msgValue;
             return text;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         set
         {
-            msgValue2 = value;
+            msgValue = value;
         }
     }
 
