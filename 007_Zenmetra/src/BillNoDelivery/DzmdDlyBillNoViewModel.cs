@@ -75,7 +75,7 @@ namespace BillNoDelivery
                         if (null == loginInfo)
                         {
                             waitWin.CloseWin();
-                            Dialogs.MessageBoxHelper.ShowMessage(Zenmetra.MainWindow.PXpixxgxWyd(), Resources2.ResourceLookup.GetString2(337356), Resources2.ResourceLookup.GetString2(732));
+                            Dialogs.MessageBoxHelper.ShowMessage(Zenmetra.MainWindow.GetCurrentWindow(), Resources2.ResourceLookup.GetString2(337356), Resources2.ResourceLookup.GetString2(732));
                             // A waybill with no resolvable login is skipped and the rest still
                             // run.
                             continue;
@@ -83,7 +83,7 @@ namespace BillNoDelivery
                         if (!loginInfo.IsOnline)
                         {
                             waitWin.CloseWin();
-                            Dialogs.MessageBoxHelper.ShowMessage(Zenmetra.MainWindow.PXpixxgxWyd(), string.Format(Resources2.ResourceLookup.GetString2(335974), ((Zenmetra.Models.ShopInfo)loginInfo).ShopName), Resources2.ResourceLookup.GetString2(732));
+                            Dialogs.MessageBoxHelper.ShowMessage(Zenmetra.MainWindow.GetCurrentWindow(), string.Format(Resources2.ResourceLookup.GetString2(335974), ((Zenmetra.Models.ShopInfo)loginInfo).ShopName), Resources2.ResourceLookup.GetString2(732));
                             // One offline shop ends the whole run, so the deletion loop is never
                             // reached for waybills already cancelled in this pass.
                             return;
@@ -107,7 +107,7 @@ namespace BillNoDelivery
                     }
                     waitWin.CloseWin();
                 }
-                catch (Exception ex) { Dialogs.MessageBoxHelper.ShowMessage(Zenmetra.MainWindow.PXpixxgxWyd(), ex.Message, Resources2.ResourceLookup.GetString2(732)); } };
+                catch (Exception ex) { Dialogs.MessageBoxHelper.ShowMessage(Zenmetra.MainWindow.GetCurrentWindow(), ex.Message, Resources2.ResourceLookup.GetString2(732)); } };
             (new System.Threading.Tasks.Task(DeleteSelectedBillNos)).Start();
         }
         /// <summary>

@@ -153,7 +153,7 @@ namespace DlyFormManagement
             DlyFormList = new ObservableCollection<string>();
             LoadDlyForms();
 
-            MainWindowViewModel mainViewModel = (MainWindowViewModel)MainWindow.hv5ixkflM1B();
+            MainWindowViewModel mainViewModel = (MainWindowViewModel)MainWindow.GetCurrentViewModel();
             // The shop already selected in the main view is preselected here when there is one.
             if (mainViewModel.ShopsBinding.ShoplistSelectedItem != null)
             {
@@ -399,13 +399,13 @@ namespace DlyFormManagement
                             result = string.Format("共{0}条，成功导入{1}条，未导入{2}条", rowCount - 1, updateCnt, skipCnt);
                         }
 
-                        MessageBoxHelper.ShowMessage(MainWindow.PXpixxgxWyd(), result, "系统提示", MessageBoxButton.OK, MessageBoxImage.Exclamation);
+                        MessageBoxHelper.ShowMessage(MainWindow.GetCurrentWindow(), result, "系统提示", MessageBoxButton.OK, MessageBoxImage.Exclamation);
                     }
                 }
                 catch (Exception exp)
                 {
                     waitWin.CloseWin();
-                    MessageBoxHelper.ShowMessage(MainWindow.PXpixxgxWyd(), string.Format("导入文件获取数据发生错误,请检查数据是否符合标准\r\n错误消息:{0}\r\n共{1}条，成功导入{2}条",
+                    MessageBoxHelper.ShowMessage(MainWindow.GetCurrentWindow(), string.Format("导入文件获取数据发生错误,请检查数据是否符合标准\r\n错误消息:{0}\r\n共{1}条，成功导入{2}条",
                                                                           exp.Message, rowCount - 1, updateCnt), "系统提示", MessageBoxButton.OK, MessageBoxImage.Exclamation);
                 }
             });

@@ -174,7 +174,7 @@ namespace GridExport
                         new GridDemo.DemoModuleExportControl(GetGridView(), defaultExport, true, true).ExportCommand.Execute((ExportFormat)7);
                         break;
                     default:
-                        MessageBoxHelper.ShowMessage(MainWindow.PXpixxgxWyd(), string.Format("错误的格式{0}。", FormatsSelectedItem), "error");
+                        MessageBoxHelper.ShowMessage(MainWindow.GetCurrentWindow(), string.Format("错误的格式{0}。", FormatsSelectedItem), "error");
                         return;
                 }
                 ExportTrades.GetCurrentInstance()._fileName = fileName;

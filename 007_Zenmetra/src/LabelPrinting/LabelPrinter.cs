@@ -211,7 +211,7 @@ namespace LabelPrinting
                 }
                 catch (Exception e)
                 {
-                    Dialogs.MessageBoxHelper.ShowMessage(Zenmetra.MainWindow.PXpixxgxWyd(), e.Message + string.Format(LookupString(19722), printerName));
+                    Dialogs.MessageBoxHelper.ShowMessage(Zenmetra.MainWindow.GetCurrentWindow(), e.Message + string.Format(LookupString(19722), printerName));
                     if (this.printEndHandler != null)
                     {
                         // If the shop lookup throws, data has not been assigned yet in this call,

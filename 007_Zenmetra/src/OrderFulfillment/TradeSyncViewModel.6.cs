@@ -203,7 +203,7 @@ namespace OrderFulfillment
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         internal static object GetMainWindow()
         {
-            return Zenmetra.MainWindow.hv5ixkflM1B();
+            return Zenmetra.MainWindow.GetCurrentViewModel();
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]

@@ -97,7 +97,7 @@ namespace ShopLogin3
             shopIdent = ident;
             loginInfo.Status = Resources2.ResourceLookup.GetString2(83588);
             LoginSupport.ShopLoader.LoadShopCollection().PushOne(loginInfo);
-            MainWindow.PXpixxgxWyd().RefreshShopList();
+            MainWindow.GetCurrentWindow().RefreshShopList();
             // Authorization and sync switching run on a worker task, so the caller returns without
             // waiting on the network.
             StartBackgroundRefresh(loginInfo);

@@ -1123,8 +1123,8 @@ namespace ShopManagement3
             loginInfo.Status = GetResourceString(83588);
             Zenmetra.BLL.Shop shop = new Zenmetra.BLL.Shop();
             shop.UpdateByTime(loginInfo);
-            ((MainWindow)MainWindow.PXpixxgxWyd()).NoticeMsg(string.Format(GetResourceString(324828), loginInfo, c.DownloadStatus));
-            global::App.Dashboard.MainWindowViewModel mainViewModel = (global::App.Dashboard.MainWindowViewModel)MainWindow.hv5ixkflM1B();
+            ((MainWindow)MainWindow.GetCurrentWindow()).NoticeMsg(string.Format(GetResourceString(324828), loginInfo, c.DownloadStatus));
+            global::App.Dashboard.MainWindowViewModel mainViewModel = (global::App.Dashboard.MainWindowViewModel)MainWindow.GetCurrentViewModel();
             // The trade count is refreshed only when the finished shop is the one selected in the
             // main window and an order page is open. Otherwise this stops after the notice.
             if (((ShoplistBindingViewModel)mainViewModel.ShopsBinding).ShoplistSelectedItem != (object)loginInfo)
@@ -1236,7 +1236,7 @@ namespace ShopManagement3
             // The stored shop is deleted first, then removed from the in-memory collection, then
             // the main window list is refreshed.
             ShopLoader.LoadShopCollection().RemoveOne(loginInfo);
-            ((MainWindow)MainWindow.PXpixxgxWyd()).RefreshShopList();
+            ((MainWindow)MainWindow.GetCurrentWindow()).RefreshShopList();
             RaisePropertyChanged(GetResourceString(133910));
         }
     }

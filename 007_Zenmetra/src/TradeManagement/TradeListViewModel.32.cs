@@ -197,7 +197,7 @@ namespace TradeManagement
 		internal static void InitNoticeV4Timer() => Zenmetra.Controller.NoticeV4Controller.InitTimer();
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		internal static object GetMainWindow2() => Zenmetra.MainWindow.hv5ixkflM1B();
+		internal static object GetMainWindow2() => Zenmetra.MainWindow.GetCurrentViewModel();
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal static object GetShopsBinding(object c) => ((App.Dashboard.MainWindowViewModel)c).ShopsBinding;

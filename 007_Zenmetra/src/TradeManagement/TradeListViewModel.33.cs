@@ -25,7 +25,7 @@ namespace TradeManagement
 
         internal static object GetMainWindow()
         {
-            return Zenmetra.MainWindow.PXpixxgxWyd();
+            return Zenmetra.MainWindow.GetCurrentWindow();
         }
 
         /// <summary>

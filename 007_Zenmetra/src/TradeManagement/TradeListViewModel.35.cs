@@ -205,14 +205,14 @@ namespace TradeManagement
                         {
                             Context.Owner.TradeList.Remove(trade);
                         }
-                        MessageBoxHelper.ShowMessage(Zenmetra.MainWindow.PXpixxgxWyd(), ResourceLookup.GetString2(246658), ResourceLookup.GetString2(732), MessageBoxButton.OK, MessageBoxImage.Asterisk);
+                        MessageBoxHelper.ShowMessage(Zenmetra.MainWindow.GetCurrentWindow(), ResourceLookup.GetString2(246658), ResourceLookup.GetString2(732), MessageBoxButton.OK, MessageBoxImage.Asterisk);
                     }
                     // Clearing happens only for batches over 100 trades; at 100 or fewer the wait
                     // message is left alone. It also runs when the service returns false, but not
                     // when an exception is thrown earlier.
                     if (processCount > 100)
                     {
-                        Zenmetra.MainWindow.hv5ixkflM1B().SetWaitMessage("");
+                        Zenmetra.MainWindow.GetCurrentViewModel().SetWaitMessage("");
                     }
                 }
                 catch (Exception ex)
@@ -241,12 +241,12 @@ namespace TradeManagement
                         {
                             Context.Owner.TradeList.Remove(trade);
                         }
-                        MessageBoxHelper.ShowMessage(Zenmetra.MainWindow.PXpixxgxWyd(), ResourceLookup.GetString2(246672), ResourceLookup.GetString2(732), MessageBoxButton.OK, MessageBoxImage.Asterisk);
+                        MessageBoxHelper.ShowMessage(Zenmetra.MainWindow.GetCurrentWindow(), ResourceLookup.GetString2(246672), ResourceLookup.GetString2(732), MessageBoxButton.OK, MessageBoxImage.Asterisk);
                     }
                     // Over 100 trades only, and skipped if an exception is thrown first.
                     if (processCount > 100)
                     {
-                        Zenmetra.MainWindow.hv5ixkflM1B().SetWaitMessage("");
+                        Zenmetra.MainWindow.GetCurrentViewModel().SetWaitMessage("");
                     }
                 }
                 catch (Exception ex)
@@ -282,11 +282,11 @@ namespace TradeManagement
                         {
                             Context.Owner.TradeList.Remove(trade);
                         }
-                        MessageBoxHelper.ShowMessage(Zenmetra.MainWindow.PXpixxgxWyd(), ResourceLookup.GetString2(246658), ResourceLookup.GetString2(732), MessageBoxButton.OK, MessageBoxImage.Asterisk);
+                        MessageBoxHelper.ShowMessage(Zenmetra.MainWindow.GetCurrentWindow(), ResourceLookup.GetString2(246658), ResourceLookup.GetString2(732), MessageBoxButton.OK, MessageBoxImage.Asterisk);
                     }
                     if (processCount > 100)
                     {
-                        Zenmetra.MainWindow.hv5ixkflM1B().SetWaitMessage("");
+                        Zenmetra.MainWindow.GetCurrentViewModel().SetWaitMessage("");
                     }
                 }
                 catch (Exception ex)
@@ -310,11 +310,11 @@ namespace TradeManagement
                         {
                             Context.Owner.TradeList.Remove(trade);
                         }
-                        MessageBoxHelper.ShowMessage(Zenmetra.MainWindow.PXpixxgxWyd(), ResourceLookup.GetString2(246672), ResourceLookup.GetString2(732), MessageBoxButton.OK, MessageBoxImage.Asterisk);
+                        MessageBoxHelper.ShowMessage(Zenmetra.MainWindow.GetCurrentWindow(), ResourceLookup.GetString2(246672), ResourceLookup.GetString2(732), MessageBoxButton.OK, MessageBoxImage.Asterisk);
                     }
                     if (processCount > 100)
                     {
-                        Zenmetra.MainWindow.hv5ixkflM1B().SetWaitMessage("");
+                        Zenmetra.MainWindow.GetCurrentViewModel().SetWaitMessage("");
                     }
                 }
                 catch (Exception ex)

@@ -266,7 +266,7 @@ namespace TradeManagement
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             internal static object GetMainWindow()
             {
-                return Zenmetra.MainWindow.PXpixxgxWyd();
+                return Zenmetra.MainWindow.GetCurrentWindow();
             }
 
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]

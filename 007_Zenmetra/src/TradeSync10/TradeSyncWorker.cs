@@ -535,7 +535,7 @@ namespace TradeSync10
                     if (OrderPageView.CurrentInstance != null)
                         GetOrderPageModel().ExecuteTradeAction(tradeInfo, true);
 
-                    if (Zenmetra.MainWindow.PXpixxgxWyd() != null)
+                    if (Zenmetra.MainWindow.GetCurrentWindow() != null)
                         GetMainViewModel().HandleDeactivate();
                 }
             }
@@ -593,12 +593,12 @@ namespace TradeSync10
 
         static MainWindowViewModel GetMainViewModel()
         {
-            return (MainWindowViewModel)Zenmetra.MainWindow.hv5ixkflM1B();
+            return (MainWindowViewModel)Zenmetra.MainWindow.GetCurrentViewModel();
         }
 
         static void RefreshMainWindow()
         {
-            if (Zenmetra.MainWindow.PXpixxgxWyd() != null)
+            if (Zenmetra.MainWindow.GetCurrentWindow() != null)
                 GetMainViewModel().HandleInitialize();
         }
 

@@ -29,7 +29,7 @@ namespace Zenmetra
         }
 
         internal static MainWindow GetInstance() { return mainWin; }
-        internal static MainWindow PXpixxgxWyd() { return mainWin; }
+        internal static MainWindow GetCurrentWindow() { return mainWin; }
         internal static MainWindow Instance { get { return mainWin; } }
         internal static MainWindow Instances { get { return mainWin; } }
         internal static MainWindow GetMainWindow() { return mainWin; }
@@ -40,7 +40,7 @@ namespace Zenmetra
 
         internal static MainWindowViewModel ViewModel { get { return view; } }
         internal static MainWindowViewModel GetViewModel() { return view; }
-        internal static MainWindowViewModel hv5ixkflM1B() { return view; }
+        internal static MainWindowViewModel GetCurrentViewModel() { return view; }
         internal static MainWindowViewModel GetMainViewModel() { return view; }
         internal static MainWindowViewModel GetMainWindowViewModel() { return view; }
         internal static MainWindowViewModel GetMainWindowInstance() { return view; }

@@ -471,7 +471,7 @@ namespace App.Trading
         }
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         internal static object GetMainWindow() {
-            return Zenmetra.MainWindow.hv5ixkflM1B();
+            return Zenmetra.MainWindow.GetCurrentViewModel();
         }
     }
 }

@@ -66,7 +66,7 @@ namespace App.Trading {
         // The wait window is closed before the modal message box opens.
         waitWin.CloseWin();
         // The format takes {0} as the merged order count and {1} as the package count.
-        MessageBoxHelper.ShowMessage(Zenmetra.MainWindow.PXpixxgxWyd(), string.Format(ResourceLookup.GetString2(338496), totalNum, _pkCount), ResourceLookup.GetString2(732), MessageBoxButton.OK, MessageBoxImage.Asterisk);
+        MessageBoxHelper.ShowMessage(Zenmetra.MainWindow.GetCurrentWindow(), string.Format(ResourceLookup.GetString2(338496), totalNum, _pkCount), ResourceLookup.GetString2(732), MessageBoxButton.OK, MessageBoxImage.Asterisk);
       }
 
       /// <summary>

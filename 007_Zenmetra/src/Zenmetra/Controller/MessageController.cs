@@ -227,7 +227,7 @@ namespace Zenmetra.Controller
             };
             // Elapsed runs on a pool thread, so the window is shown through the main window's
             // dispatcher, and Invoke waits until the call returns.
-            MainWindow.PXpixxgxWyd().Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Background, action);
+            MainWindow.GetCurrentWindow().Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Background, action);
         }
     }
 }

@@ -222,7 +222,7 @@ namespace Zenmetra.Controller
                 noticeMsg.ShowWin((NoticeBase)notice);
             };
             // Invoke is synchronous, so the loop waits until the window is shown on the UI thread.
-            MainWindow.PXpixxgxWyd().Dispatcher.Invoke(DispatcherPriority.Background, ac);
+            MainWindow.GetCurrentWindow().Dispatcher.Invoke(DispatcherPriority.Background, ac);
         }
     }
 }

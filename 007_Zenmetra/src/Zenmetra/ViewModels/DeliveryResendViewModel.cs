@@ -774,7 +774,7 @@ namespace Zenmetra.ViewModels
                     this.SetCounterStatus(string.Format(LookupString(108384), this._ExecCount, this._ExecSubMaxCount, trades.Count));
                     Action action = new Action(this.AdvanceProgressStatus);
                     // Invoke is synchronous, so the bar has moved before the next order starts.
-                    MainWindow.PXpixxgxWyd().Dispatcher.Invoke(action, new object[0]);
+                    MainWindow.GetCurrentWindow().Dispatcher.Invoke(action, new object[0]);
                     continue;
                 }
 
@@ -799,7 +799,7 @@ namespace Zenmetra.ViewModels
                     this._ExecSubMaxCount++;
                     this.SetCounterStatus(string.Format(LookupString(108384), this._ExecCount, this._ExecSubMaxCount, trades.Count));
                     Action action2 = new Action(this.AdvanceProgressNoCorp);
-                    MainWindow.PXpixxgxWyd().Dispatcher.Invoke(action2, new object[0]);
+                    MainWindow.GetCurrentWindow().Dispatcher.Invoke(action2, new object[0]);
                     continue;
                 }
 
@@ -841,7 +841,7 @@ namespace Zenmetra.ViewModels
                         this._ExecSubMaxCount++;
                         this.SetCounterStatus(string.Format(LookupString(108384), this._ExecCount, this._ExecSubMaxCount, trades.Count));
                         Action action3 = new Action(this.AdvanceProgressMismatch);
-                        MainWindow.PXpixxgxWyd().Dispatcher.Invoke(action3, new object[0]);
+                        MainWindow.GetCurrentWindow().Dispatcher.Invoke(action3, new object[0]);
                         continue;
                     }
                 }
@@ -901,7 +901,7 @@ namespace Zenmetra.ViewModels
                 }
                 this.SetCounterStatus(string.Format(LookupString(108384), this._ExecCount, this._ExecSubMaxCount, trades.Count));
                 Action action4 = new Action(this.AdvanceProgress);
-                MainWindow.PXpixxgxWyd().Dispatcher.Invoke(action4, new object[0]);
+                MainWindow.GetCurrentWindow().Dispatcher.Invoke(action4, new object[0]);
                 // Only orders that reach the resend step are written back. The store receives any
                 // code remapping done in ResendTrade.
                 this._tradeBLL.Update(trade);

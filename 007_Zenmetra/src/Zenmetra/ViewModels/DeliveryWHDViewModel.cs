@@ -336,7 +336,7 @@ namespace Zenmetra.ViewModels
             else
             {
                 SwitchControlState(0);
-                MessageBoxHelper.ShowMessage(MainWindow.PXpixxgxWyd(), LookupText(108516), LookupText(732));
+                MessageBoxHelper.ShowMessage(MainWindow.GetCurrentWindow(), LookupText(108516), LookupText(732));
             }
         }
 

@@ -493,21 +493,21 @@ namespace Zenmetra.ViewModels
                     string setSetting = (string)AppConfigHelper.ReadConfigValue("SET_PARAM");
                     if (string.IsNullOrWhiteSpace(setSetting))
                     {
-                        MessageBoxHelper.ShowMessage(MainWindow.PXpixxgxWyd(), message);
+                        MessageBoxHelper.ShowMessage(MainWindow.GetCurrentWindow(), message);
                         return;
                     }
                     SetParamInfo t = JsonConvert.DeserializeObject<SetParamInfo>(setSetting);
                     bool virtualDelivery = t != null && t.VirtualDelivery == 1;
                     if (!virtualDelivery)
                     {
-                        MessageBoxHelper.ShowMessage(MainWindow.PXpixxgxWyd(), message);
+                        MessageBoxHelper.ShowMessage(MainWindow.GetCurrentWindow(), message);
                         return;
                     }
                 }
                 catch (Exception exce)
                 {
                     log.Error("[OtherDlyFrm执行xml解析异常：" + exce.Message);
-                    MessageBoxHelper.ShowMessage(MainWindow.PXpixxgxWyd(), message);
+                    MessageBoxHelper.ShowMessage(MainWindow.GetCurrentWindow(), message);
                     return;
                 }
             }

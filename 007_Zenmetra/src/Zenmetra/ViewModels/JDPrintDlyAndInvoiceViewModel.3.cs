@@ -262,7 +262,7 @@ namespace Zenmetra.ViewModels
                     ThreadStart callback = new ThreadStart(step.OpenBillReport);
                     // Each shop group opens its report synchronously on the main window's
                     // dispatcher, one after another.
-                    MainWindow.PXpixxgxWyd().Dispatcher.Invoke(callback, new object[0]);
+                    MainWindow.GetCurrentWindow().Dispatcher.Invoke(callback, new object[0]);
                 }
 
                 // In this branch every passed trade counts as printed.

@@ -230,7 +230,7 @@ namespace Zenmetra.ViewModels
                     groupPrinter.Owner = this;
                     groupPrinter.templist = u;
                     ThreadStart printGroup = new ThreadStart(groupPrinter.ExecuteReport);
-                    MainWindow.PXpixxgxWyd().Dispatcher.Invoke(printGroup);
+                    MainWindow.GetCurrentWindow().Dispatcher.Invoke(printGroup);
                 }
                 printableTrades = c;
                 return true;
