@@ -70,8 +70,7 @@ namespace Zenmetra.Controls
         {
             get
             {
-                System.Windows.Media.ImageSource result = (System.Windows.Media.ImageSource)this.GetValue(ButtonMenu.ImgSourceProperty);
-                return result;
+                return (System.Windows.Media.ImageSource)this.GetValue(ButtonMenu.ImgSourceProperty);
             }
             set
             {
@@ -89,8 +88,7 @@ namespace Zenmetra.Controls
         {
             get
             {
-                string result = (string)this.GetValue(ButtonMenu.TextProperty);
-                return result;
+                return (string)this.GetValue(ButtonMenu.TextProperty);
             }
             set
             {
@@ -105,8 +103,7 @@ namespace Zenmetra.Controls
         {
             get
             {
-                System.Windows.Input.ICommand icommand = (System.Windows.Input.ICommand)this.GetValue(ButtonMenu.CommandProperty);
-                return icommand;
+                return (System.Windows.Input.ICommand)this.GetValue(ButtonMenu.CommandProperty);
             }
             set
             {
@@ -123,8 +120,7 @@ namespace Zenmetra.Controls
         {
             get
             {
-                object obj = (object)this.GetValue(ButtonMenu.CommandParameterProperty);
-                return obj;
+                return this.GetValue(ButtonMenu.CommandParameterProperty);
             }
             set
             {

@@ -38,8 +38,7 @@ namespace Zenmetra.Converters
 
         public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
-            object result = null;
-            return result;
+            return null;
         }
     }
 }

@@ -32,8 +32,7 @@ namespace Zenmetra {
             [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
             [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "4.0.0.0")]
             public DeliveryBuyersRow NewDeliveryBuyersRow() {
-                DeliveryBuyersRow local1 = (DeliveryBuyersRow)(NewRowObject(this));
-                return local1;
+                return (DeliveryBuyersRow)(NewRowObject(this));
             }
             
             [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]

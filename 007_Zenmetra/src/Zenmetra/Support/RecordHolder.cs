@@ -17,8 +17,7 @@ namespace Zenmetra.Support
 		private long count;
 
 		public string GetLabel() {
-			string c = label;
-			return c;
+			return label;
 		}
 
 		public void SetLabel(string c) {
@@ -26,8 +25,7 @@ namespace Zenmetra.Support
 		}
 
 		public System.DateTime GetTimestamp() {
-			System.DateTime c = timestamp;
-			return c;
+			return timestamp;
 		}
 
 		public void SetTimestamp(System.DateTime c) {
@@ -35,8 +33,7 @@ namespace Zenmetra.Support
 		}
 
 		public long GetCount() {
-			long c = count;
-			return c;
+			return count;
 		}
 
 		public void SetCount(long c) {

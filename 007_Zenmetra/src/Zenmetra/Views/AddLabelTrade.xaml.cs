@@ -20,8 +20,7 @@ namespace Zenmetra.Views
     }
     public AddLabelTradeViewModel ViewModel {
       get {
-        AddLabelTradeViewModel c = _viewModel;
-        return c;
+        return _viewModel;
       }
       private set {
         _viewModel = value;

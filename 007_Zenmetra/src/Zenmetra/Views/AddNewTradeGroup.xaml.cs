@@ -21,8 +21,7 @@ namespace Zenmetra.Views
     }
     public AddNewTradeGroupViewModel ViewModel {
       get {
-        AddNewTradeGroupViewModel c = _viewModel;
-        return c;
+        return _viewModel;
       }
       private set {
         _viewModel = value;

@@ -122,8 +122,7 @@ namespace Zenmetra.Views
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private bool IsDropAllowed(Border source, Border target)
         {
-            var isSort = false;
-            return isSort;
+            return false;
         }
 
         /// <summary>

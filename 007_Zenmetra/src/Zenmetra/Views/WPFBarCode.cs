@@ -156,8 +156,7 @@ namespace Zenmetra.Views
 
         protected virtual string GetCheckCode()
         {
-            string CheckSum = null;
-            return CheckSum;
+            return null;
         }
 
         public virtual int GetWidth()

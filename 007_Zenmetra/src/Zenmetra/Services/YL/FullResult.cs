@@ -16,8 +16,7 @@ public class FullResult
         [MethodImpl(MethodImplOptions.NoInlining)]
         get
         {
-            string text = statusValue;
-            return text;
+            return statusValue;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

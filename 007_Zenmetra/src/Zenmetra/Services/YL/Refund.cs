@@ -37,8 +37,7 @@ public class Refund
         [MethodImpl(MethodImplOptions.NoInlining)]
         get
         {
-            string text = applicationType;
-            return text;
+            return applicationType;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -53,8 +52,7 @@ public class Refund
         [MethodImpl(MethodImplOptions.NoInlining)]
         get
         {
-            string text = createdValue;
-            return text;
+            return createdValue;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -69,8 +67,7 @@ public class Refund
         [MethodImpl(MethodImplOptions.NoInlining)]
         get
         {
-            string text = modifiedValue;
-            return text;
+            return modifiedValue;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -85,8 +82,7 @@ public class Refund
         [MethodImpl(MethodImplOptions.NoInlining)]
         get
         {
-            string text = receiveStatus;
-            return text;
+            return receiveStatus;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -105,8 +101,7 @@ public class Refund
         [MethodImpl(MethodImplOptions.NoInlining)]
         get
         {
-            string text = refundFee;
-            return text;
+            return refundFee;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -121,8 +116,7 @@ public class Refund
         [MethodImpl(MethodImplOptions.NoInlining)]
         get
         {
-            string text = refundId;
-            return text;
+            return refundId;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -140,8 +134,7 @@ public class Refund
         [MethodImpl(MethodImplOptions.NoInlining)]
         get
         {
-            string text = refundImgs;
-            return text;
+            return refundImgs;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -156,8 +149,7 @@ public class Refund
         [MethodImpl(MethodImplOptions.NoInlining)]
         get
         {
-            string text = refundNote;
-            return text;
+            return refundNote;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -172,8 +164,7 @@ public class Refund
         [MethodImpl(MethodImplOptions.NoInlining)]
         get
         {
-            string text = refundReason;
-            return text;
+            return refundReason;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -188,8 +179,7 @@ public class Refund
         [MethodImpl(MethodImplOptions.NoInlining)]
         get
         {
-            string text = refundType;
-            return text;
+            return refundType;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -204,8 +194,7 @@ public class Refund
         [MethodImpl(MethodImplOptions.NoInlining)]
         get
         {
-            string text = refusedNote;
-            return text;
+            return refusedNote;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -220,8 +209,7 @@ public class Refund
         [MethodImpl(MethodImplOptions.NoInlining)]
         get
         {
-            string text = statusValue;
-            return text;
+            return statusValue;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -236,8 +224,7 @@ public class Refund
         [MethodImpl(MethodImplOptions.NoInlining)]
         get
         {
-            string text = supplierId;
-            return text;
+            return supplierId;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -256,8 +243,7 @@ public class Refund
         [MethodImpl(MethodImplOptions.NoInlining)]
         get
         {
-            string text = beginTime;
-            return text;
+            return beginTime;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -272,8 +258,7 @@ public class Refund
         [MethodImpl(MethodImplOptions.NoInlining)]
         get
         {
-            string text = sentTime;
-            return text;
+            return sentTime;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -288,8 +273,7 @@ public class Refund
         [MethodImpl(MethodImplOptions.NoInlining)]
         get
         {
-            string text = tradeId;
-            return text;
+            return tradeId;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

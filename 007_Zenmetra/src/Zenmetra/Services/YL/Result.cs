@@ -18,8 +18,7 @@ public class Result<T>
         [MethodImpl(MethodImplOptions.NoInlining)]
         get
         {
-            string text = statusValue;
-            return text;
+            return statusValue;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -51,8 +50,7 @@ public class Result<T>
         [MethodImpl(MethodImplOptions.NoInlining)]
         get
         {
-            string text = msgValue;
-            return text;
+            return msgValue;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

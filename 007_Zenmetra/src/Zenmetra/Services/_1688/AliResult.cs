@@ -15,8 +15,7 @@ namespace Zenmetra.Services._1688
 
 		public bool success {
 			get {
-				bool c = successValue;
-				return c;
+				return successValue;
 			}
 			set {
 				successValue = value;
@@ -25,8 +24,7 @@ namespace Zenmetra.Services._1688
 
 		public string errorCode {
 			get {
-				string c = errorCodeValue;
-				return c;
+				return errorCodeValue;
 			}
 			set {
 				errorCodeValue = value;
@@ -35,8 +33,7 @@ namespace Zenmetra.Services._1688
 
 		public string errorMsg {
 			get {
-				string c = errorMsgValue;
-				return c;
+				return errorMsgValue;
 			}
 			set {
 				errorMsgValue = value;

@@ -12,8 +12,7 @@ namespace Zenmetra.Services._1688
 
 		public string phone {
 			get {
-				string c = phoneValue;
-				return c;
+				return phoneValue;
 			}
 			set {
 				phoneValue = value;
@@ -22,8 +21,7 @@ namespace Zenmetra.Services._1688
 
 		public string imInPlatform {
 			get {
-				string c = imInPlatformValue;
-				return c;
+				return imInPlatformValue;
 			}
 			set {
 				imInPlatformValue = value;
@@ -32,8 +30,7 @@ namespace Zenmetra.Services._1688
 
 		public string name {
 			get {
-				string c = nameValue;
-				return c;
+				return nameValue;
 			}
 			set {
 				nameValue = value;
