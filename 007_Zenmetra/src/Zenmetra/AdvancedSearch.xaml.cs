@@ -48,7 +48,7 @@ namespace Zenmetra
 
         protected override void OnClosed(EventArgs e)
         {
-            _statisticStayView.Notify((string)Resources2.ResourceLookup.GetString2(170304));
+            _statisticStayView.Notify(Resources2.ResourceLookup.GetString2(170304));
             base.OnClosed(e);
         }
     }

@@ -173,7 +173,7 @@ namespace Zenmetra.Controller
                     return null;
                 }
 
-                string txtMsgId = (string)AppConfigHelper.ReadConfigValue(NoticeMsgIdKey);
+                string txtMsgId = AppConfigHelper.ReadConfigValue(NoticeMsgIdKey);
                 long longMsgID = 0;
                 // A missing or unparsable stored id counts as new. Otherwise a notice is new only
                 // when its id is strictly greater than the stored one.

@@ -119,8 +119,8 @@ namespace Zenmetra.Controls
 
             // The ruler images are loaded here only to measure them; their width and height become
             // the design origin.
-            BitmapImage verticalSource = new BitmapImage(new Uri((string)Resources2.ResourceLookup.GetString2(25464)));
-            BitmapImage horizontalSource = new BitmapImage(new Uri((string)Resources2.ResourceLookup.GetString2(25538)));
+            BitmapImage verticalSource = new BitmapImage(new Uri(Resources2.ResourceLookup.GetString2(25464)));
+            BitmapImage horizontalSource = new BitmapImage(new Uri(Resources2.ResourceLookup.GetString2(25538)));
             Bitmap verticalRuler = (Bitmap)UOh7OXpBDMo32nt7WSQ.BitmapSourceConverter.ConvertToBitmap(verticalSource);
             Bitmap horizontalRuler = (Bitmap)UOh7OXpBDMo32nt7WSQ.BitmapSourceConverter.ConvertToBitmap(horizontalSource);
             // Example: a vertical ruler 20 px wide and a horizontal ruler 20 px high put design
@@ -144,8 +144,8 @@ namespace Zenmetra.Controls
             //画标尺
             if (this.IsDrawRuler)
             {
-                BitmapImage verticalSource = new BitmapImage(new Uri((string)Resources2.ResourceLookup.GetString2(25464)));
-                BitmapImage horizontalSource = new BitmapImage(new Uri((string)Resources2.ResourceLookup.GetString2(25538)));
+                BitmapImage verticalSource = new BitmapImage(new Uri(Resources2.ResourceLookup.GetString2(25464)));
+                BitmapImage horizontalSource = new BitmapImage(new Uri(Resources2.ResourceLookup.GetString2(25538)));
                 Bitmap verticalRuler = (Bitmap)UOh7OXpBDMo32nt7WSQ.BitmapSourceConverter.ConvertToBitmap(verticalSource);
                 Bitmap horizontalRuler = (Bitmap)UOh7OXpBDMo32nt7WSQ.BitmapSourceConverter.ConvertToBitmap(horizontalSource);
                 g.DrawImage(verticalRuler, new Point(0, this.originOffset.Y));

@@ -66,7 +66,7 @@ namespace Zenmetra.Controls
                 setInfo = new DeliveryBillSettingInfo();
             }
             //获取打印设置.
-            string PrinterName = (string)AppConfigHelper.ReadConfigValue(Resources2.ResourceLookup.GetString2(866));
+            string PrinterName = AppConfigHelper.ReadConfigValue(Resources2.ResourceLookup.GetString2(866));
             // With no configured printer the document keeps the system default printer, and no
             // device info is returned.
             if (PrinterName.Length <= 0)
@@ -92,7 +92,7 @@ namespace Zenmetra.Controls
                 }
             }
 
-            string paperwidth = string.IsNullOrEmpty(setInfo.PageWidth) ? (string)Resources2.ResourceLookup.GetString2(26890) : setInfo.PageWidth;
+            string paperwidth = string.IsNullOrEmpty(setInfo.PageWidth) ? Resources2.ResourceLookup.GetString2(26890) : setInfo.PageWidth;
             // A missing height falls back to 210.
             string paperheight = string.IsNullOrEmpty(setInfo.PageHeight) ? "210" : setInfo.PageHeight;
 

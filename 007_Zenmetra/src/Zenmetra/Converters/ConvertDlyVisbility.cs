@@ -17,14 +17,14 @@ namespace Zenmetra.Converters
 
             // The list is rebuilt on every conversion.
             string[] whiteList = new string[8];
-            whiteList[0] = (string)Resources2.ResourceLookup.GetString2(29188);
-            whiteList[1] = (string)Resources2.ResourceLookup.GetString2(29196);
-            whiteList[2] = (string)Resources2.ResourceLookup.GetString2(29206);
-            whiteList[3] = (string)Resources2.ResourceLookup.GetString2(29218);
-            whiteList[4] = (string)Resources2.ResourceLookup.GetString2(29228);
-            whiteList[5] = (string)Resources2.ResourceLookup.GetString2(29238);
-            whiteList[6] = (string)Resources2.ResourceLookup.GetString2(29250);
-            whiteList[7] = (string)Resources2.ResourceLookup.GetString2(29260);
+            whiteList[0] = Resources2.ResourceLookup.GetString2(29188);
+            whiteList[1] = Resources2.ResourceLookup.GetString2(29196);
+            whiteList[2] = Resources2.ResourceLookup.GetString2(29206);
+            whiteList[3] = Resources2.ResourceLookup.GetString2(29218);
+            whiteList[4] = Resources2.ResourceLookup.GetString2(29228);
+            whiteList[5] = Resources2.ResourceLookup.GetString2(29238);
+            whiteList[6] = Resources2.ResourceLookup.GetString2(29250);
+            whiteList[7] = Resources2.ResourceLookup.GetString2(29260);
 
             object rst = System.Windows.Visibility.Collapsed;
             if (!(value is Zenmetra.Models.UserDlyFormsInfo))

@@ -11,7 +11,7 @@ namespace Zenmetra.Converters
         {
 
             // A null value adds nothing, so the result is the resource text alone.
-            object rtn = value + (string)Resources2.ResourceLookup.GetString2(29162);
+            object rtn = value + Resources2.ResourceLookup.GetString2(29162);
             return rtn;
         }
         public object ConvertBack(object value, Type targetType, object parameter,

@@ -13,7 +13,7 @@ namespace Zenmetra.Converters
             {
                 // Throws for values that cannot convert to a number.
                 double d = System.Convert.ToDouble(value);
-                string fml = (string)Resources2.ResourceLookup.GetString2(29176);
+                string fml = Resources2.ResourceLookup.GetString2(29176);
                 // The value is scaled by 100 and truncated before formatting: 0.257 gives 25.
                 return string.Format(fml, (int)(d * 100));
             }

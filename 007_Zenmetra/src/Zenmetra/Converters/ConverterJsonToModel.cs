@@ -30,7 +30,7 @@ namespace Zenmetra.Converters
                     <ViewModels.Models.TradeDataJsonModel>(value.ToString());
 
                 // The comparison is ordinal and case-sensitive.
-                if (trade.MogujieItemTypeTag.Equals((string)Resources2.ResourceLookup.GetString2(29280)))
+                if (trade.MogujieItemTypeTag.Equals(Resources2.ResourceLookup.GetString2(29280)))
                     rst = Resources2.ResourceLookup.GetString2(29302);
                 else
                     rst = Resources2.ResourceLookup.GetString2(29268);

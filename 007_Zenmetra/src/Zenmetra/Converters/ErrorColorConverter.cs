@@ -44,7 +44,7 @@ namespace Zenmetra.Converters
 
       private static string LookupString(int id)
       {
-          return (string)Resources2.ResourceLookup.GetString2(id);
+          return Resources2.ResourceLookup.GetString2(id);
       }
    }
 }

@@ -56,7 +56,7 @@ namespace Zenmetra.Views
             // The tracker is notified only when one is attached.
             if (this.statisticStayView != null)
             {
-                this.statisticStayView.Notify((string)Resources2.ResourceLookup.GetString2(278488));
+                this.statisticStayView.Notify(Resources2.ResourceLookup.GetString2(278488));
             }
             base.OnClosed(e);
         }

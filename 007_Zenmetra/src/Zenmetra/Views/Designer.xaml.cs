@@ -88,7 +88,7 @@ namespace Zenmetra.Views
 
         protected override void OnClosed(EventArgs e)
         {
-            this.statisticStayView.Notify((string)Resources2.ResourceLookup.GetString2(315458));
+            this.statisticStayView.Notify(Resources2.ResourceLookup.GetString2(315458));
             base.OnClosed(e);
         }
     }

@@ -24,8 +24,8 @@ namespace Zenmetra.Views
             InitializeComponent();
             MdType = mdType;
             this.list = list;
-            string prefix = (string)Resources2.ResourceLookup.GetString2(23408);
-            string extension = (string)Resources2.ResourceLookup.GetString2(42100);
+            string prefix = Resources2.ResourceLookup.GetString2(23408);
+            string extension = Resources2.ResourceLookup.GetString2(42100);
             if (Directory.Exists(SysConfig.TemplateFilePath))
             {
                 lstTemplates.ItemsSource = Directory.GetFiles(SysConfig.TemplateFilePath, prefix + "*" + extension)

@@ -156,7 +156,7 @@ namespace Zenmetra.Views
             try
             {
                 // With no saved setting there is nothing to update, so the choice is not stored.
-                string jsonStr = (string)ConfigAccess.AppConfigHelper.ReadConfigValue(Resources2.ResourceLookup.GetString2(22508));
+                string jsonStr = ConfigAccess.AppConfigHelper.ReadConfigValue(Resources2.ResourceLookup.GetString2(22508));
                 if (string.IsNullOrEmpty(jsonStr))
                 {
                     return;

@@ -14,7 +14,7 @@ namespace Zenmetra.Views
         {
 
             string code = "";
-            string version = (string)global::Resources2.ResourceLookup.GetString2(171704);
+            string version = global::Resources2.ResourceLookup.GetString2(171704);
             // Subscribe before navigating so the Navigated event for this first load is not
             // missed.
             this.WebBrowser.Navigated += new System.Windows.Navigation.NavigatedEventHandler(OnNavigatedChanged);
@@ -34,9 +34,9 @@ namespace Zenmetra.Views
             System.Windows.Controls.WebBrowser _WebBrowserCtl;
             try
             {
-                string scriptArg = (string)global::Resources2.ResourceLookup.GetString2(171980);
+                string scriptArg = global::Resources2.ResourceLookup.GetString2(171980);
                 _WebBrowserCtl = (System.Windows.Controls.WebBrowser)c;
-                _WebBrowserCtl.InvokeScript((string)global::Resources2.ResourceLookup.GetString2(172060), new object[] { scriptArg, global::Resources2.ResourceLookup.GetString2(172084) });
+                _WebBrowserCtl.InvokeScript(global::Resources2.ResourceLookup.GetString2(172060), new object[] { scriptArg, global::Resources2.ResourceLookup.GetString2(172084) });
             }
             catch (Exception ex)
             {

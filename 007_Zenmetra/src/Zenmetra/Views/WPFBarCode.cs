@@ -54,11 +54,11 @@ namespace Zenmetra.Views
             this.g = g;
             // BarHeight follows Height on every draw, so setting Height is enough.
             BarHeight = Height;
-            DrawSingleBar(Bars[(string)Resources2.ResourceLookup.GetString2(305464)]);
+            DrawSingleBar(Bars[Resources2.ResourceLookup.GetString2(305464)]);
             DrawValue();
             // The base check code is null, which DrawSingleBar skips.
             DrawSingleBar(GetCheckCode());
-            DrawSingleBar(Bars[(string)Resources2.ResourceLookup.GetString2(305478)]);
+            DrawSingleBar(Bars[Resources2.ResourceLookup.GetString2(305478)]);
         }
 
         /// <summary>

@@ -133,7 +133,7 @@ namespace Zenmetra.Controller.PrintController
             {
                 standardCNTemplates = JsonConvert.DeserializeObject<List<CNTemplate>>(File.ReadAllText(Path.Combine(SysConfig.DataRootPath, myCnTemplateFileName)));
                 slCNTemplates = JsonConvert.DeserializeObject<List<CNTemplate>>(File.ReadAllText(Path.Combine(SysConfig.DataRootPath, slCnTemplateFileName)));
-                var fileContent = (string)AppConfigHelper.ReadConfigValue("CNMyTemplate");
+                var fileContent = AppConfigHelper.ReadConfigValue("CNMyTemplate");
                 // A missing or whitespace-only setting counts as having no user templates.
                 if (string.IsNullOrWhiteSpace(fileContent))
                 {
@@ -212,7 +212,7 @@ namespace Zenmetra.Controller.PrintController
         {
             try
             {
-                var downloadTime = (string)AppConfigHelper.ReadConfigValue("CnTemplateDownloadTime");
+                var downloadTime = AppConfigHelper.ReadConfigValue("CnTemplateDownloadTime");
                 List<CNTemplate> templates = null;
                 DateTime lastDownloadTime;
                 if (!string.IsNullOrEmpty(downloadTime))
@@ -227,7 +227,7 @@ namespace Zenmetra.Controller.PrintController
                     AppConfigHelper.SaveConfig("CnTemplateDownloadTime", lastDownloadTime.ToString());
                 }
 
-                var templateContent = (string)AppConfigHelper.ReadConfigValue("MyTemplate");
+                var templateContent = AppConfigHelper.ReadConfigValue("MyTemplate");
                 var ts = SyncSession.GetLocalNow() - lastDownloadTime;
 
                 //// 超过一天或本地缓存中不存在时，从远程下载
@@ -245,7 +245,7 @@ namespace Zenmetra.Controller.PrintController
                 else
                 {
                     templates = JsonConvert.DeserializeObject<List<CNTemplate>>(
-                        UtilHelper.StringUnZip((string)AppConfigHelper.ReadConfigValue("MyTemplate")));
+                        UtilHelper.StringUnZip(AppConfigHelper.ReadConfigValue("MyTemplate")));
                 }
                 standardCNTemplates = templates ?? standardCNTemplates;
             }

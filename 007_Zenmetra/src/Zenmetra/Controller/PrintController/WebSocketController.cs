@@ -651,7 +651,7 @@ namespace Zenmetra.Controller.PrintController
                     // The service options come from per-form app config keyed by UserFormId. When
                     // the entry is empty or missing, no services object is created and services
                     // stays null.
-                    var serviceJson = (string)ConfigAccess.AppConfigHelper.ReadConfigValue(string.Format(LookupString(20654), model.UserFormId));
+                    var serviceJson = ConfigAccess.AppConfigHelper.ReadConfigValue(string.Format(LookupString(20654), model.UserFormId));
                     // For 3PL trades with a promise value, only PROMISED_DELIVERY is sent and the
                     // per-form service config is ignored.
                     if (is3pl && !string.IsNullOrEmpty(tradeInfo.PROMISEDELIVERY))

@@ -255,7 +255,7 @@ namespace Zenmetra.Utilities.Lookup
         {
             // Every text in this class comes from the resource table by numeric id, so changing a
             // resource entry changes matching and output here.
-            return (string)Resources2.ResourceLookup.GetString2(id);
+            return Resources2.ResourceLookup.GetString2(id);
         }
     }
 }
