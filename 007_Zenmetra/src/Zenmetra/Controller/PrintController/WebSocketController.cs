@@ -1300,15 +1300,15 @@ namespace Zenmetra.Controller.PrintController
             try
             {
                 //侦听返回值
-                var dr1 = e.Message;
-                CNPrinterResponse cnpRespinse;
+                var messageText = e.Message;
+                CNPrinterResponse cnPrinterResponse;
                 PrintResponse printResponse;
                 SetPrinterResponse setPrinterResponse;
                 DocumentStatusResponse documentStatusResponse;
 
                 // The message is parsed once just to read cmd, then again into the specific type.
                 // The second parse only happens when a handler is subscribed.
-                response = JsonConvert.DeserializeObject<Response>(dr1);
+                response = JsonConvert.DeserializeObject<Response>(messageText);
                 if (response == null)
                 {
                     return;
@@ -1324,7 +1324,7 @@ namespace Zenmetra.Controller.PrintController
                 {
                     if (_setPrinterEvent != null)
                     {
-                        setPrinterResponse = JsonConvert.DeserializeObject<SetPrinterResponse>(dr1);
+                        setPrinterResponse = JsonConvert.DeserializeObject<SetPrinterResponse>(messageText);
                         _setPrinterEvent("printer.set", new SetPrinterEventArgs() { SetPrinterResponse = setPrinterResponse });
                     }
                 }
@@ -1332,15 +1332,15 @@ namespace Zenmetra.Controller.PrintController
                 {
                     if (_printersEvent != null)
                     {
-                        cnpRespinse = JsonConvert.DeserializeObject<CNPrinterResponse>(dr1);
-                        _printersEvent("printer.set", new CNPrintersEventArgs() { CNPrinterResponse = cnpRespinse });
+                        cnPrinterResponse = JsonConvert.DeserializeObject<CNPrinterResponse>(messageText);
+                        _printersEvent("printer.set", new CNPrintersEventArgs() { CNPrinterResponse = cnPrinterResponse });
                     }
                 }
                 else if (cmd == "print")
                 {
                     if (_printEvent != null)
                     {
-                        printResponse = JsonConvert.DeserializeObject<PrintResponse>(dr1);
+                        printResponse = JsonConvert.DeserializeObject<PrintResponse>(messageText);
                         _printEvent("print", new CNPrintEventArgs() { PrintResponse = printResponse });
                     }
                 }
@@ -1348,7 +1348,7 @@ namespace Zenmetra.Controller.PrintController
                 {
                     if (_documentStatusEvent != null)
                     {
-                        documentStatusResponse = JsonConvert.DeserializeObject<DocumentStatusResponse>(dr1);
+                        documentStatusResponse = JsonConvert.DeserializeObject<DocumentStatusResponse>(messageText);
                         _documentStatusEvent("printDocumentStatus", new DocumentStatusEventArgs() { DocumentStatusResponse = documentStatusResponse });
                     }
                 }
