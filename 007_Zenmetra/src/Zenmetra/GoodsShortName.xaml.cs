@@ -97,7 +97,7 @@ namespace Zenmetra
         private void memoFiltering_EditValueChanged(object sender, EditValueChangedEventArgs e)
         {
             // Recomputed only when this box changes, not when menoFiltertext does.
-            memoFiltered.Text = (string)TextHelpers.ExtractTokenValue(menoFiltertext.Text, memoFiltering.Text);
+            memoFiltered.Text = TextHelpers.ExtractTokenValue(menoFiltertext.Text, memoFiltering.Text);
         }
 
         public void MenuRoutedCommandExecuted(object sender, ExecutedRoutedEventArgs e)

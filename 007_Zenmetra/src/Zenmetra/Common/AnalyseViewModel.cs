@@ -110,7 +110,7 @@ namespace Zenmetra.Common
                 FromDate.Date.ToString(dateFormat), ToDate.Date.ToString(dateFormat));
 
             TradeHistory bll = new TradeHistory();
-            var result = (DataTable)bll.GetTradeHistroyDataTable(_dateType, filter);
+            var result = bll.GetTradeHistroyDataTable(_dateType, filter);
 
             Dictionary<string, AreaInfo> areaResult = new Dictionary<string, AreaInfo>();
             foreach (DataRow row in result.Rows)

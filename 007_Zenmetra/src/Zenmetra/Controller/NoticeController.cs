@@ -52,7 +52,7 @@ namespace Zenmetra.Controller
             try
             {
                 #region 获取服务器端记录
-                AppConfigInfo appconfigInfo = (AppConfigInfo)appconfig.GetByKey(NoticeAPI);
+                AppConfigInfo appconfigInfo = appconfig.GetByKey(NoticeAPI);
                 var respon = ZenmetraApiService.GetRefundList(SyncSession.Token);
                 if (respon.result)
                 {

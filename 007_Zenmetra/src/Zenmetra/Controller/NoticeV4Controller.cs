@@ -45,7 +45,7 @@ namespace Zenmetra.Controller
         /// Shops are loaded once, when the type is first used. Shops added later are not polled
         /// until restart.
         /// </summary>
-        private static readonly ConcurrentQueue<LoginInfo> logins = new ConcurrentQueue<LoginInfo>(((LoginInfoCollection)ShopLoader.LoadShopCollection()).List);
+        private static readonly ConcurrentQueue<LoginInfo> logins = new ConcurrentQueue<LoginInfo>(ShopLoader.LoadShopCollection().List);
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static void InitTimer()

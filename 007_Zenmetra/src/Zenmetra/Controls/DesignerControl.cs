@@ -121,8 +121,8 @@ namespace Zenmetra.Controls
             // the design origin.
             BitmapImage verticalSource = new BitmapImage(new Uri(Resources2.ResourceLookup.GetString2(25464)));
             BitmapImage horizontalSource = new BitmapImage(new Uri(Resources2.ResourceLookup.GetString2(25538)));
-            Bitmap verticalRuler = (Bitmap)UOh7OXpBDMo32nt7WSQ.BitmapSourceConverter.ConvertToBitmap(verticalSource);
-            Bitmap horizontalRuler = (Bitmap)UOh7OXpBDMo32nt7WSQ.BitmapSourceConverter.ConvertToBitmap(horizontalSource);
+            Bitmap verticalRuler = UOh7OXpBDMo32nt7WSQ.BitmapSourceConverter.ConvertToBitmap(verticalSource);
+            Bitmap horizontalRuler = UOh7OXpBDMo32nt7WSQ.BitmapSourceConverter.ConvertToBitmap(horizontalSource);
             // Example: a vertical ruler 20 px wide and a horizontal ruler 20 px high put design
             // point (0, 0) at control point (20, 20).
             this.originOffset = new Point(verticalRuler.Width, horizontalRuler.Height);
@@ -146,8 +146,8 @@ namespace Zenmetra.Controls
             {
                 BitmapImage verticalSource = new BitmapImage(new Uri(Resources2.ResourceLookup.GetString2(25464)));
                 BitmapImage horizontalSource = new BitmapImage(new Uri(Resources2.ResourceLookup.GetString2(25538)));
-                Bitmap verticalRuler = (Bitmap)UOh7OXpBDMo32nt7WSQ.BitmapSourceConverter.ConvertToBitmap(verticalSource);
-                Bitmap horizontalRuler = (Bitmap)UOh7OXpBDMo32nt7WSQ.BitmapSourceConverter.ConvertToBitmap(horizontalSource);
+                Bitmap verticalRuler = UOh7OXpBDMo32nt7WSQ.BitmapSourceConverter.ConvertToBitmap(verticalSource);
+                Bitmap horizontalRuler = UOh7OXpBDMo32nt7WSQ.BitmapSourceConverter.ConvertToBitmap(horizontalSource);
                 g.DrawImage(verticalRuler, new Point(0, this.originOffset.Y));
                 g.DrawImage(horizontalRuler, new Point(this.originOffset.X, 0));
                 // This must follow both ruler draws; drawing the rulers after it would shift them

@@ -36,7 +36,7 @@ namespace Zenmetra.ShopLogin
 			Zenmetra.Models.ShopInfo shopInfo = (Zenmetra.Models.ShopInfo)FindShop(shop, platform, ident);
 			// A missing or deleted shop aborts before loginInfo is replaced, so the caller's
 			// object is left as it was.
-			if ((object)shopInfo == null || IsShopDeleted(shopInfo)) {
+			if (shopInfo == null || IsShopDeleted(shopInfo)) {
 				return false;
 			}
 			loginInfo = (Zenmetra.ViewModels.LoginInfo)GetLoginInfo(GetLoginViewModel(loginWindow));

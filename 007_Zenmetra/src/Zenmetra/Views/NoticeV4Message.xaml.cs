@@ -75,7 +75,7 @@ namespace Zenmetra.Views {
         static NoticeV4Message() {
             loginInfoQueue =
                 new ConcurrentQueue<LoginInfo>(
-                    ((LoginInfoCollection)ShopLoader.LoadShopCollection()).List.Where(v => v.IsTBFX || v.IsTaoBao || v.IsJD)
+                    ShopLoader.LoadShopCollection().List.Where(v => v.IsTBFX || v.IsTaoBao || v.IsJD)
                 );
         }
 
@@ -138,7 +138,7 @@ namespace Zenmetra.Views {
                 _content.FontSize = 12d;
             }
 
-            this.Title = (string)TextHelpers.TruncateText(viewModel.Title, 16, true);
+            this.Title = TextHelpers.TruncateText(viewModel.Title, 16, true);
 
             // The picture column narrows the text, so content is cut at 60 chars with a picture
             // and 85 without; the added "..." makes at most 63 or 88.

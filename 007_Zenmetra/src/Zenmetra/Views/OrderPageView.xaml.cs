@@ -102,7 +102,7 @@ namespace Zenmetra.Views
             TradeInfo trade;
             LoginInfo info;
 
-            trade = (TradeInfo)ViewModel.SelectedTrade;
+            trade = ViewModel.SelectedTrade;
             if (trade == null)
                 return;
 
@@ -133,7 +133,7 @@ namespace Zenmetra.Views
 
                 // With no matching shop login, partners are not queried, but the new form is still
                 // saved.
-                info = (LoginInfo)ShopLoader.LoadShopCollection().Get(
+                info = ShopLoader.LoadShopCollection().Get(
                         trade.ShopType, trade.ShopIdent);
                 if (info != null)
                 {

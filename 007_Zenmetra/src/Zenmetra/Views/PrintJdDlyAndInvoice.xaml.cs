@@ -39,7 +39,7 @@ namespace Zenmetra.Views
 
 		private void _win_Closed(object sender, EventArgs e)
 		{
-			((PrintJdDlyAndInvoiceViewModel)this.ViewModel).WinClosedCommand.Execute(this);
+			this.ViewModel.WinClosedCommand.Execute(this);
 		}
 
 		/// <summary>
@@ -47,7 +47,7 @@ namespace Zenmetra.Views
 		/// </summary>
 		private void _win_Closing(object sender, CancelEventArgs e)
 		{
-			((PrintJdDlyAndInvoiceViewModel)this.ViewModel).WindowClosing(this, e);
+			this.ViewModel.WindowClosing(this, e);
 		}
 
 		public PrintJdDlyAndInvoiceViewModel ViewModel { get; set; }

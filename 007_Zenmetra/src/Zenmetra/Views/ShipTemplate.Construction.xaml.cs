@@ -49,7 +49,7 @@ namespace Zenmetra.Views
                 cachedText = (string)DeliveryTBAdvanceViewModel.CombinePath(registryValue.ToString(), GetResourceString(21374));
             }
 
-            logger = log4net.LogManager.GetLogger(System.Reflection.MethodBase.GetCurrentMethod().DeclaringType);;
+            logger = log4net.LogManager.GetLogger(System.Reflection.MethodBase.GetCurrentMethod().DeclaringType);
         }
 
         public ShipTemplate()

@@ -29,8 +29,8 @@ namespace Zenmetra.Views
         private void CreateQRCode(Point c, System.Drawing.Size d)
         {
             QrCodeBorder b = new QrCodeBorder(Resources2.ResourceLookup.GetString2(25646), d);
-            b.SetValue(Canvas.LeftProperty, (Double)c.X);
-            b.SetValue(Canvas.TopProperty, (Double)c.Y);
+            b.SetValue(Canvas.LeftProperty, c.X);
+            b.SetValue(Canvas.TopProperty, c.Y);
 
             b.Height = d.Height;
             b.Width = d.Width;
@@ -47,8 +47,8 @@ namespace Zenmetra.Views
         {
             BarCodeBorder b = new BarCodeBorder(Resources2.ResourceLookup.GetString2(19860), true, BarcodeLib.BarCodeType.CODE128);
             b.Tag = content;
-            b.SetValue(Canvas.LeftProperty, (Double)c.X);
-            b.SetValue(Canvas.TopProperty, (Double)c.Y);
+            b.SetValue(Canvas.LeftProperty, c.X);
+            b.SetValue(Canvas.TopProperty, c.Y);
 
             b.Width =d.Width;
             b.Height = d.Height;
@@ -98,8 +98,8 @@ namespace Zenmetra.Views
             // Both handlers are attached whether or not d was given.
             l.MouseLeftButtonDown += HideCustomerPopupOnClick;
             l.MouseDoubleClick += holder.OnCustomerPopupToggle;
-            l.SetValue(Canvas.LeftProperty, (Double)c.X);
-            l.SetValue(Canvas.TopProperty, (Double)c.Y);
+            l.SetValue(Canvas.LeftProperty, c.X);
+            l.SetValue(Canvas.TopProperty, c.Y);
 
             Canvas.Children.Add(l);
             RegisterElementEvents(l);
@@ -181,7 +181,7 @@ namespace Zenmetra.Views
                     // Each label starts 10 to the right of the previous one: the third sits at
                     // currentPosition.X + 20. These labels get no fixed Width.
                     element.SetValue(Canvas.LeftProperty, currentPosition.X + i * 10);
-                    element.SetValue(Canvas.TopProperty, (Double)currentPosition.Y);
+                    element.SetValue(Canvas.TopProperty, currentPosition.Y);
 
                     i++;
 
@@ -222,8 +222,8 @@ namespace Zenmetra.Views
                 table.Children.Add(line);
             }
 
-            table.SetValue(Canvas.LeftProperty, (Double)currentPosition.X);
-            table.SetValue(Canvas.TopProperty, (Double)currentPosition.Y);
+            table.SetValue(Canvas.LeftProperty, currentPosition.X);
+            table.SetValue(Canvas.TopProperty, currentPosition.Y);
 
             Canvas.Children.Add(table);
 

@@ -50,7 +50,7 @@ namespace Zenmetra.Views
         {
             // With no saved setting, nothing is drawn; the canvas stays as left by the earlier
             // clearing step.
-            hotPrintSetting = (HotPrintSetting)global::App.Printing.HotPrintSettingStore.Load();
+            hotPrintSetting = global::App.Printing.HotPrintSettingStore.Load();
             if (hotPrintSetting == null)
             {
                 return;
@@ -59,8 +59,8 @@ namespace Zenmetra.Views
             {
                 // Only the paper size is read here, so it is already set even if a later step
                 // throws.
-                SpinEditToHeight.Value = (decimal)((float)hotPrintSetting.PaperHeight);
-                SpinEditToWidth.Value = (decimal)((float)hotPrintSetting.PaperWidth);
+                SpinEditToHeight.Value = (decimal)hotPrintSetting.PaperHeight;
+                SpinEditToWidth.Value = (decimal)hotPrintSetting.PaperWidth;
                 // The printer is only chosen when the print server reports at least one queue;
                 // otherwise the selection keeps its previous value.
                 if (printServer.GetPrintQueues().Any())
@@ -80,7 +80,7 @@ namespace Zenmetra.Views
                     // other table item is skipped silently.
                     if (table.FieldType == GetResourceString(276148))
                     {
-                        var value = new System.Windows.Point(table.Position.X, (double)table.Position.Y);
+                        var value = new System.Windows.Point(table.Position.X, table.Position.Y);
                         BuildShipGrid(value, table);
                     }
                 }
@@ -93,17 +93,17 @@ namespace Zenmetra.Views
                 }
                 foreach (var barcode in hotPrintSetting.BarCodes)
                 {
-                    var point = new System.Windows.Point(barcode.Position.X, (double)barcode.Position.Y);
+                    var point = new System.Windows.Point(barcode.Position.X, barcode.Position.Y);
                     CreateBarCode(point, barcode.Position.Size, barcode.PropertyName);
                 }
                 foreach (var qrCode in hotPrintSetting.QrCodes)
                 {
-                    var point = new System.Windows.Point(qrCode.Position.X, (double)qrCode.Position.Y);
+                    var point = new System.Windows.Point(qrCode.Position.X, qrCode.Position.Y);
                     CreateQRCode(point, qrCode.Position.Size);
                 }
                 foreach (var image in hotPrintSetting.Images)
                 {
-                    var point = new System.Windows.Point(image.Position.X, (double)image.Position.Y);
+                    var point = new System.Windows.Point(image.Position.X, image.Position.Y);
                     AddImageAt(point, image.Path, image.Position.Size);
                 }
                 //解析字段

@@ -68,7 +68,7 @@ namespace Zenmetra.Views
             {
                 if (_shopEmp != null)
                 {
-                    var path = System.IO.Path.Combine((string)ShopLoader.ResolveShopDirectory(_shopEmp.ShopType, _shopEmp.ShopIdent), "0001.jpg");
+                    var path = System.IO.Path.Combine(ShopLoader.ResolveShopDirectory(_shopEmp.ShopType, _shopEmp.ShopIdent), "0001.jpg");
                     if (System.IO.File.Exists(path))
                     {
                         // ReadAllBytes closes the file, so the decoded picture keeps no handle on

@@ -63,7 +63,7 @@ namespace Zenmetra.Views
                 ptr = bitmap.GetHbitmap();
 
                 //转换类型  
-                bitmapSource = (BitmapSource)System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(ptr, IntPtr.Zero,
+                bitmapSource = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(ptr, IntPtr.Zero,
                     System.Windows.Int32Rect.Empty,
                     System.Windows.Media.Imaging.BitmapSizeOptions.FromEmptyOptions());
                 //内存泄漏处理

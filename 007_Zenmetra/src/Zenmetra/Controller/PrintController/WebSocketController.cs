@@ -1233,7 +1233,7 @@ namespace Zenmetra.Controller.PrintController
                     actualValue = GetPrefix(LookupString(19444));
                     break;
                 case 53:
-                    actualValue = (string)TemplatePrinting.PrintTemplateHelper.ConvertText(GetPrefix(LookupString(18744)));
+                    actualValue = TemplatePrinting.PrintTemplateHelper.ConvertText(GetPrefix(LookupString(18744)));
                     break;
                 case 54:
                     actualValue = GetPrefix(LookupString(19406));

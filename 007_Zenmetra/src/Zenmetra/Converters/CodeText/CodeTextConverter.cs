@@ -33,7 +33,7 @@ namespace Zenmetra.Converters.CodeText
                     word = "EditButtonClip";
                     break;
                 default:
-                    word = (String)Resources2.ResourceLookup.GetString2(29600);
+                    word = Resources2.ResourceLookup.GetString2(29600);
                     break;
             }
 

@@ -33,7 +33,7 @@ namespace Zenmetra.Converters.IndexText
                     word = "FilterClip";
                     break;
                 default:
-                    word = (String)Resources2.ResourceLookup.GetString2(29548);
+                    word = Resources2.ResourceLookup.GetString2(29548);
                     break;
             }
             return word;
