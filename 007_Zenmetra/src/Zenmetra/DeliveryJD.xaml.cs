@@ -1,33 +1,31 @@
+using System.Windows;
+using System.ComponentModel;
+using Dialogs;
+
 namespace Zenmetra
 {
-    using System.Windows;
-    using System.Windows.Controls;
-    using Zenmetra.Models;
-    using Zenmetra.ViewModels;
-
     /// <summary>
-    /// Interaction logic for DeliveryJD.2.xaml
+    /// DeliveryJD.xaml 的交互逻辑
     /// </summary>
-    public partial class DeliveryJDV2 : Zenmetra.Controls.BaseWindow
+    public partial class DeliveryJD:Controls.BaseWindow
     {
-        public DeliveryJDViewModelV2 ViewModel { get; set; }
-
-        public DeliveryJDV2()
+        public DeliveryJD(ViewModels.LoginInfo loginInfo)
         {
             InitializeComponent();
+            ViewModel = new ViewModels.DeliveryJDViewModel();
+            ViewModel.LoginInfo = loginInfo;
+            DataContext = ViewModel;
+            ViewModel.Init();
         }
+        public ViewModels.DeliveryJDViewModel ViewModel { get; set; }
 
-        /// <summary>
-        /// Vetoes closing while the view model reports processing, after telling the user that
-        /// unfinished orders remain.
-        /// </summary>
-        void _win_Closing(object sender, System.ComponentModel.CancelEventArgs e)
+        private void _win_Closing(object sender, CancelEventArgs e)
         {
-            // ViewModel is read here, so it must be assigned before the window can be closed.
-            var haveOpen = ViewModel.IsProcessing;
-            if (haveOpen)
+            if (ViewModel.IsProcessing)
             {
-                System.Windows.MessageBox.Show("还有尚未完成的订单，无法退出。","提示",MessageBoxButton.OK,MessageBoxImage.Question);
+                MessageBoxHelper.ShowMessage("订单处理中，请耐心等待...", "提示", MessageBoxButton.OK, MessageBoxImage.Question);
+                // Cancelling Closing keeps the window open until IsProcessing turns false; every
+                // close attempt meanwhile shows this wait message.
                 e.Cancel = true;
             }
         }

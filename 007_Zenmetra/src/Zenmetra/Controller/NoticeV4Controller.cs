@@ -45,7 +45,7 @@ namespace Zenmetra.Controller
         /// Shops are loaded once, when the type is first used. Shops added later are not polled
         /// until restart.
         /// </summary>
-        private static readonly ConcurrentQueue<LoginInfo> logins = new ConcurrentQueue<LoginInfo>(((LoginInfoCollection)ShopLoader.LoadShopCollection()).List);
+        private static readonly ConcurrentQueue<LoginInfo> logins = new ConcurrentQueue<LoginInfo>(ShopLoader.LoadShopCollection().List);
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static void InitTimer()
@@ -173,7 +173,7 @@ namespace Zenmetra.Controller
                     return null;
                 }
 
-                string txtMsgId = (string)AppConfigHelper.ReadConfigValue(NoticeMsgIdKey);
+                string txtMsgId = AppConfigHelper.ReadConfigValue(NoticeMsgIdKey);
                 long longMsgID = 0;
                 // A missing or unparsable stored id counts as new. Otherwise a notice is new only
                 // when its id is strictly greater than the stored one.
@@ -222,7 +222,7 @@ namespace Zenmetra.Controller
                 noticeMsg.ShowWin((NoticeBase)notice);
             };
             // Invoke is synchronous, so the loop waits until the window is shown on the UI thread.
-            MainWindow.PXpixxgxWyd().Dispatcher.Invoke(DispatcherPriority.Background, ac);
+            MainWindow.GetCurrentWindow().Dispatcher.Invoke(DispatcherPriority.Background, ac);
         }
     }
 }

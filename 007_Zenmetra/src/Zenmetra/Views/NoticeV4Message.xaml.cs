@@ -75,7 +75,7 @@ namespace Zenmetra.Views {
         static NoticeV4Message() {
             loginInfoQueue =
                 new ConcurrentQueue<LoginInfo>(
-                    ((LoginInfoCollection)ShopLoader.LoadShopCollection()).List.Where(v => v.IsTBFX || v.IsTaoBao || v.IsJD)
+                    ShopLoader.LoadShopCollection().List.Where(v => v.IsTBFX || v.IsTaoBao || v.IsJD)
                 );
         }
 
@@ -138,7 +138,7 @@ namespace Zenmetra.Views {
                 _content.FontSize = 12d;
             }
 
-            this.Title = (string)TextHelpers.TruncateText(viewModel.Title, 16, true);
+            this.Title = TextHelpers.TruncateText(viewModel.Title, 16, true);
 
             // The picture column narrows the text, so content is cut at 60 chars with a picture
             // and 85 without; the added "..." makes at most 63 or 88.
@@ -190,7 +190,7 @@ namespace Zenmetra.Views {
                 }
             }
             catch (Exception ex) {
-                logger.Error("NoticeV4Controller:lP1iTF9foFE" + ex.Message);
+                logger.Error("NoticeV4Controller:Timer_Tick" + ex.Message);
                 // On any failure the window snaps straight to the final position instead of
                 // staying partly off screen.
                 _win.Top = (DisappearBottomSite);
@@ -213,7 +213,7 @@ namespace Zenmetra.Views {
                 }
             }
             catch (Exception ex) {
-                logger.Error("NoticeV4Controller:lP1iTF9foFE" + ex.Message);
+                logger.Error("NoticeV4Controller:FastTimer_Tick" + ex.Message);
                 _win.Top = (DisappearBottomSite);
             }
         }
