@@ -75,7 +75,7 @@ namespace DalvaVio
                 else
                 {
                     // Null values are sent as empty strings rather than dropped.
-                    string sValue = parameters[sParam] == null ? "" : (parameters[sParam] as string);
+                    string sValue = parameters[sParam] == null ? "" : parameters[sParam];
                     if (!hash.ContainsKey(sParam)) hash.Add(sParam, sValue);
                 }
             }
@@ -83,8 +83,7 @@ namespace DalvaVio
             body = apiNewClient.InvokeOpenApi(url, hash, null);
             // The reply is parsed as XML into the request's response type T.
             ITopParser<T> tp = new TopXmlParser<T>();
-            T t = tp.Parse(body);
-            return t;
+            return tp.Parse(body);
         }
 
     }

@@ -26,8 +26,7 @@ namespace Zenmetra.BLL
             // commit or roll back, then close trans.Connection, or the connection stays open.
             var conn = new MySqlConnection(DAL.DbAccess.BelrariaConnString);
             conn.Open();
-            var trans = conn.BeginTransaction();
-            return trans;
+            return conn.BeginTransaction();
         }
 
         public static Tuple<bool, string> TestConnectDb()

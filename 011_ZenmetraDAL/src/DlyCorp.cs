@@ -37,16 +37,16 @@ namespace Zenmetra.DAL
             strSql.Append(")");
 
             MySqlParameter[] parameters =  {
-		    new MySqlParameter("@Name", (MySqlDbType)MySqlDbType.String,0), 
-		    new MySqlParameter("@Website", (MySqlDbType)MySqlDbType.String,0), 
-		    new MySqlParameter("@CheckUrl", (MySqlDbType)MySqlDbType.String,0), 
+		    new MySqlParameter("@Name", MySqlDbType.String,0), 
+		    new MySqlParameter("@Website", MySqlDbType.String,0), 
+		    new MySqlParameter("@CheckUrl", MySqlDbType.String,0), 
 		    new MySqlParameter("@IsReadOnly", MySqlDbType.Bit), 
-		    new MySqlParameter("@TBCode", (MySqlDbType)MySqlDbType.String,0), 
-		    new MySqlParameter("@PPCode", (MySqlDbType)MySqlDbType.String,0), 
+		    new MySqlParameter("@TBCode", MySqlDbType.String,0), 
+		    new MySqlParameter("@PPCode", MySqlDbType.String,0), 
 		    new MySqlParameter("@IsRecommendedTB", MySqlDbType.Bit), 
 		    new MySqlParameter("@IsOnlineTB", MySqlDbType.Bit), 
 		    new MySqlParameter("@IsOfflineTB", MySqlDbType.Bit), 
-		    new MySqlParameter("@RegDlyNo", (MySqlDbType)MySqlDbType.String,0)};
+		    new MySqlParameter("@RegDlyNo", MySqlDbType.String,0)};
             // Values are set by position, so this order must match the parameter array above;
             // adding a column means changing the SQL, the array and this list together.
             int i = 0;
@@ -106,17 +106,17 @@ namespace Zenmetra.DAL
             strSql.Append("`IsRecommendedTB`=@IsRecommendedTB, `IsOnlineTB`=@IsOnlineTB, `IsOfflineTB`=@IsOfflineTB, `RegDlyNo`=@RegDlyNo");
             strSql.Append(" where CorpId=@CorpId ");
             MySqlParameter[] parameters = {
-		    new MySqlParameter("@Name", (MySqlDbType)MySqlDbType.String,0), 
-		    new MySqlParameter("@Website", (MySqlDbType)MySqlDbType.String,0), 
-		    new MySqlParameter("@CheckUrl", (MySqlDbType)MySqlDbType.String,0), 
+		    new MySqlParameter("@Name", MySqlDbType.String,0), 
+		    new MySqlParameter("@Website", MySqlDbType.String,0), 
+		    new MySqlParameter("@CheckUrl", MySqlDbType.String,0), 
 		    new MySqlParameter("@IsReadOnly", MySqlDbType.Bit), 
-		    new MySqlParameter("@TBCode", (MySqlDbType)MySqlDbType.String,0), 
-		    new MySqlParameter("@PPCode", (MySqlDbType)MySqlDbType.String,0), 
+		    new MySqlParameter("@TBCode", MySqlDbType.String,0), 
+		    new MySqlParameter("@PPCode", MySqlDbType.String,0), 
 		    new MySqlParameter("@IsRecommendedTB", MySqlDbType.Bit), 
 		    new MySqlParameter("@IsOnlineTB", MySqlDbType.Bit), 
 		    new MySqlParameter("@IsOfflineTB", MySqlDbType.Bit), 
-		    new MySqlParameter("@RegDlyNo", (MySqlDbType)MySqlDbType.String,0),
-            new MySqlParameter("@CorpId", (MySqlDbType)MySqlDbType.Int32)};
+		    new MySqlParameter("@RegDlyNo", MySqlDbType.String,0),
+            new MySqlParameter("@CorpId", MySqlDbType.Int32)};
             // Same positional rule as in Add, with CorpId last to match the final parameter.
             int i = 0;
             parameters[i++].Value = model.Name;
@@ -157,7 +157,7 @@ namespace Zenmetra.DAL
             var sql = new StringBuilder();
             sql.Append("delete from DlyCorp ");
             sql.Append(" where CorpId=@CorpId ");
-            var pars = new[]{new  MySqlParameter("@CorpId", (MySqlDbType)MySqlDbType.Int32)};
+            var pars = new[]{new  MySqlParameter("@CorpId", MySqlDbType.Int32)};
             pars[0].Value = corpId;
             // Unlike Add and Update there is no catch here, so database errors reach the caller.
             using (var writeLock = DbAccess.GetMySqlWriteLock_MainDB())
@@ -181,7 +181,7 @@ namespace Zenmetra.DAL
             strSql.Append("select `CorpId`,`Name`,`Website`,`CheckUrl`,`IsReadOnly`,`TBCode`,`PPCode`,`IsRecommendedTB`, `IsOnlineTB`, `IsOfflineTB`, `RegDlyNo` from DlyCorp ");
             strSql.Append(" WHERE CorpId=@CorpId ");
             MySqlParameter[] parameters = {
-					new MySqlParameter("@CorpId", (MySqlDbType)MySqlDbType.Int32)};
+					new MySqlParameter("@CorpId", MySqlDbType.Int32)};
             parameters[0].Value = corpId;
 
             DlyCorpInfo model = null;
@@ -257,7 +257,7 @@ namespace Zenmetra.DAL
             // name.
             strSql.Append(" WHERE Name=@Name Limit 1");
             MySqlParameter[] parameters = {
-					new MySqlParameter("@Name", (MySqlDbType)MySqlDbType.String,0)};
+					new MySqlParameter("@Name", MySqlDbType.String,0)};
             parameters[0].Value = corpName;
 
             DlyCorpInfo model = null;
@@ -304,7 +304,7 @@ namespace Zenmetra.DAL
             // null when none match.
             strSql.Append(" WHERE TBCode=@TBCode Limit 1");
             MySqlParameter[] parameters = {
-					new MySqlParameter("@TBCode", (MySqlDbType)MySqlDbType.String,20)};
+					new MySqlParameter("@TBCode", MySqlDbType.String,20)};
             parameters[0].Value = TBCode;
 
             DlyCorpInfo model = null;

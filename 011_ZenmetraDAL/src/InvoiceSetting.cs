@@ -50,8 +50,7 @@ namespace Zenmetra.DAL
             parameters[i].Value = model.InvoiceShopIdent;
             try
             {
-                var rowAffected = MySqlHelperUtil.ExecuteNonQuery(DbAccess.BelrariaConnString, CommandType.Text, "INSERT INTO `InvoiceSetting` (`ShopIdent`, `PlatformCode`, `PayeeAddress`,`PayeeName`, `PayeeOperator`, `PayeeRegisterNo`, `CreateDate`, `LastModify`,`InvoiceShopIdent`) VALUES (@ShopIdent, @PlatformCode, @PayeeAddress,@PayeeName, @PayeeOperator, @PayeeRegisterNo, @CreateDate, @LastModify,@InvoiceShopIdent)", parameters);
-                return rowAffected;
+                return MySqlHelperUtil.ExecuteNonQuery(DbAccess.BelrariaConnString, CommandType.Text, "INSERT INTO `InvoiceSetting` (`ShopIdent`, `PlatformCode`, `PayeeAddress`,`PayeeName`, `PayeeOperator`, `PayeeRegisterNo`, `CreateDate`, `LastModify`,`InvoiceShopIdent`) VALUES (@ShopIdent, @PlatformCode, @PayeeAddress,@PayeeName, @PayeeOperator, @PayeeRegisterNo, @CreateDate, @LastModify,@InvoiceShopIdent)", parameters);
             }
             catch (Exception ex)
             {

@@ -68,8 +68,7 @@ namespace Zenmetra.DAL
                 {
                     // The scalar from the IsReader column is turned into a bool by
                     // Convert.ToBoolean.
-                    var flag = Convert.ToBoolean(MySqlHelperUtil.ExecuteScalar(DbAccess.BelrariaConnString, CommandType.Text, strSql.ToString(), parameters));
-                    return flag;
+                    return Convert.ToBoolean(MySqlHelperUtil.ExecuteScalar(DbAccess.BelrariaConnString, CommandType.Text, strSql.ToString(), parameters));
                 }
             }
             catch(Exception e)

@@ -1555,7 +1555,7 @@ LEFT JOIN mergedtrade B ON A.MergedId = B.MergedId ";
 
                                 if (dictTrades.ContainsKey(tid))
                                 {
-                                    if (dictTrades[tid].StateInt != 5 && dictTrades[tid].StateInt != 105)
+                                    if (dictTrades[tid].StateInt != (int)EnumTradeStatus.Completed && dictTrades[tid].StateInt != 105)
                                     {
                                         isAllTidSucc = false;
                                         

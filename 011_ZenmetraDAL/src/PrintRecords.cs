@@ -134,8 +134,7 @@ namespace Zenmetra.DAL
             StringBuilder strSql = new StringBuilder();
             strSql.Append("delete from printrecords ");
             strSql.Append(" where CreateTime<'"+CreateTime.ToString("yyyy-MM-dd HH:mm:ss")+"'");
-            int rows = MySqlHelperUtil.ExecuteNonQuery(DbAccess.RegionConnString,CommandType.Text, strSql.ToString());
-            return rows;
+            return MySqlHelperUtil.ExecuteNonQuery(DbAccess.RegionConnString,CommandType.Text, strSql.ToString());
             
         }
 

@@ -28,8 +28,8 @@ namespace Zenmetra.DAL
                     new MySqlParameter("@ShopType", MySqlDbType.String,0),
                     new MySqlParameter("@ShopIdent", MySqlDbType.String,0)
             };
-            parameters[0].Value = (object)shopType;
-            parameters[1].Value = (object)shopIdent;
+            parameters[0].Value = shopType;
+            parameters[1].Value = shopIdent;
             return MySqlHelperUtil.Exists(DbAccess.BelrariaConnString, CommandType.Text, sb.ToString(), parameters);
         }
 
@@ -73,35 +73,35 @@ namespace Zenmetra.DAL
                                                 new MySqlParameter("@SellerIdV2", MySqlDbType.Int64),
                                                 new MySqlParameter("@CustomerCode", MySqlDbType.String)};
                 int index = 0;
-                parameters[index++].Value = (object)model.ShopType;
-                parameters[index++].Value = (object)model.ShopIdent;
-                parameters[index++].Value = (object)(model.ShopName ?? "");
-                parameters[index++].Value = (object)(model.ShopUrl ?? "");
-                parameters[index++].Value = (object)(model.ShopState ?? "");
-                parameters[index++].Value = (object)(model.ShopCity ?? "");
-                parameters[index++].Value = (object)(model.ShopDistrict ?? "");
-                parameters[index++].Value = (object)(model.ShopAddress ?? "");
-                parameters[index++].Value = (object)(model.SenderName ?? "");
-                parameters[index++].Value = (object)(model.SenderMobile ?? "");
-                parameters[index++].Value = (object)(model.SenderPhone ?? "");
-                parameters[index++].Value = (object)(model.SenderZip ?? "");
+                parameters[index++].Value = model.ShopType;
+                parameters[index++].Value = model.ShopIdent;
+                parameters[index++].Value = model.ShopName ?? "";
+                parameters[index++].Value = model.ShopUrl ?? "";
+                parameters[index++].Value = model.ShopState ?? "";
+                parameters[index++].Value = model.ShopCity ?? "";
+                parameters[index++].Value = model.ShopDistrict ?? "";
+                parameters[index++].Value = model.ShopAddress ?? "";
+                parameters[index++].Value = model.SenderName ?? "";
+                parameters[index++].Value = model.SenderMobile ?? "";
+                parameters[index++].Value = model.SenderPhone ?? "";
+                parameters[index++].Value = model.SenderZip ?? "";
                 parameters[index++].Value = (object)(model.ApiLicence ?? "");
-                parameters[index++].Value = (object)(model.FilterWords ?? "");
-                parameters[index++].Value = (object)model.FilterOrderTaker;
-                parameters[index++].Value = (object)(model.OrderTakerPrefix ?? "");
-                parameters[index++].Value = (object)(model.OrderTakerSuffix ?? "");
-                parameters[index++].Value = (object)model.LastDownloadTrade;
-                parameters[index++].Value = (object)model.LastDownloadGoods;
-                parameters[index++].Value = (object)model.RefreshTime;
-                parameters[index++].Value = (object)(model.ShopCategory ?? "");
-                parameters[index++].Value = (object)model.CreateTime;
-                parameters[index++].Value = (object)model.SellerId;
-                parameters[index++].Value = (object)model.QRCodeUrl;
-                parameters[index++].Value = (object)model.IsDeleted;
-                parameters[index++].Value = (object)model.SessionId;
-                parameters[index++].Value = (object)model.OrderByNo;
-                parameters[index++].Value = (object)model.SellerIdV2;
-                parameters[index++].Value = (object)model.CustomerCode;
+                parameters[index++].Value = model.FilterWords ?? "";
+                parameters[index++].Value = model.FilterOrderTaker;
+                parameters[index++].Value = model.OrderTakerPrefix ?? "";
+                parameters[index++].Value = model.OrderTakerSuffix ?? "";
+                parameters[index++].Value = model.LastDownloadTrade;
+                parameters[index++].Value = model.LastDownloadGoods;
+                parameters[index++].Value = model.RefreshTime;
+                parameters[index++].Value = model.ShopCategory ?? "";
+                parameters[index++].Value = model.CreateTime;
+                parameters[index++].Value = model.SellerId;
+                parameters[index++].Value = model.QRCodeUrl;
+                parameters[index++].Value = model.IsDeleted;
+                parameters[index++].Value = model.SessionId;
+                parameters[index++].Value = model.OrderByNo;
+                parameters[index++].Value = model.SellerIdV2;
+                parameters[index++].Value = model.CustomerCode;
                 try
                 {
                     sb.Append(";");
@@ -186,36 +186,36 @@ namespace Zenmetra.DAL
             new MySqlParameter("@CustomerCode", MySqlDbType.String),
             new MySqlParameter("@ShopId", MySqlDbType.Int64)};
             int index = 0;
-            parameters[index++].Value = (object)model.ShopType;
-            parameters[index++].Value = (object)model.ShopIdent;
-            parameters[index++].Value = (object)(model.ShopName ?? "");
-            parameters[index++].Value = (object)(model.ShopUrl ?? "");
-            parameters[index++].Value = (object)(model.ShopState ?? "");
-            parameters[index++].Value = (object)(model.ShopCity ?? "");
-            parameters[index++].Value = (object)(model.ShopDistrict ?? "");
-            parameters[index++].Value = (object)(model.ShopAddress ?? "");
-            parameters[index++].Value = (object)(model.SenderName ?? "");
-            parameters[index++].Value = (object)(model.SenderMobile ?? "");
-            parameters[index++].Value = (object)(model.SenderPhone ?? "");
-            parameters[index++].Value = (object)(model.SenderZip ?? "");
+            parameters[index++].Value = model.ShopType;
+            parameters[index++].Value = model.ShopIdent;
+            parameters[index++].Value = model.ShopName ?? "";
+            parameters[index++].Value = model.ShopUrl ?? "";
+            parameters[index++].Value = model.ShopState ?? "";
+            parameters[index++].Value = model.ShopCity ?? "";
+            parameters[index++].Value = model.ShopDistrict ?? "";
+            parameters[index++].Value = model.ShopAddress ?? "";
+            parameters[index++].Value = model.SenderName ?? "";
+            parameters[index++].Value = model.SenderMobile ?? "";
+            parameters[index++].Value = model.SenderPhone ?? "";
+            parameters[index++].Value = model.SenderZip ?? "";
             parameters[index++].Value = (object)model.ApiLicence;
-            parameters[index++].Value = (object)(model.FilterWords ?? "");
-            parameters[index++].Value = (object)model.FilterOrderTaker;
-            parameters[index++].Value = (object)(model.OrderTakerPrefix ?? "");
-            parameters[index++].Value = (object)(model.OrderTakerSuffix ?? "");
-            parameters[index++].Value = (object)model.LastDownloadTrade;
-            parameters[index++].Value = (object)model.LastDownloadGoods;
-            parameters[index++].Value = (object)model.RefreshTime;
-            parameters[index++].Value = (object)model.ShopCategory;
-            parameters[index++].Value = (object)model.CreateTime;
-            parameters[index++].Value = (object)model.SellerId;
-            parameters[index++].Value = (object)model.QRCodeUrl;
-            parameters[index++].Value = (object)model.IsDeleted;
-            parameters[index++].Value = (object)model.SessionId;
-            parameters[index++].Value = (object)model.OrderByNo;
-            parameters[index++].Value = (object)model.SellerIdV2;
-            parameters[index++].Value = (object)model.CustomerCode;
-            parameters[index++].Value = (object)model.ShopId;
+            parameters[index++].Value = model.FilterWords ?? "";
+            parameters[index++].Value = model.FilterOrderTaker;
+            parameters[index++].Value = model.OrderTakerPrefix ?? "";
+            parameters[index++].Value = model.OrderTakerSuffix ?? "";
+            parameters[index++].Value = model.LastDownloadTrade;
+            parameters[index++].Value = model.LastDownloadGoods;
+            parameters[index++].Value = model.RefreshTime;
+            parameters[index++].Value = model.ShopCategory;
+            parameters[index++].Value = model.CreateTime;
+            parameters[index++].Value = model.SellerId;
+            parameters[index++].Value = model.QRCodeUrl;
+            parameters[index++].Value = model.IsDeleted;
+            parameters[index++].Value = model.SessionId;
+            parameters[index++].Value = model.OrderByNo;
+            parameters[index++].Value = model.SellerIdV2;
+            parameters[index++].Value = model.CustomerCode;
+            parameters[index++].Value = model.ShopId;
             using (MySqlWriteLock mySqlWriteLock = DbAccess.GetMySqlWriteLock_MainDB())
                 MySqlHelperUtil.ExecuteNonQuery(DbAccess.BelrariaConnString, CommandType.Text, sb.ToString(), parameters);
         }
@@ -231,8 +231,8 @@ namespace Zenmetra.DAL
                     new MySqlParameter("@ShopId", MySqlDbType.Int64)
             };
             int index = 0;
-            parameters[index++].Value = (object)model.LastDownloadTrade;
-            parameters[index++].Value = (object)model.ShopId;
+            parameters[index++].Value = model.LastDownloadTrade;
+            parameters[index++].Value = model.ShopId;
             using (MySqlWriteLock mySqlWriteLock = DbAccess.GetMySqlWriteLock_MainDB())
                 MySqlHelperUtil.ExecuteNonQuery(DbAccess.BelrariaConnString, CommandType.Text, sb.ToString(), parameters);
         }
@@ -243,7 +243,7 @@ namespace Zenmetra.DAL
             MySqlParameter[] parameters = new MySqlParameter[] {
                     new MySqlParameter("@ShopId", MySqlDbType.Int64)
             };
-            parameters[0].Value = (object)shopId;
+            parameters[0].Value = shopId;
             using (MySqlWriteLock mySqlWriteLock = DbAccess.GetMySqlWriteLock_MainDB())
                 MySqlHelperUtil.ExecuteNonQuery(DbAccess.BelrariaConnString, CommandType.Text, cmdText, parameters);
         }
@@ -254,7 +254,7 @@ namespace Zenmetra.DAL
             MySqlParameter[] parameters = new MySqlParameter[] {
                     new MySqlParameter("@ShopId", MySqlDbType.Int64)
             };
-            parameters[0].Value = (object)shopId;
+            parameters[0].Value = shopId;
             using (MySqlWriteLock mySqlWriteLock = DbAccess.GetMySqlWriteLock_MainDB())
                 MySqlHelperUtil.ExecuteNonQuery(DbAccess.BelrariaConnString, CommandType.Text, cmdText, parameters);
         }
@@ -265,7 +265,7 @@ namespace Zenmetra.DAL
             MySqlParameter[] parameters = new MySqlParameter[] {
                     new MySqlParameter("@ShopId", MySqlDbType.Int64)
             };
-            parameters[0].Value = (object)shopId;
+            parameters[0].Value = shopId;
             using (MySqlWriteLock mySqlWriteLock = DbAccess.GetMySqlWriteLock_MainDB())
                 MySqlHelperUtil.ExecuteNonQuery(DbAccess.BelrariaConnString, CommandType.Text, cmdText, parameters);
         }
@@ -277,8 +277,8 @@ namespace Zenmetra.DAL
             new MySqlParameter("@ShopType", MySqlDbType.String,0),
             new MySqlParameter("@ShopIdent", MySqlDbType.String,0)
             };
-            parameters[0].Value = (object)shopType;
-            parameters[1].Value = (object)shopIdent;
+            parameters[0].Value = shopType;
+            parameters[1].Value = shopIdent;
             try
             {
                 string cmdText = "SELECT ShopId,ShopType,ShopIdent,ShopName,ShopUrl,ShopState,ShopCity,ShopDistrict,ShopAddress,SenderName,SenderMobile,SenderPhone,SenderZip,ApiLicence,FilterWords,FilterOrderTaker,OrderTakerPrefix,OrderTakerSuffix,LastDownloadTrade,`LastDownloadGoods`,`RefreshTime`,`ShopCategory`,`CreateTime`,`SellerId`,`QRCodeUrl`,`IsDeleted`,`SessionId`,`OrderByNo`,`SellerIdV2`,`CustomerCode`  FROM `Shop` WHERE `ShopType` = @ShopType AND `ShopIdent` = @ShopIdent";
@@ -335,7 +335,7 @@ namespace Zenmetra.DAL
             ShopInfo shopInfo = null;
             MySqlParameter[] parameters = new MySqlParameter[]{
                     new MySqlParameter("@ShopType", MySqlDbType.String,0)};
-            parameters[0].Value = (object)shopType;
+            parameters[0].Value = shopType;
             try
             {
                 string cmdText = "SELECT ShopId,ShopType,ShopIdent,ShopName,ShopUrl,ShopState,ShopCity,ShopDistrict,ShopAddress,SenderName,SenderMobile,SenderPhone,SenderZip,ApiLicence,FilterWords,FilterOrderTaker,OrderTakerPrefix,OrderTakerSuffix,LastDownloadTrade,`LastDownloadGoods`,`RefreshTime`,`ShopCategory`,`CreateTime`,`SellerId`,`QRCodeUrl`,`IsDeleted`,`SessionId`,`OrderByNo`,`SellerIdV2`,`CustomerCode` FROM `Shop` WHERE `ShopType` = @ShopType";
@@ -395,7 +395,7 @@ namespace Zenmetra.DAL
             MySqlParameter[] parameters = new MySqlParameter[] {
                 new MySqlParameter("@ShopId", MySqlDbType.Int64)
             };
-            parameters[0].Value = (object)ShopId;
+            parameters[0].Value = ShopId;
             ShopInfo shopInfo = new ShopInfo();
             DataSet dataSet = MySqlHelperUtil.ExecuteDataset(DbAccess.BelrariaConnString, CommandType.Text, sb.ToString(), parameters);
             if (dataSet.Tables[0].Rows.Count > 0)
@@ -471,8 +471,8 @@ namespace Zenmetra.DAL
                     new MySqlParameter("@OrderByNo", MySqlDbType.Int16),
                     new MySqlParameter("@ShopId", MySqlDbType.Int32)
             };
-            parameters[0].Value = (object)model.OrderByNo;
-            parameters[1].Value = (object)model.ShopId;
+            parameters[0].Value = model.OrderByNo;
+            parameters[1].Value = model.ShopId;
             using (MySqlWriteLock mySqlWriteLock = DbAccess.GetMySqlWriteLock_MainDB())
                 return MySqlHelperUtil.ExecuteNonQuery(DbAccess.BelrariaConnString, CommandType.Text, sb.ToString(), parameters) > 0;
         }

@@ -252,8 +252,7 @@ namespace Zenmetra.DAL
             StringBuilder strSql = new StringBuilder();
             strSql.Append("delete from smartwltrades ");
             strSql.Append(" where IsSubmit=1");
-            int rows = MySqlHelperUtil.ExecuteNonQuery(DbAccess.BelrariaConnString, CommandType.Text, strSql.ToString());
-            return rows;
+            return MySqlHelperUtil.ExecuteNonQuery(DbAccess.BelrariaConnString, CommandType.Text, strSql.ToString());
         }
 
         /// <summary>

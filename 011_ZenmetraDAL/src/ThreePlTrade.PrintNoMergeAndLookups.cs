@@ -253,7 +253,7 @@ namespace Zenmetra.DAL
                     if (dr.Read())
                     {
                         model = new ThreePlTradeInfo();
-                        model.TradeNo = (long)(int)tradeId;
+                        model.TradeNo = (int)tradeId;
                         model.TradeNo = MySqlHelperUtil.GetInt64(dr, "TradeNo");
                         model.BuyerRemark = MySqlHelperUtil.GetString(dr, "BuyerRemark");
                         model.SellerRemark = MySqlHelperUtil.GetString(dr, "SellerRemark");

@@ -257,7 +257,7 @@ namespace Zenmetra.Service
         {
             // The epoch is taken as UTC and shifted by the current local offset. At UTC+8 the base
             // is 08:00 local on the epoch day, and 3600 seconds gives 09:00.
-            return TimeZone.CurrentTimeZone.ToLocalTime(new DateTime(1970, 1, 1)).AddSeconds((long)seconds);
+            return TimeZone.CurrentTimeZone.ToLocalTime(new DateTime(1970, 1, 1)).AddSeconds(seconds);
         }
         /// <summary>
         /// 将DateTime转为uinx时间戳(秒)

@@ -34,7 +34,7 @@ namespace Zenmetra.Utility
         /// <param name="cmdType">Sql语句类型</param>
         /// <param name="cmdText">Sql语句</param>
         public static int ExecuteNonQuery(string connString, CommandType cmdType, string cmdText) {
-            return ExecuteNonQuery(connString, cmdType, cmdText, (MySqlParameter[])null);
+            return ExecuteNonQuery(connString, cmdType, cmdText, null);
         }
 
         /// <summary> 
@@ -44,7 +44,7 @@ namespace Zenmetra.Utility
         /// <param name="cmdType">Sql语句类型</param>
         /// <param name="cmdText">Sql语句</param>
         public static int ExecuteNonQuery(MySqlConnection conn, CommandType cmdType, string cmdText) {
-            return ExecuteNonQuery(conn, cmdType, cmdText, (MySqlParameter[])null);
+            return ExecuteNonQuery(conn, cmdType, cmdText, null);
         }
 
         /// <summary> 
@@ -54,7 +54,7 @@ namespace Zenmetra.Utility
         /// <param name="cmdType">Sql语句类型</param>
         /// <param name="cmdText">Sql语句</param>
         public static int ExecuteNonQuery(MySqlTransaction trans, CommandType cmdType, string cmdText) {
-            return ExecuteNonQuery(trans, cmdType, cmdText, (MySqlParameter[])null);
+            return ExecuteNonQuery(trans, cmdType, cmdText, null);
         }
 
         /// <summary>
@@ -269,7 +269,7 @@ namespace Zenmetra.Utility
         /// <param name="commandText">Sql语句</param>
         public static MySqlDataReader ExecuteReader(string connectionString, CommandType commandType, string commandText)
         {
-            return ExecuteReader(connectionString, commandType, commandText, (MySqlParameter[])null);
+            return ExecuteReader(connectionString, commandType, commandText, null);
         }
 
         /// <summary>
@@ -362,7 +362,7 @@ namespace Zenmetra.Utility
         /// <param name="commandText">Sql语句</param>
         public static DataSet ExecuteDataset(string connectionString, CommandType commandType, string commandText)
         {
-            return ExecuteDataset(connectionString, commandType, commandText, (MySqlParameter[])null);
+            return ExecuteDataset(connectionString, commandType, commandText, null);
         }
 
         /// <summary>
@@ -391,7 +391,7 @@ namespace Zenmetra.Utility
         /// <param name="commandText">Sql语句</param>
         public static DataSet ExecuteDataset(MySqlConnection connection, CommandType commandType, string commandText)
         {
-            return ExecuteDataset(connection, commandType, commandText, (MySqlParameter[])null);
+            return ExecuteDataset(connection, commandType, commandText, null);
         }
 
         /// <summary>
@@ -433,7 +433,7 @@ namespace Zenmetra.Utility
         /// <param name="commandText">Sql语句</param>
         public static DataTable ExecuteDataTable(string connectionString, CommandType commandType, string commandText)
         {
-            return ExecuteDataTable(connectionString, commandType, commandText, (MySqlParameter[])null);
+            return ExecuteDataTable(connectionString, commandType, commandText, null);
         }
 
         /// <summary>
@@ -460,7 +460,7 @@ namespace Zenmetra.Utility
         /// <param name="commandText">Sql语句</param>
         public static DataTable ExecuteDataTable(MySqlConnection connection, CommandType commandType, string commandText)
         {
-            return ExecuteDataTable(connection, commandType, commandText, (MySqlParameter[])null);
+            return ExecuteDataTable(connection, commandType, commandText, null);
         }
 
         /// <summary>
@@ -498,7 +498,7 @@ namespace Zenmetra.Utility
         /// <param name="cmdText">Sql语句</param>
         public static object ExecuteScalar(string connString, CommandType cmdType, string cmdText)
         {
-            return ExecuteScalar(connString, cmdType, cmdText, (MySqlParameter[])null);
+            return ExecuteScalar(connString, cmdType, cmdText, null);
         }
 
         /// <summary>
@@ -574,7 +574,7 @@ namespace Zenmetra.Utility
         /// <param name="cmdText">Sql语句</param>
         public static object ExecuteScalar(MySqlConnection conn, CommandType cmdType, string cmdText)
         {
-            return ExecuteScalar(conn, cmdType, cmdText, (MySqlParameter[])null);
+            return ExecuteScalar(conn, cmdType, cmdText, null);
         }
 
         /// <summary>

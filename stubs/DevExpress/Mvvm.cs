@@ -69,7 +69,7 @@ namespace DevExpress.Mvvm
         public DelegateCommand(Action executeMethod) : this(executeMethod, null) { }
 
         public DelegateCommand(Action executeMethod, Func<bool> canExecuteMethod)
-            : base(p => executeMethod(), canExecuteMethod == null ? (Func<object, bool>)null : p => canExecuteMethod())
+            : base(p => executeMethod(), canExecuteMethod == null ? null : p => canExecuteMethod())
         {
         }
     }

@@ -10,7 +10,7 @@ using Xunit;
 using Zenmetra.Models;
 using Zenmetra.ViewModels;
 
-// Getting orders in (#20), under Mono against the local MariaDB, without windows: each platform's download
+// Getting orders in, under Mono against the local MariaDB, without windows: each platform's download
 // job as the shop list builds it after its dialog, run while the vendor's and the marketplaces' servers
 // refuse; the saving side of a job handed a platform trade as its fetch would hand it over; search by
 // number, reload and the batch refresh through their view models; the fixed-layout .xls import and the
