@@ -343,7 +343,7 @@ namespace DalvaVio
 
             //拼待签名字符串
             string strSignIn = "";
-            string strTmp2 = "";
+            string previousKey = "";
             foreach (FormField ffdScan in param)
             {
                 if (ffdScan.GetType() == typeof(FileField))
@@ -356,9 +356,9 @@ namespace DalvaVio
                 // A repeated key writes its name once and then each of its values. For example,
                 // a=1, b=2, b=3 gives "a1b23". File fields never reach this point, so they are not
                 // signed.
-                if (!strTmp2.Equals(strTmp))
+                if (!previousKey.Equals(strTmp))
                 {
-                    strTmp2 = strTmp;
+                    previousKey = strTmp;
                     strSignIn += strTmp;
                     strSignIn += ffdScan.getValue();
                 }

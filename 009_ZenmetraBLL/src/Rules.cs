@@ -58,9 +58,9 @@ namespace Zenmetra.BLL
     /// <summary>
     /// 规则已经存在返回当前结果
     /// </summary>
-    public bool Exsist(RulesInfo model, out RulesInfo model1)
+    public bool Exsist(RulesInfo model, out RulesInfo existingRule)
     {
-      return dal.Exsist(model, out model1);
+      return dal.Exsist(model, out existingRule);
     }
 
     /// <summary>

@@ -858,12 +858,12 @@ namespace Zenmetra.DAL
                     else if (gcmodel.Filed.Equals("MemberOrderNum"))
                     {
                         strList = gcmodel.Val.Split('$');
-                        string[] _temp = strList[0].Split('|');
-                        strSql.Append(" and B.`" + gcmodel.Filed + "` " + ComparisonOperator(_temp[0]) + " " + AddConditionParameter(parameters, _temp[1]));
+                        string[] firstCondition = strList[0].Split('|');
+                        strSql.Append(" and B.`" + gcmodel.Filed + "` " + ComparisonOperator(firstCondition[0]) + " " + AddConditionParameter(parameters, firstCondition[1]));
                         if (strList.Length == 2)
                         {
-                            string[] _temp1 = strList[1].Split('|');
-                            strSql.Append(" and B.`" + gcmodel.Filed + "` " + ComparisonOperator(_temp1[0]) + " " + AddConditionParameter(parameters, _temp1[1]));
+                            string[] secondCondition = strList[1].Split('|');
+                            strSql.Append(" and B.`" + gcmodel.Filed + "` " + ComparisonOperator(secondCondition[0]) + " " + AddConditionParameter(parameters, secondCondition[1]));
                         }
                     }
                     else

@@ -284,11 +284,11 @@ namespace Zenmetra.DAL
         /// 根据省市查询默认规则
         /// </summary>
         /// <param name="model"></param>
-        /// <param name="model1"></param>
+        /// <param name="existingRule"></param>
         /// <returns></returns>
-        public bool Exsist(RulesInfo model, out RulesInfo model1)
+        public bool Exsist(RulesInfo model, out RulesInfo existingRule)
         {
-            model1 = null;
+            existingRule = null;
             // Only live rules count, and the one with the lowest ID is taken as the region's
             // default.
             string strSql = "Select * from Rules where `ProvinceName` = @ProvinceName and `CityName` = @CityName and `AreaName` = @AreaName and `DeleteStatus` = 0 order by ID ASC Limit 1";
@@ -306,18 +306,18 @@ namespace Zenmetra.DAL
                 {
                     if (reader.Read())
                     {
-                        model1 = new RulesInfo();
-                        model1.ID = MySqlHelperUtil.GetInt(reader, "ID");
+                        existingRule = new RulesInfo();
+                        existingRule.ID = MySqlHelperUtil.GetInt(reader, "ID");
                         // Region fields are copied from the input, not read back; Priority is
                         // never read here and keeps its default.
-                        model1.ProvinceName = model.ProvinceName;
-                        model1.CityName = model.CityName;
-                        model1.AreaName = model.AreaName;
-                        model1.FormName = MySqlHelperUtil.GetString(reader, "FormName");
-                        model1.NoSendAdd = MySqlHelperUtil.GetString(reader, "NoSendAdd");
+                        existingRule.ProvinceName = model.ProvinceName;
+                        existingRule.CityName = model.CityName;
+                        existingRule.AreaName = model.AreaName;
+                        existingRule.FormName = MySqlHelperUtil.GetString(reader, "FormName");
+                        existingRule.NoSendAdd = MySqlHelperUtil.GetString(reader, "NoSendAdd");
                         // The WHERE clause only admits rows with DeleteStatus 0, so this matches
                         // the row.
-                        model1.DeleteStatus = 0;
+                        existingRule.DeleteStatus = 0;
                         return true;
                     }
                     reader.Close();
@@ -329,8 +329,8 @@ namespace Zenmetra.DAL
             {
                 Logger.Error(ex.ToString());
             }
-            // On failure this returns true with model1 still null, so callers must null-check
-            // model1 rather than trust the result.
+            // On failure this returns true with existingRule still null, so callers must null-check
+            // existingRule rather than trust the result.
             return true;
         }
         /// <summary>

@@ -47,10 +47,10 @@ namespace Zenmetra.DAL
                     
                     if (dt.Rows.Count > 0 && smsType != SMSType.All)
                     {
-                        string sql2 = string.Format(
+                        string sqlSentSms = string.Format(
                             "SELECT A.`ShopId`, A.`TradeNo`, A.`SendId` FROM `SMSentTrade` A INNER JOIN `SMSent` B ON A.`SendId` = B.`SendId` WHERE B.`Type` = {0}",
                             (byte)smsType);
-                        distinctDt = MySqlHelperUtil.ExecuteDataTable(conn, CommandType.Text, sql2);
+                        distinctDt = MySqlHelperUtil.ExecuteDataTable(conn, CommandType.Text, sqlSentSms);
                     }
                     #endregion
                 }

@@ -103,10 +103,10 @@ namespace Zenmetra.DAL
         {
             //获取七天内的记录包括已关闭、已拦截
             string Format = "yyyy-MM-dd HH:mm:ss";
-            DateTime d2 = DateTime.Now;
+            DateTime startDate = DateTime.Now;
             
-            d2 = d2.AddDays(-7);
-            string startTime = d2.ToString(Format);            
+            startDate = startDate.AddDays(-7);
+            string startTime = startDate.ToString(Format);            
             string strSql = string.Format("select count(0) from threepltrade where createTime>='{0}' and PrintNo<>''", startTime);
             return MySqlHelperUtil.Exists(DbAccess.BelrariaConnString, CommandType.Text, strSql);
         }

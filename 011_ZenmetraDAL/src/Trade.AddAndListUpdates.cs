@@ -270,9 +270,9 @@ namespace Zenmetra.DAL
                                     trade.TradeId = insertTradeRS;
                                     foreach (var order in trade.Orders)
                                     {
-                                        var order0 = new Order();
+                                        var orderDal = new Order();
                                         order.TradeId = insertTradeRS;
-                                        order0.Add(order, trans);
+                                        orderDal.Add(order, trans);
                                     }
                                 }
 

@@ -179,15 +179,15 @@ namespace Zenmetra.DAL
 
                     if (isContainOrders)
                     {
-                        var sql2 = string.Format("SELECT O.* FROM `Order` O INNER JOIN ({0}) T2 ON T2.`TradeId` = O.`TradeId`", sqlTrade);
-                        orders = MySqlHelperUtil.ExecuteDataTable(conn, CommandType.Text, sql2);
+                        var sqlOrders = string.Format("SELECT O.* FROM `Order` O INNER JOIN ({0}) T2 ON T2.`TradeId` = O.`TradeId`", sqlTrade);
+                        orders = MySqlHelperUtil.ExecuteDataTable(conn, CommandType.Text, sqlOrders);
                         orders.TableName = "Order";
                     }
 
                     if (trade.Rows.Count > 0 && smsType != SMSType.Null)
                     {
-                        var sql3 = string.Format("SELECT A.`ShopId`, A.`TradeNo`, A.`SendId` FROM `SMSentTrade` A INNER JOIN `SMSent` B ON A.`SendId` = B.`SendId` WHERE B.`Type` = {0}", (byte)smsType);
-                        d_sent = MySqlHelperUtil.ExecuteDataTable(conn, CommandType.Text, sql3);
+                        var sqlSentSms = string.Format("SELECT A.`ShopId`, A.`TradeNo`, A.`SendId` FROM `SMSentTrade` A INNER JOIN `SMSent` B ON A.`SendId` = B.`SendId` WHERE B.`Type` = {0}", (byte)smsType);
+                        d_sent = MySqlHelperUtil.ExecuteDataTable(conn, CommandType.Text, sqlSentSms);
                     }
 
                     conn.Close();
@@ -440,8 +440,8 @@ namespace Zenmetra.DAL
 
                     if (t.Rows.Count > 0 && smsType != SMSType.Null)
                     {
-                        var sql3 = string.Format("SELECT A.`ShopId`, A.`TradeNo`, A.`SendId` FROM `SMSentTrade` A INNER JOIN `SMSent` B ON A.`SendId` = B.`SendId` WHERE B.`Type` = {0}", (byte)smsType);
-                        d_sent = MySqlHelperUtil.ExecuteDataTable(conn, CommandType.Text, sql3);
+                        var sqlSentSms = string.Format("SELECT A.`ShopId`, A.`TradeNo`, A.`SendId` FROM `SMSentTrade` A INNER JOIN `SMSent` B ON A.`SendId` = B.`SendId` WHERE B.`Type` = {0}", (byte)smsType);
+                        d_sent = MySqlHelperUtil.ExecuteDataTable(conn, CommandType.Text, sqlSentSms);
                     }
                 }
                 if (t.Rows.Count > 0 && smsType != SMSType.Null && d_sent.Rows.Count > 0)

@@ -111,7 +111,7 @@ namespace Zenmetra.DAL
             builder.Append(" where TradeId=@TradeId ");
             // The order here is the binding order used by the assignments below. TradeId is last
             // because its placeholder sits in the WHERE clause after all SET items.
-            MySqlParameter[] paramArray1 = new MySqlParameter[] { 
+            MySqlParameter[] parameters = new MySqlParameter[] { 
                 new MySqlParameter("@TradeNo", MySqlDbType.String, 100), new MySqlParameter("@ShopType", MySqlDbType.String, 30), new MySqlParameter("@ShopIdent", MySqlDbType.String, 0xff), new MySqlParameter("@BuyerIdent", MySqlDbType.String, 50), new MySqlParameter("@BuyerName", MySqlDbType.String, 50), new MySqlParameter("@BuyerRemark", MySqlDbType.String, 0), new MySqlParameter("@ReceiverState", MySqlDbType.String), new MySqlParameter("@ReceiverCity", MySqlDbType.String), new MySqlParameter("@ReceiverDistrict", MySqlDbType.String), new MySqlParameter("@ReceiverAddress", MySqlDbType.String, 0xff), new MySqlParameter("@ReceiverMobile", MySqlDbType.String, 0xff), new MySqlParameter("@ReceiverName", MySqlDbType.String, 50), new MySqlParameter("@ReceiverPhone", MySqlDbType.String, 50), new MySqlParameter("@ReceiverZip", MySqlDbType.String, 50), new MySqlParameter("@ComboInfo", MySqlDbType.String, 0xff), new MySqlParameter("@SellerFlag", MySqlDbType.Int64, 4), 
                 new MySqlParameter("@SellerRemark", MySqlDbType.String, 0), new MySqlParameter("@TradeRemark", MySqlDbType.String, 0), new MySqlParameter("@State", MySqlDbType.String, 50), new MySqlParameter("@StateDesc", MySqlDbType.String, 0xff), new MySqlParameter("@Type", MySqlDbType.String, 50), new MySqlParameter("@TypeDesc", MySqlDbType.String, 100), new MySqlParameter("@CreateTime", MySqlDbType.Datetime), new MySqlParameter("@LastUpdateTime", MySqlDbType.Datetime), new MySqlParameter("@EndTime", MySqlDbType.Datetime), new MySqlParameter("@PayTime", MySqlDbType.Datetime), new MySqlParameter("@ConsignTime", MySqlDbType.Datetime), new MySqlParameter("@InvoiceTitle", MySqlDbType.String, 0xff), new MySqlParameter("@InvoiceContent", MySqlDbType.String, 0), new MySqlParameter("@TransportType", MySqlDbType.String, 50), new MySqlParameter("@WuliuId", MySqlDbType.String, 50), 
                 new MySqlParameter("@DiscountFee", MySqlDbType.Double), new MySqlParameter("@PayFeePoint", MySqlDbType.Double), new MySqlParameter("@PayFeeTicket", MySqlDbType.Double), new MySqlParameter("@PayFeeTotal", MySqlDbType.Double), new MySqlParameter("@PostFee", MySqlDbType.Double), new MySqlParameter("@TotalCash", MySqlDbType.Double), new MySqlParameter("@SellerRecvRefund", MySqlDbType.Double), new MySqlParameter("@BuyerRecvRefund", MySqlDbType.Double), new MySqlParameter("@GoodsAmount", MySqlDbType.Int64, 4), new MySqlParameter("@PrintNo", MySqlDbType.String, 0xff), new MySqlParameter("@DlyBillStatus", MySqlDbType.Int64, 4), new MySqlParameter("@ShipBillStatus", MySqlDbType.Int64, 4), new MySqlParameter("@ShipStatus", MySqlDbType.Int64, 4), new MySqlParameter("@DlyCorpCode", MySqlDbType.String, 20), new MySqlParameter("@DlyCorp", MySqlDbType.String, 50), 
@@ -125,97 +125,97 @@ namespace Zenmetra.DAL
             // relative order. If only one of them changes, each later value binds to the wrong
             // placeholder.
             int num = 0;
-            paramArray1[num++].Value = model.TradeNo;
-            paramArray1[num++].Value = model.ShopType;
-            paramArray1[num++].Value = model.ShopIdent;
-            paramArray1[num++].Value = model.BuyerIdent;
-            paramArray1[num++].Value = model.BuyerName;
+            parameters[num++].Value = model.TradeNo;
+            parameters[num++].Value = model.ShopType;
+            parameters[num++].Value = model.ShopIdent;
+            parameters[num++].Value = model.BuyerIdent;
+            parameters[num++].Value = model.BuyerName;
             // Null strings from here on are stored as empty strings, not NULL. Some string fields
             // skip this and are passed as they are: TradeNo, ShopType, ShopIdent, BuyerIdent,
             // BuyerName, State, Memo1, Memo2 and CodStatus.
-            paramArray1[num++].Value = model.BuyerRemark ?? "";
-            paramArray1[num++].Value = model.ReceiverState ?? "";
-            paramArray1[num++].Value = model.ReceiverCity ?? "";
-            paramArray1[num++].Value = model.ReceiverDistrict ?? "";
-            paramArray1[num++].Value = model.ReceiverAddress ?? "";
-            paramArray1[num++].Value = model.ReceiverMobile ?? "";
-            paramArray1[num++].Value = model.ReceiverName ?? "";
-            paramArray1[num++].Value = model.ReceiverPhone ?? "";
-            paramArray1[num++].Value = model.ReceiverZip ?? "";
-            paramArray1[num++].Value = model.ComboInfo ?? "";
-            paramArray1[num++].Value = model.SellerFlag;
-            paramArray1[num++].Value = model.SellerRemark ?? "";
-            paramArray1[num++].Value = model.TradeRemark ?? "";
-            paramArray1[num++].Value = model.State;
-            paramArray1[num++].Value = model.StateDesc ?? "";
-            paramArray1[num++].Value = model.Type ?? "";
-            paramArray1[num++].Value = model.TypeDesc ?? "";
+            parameters[num++].Value = model.BuyerRemark ?? "";
+            parameters[num++].Value = model.ReceiverState ?? "";
+            parameters[num++].Value = model.ReceiverCity ?? "";
+            parameters[num++].Value = model.ReceiverDistrict ?? "";
+            parameters[num++].Value = model.ReceiverAddress ?? "";
+            parameters[num++].Value = model.ReceiverMobile ?? "";
+            parameters[num++].Value = model.ReceiverName ?? "";
+            parameters[num++].Value = model.ReceiverPhone ?? "";
+            parameters[num++].Value = model.ReceiverZip ?? "";
+            parameters[num++].Value = model.ComboInfo ?? "";
+            parameters[num++].Value = model.SellerFlag;
+            parameters[num++].Value = model.SellerRemark ?? "";
+            parameters[num++].Value = model.TradeRemark ?? "";
+            parameters[num++].Value = model.State;
+            parameters[num++].Value = model.StateDesc ?? "";
+            parameters[num++].Value = model.Type ?? "";
+            parameters[num++].Value = model.TypeDesc ?? "";
             // Date values are bound as DateTime with no null handling, so whatever the model holds
             // is written unchanged.
-            paramArray1[num++].Value = model.CreateTime;
-            paramArray1[num++].Value = model.LastUpdateTime;
-            paramArray1[num++].Value = model.EndTime;
-            paramArray1[num++].Value = model.PayTime;
-            paramArray1[num++].Value = model.ConsignTime;
-            paramArray1[num++].Value = model.InvoiceTitle ?? "";
-            paramArray1[num++].Value = model.InvoiceContent ?? "";
-            paramArray1[num++].Value = model.TransportType ?? "";
-            paramArray1[num++].Value = model.WuliuId ?? "";
-            paramArray1[num++].Value = model.DiscountFee;
-            paramArray1[num++].Value = model.PayFeePoint;
-            paramArray1[num++].Value = model.PayFeeTicket;
-            paramArray1[num++].Value = model.PayFeeTotal;
-            paramArray1[num++].Value = model.PostFee;
-            paramArray1[num++].Value = model.TotalCash;
-            paramArray1[num++].Value = model.SellerRecvRefund;
-            paramArray1[num++].Value = model.BuyerRecvRefund;
-            paramArray1[num++].Value = model.GoodsAmount;
-            paramArray1[num++].Value = model.PrintNo ?? "";
-            paramArray1[num++].Value = model.DlyBillStatus;
-            paramArray1[num++].Value = model.ShipBillStatus;
-            paramArray1[num++].Value = model.ShipStatus;
-            paramArray1[num++].Value = model.DlyCorpCode ?? "";
-            paramArray1[num++].Value = model.DlyCorp ?? "";
-            paramArray1[num++].Value = model.DlyBillNo ?? "";
-            paramArray1[num++].Value = model.MailnoPosition ?? "";
-            paramArray1[num++].Value = model.PackageCenterCode ?? "";
-            paramArray1[num++].Value = model.PackageCenterName ?? "";
-            paramArray1[num++].Value = model.RouteCode ?? "";
-            paramArray1[num++].Value = model.DlyForm ?? "";
-            paramArray1[num++].Value = model.ColorMark;
-            paramArray1[num++].Value = model.GoodsTitle ?? "";
-            paramArray1[num++].Value = model.OrderTaker ?? "";
-            paramArray1[num++].Value = model.Visible;
-            paramArray1[num++].Value = model.BuyerEmail ?? "";
-            paramArray1[num++].Value = model.GoodsMoney;
-            paramArray1[num++].Value = model.RefundStatus;
-            paramArray1[num++].Value = model.CodFee;
-            paramArray1[num++].Value = model.Memo1;
-            paramArray1[num++].Value = model.Memo2;
-            paramArray1[num++].Value = model.Source;
-            paramArray1[num++].Value = model.CodStatus;
-            paramArray1[num++].Value = model.CodId ?? "";
-            paramArray1[num++].Value = model.RegionId;
-            paramArray1[num++].Value = model.ShopId;
-            paramArray1[num++].Value = model.StateInt;
-            paramArray1[num++].Value = model.StepStatus;
-            paramArray1[num++].Value = model.AuditStatus;
-            paramArray1[num++].Value = model.DataJson ?? "";
-            paramArray1[num++].Value = model.MGJType ?? "";
-            paramArray1[num++].Value = model.IsNewAddr;
-            paramArray1[num++].Value = model.CodeTitle ?? "";
-            paramArray1[num++].Value = model.CodeValue ?? "";
-            paramArray1[num++].Value = model.IsSmart;
-            paramArray1[num++].Value = model.BuyerTaxNo ?? "";
+            parameters[num++].Value = model.CreateTime;
+            parameters[num++].Value = model.LastUpdateTime;
+            parameters[num++].Value = model.EndTime;
+            parameters[num++].Value = model.PayTime;
+            parameters[num++].Value = model.ConsignTime;
+            parameters[num++].Value = model.InvoiceTitle ?? "";
+            parameters[num++].Value = model.InvoiceContent ?? "";
+            parameters[num++].Value = model.TransportType ?? "";
+            parameters[num++].Value = model.WuliuId ?? "";
+            parameters[num++].Value = model.DiscountFee;
+            parameters[num++].Value = model.PayFeePoint;
+            parameters[num++].Value = model.PayFeeTicket;
+            parameters[num++].Value = model.PayFeeTotal;
+            parameters[num++].Value = model.PostFee;
+            parameters[num++].Value = model.TotalCash;
+            parameters[num++].Value = model.SellerRecvRefund;
+            parameters[num++].Value = model.BuyerRecvRefund;
+            parameters[num++].Value = model.GoodsAmount;
+            parameters[num++].Value = model.PrintNo ?? "";
+            parameters[num++].Value = model.DlyBillStatus;
+            parameters[num++].Value = model.ShipBillStatus;
+            parameters[num++].Value = model.ShipStatus;
+            parameters[num++].Value = model.DlyCorpCode ?? "";
+            parameters[num++].Value = model.DlyCorp ?? "";
+            parameters[num++].Value = model.DlyBillNo ?? "";
+            parameters[num++].Value = model.MailnoPosition ?? "";
+            parameters[num++].Value = model.PackageCenterCode ?? "";
+            parameters[num++].Value = model.PackageCenterName ?? "";
+            parameters[num++].Value = model.RouteCode ?? "";
+            parameters[num++].Value = model.DlyForm ?? "";
+            parameters[num++].Value = model.ColorMark;
+            parameters[num++].Value = model.GoodsTitle ?? "";
+            parameters[num++].Value = model.OrderTaker ?? "";
+            parameters[num++].Value = model.Visible;
+            parameters[num++].Value = model.BuyerEmail ?? "";
+            parameters[num++].Value = model.GoodsMoney;
+            parameters[num++].Value = model.RefundStatus;
+            parameters[num++].Value = model.CodFee;
+            parameters[num++].Value = model.Memo1;
+            parameters[num++].Value = model.Memo2;
+            parameters[num++].Value = model.Source;
+            parameters[num++].Value = model.CodStatus;
+            parameters[num++].Value = model.CodId ?? "";
+            parameters[num++].Value = model.RegionId;
+            parameters[num++].Value = model.ShopId;
+            parameters[num++].Value = model.StateInt;
+            parameters[num++].Value = model.StepStatus;
+            parameters[num++].Value = model.AuditStatus;
+            parameters[num++].Value = model.DataJson ?? "";
+            parameters[num++].Value = model.MGJType ?? "";
+            parameters[num++].Value = model.IsNewAddr;
+            parameters[num++].Value = model.CodeTitle ?? "";
+            parameters[num++].Value = model.CodeValue ?? "";
+            parameters[num++].Value = model.IsSmart;
+            parameters[num++].Value = model.BuyerTaxNo ?? "";
             // The key goes into the final slot, which matches @TradeId, the last entry in the
             // array.
-            paramArray1[num++].Value = model.TradeId;
+            parameters[num++].Value = model.TradeId;
             try
             {
                 // Returns true only when the helper reports more than zero affected rows. A
                 // TradeId that matches no row also gives false, the same result as a database
                 // error, so the caller cannot tell the two apart.
-                return (MySqlHelperUtil.ExecuteNonQuery(DbAccess.BelrariaConnString, CommandType.Text, builder.ToString(), paramArray1) > 0);
+                return (MySqlHelperUtil.ExecuteNonQuery(DbAccess.BelrariaConnString, CommandType.Text, builder.ToString(), parameters) > 0);
             }
             catch (Exception exception)
             {

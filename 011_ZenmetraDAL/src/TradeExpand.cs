@@ -56,7 +56,7 @@ namespace Zenmetra.DAL
             // The SQL is built before the lock is taken, so only the statement itself runs under
             // the shared main-database write lock. Disposal at the end of the using block releases
             // it even if the insert throws.
-            using (MySqlWriteLock lock2 = DbAccess.GetMySqlWriteLock_MainDB())
+            using (MySqlWriteLock writeLock = DbAccess.GetMySqlWriteLock_MainDB())
             {
                 MySqlHelperUtil.ExecuteNonQuery(DbAccess.BelrariaConnString, CommandType.Text, builder.ToString(), parameterValues);
             }
@@ -75,11 +75,11 @@ namespace Zenmetra.DAL
             // Content and the content into the WHERE clause.
             parameterValues[num++].Value = model.Content;
             parameterValues[num++].Value = model.TradeNo;
-            using (MySqlWriteLock lock2 = DbAccess.GetMySqlWriteLock_MainDB())
+            using (MySqlWriteLock writeLock = DbAccess.GetMySqlWriteLock_MainDB())
             {
-                int num2 = MySqlHelperUtil.ExecuteNonQuery(DbAccess.BelrariaConnString, CommandType.Text, builder.ToString(), parameterValues);
+                int rows = MySqlHelperUtil.ExecuteNonQuery(DbAccess.BelrariaConnString, CommandType.Text, builder.ToString(), parameterValues);
                 // False when no row has this trade number. Nothing is inserted in that case.
-                if (num2 > 0)
+                if (rows > 0)
                 {
                     return true;
                 }
@@ -94,7 +94,7 @@ namespace Zenmetra.DAL
             builder.Append(" where TradeNo=@TradeNo");
             MySqlParameter[] parameterValues = new MySqlParameter[] { new MySqlParameter("@TradeNo", MySqlDbType.String, 100) };
             parameterValues[0].Value = tradeNo;
-            using (MySqlWriteLock lock2 = DbAccess.GetMySqlWriteLock_MainDB())
+            using (MySqlWriteLock writeLock = DbAccess.GetMySqlWriteLock_MainDB())
             {
                 int num = MySqlHelperUtil.ExecuteNonQuery(DbAccess.BelrariaConnString, CommandType.Text, builder.ToString(), parameterValues);
                 // False when nothing was deleted, for example a trade number that is absent or

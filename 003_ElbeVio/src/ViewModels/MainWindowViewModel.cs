@@ -798,9 +798,9 @@ namespace ElbeVio.ViewModels
                 // processors are ignored.
                 ManagementObjectCollection cpuinfo = HardHelper.GetCPUInfo();
                 ManagementBaseObject info = null;
-                foreach (ManagementBaseObject info2 in cpuinfo)
+                foreach (ManagementBaseObject item in cpuinfo)
                 {
-                    info = info2;
+                    info = item;
                     break;
                 }
                 if (info == null) return new Tuple<int, string, string>(0, "", "没有找到cpu信息！");
@@ -867,9 +867,9 @@ namespace ElbeVio.ViewModels
                 // total in bytes.
                 ManagementObjectCollection memoryinfo = HardHelper.GetPhysicalMemory();
                 ManagementBaseObject info = null;
-                foreach (ManagementBaseObject info2 in memoryinfo)
+                foreach (ManagementBaseObject item in memoryinfo)
                 {
-                    info = info2;
+                    info = item;
                     break;
                 }
                 if (info == null) return new Tuple<int, string, string>(0, "", "没有找到内存信息！");
