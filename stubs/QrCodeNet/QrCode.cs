@@ -124,7 +124,7 @@ namespace Gma.QrCodeNet.Encoding.Windows.Render
         public void WriteToStream(BitMatrix matrix, ImageFormatEnum format, Stream stream, Point dpi)
         {
             BitmapEncoder encoder = format == ImageFormatEnum.PNG ? new PngBitmapEncoder() : format == ImageFormatEnum.JPEG ? new JpegBitmapEncoder()
-                : format == ImageFormatEnum.GIF ? new GifBitmapEncoder() : format == ImageFormatEnum.TIFF ? (BitmapEncoder)new TiffBitmapEncoder() : new BmpBitmapEncoder();
+                : format == ImageFormatEnum.GIF ? new GifBitmapEncoder() : format == ImageFormatEnum.TIFF ? new TiffBitmapEncoder() : new BmpBitmapEncoder();
             encoder.Frames.Add(BitmapFrame.Create(WriteToBitmapSource(matrix, dpi)));
             encoder.Save(stream);
         }
