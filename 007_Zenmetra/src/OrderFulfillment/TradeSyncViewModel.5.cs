@@ -67,7 +67,7 @@ namespace OrderFulfillment
         protected override void SaveCommandExecute(System.Windows.Window wd)
         {
             FillExportRows();
-            TradeManagement.TradeListViewModel.CloseWindow93(wd);
+            TradeManagement.TradeListViewModel.CloseWindow(wd);
         }
 
         /// <summary>

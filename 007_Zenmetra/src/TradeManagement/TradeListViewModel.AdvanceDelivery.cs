@@ -31,14 +31,14 @@ namespace TradeManagement
                 return;
             }
 
-            LoginInfo shop = (LoginInfo)GetSelectedShop(GetShopsBinding(GetMainWindow2()));
+            LoginInfo shop = (LoginInfo)GetSelectedShop(GetShopsBinding(GetMainViewModel()));
             if (shop == null)
             {
                 ShowMessageBox(GetResourceText(264012), GetResourceText(732));
                 return;
             }
 
-            List<LoginInfo> selectedShops = ((ShoplistBindingViewModel)GetShopsBinding(GetMainWindow2())).SelectedShops;
+            List<LoginInfo> selectedShops = ((ShoplistBindingViewModel)GetShopsBinding(GetMainViewModel())).SelectedShops;
             if (selectedShops.Any(loginFilter ?? (loginFilter = IsNeitherKind)))
             {
                 ShowMessageBox(GetResourceText(267752), GetResourceText(732));
@@ -46,7 +46,7 @@ namespace TradeManagement
             }
 
             List<TradeInfo> selectedTrades = c.Ext_GetSelectedChecked<TradeInfo>(false);
-            if (selectedTrades == null || GetTradeCount3(selectedTrades) == 0)
+            if (selectedTrades == null || CountTrades(selectedTrades) == 0)
             {
                 ShowMessageBox(GetResourceText(166302), GetResourceText(732));
                 return;
@@ -67,7 +67,7 @@ namespace TradeManagement
                 return;
             }
 
-            List<LoginInfo> shopsToPrepare = ((ShoplistBindingViewModel)GetShopsBinding(GetMainWindow2())).SelectedShops;
+            List<LoginInfo> shopsToPrepare = ((ShoplistBindingViewModel)GetShopsBinding(GetMainViewModel())).SelectedShops;
             // Runs for every selected shop before the dialog lookup, so it still happens if a busy
             // dialog aborts the shipment.
             shopsToPrepare.ForEach(loginAction ?? (loginAction = ForwardIfOffline));

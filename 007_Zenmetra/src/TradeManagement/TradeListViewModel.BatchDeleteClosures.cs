@@ -104,7 +104,7 @@ namespace TradeManagement
         /// <summary>
         /// Passes its arguments unchanged to Trade.GetTradeCount.
         /// </summary>
-        internal static int GetTradeCount2(Trade trade, string key, bool flag, SMSType smsType)
+        internal static int GetTradeCount(Trade trade, string key, bool flag, SMSType smsType)
         {
             return trade.GetTradeCount(key, flag, smsType);
         }
@@ -256,7 +256,7 @@ namespace TradeManagement
             }
         }
 
-        private sealed class BatchSelection2
+        private sealed class CheckedBatchSelection
         {
             public List<TradeInfo> tradeList;
             public TradeListViewModel Owner;
@@ -264,7 +264,7 @@ namespace TradeManagement
 
         private sealed partial class BatchState
         {
-            public BatchSelection2 Context;
+            public CheckedBatchSelection Context;
             public int processCount;
 
             public void RevertDeletedTrades()

@@ -84,7 +84,7 @@ namespace TradeManagement
                             }
                         }
                     }
-                    if (GetTradeCount3(missingForms) > 0)
+                    if (CountTrades(missingForms) > 0)
                     {
                         foreach (var tmp in missingForms)
                         {

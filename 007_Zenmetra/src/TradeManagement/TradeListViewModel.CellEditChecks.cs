@@ -18,7 +18,7 @@ namespace TradeManagement
 
         private void HandleGridCellEdit(object parameter, EditorEventArgs e)
         {
-            if (!IsValidRowHandle3(GridTrade, GetEditorEventRowHandle(e)))
+            if (!IsValidRowHandle(GridTrade, GetEditorEventRowHandle(e)))
                 return;
             if (!StringEquals(GetColumnFieldName(GetEditorEventColumn(e)), GetResourceText(19352)))
                 return;
@@ -43,7 +43,7 @@ namespace TradeManagement
 
             List<TradeInfo> list = TradeList.Where(new Func<TradeInfo, bool>(matcher.MatchesTradeRule)).ToList();
             // With no matching trades, only this trade's own data decides its mark.
-            if (GetTradeCount3(list) == 0)
+            if (CountTrades(list) == 0)
             {
                 UpdateTradeColorMark(matcher.trade);
                 return;

@@ -17,13 +17,13 @@ namespace TradeManagement
         private void ValidateAndProcessTrades()
         {
             Action exeAction = null;
-            var selection = new BatchSelection2();
+            var selection = new CheckedBatchSelection();
             selection.Owner = this;
             // The checked rows are read once here, before any dialog, so the count shown in the
             // prompt matches the trades the job gets.
             selection.tradeList = GridTrade.Ext_GetSelectedChecked<TradeInfo>(false);
             // A null or empty selection only shows a notice, and nothing is started.
-            if (selection.tradeList == null || GetTradeCount3(selection.tradeList) <= 0)
+            if (selection.tradeList == null || CountTrades(selection.tradeList) <= 0)
             {
                 ShowMessageWithButtons(ResolveDeletedChecked() ? GetResourceText(246764) : GetResourceText(246738), GetResourceText(732), MessageBoxButton.OK, MessageBoxImage.Asterisk);
                 return;
@@ -31,12 +31,12 @@ namespace TradeManagement
 
             var state = new BatchState();
             state.Context = selection;
-            state.processCount = GetTradeCount3(selection.tradeList);
+            state.processCount = CountTrades(selection.tradeList);
             // One command serves two views: in the deleted view it restores the checked trades,
             // otherwise it deletes them virtually, each with its own prompt and notice.
             if (ResolveDeletedChecked())
             {
-                var result = ShowMessageWithButtons(FormatText2(GetResourceText(246502), GetTradeCount3(selection.tradeList)), GetResourceText(732), MessageBoxButton.OKCancel, MessageBoxImage.Question);
+                var result = ShowMessageWithButtons(FormatWithArg(GetResourceText(246502), CountTrades(selection.tradeList)), GetResourceText(732), MessageBoxButton.OKCancel, MessageBoxImage.Question);
                 if (result != MessageBoxResult.OK)
                 {
                     return;
@@ -45,20 +45,20 @@ namespace TradeManagement
                 // trades or fewer run without one.
                 if (state.processCount > 100)
                 {
-                    ApplyLeftNavSearch(GetMainWindow2(), GetResourceText(264490));
+                    ApplyLeftNavSearch(GetMainViewModel(), GetResourceText(264490));
                 }
                 exeAction = state.RevertDeletedTrades;
             }
             else
             {
-                var result = ShowMessageWithButtons(FormatText2(GetResourceText(246560), GetTradeCount3(selection.tradeList)), GetResourceText(110746), MessageBoxButton.OKCancel, MessageBoxImage.Question);
+                var result = ShowMessageWithButtons(FormatWithArg(GetResourceText(246560), CountTrades(selection.tradeList)), GetResourceText(110746), MessageBoxButton.OKCancel, MessageBoxImage.Question);
                 if (result != MessageBoxResult.OK)
                 {
                     return;
                 }
                 if (state.processCount > 100)
                 {
-                    ApplyLeftNavSearch(GetMainWindow2(), GetResourceText(264512));
+                    ApplyLeftNavSearch(GetMainViewModel(), GetResourceText(264512));
                 }
                 exeAction = state.VirtualDeleteTrades;
             }
@@ -75,7 +75,7 @@ namespace TradeManagement
             var selection = new BatchSelection();
             selection.Owner = this;
             selection.tradeList = GridTrade.Ext_GetSelectedHighlight<TradeInfo>();
-            if (selection.tradeList == null || GetTradeCount3(selection.tradeList) <= 0)
+            if (selection.tradeList == null || CountTrades(selection.tradeList) <= 0)
             {
                 ShowMessageWithButtons(ResolveDeletedChecked() ? GetResourceText(246712) : GetResourceText(246686), GetResourceText(732), MessageBoxButton.OK, MessageBoxImage.Asterisk);
                 return;
@@ -83,21 +83,21 @@ namespace TradeManagement
 
             var state = new BatchProgress();
             state.Context = selection;
-            state.processCount = GetTradeCount3(selection.tradeList);
+            state.processCount = CountTrades(selection.tradeList);
             if (ResolveDeletedChecked())
             {
-                if (ShowMessageWithButtons(FormatText2(GetResourceText(246502), state.processCount), GetResourceText(732), MessageBoxButton.OKCancel, MessageBoxImage.Question) != MessageBoxResult.OK)
+                if (ShowMessageWithButtons(FormatWithArg(GetResourceText(246502), state.processCount), GetResourceText(732), MessageBoxButton.OKCancel, MessageBoxImage.Question) != MessageBoxResult.OK)
                     return;
                 if (state.processCount > 100)
-                    ApplyLeftNavSearch(GetMainWindow2(), GetResourceText(264490));
+                    ApplyLeftNavSearch(GetMainViewModel(), GetResourceText(264490));
                 exeAction = state.RevertDeletedTrades;
             }
             else
             {
-                if (ShowMessageWithButtons(FormatText2(GetResourceText(246560), state.processCount), GetResourceText(110746), MessageBoxButton.OKCancel, MessageBoxImage.Question) != MessageBoxResult.OK)
+                if (ShowMessageWithButtons(FormatWithArg(GetResourceText(246560), state.processCount), GetResourceText(110746), MessageBoxButton.OKCancel, MessageBoxImage.Question) != MessageBoxResult.OK)
                     return;
                 if (state.processCount > 100)
-                    ApplyLeftNavSearch(GetMainWindow2(), GetResourceText(264512));
+                    ApplyLeftNavSearch(GetMainViewModel(), GetResourceText(264512));
                 exeAction = state.VirtualDeleteTrades;
             }
             StartTask(GetTaskFactory(), exeAction);
@@ -143,12 +143,12 @@ namespace TradeManagement
             tradeList.Owner = this;
             tradeList.tradeList = GridTrade.Ext_GetSelectedChecked<TradeInfo>(false);
             // As with the other batch commands, nothing runs without at least one checked trade.
-            if (tradeList.tradeList == null || GetTradeCount3(tradeList.tradeList) <= 0)
+            if (tradeList.tradeList == null || CountTrades(tradeList.tradeList) <= 0)
             {
                 ShowMessageWithButtons((string)GetResourceText(165898), GetResourceText(732), MessageBoxButton.OK, MessageBoxImage.Asterisk);
                 return;
             }
-            var result = ShowMessageWithButtons(FormatText2(GetResourceText(165708), GetTradeCount3(tradeList.tradeList)), GetResourceText(110746), MessageBoxButton.OKCancel, MessageBoxImage.Question);
+            var result = ShowMessageWithButtons(FormatWithArg(GetResourceText(165708), CountTrades(tradeList.tradeList)), GetResourceText(110746), MessageBoxButton.OKCancel, MessageBoxImage.Question);
             if (result != MessageBoxResult.OK)
             {
                 return;
@@ -156,11 +156,11 @@ namespace TradeManagement
 
             var scope = new BatchDeleteScope();
             scope.Scope = tradeList;
-            scope.processCount = GetTradeCount3(tradeList.tradeList);
+            scope.processCount = CountTrades(tradeList.tradeList);
             // Same 100-trade threshold for the notice as the delete and restore command.
             if (scope.processCount > 100)
             {
-                ApplyLeftNavSearch(GetMainWindow2(), GetResourceText(165872));
+                ApplyLeftNavSearch(GetMainViewModel(), GetResourceText(165872));
             }
 
             exeAction = scope.DeleteSelectedTrades;
@@ -179,7 +179,7 @@ namespace TradeManagement
                     SelectAllRows(GridTrade);
                     break;
                 case GridViewMenuId.UnSelectAll:
-                    UnselectAllRows2(GridTrade);
+                    UncheckAllRows(GridTrade);
                     break;
                 case GridViewMenuId.SelectHighlight:
                     SelectHighlightedRows(GridTrade);
@@ -211,8 +211,8 @@ namespace TradeManagement
                 CompletelyRemoveVisibility = temp ? Visibility.Visible : Visibility.Collapsed;
                 DeleteHighlightText = (string)GetResourceText(temp ? 247018 : 246380);
                 DeleteCheckedText = (string)GetResourceText(temp ? 247030 : 246392);
-                SetDeleteHighlightText(GetMainWindow2(), GetResourceText(temp ? 247018 : 246380));
-                SetDeleteCheckedText(GetMainWindow2(), GetResourceText(temp ? 247030 : 246392));
+                SetDeleteHighlightText(GetMainViewModel(), GetResourceText(temp ? 247018 : 246380));
+                SetDeleteCheckedText(GetMainViewModel(), GetResourceText(temp ? 247030 : 246392));
             }
 
             // AllTrade, SuspendedTrade and AllPaidTrade go through CheckLoginInfo instead of

@@ -180,7 +180,7 @@ namespace TradeManagement
         
         private void DeliveryPrinter()
         {
-            var loginInfo = (LoginInfo)GetSelectedShop(GetShopsBinding(GetMainWindow2()));
+            var loginInfo = (LoginInfo)GetSelectedShop(GetShopsBinding(GetMainViewModel()));
             List < TradeInfo > selectTrade;
             bool isCloud;
             // In unpaid mode only the single selected row is used. Otherwise all checked rows are

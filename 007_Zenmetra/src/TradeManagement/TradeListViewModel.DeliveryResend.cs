@@ -47,7 +47,7 @@ namespace TradeManagement
                 return;
             }
 
-            Zenmetra.ViewModels.LoginInfo loginInfo = (Zenmetra.ViewModels.LoginInfo)GetSelectedShop(GetShopsBinding(GetMainWindow2()));
+            Zenmetra.ViewModels.LoginInfo loginInfo = (Zenmetra.ViewModels.LoginInfo)GetSelectedShop(GetShopsBinding(GetMainViewModel()));
             if (loginInfo == null)
             {
                 ShowMessageBox(GetResourceText(264012), GetResourceText(732));
@@ -55,7 +55,7 @@ namespace TradeManagement
             }
 
             // Waybill changes work on one shop at a time, so selecting several shops is refused.
-            if (GetLoginInfoCount(((Zenmetra.ViewModels.ShoplistBindingViewModel)GetShopsBinding(GetMainWindow2())).SelectedShops) > 1)
+            if (GetLoginInfoCount(((Zenmetra.ViewModels.ShoplistBindingViewModel)GetShopsBinding(GetMainViewModel())).SelectedShops) > 1)
             {
                 ShowMessageBox(GetResourceText(166156), GetResourceText(732));
                 return;
@@ -73,7 +73,7 @@ namespace TradeManagement
 
                     // The selection is updated with the login result before the account check, so
                     // it changes even when the method then stops.
-                    SetShoplistSelectedItem(GetShopsBinding(GetMainWindow2()), loginInfo);
+                    SetShoplistSelectedItem(GetShopsBinding(GetMainViewModel()), loginInfo);
                     // Stops if the account that logged in is not the selected shop.
                     if (StringNotEquals(App.Dashboard.MainWindowViewModel.GetShopIdent(loginInfo), account))
                     {
@@ -167,7 +167,7 @@ namespace TradeManagement
             }
 
             List<Zenmetra.Models.TradeInfo> trades = new List<Zenmetra.Models.TradeInfo>(Zenmetra.GridControlExtensions.Ext_GetSelectedChecked<Zenmetra.Models.TradeInfo>(GridTrade, false));
-            if (GetTradeCount3(trades) <= 0)
+            if (CountTrades(trades) <= 0)
             {
                 ShowMessageBox(GetResourceText(267710), GetResourceText(732));
                 return;
@@ -182,7 +182,7 @@ namespace TradeManagement
                 // examined.
                 if (GetTradeShipStatus(trade) != 1 && GetTradeStateInt(trade) != 3)
                 {
-                    ShowMessageBox(FormatText2(GetResourceText(267546), GetTradeNo(trade)), GetResourceText(732));
+                    ShowMessageBox(FormatWithArg(GetResourceText(267546), GetTradeNo(trade)), GetResourceText(732));
                     return;
                 }
 

@@ -20,13 +20,13 @@ namespace TradeManagement {
             // The checked rows are read once and kept on d. The background task then works on the
             // same list that was confirmed, not on the grid's later state.
             d.selectedItems = Zenmetra.GridControlExtensions.Ext_GetSelectedChecked<Zenmetra.Models.TradeInfo>(GridTrade, false);
-            if (GetTradeCount3(d.selectedItems) == 0)
+            if (CountTrades(d.selectedItems) == 0)
             {
                 ShowMessageBox(GetResourceText(165928), GetResourceText(732));
                 return;
             }
             d.msg = string.Empty;
-            d.msg = (string) FormatText2(GetResourceText(165976), GetTradeCount3(d.selectedItems));
+            d.msg = (string) FormatWithArg(GetResourceText(165976), CountTrades(d.selectedItems));
             bool b = ShowMessageWithButtons(d.msg, GetResourceText(110746), MessageBoxButton.OKCancel, MessageBoxImage.Question) == MessageBoxResult.OK;
             if (!b)
             {
@@ -73,13 +73,13 @@ namespace TradeManagement {
             d = new TradeListViewModel.CallbackHelpers();
             d.Owner = this;
             d.selectedItems = Zenmetra.GridControlExtensions.Ext_GetSelectedChecked<Zenmetra.Models.TradeInfo>(GridTrade, false);
-            if (GetTradeCount3(d.selectedItems) == 0)
+            if (CountTrades(d.selectedItems) == 0)
             {
                 ShowMessageBox(GetResourceText(165928), GetResourceText(732));
                 return;
             }
             d.msg = string.Empty;
-            d.msg = (string) FormatText2(GetResourceText(165976), GetTradeCount3(d.selectedItems));
+            d.msg = (string) FormatWithArg(GetResourceText(165976), CountTrades(d.selectedItems));
             bool b = ShowMessageWithButtons(d.msg, GetResourceText(110746), MessageBoxButton.OKCancel, MessageBoxImage.Question) == MessageBoxResult.OK;
             if (!b)
             {
@@ -150,13 +150,13 @@ namespace TradeManagement {
                 bool b;
                 Zenmetra.Models.TradeInfo che;
                 var s = string.Empty;
-                if (GetTradeCount3(data) == 0)
+                if (CountTrades(data) == 0)
                 {
                     ShowMessageBox(GetResourceText(267810), GetResourceText(732));
 
                     return;
                 }
-                s = (string) FormatText2(GetResourceText(267862), GetTradeCount3(data));
+                s = (string) FormatWithArg(GetResourceText(267862), CountTrades(data));
                 b = ShowMessageWithButtons(s, GetResourceText(110746), MessageBoxButton.OKCancel, MessageBoxImage.Question) == MessageBoxResult.OK;
                 if (b == false)
                 {
@@ -197,7 +197,7 @@ namespace TradeManagement {
                     b = kd == null;
                     if (b)
                     {
-                        ShowMessageBox(FormatText2(GetResourceText(268046), GetTradeNo(item)), GetResourceText(732));
+                        ShowMessageBox(FormatWithArg(GetResourceText(268046), GetTradeNo(item)), GetResourceText(732));
 
                         return;
                     }
@@ -222,7 +222,7 @@ namespace TradeManagement {
                     kddh = (string) GetTradeDlyBillNo(item);
                     SetTradeDlyBillNo(item, string.Empty);
                     UpdateTrade(tradeService, item);
-                    Zenmetra.ViewModels.ThreePlTradeViewModel.MatchLongKey(GetTradeId(item), FormatText2(GetResourceText(268138), kddh));
+                    Zenmetra.ViewModels.ThreePlTradeViewModel.MatchLongKey(GetTradeId(item), FormatWithArg(GetResourceText(268138), kddh));
 
                 }
                 ShowMessageBox(GetResourceText(268170), GetResourceText(732));
@@ -240,19 +240,19 @@ namespace TradeManagement {
             Zenmetra.Views.DelayRecTime win;
             bool b;
             // If the main window has no shop binding, the method returns without any message.
-            b = GetShopsBinding(GetMainWindow2()) != null;
+            b = GetShopsBinding(GetMainViewModel()) != null;
             if (!b)
             {
                 return;
             }
-            select = (Zenmetra.ViewModels.LoginInfo) GetSelectedShop(GetShopsBinding(GetMainWindow2()));
+            select = (Zenmetra.ViewModels.LoginInfo) GetSelectedShop(GetShopsBinding(GetMainViewModel()));
             if (select == null)
             {
                 ShowMessageBox(GetResourceText(264012), GetResourceText(732));
                 return;
             }
             // This action works on one shop only. More than one selected shop is rejected.
-            b = GetLoginInfoCount(((Zenmetra.ViewModels.ShoplistBindingViewModel) GetShopsBinding(GetMainWindow2())).SelectedShops) <= 1;
+            b = GetLoginInfoCount(((Zenmetra.ViewModels.ShoplistBindingViewModel) GetShopsBinding(GetMainViewModel())).SelectedShops) <= 1;
             if (!b)
             {
                 ShowMessageBox(GetResourceText(166156), GetResourceText(732));
@@ -266,13 +266,13 @@ namespace TradeManagement {
                 b = GetTradeShipStatus(model) == 1 || GetTradeStateInt(model) == 3;
                 if (!b)
                 {
-                    ShowMessageWithButtons(FormatText2(GetResourceText(268226), GetTradeNo(model)), GetResourceText(248060), MessageBoxButton.OK, MessageBoxImage.Asterisk);
+                    ShowMessageWithButtons(FormatWithArg(GetResourceText(268226), GetTradeNo(model)), GetResourceText(248060), MessageBoxButton.OK, MessageBoxImage.Asterisk);
                     return;
                 }
             }
             // An empty selection passes the loop above without a message, so it is caught here
             // instead.
-            b = GetTradeCount3(selected) <= 0;
+            b = CountTrades(selected) <= 0;
             if (b)
             {
                 ShowMessageWithButtons(GetResourceText(268284), GetResourceText(248060), MessageBoxButton.OK, MessageBoxImage.Asterisk);

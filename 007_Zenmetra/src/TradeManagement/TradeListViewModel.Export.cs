@@ -32,18 +32,18 @@ namespace TradeManagement
             }
             string strFilePath = "";//文件保存路径   
             StringBuilder stringBuilder = new StringBuilder();
-            Dictionary<string, string> dictionary1 = new Dictionary<string, string>();
+            Dictionary<string, string> exportedBuyers = new Dictionary<string, string>();
 
             foreach (var item in addTradeInfo)
             {
                 // The dictionary keeps each buyer once in first-seen order; e.g. buyers A, B, A
                 // give the text "A,B,", with a comma after every entry including the last.
-                bool y = dictionary1.ContainsKey((string)GetTradeBuyerIdent(item));
+                bool y = exportedBuyers.ContainsKey((string)GetTradeBuyerIdent(item));
                 if (y == false)
                 {
                     stringBuilder.Append(GetTradeBuyerIdent(item));
                     stringBuilder.Append(",");
-                    dictionary1.Add((string)GetTradeBuyerIdent(item), (string)GetTradeBuyerIdent(item));
+                    exportedBuyers.Add((string)GetTradeBuyerIdent(item), (string)GetTradeBuyerIdent(item));
                 }
             }
             SaveFileDialog saveFileDialog = new SaveFileDialog();
@@ -85,7 +85,7 @@ namespace TradeManagement
             }
             SaveFileDialog saveFileDialog = new SaveFileDialog();
             saveFileDialog.Filter = (string)GetResourceText(269882);
-            saveFileDialog.FileName = (string)FormatText2(GetResourceText(269938), DateTime.Now.ToString((string)GetResourceText(20388)));
+            saveFileDialog.FileName = (string)FormatWithArg(GetResourceText(269938), DateTime.Now.ToString((string)GetResourceText(20388)));
             if (saveFileDialog.ShowDialog() != true)
             {
                 return;
@@ -256,7 +256,7 @@ namespace TradeManagement
                 xushuStr = kv.Value.Split(strArr1, StringSplitOptions.None);
 
                 newRulesInfo = new RulesInfo();
-                SetRulesProvinceName(newRulesInfo, ToStringValue2(xushuStr[0]));
+                SetRulesProvinceName(newRulesInfo, TranslateRegionCode(xushuStr[0]));
                 SetRulesCityName(newRulesInfo, xushuStr[1]);
                 SetRulesAreaName(newRulesInfo, xushuStr[2]);
                 SetRulesFormName(newRulesInfo, xushuStr[3]);

@@ -51,12 +51,12 @@ namespace TradeManagement
         public void LoadFilterTree()
         {
             // With no shop selected, the previous tree is left as it is.
-            if (GetSelectedShop(GetShopsBinding(GetMainWindow2())) == null)
+            if (GetSelectedShop(GetShopsBinding(GetMainViewModel())) == null)
             {
                 return;
             }
             LabelTreeNodes = new ObservableCollection<PropertyNodeItem>();
-            List<TradeFilterInfo> list = ((TradeFilter)selectedItem).Get((string)FormatText2(GetResourceText(143452), GetShopId(GetSelectedShop(GetShopsBinding(GetMainWindow2())))));
+            List<TradeFilterInfo> list = ((TradeFilter)selectedItem).Get((string)FormatWithArg(GetResourceText(143452), GetShopId(GetSelectedShop(GetShopsBinding(GetMainViewModel())))));
             // A shop with no saved filters gets one read-only root group with ParentId 0, which is
             // stored right away. The GroupId returned by AddFilter is kept so that child groups
             // added later can point to it.
@@ -67,7 +67,7 @@ namespace TradeManagement
                 SetFilterIsReadOnly(tradeFilterInfo, true);
                 tradeFilterInfo.GroupName = (string)GetResourceText(256288);
                 tradeFilterInfo.IsLeafNode = false;
-                tradeFilterInfo.ShopId = GetShopId(GetSelectedShop(GetShopsBinding(GetMainWindow2())));
+                tradeFilterInfo.ShopId = GetShopId(GetSelectedShop(GetShopsBinding(GetMainViewModel())));
                 App.Dashboard.MainWindowViewModel.SetFilterSql(tradeFilterInfo, "");
                 tradeFilterInfo.Desc = (string)GetResourceText(266074);
                 tradeFilterInfo.GroupId = global::App.Dashboard.MainWindowViewModel.AddTradeFilter(selectedItem, tradeFilterInfo);
@@ -104,10 +104,10 @@ namespace TradeManagement
                                 return;
                             }
                             new AddNewTradeGroup(item,
-                                (LoginInfo)GetSelectedShop(GetShopsBinding(GetMainWindow2())), AddNewGroupType.Lock).ShowDialog();
+                                (LoginInfo)GetSelectedShop(GetShopsBinding(GetMainViewModel())), AddNewGroupType.Lock).ShowDialog();
                             // The dialog is modal, so the host refresh runs after it closes and
                             // picks up any new group.
-                            InvokeHostRefresh(GetMainWindow2());
+                            InvokeHostRefresh(GetMainViewModel());
                         }
                         break;
                     case TradeFilterMenu.DeleteItem:
@@ -129,7 +129,7 @@ namespace TradeManagement
                                 // The tree is rebuilt from storage rather than removing the node
                                 // in place.
                                 LoadFilterTree();
-                                InvokeHostRefresh(GetMainWindow2());
+                                InvokeHostRefresh(GetMainViewModel());
                             }
                         }
                         break;
@@ -141,7 +141,7 @@ namespace TradeManagement
                             if (IsFilterLeafNode(item))
                             {
                                 new AddLabelTrade(item,
-                                    (LoginInfo)GetSelectedShop(GetShopsBinding(GetMainWindow2())), true).ShowDialog();
+                                    (LoginInfo)GetSelectedShop(GetShopsBinding(GetMainViewModel())), true).ShowDialog();
                             }
                             else
                             {

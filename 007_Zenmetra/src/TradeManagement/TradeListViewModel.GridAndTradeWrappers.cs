@@ -58,12 +58,12 @@ namespace TradeManagement
 			return ((Zenmetra.Models.RegionInfo)region).Name;
 		}
 
-		internal static object ResolveValue2(object value)
+		internal static object BuildRegionLabel(object value)
 		{
 			return RegionLookup.RegionResolver.BuildRegionLabel(value);
 		}
 
-		internal static long GetRegionId2(object region)
+		internal static long GetRegionInfoId(object region)
 		{
 			return ((Zenmetra.Models.RegionInfo)region).RegionId;
 		}
@@ -222,7 +222,7 @@ namespace TradeManagement
 			return ((string)text).Split((string[])separators, options);
 		}
 
-		internal static object ToStringValue2(object value)
+		internal static object TranslateRegionCode(object value)
 		{
 			return RegionLookup.RegionResolver.TranslateRegionCode(value);
 		}
@@ -354,7 +354,7 @@ namespace TradeManagement
 			return string.Concat(first, second, third);
 		}
 
-		internal static void CancelRowEdit2(object view)
+		internal static void CancelRowEdit(object view)
 		{
 			((DevExpress.Xpf.Grid.DataViewBase)view).CancelRowEdit();
 		}
@@ -364,7 +364,7 @@ namespace TradeManagement
 			return LoginSupport.ShopLoader.GetCurrentLogin();
 		}
 
-		internal static object GetSelectedRowHandles2(object grid)
+		internal static object GetSelectedRowHandles(object grid)
 		{
 			return ((DevExpress.Xpf.Grid.DataControlBase)grid).GetSelectedRowHandles();
 		}
@@ -380,7 +380,7 @@ namespace TradeManagement
 			return ((System.Windows.Input.KeyEventArgs)e).Key;
 		}
 
-		internal static bool IsValidRowHandle3(object grid, int rowHandle)
+		internal static bool IsValidRowHandle(object grid, int rowHandle)
 		{
 			// Unlike the other grid helpers this casts to GridControl, so any other
 			// DataControlBase throws here.
@@ -449,7 +449,7 @@ namespace TradeManagement
 			return DocumentFormatting.ValueFormatter.FormatValue(value, key, useDefault);
 		}
 
-		internal static void CloseWindow93(object window)
+		internal static void CloseWindow(object window)
 		{
 			((System.Windows.Window)window).Close();
 		}

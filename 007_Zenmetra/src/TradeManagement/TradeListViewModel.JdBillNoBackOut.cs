@@ -33,8 +33,8 @@ namespace TradeManagement
                 {
                     // This shop is the fallback owner for bills with no stored record or with
                     // ShopId 0.
-                    LoginInfo log1 = (LoginInfo)ShopManagement.ShopDialogHelper.LoadLoginInfo();
-                    if (log1 == null)
+                    LoginInfo fallbackLogin = (LoginInfo)ShopManagement.ShopDialogHelper.LoadLoginInfo();
+                    if (fallbackLogin == null)
                     {
                         msg = "登录指定发货方式失败！！！";
                         waitWin.CloseWin();
@@ -42,7 +42,7 @@ namespace TradeManagement
                         (new TemplateManage()).Show();
                         return;
                     }
-                    int shopid = log1.ShopId;
+                    int shopid = fallbackLogin.ShopId;
                     List<int> ShopIDS = new List<int>();
                     //重复的订单，按照订单不拉取
                     foreach (var trade in selectedItems)

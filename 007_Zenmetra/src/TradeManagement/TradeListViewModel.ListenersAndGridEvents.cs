@@ -80,8 +80,8 @@ namespace TradeManagement
         {
             // The selection is synced before it is read again, so the checks below see the synced
             // item.
-            ToggleVisibilityBasedOnTag((MainLeftNavItem)GetSelectedLeftNavItem(GetMainWindow2()));
-            MainLeftNavItem item = (MainLeftNavItem)GetSelectedLeftNavItem(GetMainWindow2());
+            ToggleVisibilityBasedOnTag((MainLeftNavItem)GetSelectedLeftNavItem(GetMainViewModel()));
+            MainLeftNavItem item = (MainLeftNavItem)GetSelectedLeftNavItem(GetMainViewModel());
 
             if (item == null)
                 return;
@@ -115,7 +115,7 @@ namespace TradeManagement
 
         public void ShopListChange()
         {
-            LoginInfo ShopList = (LoginInfo)GetSelectedShop(GetShopsBinding(GetMainWindow2()));
+            LoginInfo ShopList = (LoginInfo)GetSelectedShop(GetShopsBinding(GetMainViewModel()));
             if (ShopList != null)
             {
                 FlagMemoSaveCaption = string.Format(Resource.r0004, GetShopTypeName(GetShopType(ShopList)));
@@ -230,7 +230,7 @@ namespace TradeManagement
                 if (userDlyFType != null && GetDlyFormMdType(userDlyFType) == 1)
                 {
                     ShowMessageBox((string)GetResourceText(270802), "系统提示");
-                    CancelRowEdit2(GetTradeGridView());
+                    CancelRowEdit(GetTradeGridView());
                     return;
                 }
 
@@ -252,7 +252,7 @@ namespace TradeManagement
                     && !TextEquals(TrimText(GetDlyForm(item)), TrimText(e.Value.ToString())))
                 {
                     ShowMessageBox(string.Format((string)GetResourceText(270738), GetTradeNo(item), GetDlyForm(item)), "系统提示");
-                    CancelRowEdit2(GetTradeGridView());
+                    CancelRowEdit(GetTradeGridView());
                     return;
                 }
 

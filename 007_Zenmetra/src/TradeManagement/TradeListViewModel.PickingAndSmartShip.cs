@@ -160,7 +160,7 @@ namespace TradeManagement
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void OpenLogisticsDetection()
         {
-            ShowWindow2(new LogisticsDetection());
+            ShowWindow(new LogisticsDetection());
         }
 
         /// <summary>
@@ -174,7 +174,7 @@ namespace TradeManagement
             try
             {
                 TradeListHolder holder = new TradeListHolder();
-                LoginInfo shopLogin = (LoginInfo)GetSelectedShop(GetShopsBinding(GetMainWindow2()));
+                LoginInfo shopLogin = (LoginInfo)GetSelectedShop(GetShopsBinding(GetMainViewModel()));
                 LoginInfo loginInfo = (LoginInfo)ShopManagement.ShopDialogHelper.LoadLoginInfo();
 
                 string errMsg;
@@ -202,7 +202,7 @@ namespace TradeManagement
                 res = (Top.Api.Response.CainiaoSmartdeliveryStrategyIQueryResponse)ConvertToDisplayValue(loginInfo);
                 if (IsResponseError(res))
                 {
-                    message = (string)FormatText2(GetResourceText(268340), GetResponseSubErrMsg(res));
+                    message = (string)FormatWithArg(GetResourceText(268340), GetResponseSubErrMsg(res));
                     ShowMessage(message);
                     LogErrorFormat(logger, GetResourceText(268594), message);
                     return;
@@ -264,7 +264,7 @@ namespace TradeManagement
             }
             catch (Exception ex)
             {
-                ShowMessage(FormatText2("出错: {0}", TradeSync5.DeliveryFormFilter.GetExceptionMessage(ex)));
+                ShowMessage(FormatWithArg("出错: {0}", TradeSync5.DeliveryFormFilter.GetExceptionMessage(ex)));
                 LogErrorFormat(logger, GetResourceText(268594), ex);
             }
         }
@@ -281,7 +281,7 @@ namespace TradeManagement
                 global::VersionNotices.VersionTipLauncher.ShowVersionTip();
                 return;
             }
-            LoginInfo loginInfo = (LoginInfo)GetSelectedShop(GetShopsBinding(GetMainWindow2()));
+            LoginInfo loginInfo = (LoginInfo)GetSelectedShop(GetShopsBinding(GetMainViewModel()));
             ShopEdit shopEdit = null;
             bool flag = loginInfo != null;
             if (!flag)

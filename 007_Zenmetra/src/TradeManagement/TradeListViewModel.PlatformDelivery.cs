@@ -25,7 +25,7 @@ namespace TradeManagement
                 return;
             }
 
-            LoginInfo loginInfo = (LoginInfo)GetSelectedShop(GetShopsBinding(GetMainWindow2()));
+            LoginInfo loginInfo = (LoginInfo)GetSelectedShop(GetShopsBinding(GetMainViewModel()));
             // Null here means no shop is selected in the shop list. The user is told, and nothing
             // else happens.
             if (loginInfo == null)
@@ -37,7 +37,7 @@ namespace TradeManagement
             // Only one shop may be selected. The shop read above is the one the shipping window is
             // built for, so a multi-shop selection is refused rather than quietly using just one
             // of them.
-            if (GetLoginInfoCount(((ShoplistBindingViewModel)GetShopsBinding(GetMainWindow2())).SelectedShops) > 1)
+            if (GetLoginInfoCount(((ShoplistBindingViewModel)GetShopsBinding(GetMainViewModel())).SelectedShops) > 1)
             {
                 ShowMessageBox(GetResourceText(166156), GetResourceText(732));
                 return;

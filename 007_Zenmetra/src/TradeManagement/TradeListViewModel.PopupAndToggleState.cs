@@ -341,8 +341,8 @@ namespace TradeManagement
         {
             // A selected shop that is not a LoginInfo makes this cast throw. The cast sits outside
             // the try block, so that exception reaches the caller.
-            LoginInfo current = (LoginInfo)GetSelectedShop(GetShopsBinding(GetMainWindow2()));
-            bool isLogin = current != null && GetSelectedLeftNavItem(GetMainWindow2()) != null;
+            LoginInfo current = (LoginInfo)GetSelectedShop(GetShopsBinding(GetMainViewModel()));
+            bool isLogin = current != null && GetSelectedLeftNavItem(GetMainViewModel()) != null;
             if (!isLogin)
             {
                 return;

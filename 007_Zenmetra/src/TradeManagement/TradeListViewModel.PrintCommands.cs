@@ -54,7 +54,7 @@ namespace TradeManagement
                 KDPrintTemplateFile printTemplateFile = (KDPrintTemplateFile)Zenmetra.ViewModels.ThreePlTradeViewModel.GetBoundValue(GetDlyForm(trade));
                 if (printTemplateFile == null)
                 {
-                    ShowMessage(FormatText2(GetResourceText(165398), ifid));
+                    ShowMessage(FormatWithArg(GetResourceText(165398), ifid));
                     return;
                 }
 
@@ -99,7 +99,7 @@ namespace TradeManagement
                 m_SettingsSelected = ((Zenmetra.BLL.AppConfig)appConfigService).GetModelList(null);
                 var trades = TradeMerger.MergeTrades(selTrades, false, 0, m_SettingsSelected, true);
 
-                SelectCaiNiaoCustomerTemplate selTemplate = new SelectCaiNiaoCustomerTemplate(trades, param, (ShopInfo)GetSelectedShop(GetShopsBinding(GetMainWindow2())));
+                SelectCaiNiaoCustomerTemplate selTemplate = new SelectCaiNiaoCustomerTemplate(trades, param, (ShopInfo)GetSelectedShop(GetShopsBinding(GetMainViewModel())));
 
                 selTemplate.ShowDialog();
 
@@ -196,7 +196,7 @@ namespace TradeManagement
 
                     if (viewForm == null)
                     {
-                        ShowMessageBox(FormatText2(GetResourceText(266712), key), GetResourceText(732));
+                        ShowMessageBox(FormatWithArg(GetResourceText(266712), key), GetResourceText(732));
                         return;
                     }
                     PrintTemplateHelper.PrintTrades(viewForm, TradeMerger.MergeTrades(selTrades, false, 0, m_SettingsSelected, true), startIndex, endIndex);
@@ -218,7 +218,7 @@ namespace TradeManagement
         private void LoginAndReloadTrades()
         {
             var dispatcherAccess = new DispatcherAccess();
-            LoginInfo loginInfo = (LoginInfo)GetSelectedShop(GetShopsBinding(GetMainWindow2()));
+            LoginInfo loginInfo = (LoginInfo)GetSelectedShop(GetShopsBinding(GetMainViewModel()));
 
             // Only Tbfx and TaoBao shops can log in and reload.
             if (!(IsShopTbfx(loginInfo) || IsShopTaoBao(loginInfo)))

@@ -32,14 +32,14 @@ namespace TradeManagement {
                 Reachable reachable = new Reachable();
                 DeleteReachable(reachable, 10);
             }
-            LoginInfo shop = (LoginInfo)GetSelectedShop(GetShopsBinding(GetMainWindow2()));
+            LoginInfo shop = (LoginInfo)GetSelectedShop(GetShopsBinding(GetMainViewModel()));
             if (shop == null) {
                 ShowMessageBox(GetResourceText(264012), GetResourceText(732));
                 return;
             }
             // Only one shop may be selected, because its address supplies the single source region
             // used for every trade.
-            if (GetLoginInfoCount(((ShoplistBindingViewModel)GetShopsBinding(GetMainWindow2())).SelectedShops) > 1) {
+            if (GetLoginInfoCount(((ShoplistBindingViewModel)GetShopsBinding(GetMainViewModel())).SelectedShops) > 1) {
                 ShowMessageBox(GetResourceText(166156), GetResourceText(732));
                 return;
             }
@@ -53,7 +53,7 @@ namespace TradeManagement {
             }
             long sourceRegionId = CalculateDuration(GetShopState(shop), GetShopCity(shop), GetShopDistrict(shop));
             List<TradeInfo> trades = grid.Ext_GetSelectedChecked<TradeInfo>(false);
-            if (GetTradeCount3(trades) <= 0) {
+            if (CountTrades(trades) <= 0) {
                 ShowMessageBox(GetResourceText(268974), GetResourceText(732));
                 return;
             }

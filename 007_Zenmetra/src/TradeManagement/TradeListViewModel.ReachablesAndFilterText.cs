@@ -130,10 +130,10 @@ namespace TradeManagement
         private string BuildFilterDescription(LabelFitlerInfo tradeFilter)
         {
             string c = string.Empty;
-            LoginInfo shop = (LoginInfo)GetSelectedShop(GetShopsBinding(GetMainWindow2()));
+            LoginInfo shop = (LoginInfo)GetSelectedShop(GetShopsBinding(GetMainViewModel()));
             if (shop != null)
             {
-                c += FormatText2(GetResourceText(264616), GetShopId(shop));
+                c += FormatWithArg(GetResourceText(264616), GetShopId(shop));
             }
             if (GetFilterCreate(tradeFilter) > 0)
             {
@@ -149,21 +149,21 @@ namespace TradeManagement
             }
             if (!TextEquals(GetFilterState(tradeFilter), GetResourceText(141898)))
             {
-                c += FormatText2(GetResourceText(264774), GetFilterState(tradeFilter));
+                c += FormatWithArg(GetResourceText(264774), GetFilterState(tradeFilter));
             }
             if (!TextEquals(GetFilterCity(tradeFilter), GetResourceText(141898)))
             {
-                c += FormatText2(GetResourceText(264820), GetFilterCity(tradeFilter));
+                c += FormatWithArg(GetResourceText(264820), GetFilterCity(tradeFilter));
             }
             if (!TextEquals(GetFilterDistrict(tradeFilter), GetResourceText(141898)))
             {
-                c += FormatText2(GetResourceText(264864), GetFilterDistrict(tradeFilter));
+                c += FormatWithArg(GetResourceText(264864), GetFilterDistrict(tradeFilter));
             }
             if (IsBuyerRemarkChecked(tradeFilter))
             {
                 if (IsBuyerRemarkContentChecked(tradeFilter))
                 {
-                    c += FormatText2(GetResourceText(264916), GetBuyerRemarkContent(tradeFilter));
+                    c += FormatWithArg(GetResourceText(264916), GetBuyerRemarkContent(tradeFilter));
                 }
                 else
                 {
@@ -174,7 +174,7 @@ namespace TradeManagement
             {
                 if (IsSellerRemarkContentChecked(tradeFilter))
                 {
-                    c += FormatText2(GetResourceText(265020), GetSellerRemarkContent(tradeFilter));
+                    c += FormatWithArg(GetResourceText(265020), GetSellerRemarkContent(tradeFilter));
                 }
                 else
                 {
@@ -185,7 +185,7 @@ namespace TradeManagement
             {
                 if (IsMemo1ContentChecked(tradeFilter))
                 {
-                    c += FormatText2(GetResourceText(265128), GetMemo1Content(tradeFilter));
+                    c += FormatWithArg(GetResourceText(265128), GetMemo1Content(tradeFilter));
                 }
                 else
                 {
@@ -196,7 +196,7 @@ namespace TradeManagement
             {
                 if (IsMemo2ContentChecked(tradeFilter))
                 {
-                    c += FormatText2(GetResourceText(265208), GetMemo2Content(tradeFilter));
+                    c += FormatWithArg(GetResourceText(265208), GetMemo2Content(tradeFilter));
                 }
                 else
                 {
@@ -207,33 +207,33 @@ namespace TradeManagement
             {
                 c += GetResourceText(265288);
             }
-            if (!TextEquals(GetDlyCorp2(tradeFilter), GetResourceText(141898)))
+            if (!TextEquals(GetFilterDlyCorp(tradeFilter), GetResourceText(141898)))
             {
-                c += FormatText2(GetResourceText(265342), GetDlyCorp2(tradeFilter));
+                c += FormatWithArg(GetResourceText(265342), GetFilterDlyCorp(tradeFilter));
             }
             if (GetFlagInfo(tradeFilter) != 900)
             {
-                c += FormatText2(GetResourceText(265376), GetFlagInfo(tradeFilter));
+                c += FormatWithArg(GetResourceText(265376), GetFlagInfo(tradeFilter));
             }
             if (GetDlyBill(tradeFilter) != -1)
             {
-                c += FormatText2(GetResourceText(265412), GetDlyBill(tradeFilter));
+                c += FormatWithArg(GetResourceText(265412), GetDlyBill(tradeFilter));
             }
             if (GetShipBill(tradeFilter) != -1)
             {
-                c += FormatText2(GetResourceText(265454), GetShipBill(tradeFilter));
+                c += FormatWithArg(GetResourceText(265454), GetShipBill(tradeFilter));
             }
             if (GetShipStatus(tradeFilter) != -1)
             {
-                c += FormatText2(GetResourceText(265498), GetShipStatus(tradeFilter));
+                c += FormatWithArg(GetResourceText(265498), GetShipStatus(tradeFilter));
             }
             if (!TextEquals(GetFilterStatus(tradeFilter), GetResourceText(59636)))
             {
-                c += FormatText2(GetResourceText(265534), ResolveValue(GetFilterStatus(tradeFilter)));
+                c += FormatWithArg(GetResourceText(265534), ResolveValue(GetFilterStatus(tradeFilter)));
             }
             if (!IsNullOrEmptyString(GetMessage(tradeFilter)))
             {
-                c += FormatText2(GetResourceText(265564), GetMessage(tradeFilter));
+                c += FormatWithArg(GetResourceText(265564), GetMessage(tradeFilter));
             }
             if (GetSecond(tradeFilter) > 0)
             {

@@ -109,8 +109,8 @@ namespace TradeManagement
             AreaInfo = new ObservableCollection<CheckBoxData>();
 
             foreach (RegionInfo regionInfo in regions) {
-                object text = ResolveValue2(GetRegionName(regionInfo));
-                long id = GetRegionId2(regionInfo);
+                object text = BuildRegionLabel(GetRegionName(regionInfo));
+                long id = GetRegionInfoId(regionInfo);
 
                 // Each region starts unchecked, and its numeric id is stored as text.
                 AreaInfo.Add(new CheckBoxData((string)text, false, id.ToString(), (string)GetRegionName(regionInfo), (string)GetResourceText(114832)));

@@ -74,11 +74,11 @@ namespace TradeManagement
         {
             List<TradeInfo> list = null;
             // Export needs exactly one shop selected: none and more than one are both refused.
-            if (GetSelectedShop(GetShopsBinding(GetMainWindow2())) == null)
+            if (GetSelectedShop(GetShopsBinding(GetMainViewModel())) == null)
             {
                 ShowMessageBox(GetResourceText(264012), GetResourceText(732)); return;
             }
-            else if (GetLoginInfoCount(((ShoplistBindingViewModel)GetShopsBinding(GetMainWindow2())).SelectedShops) > 1)
+            else if (GetLoginInfoCount(((ShoplistBindingViewModel)GetShopsBinding(GetMainViewModel())).SelectedShops) > 1)
             {
                 ShowMessageBox(GetResourceText(166156), GetResourceText(732)); return;
             }
@@ -149,13 +149,13 @@ namespace TradeManagement
 
         private void FlagMemoSave()
         {
-            Zenmetra.ViewModels.LoginInfo loginmodel = (Zenmetra.ViewModels.LoginInfo)GetSelectedShop(GetShopsBinding(GetMainWindow2()));
+            Zenmetra.ViewModels.LoginInfo loginmodel = (Zenmetra.ViewModels.LoginInfo)GetSelectedShop(GetShopsBinding(GetMainViewModel()));
             if (loginmodel == null)
             {
                 ShowMessageBox(GetResourceText(264012), GetResourceText(732));
                 return;
             }
-            else if (GetLoginInfoCount(((ShoplistBindingViewModel)GetShopsBinding(GetMainWindow2())).SelectedShops) > 1)
+            else if (GetLoginInfoCount(((ShoplistBindingViewModel)GetShopsBinding(GetMainViewModel())).SelectedShops) > 1)
             {
                 ShowMessageBox(GetResourceText(166156), GetResourceText(732));
                 return;
@@ -213,15 +213,15 @@ namespace TradeManagement
             }
             else
             {
-                ShowMessageBox(FormatText2(GetResourceText(266988), shopTypeName), GetResourceText(732));
+                ShowMessageBox(FormatWithArg(GetResourceText(266988), shopTypeName), GetResourceText(732));
                 return;
             }
             // The login runs before this check, so a user with no ticked orders may still be asked
             // to log in first.
             List<TradeInfo> tradelist = GridTrade.Ext_GetSelectedChecked<TradeInfo>(false);
-            if (tradelist == null || GetTradeCount3(tradelist) == 0)
+            if (tradelist == null || CountTrades(tradelist) == 0)
             {
-                ShowMessageBox(FormatText2(GetResourceText(267018), shopTypeName), GetResourceText(732));
+                ShowMessageBox(FormatWithArg(GetResourceText(267018), shopTypeName), GetResourceText(732));
                 return;
             }
             // The dialog does the saving; this method only checks the shop and the login and
@@ -233,13 +233,13 @@ namespace TradeManagement
 
         private void AddDlyNoToMemo()
         {
-            Zenmetra.ViewModels.LoginInfo loginmodel = (Zenmetra.ViewModels.LoginInfo)GetSelectedShop(GetShopsBinding(GetMainWindow2()));
+            Zenmetra.ViewModels.LoginInfo loginmodel = (Zenmetra.ViewModels.LoginInfo)GetSelectedShop(GetShopsBinding(GetMainViewModel()));
             if (loginmodel == null)
             {
                 ShowMessageBox(GetResourceText(264012), GetResourceText(732));
                 return;
             }
-            if (GetLoginInfoCount(((ShoplistBindingViewModel)GetShopsBinding(GetMainWindow2())).SelectedShops) > 1)
+            if (GetLoginInfoCount(((ShoplistBindingViewModel)GetShopsBinding(GetMainViewModel())).SelectedShops) > 1)
             {
                 ShowMessageBox(GetResourceText(166156), GetResourceText(732));
                 return;
@@ -249,14 +249,14 @@ namespace TradeManagement
             // notupdatetotal 2.
             int updatesum = 0, notupdatetotal = 0;
             List<TradeInfo> tradelist = GridTrade.Ext_GetSelectedChecked<TradeInfo>(false);
-            if (tradelist == null || GetTradeCount3(tradelist) == 0)
+            if (tradelist == null || CountTrades(tradelist) == 0)
             {
                 ShowMessageBox(GetResourceText(267080), GetResourceText(732));
                 return;
             }
             // The prompt shows how many orders are ticked; anything but OK leaves every order
             // unchanged.
-            bool product = ShowMessageWithButtons(FormatText2(GetResourceText(267134), GetTradeCount3(tradelist)), GetResourceText(246902), MessageBoxButton.OKCancel, MessageBoxImage.Question) == MessageBoxResult.OK;
+            bool product = ShowMessageWithButtons(FormatWithArg(GetResourceText(267134), CountTrades(tradelist)), GetResourceText(246902), MessageBoxButton.OKCancel, MessageBoxImage.Question) == MessageBoxResult.OK;
             if (!product)
             {
                 return;

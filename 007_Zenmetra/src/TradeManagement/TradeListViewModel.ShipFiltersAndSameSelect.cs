@@ -187,7 +187,7 @@ namespace TradeManagement
             // three, s stays empty.
             if (StringEquals(ThreePlTradeViewModel.GetTradeShopType(SelectedTrade), GetResourceText(130740)))
             {
-                s = (string)FormatText2(GetResourceText(247732), GetTradeNo(SelectedTrade));
+                s = (string)FormatWithArg(GetResourceText(247732), GetTradeNo(SelectedTrade));
             }
             else if (StringEquals(ThreePlTradeViewModel.GetTradeShopType(SelectedTrade), GetResourceText(92730)))
             {
@@ -217,7 +217,7 @@ namespace TradeManagement
             // message from resource 269678.
             if (TextEquals(GetResourceText(92730), ThreePlTradeViewModel.GetTradeShopType(SelectedTrade)))
             {
-                StartProcess(FormatText2(GetResourceText(269708), c));
+                StartProcess(FormatWithArg(GetResourceText(269708), c));
             }
             else
             {

@@ -69,7 +69,7 @@ namespace TradeManagement
 			StartStopwatch(sw);
 			// The search text set here is cleared back to empty at the end of the method; the two
 			// calls stay paired.
-			ApplyLeftNavSearch(GetMainWindow2(), GetResourceText(249860));
+			ApplyLeftNavSearch(GetMainViewModel(), GetResourceText(249860));
 			if (TradeList != null)
 			{
 				ClearTradeList(TradeList);
@@ -86,13 +86,13 @@ namespace TradeManagement
 
 			// Filtering works on this copy, so NoFilterTradeList keeps every loaded trade and
 			// later filter changes can start again from the full set.
-			ObservableCollection<TradeInfo> newTradeList1 = new ObservableCollection<TradeInfo>(NoFilterTradeList);
-			EnrichTradesWithGoodsAttributes(newTradeList1);
-			ApplyFilters(newTradeList1);
+			ObservableCollection<TradeInfo> newTradeList = new ObservableCollection<TradeInfo>(NoFilterTradeList);
+			EnrichTradesWithGoodsAttributes(newTradeList);
+			ApplyFilters(newTradeList);
 			// TradeList is assigned only once the copy is enriched and filtered, so bindings
 			// receive one finished collection instead of watching it change.
-			TradeList = newTradeList1;
-			ApplyLeftNavSearch(GetMainWindow2(), "");
+			TradeList = newTradeList;
+			ApplyLeftNavSearch(GetMainViewModel(), "");
 			StopStopwatch(sw);
 		}
 
@@ -111,10 +111,10 @@ namespace TradeManagement
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		private void RefreshShopTrades()
 		{
-			ApplyLeftNavSearch(GetMainWindow2(), GetResourceText(249882));
-			SetTotalTradeCountText((global::App.Dashboard.MainWindowViewModel)GetMainWindow2(), (string)GetResourceText(19812));
+			ApplyLeftNavSearch(GetMainViewModel(), GetResourceText(249882));
+			SetTotalTradeCountText((global::App.Dashboard.MainWindowViewModel)GetMainViewModel(), (string)GetResourceText(19812));
 
-			MainLeftNavViewModel NavVM = (MainLeftNavViewModel)GetLeftNav((global::App.Dashboard.MainWindowViewModel)GetMainWindow2());
+			MainLeftNavViewModel NavVM = (MainLeftNavViewModel)GetLeftNav((global::App.Dashboard.MainWindowViewModel)GetMainViewModel());
 			// Only the top-level menu entries and their direct children get refreshed counts;
 			// entries nested deeper are not visited.
 			foreach (var leftNavItem in NavVM.NavList)
@@ -126,7 +126,7 @@ namespace TradeManagement
 				}
 			}
 
-			LoginInfo login = (LoginInfo)GetSelectedShop(GetShopsBinding(GetMainWindow2()));
+			LoginInfo login = (LoginInfo)GetSelectedShop(GetShopsBinding(GetMainViewModel()));
 			// When no shop is selected, ShopID stays string.Empty and the total below is queried
 			// with that value.
 			string ShopID = string.Empty;
@@ -134,7 +134,7 @@ namespace TradeManagement
 			{
 				// The filter uses every shop in SelectedShops; the single selected item is checked
 				// only for null.
-				List<LoginInfo> shops = ((ShoplistBindingViewModel)GetShopsBinding(GetMainWindow2())).SelectedShops;
+				List<LoginInfo> shops = ((ShoplistBindingViewModel)GetShopsBinding(GetMainViewModel())).SelectedShops;
 				// The delegate is created on first use and reused on later refreshes.
 				if (loginIndexFunc == null)
 				{
@@ -143,17 +143,17 @@ namespace TradeManagement
 				// Shop IDs are joined with a resource-text separator and placed into a format
 				// text; with shops 3 and 7 the joined part is "3", separator, "7".
 				int[] shopIDs = shops.Select(loginIndexFunc).ToArray();
-				ShopID = (string)ResolveBinding(ShopID, FormatText2(GetResourceText(162982), string.Join<int>((string)GetResourceText(20680), shopIDs)));
+				ShopID = (string)ResolveBinding(ShopID, FormatWithArg(GetResourceText(162982), string.Join<int>((string)GetResourceText(20680), shopIDs)));
 			}
 
 			// This total comes from the trade service, not from the filtered TradeList.
-			int Sum = GetTradeCount2((global::Zenmetra.BLL.Trade)tradeService, ShopID, false, default(SMSType));
+			int Sum = GetTradeCount((global::Zenmetra.BLL.Trade)tradeService, ShopID, false, default(SMSType));
 			// The full count is stored even when the text below replaces it.
-			SetTotalTradeCount((global::App.Dashboard.MainWindowViewModel)GetMainWindow2(), Sum);
+			SetTotalTradeCount((global::App.Dashboard.MainWindowViewModel)GetMainViewModel(), Sum);
 			// Totals up to 9999 are shown as digits; 10000 and above show a fixed resource text
 			// instead.
-			SetTotalTradeCountText((global::App.Dashboard.MainWindowViewModel)GetMainWindow2(), Sum > 9999 ? (string)GetResourceText(249908) : Sum.ToString());
-			ApplyLeftNavSearch(GetMainWindow2(), "");
+			SetTotalTradeCountText((global::App.Dashboard.MainWindowViewModel)GetMainViewModel(), Sum > 9999 ? (string)GetResourceText(249908) : Sum.ToString());
+			ApplyLeftNavSearch(GetMainViewModel(), "");
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -197,7 +197,7 @@ namespace TradeManagement
 		internal static void InitNoticeV4Timer() => Zenmetra.Controller.NoticeV4Controller.InitTimer();
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		internal static object GetMainWindow2() => Zenmetra.MainWindow.hv5ixkflM1B();
+		internal static object GetMainViewModel() => Zenmetra.MainWindow.hv5ixkflM1B();
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal static object GetShopsBinding(object c) => ((App.Dashboard.MainWindowViewModel)c).ShopsBinding;
@@ -212,7 +212,7 @@ namespace TradeManagement
 		internal static object GetShopTypeName(object c) => Zenmetra.Models.ShopTypeInfo.ShopType2Cn((string)c);
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		internal static object FormatText2(object c, object d) => string.Format((string)c, d);
+		internal static object FormatWithArg(object c, object d) => string.Format((string)c, d);
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal static object GetConfigFilePath() => Zenmetra.Utility.SysConfig.FXConfigFile;
@@ -263,7 +263,7 @@ namespace TradeManagement
 		internal static void SetDragEffects(object c, DragDropEffects d) => ((DragEventArgs)c).Effects = d;
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		internal static int GetTradeCount3(object c) => ((List<TradeInfo>)c).Count;
+		internal static int CountTrades(object c) => ((List<TradeInfo>)c).Count;
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal static MessageBoxResult ShowMessage(object c) => Dialogs.MessageBoxHelper.ShowMessage(c);
@@ -278,7 +278,7 @@ namespace TradeManagement
 		internal static MessageBoxResult ShowMessageWithButtons(object c, object d, MessageBoxButton buttons, MessageBoxImage icon) => Dialogs.MessageBoxHelper.ShowMessage(c, d, buttons, icon);
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		internal static void UnselectAllRows2(object c) => Zenmetra.GridControlExtensions.Ext_UnSelectAll((DevExpress.Xpf.Grid.GridControl)c);
+		internal static void UncheckAllRows(object c) => Zenmetra.GridControlExtensions.Ext_UnSelectAll((DevExpress.Xpf.Grid.GridControl)c);
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal static object GetTradeNo(object c) => ((Zenmetra.Models.TradeInfo)c).TradeNo;

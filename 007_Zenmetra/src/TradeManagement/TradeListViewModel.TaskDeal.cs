@@ -115,10 +115,10 @@ namespace TradeManagement
                     ShowWindow(tw);
                     break;
                 case ButtonId.Audit://审核
-                    ProcessSelectedTrades2();
+                    AuditCheckedTrades();
                     break;
                 case ButtonId.Unaudit://反审核
-                    UpdateTradeStatuses();
+                    UnauditCheckedTrades();
                     break;
                 case ButtonId.DroptDlyBillNo://弃用当前物流及跟踪号
                     var newDlyBillNo = new ImportTradeNo();
@@ -139,7 +139,7 @@ namespace TradeManagement
                 case ButtonId.Balance:
                     break;
                 case ButtonId.ColumnSelecter:
-                    ShowWindow2(new SelectTradeSelecterTemplate(GridTrade));
+                    ShowWindow(new SelectTradeSelecterTemplate(GridTrade));
                     break;
                 case ButtonId.RefreshTradeCount:
                     RefreshTradeCount();
@@ -184,7 +184,7 @@ namespace TradeManagement
         {
             var queue = e.DlyNoModels;
             var tlist = GridTrade.Ext_GetSelectedChecked<TradeInfo>(false);
-            if (tlist == null || GetTradeCount3(tlist) == 0)
+            if (tlist == null || CountTrades(tlist) == 0)
             {
                 ShowMessage(GetResourceText(263402));
                 return;
@@ -194,7 +194,7 @@ namespace TradeManagement
                 ShowMessage(GetResourceText(263428));
                 return;
             }
-            if (GetStringListCount(queue) < GetTradeCount3(tlist))
+            if (GetStringListCount(queue) < CountTrades(tlist))
             {
                 ShowMessage(GetResourceText(263470));
                 return;
@@ -202,7 +202,7 @@ namespace TradeManagement
 
             // The prompt shows the number of trades affected, and anything other than Yes cancels
             // the replacement.
-            var question = (string)FormatText2(GetResourceText(263530), GetTradeCount3(tlist));
+            var question = (string)FormatWithArg(GetResourceText(263530), CountTrades(tlist));
             if (ShowMessageWithButtons(question, GetResourceText(134202), MessageBoxButton.YesNo, MessageBoxImage.Question) != MessageBoxResult.Yes)
                 return;
 
@@ -214,9 +214,9 @@ namespace TradeManagement
             if (dres != true) return;
 
             // Selection is cleared first so that the highlighted rows are the only ones marked.
-            UnselectAllRows2(GridTrade);
+            UncheckAllRows(GridTrade);
             // When no trade was refused, the method returns without the message.
-            if (GetTradeCount3(resultchcos) <= 0) return;
+            if (CountTrades(resultchcos) <= 0) return;
 
             foreach (var item in resultchcos)
             {
@@ -232,13 +232,13 @@ namespace TradeManagement
         /// </summary>
         private void AddMsgNoToRemarks()
         {
-            var loginInfo = (LoginInfo)GetSelectedShop(GetShopsBinding(GetMainWindow2()));
+            var loginInfo = (LoginInfo)GetSelectedShop(GetShopsBinding(GetMainViewModel()));
             if (loginInfo == null)
             {
                 ShowMessageBox(GetResourceText(264012), GetResourceText(732));
                 return;
             }
-            if (GetLoginInfoCount(((ShoplistBindingViewModel)GetShopsBinding(GetMainWindow2())).SelectedShops) > 1)
+            if (GetLoginInfoCount(((ShoplistBindingViewModel)GetShopsBinding(GetMainViewModel())).SelectedShops) > 1)
             {
                 ShowMessageBox(GetResourceText(166156), GetResourceText(732));
                 return;
@@ -247,12 +247,12 @@ namespace TradeManagement
             int updated = 0;
             int skipped = 0;
             var trades = GridTrade.Ext_GetSelectedChecked<TradeInfo>(false);
-            if (trades == null || GetTradeCount3(trades) == 0)
+            if (trades == null || CountTrades(trades) == 0)
             {
                 ShowMessageBox(GetResourceText(264064), GetResourceText(732));
                 return;
             }
-            if (ShowMessageWithButtons(FormatText2(GetResourceText(264120), GetTradeCount3(trades)), GetResourceText(246902), MessageBoxButton.OKCancel, MessageBoxImage.Question) != MessageBoxResult.OK)
+            if (ShowMessageWithButtons(FormatWithArg(GetResourceText(264120), CountTrades(trades)), GetResourceText(246902), MessageBoxButton.OKCancel, MessageBoxImage.Question) != MessageBoxResult.OK)
                 return;
 
             foreach (var trade in trades)
@@ -308,11 +308,11 @@ namespace TradeManagement
             RefreshGridData(grid);
         }
 
-        // Rebuilt from its name and caller (审核): the checked trades not yet audited are marked audited and saved.
-        private void ProcessSelectedTrades2() => SetCheckedAuditStatus(IsCodeZero, 1);
+        // Rebuilt from its caller (审核): the checked trades not yet audited are marked audited and saved.
+        private void AuditCheckedTrades() => SetCheckedAuditStatus(IsUnaudited, 1);
 
-        // Rebuilt from its name and caller (反审核): the checked audited trades are marked unaudited and saved.
-        private void UpdateTradeStatuses() => SetCheckedAuditStatus(IsCodeOne, 0);
+        // Rebuilt from its caller (反审核): the checked audited trades are marked unaudited and saved.
+        private void UnauditCheckedTrades() => SetCheckedAuditStatus(IsAudited, 0);
 
         private void SetCheckedAuditStatus(System.Func<object, bool> filter, byte status)
         {

@@ -22,9 +22,9 @@ namespace TradeManagement
             }
             try
             {
-                var selectedShop = (Zenmetra.ViewModels.LoginInfo)GetSelectedShop(GetShopsBinding(GetMainWindow2()));
+                var selectedShop = (Zenmetra.ViewModels.LoginInfo)GetSelectedShop(GetShopsBinding(GetMainViewModel()));
                 string tex = string.Empty;
-                List<Zenmetra.ViewModels.LoginInfo> shops = ((Zenmetra.ViewModels.ShoplistBindingViewModel)GetShopsBinding(GetMainWindow2())).SelectedShops;
+                List<Zenmetra.ViewModels.LoginInfo> shops = ((Zenmetra.ViewModels.ShoplistBindingViewModel)GetShopsBinding(GetMainViewModel())).SelectedShops;
                 // The key selector delegate is created on the first call and reused after that, so
                 // later refreshes allocate no new delegate.
                 if (loginSortKey == null)
@@ -38,7 +38,7 @@ namespace TradeManagement
                 {
                     // Shop ids are joined with the same separator resource that GetValueByKey
                     // appends.
-                    tex = (string)ResolveBinding(tex, FormatText2(GetResourceText(162982), string.Join((string)GetResourceText(20680), shopIds)));
+                    tex = (string)ResolveBinding(tex, FormatWithArg(GetResourceText(162982), string.Join((string)GetResourceText(20680), shopIds)));
                 }
 
                 if (navItem != null && GetNavItemId(navItem) != 0)
@@ -51,7 +51,7 @@ namespace TradeManagement
                         case 100:
                         case 101:
                         case 102:
-                            tex = (string)ResolveBinding(tex, FormatText2(GetResourceText(163114), 1));
+                            tex = (string)ResolveBinding(tex, FormatWithArg(GetResourceText(163114), 1));
                             AppendParamCondition(ref tex);
                             break;
                         case 200:
@@ -63,17 +63,17 @@ namespace TradeManagement
                         case 201:
                             tex = (string)ResolveBinding(tex, GetResourceText(248408));
                             tex = (string)ResolveBinding(tex, GetResourceText(162962));
-                            tex = (string)ResolveBinding(tex, FormatText2(GetResourceText(248434), 0));
+                            tex = (string)ResolveBinding(tex, FormatWithArg(GetResourceText(248434), 0));
                             break;
                         case 202:
                             tex = (string)ResolveBinding(tex, GetResourceText(248408));
                             tex = (string)ResolveBinding(tex, GetResourceText(162962));
-                            tex = (string)ResolveBinding(tex, FormatText2(GetResourceText(248434), 1));
+                            tex = (string)ResolveBinding(tex, FormatWithArg(GetResourceText(248434), 1));
                             break;
                         case 203:
                             tex = (string)ResolveBinding(tex, GetResourceText(248408));
                             tex = (string)ResolveBinding(tex, GetResourceText(162962));
-                            tex = (string)ResolveBinding(tex, FormatText2(GetResourceText(248434), 2));
+                            tex = (string)ResolveBinding(tex, FormatWithArg(GetResourceText(248434), 2));
                             break;
                         case 300:
                             tex = (string)ResolveBinding(tex, GetResourceText(163142));
@@ -82,7 +82,7 @@ namespace TradeManagement
                         case 500:
                             {
                                 tex = (string)ResolveBinding(tex, FormatWithArgs(GetResourceText(163166), 2, 6));
-                                tex = (string)ResolveBinding(tex, FormatText2(GetResourceText(163212), 1));
+                                tex = (string)ResolveBinding(tex, FormatWithArg(GetResourceText(163212), 1));
                                 string setParamJson = (string)ResolveService(GetResourceText(119076));
                                 if (!IsBlankText(setParamJson))
                                 {
@@ -106,39 +106,39 @@ namespace TradeManagement
                         case 501:
                             tex = (string)ResolveBinding(tex, FormatWithArgs(GetResourceText(163166), 2, 6));
                             tex = (string)ResolveBinding(tex, FormatWithArgs(GetResourceText(163250), 1, 1));
-                            tex = (string)ResolveBinding(tex, FormatText2(GetResourceText(163212), 1));
+                            tex = (string)ResolveBinding(tex, FormatWithArg(GetResourceText(163212), 1));
                             AppendParamCondition(ref tex);
                             break;
                         case 502:
                             tex = (string)ResolveBinding(tex, FormatWithArgs(GetResourceText(163166), 2, 6));
                             tex = (string)ResolveBinding(tex, FormatWithArgs(GetResourceText(163342), 1, 1));
-                            tex = (string)ResolveBinding(tex, FormatText2(GetResourceText(163212), 1));
+                            tex = (string)ResolveBinding(tex, FormatWithArg(GetResourceText(163212), 1));
                             AppendParamCondition(ref tex);
                             break;
                         case 503:
                             tex = (string)ResolveBinding(tex, FormatWithArgs(GetResourceText(163166), 2, 6));
                             tex = (string)ResolveBinding(tex, FormatWithArgs(GetResourceText(163432), 1, 1));
-                            tex = (string)ResolveBinding(tex, FormatText2(GetResourceText(163212), 1));
+                            tex = (string)ResolveBinding(tex, FormatWithArg(GetResourceText(163212), 1));
                             AppendParamCondition(ref tex);
                             break;
                         case 504:
                             tex = (string)ResolveBinding(tex, FormatWithArgs(GetResourceText(163166), 2, 6));
                             tex = (string)ResolveBinding(tex, FormatWithArgs(GetResourceText(163522), 1, 1));
-                            tex = (string)ResolveBinding(tex, FormatText2(GetResourceText(163212), 1));
+                            tex = (string)ResolveBinding(tex, FormatWithArg(GetResourceText(163212), 1));
                             AppendParamCondition(ref tex);
                             break;
                         case 600:
-                            tex = (string)ResolveBinding(tex, FormatText2(GetResourceText(163114), 2));
-                            tex = (string)ResolveBinding(tex, FormatText2(GetResourceText(163212), 1));
+                            tex = (string)ResolveBinding(tex, FormatWithArg(GetResourceText(163114), 2));
+                            tex = (string)ResolveBinding(tex, FormatWithArg(GetResourceText(163212), 1));
                             break;
                         case 601:
-                            tex = (string)ResolveBinding(tex, FormatText2(GetResourceText(163114), 2));
-                            tex = (string)ResolveBinding(tex, FormatText2(GetResourceText(163212), 1));
+                            tex = (string)ResolveBinding(tex, FormatWithArg(GetResourceText(163114), 2));
+                            tex = (string)ResolveBinding(tex, FormatWithArg(GetResourceText(163212), 1));
                             tex = (string)ResolveBinding(tex, GetResourceText(163610));
                             break;
                         case 602:
-                            tex = (string)ResolveBinding(tex, FormatText2(GetResourceText(163114), 2));
-                            tex = (string)ResolveBinding(tex, FormatText2(GetResourceText(163212), 1));
+                            tex = (string)ResolveBinding(tex, FormatWithArg(GetResourceText(163114), 2));
+                            tex = (string)ResolveBinding(tex, FormatWithArg(GetResourceText(163212), 1));
                             tex = (string)ResolveBinding(tex, GetResourceText(163638));
                             break;
                         case 700:
@@ -147,7 +147,7 @@ namespace TradeManagement
                             tex = (string)ResolveBinding(tex, FormatText(GetResourceText(163668), 3, 1, 5));
                             break;
                         case 1000:
-                            tex = (string)ResolveBinding(tex, FormatText2(GetResourceText(163780), 1));
+                            tex = (string)ResolveBinding(tex, FormatWithArg(GetResourceText(163780), 1));
                             break;
                         case 1100:
                             tex = (string)ResolveBinding(tex, FormatWithArgs(GetResourceText(163816), 5, 105));
@@ -156,7 +156,7 @@ namespace TradeManagement
                             // This overwrites the filter instead of appending to it, so the shop
                             // condition built above is dropped and this entry is counted without
                             // the shop limit.
-                            tex = (string)FormatText2(GetResourceText(163880), GetResourceText(163904));
+                            tex = (string)FormatWithArg(GetResourceText(163880), GetResourceText(163904));
                             tex = (string)ResolveBinding(tex, GetResourceText(163916));
                             break;
                         // Unknown ids fall through with only the shop condition, or an empty
@@ -192,12 +192,12 @@ namespace TradeManagement
             App.Orders.TradeFieldAccessors.InvokeOnDispatcher(App.Orders.TradeFieldAccessors.GetDispatcher(GetMainWindow()), new Action(loader.OpenPreview), new object[0]);
         }
 
-        private static bool IsCodeZero(object item)
+        private static bool IsUnaudited(object item)
         {
             return GetAuditStatus((global::Zenmetra.Models.TradeInfo)item) == 0;
         }
 
-        private static bool IsCodeOne(object item)
+        private static bool IsAudited(object item)
         {
             return GetAuditStatus((global::Zenmetra.Models.TradeInfo)item) == 1;
         }

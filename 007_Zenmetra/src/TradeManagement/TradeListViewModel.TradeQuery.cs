@@ -21,10 +21,10 @@ namespace TradeManagement
             try
             {
                 //用户信息
-                var loginInfo = (LoginInfo)GetSelectedShop(GetShopsBinding(GetMainWindow2()));
+                var loginInfo = (LoginInfo)GetSelectedShop(GetShopsBinding(GetMainViewModel()));
                 string sql = string.Empty;
 
-                var selectedShops = ((ShoplistBindingViewModel)GetShopsBinding(GetMainWindow2())).SelectedShops;
+                var selectedShops = ((ShoplistBindingViewModel)GetShopsBinding(GetMainViewModel())).SelectedShops;
                 // The selector is created on first use and reused on later loads.
                 if (loginCountSelector == null)
                 {
@@ -37,7 +37,7 @@ namespace TradeManagement
                 // not limited by shop.
                 if (loginInfo != null)
                 {
-                    sql = (string)ResolveBinding(sql, FormatText2(GetResourceText(162982), string.Join((string)GetResourceText(20680), shopIds)));
+                    sql = (string)ResolveBinding(sql, FormatWithArg(GetResourceText(162982), string.Join((string)GetResourceText(20680), shopIds)));
                 }
 
                 // Exactly one of the two deletion conditions is always applied.
@@ -50,7 +50,7 @@ namespace TradeManagement
                     sql = (string)ResolveBinding(sql, GetResourceText(163044));
                 }
 
-                Zenmetra.Models.MainLeftNavItem navData = (Zenmetra.Models.MainLeftNavItem)GetSelectedLeftNavItem(GetMainWindow2());
+                Zenmetra.Models.MainLeftNavItem navData = (Zenmetra.Models.MainLeftNavItem)GetSelectedLeftNavItem(GetMainViewModel());
 
                 // A missing navigation item or an id of 0 adds no category condition.
                 if (navData != null && GetNavItemId(navData) != 0)
@@ -63,7 +63,7 @@ namespace TradeManagement
                         case 100:
                         case 101:
                         case 102:
-                            sql = (string)ResolveBinding(sql, FormatText2(GetResourceText(163114), 1));
+                            sql = (string)ResolveBinding(sql, FormatWithArg(GetResourceText(163114), 1));
                             AppendParamCondition(ref sql);
                             break;
                         case 200:
@@ -75,17 +75,17 @@ namespace TradeManagement
                         case 201:
                             sql = (string)ResolveBinding(sql, GetResourceText(248408));
                             sql = (string)ResolveBinding(sql, GetResourceText(162962));
-                            sql = (string)ResolveBinding(sql, FormatText2(GetResourceText(248434), 0));
+                            sql = (string)ResolveBinding(sql, FormatWithArg(GetResourceText(248434), 0));
                             break;
                         case 202:
                             sql = (string)ResolveBinding(sql, GetResourceText(248408));
                             sql = (string)ResolveBinding(sql, GetResourceText(162962));
-                            sql = (string)ResolveBinding(sql, FormatText2(GetResourceText(248434), 1));
+                            sql = (string)ResolveBinding(sql, FormatWithArg(GetResourceText(248434), 1));
                             break;
                         case 203:
                             sql = (string)ResolveBinding(sql, GetResourceText(248408));
                             sql = (string)ResolveBinding(sql, GetResourceText(162962));
-                            sql = (string)ResolveBinding(sql, FormatText2(GetResourceText(248434), 2));
+                            sql = (string)ResolveBinding(sql, FormatWithArg(GetResourceText(248434), 2));
                             break;
                         case 300:
                             sql = (string)ResolveBinding(sql, GetResourceText(163142));
@@ -103,7 +103,7 @@ namespace TradeManagement
                                 {
                                     sql = (string)ResolveBinding(sql, FormatWithArgs(GetResourceText(163166), 2, 6));
                                 }
-                                sql = (string)ResolveBinding(sql, FormatText2(GetResourceText(163212), 1));
+                                sql = (string)ResolveBinding(sql, FormatWithArg(GetResourceText(163212), 1));
                                 // The setting is read and deserialized again in
                                 // AppendParamCondition. Both reads must agree, because the two
                                 // branches are meant to exclude each other.
@@ -132,7 +132,7 @@ namespace TradeManagement
                                 sql = (string)ResolveBinding(sql, FormatWithArgs(GetResourceText(163166), 2, 6));
                             }
                             sql = (string)ResolveBinding(sql, FormatWithArgs(GetResourceText(163250), 1, 1));
-                            sql = (string)ResolveBinding(sql, FormatText2(GetResourceText(163212), 1));
+                            sql = (string)ResolveBinding(sql, FormatWithArg(GetResourceText(163212), 1));
                             AppendParamCondition(ref sql);
                             break;
                         case 502:
@@ -145,7 +145,7 @@ namespace TradeManagement
                                 sql = (string)ResolveBinding(sql, FormatWithArgs(GetResourceText(163166), 2, 6));
                             }
                             sql = (string)ResolveBinding(sql, FormatWithArgs(GetResourceText(163342), 1, 1));
-                            sql = (string)ResolveBinding(sql, FormatText2(GetResourceText(163212), 1));
+                            sql = (string)ResolveBinding(sql, FormatWithArg(GetResourceText(163212), 1));
                             AppendParamCondition(ref sql);
                             break;
                         case 503:
@@ -158,7 +158,7 @@ namespace TradeManagement
                                 sql = (string)ResolveBinding(sql, FormatWithArgs(GetResourceText(163166), 2, 6));
                             }
                             sql = (string)ResolveBinding(sql, FormatWithArgs(GetResourceText(163432), 1, 1));
-                            sql = (string)ResolveBinding(sql, FormatText2(GetResourceText(163212), 1));
+                            sql = (string)ResolveBinding(sql, FormatWithArg(GetResourceText(163212), 1));
                             AppendParamCondition(ref sql);
                             break;
                         case 504:
@@ -171,21 +171,21 @@ namespace TradeManagement
                                 sql = (string)ResolveBinding(sql, FormatWithArgs(GetResourceText(163166), 2, 6));
                             }
                             sql = (string)ResolveBinding(sql, FormatWithArgs(GetResourceText(163522), 1, 1));
-                            sql = (string)ResolveBinding(sql, FormatText2(GetResourceText(163212), 1));
+                            sql = (string)ResolveBinding(sql, FormatWithArg(GetResourceText(163212), 1));
                             AppendParamCondition(ref sql);
                             break;
                         case 600:
-                            sql = (string)ResolveBinding(sql, FormatText2(GetResourceText(163114), 2));
-                            sql = (string)ResolveBinding(sql, FormatText2(GetResourceText(163212), 1));
+                            sql = (string)ResolveBinding(sql, FormatWithArg(GetResourceText(163114), 2));
+                            sql = (string)ResolveBinding(sql, FormatWithArg(GetResourceText(163212), 1));
                             break;
                         case 601:
-                            sql = (string)ResolveBinding(sql, FormatText2(GetResourceText(163114), 2));
-                            sql = (string)ResolveBinding(sql, FormatText2(GetResourceText(163212), 1));
+                            sql = (string)ResolveBinding(sql, FormatWithArg(GetResourceText(163114), 2));
+                            sql = (string)ResolveBinding(sql, FormatWithArg(GetResourceText(163212), 1));
                             sql = (string)ResolveBinding(sql, GetResourceText(163610));
                             break;
                         case 602:
-                            sql = (string)ResolveBinding(sql, FormatText2(GetResourceText(163114), 2));
-                            sql = (string)ResolveBinding(sql, FormatText2(GetResourceText(163212), 1));
+                            sql = (string)ResolveBinding(sql, FormatWithArg(GetResourceText(163114), 2));
+                            sql = (string)ResolveBinding(sql, FormatWithArg(GetResourceText(163212), 1));
                             sql = (string)ResolveBinding(sql, GetResourceText(163638));
                             break;
                         // These three ids share one condition.
@@ -195,7 +195,7 @@ namespace TradeManagement
                             sql = (string)ResolveBinding(sql, FormatText(GetResourceText(163668), 3, 1, 5));
                             break;
                         case 1000:
-                            sql = (string)ResolveBinding(sql, FormatText2(GetResourceText(163780), 1));
+                            sql = (string)ResolveBinding(sql, FormatWithArg(GetResourceText(163780), 1));
                             break;
                         case 1100:
                             sql = (string)ResolveBinding(sql, FormatWithArgs(GetResourceText(163816), 5, 105));
@@ -204,7 +204,7 @@ namespace TradeManagement
                             // This case replaces the whole query built so far, dropping the shop
                             // and deletion conditions. That is why the deletion condition is
                             // applied again below.
-                            sql = (string)FormatText2(GetResourceText(163880), GetResourceText(163904));
+                            sql = (string)FormatWithArg(GetResourceText(163880), GetResourceText(163904));
                             if (ResolveDeletedChecked())
                             {
                                 sql = (string)ResolveBinding(sql, GetResourceText(163016));

@@ -58,11 +58,6 @@ namespace TradeManagement
             ((Zenmetra.Helper.ListColumnsHelper)columnsHelper).SaveLayout();
         }
 
-        internal static void ShowWindow2(object window)
-        {
-            ((Window)window).Show();
-        }
-
         internal static void WriteIniInt(object section, object key, object filePath, int value)
         {
             Zenmetra.Utility.IniAccess.WriteInt((string)section, (string)key, (string)filePath, value);
@@ -589,7 +584,7 @@ namespace TradeManagement
             return ((Zenmetra.ViewModels.LabelFitlerInfo)filter).InvoiceTitleChecked;
         }
 
-        internal static object GetDlyCorp2(object filter)
+        internal static object GetFilterDlyCorp(object filter)
         {
             return ((Zenmetra.ViewModels.LabelFitlerInfo)filter).DlyCorp;
         }

@@ -43,12 +43,12 @@ namespace TradeManagement
             LoadAreaInfo();
             SetTradeColumns(new Zenmetra.Helper.ListColumnsHelper(GridTrade, (string)GetResourceText(263232)));
             SetShipColumns(new Zenmetra.Helper.ListColumnsHelper(TradeDetail, (string)GetResourceText(263254)));
-            LoginInfo loginInfo = (Zenmetra.ViewModels.LoginInfo)GetSelectedShop(GetShopsBinding(GetMainWindow2()));
+            LoginInfo loginInfo = (Zenmetra.ViewModels.LoginInfo)GetSelectedShop(GetShopsBinding(GetMainViewModel()));
             // The caption is set only when a shop is selected. Otherwise it keeps its earlier
             // value.
             if (!((object)loginInfo == null))
             {
-                FlagMemoSaveCaption = (string)FormatText2(GetResourceText(263280), GetShopTypeName(GetShopType(loginInfo)));
+                FlagMemoSaveCaption = (string)FormatWithArg(GetResourceText(263280), GetShopTypeName(GetShopType(loginInfo)));
             }
 
             ThinkNoText = (string)ReadIniString(GetConfigFilePath(), GetResourceText(200854), GetResourceText(262780), GetResourceText(263220));
@@ -140,7 +140,7 @@ namespace TradeManagement
 
                 System.Collections.Generic.List<Zenmetra.Models.TradeInfo> selectedTrades = Zenmetra.GridControlExtensions.Ext_GetSelectedChecked<Zenmetra.Models.TradeInfo>(GridTrade, false);
                 // A null or empty selection stops the drop before the dropped data is read.
-                if ((selectedTrades == null) || (GetTradeCount3(selectedTrades) == 0))
+                if ((selectedTrades == null) || (CountTrades(selectedTrades) == 0))
                 {
                     ShowMessage(GetResourceText(263402));
                     return;
@@ -155,13 +155,13 @@ namespace TradeManagement
 
                 // Extra waybill numbers are allowed, but too few stops the drop: 3 selected trades
                 // with 5 numbers go on, while 5 trades with 3 numbers are rejected.
-                if (GetStringListCount(billNos) < GetTradeCount3(selectedTrades))
+                if (GetStringListCount(billNos) < CountTrades(selectedTrades))
                 {
                     ShowMessage(GetResourceText(263470));
                     return;
                 }
 
-                string confirmText = (string)FormatText2(GetResourceText(263530), (object)GetTradeCount3(selectedTrades));
+                string confirmText = (string)FormatWithArg(GetResourceText(263530), (object)CountTrades(selectedTrades));
                 System.Collections.Generic.List<Zenmetra.Models.TradeInfo> updatedTrades = null;
                 if (ShowMessageWithButtons(confirmText, GetResourceText(134202), System.Windows.MessageBoxButton.YesNo, System.Windows.MessageBoxImage.Question) == System.Windows.MessageBoxResult.Yes)
                 {
@@ -175,8 +175,8 @@ namespace TradeManagement
                     {
                         // Clearing the selection first means the rows marked below are the trades
                         // refused their number, found by trade number.
-                        UnselectAllRows2(GridTrade);
-                        if (GetTradeCount3(updatedTrades) > 0)
+                        UncheckAllRows(GridTrade);
+                        if (CountTrades(updatedTrades) > 0)
                         {
                             foreach (Zenmetra.Models.TradeInfo trade in updatedTrades)
                             {
@@ -217,7 +217,7 @@ namespace TradeManagement
 
             // Days of 0 or below (less than a day left, or a negative span) use the fixed text
             // without a day count.
-            string tipText = remaining.Days > 0 ? (string)FormatText2(GetResourceText(263786), (object)remaining.Days) : (string)GetResourceText(263730);
+            string tipText = remaining.Days > 0 ? (string)FormatWithArg(GetResourceText(263786), (object)remaining.Days) : (string)GetResourceText(263730);
 
             MatrixVersionTip versionTip = new Zenmetra.Views.MatrixVersionTip(tipText);
             ShowWindow(versionTip);
@@ -257,7 +257,7 @@ namespace TradeManagement
             {
                 System.Collections.Generic.List<Zenmetra.Models.TradeInfo> selectedTrades = Zenmetra.GridControlExtensions.Ext_GetSelectedChecked<Zenmetra.Models.TradeInfo>(GridTrade, false);
                 // Invoicing needs at least one checked trade.
-                if (GetTradeCount3(selectedTrades) == 0)
+                if (CountTrades(selectedTrades) == 0)
                 {
                     ShowMessage(GetResourceText(263892));
                     return;
@@ -266,7 +266,7 @@ namespace TradeManagement
                 LoginInfo loginInfo;
                 InvoiceTrades invoiceTrades;
                 {
-                    loginInfo = (Zenmetra.ViewModels.LoginInfo)GetSelectedShop(GetShopsBinding(GetMainWindow2()));
+                    loginInfo = (Zenmetra.ViewModels.LoginInfo)GetSelectedShop(GetShopsBinding(GetMainViewModel()));
                     invoiceTrades = new Zenmetra.Views.InvoiceTrades(selectedTrades, loginInfo);
                 }
                 ShowWindow(invoiceTrades);
@@ -285,10 +285,10 @@ namespace TradeManagement
                     default:
                         {
                             // The default branch handles GoodsShortName, which opens through
-                            // ShowWindow2. Any other unlisted id does nothing.
+                            // ShowWindow. Any other unlisted id does nothing.
                             if ((menuId == Zenmetra.ViewModels.MenuId.GoodsShortName))
                             {
-                                ShowWindow2(new Zenmetra.GoodsShortName());
+                                ShowWindow(new Zenmetra.GoodsShortName());
                                 break;
 
                             }

@@ -97,7 +97,7 @@ namespace App.Trading
             AreaInfo = new ObservableCollection<CheckBoxData>();
             foreach (var item in areaInfo)
             {
-                AreaInfo.Add(new CheckBoxData((string)TradeManagement.TradeListViewModel.ResolveValue2(item.Name), false, item.RegionId.ToString(), item.Name, (string)GetLocalizedText(114832)));
+                AreaInfo.Add(new CheckBoxData((string)TradeManagement.TradeListViewModel.BuildRegionLabel(item.Name), false, item.RegionId.ToString(), item.Name, (string)GetLocalizedText(114832)));
             }
         }
 
