@@ -22,15 +22,15 @@ namespace TradeManagement
         private DelegateCommand cancelBuyTimesFilterCommand;
 
         /// <summary>
-        /// The public name differs from the field it wraps: binding to SyncDeliveryAddrCommand runs
-        /// whatever was stored in printSelectedCommand. Rename or reassign the field and the
+        /// Binding to SyncDeliveryAddrCommand runs
+        /// whatever was stored in syncDeliveryAddrCommand. Rename or reassign the field and the
         /// property together.
         /// </summary>
-        public DelegateCommand SyncDeliveryAddrCommand { get { return printSelectedCommand; } set { printSelectedCommand = value; } }
+        public DelegateCommand SyncDeliveryAddrCommand { get { return syncDeliveryAddrCommand; } set { syncDeliveryAddrCommand = value; } }
 
-        public DelegateCommand<GridControl> GridSelectionCommand { get { return exportGridCommand; } set { exportGridCommand = value; } }
+        public DelegateCommand<GridControl> GridSelectionCommand { get { return gridSelectionCommand; } set { gridSelectionCommand = value; } }
 
-        public DelegateCommand<GridControl> SmartShipCommand { get { return copyGridRowsCommand; } set { copyGridRowsCommand = value; } }
+        public DelegateCommand<GridControl> SmartShipCommand { get { return smartShipCommand; } set { smartShipCommand = value; } }
 
         public DelegateCommand RefreshDeliveryCommand { get { return refreshDeliveryCommand; } set { refreshDeliveryCommand = value; } }
 
@@ -42,10 +42,10 @@ namespace TradeManagement
         /// </summary>
         public DelegateCommand<GridControl> MarkedDeliveryCommand { get { return markedDeliveryCommand; } set { markedDeliveryCommand = value; } }
         /// <summary>
-        /// MarkedDeliveryForAdvanceCommand is stored in groupByColumnCommand, not in
+        /// MarkedDeliveryForAdvanceCommand is stored in markedDeliveryForAdvanceCommand, not in
         /// markedDeliveryCommand. Replacing one of the two never affects the other.
         /// </summary>
-        public DelegateCommand<GridControl> MarkedDeliveryForAdvanceCommand { get { return groupByColumnCommand; } set { groupByColumnCommand = value; } }
+        public DelegateCommand<GridControl> MarkedDeliveryForAdvanceCommand { get { return markedDeliveryForAdvanceCommand; } set { markedDeliveryForAdvanceCommand = value; } }
         public DelegateCommand BackOutDzmdDlyBillNoCommand { get { return backOutDlyBillNoCommand; } set { backOutDlyBillNoCommand = value; } }
         public DelegateCommand BackOutJdDzmdDlyBillNoCommand { get { return backOutJdDlyBillNoCommand; } set { backOutJdDlyBillNoCommand = value; } }
         public DelegateCommand ClearDlyBillNoCommand { get { return clearDlyBillNoCommand; } set { clearDlyBillNoCommand = value; } }
@@ -53,11 +53,11 @@ namespace TradeManagement
         public DelegateCommand ExportDeliveryCommand { get { return exportDeliveryCommand; } set { exportDeliveryCommand = value; } }
 
         /// <summary>
-        /// PrintOneDlyCommand is stored in openTradeDetailCommand, and FreePrintCommand in
-        /// closeTradeDetailCommand. Trace usages through these fields, not through their names.
+        /// PrintOneDlyCommand is stored in printOneDlyCommand, and FreePrintCommand in
+        /// freePrintCommand.
         /// </summary>
-        public DelegateCommand PrintOneDlyCommand { get { return openTradeDetailCommand; } set { openTradeDetailCommand = value; } }
-        public DelegateCommand FreePrintCommand { get { return closeTradeDetailCommand; } set { closeTradeDetailCommand = value; } }
+        public DelegateCommand PrintOneDlyCommand { get { return printOneDlyCommand; } set { printOneDlyCommand = value; } }
+        public DelegateCommand FreePrintCommand { get { return freePrintCommand; } set { freePrintCommand = value; } }
         public DelegateCommand TradeReloadCommand { get { return tradeReloadCommand; } set { tradeReloadCommand = value; } }
         public DelegateCommand<TradeFilterMenu> LeftNavTradeFilterMenuCommand { get { return leftNavTradeFilterMenuCommand; } set { leftNavTradeFilterMenuCommand = value; } }
         public DelegateCommand PrintOneShipBillCommand { get { return printOneShipBillCommand; } set { printOneShipBillCommand = value; } }
@@ -66,27 +66,27 @@ namespace TradeManagement
         public DelegateCommand FilterCheckedClickCommand { get { return filterCheckedClickCommand; } set { filterCheckedClickCommand = value; } }
         public DelegateCommand ReachableDescClickCommand { get { return reachableDescClickCommand; } set { reachableDescClickCommand = value; } }
 
-        public DelegateCommand ResetFilterCommand { get { return invertSelectionCommand; } set { invertSelectionCommand = value; } }
+        public DelegateCommand ResetFilterCommand { get { return resetFilterCommand; } set { resetFilterCommand = value; } }
 
         public DelegateCommand AreaFilterCommand { get { return areaFilterCommand; } set { areaFilterCommand = value; } }
         public DelegateCommand TradeFilterCommand { get { return tradeFilterCommand; } set { tradeFilterCommand = value; } }
         /// <summary>
-        /// StartAreaFilterCommand is stored in markPaidCommand, and StartBuyTimesFilterCommand in
-        /// cancelPaymentCommand. Assigning either field directly changes what these filter
+        /// StartAreaFilterCommand is stored in startAreaFilterCommand, and StartBuyTimesFilterCommand in
+        /// startBuyTimesFilterCommand. Assigning either field directly changes what these filter
         /// properties execute.
         /// </summary>
-        public DelegateCommand StartAreaFilterCommand { get { return markPaidCommand; } set { markPaidCommand = value; } }
+        public DelegateCommand StartAreaFilterCommand { get { return startAreaFilterCommand; } set { startAreaFilterCommand = value; } }
         public DelegateCommand CancelAreaFilterCommand { get { return cancelAreaFilterCommand; } set { cancelAreaFilterCommand = value; } }
         public DelegateCommand BuyTimesFilterCommand { get { return buyTimesFilterCommand; } set { buyTimesFilterCommand = value; } }
-        public DelegateCommand StartBuyTimesFilterCommand { get { return cancelPaymentCommand; } set { cancelPaymentCommand = value; } }
+        public DelegateCommand StartBuyTimesFilterCommand { get { return startBuyTimesFilterCommand; } set { startBuyTimesFilterCommand = value; } }
         public DelegateCommand CancelBuyTimesFilterCommand { get { return cancelBuyTimesFilterCommand; } set { cancelBuyTimesFilterCommand = value; } }
         public DelegateCommand<object> ColorMarkOnSelectedIndexChangedCommand { get { return colorMarkOnSelectedIndexChangedCommand; } set { colorMarkOnSelectedIndexChangedCommand = value; } }
         /// <summary>
-        /// SellerFlagOnSelectedIndexChangedCommand is stored in openPrintPreviewCommand.
+        /// SellerFlagOnSelectedIndexChangedCommand is stored in sellerFlagOnSelectedIndexChangedCommand.
         /// </summary>
-        public DelegateCommand<object> SellerFlagOnSelectedIndexChangedCommand { get { return openPrintPreviewCommand; } set { openPrintPreviewCommand = value; } }
+        public DelegateCommand<object> SellerFlagOnSelectedIndexChangedCommand { get { return sellerFlagOnSelectedIndexChangedCommand; } set { sellerFlagOnSelectedIndexChangedCommand = value; } }
 
-        public DelegateCommand<object> ShipmentStatusChangedCommand { get { return openExportDialogCommand; } set { openExportDialogCommand = value; } }
+        public DelegateCommand<object> ShipmentStatusChangedCommand { get { return shipmentStatusChangedCommand; } set { shipmentStatusChangedCommand = value; } }
 
         public DelegateCommand<object> ItemSelectionChangedCommand { get { return itemSelectionChangedCommand; } set { itemSelectionChangedCommand = value; } }
 
@@ -100,14 +100,14 @@ namespace TradeManagement
         public DelegateCommand LearnRulesCommand { get { return learnRulesCommand; } set { learnRulesCommand = value; } }
         public DelegateCommand<string> GoodsDetialCommand { get { return goodsDetialCommand; } set { goodsDetialCommand = value; } }
 
-        public DelegateCommand<string> OpenUrlCommand { get { return filterByTextCommand; } set { filterByTextCommand = value; } }
+        public DelegateCommand<string> OpenUrlCommand { get { return openUrlCommand; } set { openUrlCommand = value; } }
 
-        public DelegateCommand RefreshStatusCommand { get { return clearFiltersCommand; } set { clearFiltersCommand = value; } }
+        public DelegateCommand RefreshStatusCommand { get { return refreshStatusCommand; } set { refreshStatusCommand = value; } }
 
         /// <summary>
-        /// SelectedTradeChangedCommand is stored in navigateToCommand.
+        /// SelectedTradeChangedCommand is stored in selectedTradeChangedCommand.
         /// </summary>
-        public DelegateCommand<object> SelectedTradeChangedCommand { get { return navigateToCommand; } set { navigateToCommand = value; } }
+        public DelegateCommand<object> SelectedTradeChangedCommand { get { return selectedTradeChangedCommand; } set { selectedTradeChangedCommand = value; } }
         public DelegateCommand ContactIMClickCommand { get { return contactIMClickCommand; } set { contactIMClickCommand = value; } }
     }
 }

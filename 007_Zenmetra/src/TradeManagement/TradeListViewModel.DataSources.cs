@@ -13,7 +13,7 @@ namespace TradeManagement {
 			// The view is looked up once and cached. The GridTrade setter does not clear this
 			// cache, so assigning a different grid later still returns the first grid's view. The
 			// first call must come after GridTrade is set.
-			return (DevExpress.Xpf.Grid.TableView)( selectedFilter ?? ( selectedFilter = (DevExpress.Xpf.Grid.TableView)GetGridView( GridTrade ) ) );
+			return (DevExpress.Xpf.Grid.TableView)( tradeGridView ?? ( tradeGridView = (DevExpress.Xpf.Grid.TableView)GetGridView( GridTrade ) ) );
 		}
 
 		#region For normal
@@ -68,11 +68,11 @@ namespace TradeManagement {
 				// Like TradeList, this is created lazily and is never null when read. Setting it
 				// to null yields a fresh empty collection on the next read without notifying the
 				// view.
-				return highlightedTrades ?? ( highlightedTrades = new System.Collections.ObjectModel.ObservableCollection<Zenmetra.Models.TradeInfo>() );
+				return noFilterTradeList ?? ( noFilterTradeList = new System.Collections.ObjectModel.ObservableCollection<Zenmetra.Models.TradeInfo>() );
 			}
 			set {
-				if( highlightedTrades != value ) {
-					highlightedTrades = value;
+				if( noFilterTradeList != value ) {
+					noFilterTradeList = value;
 					RaisePropertyChanged( "NoFilterTradeList" );
 				}
 			}
@@ -85,13 +85,13 @@ namespace TradeManagement {
 			get {
 				// The backing field is cast on every read, so anything other than a TradeInfo or
 				// null stored there throws InvalidCastException here.
-				return (Zenmetra.Models.TradeInfo)orderFilterState;
+				return (Zenmetra.Models.TradeInfo)selectedTradeItem;
 			}
 			set {
 				// This compares references. Re-assigning the same TradeInfo does not notify the
 				// view, even if its contents changed.
-				if( orderFilterState != value ) {
-					orderFilterState = value;
+				if( selectedTradeItem != value ) {
+					selectedTradeItem = value;
 					RaisePropertyChanged( "SelectedTrade" );
 				}
 			}
@@ -203,11 +203,11 @@ namespace TradeManagement {
 		/// </summary>
 		public String ThinkNoText {
 			get {
-				return (string)customerSearch;
+				return (string)thinkNoText;
 			}
 			set {
-				if( (string)customerSearch != value ) {
-					customerSearch = value;
+				if( (string)thinkNoText != value ) {
+					thinkNoText = value;
 					RaisePropertyChanged( "ThinkNoText" );
 				}
 			}
@@ -233,11 +233,11 @@ namespace TradeManagement {
 		/// </summary>
 		public String DeleteCheckedText {
 			get {
-				return (string)carrierCode;
+				return (string)deleteCheckedText;
 			}
 			set {
-				if( (string)carrierCode != value ) {
-					carrierCode = value;
+				if( (string)deleteCheckedText != value ) {
+					deleteCheckedText = value;
 					RaisePropertyChanged( "DeleteCheckedText" );
 				}
 			}
@@ -268,11 +268,11 @@ namespace TradeManagement {
 				// This is a plain List, not an observable collection. Adding or removing items in
 				// place does not notify the view, so only assigning a new list raises
 				// SelectedCheckedFilters.
-				return m_FormatStringSelection ?? ( m_FormatStringSelection = new System.Collections.Generic.List<object>() );
+				return selectedCheckedFilterList ?? ( selectedCheckedFilterList = new System.Collections.Generic.List<object>() );
 			}
 			set {
-				if( m_FormatStringSelection != value ) {
-					m_FormatStringSelection = value;
+				if( selectedCheckedFilterList != value ) {
+					selectedCheckedFilterList = value;
 					RaisePropertyChanged( "SelectedCheckedFilters" );
 				}
 			}
@@ -313,11 +313,11 @@ namespace TradeManagement {
 		/// </summary>
 		public bool TradeFilterIsChecked {
 			get {
-				return isHighlightEnabled;
+				return tradeFilterChecked;
 			}
 			set {
-				if( isHighlightEnabled != value ) {
-					isHighlightEnabled = value;
+				if( tradeFilterChecked != value ) {
+					tradeFilterChecked = value;
 					RaisePropertyChanged( "TradeFilterIsChecked" );
 				}
 			}
@@ -328,11 +328,11 @@ namespace TradeManagement {
 		/// </summary>
 		public bool 江浙沪IsChecked {
 			get {
-				return isPaidVisible;
+				return jiangZheHuChecked;
 			}
 			set {
-				if( isPaidVisible != value ) {
-					isPaidVisible = value;
+				if( jiangZheHuChecked != value ) {
+					jiangZheHuChecked = value;
 					RaisePropertyChanged( "江浙沪IsChecked" );
 				}
 			}
@@ -353,19 +353,19 @@ namespace TradeManagement {
 
 		public DevExpress.Xpf.Grid.GridControl TradeDetail {
 			private get {
-				return summaryGrid;
+				return tradeDetailGrid;
 			}
 			set {
-				summaryGrid = value;
+				tradeDetailGrid = value;
 			}
 		}
 
 		public DevExpress.Xpf.Grid.GridControl PopupReachable {
 			get {
-				return detailGrid;
+				return popupReachableGrid;
 			}
 			set {
-				detailGrid = value;
+				popupReachableGrid = value;
 			}
 		}
 
@@ -376,10 +376,10 @@ namespace TradeManagement {
 			get {
 				// Command setters raise no notification. A command must be assigned before the
 				// view first reads the property, or the binding keeps the earlier value.
-				return openSettingsCommand;
+				return refreshDataCommand;
 			}
 			set {
-				openSettingsCommand = value;
+				refreshDataCommand = value;
 			}
 		}
 
@@ -400,10 +400,10 @@ namespace TradeManagement {
 		/// </summary>
 		public DevExpress.Mvvm.DelegateCommand SaveFilterCommand {
 			get {
-				return reloadConfigCommand;
+				return saveFilterCommand;
 			}
 			set {
-				reloadConfigCommand = value;
+				saveFilterCommand = value;
 			}
 		}
 
@@ -412,10 +412,10 @@ namespace TradeManagement {
 		/// </summary>
 		public DevExpress.Mvvm.DelegateCommand LoadFilterCommand {
 			get {
-				return exitAppCommand;
+				return loadFilterCommand;
 			}
 			set {
-				exitAppCommand = value;
+				loadFilterCommand = value;
 			}
 		}
 

@@ -24,9 +24,9 @@ namespace TradeManagement
             [MethodImpl(MethodImplOptions.NoInlining)]
             get
             {
-                // Backed by selectedCarrier, which is cast to string on every read; a non-string
+                // Backed by selectedDlyInfo, which is cast to string on every read; a non-string
                 // value in that field would throw InvalidCastException here.
-                return (string)selectedCarrier;
+                return (string)selectedDlyInfo;
             }
 
             [MethodImpl(MethodImplOptions.NoInlining)]
@@ -35,11 +35,11 @@ namespace TradeManagement
                 // String == compares by ordinal value, so setting the same text, or null over
                 // null, returns without a notice, while null and an empty string count as
                 // different.
-                if ((string)selectedCarrier == value)
+                if ((string)selectedDlyInfo == value)
                 {
                     return;
                 }
-                selectedCarrier = value;
+                selectedDlyInfo = value;
                 // Each property passes its own resource id to get its notice name; copying a
                 // setter without changing the id would announce the wrong property.
                 RaisePropertyChangedByName(this, GetResourceText(263024));
@@ -129,20 +129,18 @@ namespace TradeManagement
             [MethodImpl(MethodImplOptions.NoInlining)]
             get
             {
-                // FromDateMaxValue is stored in endDate. The date properties and their fields are
-                // named differently, so check the getter before reading or writing a field
-                // directly.
-                return endDate;
+                // FromDateMaxValue is stored in fromDateMaxValue.
+                return fromDateMaxValue;
             }
 
             [MethodImpl(MethodImplOptions.NoInlining)]
             set
             {
-                if (endDate == value)
+                if (fromDateMaxValue == value)
                 {
                     return;
                 }
-                endDate = value;
+                fromDateMaxValue = value;
                 RaisePropertyChangedByName(this, GetResourceText(106854));
             }
         }
@@ -180,18 +178,18 @@ namespace TradeManagement
             [MethodImpl(MethodImplOptions.NoInlining)]
             get
             {
-                // ToDate is stored in pickupEndDate.
-                return pickupEndDate;
+                // ToDate is stored in toDateValue.
+                return toDateValue;
             }
 
             [MethodImpl(MethodImplOptions.NoInlining)]
             set
             {
-                if (pickupEndDate == value)
+                if (toDateValue == value)
                 {
                     return;
                 }
-                pickupEndDate = value;
+                toDateValue = value;
                 RaisePropertyChangedByName(this, GetResourceText(106994));
             }
         }
@@ -205,19 +203,18 @@ namespace TradeManagement
             [MethodImpl(MethodImplOptions.NoInlining)]
             get
             {
-                // ToDateMaxValue is stored in shipDateFrom, not in a field named after the upper
-                // bound.
-                return shipDateFrom;
+                // ToDateMaxValue is stored in toDateMaxValue.
+                return toDateMaxValue;
             }
 
             [MethodImpl(MethodImplOptions.NoInlining)]
             set
             {
-                if (shipDateFrom == value)
+                if (toDateMaxValue == value)
                 {
                     return;
                 }
-                shipDateFrom = value;
+                toDateMaxValue = value;
                 RaisePropertyChangedByName(this, GetResourceText(107010));
             }
 
@@ -232,18 +229,18 @@ namespace TradeManagement
             [MethodImpl(MethodImplOptions.NoInlining)]
             get
             {
-                // ToDateMinValue is stored in shipDateTo.
-                return shipDateTo;
+                // ToDateMinValue is stored in toDateMinValue.
+                return toDateMinValue;
             }
 
             [MethodImpl(MethodImplOptions.NoInlining)]
             set
             {
-                if (shipDateTo == value)
+                if (toDateMinValue == value)
                 {
                     return;
                 }
-                shipDateTo = value;
+                toDateMinValue = value;
                 RaisePropertyChangedByName(this, GetResourceText(107042));
             }
         }

@@ -37,13 +37,13 @@ namespace TradeManagement
         }
         public bool 华北IsChecked
         {
-            get => isSearchEnabled;
+            get => northChinaChecked;
             set
             {
-                bool unchanged = isSearchEnabled == value;
+                bool unchanged = northChinaChecked == value;
                 if (!unchanged)
                 {
-                    isSearchEnabled = value;
+                    northChinaChecked = value;
                     RaisePropertyChangedByName(this, GetResourceText(245838));
                 }
             }
@@ -63,52 +63,52 @@ namespace TradeManagement
         }
         public bool 华南IsChecked
         {
-            get => isSmartShipEnabled;
+            get => southChinaChecked;
             set
             {
-                bool unchanged = isSmartShipEnabled == value;
+                bool unchanged = southChinaChecked == value;
                 if (!unchanged)
                 {
-                    isSmartShipEnabled = value;
+                    southChinaChecked = value;
                     RaisePropertyChangedByName(this, GetResourceText(245890));
                 }
             }
         }
         public bool 东北IsChecked
         {
-            get => isDeleteEnabled;
+            get => northeastChecked;
             set
             {
-                bool unchanged = isDeleteEnabled == value;
+                bool unchanged = northeastChecked == value;
                 if (!unchanged)
                 {
-                    isDeleteEnabled = value;
+                    northeastChecked = value;
                     RaisePropertyChangedByName(this, GetResourceText(245916));
                 }
             }
         }
         public bool 西北IsChecked
         {
-            get => isEditEnabled;
+            get => northwestChecked;
             set
             {
-                bool unchanged = isEditEnabled == value;
+                bool unchanged = northwestChecked == value;
                 if (!unchanged)
                 {
-                    isEditEnabled = value;
+                    northwestChecked = value;
                     RaisePropertyChangedByName(this, GetResourceText(245942));
                 }
             }
         }
         public bool 西南IsChecked
         {
-            get => m_IsNeedLogisticsNo;
+            get => southwestChecked;
             set
             {
-                bool unchanged = m_IsNeedLogisticsNo == value;
+                bool unchanged = southwestChecked == value;
                 if (!unchanged)
                 {
-                    m_IsNeedLogisticsNo = value;
+                    southwestChecked = value;
                     RaisePropertyChangedByName(this, GetResourceText(245968));
                 }
             }
@@ -145,39 +145,39 @@ namespace TradeManagement
         }
         public bool 乡IsChecked
         {
-            get => isRefreshing;
+            get => townshipChecked;
             set
             {
-                bool unchanged = isRefreshing == value;
+                bool unchanged = townshipChecked == value;
                 if (!unchanged)
                 {
-                    isRefreshing = value;
+                    townshipChecked = value;
                     RaisePropertyChangedByName(this, GetResourceText(246046));
                 }
             }
         }
         public bool 村IsChecked
         {
-            get => isSelectAllChecked;
+            get => villageChecked;
             set
             {
-                bool unchanged = isSelectAllChecked == value;
+                bool unchanged = villageChecked == value;
                 if (!unchanged)
                 {
-                    isSelectAllChecked = value;
+                    villageChecked = value;
                     RaisePropertyChangedByName(this, GetResourceText(246070));
                 }
             }
         }
         public bool 镇IsChecked
         {
-            get => m_IsNeedRefund;
+            get => townChecked;
             set
             {
-                bool unchanged = m_IsNeedRefund == value;
+                bool unchanged = townChecked == value;
                 if (!unchanged)
                 {
-                    m_IsNeedRefund = value;
+                    townChecked = value;
                     RaisePropertyChangedByName(this, GetResourceText(246094));
                 }
             }
@@ -221,13 +221,13 @@ namespace TradeManagement
         /// </summary>
         public List<string> SelectedXianXiangCunFilters
         {
-            get => carrierNames ?? (carrierNames = new System.Collections.Generic.List<string>());
+            get => selectedXianXiangCunFilterList ?? (selectedXianXiangCunFilterList = new System.Collections.Generic.List<string>());
             set
             {
-                bool unchanged = carrierNames == value;
+                bool unchanged = selectedXianXiangCunFilterList == value;
                 if (!unchanged)
                 {
-                    carrierNames = value;
+                    selectedXianXiangCunFilterList = value;
                     RaisePropertyChanged(Resources2.ResourceLookup.GetString2(246196));
                 }
             }
@@ -251,13 +251,13 @@ namespace TradeManagement
         /// </summary>
         public int UseTimesTypeSelectedIndex
         {
-            get => pageIndex;
+            get => useTimesTypeSelectedIndex;
             set
             {
-                bool unchanged = pageIndex == value;
+                bool unchanged = useTimesTypeSelectedIndex == value;
                 if (!unchanged)
                 {
-                    pageIndex = value;
+                    useTimesTypeSelectedIndex = value;
                     RaisePropertyChangedByName(this, GetResourceText(262900));
                 }
             }
@@ -285,13 +285,13 @@ namespace TradeManagement
         /// </summary>
         public ObservableCollection<ImageComboBoxItem> FlagInfo
         {
-            get => carrierItems;
+            get => flagItems;
             set
             {
-                bool unchanged = carrierItems == value;
+                bool unchanged = flagItems == value;
                 if (!unchanged)
                 {
-                    carrierItems = value;
+                    flagItems = value;
                     RaisePropertyChanged(Resources2.ResourceLookup.GetString2(141404));
                 }
             }
@@ -340,15 +340,15 @@ namespace TradeManagement
         /// </summary>
         public string SelectedColor
         {
-            get => (string)filterOptionsState;
+            get => (string)selectedColor;
             set
             {
                 // Change is decided by StringNotEquals rather than by the == used in the other
                 // setters.
-                bool unchanged = !StringNotEquals(filterOptionsState, value);
+                bool unchanged = !StringNotEquals(selectedColor, value);
                 if (!unchanged)
                 {
-                    filterOptionsState = value;
+                    selectedColor = value;
                     RaisePropertyChangedByName(this, GetResourceText(246276));
                 }
             }

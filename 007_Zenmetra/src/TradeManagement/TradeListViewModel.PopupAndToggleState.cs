@@ -48,13 +48,13 @@ namespace TradeManagement
         {
             get
             {
-                return loadingVisibility;
+                return smartwlAssistantVisibility;
             }
             set
             {
-                if (loadingVisibility != value)
+                if (smartwlAssistantVisibility != value)
                 {
-                    loadingVisibility = value;
+                    smartwlAssistantVisibility = value;
                     RaisePropertyChanged("SmartwlAssistantVisibility");
                 }
             }
@@ -64,13 +64,13 @@ namespace TradeManagement
         {
             get
             {
-                return emptyVisibility;
+                return logisticDetectVisibility;
             }
             set
             {
-                if (emptyVisibility != value)
+                if (logisticDetectVisibility != value)
                 {
-                    emptyVisibility = value;
+                    logisticDetectVisibility = value;
                     RaisePropertyChanged("LogisticDetectVisibility");
                 }
             }
@@ -80,13 +80,13 @@ namespace TradeManagement
         {
             get
             {
-                return pendingPaidVisibility;
+                return thinkNoVisibility;
             }
             set
             {
-                if (pendingPaidVisibility != value)
+                if (thinkNoVisibility != value)
                 {
-                    pendingPaidVisibility = value;
+                    thinkNoVisibility = value;
                     RaisePropertyChanged("ThinkNoVisibility");
                 }
             }
@@ -112,13 +112,13 @@ namespace TradeManagement
         {
             get
             {
-                return isTradeListDirty;
+                return tradeFilterIsOpen;
             }
             set
             {
-                if (isTradeListDirty != value)
+                if (tradeFilterIsOpen != value)
                 {
-                    isTradeListDirty = value;
+                    tradeFilterIsOpen = value;
                     RaisePropertyChanged("TradeFilterIsOpen");
                 }
             }

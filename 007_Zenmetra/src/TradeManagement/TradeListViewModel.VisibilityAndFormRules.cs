@@ -17,7 +17,7 @@ namespace TradeManagement
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 get
             {
-                return isTradeFilterOpen;
+                return popupIsOpen;
             }
 
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -26,10 +26,10 @@ set
                 
 		    // An equal value returns before the notice, so bound controls are not refreshed when
 		    // nothing changed.
-		    if(isTradeFilterOpen == value)
+		    if(popupIsOpen == value)
 		        return;
 		    
-                isTradeFilterOpen = value;
+                popupIsOpen = value;
                 
 		    // The name passed must match the property name exactly, or WPF bindings on it will not
 		    // refresh.
@@ -43,19 +43,19 @@ set
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 get
             {
-                // Backed by isMenuOpen; code that writes that field directly raises no notice for
+                // Backed by syncDeliveryAddrIsEnabled; code that writes that field directly raises no notice for
                 // this property.
-                return isMenuOpen;
+                return syncDeliveryAddrIsEnabled;
             }
 
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 set
             {
                 
-		    if(isMenuOpen == value)
+		    if(syncDeliveryAddrIsEnabled == value)
 		        return;
 		    
-                isMenuOpen = value;
+                syncDeliveryAddrIsEnabled = value;
                 
 		    RaisePropertyChangedByName(this, "SyncDeliveryAddrIsEnabled");
 		
@@ -133,19 +133,18 @@ set
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 get
             {
-                // Backed by deleteVisibility; the field name does not follow the property name, as
-                // with several properties here.
-                return deleteVisibility;
+                // Backed by tradeComplateVisibility.
+                return tradeComplateVisibility;
             }
 
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 set
             {
                 
-		    if(deleteVisibility == value)
+		    if(tradeComplateVisibility == value)
 		        return;
 		    
-                deleteVisibility = value;
+                tradeComplateVisibility = value;
                 
 		    RaisePropertyChangedByName(this, "TradeComplateVisibility");
 		
@@ -157,17 +156,17 @@ set
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 get
             {
-                return editVisibility;
+                return sendMsgVisibility;
             }
 
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 set
             {
                 
-		    if(editVisibility == value)
+		    if(sendMsgVisibility == value)
 		        return;
 		    
-                editVisibility = value;
+                sendMsgVisibility = value;
                 
 		    RaisePropertyChangedByName(this, "SendMsgVisibility");
 		
@@ -179,17 +178,17 @@ set
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 get
             {
-                return filterVisibility;
+                return msgRechargeVisibility;
             }
 
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 set
             {
                 
-		    if(filterVisibility == value)
+		    if(msgRechargeVisibility == value)
 		        return;
 		    
-                filterVisibility = value;
+                msgRechargeVisibility = value;
                 
 		    RaisePropertyChangedByName(this, "MsgRechargeVisibility");
 		
@@ -201,17 +200,17 @@ set
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 get
             {
-                return columnsVisibility;
+                return dlyMsgVisibility;
             }
 
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 set
             {
                 
-		    if(columnsVisibility == value)
+		    if(dlyMsgVisibility == value)
 		        return;
 		    
-                columnsVisibility = value;
+                dlyMsgVisibility = value;
                 
 		    RaisePropertyChangedByName(this, "DlyMsgVisibility");
 		
