@@ -7,7 +7,7 @@ namespace TradeManagement
 {
     internal partial class TradeListViewModel : Zenmetra.ViewModels.ZenmetraViewModel, Zenmetra.ViewModels.ButtonCommands.IButtonMenuHandler, Zenmetra.ViewModels.MainWindowEvents.IMainWindowListener, Zenmetra.ViewModels.NavigationEvents.INavigationListener, Zenmetra.ViewModels.TradeEditing.ITradeEditor, wdpRRxtnXZl0Kv49AXv.IReportExporter
     {
-        private sealed partial class CallbackHelpers
+        private sealed partial class BillNoBackOutJob
         {
             public TradeListViewModel Owner;
             public List<TradeInfo> selectedItems;
@@ -15,7 +15,7 @@ namespace TradeManagement
             public Zenmetra.Views.ProgressWindow waitWin;
             private static Func<TradeInfo, string> nameSelector;
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-            public void ExecuteSettlement()
+            public void CancelWaybills()
             {
                 try
                 {

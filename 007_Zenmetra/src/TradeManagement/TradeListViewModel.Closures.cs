@@ -96,7 +96,7 @@ namespace TradeManagement
 
         private sealed class BillContext
         {
-            public CallbackHelpers Owner;
+            public BillNoBackOutJob Owner;
             public Dictionary<string, UserDlyFormsInfo> FormsByName;
 
             public bool IsFormWanted(UserDlyFormsInfo form)
@@ -108,7 +108,7 @@ namespace TradeManagement
         private sealed class TradeItemHolder
         {
             public BillContext Context;
-            public CallbackHelpers Owner;
+            public BillNoBackOutJob Owner;
             public TradeInfo Trade;
 
             public bool MatchesLogin(LoginInfo login)
@@ -120,7 +120,7 @@ namespace TradeManagement
         private sealed class TradeMatchContext
         {
             public BillContext Context;
-            public CallbackHelpers Owner;
+            public BillNoBackOutJob Owner;
             public object BillNo;
 
             public bool MatchesTrade(TradeInfo trade)

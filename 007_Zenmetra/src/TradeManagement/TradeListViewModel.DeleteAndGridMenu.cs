@@ -14,7 +14,7 @@ namespace TradeManagement
     {
         #region 显示的按键方法
 
-        private void ValidateAndProcessTrades()
+        private void DeleteOrRestoreCheckedTrades()
         {
             Action exeAction = null;
             var selection = new CheckedBatchSelection();
@@ -67,9 +67,9 @@ namespace TradeManagement
         }
 
         /// <summary>
-        /// DeleteHighlightTradeCommand: as ValidateAndProcessTrades, over the highlighted rows.
+        /// DeleteHighlightTradeCommand: as DeleteOrRestoreCheckedTrades, over the highlighted rows.
         /// </summary>
-        private void RunBatchProcess()
+        private void DeleteOrRestoreHighlightedTrades()
         {
             Action exeAction = null;
             var selection = new BatchSelection();
@@ -136,7 +136,7 @@ namespace TradeManagement
             catch (Exception ex) { logger.Error(ex.Message, ex); }
         }
 
-        private void PrepareTradeProcessing()
+        private void CompletelyRemoveCheckedTrades()
         {
             Action exeAction = null;
             var tradeList = new BatchSelectionState();
@@ -195,7 +195,7 @@ namespace TradeManagement
 
         }
 
-        private void OnGridMenuClickCommand(ToggleButton tg)
+        private void OnFilterButtonClick(ToggleButton tg)
         {
             // An untagged toggle is ignored, because unboxing a null tag to ButtonId would throw.
             if (GetElementTag(tg) == null)

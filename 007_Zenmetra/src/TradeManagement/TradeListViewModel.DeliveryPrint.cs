@@ -31,7 +31,7 @@ namespace TradeManagement
     internal partial class TradeListViewModel: ZenmetraViewModel, IButtonMenuHandler, IMainWindowListener, INavigationListener, ITradeEditor, IReportExporter
     {
 
-        private void ResetTradeFilter()
+        private void StartBuyTimesFilter()
         {
             TradeList = new ObservableCollection < TradeInfo > (NoFilterTradeList);
             ApplyFilters(TradeList);
@@ -40,7 +40,7 @@ namespace TradeManagement
             BuyTimesFilterIsChecked = UseTimesTypeSelectedIndex > 0;
             BuyTimesFilterIsOpen = false;
         }
-        private void ApplyBuyTimesFilter()
+        private void CancelBuyTimesFilter()
         {
             UseTimesTypeSelectedIndex = 0;
             // Starts from a fresh copy of NoFilterTradeList, so the unfiltered source list is left

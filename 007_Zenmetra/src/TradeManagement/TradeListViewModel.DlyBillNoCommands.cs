@@ -10,12 +10,12 @@ namespace TradeManagement {
         private static Func<Zenmetra.Models.TradeInfo, bool> cachedFirstItemFilter, cachedFirstUnfilledFilter, cachedActiveItemFilter, cachedPendingItemFilter, cachedDuplicateFilter;
         private static Func<string, Zenmetra.Models.TradeInfo, string> cachedBillNoJoiner;
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void RunDeliveryBatch() {
+        private void BackOutJdDzmdDlyBillNo() {
             Zenmetra.Models.TradeInfo che;
             Zenmetra.Models.TradeInfo model;
             Action action;
-            TradeListViewModel.DelegateCache d;
-            d = new TradeListViewModel.DelegateCache();
+            TradeListViewModel.JdBillNoBackOutJob d;
+            d = new TradeListViewModel.JdBillNoBackOutJob();
             d.Owner = this;
             // The checked rows are read once and kept on d. The background task then works on the
             // same list that was confirmed, not on the grid's later state.
@@ -61,16 +61,16 @@ namespace TradeManagement {
             ShowWindow(d.waitWin);
             // The task runs the method on d, not on this view model, so it reaches the selection
             // and wait window through d.
-            action = new Action(d.ProcessSelectedTrades);
+            action = new Action(d.UnbindWaybills);
             StartTask(new Task(action));
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void ProcessSelectedTrades() {
+        private void BackOutDzmdDlyBillNo() {
             Zenmetra.Models.TradeInfo che;
             Zenmetra.Models.TradeInfo model;
             Action action;
-            TradeListViewModel.CallbackHelpers d;
-            d = new TradeListViewModel.CallbackHelpers();
+            TradeListViewModel.BillNoBackOutJob d;
+            d = new TradeListViewModel.BillNoBackOutJob();
             d.Owner = this;
             d.selectedItems = Zenmetra.GridControlExtensions.Ext_GetSelectedChecked<Zenmetra.Models.TradeInfo>(GridTrade, false);
             if (CountTrades(d.selectedItems) == 0)
@@ -85,7 +85,7 @@ namespace TradeManagement {
             {
                 return;
             }
-            // These are separate cached predicates from the ones in RunDeliveryBatch, although the
+            // These are separate cached predicates from the ones in BackOutJdDzmdDlyBillNo, although the
             // same messages are shown.
             if (cachedActiveItemFilter == null)
             {
@@ -110,9 +110,9 @@ namespace TradeManagement {
             d.msg = string.Empty;
             d.waitWin = new Zenmetra.Views.ProgressWindow((string) GetResourceText(166128));
             ShowWindow(d.waitWin);
-            // The task runs d.ExecuteSettlement on the CallbackHelpers object, which holds its own
+            // The task runs d.CancelWaybills on the BillNoBackOutJob object, which holds its own
             // copy of the selection.
-            action = new Action(d.ExecuteSettlement);
+            action = new Action(d.CancelWaybills);
             StartTask(new Task(action));
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -141,7 +141,7 @@ namespace TradeManagement {
             ShowWindow(win);
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void SubmitDeliveryBills() {
+        private void ClearDlyBillNos() {
             Zenmetra.Models.TradeInfo item;
             Zenmetra.Models.UserDlyFormsInfo kd;
             string kddh;

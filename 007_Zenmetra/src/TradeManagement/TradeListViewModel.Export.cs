@@ -21,7 +21,7 @@ namespace TradeManagement
     internal partial class TradeListViewModel : Zenmetra.ViewModels.ZenmetraViewModel, IButtonMenuHandler, IMainWindowListener, INavigationListener, ITradeEditor, IReportExporter
     {
         // ==导出快递单到Excel表格
-        private void ExportTrades()
+        private void ExportBuyerIds()
         {
             List<TradeInfo> addTradeInfo = this.GridTrade.Ext_GetSelectedChecked<TradeInfo>(false);
 
@@ -69,7 +69,7 @@ namespace TradeManagement
         /// <summary>
         /// 导出勾选的快递单到Excel文件
         /// </summary>
-        private void ExportTradeWorkbook()
+        private void ExportCheckedWaybills()
         {
             List<TradeInfo> addTradeInfo = this.GridTrade.Ext_GetSelectedChecked<TradeInfo>(false);
             if (addTradeInfo.Count == 0)

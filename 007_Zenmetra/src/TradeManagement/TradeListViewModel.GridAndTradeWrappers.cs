@@ -145,7 +145,7 @@ namespace TradeManagement
 			return System.Diagnostics.Process.Start((string)fileName);
 		}
 
-		internal static bool EvaluateCondition(object value)
+		internal static bool TryStartProcess(object value)
 		{
 			return App.ProcessLauncher.ShellLauncher.TryStartProcess(value);
 		}

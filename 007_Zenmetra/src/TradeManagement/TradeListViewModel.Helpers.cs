@@ -116,7 +116,7 @@ namespace TradeManagement
         internal static void SetTradeLastUpdateTime(object c, global::System.DateTime d) => ((global::Zenmetra.Models.TradeInfo)c).LastUpdateTime = d;
         internal static void SetTradeRegionId(object c, long d) => ((global::Zenmetra.Models.TradeInfo)c).RegionId = d;
         internal static void UnselectGridItem(object c, object d) => ((global::DevExpress.Xpf.Grid.GridControl)c).UnselectItem((int)d);
-        internal static object SubmitDelivery(object c, object d, object e, object f, object g) => ((global::BillNumbering.JdWaybillGateway)c).UnbindWaybill((string)d, (string)e, (string)f, (global::Zenmetra.ViewModels.LoginInfo)g);
+        internal static object UnbindWaybill(object c, object d, object e, object f, object g) => ((global::BillNumbering.JdWaybillGateway)c).UnbindWaybill((string)d, (string)e, (string)f, (global::Zenmetra.ViewModels.LoginInfo)g);
         internal static void LogDebug(object c, object d, global::System.Exception e) => ((global::log4net.ILog)c).Debug(d, e);
         internal static bool IsShopZhe800(object c) => ((global::Zenmetra.ViewModels.LoginInfo)c).IsZhe800;
         internal static bool IsShop1688(object c) => ((global::Zenmetra.ViewModels.LoginInfo)c).IsA1688;

@@ -12,7 +12,7 @@ namespace TradeManagement
 {
     internal partial class TradeListViewModel
     {
-        private sealed partial class DelegateCache
+        private sealed partial class JdBillNoBackOutJob
         {
             public TradeListViewModel Owner;
             public List<TradeInfo> selectedItems;
@@ -23,7 +23,7 @@ namespace TradeManagement
             /// number, using the login of the shop that owns each bill. Trades whose request fails
             /// are reset and logged, and a count is shown at the end.
             /// </summary>
-            public void ProcessSelectedTrades()
+            public void UnbindWaybills()
             {
                 List<TradeInfo> TradeInfos = new List<TradeInfo>();
                 List<TradeInfo> NotRepeatedTradeInfos = new List<TradeInfo>();
@@ -167,7 +167,7 @@ namespace TradeManagement
                             ShowMessageBox(string.Format(GetResourceString(268046), GetTradeNo(item.Key)), "消息");
                             return;
                         }
-                        string ReturnInfo = (string)SubmitDelivery(req, dzmdno, GetTradeNo(item.Key), GetDlyCorpCode(dlyForm), log);
+                        string ReturnInfo = (string)UnbindWaybill(req, dzmdno, GetTradeNo(item.Key), GetDlyCorpCode(dlyForm), log);
                         // A non-empty reply counts as success.
                         if (DocumentFormatting.ValueFormatter.GetLength(ReturnInfo) > 0)
                         {

@@ -135,7 +135,7 @@ namespace TradeManagement
 
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void RefreshSelectedTrade()
+        private void ContactBuyer()
         {
             bool flag = SelectedTrade == null;
             if (flag)
@@ -147,15 +147,15 @@ namespace TradeManagement
             bool flag2 = !IsTaoBaoShopType(ThreePlTradeViewModel.GetTradeShopType(SelectedTrade));
             if (!flag2)
             {
-                DisposeHandle(GetTradeBuyerIdent(SelectedTrade));
+                OpenImLink(GetTradeBuyerIdent(SelectedTrade));
             }
         }
 
         // Rebuilt from its caller (ContactIMClickCommand), as MemberPageViewModel.ContactIM: opens the IM link for the buyer.
-        private static void DisposeHandle(object buyerIdent) => App.ProcessLauncher.ShellLauncher.OpenUrl(buyerIdent);
+        private static void OpenImLink(object buyerIdent) => App.ProcessLauncher.ShellLauncher.OpenUrl(buyerIdent);
 
         // Rebuilt from its caller: the logistics strategy query for the login's own send address.
-        private static object ConvertToDisplayValue(LoginInfo loginInfo) => SmartDeliveryIntegration.SmartDeliveryApiHelper.QueryDeliveryStrategy(loginInfo, loginInfo);
+        private static object QueryDeliveryStrategy(LoginInfo loginInfo) => SmartDeliveryIntegration.SmartDeliveryApiHelper.QueryDeliveryStrategy(loginInfo, loginInfo);
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void OpenLogisticsDetection()
@@ -199,7 +199,7 @@ namespace TradeManagement
                         return;
                     }
                 }
-                res = (Top.Api.Response.CainiaoSmartdeliveryStrategyIQueryResponse)ConvertToDisplayValue(loginInfo);
+                res = (Top.Api.Response.CainiaoSmartdeliveryStrategyIQueryResponse)QueryDeliveryStrategy(loginInfo);
                 if (IsResponseError(res))
                 {
                     message = (string)FormatWithArg(GetResourceText(268340), GetResponseSubErrMsg(res));

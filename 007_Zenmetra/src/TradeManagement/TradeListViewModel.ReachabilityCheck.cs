@@ -14,7 +14,7 @@ namespace TradeManagement {
     internal partial class TradeListViewModel : Zenmetra.ViewModels.ZenmetraViewModel, Zenmetra.ViewModels.ButtonCommands.IButtonMenuHandler, Zenmetra.ViewModels.MainWindowEvents.IMainWindowListener, Zenmetra.ViewModels.NavigationEvents.INavigationListener, Zenmetra.ViewModels.TradeEditing.ITradeEditor, wdpRRxtnXZl0Kv49AXv.IReportExporter {
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void ProcessCheckedTrades(DevExpress.Xpf.Grid.GridControl grid) {
+        private void CheckReachability(DevExpress.Xpf.Grid.GridControl grid) {
             // With sync disabled, the startup routine runs instead and no trade is checked.
             if (!AppState.ShopSyncService.isSyncEnabled) {
                 global::VersionNotices.VersionTipLauncher.ShowVersionTip();

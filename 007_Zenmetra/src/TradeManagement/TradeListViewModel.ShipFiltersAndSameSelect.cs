@@ -177,7 +177,7 @@ namespace TradeManagement
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void ExportSelectedTrade()
+        private void OpenTradePage()
         {
             if (SelectedTrade == null)
                 return;
@@ -211,7 +211,7 @@ namespace TradeManagement
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void ValidateTradeInput(string c)
+        private void OpenGoodsPage(string c)
         {
             // Only the shop type in resource 92730 opens a page for c. Every other type gets the
             // message from resource 269678.
@@ -227,9 +227,9 @@ namespace TradeManagement
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void ForwardText(string c)
+        private void OpenUrl(string c)
         {
-            EvaluateCondition(c);
+            TryStartProcess(c);
         }
     }
 }

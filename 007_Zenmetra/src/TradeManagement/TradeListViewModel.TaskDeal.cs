@@ -154,7 +154,7 @@ namespace TradeManagement
                     ShowPickDocument();
                     break;
                 case ButtonId.CompletelyRemove:
-                    PrepareTradeProcessing();
+                    CompletelyRemoveCheckedTrades();
                     break;
                 case ButtonId.ExportShipBill:
                     ExportShipBill();
