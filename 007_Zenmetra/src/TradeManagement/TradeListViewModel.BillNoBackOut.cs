@@ -241,8 +241,7 @@ namespace TradeManagement
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             private static string GetTradeNo(TradeInfo tradeInfo)
             {
-                string tradeNo = (string)TradeListViewModel.GetTradeNo((object)tradeInfo);
-                return tradeNo;
+                return (string)TradeListViewModel.GetTradeNo(tradeInfo);
             }
 
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]

@@ -83,7 +83,7 @@ namespace TradeManagement {
                     // no numbering.
                     if (state.tradeList.Count == 1) {
                         SetTradeDlyBillNo(state.tradeList[0], ResolveDlyValue(billNo));
-                        ((Trade)tradeService).Update(state.tradeList);
+                        tradeService.Update(state.tradeList);
                         return;
                     }
 

@@ -75,8 +75,7 @@ namespace TradeManagement
             UnselectGridItem(GridTrade, GetGridFocusedRowHandle(dataView));
             MoveGridToPreviousRow(dataView);
             SelectGridItem(GridTrade, GetGridFocusedRowHandle(dataView));
-            var curTrade = SelectedTrade;
-            return curTrade;
+            return SelectedTrade;
         }
         public TradeInfo MoveNextRow()
         {
@@ -84,18 +83,16 @@ namespace TradeManagement
             UnselectGridItem(GridTrade, GetGridFocusedRowHandle(dataView));
             MoveGridToNextRow(dataView);
             SelectGridItem(GridTrade, GetGridFocusedRowHandle(dataView));
-            var curTrade = SelectedTrade;
-            return curTrade;
+            return SelectedTrade;
         }
         /// <summary>
         /// Item1 is the focused row handle and Item2 the visible row count, for example (4, 20).
         /// </summary>
         public Tuple < int,int > GetRowPosition()
         {
-            var focusedRowHandle = ((DataViewBase)GetTradeGridView()).FocusedRowHandle;
+            var focusedRowHandle = GetTradeGridView().FocusedRowHandle;
             var visibleRowCount = GridTrade.VisibleRowCount;
-            var tuple = Tuple.Create(focusedRowHandle, visibleRowCount);
-            return tuple;
+            return Tuple.Create(focusedRowHandle, visibleRowCount);
         }
 
         /// <summary>

@@ -132,8 +132,7 @@ namespace TradeManagement {
             // trade matches the bill number, the joined text is empty and Substring(1) throws
             // ArgumentOutOfRangeException, so callers must pass a list with at least one match.
             var str = string.Format(Resources2.ResourceLookup.GetString2(129466), filter.itemDlyBillNo, strExistsTradeNo.Substring(1));
-            bool b = ((Zenmetra.BLL.Trade) tradeService).ExistsDlyBillNo(str);
-            return b;
+            return tradeService.ExistsDlyBillNo(str);
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void ShowUnusedDlyBillNoWindow() {

@@ -96,7 +96,7 @@ namespace TradeManagement
 
                 // The config list is reloaded on every call so the merge uses the current
                 // settings.
-                m_SettingsSelected = ((Zenmetra.BLL.AppConfig)appConfigService).GetModelList(null);
+                m_SettingsSelected = appConfigService.GetModelList(null);
                 var trades = TradeMerger.MergeTrades(selTrades, false, 0, m_SettingsSelected, true);
 
                 SelectCaiNiaoCustomerTemplate selTemplate = new SelectCaiNiaoCustomerTemplate(trades, param, (ShopInfo)GetSelectedShop(GetShopsBinding(GetMainViewModel())));
@@ -135,7 +135,7 @@ namespace TradeManagement
                 return;
             }
 
-            m_SettingsSelected = ((Zenmetra.BLL.AppConfig)appConfigService).GetModelList(null);
+            m_SettingsSelected = appConfigService.GetModelList(null);
             Dic = PrintCheckHelper.GroupTradesByForm(selTrades);
 
             // Trades grouped under this resource key are moved into the group of the template

@@ -52,7 +52,7 @@ namespace TradeManagement
             else
             {
                 // Loaded once before the loop, so every shop's preview sees the same list.
-                m_SettingsSelected = ((AppConfig)appConfigService).GetModelList(null);
+                m_SettingsSelected = appConfigService.GetModelList(null);
                 foreach (var item in supperMaps)
                 {
                     // All workers share one PrintContext; only the shop group differs between

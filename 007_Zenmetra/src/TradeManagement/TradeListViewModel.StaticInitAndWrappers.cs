@@ -147,7 +147,7 @@ namespace TradeManagement
 			}
 
 			// This total comes from the trade service, not from the filtered TradeList.
-			int Sum = GetTradeCount((global::Zenmetra.BLL.Trade)tradeService, ShopID, false, default(SMSType));
+			int Sum = GetTradeCount(tradeService, ShopID, false, default(SMSType));
 			// The full count is stored even when the text below replaces it.
 			SetTotalTradeCount((global::App.Dashboard.MainWindowViewModel)GetMainViewModel(), Sum);
 			// Totals up to 9999 are shown as digits; 10000 and above show a fixed resource text

@@ -238,7 +238,7 @@ namespace TradeManagement
                     }
                 }
 
-                var listTradeInfoData = ((Zenmetra.BLL.Trade)tradeService).GetModelList(sql, false, "", 0);
+                var listTradeInfoData = tradeService.GetModelList(sql, false, "", 0);
 
                 // The list is replaced only when the query succeeds.
                 this.LoadTrades(listTradeInfoData);

@@ -240,15 +240,15 @@ namespace TradeManagement
         /// each getter returns null until its setter has run, and a later set replaces the earlier
         /// part.
         /// </summary>
-        public TreeView GetTradeTree() { TreeView c = tradeTree; return c; }
+        public TreeView GetTradeTree() { return tradeTree; }
 
         public void SetTradeTree(TreeView c) { tradeTree = c; }
 
-        public ListColumnsHelper GetTradeColumns() { ListColumnsHelper c = tradeColumnsHelper; return c; }
+        public ListColumnsHelper GetTradeColumns() { return tradeColumnsHelper; }
 
         public void SetTradeColumns(ListColumnsHelper c) { tradeColumnsHelper = c; }
 
-        public ListColumnsHelper GetShipColumns() { ListColumnsHelper c = shipColumnsHelper; return c; }
+        public ListColumnsHelper GetShipColumns() { return shipColumnsHelper; }
 
         public void SetShipColumns(ListColumnsHelper c) { shipColumnsHelper = c; }
         #endregion
