@@ -38,7 +38,7 @@ namespace TradeManagement
                     int shopId = GetShopId(GetCurrentLogin());
                     foreach (var o in selectedItems)
                     {
-                        var billNoInfo = (DzmdDlyBillNoInfo)Zenmetra.ViewModels.ThreePlTradeViewModel.FindBillNoBy(TradeListViewModel.delayBillService, Zenmetra.ViewModels.PrintDlyAndInvoiceViewModel.GetDlyBillNo(o));
+                        var billNoInfo = (DzmdDlyBillNoInfo)Zenmetra.ViewModels.ThreePlTradeViewModel.FindBillNoBy(TradeListViewModel.dzmdDlyBillNoService, Zenmetra.ViewModels.PrintDlyAndInvoiceViewModel.GetDlyBillNo(o));
                         // One order without a waybill form stops the whole run.
                         if (App.Trading.TradeGridViewModel.IsNullOrEmptyText(GetDlyForm(o)))
                         {
@@ -216,7 +216,7 @@ namespace TradeManagement
                             }
                             if (Zenmetra.ViewModels.ThreePlTradeViewModel.GetBillInfoId(Zenmetra.ViewModels.ThreePlTradeViewModel.GetTradeBillInfo(sameBillTrades[0])) > 0)
                             {
-                                Zenmetra.ViewModels.ThreePlTradeViewModel.DeleteBillNo(TradeListViewModel.delayBillService, Zenmetra.ViewModels.ThreePlTradeViewModel.GetBillInfoId(Zenmetra.ViewModels.ThreePlTradeViewModel.GetTradeBillInfo(sameBillTrades[0])));
+                                Zenmetra.ViewModels.ThreePlTradeViewModel.DeleteBillNo(TradeListViewModel.dzmdDlyBillNoService, Zenmetra.ViewModels.ThreePlTradeViewModel.GetBillInfoId(Zenmetra.ViewModels.ThreePlTradeViewModel.GetTradeBillInfo(sameBillTrades[0])));
                             }
                         }
                     }

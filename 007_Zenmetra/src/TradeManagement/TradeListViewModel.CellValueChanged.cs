@@ -22,14 +22,14 @@ namespace TradeManagement {
             }
 
             // The key joins column, value and row, so a repeat of the last handled change for the
-            // same cell and value returns here. Setting printTemplate before anything else means
+            // same cell and value returns here. Setting lastCellKey before anything else means
             // an early return further down still counts as handled.
             string cellKey = string.Concat(e.Column.FieldName, e.Value, string.Concat(GetResourceText(158284), e.RowHandle, GetResourceText(158290)));
-            if (printTemplate == cellKey) {
+            if (lastCellKey == cellKey) {
                 return;
             }
 
-            printTemplate = cellKey;
+            lastCellKey = cellKey;
             state.trade = GridTrade.GetRow(e.RowHandle) as TradeInfo;
             if (state.trade == null) {
                 return;

@@ -180,9 +180,9 @@ namespace TradeManagement
             var loginInfo = (LoginInfo)GetSelectedShop(GetShopsBinding(GetMainViewModel()));
             List < TradeInfo > selectTrade;
             bool isCloud;
-            // In unpaid mode only the single selected row is used. Otherwise all checked rows are
+            // With printFocusedRowOnly set, only the single selected row is used. Otherwise all checked rows are
             // used.
-            if(isUnpaidChecked)
+            if(printFocusedRowOnly)
             {
                 if(GetGridSelectedItem(GridTrade) == null)
                     return;

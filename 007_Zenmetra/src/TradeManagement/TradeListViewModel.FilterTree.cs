@@ -56,7 +56,7 @@ namespace TradeManagement
                 return;
             }
             LabelTreeNodes = new ObservableCollection<PropertyNodeItem>();
-            List<TradeFilterInfo> list = ((TradeFilter)selectedItem).Get((string)FormatWithArg(GetResourceText(143452), GetShopId(GetSelectedShop(GetShopsBinding(GetMainViewModel())))));
+            List<TradeFilterInfo> list = ((TradeFilter)tradeFilterService).Get((string)FormatWithArg(GetResourceText(143452), GetShopId(GetSelectedShop(GetShopsBinding(GetMainViewModel())))));
             // A shop with no saved filters gets one read-only root group with ParentId 0, which is
             // stored right away. The GroupId returned by AddFilter is kept so that child groups
             // added later can point to it.
@@ -70,7 +70,7 @@ namespace TradeManagement
                 tradeFilterInfo.ShopId = GetShopId(GetSelectedShop(GetShopsBinding(GetMainViewModel())));
                 App.Dashboard.MainWindowViewModel.SetFilterSql(tradeFilterInfo, "");
                 tradeFilterInfo.Desc = (string)GetResourceText(266074);
-                tradeFilterInfo.GroupId = global::App.Dashboard.MainWindowViewModel.AddTradeFilter(selectedItem, tradeFilterInfo);
+                tradeFilterInfo.GroupId = global::App.Dashboard.MainWindowViewModel.AddTradeFilter(tradeFilterService, tradeFilterInfo);
                 list.Add(tradeFilterInfo);
             }
             // Only root entries become top-level nodes here. AddChildNodes then hangs their
@@ -125,7 +125,7 @@ namespace TradeManagement
                                        GetResourceText(254690), GetResourceText(134202), MessageBoxButton.YesNo,
                                        MessageBoxImage.Question) == MessageBoxResult.Yes)
                             {
-                                global::App.Dashboard.MainWindowViewModel.DeleteTradeFilter(selectedItem, item2.GroupId);
+                                global::App.Dashboard.MainWindowViewModel.DeleteTradeFilter(tradeFilterService, item2.GroupId);
                                 // The tree is rebuilt from storage rather than removing the node
                                 // in place.
                                 LoadFilterTree();

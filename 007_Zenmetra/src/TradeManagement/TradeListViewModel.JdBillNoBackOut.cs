@@ -47,7 +47,7 @@ namespace TradeManagement
                     //重复的订单，按照订单不拉取
                     foreach (var trade in selectedItems)
                     {
-                        DzmdDlyBillNoInfo tmpDzInfo = ((DzmdDlyBillNo)delayBillService).GetBy(trade.DlyBillNo);
+                        DzmdDlyBillNoInfo tmpDzInfo = ((DzmdDlyBillNo)dzmdDlyBillNoService).GetBy(trade.DlyBillNo);
                         if (string.IsNullOrEmpty(trade.DlyForm))
                         {
                             MessageBoxHelper.ShowMessage(GetResourceString(335892));
@@ -198,7 +198,7 @@ namespace TradeManagement
                             // positive id is deleted.
                             if (Zenmetra.ViewModels.ThreePlTradeViewModel.GetBillInfoId(tmpTrades[0].DzmdDlyBillNoInfo) > 0)
                             {
-                                Zenmetra.ViewModels.ThreePlTradeViewModel.DeleteBillNo(delayBillService, Zenmetra.ViewModels.ThreePlTradeViewModel.GetBillInfoId(tmpTrades[0].DzmdDlyBillNoInfo));
+                                Zenmetra.ViewModels.ThreePlTradeViewModel.DeleteBillNo(dzmdDlyBillNoService, Zenmetra.ViewModels.ThreePlTradeViewModel.GetBillInfoId(tmpTrades[0].DzmdDlyBillNoInfo));
                             }
                         }
                     }

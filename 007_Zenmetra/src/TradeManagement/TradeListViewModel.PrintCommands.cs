@@ -296,12 +296,12 @@ namespace TradeManagement
         #region RunPrintSequence
         private void RunPrintSequence()
         {
-            // isUnpaidChecked is true only while DeliveryPrinter runs and is cleared as soon as it
+            // printFocusedRowOnly is true only while DeliveryPrinter runs and is cleared as soon as it
             // returns.
             IsDeliveryPrinted = false;
-            isUnpaidChecked = true;
+            printFocusedRowOnly = true;
             DeliveryPrinter();
-            isUnpaidChecked = false;
+            printFocusedRowOnly = false;
         }
         #endregion
         #endregion

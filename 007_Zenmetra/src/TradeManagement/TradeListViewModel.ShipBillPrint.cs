@@ -179,7 +179,7 @@ namespace TradeManagement
 
             // When set, only the focused row is printed and the grid check boxes are ignored. With
             // no focused row nothing happens.
-            if (isUnpaidChecked)
+            if (printFocusedRowOnly)
             {
                 if (SelectedTrade == null)
                 {
@@ -207,7 +207,7 @@ namespace TradeManagement
                 return;
             }
             seltradeList = null;
-            if (isUnpaidChecked)
+            if (printFocusedRowOnly)
             {
                 //选中当前数据进行单个物流单打印
                 if (SelectedTrade == null)
@@ -318,9 +318,9 @@ namespace TradeManagement
         {
             // Forces the single-trade path for this call only. The flag is cleared after
             // PrintShipBill returns.
-            isUnpaidChecked = true;
+            printFocusedRowOnly = true;
             PrintShipBill();
-            isUnpaidChecked = false;
+            printFocusedRowOnly = false;
         }
     }
 }

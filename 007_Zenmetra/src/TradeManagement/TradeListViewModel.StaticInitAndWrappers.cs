@@ -23,19 +23,19 @@ namespace TradeManagement
 			logger = (log4net.ILog)App.Dashboard.MainWindowViewModel.GetLogger(GetDeclaringType(GetCurrentMethod()));
 			tradeService = new Zenmetra.BLL.Trade();
 			orderService = new Zenmetra.BLL.Order();
-			refreshLockD = new Zenmetra.DAL.TbSku();
+			tbSkuDal = new Zenmetra.DAL.TbSku();
 			rulesService = new Zenmetra.BLL.Rules();
 			appConfigService = new Zenmetra.BLL.AppConfig();
 			userDlyFormsService = new Zenmetra.BLL.UserDlyForms();
-			delayBillService = new Zenmetra.BLL.DzmdDlyBillNo();
+			dzmdDlyBillNoService = new Zenmetra.BLL.DzmdDlyBillNo();
 			printRecordService = new Zenmetra.BLL.PrintRecords();
-			shipBillService = new Zenmetra.BLL.SmartRecords();
-			delayBillGuidService = new Zenmetra.BLL.DzmdDlyBillNoGuid();
-			refreshLockL = new Zenmetra.BLL.Shop();
+			smartRecordsService = new Zenmetra.BLL.SmartRecords();
+			dzmdDlyBillNoGuidService = new Zenmetra.BLL.DzmdDlyBillNoGuid();
+			shopService = new Zenmetra.BLL.Shop();
 			invoiceSettingService = new Zenmetra.BLL.InvoiceSetting();
 			// initState is set to 1 only here, after every service above has been constructed.
 			initState = 1;
-			cachedSettings = new Zenmetra.BLL.JDArea();
+			jdAreaService = new Zenmetra.BLL.JDArea();
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]

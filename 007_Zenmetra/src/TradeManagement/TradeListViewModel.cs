@@ -29,16 +29,16 @@ namespace TradeManagement
         private static readonly log4net.ILog logger;
         private static readonly Zenmetra.BLL.Trade tradeService;
         private static readonly Zenmetra.BLL.Order orderService;
-        private static readonly object refreshLockD;
+        private static readonly object tbSkuDal;
         private static readonly object rulesService;
         private static readonly Zenmetra.BLL.AppConfig appConfigService;
         private static readonly object userDlyFormsService;
-        private static readonly object delayBillService;
+        private static readonly object dzmdDlyBillNoService;
         private static readonly object printRecordService;
-        private static readonly object shipBillService;
-        private static readonly object delayBillGuidService;
-        private static readonly object refreshLockL;
-        private object selectedItem = new Zenmetra.BLL.TradeFilter();
+        private static readonly object smartRecordsService;
+        private static readonly object dzmdDlyBillNoGuidService;
+        private static readonly object shopService;
+        private object tradeFilterService = new Zenmetra.BLL.TradeFilter();
         private List<AppConfigInfo> m_SettingsSelected;
         // The provinces of each region box (AreaType), matched by name against the province boxes.
         private object m_ChangJiang = new string[] { "江苏", "浙江", "上海" };
@@ -116,7 +116,7 @@ namespace TradeManagement
         private static readonly object invoiceSettingService;
         private object pendingRefresh;
         private bool IsDeliveryPrinted;
-        private bool isUnpaidChecked;
+        private bool printFocusedRowOnly;
         /// <summary>
         /// Static, so one value is shared by every instance of this view model rather than kept per
         /// list.
@@ -127,10 +127,10 @@ namespace TradeManagement
         /// Static cache shared by all instances. A value stored through one instance is what every
         /// other instance reads.
         /// </summary>
-        private static object cachedSettings;
+        private static object jdAreaService;
         private Dictionary<string, string> columnLabels;
         private bool cellEditPending;
-        private object printTemplate;
+        private object lastCellKey;
         private bool popupIsOpen;
         private bool syncDeliveryAddrIsEnabled;
         private Visibility markDeliveryVisibility;
