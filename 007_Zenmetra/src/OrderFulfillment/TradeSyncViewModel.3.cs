@@ -69,7 +69,7 @@ namespace OrderFulfillment
 	SetTradeInfoCodStatus(tradeInfo, GetTradeCodStatus(trade));
 	// Without a platform area id, the region is looked up from province, city and district.
 	SetTradeInfoRegionId(tradeInfo, IsNullOrEmptyString(GetTradeAreaId(trade))
-		? TradeManagement.TradeListViewModel.CalculateDuration(GetTradeReceiverState(trade), GetTradeReceiverCity(trade), GetTradeReceiverDistrict(trade))
+		? TradeManagement.TradeListViewModel.ResolveRegionId(GetTradeReceiverState(trade), GetTradeReceiverCity(trade), GetTradeReceiverDistrict(trade))
 		: ParseLong(GetTradeAreaId(trade)));
 
 	goodsTitle = "";

@@ -109,7 +109,7 @@ namespace OrderFulfillment
                     {
                         district = (string)TradeManagement.TradeListViewModel.GetRegionName(App.Orders.TradeFieldAccessors.GetSelectedDistrict(RegionBingding));
                     }
-                    SetTradeInfoRegionId(tradeInfo, TradeManagement.TradeListViewModel.CalculateDuration(TradeManagement.TradeListViewModel.GetRegionName(App.Orders.TradeFieldAccessors.GetSelectedState(RegionBingding)),
+                    SetTradeInfoRegionId(tradeInfo, TradeManagement.TradeListViewModel.ResolveRegionId(TradeManagement.TradeListViewModel.GetRegionName(App.Orders.TradeFieldAccessors.GetSelectedState(RegionBingding)),
                         TradeManagement.TradeListViewModel.GetRegionName(App.Orders.TradeFieldAccessors.GetSelectedCity(RegionBingding)), district));
                 }
                 //市

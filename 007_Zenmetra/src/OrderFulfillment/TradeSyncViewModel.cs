@@ -197,7 +197,7 @@ namespace OrderFulfillment
         }
 
         private static Action onSyncComplete;
-        // Rebuilt from its name and caller, as TradeListViewModel.ForwardIfOffline: an offline login is refreshed on the UI thread.
+        // Rebuilt from its name and caller, as TradeListViewModel.RefreshLoginIfOffline: an offline login is refreshed on the UI thread.
         private static void NotifyLoginOffline() => AppState.ShopSyncService.RefreshLogin(SessionKey);
         private static Func<TradeInfo, bool> tradeFilter;
         #endregion

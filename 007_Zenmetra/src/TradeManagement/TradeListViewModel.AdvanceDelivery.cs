@@ -39,7 +39,7 @@ namespace TradeManagement
             }
 
             List<LoginInfo> selectedShops = ((ShoplistBindingViewModel)GetShopsBinding(GetMainViewModel())).SelectedShops;
-            if (selectedShops.Any(loginFilter ?? (loginFilter = IsNeitherKind)))
+            if (selectedShops.Any(loginFilter ?? (loginFilter = IsNeitherTaoBaoNorTbfx)))
             {
                 ShowMessageBox(GetResourceText(267752), GetResourceText(732));
                 return;
@@ -70,7 +70,7 @@ namespace TradeManagement
             List<LoginInfo> shopsToPrepare = ((ShoplistBindingViewModel)GetShopsBinding(GetMainViewModel())).SelectedShops;
             // Runs for every selected shop before the dialog lookup, so it still happens if a busy
             // dialog aborts the shipment.
-            shopsToPrepare.ForEach(loginAction ?? (loginAction = ForwardIfOffline));
+            shopsToPrepare.ForEach(loginAction ?? (loginAction = RefreshLoginIfOffline));
 
             DeliveryTBAdvance advanceWindow = null;
             // Only Taobao shops reuse an open delivery dialog. The first one found is either still
@@ -118,7 +118,7 @@ namespace TradeManagement
 
             // Runs whether a dialog was opened or reused.
             RefreshGridData(c);
-            ApplyStatisticMode(StatisticEnums.标记发货);
+            TrackStatistic(StatisticEnums.标记发货);
         }
     }
 }

@@ -134,7 +134,7 @@ namespace TradeManagement
             // steps run in this order.
             CheckLoginInfo();
             RefreshTradeCount();
-            ApplyStatisticMode(StatisticEnums.刷新);
+            TrackStatistic(StatisticEnums.刷新);
         }
     }
 }

@@ -51,7 +51,7 @@ namespace TradeManagement
             return model.MogujieItemTypeTag;
         }
 
-        internal static void ForwardToSink(object value)
+        internal static void RefreshLogin(object value)
         {
             ShopSyncService.RefreshLogin(value);
         }

@@ -103,7 +103,7 @@ namespace TradeManagement
                     // shop that fails aborts before anything is cancelled.
                     foreach (var shopIdItem in shopIds)
                     {
-                        var login = (Zenmetra.ViewModels.LoginInfo)GetLoginInfo(GetSessionInfo(), shopIdItem);
+                        var login = (Zenmetra.ViewModels.LoginInfo)GetLoginInfo(LoadShopCollection(), shopIdItem);
                         if (login == null || IsShopDeleted(login))
                         {
                             msg = (string)FormatText(GetResourceString(336012), GetShopName(login));

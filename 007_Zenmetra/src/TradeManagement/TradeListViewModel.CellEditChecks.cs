@@ -53,7 +53,7 @@ namespace TradeManagement
             foreach (TradeInfo temp in list)
             {
                 // One differing delivery code is enough to mark the trade and all its matches 204.
-                if (StringNotEquals(ResolveDlyCode(matcher.trade), ResolveDlyCode(temp)))
+                if (StringNotEquals(BuildGroupKey(matcher.trade), BuildGroupKey(temp)))
                 {
                     differs = true;
                     break;

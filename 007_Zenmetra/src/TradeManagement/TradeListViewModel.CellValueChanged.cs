@@ -72,7 +72,7 @@ namespace TradeManagement {
                 if (ThinkNoText != (string)GetResourceText(270898)) {
                     string billNo = string.Empty;
                     if (e.Value != null) {
-                        billNo = (string)ResolveDlyValue(e.Value.ToString());
+                        billNo = (string)ToHalfWidth(e.Value.ToString());
                     }
 
                     if (!string.IsNullOrEmpty(billNo)) {
@@ -82,7 +82,7 @@ namespace TradeManagement {
                     // A single trade is saved right away on this thread, with no confirmation and
                     // no numbering.
                     if (state.tradeList.Count == 1) {
-                        SetTradeDlyBillNo(state.tradeList[0], ResolveDlyValue(billNo));
+                        SetTradeDlyBillNo(state.tradeList[0], ToHalfWidth(billNo));
                         tradeService.Update(state.tradeList);
                         return;
                     }
@@ -144,8 +144,8 @@ namespace TradeManagement {
                         return;
                     }
 
-                    // This mode only accepts a 12-character number that also passes IsDlyEligible.
-                    if (thinkNo == (string)GetResourceText(41996) && !(billNo.Length == 12 && IsDlyEligible(billNo))) {
+                    // This mode only accepts a 12-character number that also passes ContainsDigit.
+                    if (thinkNo == (string)GetResourceText(41996) && !(billNo.Length == 12 && ContainsDigit(billNo))) {
                         MessageBox.Show((string)GetResourceText(271246), (string)GetResourceText(732), MessageBoxButton.OK, MessageBoxImage.Exclamation);
                         return;
                     }
@@ -173,18 +173,18 @@ namespace TradeManagement {
                             // The offset is the other print number minus the current one. For
                             // example, current 100 and other 103 give an offset of 3, and current
                             // 100 and other 98 give -2.
-                            nextBillNo = (string)GetIndexedValue(billNo, (int)(ToInt64Value(GetTradePrintNo(other)) - ToInt64Value(GetTradePrintNo(current))));
+                            nextBillNo = (string)FormatSequence(billNo, (int)(ToInt64Value(GetTradePrintNo(other)) - ToInt64Value(GetTradePrintNo(current))));
                         } else if (thinkNo == (string)GetResourceText(41858)) {
-                            nextBillNo = (string)GetLongIndexedValue(billNo, ToInt64Value(GetTradePrintNo(other)) - ToInt64Value(GetTradePrintNo(current)));
+                            nextBillNo = (string)PadOrTruncate(billNo, ToInt64Value(GetTradePrintNo(other)) - ToInt64Value(GetTradePrintNo(current)));
                         } else if (thinkNo == (string)GetResourceText(41996)) {
-                            nextBillNo = (string)GetLongKeyedValue(billNo, ToInt64Value(GetTradePrintNo(other)) - ToInt64Value(GetTradePrintNo(current)));
+                            nextBillNo = (string)StepCode(billNo, ToInt64Value(GetTradePrintNo(other)) - ToInt64Value(GetTradePrintNo(current)));
                         } else if (thinkNo == (string)GetResourceText(263220)) {
-                            nextBillNo = (string)GetLongKeyedValueOrDefault(billNo, ToInt64Value(GetTradePrintNo(other)) - ToInt64Value(GetTradePrintNo(current)), false);
+                            nextBillNo = (string)FormatValue(billNo, ToInt64Value(GetTradePrintNo(other)) - ToInt64Value(GetTradePrintNo(current)), false);
                         } else if (thinkNo == (string)GetResourceText(271332)) {
                             // This branch reverses the sign, so current 100 and other 103 give -3.
-                            nextBillNo = (string)GetLongKeyedValueOrDefault(billNo, ToInt64Value(GetTradePrintNo(current)) - ToInt64Value(GetTradePrintNo(other)), false);
+                            nextBillNo = (string)FormatValue(billNo, ToInt64Value(GetTradePrintNo(current)) - ToInt64Value(GetTradePrintNo(other)), false);
                         } else {
-                            nextBillNo = (string)GetLongKeyedValueOrDefault(billNo, ToInt64Value(GetTradePrintNo(other)) - ToInt64Value(GetTradePrintNo(current)), true);
+                            nextBillNo = (string)FormatValue(billNo, ToInt64Value(GetTradePrintNo(other)) - ToInt64Value(GetTradePrintNo(current)), true);
                         }
 
                         // An empty result leaves the trade's existing bill number unchanged.

@@ -45,7 +45,7 @@ namespace TradeManagement
                 // trades or fewer run without one.
                 if (state.processCount > 100)
                 {
-                    ApplyLeftNavSearch(GetMainViewModel(), GetResourceText(264490));
+                    SetWaitMessage(GetMainViewModel(), GetResourceText(264490));
                 }
                 exeAction = state.RevertDeletedTrades;
             }
@@ -58,7 +58,7 @@ namespace TradeManagement
                 }
                 if (state.processCount > 100)
                 {
-                    ApplyLeftNavSearch(GetMainViewModel(), GetResourceText(264512));
+                    SetWaitMessage(GetMainViewModel(), GetResourceText(264512));
                 }
                 exeAction = state.VirtualDeleteTrades;
             }
@@ -89,7 +89,7 @@ namespace TradeManagement
                 if (ShowMessageWithButtons(FormatWithArg(GetResourceText(246502), state.processCount), GetResourceText(732), MessageBoxButton.OKCancel, MessageBoxImage.Question) != MessageBoxResult.OK)
                     return;
                 if (state.processCount > 100)
-                    ApplyLeftNavSearch(GetMainViewModel(), GetResourceText(264490));
+                    SetWaitMessage(GetMainViewModel(), GetResourceText(264490));
                 exeAction = state.RevertDeletedTrades;
             }
             else
@@ -97,7 +97,7 @@ namespace TradeManagement
                 if (ShowMessageWithButtons(FormatWithArg(GetResourceText(246560), state.processCount), GetResourceText(110746), MessageBoxButton.OKCancel, MessageBoxImage.Question) != MessageBoxResult.OK)
                     return;
                 if (state.processCount > 100)
-                    ApplyLeftNavSearch(GetMainViewModel(), GetResourceText(264512));
+                    SetWaitMessage(GetMainViewModel(), GetResourceText(264512));
                 exeAction = state.VirtualDeleteTrades;
             }
             StartTask(GetTaskFactory(), exeAction);
@@ -160,7 +160,7 @@ namespace TradeManagement
             // Same 100-trade threshold for the notice as the delete and restore command.
             if (scope.processCount > 100)
             {
-                ApplyLeftNavSearch(GetMainViewModel(), GetResourceText(165872));
+                SetWaitMessage(GetMainViewModel(), GetResourceText(165872));
             }
 
             exeAction = scope.DeleteSelectedTrades;

@@ -115,7 +115,7 @@ namespace TradeManagement
                 return;
             }
 
-            var loginInfo = (LoginInfo)global::App.Orders.TradeFieldAccessors.GetLoginInfo(GetSessionInfo(), ThreePlTradeViewModel.GetTradeShopType(selectedTrades[0]), App.Orders.TradeFieldAccessors.GetTradeShopIdent(selectedTrades[0]));
+            var loginInfo = (LoginInfo)global::App.Orders.TradeFieldAccessors.GetLoginInfo(LoadShopCollection(), ThreePlTradeViewModel.GetTradeShopType(selectedTrades[0]), App.Orders.TradeFieldAccessors.GetTradeShopIdent(selectedTrades[0]));
             var retTrades = new List < TradeInfo > ();
             try
             {
@@ -296,7 +296,7 @@ namespace TradeManagement
             try
             {
                 TradeDataJsonModel tradeData;
-                foreach (var data in selectTrades.Select(AsText).Where(IsNotEmptyValue).Select(ParseTradeData).Where(HasNonEmptyValue))
+                foreach (var data in selectTrades.Select(GetDataJsonText).Where(IsNotEmptyValue).Select(ParseTradeData).Where(HasNonEmptyValue))
                 {
                     tradeData = data;
                     if(tradeData.MogujieItemTypeTag.ToUpper().Equals(Resources2.ResourceLookup.GetString2(29280)))

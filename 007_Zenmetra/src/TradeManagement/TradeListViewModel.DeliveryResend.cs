@@ -263,7 +263,7 @@ namespace TradeManagement
             }
 
             // Recorded only when a resend window has been opened or reloaded.
-            ApplyStatisticMode(Zenmetra.ViewModels.Models.StatisticEnums.改运单号);
+            TrackStatistic(Zenmetra.ViewModels.Models.StatisticEnums.改运单号);
         }
     }
 }

@@ -125,7 +125,7 @@ namespace TradeManagement {
             IEnumerable<Zenmetra.Models.TradeInfo> matched = selected.Where<Zenmetra.Models.TradeInfo>(new Func<Zenmetra.Models.TradeInfo, bool>(filter.MatchesSelectedBill));
             if (cachedBillNoJoiner == null)
             {
-                cachedBillNoJoiner = new Func<string, Zenmetra.Models.TradeInfo, string>(GetStringByKey);
+                cachedBillNoJoiner = new Func<string, Zenmetra.Models.TradeInfo, string>(JoinTradeId);
             }
             strExistsTradeNo = matched.Aggregate<Zenmetra.Models.TradeInfo, string>(string.Empty, cachedBillNoJoiner);
             // Substring(1) drops the first character of the joined trade numbers. If no selected

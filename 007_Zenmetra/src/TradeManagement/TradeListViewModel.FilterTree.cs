@@ -75,7 +75,7 @@ namespace TradeManagement
             }
             // Only root entries become top-level nodes here. AddChildNodes then hangs their
             // descendants under them.
-            foreach (TradeFilterInfo item in list.Where(IsResultZero))
+            foreach (TradeFilterInfo item in list.Where(IsTopLevelFilter))
             {
                 PropertyNodeItem propertyNodeItem = new PropertyNodeItem();
                 propertyNodeItem.DisplayName = item.GroupName;
@@ -107,7 +107,7 @@ namespace TradeManagement
                                 (LoginInfo)GetSelectedShop(GetShopsBinding(GetMainViewModel())), AddNewGroupType.Lock).ShowDialog();
                             // The dialog is modal, so the host refresh runs after it closes and
                             // picks up any new group.
-                            InvokeHostRefresh(GetMainViewModel());
+                            RefreshTradeFilters(GetMainViewModel());
                         }
                         break;
                     case TradeFilterMenu.DeleteItem:
@@ -129,7 +129,7 @@ namespace TradeManagement
                                 // The tree is rebuilt from storage rather than removing the node
                                 // in place.
                                 LoadFilterTree();
-                                InvokeHostRefresh(GetMainViewModel());
+                                RefreshTradeFilters(GetMainViewModel());
                             }
                         }
                         break;

@@ -359,7 +359,7 @@ namespace TradeManagement
 			((DevExpress.Xpf.Grid.DataViewBase)view).CancelRowEdit();
 		}
 
-		internal static object GetDefaultContext()
+		internal static object GetCurrentShopLogin()
 		{
 			return LoginSupport.ShopLoader.GetCurrentLogin();
 		}
@@ -397,7 +397,7 @@ namespace TradeManagement
 			((Zenmetra.Models.TradeInfo)trade).DlyForm = (string)value;
 		}
 
-		internal static object ResolveDlyValue(object value)
+		internal static object ToHalfWidth(object value)
 		{
 			return TextUtilities2.TextHelpers.ToHalfWidth(value);
 		}
@@ -417,7 +417,7 @@ namespace TradeManagement
 			return DocumentFormatting.ValueFormatter.IsValidCode(value);
 		}
 
-		internal static bool IsDlyEligible(object value)
+		internal static bool ContainsDigit(object value)
 		{
 			return TextUtilities2.TextHelpers.ContainsDigit(value);
 		}
@@ -429,22 +429,22 @@ namespace TradeManagement
 			return Convert.ToInt64((string)value);
 		}
 
-		internal static object GetIndexedValue(object value, int length)
+		internal static object FormatSequence(object value, int length)
 		{
 			return DocumentFormatting.ValueFormatter.FormatSequence(value, length);
 		}
 
-		internal static object GetLongIndexedValue(object value, long length)
+		internal static object PadOrTruncate(object value, long length)
 		{
 			return DocumentFormatting.ValueFormatter.PadOrTruncate(value, length);
 		}
 
-		internal static object GetLongKeyedValue(object value, long key)
+		internal static object StepCode(object value, long key)
 		{
 			return DocumentFormatting.ValueFormatter.StepCode(value, key);
 		}
 
-		internal static object GetLongKeyedValueOrDefault(object value, long key, bool useDefault)
+		internal static object FormatValue(object value, long key, bool useDefault)
 		{
 			return DocumentFormatting.ValueFormatter.FormatValue(value, key, useDefault);
 		}
@@ -501,7 +501,7 @@ namespace TradeManagement
 			return ((Zenmetra.Models.TradeInfo)trade).DlyCorpCode;
 		}
 
-		internal static object ResolveDlyCode(object value)
+		internal static object BuildGroupKey(object value)
 		{
 			return Filtering.TradeMerger.BuildGroupKey(value);
 		}

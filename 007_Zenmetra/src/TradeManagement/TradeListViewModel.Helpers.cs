@@ -147,9 +147,9 @@ namespace TradeManagement
         internal static object GetWindowEnumerator(object c) => ((global::System.Windows.WindowCollection)c).GetEnumerator();
         internal static int GetSelectTimesNumber(object c) => ((global::Zenmetra.ViewModels.SelectTimesModel)c).Number;
         internal static void SetShoplistSelectedItem(object c, object d) => ((global::Zenmetra.ViewModels.ShoplistBindingViewModel)c).ShoplistSelectedItem = (global::Zenmetra.ViewModels.LoginInfo)d;
-        internal static void InvokeHostRefresh(object c) => ((global::App.Dashboard.MainWindowViewModel)c).RefreshTradeFilters();
+        internal static void RefreshTradeFilters(object c) => ((global::App.Dashboard.MainWindowViewModel)c).RefreshTradeFilters();
         internal static void BeginDispatcherInvoke(object c, object d, object e) => ((global::System.Windows.Threading.Dispatcher)c).BeginInvoke((global::System.Delegate)d, (object[])e);
-        internal static void SendText(object c, object d) => ((global::DeliveryBillExport2.DeliveryBillExporter)c).ExportToFile((string)d);
+        internal static void ExportToFile(object c, object d) => ((global::DeliveryBillExport2.DeliveryBillExporter)c).ExportToFile((string)d);
         internal static void SetProgressMessage(object c, object d) => ((global::Zenmetra.ViewModels.ProgressWindowViewModel)c).SetMsg((string)d);
         internal static bool IsTaoBaoShopType(object c) => global::Zenmetra.Models.ShopTypeInfo.IsTaoBao((string)c);
         internal static object ConcatStrings(object c, object d) => string.Concat(c, d);

@@ -96,7 +96,7 @@ namespace TradeManagement
                     // submitted. One failure aborts the whole run.
                     foreach (var shopID in ShopIDS)
                     {
-                        LoginInfo log = (LoginInfo)GetLoginInfo(GetSessionInfo(), shopID);
+                        LoginInfo log = (LoginInfo)GetLoginInfo(LoadShopCollection(), shopID);
                         if (log == null || IsShopDeleted(log))
                         {
                             msg = string.Format(GetResourceString(336012), GetShopName(log));

@@ -282,7 +282,7 @@ namespace TradeManagement
             }
 
             // Delivery-address sync is offered only for a TaoBao default shop with sync enabled.
-            if (GetDefaultContext() == null || !IsShopTaoBao(GetDefaultContext()))
+            if (GetCurrentShopLogin() == null || !IsShopTaoBao(GetCurrentShopLogin()))
                 SyncDeliveryAddrIsEnabled = false;
             else if (ShopSyncService.isSyncEnabled)
                 SyncDeliveryAddrIsEnabled = true;

@@ -49,7 +49,7 @@ namespace TradeManagement
             {
                 // The login comes from the first selected order's shop, and that login is used for
                 // the whole selection.
-                var logininfo = (LoginInfo)global::App.Orders.TradeFieldAccessors.GetLoginInfo(GetSessionInfo(), ThreePlTradeViewModel.GetTradeShopType(tradeList[0]), App.Orders.TradeFieldAccessors.GetTradeShopIdent(tradeList[0]));
+                var logininfo = (LoginInfo)global::App.Orders.TradeFieldAccessors.GetLoginInfo(LoadShopCollection(), ThreePlTradeViewModel.GetTradeShopType(tradeList[0]), App.Orders.TradeFieldAccessors.GetTradeShopIdent(tradeList[0]));
                 if (logininfo == null)
                 {
                     ShowMessage(GetResourceText(247102));
@@ -57,7 +57,7 @@ namespace TradeManagement
                 }
                 var temp = new PickDocument(tradeList, logininfo);
                 ShowWindow(temp);
-                ApplyStatisticMode(StatisticEnums.汇总表);
+                TrackStatistic(StatisticEnums.汇总表);
             }
             else
             {
@@ -96,7 +96,7 @@ namespace TradeManagement
             // The pick table opens even when nothing is selected or the prompt is cancelled.
             PickTable t = new PickTable(tradeList);
             t.ShowDialog();
-            ApplyStatisticMode(StatisticEnums.配货单);
+            TrackStatistic(StatisticEnums.配货单);
         }
 
         /// <summary>
@@ -252,7 +252,7 @@ namespace TradeManagement
                 // The filter delegate is created once and reused on later calls.
                 if (cachedTradeFilter == null)
                 {
-                    cachedTradeFilter = new Func<TradeInfo, bool>(HasNonBlankValue);
+                    cachedTradeFilter = new Func<TradeInfo, bool>(IsSmartWithDlyBillNo);
                 }
                 List<TradeInfo> shipList = holder.tradeList.Where(cachedTradeFilter).ToList();
                 if (shipList.Count == 0)

@@ -539,7 +539,7 @@ namespace TradeManagement
             // This refresh runs on every path that gets this far: a new window, a reused window,
             // or a shop type that matched no branch and opened nothing.
             RefreshGridData(c);
-            ApplyStatisticMode(StatisticEnums.标记发货);
+            TrackStatistic(StatisticEnums.标记发货);
         }
     }
 }

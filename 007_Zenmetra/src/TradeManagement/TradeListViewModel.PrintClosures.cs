@@ -157,7 +157,7 @@ namespace TradeManagement
             /// </summary>
             public void RunExport()
             {
-                SendText(Export.helper, GetFileName(Export.SaveDialog));
+                ExportToFile(Export.helper, GetFileName(Export.SaveDialog));
                 SetProgressMessage(waitWin.ViewModel, SellerSessionSync.SellerSessionRefresher.LoadMessageText(339318));
                 Pause(1000);
                 CloseProgressWindow(waitWin);

@@ -121,8 +121,8 @@ namespace TradeManagement
             string key = null;
             // Both indexes fall back to 0 when the setting cannot be resolved, and are passed
             // unchanged to PrintTrades.
-            startIndex = ObjectConversion.Conversions.ToInt32OrDefault(ResolveService(GetResourceText(139052)), 0);
-            endIndex = ObjectConversion.Conversions.ToInt32OrDefault(ResolveService(GetResourceText(139080)), 0);
+            startIndex = ObjectConversion.Conversions.ToInt32OrDefault(ReadConfigValue(GetResourceText(139052)), 0);
+            endIndex = ObjectConversion.Conversions.ToInt32OrDefault(ReadConfigValue(GetResourceText(139080)), 0);
 
             var selTrades = new List<TradeInfo>(GridTrade.Ext_GetSelectedChecked<TradeInfo>());
             SelDly selDly = null;
@@ -208,7 +208,7 @@ namespace TradeManagement
             }
             // Reached after either branch, even when printing threw and the error was shown. The
             // early returns above skip it.
-            ApplyStatisticMode(StatisticEnums.预览快递单);
+            TrackStatistic(StatisticEnums.预览快递单);
         }
         #endregion
 

@@ -51,7 +51,7 @@ namespace TradeManagement {
                 shopEdit.ShowDialog();
                 return;
             }
-            long sourceRegionId = CalculateDuration(GetShopState(shop), GetShopCity(shop), GetShopDistrict(shop));
+            long sourceRegionId = ResolveRegionId(GetShopState(shop), GetShopCity(shop), GetShopDistrict(shop));
             List<TradeInfo> trades = grid.Ext_GetSelectedChecked<TradeInfo>(false);
             if (CountTrades(trades) <= 0) {
                 ShowMessageBox(GetResourceText(268974), GetResourceText(732));
@@ -64,7 +64,7 @@ namespace TradeManagement {
             }
             RefreshGridData(grid);
             ShowMessageWithButtons(GetResourceText(268924), GetResourceText(732), MessageBoxButton.OK, MessageBoxImage.Asterisk);
-            ApplyStatisticMode(Zenmetra.ViewModels.Models.StatisticEnums.物流检测);
+            TrackStatistic(Zenmetra.ViewModels.Models.StatisticEnums.物流检测);
         }
 
         // Rebuilt from its callers: the mark (1 reachable, 2 unreachable, 3 unknown) has no field on TradeInfo and nothing
@@ -77,7 +77,7 @@ namespace TradeManagement {
             // receiver address and stored on the trade. If it is still not positive, the trade is
             // left unmarked.
             if (GetRegionId(trade) <= 0L) {
-                SetTradeRegionId(trade, CalculateDuration(GetReceiverState(trade), GetReceiverCity(trade), GetReceiverDistrict(trade)));
+                SetTradeRegionId(trade, ResolveRegionId(GetReceiverState(trade), GetReceiverCity(trade), GetReceiverDistrict(trade)));
                 if (GetRegionId(trade) <= 0L) {
                     return false;
                 }

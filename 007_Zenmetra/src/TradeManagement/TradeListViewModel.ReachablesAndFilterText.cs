@@ -21,8 +21,8 @@ namespace TradeManagement
             }
             // Address parts are joined without separators.
             ReceiverAddress = $"{t.ReceiverState}{t.ReceiverCity}{t.ReceiverDistrict}{t.ReceiverAddress}";
-            LoginInfo info = (LoginInfo)GetLoginInfo(GetSessionInfo(), GetTradeShopId(t));
-            long shopArea = CalculateDuration(GetShopState(info), GetShopCity(info), GetShopDistrict(info));
+            LoginInfo info = (LoginInfo)GetLoginInfo(LoadShopCollection(), GetTradeShopId(t));
+            long shopArea = ResolveRegionId(GetShopState(info), GetShopCity(info), GetShopDistrict(info));
 
             Reachable re = new Reachable();
             List<ReachableInfo> tt = re.GetBy(shopArea, GetRegionId(t));
@@ -229,7 +229,7 @@ namespace TradeManagement
             }
             if (!TextEquals(GetFilterStatus(tradeFilter), GetResourceText(59636)))
             {
-                c += FormatWithArg(GetResourceText(265534), ResolveValue(GetFilterStatus(tradeFilter)));
+                c += FormatWithArg(GetResourceText(265534), NormalizeStatusName(GetFilterStatus(tradeFilter)));
             }
             if (!IsNullOrEmptyString(GetMessage(tradeFilter)))
             {

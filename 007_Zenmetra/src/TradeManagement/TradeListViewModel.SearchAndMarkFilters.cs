@@ -79,7 +79,7 @@ namespace TradeManagement
             // started, not when it finishes.
             if (!IsBlankText(context.filterCondition)) {
                 StartTask(GetTaskFactory(), new Action(context.LoadTrades));
-                ApplyStatisticMode(StatisticEnums.高级查询);
+                TrackStatistic(StatisticEnums.高级查询);
             }
             else {
                 RefreshTradeStatistics();

@@ -64,7 +64,7 @@ namespace TradeManagement
                 }
 
                 // Recorded once per preview action, not once per shop.
-                ApplyStatisticMode(StatisticEnums.预览发货单);
+                TrackStatistic(StatisticEnums.预览发货单);
 
                 return;
             }
@@ -144,7 +144,7 @@ namespace TradeManagement
             // Set before DeliveryPrinter runs.
             IsDeliveryPrinted = true;
             DeliveryPrinter();
-            ApplyStatisticMode(StatisticEnums.套打);
+            TrackStatistic(StatisticEnums.套打);
         }
 
         private void FlagMemoSave()
@@ -228,7 +228,7 @@ namespace TradeManagement
             // collects the ticked orders.
             Zenmetra.FlagMemoSave mFlag = new Zenmetra.FlagMemoSave(loginmodel, tradelist);
             mFlag.ShowDialog();
-            ApplyStatisticMode(StatisticEnums.将旗标和备注保存到淘宝);
+            TrackStatistic(StatisticEnums.将旗标和备注保存到淘宝);
         }
 
         private void AddDlyNoToMemo()
@@ -291,7 +291,7 @@ namespace TradeManagement
             messageParts[5] = updatesum.ToString();
             messageParts[6] = (string)GetResourceText(267226);
             ShowMessage(ConcatStrings(messageParts));
-            ApplyStatisticMode(StatisticEnums.加快递单号到订单备注);
+            TrackStatistic(StatisticEnums.加快递单号到订单备注);
         }
 
 

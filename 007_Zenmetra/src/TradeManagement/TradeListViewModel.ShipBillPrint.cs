@@ -248,7 +248,7 @@ namespace TradeManagement
             }
             //继续打印发货单
             PrintTradeGroups(seltradeList, isOk);
-            ApplyStatisticMode(StatisticEnums.打印发货单);
+            TrackStatistic(StatisticEnums.打印发货单);
         }
 
         /// <summary>

@@ -48,7 +48,7 @@ namespace TradeManagement
 		private static bool IsBlankSource(object c) => IsNullOrEmptyString(GetDlyForm(c));
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		private static string GetStringByKey(object c, object d) => (string)ConcatThree(c, GetResourceText(20680), GetTradeId(d));
+		private static string JoinTradeId(object c, object d) => (string)ConcatThree(c, GetResourceText(20680), GetTradeId(d));
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		private static bool IsBlankTarget(object c) => IsNullOrEmptyString(GetTradeDlyBillNo(c));
@@ -57,10 +57,10 @@ namespace TradeManagement
 		/// True only when the trade is smart and already has a delivery bill number.
 		/// </summary>
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		private static bool HasNonBlankValue(object c) => GetIsSmart((global::Zenmetra.Models.TradeInfo)c) && !IsNullOrEmptyString(GetTradeDlyBillNo(c));
+		private static bool IsSmartWithDlyBillNo(object c) => GetIsSmart((global::Zenmetra.Models.TradeInfo)c) && !IsNullOrEmptyString(GetTradeDlyBillNo(c));
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		private static bool IsNotNullSource(object c) => !IsNullOrEmptyString(GetMatchKeyword((global::Zenmetra.Models.UserDlyFormsInfo)c));
+		private static bool HasMatchKeyword(object c) => !IsNullOrEmptyString(GetMatchKeyword((global::Zenmetra.Models.UserDlyFormsInfo)c));
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		private void RefreshTradeList()
@@ -69,7 +69,7 @@ namespace TradeManagement
 			StartStopwatch(sw);
 			// The search text set here is cleared back to empty at the end of the method; the two
 			// calls stay paired.
-			ApplyLeftNavSearch(GetMainViewModel(), GetResourceText(249860));
+			SetWaitMessage(GetMainViewModel(), GetResourceText(249860));
 			if (TradeList != null)
 			{
 				ClearTradeList(TradeList);
@@ -92,7 +92,7 @@ namespace TradeManagement
 			// TradeList is assigned only once the copy is enriched and filtered, so bindings
 			// receive one finished collection instead of watching it change.
 			TradeList = newTradeList;
-			ApplyLeftNavSearch(GetMainViewModel(), "");
+			SetWaitMessage(GetMainViewModel(), "");
 			StopStopwatch(sw);
 		}
 
@@ -100,7 +100,7 @@ namespace TradeManagement
 		private static int ToInt(object c) => GetShopId(c);
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		private static string ToStringValue(object c) => (string)GetTradeBuyerIdent(c);
+		private static string BuyerIdentOf(object c) => (string)GetTradeBuyerIdent(c);
 
 		/// <summary>
 		/// Gives one key-count pair per group; a group of five trades gives (key, 5).
@@ -111,7 +111,7 @@ namespace TradeManagement
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		private void RefreshShopTrades()
 		{
-			ApplyLeftNavSearch(GetMainViewModel(), GetResourceText(249882));
+			SetWaitMessage(GetMainViewModel(), GetResourceText(249882));
 			SetTotalTradeCountText((global::App.Dashboard.MainWindowViewModel)GetMainViewModel(), (string)GetResourceText(19812));
 
 			MainLeftNavViewModel NavVM = (MainLeftNavViewModel)GetLeftNav((global::App.Dashboard.MainWindowViewModel)GetMainViewModel());
@@ -153,7 +153,7 @@ namespace TradeManagement
 			// Totals up to 9999 are shown as digits; 10000 and above show a fixed resource text
 			// instead.
 			SetTotalTradeCountText((global::App.Dashboard.MainWindowViewModel)GetMainViewModel(), Sum > 9999 ? (string)GetResourceText(249908) : Sum.ToString());
-			ApplyLeftNavSearch(GetMainViewModel(), "");
+			SetWaitMessage(GetMainViewModel(), "");
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -227,7 +227,7 @@ namespace TradeManagement
 		internal static void AddPreviewRightButtonHandler(object c, object d) => ((System.Windows.UIElement)c).PreviewMouseRightButtonDown += (MouseButtonEventHandler)d;
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		internal static object ResolveService(object c) => ConfigAccess.AppConfigHelper.ReadConfigValue((string)c);
+		internal static object ReadConfigValue(object c) => ConfigAccess.AppConfigHelper.ReadConfigValue((string)c);
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal static bool IsNullOrEmptyString(object c) => string.IsNullOrEmpty((string)c);
@@ -239,7 +239,7 @@ namespace TradeManagement
 		internal static void ShowWindow(object c) => ((System.Windows.Window)c).Show();
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		internal static void SetDataContext(object c, object d) => ConfigAccess.AppConfigHelper.SaveConfig((string)c, (string)d);
+		internal static void SaveConfig(object c, object d) => ConfigAccess.AppConfigHelper.SaveConfig((string)c, (string)d);
 
 		/// <summary>
 		/// ErrorFormat is given exactly one format argument, so the format text may only use {0}.

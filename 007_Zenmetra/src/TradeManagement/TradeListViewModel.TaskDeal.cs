@@ -288,7 +288,7 @@ namespace TradeManagement
             parts[6] = (string)GetResourceText(264252);
             ShowMessage(ConcatStrings(parts));
             // Recorded after every confirmed run, even when updated is 0.
-            ApplyStatisticMode(Zenmetra.ViewModels.Models.StatisticEnums.加买家留言到卖家备注);
+            TrackStatistic(Zenmetra.ViewModels.Models.StatisticEnums.加买家留言到卖家备注);
         }
 
         /// <summary>

@@ -83,7 +83,7 @@ namespace TradeManagement
                             {
                                 tex = (string)ResolveBinding(tex, FormatWithArgs(GetResourceText(163166), 2, 6));
                                 tex = (string)ResolveBinding(tex, FormatWithArg(GetResourceText(163212), 1));
-                                string setParamJson = (string)ResolveService(GetResourceText(119076));
+                                string setParamJson = (string)ReadConfigValue(GetResourceText(119076));
                                 if (!IsBlankText(setParamJson))
                                 {
                                     var setParams = JsonConvert.DeserializeObject<SetParamInfo>(setParamJson);
@@ -216,12 +216,12 @@ namespace TradeManagement
             DlyFormList.Add((string)GetDlyFormName(form));
         }
 
-        private static bool IsResultZero(object item)
+        private static bool IsTopLevelFilter(object item)
         {
             return App.Dashboard.MainWindowViewModel.GetFilterParentId(item) == 0;
         }
 
-        private static string AsText(object item)
+        private static string GetDataJsonText(object item)
         {
             return (string)GetDataJson((global::Zenmetra.Models.TradeInfo)item);
         }
@@ -265,7 +265,7 @@ namespace TradeManagement
             return GetDlyFormMdType(form) == 3;
         }
 
-        private static bool IsNeitherKind(object shop)
+        private static bool IsNeitherTaoBaoNorTbfx(object shop)
         {
             return !IsShopTaoBao(shop) && !IsShopTbfx(shop);
         }
@@ -285,12 +285,12 @@ namespace TradeManagement
             return group.Key;
         }
 
-        private static void ForwardIfOffline(object login)
+        private static void RefreshLoginIfOffline(object login)
         {
             // Only logins that are not online are forwarded. Online ones are ignored.
             if (!OrderFulfillment.TradeSyncViewModel.IsLoginOnline(login))
             {
-                ForwardToSink(login);
+                RefreshLogin(login);
             }
         }
 

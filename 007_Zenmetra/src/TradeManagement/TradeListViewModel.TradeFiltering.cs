@@ -182,7 +182,7 @@ namespace TradeManagement
                 HashSet<string> repeatUserIds = new HashSet<string>();
 
                 var list = tempOperation.ToList();
-                var groupList = list.GroupBy(ToStringValue).Select(CountTradesByShop);
+                var groupList = list.GroupBy(BuyerIdentOf).Select(CountTradesByShop);
 
                 foreach (var groupItem in groupList)
                 {

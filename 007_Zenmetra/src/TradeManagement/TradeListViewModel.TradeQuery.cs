@@ -107,7 +107,7 @@ namespace TradeManagement
                                 // The setting is read and deserialized again in
                                 // AppendParamCondition. Both reads must agree, because the two
                                 // branches are meant to exclude each other.
-                                string fieldString = (string)ResolveService(GetResourceText(119076));
+                                string fieldString = (string)ReadConfigValue(GetResourceText(119076));
                                 if (!IsBlankText(fieldString))
                                 {
                                     var serachParam = JsonConvert.DeserializeObject<Zenmetra.Models.SetParamInfo>(fieldString);
@@ -256,7 +256,7 @@ namespace TradeManagement
         private void AppendParamCondition(ref string sql_where)
         {
             bool isPagerInIt;
-            string fieldString = (string)ResolveService(GetResourceText(119076));
+            string fieldString = (string)ReadConfigValue(GetResourceText(119076));
             if (IsBlankText(fieldString))
             {
                 isPagerInIt = true;

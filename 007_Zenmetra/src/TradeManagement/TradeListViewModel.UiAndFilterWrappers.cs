@@ -53,7 +53,7 @@ namespace TradeManagement
         /// <summary>
         /// Saves the column layout through ListColumnsHelper and reads nothing back.
         /// </summary>
-        internal static void RefreshColumns(object columnsHelper)
+        internal static void SaveColumnLayout(object columnsHelper)
         {
             ((Zenmetra.Helper.ListColumnsHelper)columnsHelper).SaveLayout();
         }
@@ -129,7 +129,7 @@ namespace TradeManagement
             return string.Concat((string[])values);
         }
 
-        internal static void ApplyStatisticMode(Zenmetra.ViewModels.Models.StatisticEnums statistic)
+        internal static void TrackStatistic(Zenmetra.ViewModels.Models.StatisticEnums statistic)
         {
             ServerSync.ServerSyncJob.TrackStatistic(statistic);
         }
@@ -152,7 +152,7 @@ namespace TradeManagement
             return ((Zenmetra.Models.MainLeftNavItem)navItem).ItemId;
         }
 
-        internal static void ApplyTradeTraceStatus(object trade, Zenmetra.ViewModels.EnumsHelper.TradeTraceStatus status)
+        internal static void EnqueueTradeTrace(object trade, Zenmetra.ViewModels.EnumsHelper.TradeTraceStatus status)
         {
             TradeSync3.TradeSyncWorker.EnqueueTradeTrace(trade, status);
         }
@@ -178,7 +178,7 @@ namespace TradeManagement
         /// <summary>
         /// Passes the message to SetWaitMessage on the main window view model.
         /// </summary>
-        internal static void ApplyLeftNavSearch(object mainViewModel, object message)
+        internal static void SetWaitMessage(object mainViewModel, object message)
         {
             ((App.Dashboard.MainWindowViewModel)mainViewModel).SetWaitMessage((string)message);
         }
@@ -303,7 +303,7 @@ namespace TradeManagement
             return string.Format((string)format, (object[])args);
         }
 
-        internal static object GetSessionInfo()
+        internal static object LoadShopCollection()
         {
             return LoginSupport.ShopLoader.LoadShopCollection();
         }
@@ -337,7 +337,7 @@ namespace TradeManagement
         /// Returns the long id that ResolveRegionId gives for a state, city and district triple,
         /// the same type as TradeInfo.RegionId and not a time span.
         /// </summary>
-        internal static long CalculateDuration(object state, object city, object district)
+        internal static long ResolveRegionId(object state, object city, object district)
         {
             return RegionLookup.RegionResolver.ResolveRegionId(state, city, district);
         }
@@ -614,7 +614,7 @@ namespace TradeManagement
             return ((Zenmetra.ViewModels.LabelFitlerInfo)filter).Status;
         }
 
-        internal static object ResolveValue(object status)
+        internal static object NormalizeStatusName(object status)
         {
             return ObjectUtils.StatusResolver.NormalizeStatusName(status);
         }

@@ -67,7 +67,7 @@ namespace TradeManagement
 
             ((Zenmetra.Controller.PrintController.WebSocketController)controller).PrintEvent += cnPrintHandler;
 
-            string guideState = (string)ResolveService(GetResourceText(263308));
+            string guideState = (string)ReadConfigValue(GetResourceText(263308));
             // The guide opens when the stored value under this key is empty or equals the given
             // resource text. CloseSmartShip writes under the same key.
             if (IsNullOrEmptyString(guideState) || StringEquals(guideState, GetResourceText(19572)))
@@ -82,7 +82,7 @@ namespace TradeManagement
         {
             try
             {
-                SetDataContext(GetResourceText(263308), GetResourceText(20740));
+                SaveConfig(GetResourceText(263308), GetResourceText(20740));
                 // IsSmartShipOpen is cleared only after the write succeeds; if the write throws,
                 // the flag keeps its value and the error is logged.
                 IsSmartShipOpen = false;
@@ -247,8 +247,8 @@ namespace TradeManagement
 
         public void ClearCaches()
         {
-            RefreshColumns(GetTradeColumns());
-            RefreshColumns(GetShipColumns());
+            SaveColumnLayout(GetTradeColumns());
+            SaveColumnLayout(GetShipColumns());
         }
 
         private void OpenInvoiceTrades()

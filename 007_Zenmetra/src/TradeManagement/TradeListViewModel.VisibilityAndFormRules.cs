@@ -278,7 +278,7 @@ private System.Collections.Generic.List<Zenmetra.Models.TradeInfo> ApplyDelivery
 			// The predicate is built on the first call and kept in dlyFormMatcher for later calls.
 			if (dlyFormMatcher == null)
 			{
-				dlyFormMatcher = new System.Predicate<Zenmetra.Models.UserDlyFormsInfo>(IsNotNullSource);
+				dlyFormMatcher = new System.Predicate<Zenmetra.Models.UserDlyFormsInfo>(HasMatchKeyword);
 			}
 			System.Collections.Generic.List<Zenmetra.Models.UserDlyFormsInfo> _userDlyformList = userDlyformList.FindAll(dlyFormMatcher);	// 筛选出来物流的属性
 																												   

@@ -156,7 +156,7 @@ namespace App.Trading
             }
 
             // The login is looked up from the first selected row's shop type and ident.
-            var loginInfo = (Zenmetra.ViewModels.LoginInfo)Orders.TradeFieldAccessors.GetLoginInfo(TradeManagement.TradeListViewModel.GetSessionInfo(), GetTradeShopType(rows[0]), Orders.TradeFieldAccessors.GetTradeShopIdent(rows[0]));
+            var loginInfo = (Zenmetra.ViewModels.LoginInfo)Orders.TradeFieldAccessors.GetLoginInfo(TradeManagement.TradeListViewModel.LoadShopCollection(), GetTradeShopType(rows[0]), Orders.TradeFieldAccessors.GetTradeShopIdent(rows[0]));
             if (loginInfo == null)
             {
                 ShowMessageBox(GetLocalizedText(247102));
@@ -166,7 +166,7 @@ namespace App.Trading
             var exportSaveDialog = new Zenmetra.PickDocument(rows, loginInfo);
             ShowWindow(exportSaveDialog);
             // The statistic mode switches only after the export window has been shown.
-            TradeManagement.TradeListViewModel.ApplyStatisticMode(Zenmetra.ViewModels.Models.StatisticEnums.汇总表);
+            TradeManagement.TradeListViewModel.TrackStatistic(Zenmetra.ViewModels.Models.StatisticEnums.汇总表);
         }
 
         /// <summary>
@@ -197,7 +197,7 @@ namespace App.Trading
 
             Zenmetra.PickTable documentList = new Zenmetra.PickTable(rows);
             documentList.ShowDialog();
-            TradeManagement.TradeListViewModel.ApplyStatisticMode(Zenmetra.ViewModels.Models.StatisticEnums.配货单);
+            TradeManagement.TradeListViewModel.TrackStatistic(Zenmetra.ViewModels.Models.StatisticEnums.配货单);
         }
 
         /// <summary>

@@ -245,7 +245,7 @@ namespace App.Trading
         {
             // This call is paired with the one after the reload that passes an empty string. Keep
             // both calls around the clearing and loading steps.
-            TradeManagement.TradeListViewModel.ApplyLeftNavSearch(GetMainWindow(), GetLocalizedText(249860));
+            TradeManagement.TradeListViewModel.SetWaitMessage(GetMainWindow(), GetLocalizedText(249860));
             // The lists can still be null if no load has happened yet. In that case clearing is
             // skipped instead of throwing.
             if (TradeList != null)
@@ -264,7 +264,7 @@ namespace App.Trading
             MarkTradeErrors(tempList);
             FilterTrades(tempList);
             TradeList = tempList;
-            TradeManagement.TradeListViewModel.ApplyLeftNavSearch(GetMainWindow(), "");
+            TradeManagement.TradeListViewModel.SetWaitMessage(GetMainWindow(), "");
         }
         
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -279,7 +279,7 @@ namespace App.Trading
         
         private void RefreshNavTradeCounts()
         {
-            TradeManagement.TradeListViewModel.ApplyLeftNavSearch(GetMainWindow(), GetLocalizedText(249882));
+            TradeManagement.TradeListViewModel.SetWaitMessage(GetMainWindow(), GetLocalizedText(249882));
             // This text is temporary. It is always replaced by the count text set after the
             // navigation loop.
             SetTotalTradeCountText(GetMainWindow(), GetLocalizedText(19812));
@@ -302,7 +302,7 @@ namespace App.Trading
             // Totals above 9999 show a localized text instead of the number. For example, 12000
             // shows that text, while 9999 shows "9999".
             SetTotalTradeCountText(GetMainWindow(), DgVOtly2ci9 > 9999 ? GetLocalizedText(249908) : DgVOtly2ci9.ToString());
-            TradeManagement.TradeListViewModel.ApplyLeftNavSearch(GetMainWindow(), "");
+            TradeManagement.TradeListViewModel.SetWaitMessage(GetMainWindow(), "");
         }
         
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]

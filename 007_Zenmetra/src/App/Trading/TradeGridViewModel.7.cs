@@ -203,7 +203,7 @@ namespace App.Trading
             }
             // Address sync is offered only for a Taobao shop. Otherwise it follows the shop sync
             // setting below.
-            bool notTaoBao = TradeManagement.TradeListViewModel.GetDefaultContext() == null || !Dashboard.MainWindowViewModel.IsTaoBaoShop(TradeManagement.TradeListViewModel.GetDefaultContext());
+            bool notTaoBao = TradeManagement.TradeListViewModel.GetCurrentShopLogin() == null || !Dashboard.MainWindowViewModel.IsTaoBaoShop(TradeManagement.TradeListViewModel.GetCurrentShopLogin());
             if (notTaoBao)
             {
                 SyncDeliveryAddrIsEnabled = false;

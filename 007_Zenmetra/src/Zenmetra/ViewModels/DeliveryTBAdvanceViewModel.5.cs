@@ -63,7 +63,7 @@ namespace Zenmetra.ViewModels
                     }
                     // A fresh TopUseLogParams is built for every trade so each gateway call
                     // carries that trade's shop user.
-                    li = (LoginInfo)TradeManagement.TradeListViewModel.GetLoginInfo(TradeManagement.TradeListViewModel.GetSessionInfo(), TradeManagement.TradeListViewModel.GetTradeShopId(zt));
+                    li = (LoginInfo)TradeManagement.TradeListViewModel.GetLoginInfo(TradeManagement.TradeListViewModel.LoadShopCollection(), TradeManagement.TradeListViewModel.GetTradeShopId(zt));
                     topLog = new Zenmetra.Utility.TopUseLogParams();
                     TradeSync5.DeliveryFormFilter.SetLogUserId(topLog, global::App.Orders.TradeFieldAccessors.GetSubUserNick(li));
                     TradeSync5.DeliveryFormFilter.SetLogUserIp(topLog, GetServerClock());
