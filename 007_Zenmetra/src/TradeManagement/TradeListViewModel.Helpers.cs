@@ -116,7 +116,7 @@ namespace TradeManagement
         internal static void SetTradeLastUpdateTime(object c, global::System.DateTime d) => ((global::Zenmetra.Models.TradeInfo)c).LastUpdateTime = d;
         internal static void SetTradeRegionId(object c, long d) => ((global::Zenmetra.Models.TradeInfo)c).RegionId = d;
         internal static void UnselectGridItem(object c, object d) => ((global::DevExpress.Xpf.Grid.GridControl)c).UnselectItem((int)d);
-        internal static object SubmitDelivery(object c, object d, object e, object f, object g) => ((global::BillNumbering.JdWaybillGateway)c).UnbindWaybill((string)d, (string)e, (string)f, (global::Zenmetra.ViewModels.LoginInfo)g);
+        internal static object UnbindWaybill(object c, object d, object e, object f, object g) => ((global::BillNumbering.JdWaybillGateway)c).UnbindWaybill((string)d, (string)e, (string)f, (global::Zenmetra.ViewModels.LoginInfo)g);
         internal static void LogDebug(object c, object d, global::System.Exception e) => ((global::log4net.ILog)c).Debug(d, e);
         internal static bool IsShopZhe800(object c) => ((global::Zenmetra.ViewModels.LoginInfo)c).IsZhe800;
         internal static bool IsShop1688(object c) => ((global::Zenmetra.ViewModels.LoginInfo)c).IsA1688;
@@ -147,9 +147,9 @@ namespace TradeManagement
         internal static object GetWindowEnumerator(object c) => ((global::System.Windows.WindowCollection)c).GetEnumerator();
         internal static int GetSelectTimesNumber(object c) => ((global::Zenmetra.ViewModels.SelectTimesModel)c).Number;
         internal static void SetShoplistSelectedItem(object c, object d) => ((global::Zenmetra.ViewModels.ShoplistBindingViewModel)c).ShoplistSelectedItem = (global::Zenmetra.ViewModels.LoginInfo)d;
-        internal static void InvokeHostRefresh(object c) => ((global::App.Dashboard.MainWindowViewModel)c).RefreshTradeFilters();
+        internal static void RefreshTradeFilters(object c) => ((global::App.Dashboard.MainWindowViewModel)c).RefreshTradeFilters();
         internal static void BeginDispatcherInvoke(object c, object d, object e) => ((global::System.Windows.Threading.Dispatcher)c).BeginInvoke((global::System.Delegate)d, (object[])e);
-        internal static void SendText(object c, object d) => ((global::ShopDeliveryBillExport.DeliveryBillExporter)c).ExportToFile((string)d);
+        internal static void ExportToFile(object c, object d) => ((global::ShopDeliveryBillExport.DeliveryBillExporter)c).ExportToFile((string)d);
         internal static void SetProgressMessage(object c, object d) => ((global::Zenmetra.ViewModels.ProgressWindowViewModel)c).SetMsg((string)d);
         internal static bool IsTaoBaoShopType(object c) => global::Zenmetra.Models.ShopTypeInfo.IsTaoBao((string)c);
         internal static object ConcatStrings(object c, object d) => string.Concat(c, d);

@@ -29,16 +29,16 @@ namespace TradeManagement
         private static readonly log4net.ILog logger;
         private static readonly Zenmetra.BLL.Trade tradeService;
         private static readonly Zenmetra.BLL.Order orderService;
-        private static readonly object refreshLockD;
+        private static readonly object tbSkuDal;
         private static readonly object rulesService;
         private static readonly Zenmetra.BLL.AppConfig appConfigService;
         private static readonly object userDlyFormsService;
-        private static readonly object delayBillService;
+        private static readonly object dzmdDlyBillNoService;
         private static readonly object printRecordService;
-        private static readonly object shipBillService;
-        private static readonly object delayBillGuidService;
-        private static readonly object refreshLockL;
-        private object selectedItem = new Zenmetra.BLL.TradeFilter();
+        private static readonly object smartRecordsService;
+        private static readonly object dzmdDlyBillNoGuidService;
+        private static readonly object shopService;
+        private object tradeFilterService = new Zenmetra.BLL.TradeFilter();
         private List<AppConfigInfo> m_SettingsSelected;
         // The provinces of each region box (AreaType), matched by name against the province boxes.
         private object m_ChangJiang = new string[] { "江苏", "浙江", "上海" };
@@ -57,12 +57,12 @@ namespace TradeManagement
         /// of the change.
         /// </summary>
         private bool smartShipOpenFlag;
-        private object selectedFilter;
+        private object tradeGridView;
         private ObservableCollection<PropertyNodeItem> labelTreeNodes;
         private object popupReachableView;
         private ObservableCollection<TradeInfo> allTrades;
-        private ObservableCollection<TradeInfo> highlightedTrades;
-        private object orderFilterState;
+        private ObservableCollection<TradeInfo> noFilterTradeList;
+        private object selectedTradeItem;
         private ObservableCollection<OrderInfo> orderList;
         private ObservableCollection<PrintRecordsInfo> printRecords;
         private ObservableCollection<SmartRecordsInfo> smartRecords;
@@ -70,53 +70,53 @@ namespace TradeManagement
         private ObservableCollection<string> dlyFormList;
         private object receiverAddress;
         private ObservableCollection<ReachableInfo> reachableItems;
-        private object customerSearch;
+        private object thinkNoText;
         private object deleteHighlightText;
-        private object carrierCode;
+        private object deleteCheckedText;
         private ObservableCollection<ValueTextItem> checkedFilterList;
-        private List<object> m_FormatStringSelection;
+        private List<object> selectedCheckedFilterList;
         private ObservableCollection<CheckBoxData> areaInfo;
         private bool areaFilterChecked;
-        private bool isHighlightEnabled;
-        private bool isPaidVisible;
+        private bool tradeFilterChecked;
+        private bool jiangZheHuChecked;
         private bool eastChinaChecked;
-        private bool isSearchEnabled;
+        private bool northChinaChecked;
         private bool centralChinaChecked;
-        private bool isSmartShipEnabled;
-        private bool isDeleteEnabled;
-        private bool isEditEnabled;
-        private bool m_IsNeedLogisticsNo;
+        private bool southChinaChecked;
+        private bool northeastChecked;
+        private bool northwestChecked;
+        private bool southwestChecked;
         private bool hongKongMacauTaiwanChecked;
         private bool countyChecked;
-        private bool isRefreshing;
-        private bool isSelectAllChecked;
-        private bool m_IsNeedRefund;
+        private bool townshipChecked;
+        private bool villageChecked;
+        private bool townChecked;
         private bool invertSelectionChecked;
         private List<string> selectedStateNameFilterList;
-        private List<string> carrierNames;
+        private List<string> selectedXianXiangCunFilterList;
         private bool buyTimesFilterChecked;
-        private int pageIndex;
+        private int useTimesTypeSelectedIndex;
         private ObservableCollection<ImageComboBoxItem> colorItems;
-        private ObservableCollection<ImageComboBoxItem> carrierItems;
+        private ObservableCollection<ImageComboBoxItem> flagItems;
         private ObservableCollection<ImageComboBoxItem> dlyItems;
         private ObservableCollection<ImageComboBoxItem> shipItems;
         private ObservableCollection<ImageComboBoxItem> shipStatuItems;
-        private object filterOptionsState;
+        private object selectedColor;
         private object selectedSellerFlagValue;
-        private object selectedCarrier;
+        private object selectedDlyInfo;
         private object selectedShipInfo;
         private object selectedShipStatuInfo;
         private DateTime fromDate;
-        private DateTime endDate;
+        private DateTime fromDateMaxValue;
         private DateTime fromDateMinValue;
-        private DateTime pickupEndDate;
-        private DateTime shipDateFrom;
-        private DateTime shipDateTo;
+        private DateTime toDateValue;
+        private DateTime toDateMaxValue;
+        private DateTime toDateMinValue;
         private object flagMemoSaveCaption;
         private static readonly object invoiceSettingService;
         private object pendingRefresh;
         private bool IsDeliveryPrinted;
-        private bool isUnpaidChecked;
+        private bool printFocusedRowOnly;
         /// <summary>
         /// Static, so one value is shared by every instance of this view model rather than kept per
         /// list.
@@ -127,28 +127,28 @@ namespace TradeManagement
         /// Static cache shared by all instances. A value stored through one instance is what every
         /// other instance reads.
         /// </summary>
-        private static object cachedSettings;
+        private static object jdAreaService;
         private Dictionary<string, string> columnLabels;
         private bool cellEditPending;
-        private object printTemplate;
-        private bool isTradeFilterOpen;
-        private bool isMenuOpen;
+        private object lastCellKey;
+        private bool popupIsOpen;
+        private bool syncDeliveryAddrIsEnabled;
         private Visibility markDeliveryVisibility;
         private Visibility noPayVisibility;
         private Visibility delayDeliveryVisibility;
-        private Visibility deleteVisibility;
-        private Visibility editVisibility;
-        private Visibility filterVisibility;
-        private Visibility columnsVisibility;
+        private Visibility tradeComplateVisibility;
+        private Visibility sendMsgVisibility;
+        private Visibility msgRechargeVisibility;
+        private Visibility dlyMsgVisibility;
         private Visibility otherVisibility;
         private Visibility dlyBillNoCancelVisibility;
         private Visibility deliveryResendVisibility;
         private Visibility printVisibility;
-        private Visibility loadingVisibility;
-        private Visibility emptyVisibility;
-        private Visibility pendingPaidVisibility;
+        private Visibility smartwlAssistantVisibility;
+        private Visibility logisticDetectVisibility;
+        private Visibility thinkNoVisibility;
         private bool areaFilterIsOpen;
-        private bool isTradeListDirty;
+        private bool tradeFilterIsOpen;
         private bool buyTimesFilterIsOpen;
         private Visibility allPaidTradeVisibility;
         private Nullable<bool> allPaidTradeChecked;
@@ -169,19 +169,19 @@ namespace TradeManagement
         private DelegateCommand editTradeCommand;
         private DelegateCommand deleteHighlightTradeCommand;
         private DelegateCommand deleteCheckedTradeCommand;
-        private DelegateCommand printSelectedCommand;
-        private DelegateCommand<GridControl> exportGridCommand;
-        private DelegateCommand<GridControl> copyGridRowsCommand;
+        private DelegateCommand syncDeliveryAddrCommand;
+        private DelegateCommand<GridControl> gridSelectionCommand;
+        private DelegateCommand<GridControl> smartShipCommand;
         private DelegateCommand refreshDeliveryCommand;
         private DelegateCommand<GridControl> gridRowActionCommand;
         private DelegateCommand<GridControl> markedDeliveryCommand;
-        private DelegateCommand<GridControl> groupByColumnCommand;
+        private DelegateCommand<GridControl> markedDeliveryForAdvanceCommand;
         private DelegateCommand backOutDlyBillNoCommand;
         private DelegateCommand backOutJdDlyBillNoCommand;
         private DelegateCommand clearDlyBillNoCommand;
         private DelegateCommand exportDeliveryCommand;
-        private DelegateCommand openTradeDetailCommand;
-        private DelegateCommand closeTradeDetailCommand;
+        private DelegateCommand printOneDlyCommand;
+        private DelegateCommand freePrintCommand;
         private DelegateCommand auxiliaryCommand;
         private DelegateCommand<TradeFilterMenu> tradeFilterMenuCommand;
         private DelegateCommand printOneShipBillCommand;
@@ -189,17 +189,17 @@ namespace TradeManagement
         private DelegateCommand<CheckEdit> areaStateCheckCommand;
         private DelegateCommand filterCheckedClickCommand;
         private DelegateCommand reachableDescClickCommand;
-        private DelegateCommand invertSelectionCommand;
+        private DelegateCommand resetFilterCommand;
         private DelegateCommand areaFilterCommand;
         private DelegateCommand tradeFilterCommand;
-        private DelegateCommand markPaidCommand;
+        private DelegateCommand startAreaFilterCommand;
         private DelegateCommand cancelAreaFilterCommand;
         private DelegateCommand buyTimesFilterCommand;
-        private DelegateCommand cancelPaymentCommand;
+        private DelegateCommand startBuyTimesFilterCommand;
         private DelegateCommand extraActionCommand;
         private DelegateCommand<object> colorMarkOnSelectedIndexChangedCommand;
-        private DelegateCommand<object> openPrintPreviewCommand;
-        private DelegateCommand<object> openExportDialogCommand;
+        private DelegateCommand<object> sellerFlagOnSelectedIndexChangedCommand;
+        private DelegateCommand<object> shipmentStatusChangedCommand;
         private DelegateCommand<object> itemSelectionChangedCommand;
         private DelegateCommand<object> batchActionCommand;
         private DelegateCommand<MenuId> menuItemClickCommand;
@@ -209,21 +209,21 @@ namespace TradeManagement
         private DelegateCommand exportWaybillNoCommand;
         private DelegateCommand learnRulesCommand;
         private DelegateCommand<string> goodsDetialCommand;
-        private DelegateCommand<string> filterByTextCommand;
-        private DelegateCommand clearFiltersCommand;
-        private DelegateCommand<object> navigateToCommand;
+        private DelegateCommand<string> openUrlCommand;
+        private DelegateCommand refreshStatusCommand;
+        private DelegateCommand<object> selectedTradeChangedCommand;
         private DelegateCommand contactIMClickCommand;
-        private DelegateCommand openSettingsCommand;
+        private DelegateCommand refreshDataCommand;
         private DelegateCommand<MainWindowStyleId> changeWindowStyleCommand;
-        private DelegateCommand reloadConfigCommand;
-        private DelegateCommand exitAppCommand;
+        private DelegateCommand saveFilterCommand;
+        private DelegateCommand loadFilterCommand;
         private DelegateCommand clearColumnsFilterCommand;
         /// <summary>
         /// No access modifier, so these grids are private like the fields above.
         /// </summary>
         GridControl gridTrade;
-        GridControl summaryGrid;
-        GridControl detailGrid;
+        GridControl tradeDetailGrid;
+        GridControl popupReachableGrid;
 
         #endregion
 
@@ -240,15 +240,15 @@ namespace TradeManagement
         /// each getter returns null until its setter has run, and a later set replaces the earlier
         /// part.
         /// </summary>
-        public TreeView GetTradeTree() { TreeView c = tradeTree; return c; }
+        public TreeView GetTradeTree() { return tradeTree; }
 
         public void SetTradeTree(TreeView c) { tradeTree = c; }
 
-        public ListColumnsHelper GetTradeColumns() { ListColumnsHelper c = tradeColumnsHelper; return c; }
+        public ListColumnsHelper GetTradeColumns() { return tradeColumnsHelper; }
 
         public void SetTradeColumns(ListColumnsHelper c) { tradeColumnsHelper = c; }
 
-        public ListColumnsHelper GetShipColumns() { ListColumnsHelper c = shipColumnsHelper; return c; }
+        public ListColumnsHelper GetShipColumns() { return shipColumnsHelper; }
 
         public void SetShipColumns(ListColumnsHelper c) { shipColumnsHelper = c; }
         #endregion

@@ -63,7 +63,7 @@ namespace Zenmetra.ViewModels
                     }
                     // A fresh TopUseLogParams is built for every trade so each gateway call
                     // carries that trade's shop user.
-                    li = (LoginInfo)TradeManagement.TradeListViewModel.GetLoginInfo(TradeManagement.TradeListViewModel.GetSessionInfo(), TradeManagement.TradeListViewModel.GetTradeShopId(zt));
+                    li = (LoginInfo)TradeManagement.TradeListViewModel.GetLoginInfo(TradeManagement.TradeListViewModel.LoadShopCollection(), TradeManagement.TradeListViewModel.GetTradeShopId(zt));
                     topLog = new Zenmetra.Utility.TopUseLogParams();
                     TaobaoTradeSync.DeliveryFormFilter.SetLogUserId(topLog, global::App.Orders.TradeFieldAccessors.GetSubUserNick(li));
                     TaobaoTradeSync.DeliveryFormFilter.SetLogUserIp(topLog, GetServerClock());
