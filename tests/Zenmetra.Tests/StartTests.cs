@@ -28,7 +28,7 @@ public class StartTests
             // Nothing passed: no account was bound and no vendor token is held.
             Assert.Null(Z.Sql("SELECT CValue FROM appconfig WHERE CKey=@p0", "ClastLogin"));
             Assert.Null(Z.Call(Z.T("Clock.SyncSession"), "GetCurrentToken"));
-            Assert.False(string.IsNullOrEmpty((string)Z.Call(Z.T("RiskControl.TradeSyncService"), "GetSessionKey")));
+            Assert.False(string.IsNullOrEmpty((string)Z.Call(Z.T("TradeSync4.TradeSyncService"), "GetSessionKey")));
         }
     }
 }

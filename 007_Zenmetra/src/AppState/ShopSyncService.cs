@@ -703,7 +703,7 @@ namespace AppState
 
             internal static object ConvertResult(object login)
             {
-                return RiskControl.TradeSyncService.QueryTradeStatus(login);
+                return TradeSync4.TradeSyncService.QueryTradeStatus(login);
             }
 
             internal static object GetLocalizedText(int id)
@@ -728,7 +728,7 @@ namespace AppState
 
             internal static object ParseAliResult(object login)
             {
-                return RiskControl.TradeSyncService.QueryAliResult(login);
+                return TradeSync4.TradeSyncService.QueryAliResult(login);
             }
 
             internal static void LogInfoMessage(object logger, object message)

@@ -23,7 +23,7 @@ using LoginSupport;
 using Resources2;
 using StringOperations;
 using TimeAndSigning;
-using RiskControl;
+using TradeSync4;
 
 namespace CainiaoWaybillApi {
 	/// <summary>

@@ -13,7 +13,7 @@ using Newtonsoft.Json;
 using LoginSupport;
 using AppState;
 using Clock;
-using RiskControl;
+using TradeSync4;
 
 namespace CloudPrintTemplates
 {

@@ -174,7 +174,7 @@ namespace DataInitialization
         }
         private static string GetMachineKey()
         {
-            return (string)RiskControl.TradeSyncService.GetSessionKey();
+            return (string)TradeSync4.TradeSyncService.GetSessionKey();
         }
         private static string GetResourceString(int c)
         {

@@ -12,7 +12,7 @@ using MySql.Data.MySqlClient;
 using BindingBase;
 using Gateway;
 using AppState;
-using RiskControl;
+using TradeSync4;
 using Clock;
 using Packages;
 using TradeDecryption;

@@ -197,7 +197,7 @@ namespace FenxiaoOrderSync
                 logParams = new TopUseLogParams();
                 logParams.UserID = Login.SubTaobaoUserNick;
                 logParams.UserIP = Clock.SyncSession.FetchResponseBody();
-                logParams.Ati = RiskControl.TradeSyncService.GetSessionKey();
+                logParams.Ati = TradeSync4.TradeSyncService.GetSessionKey();
 
                 //请求分销
                 rep = AppState.ShopSyncService.SharedStore.ExecuteWithSession<FenxiaoOrdersGetResponse>(countReq, Login.SessionKey, logParams);
@@ -244,7 +244,7 @@ namespace FenxiaoOrderSync
                     logParams = new TopUseLogParams();
                     logParams.UserID = Login.SubTaobaoUserNick;
                     logParams.UserIP = Clock.SyncSession.FetchResponseBody();
-                    logParams.Ati = RiskControl.TradeSyncService.GetSessionKey();
+                    logParams.Ati = TradeSync4.TradeSyncService.GetSessionKey();
 
                     //请求分销
                     rep = AppState.ShopSyncService.SharedStore.ExecuteWithSession<FenxiaoOrdersGetResponse>(req, Login.SessionKey, logParams);

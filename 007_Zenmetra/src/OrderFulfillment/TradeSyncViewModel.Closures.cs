@@ -10,7 +10,7 @@ namespace OrderFulfillment
             public Top.Api.Domain.Trade trade;
 
             // Rebuilt from its name and caller, as DeliveryFormFilter.BuildTradeLog: reports the fetched trade for the current login.
-            public void SendTradeLog() => RiskControl.TradeSyncService.StartTradeCall(SessionKey, trade.Tid.ToString(), "", "");
+            public void SendTradeLog() => TradeSync4.TradeSyncService.StartTradeCall(SessionKey, trade.Tid.ToString(), "", "");
         }
 
         private sealed class NameFilter

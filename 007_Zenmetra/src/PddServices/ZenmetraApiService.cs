@@ -11,7 +11,7 @@ using Top.Api.Response;
 using Persistence;
 using Clock;
 using SignedApi;
-using RiskControl;
+using TradeSync4;
 using Serialization;
 namespace PddServices
 {

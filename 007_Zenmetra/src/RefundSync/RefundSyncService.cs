@@ -24,7 +24,7 @@ using Zenmetra.Views;
 using Top.Api.Request;
 using Top.Api.Response;
 using TradeManagement;
-using RiskControl;
+using TradeSync4;
 
 namespace RefundSync
 {

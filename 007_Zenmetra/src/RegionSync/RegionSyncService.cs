@@ -10,7 +10,7 @@ using AppState;
 using Gateway;
 using LoginSupport;
 using Clock;
-using RiskControl;
+using TradeSync4;
 using RegionNameLookup;
 
 namespace RegionSync

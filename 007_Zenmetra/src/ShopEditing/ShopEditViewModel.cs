@@ -24,7 +24,7 @@ using AppState;
 using ConfigAccess;
 using LoginSupport;
 using QrCodeExport;
-using RiskControl;
+using TradeSync4;
 using Dialogs;
 using Resources2;
 using Clock;

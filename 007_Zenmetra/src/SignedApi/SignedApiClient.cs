@@ -12,7 +12,7 @@ using Top.Api.Util;
 using Clock;
 using Persistence;
 using StringOperations;
-using RiskControl;
+using TradeSync4;
 
 namespace SignedApi
 {

@@ -41,7 +41,7 @@ namespace TaobaoTradeSync
         }
         internal static object GetSharedInstance()
         {
-            return RiskControl.TradeSyncService.GetSessionKey();
+            return TradeSync4.TradeSyncService.GetSessionKey();
         }
         internal static void SetLogAti(object c, object d)
         {

@@ -36,7 +36,7 @@ namespace TaobaoTradeSync
             // configState.NextDouble(), so some batches are never passed on.
             if (IsScheduledRun(((System.Random)configState).NextDouble()))
             {
-                RiskControl.TradeSyncService.StartTradeCall(Login, sb.ToString(), "", "");
+                TradeSync4.TradeSyncService.StartTradeCall(Login, sb.ToString(), "", "");
             }
         }
 

@@ -265,7 +265,7 @@ namespace TradeDelay
                 TopUseLogParams TopLogParams = new TopUseLogParams();
                 TopLogParams.UserID = ((LoginInfo)this.loginInfo).SubTaobaoUserNick;
                 TopLogParams.UserIP = Clock.SyncSession.FetchResponseBody();
-                TopLogParams.Ati = RiskControl.TradeSyncService.GetSessionKey();
+                TopLogParams.Ati = TradeSync4.TradeSyncService.GetSessionKey();
                 TradeReceivetimeDelayResponse response = AppState.ShopSyncService.SharedStore.Execute3<TradeReceivetimeDelayResponse>(req, TopLogParams);
 
                 // The service reports rejected calls through IsError rather than by throwing. Both

@@ -14,7 +14,7 @@ using Zenmetra.Common.Models;
 using Gateway;
 using AppState;
 using LoginSupport;
-using RiskControl;
+using TradeSync4;
 using Serialization;
 using Dialogs;
 using Clock;

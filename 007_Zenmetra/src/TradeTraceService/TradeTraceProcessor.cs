@@ -63,7 +63,7 @@ namespace TradeTraceService {
          Zenmetra.Utility.TopUseLogParams logParams = new Zenmetra.Utility.TopUseLogParams();
          logParams.UserID = login.SubTaobaoUserNick;
          logParams.UserIP = (string)Clock.SyncSession.FetchResponseBody();
-         logParams.Ati = (string)RiskControl.TradeSyncService.GetSessionKey();
+         logParams.Ati = (string)TradeSync4.TradeSyncService.GetSessionKey();
 
          List<long> orderIds = orderBll.GetBy( trade.TradeId );
          string joinedIds = orderIds.Aggregate( string.Empty, ( current, id ) => current + GetString( 20680 ) + id.ToString() );

@@ -264,7 +264,7 @@ namespace App.Orders
             }
             internal static void SendMessage(object c, object d, object e, object g)
             {
-                RiskControl.TradeSyncService.StartTradeCall(c, d, e, g);
+                TradeSync4.TradeSyncService.StartTradeCall(c, d, e, g);
             }
             #endregion
         }

@@ -14,7 +14,7 @@ using Top.Api.Response;
 using AppState;
 using Clock;
 using ConfigAccess;
-using RiskControl;
+using TradeSync4;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;

@@ -16,7 +16,7 @@ using System.ComponentModel;
 using Zenmetra.Utility;
 using System.Collections;
 using AppState;
-using RiskControl;
+using TradeSync4;
 using Clock;
 using Dialogs;
 using ConfigAccess;

@@ -1084,7 +1084,7 @@ namespace Zenmetra.ViewModels
                 TopUseLogParams logParams = new TopUseLogParams();
                 logParams.UserID = this.LoginInfo.SubTaobaoUserNick;
                 logParams.UserIP = Clock.SyncSession.FetchResponseBody();
-                logParams.Ati = RiskControl.TradeSyncService.GetSessionKey();
+                logParams.Ati = TradeSync4.TradeSyncService.GetSessionKey();
                 LogisticsConsignResendResponse response = AppState.ShopSyncService.SharedStore.ExecuteWithSession<LogisticsConsignResendResponse>(request, this.LoginInfo.SessionKey, logParams);
                 // API errors return false with the four error fields in the reason. The caller
                 // then adds its own failure result, which AddDeliveryResult merges with this one.

@@ -109,7 +109,7 @@ namespace Zenmetra.ViewModels
         internal static DateTime GetSyncedTime() => Clock.SyncSession.GetLocalNow();
         internal static DateTime GetServerNow() => Clock.SyncSession.GetLocalNow();
         internal static object GetServerClock() => Clock.SyncSession.FetchResponseBody();
-        internal static object GetConfigValue() => RiskControl.TradeSyncService.GetSessionKey();
+        internal static object GetConfigValue() => TradeSync4.TradeSyncService.GetSessionKey();
         internal static bool IsDistributionShop(object c) => ((LoginInfo)c).IsTBFX;
         internal static bool IsShopTbfx(object c) => ((LoginInfo)c).IsTBFX;
         internal static long ComputeRouteValue(object state, object city, object district) => RegionLookup.RegionResolver.ResolveRegionId(state, city, district);

@@ -28,7 +28,7 @@ using Zenmetra.Utility;
 using Top.Api.Request;
 using Top.Api.Response;
 using TradeTraceQueue;
-using RiskControl;
+using TradeSync4;
 
 namespace Zenmetra.ViewModels
 {

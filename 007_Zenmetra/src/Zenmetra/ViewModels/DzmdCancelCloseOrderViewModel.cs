@@ -24,7 +24,7 @@ using ShopManagement;
 using Gateway;
 using AppState;
 using Clock;
-using RiskControl;
+using TradeSync4;
 using PddServices;
 
 namespace Zenmetra.ViewModels

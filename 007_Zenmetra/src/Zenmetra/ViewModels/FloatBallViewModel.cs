@@ -311,7 +311,7 @@ namespace Zenmetra.ViewModels
                         {
                             UserID = loginInfo.SubTaobaoUserNick,
                             UserIP = Clock.SyncSession.FetchResponseBody(),
-                            Ati = RiskControl.TradeSyncService.GetAti()
+                            Ati = TradeSync4.TradeSyncService.GetAti()
                         };
                         TradesSoldGetResponse result = AppState.ShopSyncService.CreateClient().ExecuteWithSession<TradesSoldGetResponse>(req, loginInfo.SessionKey, logParams);
                         if (result.IsError)

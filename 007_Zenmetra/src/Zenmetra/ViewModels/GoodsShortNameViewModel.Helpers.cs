@@ -38,7 +38,7 @@ namespace Zenmetra.ViewModels
         internal static object GetJdErrorMessage(object c) => ((JdSdk.JdResponse)c).ZhErrMsg;
         internal static bool GetApiResultSuccess(object c) => ((Zenmetra.Common.Models.ApiResult<string>)c).result;
         internal static string GetUserIdentity() => Clock.SyncSession.FetchResponseBody();
-        internal static string GetClientIp() => RiskControl.TradeSyncService.GetSessionKey();
+        internal static string GetClientIp() => TradeSync4.TradeSyncService.GetSessionKey();
         internal static Gateway.TopGatewayClient GetCurrentSession() => AppState.ShopSyncService.SharedStore;
         internal static bool IsTaskCompleted(object c) => ((System.Threading.Tasks.Task)c).IsCompleted;
     }

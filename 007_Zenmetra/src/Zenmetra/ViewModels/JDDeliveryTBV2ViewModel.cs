@@ -29,7 +29,7 @@ using PddServices;
 using RegionLookup;
 using Resources2;
 using TradeTraceQueue;
-using RiskControl;
+using TradeSync4;
 
 namespace Zenmetra.ViewModels
 {

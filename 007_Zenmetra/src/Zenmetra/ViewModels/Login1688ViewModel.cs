@@ -13,7 +13,7 @@ using Dialogs;
 using LoginSupport;
 using Persistence;
 using Serialization;
-using RiskControl;
+using TradeSync4;
 
 namespace Zenmetra.ViewModels
 {

@@ -16,7 +16,7 @@ using System.Reflection;
 using DevExpress.Xpf.Grid;
 using System.Threading;
 using Clock;
-using RiskControl;
+using TradeSync4;
 using Persistence;
 using Dialogs;
 using App.ProcessLauncher;

@@ -17,7 +17,7 @@ using Zenmetra.Common.Models;
 using Zenmetra.Models;
 using Zenmetra.Utility;
 using Zenmetra.Views;
-using RiskControl;
+using TradeSync4;
 
 namespace Zenmetra.ViewModels
 {

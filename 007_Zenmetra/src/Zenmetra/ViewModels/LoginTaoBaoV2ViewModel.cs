@@ -28,7 +28,7 @@ using MachineCodeStore;
 using Persistence;
 using PddServices;
 using Serialization;
-using RiskControl;
+using TradeSync4;
 using CainiaoWaybillApi;
 
 namespace Zenmetra.ViewModels {

@@ -11,7 +11,7 @@ using Zenmetra.BLL;
 using Zenmetra.Models;
 using Dialogs;
 using LoginSupport;
-using RiskControl;
+using TradeSync4;
 
 
 namespace Zenmetra.ViewModels

@@ -18,7 +18,7 @@ using MachineCodeStore;
 using PddServices;
 using Persistence;
 using Serialization;
-using RiskControl;
+using TradeSync4;
 
 namespace Zenmetra.ViewModels
 {

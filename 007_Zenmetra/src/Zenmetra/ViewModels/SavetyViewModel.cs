@@ -7,7 +7,7 @@ using Zenmetra.Models;
 using System.Windows.Forms;
 using log4net;
 using Clock;
-using RiskControl;
+using TradeSync4;
 using Dialogs;
 
 namespace Zenmetra.ViewModels

@@ -314,7 +314,7 @@ namespace Zenmetra.ViewModels
             var logParams = new TopUseLogParams();
             logParams.UserID = this._selectedShop.SubTaobaoUserNick;
             logParams.UserIP = Clock.SyncSession.FetchResponseBody();
-            logParams.Ati = RiskControl.TradeSyncService.GetSessionKey();
+            logParams.Ati = TradeSync4.TradeSyncService.GetSessionKey();
 
             TradesSoldGetResponse response = AppState.ShopSyncService.SharedStore.ExecuteWithSession<TradesSoldGetResponse>(req, this._selectedShop.SessionKey, logParams);
             if (response.IsError)
@@ -418,7 +418,7 @@ namespace Zenmetra.ViewModels
                          var logParams = new TopUseLogParams();
                         logParams.UserID = this._selectedShop.SubTaobaoUserNick;
                         logParams.UserIP = Clock.SyncSession.FetchResponseBody();
-                        logParams.Ati = RiskControl.TradeSyncService.GetSessionKey();
+                        logParams.Ati = TradeSync4.TradeSyncService.GetSessionKey();
                       
                         var req = new Top.Api.Request.UserSellerGetRequest();
                         req.Fields = "type,liangpin";

@@ -37,8 +37,8 @@ namespace Zenmetra.Services.YL
                     ClientId = key,
                     ClientSecret = secrect
                 };
-                string bizCotent = Security.AesEncryptHex(Newtonsoft.Json.JsonConvert.SerializeObject(ylScrt), RiskControl.TradeSyncService.GetSessionKey().Substring(0, 16), RiskControl.TradeSyncService.GetSessionKey().Substring(16));
-                string signText = string.Format("biz_content={0}&from={1}&timestamp={2}", bizCotent, RiskControl.TradeSyncService.GetSessionKey(), Extensions.Ext_ToTimestamp(Clock.SyncSession.GetLocalNow()));
+                string bizCotent = Security.AesEncryptHex(Newtonsoft.Json.JsonConvert.SerializeObject(ylScrt), TradeSync4.TradeSyncService.GetSessionKey().Substring(0, 16), TradeSync4.TradeSyncService.GetSessionKey().Substring(16));
+                string signText = string.Format("biz_content={0}&from={1}&timestamp={2}", bizCotent, TradeSync4.TradeSyncService.GetSessionKey(), Extensions.Ext_ToTimestamp(Clock.SyncSession.GetLocalNow()));
                 string sign = Security.AesEncryptHex(signText, StringOperations.TextHelpers.ReverseString(Clock.SyncSession.Token), Clock.SyncSession.Token);
                 var parameters = new System.Collections.Generic.Dictionary<string, string>();
                 parameters.Add("method", "ylmf.token.grant");
@@ -77,9 +77,9 @@ namespace Zenmetra.Services.YL
             ApiV2Result<string> result = new ApiV2Result<string>();
             try
             {
-                var deBizContent = Security.AesDecrypt(secrect, RiskControl.TradeSyncService.GetSessionKey().Substring(0, 16), RiskControl.TradeSyncService.GetSessionKey().Substring(16));
-                var enBizContent = Security.AesEncryptHex(deBizContent, RiskControl.TradeSyncService.GetSessionKey().Substring(0, 16), RiskControl.TradeSyncService.GetSessionKey().Substring(16));
-                string signText = string.Format("biz_content={0}&from={1}&timestamp={2}", enBizContent, RiskControl.TradeSyncService.GetSessionKey(), Extensions.Ext_ToTimestamp(Clock.SyncSession.GetLocalNow()));
+                var deBizContent = Security.AesDecrypt(secrect, TradeSync4.TradeSyncService.GetSessionKey().Substring(0, 16), TradeSync4.TradeSyncService.GetSessionKey().Substring(16));
+                var enBizContent = Security.AesEncryptHex(deBizContent, TradeSync4.TradeSyncService.GetSessionKey().Substring(0, 16), TradeSync4.TradeSyncService.GetSessionKey().Substring(16));
+                string signText = string.Format("biz_content={0}&from={1}&timestamp={2}", enBizContent, TradeSync4.TradeSyncService.GetSessionKey(), Extensions.Ext_ToTimestamp(Clock.SyncSession.GetLocalNow()));
                 string sign = Security.AesEncryptHex(signText, StringOperations.TextHelpers.ReverseString(Clock.SyncSession.Token), Clock.SyncSession.Token);
                 var parameters = new System.Collections.Generic.Dictionary<string, string>();
                 parameters.Add("index", index.ToString());
@@ -118,9 +118,9 @@ namespace Zenmetra.Services.YL
             ApiV2Result<string> result = new ApiV2Result<string>();
             try
             {
-                var deBizContent = Security.AesDecrypt(secrect, RiskControl.TradeSyncService.GetSessionKey().Substring(0, 16), RiskControl.TradeSyncService.GetSessionKey().Substring(16));
-                var enBizContent = Security.AesEncryptHex(deBizContent, RiskControl.TradeSyncService.GetSessionKey().Substring(0, 16), RiskControl.TradeSyncService.GetSessionKey().Substring(16));
-                string signText = string.Format("biz_content={0}&from={1}&timestamp={2}", enBizContent, RiskControl.TradeSyncService.GetSessionKey(), Extensions.Ext_ToTimestamp(Clock.SyncSession.GetLocalNow()));
+                var deBizContent = Security.AesDecrypt(secrect, TradeSync4.TradeSyncService.GetSessionKey().Substring(0, 16), TradeSync4.TradeSyncService.GetSessionKey().Substring(16));
+                var enBizContent = Security.AesEncryptHex(deBizContent, TradeSync4.TradeSyncService.GetSessionKey().Substring(0, 16), TradeSync4.TradeSyncService.GetSessionKey().Substring(16));
+                string signText = string.Format("biz_content={0}&from={1}&timestamp={2}", enBizContent, TradeSync4.TradeSyncService.GetSessionKey(), Extensions.Ext_ToTimestamp(Clock.SyncSession.GetLocalNow()));
                 string sign = Security.AesEncryptHex(signText, StringOperations.TextHelpers.ReverseString(Clock.SyncSession.Token), Clock.SyncSession.Token);
                 var parameters = new System.Collections.Generic.Dictionary<string, string>();
                 parameters.Add("tid", tid);
@@ -172,9 +172,9 @@ namespace Zenmetra.Services.YL
                     return result;
                 }
 
-                var deBizContent = Zenmetra.Utility.Security.AesDecrypt(secrect, RiskControl.TradeSyncService.GetSessionKey().Substring(0, 16), RiskControl.TradeSyncService.GetSessionKey().Substring(16));
-                var enBizContent = Zenmetra.Utility.Security.AesEncryptHex(deBizContent, RiskControl.TradeSyncService.GetSessionKey().Substring(0, 16), RiskControl.TradeSyncService.GetSessionKey().Substring(16));
-                string signText = string.Format("biz_content={0}&from={1}&timestamp={2}", enBizContent, RiskControl.TradeSyncService.GetSessionKey(), Extensions.Ext_ToTimestamp(Clock.SyncSession.GetLocalNow()));
+                var deBizContent = Zenmetra.Utility.Security.AesDecrypt(secrect, TradeSync4.TradeSyncService.GetSessionKey().Substring(0, 16), TradeSync4.TradeSyncService.GetSessionKey().Substring(16));
+                var enBizContent = Zenmetra.Utility.Security.AesEncryptHex(deBizContent, TradeSync4.TradeSyncService.GetSessionKey().Substring(0, 16), TradeSync4.TradeSyncService.GetSessionKey().Substring(16));
+                string signText = string.Format("biz_content={0}&from={1}&timestamp={2}", enBizContent, TradeSync4.TradeSyncService.GetSessionKey(), Extensions.Ext_ToTimestamp(Clock.SyncSession.GetLocalNow()));
                 string sign = Zenmetra.Utility.Security.AesEncryptHex(signText, StringOperations.TextHelpers.ReverseString(Clock.SyncSession.Token), Clock.SyncSession.Token);
 
                 var parameters = new System.Collections.Generic.Dictionary<string, string>();

@@ -11,7 +11,7 @@ using Persistence;
 using Resources2;
 using SignedApi;
 using StringOperations;
-using RiskControl;
+using TradeSync4;
 
 namespace Zenmetra.Services._1688
 {

@@ -2,7 +2,7 @@ using System.Reflection;
 using log4net;
 using MachineCodeStore;
 
-namespace RiskControl
+namespace TradeSync4
 {
     /// <summary>
     /// The machine key and the calls to the marketplace's risk-control service (login and trade-access
