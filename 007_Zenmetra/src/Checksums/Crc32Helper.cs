@@ -5,7 +5,7 @@ namespace Checksums
     internal partial class Crc32Helper
     {
         // The base-constructor call, moved into a helper by the obfuscation; C# makes it implicitly.
-        private static void egkTDsU8LPfbYyfSjVKc(object instance) { }
+        private static void CallBaseConstructor(object instance) { }
         /// <summary>
         /// One Crc32 instance is created in the static constructor and shared by every
         /// ComputeCrcString call.
@@ -16,7 +16,7 @@ namespace Checksums
         internal Crc32Helper()
         {
             EnsureInitialized();
-            egkTDsU8LPfbYyfSjVKc(this);
+            CallBaseConstructor(this);
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]

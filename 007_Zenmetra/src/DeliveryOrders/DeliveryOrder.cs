@@ -5,7 +5,7 @@ namespace DeliveryOrders
     internal partial class DeliveryOrder
     {
         // The base-constructor call, moved into a helper by the obfuscation; C# makes it implicitly.
-        private static void Initialize(object instance) { }
+        private static void CallBaseConstructor(object instance) { }
 
         private string buyerId; private string buyerAdd; private string buyerName; private Zenmetra.DeliveryDataSet.DeliveryItemsDataTable itemsTable; private Zenmetra.DeliveryDataSet.DeliveryBillDataTable billTable;
 
@@ -32,9 +32,9 @@ namespace DeliveryOrders
 
         /// <summary>
         /// Every new order calls Startup.Initializer.Warmup first, so the shared setup has run
-        /// before Initialize sees this instance. It runs again for each order created.
+        /// before the base constructor. It runs again for each order created.
         /// </summary>
-        [MethodImpl(MethodImplOptions.NoInlining)] public DeliveryOrder() { RunStartupSetup(); Initialize(this); }
+        [MethodImpl(MethodImplOptions.NoInlining)] public DeliveryOrder() { RunStartupSetup(); CallBaseConstructor(this); }
 
         [MethodImpl(MethodImplOptions.NoInlining)] internal static bool IsReady() { return true; }
 

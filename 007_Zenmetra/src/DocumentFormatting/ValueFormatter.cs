@@ -7,7 +7,7 @@ namespace DocumentFormatting
     partial class ValueFormatter
     {
         // The base-constructor call, moved into a helper by the obfuscation; C# makes it implicitly.
-        private static void InitializeInstance(object instance) { }
+        private static void CallBaseConstructor(object instance) { }
         private static object FullPattern;
         private static object PrefixPattern;
         /// <summary>
@@ -522,7 +522,7 @@ namespace DocumentFormatting
         public ValueFormatter()
         {
             InitializeDependencies();
-            InitializeInstance(this);
+            CallBaseConstructor(this);
         }
         static ValueFormatter()
         {

@@ -8,7 +8,7 @@ namespace LogisticsSync
 internal partial class LogisticsQueryHelper
 {
     // The base-constructor call, moved into a helper by the obfuscation; C# makes it implicitly.
-    private static void InitializeInstance(object instance) { }
+    private static void CallBaseConstructor(object instance) { }
         private static readonly ILog Log;
 
                 /// <summary>
@@ -64,7 +64,7 @@ internal partial class LogisticsQueryHelper
 public LogisticsQueryHelper()
         {
             InitializeDependencies();
-InitializeInstance(this);
+CallBaseConstructor(this);
         }
 
                 /// <summary>

@@ -5,7 +5,7 @@ namespace ObjectConversion
     internal partial class Conversions
     {
         // The base-constructor call, moved into a helper by the obfuscation; C# makes it implicitly.
-        private static void VsBNWBU8H7oLiEJyT9bW(object instance) { }
+        private static void CallBaseConstructor(object instance) { }
         /// <summary>
         /// Set once in the static constructor. FromUnixSeconds and ToUnixSeconds build their own
         /// 1970 value instead of reading this field, so any change to the epoch must be made in all
@@ -257,7 +257,7 @@ namespace ObjectConversion
         public Conversions()
         {
             EnsureInitialized();
-            VsBNWBU8H7oLiEJyT9bW(this);
+            CallBaseConstructor(this);
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]

@@ -8,7 +8,7 @@ namespace OrderStatusMapping
     internal partial class TradeStatusResolver
     {
         // The base-constructor call, moved into a helper by the obfuscation; C# makes it implicitly.
-        private static void InitializeInstance(object instance) { }
+        private static void CallBaseConstructor(object instance) { }
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         internal static string LookupStatusName(object status)
         {
@@ -145,7 +145,7 @@ namespace OrderStatusMapping
         {
             // Startup warmup runs before the instance setup.
             TradeStatusResolver.InitializeDependencies();
-            TradeStatusResolver.InitializeInstance(this);
+            TradeStatusResolver.CallBaseConstructor(this);
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]

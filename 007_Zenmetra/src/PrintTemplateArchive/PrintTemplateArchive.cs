@@ -9,7 +9,7 @@ using System.IO;
 namespace PrintTemplateArchive {
     partial class PrintTemplateArchive {
         // The base-constructor call, moved into a helper by the obfuscation; C# makes it implicitly.
-        private static void CgbbsaOgmpVtpimDakW(object instance) { }
+        private static void CallBaseConstructor(object instance) { }
         internal static void ZipPrintTemplates(List<Zenmetra.ViewModels.KDPrintTemplate> c, object d) {
 			// File.Create overwrites any existing archive at d.
 			ZipOutputStream e = new ZipOutputStream(File.Create((string)d));
@@ -128,7 +128,7 @@ namespace PrintTemplateArchive {
 		}
 		public PrintTemplateArchive() {
 			InitializeDependencies();
-			CgbbsaOgmpVtpimDakW(this);
+			CallBaseConstructor(this);
 		}
 		internal static System.DateTime GetCurrentTime() {
 			return System.DateTime.Now;

@@ -12,16 +12,16 @@ namespace ResizeAdorners
     internal partial class ResizeAdorner : Adorner
     {
         // The corner thumbs and the visual children that ArrangeOverride and GetVisualChild use.
-        private Thumb sdgNUSvLPr, eixNQw2hsq;
-        private VisualCollection UGUNuXp43n;
+        private Thumb leftThumb, rightThumb;
+        private VisualCollection visuals;
 
         public ResizeAdorner(UIElement adornedElement) : base(adornedElement)
         {
-            UGUNuXp43n = new VisualCollection(this);
-            sdgNUSvLPr = CreateResizeThumb((Cursor)GetSizeWECursor(), HorizontalAlignment.Left, VerticalAlignment.Center);
-            eixNQw2hsq = CreateResizeThumb((Cursor)GetSizeWECursor(), HorizontalAlignment.Right, VerticalAlignment.Center);
-            AddVisualChild(UGUNuXp43n, sdgNUSvLPr);
-            AddVisualChild(UGUNuXp43n, eixNQw2hsq);
+            visuals = new VisualCollection(this);
+            leftThumb = CreateResizeThumb((Cursor)GetSizeWECursor(), HorizontalAlignment.Left, VerticalAlignment.Center);
+            rightThumb = CreateResizeThumb((Cursor)GetSizeWECursor(), HorizontalAlignment.Right, VerticalAlignment.Center);
+            AddVisualChild(visuals, leftThumb);
+            AddVisualChild(visuals, rightThumb);
         }
         protected override Size ArrangeOverride(Size finalSize)
         {
@@ -30,10 +30,10 @@ namespace ResizeAdorners
             double offset = 6d;
             Size thumbSize = new Size(6, 6);
 
-            sdgNUSvLPr.Arrange(new Rect(new Point(-offset, -offset), thumbSize));
+            leftThumb.Arrange(new Rect(new Point(-offset, -offset), thumbSize));
 
             Line line = AdornedElement as Line;
-            eixNQw2hsq.Arrange(new Rect(new Point(line.X2 - offset, line.X2 - offset), thumbSize));
+            rightThumb.Arrange(new Rect(new Point(line.X2 - offset, line.X2 - offset), thumbSize));
 
             return finalSize;
         }
@@ -74,7 +74,7 @@ namespace ResizeAdorners
             // The context pairs the adorner with one thumb, so the handler can read that thumb's
             // alignment.
             ThumbContext context = new ThumbContext();
-            context.pp = this;
+            context.adorner = this;
 
             Thumb resizeThumb = new Thumb();
             // A transparent background is still hit-tested, so the thumb stays draggable while
@@ -96,7 +96,7 @@ namespace ResizeAdorners
 
         private Brush CreateMoveBrush()
         {
-            string geometryText = (string)Resources2.ResourceLookup.GetString2(27214);
+            string geometryText = Resources2.ResourceLookup.GetString2(27214);
             TypeConverter converter = TypeDescriptor.GetConverter(typeof(Geometry));
             Geometry geometry = (Geometry)converter.ConvertFrom(geometryText);
 
@@ -122,14 +122,14 @@ namespace ResizeAdorners
 
         protected override Visual GetVisualChild(int index)
         {
-            return (Visual)UGUNuXp43n[index];
+            return visuals[index];
         }
 
         protected override int VisualChildrenCount
         {
             get
             {
-                return UGUNuXp43n.Count;
+                return visuals.Count;
             }
         }
 
@@ -158,11 +158,11 @@ namespace ResizeAdorners
 
         private sealed partial class ThumbContext
         {
-            public ResizeAdorner pp;
+            public ResizeAdorner adorner;
             public Thumb thumb;
             public void ResizeByDrag(object sender, DragDeltaEventArgs e)
             {
-                FrameworkElement element = pp.AdornedElement as FrameworkElement;
+                FrameworkElement element = adorner.AdornedElement as FrameworkElement;
                 if (element == null)
                 {
                     return;
@@ -171,7 +171,7 @@ namespace ResizeAdorners
                 // Auto-sized elements have NaN Width and Height. Arithmetic on NaN stays NaN, and
                 // every comparison with it is false, so the size must be fixed first or no resize
                 // would ever apply.
-                pp.EnsureElementSize(element);
+                adorner.EnsureElementSize(element);
 
                 switch (thumb.VerticalAlignment)
                 {

@@ -10,7 +10,7 @@ namespace SelectedTextBinding
         /// having to ask for it.
         /// </summary>
         internal static readonly DependencyProperty SelectedTextProperty = DependencyProperty.RegisterAttached(
-                 "plPWx36jGB", typeof(string), typeof(SelectedTextBehavior), new FrameworkPropertyMetadata(null,
+                 "SelectedText", typeof(string), typeof(SelectedTextBehavior), new FrameworkPropertyMetadata(null,
              FrameworkPropertyMetadataOptions.BindsTwoWayByDefault,
              new PropertyChangedCallback(OnSelectedTextChanged)));
 

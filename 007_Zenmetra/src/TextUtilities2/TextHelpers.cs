@@ -8,7 +8,7 @@ namespace TextUtilities2;
 internal partial class TextHelpers
 {
     // The base-constructor call, moved into a helper by the obfuscation; C# makes it implicitly.
-    private static void InitializeInstance(object instance) { }
+    private static void CallBaseConstructor(object instance) { }
     private static readonly int CjkBase;
     private static object InputPattern;
 
@@ -490,7 +490,7 @@ internal   static bool IsValidAltFormat(object text)
 public TextHelpers()
     {
         TextHelpers.InitializeDependencies();
-        TextHelpers.InitializeInstance(this);
+        TextHelpers.CallBaseConstructor(this);
     }
 
     /// <summary>

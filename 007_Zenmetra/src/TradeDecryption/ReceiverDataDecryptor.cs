@@ -7,7 +7,7 @@ namespace TradeDecryption
 {
     internal partial class ReceiverDataDecryptor : TopUtils {
         // The base-constructor call, moved into a helper by the obfuscation; C# makes it implicitly.
-        private static void sLY8LxvHlaQdpeu5Pokf(object instance) { }
+        private static void CallBaseConstructor(object instance) { }
         /// <summary>
         /// Typed as object and set only by the static constructor. Every decrypt call reads this
         /// one instance, so calls from different threads share it.
@@ -105,7 +105,7 @@ namespace TradeDecryption
             // Instances do no decrypting themselves. Every decrypt method is static and relies on
             // the shared client built in the static constructor.
             InitializeRuntime();
-            sLY8LxvHlaQdpeu5Pokf(this);
+            CallBaseConstructor(this);
         }
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         static ReceiverDataDecryptor() {

@@ -6,7 +6,7 @@ using System.Reflection;
 namespace TradeTraceService {
    internal partial class TradeTraceProcessor {
        // The base-constructor call, moved into a helper by the obfuscation; C# makes it implicitly.
-       private static void RegisterInstance(object instance) { }
+       private static void CallBaseConstructor(object instance) { }
       private static readonly log4net.ILog logger;
       private static readonly Zenmetra.BLL.Order orderBll;
       private static readonly Zenmetra.BLL.TradeTraceStatus tradeTraceStatusBll;
@@ -118,7 +118,7 @@ namespace TradeTraceService {
       [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
       public TradeTraceProcessor() {
          Startup.Initializer.Warmup();
-         RegisterInstance( this );
+         CallBaseConstructor( this );
       }
 
       private static string GetString( int id ) {

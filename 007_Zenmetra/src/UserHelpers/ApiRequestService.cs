@@ -8,7 +8,7 @@ namespace UserHelpers
     internal partial class ApiRequestService
     {
         // The base-constructor call, moved into a helper by the obfuscation; C# makes it implicitly.
-        private static void InitializeInstance(object instance) { }
+        private static void CallBaseConstructor(object instance) { }
         /// <summary>
         /// Shared log4net logger, set once by the static constructor.
         /// </summary>
@@ -162,7 +162,7 @@ namespace UserHelpers
         public ApiRequestService()
         {
             EnsureInitialized();
-            InitializeInstance(this);
+            CallBaseConstructor(this);
         }
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         static ApiRequestService()

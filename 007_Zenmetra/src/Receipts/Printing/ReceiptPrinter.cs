@@ -13,7 +13,7 @@ namespace Receipts.Printing
     internal partial class ReceiptPrinter
     {
         // The base-constructor call, moved into a helper by the obfuscation; C# makes it implicitly.
-        private static void InitializeDefaults(object instance) { }
+        private static void CallBaseConstructor(object instance) { }
         private static readonly ILog Log = LogManager.GetLogger(typeof(ReceiptPrinter));
         private static Font _defaultFont = new Font("宋体", 9f);
         private static StringFormat _sharedFormat = new StringFormat { Alignment = StringAlignment.Center };
@@ -48,7 +48,7 @@ namespace Receipts.Printing
             _tradeBll = new Zenmetra.BLL.Trade();
             _printerName = "";
             PrintEndNotice = null;
-            InitializeDefaults(this);
+            CallBaseConstructor(this);
             _offsetX = offsetX;
             _offsetY = offsetY;
             _setting = setting;

@@ -8,7 +8,7 @@ namespace RemoteApi.Client2
     internal partial class ApiCallService
     {
         // The base-constructor call, moved into a helper by the obfuscation; C# makes it implicitly.
-        private static void InitializeInstance(object instance) { }
+        private static void CallBaseConstructor(object instance) { }
         /// <summary>
         /// Created once in the static constructor and shared by every call. It is cast to
         /// log4net.ILog each time it is used.
@@ -165,7 +165,7 @@ namespace RemoteApi.Client2
         public ApiCallService()
         {
             EnsureInitialized();
-            InitializeInstance(this);
+            CallBaseConstructor(this);
         }
         /// <summary>
         /// The warm-up runs before the logger is created, so it has completed before any logging in
