@@ -119,9 +119,9 @@ namespace DealerOrderSync
             _dealerStatus = statuses;
         }
 
-        private static string GetResourceString42(int id)
+        private static string GetResourceString(int id)
         {
-            return (string)ResourceLookup.GetString2(id);
+            return ResourceLookup.GetString2(id);
         }
 
         protected override void OnStarting()
@@ -199,7 +199,7 @@ namespace DealerOrderSync
             try
             {
                 req = new Top.Api.Request.FenxiaoDealerRequisitionorderGetRequest();
-                req.Fields = GetResourceString42(211956);
+                req.Fields = GetResourceString(211956);
                 // This first request uses a page size of 1 and only reads TotalResults. The orders
                 // themselves are fetched by the paging loop below.
                 req.PageSize = 1;
@@ -217,7 +217,7 @@ namespace DealerOrderSync
                 rsp = ((TopGatewayClient)ShopSyncService.SharedStore).ExecuteWithSession<Top.Api.Response.FenxiaoDealerRequisitionorderGetResponse>(req, Login.SessionKey, tp);
                 if (rsp.IsError)
                 {
-                    InvokeTradeListHandler(new ShopLoginEventArgs(Login, "同步代销订单错误：" + string.Concat(rsp.ErrCode, rsp.ErrMsg, GetResourceString42(143360), rsp.SubErrCode, rsp.SubErrMsg)));
+                    InvokeTradeListHandler(new ShopLoginEventArgs(Login, "同步代销订单错误：" + string.Concat(rsp.ErrCode, rsp.ErrMsg, GetResourceString(143360), rsp.SubErrCode, rsp.SubErrMsg)));
                     return;
                 }
 
@@ -330,16 +330,16 @@ namespace DealerOrderSync
                         {
                             if (_actualTradeCount > 0)
                             {
-                                message = string.Format(GetResourceString42(85738), _srcTradeCount, _actualTradeCount);
+                                message = string.Format(GetResourceString(85738), _srcTradeCount, _actualTradeCount);
                             }
                             else
                             {
-                                message = string.Format(GetResourceString42(85806), _srcTradeCount);
+                                message = string.Format(GetResourceString(85806), _srcTradeCount);
                             }
                         }
                         else
                         {
-                            message = GetResourceString42(85844);
+                            message = GetResourceString(85844);
                         }
                         InvokeShopChanged(new ShopLoginEventArgs(Login, message));
                         return;
@@ -361,7 +361,7 @@ namespace DealerOrderSync
                             strTemp = strTemp + string.Format("[{0}/{1}]", (_runStatusPos <= GetOrderStatuses().Count) ? _runStatusPos : _runStatusPos - 1, GetOrderStatuses().Count);
                         }
                         strTemp = strTemp + string.Format("正在处理:[{0}/{1}]", savedCount + 1, _srcTradeCount);
-                        InvokeLoginCallback(new ShopLoginEventArgs(Login, GetResourceString42(85980) + strTemp));
+                        InvokeLoginCallback(new ShopLoginEventArgs(Login, GetResourceString(85980) + strTemp));
 
                         lock (_listDealerOrder)
                         {
@@ -405,7 +405,7 @@ namespace DealerOrderSync
                 // A closed order is never written. Only an existing local trade is deleted, after
                 // its merge package entry is recorded with an empty detail id, and it still counts
                 // toward _actualTradeCount.
-                if (dealerOrder.OrderStatus == GetResourceString42(82842))
+                if (dealerOrder.OrderStatus == GetResourceString(82842))
                 {
                     _actualTradeCount++;
                     if (tradeInfo != null)
@@ -448,14 +448,14 @@ namespace DealerOrderSync
                 tradeInfo.State = dealerOrder.OrderStatus.ToString();
 
                 tradeInfo.StateDesc = GetStatusCode(dealerOrder.OrderStatus);
-                tradeInfo.BuyerRemark = ((string)TextHelpers.TruncateText(dealerOrder.RefuseReasonApplier ?? "", 255, true)).Replace(GetResourceString42(60364), "").Replace(GetResourceString42(60370), "");
+                tradeInfo.BuyerRemark = ((string)TextHelpers.TruncateText(dealerOrder.RefuseReasonApplier ?? "", 255, true)).Replace(GetResourceString(60364), "").Replace(GetResourceString(60370), "");
                 tradeInfo.ReceiverName = dealerOrder.Receiver.Name;
                 tradeInfo.ReceiverPhone = dealerOrder.Receiver.Phone;
                 tradeInfo.ReceiverMobile = dealerOrder.Receiver.MobilePhone;
                 // A missing applied or modified time is stored as DateTime.MaxValue, not left
                 // unset.
                 tradeInfo.CreateTime = string.IsNullOrEmpty(dealerOrder.AppliedTime) ? DateTime.MaxValue : DateTime.Parse(dealerOrder.AppliedTime);
-                tradeInfo.SellerRemark = ((string)TextHelpers.TruncateText(dealerOrder.RefuseReasonSupplier ?? "", 255, true)).Replace(GetResourceString42(60364), "").Replace(GetResourceString42(60370), "");
+                tradeInfo.SellerRemark = ((string)TextHelpers.TruncateText(dealerOrder.RefuseReasonSupplier ?? "", 255, true)).Replace(GetResourceString(60364), "").Replace(GetResourceString(60370), "");
                 tradeInfo.TransportType = dealerOrder.LogisticsType;
 
                 tradeInfo.InvoiceTitle = "";
@@ -498,7 +498,7 @@ namespace DealerOrderSync
                         orderDetail.ProductTitle = (GetProductTitleByProductId(orderDetail.ProductId.ToString()) == string.Empty) ? orderDetail.ProductTitle : GetProductTitleByProductId(orderDetail.ProductId.ToString());
 
                     }
-                    ids = ids + orderDetail.ProductTitle + GetResourceString42(74548);
+                    ids = ids + orderDetail.ProductTitle + GetResourceString(74548);
 
                     int count = (int)orderDetail.Quantity;
 
@@ -543,7 +543,7 @@ namespace DealerOrderSync
                         // Orders already in the WAIT_BUYER_CONFIRM_GOODS or TRADE_FINISHED status
                         // are inserted as already picked and shipped. Existing trades keep their
                         // stored bill and ship states.
-                        if (dealerOrder.OrderStatus == GetResourceString42(134712) || dealerOrder.OrderStatus == GetResourceString42(82882))
+                        if (dealerOrder.OrderStatus == GetResourceString(134712) || dealerOrder.OrderStatus == GetResourceString(82882))
                         {
                             tradeInfo.DlyBillStatus = 2;      // 配货单状态
                             tradeInfo.ShipBillStatus = 2;     // 发货单状态
@@ -601,12 +601,12 @@ namespace DealerOrderSync
                 if (_globalRetry > _maxRetryTime)
                 {
                     _globalRetry = 0;
-                    InvokeLoginCallback(new ShopLoginEventArgs(Login, string.Format(GetResourceString42(86286), dealerOrder.DealerOrderId, ex.Message)));
+                    InvokeLoginCallback(new ShopLoginEventArgs(Login, string.Format(GetResourceString(86286), dealerOrder.DealerOrderId, ex.Message)));
                 }
                 else
                 {
                     Thread.Sleep(2000);
-                    InvokeLoginCallback(new ShopLoginEventArgs(Login, string.Format(GetResourceString42(86326), dealerOrder.DealerOrderId, _globalRetry)));
+                    InvokeLoginCallback(new ShopLoginEventArgs(Login, string.Format(GetResourceString(86326), dealerOrder.DealerOrderId, _globalRetry)));
                     SaveDealDealerOrder(dealerOrder);
                 }
                 Log.Error("保存交易发生异常：" + ex.ToString());
@@ -682,27 +682,27 @@ namespace DealerOrderSync
             // These five statuses all map to WAIT_BUYER_PAY. Null and unrecognised statuses give
             // UNSYNCED. The status keys here must stay in step with GetStatusCode and with the
             // checks in SaveDealDealerOrder.
-            if (status == GetResourceString42(212294)
-                || status == GetResourceString42(212346)
-                || status == GetResourceString42(212380)
-                || status == GetResourceString42(212428)
-                || status == GetResourceString42(212480))
+            if (status == GetResourceString(212294)
+                || status == GetResourceString(212346)
+                || status == GetResourceString(212380)
+                || status == GetResourceString(212428)
+                || status == GetResourceString(212480))
             {
                 return TradeStatus.WAIT_BUYER_PAY;
             }
-            if (status == GetResourceString42(212522))
+            if (status == GetResourceString(212522))
             {
                 return TradeStatus.WAIT_SELLER_SEND_GOODS;
             }
-            if (status == GetResourceString42(134712))
+            if (status == GetResourceString(134712))
             {
                 return TradeStatus.WAIT_BUYER_CONFIRM_GOODS;
             }
-            if (status == GetResourceString42(82882))
+            if (status == GetResourceString(82882))
             {
                 return TradeStatus.TRADE_FINISHED;
             }
-            if (status == GetResourceString42(82842))
+            if (status == GetResourceString(82842))
             {
                 return TradeStatus.TRADE_CLOSED;
             }
@@ -724,41 +724,41 @@ namespace DealerOrderSync
                 return desc;
             }
 
-            if (key == GetResourceString42(212294))
+            if (key == GetResourceString(212294))
             {
-                desc = GetResourceString42(212576);
+                desc = GetResourceString(212576);
             }
-            else if (key == GetResourceString42(212346))
+            else if (key == GetResourceString(212346))
             {
-                desc = GetResourceString42(212608);
+                desc = GetResourceString(212608);
             }
-            else if (key == GetResourceString42(212380))
+            else if (key == GetResourceString(212380))
             {
-                desc = GetResourceString42(212640);
+                desc = GetResourceString(212640);
             }
-            else if (key == GetResourceString42(212428))
+            else if (key == GetResourceString(212428))
             {
-                desc = GetResourceString42(212670);
+                desc = GetResourceString(212670);
             }
-            else if (key == GetResourceString42(212480))
+            else if (key == GetResourceString(212480))
             {
-                desc = GetResourceString42(212704);
+                desc = GetResourceString(212704);
             }
-            else if (key == GetResourceString42(212522))
+            else if (key == GetResourceString(212522))
             {
-                desc = GetResourceString42(212738);
+                desc = GetResourceString(212738);
             }
-            else if (key == GetResourceString42(134712))
+            else if (key == GetResourceString(134712))
             {
-                desc = GetResourceString42(212764);
+                desc = GetResourceString(212764);
             }
-            else if (key == GetResourceString42(82882))
+            else if (key == GetResourceString(82882))
             {
-                desc = GetResourceString42(212792);
+                desc = GetResourceString(212792);
             }
-            else if (key == GetResourceString42(82842))
+            else if (key == GetResourceString(82842))
             {
-                desc = GetResourceString42(212816);
+                desc = GetResourceString(212816);
             }
             return desc;
         }

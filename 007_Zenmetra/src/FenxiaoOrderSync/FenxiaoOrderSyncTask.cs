@@ -122,7 +122,7 @@ namespace FenxiaoOrderSync
             {
                 // With no statuses configured, only the single status that GetStatusIndex maps to
                 // index 1 is synced.
-                SyncTradesOngoing(GetResourceString40(103246), startDatetime, endDatetime);
+                SyncTradesOngoing(GetResourceString(103246), startDatetime, endDatetime);
             }
             else
             {
@@ -183,13 +183,13 @@ namespace FenxiaoOrderSync
             try
             {
                 FenxiaoOrdersGetRequest countReq = new FenxiaoOrdersGetRequest();
-                countReq.Fields = GetResourceString40(210910);
+                countReq.Fields = GetResourceString(210910);
                 // This request only needs TotalResults, so one record per page is enough.
                 // TotalResults is added to _totalResults, which accumulates across all slices and
                 // statuses and is the progress denominator.
                 countReq.PageSize = 1;
                 countReq.PageNo = 1;
-                countReq.TimeType = GetResourceString40(210934);
+                countReq.TimeType = GetResourceString(210934);
                 countReq.StartCreated = FromDate;
                 countReq.EndCreated = ToDate;
                 countReq.Status = status;
@@ -203,7 +203,7 @@ namespace FenxiaoOrderSync
                 rep = AppState.ShopSyncService.SharedStore.ExecuteWithSession<FenxiaoOrdersGetResponse>(countReq, Login.SessionKey, logParams);
                 if (rep.IsError)
                 {
-                    InvokeTradeListHandler(new ShopSessions.ShopLoginEventArgs(Login, GetResourceString40(88880) + string.Concat(rep.ErrCode, rep.ErrMsg, GetResourceString40(143360), rep.SubErrCode, rep.SubErrMsg)));
+                    InvokeTradeListHandler(new ShopSessions.ShopLoginEventArgs(Login, GetResourceString(88880) + string.Concat(rep.ErrCode, rep.ErrMsg, GetResourceString(143360), rep.SubErrCode, rep.SubErrMsg)));
                     // If the count request fails, this slice is skipped for the current status.
                     return;
                 }
@@ -220,8 +220,8 @@ namespace FenxiaoOrderSync
             }
             catch (Exception exception)
             {
-                Log.Error(GetResourceString40(210968) + exception.ToString());
-                InvokeTradeListHandler(new ShopSessions.ShopLoginEventArgs(Login, GetResourceString40(88880) + exception.Message));
+                Log.Error(GetResourceString(210968) + exception.ToString());
+                InvokeTradeListHandler(new ShopSessions.ShopLoginEventArgs(Login, GetResourceString(88880) + exception.Message));
                 return;
             }
 
@@ -236,7 +236,7 @@ namespace FenxiaoOrderSync
                     FenxiaoOrdersGetRequest req = new FenxiaoOrdersGetRequest();
                     req.PageSize = _getTradeCountOnce;
                     req.PageNo = pageNoIndex;
-                    req.TimeType = GetResourceString40(210934);
+                    req.TimeType = GetResourceString(210934);
                     req.StartCreated = FromDate;
                     req.EndCreated = ToDate;
                     req.Status = status;
@@ -250,7 +250,7 @@ namespace FenxiaoOrderSync
                     rep = AppState.ShopSyncService.SharedStore.ExecuteWithSession<FenxiaoOrdersGetResponse>(req, Login.SessionKey, logParams);
                     if (rep.IsError)
                     {
-                        Log.Warn(string.Concat(GetResourceString40(211038), rep.ErrCode, rep.ErrMsg, rep.SubErrCode, rep.SubErrMsg));
+                        Log.Warn(string.Concat(GetResourceString(211038), rep.ErrCode, rep.ErrMsg, rep.SubErrCode, rep.SubErrMsg));
                         // pageNoIndex is not advanced here, so the same page is requested again.
                         continue;
                     }
@@ -276,8 +276,8 @@ namespace FenxiaoOrderSync
                 }
                 catch (Exception exception)
                 {
-                    Log.Error(GetResourceString40(210968) + exception.ToString());
-                    InvokeLoginCallback(new ShopSessions.ShopLoginEventArgs(Login, string.Format(GetResourceString40(102270), pageNoIndex)));
+                    Log.Error(GetResourceString(210968) + exception.ToString());
+                    InvokeLoginCallback(new ShopSessions.ShopLoginEventArgs(Login, string.Format(GetResourceString(102270), pageNoIndex)));
                     // exceptionCount is per slice. Once it exceeds _exceptionTimes the rest of the
                     // slice is abandoned; otherwise the same page is retried after a 1 second
                     // pause.
@@ -285,7 +285,7 @@ namespace FenxiaoOrderSync
                     if (exceptionCount > _exceptionTimes)
                     {
                         //结束
-                        InvokeTradeListHandler(new ShopSessions.ShopLoginEventArgs(Login, GetResourceString40(88880) + exception.Message));
+                        InvokeTradeListHandler(new ShopSessions.ShopLoginEventArgs(Login, GetResourceString(88880) + exception.Message));
                         return;
                     }
                     Thread.Sleep(1000);
@@ -314,23 +314,23 @@ namespace FenxiaoOrderSync
                         {
                             if (_closedTradeCount > 0)
                             {
-                                downLoadDateMassage = string.Format(GetResourceString40(85738), _totalResults, _closedTradeCount);
+                                downLoadDateMassage = string.Format(GetResourceString(85738), _totalResults, _closedTradeCount);
                             }
                             else
                             {
-                                downLoadDateMassage = string.Format(GetResourceString40(85806), _totalResults);
+                                downLoadDateMassage = string.Format(GetResourceString(85806), _totalResults);
                             }
                         }
                         else
                         {
-                            downLoadDateMassage = GetResourceString40(85844);
+                            downLoadDateMassage = GetResourceString(85844);
                         }
                         InvokeShopChanged(new ShopSessions.ShopLoginEventArgs(Login, downLoadDateMassage));
                         return;
                     }
                     else if (_totalResults == 0 || _listPurchaseOrders.Count == 0)//队列里为空的情况
                     {
-                        InvokeLoginCallback(new ShopSessions.ShopLoginEventArgs(Login, GetResourceString40(85884)));
+                        InvokeLoginCallback(new ShopSessions.ShopLoginEventArgs(Login, GetResourceString(85884)));
                         Thread.Sleep(1500);
                     }
                     else
@@ -340,10 +340,10 @@ namespace FenxiaoOrderSync
                         {
                             // After the download ends, _statusIndex is Count + 1, so it is clamped to
                             // show Count.
-                            progressMessage = progressMessage + string.Format(GetResourceString40(102296), _statusIndex <= GetTradeNoList().Count ? _statusIndex : _statusIndex - 1, GetTradeNoList().Count);
+                            progressMessage = progressMessage + string.Format(GetResourceString(102296), _statusIndex <= GetTradeNoList().Count ? _statusIndex : _statusIndex - 1, GetTradeNoList().Count);
                         }
-                        progressMessage = progressMessage + string.Format(GetResourceString40(85950), processedCount + 1, _totalResults);
-                        InvokeLoginCallback(new ShopSessions.ShopLoginEventArgs(Login, GetResourceString40(85980) + progressMessage));
+                        progressMessage = progressMessage + string.Format(GetResourceString(85950), processedCount + 1, _totalResults);
+                        InvokeLoginCallback(new ShopSessions.ShopLoginEventArgs(Login, GetResourceString(85980) + progressMessage));
                         // The total comes from a long and is narrowed to int.
                         Login.TradeCount = (int)_totalResults;
                         Login.Value = processedCount + 1;
@@ -365,8 +365,8 @@ namespace FenxiaoOrderSync
             }
             catch (Exception err)
             {
-                InvokeTradeListHandler(new ShopSessions.ShopLoginEventArgs(Login, GetResourceString40(85998)));
-                Log.Error(string.Concat(GetResourceString40(211150), err));
+                InvokeTradeListHandler(new ShopSessions.ShopLoginEventArgs(Login, GetResourceString(85998)));
+                Log.Error(string.Concat(GetResourceString(211150), err));
             }
         }
 
@@ -385,7 +385,7 @@ namespace FenxiaoOrderSync
                 string tradeNo = "";
                 // For this trade type, TcOrderId is used when it is positive; otherwise, and for
                 // every other type, FenxiaoId is the trade number.
-                if (tpoResult.TradeType == GetResourceString40(211212))
+                if (tpoResult.TradeType == GetResourceString(211212))
                 {
                     if (tpoResult.TcOrderId > 0)
                         tradeNo = tpoResult.TcOrderId.ToString();
@@ -397,7 +397,7 @@ namespace FenxiaoOrderSync
 
                 if (string.IsNullOrEmpty(tradeNo))
                 {
-                    Log.Error(string.Format(GetResourceString40(211226), tpoResult.Id));
+                    Log.Error(string.Format(GetResourceString(211226), tpoResult.Id));
                     return;
                 }
 
@@ -408,7 +408,7 @@ namespace FenxiaoOrderSync
                 // A closed order is counted even when it has no local trade. Any local copy is
                 // deleted, and its merged package entry is saved first while the trade id is still
                 // available.
-                if (tpoResult.Status == GetResourceString40(82842) || tpoResult.Status == GetResourceString40(135370))//用于交易已关闭的记录
+                if (tpoResult.Status == GetResourceString(82842) || tpoResult.Status == GetResourceString(135370))//用于交易已关闭的记录
                 {
                     _closedTradeCount++;
                     if (tradeBll != null)
@@ -462,7 +462,7 @@ namespace FenxiaoOrderSync
                 tradeBll.StateInt = (int)MapTradeStatus(tpoResult);                                            //标准状态
                 tradeBll.State = tpoResult.Status.ToString();
                 tradeBll.StateDesc = MapStateDescription(tpoResult.Status);
-                tradeBll.BuyerRemark = TextUtilities2.TextHelpers.TruncateText(tpoResult.Memo ?? "", 255, true).Replace(GetResourceString40(60364), "").Replace(GetResourceString40(60370), "");
+                tradeBll.BuyerRemark = TextUtilities2.TextHelpers.TruncateText(tpoResult.Memo ?? "", 255, true).Replace(GetResourceString(60364), "").Replace(GetResourceString(60370), "");
                 tradeBll.ReceiverName = tpoResult.Receiver.Name; //收货人姓名
                 tradeBll.ReceiverPhone = tpoResult.Receiver.Phone;
                 tradeBll.ReceiverMobile = tpoResult.Receiver.MobilePhone;
@@ -471,7 +471,7 @@ namespace FenxiaoOrderSync
                 tradeBll.PayTime = (string.IsNullOrEmpty(tpoResult.PayTime) ? ConstInfo.MySqlMaxDate : DateTime.Parse(tpoResult.PayTime));
                 tradeBll.EndTime = (string.IsNullOrEmpty(tpoResult.EndTime) ? ConstInfo.MySqlMaxDate : DateTime.Parse(tpoResult.EndTime));
                 tradeBll.ConsignTime = (string.IsNullOrEmpty(tpoResult.ConsignTime) ? ConstInfo.MySqlMaxDate : DateTime.Parse(tpoResult.ConsignTime));
-                tradeBll.SellerRemark = TextUtilities2.TextHelpers.TruncateText(tpoResult.SupplierMemo ?? "", 255, true).Replace(GetResourceString40(60364), "").Replace(GetResourceString40(60370), "");
+                tradeBll.SellerRemark = TextUtilities2.TextHelpers.TruncateText(tpoResult.SupplierMemo ?? "", 255, true).Replace(GetResourceString(60364), "").Replace(GetResourceString(60370), "");
                 tradeBll.TransportType = tpoResult.Shipping;
                 tradeBll.InvoiceTitle = "";
                 tradeBll.ReceiverZip = tpoResult.Receiver.Zip; //邮编
@@ -480,7 +480,7 @@ namespace FenxiaoOrderSync
                 tradeBll.ReceiverDistrict = tpoResult.Receiver.District; //县
                 tradeBll.ReceiverAddress = tpoResult.Receiver.Address; //详细地址
                 tradeBll.Type = tpoResult.TradeType; //交易类型
-                tradeBll.TypeDesc = (tpoResult.TradeType == GetResourceString40(211212)) ? GetResourceString40(211314) : GetResourceString40(211306); //交易类型描述
+                tradeBll.TypeDesc = (tpoResult.TradeType == GetResourceString(211212)) ? GetResourceString(211314) : GetResourceString(211306); //交易类型描述
                 tradeBll.CodFee = 0;                           //货到付款服务费默认为0
                 tradeBll.LastUpdateTime = (string.IsNullOrEmpty(tpoResult.Modified) ? ConstInfo.MySqlMaxDate : DateTime.Parse(tpoResult.Modified));
                 tradeBll.CodStatus = "";
@@ -498,7 +498,7 @@ namespace FenxiaoOrderSync
                 foreach (FenxiaoOrdersGetResponse.SubOrderDetailDomain tpoChilds in tpoResult.SubPurchaseOrders)
                 {
                     //已关闭的子单
-                    if (tpoChilds.Status == GetResourceString40(82842))
+                    if (tpoChilds.Status == GetResourceString(82842))
                     {
                         if (!isNewTrade && tradeBll.MergedId > 0)
                         {
@@ -507,7 +507,7 @@ namespace FenxiaoOrderSync
                         continue;
                     }
                     //退款的子单
-                    if (tpoChilds.Status == GetResourceString40(211322) || tpoChilds.Status == GetResourceString40(211354))
+                    if (tpoChilds.Status == GetResourceString(211322) || tpoChilds.Status == GetResourceString(211354))
                     {
                         // For an existing merged trade, SaveOrder runs only on the first refunding
                         // sub-order that switches RefundStatus to 1.
@@ -526,7 +526,7 @@ namespace FenxiaoOrderSync
                         // the same object, so it saves the short name as well.
                         tpoChilds.Title = (GetGoodsShortName(tpoChilds.ScItemId.ToString()) != string.Empty) ? GetGoodsShortName(tpoChilds.ScItemId.ToString()) : tpoChilds.Title;
                     }
-                    goodsTitles = goodsTitles + tpoChilds.Title + GetResourceString40(74548);
+                    goodsTitles = goodsTitles + tpoChilds.Title + GetResourceString(74548);
 
                     int num = (int)tpoChilds.Num;
                     goodsCount += num;
@@ -608,7 +608,7 @@ namespace FenxiaoOrderSync
                 // The operation log is written only after the commit succeeds.
                 if (isNewTrade && tradeBll.IssueStatus == 1)
                 {
-                    OpLogging.OpLogFacade.LogPrimaryOp(tradeBll.TradeId, GetResourceString40(158344));
+                    OpLogging.OpLogFacade.LogPrimaryOp(tradeBll.TradeId, GetResourceString(158344));
                 }
             }
             catch (Exception err)
@@ -620,15 +620,15 @@ namespace FenxiaoOrderSync
                 if (_exceptionNum > _exceptionTimes)
                 {
                     _exceptionNum = 0;
-                    InvokeLoginCallback(new ShopSessions.ShopLoginEventArgs(Login, string.Format(GetResourceString40(86286), tpoResult.Id, err.Message)));
+                    InvokeLoginCallback(new ShopSessions.ShopLoginEventArgs(Login, string.Format(GetResourceString(86286), tpoResult.Id, err.Message)));
                 }
                 else
                 {
                     Thread.Sleep(2000);
-                    InvokeLoginCallback(new ShopSessions.ShopLoginEventArgs(Login, string.Format(GetResourceString40(86326), tpoResult.Id, _exceptionNum)));
+                    InvokeLoginCallback(new ShopSessions.ShopLoginEventArgs(Login, string.Format(GetResourceString(86326), tpoResult.Id, _exceptionNum)));
                     DoDataOp(tpoResult);
                 }
-                Log.Error(GetResourceString40(211388) + err.ToString());
+                Log.Error(GetResourceString(211388) + err.ToString());
             }
         }
 
@@ -661,7 +661,7 @@ namespace FenxiaoOrderSync
             orderInfo.DealCount = num;
             // The SKU outer id is used unless it is empty or equals this resource value, in which
             // case the item outer id is used.
-            orderInfo.StockCode = (string.IsNullOrEmpty(tpoChilds.SkuOuterId) || tpoChilds.SkuOuterId == GetResourceString40(158332)) ? tpoChilds.ItemOuterId : tpoChilds.SkuOuterId;
+            orderInfo.StockCode = (string.IsNullOrEmpty(tpoChilds.SkuOuterId) || tpoChilds.SkuOuterId == GetResourceString(158332)) ? tpoChilds.ItemOuterId : tpoChilds.SkuOuterId;
             orderInfo.SellCode = orderInfo.StockCode;
             orderInfo.StockAttr = tpoChilds.SkuProperties;
             orderInfo.Status = tpoChilds.Status;
@@ -670,7 +670,7 @@ namespace FenxiaoOrderSync
             orderInfo.RefundState = tpoChilds.Order200Status;
             // Closed sub-orders use the same two statuses as the trade-level check. They are
             // deleted inside the caller's transaction and never saved.
-            if (orderInfo.Status == GetResourceString40(82842) || orderInfo.Status == GetResourceString40(135370))
+            if (orderInfo.Status == GetResourceString(82842) || orderInfo.Status == GetResourceString(135370))
             {
                 //已关闭的子单删除
                 ((Zenmetra.BLL.Order)_orderBll).DeleteBy(tradeId, tpoChilds.FenxiaoId.ToString(), conn);
@@ -709,7 +709,7 @@ namespace FenxiaoOrderSync
                     return string.Empty;
                 }
                 Zenmetra.BLL.Goods goodsBll = new Zenmetra.BLL.Goods();
-                List<GoodsInfo> goodsList = goodsBll.GetModelList(GetResourceString40(190112) + itemId.ToString() + GetResourceString40(74514));
+                List<GoodsInfo> goodsList = goodsBll.GetModelList(GetResourceString(190112) + itemId.ToString() + GetResourceString(74514));
                 if (goodsList == null || goodsList.Count <= 0)
                 {
                     shortName = string.Empty;
@@ -790,31 +790,31 @@ namespace FenxiaoOrderSync
             switch (GetStatusIndex(str))
             {
                 case 0:
-                    statusDesc = GetResourceString40(211514);
+                    statusDesc = GetResourceString(211514);
                     break;
                 case 1:
-                    statusDesc = GetResourceString40(211526);
+                    statusDesc = GetResourceString(211526);
                     break;
                 case 2:
-                    statusDesc = GetResourceString40(211544);
+                    statusDesc = GetResourceString(211544);
                     break;
                 case 3:
-                    statusDesc = GetResourceString40(82914);
+                    statusDesc = GetResourceString(82914);
                     break;
                 case 4:
-                    statusDesc = GetResourceString40(82870);
+                    statusDesc = GetResourceString(82870);
                     break;
                 case 5:
-                    statusDesc = GetResourceString40(211562);
+                    statusDesc = GetResourceString(211562);
                     break;
                 case 6:
-                    statusDesc = GetResourceString40(211590);
+                    statusDesc = GetResourceString(211590);
                     break;
                 case 7:
-                    statusDesc = GetResourceString40(211618);
+                    statusDesc = GetResourceString(211618);
                     break;
                 case 8:
-                    statusDesc = GetResourceString40(211636);
+                    statusDesc = GetResourceString(211636);
                     break;
             }
             return statusDesc;
@@ -831,15 +831,15 @@ namespace FenxiaoOrderSync
             if (_statusIndexes == null)
             {
                 Dictionary<string, int> indexes = new Dictionary<string, int>(9);
-                indexes.Add(GetResourceString40(103214), 0);
-                indexes.Add(GetResourceString40(103246), 1);
-                indexes.Add(GetResourceString40(103162), 2);
-                indexes.Add(GetResourceString40(82882), 3);
-                indexes.Add(GetResourceString40(82842), 4);
-                indexes.Add(GetResourceString40(134898), 5);
-                indexes.Add(GetResourceString40(211448), 6);
-                indexes.Add(GetResourceString40(134968), 7);
-                indexes.Add(GetResourceString40(135024), 8);
+                indexes.Add(GetResourceString(103214), 0);
+                indexes.Add(GetResourceString(103246), 1);
+                indexes.Add(GetResourceString(103162), 2);
+                indexes.Add(GetResourceString(82882), 3);
+                indexes.Add(GetResourceString(82842), 4);
+                indexes.Add(GetResourceString(134898), 5);
+                indexes.Add(GetResourceString(211448), 6);
+                indexes.Add(GetResourceString(134968), 7);
+                indexes.Add(GetResourceString(135024), 8);
                 _statusIndexes = indexes;
             }
             int index;
@@ -850,7 +850,7 @@ namespace FenxiaoOrderSync
             return -1;
         }
 
-        private static string GetResourceString40(int id)
+        private static string GetResourceString(int id)
         {
             return Resources2.ResourceLookup.GetString2(id);
         }

@@ -102,7 +102,7 @@ namespace OrderSync
                 Zenmetra.Common.Models.ApiResult<string> response = Zenmetra.Services._1688.AliApiService.GetOrderList(GetSessionKey(Login), FromDate.Ext_ToTimestamp(), ToDate.Ext_ToTimestamp(), status.ToLower(), 1, 1);
                 if (!response.result)
                 {
-                    throw new Exception(string.Format(GetResourceString2(85522), response.msg));
+                    throw new Exception(string.Format(GetResourceString(85522), response.msg));
                 }
                 Zenmetra.Services._1688.SellerOrdersResult result = Serialization.PayloadDecoder.DeserializePayload<Zenmetra.Services._1688.SellerOrdersResult>(response.data);
                 if (result.totalRecord == 0)
@@ -117,12 +117,12 @@ namespace OrderSync
                 this.totalRecords += result.totalRecord;
                 for (int current = 1; current <= pageCount; current++)
                 {
-                    this.InvokeLoginCallback(new ShopSessions.ShopLoginEventArgs(Login, string.Format(GetResourceString2(85562), current)));
+                    this.InvokeLoginCallback(new ShopSessions.ShopLoginEventArgs(Login, string.Format(GetResourceString(85562), current)));
                     page = current;
                     response = Zenmetra.Services._1688.AliApiService.GetOrderList(GetSessionKey(Login), FromDate.Ext_ToTimestamp(), ToDate.Ext_ToTimestamp(), status.ToLower(), current, PageSize);
                     if (!response.result)
                     {
-                        throw new Exception(string.Format(GetResourceString2(85522), response.msg));
+                        throw new Exception(string.Format(GetResourceString(85522), response.msg));
                     }
                     result = Serialization.PayloadDecoder.DeserializePayload<Zenmetra.Services._1688.SellerOrdersResult>(response.data);
                     // An empty page ends this status entirely, and any later pages are not
@@ -140,13 +140,13 @@ namespace OrderSync
             }
             catch (Exception ex)
             {
-                Log.Error(string.Concat(GetResourceString2(85588), ex));
-                this.InvokeLoginCallback(new ShopSessions.ShopLoginEventArgs(Login, string.Format(GetResourceString2(85662), page, ex.Message)));
+                Log.Error(string.Concat(GetResourceString(85588), ex));
+                this.InvokeLoginCallback(new ShopSessions.ShopLoginEventArgs(Login, string.Format(GetResourceString(85662), page, ex.Message)));
                 // attempts is a local counter, so every call to this method starts again from
                 // zero.
                 if (++attempts > this.maxRetries)
                 {
-                    this.InvokeLoginCallback(new ShopSessions.ShopLoginEventArgs(Login, string.Format(GetResourceString2(85690), page, attempts)));
+                    this.InvokeLoginCallback(new ShopSessions.ShopLoginEventArgs(Login, string.Format(GetResourceString(85690), page, attempts)));
                     this.InvokeTradeListHandler(new ShopSessions.ShopLoginEventArgs(Login, ex.Message));
                     return;
                 }
@@ -182,39 +182,39 @@ namespace OrderSync
                         {
                             // Throwing here leaves the loop. Orders still queued behind this one
                             // are not processed in this run, and only the catch below reports it.
-                            throw new Exception(string.Format(GetResourceString2(85906), response.msg));
+                            throw new Exception(string.Format(GetResourceString(85906), response.msg));
                         }
                         Zenmetra.Services._1688.SellerOrderResult result = Serialization.PayloadDecoder.DeserializePayload<Zenmetra.Services._1688.SellerOrderResult>(response.data);
                         this.SaveSellerOrder(result.result);
-                        string progress = string.Format(GetResourceString2(85950), processed, this.totalRecords);
-                        this.InvokeLoginCallback(new ShopSessions.ShopLoginEventArgs(Login, GetResourceString2(85980) + progress));
+                        string progress = string.Format(GetResourceString(85950), processed, this.totalRecords);
+                        this.InvokeLoginCallback(new ShopSessions.ShopLoginEventArgs(Login, GetResourceString(85980) + progress));
                         processed++;
                     }
                     else
                     {
-                        this.InvokeLoginCallback(new ShopSessions.ShopLoginEventArgs(Login, GetResourceString2(85884)));
+                        this.InvokeLoginCallback(new ShopSessions.ShopLoginEventArgs(Login, GetResourceString(85884)));
                         Thread.Sleep(1500);
                     }
                 }
                 // One message when nothing was found, and another when some orders were cancelled.
                 if (this.totalRecords <= 0L)
                 {
-                    summary = GetResourceString2(85844);
+                    summary = GetResourceString(85844);
                 }
                 else if (this.cancelledCount <= 0)
                 {
-                    summary = string.Format(GetResourceString2(85806), this.totalRecords);
+                    summary = string.Format(GetResourceString(85806), this.totalRecords);
                 }
                 else
                 {
-                    summary = string.Format(GetResourceString2(85738), this.totalRecords, this.cancelledCount);
+                    summary = string.Format(GetResourceString(85738), this.totalRecords, this.cancelledCount);
                 }
                 this.InvokeShopChanged(new ShopSessions.ShopLoginEventArgs(Login, summary));
             }
             catch (Exception ex)
             {
-                this.InvokeTradeListHandler(new ShopSessions.ShopLoginEventArgs(Login, GetResourceString2(85998)));
-                Log.Error(string.Concat(GetResourceString2(86016), ex));
+                this.InvokeTradeListHandler(new ShopSessions.ShopLoginEventArgs(Login, GetResourceString(85998)));
+                Log.Error(string.Concat(GetResourceString(86016), ex));
             }
         }
 
@@ -231,20 +231,20 @@ namespace OrderSync
             {
                 if (order.baseInfo == null)
                 {
-                    Log.Error(string.Format(GetResourceString2(86082), new object[0]));
+                    Log.Error(string.Format(GetResourceString(86082), new object[0]));
                     return;
                 }
                 bool isNew;
                 string tradeNo = order.baseInfo.Id.ToString();
                 if (string.IsNullOrEmpty(tradeNo))
                 {
-                    Log.Error(string.Format(GetResourceString2(86168), order.baseInfo.status));
+                    Log.Error(string.Format(GetResourceString(86168), order.baseInfo.status));
                     return;
                 }
                 Zenmetra.Models.TradeInfo trade = this.tradeBll.GetByTradeNo(GetShopId(Login), tradeNo);
                 // A cancelled order is counted and its stored trade deleted. It is never written
                 // back, so it adds to cancelledCount even when nothing was stored.
-                if (order.baseInfo.status == GetResourceString2(83406))
+                if (order.baseInfo.status == GetResourceString(83406))
                 {
                     this.cancelledCount++;
                     if (trade != null)
@@ -288,7 +288,7 @@ namespace OrderSync
                 trade.TradeNo = tradeNo;
                 trade.BuyerIdent = order.baseInfo.buyerContact.imInPlatform ?? "";
                 trade.BuyerName = order.baseInfo.buyerContact.name ?? "";
-                trade.Type = order.baseInfo.businessType ?? GetResourceString2(82338);
+                trade.Type = order.baseInfo.businessType ?? GetResourceString(82338);
                 trade.TypeDesc = (string)OrderStatusMapper.LookupStatusText(trade.Type);
                 trade.PostFee = order.baseInfo.shippingFee;
                 trade.PayFeePoint = 0d;
@@ -300,7 +300,7 @@ namespace OrderSync
                 trade.StateDesc = (string)OrderStatusMapper.DescribeBaseInfoStatus(order);
                 // Truncates to 255 characters before removing the two strings, so the stored
                 // remark can end up shorter than 255.
-                trade.BuyerRemark = ((string)TextUtilities2.TextHelpers.TruncateText(order.baseInfo.remark ?? "", 255, true)).Replace(GetResourceString2(60364), "").Replace(GetResourceString2(60370), "");
+                trade.BuyerRemark = ((string)TextUtilities2.TextHelpers.TruncateText(order.baseInfo.remark ?? "", 255, true)).Replace(GetResourceString(60364), "").Replace(GetResourceString(60370), "");
                 trade.ReceiverName = order.nativeLogistics.contactPerson ?? "";
                 trade.ReceiverPhone = order.nativeLogistics.telephone ?? "";
                 trade.ReceiverMobile = order.nativeLogistics.mobile;
@@ -337,7 +337,7 @@ namespace OrderSync
                 trade.RegionId = RegionLookup.RegionResolver.ResolveRegionId(trade.ReceiverState, trade.ReceiverCity, trade.ReceiverDistrict);
                 // RefundStatus is 1 only for that one exact refund status. Empty, whitespace or
                 // any other value gives 0.
-                if (!string.IsNullOrWhiteSpace(order.baseInfo.refundStatus) && order.baseInfo.refundStatus.Equals(GetResourceString2(86252)))
+                if (!string.IsNullOrWhiteSpace(order.baseInfo.refundStatus) && order.baseInfo.refundStatus.Equals(GetResourceString(86252)))
                 {
                     trade.RefundStatus = 1;
                 }
@@ -350,7 +350,7 @@ namespace OrderSync
                 double money = 0d;
                 foreach (Zenmetra.Services._1688.ProductItem item in order.productItems)
                 {
-                    title = string.Concat(title, string.Concat(item.name, GetResourceString2(74548)));
+                    title = string.Concat(title, string.Concat(item.name, GetResourceString(74548)));
                     amount += item.quantity;
                     money += item.price;
                 }
@@ -386,7 +386,7 @@ namespace OrderSync
                         // Updates keep whatever is stored.
                         if (isNew)
                         {
-                            if (trade.State == GetResourceString2(83422) || GetResourceString2(83440).Equals(trade.State))
+                            if (trade.State == GetResourceString(83422) || GetResourceString(83440).Equals(trade.State))
                             {
                                 trade.DlyBillStatus = 2;
                                 trade.ShipBillStatus = 2;
@@ -441,17 +441,17 @@ namespace OrderSync
                 if (this.saveRetryCount > this.maxRetries)
                 {
                     this.saveRetryCount = 0;
-                    this.InvokeLoginCallback(new ShopSessions.ShopLoginEventArgs(Login, string.Format(GetResourceString2(86286), order.baseInfo.Id, ex.Message)));
+                    this.InvokeLoginCallback(new ShopSessions.ShopLoginEventArgs(Login, string.Format(GetResourceString(86286), order.baseInfo.Id, ex.Message)));
                 }
                 else
                 {
                     Thread.Sleep(2000);
-                    this.InvokeLoginCallback(new ShopSessions.ShopLoginEventArgs(Login, string.Format(GetResourceString2(86326), order.baseInfo.Id, this.saveRetryCount)));
+                    this.InvokeLoginCallback(new ShopSessions.ShopLoginEventArgs(Login, string.Format(GetResourceString(86326), order.baseInfo.Id, this.saveRetryCount)));
                     // Retries by calling itself. The Log.Error below runs once for every failed
                     // attempt, after any nested retry returns.
                     this.SaveSellerOrder(order);
                 }
-                Log.Error(string.Concat(GetResourceString2(86382), ex.ToString()));
+                Log.Error(string.Concat(GetResourceString(86382), ex.ToString()));
             }
         }
 
@@ -471,13 +471,13 @@ namespace OrderSync
                 {
                     // StockAttr starts as null, and Concat treats null as empty, so the first pair
                     // needs no special case.
-                    orderInfo.StockAttr = string.Concat(orderInfo.StockAttr, string.Format(GetResourceString2(42562), sku.Name, sku.value));
+                    orderInfo.StockAttr = string.Concat(orderInfo.StockAttr, string.Format(GetResourceString(42562), sku.Name, sku.value));
                 }
             }
             orderInfo.ItemCode = item.subItemID.ToString();
             // OrderNo is the key used to find the existing line item. Changing this format means
             // stored items are no longer found and get added again as new rows.
-            orderInfo.OrderNo = string.Format(GetResourceString2(86446), item.cargoNumber, item.subItemID);
+            orderInfo.OrderNo = string.Format(GetResourceString(86446), item.cargoNumber, item.subItemID);
             orderInfo.DiscountFee = item.entryDiscount;
             // An update keeps the existing OrderId. Otherwise a new item row is added under
             // tradeId.
@@ -504,9 +504,9 @@ namespace OrderSync
             return payTime;
         }
 
-        private static string GetResourceString2(int id)
+        private static string GetResourceString(int id)
         {
-            return (string)ResourceLookup.GetString2(id);
+            return ResourceLookup.GetString2(id);
         }
 
         private static string GetSessionKey(object login)

@@ -159,9 +159,9 @@ namespace OrderSync2
             this.orderStates = value;
         }
 
-        internal static string GetResourceString39(int id)
+        internal static string GetResourceString(int id)
         {
-            return (string)ResourceLookup.GetString2(id);
+            return ResourceLookup.GetString2(id);
         }
 
         /// <summary>
@@ -180,7 +180,7 @@ namespace OrderSync2
             foreach (string ct in this.GetMessages())
             {
                 orderStates.Append(ct);
-                orderStates.Append(GetResourceString39(20680));
+                orderStates.Append(GetResourceString(20680));
             }
 
             if (orderStates.Length > 0)
@@ -264,19 +264,19 @@ namespace OrderSync2
                 // This first call asks only for the order total. The page size and page both come
                 // from the same resource value.
                 request = new JdPopOrderSearchRequest();
-                request.OptionalFields = GetResourceString39(173292);
-                request.PageSize = GetResourceString39(20740);
-                request.Page = GetResourceString39(20740);
+                request.OptionalFields = GetResourceString(173292);
+                request.PageSize = GetResourceString(20740);
+                request.Page = GetResourceString(20740);
                 request.StartDate = this.FromDate.ToString("yyyy-MM-dd HH:mm:ss");
                 request.EndDate = this.ToDate.ToString("yyyy-MM-dd HH:mm:ss");
                 request.OrderState = orderStates;
-                request.DateType = GetResourceString39(20740);
+                request.DateType = GetResourceString(20740);
 
                 response = ((DefaultJdClient)JdAuthHelper.GetJdClient()).Execute(request, this.Login.SessionKey);
 
                 if (response.IsError)
                 {
-                    this.InvokeTradeListHandler(new ShopLoginEventArgs(this.Login, GetResourceString39(88880) + response.ErrCode + response.ErrMsg));
+                    this.InvokeTradeListHandler(new ShopLoginEventArgs(this.Login, GetResourceString(88880) + response.ErrCode + response.ErrMsg));
                     return;
                 }
 
@@ -296,8 +296,8 @@ namespace OrderSync2
             }
             catch (Exception ex)
             {
-                Logger.Error(GetResourceString39(173310) + ex);
-                this.InvokeTradeListHandler(new ShopLoginEventArgs(this.Login, GetResourceString39(88880) + ex.Message));
+                Logger.Error(GetResourceString(173310) + ex);
+                this.InvokeTradeListHandler(new ShopLoginEventArgs(this.Login, GetResourceString(88880) + ex.Message));
                 return;
             }
 
@@ -311,19 +311,19 @@ namespace OrderSync2
                 try
                 {
                     request = new JdPopOrderSearchRequest();
-                    request.OptionalFields = GetResourceString39(173378);
+                    request.OptionalFields = GetResourceString(173378);
                     request.PageSize = this.pageSize.ToString();
                     request.Page = page.ToString();
                     request.StartDate = this.FromDate.ToString("yyyy-MM-dd HH:mm:ss");
                     request.EndDate = this.ToDate.ToString("yyyy-MM-dd HH:mm:ss");
                     request.OrderState = orderStates;
-                    request.DateType = GetResourceString39(20740);
+                    request.DateType = GetResourceString(20740);
 
                     response = ((DefaultJdClient)JdAuthHelper.GetJdClient()).Execute(request, this.Login.SessionKey);
 
                     if (response.IsError)
                     {
-                        Logger.Warn(GetResourceString39(174056) + response.ErrCode + response.ErrMsg);
+                        Logger.Warn(GetResourceString(174056) + response.ErrCode + response.ErrMsg);
                         continue;
                     }
 
@@ -332,14 +332,14 @@ namespace OrderSync2
                     {
                         // Only the part of PayType before the first '-' is compared. The same
                         // prefix becomes trade.Type further down.
-                        if (!IsCashOnDelivery && info.PayType.Split('-')[0].Equals(GetResourceString39(20740)))
+                        if (!IsCashOnDelivery && info.PayType.Split('-')[0].Equals(GetResourceString(20740)))
                         {
                             continue;
                         }
 
                         // Unless IsJingCang is set, orders whose StoreOrder equals the compared
                         // value are not queued.
-                        if (!IsJingCang && info.StoreOrder.Equals(GetResourceString39(174166)))
+                        if (!IsJingCang && info.StoreOrder.Equals(GetResourceString(174166)))
                         {
                             continue;
                         }
@@ -358,16 +358,16 @@ namespace OrderSync2
                 }
                 catch (Exception ex)
                 {
-                    Logger.Error(GetResourceString39(173310) + ex);
+                    Logger.Error(GetResourceString(173310) + ex);
 
-                    this.InvokeLoginCallback(new ShopLoginEventArgs(this.Login, string.Format(GetResourceString39(102270), page)));
+                    this.InvokeLoginCallback(new ShopLoginEventArgs(this.Login, string.Format(GetResourceString(102270), page)));
 
                     // retryCount is never reset after a successful page, so failures add up across
                     // the whole window. Going over maxTimes reports the error and drops the rest
                     // of this window's pages.
                     if (++retryCount > this.maxTimes)
                     {
-                        this.InvokeTradeListHandler(new ShopLoginEventArgs(this.Login, GetResourceString39(88880) + ex.Message));
+                        this.InvokeTradeListHandler(new ShopLoginEventArgs(this.Login, GetResourceString(88880) + ex.Message));
                         retryCount = 0;
                         return;
                     }
@@ -409,12 +409,12 @@ namespace OrderSync2
                         {
                             // The round shown is capped at the number of state entries once
                             // searchRound has passed it.
-                            msg += string.Format(GetResourceString39(102296), this.searchRound <= this.GetMessages().Count ? this.searchRound : this.searchRound - 1, this.GetMessages().Count);
+                            msg += string.Format(GetResourceString(102296), this.searchRound <= this.GetMessages().Count ? this.searchRound : this.searchRound - 1, this.GetMessages().Count);
                         }
 
-                        msg += string.Format(GetResourceString39(85950), handledCount + 1, this.totalOrderSize);
+                        msg += string.Format(GetResourceString(85950), handledCount + 1, this.totalOrderSize);
 
-                        this.InvokeLoginCallback(new ShopLoginEventArgs(this.Login, GetResourceString39(85980) + msg));
+                        this.InvokeLoginCallback(new ShopLoginEventArgs(this.Login, GetResourceString(85980) + msg));
 
                         JdPopOrderSearchInfo info;
                         // A failed dequeue goes back to the top of the loop instead of handling a
@@ -431,7 +431,7 @@ namespace OrderSync2
                     }
                     else
                     {
-                        this.InvokeLoginCallback(new ShopLoginEventArgs(this.Login, GetResourceString39(85884)));
+                        this.InvokeLoginCallback(new ShopLoginEventArgs(this.Login, GetResourceString(85884)));
                         Thread.Sleep(1500);
                     }
                 }
@@ -443,15 +443,15 @@ namespace OrderSync2
                 // nothing was skipped, and otherwise totals with the skipped count.
                 if (this.totalOrderSize <= 0)
                 {
-                    message = GetResourceString39(85844);
+                    message = GetResourceString(85844);
                 }
                 else if (this.skippedCount <= 0)
                 {
-                    message = string.Format(GetResourceString39(85806), this.totalOrderSize);
+                    message = string.Format(GetResourceString(85806), this.totalOrderSize);
                 }
                 else
                 {
-                    message = string.Format(GetResourceString39(85738), this.totalOrderSize, this.skippedCount);
+                    message = string.Format(GetResourceString(85738), this.totalOrderSize, this.skippedCount);
                 }
 
                 this.InvokeShopChanged(new ShopLoginEventArgs(this.Login, message));
@@ -460,8 +460,8 @@ namespace OrderSync2
             }
             catch (Exception ex)
             {
-                this.InvokeTradeListHandler(new ShopLoginEventArgs(this.Login, GetResourceString39(85998)));
-                Logger.Error(GetResourceString39(173310) + ex);
+                this.InvokeTradeListHandler(new ShopLoginEventArgs(this.Login, GetResourceString(85998)));
+                Logger.Error(GetResourceString(173310) + ex);
             }
         }
 
@@ -488,7 +488,7 @@ namespace OrderSync2
 
                 if (string.IsNullOrEmpty(orderId))
                 {
-                    Logger.Error(string.Format(GetResourceString39(174178), info.OrderStartTime));
+                    Logger.Error(string.Format(GetResourceString(174178), info.OrderStartTime));
                     return;
                 }
 
@@ -510,8 +510,8 @@ namespace OrderSync2
 
                     // A new trade already in either of these states is counted as skipped and
                     // never stored.
-                    if (info.OrderState == GetResourceString39(174260)
-                        || info.OrderState == GetResourceString39(174292))
+                    if (info.OrderState == GetResourceString(174260)
+                        || info.OrderState == GetResourceString(174292))
                     {
                         // 订单处理过程中，已经取消或者退单的跳过
                         this.skippedCount++;
@@ -524,7 +524,7 @@ namespace OrderSync2
                     trade.RefundStatus = 0;
 
                     // 已经存在的交易订单，先检查交易是否是最新的.
-                    if (info.OrderState == GetResourceString39(174260))
+                    if (info.OrderState == GetResourceString(174260))
                     {
                         // 以取消的交易，从数据库中移除.
                         this.skippedCount++;
@@ -534,14 +534,14 @@ namespace OrderSync2
 
                     // In this state only the status fields, the update time and RefundStatus 1 are
                     // written. This happens outside a transaction and skips the full refresh.
-                    if (info.OrderState == GetResourceString39(174292))
+                    if (info.OrderState == GetResourceString(174292))
                     {
                         trade.State = info.OrderState;
                         trade.StateInt = (int)TradeStatusResolver.GetPopOrderTradeStatus(info);
                         trade.StateDesc = (string)TradeStatusResolver.LookupStatusName(info.OrderState);
                         // A missing or placeholder Modified value maps to MySqlMaxDate rather than
                         // being parsed.
-                        trade.LastUpdateTime = string.IsNullOrEmpty(info.Modified) || GetResourceString39(158332).Equals(info.Modified) ? Zenmetra.Models.ConstInfo.MySqlMaxDate : DateTime.Parse(info.Modified);
+                        trade.LastUpdateTime = string.IsNullOrEmpty(info.Modified) || GetResourceString(158332).Equals(info.Modified) ? Zenmetra.Models.ConstInfo.MySqlMaxDate : DateTime.Parse(info.Modified);
                         trade.RefundStatus = 1;
                         this.tradeBll.Update(trade);
                         return;
@@ -550,7 +550,7 @@ namespace OrderSync2
                     if (!IsForceUpdate)
                     {
                         // 判断订单是否已经被修改，保证订单信息的实时性.
-                        DateTime dt = string.IsNullOrEmpty(info.Modified) || GetResourceString39(158332).Equals(info.Modified) ? Zenmetra.Models.ConstInfo.MySqlMaxDate : DateTime.Parse(info.Modified);
+                        DateTime dt = string.IsNullOrEmpty(info.Modified) || GetResourceString(158332).Equals(info.Modified) ? Zenmetra.Models.ConstInfo.MySqlMaxDate : DateTime.Parse(info.Modified);
                         // Unless IsForceUpdate is set, an unchanged modification time means
                         // nothing is refreshed except visibility.
                         if (trade.LastUpdateTime.Equals(dt))
@@ -574,7 +574,7 @@ namespace OrderSync2
                 // Throwing here sends the order into the retry path of the outer catch.
                 if (orderPrintData == null)
                 {
-                    throw new Exception(string.Format(GetResourceString39(174308), info.OrderId));
+                    throw new Exception(string.Format(GetResourceString(174308), info.OrderId));
                 }
 
                 //设置TRADE对象
@@ -586,12 +586,12 @@ namespace OrderSync2
                 trade.PostFee = string.IsNullOrEmpty(orderPrintData.Freight) ? 0 : Convert.ToDouble(orderPrintData.Freight);
                 trade.TotalCash = string.IsNullOrEmpty(info.OrderTotalPrice) ? 0 : Convert.ToDouble(info.OrderTotalPrice);
                 trade.PayFeeTotal = string.IsNullOrEmpty(info.OrderPayment) ? 0 : Convert.ToDouble(info.OrderPayment);
-                trade.State = info.OrderState == GetResourceString39(174362) ? GetResourceString39(82882) : info.OrderState;
+                trade.State = info.OrderState == GetResourceString(174362) ? GetResourceString(82882) : info.OrderState;
                 trade.StateInt = (int)TradeStatusResolver.GetPopOrderTradeStatus(info);
                 trade.StateDesc = (string)TradeStatusResolver.LookupStatusName(info.OrderState);
                 // Truncation to 255 happens before the removals, so the stored remark is at most
                 // 255 characters.
-                trade.BuyerRemark = ((string)TextHelpers.TruncateText(info.OrderRemark ?? "", 255, true)).Replace(GetResourceString39(60364), "").Replace(GetResourceString39(60370), "");
+                trade.BuyerRemark = ((string)TextHelpers.TruncateText(info.OrderRemark ?? "", 255, true)).Replace(GetResourceString(60364), "").Replace(GetResourceString(60370), "");
 
                 // Expand info is written outside the trade transaction. A failure here is only
                 // logged and does not stop the order.
@@ -616,7 +616,7 @@ namespace OrderSync2
                 }
                 catch (Exception ex)
                 {
-                    Logger.ErrorFormat(GetResourceString39(174386), ex);
+                    Logger.ErrorFormat(GetResourceString(174386), ex);
                 }
 
                 //设置收货人信息
@@ -624,12 +624,12 @@ namespace OrderSync2
                 trade.ReceiverPhone = info.ConsigneeInfo.Telephone;
                 trade.ReceiverMobile = info.ConsigneeInfo.Mobile;
 
-                trade.CreateTime = string.IsNullOrEmpty(info.OrderStartTime) || GetResourceString39(158332).Equals(info.Modified) ? Zenmetra.Models.ConstInfo.MySqlMaxDate : DateTime.Parse(info.OrderStartTime);
-                trade.PayTime = string.IsNullOrEmpty(info.PaymentConfirmTime) || GetResourceString39(158332).Equals(info.Modified) ? Zenmetra.Models.ConstInfo.MySqlMaxDate : DateTime.Parse(info.PaymentConfirmTime);
-                trade.EndTime = string.IsNullOrEmpty(info.OrderEndTime) || GetResourceString39(158332).Equals(info.Modified) ? Zenmetra.Models.ConstInfo.MySqlMaxDate : DateTime.Parse(info.OrderEndTime);
-                trade.ConsignTime = string.IsNullOrEmpty(orderPrintData.OutBoundDate) || GetResourceString39(158332).Equals(info.Modified) ? Zenmetra.Models.ConstInfo.MySqlMaxDate : DateTime.Parse(orderPrintData.OutBoundDate);
+                trade.CreateTime = string.IsNullOrEmpty(info.OrderStartTime) || GetResourceString(158332).Equals(info.Modified) ? Zenmetra.Models.ConstInfo.MySqlMaxDate : DateTime.Parse(info.OrderStartTime);
+                trade.PayTime = string.IsNullOrEmpty(info.PaymentConfirmTime) || GetResourceString(158332).Equals(info.Modified) ? Zenmetra.Models.ConstInfo.MySqlMaxDate : DateTime.Parse(info.PaymentConfirmTime);
+                trade.EndTime = string.IsNullOrEmpty(info.OrderEndTime) || GetResourceString(158332).Equals(info.Modified) ? Zenmetra.Models.ConstInfo.MySqlMaxDate : DateTime.Parse(info.OrderEndTime);
+                trade.ConsignTime = string.IsNullOrEmpty(orderPrintData.OutBoundDate) || GetResourceString(158332).Equals(info.Modified) ? Zenmetra.Models.ConstInfo.MySqlMaxDate : DateTime.Parse(orderPrintData.OutBoundDate);
 
-                trade.SellerRemark = ((string)TextHelpers.TruncateText(info.VenderRemark ?? "", 255, true)).Replace(GetResourceString39(60364), "").Replace(GetResourceString39(60370), "");
+                trade.SellerRemark = ((string)TextHelpers.TruncateText(info.VenderRemark ?? "", 255, true)).Replace(GetResourceString(60364), "").Replace(GetResourceString(60370), "");
 
                 //订单扩展信息
                 trade.TransportType = orderPrintData.CodTimeName;
@@ -643,13 +643,13 @@ namespace OrderSync2
                 // The joined province, city and county prefix is removed from the full address, so
                 // ReceiverAddress keeps only the remainder. If the prefix does not match exactly,
                 // the full address stays.
-                string regionPrefix = string.Format(GetResourceString39(91074), info.ConsigneeInfo.Province, info.ConsigneeInfo.City, info.ConsigneeInfo.County);
+                string regionPrefix = string.Format(GetResourceString(91074), info.ConsigneeInfo.Province, info.ConsigneeInfo.City, info.ConsigneeInfo.County);
                 trade.ReceiverAddress = info.ConsigneeInfo.FullAddress.Replace(regionPrefix, "");
 
                 trade.Type = !string.IsNullOrEmpty(info.PayType) ? info.PayType.Split('-')[0] : "";
                 trade.TypeDesc = info.PayType ?? "";
                 trade.CodFee = 0;
-                trade.LastUpdateTime = string.IsNullOrEmpty(info.Modified) || GetResourceString39(158332).Equals(info.Modified) ? Zenmetra.Models.ConstInfo.MySqlMaxDate : DateTime.Parse(info.Modified);
+                trade.LastUpdateTime = string.IsNullOrEmpty(info.Modified) || GetResourceString(158332).Equals(info.Modified) ? Zenmetra.Models.ConstInfo.MySqlMaxDate : DateTime.Parse(info.Modified);
                 trade.CodStatus = "";
                 trade.RegionId = RegionResolver.ResolveRegionId(trade.ReceiverState, trade.ReceiverCity, trade.ReceiverDistrict);
 
@@ -669,7 +669,7 @@ namespace OrderSync2
                 {
                     if (wareDetails.Length > 0)
                     {
-                        wareDetails += GetResourceString39(74548);
+                        wareDetails += GetResourceString(74548);
                     }
 
                     // GetStockNo returns an empty string, never null, when no goods row exists.
@@ -713,7 +713,7 @@ namespace OrderSync2
                     // Only new trades get ship and bill statuses. Existing trades keep theirs.
                     if (mayoorJingdong)
                     {
-                        List<string> statusList = new List<string>() { GetResourceString39(174414), GetResourceString39(174260), GetResourceString39(174292), GetResourceString39(174362) };
+                        List<string> statusList = new List<string>() { GetResourceString(174414), GetResourceString(174260), GetResourceString(174292), GetResourceString(174362) };
 
                         if (statusList.Contains(info.OrderState))
                         {
@@ -768,16 +768,16 @@ namespace OrderSync2
                 if (this.times > this.maxTimes)
                 {
                     this.times = 0;
-                    this.InvokeLoginCallback(new ShopLoginEventArgs(this.Login, string.Format(GetResourceString39(86286), info.OrderId, e.Message)));
+                    this.InvokeLoginCallback(new ShopLoginEventArgs(this.Login, string.Format(GetResourceString(86286), info.OrderId, e.Message)));
                 }
                 else
                 {
                     Thread.Sleep(2000);
-                    this.InvokeLoginCallback(new ShopLoginEventArgs(this.Login, string.Format(GetResourceString39(86326), info.OrderId, this.times)));
+                    this.InvokeLoginCallback(new ShopLoginEventArgs(this.Login, string.Format(GetResourceString(86326), info.OrderId, this.times)));
                     this.HandleOrder(info);
                 }
 
-                Logger.Error(GetResourceString39(174470) + e.ToString());
+                Logger.Error(GetResourceString(174470) + e.ToString());
             }
         }
 
@@ -987,7 +987,7 @@ namespace OrderSync2
             {
                 if (sb.Length > 0)
                 {
-                    sb.Append(GetResourceString39(1140));
+                    sb.Append(GetResourceString(1140));
                 }
 
                 sb.Append(sku.SizeValue);

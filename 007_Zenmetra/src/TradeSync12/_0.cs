@@ -39,9 +39,9 @@ namespace TradeSync12
             set { isForceUpdate = value; }
         }
 
-        private static string GetResourceString43(int id)
+        private static string GetResourceString(int id)
         {
-            return (string)Resources2.ResourceLookup.GetString2(id);
+            return Resources2.ResourceLookup.GetString2(id);
         }
 
         protected override void OnStarting()
@@ -50,21 +50,21 @@ namespace TradeSync12
             Zenmetra.ViewModels.Models.FXWTrades ts = null;
             try
             {
-                InvokeLoginCallback(new ShopSessions.ShopLoginEventArgs(Login, GetResourceString43(88764)));
+                InvokeLoginCallback(new ShopSessions.ShopLoginEventArgs(Login, GetResourceString(88764)));
                 //获取订单列表
                 result = ApiGateway.ApiRequests2.SendTimeRangeRequest(((Zenmetra.Models.ShopInfo)Login).ShopUrl, ((Zenmetra.Models.ShopInfo)Login).SessionId, FromDate, ToDate, 1);
                 if (!result.result)
                 {
-                    log.ErrorFormat(GetResourceString43(88790), result.msg);
-                    InvokeTradeListHandler(new ShopSessions.ShopLoginEventArgs(Login, GetResourceString43(88880) + result.msg));
+                    log.ErrorFormat(GetResourceString(88790), result.msg);
+                    InvokeTradeListHandler(new ShopSessions.ShopLoginEventArgs(Login, GetResourceString(88880) + result.msg));
                     return;
                 }
                 //解析订单列表结果
                 ts = Serialization.PayloadDecoder.DeserializePayload<Zenmetra.ViewModels.Models.FXWTrades>(result.data);
-                if (!ts.result.Equals(GetResourceString43(83422)))
+                if (!ts.result.Equals(GetResourceString(83422)))
                 {
-                    log.ErrorFormat(GetResourceString43(88790), ts.Message);
-                    InvokeTradeListHandler(new ShopSessions.ShopLoginEventArgs(Login, GetResourceString43(88880) + ts.Message));
+                    log.ErrorFormat(GetResourceString(88790), ts.Message);
+                    InvokeTradeListHandler(new ShopSessions.ShopLoginEventArgs(Login, GetResourceString(88880) + ts.Message));
                     return;
                 }
                 TotalCount = 0;
@@ -84,8 +84,8 @@ namespace TradeSync12
             }
             catch (Exception ex)
             {
-                log.ErrorFormat(GetResourceString43(88790), ex);
-                InvokeTradeListHandler(new ShopSessions.ShopLoginEventArgs(Login, GetResourceString43(88894) + ex.Message));
+                log.ErrorFormat(GetResourceString(88790), ex);
+                InvokeTradeListHandler(new ShopSessions.ShopLoginEventArgs(Login, GetResourceString(88894) + ex.Message));
                 return;
             }
             finally
@@ -117,13 +117,13 @@ namespace TradeSync12
                         DownloadTrade(trade);
                         // index counts every dequeued trade, skipped ones included, against the
                         // TotalCount from the first response.
-                        string progress = string.Format(GetResourceString43(85950), index, TotalCount);
-                        InvokeLoginCallback(new ShopSessions.ShopLoginEventArgs(Login, GetResourceString43(85980) + progress));
+                        string progress = string.Format(GetResourceString(85950), index, TotalCount);
+                        InvokeLoginCallback(new ShopSessions.ShopLoginEventArgs(Login, GetResourceString(85980) + progress));
                         index++;
                     }
                     else
                     {
-                        InvokeLoginCallback(new ShopSessions.ShopLoginEventArgs(Login, GetResourceString43(85884)));
+                        InvokeLoginCallback(new ShopSessions.ShopLoginEventArgs(Login, GetResourceString(85884)));
                         Thread.Sleep(1500);
                     }
                 }
@@ -132,22 +132,22 @@ namespace TradeSync12
                 // Three outcomes: nothing found, all saved, or saved with some skipped.
                 if (TotalCount <= 0)
                 {
-                    msg = GetResourceString43(85844);
+                    msg = GetResourceString(85844);
                 }
                 else if (skipCount <= 0)
                 {
-                    msg = string.Format(GetResourceString43(85806), TotalCount);
+                    msg = string.Format(GetResourceString(85806), TotalCount);
                 }
                 else
                 {
-                    msg = string.Format(GetResourceString43(85738), TotalCount, skipCount);
+                    msg = string.Format(GetResourceString(85738), TotalCount, skipCount);
                 }
                 InvokeShopChanged(new ShopSessions.ShopLoginEventArgs(Login, msg));
             }
             catch (Exception ex)
             {
-                InvokeTradeListHandler(new ShopSessions.ShopLoginEventArgs(Login, GetResourceString43(85998)));
-                log.Error(string.Concat(GetResourceString43(88910), ex));
+                InvokeTradeListHandler(new ShopSessions.ShopLoginEventArgs(Login, GetResourceString(85998)));
+                log.Error(string.Concat(GetResourceString(88910), ex));
             }
         }
 
@@ -165,13 +165,13 @@ namespace TradeSync12
                 string tradeNo = trade.tid;
                 if (string.IsNullOrEmpty(tradeNo))
                 {
-                    log.Error(string.Format(GetResourceString43(88972), trade.status));
+                    log.Error(string.Format(GetResourceString(88972), trade.status));
                     return;
                 }
                 Zenmetra.Models.TradeInfo info = tradeBll.GetByTradeNo(((Zenmetra.Models.ShopInfo)Login).ShopId, tradeNo);
                 // Trades in these states are counted as skipped. Any stored copy is deleted and
                 // nothing is saved.
-                if (trade.status == GetResourceString43(82842) || trade.pay_status == GetResourceString43(83064))
+                if (trade.status == GetResourceString(82842) || trade.pay_status == GetResourceString(83064))
                 {
                     skipCount++;
                     if (info != null)
@@ -222,7 +222,7 @@ namespace TradeSync12
                 info.BuyerName = trade.buyer_uname ?? "";
                 info.BuyerEmail = trade.buyer_email ?? "";
                 //交易基本信息
-                info.Type = GetResourceString43(82338);
+                info.Type = GetResourceString(82338);
                 info.TypeDesc = (string)Mapping2.TradeStatusFormatter.FormatMatrixV2Label(info.Type);
                 info.PostFee = 0;
                 info.PayFeePoint = 0;
@@ -234,7 +234,7 @@ namespace TradeSync12
                 info.StateDesc = (string)Mapping2.TradeStatusFormatter.FormatFxwTradeLabel(trade.status);
                 // The two strings are removed after truncating to 255, so the result can be
                 // shorter than 255.
-                info.BuyerRemark = ((string)TextUtilities2.TextHelpers.TruncateText(trade.buyer_memo ?? "", 255, true)).Replace(GetResourceString43(60364), "").Replace(GetResourceString43(60370), "");
+                info.BuyerRemark = ((string)TextUtilities2.TextHelpers.TruncateText(trade.buyer_memo ?? "", 255, true)).Replace(GetResourceString(60364), "").Replace(GetResourceString(60370), "");
                 //物流信息
                 info.ReceiverName = trade.receiver_name;
                 // Replaces the 0 set above with the trade's shipping fee.
@@ -247,7 +247,7 @@ namespace TradeSync12
                 info.EndTime = Zenmetra.Models.ConstInfo.MySqlMaxDate;
                 info.ConsignTime = Zenmetra.Models.ConstInfo.MySqlMaxDate;
                 //备注
-                info.SellerRemark = ((string)TextUtilities2.TextHelpers.TruncateText(trade.trade_memo, 255, true)).Replace(GetResourceString43(60364), "").Replace(GetResourceString43(60370), "");
+                info.SellerRemark = ((string)TextUtilities2.TextHelpers.TruncateText(trade.trade_memo, 255, true)).Replace(GetResourceString(60364), "").Replace(GetResourceString(60370), "");
                 info.TransportType = trade.shipping_type ?? "";
                 //发票抬头
                 info.InvoiceTitle = trade.invoice_title ?? "";
@@ -264,7 +264,7 @@ namespace TradeSync12
                 info.CodStatus = "";
                 info.RegionId = RegionLookup.RegionResolver.ResolveRegionId(info.ReceiverState, info.ReceiverCity, info.ReceiverDistrict);
                 // These two pay statuses mark the trade as refunded; all others as not refunded.
-                if (trade.pay_status == GetResourceString43(83016) || trade.pay_status == GetResourceString43(83042))
+                if (trade.pay_status == GetResourceString(83016) || trade.pay_status == GetResourceString(83042))
                 {
                     info.RefundStatus = (int)Zenmetra.Models.RefundStatus.REFUND_SUCCSESS;
                 }
@@ -354,7 +354,7 @@ namespace TradeSync12
 
                             // Trades in the shipped state, or with this ship status, are marked
                             // for delivery sync; the rest are marked NONE.
-                            if (info.State == GetResourceString43(82882) || trade.ship_status == GetResourceString43(83194))
+                            if (info.State == GetResourceString(82882) || trade.ship_status == GetResourceString(83194))
                             {
                                 info.DlyBillStatus = (int)Zenmetra.Models.EDlyBillSynState.MUST_SYN;
                                 info.ShipBillStatus = (int)Zenmetra.Models.EDlyBillSynState.MUST_SYN;
@@ -416,16 +416,16 @@ namespace TradeSync12
                 if (retryTime > maxRetry)
                 {
                     retryTime = 0;
-                    InvokeLoginCallback(new ShopSessions.ShopLoginEventArgs(Login, string.Format(GetResourceString43(86286), trade.tid, ex.Message)));
+                    InvokeLoginCallback(new ShopSessions.ShopLoginEventArgs(Login, string.Format(GetResourceString(86286), trade.tid, ex.Message)));
                 }
                 else
                 {
                     Thread.Sleep(2000);
-                    InvokeLoginCallback(new ShopSessions.ShopLoginEventArgs(Login, string.Format(GetResourceString43(86326), trade.tid, retryTime)));
+                    InvokeLoginCallback(new ShopSessions.ShopLoginEventArgs(Login, string.Format(GetResourceString(86326), trade.tid, retryTime)));
                     DownloadTrade(trade); //重新下载
                 }
                 //记录错误和堆栈信息
-                log.Error(GetResourceString43(89052) + ex.ToString());
+                log.Error(GetResourceString(89052) + ex.ToString());
             }
         }
 
@@ -455,7 +455,7 @@ namespace TradeSync12
                 // OrderNo combines order id, item id and SKU properties. It is the key used to
                 // find an existing row for this trade, so a re-sync updates rows instead of adding
                 // duplicates.
-                order.OrderNo = String.Format(GetResourceString43(89112), item.OrderId, orderItem.ItemId, orderItem.sku_properties);
+                order.OrderNo = String.Format(GetResourceString(89112), item.OrderId, orderItem.ItemId, orderItem.sku_properties);
                 order.DiscountFee = 0;
 
                 // Looked up inside the same transaction, so rows added earlier for this trade are
@@ -484,20 +484,20 @@ namespace TradeSync12
         {
             try
             {
-                InvokeLoginCallback(new ShopSessions.ShopLoginEventArgs(Login, string.Format(GetResourceString43(89138), pageNo)));
+                InvokeLoginCallback(new ShopSessions.ShopLoginEventArgs(Login, string.Format(GetResourceString(89138), pageNo)));
                 Zenmetra.Common.Models.ApiResult<string> result = ApiGateway.ApiRequests2.SendTimeRangeRequest(((Zenmetra.Models.ShopInfo)Login).ShopUrl, ((Zenmetra.Models.ShopInfo)Login).SessionId, modifiedBegin, modifiedEnd, pageNo);
                 if (!result.result)
                 {
-                    log.ErrorFormat(GetResourceString43(89172), pageNo, result.msg);
-                    InvokeLoginCallback(new ShopSessions.ShopLoginEventArgs(Login, string.Format(GetResourceString43(89298), pageNo, result.msg)));
+                    log.ErrorFormat(GetResourceString(89172), pageNo, result.msg);
+                    InvokeLoginCallback(new ShopSessions.ShopLoginEventArgs(Login, string.Format(GetResourceString(89298), pageNo, result.msg)));
                     return;
                 }
 
                 var trades = Serialization.PayloadDecoder.DeserializePayload<Zenmetra.ViewModels.Models.FXWTrades>(result.data);
-                if (!trades.result.Equals(GetResourceString43(83422)))
+                if (!trades.result.Equals(GetResourceString(83422)))
                 {
-                    log.ErrorFormat(GetResourceString43(89172), pageNo, trades.Message);
-                    InvokeLoginCallback(new ShopSessions.ShopLoginEventArgs(Login, string.Format(GetResourceString43(89298), pageNo, trades.Message)));
+                    log.ErrorFormat(GetResourceString(89172), pageNo, trades.Message);
+                    InvokeLoginCallback(new ShopSessions.ShopLoginEventArgs(Login, string.Format(GetResourceString(89298), pageNo, trades.Message)));
                     return;
                 }
 
@@ -516,7 +516,7 @@ namespace TradeSync12
                     {
                         // The separator goes between ids, never before the first one.
                         if (builder.Length > 0)
-                            builder.Append(GetResourceString43(20680));
+                            builder.Append(GetResourceString(20680));
                         builder.Append(item.tid);
                     }
 
@@ -525,15 +525,15 @@ namespace TradeSync12
                     Zenmetra.Common.Models.ApiResult<string> detail = ApiGateway.ApiRequests2.SendKeyedRequest(((Zenmetra.Models.ShopInfo)Login).ShopUrl, ((Zenmetra.Models.ShopInfo)Login).SessionId, builder.ToString());
                     if (!detail.result)
                     {
-                        log.ErrorFormat(GetResourceString43(89338), pageNo, detail.msg);
-                        InvokeLoginCallback(new ShopSessions.ShopLoginEventArgs(Login, string.Format(GetResourceString43(89468), pageNo, detail.msg)));
+                        log.ErrorFormat(GetResourceString(89338), pageNo, detail.msg);
+                        InvokeLoginCallback(new ShopSessions.ShopLoginEventArgs(Login, string.Format(GetResourceString(89468), pageNo, detail.msg)));
                         return;
                     }
                     Zenmetra.ViewModels.Models.FXWTrades fxwtrades = Serialization.PayloadDecoder.DeserializePayload<Zenmetra.ViewModels.Models.FXWTrades>(detail.data);
-                    if (!fxwtrades.result.Equals(GetResourceString43(83422)))
+                    if (!fxwtrades.result.Equals(GetResourceString(83422)))
                     {
-                        log.ErrorFormat(GetResourceString43(89338), pageNo, fxwtrades.Message);
-                        InvokeLoginCallback(new ShopSessions.ShopLoginEventArgs(Login, string.Format(GetResourceString43(89468), pageNo, fxwtrades.Message)));
+                        log.ErrorFormat(GetResourceString(89338), pageNo, fxwtrades.Message);
+                        InvokeLoginCallback(new ShopSessions.ShopLoginEventArgs(Login, string.Format(GetResourceString(89468), pageNo, fxwtrades.Message)));
                         return;
                     }
                     // A batch that returns no trades is skipped and the next batch is requested.
@@ -550,8 +550,8 @@ namespace TradeSync12
             }
             catch (Exception ex)
             {
-                log.ErrorFormat(GetResourceString43(89512), pageNo, ex);
-                InvokeLoginCallback(new ShopSessions.ShopLoginEventArgs(Login, string.Format(GetResourceString43(89638), pageNo, ex.Message)));
+                log.ErrorFormat(GetResourceString(89512), pageNo, ex);
+                InvokeLoginCallback(new ShopSessions.ShopLoginEventArgs(Login, string.Format(GetResourceString(89638), pageNo, ex.Message)));
             }
         }
     }

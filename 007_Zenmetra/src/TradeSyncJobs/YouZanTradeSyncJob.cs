@@ -83,16 +83,16 @@ namespace TradeSyncJobs
             // the summary reports nothing synced.
             if (GetSellerId(Login) <= 0L)
             {
-                InvokeLoginCallback(new ShopLoginEventArgs(Login, GetResourceString44(105548)));
-                InvokeTradeListHandler(new ShopLoginEventArgs(Login, GetResourceString44(105548)));
+                InvokeLoginCallback(new ShopLoginEventArgs(Login, GetResourceString(105548)));
+                InvokeTradeListHandler(new ShopLoginEventArgs(Login, GetResourceString(105548)));
                 return;
             }
 
             long sellerId = GetSellerId(Login);
             if (string.IsNullOrWhiteSpace(GetSessionKey(Login)))
             {
-                InvokeLoginCallback(new ShopLoginEventArgs(Login, GetResourceString44(105616)));
-                InvokeTradeListHandler(new ShopLoginEventArgs(Login, GetResourceString44(105616)));
+                InvokeLoginCallback(new ShopLoginEventArgs(Login, GetResourceString(105616)));
+                InvokeTradeListHandler(new ShopLoginEventArgs(Login, GetResourceString(105616)));
                 return;
             }
 
@@ -100,7 +100,7 @@ namespace TradeSyncJobs
             ApiResult<string> countResult = ZenmetraApiService.RetryPostLog(SyncSession.Token, sellerId, GetSessionKey(Login), FromDate, ToDate, 1, 1);
             if (!countResult.result)
             {
-                var msg = string.Format(GetResourceString44(95880), countResult.code, countResult.msg);
+                var msg = string.Format(GetResourceString(95880), countResult.code, countResult.msg);
                 InvokeLoginCallback(new ShopLoginEventArgs(Login, msg));
                 InvokeTradeListHandler(new ShopLoginEventArgs(Login, msg));
                 return;
@@ -121,8 +121,8 @@ namespace TradeSyncJobs
                     ApiResult<string> pageResult = ZenmetraApiService.RetryPostLog(SyncSession.Token, sellerId, GetSessionKey(Login), FromDate, ToDate, pageNo, PageSize);
                     if (!pageResult.result)
                     {
-                        InvokeTradeListHandler(new ShopLoginEventArgs(Login, string.Format(GetResourceString44(95910), pageResult.code, pageResult.msg)));
-                        logger.InfoFormat(GetResourceString44(95910), pageResult.code, pageResult.msg);
+                        InvokeTradeListHandler(new ShopLoginEventArgs(Login, string.Format(GetResourceString(95910), pageResult.code, pageResult.msg)));
+                        logger.InfoFormat(GetResourceString(95910), pageResult.code, pageResult.msg);
                         return;
                     }
 
@@ -148,8 +148,8 @@ namespace TradeSyncJobs
                 catch (Exception ex)
                 {
                     // Any failure while paging stops paging but keeps what was queued.
-                    InvokeTradeListHandler(new ShopLoginEventArgs(Login, string.Format(GetResourceString44(95938), ex.Message)));
-                    logger.InfoFormat(GetResourceString44(95938), ex);
+                    InvokeTradeListHandler(new ShopLoginEventArgs(Login, string.Format(GetResourceString(95938), ex.Message)));
+                    logger.InfoFormat(GetResourceString(95938), ex);
                     return;
                 }
             }
@@ -172,14 +172,14 @@ namespace TradeSyncJobs
                         if (DownloadOrderQueue.TryDequeue(out yzTrade))
                         {
                             SaveTrade(yzTrade);
-                            var progress = string.Format(GetResourceString44(85950), index, _runedCount);
-                            InvokeLoginCallback(new ShopLoginEventArgs(Login, GetResourceString44(85980) + progress));
+                            var progress = string.Format(GetResourceString(85950), index, _runedCount);
+                            InvokeLoginCallback(new ShopLoginEventArgs(Login, GetResourceString(85980) + progress));
                             index++;
                         }
                         continue;
                     }
 
-                    InvokeLoginCallback(new ShopLoginEventArgs(Login, GetResourceString44(85884)));
+                    InvokeLoginCallback(new ShopLoginEventArgs(Login, GetResourceString(85884)));
                     Thread.Sleep(1500);
                 }
 
@@ -188,22 +188,22 @@ namespace TradeSyncJobs
                 // is positive.
                 if (_runedCount <= 0L)
                 {
-                    msg = GetResourceString44(85844);
+                    msg = GetResourceString(85844);
                 }
                 else if (_OnceCount <= 0)
                 {
-                    msg = string.Format(GetResourceString44(85806), _runedCount);
+                    msg = string.Format(GetResourceString(85806), _runedCount);
                 }
                 else
                 {
-                    msg = string.Format(GetResourceString44(85738), _runedCount, _OnceCount);
+                    msg = string.Format(GetResourceString(85738), _runedCount, _OnceCount);
                 }
                 InvokeShopChanged(new ShopLoginEventArgs(Login, msg));
             }
             catch (Exception ex)
             {
-                InvokeTradeListHandler(new ShopLoginEventArgs(Login, GetResourceString44(85998)));
-                logger.Error(GetResourceString44(105684) + ex);
+                InvokeTradeListHandler(new ShopLoginEventArgs(Login, GetResourceString(85998)));
+                logger.Error(GetResourceString(105684) + ex);
             }
         }
 
@@ -217,14 +217,14 @@ namespace TradeSyncJobs
                 string tradeNo = c.tid;
                 if (string.IsNullOrEmpty(tradeNo))
                 {
-                    logger.Error(GetResourceString44(105752));
+                    logger.Error(GetResourceString(105752));
                     return;
                 }
 
                 TradeInfo trade = (TradeInfo)_tradeBll.GetByTradeNo(GetShopId(Login), tradeNo);
                 // Trades in this status are removed locally and never saved. Their order lines are
                 // not touched here.
-                if (c.status.Equals(GetResourceString44(82842)))
+                if (c.status.Equals(GetResourceString(82842)))
                 {
                     if (trade != null)
                     {
@@ -267,19 +267,19 @@ namespace TradeSyncJobs
                 trade.StateDesc = c.status_str;
                 // Truncated to 255 characters before the two strings are removed, so the result
                 // can be shorter than 255.
-                trade.BuyerRemark = ((string)TextHelpers.TruncateText(c.buyer_message ?? "", 255, true)).Replace(GetResourceString44(60364), "").Replace(GetResourceString44(60370), "");
+                trade.BuyerRemark = ((string)TextHelpers.TruncateText(c.buyer_message ?? "", 255, true)).Replace(GetResourceString(60364), "").Replace(GetResourceString(60370), "");
                 trade.ReceiverName = c.receiver_name ?? "";
                 trade.ReceiverMobile = c.receiver_mobile ?? "";
                 trade.CreateTime = string.IsNullOrEmpty(c.created) ? ConstInfo.MySqlMaxDate : DateTime.Parse(c.created);
                 trade.EndTime = ConstInfo.MySqlMaxDate;
                 trade.ConsignTime = string.IsNullOrEmpty(c.consign_time) ? ConstInfo.MySqlMaxDate : DateTime.Parse(c.consign_time);
-                trade.SellerRemark = ((string)TextHelpers.TruncateText(c.trade_memo ?? "", 255, true)).Replace(GetResourceString44(60364), "").Replace(GetResourceString44(60370), "");
+                trade.SellerRemark = ((string)TextHelpers.TruncateText(c.trade_memo ?? "", 255, true)).Replace(GetResourceString(60364), "").Replace(GetResourceString(60370), "");
                 trade.TransportType = c.shipping_type;
                 trade.InvoiceTitle = "";
                 trade.InvoiceContent = "";
                 trade.ReceiverZip = "";
                 // Throws if receiver_state is null, which ends in the retry path.
-                trade.ReceiverState = c.receiver_state.Replace(GetResourceString44(19482), "");
+                trade.ReceiverState = c.receiver_state.Replace(GetResourceString(19482), "");
                 trade.ReceiverCity = c.receiver_city;
                 trade.ReceiverDistrict = c.receiver_district;
                 trade.ReceiverAddress = c.receiver_address;
@@ -294,7 +294,7 @@ namespace TradeSyncJobs
                 double discountFee = 0d;
                 foreach (YZOrder yzOrder in c.orders)
                 {
-                    goodsTitle = goodsTitle + (yzOrder.title + GetResourceString44(74548));
+                    goodsTitle = goodsTitle + (yzOrder.title + GetResourceString(74548));
                     goodsAmount += yzOrder.num;
                     discountFee += yzOrder.discount_fee;
                 }
@@ -373,16 +373,16 @@ namespace TradeSyncJobs
                 if (_ReTryCount > _ReTryLimit)
                 {
                     _ReTryCount = 0;
-                    InvokeLoginCallback(new ShopLoginEventArgs(Login, string.Format(GetResourceString44(86286), c.tid, ex.Message)));
+                    InvokeLoginCallback(new ShopLoginEventArgs(Login, string.Format(GetResourceString(86286), c.tid, ex.Message)));
                 }
                 else
                 {
                     Thread.Sleep(2000);
-                    InvokeLoginCallback(new ShopLoginEventArgs(Login, string.Format(GetResourceString44(86326), c.tid, _ReTryCount)));
+                    InvokeLoginCallback(new ShopLoginEventArgs(Login, string.Format(GetResourceString(86326), c.tid, _ReTryCount)));
                     SaveTrade(c);
                 }
                 // Runs for every failed attempt, including the ones that were retried.
-                logger.ErrorFormat(GetResourceString44(96216), c.tid ?? "", ex);
+                logger.ErrorFormat(GetResourceString(96216), c.tid ?? "", ex);
             }
         }
 
@@ -416,7 +416,7 @@ namespace TradeSyncJobs
             if (existing != null)
             {
                 // A line in this refund state is deleted if it exists and is never added.
-                if (!c.item_refund_state.Equals(GetResourceString44(105828)))
+                if (!c.item_refund_state.Equals(GetResourceString(105828)))
                 {
                     order.OrderId = existing.OrderId;
                     _orderBll.Update(order, transaction);
@@ -426,7 +426,7 @@ namespace TradeSyncJobs
                     _orderBll.Delete(existing.OrderId);
                 }
             }
-            else if (!c.item_refund_state.Equals(GetResourceString44(105828)))
+            else if (!c.item_refund_state.Equals(GetResourceString(105828)))
             {
                 _orderBll.Add(order, transaction);
             }
@@ -444,9 +444,9 @@ namespace TradeSyncJobs
             return stringBuilder.ToString();
         }
 
-        private static string GetResourceString44(int id)
+        private static string GetResourceString(int id)
         {
-            return (string)ResourceLookup.GetString2(id);
+            return ResourceLookup.GetString2(id);
         }
 
         private static long GetSellerId(object shop)
