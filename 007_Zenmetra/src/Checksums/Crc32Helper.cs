@@ -27,7 +27,7 @@ namespace Checksums
             ResetCrc(crc);
             // Text is hashed as UTF-8, so a non-ASCII character contributes several bytes: "é"
             // adds two. text must be a non-null string, or the cast or GetBytes throws.
-            UpdateCrc(crc, GetBytes7(GetUtf8Encoding(), text));
+            UpdateCrc(crc, GetBytes(GetUtf8Encoding(), text));
             // The checksum is unsigned 32-bit, 0 to 4294967295, and is returned widened to long so
             // it is never negative.
             long value = GetCrcValue(crc);
@@ -61,7 +61,7 @@ namespace Checksums
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        internal static object GetBytes7(object c, object d)
+        internal static object GetBytes(object c, object d)
         {
             return ((System.Text.Encoding)c).GetBytes((System.String)d);
         }

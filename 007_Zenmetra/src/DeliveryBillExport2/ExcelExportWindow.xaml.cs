@@ -349,7 +349,7 @@ namespace DeliveryBillExport2
                 // The sheet name is formatted from the shop type and ident. CreateSheet rejects a
                 // name already used in the workbook, so two shops with the same pair cannot share
                 // one export.
-                this.sheet = CreateSheet2(this.workbook, FormatHeaderText(GetResourceText(74754), GetShopType(shop), GetShopIdent(shop)));
+                this.sheet = CreateSheet(this.workbook, FormatHeaderText(GetResourceText(74754), GetShopType(shop), GetShopIdent(shop)));
 
                 // Print settings are applied to this.sheet, so this call must follow the sheet
                 // assignment above.
@@ -402,7 +402,7 @@ namespace DeliveryBillExport2
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void WriteTitleRow(int titleRow, int lastColumn, string title)
         {
-            this.currentCell = CreateCell3(CreateRow3(this.sheet, this.rowIndex), 0);
+            this.currentCell = CreateCell(CreateRow(this.sheet, this.rowIndex), 0);
 
             // CellRangeAddress takes the first row, last row, first column and last column, in that order.
             AddMergedRegion(this.sheet, new NPOI.SS.Util.CellRangeAddress(titleRow, titleRow, 0, lastColumn));
@@ -426,7 +426,7 @@ namespace DeliveryBillExport2
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void WriteMergedCell(NPOI.HSSF.UserModel.HSSFRow row, int column, int regionRow, int firstColumn, int lastColumn, string text, NPOI.HSSF.UserModel.HSSFCellStyle style)
         {
-            this.currentCell = CreateCell3(row, column);
+            this.currentCell = CreateCell(row, column);
 
             AddMergedRegion(this.sheet, new NPOI.SS.Util.CellRangeAddress(regionRow, regionRow, firstColumn, lastColumn));
 
@@ -445,7 +445,7 @@ namespace DeliveryBillExport2
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void WriteBillHeader(Zenmetra.DeliveryDataSet.DeliveryBillDataTable bills)
         {
-            this.currentRow = CreateRow3(this.sheet, this.rowIndex);
+            this.currentRow = CreateRow(this.sheet, this.rowIndex);
 
             this.WriteMergedCell((NPOI.HSSF.UserModel.HSSFRow)this.currentRow, 0, this.rowIndex, 0, 1, (string)GetDeliveryNo(GetBillAt(bills, 0)));
 
@@ -457,7 +457,7 @@ namespace DeliveryBillExport2
 
             this.rowIndex++;
 
-            this.currentRow = CreateRow3(this.sheet, this.rowIndex);
+            this.currentRow = CreateRow(this.sheet, this.rowIndex);
 
             this.WriteMergedCell((NPOI.HSSF.UserModel.HSSFRow)this.currentRow, 0, this.rowIndex, 0, 1, (string)GetBillShipName(GetBillAt(bills, 0)));
 
@@ -465,19 +465,19 @@ namespace DeliveryBillExport2
 
             this.rowIndex++;
 
-            this.currentRow = CreateRow3(this.sheet, this.rowIndex);
+            this.currentRow = CreateRow(this.sheet, this.rowIndex);
 
             this.WriteMergedCell((NPOI.HSSF.UserModel.HSSFRow)this.currentRow, 0, this.rowIndex, 0, 5, (string)GetBillShipAddress(GetBillAt(bills, 0)));
 
             this.rowIndex++;
 
-            this.currentRow = CreateRow3(this.sheet, this.rowIndex);
+            this.currentRow = CreateRow(this.sheet, this.rowIndex);
 
             this.WriteMergedCell((NPOI.HSSF.UserModel.HSSFRow)this.currentRow, 0, this.rowIndex, 0, 5, (string)GetSellerMemo(GetBillAt(bills, 0)));
 
             this.rowIndex++;
 
-            this.currentRow = CreateRow3(this.sheet, this.rowIndex);
+            this.currentRow = CreateRow(this.sheet, this.rowIndex);
 
             this.WriteMergedCell((NPOI.HSSF.UserModel.HSSFRow)this.currentRow, 0, this.rowIndex, 0, 5, (string)GetOrderNos(GetBillAt(bills, 0)));
 
@@ -503,11 +503,11 @@ namespace DeliveryBillExport2
 
             decimal totalPrice;
 
-            this.currentRow = CreateRow3(this.sheet, this.rowIndex);
+            this.currentRow = CreateRow(this.sheet, this.rowIndex);
 
             for (int column = 0; column < 6; column++)
             {
-                this.currentCell = CreateCell3(this.currentRow, column);
+                this.currentCell = CreateCell(this.currentRow, column);
 
                 switch (column)
                 {
@@ -517,11 +517,11 @@ namespace DeliveryBillExport2
                     case 1:
                         SetCellText(this.currentCell, GetResourceText(72452));
                         // Width is measured in 1/256 of a character, so 3840 gives 15 characters.
-                        SetColumnWidth3(this.sheet, 1, 3840);
+                        SetColumnWidth(this.sheet, 1, 3840);
                         break;
                     case 2:
                         SetCellText(this.currentCell, GetResourceText(74802));
-                        SetColumnWidth3(this.sheet, 2, 76800);
+                        SetColumnWidth(this.sheet, 2, 76800);
                         break;
                     case 3:
                         SetCellText(this.currentCell, GetResourceText(74280));
@@ -545,13 +545,13 @@ namespace DeliveryBillExport2
 
             for (int rowNumber = 0; rowNumber < GetRowCount(GetRows(items)); rowNumber++)
             {
-                this.currentRow = CreateRow3(this.sheet, this.rowIndex);
+                this.currentRow = CreateRow(this.sheet, this.rowIndex);
 
                 for (int column = 0; column < 6; column++)
                 {
                     text = string.Empty;
 
-                    this.currentCell = CreateCell3(this.currentRow, column);
+                    this.currentCell = CreateCell(this.currentRow, column);
 
                     switch (column)
                     {
@@ -599,7 +599,7 @@ namespace DeliveryBillExport2
 
             // Totals row: column 0 holds the label, column 3 the quantity sum of the rows above,
             // and column 5 the bill's merged TotalPrice. Columns 1, 2 and 4 get empty text.
-            this.currentRow = CreateRow3(this.sheet, this.rowIndex);
+            this.currentRow = CreateRow(this.sheet, this.rowIndex);
 
             for (int column = 0; column < 6; column++)
             {
@@ -607,7 +607,7 @@ namespace DeliveryBillExport2
                 // the right style set for column 3, so every cell of the totals row is bordered.
                 text = string.Empty;
 
-                this.currentCell = CreateCell3(this.currentRow, column);
+                this.currentCell = CreateCell(this.currentRow, column);
 
                 switch (column)
                 {
@@ -647,7 +647,7 @@ namespace DeliveryBillExport2
         {
             string summary = string.Empty;
 
-            this.currentRow = CreateRow3(this.sheet, this.rowIndex);
+            this.currentRow = CreateRow(this.sheet, this.rowIndex);
 
             // Labels and values alternate: label, item count, label, freight, label, discount,
             // label, total price. string.Concat treats a null element as empty.
@@ -677,7 +677,7 @@ namespace DeliveryBillExport2
 
             this.rowIndex++;
 
-            this.currentRow = CreateRow3(this.sheet, this.rowIndex);
+            this.currentRow = CreateRow(this.sheet, this.rowIndex);
 
             this.WriteMergedCell((NPOI.HSSF.UserModel.HSSFRow)this.currentRow, 0, this.rowIndex, 0, 1, (string)GetSellerName(GetBillAt(bills, 0)));
 
@@ -687,7 +687,7 @@ namespace DeliveryBillExport2
 
             this.rowIndex++;
 
-            this.currentRow = CreateRow3(this.sheet, this.rowIndex);
+            this.currentRow = CreateRow(this.sheet, this.rowIndex);
 
             this.WriteMergedCell((NPOI.HSSF.UserModel.HSSFRow)this.currentRow, 0, this.rowIndex, 0, 2, (string)GetBillShopName(GetBillAt(bills, 0)));
 
@@ -699,14 +699,14 @@ namespace DeliveryBillExport2
             // advances only when the row is written.
             if (!IsNullOrBlank(GetSellerAddress(GetBillAt(bills, 0))))
             {
-                this.currentRow = CreateRow3(this.sheet, this.rowIndex);
+                this.currentRow = CreateRow(this.sheet, this.rowIndex);
 
                 this.WriteMergedCell((NPOI.HSSF.UserModel.HSSFRow)this.currentRow, 0, this.rowIndex, 0, 5, (string)GetSellerAddress(GetBillAt(bills, 0)));
 
                 this.rowIndex++;
             }
 
-            this.currentRow = CreateRow3(this.sheet, this.rowIndex);
+            this.currentRow = CreateRow(this.sheet, this.rowIndex);
 
             this.WriteMergedCell((NPOI.HSSF.UserModel.HSSFRow)this.currentRow, 0, this.rowIndex, 0, 2, (string)GetCustomText1(GetBillAt(bills, 0)));
 
@@ -753,16 +753,16 @@ namespace DeliveryBillExport2
         [MethodImpl(MethodImplOptions.NoInlining)]
         private NPOI.HSSF.UserModel.HSSFCellStyle CreateTitleStyle()
         {
-            NPOI.HSSF.UserModel.HSSFCellStyle style = (NPOI.HSSF.UserModel.HSSFCellStyle)CreateCellStyle3(this.workbook);
+            NPOI.HSSF.UserModel.HSSFCellStyle style = (NPOI.HSSF.UserModel.HSSFCellStyle)CreateCellStyle(this.workbook);
 
             SetAlignment(style, NPOI.SS.UserModel.HorizontalAlignment.Center);
 
-            NPOI.HSSF.UserModel.HSSFFont font = (NPOI.HSSF.UserModel.HSSFFont)CreateFont3(this.workbook);
+            NPOI.HSSF.UserModel.HSSFFont font = (NPOI.HSSF.UserModel.HSSFFont)CreateFont(this.workbook);
 
             // Font height is in twentieths of a point, so 400 gives 20 pt.
             SetFontHeight(font, 400);
 
-            SetFont3(style, font);
+            SetFont(style, font);
 
             return style;
         }
@@ -775,7 +775,7 @@ namespace DeliveryBillExport2
         [MethodImpl(MethodImplOptions.NoInlining)]
         private NPOI.HSSF.UserModel.HSSFCellStyle CreateBorderedStyle(string alignment)
         {
-            NPOI.HSSF.UserModel.HSSFCellStyle style = (NPOI.HSSF.UserModel.HSSFCellStyle)CreateCellStyle3(this.workbook);
+            NPOI.HSSF.UserModel.HSSFCellStyle style = (NPOI.HSSF.UserModel.HSSFCellStyle)CreateCellStyle(this.workbook);
 
             SetBorderBottom(style, NPOI.SS.UserModel.BorderStyle.Thin);
 
@@ -1314,7 +1314,7 @@ namespace DeliveryBillExport2
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static object CreateSheet2(object c, object d)
+        internal static object CreateSheet(object c, object d)
         {
             return ((NPOI.HSSF.UserModel.HSSFWorkbook)c).CreateSheet((string)d);
         }
@@ -1350,13 +1350,13 @@ namespace DeliveryBillExport2
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static object CreateRow3(object c, int d)
+        internal static object CreateRow(object c, int d)
         {
             return ((NPOI.HSSF.UserModel.HSSFSheet)c).CreateRow(d);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static object CreateCell3(object c, int d)
+        internal static object CreateCell(object c, int d)
         {
             return ((NPOI.HSSF.UserModel.HSSFRow)c).CreateCell(d);
         }
@@ -1416,7 +1416,7 @@ namespace DeliveryBillExport2
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static void SetColumnWidth3(object c, int d, int e)
+        internal static void SetColumnWidth(object c, int d, int e)
         {
             ((NPOI.HSSF.UserModel.HSSFSheet)c).SetColumnWidth(d, e);
         }
@@ -1596,7 +1596,7 @@ namespace DeliveryBillExport2
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static object CreateCellStyle3(object c)
+        internal static object CreateCellStyle(object c)
         {
             return ((NPOI.HSSF.UserModel.HSSFWorkbook)c).CreateCellStyle();
         }
@@ -1608,7 +1608,7 @@ namespace DeliveryBillExport2
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static object CreateFont3(object c)
+        internal static object CreateFont(object c)
         {
             return ((NPOI.HSSF.UserModel.HSSFWorkbook)c).CreateFont();
         }
@@ -1620,7 +1620,7 @@ namespace DeliveryBillExport2
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static void SetFont3(object c, object d)
+        internal static void SetFont(object c, object d)
         {
             ((NPOI.HSSF.UserModel.HSSFCellStyle)c).SetFont((NPOI.HSSF.UserModel.HSSFFont)d);
         }

@@ -156,7 +156,7 @@ namespace DocumentFormatting
         /// </summary>
         internal static string ParseDate(object c)
         {
-            int d = ParseInt(Substring3(c, 2, 8));
+            int d = ParseInt(Substring(c, 2, 8));
             if (d > 0)
             {
                 d--;
@@ -165,8 +165,8 @@ namespace DocumentFormatting
             // Provisional string whose first 10 characters are the new prefix and serial. The
             // check digit must be computed over the new serial, not the old one, before it is
             // spliced in on the next line.
-            string g = (string)ConcatThreeStrings(Substring3(c, 0, 2), e, SubstringFrom(c, 10));
-            g = (string)ConcatFourStrings(Substring3(c, 0, 2), e, CheckDigitOf(g), SubstringFrom(c, 11));
+            string g = (string)ConcatThreeStrings(Substring(c, 0, 2), e, SubstringFrom(c, 10));
+            g = (string)ConcatFourStrings(Substring(c, 0, 2), e, CheckDigitOf(g), SubstringFrom(c, 11));
             string h = g;
             return h;
         }
@@ -176,14 +176,14 @@ namespace DocumentFormatting
         /// </summary>
         internal static string ParseAlternateDate(object c)
         {
-            int d = ParseInt(Substring3(c, 2, 8));
+            int d = ParseInt(Substring(c, 2, 8));
             if (d < 99999999)
             {
                 d++;
             }
             string e = (string)PadNumber(d, 8);
-            string g = (string)ConcatThreeStrings(Substring3(c, 0, 2), e, SubstringFrom(c, 10));
-            g = (string)ConcatFourStrings(Substring3(c, 0, 2), e, CheckDigitOf(g), SubstringFrom(c, 11));
+            string g = (string)ConcatThreeStrings(Substring(c, 0, 2), e, SubstringFrom(c, 10));
+            g = (string)ConcatFourStrings(Substring(c, 0, 2), e, CheckDigitOf(g), SubstringFrom(c, 11));
             string h = g;
             return h;
         }
@@ -192,14 +192,14 @@ namespace DocumentFormatting
             string h;
             if (d != 0)
             {
-                int e = ParseInt(Substring3(c, 2, 8));
+                int e = ParseInt(Substring(c, 2, 8));
                 e += d;
                 // Any step that leaves the 8-digit range yields "" instead of wrapping.
                 if ((e >= 0) && (e <= 99999999))
                 {
                     string f = (string)PadNumber(e, 8);
-                    string g = (string)ConcatThreeStrings(Substring3(c, 0, 2), f, SubstringFrom(c, 10));
-                    g = (string)ConcatFourStrings(Substring3(c, 0, 2), f, CheckDigitOf(g), SubstringFrom(c, 11));
+                    string g = (string)ConcatThreeStrings(Substring(c, 0, 2), f, SubstringFrom(c, 10));
+                    g = (string)ConcatFourStrings(Substring(c, 0, 2), f, CheckDigitOf(g), SubstringFrom(c, 11));
                     h = g;
                     return h;
                 }
@@ -283,7 +283,7 @@ namespace DocumentFormatting
             {
                 try
                 {
-                    long e = ParseLong(Substring3(c, 0, GetLength(c) - 1));
+                    long e = ParseLong(Substring(c, 0, GetLength(c) - 1));
                     e++;
                     int f = ParseInt(SubstringFrom(c, GetLength(c) - 1));
                     if (f < 6)
@@ -369,11 +369,11 @@ namespace DocumentFormatting
                 r = (string)c;
                 return r;
             }
-            long d = ConvertToLong(Substring3(c, 0, GetLength(c) - 1));
-            int e = ConvertToInt(Substring3(c, GetLength(c) - 2, 1));
-            int g = ConvertToInt(Substring3(c, GetLength(c) - 3, 2));
-            int i = ConvertToInt(Substring3(c, GetLength(c) - 4, 1));
-            int k = ConvertToInt(Substring3(c, GetLength(c) - 1, 1));
+            long d = ConvertToLong(Substring(c, 0, GetLength(c) - 1));
+            int e = ConvertToInt(Substring(c, GetLength(c) - 2, 1));
+            int g = ConvertToInt(Substring(c, GetLength(c) - 3, 2));
+            int i = ConvertToInt(Substring(c, GetLength(c) - 4, 1));
+            int k = ConvertToInt(Substring(c, GetLength(c) - 1, 1));
             int n = ((k - 1) < 0) ? 9 : (k - 1);
             // A carry out of a trailing 9 shifts the check digit by 4.
             if (e == 9)
@@ -464,12 +464,12 @@ namespace DocumentFormatting
                 else
                 {
                     string d = "";
-                    ulong k = ParseUnsigned(Substring3(c, 0, 11)) - 1ul;
+                    ulong k = ParseUnsigned(Substring(c, 0, 11)) - 1ul;
                     string e = (string)PadLeftWith(k.ToString(), 11, '0');
                     d = (string)ConcatStrings(d, e);
                     // The check digit of the previous code depends on the new body's last two
                     // digits, its third-from-last digit and the old check digit at position 11.
-                    d = (string)ConcatStrings(d, CalculateMod10(SubstringFrom(e, GetLength(e) - 2), Substring3(c, 11, 1), Substring3(e, GetLength(e) - 3, 1)));
+                    d = (string)ConcatStrings(d, CalculateMod10(SubstringFrom(e, GetLength(e) - 2), Substring(c, 11, 1), Substring(e, GetLength(e) - 3, 1)));
                     g = d;
                 }
             }
@@ -595,7 +595,7 @@ namespace DocumentFormatting
         {
             return Convert.ToInt32(c);
         }
-        internal static object Substring3(object c, int d, int e)
+        internal static object Substring(object c, int d, int e)
         {
             return ((string)c).Substring(d, e);
         }
