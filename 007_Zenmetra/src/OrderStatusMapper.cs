@@ -17,7 +17,7 @@ internal class OrderStatusMapper
 		string key = ((string)value).ToLower();
 		// The table is built on the first call and kept in a shared static field. Each number must
 		// match a case in the switch below.
-		if (StringIndexTables.LookupTable16 == null)
+		if (StringIndexTables.StatusTextIndex == null)
 		{
 			Dictionary<string, int> table = new Dictionary<string, int>(19);
 			table.Add(ResolveString(82338), 0);
@@ -39,10 +39,10 @@ internal class OrderStatusMapper
 			table.Add(ResolveString(82524), 16);
 			table.Add(ResolveString(82536), 17);
 			table.Add(ResolveString(82544), 18);
-			StringIndexTables.LookupTable16 = table;
+			StringIndexTables.StatusTextIndex = table;
 		}
 		int index;
-		if (!StringIndexTables.LookupTable16.TryGetValue(key, out index))
+		if (!StringIndexTables.StatusTextIndex.TryGetValue(key, out index))
 		{
 			return (string)value;
 		}
@@ -132,7 +132,7 @@ internal class OrderStatusMapper
 		string payStatus = trade.pay_status;
 		if (payStatus != null)
 		{
-			if (StringIndexTables.LookupTable17 == null)
+			if (StringIndexTables.PayStatusIndex == null)
 			{
 				Dictionary<string, int> table = new Dictionary<string, int>(7);
 				table.Add(ResolveString(82926), 0);
@@ -142,11 +142,11 @@ internal class OrderStatusMapper
 				table.Add(ResolveString(83016), 4);
 				table.Add(ResolveString(83042), 5);
 				table.Add(ResolveString(83064), 6);
-				StringIndexTables.LookupTable17 = table;
+				StringIndexTables.PayStatusIndex = table;
 			}
 			int index;
 			// These pay status keys are matched case-sensitively, unlike the status text table.
-			if (StringIndexTables.LookupTable17.TryGetValue(payStatus, out index))
+			if (StringIndexTables.PayStatusIndex.TryGetValue(payStatus, out index))
 			{
 				switch (index)
 				{

@@ -6,14 +6,14 @@ using System.Collections.Generic;
 /// </summary>
 internal static class StringIndexTables
 {
-    internal static Dictionary<string, int> LookupTable04;
-    internal static Dictionary<string, int> LookupTable10;
-    internal static Dictionary<string, int> LookupTable16;
-    internal static Dictionary<string, int> LookupTable17;
-    internal static Dictionary<string, int> LookupTable20;
-    internal static Dictionary<string, int> LookupTable21;
-    internal static Dictionary<string, int> LookupTable22;
-    internal static Dictionary<string, int> LookupTable29;
-    internal static Dictionary<string, int> LookupTable36;
-    internal static Dictionary<string, int> LookupTable46;
+    internal static Dictionary<string, int> KdTypeIndex;
+    internal static Dictionary<string, int> LabelIndex;
+    internal static Dictionary<string, int> StatusTextIndex;
+    internal static Dictionary<string, int> PayStatusIndex;
+    internal static Dictionary<string, int> RefundReasonIndex;
+    internal static Dictionary<string, int> CodTradeStatusIndex;
+    internal static Dictionary<string, int> TradeStatusIndex;
+    internal static Dictionary<string, int> StatusNameIndex;
+    internal static Dictionary<string, int> DlyCorpIndex;
+    internal static Dictionary<string, int> ItemTitleIndex;
 }

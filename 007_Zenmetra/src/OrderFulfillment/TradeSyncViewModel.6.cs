@@ -29,7 +29,7 @@ namespace OrderFulfillment
             // every instance. Each text must appear only once, because Dictionary.Add throws
             // ArgumentException on a duplicate key, so two ids that resolve to the same text would
             // fail here.
-            if (StringIndexTables.LookupTable46 == null)
+            if (StringIndexTables.ItemTitleIndex == null)
             {
                 // The capacity of 35 matches the entries below, indexed 0 to 34. A new entry needs
                 // the next index and a matching case in the switch.
@@ -69,12 +69,12 @@ namespace OrderFulfillment
                 table.Add((string)GetResourceString(23728), 32);
                 table.Add((string)GetResourceString(23746), 33);
                 table.Add((string)GetResourceString(80894), 34);
-                StringIndexTables.LookupTable46 = table;
+                StringIndexTables.ItemTitleIndex = table;
             }
             int index;
             // Titles not in the table, including an empty one that isn't a key, come back
             // unchanged.
-            if (!StringIndexTables.LookupTable46.TryGetValue(name, out index))
+            if (!StringIndexTables.ItemTitleIndex.TryGetValue(name, out index))
             {
                 return result;
             }

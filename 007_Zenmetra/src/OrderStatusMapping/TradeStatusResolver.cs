@@ -23,7 +23,7 @@ namespace OrderStatusMapping
             // The table is built on first use and kept in a static field, so later calls only do
             // the lookup. Dictionary.Add throws on a duplicate key, so the nine resource strings
             // must stay distinct.
-            if (StringIndexTables.LookupTable29 == null)
+            if (StringIndexTables.StatusNameIndex == null)
             {
                 Dictionary<string, int> table = new Dictionary<string, int>(9);
                 table.Add(((string)(TradeStatusResolver.GetString(111160))), 0);
@@ -35,12 +35,12 @@ namespace OrderStatusMapping
                 table.Add(((string)(TradeStatusResolver.GetString(174362))), 6);
                 table.Add(((string)(TradeStatusResolver.GetString(174260))), 7);
                 table.Add(((string)(TradeStatusResolver.GetString(174292))), 8);
-                StringIndexTables.LookupTable29 = table;
+                StringIndexTables.StatusNameIndex = table;
             }
             int index;
             // The match is exact and case-sensitive, unlike MapTradeStatus, which upper-cases
             // first. An unknown code returns the empty name.
-            if (!StringIndexTables.LookupTable29.TryGetValue(key, out index))
+            if (!StringIndexTables.StatusNameIndex.TryGetValue(key, out index))
             {
                 return name;
             }

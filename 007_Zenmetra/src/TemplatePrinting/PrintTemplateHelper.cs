@@ -124,10 +124,10 @@ namespace TemplatePrinting
             }
 
             // The code-to-index table is built on the first call with a usable code and cached in
-            // StringIndexTables.LookupTable04. Later calls reuse it, so edits to it take effect
+            // StringIndexTables.KdTypeIndex. Later calls reuse it, so edits to it take effect
             // only in a new process. Keys must be distinct, since a duplicate makes the
             // initializer throw ArgumentException.
-            if (StringIndexTables.LookupTable04 == null)
+            if (StringIndexTables.KdTypeIndex == null)
             {
                 // The capacity of 34 matches the 34 entries, which carry indices 0 to 33. Each
                 // index needs a matching case in the switch below, or its code gets an empty name.
@@ -168,12 +168,12 @@ namespace TemplatePrinting
                     {Resources2.ResourceLookup.GetString2(23746), 32},
                     {Resources2.ResourceLookup.GetString2(23764), 33}
                 };
-                StringIndexTables.LookupTable04 = kdTypes;
+                StringIndexTables.KdTypeIndex = kdTypes;
             }
             int kdtype;
             // Codes not in the table give an empty name. The default string comparer makes the
             // match case-sensitive.
-            if (!StringIndexTables.LookupTable04.TryGetValue((string)code, out kdtype))
+            if (!StringIndexTables.KdTypeIndex.TryGetValue((string)code, out kdtype))
             {
                 return templateName;
             }

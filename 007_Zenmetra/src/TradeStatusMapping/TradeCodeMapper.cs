@@ -17,7 +17,7 @@ namespace TradeStatusMapping
 			string reason = ((string)c).ToLower();
 			// The table is built on the first call and kept in a static field, so later calls
 			// reuse it.
-			if (StringIndexTables.LookupTable20 == null)
+			if (StringIndexTables.RefundReasonIndex == null)
 			{
 				Dictionary<string, int> table = new Dictionary<string, int>(10);
 				table.Add((string)LookupString(105854), 0);
@@ -30,12 +30,12 @@ namespace TradeStatusMapping
 				table.Add((string)LookupString(105964), 7);
 				table.Add((string)LookupString(105976), 8);
 				table.Add((string)LookupString(105992), 9);
-				StringIndexTables.LookupTable20 = table;
+				StringIndexTables.RefundReasonIndex = table;
 			}
 			int index;
 			// An unknown reason code is returned as given, in its original case, rather than
 			// mapped to a default text.
-			if (!StringIndexTables.LookupTable20.TryGetValue(reason, out index))
+			if (!StringIndexTables.RefundReasonIndex.TryGetValue(reason, out index))
 			{
 				return (string)c;
 			}
@@ -95,7 +95,7 @@ namespace TradeStatusMapping
 			// the third code also means waiting to send.
 			if (trade.pay_type.Equals((string)LookupString(106178)))
 			{
-				if (StringIndexTables.LookupTable21 == null)
+				if (StringIndexTables.CodTradeStatusIndex == null)
 				{
 					Dictionary<string, int> codTable = new Dictionary<string, int>(6);
 					codTable.Add((string)LookupString(103214), 0);
@@ -104,9 +104,9 @@ namespace TradeStatusMapping
 					codTable.Add((string)LookupString(82842), 3);
 					codTable.Add((string)LookupString(103162), 4);
 					codTable.Add((string)LookupString(106236), 5);
-					StringIndexTables.LookupTable21 = codTable;
+					StringIndexTables.CodTradeStatusIndex = codTable;
 				}
-				if (!StringIndexTables.LookupTable21.TryGetValue(status, out index))
+				if (!StringIndexTables.CodTradeStatusIndex.TryGetValue(status, out index))
 				{
 					return TradeStatus.None;
 				}
@@ -125,7 +125,7 @@ namespace TradeStatusMapping
 				}
 				return TradeStatus.None;
 			}
-			if (StringIndexTables.LookupTable22 == null)
+			if (StringIndexTables.TradeStatusIndex == null)
 			{
 				Dictionary<string, int> table = new Dictionary<string, int>(6);
 				table.Add((string)LookupString(103214), 0);
@@ -136,9 +136,9 @@ namespace TradeStatusMapping
 				// switch must follow its own table's indices.
 				table.Add((string)LookupString(106236), 4);
 				table.Add((string)LookupString(103162), 5);
-				StringIndexTables.LookupTable22 = table;
+				StringIndexTables.TradeStatusIndex = table;
 			}
-			if (!StringIndexTables.LookupTable22.TryGetValue(status, out index))
+			if (!StringIndexTables.TradeStatusIndex.TryGetValue(status, out index))
 			{
 				return TradeStatus.None;
 			}

@@ -155,7 +155,7 @@ namespace App.Reporting
 				return text;
 			}
 			// The table is built once on first use and then reused by all later calls.
-			if (StringIndexTables.LookupTable10 == null)
+			if (StringIndexTables.LabelIndex == null)
 			{
 				// Capacity 30 matches the number of keys added. Add throws if two keys resolve to
 				// the same string.
@@ -190,9 +190,9 @@ namespace App.Reporting
 				table.Add((string)ResolveString(64330), 27);
 				table.Add((string)ResolveString(30850), 28);
 				table.Add((string)ResolveString(64338), 29);
-				StringIndexTables.LookupTable10 = table;
+				StringIndexTables.LabelIndex = table;
 			}
-			if (!StringIndexTables.LookupTable10.TryGetValue(label, out index))
+			if (!StringIndexTables.LabelIndex.TryGetValue(label, out index))
 			{
 				return text;
 			}

@@ -144,9 +144,9 @@ namespace Zenmetra.Utilities.Lookup
             {
                 string _key = (string)shipExpressName;
                 // The name-to-index table is built on the first call and kept in
-                // StringIndexTables.LookupTable36 for later calls. If anything else has already
+                // StringIndexTables.DlyCorpIndex for later calls. If anything else has already
                 // set that field, its contents are used as they stand.
-                if (StringIndexTables.LookupTable36 == null)
+                if (StringIndexTables.DlyCorpIndex == null)
                 {
                     #region //快递公司
                     // The capacity of 34 matches the number of entries added below. Add throws
@@ -186,13 +186,13 @@ namespace Zenmetra.Utilities.Lookup
                     logisticsCorpsMap.Add(LookupString(184374), 31);
                     logisticsCorpsMap.Add(LookupString(184400), 32);
                     logisticsCorpsMap.Add(LookupString(184428), 33);
-                    StringIndexTables.LookupTable36 = logisticsCorpsMap;
+                    StringIndexTables.DlyCorpIndex = logisticsCorpsMap;
                     #endregion
                 }
                 int num;
                 // The dictionary uses the default case-sensitive comparer, so a name differing
                 // only in letter case counts as unknown.
-                if (StringIndexTables.LookupTable36.TryGetValue(_key, out num))
+                if (StringIndexTables.DlyCorpIndex.TryGetValue(_key, out num))
                 {
                     // Every index added above (0 to 33) needs a matching case here. Adding a
                     // carrier means extending both lists with the same number.
