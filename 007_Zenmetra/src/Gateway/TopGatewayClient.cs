@@ -44,16 +44,14 @@ namespace Gateway
             (client as Top.Api.DefaultTopClient).SetDisableTrace(true);
         }
 
-        internal T Execute3<T>(ITopRequest<T> request, TopUseLogParams topUseLogParams) where T : TopResponse
+        internal T Execute<T>(ITopRequest<T> request, TopUseLogParams topUseLogParams) where T : TopResponse
         {
-            T rep = ExecuteSynchronized(request, null, DateTime.Now, topUseLogParams);
-            return rep;
+            return ExecuteSynchronized(request, null, DateTime.Now, topUseLogParams);
         }
 
         internal T ExecuteWithSession<T>(ITopRequest<T> request,string session, TopUseLogParams topUseLogParams) where T : TopResponse
         {
-            T rep = ExecuteSynchronized(request, session, DateTime.Now, topUseLogParams);
-            return rep;
+            return ExecuteSynchronized(request, session, DateTime.Now, topUseLogParams);
         }
 
         internal T ExecuteSynchronized<T>(ITopRequest<T> request, string session,DateTime timestamp, TopUseLogParams topUseLogParams) where T : TopResponse

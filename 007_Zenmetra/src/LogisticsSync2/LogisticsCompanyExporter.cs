@@ -44,7 +44,7 @@ namespace LogisticsSync2
 			SetFields(request, GetLocalizedText(186382));
 			request.IsRecommended = true;
 			SetOrderMode(request, GetLocalizedText(95728));
-			LogisticsCompaniesGetResponse response = ((TopGatewayClient)GetApiClient()).Execute3<LogisticsCompaniesGetResponse>(request, null);
+			LogisticsCompaniesGetResponse response = ((TopGatewayClient)GetApiClient()).Execute<LogisticsCompaniesGetResponse>(request, null);
 			if (!IsResponseError(response))
 			{
 				WriteNewCompanies(writer, companies, response.LogisticsCompanies);
@@ -55,7 +55,7 @@ namespace LogisticsSync2
 			SetFields(request, GetLocalizedText(186382));
 			request.IsRecommended = true;
 			SetOrderMode(request, GetLocalizedText(186728));
-			response = ((TopGatewayClient)GetApiClient()).Execute3<LogisticsCompaniesGetResponse>(request, null);
+			response = ((TopGatewayClient)GetApiClient()).Execute<LogisticsCompaniesGetResponse>(request, null);
 			if (!IsResponseError(response))
 			{
 				WriteNewCompanies(writer, companies, response.LogisticsCompanies);
@@ -66,7 +66,7 @@ namespace LogisticsSync2
 			SetFields(request, GetLocalizedText(186382));
 			request.IsRecommended = true;
 			SetOrderMode(request, GetLocalizedText(186784));
-			response = ((TopGatewayClient)GetApiClient()).Execute3<LogisticsCompaniesGetResponse>(request, null);
+			response = ((TopGatewayClient)GetApiClient()).Execute<LogisticsCompaniesGetResponse>(request, null);
 			if (!IsResponseError(response))
 			{
 				WriteNewCompanies(writer, companies, response.LogisticsCompanies);
@@ -76,7 +76,7 @@ namespace LogisticsSync2
 			WriteLineToWriter(writer, GetLocalizedText(186800));
 			SetFields(request, GetLocalizedText(186382));
 			request.IsRecommended = false;
-			response = ((TopGatewayClient)GetApiClient()).Execute3<LogisticsCompaniesGetResponse>(request, null);
+			response = ((TopGatewayClient)GetApiClient()).Execute<LogisticsCompaniesGetResponse>(request, null);
 			if (!IsResponseError(response))
 			{
 				WriteNewCompanies(writer, companies, response.LogisticsCompanies);
@@ -85,7 +85,7 @@ namespace LogisticsSync2
 
 			WriteLineToWriter(writer, GetLocalizedText(186818));
 			SetFields(request, GetLocalizedText(186382));
-			response = ((TopGatewayClient)GetApiClient()).Execute3<LogisticsCompaniesGetResponse>(request, null);
+			response = ((TopGatewayClient)GetApiClient()).Execute<LogisticsCompaniesGetResponse>(request, null);
 			if (!IsResponseError(response))
 			{
 				WriteNewCompanies(writer, companies, response.LogisticsCompanies);

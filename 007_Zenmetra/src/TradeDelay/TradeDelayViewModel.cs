@@ -266,7 +266,7 @@ namespace TradeDelay
                 TopLogParams.UserID = ((LoginInfo)this.loginInfo).SubTaobaoUserNick;
                 TopLogParams.UserIP = Clock.SyncSession.FetchResponseBody();
                 TopLogParams.Ati = TradeSync4.TradeSyncService.GetSessionKey();
-                TradeReceivetimeDelayResponse response = AppState.ShopSyncService.SharedStore.Execute3<TradeReceivetimeDelayResponse>(req, TopLogParams);
+                TradeReceivetimeDelayResponse response = AppState.ShopSyncService.SharedStore.Execute<TradeReceivetimeDelayResponse>(req, TopLogParams);
 
                 // The service reports rejected calls through IsError rather than by throwing. Both
                 // paths log the order and return false, and the loop moves on.

@@ -117,7 +117,7 @@ namespace TradeManagement {
                 TradeSync5.DeliveryFormFilter.SetLogUserId(logParams, TradeSync5.DeliveryFormFilter.GetSubTaobaoUserNick(shop));
                 TradeSync5.DeliveryFormFilter.SetLogUserIp(logParams, TradeSync5.DeliveryFormFilter.ResolveDefaultValue());
                 TradeSync5.DeliveryFormFilter.SetLogAti(logParams, TradeSync5.DeliveryFormFilter.GetSharedInstance());
-                Top.Api.Response.LogisticsPartnersGetResponse response = ((Gateway.TopGatewayClient)TradeSync5.DeliveryFormFilter.GetDefaultProvider()).Execute3<Top.Api.Response.LogisticsPartnersGetResponse>(request, logParams);
+                Top.Api.Response.LogisticsPartnersGetResponse response = ((Gateway.TopGatewayClient)TradeSync5.DeliveryFormFilter.GetDefaultProvider()).Execute<Top.Api.Response.LogisticsPartnersGetResponse>(request, logParams);
                 // On a service error nothing is cached and the trade stays unmarked.
                 if (IsResponseError(response)) {
                     LogError(logger, ConcatStrings(new string[] { (string)GetResourceText(269008), (string)GetResponseErrCode(response), (string)GetResponseErrMsg(response), (string)GetResponseSubErrCode(response), (string)GetResponseSubErrMsg(response) }));

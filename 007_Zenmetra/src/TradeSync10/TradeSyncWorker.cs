@@ -70,7 +70,7 @@ namespace TradeSync10
             }
         }
 
-        internal void Start2()
+        internal void Start()
         {
             if (threadRun)
                 return;
@@ -86,7 +86,7 @@ namespace TradeSync10
             // wait.
             Thread.Sleep(TimeSpan.FromMinutes(5));
 
-            // threadRun is set only after this check, so Start2 can start a new loop after the
+            // threadRun is set only after this check, so Start can start a new loop after the
             // loop ends here.
             if (GetCurrentLogin() == null || !GetCurrentLogin().IsOnline)//用户退出或离线时结束线程
             {

@@ -111,7 +111,7 @@ namespace Zenmetra.Services
         public static void StartupCheckTrade(Zenmetra.ViewModels.LoginInfo loginInfo)
         {
             var taobaoMessageValidate = new TradeSync10.TradeSyncWorker(loginInfo);
-            taobaoMessageValidate.Start2();
+            taobaoMessageValidate.Start();
 
             var pddMessageService = new RefundSyncService(loginInfo);
             pddMessageService.StartBackgroundSync();
@@ -274,7 +274,7 @@ namespace Zenmetra.Services
                 Top.Api.Request.ShopGetRequest request = new ShopGetRequest();
                 request.Fields = "sid,cid,title,pic_path,created";
                 request.Nick = ShopIdent;
-                shop = ShopSyncService.SharedStore.Execute3<Top.Api.Response.ShopGetResponse>(request, null);
+                shop = ShopSyncService.SharedStore.Execute<Top.Api.Response.ShopGetResponse>(request, null);
                 if (shop != null)
                 {
                     if (!shop.IsError)

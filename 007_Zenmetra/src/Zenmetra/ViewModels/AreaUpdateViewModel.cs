@@ -263,7 +263,7 @@ namespace Zenmetra.ViewModels
                 topUseLog.UserID = userinfo.SubTaobaoUserNick;
                 topUseLog.UserIP = SyncSession.FetchResponseBody();
                 topUseLog.Ati = TradeSyncService.GetSessionKey();
-                var response = ShopSyncService.SharedStore.Execute3<AreasGetResponse>(request, topUseLog);
+                var response = ShopSyncService.SharedStore.Execute<AreasGetResponse>(request, topUseLog);
 
                 if (response.IsError)
                 {

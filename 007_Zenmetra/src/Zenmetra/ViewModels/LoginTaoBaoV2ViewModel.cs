@@ -307,7 +307,7 @@ namespace Zenmetra.ViewModels {
                             long cid = shop.Cid;
                             ShopcatsListGetRequest catsRequest = new ShopcatsListGetRequest();
                             catsRequest.Fields = "cid,name";
-                            ShopcatsListGetResponse catsResponse = ((TopGatewayClient)ShopSyncService.SharedStore).Execute3<ShopcatsListGetResponse>(catsRequest, logParams);
+                            ShopcatsListGetResponse catsResponse = ((TopGatewayClient)ShopSyncService.SharedStore).Execute<ShopcatsListGetResponse>(catsRequest, logParams);
                             if (!catsResponse.IsError) {
                                 // The shop's Cid is matched against the category list and the
                                 // first match wins.
@@ -383,7 +383,7 @@ namespace Zenmetra.ViewModels {
                     long cid = shop.Cid;
                     ShopcatsListGetRequest catsRequest = new ShopcatsListGetRequest();
                     catsRequest.Fields = "cid,name";
-                    ShopcatsListGetResponse catsResponse = ((TopGatewayClient)ShopSyncService.SharedStore).Execute3<ShopcatsListGetResponse>(catsRequest, logParams);
+                    ShopcatsListGetResponse catsResponse = ((TopGatewayClient)ShopSyncService.SharedStore).Execute<ShopcatsListGetResponse>(catsRequest, logParams);
                     if (!catsResponse.IsError) {
                         foreach (ShopCat cat in catsResponse.ShopCats) {
                             if (cat.Cid == cid) {
