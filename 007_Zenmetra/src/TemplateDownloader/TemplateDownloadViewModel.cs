@@ -152,14 +152,14 @@ namespace TemplateDownloader
                         // The s0- prefix is stripped before the lookup. An existing record opens
                         // the dialog in edit mode, prefilled with its carrier, printer and
                         // keyword.
-                        UserDlyFormsInfo udfInfo1 = udf.GetUserKDFormInfo(fileName);
+                        UserDlyFormsInfo formInfo = udf.GetUserKDFormInfo(fileName);
                         string formFileName = "";
                         SaveDlyTemplate saveDlyTemplate = null;
-                        if (udfInfo1 != null)
+                        if (formInfo != null)
                         {
-                            saveDlyTemplate = new SaveDlyTemplate(ActionType.Edit, udfInfo1.DlyCorpId.ToString(), fileName);
-                            saveDlyTemplate.ViewModel.InputMatchKeyword = udfInfo1.MatchKeyword;
-                            saveDlyTemplate.ViewModel.PrintersSelectedItem = udfInfo1.PrinterName;
+                            saveDlyTemplate = new SaveDlyTemplate(ActionType.Edit, formInfo.DlyCorpId.ToString(), fileName);
+                            saveDlyTemplate.ViewModel.InputMatchKeyword = formInfo.MatchKeyword;
+                            saveDlyTemplate.ViewModel.PrintersSelectedItem = formInfo.PrinterName;
                         }
                         else
                         {
@@ -197,53 +197,53 @@ namespace TemplateDownloader
                         {
                             continue;
                         }
-                        XmlDocument doc1 = new XmlDocument();
+                        XmlDocument tmpDoc = new XmlDocument();
                         // Without a resolver, the template loads without fetching external DTDs or
                         // entities.
-                        doc1.XmlResolver = null;
-                        doc1.Load(tmpNamePath);
-                        XmlAttributeCollection attr = doc1.DocumentElement.Attributes;
+                        tmpDoc.XmlResolver = null;
+                        tmpDoc.Load(tmpNamePath);
+                        XmlAttributeCollection attr = tmpDoc.DocumentElement.Attributes;
                         // When the root has no ApiFromMid attribute, 0 is passed as the fallback
                         // and stored as MdType.
-                        int ApiFromMid = XmlHelper.GetInt((XmlNode)attr[(string)"ApiFromMid"], 0);
+                        int ApiFromMid = XmlHelper.GetInt(attr["ApiFromMid"], 0);
                         fileName = saveDlyTemplate.ViewModel.InputTemplateName;
                         bool isNew = false;
                         // Looked up again under the name the user confirmed, since it may differ
                         // from the file name. A match updates that record, and no match inserts a
                         // new one.
-                        udfInfo1 = udf.GetUserKDFormInfo(fileName);
-                        if (udfInfo1 == null)
+                        formInfo = udf.GetUserKDFormInfo(fileName);
+                        if (formInfo == null)
                         {
                             isNew = true;
-                            udfInfo1 = new UserDlyFormsInfo();
+                            formInfo = new UserDlyFormsInfo();
                         }
-                        udfInfo1.FormName = fileName;
-                        udfInfo1.DlyCorpId = Convert.ToInt32(saveDlyTemplate.ViewModel.DlyCorpBinding.InputDlyCorpId);
-                        udfInfo1.PrinterName = saveDlyTemplate.ViewModel.PrintersSelectedItem;
-                        udfInfo1.MatchKeyword = saveDlyTemplate.ViewModel.InputMatchKeyword;
-                        udfInfo1.DeleteStatus = 0;
-                        udfInfo1.MdType = ApiFromMid;
+                        formInfo.FormName = fileName;
+                        formInfo.DlyCorpId = Convert.ToInt32(saveDlyTemplate.ViewModel.DlyCorpBinding.InputDlyCorpId);
+                        formInfo.PrinterName = saveDlyTemplate.ViewModel.PrintersSelectedItem;
+                        formInfo.MatchKeyword = saveDlyTemplate.ViewModel.InputMatchKeyword;
+                        formInfo.DeleteStatus = 0;
+                        formInfo.MdType = ApiFromMid;
                         if (isNew)
                         {
-                            udf.Insert(udfInfo1);
+                            udf.Insert(formInfo);
                         }
                         else
                         {
-                            udf.Update(udfInfo1);
+                            udf.Update(formInfo);
                         }
                         // The saved file is named after the form name, so the record and its XML
                         // file share a name.
-                        formFileName = udfInfo1.FormName + Resources2.ResourceLookup.GetString2(42100);
-                        string fileName12 = Path.Combine(templateFilePath, formFileName);
-                        File.Copy(tmpNamePath, fileName12, true);
+                        formFileName = formInfo.FormName + Resources2.ResourceLookup.GetString2(42100);
+                        string templateFile = Path.Combine(templateFilePath, formFileName);
+                        File.Copy(tmpNamePath, templateFile, true);
 
                         XmlDocument doc = new XmlDocument();
                         doc.XmlResolver = null;
-                        if (!File.Exists(fileName12))
+                        if (!File.Exists(templateFile))
                         {
                             continue;
                         }
-                        doc.Load(fileName12);
+                        doc.Load(templateFile);
                         // The company name is rewritten only when the attribute exists and is
                         // non-empty. Otherwise the copied file is kept unchanged.
                         XmlNode companyNode = doc.DocumentElement.Attributes.GetNamedItem("LogisticsCompanyName");
@@ -252,7 +252,7 @@ namespace TemplateDownloader
                             continue;
                         }
                         companyNode.InnerText = saveDlyTemplate.ViewModel.DlyCorpBinding.DlyCorpSelectedItem.Name;
-                        doc.Save(fileName12);
+                        doc.Save(templateFile);
                     }
                 }
                 if (Directory.Exists(tempPath))

@@ -131,138 +131,138 @@ namespace TradeExport
 
         public bool checkBN
         {
-            get { return this.checkBN1; }
+            get { return this._checkBN; }
             set
             {
-                if (checkBN1 != value)
+                if (_checkBN != value)
                 {
-                    this.checkBN1 = value;
+                    this._checkBN = value;
                     RaisePropertyChanged("checkBN");
                 }
             }
         }
 
-        private bool checkBN1;
+        private bool _checkBN;
 
         public bool checkPos
         {
-            get { return this.checkPos1; }
+            get { return this._checkPos; }
             set
             {
-                if (checkPos1 != value)
+                if (_checkPos != value)
                 {
-                    this.checkPos1 = value;
+                    this._checkPos = value;
                     RaisePropertyChanged("checkPos");
                 }
             }
         }
 
-        private bool checkPos1;
+        private bool _checkPos;
 
         public bool checkName
         {
-            get { return this.checkName1; }
+            get { return this._checkName; }
             set
             {
-                if (checkName1 != value)
+                if (_checkName != value)
                 {
-                    this.checkName1 = value;
+                    this._checkName = value;
                     RaisePropertyChanged("checkName");
                 }
             }
         }
 
-        private bool checkName1;
+        private bool _checkName;
 
         public bool checkAllCount
         {
-            get { return this.checkAllCount1; }
+            get { return this._checkAllCount; }
             set
             {
-                if (checkAllCount1 != value)
+                if (_checkAllCount != value)
                 {
-                    this.checkAllCount1 = value;
+                    this._checkAllCount = value;
                     RaisePropertyChanged("checkAllCount");
                 }
             }
         }
 
-        private bool checkAllCount1;
+        private bool _checkAllCount;
 
         public bool checkAtt
         {
-            get { return this.checkAtt1; }
+            get { return this._checkAtt; }
             set
             {
-                if (checkAtt1 != value)
+                if (_checkAtt != value)
                 {
-                    this.checkAtt1 = value;
+                    this._checkAtt = value;
                     RaisePropertyChanged("checkAtt");
                 }
             }
         }
 
-        private bool checkAtt1;
+        private bool _checkAtt;
 
         public bool checkCount
         {
-            get { return this.checkCount1; }
+            get { return this._checkCount; }
             set
             {
-                if (checkCount1 != value)
+                if (_checkCount != value)
                 {
-                    this.checkCount1 = value;
+                    this._checkCount = value;
                     RaisePropertyChanged("checkCount");
                 }
             }
         }
 
-        private bool checkCount1;
+        private bool _checkCount;
 
         public bool checkBox
         {
-            get { return this.checkBox1; }
+            get { return this._checkBox; }
             set
             {
-                if (checkBox1 != value)
+                if (_checkBox != value)
                 {
-                    this.checkBox1 = value;
+                    this._checkBox = value;
                     RaisePropertyChanged("checkBox");
                 }
             }
         }
 
-        private bool checkBox1;
+        private bool _checkBox;
 
         public bool chkSellerMemo
         {
-            get { return this.chkSellerMemo1; }
+            get { return this._chkSellerMemo; }
             set
             {
-                if (chkSellerMemo1 != value)
+                if (_chkSellerMemo != value)
                 {
-                    this.chkSellerMemo1 = value;
+                    this._chkSellerMemo = value;
                     RaisePropertyChanged("chkSellerMemo");
                 }
             }
         }
 
-        private bool chkSellerMemo1;
+        private bool _chkSellerMemo;
 
         public bool checkMessage
         {
-            get { return this.checkMessage1; }
+            get { return this._checkMessage; }
             set
             {
-                if (checkMessage1 != value)
+                if (_checkMessage != value)
                 {
-                    this.checkMessage1 = value;
+                    this._checkMessage = value;
                     RaisePropertyChanged("checkMessage");
                 }
             }
         }
 
-        private bool checkMessage1;
+        private bool _checkMessage;
 
         public bool ExportIsEnabled
         {

@@ -39,7 +39,7 @@ namespace TradeOrderViews
         /// <summary>
         /// 窗体的标题
         /// </summary>
-        object Title004;
+        object windowTitle;
 
         /// <summary>
         /// 交易单列表
@@ -146,11 +146,11 @@ namespace TradeOrderViews
         /// </summary>
         public TradeOrderViewModel(List<TradeInfo> trades)
         {
-            Title004 = "联单合拼方式";
+            windowTitle = "联单合拼方式";
             PlatformTrades = null;
 
-            // The cast holds because Title004 is set to a string just above.
-            Title = (string)Title004;
+            // The cast holds because windowTitle is set to a string just above.
+            Title = (string)windowTitle;
 
             Trades = trades;
 
@@ -178,7 +178,7 @@ namespace TradeOrderViews
         protected override void SaveCommandExecute(Window window)
         {
             // Save reports success with the dialog title as caption.
-            Dialogs.MessageBoxHelper.ShowMessage(Title004, "操作成功", MessageBoxButton.OK, MessageBoxImage.Asterisk);
+            Dialogs.MessageBoxHelper.ShowMessage(windowTitle, "操作成功", MessageBoxButton.OK, MessageBoxImage.Asterisk);
         }
     }
 

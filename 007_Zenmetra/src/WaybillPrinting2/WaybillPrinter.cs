@@ -473,7 +473,7 @@ namespace WaybillPrinting2 {
 				CainiaoWaybillIiGetRequest.PackageInfoDtoDomain package = new CainiaoWaybillIiGetRequest.PackageInfoDtoDomain();
 				List<OrderInfo> lstOrder = orderBll.GetModelList(string.Format(ResourceLookup.GetString2(87142), tradeNoText.Substring(1)));
 				List<CainiaoWaybillIiGetRequest.ItemDomain> lstItems = new List<CainiaoWaybillIiGetRequest.ItemDomain>();
-				int itemFlag1 = 1;
+				int itemFlag = 1;
 				foreach (var o in lstOrder) {
 					var tempGoodsName = TextHelpers.TruncateText(o.ItemName, 40, true);
 					var tempGoodsCount = o.DealCount;
@@ -482,12 +482,12 @@ namespace WaybillPrinting2 {
 						curItem.Count += tempGoodsCount;
 						continue;
 					}
-					if (itemFlag1 > 8) {
+					if (itemFlag > 8) {
 						break;
 					}
 					var item = new CainiaoWaybillIiGetRequest.ItemDomain { Name = tempGoodsName, Count = tempGoodsCount };
 					lstItems.Add(item);
-					itemFlag1++;
+					itemFlag++;
 				}
 				package.Items = lstItems;
 				tradeOrderInfoDtosObj.PackageInfo = package;
@@ -835,7 +835,7 @@ namespace WaybillPrinting2 {
 					tradeNoText += ResourceLookup.GetString2(20680) + item.TradeId;
 				}
 				List<OrderInfo> lstOrder = orderBll.GetModelList(string.Format(ResourceLookup.GetString2(87142), tradeNoText.Substring(1)));
-				int itemFlag1 = 1;
+				int itemFlag = 1;
 				foreach (var o in lstOrder) {
 					var tempGoodsName = TextHelpers.TruncateText(o.ItemName, 40, true);
 					var tempGoodsCount = o.DealCount;
@@ -844,12 +844,12 @@ namespace WaybillPrinting2 {
 						curItem.Count += tempGoodsCount;
 						continue;
 					}
-					if (itemFlag1 > 8) {
+					if (itemFlag > 8) {
 						break;
 					}
 					var item = new CainiaoWaybillIiUpdateRequest.ItemDomain { Name = tempGoodsName, Count = tempGoodsCount };
 					lstItems.Add(item);
-					itemFlag1++;
+					itemFlag++;
 				}
 				package.Items = lstItems;
 				waybillCloudPrintUpdateRequestObj.PackageInfo = package;
