@@ -109,9 +109,8 @@ namespace OrderSync
                 {
                     return;
                 }
-                // Rounds up to whole pages, e.g. 41 records give (41 + 19) / 20 = 3 pages. The 19
-                // is PageSize - 1, so both must change together.
-                int pageCount = (result.totalRecord + 19) / PageSize;
+                // Rounds up to whole pages, e.g. 41 records give (41 + 19) / 20 = 3 pages.
+                int pageCount = (result.totalRecord + PageSize - 1) / PageSize;
                 // Summed across all statuses and used as the denominator of the consumer's
                 // progress message.
                 this.totalRecords += result.totalRecord;

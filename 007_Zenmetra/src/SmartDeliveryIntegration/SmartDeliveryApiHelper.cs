@@ -77,14 +77,14 @@ namespace SmartDeliveryIntegration
             try
             {
                 Top.Api.Request.CainiaoSmartdeliveryStrategyIQueryRequest req = new Top.Api.Request.CainiaoSmartdeliveryStrategyIQueryRequest();
-                Top.Api.Request.CainiaoSmartdeliveryStrategyIQueryRequest.AddressDomain obj2 = new Top.Api.Request.CainiaoSmartdeliveryStrategyIQueryRequest.AddressDomain();
-                obj2.City = shop.ShopCity;
-                obj2.Detail = shop.ShopAddress;
-                obj2.District = shop.ShopDistrict;
-                obj2.Province = shop.ShopState;
+                Top.Api.Request.CainiaoSmartdeliveryStrategyIQueryRequest.AddressDomain sendAddress = new Top.Api.Request.CainiaoSmartdeliveryStrategyIQueryRequest.AddressDomain();
+                sendAddress.City = shop.ShopCity;
+                sendAddress.Detail = shop.ShopAddress;
+                sendAddress.District = shop.ShopDistrict;
+                sendAddress.Province = shop.ShopState;
                 // Town is always sent empty, in this method and in the other address builders.
-                obj2.Town = "";
-                req.SendAddress_ = obj2;
+                sendAddress.Town = "";
+                req.SendAddress_ = sendAddress;
                 return ShopSyncService.SharedStore.ExecuteWithSession<Top.Api.Response.CainiaoSmartdeliveryStrategyIQueryResponse>(req, loginInfo.SessionKey, null);
             }
             catch (Exception ex)
@@ -103,28 +103,28 @@ namespace SmartDeliveryIntegration
             // Unlike the query methods, this has no catch, so failures propagate without being
             // logged here.
             Top.Api.Request.CainiaoSmartdeliveryStrategyIUpdateRequest req = new Top.Api.Request.CainiaoSmartdeliveryStrategyIUpdateRequest();
-            Top.Api.Request.CainiaoSmartdeliveryStrategyIUpdateRequest.DeliveryStrategyInfoDomain obj2 = new Top.Api.Request.CainiaoSmartdeliveryStrategyIUpdateRequest.DeliveryStrategyInfoDomain();
-            Top.Api.Request.CainiaoSmartdeliveryStrategyIUpdateRequest.AddressDomain obj3 = new Top.Api.Request.CainiaoSmartdeliveryStrategyIUpdateRequest.AddressDomain();
-            obj3.City = shop.ShopCity;
-            obj3.Detail = shop.ShopAddress;
-            obj3.District = shop.ShopDistrict;
-            obj3.Province = shop.ShopState;
-            obj3.Town = "";
-            obj2.SendAddress = obj3;
-            List<Top.Api.Request.CainiaoSmartdeliveryStrategyIUpdateRequest.CpInfoDomain> list4 = new List<Top.Api.Request.CainiaoSmartdeliveryStrategyIUpdateRequest.CpInfoDomain>();
+            Top.Api.Request.CainiaoSmartdeliveryStrategyIUpdateRequest.DeliveryStrategyInfoDomain strategyInfo = new Top.Api.Request.CainiaoSmartdeliveryStrategyIUpdateRequest.DeliveryStrategyInfoDomain();
+            Top.Api.Request.CainiaoSmartdeliveryStrategyIUpdateRequest.AddressDomain sendAddress = new Top.Api.Request.CainiaoSmartdeliveryStrategyIUpdateRequest.AddressDomain();
+            sendAddress.City = shop.ShopCity;
+            sendAddress.Detail = shop.ShopAddress;
+            sendAddress.District = shop.ShopDistrict;
+            sendAddress.Province = shop.ShopState;
+            sendAddress.Town = "";
+            strategyInfo.SendAddress = sendAddress;
+            List<Top.Api.Request.CainiaoSmartdeliveryStrategyIUpdateRequest.CpInfoDomain> cpInfos = new List<Top.Api.Request.CainiaoSmartdeliveryStrategyIUpdateRequest.CpInfoDomain>();
 
             // The carrier list always holds exactly one entry, with an empty code, an empty
             // template id and status 0.
-            Top.Api.Request.CainiaoSmartdeliveryStrategyIUpdateRequest.CpInfoDomain obj5 = new Top.Api.Request.CainiaoSmartdeliveryStrategyIUpdateRequest.CpInfoDomain();
-            obj5.CpCode = "";
-            obj5.CloudTemplateId = "";
-            obj5.Status = 0;
-            list4.Add(obj5);
+            Top.Api.Request.CainiaoSmartdeliveryStrategyIUpdateRequest.CpInfoDomain cpInfo = new Top.Api.Request.CainiaoSmartdeliveryStrategyIUpdateRequest.CpInfoDomain();
+            cpInfo.CpCode = "";
+            cpInfo.CloudTemplateId = "";
+            cpInfo.Status = 0;
+            cpInfos.Add(cpInfo);
 
-            obj2.CocpInfoList = list4;
-            obj2.BuyerMessageRule = 2;
-            obj2.SellerMemoRule = 2;
-            req.DeliveryStrategyInfo_ = obj2;
+            strategyInfo.CocpInfoList = cpInfos;
+            strategyInfo.BuyerMessageRule = 2;
+            strategyInfo.SellerMemoRule = 2;
+            req.DeliveryStrategyInfo_ = strategyInfo;
             return ShopSyncService.SharedStore.ExecuteWithSession<Top.Api.Response.CainiaoSmartdeliveryStrategyIUpdateResponse>(req, l.SessionKey, null);
         }
 
@@ -149,63 +149,63 @@ namespace SmartDeliveryIntegration
             }
 
             Top.Api.Request.CainiaoSmartdeliveryIGetRequest req = new Top.Api.Request.CainiaoSmartdeliveryIGetRequest();
-            Top.Api.Request.CainiaoSmartdeliveryIGetRequest.SmartDeliveryBatchRequestDomain obj1 = new Top.Api.Request.CainiaoSmartdeliveryIGetRequest.SmartDeliveryBatchRequestDomain();
+            Top.Api.Request.CainiaoSmartdeliveryIGetRequest.SmartDeliveryBatchRequestDomain batchRequest = new Top.Api.Request.CainiaoSmartdeliveryIGetRequest.SmartDeliveryBatchRequestDomain();
             // UserId comes from the current login through ShopLoader, not from the loginInfo
             // argument used for the session key below.
             LoginInfo l = ShopLoader.GetLoginInfo();
-            Top.Api.Request.CainiaoSmartdeliveryIGetRequest.UserInfoDomain obj2 = new Top.Api.Request.CainiaoSmartdeliveryIGetRequest.UserInfoDomain();
-            Top.Api.Request.CainiaoSmartdeliveryIGetRequest.AddressDomain obj3 = new Top.Api.Request.CainiaoSmartdeliveryIGetRequest.AddressDomain();
-            obj3.City = shop.ShopCity;
-            obj3.Detail = shop.ShopAddress;
-            obj3.District = shop.ShopDistrict;
-            obj3.Province = shop.ShopState;
-            obj3.Town = "";
-            obj2.Address = obj3;
-            obj2.Mobile = shop.SenderMobile;
-            obj2.Name = shop.SenderName;
-            obj2.Phone = shop.SenderPhone;
+            Top.Api.Request.CainiaoSmartdeliveryIGetRequest.UserInfoDomain sender = new Top.Api.Request.CainiaoSmartdeliveryIGetRequest.UserInfoDomain();
+            Top.Api.Request.CainiaoSmartdeliveryIGetRequest.AddressDomain senderAddress = new Top.Api.Request.CainiaoSmartdeliveryIGetRequest.AddressDomain();
+            senderAddress.City = shop.ShopCity;
+            senderAddress.Detail = shop.ShopAddress;
+            senderAddress.District = shop.ShopDistrict;
+            senderAddress.Province = shop.ShopState;
+            senderAddress.Town = "";
+            sender.Address = senderAddress;
+            sender.Mobile = shop.SenderMobile;
+            sender.Name = shop.SenderName;
+            sender.Phone = shop.SenderPhone;
 
             // The configured warehouse applies only when its ShopId matches this shop. Other shops
             // send no warehouse id.
             if (wareHouseModel != null && shop.ShopId == wareHouseModel.ShopId)
             {
-                obj2.WarehouseId = wareHouseModel.WareHouseId;
+                sender.WarehouseId = wareHouseModel.WareHouseId;
             }
-            obj1.Sender = obj2;
-            List<Top.Api.Request.CainiaoSmartdeliveryIGetRequest.TradeOrderInfoDomain> list9 = new List<Top.Api.Request.CainiaoSmartdeliveryIGetRequest.TradeOrderInfoDomain>();
+            batchRequest.Sender = sender;
+            List<Top.Api.Request.CainiaoSmartdeliveryIGetRequest.TradeOrderInfoDomain> tradeOrderInfos = new List<Top.Api.Request.CainiaoSmartdeliveryIGetRequest.TradeOrderInfoDomain>();
             // Only one trade-order info is built per call. All trades in tradeList go under this
             // single entry, and all their order lines go into one package.
-            Top.Api.Request.CainiaoSmartdeliveryIGetRequest.TradeOrderInfoDomain item3 = new Top.Api.Request.CainiaoSmartdeliveryIGetRequest.TradeOrderInfoDomain();
+            Top.Api.Request.CainiaoSmartdeliveryIGetRequest.TradeOrderInfoDomain tradeOrderInfo = new Top.Api.Request.CainiaoSmartdeliveryIGetRequest.TradeOrderInfoDomain();
             // The object id is built from the local clock, so two batches in the same time unit of
             // that format get the same id.
-            item3.ObjectId = SyncSession.GetLocalNow().ToString(ResourceLookup.GetString2(98750));
-            item3.UserId = l.SellerId;
-            Top.Api.Request.CainiaoSmartdeliveryIGetRequest.OrderInfoDomain obj5 = new Top.Api.Request.CainiaoSmartdeliveryIGetRequest.OrderInfoDomain();
+            tradeOrderInfo.ObjectId = SyncSession.GetLocalNow().ToString(ResourceLookup.GetString2(98750));
+            tradeOrderInfo.UserId = l.SellerId;
+            Top.Api.Request.CainiaoSmartdeliveryIGetRequest.OrderInfoDomain orderInfo = new Top.Api.Request.CainiaoSmartdeliveryIGetRequest.OrderInfoDomain();
 
-            List<Top.Api.Request.CainiaoSmartdeliveryIGetRequest.TradeOrderDomain> list10 = new List<Top.Api.Request.CainiaoSmartdeliveryIGetRequest.TradeOrderDomain>();
+            List<Top.Api.Request.CainiaoSmartdeliveryIGetRequest.TradeOrderDomain> tradeOrders = new List<Top.Api.Request.CainiaoSmartdeliveryIGetRequest.TradeOrderDomain>();
 
             string tradeIDs = "";
 
             foreach (var item in tradeList)
             {
-                Top.Api.Request.CainiaoSmartdeliveryIGetRequest.TradeOrderDomain obj7 = new Top.Api.Request.CainiaoSmartdeliveryIGetRequest.TradeOrderDomain();
+                Top.Api.Request.CainiaoSmartdeliveryIGetRequest.TradeOrderDomain tradeOrder = new Top.Api.Request.CainiaoSmartdeliveryIGetRequest.TradeOrderDomain();
                 // If tradeList holds duplicate TradeIds, each entry gets the remarks of the first
                 // trade with that id.
-                obj7.BuyerMessage = tradeList.Where(o => o.TradeId == item.TradeId).First().BuyerRemark;//订单备注
-                obj7.SellerMemo = tradeList.Where(o => o.TradeId == item.TradeId).First().SellerRemark; //订单备注
-                obj7.TradeOrderId = item.TradeNo;//交易单号，第三方订单号
-                list10.Add(obj7);
+                tradeOrder.BuyerMessage = tradeList.Where(o => o.TradeId == item.TradeId).First().BuyerRemark;//订单备注
+                tradeOrder.SellerMemo = tradeList.Where(o => o.TradeId == item.TradeId).First().SellerRemark; //订单备注
+                tradeOrder.TradeOrderId = item.TradeNo;//交易单号，第三方订单号
+                tradeOrders.Add(tradeOrder);
 
                 // This builds ",id1,id2,..." with a leading comma, which is stripped below.
                 tradeIDs += "," + item.TradeId;
             }
-            obj5.OrderChannelType = ShopTypeInfo.ShopTypeCode(shop.ShopType);
+            orderInfo.OrderChannelType = ShopTypeInfo.ShopTypeCode(shop.ShopType);
             //一笔交易包含的订单列表
-            obj5.TradeOrderList = list10;
-            item3.OrderInfo = obj5;
-            Top.Api.Request.CainiaoSmartdeliveryIGetRequest.PackageInfoDomain obj13 = new Top.Api.Request.CainiaoSmartdeliveryIGetRequest.PackageInfoDomain();
+            orderInfo.TradeOrderList = tradeOrders;
+            tradeOrderInfo.OrderInfo = orderInfo;
+            Top.Api.Request.CainiaoSmartdeliveryIGetRequest.PackageInfoDomain packageInfo = new Top.Api.Request.CainiaoSmartdeliveryIGetRequest.PackageInfoDomain();
             //包裹商品详细信息
-            List<Top.Api.Request.CainiaoSmartdeliveryIGetRequest.ItemDomain> list14 = new List<Top.Api.Request.CainiaoSmartdeliveryIGetRequest.ItemDomain>();
+            List<Top.Api.Request.CainiaoSmartdeliveryIGetRequest.ItemDomain> packageItems = new List<Top.Api.Request.CainiaoSmartdeliveryIGetRequest.ItemDomain>();
             // Substring(1) drops the leading comma, so ",7,9" becomes "7,9" for the IN list. An
             // empty tradeList leaves tradeIDs empty, and Substring(1) then throws, so callers must
             // pass at least one trade.
@@ -233,35 +233,35 @@ namespace SmartDeliveryIntegration
 
                 }
 
-                Top.Api.Request.CainiaoSmartdeliveryIGetRequest.ItemDomain obj16 = new Top.Api.Request.CainiaoSmartdeliveryIGetRequest.ItemDomain();
-                obj16.Name = ItemName;
-                obj16.Count = DealCount;
-                obj16.Code = ObjectId.ToString();
+                Top.Api.Request.CainiaoSmartdeliveryIGetRequest.ItemDomain packageItem = new Top.Api.Request.CainiaoSmartdeliveryIGetRequest.ItemDomain();
+                packageItem.Name = ItemName;
+                packageItem.Count = DealCount;
+                packageItem.Code = ObjectId.ToString();
 
-                list14.Add(obj16);
+                packageItems.Add(packageItem);
             }
-            obj13.ItemList = list14;
-            item3.PackageInfo = obj13;
-            Top.Api.Request.CainiaoSmartdeliveryIGetRequest.UserInfoDomain obj17 = new Top.Api.Request.CainiaoSmartdeliveryIGetRequest.UserInfoDomain();
-            Top.Api.Request.CainiaoSmartdeliveryIGetRequest.AddressDomain obj18 = new Top.Api.Request.CainiaoSmartdeliveryIGetRequest.AddressDomain();
+            packageInfo.ItemList = packageItems;
+            tradeOrderInfo.PackageInfo = packageInfo;
+            Top.Api.Request.CainiaoSmartdeliveryIGetRequest.UserInfoDomain recipient = new Top.Api.Request.CainiaoSmartdeliveryIGetRequest.UserInfoDomain();
+            Top.Api.Request.CainiaoSmartdeliveryIGetRequest.AddressDomain recipientAddress = new Top.Api.Request.CainiaoSmartdeliveryIGetRequest.AddressDomain();
             // The recipient always comes from the first trade, so every trade in the batch is sent
             // to that one address and contact.
-            obj18.City = tradeList.First().ReceiverCity;
-            obj18.Detail = tradeList.First().ReceiverAddress;
-            obj18.District = tradeList.First().ReceiverDistrict;
-            obj18.Province = tradeList.First().ReceiverState;
-            obj18.Town = "";
-            obj17.Address = obj18;
-            obj17.Mobile = tradeList.First().ReceiverMobile;
-            obj17.Name = tradeList.First().ReceiverName;
-            obj17.Phone = tradeList.First().ReceiverPhone;
-            item3.Recipient = obj17;
-            list9.Add(item3);
+            recipientAddress.City = tradeList.First().ReceiverCity;
+            recipientAddress.Detail = tradeList.First().ReceiverAddress;
+            recipientAddress.District = tradeList.First().ReceiverDistrict;
+            recipientAddress.Province = tradeList.First().ReceiverState;
+            recipientAddress.Town = "";
+            recipient.Address = recipientAddress;
+            recipient.Mobile = tradeList.First().ReceiverMobile;
+            recipient.Name = tradeList.First().ReceiverName;
+            recipient.Phone = tradeList.First().ReceiverPhone;
+            tradeOrderInfo.Recipient = recipient;
+            tradeOrderInfos.Add(tradeOrderInfo);
 
-            obj1.TradeOrderInfoList = list9;
+            batchRequest.TradeOrderInfoList = tradeOrderInfos;
 
 
-            req.SmartDeliveryBatchRequest_ = obj1;
+            req.SmartDeliveryBatchRequest_ = batchRequest;
 
             return ShopSyncService.SharedStore.ExecuteWithSession<Top.Api.Response.CainiaoSmartdeliveryIGetResponse>(req, loginInfo.SessionKey, null);
         }
@@ -273,17 +273,13 @@ namespace SmartDeliveryIntegration
         internal static Top.Api.Response.CainiaoSmartdeliveryCocpsIQueryResponse QueryCpInfo(LoginInfo loginInfo, Zenmetra.Models.ShopInfo shop)
         {
             Top.Api.Request.CainiaoSmartdeliveryCocpsIQueryRequest req = new Top.Api.Request.CainiaoSmartdeliveryCocpsIQueryRequest();
-            // obj1, obj2 and obj3 all refer to the single address object filled below.
-            Top.Api.Request.CainiaoSmartdeliveryCocpsIQueryRequest.AddressDomain obj1;
-            Top.Api.Request.CainiaoSmartdeliveryCocpsIQueryRequest.AddressDomain obj2 = new Top.Api.Request.CainiaoSmartdeliveryCocpsIQueryRequest.AddressDomain();
-            Top.Api.Request.CainiaoSmartdeliveryCocpsIQueryRequest.AddressDomain obj3 = obj2;
-            obj3.Province = shop.ShopState;
-            obj3.City = shop.ShopCity;
-            obj3.District = shop.ShopDistrict;
-            obj3.Detail = shop.ShopAddress;
-            obj3.Town = "";
-            obj1 = obj2;
-            req.SendAddress_ = obj1;
+            Top.Api.Request.CainiaoSmartdeliveryCocpsIQueryRequest.AddressDomain sendAddress = new Top.Api.Request.CainiaoSmartdeliveryCocpsIQueryRequest.AddressDomain();
+            sendAddress.Province = shop.ShopState;
+            sendAddress.City = shop.ShopCity;
+            sendAddress.District = shop.ShopDistrict;
+            sendAddress.Detail = shop.ShopAddress;
+            sendAddress.Town = "";
+            req.SendAddress_ = sendAddress;
 
             return ShopSyncService.SharedStore.ExecuteWithSession<Top.Api.Response.CainiaoSmartdeliveryCocpsIQueryResponse>(req, loginInfo.SessionKey, null);
         }

@@ -224,38 +224,36 @@ namespace SpreadsheetExport
 
         private HSSFCellStyle GetHeadingStyle()
         {
-            HSSFCellStyle style1 = (HSSFCellStyle)hssfworkbook.CreateCellStyle();
-            style1.Alignment = NPOI.SS.UserModel.HorizontalAlignment.Center;
-            HSSFFont font2 = (HSSFFont)hssfworkbook.CreateFont();
+            HSSFCellStyle cellStyle = (HSSFCellStyle)hssfworkbook.CreateCellStyle();
+            cellStyle.Alignment = NPOI.SS.UserModel.HorizontalAlignment.Center;
+            HSSFFont font = (HSSFFont)hssfworkbook.CreateFont();
             // FontHeight is in 1/20 point, so 400 is 20 pt.
-            font2.FontHeight = 400;
-            style1.SetFont(font2);
+            font.FontHeight = 400;
+            cellStyle.SetFont(font);
 
-            return style1;
+            return cellStyle;
         }
 
         private HSSFCellStyle GetStandardStyle()
         {
-            HSSFCellStyle style3 = GetStandardHeadTextStyle("");
-
-            return style3;
+            return GetStandardHeadTextStyle("");
         }
 
         private HSSFCellStyle GetStandardHeadTextStyle(string k)
         {
-            HSSFCellStyle style3 = (HSSFCellStyle)hssfworkbook.CreateCellStyle();
-            style3.BorderBottom = NPOI.SS.UserModel.BorderStyle.Thin;
-            style3.BorderLeft = NPOI.SS.UserModel.BorderStyle.Thin;
-            style3.BorderRight = NPOI.SS.UserModel.BorderStyle.Thin;
-            style3.BorderTop = NPOI.SS.UserModel.BorderStyle.Thin;
-            style3.WrapText = true;
+            HSSFCellStyle cellStyle = (HSSFCellStyle)hssfworkbook.CreateCellStyle();
+            cellStyle.BorderBottom = NPOI.SS.UserModel.BorderStyle.Thin;
+            cellStyle.BorderLeft = NPOI.SS.UserModel.BorderStyle.Thin;
+            cellStyle.BorderRight = NPOI.SS.UserModel.BorderStyle.Thin;
+            cellStyle.BorderTop = NPOI.SS.UserModel.BorderStyle.Thin;
+            cellStyle.WrapText = true;
 
             // Only the heading row passes this same lookup value and gets centered text.
             // GetStandardStyle passes "" instead.
             if (k.Equals(LookupString(17220)))
-                style3.Alignment = NPOI.SS.UserModel.HorizontalAlignment.Center;
+                cellStyle.Alignment = NPOI.SS.UserModel.HorizontalAlignment.Center;
 
-            return style3;
+            return cellStyle;
         }
     }
 }
