@@ -267,6 +267,6 @@ internal class OrderStatusMapper
 
 	internal static string ResolveString(int id)
 	{
-		return (string)Resources2.ResourceLookup.GetString2(id);
+		return Resources2.ResourceLookup.GetString2(id);
 	}
 }

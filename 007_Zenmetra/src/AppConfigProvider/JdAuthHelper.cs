@@ -31,7 +31,7 @@ namespace AppConfigProvider
             if (jdClient == null)
             {
                 ServicePointManager.ServerCertificateValidationCallback = new RemoteCertificateValidationCallback(HttpSimulation.ValidateServerCertificate);
-                jdClient = new JdSdk.DefaultJdClient((string) ResourceLookup.GetString2(174568), (string) AppKey, (string) AppSecret);
+                jdClient = new JdSdk.DefaultJdClient(ResourceLookup.GetString2(174568), (string) AppKey, (string) AppSecret);
                 ((JdSdk.DefaultJdClient) jdClient).SetDisableTrace(true);
             }
             return (JdSdk.DefaultJdClient) jdClient;
@@ -41,9 +41,9 @@ namespace AppConfigProvider
         {
             if (oauth == null)
             {
-                oauth = new JdSdk.OAuth((string) AppKey, (string) AppSecret, (string) ResourceLookup.GetString2(174654));
-                ((JdSdk.OAuth) oauth).AuthorizeUrl = (string) ResourceLookup.GetString2(174724);
-                ((JdSdk.OAuth) oauth).AccessTokenUrl = (string) ResourceLookup.GetString2(174800);
+                oauth = new JdSdk.OAuth((string) AppKey, (string) AppSecret, ResourceLookup.GetString2(174654));
+                ((JdSdk.OAuth) oauth).AuthorizeUrl = ResourceLookup.GetString2(174724);
+                ((JdSdk.OAuth) oauth).AccessTokenUrl = ResourceLookup.GetString2(174800);
             }
             return (JdSdk.OAuth) oauth;
         }
@@ -51,18 +51,18 @@ namespace AppConfigProvider
         internal static string BuildAuthorizeUrl()
         {
             Dictionary<string, string> parameters = new Dictionary<string, string>();
-            parameters.Add((string) ResourceLookup.GetString2(174868), (string) ResourceLookup.GetString2(97392));
-            parameters.Add((string) ResourceLookup.GetString2(174898), (string) GetOAuth().AppKey);
-            parameters.Add((string) ResourceLookup.GetString2(174920), (string) GetOAuth().CallbackUrl);
-            parameters.Add((string) ResourceLookup.GetString2(174948), (string) ResourceLookup.GetString2(174962));
-            string url = (string) ResourceLookup.GetString2(174724);
-            if (!url.Contains((string) ResourceLookup.GetString2(174974)))
+            parameters.Add(ResourceLookup.GetString2(174868), ResourceLookup.GetString2(97392));
+            parameters.Add(ResourceLookup.GetString2(174898), (string) GetOAuth().AppKey);
+            parameters.Add(ResourceLookup.GetString2(174920), (string) GetOAuth().CallbackUrl);
+            parameters.Add(ResourceLookup.GetString2(174948), ResourceLookup.GetString2(174962));
+            string url = ResourceLookup.GetString2(174724);
+            if (!url.Contains(ResourceLookup.GetString2(174974)))
             {
-                url = string.Concat(url, (string) ResourceLookup.GetString2(174974), JdSdk.WebUtils.BuildQuery((IDictionary<string, string>) parameters));
+                url = string.Concat(url, ResourceLookup.GetString2(174974), JdSdk.WebUtils.BuildQuery((IDictionary<string, string>) parameters));
             }
             else
             {
-                url = string.Concat(url, (string) ResourceLookup.GetString2(151528), JdSdk.WebUtils.BuildQuery((IDictionary<string, string>) parameters));
+                url = string.Concat(url, ResourceLookup.GetString2(151528), JdSdk.WebUtils.BuildQuery((IDictionary<string, string>) parameters));
             }
             return url;
         }
@@ -92,7 +92,7 @@ namespace AppConfigProvider
             Zenmetra.Models.ShopInfo shop = (Zenmetra.Models.ShopInfo) c;
             if (shop.SessionId <= 0L)
             {
-                Logger.Info(string.Format((string) ResourceLookup.GetString2(174980), shop.ShopType, shop.ShopIdent));
+                Logger.Info(string.Format(ResourceLookup.GetString2(174980), shop.ShopType, shop.ShopIdent));
                 return false;
             }
             if (string.IsNullOrWhiteSpace((string) SyncSession.Token))
@@ -111,7 +111,7 @@ namespace AppConfigProvider
                 Zenmetra.Common.Models.ApiResult<string> tokenResult = ApiRequestService.RequestTimedApiV2(shop.SessionId, SyncSession.Token, shop.ShopIdent);
                 if (!tokenResult.result)
                 {
-                    Logger.ErrorFormat((string) ResourceLookup.GetString2(175194), tokenResult.code, tokenResult.msg);
+                    Logger.ErrorFormat(ResourceLookup.GetString2(175194), tokenResult.code, tokenResult.msg);
                 }
                 else if (string.IsNullOrWhiteSpace(tokenResult.data))
                 {

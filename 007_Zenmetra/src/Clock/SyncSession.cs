@@ -255,7 +255,7 @@ namespace Clock
 		{
 			// Shifts by the fixed base offsets only, so daylight saving is ignored. Example:
 			// service at +480 minutes, local at +60 gives now plus 420 minutes.
-			TimeSpan serviceOffset = TimeZoneInfo.FindSystemTimeZoneById((string)ResourceLookup.GetString2(206472)).BaseUtcOffset;
+			TimeSpan serviceOffset = TimeZoneInfo.FindSystemTimeZoneById(ResourceLookup.GetString2(206472)).BaseUtcOffset;
 			double minutes = serviceOffset.TotalMinutes - TimeZoneInfo.Local.BaseUtcOffset.TotalMinutes;
 			return GetLocalNow().AddMinutes(minutes);
 		}
@@ -289,7 +289,7 @@ namespace Clock
 			}
 
 			// The server's body matched a reject pattern, so a direct GET is tried instead.
-			cachedResponseBody = webUtils.DoGet((string)ResourceLookup.GetString2(206864), (IDictionary<string, string>)null);
+			cachedResponseBody = webUtils.DoGet(ResourceLookup.GetString2(206864), (IDictionary<string, string>)null);
 			if (!IsRejectedResponse(cachedResponseBody))
 			{
 				return cachedResponseBody;
@@ -303,9 +303,9 @@ namespace Clock
 		private static bool IsRejectedResponse(string body)
 		{
 			// A body counts as rejected when any one of the three patterns matches.
-			return Regex.IsMatch(body, (string)ResourceLookup.GetString2(206514))
-				|| Regex.IsMatch(body, (string)ResourceLookup.GetString2(206610))
-				|| Regex.IsMatch(body, (string)ResourceLookup.GetString2(206756));
+			return Regex.IsMatch(body, ResourceLookup.GetString2(206514))
+				|| Regex.IsMatch(body, ResourceLookup.GetString2(206610))
+				|| Regex.IsMatch(body, ResourceLookup.GetString2(206756));
 		}
 	}
 }

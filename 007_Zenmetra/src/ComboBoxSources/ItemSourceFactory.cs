@@ -23,13 +23,13 @@ namespace ComboBoxSources
         /// </summary>
         private static readonly object[] ColorList =
         {
-            (string)Resources2.ResourceLookup.GetString2(1210),
-            (string)Resources2.ResourceLookup.GetString2(1190),
-            (string)Resources2.ResourceLookup.GetString2(1230),
-            (string)Resources2.ResourceLookup.GetString2(1220),
-            (string)Resources2.ResourceLookup.GetString2(1240),
-            (string)Resources2.ResourceLookup.GetString2(1200),
-            (string)Resources2.ResourceLookup.GetString2(1250)
+            Resources2.ResourceLookup.GetString2(1210),
+            Resources2.ResourceLookup.GetString2(1190),
+            Resources2.ResourceLookup.GetString2(1230),
+            Resources2.ResourceLookup.GetString2(1220),
+            Resources2.ResourceLookup.GetString2(1240),
+            Resources2.ResourceLookup.GetString2(1200),
+            Resources2.ResourceLookup.GetString2(1250)
         };
         /// <summary>
         /// 标记列表
@@ -45,12 +45,12 @@ namespace ComboBoxSources
         /// </summary>
         private static readonly object[] FlagList =
         {
-            (string)Resources2.ResourceLookup.GetString2(1270),
-            (string)Resources2.ResourceLookup.GetString2(1292),
-            (string)Resources2.ResourceLookup.GetString2(1314),
-            (string)Resources2.ResourceLookup.GetString2(1336),
-            (string)Resources2.ResourceLookup.GetString2(1358),
-            (string)Resources2.ResourceLookup.GetString2(1380)
+            Resources2.ResourceLookup.GetString2(1270),
+            Resources2.ResourceLookup.GetString2(1292),
+            Resources2.ResourceLookup.GetString2(1314),
+            Resources2.ResourceLookup.GetString2(1336),
+            Resources2.ResourceLookup.GetString2(1358),
+            Resources2.ResourceLookup.GetString2(1380)
         };
         /// <summary>
         /// 打印标记列表
@@ -66,14 +66,14 @@ namespace ComboBoxSources
         /// </summary>
         private static readonly object[] PrintMarkList =
         {
-            (string)Resources2.ResourceLookup.GetString2(1190),
-            (string)Resources2.ResourceLookup.GetString2(1200),
-            (string)Resources2.ResourceLookup.GetString2(1210),
-            (string)Resources2.ResourceLookup.GetString2(1220),
-            (string)Resources2.ResourceLookup.GetString2(1230),
-            (string)Resources2.ResourceLookup.GetString2(1240),
-            (string)Resources2.ResourceLookup.GetString2(1250),
-            (string)Resources2.ResourceLookup.GetString2(1260)
+            Resources2.ResourceLookup.GetString2(1190),
+            Resources2.ResourceLookup.GetString2(1200),
+            Resources2.ResourceLookup.GetString2(1210),
+            Resources2.ResourceLookup.GetString2(1220),
+            Resources2.ResourceLookup.GetString2(1230),
+            Resources2.ResourceLookup.GetString2(1240),
+            Resources2.ResourceLookup.GetString2(1250),
+            Resources2.ResourceLookup.GetString2(1260)
         };
 
         /// <summary>

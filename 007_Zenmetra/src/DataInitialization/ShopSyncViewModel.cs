@@ -178,7 +178,7 @@ namespace DataInitialization
         }
         private static string GetResourceString(int c)
         {
-            return (string)Resources2.ResourceLookup.GetString2(c);
+            return Resources2.ResourceLookup.GetString2(c);
         }
         private void OnDoWork(object c, DoWorkEventArgs d)
         {

@@ -51,7 +51,7 @@ namespace DeliveryBillExport
 
         private static string GetResourceString(int id)
         {
-            return (string)Resources2.ResourceLookup.GetString2(id);
+            return Resources2.ResourceLookup.GetString2(id);
         }
 
         private void SetDeliveryBill(DeliveryDataSet ds, ShopInfo shopInfo)

@@ -879,7 +879,7 @@ namespace DesignerXml
         /// </summary>
         internal static string GetResourceString(int id)
         {
-            return (string)Resources2.ResourceLookup.GetString2(id);
+            return Resources2.ResourceLookup.GetString2(id);
         }
     }
 }

@@ -94,7 +94,7 @@ namespace Dialogs
         }
 
         private static string GetResourceString(int id) {
-            return (string)Resources2.ResourceLookup.GetString2(id);
+            return Resources2.ResourceLookup.GetString2(id);
         }
     }
 }

@@ -125,12 +125,12 @@ namespace DlyCorpDialogs
         {
             if (GetActionType() == ActionType.Add)
             {
-                Title = (string)ResourceLookup.GetString2(282086);
+                Title = ResourceLookup.GetString2(282086);
                 IsOfflineTBIsChecked = true;
             }
             else
             {
-                Title = (string)ResourceLookup.GetString2(282102);
+                Title = ResourceLookup.GetString2(282102);
                 // Read-only takes precedence. A read-only record whose code equals its name still
                 // leaves the same-name box unchecked and the code box enabled.
                 if (DlyCorpInfo.IsReadOnly)

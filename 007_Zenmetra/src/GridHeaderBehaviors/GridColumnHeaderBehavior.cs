@@ -82,7 +82,7 @@ namespace GridHeaderBehaviors
             if (template == null)
             {
                 ImageSourceConverter imageSourceConverter = new ImageSourceConverter();
-                string data = (string)Resources2.ResourceLookup.GetString2(25826);
+                string data = Resources2.ResourceLookup.GetString2(25826);
                 ImageSource imageSource = (ImageSource)imageSourceConverter.ConvertFromString(data);
                 FrameworkElementFactory frameworkElementFactory = new FrameworkElementFactory(typeof(Image));
                 frameworkElementFactory.SetValue(Image.SourceProperty, imageSource);

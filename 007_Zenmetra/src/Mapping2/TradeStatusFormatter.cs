@@ -888,7 +888,7 @@ namespace Mapping2
         /// </summary>
         private static string GetResourceString(int id)
         {
-            return (string)Resources2.ResourceLookup.GetString2(id);
+            return Resources2.ResourceLookup.GetString2(id);
         }
 
     }

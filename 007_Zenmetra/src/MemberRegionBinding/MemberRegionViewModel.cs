@@ -116,7 +116,7 @@ namespace MemberRegionBinding
 
 		private static string GetResourceString(int id)
 		{
-			return (string)Resources2.ResourceLookup.GetString2(id);
+			return Resources2.ResourceLookup.GetString2(id);
 		}
 	}
 }

@@ -561,7 +561,7 @@ namespace ObjectUtils
         {
             // Every status text and key comes from this resource lookup, so the tables above
             // depend on its values staying distinct.
-            return (string)Resources2.ResourceLookup.GetString2(index);
+            return Resources2.ResourceLookup.GetString2(index);
         }
 
         #endregion

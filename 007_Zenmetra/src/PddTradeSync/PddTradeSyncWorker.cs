@@ -473,7 +473,7 @@ namespace PddTradeSync
 
         private static string GetText(int id)
         {
-            return (string)ResourceLookup.GetString2(id);
+            return ResourceLookup.GetString2(id);
         }
     }
 }

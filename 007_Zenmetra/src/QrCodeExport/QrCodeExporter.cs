@@ -47,7 +47,7 @@ namespace QrCodeExport
                     render.WriteToStream(qrCode.Matrix, global::Gma.QrCodeNet.Encoding.Windows.Render.ImageFormatEnum.JPEG, stream, new Point(96, 96));
                     // The resource string is a path format whose {0} receives the shop key.
                     // File.Create overwrites an existing file.
-                    string pathway = string.Format((string)ResourceLookup.GetString2(75284), ShopLoader.GetShopKey(shop));
+                    string pathway = string.Format(ResourceLookup.GetString2(75284), ShopLoader.GetShopKey(shop));
                     using (var fileStream = File.Create(pathway))
                     {
                         var bitmapSource = (BitmapSource)render.WriteToBitmapSource(qrCode.Matrix, new Point(96, 96));

@@ -557,7 +557,7 @@ namespace RefundSync
 
         internal static string GetString(int id)
         {
-            return (string)ResourceLookup.GetString2(id);
+            return ResourceLookup.GetString2(id);
         }
     }
 }

@@ -474,7 +474,7 @@ namespace RegionLookup
 
         static string GetStringResource(int id)
         {
-            return (string)Resources2.ResourceLookup.GetString2(id);
+            return Resources2.ResourceLookup.GetString2(id);
         }
     }
 }

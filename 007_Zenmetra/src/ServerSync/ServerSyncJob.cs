@@ -32,7 +32,7 @@ namespace ServerSync
             }
             catch (Exception ex)
             {
-                logger.Error((string)ResourceLookup.GetString2(227770) + ex.ToString());
+                logger.Error(ResourceLookup.GetString2(227770) + ex.ToString());
             }
 
         }
@@ -104,7 +104,7 @@ namespace ServerSync
                 ApiResult<string> apiResult = ZenmetraApiService.GetPageData((int)this.FunctionId, this.StayTime, this.Describe, this.SellerIdV2);
                 if (!apiResult.result)
                 {
-                    ServerSyncJob.logger.ErrorFormat((string)ResourceLookup.GetString2(338026), apiResult.code, apiResult.msg);
+                    ServerSyncJob.logger.ErrorFormat(ResourceLookup.GetString2(338026), apiResult.code, apiResult.msg);
                 }
             }
         }

@@ -40,7 +40,7 @@ namespace ShellLaunch
         }
 
         internal static string LookupString(int id) {
-            return (string)Resources2.ResourceLookup.GetString2(id);
+            return Resources2.ResourceLookup.GetString2(id);
         }
     }
 }

@@ -181,7 +181,7 @@ namespace ShopAuthorization2
         private static string GetResourceString(int id)
         {
             // Messages and formats are looked up by numeric resource id.
-            return (string)ResourceLookup.GetString2(id);
+            return ResourceLookup.GetString2(id);
         }
 
         /// <summary>

@@ -92,7 +92,7 @@ namespace ShopDataLoader
 
         private static string LoadResourceString(int id)
         {
-            return (string)Resources2.ResourceLookup.GetString2(id);
+            return Resources2.ResourceLookup.GetString2(id);
         }
     }
 }

@@ -217,7 +217,7 @@ namespace TemplateSelection2
 
 		private static string GetResourceString(int id)
 		{
-			return (string)Resources2.ResourceLookup.GetString2(id);
+			return Resources2.ResourceLookup.GetString2(id);
 		}
 
 		static TemplateSelectionViewModel()

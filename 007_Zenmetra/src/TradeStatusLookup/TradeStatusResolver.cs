@@ -427,7 +427,7 @@ namespace TradeStatusLookup
         /// </summary>
         internal static string LookupString(int id)
         {
-            return (string)Resources2.ResourceLookup.GetString2(id);
+            return Resources2.ResourceLookup.GetString2(id);
         }
 
         internal static bool IsStringEqual(object first, object second)

@@ -613,7 +613,7 @@ namespace TradeSync10
 
         static string GetResourceString(int id)
         {
-            return (string)ResourceLookup.GetString2(id);
+            return ResourceLookup.GetString2(id);
         }
     }
 }

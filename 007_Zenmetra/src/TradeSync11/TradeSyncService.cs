@@ -634,7 +634,7 @@ namespace TradeSync11
         /// </summary>
         private static string GetText(int id)
         {
-            return (string)ResourceLookup.GetString2(id);
+            return ResourceLookup.GetString2(id);
         }
     }
 }

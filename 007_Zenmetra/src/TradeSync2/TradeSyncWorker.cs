@@ -57,7 +57,7 @@ namespace TradeSync2
 
         private static string LookupMessage(int id)
         {
-            return (string)ResourceLookup.GetString2(id);
+            return ResourceLookup.GetString2(id);
         }
 
         protected override void OnStarting()

@@ -516,6 +516,6 @@ namespace TradeSync6
       return text.Replace(GetMessageById(102712), GetMessageById(74936)).Replace(GetMessageById(102720), GetMessageById(74936));
     }
 
-    private static string GetMessageById(int id) => (string) ResourceLookup.GetString2(id);
+    private static string GetMessageById(int id) => ResourceLookup.GetString2(id);
   }
 }

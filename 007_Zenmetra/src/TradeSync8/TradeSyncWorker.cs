@@ -632,7 +632,7 @@ namespace TradeSync8
         /// </summary>
         private static string GetText(int id)
         {
-            return (string)ResourceLookup.GetString2(id);
+            return ResourceLookup.GetString2(id);
         }
 
         /// <summary>

@@ -122,7 +122,7 @@ namespace TradeTraceService {
       }
 
       private static string GetString( int id ) {
-         return (string)Resources2.ResourceLookup.GetString2( id );
+         return Resources2.ResourceLookup.GetString2( id );
       }
 
       [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]

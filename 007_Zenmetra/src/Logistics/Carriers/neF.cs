@@ -231,7 +231,7 @@ namespace Logistics.Carriers
 
 		private static string LookupString(int id)
 		{
-			return (string)Resources2.ResourceLookup.GetString2(id);
+			return Resources2.ResourceLookup.GetString2(id);
 		}
 	}
 }

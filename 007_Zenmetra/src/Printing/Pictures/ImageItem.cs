@@ -104,7 +104,7 @@ namespace Printing.Pictures
 
             // Paths starting with the looked-up prefix are reloaded from SysConfig.PicPath by file
             // name alone. This replaces any image loaded above.
-            if (_imagePath != null && ((string)_imagePath).StartsWith((string)Resources2.ResourceLookup.GetString2(25452)))
+            if (_imagePath != null && ((string)_imagePath).StartsWith(Resources2.ResourceLookup.GetString2(25452)))
             {
                 string text = Path.Combine((string)SysConfig.PicPath, Path.GetFileName((string)_imagePath));
                 Img = ImageStamp.TextImageBuilder.LoadImage(text, true);

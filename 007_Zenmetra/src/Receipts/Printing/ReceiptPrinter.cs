@@ -518,7 +518,7 @@ namespace Receipts.Printing
 
         private static string GetResourceString(int id)
         {
-            return (string)Resources2.ResourceLookup.GetString2(id);
+            return Resources2.ResourceLookup.GetString2(id);
         }
     }
 }

@@ -27,7 +27,7 @@ namespace Shell.Input
                     return;
                 }
                 _isAdvance = value;
-                RaisePropertyChanged((string)ResourceLookup.GetString2(255436));
+                RaisePropertyChanged(ResourceLookup.GetString2(255436));
             }
         }
 
@@ -48,7 +48,7 @@ namespace Shell.Input
                 if ((string)_ver != value)
                 {
                     _ver = value;
-                    RaisePropertyChanged((string)ResourceLookup.GetString2(205548));
+                    RaisePropertyChanged(ResourceLookup.GetString2(205548));
                 }
             }
         }
@@ -66,7 +66,7 @@ namespace Shell.Input
                 if ((string)_build != value)
                 {
                     _build = value;
-                    RaisePropertyChanged((string)ResourceLookup.GetString2(322240));
+                    RaisePropertyChanged(ResourceLookup.GetString2(322240));
                 }
             }
         }

@@ -411,7 +411,7 @@ namespace ShopAuth.ViewModels
 
         private static string GetLocalizedText(int id)
         {
-            return (string)ResourceLookup.GetString2(id);
+            return ResourceLookup.GetString2(id);
         }
     }
 }
