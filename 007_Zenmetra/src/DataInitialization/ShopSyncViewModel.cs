@@ -194,10 +194,10 @@ namespace DataInitialization
 
                 int p1 = 37;
                 double p2 = 100d / 285;
-                string p170 = Path.Combine(dataRoot.ToString(), "Templates");
-                string p16F = Path.Combine(dataRoot.ToString(), "Address");
-                if (!Directory.Exists(p170)) { Directory.CreateDirectory(p170); }
-                if (!Directory.Exists(p16F)) { Directory.CreateDirectory(p16F); }
+                string templatesDir = Path.Combine(dataRoot.ToString(), "Templates");
+                string addressDir = Path.Combine(dataRoot.ToString(), "Address");
+                if (!Directory.Exists(templatesDir)) { Directory.CreateDirectory(templatesDir); }
+                if (!Directory.Exists(addressDir)) { Directory.CreateDirectory(addressDir); }
 
                 msg = TestConnection();
                 if (!string.IsNullOrEmpty(msg))

@@ -231,7 +231,7 @@ namespace DeliveryBillExport
             m_RowIndex++;
         }
 
-        private void CreateSheet2(DeliveryDataSet.DeliveryBillDataTable table, DeliveryDataSet.DeliveryItemsDataTable itemsTable)
+        private void CreateItemsTable(DeliveryDataSet.DeliveryBillDataTable table, DeliveryDataSet.DeliveryItemsDataTable itemsTable)
         {
             string value;
             double number;
@@ -354,7 +354,7 @@ namespace DeliveryBillExport
             m_RowIndex++;
         }
 
-        private void CreateSheet1(DeliveryDataSet.DeliveryBillDataTable table, DeliveryDataSet.DeliveryItemsDataTable itemsTable)
+        private void CreateBillFooter(DeliveryDataSet.DeliveryBillDataTable table, DeliveryDataSet.DeliveryItemsDataTable itemsTable)
         {
             string value = string.Empty;
             m_Row = (HSSFRow)m_Sheet.CreateRow(m_RowIndex);

@@ -179,10 +179,10 @@ namespace Diffusion
             }
             {
                 // Pushes the registered defaults into the shader once it has been assigned.
-                UpdateShaderValue2(this, InputProperty);
-                UpdateShaderValue2(this, PixelWidthProperty);
-                UpdateShaderValue2(this, PixelHeightProperty);
-                UpdateShaderValue2(this, DisplacementMapProperty);
+                UpdateShaderValue(this, InputProperty);
+                UpdateShaderValue(this, PixelWidthProperty);
+                UpdateShaderValue(this, PixelHeightProperty);
+                UpdateShaderValue(this, DisplacementMapProperty);
             }
             {
                 AddRenderingHandler(new EventHandler(OnRendering));
@@ -506,7 +506,7 @@ namespace Diffusion
                                   (DependencyProperty)property, value);
         }
         [MethodImpl(MethodImplOptions.NoInlining)] 
-        internal static void UpdateShaderValue2(object effect, object property) {
+        internal static void UpdateShaderValue(object effect, object property) {
             ((DiffusionEffect)effect).UpdateShaderValue(
                               (DependencyProperty)property);
         }

@@ -153,7 +153,7 @@ namespace DlyFormManagement
             DlyFormList = new ObservableCollection<string>();
             LoadDlyForms();
 
-            MainWindowViewModel mainViewModel = (MainWindowViewModel)MainWindow.hv5ixkflM1B();
+            MainWindowViewModel mainViewModel = MainWindow.hv5ixkflM1B();
             // The shop already selected in the main view is preselected here when there is one.
             if (mainViewModel.ShopsBinding.ShoplistSelectedItem != null)
             {

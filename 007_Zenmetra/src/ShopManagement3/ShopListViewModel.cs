@@ -1124,7 +1124,7 @@ namespace ShopManagement3
             Zenmetra.BLL.Shop shop = new Zenmetra.BLL.Shop();
             shop.UpdateByTime(loginInfo);
             ((MainWindow)MainWindow.PXpixxgxWyd()).NoticeMsg(string.Format(GetResourceString(324828), loginInfo, c.DownloadStatus));
-            global::App.Dashboard.MainWindowViewModel mainViewModel = (global::App.Dashboard.MainWindowViewModel)MainWindow.hv5ixkflM1B();
+            global::App.Dashboard.MainWindowViewModel mainViewModel = MainWindow.hv5ixkflM1B();
             // The trade count is refreshed only when the finished shop is the one selected in the
             // main window and an order page is open. Otherwise this stops after the notice.
             if (((ShoplistBindingViewModel)mainViewModel.ShopsBinding).ShoplistSelectedItem != (object)loginInfo)

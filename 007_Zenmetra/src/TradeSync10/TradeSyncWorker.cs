@@ -593,7 +593,7 @@ namespace TradeSync10
 
         static MainWindowViewModel GetMainViewModel()
         {
-            return (MainWindowViewModel)Zenmetra.MainWindow.hv5ixkflM1B();
+            return Zenmetra.MainWindow.hv5ixkflM1B();
         }
 
         static void RefreshMainWindow()
