@@ -305,45 +305,44 @@ namespace BillNumbering
                     tradeInfo.DlyBillNo = response.Data.WaybillCodeList[0];
                     // A second call fetches the sorting-centre and route codes for the label,
                     // keyed by the new waybill code and the same provider.
-                    var request2 = new LdopAlphaVendorBigshotQueryRequest();
-                    request2.WaybillCode = tradeInfo.DlyBillNo;
-                    request2.ProviderCode = req.Content.ProviderCode;
-                    request2.ProviderId = req.Content.ProviderId;
-                    var client2 = JdAuthHelper.GetJdClient();
-                    var response2 = client2.Execute(request2, userInfo.SessionKey);
-                    if (response2.ResponseDTO != null && response2.ResponseDTO.StatusCode == 0 && response2.ResponseDTO.Data != null)
+                    var bigshotRequest = new LdopAlphaVendorBigshotQueryRequest();
+                    bigshotRequest.WaybillCode = tradeInfo.DlyBillNo;
+                    bigshotRequest.ProviderCode = req.Content.ProviderCode;
+                    bigshotRequest.ProviderId = req.Content.ProviderId;
+                    var bigshotResponse = JdAuthHelper.GetJdClient().Execute(bigshotRequest, userInfo.SessionKey);
+                    if (bigshotResponse.ResponseDTO != null && bigshotResponse.ResponseDTO.StatusCode == 0 && bigshotResponse.ResponseDTO.Data != null)
                     {
-                        tradeInfo.PackageCenterCode = response2.ResponseDTO.Data.GatherCenterCode;
-                        tradeInfo.MailnoPosition = response2.ResponseDTO.Data.BigShotName;
-                        tradeInfo.PackageCenterName = response2.ResponseDTO.Data.GatherCenterName;
+                        tradeInfo.PackageCenterCode = bigshotResponse.ResponseDTO.Data.GatherCenterCode;
+                        tradeInfo.MailnoPosition = bigshotResponse.ResponseDTO.Data.BigShotName;
+                        tradeInfo.PackageCenterName = bigshotResponse.ResponseDTO.Data.GatherCenterName;
                         // Route code is the second section code followed by the third, or
                         // whichever one is present, or empty when both are blank; for "12" and
                         // "A3" it becomes "12A3".
-                        if (!string.IsNullOrWhiteSpace(response2.ResponseDTO.Data.SencondSectionCode) && !string.IsNullOrWhiteSpace(response2.ResponseDTO.Data.ThirdSectionCode))
+                        if (!string.IsNullOrWhiteSpace(bigshotResponse.ResponseDTO.Data.SencondSectionCode) && !string.IsNullOrWhiteSpace(bigshotResponse.ResponseDTO.Data.ThirdSectionCode))
                         {
-                            tradeInfo.RouteCode = string.Format("{0}{1}", response2.ResponseDTO.Data.SencondSectionCode, response2.ResponseDTO.Data.ThirdSectionCode);
+                            tradeInfo.RouteCode = string.Format("{0}{1}", bigshotResponse.ResponseDTO.Data.SencondSectionCode, bigshotResponse.ResponseDTO.Data.ThirdSectionCode);
                         }
-                        else if (string.IsNullOrWhiteSpace(response2.ResponseDTO.Data.SencondSectionCode) && !string.IsNullOrWhiteSpace(response2.ResponseDTO.Data.ThirdSectionCode))
+                        else if (string.IsNullOrWhiteSpace(bigshotResponse.ResponseDTO.Data.SencondSectionCode) && !string.IsNullOrWhiteSpace(bigshotResponse.ResponseDTO.Data.ThirdSectionCode))
                         {
-                            tradeInfo.RouteCode = string.Format("{0}", response2.ResponseDTO.Data.ThirdSectionCode);
+                            tradeInfo.RouteCode = string.Format("{0}", bigshotResponse.ResponseDTO.Data.ThirdSectionCode);
                         }
-                        else if (string.IsNullOrWhiteSpace(response2.ResponseDTO.Data.SencondSectionCode) && string.IsNullOrWhiteSpace(response2.ResponseDTO.Data.ThirdSectionCode))
+                        else if (string.IsNullOrWhiteSpace(bigshotResponse.ResponseDTO.Data.SencondSectionCode) && string.IsNullOrWhiteSpace(bigshotResponse.ResponseDTO.Data.ThirdSectionCode))
                         {
                             tradeInfo.RouteCode = "";
                         }
                         else
                         {
-                            tradeInfo.RouteCode = string.Format("{0}", response2.ResponseDTO.Data.SencondSectionCode);
+                            tradeInfo.RouteCode = string.Format("{0}", bigshotResponse.ResponseDTO.Data.SencondSectionCode);
                         }
                         return "";
                     }
-                    else if (response2.ResponseDTO == null)
+                    else if (bigshotResponse.ResponseDTO == null)
                     {
                         return "xVkULVfv7Q";
                     }
                     else
                     {
-                        return response2.ResponseDTO.StatusMessage;
+                        return bigshotResponse.ResponseDTO.StatusMessage;
                     }
                 }
                 else

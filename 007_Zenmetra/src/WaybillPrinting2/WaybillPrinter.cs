@@ -104,9 +104,9 @@ namespace WaybillPrinting2 {
 
 				// An error response turns the result false and is logged with the trade number. A
 				// success response is not inspected further.
-				if (((TopResponse)response).IsError) {
+				if (response.IsError) {
 					succeeded = false;
-					log.Error(string.Format(ResourceLookup.GetString2(216098), trade.TradeNo, ((TopResponse)response).SubErrMsg, ((TopResponse)response).ErrMsg));
+					log.Error(string.Format(ResourceLookup.GetString2(216098), trade.TradeNo, response.SubErrMsg, response.ErrMsg));
 				}
 			} catch (Exception ex) {
 				log.Error(ResourceLookup.GetString2(216212) + ex.Message);
@@ -316,7 +316,7 @@ namespace WaybillPrinting2 {
 					return "";
 				} else
 				{
-					string msg = String.Format(ResourceLookup.GetString2(88274), trade.TradeNo, ((TopResponse)response).SubErrMsg, ((TopResponse)response).ErrMsg);
+					string msg = String.Format(ResourceLookup.GetString2(88274), trade.TradeNo, response.SubErrMsg, response.ErrMsg);
 					if (msg.IndexOf(ResourceLookup.GetString2(88324), System.StringComparison.Ordinal) >= 0)
 					{
 						// retryCount is instance state shared by ApplyCainiaoWaybill and
@@ -596,7 +596,7 @@ namespace WaybillPrinting2 {
 					return "";
 				}
 				else {
-					string msg = String.Format(ResourceLookup.GetString2(88274), trade.TradeNo, ((TopResponse)response).SubErrMsg, ((TopResponse)response).ErrMsg);
+					string msg = String.Format(ResourceLookup.GetString2(88274), trade.TradeNo, response.SubErrMsg, response.ErrMsg);
 					if (msg.IndexOf(ResourceLookup.GetString2(88324), System.StringComparison.Ordinal) >= 0)
 					{
 						// Same retry rule as ApplyCainiaoWaybill, on the same shared counter. Each
@@ -774,11 +774,11 @@ namespace WaybillPrinting2 {
 					return "";
 				}
 				else {
-					string erroinfo = String.Format(ResourceLookup.GetString2(217510), trade.TradeNo, ((TopResponse)response).SubErrMsg, ((TopResponse)response).ErrMsg);
+					string erroinfo = String.Format(ResourceLookup.GetString2(217510), trade.TradeNo, response.SubErrMsg, response.ErrMsg);
 					log.Error(erroinfo);
 					// Only SubErrMsg is returned to the caller. The full text, with ErrMsg, goes
 					// to the log.
-					return ((TopResponse)response).SubErrMsg;
+					return response.SubErrMsg;
 				}
 			} catch (Exception ex) {
 				log.Error(ResourceLookup.GetString2(217626) + ex.Message);
@@ -938,10 +938,10 @@ namespace WaybillPrinting2 {
 					return "";
 				}
 				else {
-					string erroinfo = String.Format(ResourceLookup.GetString2(217734), trade.TradeNo, ((TopResponse)response).SubErrMsg, ((TopResponse)response).ErrMsg);
+					string erroinfo = String.Format(ResourceLookup.GetString2(217734), trade.TradeNo, response.SubErrMsg, response.ErrMsg);
 
 					log.Error(ResourceLookup.GetString2(217784) + erroinfo);
-					return ((TopResponse)response).SubErrMsg;
+					return response.SubErrMsg;
 				}
 			} catch (Exception ex) {
 				log.Error(ResourceLookup.GetString2(217854) + ex.Message);
@@ -960,14 +960,14 @@ namespace WaybillPrinting2 {
 				UserIP = SyncSession.FetchResponseBody(),
 				Ati = TradeSyncService.GetAti()
 			};
-			CainiaoWaybillIiSearchRequest req1 = new CainiaoWaybillIiSearchRequest();
-			req1.CpCode = cpCode;
-			var response1 = ShopSyncService.CreateClient().ExecuteWithSession<CainiaoWaybillIiSearchResponse>(req1, loginInfo.SessionKey, topUseLogParams);
-			if (!response1.IsError) {
-				return response1.WaybillApplySubscriptionCols;
+			CainiaoWaybillIiSearchRequest request = new CainiaoWaybillIiSearchRequest();
+			request.CpCode = cpCode;
+			var response = ShopSyncService.CreateClient().ExecuteWithSession<CainiaoWaybillIiSearchResponse>(request, loginInfo.SessionKey, topUseLogParams);
+			if (!response.IsError) {
+				return response.WaybillApplySubscriptionCols;
 			} else
 			{
-				string msg = string.Format(ResourceLookup.GetString2(88528), ((TopResponse)response1).SubErrMsg, ((TopResponse)response1).ErrMsg);
+				string msg = string.Format(ResourceLookup.GetString2(88528), response.SubErrMsg, response.ErrMsg);
 				log.Error(msg);
 				throw new Exception(msg);
 			}
@@ -983,14 +983,14 @@ namespace WaybillPrinting2 {
 				UserIP = SyncSession.FetchResponseBody(),
 				Ati = TradeSyncService.GetAti()
 			};
-			CainiaoWaybillIiSearchRequest req1 = new CainiaoWaybillIiSearchRequest();
-			req1.CpCode = cpCode;
-			var response1 = ShopSyncService.CreateClient().ExecuteWithSession<CainiaoWaybillIiSearchResponse>(req1, loginInfo.SessionKey, topUseLogParams);
-			if (!response1.IsError) {
-				return response1.WaybillApplySubscriptionCols;
+			CainiaoWaybillIiSearchRequest request = new CainiaoWaybillIiSearchRequest();
+			request.CpCode = cpCode;
+			var response = ShopSyncService.CreateClient().ExecuteWithSession<CainiaoWaybillIiSearchResponse>(request, loginInfo.SessionKey, topUseLogParams);
+			if (!response.IsError) {
+				return response.WaybillApplySubscriptionCols;
 			} else
 			{
-				string msg = string.Format(ResourceLookup.GetString2(88528), ((TopResponse)response1).SubErrMsg, ((TopResponse)response1).ErrMsg);
+				string msg = string.Format(ResourceLookup.GetString2(88528), response.SubErrMsg, response.ErrMsg);
 				log.Error(msg);
 				throw new Exception(msg);
 			}
@@ -1010,8 +1010,8 @@ namespace WaybillPrinting2 {
 				// Success is judged by CancelResult alone. An empty return means the cancel went
 				// through, and otherwise the formatted error or the exception message is returned.
 				if (!response.CancelResult) {
-					string msg = String.Format(ResourceLookup.GetString2(217926), waybillCode, ((TopResponse)response).ErrCode, ((TopResponse)response).ErrMsg,
-					((TopResponse)response).SubErrCode, ((TopResponse)response).SubErrMsg);
+					string msg = String.Format(ResourceLookup.GetString2(217926), waybillCode, response.ErrCode, response.ErrMsg,
+					response.SubErrCode, response.SubErrMsg);
 					log.Error(msg);
 					str = msg;
 				}
