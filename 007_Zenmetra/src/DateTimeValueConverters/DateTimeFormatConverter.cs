@@ -45,8 +45,7 @@ namespace DateTimeValueConverters
         public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
             // The edited text is handed back as is and is not parsed into a DateTime.
-            object result = value;
-            return result;
+            return value;
         }
     }
 }

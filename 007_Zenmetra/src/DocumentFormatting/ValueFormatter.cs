@@ -167,8 +167,7 @@ namespace DocumentFormatting
             // spliced in on the next line.
             string g = (string)ConcatThreeStrings(Substring(c, 0, 2), e, SubstringFrom(c, 10));
             g = (string)ConcatFourStrings(Substring(c, 0, 2), e, CheckDigitOf(g), SubstringFrom(c, 11));
-            string h = g;
-            return h;
+            return g;
         }
         /// <summary>
         /// Same as ParseDate but upward, stopping at 99999999 so the serial never needs a ninth
@@ -184,8 +183,7 @@ namespace DocumentFormatting
             string e = (string)PadNumber(d, 8);
             string g = (string)ConcatThreeStrings(Substring(c, 0, 2), e, SubstringFrom(c, 10));
             g = (string)ConcatFourStrings(Substring(c, 0, 2), e, CheckDigitOf(g), SubstringFrom(c, 11));
-            string h = g;
-            return h;
+            return g;
         }
         internal static string FormatSequence(object c, int d)
         {
@@ -269,8 +267,7 @@ namespace DocumentFormatting
             {
                 d = "";
             }
-            string f = d;
-            return f;
+            return d;
         }
         /// <summary>
         /// Adds one to the body and cycles the last digit through 0..6: 1224 -&gt; 1235, 1226 -&gt;
@@ -305,8 +302,7 @@ namespace DocumentFormatting
             {
                 d = "";
             }
-            string h = d;
-            return h;
+            return d;
         }
         /// <summary>
         /// Applies the single-step mod 7 routines |d| times. An empty result ends the loop early
@@ -473,8 +469,7 @@ namespace DocumentFormatting
                     g = d;
                 }
             }
-            string h = g;
-            return h;
+            return g;
         }
         /// <summary>
         /// Steps the mod 11 codes |d| times. Every intermediate value is kept, and item |d| is the

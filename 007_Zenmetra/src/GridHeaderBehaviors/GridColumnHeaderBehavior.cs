@@ -15,8 +15,7 @@ namespace GridHeaderBehaviors
         {
             get
             {
-                GridControl gridControl = AssociatedObject;
-                return gridControl;
+                return AssociatedObject;
             }
         }
 

@@ -54,8 +54,7 @@ namespace OrderSync
 
         internal List<string> GetTradeNos()
         {
-            List<string> result = this.tradeNos;
-            return result;
+            return this.tradeNos;
         }
 
         internal void SetTradeNos(List<string> value)
@@ -67,8 +66,7 @@ namespace OrderSync
         {
             get
             {
-                bool result = this.isForceUpdate;
-                return result;
+                return this.isForceUpdate;
             }
             set
             {

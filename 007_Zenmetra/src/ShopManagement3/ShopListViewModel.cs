@@ -142,8 +142,7 @@ namespace ShopManagement3
         {
             get
             {
-                DelegateCommand<LoginInfo> delegateCommand = _upMoveCommand;
-                return delegateCommand;
+                return _upMoveCommand;
             }
 
             set
@@ -156,8 +155,7 @@ namespace ShopManagement3
         {
             get
             {
-                DelegateCommand<LoginInfo> delegateCommand = _downMoveCommand;
-                return delegateCommand;
+                return _downMoveCommand;
             }
 
             set
@@ -170,8 +168,7 @@ namespace ShopManagement3
         {
             get
             {
-                DelegateCommand delegateCommand = _addTaoBaoShopCommand;
-                return delegateCommand;
+                return _addTaoBaoShopCommand;
             }
 
             set
@@ -184,8 +181,7 @@ namespace ShopManagement3
         {
             get
             {
-                DelegateCommand delegateCommand = _add1688ShopCommand;
-                return delegateCommand;
+                return _add1688ShopCommand;
             }
 
             set
@@ -196,8 +192,7 @@ namespace ShopManagement3
 
         public DelegateCommand GetRefreshCommand()
         {
-            DelegateCommand delegateCommand = _refreshCommand;
-            return delegateCommand;
+            return _refreshCommand;
         }
 
         public void SetRefreshCommand(DelegateCommand c)
@@ -209,8 +204,7 @@ namespace ShopManagement3
         {
             get
             {
-                DelegateCommand delegateCommand = _addTbfxShopCommand;
-                return delegateCommand;
+                return _addTbfxShopCommand;
             }
 
             set
@@ -223,8 +217,7 @@ namespace ShopManagement3
         {
             get
             {
-                DelegateCommand delegateCommand = _addOtherShopCommand;
-                return delegateCommand;
+                return _addOtherShopCommand;
             }
 
             set
@@ -237,8 +230,7 @@ namespace ShopManagement3
         {
             get
             {
-                DelegateCommand<object> delegateCommand = _downloadCommand;
-                return delegateCommand;
+                return _downloadCommand;
             }
 
             set
@@ -251,8 +243,7 @@ namespace ShopManagement3
         {
             get
             {
-                DelegateCommand delegateCommand = _downloadAllCommand;
-                return delegateCommand;
+                return _downloadAllCommand;
             }
 
             set
@@ -265,8 +256,7 @@ namespace ShopManagement3
         {
             get
             {
-                DelegateCommand<GridControl> delegateCommand = _editObjectCommand;
-                return delegateCommand;
+                return _editObjectCommand;
             }
 
             set
@@ -279,8 +269,7 @@ namespace ShopManagement3
         {
             get
             {
-                DelegateCommand<GridControl> delegateCommand = _deleteObjectCommand;
-                return delegateCommand;
+                return _deleteObjectCommand;
             }
 
             set
@@ -293,8 +282,7 @@ namespace ShopManagement3
         {
             get
             {
-                DelegateCommand delegateCommand = _addJdShopCommand;
-                return delegateCommand;
+                return _addJdShopCommand;
             }
 
             set
@@ -307,8 +295,7 @@ namespace ShopManagement3
         {
             get
             {
-                DelegateCommand delegateCommand = _addZhe800ShopCommand;
-                return delegateCommand;
+                return _addZhe800ShopCommand;
             }
 
             set
@@ -321,8 +308,7 @@ namespace ShopManagement3
         {
             get
             {
-                DelegateCommand<GridControl> delegateCommand = _authLogCommand;
-                return delegateCommand;
+                return _authLogCommand;
             }
 
             set
@@ -335,8 +321,7 @@ namespace ShopManagement3
         {
             get
             {
-                DelegateCommand delegateCommand = _addMgjShopCommand;
-                return delegateCommand;
+                return _addMgjShopCommand;
             }
 
             set
@@ -349,8 +334,7 @@ namespace ShopManagement3
         {
             get
             {
-                DelegateCommand<LoginInfo> delegateCommand = _invoiceSettingCommand;
-                return delegateCommand;
+                return _invoiceSettingCommand;
             }
 
             set
@@ -363,8 +347,7 @@ namespace ShopManagement3
         {
             get
             {
-                DelegateCommand delegateCommand = _addXiaoDianShopCommand;
-                return delegateCommand;
+                return _addXiaoDianShopCommand;
             }
 
             set
@@ -377,8 +360,7 @@ namespace ShopManagement3
         {
             get
             {
-                DelegateCommand delegateCommand = _addYouZanShopCommand;
-                return delegateCommand;
+                return _addYouZanShopCommand;
             }
 
             set
@@ -391,8 +373,7 @@ namespace ShopManagement3
         {
             get
             {
-                DelegateCommand delegateCommand = _addCaiNiaoShopCommand;
-                return delegateCommand;
+                return _addCaiNiaoShopCommand;
             }
 
             set
@@ -405,8 +386,7 @@ namespace ShopManagement3
         {
             get
             {
-                DelegateCommand<string> delegateCommand = _addMatrixShopCommand;
-                return delegateCommand;
+                return _addMatrixShopCommand;
             }
 
             set
@@ -432,8 +412,7 @@ namespace ShopManagement3
         {
             get
             {
-                ObservableCollection<ErrorMessage> list = _errorList;
-                return list;
+                return _errorList;
             }
 
             set
@@ -445,8 +424,7 @@ namespace ShopManagement3
 
         public GridControl GetShopGrid()
         {
-            GridControl gridControl = _shopGrid;
-            return gridControl;
+            return _shopGrid;
         }
 
         public void SetShopGrid(GridControl c)

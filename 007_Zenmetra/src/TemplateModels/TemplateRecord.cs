@@ -13,8 +13,7 @@ namespace TemplateModels
     {
         public long GetId()
         {
-            long result = id;
-            return result;
+            return id;
         }
 
         public void SetId(long value)
@@ -24,8 +23,7 @@ namespace TemplateModels
 
         public long GetFileSize()
         {
-            long result = fileSize;
-            return result;
+            return fileSize;
         }
 
         public void SetFileSize(long value)
@@ -77,9 +75,7 @@ namespace TemplateModels
             get
             {
 
-                string result = templateName;
-
-                return result;
+                return templateName;
             }
 
             set
@@ -95,9 +91,7 @@ namespace TemplateModels
             get
             {
 
-                DateTime result = createTime;
-
-                return result;
+                return createTime;
             }
 
             set
@@ -113,9 +107,7 @@ namespace TemplateModels
             get
             {
 
-                DateTime result = updateTime;
-
-                return result;
+                return updateTime;
             }
 
             set
@@ -150,9 +142,7 @@ namespace TemplateModels
             get
             {
 
-                int result = downloadTimes;
-
-                return result;
+                return downloadTimes;
             }
 
             set

@@ -47,8 +47,7 @@ public DelegateCommand SearchCommand
 {
             get
             {
-                DelegateCommand c = _searchCommand;
-                return c;
+                return _searchCommand;
             }
             set
             {
@@ -59,8 +58,7 @@ public DelegateCommand TypeChangedCommand
 {
             get
             {
-                DelegateCommand c = _typeChangedCommand;
-                return c;
+                return _typeChangedCommand;
             }
             set
             {
@@ -71,8 +69,7 @@ public DelegateCommand<DateType> DateChangeCommand
 {
             get
             {
-                DelegateCommand<DateType> c = _dateChangeCommand;
-                return c;
+                return _dateChangeCommand;
             }
             set
             {
@@ -83,8 +80,7 @@ public string ChartTitle
 {
             get
             {
-                string c = _chartTitle;
-                return c;
+                return _chartTitle;
             }
             set
             {
@@ -99,8 +95,7 @@ public string AxisYTitle
 {
             get
             {
-                string c = _axisYTitle;
-                return c;
+                return _axisYTitle;
             }
             set
             {
@@ -115,8 +110,7 @@ public DateTime FromDate
 {
             get
             {
-                DateTime c = _fromDate;
-                return c;
+                return _fromDate;
             }
             set
             {
@@ -131,8 +125,7 @@ public DateTime ToDate
 {
             get
             {
-                DateTime c = _toDate;
-                return c;
+                return _toDate;
             }
             set
             {
@@ -147,8 +140,7 @@ public int TypeSelectedIndex
 {
             get
             {
-                int c = _typeSelectedIndex;
-                return c;
+                return _typeSelectedIndex;
             }
             set
             {
@@ -163,8 +155,7 @@ public ObservableCollection<ArgumentValueHolder> AnalysePeriodPoints
 {
             get
             {
-                ObservableCollection<ArgumentValueHolder> c = _analysePeriodPoints;
-                return c;
+                return _analysePeriodPoints;
             }
             set
             {
@@ -176,8 +167,7 @@ public ObservableCollection<string> Types
 {
             get
             {
-                ObservableCollection<string> c = _types;
-                return c;
+                return _types;
             }
             set
             {

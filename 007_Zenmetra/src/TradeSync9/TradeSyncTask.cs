@@ -64,8 +64,7 @@ namespace TradeSync9
         {
             get
             {
-                var result = m_IsForceUpdate;
-                return result;
+                return m_IsForceUpdate;
             }
         set { m_IsForceUpdate = value; }
         }

@@ -86,8 +86,7 @@ namespace UserHelpers
                 f.msg = m.Message;
                 ((log4net.ILog)logger).ErrorFormat(Resources2.ResourceLookup.GetString2(189330), m);
             }
-            Zenmetra.Common.Models.ApiResult<string> n = f;
-            return n;
+            return f;
         }
         /// <summary>
         /// Acts on record c with a value converted to lower-case text.
@@ -123,8 +122,7 @@ namespace UserHelpers
                 f.msg = m.Message;
                 ((log4net.ILog)logger).ErrorFormat(Resources2.ResourceLookup.GetString2(189542), m);
             }
-            Zenmetra.Common.Models.ApiResult<string> n = f;
-            return n;
+            return f;
         }
         /// <summary>
         /// Same field layout as SendSignedRequest, but it targets a different endpoint.
@@ -155,8 +153,7 @@ namespace UserHelpers
                 f.msg = m.Message;
                 ((log4net.ILog)logger).Error(Resources2.ResourceLookup.GetString2(189696), m);
             }
-            Zenmetra.Common.Models.ApiResult<string> n = f;
-            return n;
+            return f;
         }
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public ApiRequestService()

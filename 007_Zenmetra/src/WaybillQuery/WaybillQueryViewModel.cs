@@ -39,8 +39,7 @@ namespace WaybillQuery
             [MethodImpl(MethodImplOptions.NoInlining)]
             get
             {
-                ShoplistBindingViewModel binding = shoplistBinding;
-                return binding;
+                return shoplistBinding;
             }
             [MethodImpl(MethodImplOptions.NoInlining)]
             set
@@ -65,8 +64,7 @@ namespace WaybillQuery
             [MethodImpl(MethodImplOptions.NoInlining)]
             get
             {
-                DlyCorpBindingViewModel binding = dlyCorpBinding;
-                return binding;
+                return dlyCorpBinding;
             }
             [MethodImpl(MethodImplOptions.NoInlining)]
             set
@@ -89,8 +87,7 @@ namespace WaybillQuery
             [MethodImpl(MethodImplOptions.NoInlining)]
             get
             {
-                string code = waybillCode;
-                return code;
+                return waybillCode;
             }
             [MethodImpl(MethodImplOptions.NoInlining)]
             set
@@ -115,8 +112,7 @@ namespace WaybillQuery
             [MethodImpl(MethodImplOptions.NoInlining)]
             get
             {
-                ObservableCollection<DzmdQueryDetail> list = dzmdInfoList;
-                return list;
+                return dzmdInfoList;
             }
             [MethodImpl(MethodImplOptions.NoInlining)]
             set

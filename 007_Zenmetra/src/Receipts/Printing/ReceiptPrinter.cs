@@ -467,8 +467,7 @@ namespace Receipts.Printing
         /// </summary>
         public float GetDefaultScale()
         {
-            float factor = 1f;
-            return factor;
+            return 1f;
         }
 
         /// <summary>

@@ -90,8 +90,7 @@ namespace RemoteApi.Client2
                 f.msg = m.Message;
                 ((log4net.ILog)logger).ErrorFormat(Resources2.ResourceLookup.GetString2(188820), m);
             }
-            Zenmetra.Common.Models.ApiResult<string> n = f;
-            return n;
+            return f;
         }
         /// <summary>
         /// Acts on the record with id c. The second argument is converted to text and lower-cased
@@ -125,8 +124,7 @@ namespace RemoteApi.Client2
                 f.msg = m.Message;
                 ((log4net.ILog)logger).ErrorFormat(Resources2.ResourceLookup.GetString2(189036), m);
             }
-            Zenmetra.Common.Models.ApiResult<string> n = f;
-            return n;
+            return f;
         }
         /// <summary>
         /// Builds the same three fields as SendSignedRequest but sends them to a different
@@ -158,8 +156,7 @@ namespace RemoteApi.Client2
                 f.msg = m.Message;
                 ((log4net.ILog)logger).ErrorFormat(Resources2.ResourceLookup.GetString2(189194), m);
             }
-            Zenmetra.Common.Models.ApiResult<string> n = f;
-            return n;
+            return f;
         }
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public ApiCallService()
