@@ -107,7 +107,7 @@ namespace Filtering
                 {
                     // The first trade of a key becomes the leader. Sums go into this copy so the
                     // caller's TradeInfo keeps its own values.
-                    TradeInfo model_10 = CloneTradeInfo(info);
+                    TradeInfo mergedTrade = CloneTradeInfo(info);
 
                     keyValue.Add(key, info.TradeNo);
 
@@ -120,48 +120,48 @@ namespace Filtering
                     // Each title carries its amount, e.g. "Shirt" with 2 becomes "Shirt(2)". A
                     // later "Cap" with 1 extends it to "Shirt(2) / Cap(1)", and GoodsAmount
                     // becomes 3.
-                    model_10.GoodsTitle = string.Format("{0}({1})", model_10.GoodsTitle, model_10.GoodsAmount);
+                    mergedTrade.GoodsTitle = string.Format("{0}({1})", mergedTrade.GoodsTitle, mergedTrade.GoodsAmount);
 
                     if (combineComboOrderType == 0)
                     {
                         // The description is rebuilt only in mode 0. In other modes the clone
                         // keeps the source trade's OrderGoodsDesc unchanged.
-                        model_10.OrderGoodsDesc = "";
+                        mergedTrade.OrderGoodsDesc = "";
 
                         // The item lookup runs only when one of these five flags is on. The
                         // item-code flag by itself does not trigger it.
                         if (hasShopName || hasProductName || hasProductAttribute || hasDealCount || hasBuyerRemark)
                         {
                             // TradeId is an int, so the filter text contains only digits.
-                            orders = BLL.GetModelList(string.Format("TradeId={0}", model_10.TradeId));
+                            orders = BLL.GetModelList(string.Format("TradeId={0}", mergedTrade.TradeId));
                             if (orders != null && orders.Count > 0)
                             {
                                 foreach (var o in orders)
                                 {
                                     // Adds "<br>" before every segment except the first, because
                                     // the description is still empty before the first item.
-                                    if (combineByBuyerFlag && model_10.OrderGoodsDesc.Length > 0) model_10.OrderGoodsDesc += "<br>";
+                                    if (combineByBuyerFlag && mergedTrade.OrderGoodsDesc.Length > 0) mergedTrade.OrderGoodsDesc += "<br>";
 
                                     // Each item becomes one bracketed segment. With shop code
                                     // "A01", name "Tee", attribute "Red" and count 2, it reads
                                     // "[A01|Tee|Red|2个|]".
-                                    model_10.OrderGoodsDesc += "[";
+                                    mergedTrade.OrderGoodsDesc += "[";
 
                                     if (hasShopName)
                                     {
                                         // An empty SellCode or ItemCode adds nothing, not even the
                                         // "|".
-                                        model_10.OrderGoodsDesc += string.IsNullOrEmpty(o.SellCode) ? "" : o.SellCode + "|";
+                                        mergedTrade.OrderGoodsDesc += string.IsNullOrEmpty(o.SellCode) ? "" : o.SellCode + "|";
                                     }
                                     if (hasItemCode)
                                     {
-                                        model_10.OrderGoodsDesc += string.IsNullOrEmpty(o.ItemCode) ? "" : o.ItemCode + "|";
+                                        mergedTrade.OrderGoodsDesc += string.IsNullOrEmpty(o.ItemCode) ? "" : o.ItemCode + "|";
                                     }
                                     if (hasProductName)
                                     {
                                         // ItemName is written even when empty, so the segment
                                         // still gets its "|".
-                                        model_10.OrderGoodsDesc += o.ItemName + "|";
+                                        mergedTrade.OrderGoodsDesc += o.ItemName + "|";
                                     }
                                     if (hasProductAttribute)
                                     {
@@ -191,18 +191,18 @@ namespace Filtering
                                         }
                                         // If every attribute was removed, the attribute adds
                                         // nothing to the segment.
-                                        model_10.OrderGoodsDesc += string.IsNullOrEmpty(s) ? "" : s + "|";
+                                        mergedTrade.OrderGoodsDesc += string.IsNullOrEmpty(s) ? "" : s + "|";
                                     }
                                     if (hasDealCount)
                                     {
-                                        model_10.OrderGoodsDesc += o.DealCount + "个|";
+                                        mergedTrade.OrderGoodsDesc += o.DealCount + "个|";
                                     }
 
                                     // 去掉结尾的"-"
-                                    model_10.OrderGoodsDesc = model_10.OrderGoodsDesc.TrimEnd('-') + "]";
+                                    mergedTrade.OrderGoodsDesc = mergedTrade.OrderGoodsDesc.TrimEnd('-') + "]";
                                     // The resource string follows every segment, including the
                                     // last one.
-                                    model_10.OrderGoodsDesc += Resources2.ResourceLookup.GetString2(23354);
+                                    mergedTrade.OrderGoodsDesc += Resources2.ResourceLookup.GetString2(23354);
                                 }
 
                                 // For the leader, the buyer remark is added once, after all
@@ -210,12 +210,12 @@ namespace Filtering
                                 // trade has item rows.
                                 if (hasBuyerRemark)
                                 {
-                                    model_10.OrderGoodsDesc += model_10.BuyerRemark ?? "";
+                                    mergedTrade.OrderGoodsDesc += mergedTrade.BuyerRemark ?? "";
                                 }
                             }
                         }
                     }
-                    dicMergePrintOrders.Add(key, model_10);
+                    dicMergePrintOrders.Add(key, mergedTrade);
                 }
                 else
                 {
@@ -378,7 +378,7 @@ namespace Filtering
 
                 if (!keyValue.ContainsKey(key))  // 若没有重复已打印单，则将订单添加到已打印单队列
                 {
-                    TradeInfo model_10 = CloneTradeInfo(info);
+                    TradeInfo mergedTrade = CloneTradeInfo(info);
 
                     keyValue.Add(key, info.TradeNo);
 
@@ -386,30 +386,30 @@ namespace Filtering
                     tradeList.Add(info);
                     dicOrders.Add(info.TradeId, tradeList);
 
-                    model_10.GoodsTitle = string.Format("{0}({1})", model_10.GoodsTitle, model_10.GoodsAmount);
+                    mergedTrade.GoodsTitle = string.Format("{0}({1})", mergedTrade.GoodsTitle, mergedTrade.GoodsAmount);
 
                     if (combineComboOrderType == 0)
                     {
-                        model_10.OrderGoodsDesc = "";
+                        mergedTrade.OrderGoodsDesc = "";
 
                         if (hasShopName || hasProductName || hasProductAttribute || hasDealCount || hasBuyerRemark)
                         {
-                            orders = BLL.GetModelList(string.Format("TradeId={0}", model_10.TradeId));
+                            orders = BLL.GetModelList(string.Format("TradeId={0}", mergedTrade.TradeId));
                             if (orders != null && orders.Count > 0)
                             {
                                 foreach (var o in orders)
                                 {
-                                    if (combineByBuyerFlag && model_10.OrderGoodsDesc.Length > 0) model_10.OrderGoodsDesc += "<br>";
+                                    if (combineByBuyerFlag && mergedTrade.OrderGoodsDesc.Length > 0) mergedTrade.OrderGoodsDesc += "<br>";
 
-                                    model_10.OrderGoodsDesc += "[";
+                                    mergedTrade.OrderGoodsDesc += "[";
 
                                     if (hasShopName)
                                     {
-                                        model_10.OrderGoodsDesc += string.IsNullOrEmpty(o.SellCode) ? "" : o.SellCode + "|";
+                                        mergedTrade.OrderGoodsDesc += string.IsNullOrEmpty(o.SellCode) ? "" : o.SellCode + "|";
                                     }
                                     if (hasProductName)
                                     {
-                                        model_10.OrderGoodsDesc += o.ItemName + "|";
+                                        mergedTrade.OrderGoodsDesc += o.ItemName + "|";
                                     }
                                     if (hasProductAttribute)
                                     {
@@ -431,28 +431,28 @@ namespace Filtering
                                                 }
                                             }
                                         }
-                                        model_10.OrderGoodsDesc += string.IsNullOrEmpty(s) ? "" : s + "|";
+                                        mergedTrade.OrderGoodsDesc += string.IsNullOrEmpty(s) ? "" : s + "|";
                                     }
                                     if (hasDealCount)
                                     {
-                                        model_10.OrderGoodsDesc += o.DealCount + "个|";
+                                        mergedTrade.OrderGoodsDesc += o.DealCount + "个|";
                                     }
 
                                     // 去掉结尾的"-"
-                                    model_10.OrderGoodsDesc = model_10.OrderGoodsDesc.TrimEnd('-') + "]";
-                                    model_10.OrderGoodsDesc += Resources2.ResourceLookup.GetString2(23354);
+                                    mergedTrade.OrderGoodsDesc = mergedTrade.OrderGoodsDesc.TrimEnd('-') + "]";
+                                    mergedTrade.OrderGoodsDesc += Resources2.ResourceLookup.GetString2(23354);
                                 }
 
                                 if (hasBuyerRemark)
                                 {
                                     // The leader's remark is added once, outside the brackets, and
                                     // only when the trade has item rows.
-                                    model_10.OrderGoodsDesc += model_10.BuyerRemark ?? "";
+                                    mergedTrade.OrderGoodsDesc += mergedTrade.BuyerRemark ?? "";
                                 }
                             }
                         }
                     }
-                    dicMergePrintOrders.Add(key, model_10);
+                    dicMergePrintOrders.Add(key, mergedTrade);
                 }
                 else
                 {
@@ -590,7 +590,7 @@ namespace Filtering
 
                 if (!keyValue.ContainsKey(key))  // 若没有重复已打印单，则将订单添加到已打印单队列
                 {
-                    TradeInfo model_10 = CloneTradeInfo(info);
+                    TradeInfo mergedTrade = CloneTradeInfo(info);
 
                     keyValue.Add(key, info.TradeNo);
 
@@ -598,30 +598,30 @@ namespace Filtering
                     tradeList.Add(info);
                     dicOrders.Add(info.TradeId, tradeList);
 
-                    model_10.GoodsTitle = string.Format("{0}({1})", model_10.GoodsTitle, model_10.GoodsAmount);
+                    mergedTrade.GoodsTitle = string.Format("{0}({1})", mergedTrade.GoodsTitle, mergedTrade.GoodsAmount);
 
                     if (combineComboOrderType == 0)
                     {
-                        model_10.OrderGoodsDesc = "";
+                        mergedTrade.OrderGoodsDesc = "";
 
                         if (hasShopName || hasProductName || hasProductAttribute || hasDealCount || hasBuyerRemark)
                         {
-                            orders = BLL.GetModelList(string.Format("TradeId={0}", model_10.TradeId));
+                            orders = BLL.GetModelList(string.Format("TradeId={0}", mergedTrade.TradeId));
                             if (orders != null && orders.Count > 0)
                             {
                                 foreach (var o in orders)
                                 {
-                                    if (combineByBuyerFlag && model_10.OrderGoodsDesc.Length > 0) model_10.OrderGoodsDesc += "<br>";
+                                    if (combineByBuyerFlag && mergedTrade.OrderGoodsDesc.Length > 0) mergedTrade.OrderGoodsDesc += "<br>";
 
-                                    model_10.OrderGoodsDesc += "[";
+                                    mergedTrade.OrderGoodsDesc += "[";
 
                                     if (hasShopName)
                                     {
-                                        model_10.OrderGoodsDesc += string.IsNullOrEmpty(o.SellCode) ? "" : o.SellCode + "|";
+                                        mergedTrade.OrderGoodsDesc += string.IsNullOrEmpty(o.SellCode) ? "" : o.SellCode + "|";
                                     }
                                     if (hasProductName)
                                     {
-                                        model_10.OrderGoodsDesc += o.ItemName + "|";
+                                        mergedTrade.OrderGoodsDesc += o.ItemName + "|";
                                     }
                                     if (hasProductAttribute)
                                     {
@@ -643,26 +643,26 @@ namespace Filtering
                                                 }
                                             }
                                         }
-                                        model_10.OrderGoodsDesc += string.IsNullOrEmpty(s) ? "" : s + "|";
+                                        mergedTrade.OrderGoodsDesc += string.IsNullOrEmpty(s) ? "" : s + "|";
                                     }
                                     if (hasDealCount)
                                     {
-                                        model_10.OrderGoodsDesc += o.DealCount + "个|";
+                                        mergedTrade.OrderGoodsDesc += o.DealCount + "个|";
                                     }
 
                                     // 去掉结尾的"-"
-                                    model_10.OrderGoodsDesc = model_10.OrderGoodsDesc.TrimEnd('-') + "]";
-                                    model_10.OrderGoodsDesc += Resources2.ResourceLookup.GetString2(23354);
+                                    mergedTrade.OrderGoodsDesc = mergedTrade.OrderGoodsDesc.TrimEnd('-') + "]";
+                                    mergedTrade.OrderGoodsDesc += Resources2.ResourceLookup.GetString2(23354);
                                 }
 
                                 if (hasBuyerRemark)
                                 {
-                                    model_10.OrderGoodsDesc += model_10.BuyerRemark ?? "";
+                                    mergedTrade.OrderGoodsDesc += mergedTrade.BuyerRemark ?? "";
                                 }
                             }
                         }
                     }
-                    dicMergePrintOrders.Add(key, model_10);
+                    dicMergePrintOrders.Add(key, mergedTrade);
                 }
                 else
                 {
@@ -778,16 +778,16 @@ namespace Filtering
                 string key = Security.GetMD5String(BuildGroupKey(info));
                 if (!keyValue.ContainsKey(key))  // 若没有重复已打印单，则将订单添加到已打印单队列
                 {
-                    TradeInfo model_10 = CloneTradeInfo(info);
+                    TradeInfo mergedTrade = CloneTradeInfo(info);
 
                     keyValue.Add(key, info.TradeNo);
                     // This replaces the list reference the clone copied from info. Items added to
                     // the leader's Orders below therefore never go into the caller's info.Orders.
-                    model_10.Orders = BLL.GetModelList(info.TradeId);
-                    dicMergePrintOrders.Add(key, model_10);
+                    mergedTrade.Orders = BLL.GetModelList(info.TradeId);
+                    dicMergePrintOrders.Add(key, mergedTrade);
                     // The tuple holds the same clone object as the dictionary, so later merges
                     // show up in the returned result.
-                    result.Add(Tuple.Create(key, model_10));
+                    result.Add(Tuple.Create(key, mergedTrade));
 
 
                     List<TradeInfo> tradeList = new List<TradeInfo>();

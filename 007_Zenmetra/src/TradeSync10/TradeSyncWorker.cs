@@ -59,9 +59,9 @@ namespace TradeSync10
             currentLogin = value;
         }
 
-        internal TradeSyncWorker(LoginInfo A)
+        internal TradeSyncWorker(LoginInfo loginInfo)
         {
-            SetCurrentLogin(A);
+            SetCurrentLogin(loginInfo);
             if (refundStateRefunded.Count == 0)
             {
                 refundStateRefunded.Add(GetResourceString(120670));
