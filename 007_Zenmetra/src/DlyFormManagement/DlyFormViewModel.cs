@@ -175,7 +175,7 @@ namespace DlyFormManagement
             foreach (UserDlyFormsInfo item in list)
             {
                 // Only forms with MdType 0 are offered for selection.
-                if (item.MdType == 0)
+                if (item.MdType == (int)MdType.Default)
                 {
                     DlyFormList.Add(item.FormName);
                 }
@@ -359,7 +359,7 @@ namespace DlyFormManagement
                             if (!string.IsNullOrEmpty(data.DlyForm) && !IsReplace)
                             {
                                 UserDlyFormsInfo user = _bllUserDlyForms.GetDlyByName(data.DlyForm);
-                                if (user != null && user.MdType == 1)
+                                if (user != null && user.MdType == (int)MdType.DzMd)
                                 {
                                     rowCount = rowCount + 1;
                                     skipCnt = skipCnt + 1;

@@ -65,7 +65,7 @@ namespace LabelPrinting
             UserDlyFormsInfo df = (UserDlyFormsInfo)userDlyForms.GetDlyByName(printTemplate.TemplateName);
             // With MdType 1, a shared template file is loaded and the passed template's items and
             // margins are added on top of it. Otherwise the passed template is used as it is.
-            if (df.MdType == 1)
+            if (df.MdType == (int)MdType.DzMd)
             {
                 KDPrintTemplateFile templateFile = (KDPrintTemplateFile)TemplatePrinting.PrintTemplateHelper.FindTemplateFile(LookupString(23996));
                 this.printTemplate = (KDPrintTemplate)KDPrintTemplate.LoadFromFile(templateFile.Filename);

@@ -508,7 +508,7 @@ namespace PrintTemplates
                 DlyCorpTBCode = cnTemplate.CpCode,
                 DlyCorpId = corp.CorpId,
                 DeleteStatus = 0,
-                MdType = 1,
+                MdType = (int)MdType.DzMd,
                 IndexID = 0,
 
             };
@@ -551,7 +551,7 @@ namespace PrintTemplates
                 DlyCorpId = corp.CorpId,
                 DlyCorpTBCode = corp.TBCode,
                 DeleteStatus = 0,
-                MdType = 1,
+                MdType = (int)MdType.DzMd,
                 IndexID = 0,
             };
             File.Copy(sourceFile, destFile, true);
