@@ -34,8 +34,7 @@ namespace DashStyleEditor
 			}
 			set
 			{
-				bool flag = this._weight != value;
-				if (flag)
+				if (this._weight != value)
 				{
 					this._weight = value;
 					this.RaisePropertyChanged("Weight");
@@ -51,8 +50,7 @@ namespace DashStyleEditor
 			}
 			set
 			{
-				bool flag = this._dashStyles != value;
-				if (flag)
+				if (this._dashStyles != value)
 				{
 					this._dashStyles = value;
 					this.RaisePropertyChanged("DashStyles");
@@ -68,8 +66,7 @@ namespace DashStyleEditor
 			}
 			set
 			{
-				bool flag = this._selectDashStyle != value;
-				if (flag)
+				if (this._selectDashStyle != value)
 				{
 					this._selectDashStyle = value;
 					this.RaisePropertyChanged("SelectDashStyle");
@@ -88,8 +85,7 @@ namespace DashStyleEditor
 			this.DashStyles.Add(new CodeNameListItem("典线", "Dash"));
 			// For any other target, Weight and the selection keep their current values, which are
 			// zero on a new instance.
-			bool flag2 = this._target is LineItem;
-			if (flag2)
+			if (this._target is LineItem)
 			{
 				LineItem lineItem = this._target as LineItem;
 				this.Weight = lineItem.Weight;
@@ -101,8 +97,7 @@ namespace DashStyleEditor
 		{
 			// A target that is not a LineItem is left untouched, yet the dialog still closes with
 			// a positive result.
-			bool flag = this._target is LineItem;
-			if (flag)
+			if (this._target is LineItem)
 			{
 				LineItem lineItem = this._target as LineItem;
 				lineItem.Weight = this.Weight;

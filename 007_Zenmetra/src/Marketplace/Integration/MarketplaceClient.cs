@@ -337,19 +337,19 @@ namespace Marketplace.Integration
                 bodystr.Append(key + "\":" + HttpSimulation.UrlEncode(parameters[key]));
             }
 
-            HttpWebRequest req2 = (HttpWebRequest)System.Net.WebRequest.Create(url);
-            req2.ContentType = "application/json";
-            req2.Method = httpMethod;
-            req2.UserAgent = HttpSimulation.UserAgent;
-            req2.Timeout = 30000;
+            HttpWebRequest request = (HttpWebRequest)System.Net.WebRequest.Create(url);
+            request.ContentType = "application/json";
+            request.Method = httpMethod;
+            request.UserAgent = HttpSimulation.UserAgent;
+            request.Timeout = 30000;
             byte[] bData = Encoding.UTF8.GetBytes(bodystr.ToString());
-            req2.ContentLength = bData.Length;
+            request.ContentLength = bData.Length;
 
-            Stream newStream = req2.GetRequestStream();
+            Stream newStream = request.GetRequestStream();
             newStream.Write(bData, 0, bData.Length);
             newStream.Close();
 
-            return req2;
+            return request;
         }
     }
 }
