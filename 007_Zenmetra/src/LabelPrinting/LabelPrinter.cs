@@ -334,9 +334,9 @@ namespace LabelPrinting
             // example, at 96 screen dpi and a 600 dpi printer the factor is 6.25, so a 100 px wide
             // rectangle becomes 625 px. Rectangle.Ceiling rounds each part up.
             float scale = dScale / MetricsHost.DeviceCapsReader.GetScreenDpi();
-            RectangleF rtTtRangleF = new RectangleF(scale * dangle.Left, scale * dangle.Top, scale * dangle.Width, scale * dangle.Height);
+            RectangleF scaledRect = new RectangleF(scale * dangle.Left, scale * dangle.Top, scale * dangle.Width, scale * dangle.Height);
 
-            return Rectangle.Ceiling(rtTtRangleF);  // 向上取舍得到一个整数
+            return Rectangle.Ceiling(scaledRect);  // 向上取舍得到一个整数
         }
 
         public int UnscaleInt(int myValue)
