@@ -53,7 +53,7 @@ namespace MachineCodeStore
 
         private static string LoadString(int id)
         {
-            return Resources2.ResourceLookup.GetString2(id);
+            return (string)Resources2.ResourceLookup.GetString2(id);
         }
     }
 }

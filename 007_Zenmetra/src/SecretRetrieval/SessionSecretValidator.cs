@@ -28,10 +28,10 @@ namespace SecretRetrieval
             // returning false.
             TopSecretGetResponse response = ((GatewayClient)ShopSyncService.AppSettingsCache).ExecuteWithSession<TopSecretGetResponse>(request, ((LoginInfo)loginInfo).SessionKey, null);
 
-            string errorMessages = string.Format(ResourceLookup.GetString2(81108), response.ErrCode, response.ErrMsg, response.SubErrCode, response.SubErrMsg);
+            string errorMessages = string.Format((string)ResourceLookup.GetString2(81108), response.ErrCode, response.ErrMsg, response.SubErrCode, response.SubErrMsg);
             // Ordinal match is case-sensitive and culture-independent, so this returns true only
             // when the looked-up text occurs exactly in the formatted reply.
-            return errorMessages.IndexOf(ResourceLookup.GetString2(81142), StringComparison.Ordinal) >= 0;
+            return errorMessages.IndexOf((string)ResourceLookup.GetString2(81142), StringComparison.Ordinal) >= 0;
         }
     }
 }

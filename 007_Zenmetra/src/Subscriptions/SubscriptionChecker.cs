@@ -21,7 +21,7 @@ namespace Subscriptions
         {
             while (true)
             {
-                string dateFormat = ResourceLookup.GetString2(106);
+                string dateFormat = (string)ResourceLookup.GetString2(106);
                 string lastCheckDate = (string)AppConfigHelper.GetConfigValueForShop(ResourceLookup.GetString2(126), (global::Zenmetra.Models.ShopInfo)args);
                 // Runs at most once a day per shop: a stored date matching today skips the remote
                 // call.
@@ -33,10 +33,10 @@ namespace Subscriptions
                 var info = ZenmetraApiService.GetItemPromotion(SyncSession.Token, ((LoginInfo)args).Token);
                 if (!info.result)
                 {
-                    LOG.ErrorFormat(ResourceLookup.GetString2(154), string.Concat(info.code, info.msg));
+                    LOG.ErrorFormat((string)ResourceLookup.GetString2(154), string.Concat(info.code, info.msg));
                     // Only these messages mark the user offline. Other failures are just logged.
                     if (info.msg.Contains("请输入域信息")
-                        || info.msg.Contains(ResourceLookup.GetString2(286)))
+                        || info.msg.Contains((string)ResourceLookup.GetString2(286)))
                     {
                         ((LoginInfo)args).IsOnline = false;
                     }
