@@ -104,9 +104,9 @@ namespace CainiaoWaybillApi {
 
 				// An error response turns the result false and is logged with the trade number. A
 				// success response is not inspected further.
-				if (((TopResponse)response).IsError) {
+				if (response.IsError) {
 					succeeded = false;
-					log.Error(string.Format(ResourceLookup.GetString2(216098), trade.TradeNo, ((TopResponse)response).SubErrMsg, ((TopResponse)response).ErrMsg));
+					log.Error(string.Format(ResourceLookup.GetString2(216098), trade.TradeNo, response.SubErrMsg, response.ErrMsg));
 				}
 			} catch (Exception ex) {
 				log.Error(ResourceLookup.GetString2(216212) + ex.Message);
@@ -316,7 +316,7 @@ namespace CainiaoWaybillApi {
 					return "";
 				} else
 				{
-					string msg = String.Format(ResourceLookup.GetString2(88274), trade.TradeNo, ((TopResponse)response).SubErrMsg, ((TopResponse)response).ErrMsg);
+					string msg = String.Format(ResourceLookup.GetString2(88274), trade.TradeNo, response.SubErrMsg, response.ErrMsg);
 					if (msg.IndexOf(ResourceLookup.GetString2(88324), System.StringComparison.Ordinal) >= 0)
 					{
 						// retryCount is instance state shared by ApplyCainiaoWaybill and
@@ -473,7 +473,7 @@ namespace CainiaoWaybillApi {
 				CainiaoWaybillIiGetRequest.PackageInfoDtoDomain package = new CainiaoWaybillIiGetRequest.PackageInfoDtoDomain();
 				List<OrderInfo> lstOrder = orderBll.GetModelList(string.Format(ResourceLookup.GetString2(87142), tradeNoText.Substring(1)));
 				List<CainiaoWaybillIiGetRequest.ItemDomain> lstItems = new List<CainiaoWaybillIiGetRequest.ItemDomain>();
-				int itemFlag1 = 1;
+				int itemFlag = 1;
 				foreach (var o in lstOrder) {
 					var tempGoodsName = TextHelpers.TruncateText(o.ItemName, 40, true);
 					var tempGoodsCount = o.DealCount;
@@ -482,12 +482,12 @@ namespace CainiaoWaybillApi {
 						curItem.Count += tempGoodsCount;
 						continue;
 					}
-					if (itemFlag1 > 8) {
+					if (itemFlag > 8) {
 						break;
 					}
 					var item = new CainiaoWaybillIiGetRequest.ItemDomain { Name = tempGoodsName, Count = tempGoodsCount };
 					lstItems.Add(item);
-					itemFlag1++;
+					itemFlag++;
 				}
 				package.Items = lstItems;
 				tradeOrderInfoDtosObj.PackageInfo = package;
@@ -596,7 +596,7 @@ namespace CainiaoWaybillApi {
 					return "";
 				}
 				else {
-					string msg = String.Format(ResourceLookup.GetString2(88274), trade.TradeNo, ((TopResponse)response).SubErrMsg, ((TopResponse)response).ErrMsg);
+					string msg = String.Format(ResourceLookup.GetString2(88274), trade.TradeNo, response.SubErrMsg, response.ErrMsg);
 					if (msg.IndexOf(ResourceLookup.GetString2(88324), System.StringComparison.Ordinal) >= 0)
 					{
 						// Same retry rule as ApplyCainiaoWaybill, on the same shared counter. Each
@@ -774,11 +774,11 @@ namespace CainiaoWaybillApi {
 					return "";
 				}
 				else {
-					string erroinfo = String.Format(ResourceLookup.GetString2(217510), trade.TradeNo, ((TopResponse)response).SubErrMsg, ((TopResponse)response).ErrMsg);
+					string erroinfo = String.Format(ResourceLookup.GetString2(217510), trade.TradeNo, response.SubErrMsg, response.ErrMsg);
 					log.Error(erroinfo);
 					// Only SubErrMsg is returned to the caller. The full text, with ErrMsg, goes
 					// to the log.
-					return ((TopResponse)response).SubErrMsg;
+					return response.SubErrMsg;
 				}
 			} catch (Exception ex) {
 				log.Error(ResourceLookup.GetString2(217626) + ex.Message);
@@ -835,7 +835,7 @@ namespace CainiaoWaybillApi {
 					tradeNoText += ResourceLookup.GetString2(20680) + item.TradeId;
 				}
 				List<OrderInfo> lstOrder = orderBll.GetModelList(string.Format(ResourceLookup.GetString2(87142), tradeNoText.Substring(1)));
-				int itemFlag1 = 1;
+				int itemFlag = 1;
 				foreach (var o in lstOrder) {
 					var tempGoodsName = TextHelpers.TruncateText(o.ItemName, 40, true);
 					var tempGoodsCount = o.DealCount;
@@ -844,12 +844,12 @@ namespace CainiaoWaybillApi {
 						curItem.Count += tempGoodsCount;
 						continue;
 					}
-					if (itemFlag1 > 8) {
+					if (itemFlag > 8) {
 						break;
 					}
 					var item = new CainiaoWaybillIiUpdateRequest.ItemDomain { Name = tempGoodsName, Count = tempGoodsCount };
 					lstItems.Add(item);
-					itemFlag1++;
+					itemFlag++;
 				}
 				package.Items = lstItems;
 				waybillCloudPrintUpdateRequestObj.PackageInfo = package;
@@ -938,10 +938,10 @@ namespace CainiaoWaybillApi {
 					return "";
 				}
 				else {
-					string erroinfo = String.Format(ResourceLookup.GetString2(217734), trade.TradeNo, ((TopResponse)response).SubErrMsg, ((TopResponse)response).ErrMsg);
+					string erroinfo = String.Format(ResourceLookup.GetString2(217734), trade.TradeNo, response.SubErrMsg, response.ErrMsg);
 
 					log.Error(ResourceLookup.GetString2(217784) + erroinfo);
-					return ((TopResponse)response).SubErrMsg;
+					return response.SubErrMsg;
 				}
 			} catch (Exception ex) {
 				log.Error(ResourceLookup.GetString2(217854) + ex.Message);
@@ -960,14 +960,14 @@ namespace CainiaoWaybillApi {
 				UserIP = SyncSession.FetchResponseBody(),
 				Ati = TradeSyncService.GetAti()
 			};
-			CainiaoWaybillIiSearchRequest req1 = new CainiaoWaybillIiSearchRequest();
-			req1.CpCode = cpCode;
-			var response1 = ShopSyncService.CreateClient().ExecuteWithSession<CainiaoWaybillIiSearchResponse>(req1, loginInfo.SessionKey, topUseLogParams);
-			if (!response1.IsError) {
-				return response1.WaybillApplySubscriptionCols;
+			CainiaoWaybillIiSearchRequest request = new CainiaoWaybillIiSearchRequest();
+			request.CpCode = cpCode;
+			var response = ShopSyncService.CreateClient().ExecuteWithSession<CainiaoWaybillIiSearchResponse>(request, loginInfo.SessionKey, topUseLogParams);
+			if (!response.IsError) {
+				return response.WaybillApplySubscriptionCols;
 			} else
 			{
-				string msg = string.Format(ResourceLookup.GetString2(88528), ((TopResponse)response1).SubErrMsg, ((TopResponse)response1).ErrMsg);
+				string msg = string.Format(ResourceLookup.GetString2(88528), response.SubErrMsg, response.ErrMsg);
 				log.Error(msg);
 				throw new Exception(msg);
 			}
@@ -983,14 +983,14 @@ namespace CainiaoWaybillApi {
 				UserIP = SyncSession.FetchResponseBody(),
 				Ati = TradeSyncService.GetAti()
 			};
-			CainiaoWaybillIiSearchRequest req1 = new CainiaoWaybillIiSearchRequest();
-			req1.CpCode = cpCode;
-			var response1 = ShopSyncService.CreateClient().ExecuteWithSession<CainiaoWaybillIiSearchResponse>(req1, loginInfo.SessionKey, topUseLogParams);
-			if (!response1.IsError) {
-				return response1.WaybillApplySubscriptionCols;
+			CainiaoWaybillIiSearchRequest request = new CainiaoWaybillIiSearchRequest();
+			request.CpCode = cpCode;
+			var response = ShopSyncService.CreateClient().ExecuteWithSession<CainiaoWaybillIiSearchResponse>(request, loginInfo.SessionKey, topUseLogParams);
+			if (!response.IsError) {
+				return response.WaybillApplySubscriptionCols;
 			} else
 			{
-				string msg = string.Format(ResourceLookup.GetString2(88528), ((TopResponse)response1).SubErrMsg, ((TopResponse)response1).ErrMsg);
+				string msg = string.Format(ResourceLookup.GetString2(88528), response.SubErrMsg, response.ErrMsg);
 				log.Error(msg);
 				throw new Exception(msg);
 			}
@@ -1010,8 +1010,8 @@ namespace CainiaoWaybillApi {
 				// Success is judged by CancelResult alone. An empty return means the cancel went
 				// through, and otherwise the formatted error or the exception message is returned.
 				if (!response.CancelResult) {
-					string msg = String.Format(ResourceLookup.GetString2(217926), waybillCode, ((TopResponse)response).ErrCode, ((TopResponse)response).ErrMsg,
-					((TopResponse)response).SubErrCode, ((TopResponse)response).SubErrMsg);
+					string msg = String.Format(ResourceLookup.GetString2(217926), waybillCode, response.ErrCode, response.ErrMsg,
+					response.SubErrCode, response.SubErrMsg);
 					log.Error(msg);
 					str = msg;
 				}

@@ -153,7 +153,7 @@ namespace DlyFormManagement
             DlyFormList = new ObservableCollection<string>();
             LoadDlyForms();
 
-            MainWindowViewModel mainViewModel = (MainWindowViewModel)MainWindow.GetCurrentViewModel();
+            MainWindowViewModel mainViewModel = MainWindow.GetCurrentViewModel();
             // The shop already selected in the main view is preselected here when there is one.
             if (mainViewModel.ShopsBinding.ShoplistSelectedItem != null)
             {
@@ -175,7 +175,7 @@ namespace DlyFormManagement
             foreach (UserDlyFormsInfo item in list)
             {
                 // Only forms with MdType 0 are offered for selection.
-                if (item.MdType == 0)
+                if (item.MdType == (int)MdType.Default)
                 {
                     DlyFormList.Add(item.FormName);
                 }
@@ -359,7 +359,7 @@ namespace DlyFormManagement
                             if (!string.IsNullOrEmpty(data.DlyForm) && !IsReplace)
                             {
                                 UserDlyFormsInfo user = _bllUserDlyForms.GetDlyByName(data.DlyForm);
-                                if (user != null && user.MdType == 1)
+                                if (user != null && user.MdType == (int)MdType.DzMd)
                                 {
                                     rowCount = rowCount + 1;
                                     skipCnt = skipCnt + 1;

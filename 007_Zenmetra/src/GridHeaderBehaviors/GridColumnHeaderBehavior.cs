@@ -15,8 +15,7 @@ namespace GridHeaderBehaviors
         {
             get
             {
-                GridControl gridControl = AssociatedObject;
-                return gridControl;
+                return AssociatedObject;
             }
         }
 
@@ -82,7 +81,7 @@ namespace GridHeaderBehaviors
             if (template == null)
             {
                 ImageSourceConverter imageSourceConverter = new ImageSourceConverter();
-                string data = (string)Resources2.ResourceLookup.GetString2(25826);
+                string data = Resources2.ResourceLookup.GetString2(25826);
                 ImageSource imageSource = (ImageSource)imageSourceConverter.ConvertFromString(data);
                 FrameworkElementFactory frameworkElementFactory = new FrameworkElementFactory(typeof(Image));
                 frameworkElementFactory.SetValue(Image.SourceProperty, imageSource);

@@ -65,7 +65,7 @@ namespace LabelPrinting
             UserDlyFormsInfo df = (UserDlyFormsInfo)userDlyForms.GetDlyByName(printTemplate.TemplateName);
             // With MdType 1, a shared template file is loaded and the passed template's items and
             // margins are added on top of it. Otherwise the passed template is used as it is.
-            if (df.MdType == 1)
+            if (df.MdType == (int)MdType.DzMd)
             {
                 KDPrintTemplateFile templateFile = (KDPrintTemplateFile)TemplatePrinting.PrintTemplateHelper.FindTemplateFile(LookupString(23996));
                 this.printTemplate = (KDPrintTemplate)KDPrintTemplate.LoadFromFile(templateFile.Filename);
@@ -334,9 +334,9 @@ namespace LabelPrinting
             // example, at 96 screen dpi and a 600 dpi printer the factor is 6.25, so a 100 px wide
             // rectangle becomes 625 px. Rectangle.Ceiling rounds each part up.
             float scale = dScale / MetricsHost.DeviceCapsReader.GetScreenDpi();
-            RectangleF rtTtRangleF = new RectangleF(scale * dangle.Left, scale * dangle.Top, scale * dangle.Width, scale * dangle.Height);
+            RectangleF scaledRect = new RectangleF(scale * dangle.Left, scale * dangle.Top, scale * dangle.Width, scale * dangle.Height);
 
-            return Rectangle.Ceiling(rtTtRangleF);  // 向上取舍得到一个整数
+            return Rectangle.Ceiling(scaledRect);  // 向上取舍得到一个整数
         }
 
         public int UnscaleInt(int myValue)

@@ -59,9 +59,9 @@ namespace TaobaoChangedTradeSync
             currentLogin = value;
         }
 
-        internal TradeSyncWorker(LoginInfo A)
+        internal TradeSyncWorker(LoginInfo loginInfo)
         {
-            SetCurrentLogin(A);
+            SetCurrentLogin(loginInfo);
             if (refundStateRefunded.Count == 0)
             {
                 refundStateRefunded.Add(GetResourceString(120670));
@@ -70,7 +70,7 @@ namespace TaobaoChangedTradeSync
             }
         }
 
-        internal void Start2()
+        internal void Start()
         {
             if (threadRun)
                 return;
@@ -86,7 +86,7 @@ namespace TaobaoChangedTradeSync
             // wait.
             Thread.Sleep(TimeSpan.FromMinutes(5));
 
-            // threadRun is set only after this check, so Start2 can start a new loop after the
+            // threadRun is set only after this check, so Start can start a new loop after the
             // loop ends here.
             if (GetCurrentLogin() == null || !GetCurrentLogin().IsOnline)//用户退出或离线时结束线程
             {
@@ -593,7 +593,7 @@ namespace TaobaoChangedTradeSync
 
         static MainWindowViewModel GetMainViewModel()
         {
-            return (MainWindowViewModel)Zenmetra.MainWindow.GetCurrentViewModel();
+            return Zenmetra.MainWindow.GetCurrentViewModel();
         }
 
         static void RefreshMainWindow()
@@ -613,7 +613,7 @@ namespace TaobaoChangedTradeSync
 
         static string GetResourceString(int id)
         {
-            return (string)ResourceLookup.GetString2(id);
+            return ResourceLookup.GetString2(id);
         }
     }
 }

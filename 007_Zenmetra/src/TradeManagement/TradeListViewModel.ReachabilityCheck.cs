@@ -117,7 +117,7 @@ namespace TradeManagement {
                 TaobaoTradeSync.DeliveryFormFilter.SetLogUserId(logParams, TaobaoTradeSync.DeliveryFormFilter.GetSubTaobaoUserNick(shop));
                 TaobaoTradeSync.DeliveryFormFilter.SetLogUserIp(logParams, TaobaoTradeSync.DeliveryFormFilter.ResolveDefaultValue());
                 TaobaoTradeSync.DeliveryFormFilter.SetLogAti(logParams, TaobaoTradeSync.DeliveryFormFilter.GetSharedInstance());
-                Top.Api.Response.LogisticsPartnersGetResponse response = ((Gateway.TopGatewayClient)TaobaoTradeSync.DeliveryFormFilter.GetDefaultProvider()).Execute3<Top.Api.Response.LogisticsPartnersGetResponse>(request, logParams);
+                Top.Api.Response.LogisticsPartnersGetResponse response = ((Gateway.TopGatewayClient)TaobaoTradeSync.DeliveryFormFilter.GetDefaultProvider()).Execute<Top.Api.Response.LogisticsPartnersGetResponse>(request, logParams);
                 // On a service error nothing is cached and the trade stays unmarked.
                 if (IsResponseError(response)) {
                     LogError(logger, ConcatStrings(new string[] { (string)GetResourceText(269008), (string)GetResponseErrCode(response), (string)GetResponseErrMsg(response), (string)GetResponseSubErrCode(response), (string)GetResponseSubErrMsg(response) }));

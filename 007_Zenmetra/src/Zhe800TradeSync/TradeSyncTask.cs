@@ -64,8 +64,7 @@ namespace Zhe800TradeSync
         {
             get
             {
-                var result = m_IsForceUpdate;
-                return result;
+                return m_IsForceUpdate;
             }
         set { m_IsForceUpdate = value; }
         }

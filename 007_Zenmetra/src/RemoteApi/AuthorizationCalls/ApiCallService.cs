@@ -8,7 +8,7 @@ namespace RemoteApi.AuthorizationCalls
     internal partial class ApiCallService
     {
         // The base-constructor call, moved into a helper by the obfuscation; C# makes it implicitly.
-        private static void InitializeInstance(object instance) { }
+        private static void CallBaseConstructor(object instance) { }
         /// <summary>
         /// Created once in the static constructor and shared by every call. It is cast to
         /// log4net.ILog each time it is used.
@@ -90,8 +90,7 @@ namespace RemoteApi.AuthorizationCalls
                 f.msg = m.Message;
                 ((log4net.ILog)logger).ErrorFormat(Resources2.ResourceLookup.GetString2(188820), m);
             }
-            Zenmetra.Common.Models.ApiResult<string> n = f;
-            return n;
+            return f;
         }
         /// <summary>
         /// Acts on the record with id c. The second argument is converted to text and lower-cased
@@ -125,8 +124,7 @@ namespace RemoteApi.AuthorizationCalls
                 f.msg = m.Message;
                 ((log4net.ILog)logger).ErrorFormat(Resources2.ResourceLookup.GetString2(189036), m);
             }
-            Zenmetra.Common.Models.ApiResult<string> n = f;
-            return n;
+            return f;
         }
         /// <summary>
         /// Builds the same three fields as SendSignedRequest but sends them to a different
@@ -158,14 +156,13 @@ namespace RemoteApi.AuthorizationCalls
                 f.msg = m.Message;
                 ((log4net.ILog)logger).ErrorFormat(Resources2.ResourceLookup.GetString2(189194), m);
             }
-            Zenmetra.Common.Models.ApiResult<string> n = f;
-            return n;
+            return f;
         }
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public ApiCallService()
         {
             EnsureInitialized();
-            InitializeInstance(this);
+            CallBaseConstructor(this);
         }
         /// <summary>
         /// The warm-up runs before the logger is created, so it has completed before any logging in
