@@ -36,35 +36,35 @@ namespace App.Adorners
             Rect rect = new Rect();
             // 构建动态并更改大小的调节点
             rect = new Rect(new Point(-(6 - k), this.AdornedElement.RenderSize.Height / 2 - k), size);
-            this.dEU7x8O8tP.Arrange(rect);
+            this.leftThumb.Arrange(rect);
             rect = new Rect(new Point(this.AdornedElement.RenderSize.Width - k, this.AdornedElement.RenderSize.Height / 2 - k), size);
-            this.s0v7KgZG4l.Arrange(rect);
+            this.rightThumb.Arrange(rect);
             rect = new Rect(new Point(this.AdornedElement.RenderSize.Width / 2 - k, -5), size);
-            this.WIT7T8YQCK.Arrange(rect);
+            this.topThumb.Arrange(rect);
             rect = new Rect(new Point(this.AdornedElement.RenderSize.Width - k, -(6 - k)), size);
-            this.M7O7FqfpYy.Arrange(rect);
+            this.topRightThumb.Arrange(rect);
 
             // 构建固定大小的调节点
-            if (this.mn67qSnl3q)
+            if (this.hasPopupButton)
             {
                 // This 10x10 handle has a fixed size and is only arranged while the flag is set.
                 rect = new Rect(new Point(this.AdornedElement.RenderSize.Width - 20, -k), new Size(10, 10));
-                this.PW37GvG6Xb.Arrange(rect);
+                this.popupButton.Arrange(rect);
             }
             rect = new Rect(
                 new Point(this.AdornedElement.RenderSize.Width - k, this.AdornedElement.RenderSize.Height - k),
                 size);
-            this.RpG7joerkZ.Arrange(rect);
+            this.bottomRightThumb.Arrange(rect);
             rect = new Rect(
                 new Point(this.AdornedElement.RenderSize.Width / 2 - k, this.AdornedElement.RenderSize.Height - 1),
                 size);
-            this.P2R7kfIeJ2.Arrange(rect);
+            this.bottomThumb.Arrange(rect);
             rect = new Rect(
                 new Point(-(6 -k), -k), size);
-            this.ENf7cpV99n.Arrange(rect);
+            this.topLeftThumb.Arrange(rect);
             rect = new Rect(
                 new Point(-(6-k), this.AdornedElement.RenderSize.Height - k), size);
-            this.eiu7fa0BJr.Arrange(rect);
+            this.bottomLeftThumb.Arrange(rect);
             return finalSize;
         }
 
@@ -204,9 +204,9 @@ namespace App.Adorners
 
         private void OnToggleButtonPreviewMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
-            if (this.VWi7bwd7gA != null)
+            if (this.popupRequested != null)
             {
-                this.VWi7bwd7gA(this.VFG7eLbTdZ, new EventArgs());
+                this.popupRequested(this.popupSender, new EventArgs());
             }
         }
 
@@ -218,7 +218,7 @@ namespace App.Adorners
                 return;
             }
 
-            this.Dy97ENlkED = true;
+            this.isResized = true;
             // This must run before the switches, because they read Width and Height.
             this.ActiveAdornervisibility(d);
 

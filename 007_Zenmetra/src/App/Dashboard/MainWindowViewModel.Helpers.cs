@@ -37,14 +37,14 @@ namespace App.Dashboard
         private sealed partial class SkinFilter
         {
             // The base-constructor call, moved into a helper by the obfuscation; C# makes it implicitly.
-            private static void RTA5XeQHzHeAT0kBwu3j(object instance) { }
+            private static void CallBaseConstructor(object instance) { }
             public string skinKey;
 
             [MethodImpl(MethodImplOptions.NoInlining)]
             public SkinFilter()
             {
                 ObjectConversion.Conversions.EnsureInitialized();
-                RTA5XeQHzHeAT0kBwu3j(this);
+                CallBaseConstructor(this);
             }
         }
 

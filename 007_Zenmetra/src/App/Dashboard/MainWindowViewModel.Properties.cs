@@ -15,7 +15,7 @@ namespace App.Dashboard
 {
     internal partial class MainWindowViewModel:Zenmetra.ViewModels.ZenmetraViewModel
     {
-    private System.Windows.Visibility E6SOTP5vu6r;
+    private System.Windows.Visibility groupSMSSendVisibility;
 /// <summary>
 /// Each property below keeps one pattern: return early when the value is unchanged, otherwise store
 /// it and then raise the name that GetText returns for that key, so the window only refreshes on
@@ -157,17 +157,17 @@ public System.Windows.Visibility GroupSMSSendVisibility
 {
     [MethodImpl(MethodImplOptions.NoInlining)]get
     {
-        System.Windows.Visibility result = E6SOTP5vu6r;
+        System.Windows.Visibility result = groupSMSSendVisibility;
         return result;
     }
     [MethodImpl(MethodImplOptions.NoInlining)]set
     {
-        if (E6SOTP5vu6r == value)
+        if (groupSMSSendVisibility == value)
         {
             return;
         }
 
-        E6SOTP5vu6r = value;
+        groupSMSSendVisibility = value;
         RaisePropertyChangedByName(this, GetText(255256));
     }
 }

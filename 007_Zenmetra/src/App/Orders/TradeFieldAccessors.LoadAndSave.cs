@@ -193,7 +193,7 @@ namespace App.Orders
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         void UpdatePagingState()
         {
-            Tuple<int, int> tuple = (xy6OyUsioBf as TradeListViewModel).GetRowPosition();
+            Tuple<int, int> tuple = (tradeListViewModel as TradeListViewModel).GetRowPosition();
 
             // Item1 is the current row index and Item2 the row count. Row 0 of 5 disables Prev;
             // row 4 of 5 disables Next.

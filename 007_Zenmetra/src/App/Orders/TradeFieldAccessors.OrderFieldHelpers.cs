@@ -20,18 +20,18 @@ namespace App.Orders
     {
         /// <summary>
         /// Steps the detail view back to the previous trade in the list, then reloads the order
-        /// lines. If xy6OyUsioBf is null, the current trade is left as it is, but the order lines
+        /// lines. If tradeListViewModel is null, the current trade is left as it is, but the order lines
         /// are still reloaded.
         /// </summary>
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void UpdateTradeInfo()
         {
-            if (this.xy6OyUsioBf != null)
+            if (this.tradeListViewModel != null)
             {
-                // The as-cast yields null rather than throwing when xy6OyUsioBf is not a
+                // The as-cast yields null rather than throwing when tradeListViewModel is not a
                 // TradeListViewModel. The (TradeInfo) cast lets a null result through, but throws
                 // InvalidCastException for any other non-TradeInfo result.
-                SetCurrentTrade((TradeInfo)MovePrevious(this.xy6OyUsioBf as TradeManagement.TradeListViewModel));
+                SetCurrentTrade((TradeInfo)MovePrevious(this.tradeListViewModel as TradeManagement.TradeListViewModel));
             }
             // Runs after SetCurrentTrade so that a newly selected trade is already in place when
             // its lines are loaded. Do not move it inside the null check, because the reload must
@@ -45,9 +45,9 @@ namespace App.Orders
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void ApplyTradeInfo()
         {
-            if (this.xy6OyUsioBf != null)
+            if (this.tradeListViewModel != null)
             {
-                SetCurrentTrade((TradeInfo)MoveNext2(this.xy6OyUsioBf as TradeManagement.TradeListViewModel));
+                SetCurrentTrade((TradeInfo)MoveNext2(this.tradeListViewModel as TradeManagement.TradeListViewModel));
             }
             LoadOrderDetails();
         }
@@ -91,7 +91,7 @@ namespace App.Orders
             return Resources2.ResourceLookup.GetString2(c);
         }
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        internal static void NotifyPropertyChanged3(object c, object d)
+        internal static void RaisePropertyChangedByName(object c, object d)
         {
             ((BindableBase)c).RaisePropertyChanged((string)d);
         }

@@ -17,7 +17,7 @@ namespace App.Orders
                 {
 
                     loadState = value;
-                    NotifyPropertyChanged3(this, ToDisplayValue(282740));
+                    RaisePropertyChangedByName(this, ToDisplayValue(282740));
                 }
             }
         }
@@ -30,7 +30,7 @@ namespace App.Orders
                 if (!precentVisibilityValue.Equals(value))
                 {
                     precentVisibilityValue = value;
-                    NotifyPropertyChanged3(this, ToDisplayValue(282758));
+                    RaisePropertyChangedByName(this, ToDisplayValue(282758));
                 }
             }
         }
@@ -43,7 +43,7 @@ namespace App.Orders
                 if (isReloading != value)
                 {
                     isReloading = value;
-                    NotifyPropertyChanged3(this, ToDisplayValue(282796));
+                    RaisePropertyChangedByName(this, ToDisplayValue(282796));
                 }
             }
         }
@@ -56,7 +56,7 @@ namespace App.Orders
                 if (isSaving != value)
                 {
                     isSaving = value;
-                    NotifyPropertyChanged3(this, ToDisplayValue(282826));
+                    RaisePropertyChangedByName(this, ToDisplayValue(282826));
                 }
             }
         }
@@ -69,7 +69,7 @@ namespace App.Orders
                 if (!okVisibility.Equals(value))
                 {
                     okVisibility = value;
-                    NotifyPropertyChanged3(this, ToDisplayValue(191870));
+                    RaisePropertyChangedByName(this, ToDisplayValue(191870));
                 }
             }
         }
@@ -78,7 +78,7 @@ namespace App.Orders
             if (null != CreateOrderPage())
             {
                 // The page context is read only when a page is created.
-                xy6OyUsioBf = GetPageContext(CreateOrderPage());
+                tradeListViewModel = GetPageContext(CreateOrderPage());
             }
             TradeDetailIsEnabled = true;
             LogisticsInfoIsEnabled = true;

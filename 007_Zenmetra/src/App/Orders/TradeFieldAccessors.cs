@@ -36,7 +36,7 @@ namespace App.Orders
         object pendingText;
         object fallbackText;
         object selectedRegion;
-        object xy6OyUsioBf;
+        object tradeListViewModel;
         Dictionary<string, string> imageLookup = new Dictionary<string, string>();
         object changeNotifier;
         object currentTrade = null;
@@ -163,7 +163,7 @@ namespace App.Orders
                     // Setting null notifies once. The next read then creates an empty TradeInfo
                     // without a further notification.
                     tradeEntity2 =value;
-                    NotifyPropertyChanged3(this, ToDisplayValue(282434));
+                    RaisePropertyChangedByName(this, ToDisplayValue(282434));
                 }
             }
         }
@@ -180,7 +180,7 @@ namespace App.Orders
                 if (!eq)
                 {
                     logisticsInfoEnabled =value;
-                    NotifyPropertyChanged3(this, ToDisplayValue(282460));
+                    RaisePropertyChangedByName(this, ToDisplayValue(282460));
                 }
             }
         }
@@ -195,7 +195,7 @@ namespace App.Orders
                 if (regionBinding != (object)value)
                 {
                     regionBinding =value;
-                    NotifyPropertyChanged3(this, ToDisplayValue(228110));
+                    RaisePropertyChangedByName(this, ToDisplayValue(228110));
                 }
             }
         }
@@ -230,7 +230,7 @@ namespace App.Orders
                 if (kdBillStatusSelectedItem !=(object)(value))
                 {
                     kdBillStatusSelectedItem =value;
-                    NotifyPropertyChanged3(this, ToDisplayValue(282508));
+                    RaisePropertyChangedByName(this, ToDisplayValue(282508));
                 }
             }
         }
@@ -258,7 +258,7 @@ namespace App.Orders
                 if (!eq)
                 {
                     fhBillStatusSelectedItem =value;
-                    NotifyPropertyChanged3(this, ToDisplayValue(282560));
+                    RaisePropertyChangedByName(this, ToDisplayValue(282560));
                 }
             }
         }
@@ -285,7 +285,7 @@ namespace App.Orders
                 if (mdSelectedItem !=(object)(value))
                 {
                     mdSelectedItem =value;
-                    NotifyPropertyChanged3(this, ToDisplayValue(229480));
+                    RaisePropertyChangedByName(this, ToDisplayValue(229480));
                 }
             }
         }
@@ -312,7 +312,7 @@ namespace App.Orders
                 if (dlyCompanySelectedItem !=(object)(value))
                 {
                     dlyCompanySelectedItem =value;
-                    NotifyPropertyChanged3(this, ToDisplayValue(229512));
+                    RaisePropertyChangedByName(this, ToDisplayValue(229512));
                 }
             }
         }
@@ -354,7 +354,7 @@ namespace App.Orders
                 if (flagsSelectedItem !=(object)(value))
                 {
                     flagsSelectedItem =value;
-                    NotifyPropertyChanged3(this, ToDisplayValue(282612));
+                    RaisePropertyChangedByName(this, ToDisplayValue(282612));
                 }
             }
         }
@@ -371,7 +371,7 @@ namespace App.Orders
                 if (!eq)
                 {
                     tradeDetailEnabled =value;
-                    NotifyPropertyChanged3(this, ToDisplayValue(282650));
+                    RaisePropertyChangedByName(this, ToDisplayValue(282650));
                 }
             }
         }
@@ -384,7 +384,7 @@ namespace App.Orders
                 if (!eq)
                 {
                     orderDetailsEnabled =value;
-                    NotifyPropertyChanged3(this, ToDisplayValue(282694));
+                    RaisePropertyChangedByName(this, ToDisplayValue(282694));
                 }
             }
         }
@@ -417,7 +417,7 @@ namespace App.Orders
                 if (reloadVisibility !=(value))
                 {
                     reloadVisibility =value;
-                    NotifyPropertyChanged3(this, ToDisplayValue(229346));
+                    RaisePropertyChangedByName(this, ToDisplayValue(229346));
                 }
             }
         }

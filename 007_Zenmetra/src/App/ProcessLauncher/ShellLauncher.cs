@@ -80,11 +80,11 @@ namespace App.ProcessLauncher
         {
             try
             {
-                ProcessStartInfo processStartInfo1 = new ProcessStartInfo();
-                processStartInfo1.Arguments = string.Format(LookupString(318268), c);
-                processStartInfo1.WindowStyle = ProcessWindowStyle.Hidden;
-                processStartInfo1.FileName = LookupString(318046);
-                Process.Start(processStartInfo1);
+                ProcessStartInfo processStartInfo = new ProcessStartInfo();
+                processStartInfo.Arguments = string.Format(LookupString(318268), c);
+                processStartInfo.WindowStyle = ProcessWindowStyle.Hidden;
+                processStartInfo.FileName = LookupString(318046);
+                Process.Start(processStartInfo);
             }
             catch (Exception ex)
             {

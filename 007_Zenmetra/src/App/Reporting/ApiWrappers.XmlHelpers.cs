@@ -192,7 +192,7 @@ namespace App.Reporting
 			((XmlNamespaceManager)namespaceManager).AddNamespace((string)prefix, (string)uri);
 		}
 
-		internal static object SelectSingleNode5(object node, object xpath, object namespaceManager)
+		internal static object SelectSingleNode(object node, object xpath, object namespaceManager)
 		{
 			// Returns null when nothing matches. Every prefix used in the path must be added to
 			// the namespace manager first, or an XPathException is thrown.

@@ -186,27 +186,27 @@ namespace App.Reporting {
                 AddNamespace3(manager, ResolveString(61026), namespaceManager);
                 XmlNode page = FindNodeByName((XmlNodeList)GetChildNodes(GetNodeListItem(GetChildNodes(document), 1)), (string)ResolveString(61032));
                 XmlNode body = (XmlNode)GetNodeListItem(GetChildNodes(page), 0);
-                billNode = (XmlNode)SelectSingleNode5(body, ResolveString(61064), manager);
-                dateNode = (XmlNode)SelectSingleNode5(body, ResolveString(61106), manager);
-                amountNode = (XmlNode)SelectSingleNode5(body, ResolveString(61146), manager);
+                billNode = (XmlNode)SelectSingleNode(body, ResolveString(61064), manager);
+                dateNode = (XmlNode)SelectSingleNode(body, ResolveString(61106), manager);
+                amountNode = (XmlNode)SelectSingleNode(body, ResolveString(61146), manager);
                 SetInnerText(billNode, ConcatStrings(BillNumber, ResolveString(61164)));
                 SetInnerText(dateNode, ConcatStrings(DeliveryDate, ResolveString(61164)));
                 SetInnerText(amountNode, ConcatStrings(DeliveryDate, ResolveString(61164)));
                 XmlNode lineNode = null;
-                lineNode = (XmlNode)SelectSingleNode5(body, ResolveString(61172), manager);
+                lineNode = (XmlNode)SelectSingleNode(body, ResolveString(61172), manager);
                 SetInnerText(lineNode, ConcatStrings(GetMarginLeft(Setting), ResolveString(61164)));
-                lineNode = (XmlNode)SelectSingleNode5(body, ResolveString(61216), manager);
+                lineNode = (XmlNode)SelectSingleNode(body, ResolveString(61216), manager);
                 SetInnerText(lineNode, ConcatStrings(GetMarginLeft(Setting), ResolveString(61164)));
-                lineNode = (XmlNode)SelectSingleNode5(body, ResolveString(61258), manager);
+                lineNode = (XmlNode)SelectSingleNode(body, ResolveString(61258), manager);
                 SetInnerText(lineNode, ConcatStrings(GetMarginTop(Setting), ResolveString(61164)));
-                lineNode = (XmlNode)SelectSingleNode5(body, ResolveString(61298), manager);
+                lineNode = (XmlNode)SelectSingleNode(body, ResolveString(61298), manager);
                 SetInnerText(lineNode, ConcatStrings(GetMarginTop(Setting), ResolveString(61164)));
                 // Example: a parsed value of 100 and a Margin of 10 give 90, and each node in the
                 // loop below gets 30.
                 double total = ParseDouble(DeliveryDate) - Margin;
                 // This is the same path as amountNode, so it overwrites the text written a few
                 // lines above, and this value is the one saved.
-                lineNode = (XmlNode)SelectSingleNode5(body, ResolveString(61146), manager);
+                lineNode = (XmlNode)SelectSingleNode(body, ResolveString(61146), manager);
                 SetInnerText(lineNode, ConcatObjects((object)total, ResolveString(61164)));
                 XmlNodeList nodes = (XmlNodeList)SelectNodes2(body, ResolveString(61344), manager);
                 IEnumerator enumerator = (IEnumerator)GetNodeListEnumerator(nodes);

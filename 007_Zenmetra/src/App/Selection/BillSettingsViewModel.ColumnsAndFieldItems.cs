@@ -39,9 +39,9 @@ namespace App.Selection
             }
             else
             {
-                XmlNode visibleNode = (XmlNode)SelectSingleNode4(config, LookupString(276264));
-                XmlNode widthNode = (XmlNode)SelectSingleNode4(config, LookupString(61798));
-                XmlNode indexNode = (XmlNode)SelectSingleNode4(config, LookupString(276284));
+                XmlNode visibleNode = (XmlNode)SelectSingleNode(config, LookupString(276264));
+                XmlNode widthNode = (XmlNode)SelectSingleNode(config, LookupString(61798));
+                XmlNode indexNode = (XmlNode)SelectSingleNode(config, LookupString(276284));
                 visibleText = (string)Reporting.ApiWrappers.GetInnerText(visibleNode);
                 widthText = (string)Reporting.ApiWrappers.GetInnerText(widthNode);
                 // An empty or missing index text keeps -1 rather than being parsed.

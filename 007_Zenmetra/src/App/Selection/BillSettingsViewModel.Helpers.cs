@@ -17,7 +17,7 @@ namespace App.Selection
         internal static void SetPrintItemFixHeight(object c, bool d) => ((global::Zenmetra.Controls.FieldItem)c).IsFixHeight = d;
         internal static void SetPrintItemRect(object c, global::System.Drawing.Rectangle d) => ((global::Zenmetra.Controls.FieldItem)c).Rect = d;
         internal static void SetShippingSettingShopId(object c, int d) => ((global::Zenmetra.Models.ShippingSettingInfo)c).ShopId = d;
-        internal static object SelectSingleNode4(object c, object d) => ((global::System.Xml.XmlNode)c).SelectSingleNode((string)d);
+        internal static object SelectSingleNode(object c, object d) => ((global::System.Xml.XmlNode)c).SelectSingleNode((string)d);
         internal static void SetShippingSettingProductUrl(object c, bool d) => ((global::Zenmetra.Models.ShippingSettingInfo)c).ProductURL = d;
         internal static void SetBillMarginLeft(object c, object d) => ((global::Zenmetra.Models.DeliveryBillSettingInfo)c).MarginLeft = (string)d;
         internal static void SetBillMarginTop(object c, object d) => ((global::Zenmetra.Models.DeliveryBillSettingInfo)c).MarginTop = (string)d;

@@ -128,34 +128,34 @@ namespace App.Selection
 
         {
 
-            if (GetMarginLeft(headerContent) != null && ((string)GetMarginLeft(headerContent)).Length > 0)
+            if (GetMarginLeft(billSetting) != null && ((string)GetMarginLeft(billSetting)).Length > 0)
 
             {
 
-                LRMargin = Convert.ToDouble(GetMarginLeft(headerContent));
+                LRMargin = Convert.ToDouble(GetMarginLeft(billSetting));
 
             }
 
-            if (GetMarginTop(headerContent) != null && ((string)GetMarginTop(headerContent)).Length > 0)
+            if (GetMarginTop(billSetting) != null && ((string)GetMarginTop(billSetting)).Length > 0)
 
             {
 
-                UDMargin = Convert.ToDouble(GetMarginTop(headerContent));
+                UDMargin = Convert.ToDouble(GetMarginTop(billSetting));
 
             }
 
-            contentFontSizeValue = ResolveValue(fontSizeSource);
+            shopDataPath = ResolveValue(currentShop);
 
-            // The template path is titleSizeValue when it is non-empty, and otherwise the value
-            // resolved from fontSizeSource just above.
+            // The template path is xmlUrl when it is non-empty, and otherwise the value
+            // resolved from currentShop just above.
             string template = string.Empty;
-            if (!string.IsNullOrEmpty((string)titleSizeValue))
+            if (!string.IsNullOrEmpty((string)xmlUrl))
             {
-                template = (string)titleSizeValue;
+                template = (string)xmlUrl;
             }
             else
             {
-                template = (string)contentFontSizeValue;
+                template = (string)shopDataPath;
             }
 
             // With no template file, every grid column is shown and the same defaults apply that

@@ -25,11 +25,11 @@ namespace App.Selection
             {
                 // The old template is deleted before the new document is built. If any later step
                 // throws, the catch returns false and the previous layout is not restored.
-                if (FileExists(contentFontSizeValue))
+                if (FileExists(shopDataPath))
                 {
-                    Reporting.ApiWrappers.DeleteFile(contentFontSizeValue);
+                    Reporting.ApiWrappers.DeleteFile(shopDataPath);
                 }
-                TradeManagement.TradeListViewModel.CloseWriter(CreateTextFile(contentFontSizeValue));
+                TradeManagement.TradeListViewModel.CloseWriter(CreateTextFile(shopDataPath));
                 XmlDocument xmlDocument = new XmlDocument();
                 XmlNode node = xmlDocument.CreateNode(XmlNodeType.XmlDeclaration, "", "");
                 xmlDocument.AppendChild(node);
@@ -59,18 +59,18 @@ namespace App.Selection
                     // existing one is updated.
                     if (this.GcContent.Columns[i].FieldName == "SerialNumber")
                     {
-                        ShippingSettingInfo info = (ShippingSettingInfo)Reporting.ApiWrappers.GetShippingSettingModel(pageLayout, Dashboard.MainWindowViewModel.GetShopId(fontSizeSource));
+                        ShippingSettingInfo info = (ShippingSettingInfo)Reporting.ApiWrappers.GetShippingSettingModel(shippingSettingService, Dashboard.MainWindowViewModel.GetShopId(currentShop));
                         if (info == null)
                         {
                             info = new ShippingSettingInfo();
                             SetShippingSettingProductUrl(info, this.GcContent.Columns[i].Visible);
-                            SetShippingSettingShopId(info, Dashboard.MainWindowViewModel.GetShopId(fontSizeSource));
-                            DeliveryBillSettingViewModel.InsertShippingSetting(pageLayout, info);
+                            SetShippingSettingShopId(info, Dashboard.MainWindowViewModel.GetShopId(currentShop));
+                            DeliveryBillSettingViewModel.InsertShippingSetting(shippingSettingService, info);
                         }
                         else
                         {
                             SetShippingSettingProductUrl(info, this.GcContent.Columns[i].Visible);
-                            DeliveryBillSettingViewModel.UpdateShippingSetting(pageLayout, info);
+                            DeliveryBillSettingViewModel.UpdateShippingSetting(shippingSettingService, info);
                         }
                     }
 
@@ -154,14 +154,14 @@ namespace App.Selection
                 // comes first in the file. XmlDocument allows only one root element.
                 xmlDocument.AppendChild(xmlLabel);
 
-                Reporting.ApiWrappers.SaveXmlDocument(xmlDocument, contentFontSizeValue);
+                Reporting.ApiWrappers.SaveXmlDocument(xmlDocument, shopDataPath);
 
-                // The margins and page size go to headerContent only after the file has been saved
+                // The margins and page size go to billSetting only after the file has been saved
                 // without an exception.
-                SetBillMarginLeft(headerContent, Convert.ToSingle(LRMargin).ToString());
-                SetBillMarginTop(headerContent, Convert.ToSingle(UDMargin).ToString());
-                SetBillPageWidth(headerContent, string.IsNullOrWhiteSpace(this.Width.ToString()) ? "100" : this.Width.ToString());
-                SetBillPageHeight(headerContent, string.IsNullOrWhiteSpace(this.Height.ToString()) ? "80" : this.Height.ToString());
+                SetBillMarginLeft(billSetting, Convert.ToSingle(LRMargin).ToString());
+                SetBillMarginTop(billSetting, Convert.ToSingle(UDMargin).ToString());
+                SetBillPageWidth(billSetting, string.IsNullOrWhiteSpace(this.Width.ToString()) ? "100" : this.Width.ToString());
+                SetBillPageHeight(billSetting, string.IsNullOrWhiteSpace(this.Height.ToString()) ? "80" : this.Height.ToString());
 
                 return true;
             }
@@ -176,8 +176,8 @@ namespace App.Selection
 
         private void ApplyPageSize()
         {
-            SetBillPageHeight(headerContent, this.Height.ToString());
-            SetBillPageWidth(headerContent, this.Width.ToString());
+            SetBillPageHeight(billSetting, this.Height.ToString());
+            SetBillPageWidth(billSetting, this.Width.ToString());
         }
 
         private bool IsCheckBoxChecked(ObservableCollection<CheckBoxData> sourse, string name)

@@ -14,9 +14,9 @@ namespace App.Selection
     {
         public BillSettingsViewModel(Zenmetra.Models.DeliveryBillSettingInfo setting, Zenmetra.Models.ShopInfo shop)
         {
-            headerContent = setting;
-            fontSizeSource = shop;
-            pageLayout = new Zenmetra.BLL.ShippingSetting();
+            billSetting = setting;
+            currentShop = shop;
+            shippingSettingService = new Zenmetra.BLL.ShippingSetting();
             printScale = MetricsHost.DeviceCapsReader.GetScreenDpi();
             OpenPopupCommand = new DelegateCommand<string>(BrowseForLabelImage);
             ShowGridCommand = new DelegateCommand(ApplyGridVisibility);
@@ -126,7 +126,7 @@ namespace App.Selection
         }
 
         /// <summary>
-        /// XmlUrl is kept in titleSizeValue, while TitleSize uses titleSizeValue2. The two fields
+        /// XmlUrl is kept in xmlUrl, while TitleSize uses titleSizeText. The two fields
         /// are separate, so setting one never notifies the other.
         /// </summary>
         public string XmlUrl
@@ -134,18 +134,18 @@ namespace App.Selection
             [MethodImpl(MethodImplOptions.NoInlining)]
             get
             {
-                // The cast needs titleSizeValue to hold a string or null. The setter below only
+                // The cast needs xmlUrl to hold a string or null. The setter below only
                 // stores strings, and any other write to the field must do the same, or this
                 // getter throws InvalidCastException.
-                return (string)titleSizeValue;
+                return (string)xmlUrl;
             }
 
             [MethodImpl(MethodImplOptions.NoInlining)]
             set
             {
-                if (StringNotEquals(titleSizeValue, value))
+                if (StringNotEquals(xmlUrl, value))
                 {
-                    titleSizeValue = value;
+                    xmlUrl = value;
                     // Bound views refresh only if the looked-up name matches this property's name
                     // exactly. When renaming the property, keep its lookup id in step with the new
                     // name.
@@ -364,9 +364,9 @@ namespace App.Selection
             [MethodImpl(MethodImplOptions.NoInlining)]
             get
             {
-                // titleSizeValue2 is written only by this setter with strings. A direct write of
+                // titleSizeText is written only by this setter with strings. A direct write of
                 // another type to the field would make this cast throw.
-                return (string)titleSizeValue2;
+                return (string)titleSizeText;
             }
 
             [MethodImpl(MethodImplOptions.NoInlining)]
@@ -374,9 +374,9 @@ namespace App.Selection
             {
                 // Notifies only when StringNotEquals reports a difference, so setting the same
                 // text again raises nothing.
-                if (StringNotEquals(titleSizeValue2, value))
+                if (StringNotEquals(titleSizeText, value))
                 {
-                    titleSizeValue2 = value;
+                    titleSizeText = value;
                     RaisePropertyChangedByName(this, LookupString(275556));
                 }
             }
@@ -408,16 +408,16 @@ namespace App.Selection
             [MethodImpl(MethodImplOptions.NoInlining)]
             get
             {
-                // Same rule as TitleSize: contentFontSizeValue2 must hold only strings or null.
-                return (string)contentFontSizeValue2;
+                // Same rule as TitleSize: contentFontSizeText must hold only strings or null.
+                return (string)contentFontSizeText;
             }
 
             [MethodImpl(MethodImplOptions.NoInlining)]
             set
             {
-                if (StringNotEquals(contentFontSizeValue2, value))
+                if (StringNotEquals(contentFontSizeText, value))
                 {
-                    contentFontSizeValue2 = value;
+                    contentFontSizeText = value;
                     RaisePropertyChangedByName(this, LookupString(275604));
                 }
             }
@@ -485,18 +485,18 @@ namespace App.Selection
         private object pageState;
         private float printScale;
         private static readonly object cachedResource;
-        private object headerContent;
-        private object fontSizeSource;
-        private object contentFontSizeValue;
-        private object pageLayout;
-        private object titleSizeValue;
+        private object billSetting;
+        private object currentShop;
+        private object shopDataPath;
+        private object shippingSettingService;
+        private object xmlUrl;
         private ObservableCollection<CheckBoxData> recInfoItems, sendInfoItems, productInfoItems;
         private object designerHeaderControl, designerFooterControl;
         private object gcContent;
         private double widthValue, heightValue, lrMarginValue, udMarginValue;
-        private object titleSizeValue2;
+        private object titleSizeText;
         private bool isTitleLine;
-        private object contentFontSizeValue2;
+        private object contentFontSizeText;
         private bool isContentLine, isPageOne, headerPopupIsOpen, contentPopupOpen, footerPopupOpen, isDirty;
         private DelegateCommand<string> openPopupCommand;
         private DelegateCommand showGridCommand;

@@ -215,7 +215,7 @@ namespace App.Trading
         {
             if (WaybillQuery.WaybillQueryViewModel.GetShoplistSelectedItem(Dashboard.MainWindowViewModel.GetShopsBinding(GetMainWindow())) == null || TradeManagement.TradeListViewModel.GetSelectedLeftNavItem(GetMainWindow()) == null)
                 return;
-            TradeManagement.TradeListViewModel.StartTask(Orders.TradeFieldAccessors.GetTaskFactory(), new System.Action(RefreshTradeList2));
+            TradeManagement.TradeListViewModel.StartTask(Orders.TradeFieldAccessors.GetTaskFactory(), new System.Action(ReloadTradeList));
         }
         /// <summary>
         /// 显示提示

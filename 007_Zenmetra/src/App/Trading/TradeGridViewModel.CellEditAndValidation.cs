@@ -16,7 +16,7 @@ namespace App.Trading
 		private void OnCellValueChanged(object sender, CellValueChangedEventArgs e)
 		{
 			TradeHolder holder = new TradeHolder();
-			if (!IsValidRowHandle2(GridTrade, GetRowEventHandle(e)))
+			if (!IsValidRowHandle(GridTrade, GetRowEventHandle(e)))
 			{
 				return;
 			}

@@ -19,7 +19,7 @@ namespace App.Trading
 {
     internal partial class TradeGridViewModel : ZenmetraViewModel, IButtonMenuHandler, IMainWindowListener, INavigationListener, ITradeEditor
     {
-        private List<string> g7DOtinjeVS;
+        private List<string> selectedXianXiangCunFilters;
         #region 反选IsChecked
         /// <summary>
         /// 反选IsChecked
@@ -71,17 +71,17 @@ namespace App.Trading
             get
             {
                 // Same lazy rule as the state filters: this getter never returns null.
-                if (g7DOtinjeVS == null)
+                if (selectedXianXiangCunFilters == null)
                 {
-                    g7DOtinjeVS = new List<string>();
+                    selectedXianXiangCunFilters = new List<string>();
                 }
-                return g7DOtinjeVS;
+                return selectedXianXiangCunFilters;
             }
             set
             {
-                if (g7DOtinjeVS != value)
+                if (selectedXianXiangCunFilters != value)
                 {
-                    g7DOtinjeVS = value;
+                    selectedXianXiangCunFilters = value;
                     base.RaisePropertyChanged("SelectedXianXiangCunFilters");
                 }
             }

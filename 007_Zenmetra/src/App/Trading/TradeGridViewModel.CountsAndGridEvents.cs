@@ -15,13 +15,13 @@ namespace App.Trading
     internal partial class TradeGridViewModel : Zenmetra.ViewModels.ZenmetraViewModel, IButtonMenuHandler, IMainWindowListener, INavigationListener, Zenmetra.ViewModels.TradeEditing.ITradeEditor
     {
         private static System.Func<Zenmetra.ViewModels.LoginInfo, int> loginOrderKeyB;
-        private int DgVOtly2ci9;
+        private int totalTradeCount;
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void RefreshTradeCount()
         {
             // The total is cleared before the background refresh, so the per-item counts it sums
             // start from zero.
-            DgVOtly2ci9 = 0;
+            totalTradeCount = 0;
             System.Action refreshAction = new System.Action(RefreshNavTradeCounts);
             TradeManagement.TradeListViewModel.StartTask(Orders.TradeFieldAccessors.GetTaskFactory(), refreshAction);
         }
@@ -160,7 +160,7 @@ namespace App.Trading
                 // but are left out of the sum, as are ids not handled above.
                 if (addToTotal)
                 {
-                    DgVOtly2ci9 += tradeCount;
+                    totalTradeCount += tradeCount;
                 }
                 // Counts above 999 show a fixed localized text instead of digits. For example, 999
                 // shows "999" while 1000 shows the text.

@@ -37,7 +37,7 @@ namespace App.Trading
         internal static void SetNavItemTradeCountText(object c, object d) => ((global::Zenmetra.Models.MainLeftNavItem)c).TradeCountText = (string)d;
         internal static void SetTradeRefundStatus(object c, int d) => ((global::Zenmetra.Models.TradeInfo)c).RefundStatus = d;
         internal static void UnselectGridItem(object c, object d) => ((global::DevExpress.Xpf.Grid.GridControl)c).UnselectItem((int)d);
-        internal static bool IsValidRowHandle2(object c, int d) => ((global::DevExpress.Xpf.Grid.GridControl)c).IsValidRowHandle(d);
+        internal static bool IsValidRowHandle(object c, int d) => ((global::DevExpress.Xpf.Grid.GridControl)c).IsValidRowHandle(d);
         internal static int GetTradeCountBySms(object c, object d, bool e, global::Zenmetra.Models.SMSType f) => ((global::Zenmetra.BLL.Trade)c).GetTradeCount((string)d, e, f);
         internal static object ConcatStrings(object c, object d) => string.Concat(c, d);
         internal static global::System.Windows.MessageBoxResult ShowMessageBox(object c) => global::System.Windows.MessageBox.Show((string)c);

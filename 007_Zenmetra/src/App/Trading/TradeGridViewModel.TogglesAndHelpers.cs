@@ -241,7 +241,7 @@ namespace App.Trading
         
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         
-        private void RefreshTradeList2()
+        private void ReloadTradeList()
         {
             // This call is paired with the one after the reload that passes an empty string. Keep
             // both calls around the clearing and loading steps.
@@ -298,10 +298,10 @@ namespace App.Trading
             }
             // This runs after every navigation item has been refreshed, so the total and its text
             // are set from the field once the loop finishes.
-            SetTotalTradeCount(GetMainWindow(), DgVOtly2ci9);
+            SetTotalTradeCount(GetMainWindow(), totalTradeCount);
             // Totals above 9999 show a localized text instead of the number. For example, 12000
             // shows that text, while 9999 shows "9999".
-            SetTotalTradeCountText(GetMainWindow(), DgVOtly2ci9 > 9999 ? GetLocalizedText(249908) : DgVOtly2ci9.ToString());
+            SetTotalTradeCountText(GetMainWindow(), totalTradeCount > 9999 ? GetLocalizedText(249908) : totalTradeCount.ToString());
             TradeManagement.TradeListViewModel.ApplyLeftNavSearch(GetMainWindow(), "");
         }
         
