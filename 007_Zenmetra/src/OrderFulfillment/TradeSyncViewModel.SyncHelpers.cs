@@ -189,7 +189,7 @@ namespace OrderFulfillment
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        internal static void NotifyPropertyChanged6(object target, object propertyName)
+        internal static void RaisePropertyChangedByName(object target, object propertyName)
         {
             ((BindableBase)target).RaisePropertyChanged((string)propertyName);
         }
@@ -251,7 +251,7 @@ namespace OrderFulfillment
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        internal static object GetShopIdent2(object trade)
+        internal static object GetTradeShopIdent(object trade)
         {
             return ((TradeInfo)trade).ShopIdent;
         }
@@ -377,7 +377,7 @@ namespace OrderFulfillment
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        internal static object GetApiResultMessage2(object apiResult)
+        internal static object GetTradeFullInfoMessage(object apiResult)
         {
             return ((ApiResult<TradeFullinfoGetResponse>)apiResult).msg;
         }

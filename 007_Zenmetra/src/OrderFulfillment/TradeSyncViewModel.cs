@@ -254,7 +254,7 @@ namespace OrderFulfillment
                 try
                 {
                     string shopType = (string)GetShopType(trade);
-                    string shopIdent = (string)GetShopIdent2(trade);
+                    string shopIdent = (string)GetTradeShopIdent(trade);
                     // SessionKey is static and overwritten for each trade. Every step below reads
                     // the value for the current trade.
                     SessionKey = GetLoginInfo(GetCurrentAccount(), shopType, shopIdent);
@@ -296,7 +296,7 @@ namespace OrderFulfillment
                         if (tradeFull == null || !IsApiResultSuccessful(tradeFull))
                         {
                             ShowMessageBox(GetResourceString(229560), GetResourceString(732));
-                            LogErrorFormat(LogSink, GetResourceString(229604), GetApiResultMessage2(tradeFull));
+                            LogErrorFormat(LogSink, GetResourceString(229604), GetTradeFullInfoMessage(tradeFull));
                             return;
                         }
 

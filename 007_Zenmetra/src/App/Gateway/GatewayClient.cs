@@ -61,7 +61,7 @@ namespace App.Gateway
         /// <param name="request">http请求</param>
         /// <param name="topUseLogParams">日志记录的相关参数</param>
         /// <returns></returns>
-        internal T Execute2<T>(ITopRequest<T> request, TopUseLogParams topUseLogParams) where T : TopResponse
+        internal T Execute<T>(ITopRequest<T> request, TopUseLogParams topUseLogParams) where T : TopResponse
         {
             // The timestamp is taken here, before any wait on the semaphore, so queueing time does
             // not change the time sent with the request.

@@ -204,7 +204,7 @@ namespace App.Orders
         {
             return ((TradeManagement.TradeListViewModel)c).MovePrevRow();
         }
-        internal static object MoveNext2(object c)
+        internal static object MoveNext(object c)
         {
             return ((TradeManagement.TradeListViewModel)c).MoveNextRow();
         }

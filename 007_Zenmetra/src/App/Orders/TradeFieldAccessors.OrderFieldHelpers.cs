@@ -39,7 +39,7 @@ namespace App.Orders
             LoadOrderDetails();
         }
         /// <summary>
-        /// Mirror of UpdateTradeInfo that steps forward with MoveNext2 instead. Keep the two in
+        /// Mirror of UpdateTradeInfo that steps forward with MoveNext instead. Keep the two in
         /// step when changing either one.
         /// </summary>
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -47,7 +47,7 @@ namespace App.Orders
         {
             if (this.tradeListViewModel != null)
             {
-                SetCurrentTrade((TradeInfo)MoveNext2(this.tradeListViewModel as TradeManagement.TradeListViewModel));
+                SetCurrentTrade((TradeInfo)MoveNext(this.tradeListViewModel as TradeManagement.TradeListViewModel));
             }
             LoadOrderDetails();
         }

@@ -481,7 +481,7 @@ namespace App.Orders
         /// A WPF window must be closed on its UI thread. Close raises Closing, and a handler there
         /// can cancel the close.
         /// </summary>
-        internal static void CloseWindow4(object c)
+        internal static void CloseWindow(object c)
         {
             ((System.Windows.Window)c).Close();
         }

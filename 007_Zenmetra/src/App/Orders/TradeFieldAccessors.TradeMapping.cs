@@ -199,7 +199,7 @@ namespace App.Orders
         {
             // The trade is saved before the window closes.
             SaveTrade();
-            CloseWindow4(c);
+            CloseWindow(c);
         }
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void DisableDetailEditing(){TradeDetailIsEnabled=false;}

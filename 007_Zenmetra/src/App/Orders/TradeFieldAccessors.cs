@@ -41,7 +41,7 @@ namespace App.Orders
         object changeNotifier;
         object currentTrade = null;
         public object tag = null;
-        object tradeEntity2 = null;
+        object tradeEntityValue = null;
         bool logisticsInfoEnabled = false;
         object regionBinding;
         ObservableCollection<ImageComboBoxItem> kdBillStatus = null;
@@ -147,22 +147,22 @@ namespace App.Orders
         {
             get
             {
-                if (tradeEntity2 == null)
+                if (tradeEntityValue == null)
                 {
-                    this.tradeEntity2 = new TradeInfo();
+                    this.tradeEntityValue = new TradeInfo();
                 }
-                return (TradeInfo)tradeEntity2;
+                return (TradeInfo)tradeEntityValue;
             }
             set
             {
                 // Comparison is by reference. Assigning the same instance raises nothing, and
                 // edits made inside the trade never notify through this property.
-                bool eq =tradeEntity2 ==(object)(value);
+                bool eq =tradeEntityValue ==(object)(value);
                 if (!eq)
                 {
                     // Setting null notifies once. The next read then creates an empty TradeInfo
                     // without a further notification.
-                    tradeEntity2 =value;
+                    tradeEntityValue =value;
                     RaisePropertyChangedByName(this, ToDisplayValue(282434));
                 }
             }

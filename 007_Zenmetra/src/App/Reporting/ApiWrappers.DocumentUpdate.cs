@@ -114,7 +114,7 @@ namespace App.Reporting
                     }
                     else if (StringMethodEquals(GetElementText(element), ResolveString(61008)))
                     {
-                        itemNode = BuildReportNode2(document, element);
+                        itemNode = BuildImageNode(document, element);
                     }
                     else
                     {

@@ -187,7 +187,7 @@ namespace App.Reporting
 			return ((XmlDocument)document).NameTable;
 		}
 
-		internal static void AddNamespace3(object namespaceManager, object prefix, object uri)
+		internal static void AddNamespace(object namespaceManager, object prefix, object uri)
 		{
 			((XmlNamespaceManager)namespaceManager).AddNamespace((string)prefix, (string)uri);
 		}
@@ -214,7 +214,7 @@ namespace App.Reporting
 			return string.Concat(first, second);
 		}
 
-		internal static object SelectNodes2(object node, object xpath, object namespaceManager)
+		internal static object SelectNodes(object node, object xpath, object namespaceManager)
 		{
 			return ((XmlNode)node).SelectNodes((string)xpath, (XmlNamespaceManager)namespaceManager);
 		}
@@ -336,7 +336,7 @@ namespace App.Reporting
 			return ((XmlNode)node).ParentNode;
 		}
 
-		internal static object CreateElement4(object document, object name, object namespaceUri)
+		internal static object CreateElement(object document, object name, object namespaceUri)
 		{
 			return ((XmlDocument)document).CreateElement((string)name, (string)namespaceUri);
 		}

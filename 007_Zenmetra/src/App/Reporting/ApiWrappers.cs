@@ -183,7 +183,7 @@ namespace App.Reporting {
                 XmlNamespaceManager manager = new XmlNamespaceManager((XmlNameTable)GetNameTable(document));
                 // Registers the prefix the XPath queries below use; without it those queries
                 // cannot resolve.
-                AddNamespace3(manager, ResolveString(61026), namespaceManager);
+                AddNamespace(manager, ResolveString(61026), namespaceManager);
                 XmlNode page = FindNodeByName((XmlNodeList)GetChildNodes(GetNodeListItem(GetChildNodes(document), 1)), (string)ResolveString(61032));
                 XmlNode body = (XmlNode)GetNodeListItem(GetChildNodes(page), 0);
                 billNode = (XmlNode)SelectSingleNode(body, ResolveString(61064), manager);
@@ -208,7 +208,7 @@ namespace App.Reporting {
                 // lines above, and this value is the one saved.
                 lineNode = (XmlNode)SelectSingleNode(body, ResolveString(61146), manager);
                 SetInnerText(lineNode, ConcatObjects((object)total, ResolveString(61164)));
-                XmlNodeList nodes = (XmlNodeList)SelectNodes2(body, ResolveString(61344), manager);
+                XmlNodeList nodes = (XmlNodeList)SelectNodes(body, ResolveString(61344), manager);
                 IEnumerator enumerator = (IEnumerator)GetNodeListEnumerator(nodes);
                 try {
                     while (MoveNextEnumerator(enumerator)) {

@@ -157,14 +157,14 @@ namespace App.Trading
         {
             get
             {
-                return (string)selectedColor2;
+                return (string)selectedSellerFlag;
             }
             set
             {
                 // Same null-aware rule as SelectedColor.
-                if ((selectedColor2 == null && value != null) || (selectedColor2 != null && !selectedColor2.Equals(value)))
+                if ((selectedSellerFlag == null && value != null) || (selectedSellerFlag != null && !selectedSellerFlag.Equals(value)))
                 {
-                    selectedColor2 = value;
+                    selectedSellerFlag = value;
                     base.RaisePropertyChanged("SelectedSellerFlag");
                 }
             }
@@ -350,7 +350,7 @@ namespace App.Trading
                 this.OrderList = new ObservableCollection<OrderInfo>(((Order)orderService).GetModelList(SelectedTrade.TradeId));
                 // Lines and log are both looked up by the trade's TradeId; the log is limited to
                 // OpType.订单 entries.
-                this.OpLogList = new ObservableCollection<OpLogInfo>(((OpLog)refreshLock).GetByOpId(SelectedTrade.TradeId, OpType.订单));
+                this.OpLogList = new ObservableCollection<OpLogInfo>(((OpLog)opLogService).GetByOpId(SelectedTrade.TradeId, OpType.订单));
             }
             else
             {

@@ -14,7 +14,7 @@ namespace App.Trading
 {
     internal partial class TradeGridViewModel : Zenmetra.ViewModels.ZenmetraViewModel, IButtonMenuHandler, IMainWindowListener, INavigationListener, Zenmetra.ViewModels.TradeEditing.ITradeEditor
     {
-        private static System.Func<Zenmetra.ViewModels.LoginInfo, int> loginOrderKeyB;
+        private static System.Func<Zenmetra.ViewModels.LoginInfo, int> shopIdSelector;
         private int totalTradeCount;
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void RefreshTradeCount()
@@ -41,11 +41,11 @@ namespace App.Trading
                 string text = string.Empty;
                 System.Collections.Generic.List<Zenmetra.ViewModels.LoginInfo> selectedShops = ((Zenmetra.ViewModels.ShoplistBindingViewModel)Dashboard.MainWindowViewModel.GetShopsBinding(GetMainWindow())).SelectedShops;
                 // The key selector is built once and reused on later calls.
-                if (loginOrderKeyB == null)
+                if (shopIdSelector == null)
                 {
-                    loginOrderKeyB = new System.Func<Zenmetra.ViewModels.LoginInfo, int>(ToIntegerValue);
+                    shopIdSelector = new System.Func<Zenmetra.ViewModels.LoginInfo, int>(ToIntegerValue);
                 }
-                int[] fromShops = selectedShops.Select(loginOrderKeyB).ToArray();
+                int[] fromShops = selectedShops.Select(shopIdSelector).ToArray();
                 // With no selected shop the query starts with no shop filter.
                 if (selectedShop != null)
                 {

@@ -183,7 +183,7 @@ namespace App.Trading
             ((Collection<OrderInfo>)orders).Clear();
         }
 
-        internal static int GetShopId2(object shop)
+        internal static int GetShopInfoId(object shop)
         {
             return ((ShopInfo)shop).ShopId;
         }

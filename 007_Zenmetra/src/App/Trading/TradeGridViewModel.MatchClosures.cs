@@ -47,7 +47,7 @@ namespace App.Trading {
         // tradeIds is filled as an out value here and handed, with the groups, to CreatePackage,
         // which returns the number of packages built.
         List<Tuple<string, TradeInfo>> grpInfo = TradeMerger.GroupTradesByMd5(Owner.tradeList, out tradeIds);
-        int _pkCount = ((Package)StatusLockD).CreatePackage(grpInfo, tradeIds);
+        int _pkCount = ((Package)packageService).CreatePackage(grpInfo, tradeIds);
 
         // Only trades left with a positive MergedId are counted, removed from the grid, logged and
         // traced. The rest stay in the list.

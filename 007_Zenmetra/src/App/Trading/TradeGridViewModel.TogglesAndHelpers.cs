@@ -270,8 +270,8 @@ namespace App.Trading
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         
         private static int ConvertObjectToInt(object x) {
-            // This gives the same result as ToIntegerValue, since both delegate to GetShopId2.
-            int val = GetShopId2(x);
+            // This gives the same result as ToIntegerValue, since both delegate to GetShopInfoId.
+            int val = GetShopInfoId(x);
             return val;
         }
         
@@ -308,7 +308,7 @@ namespace App.Trading
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         
         private static int ToIntegerValue(object x) {
-            int val = GetShopId2(x);
+            int val = GetShopInfoId(x);
             return val;
         }
         
@@ -331,8 +331,8 @@ namespace App.Trading
             logger = (log4net.ILog)GetLogger(GetDeclaringType(GetCurrentMethodInfo()));
             tradeService = new Zenmetra.BLL.Trade();
             orderService = new Zenmetra.BLL.Order();
-            StatusLockD = new Zenmetra.BLL.Package();
-            refreshLock = new Zenmetra.BLL.OpLog();
+            packageService = new Zenmetra.BLL.Package();
+            opLogService = new Zenmetra.BLL.OpLog();
         }
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         internal static object GetGridView(object x) {

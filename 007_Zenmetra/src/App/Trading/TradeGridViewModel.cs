@@ -18,8 +18,8 @@ namespace App.Trading
         private static readonly log4net.ILog logger;
         private static readonly Zenmetra.BLL.Trade tradeService;
         private static readonly object orderService;
-        private static readonly object StatusLockD;
-        private static readonly object refreshLock;
+        private static readonly object packageService;
+        private static readonly object opLogService;
 
         private List<AppConfigInfo> appConfigs;
         // The provinces of each region box (AreaType), matched by name against the province boxes.
@@ -68,7 +68,7 @@ namespace App.Trading
         private ObservableCollection<ImageComboBoxItem> colorInfo;
         private ObservableCollection<ImageComboBoxItem> colorItems;
         private object selectedColor;
-        private object selectedColor2;
+        private object selectedSellerFlag;
         private List<ValueTextItem> issueStatusList;
         private int selectedIssueStatus;
         private object pendingValue;
