@@ -38,15 +38,15 @@ namespace App.Dashboard
             // created.
             InitializeSession();
             Logger = (global::log4net.ILog)GetLogger(GetDeclaringType(GetCurrentMethodInfo()));
-            skinLock = new Trade();
-            noticeLock = new Order();
+            tradeService = new Trade();
+            orderService = new Order();
             NoticeService = new Zenmetra.BLL.Notice();
-            memberService = new HisMember();
-            configLock = new TradeHistory();
+            hisMemberService = new HisMember();
+            tradeHistoryService = new TradeHistory();
             orderHistoryService = new OrderHistory();
             appConfigService = new AppConfig();
-            stateLock = new UserDlyForms();
-            memberLock = new HisMemberSystemRank();
+            userDlyFormsService = new UserDlyForms();
+            memberRankService = new HisMemberSystemRank();
 
             // All logins are loaded here, and only the filtered ones are queued below.
             ObservableCollection<LoginInfo> loginInfos = ((LoginInfoCollection)GetLoginInfoCollection()).List;

@@ -169,16 +169,16 @@ namespace App.Dashboard
         {
             get
             {
-                var temp = (string)pendingSelection;
+                var temp = (string)systemTipContent;
                 return temp;
             }
             set
             {
                 // The change notification is raised only when the text actually differs, which
                 // avoids redundant binding updates.
-                if (IsDifferentText(pendingSelection, value))
+                if (IsDifferentText(systemTipContent, value))
                 {
-                    pendingSelection = value;
+                    systemTipContent = value;
                     // The property name comes from a resource lookup and must equal the bound
                     // property's name for the view to refresh.
                     RaisePropertyChangedByName(this, GetText(254792));
@@ -190,16 +190,16 @@ namespace App.Dashboard
         {
             get
             {
-                var temp = skinItems;
+                var temp = skins;
                 return temp;
             }
             set
             {
                 // A reference comparison is used, so assigning the same collection instance raises
                 // no notification.
-                if ((object)skinItems != (object)value)
+                if ((object)skins != (object)value)
                 {
-                    skinItems = value;
+                    skins = value;
                     RaisePropertyChanged(ResourceLookup.GetString2(254828));
                 }
             }
@@ -209,14 +209,14 @@ namespace App.Dashboard
         {
             get
             {
-                var temp = (string)selectedSkin;
+                var temp = (string)totalTradeCountText;
                 return temp;
             }
             set
             {
-                if (IsDifferentText(selectedSkin, value))
+                if (IsDifferentText(totalTradeCountText, value))
                 {
-                    selectedSkin = value;
+                    totalTradeCountText = value;
                     RaisePropertyChangedByName(this, GetText(254842));
                 }
             }
@@ -226,15 +226,15 @@ namespace App.Dashboard
         {
             get
             {
-                var temp = selectedTabIndex;
+                var temp = totalTradeCount;
                 return temp;
             }
             set
             {
                 // Equal values are skipped, so setting the same count raises no notification.
-                if (selectedTabIndex != value)
+                if (totalTradeCount != value)
                 {
-                    selectedTabIndex = value;
+                    totalTradeCount = value;
                     RaisePropertyChangedByName(this, GetText(254884));
                 }
             }
@@ -244,14 +244,14 @@ namespace App.Dashboard
         {
             get
             {
-                var temp = (ShoplistBindingViewModel)loadedTrades;
+                var temp = (ShoplistBindingViewModel)shopsBinding;
                 return temp;
             }
             set
             {
-                if (loadedTrades != (object)value)
+                if (shopsBinding != (object)value)
                 {
-                    loadedTrades = value;
+                    shopsBinding = value;
                     RaisePropertyChangedByName(this, GetText(162874));
                 }
             }
@@ -261,14 +261,14 @@ namespace App.Dashboard
         {
             get
             {
-                var temp = (MainLeftNavViewModel)filterState;
+                var temp = (MainLeftNavViewModel)leftNav;
                 return temp;
             }
             set
             {
-                if (filterState != (object)value)
+                if (leftNav != (object)value)
                 {
-                    filterState = value;
+                    leftNav = value;
                     RaisePropertyChangedByName(this, GetText(254918));
                 }
             }
@@ -278,14 +278,14 @@ namespace App.Dashboard
         {
             get
             {
-                var temp = navItems;
+                var temp = memberTreeNodes;
                 return temp;
             }
             set
             {
-                if ((object)navItems != (object)value)
+                if ((object)memberTreeNodes != (object)value)
                 {
-                    navItems = value;
+                    memberTreeNodes = value;
                     RaisePropertyChanged(ResourceLookup.GetString2(254936));
                 }
             }
@@ -312,14 +312,14 @@ namespace App.Dashboard
         {
             get
             {
-                var temp = editChildrenVisibility;
+                var temp = editMenuVisibility;
                 return temp;
             }
             set
             {
-                if (editChildrenVisibility != value)
+                if (editMenuVisibility != value)
                 {
-                    editChildrenVisibility = value;
+                    editMenuVisibility = value;
                     RaisePropertyChangedByName(this, GetText(255000));
                 }
             }

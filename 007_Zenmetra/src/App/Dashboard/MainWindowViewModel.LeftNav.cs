@@ -25,32 +25,32 @@ namespace App.Dashboard
     {
         public bool NoSMSCountSevenDaysIsOpen
         {
-            get { return isMaximized; }
+            get { return noSMSCountSevenDaysIsOpen; }
 
             set
             {
                 // Skips the change notification when the value is unchanged, so bindings are not
                 // refreshed needlessly.
-                if (Equals(isMaximized, value))
+                if (Equals(noSMSCountSevenDaysIsOpen, value))
                 {
                     return;
                 }
-                isMaximized = value;
+                noSMSCountSevenDaysIsOpen = value;
                 RaisePropertyChanged("NoSMSCountSevenDaysIsOpen");
             }
         }
 
         public string TimeText
         {
-            get { return (string)pendingConfig; }
+            get { return (string)timeText; }
 
             set
             {
-                if (Equals(pendingConfig, value))
+                if (Equals(timeText, value))
                 {
                     return;
                 }
-                pendingConfig = value;
+                timeText = value;
                 RaisePropertyChanged("TimeText");
             }
         }

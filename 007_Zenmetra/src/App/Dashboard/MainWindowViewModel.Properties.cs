@@ -139,17 +139,17 @@ public System.Windows.Visibility DeleteItemVisibility
 {
     [MethodImpl(MethodImplOptions.NoInlining)]get
     {
-        System.Windows.Visibility result = deleteChildrenVisibility;
+        System.Windows.Visibility result = deleteItemVisibility;
         return result;
     }
     [MethodImpl(MethodImplOptions.NoInlining)]set
     {
-        if (deleteChildrenVisibility == value)
+        if (deleteItemVisibility == value)
         {
             return;
         }
 
-        deleteChildrenVisibility = value;
+        deleteItemVisibility = value;
         RaisePropertyChangedByName(this, GetText(255212));
     }
 }
@@ -193,19 +193,19 @@ public System.Windows.Visibility TotalTradeVisibility
 {
     [MethodImpl(MethodImplOptions.NoInlining)]get
     {
-        // TotalTradeVisibility is held in filterBarVisibility; code that writes that field
+        // TotalTradeVisibility is held in totalTradeVisibility; code that writes that field
         // directly skips both the change test and the notification.
-        System.Windows.Visibility result = filterBarVisibility;
+        System.Windows.Visibility result = totalTradeVisibility;
         return result;
     }
     [MethodImpl(MethodImplOptions.NoInlining)]set
     {
-        if (filterBarVisibility == value)
+        if (totalTradeVisibility == value)
         {
             return;
         }
 
-        filterBarVisibility = value;
+        totalTradeVisibility = value;
         RaisePropertyChangedByName(this, GetText(255362));
     }
 }
@@ -215,19 +215,19 @@ public System.Windows.Controls.WrapPanel MainStyleWrap
     {
         // The field is cast on every read; null passes through, while an object of another type
         // would throw InvalidCastException here.
-        System.Windows.Controls.WrapPanel result = (System.Windows.Controls.WrapPanel)filterCriteria;
+        System.Windows.Controls.WrapPanel result = (System.Windows.Controls.WrapPanel)mainStyleWrap;
         return result;
     }
     [MethodImpl(MethodImplOptions.NoInlining)]set
     {
         // Reference comparison: assigning the same panel instance again raises nothing, while any
         // other instance is stored and raised.
-        if (filterCriteria == value)
+        if (mainStyleWrap == value)
         {
             return;
         }
 
-        filterCriteria = value;
+        mainStyleWrap = value;
         RaisePropertyChangedByName(this, GetText(255406));
     }
 }
@@ -253,19 +253,19 @@ public string Ver
 {
     [MethodImpl(MethodImplOptions.NoInlining)]get
     {
-        // Ver keeps its text in selectedTrade, so direct writes to that field change what Ver
+        // Ver keeps its text in versionText, so direct writes to that field change what Ver
         // returns without updating the window.
-        string result = (string)selectedTrade;
+        string result = (string)versionText;
         return result;
     }
     [MethodImpl(MethodImplOptions.NoInlining)]set
     {
-        if (!IsDifferentText(selectedTrade, value))
+        if (!IsDifferentText(versionText, value))
         {
             return;
         }
 
-        selectedTrade = value;
+        versionText = value;
         RaisePropertyChangedByName(this, GetText(205548));
     }
 }
@@ -273,19 +273,19 @@ public string WaitMsg
 {
     [MethodImpl(MethodImplOptions.NoInlining)]get
     {
-        // WaitMsg is held in userProfile; set it through this property so the window shows the new
+        // WaitMsg is held in waitMsg; set it through this property so the window shows the new
         // message.
-        string result = (string)userProfile;
+        string result = (string)waitMsg;
         return result;
     }
     [MethodImpl(MethodImplOptions.NoInlining)]set
     {
-        if (!IsDifferentText(userProfile, value))
+        if (!IsDifferentText(waitMsg, value))
         {
             return;
         }
 
-        userProfile = value;
+        waitMsg = value;
         RaisePropertyChangedByName(this, GetText(255458));
     }
 }
@@ -293,18 +293,18 @@ public string UserProImage
 {
     [MethodImpl(MethodImplOptions.NoInlining)]get
     {
-        // UserProImage is held in connectionState; the same direct-write rule applies.
-        string result = (string)connectionState;
+        // UserProImage is held in userProImageValue; the same direct-write rule applies.
+        string result = (string)userProImageValue;
         return result;
     }
     [MethodImpl(MethodImplOptions.NoInlining)]set
     {
-        if (!IsDifferentText(connectionState, value))
+        if (!IsDifferentText(userProImageValue, value))
         {
             return;
         }
 
-        connectionState = value;
+        userProImageValue = value;
         RaisePropertyChangedByName(this, GetText(255476));
     }
 }
@@ -330,41 +330,41 @@ public long SMSCount
 {
     [MethodImpl(MethodImplOptions.NoInlining)]get
     {
-        // SMSCount is held in lastUpdateTicks; only writes through this setter reach the window.
-        long result = lastUpdateTicks;
+        // SMSCount is held in smsCount; only writes through this setter reach the window.
+        long result = smsCount;
         return result;
     }
     [MethodImpl(MethodImplOptions.NoInlining)]set
     {
-        if (lastUpdateTicks == value)
+        if (smsCount == value)
         {
             return;
         }
 
-        lastUpdateTicks = value;
+        smsCount = value;
         RaisePropertyChangedByName(this, GetText(255532));
     }
 }
 /// <summary>
-/// The four IsOpen flags each use their own field (isAutoRefresh, isSkinChanged, isNavExpanded,
-/// isTradeFilterOpen), and none of these setters changes another flag, so several can be open at
+/// The four IsOpen flags each use their own field (unSendSMSIsOpen, smsCountIsOpen, smsCountSerIsOpen,
+/// noSMSCountIsOpen), and none of these setters changes another flag, so several can be open at
 /// once.
 /// </summary>
 public bool UnSendSMSIsOpen
 {
     [MethodImpl(MethodImplOptions.NoInlining)]get
     {
-        bool result = isAutoRefresh;
+        bool result = unSendSMSIsOpen;
         return result;
     }
     [MethodImpl(MethodImplOptions.NoInlining)]set
     {
-        if (isAutoRefresh == value)
+        if (unSendSMSIsOpen == value)
         {
             return;
         }
 
-        isAutoRefresh = value;
+        unSendSMSIsOpen = value;
         RaisePropertyChangedByName(this, GetText(255552));
     }
 }
@@ -372,17 +372,17 @@ public bool SMSCountIsOpen
 {
     [MethodImpl(MethodImplOptions.NoInlining)]get
     {
-        bool result = isSkinChanged;
+        bool result = smsCountIsOpen;
         return result;
     }
     [MethodImpl(MethodImplOptions.NoInlining)]set
     {
-        if (isSkinChanged == value)
+        if (smsCountIsOpen == value)
         {
             return;
         }
 
-        isSkinChanged = value;
+        smsCountIsOpen = value;
         RaisePropertyChangedByName(this, GetText(255586));
     }
 }
@@ -390,17 +390,17 @@ public bool SMSCountSerIsOpen
 {
     [MethodImpl(MethodImplOptions.NoInlining)]get
     {
-        bool result = isNavExpanded;
+        bool result = smsCountSerIsOpen;
         return result;
     }
     [MethodImpl(MethodImplOptions.NoInlining)]set
     {
-        if (isNavExpanded == value)
+        if (smsCountSerIsOpen == value)
         {
             return;
         }
 
-        isNavExpanded = value;
+        smsCountSerIsOpen = value;
         RaisePropertyChangedByName(this, GetText(255618));
     }
 }
@@ -408,17 +408,17 @@ public bool NoSMSCountIsOpen
 {
     [MethodImpl(MethodImplOptions.NoInlining)]get
     {
-        bool result = isTradeFilterOpen;
+        bool result = noSMSCountIsOpen;
         return result;
     }
     [MethodImpl(MethodImplOptions.NoInlining)]set
     {
-        if (isTradeFilterOpen == value)
+        if (noSMSCountIsOpen == value)
         {
             return;
         }
 
-        isTradeFilterOpen = value;
+        noSMSCountIsOpen = value;
         RaisePropertyChangedByName(this, GetText(255656));
     }
 }

@@ -18,22 +18,22 @@ namespace App.Dashboard
         private static readonly ILog Logger = LogManager.GetLogger(typeof(MainWindowViewModel));
 
         /// <summary>
-        /// These objects are static, so one lock is shared by every instance of this view model.
-        /// Locking on any of them serialises that work across all instances.
+        /// The business-layer services that the type initializer creates. They are static, so
+        /// every instance of this view model shares them.
         /// </summary>
-        private static readonly object skinLock = new object();
-        private static readonly object noticeLock = new object();
+        private static readonly object tradeService = new object();
+        private static readonly object orderService = new object();
         private static readonly object NoticeService = new object();
-        private static readonly object memberService = new object();
-        private static readonly object configLock = new object();
+        private static readonly object hisMemberService = new object();
+        private static readonly object tradeHistoryService = new object();
         private static readonly object orderHistoryService = new object();
         private static readonly object appConfigService = new object();
-        private static readonly object stateLock = new object();
-        private static readonly object memberLock = new object();
+        private static readonly object userDlyFormsService = new object();
+        private static readonly object memberRankService = new object();
 
         /// <summary>
-        /// ConcurrentQueue allows enqueue and dequeue from several threads without taking one of
-        /// the locks above. Being static, the queue is shared by all instances.
+        /// ConcurrentQueue allows enqueue and dequeue from several threads without a lock. Being
+        /// static, the queue is shared by all instances.
         /// </summary>
         private static ConcurrentQueue<LoginInfo> PendingLogins = new ConcurrentQueue<LoginInfo>();
         private static object backupTarget = null;
@@ -75,19 +75,19 @@ namespace App.Dashboard
 
         private object SelectedNavItem;
 
-        private object pendingSelection;
+        private object systemTipContent;
 
-        private ObservableCollection<SkinItemViewModel> skinItems;
+        private ObservableCollection<SkinItemViewModel> skins;
 
-        private object selectedSkin;
+        private object totalTradeCountText;
 
-        private int selectedTabIndex;
+        private int totalTradeCount;
 
-        private object loadedTrades;
+        private object shopsBinding;
 
-        private object filterState;
+        private object leftNav;
 
-        private ObservableCollection<PropertyNodeItem> navItems;
+        private ObservableCollection<PropertyNodeItem> memberTreeNodes;
 
         private object framePageView;
 
@@ -105,39 +105,39 @@ namespace App.Dashboard
 
         private Visibility addChildrenVisibility;
 
-        private Visibility editChildrenVisibility;
+        private Visibility editMenuVisibility;
 
-        private Visibility deleteChildrenVisibility;
+        private Visibility deleteItemVisibility;
 
         private Visibility checkTheConditionVisibility;
 
-        private Visibility filterBarVisibility;
+        private Visibility totalTradeVisibility;
 
-        private object filterCriteria;
+        private object mainStyleWrap;
 
         private bool isAdvance;
 
-        private object selectedTrade;
+        private object versionText;
 
-        private object userProfile;
+        private object waitMsg;
 
-        private object connectionState;
+        private object userProImageValue;
 
         private Visibility adVisibility;
 
-        private long lastUpdateTicks;
+        private long smsCount;
 
-        private bool isAutoRefresh;
+        private bool unSendSMSIsOpen;
 
-        private bool isSkinChanged;
+        private bool smsCountIsOpen;
 
-        private bool isNavExpanded;
+        private bool smsCountSerIsOpen;
 
-        private bool isTradeFilterOpen;
+        private bool noSMSCountIsOpen;
 
-        private bool isMaximized;
+        private bool noSMSCountSevenDaysIsOpen;
 
-        private object pendingConfig;
+        private object timeText;
 
         private object leftNavData;
 

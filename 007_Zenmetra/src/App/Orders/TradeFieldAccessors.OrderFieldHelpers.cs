@@ -67,7 +67,7 @@ namespace App.Orders
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         static TradeFieldAccessors()
         {
-            TradeFieldAccessors.cachedLookup = CreateLogger(GetDeclaringType(GetCurrentMethodBase()));
+            TradeFieldAccessors.logger = CreateLogger(GetDeclaringType(GetCurrentMethodBase()));
             TradeFieldAccessors.orderBusiness = new Zenmetra.BLL.Trade();
             TradeFieldAccessors.orderBll = new Zenmetra.BLL.Order();
         }

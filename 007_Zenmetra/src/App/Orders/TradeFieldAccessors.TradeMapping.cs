@@ -164,7 +164,7 @@ namespace App.Orders
                 ApiResult<string> result = PddServices.ZenmetraApiService.GetSubItemList(tradeTid.ToString(), GetToken(apiSession));
                 if (!ReadApiSuccess(result))
                 {
-                    LogError(cachedLookup, FormatText(ToDisplayValue(229714), ReadApiCode(result), ReadApiMessage(result)));
+                    LogError(logger, FormatText(ToDisplayValue(229714), ReadApiCode(result), ReadApiMessage(result)));
                 }
                 else if (!IsBlankText(result.data))
                 {

@@ -28,7 +28,7 @@ namespace App.Orders
 {
     partial class TradeFieldAccessors : ZenmetraViewModel
     {
-        static readonly Object cachedLookup = new Object();
+        static readonly Object logger = new Object();
         static readonly Object orderBusiness = new Object();
         static readonly Object orderBll = new Object();
         static Object apiSession;
