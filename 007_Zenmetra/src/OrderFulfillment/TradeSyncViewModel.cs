@@ -173,11 +173,11 @@ namespace OrderFulfillment
             get { return codeItems ?? (codeItems = new ObservableCollection<CodeNameListItem>()); }
             set { if (codeItems != value) { codeItems = value; RaisePropertyChanged("MD"); } }
         }
-        private CodeNameListItem selectedCodeItem;
+        private CodeNameListItem mdSelectedItem;
         public CodeNameListItem MDSelectedItem
         {
-            get { return selectedCodeItem; }
-            set { if (selectedCodeItem != value) { selectedCodeItem = value; RaisePropertyChanged("MDSelectedItem");  } }
+            get { return mdSelectedItem; }
+            set { if (mdSelectedItem != value) { mdSelectedItem = value; RaisePropertyChanged("MDSelectedItem");  } }
         }
         #endregion
 

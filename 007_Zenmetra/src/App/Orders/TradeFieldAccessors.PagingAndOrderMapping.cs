@@ -9,14 +9,14 @@ namespace App.Orders
     {
         public System.String Precent
         {
-            get { return (System.String)loadState; }
+            get { return (System.String)precentValue; }
             set
             {
                 // Change notification is raised only when the value actually changes.
-                if (IsDifferent(loadState, value))
+                if (IsDifferent(precentValue, value))
                 {
 
-                    loadState = value;
+                    precentValue = value;
                     RaisePropertyChangedByName(this, ToDisplayValue(282740));
                 }
             }
@@ -37,12 +37,12 @@ namespace App.Orders
 
         public System.Boolean PrevIsEnabled
         {
-            get { return isReloading; }
+            get { return prevIsEnabled; }
             set
             {
-                if (isReloading != value)
+                if (prevIsEnabled != value)
                 {
-                    isReloading = value;
+                    prevIsEnabled = value;
                     RaisePropertyChangedByName(this, ToDisplayValue(282796));
                 }
             }
@@ -50,12 +50,12 @@ namespace App.Orders
 
         public System.Boolean NextIsEnabled
         {
-            get { return isSaving; }
+            get { return nextIsEnabled; }
             set
             {
-                if (isSaving != value)
+                if (nextIsEnabled != value)
                 {
-                    isSaving = value;
+                    nextIsEnabled = value;
                     RaisePropertyChangedByName(this, ToDisplayValue(282826));
                 }
             }
@@ -63,12 +63,12 @@ namespace App.Orders
 
         public System.Windows.Visibility SaveVisibility
         {
-            get { return okVisibility; }
+            get { return saveVisibility; }
             set
             {
-                if (!okVisibility.Equals(value))
+                if (!saveVisibility.Equals(value))
                 {
-                    okVisibility = value;
+                    saveVisibility = value;
                     RaisePropertyChangedByName(this, ToDisplayValue(191870));
                 }
             }

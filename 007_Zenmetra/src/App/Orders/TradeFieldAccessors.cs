@@ -59,11 +59,11 @@ namespace App.Orders
         bool orderDetailsEnabled;
         ObservableCollection<OrderInfo> orderList = null;
         Visibility reloadVisibility = Visibility.Hidden;
-        object loadState;
+        object precentValue;
         Visibility precentVisibilityValue = Visibility.Hidden;
-        bool isReloading = false;
-        bool isSaving = false;
-        Visibility okVisibility = Visibility.Hidden;
+        bool prevIsEnabled = false;
+        bool nextIsEnabled = false;
+        Visibility saveVisibility = Visibility.Hidden;
         /// <summary>
         /// Never returns null. On the first read, or after SetCurrentTrade(null), a new empty
         /// TradeInfo is created and stored, so later calls return that same instance.

@@ -78,17 +78,17 @@ namespace App.Selection
 
         {
 
-            get { return this.isDirty; }
+            get { return this.isShowGrid; }
 
             set
 
             {
 
-                if (this.isDirty != value)
+                if (this.isShowGrid != value)
 
                 {
 
-                    this.isDirty = value;
+                    this.isShowGrid = value;
 
                     RaisePropertyChanged("IsShowGrid");
 

@@ -497,7 +497,7 @@ namespace App.Selection
         private object titleSizeText;
         private bool isTitleLine;
         private object contentFontSizeText;
-        private bool isContentLine, isPageOne, headerPopupIsOpen, contentPopupOpen, footerPopupOpen, isDirty;
+        private bool isContentLine, isPageOne, headerPopupIsOpen, contentPopupOpen, footerPopupOpen, isShowGrid;
         private DelegateCommand<string> openPopupCommand;
         private DelegateCommand showGridCommand;
         private DelegateCommand<string> saveItemsCommand;

@@ -23,11 +23,11 @@ namespace App.Trading
 			// Key joins field name, new value and row handle so the same change arriving twice is
 			// handled once. Only the last key is kept, so a repeat after another edit runs again.
 			string cellKey = (string)ConcatStrings(GetColumnFieldName(TradeManagement.TradeListViewModel.GetCellValueColumn(e)), GetCellValue(e), ConcatStrings(GetLocalizedText(158284), (object)GetRowEventHandle(e), GetLocalizedText(158290)));
-			if (TradeManagement.TradeListViewModel.StringEquals(pendingValue, cellKey))
+			if (TradeManagement.TradeListViewModel.StringEquals(lastCellKey, cellKey))
 			{
 				return;
 			}
-			pendingValue = cellKey;
+			lastCellKey = cellKey;
 			holder.trade = GetGridRow(GridTrade, GetRowEventHandle(e)) as TradeInfo;
 			if ((object)holder.trade == null)
 			{

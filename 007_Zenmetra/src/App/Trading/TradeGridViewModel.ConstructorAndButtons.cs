@@ -48,19 +48,19 @@ namespace App.Trading
             {
                 // Created on first read, so callers always get a list and never null; an empty
                 // list is kept and returned as it is.
-                if (selectedSellers == null)
+                if (selectedStateNameFilters == null)
                 {
-                    selectedSellers = new List<string>();
+                    selectedStateNameFilters = new List<string>();
                 }
-                return selectedSellers;
+                return selectedStateNameFilters;
             }
             set
             {
                 // Only a new list instance raises the change; adding to or removing from the
                 // current list raises nothing.
-                if (selectedSellers != value)
+                if (selectedStateNameFilters != value)
                 {
-                    selectedSellers = value;
+                    selectedStateNameFilters = value;
                     base.RaisePropertyChanged("SelectedStateNameFilters");
                 }
             }
@@ -115,13 +115,13 @@ namespace App.Trading
         {
             get
             {
-                return colorItems;
+                return flagItems;
             }
             set
             {
-                if (colorItems != value)
+                if (flagItems != value)
                 {
-                    colorItems = value;
+                    flagItems = value;
                     base.RaisePropertyChanged("FlagInfo");
                 }
             }

@@ -80,16 +80,16 @@ namespace App.Trading {
         {
             get
             {
-                return isAreaExpanded;
+                return popupIsOpen;
             }
             set
             {
                 // Equal values return early, so no change notification is raised.
-                if (isAreaExpanded == value)
+                if (popupIsOpen == value)
                 {
                     return;
                 }
-                isAreaExpanded = value;
+                popupIsOpen = value;
                 RaisePropertyChangedOn(this, GetLocalizedText(249354));
             }
         }
@@ -98,15 +98,15 @@ namespace App.Trading {
         {
             get
             {
-                return isStartFilter;
+                return syncDeliveryAddrIsEnabled;
             }
             set
             {
-                if (isStartFilter == value)
+                if (syncDeliveryAddrIsEnabled == value)
                 {
                     return;
                 }
-                isStartFilter = value;
+                syncDeliveryAddrIsEnabled = value;
                 RaisePropertyChangedOn(this, GetLocalizedText(249380));
             }
         }
@@ -115,15 +115,15 @@ namespace App.Trading {
         {
             get
             {
-                return areaVisibility;
+                return auditVisibility;
             }
             set
             {
-                if (areaVisibility == value)
+                if (auditVisibility == value)
                 {
                     return;
                 }
-                areaVisibility = value;
+                auditVisibility = value;
                 RaisePropertyChangedOn(this, GetLocalizedText(249434));
             }
         }

@@ -28,16 +28,16 @@ namespace App.Trading
         {
             get
             {
-                return (TradeInfo)this.orderFilter;
+                return (TradeInfo)this.selectedTradeValue;
             }
             set
             {
                 // The test is by reference, so assigning a different TradeInfo with the same
                 // content still raises SelectedTrade, while assigning the same instance again
                 // raises nothing.
-                if (this.orderFilter != (object)value)
+                if (this.selectedTradeValue != (object)value)
                 {
-                    orderFilter = value;
+                    selectedTradeValue = value;
                     // The name string must match the property name exactly, or bound views will
                     // not refresh.
                     RaisePropertyChanged("SelectedTrade");
@@ -112,13 +112,13 @@ namespace App.Trading
             {
                 // This uses a different field from DeleteCheckedText, so the two texts change
                 // independently.
-                return (string)this.currentSearchValue;
+                return (string)this.deleteHighlightText;
             }
             set
             {
-                if ((string)this.currentSearchValue != value)
+                if ((string)this.deleteHighlightText != value)
                 {
-                    this.currentSearchValue = value;
+                    this.deleteHighlightText = value;
                     RaisePropertyChanged("DeleteHighlightText");
                 }
             }
@@ -209,13 +209,13 @@ namespace App.Trading
             get
             {
                 // Kept apart from the region tick boxes, so setting it changes none of them.
-                return this.isAddEnabled;
+                return this.areaFilterChecked;
             }
             set
             {
-                if (this.isAddEnabled != value)
+                if (this.areaFilterChecked != value)
                 {
-                    this.isAddEnabled = value;
+                    this.areaFilterChecked = value;
                     RaisePropertyChanged("AreaFilterIsChecked");
                 }
             }
@@ -226,23 +226,23 @@ namespace App.Trading
         /// regions may be ticked at once. The Chinese text in the name string must match the
         /// property name exactly for the binding to update.
         /// </summary>
-        public bool 江浙沪IsChecked { get { return this.isEditEnabled; } set { if (this.isEditEnabled != value) { this.isEditEnabled = value; RaisePropertyChanged("江浙沪IsChecked"); } } }
+        public bool 江浙沪IsChecked { get { return this.jiangZheHuChecked; } set { if (this.jiangZheHuChecked != value) { this.jiangZheHuChecked = value; RaisePropertyChanged("江浙沪IsChecked"); } } }
         public bool 华东IsChecked { get { return this.eastChinaChecked; } set { if (this.eastChinaChecked != value) { this.eastChinaChecked = value; RaisePropertyChanged("华东IsChecked"); } } }
-        public bool 华北IsChecked { get { return this.isAllPaidChecked; } set { if (this.isAllPaidChecked != value) { this.isAllPaidChecked = value; RaisePropertyChanged("华北IsChecked"); } } }
+        public bool 华北IsChecked { get { return this.northChinaChecked; } set { if (this.northChinaChecked != value) { this.northChinaChecked = value; RaisePropertyChanged("华北IsChecked"); } } }
         public bool 华中IsChecked { get { return this.centralChinaChecked; } set { if (this.centralChinaChecked != value) { this.centralChinaChecked = value; RaisePropertyChanged("华中IsChecked"); } } }
-        public bool 华南IsChecked { get { return this.isFilterChecked; } set { if (this.isFilterChecked != value) { this.isFilterChecked = value; RaisePropertyChanged("华南IsChecked"); } } }
-        public bool 东北IsChecked { get { return this.isAreaFilterActive; } set { if (this.isAreaFilterActive != value) { this.isAreaFilterActive = value; RaisePropertyChanged("东北IsChecked"); } } }
-        public bool 西北IsChecked { get { return this.isContactEnabled; } set { if (this.isContactEnabled != value) { this.isContactEnabled = value; RaisePropertyChanged("西北IsChecked"); } } }
-        public bool 西南IsChecked { get { return this.isRefreshing; } set { if (this.isRefreshing != value) { this.isRefreshing = value; RaisePropertyChanged("西南IsChecked"); } } }
+        public bool 华南IsChecked { get { return this.southChinaChecked; } set { if (this.southChinaChecked != value) { this.southChinaChecked = value; RaisePropertyChanged("华南IsChecked"); } } }
+        public bool 东北IsChecked { get { return this.northeastChinaChecked; } set { if (this.northeastChinaChecked != value) { this.northeastChinaChecked = value; RaisePropertyChanged("东北IsChecked"); } } }
+        public bool 西北IsChecked { get { return this.northwestChinaChecked; } set { if (this.northwestChinaChecked != value) { this.northwestChinaChecked = value; RaisePropertyChanged("西北IsChecked"); } } }
+        public bool 西南IsChecked { get { return this.southwestChinaChecked; } set { if (this.southwestChinaChecked != value) { this.southwestChinaChecked = value; RaisePropertyChanged("西南IsChecked"); } } }
         public bool 港澳台IsChecked { get { return this.hongKongMacauTaiwanChecked; } set { if (this.hongKongMacauTaiwanChecked != value) { this.hongKongMacauTaiwanChecked = value; RaisePropertyChanged("港澳台IsChecked"); } } }
         /// <summary>
         /// The county, township, village and town boxes are stored apart from the region boxes and
         /// from each other, so they combine freely.
         /// </summary>
-        public bool 县IsChecked { get { return this.isDeleteEnabled; } set { if (this.isDeleteEnabled != value) { this.isDeleteEnabled = value; RaisePropertyChanged("县IsChecked"); } } }
-        public bool 乡IsChecked { get { return this.isLookEnabled; } set { if (this.isLookEnabled != value) { this.isLookEnabled = value; RaisePropertyChanged("乡IsChecked"); } } }
-        public bool 村IsChecked { get { return this.isExportEnabled; } set { if (this.isExportEnabled != value) { this.isExportEnabled = value; RaisePropertyChanged("村IsChecked"); } } }
-        public bool 镇IsChecked { get { return this.isAllPaidOnly; } set { if (this.isAllPaidOnly != value) { this.isAllPaidOnly = value; RaisePropertyChanged("镇IsChecked"); } } }
+        public bool 县IsChecked { get { return this.countyChecked; } set { if (this.countyChecked != value) { this.countyChecked = value; RaisePropertyChanged("县IsChecked"); } } }
+        public bool 乡IsChecked { get { return this.townshipChecked; } set { if (this.townshipChecked != value) { this.townshipChecked = value; RaisePropertyChanged("乡IsChecked"); } } }
+        public bool 村IsChecked { get { return this.villageChecked; } set { if (this.villageChecked != value) { this.villageChecked = value; RaisePropertyChanged("村IsChecked"); } } }
+        public bool 镇IsChecked { get { return this.townChecked; } set { if (this.townChecked != value) { this.townChecked = value; RaisePropertyChanged("镇IsChecked"); } } }
 
     }
 }

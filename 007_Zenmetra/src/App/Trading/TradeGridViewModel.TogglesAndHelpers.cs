@@ -17,8 +17,8 @@ namespace App.Trading
             
             get
             {
-                // This property is backed by filterVisibility.
-                Visibility val = filterVisibility;
+                // This property is backed by unauditVisibility.
+                Visibility val = unauditVisibility;
                 return val;
             }
             
@@ -28,10 +28,10 @@ namespace App.Trading
             {
                 // Like the other setters here, this one raises a notification only when the value
                 // actually changes, so setting the same value again stays silent.
-                Visibility oldvalue = filterVisibility;
+                Visibility oldvalue = unauditVisibility;
                 if (oldvalue != value)
                 {
-                    filterVisibility = value;
+                    unauditVisibility = value;
                     RaisePropertyChangedOn(this, GetLocalizedText(249468));
                 }
             }
