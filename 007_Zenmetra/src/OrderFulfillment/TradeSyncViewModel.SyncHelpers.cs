@@ -147,8 +147,7 @@ namespace OrderFulfillment
         {
             // True only when the shop type matches the second resource text and not the first. Any
             // other shop type, including null, gives false.
-            bool skip = !TradeManagement.TradeListViewModel.StringEquals(GetShopType(trade), GetResourceString(92730)) && TradeManagement.TradeListViewModel.StringEquals(GetShopType(trade), GetResourceString(130740));
-            return skip;
+            return !TradeManagement.TradeListViewModel.StringEquals(GetShopType(trade), GetResourceString(92730)) && TradeManagement.TradeListViewModel.StringEquals(GetShopType(trade), GetResourceString(130740));
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]

@@ -71,8 +71,7 @@ namespace App.Dashboard
         {
             // A filter counts as root only when its ParentId is exactly 0. Anything other than a
             // TradeFilterInfo throws InvalidCastException.
-            bool isRoot = GetFilterParentId(filter) == 0;
-            return isRoot;
+            return GetFilterParentId(filter) == 0;
         }
 
         private void HandleLoaded(object sender, EventArgs e)
@@ -82,8 +81,7 @@ namespace App.Dashboard
 
         private static bool IsLoginMatch(object loginInfo)
         {
-            bool isMatch = IsTaoBaoShop(loginInfo);
-            return isMatch;
+            return IsTaoBaoShop(loginInfo);
         }
 
         internal static bool IsReady()

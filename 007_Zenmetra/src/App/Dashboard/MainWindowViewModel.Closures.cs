@@ -12,8 +12,7 @@ namespace App.Dashboard
             public bool Matches(SkinItemViewModel s) {
                 // Keys compare as string values, so a skin passes only when it is checked and its
                 // key differs from skinKey.
-                bool c = (string)s.Key != skinKey && s.IsChecked;
-                return c;
+                return (string)s.Key != skinKey && s.IsChecked;
             }
         }
 
@@ -24,8 +23,7 @@ namespace App.Dashboard
             public bool Matches(PropertyNodeItem o) {
                 // Every node's Tag must hold a HisMemberSystemRankInfo, since any other Tag gives
                 // null here and throws.
-                bool c = (o.Tag as HisMemberSystemRankInfo).RankId.Equals(model.RankId);
-                return c;
+                return (o.Tag as HisMemberSystemRankInfo).RankId.Equals(model.RankId);
             }
         }
 

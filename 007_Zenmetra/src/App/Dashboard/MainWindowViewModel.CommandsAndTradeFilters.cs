@@ -141,9 +141,7 @@ namespace App.Dashboard
                 child = VisualTreeHelper.GetParent((DependencyObject)child);
             }
 
-            DependencyObject obj = (DependencyObject)child;
-
-            return obj;
+            return (DependencyObject)child;
         }
 
         public void LoadShops()
@@ -169,8 +167,7 @@ namespace App.Dashboard
         {
             get
             {
-                var temp = (string)systemTipContent;
-                return temp;
+                return (string)systemTipContent;
             }
             set
             {
@@ -190,8 +187,7 @@ namespace App.Dashboard
         {
             get
             {
-                var temp = skins;
-                return temp;
+                return skins;
             }
             set
             {
@@ -209,8 +205,7 @@ namespace App.Dashboard
         {
             get
             {
-                var temp = (string)totalTradeCountText;
-                return temp;
+                return (string)totalTradeCountText;
             }
             set
             {
@@ -226,8 +221,7 @@ namespace App.Dashboard
         {
             get
             {
-                var temp = totalTradeCount;
-                return temp;
+                return totalTradeCount;
             }
             set
             {
@@ -244,8 +238,7 @@ namespace App.Dashboard
         {
             get
             {
-                var temp = (ShoplistBindingViewModel)shopsBinding;
-                return temp;
+                return (ShoplistBindingViewModel)shopsBinding;
             }
             set
             {
@@ -261,8 +254,7 @@ namespace App.Dashboard
         {
             get
             {
-                var temp = (MainLeftNavViewModel)leftNav;
-                return temp;
+                return (MainLeftNavViewModel)leftNav;
             }
             set
             {
@@ -278,8 +270,7 @@ namespace App.Dashboard
         {
             get
             {
-                var temp = memberTreeNodes;
-                return temp;
+                return memberTreeNodes;
             }
             set
             {
@@ -295,8 +286,7 @@ namespace App.Dashboard
         {
             get
             {
-                var temp = (Page)framePageView;
-                return temp;
+                return (Page)framePageView;
             }
             set
             {
@@ -312,8 +302,7 @@ namespace App.Dashboard
         {
             get
             {
-                var temp = editMenuVisibility;
-                return temp;
+                return editMenuVisibility;
             }
             set
             {

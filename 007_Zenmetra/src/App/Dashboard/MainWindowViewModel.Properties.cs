@@ -25,8 +25,7 @@ public System.Windows.Visibility ExportTradeMenuItemVisibility
 {
     [MethodImpl(MethodImplOptions.NoInlining)]get
     {
-        System.Windows.Visibility result = exportTradeMenuItemVisibility;
-        return result;
+        return exportTradeMenuItemVisibility;
     }
     [MethodImpl(MethodImplOptions.NoInlining)]set
     {
@@ -47,8 +46,7 @@ public string DeleteHighlightText
 {
     [MethodImpl(MethodImplOptions.NoInlining)]get
     {
-        string result = (string)deleteHighlightText;
-        return result;
+        return (string)deleteHighlightText;
     }
     [MethodImpl(MethodImplOptions.NoInlining)]set
     {
@@ -67,8 +65,7 @@ public string DeleteCheckedText
 {
     [MethodImpl(MethodImplOptions.NoInlining)]get
     {
-        string result = (string)deleteCheckedText;
-        return result;
+        return (string)deleteCheckedText;
     }
     [MethodImpl(MethodImplOptions.NoInlining)]set
     {
@@ -85,8 +82,7 @@ public System.Windows.Visibility IstvLeftNav
 {
     [MethodImpl(MethodImplOptions.NoInlining)]get
     {
-        System.Windows.Visibility result = istvLeftNav;
-        return result;
+        return istvLeftNav;
     }
     [MethodImpl(MethodImplOptions.NoInlining)]set
     {
@@ -103,8 +99,7 @@ public System.Windows.Visibility IstvMemberLeftNav
 {
     [MethodImpl(MethodImplOptions.NoInlining)]get
     {
-        System.Windows.Visibility result = istvMemberLeftNav;
-        return result;
+        return istvMemberLeftNav;
     }
     [MethodImpl(MethodImplOptions.NoInlining)]set
     {
@@ -121,8 +116,7 @@ public System.Windows.Visibility AddChildrenVisibility
 {
     [MethodImpl(MethodImplOptions.NoInlining)]get
     {
-        System.Windows.Visibility result = addChildrenVisibility;
-        return result;
+        return addChildrenVisibility;
     }
     [MethodImpl(MethodImplOptions.NoInlining)]set
     {
@@ -139,8 +133,7 @@ public System.Windows.Visibility DeleteItemVisibility
 {
     [MethodImpl(MethodImplOptions.NoInlining)]get
     {
-        System.Windows.Visibility result = deleteItemVisibility;
-        return result;
+        return deleteItemVisibility;
     }
     [MethodImpl(MethodImplOptions.NoInlining)]set
     {
@@ -157,8 +150,7 @@ public System.Windows.Visibility GroupSMSSendVisibility
 {
     [MethodImpl(MethodImplOptions.NoInlining)]get
     {
-        System.Windows.Visibility result = groupSMSSendVisibility;
-        return result;
+        return groupSMSSendVisibility;
     }
     [MethodImpl(MethodImplOptions.NoInlining)]set
     {
@@ -175,8 +167,7 @@ public System.Windows.Visibility CheckTheConditionVisibility
 {
     [MethodImpl(MethodImplOptions.NoInlining)]get
     {
-        System.Windows.Visibility result = checkTheConditionVisibility;
-        return result;
+        return checkTheConditionVisibility;
     }
     [MethodImpl(MethodImplOptions.NoInlining)]set
     {
@@ -195,8 +186,7 @@ public System.Windows.Visibility TotalTradeVisibility
     {
         // TotalTradeVisibility is held in totalTradeVisibility; code that writes that field
         // directly skips both the change test and the notification.
-        System.Windows.Visibility result = totalTradeVisibility;
-        return result;
+        return totalTradeVisibility;
     }
     [MethodImpl(MethodImplOptions.NoInlining)]set
     {
@@ -215,8 +205,7 @@ public System.Windows.Controls.WrapPanel MainStyleWrap
     {
         // The field is cast on every read; null passes through, while an object of another type
         // would throw InvalidCastException here.
-        System.Windows.Controls.WrapPanel result = (System.Windows.Controls.WrapPanel)mainStyleWrap;
-        return result;
+        return (System.Windows.Controls.WrapPanel)mainStyleWrap;
     }
     [MethodImpl(MethodImplOptions.NoInlining)]set
     {
@@ -235,8 +224,7 @@ public bool IsAdvance
 {
     [MethodImpl(MethodImplOptions.NoInlining)]get
     {
-        bool result = isAdvance;
-        return result;
+        return isAdvance;
     }
     [MethodImpl(MethodImplOptions.NoInlining)]set
     {
@@ -255,8 +243,7 @@ public string Ver
     {
         // Ver keeps its text in versionText, so direct writes to that field change what Ver
         // returns without updating the window.
-        string result = (string)versionText;
-        return result;
+        return (string)versionText;
     }
     [MethodImpl(MethodImplOptions.NoInlining)]set
     {
@@ -275,8 +262,7 @@ public string WaitMsg
     {
         // WaitMsg is held in waitMsg; set it through this property so the window shows the new
         // message.
-        string result = (string)waitMsg;
-        return result;
+        return (string)waitMsg;
     }
     [MethodImpl(MethodImplOptions.NoInlining)]set
     {
@@ -294,8 +280,7 @@ public string UserProImage
     [MethodImpl(MethodImplOptions.NoInlining)]get
     {
         // UserProImage is held in userProImageValue; the same direct-write rule applies.
-        string result = (string)userProImageValue;
-        return result;
+        return (string)userProImageValue;
     }
     [MethodImpl(MethodImplOptions.NoInlining)]set
     {
@@ -312,8 +297,7 @@ public System.Windows.Visibility AdVisibility
 {
     [MethodImpl(MethodImplOptions.NoInlining)]get
     {
-        System.Windows.Visibility result = adVisibility;
-        return result;
+        return adVisibility;
     }
     [MethodImpl(MethodImplOptions.NoInlining)]set
     {
@@ -331,8 +315,7 @@ public long SMSCount
     [MethodImpl(MethodImplOptions.NoInlining)]get
     {
         // SMSCount is held in smsCount; only writes through this setter reach the window.
-        long result = smsCount;
-        return result;
+        return smsCount;
     }
     [MethodImpl(MethodImplOptions.NoInlining)]set
     {
@@ -354,8 +337,7 @@ public bool UnSendSMSIsOpen
 {
     [MethodImpl(MethodImplOptions.NoInlining)]get
     {
-        bool result = unSendSMSIsOpen;
-        return result;
+        return unSendSMSIsOpen;
     }
     [MethodImpl(MethodImplOptions.NoInlining)]set
     {
@@ -372,8 +354,7 @@ public bool SMSCountIsOpen
 {
     [MethodImpl(MethodImplOptions.NoInlining)]get
     {
-        bool result = smsCountIsOpen;
-        return result;
+        return smsCountIsOpen;
     }
     [MethodImpl(MethodImplOptions.NoInlining)]set
     {
@@ -390,8 +371,7 @@ public bool SMSCountSerIsOpen
 {
     [MethodImpl(MethodImplOptions.NoInlining)]get
     {
-        bool result = smsCountSerIsOpen;
-        return result;
+        return smsCountSerIsOpen;
     }
     [MethodImpl(MethodImplOptions.NoInlining)]set
     {
@@ -408,8 +388,7 @@ public bool NoSMSCountIsOpen
 {
     [MethodImpl(MethodImplOptions.NoInlining)]get
     {
-        bool result = noSMSCountIsOpen;
-        return result;
+        return noSMSCountIsOpen;
     }
     [MethodImpl(MethodImplOptions.NoInlining)]set
     {

@@ -65,9 +65,7 @@ namespace App.Gateway
         {
             // The timestamp is taken here, before any wait on the semaphore, so queueing time does
             // not change the time sent with the request.
-            var result = ExecuteThrottled(request, null, DateTime.Now, topUseLogParams);
-
-            return result;
+            return ExecuteThrottled(request, null, DateTime.Now, topUseLogParams);
         }
 
         /// <summary>
@@ -80,9 +78,7 @@ namespace App.Gateway
         /// <returns></returns>
         internal T ExecuteWithSession<T>(ITopRequest<T> request, string session, TopUseLogParams topUseLogParams) where T : TopResponse
         {
-            var result = ExecuteThrottled(request, session, DateTime.Now, topUseLogParams);
-
-            return result;
+            return ExecuteThrottled(request, session, DateTime.Now, topUseLogParams);
         }
 
         internal T ExecuteThrottled<T>(ITopRequest<T> request, string session, DateTime timestamp, TopUseLogParams topUseLogParams)
@@ -115,9 +111,7 @@ namespace App.Gateway
 
             // Blocks the calling thread until the query finishes; an exception from QueryTOP
             // arrives wrapped in an AggregateException.
-            var result = task.Result;
-
-            return result;
+            return task.Result;
         }
 
         private T QueryTOP<T>(ITopRequest<T> request, string session, DateTime timestamp, TopUseLogParams topUseLogParams) where T : TopResponse

@@ -283,8 +283,7 @@ namespace App.Orders
                 // string.Equals is ordinal and case-sensitive here, so "Ab" does not match "ab"
                 // and surrounding spaces count. A null text never matches, and an entry with a
                 // null Name throws.
-                bool c = StringEquals(GetItemName(item), text);
-                return c;
+                return StringEquals(GetItemName(item), text);
             }
             #endregion
 
@@ -313,8 +312,7 @@ namespace App.Orders
             {
                 // Uses the item value's own Equals, so a boxed 3 matches a boxed 3 but not 3L or
                 // "3". A null val never matches, and a null item value throws.
-                bool c = GetItemValue(item).Equals(val);
-                return c;
+                return GetItemValue(item).Equals(val);
             }
             #endregion
 

@@ -56,8 +56,7 @@ namespace App.Orders
         {
             // True only when GetOrderId yields exactly zero; any other value, negative ones
             // included, gives false.
-            bool d = GetOrderId(c) == 0;
-            return d;
+            return GetOrderId(c) == 0;
         }
         /// <summary>
         /// Runs once, before the first use of any static member. If anything here throws, the type

@@ -153,14 +153,12 @@ namespace App.Selection
         /// </summary>
         private static bool FieldItemMatches(object item)
         {
-            bool matches = TradeManagement.TradeListViewModel.StringEquals(GetFieldCaption((FieldItem)item), LookupString(61008));
-            return matches;
+            return TradeManagement.TradeListViewModel.StringEquals(GetFieldCaption((FieldItem)item), LookupString(61008));
         }
 
         private static bool FieldItemMatchesAlt(object item)
         {
-            bool matches = TradeManagement.TradeListViewModel.StringEquals(GetFieldCaption((FieldItem)item), LookupString(61008));
-            return matches;
+            return TradeManagement.TradeListViewModel.StringEquals(GetFieldCaption((FieldItem)item), LookupString(61008));
         }
 
         internal static bool StringNotEquals(object left, object right)

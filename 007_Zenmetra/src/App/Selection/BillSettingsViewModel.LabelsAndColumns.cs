@@ -156,8 +156,7 @@ namespace App.Selection
                 num--;
             }
 
-            bool flag = isDel;
-            return flag;
+            return isDel;
         }
 
 

@@ -185,8 +185,7 @@ namespace App.Selection
             // FirstOrDefault gives null when no checkbox has this name, so reading IsChecked
             // throws NullReferenceException. Inside TryExportLayout that makes the save return
             // false. SetCheckBoxChecked ignores a missing name instead.
-            bool IsChecked = sourse.FirstOrDefault(c => c.Name == name).IsChecked;
-            return IsChecked;
+            return sourse.FirstOrDefault(c => c.Name == name).IsChecked;
         }
 
         private void SetCheckBoxChecked(ObservableCollection<CheckBoxData> sourse, string name, bool IsChcked)
@@ -208,8 +207,7 @@ namespace App.Selection
         {
             // Multiplying by 10 undoes the divide-by-10 applied when saving. Example: "2.5"
             // becomes 25 before ScaleToInt is applied.
-            int number = Units.UnitConverter.ScaleToInt(printScale, Units.UnitConverter.RoundToInt(Reporting.ApiWrappers.ParseSingle(enterText) * 10f));
-            return number;
+            return Units.UnitConverter.ScaleToInt(printScale, Units.UnitConverter.RoundToInt(Reporting.ApiWrappers.ParseSingle(enterText) * 10f));
         }
 
         /// <summary>

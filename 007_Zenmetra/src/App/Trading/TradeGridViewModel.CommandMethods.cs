@@ -130,8 +130,7 @@ namespace App.Trading
             var visibleRowCount = 0;
             focusedRowHandle = FindTradeTableView().FocusedRowHandle;
             visibleRowCount = GridTrade.VisibleRowCount;
-            var data = Tuple.Create(focusedRowHandle, visibleRowCount);
-            return data;
+            return Tuple.Create(focusedRowHandle, visibleRowCount);
         }
 
         /// <summary>

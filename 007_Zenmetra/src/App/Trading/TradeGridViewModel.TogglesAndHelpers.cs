@@ -18,8 +18,7 @@ namespace App.Trading
             get
             {
                 // This property is backed by unauditVisibility.
-                Visibility val = unauditVisibility;
-                return val;
+                return unauditVisibility;
             }
             
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -44,8 +43,7 @@ namespace App.Trading
             
             get
             {
-                bool val = areaFilterIsOpen;
-                return val;
+                return areaFilterIsOpen;
             }
             
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -68,8 +66,7 @@ namespace App.Trading
             
             get
             {
-                Visibility val = allPaidTradeVisibility;
-                return val;
+                return allPaidTradeVisibility;
             }
             
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -147,20 +144,19 @@ namespace App.Trading
             
             get
             {
-                // This property is backed by allPaidVisibility, not by a field of its own name.
+                // This property is backed by completelyRemoveVisibility.
                 // Writing here changes that field.
-                Visibility val = allPaidVisibility;
-                return val;
+                return completelyRemoveVisibility;
             }
             
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             
             set
             {
-                Visibility oldvalue = allPaidVisibility;
+                Visibility oldvalue = completelyRemoveVisibility;
                 if (oldvalue != value)
                 {
-                    allPaidVisibility = value;
+                    completelyRemoveVisibility = value;
                     RaisePropertyChangedOn(this, GetLocalizedText(249668));
                 }
             }
@@ -173,8 +169,7 @@ namespace App.Trading
             
             get
             {
-                Visibility val = createPackageVisibility;
-                return val;
+                return createPackageVisibility;
             }
             
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -197,18 +192,17 @@ namespace App.Trading
             
             get
             {
-                Visibility val = printVisibility;
-                return val;
+                return ignoreIssueVisibility;
             }
             
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             
             set
             {
-                Visibility oldvalue = printVisibility;
+                Visibility oldvalue = ignoreIssueVisibility;
                 if (oldvalue != value)
                 {
-                    printVisibility = value;
+                    ignoreIssueVisibility = value;
                     RaisePropertyChangedOn(this, GetLocalizedText(249774));
                 }
             }
@@ -221,19 +215,18 @@ namespace App.Trading
             
             get
             {
-                // This property is backed by isTradeHighlighted.
-                bool val = isTradeHighlighted;
-                return val;
+                // This property is backed by issueStatusVisible.
+                return issueStatusVisible;
             }
             
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             
             set
             {
-                bool oldvalue = isTradeHighlighted;
+                bool oldvalue = issueStatusVisible;
                 if (oldvalue != value)
                 {
-                    isTradeHighlighted = value;
+                    issueStatusVisible = value;
                     RaisePropertyChangedOn(this, GetLocalizedText(249820));
                 }
             }
@@ -271,8 +264,7 @@ namespace App.Trading
         
         private static int ConvertObjectToInt(object x) {
             // This gives the same result as ToIntegerValue, since both delegate to GetShopInfoId.
-            int val = GetShopInfoId(x);
-            return val;
+            return GetShopInfoId(x);
         }
         
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -308,8 +300,7 @@ namespace App.Trading
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         
         private static int ToIntegerValue(object x) {
-            int val = GetShopInfoId(x);
-            return val;
+            return GetShopInfoId(x);
         }
         
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -317,8 +308,7 @@ namespace App.Trading
         private static bool IsNotNullOrEmpty(object x) {
             // This is true only when the keyword taken from the argument is neither null nor empty
             // according to IsNullOrEmptyText.
-            bool val = !IsNullOrEmptyText(GetMatchKeyword(x));
-            return val;
+            return !IsNullOrEmptyText(GetMatchKeyword(x));
         }
         
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]

@@ -87,10 +87,10 @@ namespace App.Trading
         /// Tri-state. IsDeletedFilterOn treats null as off.
         /// </summary>
         private bool? isDeletedChecked;
-        private Visibility allPaidVisibility;
+        private Visibility completelyRemoveVisibility;
         private Visibility createPackageVisibility;
-        private Visibility printVisibility;
-        private bool isTradeHighlighted;
+        private Visibility ignoreIssueVisibility;
+        private bool issueStatusVisible;
         private ListColumnsHelper tradeColumns;
         private ListColumnsHelper detailColumns;
 
