@@ -210,14 +210,14 @@ namespace OrderFulfillment
             if (!differingFields.Contains((string)GetResourceString(70080)))
             {
                 SetTradeDlyForm(tradeEntity, GetTradeDlyForm(trade) ?? "");
-                this.MDSelectedItem = FindCodeNameItem(MD, (string)GetTradeDlyForm(tradeEntity));
+                this.MDSelectedItem = FindCodeNameItem(MD, GetTradeDlyForm(tradeEntity));
             }
             else
             {
                 SetTradeDlyForm(tradeEntity, entryValue);
                 // MD holds no entry for the placeholder, so a new item is built for the selection
                 // instead of searching.
-                this.MDSelectedItem = new CodeNameListItem((string)GetResourceString(59636), (string)GetTradeDlyForm(tradeEntity));
+                this.MDSelectedItem = new CodeNameListItem((string)GetResourceString(59636), GetTradeDlyForm(tradeEntity));
             }
 
             if (!differingFields.Contains((string)GetResourceString(31108)))

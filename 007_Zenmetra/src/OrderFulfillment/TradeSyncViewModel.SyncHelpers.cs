@@ -158,7 +158,7 @@ namespace OrderFulfillment
             InitializeServices();
             // The logger is named after the type that declares this constructor, so entries from
             // this class share one logger name.
-            LogSink = App.Dashboard.MainWindowViewModel.GetLogger((Type)AppState.ShopSyncService.GetDeclaringType(App.Dashboard.MainWindowViewModel.GetCurrentMethodInfo()));
+            LogSink = App.Dashboard.MainWindowViewModel.GetLogger(AppState.ShopSyncService.GetDeclaringType(App.Dashboard.MainWindowViewModel.GetCurrentMethodInfo()));
             orderInfos = new Zenmetra.BLL.Order();
             // exportSink and StatsTarget are two separate Trade instances, not one shared object.
             exportSink = new Zenmetra.BLL.Trade();

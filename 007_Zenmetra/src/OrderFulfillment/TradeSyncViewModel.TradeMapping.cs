@@ -158,7 +158,7 @@ namespace OrderFulfillment
 		else if (!App.Orders.TradeFieldAccessors.IsBlankText(apiResult.data))
 		{
 			logisticsOrders = Serialization.PayloadDecoder.DeserializePayload<Zenmetra.Models.LogisticsOrders>(apiResult.data);
-			if ((object)logisticsOrders != null)
+			if (logisticsOrders != null)
 			{
 				dlyBillNo = (string)(TradeSync5.DeliveryFormFilter.GetLogisticsSid(logisticsOrders) ?? "");
 				dlyCorp = (string)(TradeSync5.DeliveryFormFilter.GetLogisticsCompanyName(logisticsOrders) ?? "");

@@ -12,7 +12,7 @@ namespace App.Dashboard
             public bool Matches(SkinItemViewModel s) {
                 // Keys compare as string values, so a skin passes only when it is checked and its
                 // key differs from skinKey.
-                return (string)s.Key != skinKey && s.IsChecked;
+                return s.Key != skinKey && s.IsChecked;
             }
         }
 

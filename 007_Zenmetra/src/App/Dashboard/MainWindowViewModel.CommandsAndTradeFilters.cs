@@ -77,7 +77,7 @@ namespace App.Dashboard
 
         private void OnTradeFilterMenuClick(TradeFilterMenu menu)
         {
-            if ((object)LeftNavTree == null || SelectedNavItem == null)
+            if (LeftNavTree == null || SelectedNavItem == null)
                 return;
 
             switch (menu)
@@ -193,7 +193,7 @@ namespace App.Dashboard
             {
                 // A reference comparison is used, so assigning the same collection instance raises
                 // no notification.
-                if ((object)skins != (object)value)
+                if (skins != value)
                 {
                     skins = value;
                     RaisePropertyChanged(ResourceLookup.GetString2(254828));
@@ -242,7 +242,7 @@ namespace App.Dashboard
             }
             set
             {
-                if (shopsBinding != (object)value)
+                if (shopsBinding != value)
                 {
                     shopsBinding = value;
                     RaisePropertyChangedByName(this, GetText(162874));
@@ -258,7 +258,7 @@ namespace App.Dashboard
             }
             set
             {
-                if (leftNav != (object)value)
+                if (leftNav != value)
                 {
                     leftNav = value;
                     RaisePropertyChangedByName(this, GetText(254918));
@@ -274,7 +274,7 @@ namespace App.Dashboard
             }
             set
             {
-                if ((object)memberTreeNodes != (object)value)
+                if (memberTreeNodes != value)
                 {
                     memberTreeNodes = value;
                     RaisePropertyChanged(ResourceLookup.GetString2(254936));
@@ -290,7 +290,7 @@ namespace App.Dashboard
             }
             set
             {
-                if (framePageView != (object)value)
+                if (framePageView != value)
                 {
                     framePageView = value;
                     RaisePropertyChangedByName(this, GetText(254970));

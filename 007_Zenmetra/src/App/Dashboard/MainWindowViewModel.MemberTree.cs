@@ -159,10 +159,10 @@ namespace App.Dashboard
             {
                 case MemberMenuID.CheckTheCondition:
                     // Both menu entries open the same window and differ only in the mode passed.
-                    new Zenmetra.Views.AddNewGroup((PropertyNodeItem)SelectedNode, GetShopId(GetSelectedShoplistItem(ShopsBinding)), AddNewGroupType.Lock).Show();
+                    new Zenmetra.Views.AddNewGroup(SelectedNode, GetShopId(GetSelectedShoplistItem(ShopsBinding)), AddNewGroupType.Lock).Show();
                     break;
                 case MemberMenuID.AddChildrenItem:
-                    new Zenmetra.Views.AddNewGroup((PropertyNodeItem)SelectedNode, GetShopId(GetSelectedShoplistItem(ShopsBinding)), AddNewGroupType.Add).Show();
+                    new Zenmetra.Views.AddNewGroup(SelectedNode, GetShopId(GetSelectedShoplistItem(ShopsBinding)), AddNewGroupType.Add).Show();
                     break;
                 case MemberMenuID.DeleteItem:
                     DeleteItem();
@@ -177,7 +177,7 @@ namespace App.Dashboard
             bool hasChildren = false;
             if (SelectedNode != null)
             {
-                if (((PropertyNodeItem)SelectedNode).Children.Count > 0)
+                if (SelectedNode.Children.Count > 0)
                 {
                     hasChildren = true;
                 }
@@ -200,13 +200,13 @@ namespace App.Dashboard
                 {
                     // The tree changes only after both deletes return. If either throws, the node
                     // stays in place.
-                    DeleteGroupCondition(GroupCondition, (((PropertyNodeItem)SelectedNode).Tag as HisMemberGroupInfo).GroupID);
-                    DeleteMemberGroup(hisMemberGroup, (((PropertyNodeItem)SelectedNode).Tag as HisMemberGroupInfo).GroupID);
+                    DeleteGroupCondition(GroupCondition, (SelectedNode.Tag as HisMemberGroupInfo).GroupID);
+                    DeleteMemberGroup(hisMemberGroup, (SelectedNode.Tag as HisMemberGroupInfo).GroupID);
 
                     // A top-level group's Parent is the root node. Selection moves to the parent
                     // so the removed node is not left selected.
-                    var memChild = ((PropertyNodeItem)SelectedNode).Parent;
-                    memChild.Children.Remove((PropertyNodeItem)SelectedNode);
+                    var memChild = SelectedNode.Parent;
+                    memChild.Children.Remove(SelectedNode);
                     SetSelectedNode(memChild);
                 }
             }

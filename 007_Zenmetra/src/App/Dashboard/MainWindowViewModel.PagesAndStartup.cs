@@ -254,7 +254,7 @@ namespace App.Dashboard
             // The flag lets the null-button call load the default Order page. It is cleared before
             // startup settings, so later clicks must supply a button.
             isExportAllowed = true;
-            MainWindowStyleButtonClickCommand.Execute((ToggleButton)null);
+            MainWindowStyleButtonClickCommand.Execute(null);
             LoadReptileSettings();
             LoadSkinItems();
             isExportAllowed = false;

@@ -39,7 +39,7 @@ namespace App.DataSeeding
 
         private static string LookupString(int id)
         {
-            return (string)Resources2.ResourceLookup.GetString2(id);
+            return Resources2.ResourceLookup.GetString2(id);
         }
 
         #region 初始换功能

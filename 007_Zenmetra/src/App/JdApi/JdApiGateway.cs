@@ -73,7 +73,7 @@ namespace App.JdApi
                 // by casting the same shopInfo object to LoginInfo. The argument must therefore
                 // convert to both ShopInfo and LoginInfo, or the cast throws and the catch below
                 // returns null.
-                var data = ((JdSdk.DefaultJdClient)AppConfigProvider.JdAuthHelper.GetJdClient()).Execute<JdSdk.Response.Delivery.EtmsWaybillSendResponse>(request, ((Zenmetra.ViewModels.LoginInfo)shopInfo).SessionKey);
+                var data = AppConfigProvider.JdAuthHelper.GetJdClient().Execute<JdSdk.Response.Delivery.EtmsWaybillSendResponse>(request, ((Zenmetra.ViewModels.LoginInfo)shopInfo).SessionKey);
                 if (data.IsError)
                 {
                     LOG.ErrorFormat("京东面单获取失败;ErrCode:{0},ErrMessage:{1}", data.ErrCode, data.ZhErrMsg);
@@ -107,7 +107,7 @@ namespace App.JdApi
                 // becomes "".
                 request.preNum = preNum == 0 ? "" : preNum.ToString();
                 request.orderType = 0;
-                var response = ((JdSdk.DefaultJdClient)AppConfigProvider.JdAuthHelper.GetJdClient()).Execute<JdSdk.Response.Delivery.EtmsWaybillcodeGetResponse>(request, ((Zenmetra.ViewModels.LoginInfo)shopInfo).SessionKey);
+                var response = AppConfigProvider.JdAuthHelper.GetJdClient().Execute<JdSdk.Response.Delivery.EtmsWaybillcodeGetResponse>(request, ((Zenmetra.ViewModels.LoginInfo)shopInfo).SessionKey);
                 if (!response.IsError)
                 {
                     return response.ResultInfo;
@@ -144,14 +144,14 @@ namespace App.JdApi
                 // RegionResolver changes the IDs sent.
                 request.senderCityId = JDArea.Get(shop.ShopCity);
                 request.senderCountyId = JDArea.Get(shop.ShopDistrict);
-                request.senderProvinceId = JDArea.Get((string)RegionLookup.RegionResolver.BuildRegionLabel(shop.ShopState));
-                request.receiverCityId = JDArea.Get((string)RegionLookup.RegionResolver.StripRegionSuffix(trade.ReceiverCity));
+                request.senderProvinceId = JDArea.Get(RegionLookup.RegionResolver.BuildRegionLabel(shop.ShopState));
+                request.receiverCityId = JDArea.Get(RegionLookup.RegionResolver.StripRegionSuffix(trade.ReceiverCity));
                 request.receiverCountyId = JDArea.Get(trade.ReceiverDistrict);
-                request.receiverProvinceId = JDArea.Get((string)RegionLookup.RegionResolver.BuildRegionLabel(trade.ReceiverState));
+                request.receiverProvinceId = JDArea.Get(RegionLookup.RegionResolver.BuildRegionLabel(trade.ReceiverState));
                 request.goodsType = 1;
                 request.receiveAddress = trade.ReceiverAddress;
                 request.orderId = trade.TradeNo;
-                var response = ((JdSdk.DefaultJdClient)AppConfigProvider.JdAuthHelper.GetJdClient()).Execute<JdSdk.Response.delivery.EtmsRangeCheckResponse>(request, ((Zenmetra.ViewModels.LoginInfo)shopInfo).SessionKey);
+                var response = AppConfigProvider.JdAuthHelper.GetJdClient().Execute<JdSdk.Response.delivery.EtmsRangeCheckResponse>(request, ((Zenmetra.ViewModels.LoginInfo)shopInfo).SessionKey);
                 if (!response.IsError)
                 {
                     return response.resultInfo;
@@ -184,7 +184,7 @@ namespace App.JdApi
             try
             {
                 JdSdk.Request.Seller.SellerVenderInfoGetRequest request = new JdSdk.Request.Seller.SellerVenderInfoGetRequest();
-                var result = ((JdSdk.DefaultJdClient)AppConfigProvider.JdAuthHelper.GetJdClient()).Execute<JdSdk.Response.Seller.SellerVenderInfoGetResponse>(request, (string)accessToken);
+                var result = AppConfigProvider.JdAuthHelper.GetJdClient().Execute<JdSdk.Response.Seller.SellerVenderInfoGetResponse>(request, (string)accessToken);
                 if (!result.IsError)
                 {
                     return result.VenderInfoResult;
@@ -212,7 +212,7 @@ namespace App.JdApi
             try
             {
                 JdSdk.Request.Seller.VenderShopQueryRequest request = new JdSdk.Request.Seller.VenderShopQueryRequest();
-                var result = ((JdSdk.DefaultJdClient)AppConfigProvider.JdAuthHelper.GetJdClient()).Execute<JdSdk.Response.Seller.VenderShopQueryResponse>(request, (string)accessToken);
+                var result = AppConfigProvider.JdAuthHelper.GetJdClient().Execute<JdSdk.Response.Seller.VenderShopQueryResponse>(request, (string)accessToken);
                 if (!result.IsError)
                 {
                     return result.ShopJosResult;
@@ -500,7 +500,7 @@ namespace App.JdApi
                 // orderID must be a string. A boxed number fails the cast, and the catch returns
                 // null.
                 request.OrderId = (string)orderID;
-                var response = ((JdSdk.DefaultJdClient)AppConfigProvider.JdAuthHelper.GetJdClient()).Execute<JdSdk.Response.Order.OrderPrintDataGetResponse>(request, (string)sessionKey);
+                var response = AppConfigProvider.JdAuthHelper.GetJdClient().Execute<JdSdk.Response.Order.OrderPrintDataGetResponse>(request, (string)sessionKey);
                 if (response.IsError)
                 {
                     LOG.ErrorFormat("ErrCode:{0};ErrMessage:{1}", response.ErrCode, response.ErrMsg);
@@ -523,7 +523,7 @@ namespace App.JdApi
                 // This request takes a numeric order ID, while the other order calls take the ID
                 // as a string.
                 request.OrderId = orderID;
-                var response = ((JdSdk.DefaultJdClient)AppConfigProvider.JdAuthHelper.GetJdClient()).Execute<JdSdk.Response.Sku.OrderVenderRemarkQueryByOrderIdResponse>(request, (string)accessToken);
+                var response = AppConfigProvider.JdAuthHelper.GetJdClient().Execute<JdSdk.Response.Sku.OrderVenderRemarkQueryByOrderIdResponse>(request, (string)accessToken);
                 if (response.IsError)
                 {
                     LOG.ErrorFormat("ErrCode:{0};ErrMessage:{1}", response.ErrCode, response.ErrMsg);
@@ -605,7 +605,7 @@ namespace App.JdApi
             try
             {
                 var request = new JdSdk.Request.Delivery.DeliveryLogisticsGetRequest();
-                var response = ((JdSdk.DefaultJdClient)AppConfigProvider.JdAuthHelper.GetJdClient()).Execute<JdSdk.Response.Delivery.DeliveryLogisticsGetResponse>(request, (string)sessionKey);
+                var response = AppConfigProvider.JdAuthHelper.GetJdClient().Execute<JdSdk.Response.Delivery.DeliveryLogisticsGetResponse>(request, (string)sessionKey);
                 if (response.IsError)
                 {
                     LOG.Error(string.Format("ErrCode:{0},ErrMessage:{1}", response.ErrCode, response.ErrMsg));
@@ -630,7 +630,7 @@ namespace App.JdApi
                 var request = new JdSdk.Request.Delivery.VenderAllDeliveryCompanyRequest();
                 // Only blockadeStatus is requested as an extra field on each company.
                 request.Fields = "blockadeStatus";
-                var response = ((JdSdk.DefaultJdClient)AppConfigProvider.JdAuthHelper.GetJdClient()).Execute<JdSdk.Response.Delivery.VenderAllDeliveryCompanyResponse>(request, (string)sessionKey);
+                var response = AppConfigProvider.JdAuthHelper.GetJdClient().Execute<JdSdk.Response.Delivery.VenderAllDeliveryCompanyResponse>(request, (string)sessionKey);
                 if (response.IsError)
                 {
                     LOG.Error(string.Format("ErrCode:{0},ErrMessage:{1}", response.ErrCode, response.ErrMsg));
@@ -665,7 +665,7 @@ namespace App.JdApi
                 var request = new JdSdk.Request.Order.OrderGetRequest();
                 request.OrderId = (string)orderID;
                 request.OptionalFields = property;
-                var response = ((JdSdk.DefaultJdClient)AppConfigProvider.JdAuthHelper.GetJdClient()).Execute<JdSdk.Response.Order.OrderGetResponse>(request, (string)sessionKey);
+                var response = AppConfigProvider.JdAuthHelper.GetJdClient().Execute<JdSdk.Response.Order.OrderGetResponse>(request, (string)sessionKey);
                 if (response.IsError)
                 {
                     LOG.ErrorFormat("ErrCode:{0},ErrMessage:{1}", response.ErrCode, response.ErrMsg);
@@ -695,7 +695,7 @@ namespace App.JdApi
                 // fields must be a string or null. It is passed through unchanged as the request's
                 // field list.
                 request.Fields = (string)fields;
-                var response = ((JdSdk.DefaultJdClient)AppConfigProvider.JdAuthHelper.GetJdClient()).Execute<WareGetResponse>(request, (string)sessionKey);
+                var response = AppConfigProvider.JdAuthHelper.GetJdClient().Execute<WareGetResponse>(request, (string)sessionKey);
                 if (response.IsError)
                 {
                     LOG.ErrorFormat("ErrCode:{0},ErrMessage:{1}", response.ErrCode, response.ErrMsg);
@@ -721,7 +721,7 @@ namespace App.JdApi
                 request.OrderId = (string)orderID;
                 request.LogisticsId = (string)logisticsID;
                 request.Waybill = (string)deliveryID;
-                var response = ((JdSdk.DefaultJdClient)AppConfigProvider.JdAuthHelper.GetJdClient()).Execute<OrderSopOutstorageResponse>(request, (string)sessionKey);
+                var response = AppConfigProvider.JdAuthHelper.GetJdClient().Execute<OrderSopOutstorageResponse>(request, (string)sessionKey);
                 if (response.IsError)
                 {
                     LOG.Error(string.Format("ErrCode:{0},ErrMessage:{1}", response.ErrCode, response.ErrMsg));
@@ -752,7 +752,7 @@ namespace App.JdApi
                 request.OrderId = (string)orderID;
                 request.LogisticsId = (string)logisticsID;
                 request.Waybill = (string)deliveryID;
-                var response = ((JdSdk.DefaultJdClient)AppConfigProvider.JdAuthHelper.GetJdClient()).Execute<OrderSopWaybillUpdateResponse>(request, (string)sessionKey);
+                var response = AppConfigProvider.JdAuthHelper.GetJdClient().Execute<OrderSopWaybillUpdateResponse>(request, (string)sessionKey);
                 if (!response.IsError)
                 {
                     // Success is ApiResult(false, null), the same convention as SopOutstorage: the

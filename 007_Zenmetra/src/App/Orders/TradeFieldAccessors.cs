@@ -157,7 +157,7 @@ namespace App.Orders
             {
                 // Comparison is by reference. Assigning the same instance raises nothing, and
                 // edits made inside the trade never notify through this property.
-                bool eq =tradeEntityValue ==(object)(value);
+                bool eq =tradeEntityValue == value;
                 if (!eq)
                 {
                     // Setting null notifies once. The next read then creates an empty TradeInfo
@@ -192,7 +192,7 @@ namespace App.Orders
             }
             set
             {
-                if (regionBinding != (object)value)
+                if (regionBinding != value)
                 {
                     regionBinding =value;
                     RaisePropertyChangedByName(this, ToDisplayValue(228110));
@@ -227,7 +227,7 @@ namespace App.Orders
             get { return (ImageComboBoxItem)kdBillStatusSelectedItem; }
             set
             {
-                if (kdBillStatusSelectedItem !=(object)(value))
+                if (kdBillStatusSelectedItem != value)
                 {
                     kdBillStatusSelectedItem =value;
                     RaisePropertyChangedByName(this, ToDisplayValue(282508));
@@ -254,7 +254,7 @@ namespace App.Orders
             get { return (ImageComboBoxItem)fhBillStatusSelectedItem; }
             set
             {
-                bool eq =fhBillStatusSelectedItem ==(object)(value);
+                bool eq =fhBillStatusSelectedItem == value;
                 if (!eq)
                 {
                     fhBillStatusSelectedItem =value;
@@ -282,7 +282,7 @@ namespace App.Orders
             get { return (CodeNameListItem)mdSelectedItem; }
             set
             {
-                if (mdSelectedItem !=(object)(value))
+                if (mdSelectedItem != value)
                 {
                     mdSelectedItem =value;
                     RaisePropertyChangedByName(this, ToDisplayValue(229480));
@@ -309,7 +309,7 @@ namespace App.Orders
             get { return (CodeNameListItem)dlyCompanySelectedItem; }
             set
             {
-                if (dlyCompanySelectedItem !=(object)(value))
+                if (dlyCompanySelectedItem != value)
                 {
                     dlyCompanySelectedItem =value;
                     RaisePropertyChangedByName(this, ToDisplayValue(229512));
@@ -351,7 +351,7 @@ namespace App.Orders
             get { return (ImageComboBoxItem)flagsSelectedItem; }
             set
             {
-                if (flagsSelectedItem !=(object)(value))
+                if (flagsSelectedItem != value)
                 {
                     flagsSelectedItem =value;
                     RaisePropertyChangedByName(this, ToDisplayValue(282612));

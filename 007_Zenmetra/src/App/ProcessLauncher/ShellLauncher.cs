@@ -21,7 +21,7 @@ namespace App.ProcessLauncher
         {
             try
             {
-                string path = Path.Combine((string)ShellLaunch.FileLauncher.GetSystemParentPath(), "Zenmetra.Support.exe");
+                string path = Path.Combine(ShellLaunch.FileLauncher.GetSystemParentPath(), "Zenmetra.Support.exe");
                 // The argument is wrapped on both sides by the same looked-up string, so the
                 // support tool receives c as one unit.
                 ProcessStartInfo processStartInfo = new ProcessStartInfo(path, LookupString(202736) + (string)c + LookupString(202736));
@@ -129,7 +129,7 @@ namespace App.ProcessLauncher
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         internal static string LookupString(int id)
         {
-            return (string)Resources2.ResourceLookup.GetString2(id);
+            return Resources2.ResourceLookup.GetString2(id);
         }
     }
 }

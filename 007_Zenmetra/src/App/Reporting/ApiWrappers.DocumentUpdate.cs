@@ -44,7 +44,7 @@ namespace App.Reporting
                 XmlNode pageLengthNode = FindNodeByName((XmlNodeList)GetChildNodes(pageNode), (string)ResolveString(21586));
                 SetInnerText(pageLengthNode, ConcatStrings(this.DeliveryDate, ResolveString(61164)));
                 XmlNode widthNode = FindNodeByName((XmlNodeList)GetChildNodes(sectionNode), (string)ResolveString(61798));
-                SetInnerText(widthNode, ConcatObjects((object)(ParseDouble(this.DeliveryDate) - this.Margin), ResolveString(61164)));
+                SetInnerText(widthNode, ConcatObjects(ParseDouble(this.DeliveryDate) - this.Margin, ResolveString(61164)));
                 XmlNode bodyNode = FindNodeByName((XmlNodeList)GetChildNodes(sectionNode), (string)ResolveString(61510));
                 XmlNode bodyChildNode = FindNodeByName((XmlNodeList)GetChildNodes(bodyNode), (string)ResolveString(29146));
                 XmlNode itemsNode = FindNodeByName((XmlNodeList)GetChildNodes(bodyNode), (string)ResolveString(61812));
@@ -64,18 +64,18 @@ namespace App.Reporting
                 this.Amount += GetElementTop(this.ShippingAreas[GetElementListCount(this.ShippingAreas) - 1]) + GetElementHeight(this.ShippingAreas[GetElementListCount(this.ShippingAreas) - 1]);
                 // The table starts 0.2 below that edge, e.g. an Amount of 4.0 writes 4.2 followed
                 // by the unit suffix.
-                SetInnerText(FindNodeByName((XmlNodeList)GetChildNodes(tableNode), (string)ResolveString(61838)), ConcatObjects((object)(this.Amount + 0.2), ResolveString(61164)));
+                SetInnerText(FindNodeByName((XmlNodeList)GetChildNodes(tableNode), (string)ResolveString(61838)), ConcatObjects(this.Amount + 0.2, ResolveString(61164)));
                 if (StringMethodEquals(this.SourceName, ResolveString(20746)))
                 {
                     // The table is made 1 narrower than the body. With a parsed width of 10 and a
                     // Margin of 0.5 it gets 8.5, and the shop block is placed at 8.8.
-                    SetInnerText(FindNodeByName((XmlNodeList)GetChildNodes(tableNode), (string)ResolveString(61798)), ConcatObjects((object)(ParseDouble(this.DeliveryDate) - this.Margin - 1), ResolveString(61164)));
+                    SetInnerText(FindNodeByName((XmlNodeList)GetChildNodes(tableNode), (string)ResolveString(61798)), ConcatObjects(ParseDouble(this.DeliveryDate) - this.Margin - 1, ResolveString(61164)));
                     AppendChildNode(itemsNode, BuildShopNode(document, ParseDouble(this.DeliveryDate) - this.Margin - 1 + 0.3));
                 }
                 else
                 {
                     // Without the shop block the table is only 0.3 narrower than the body.
-                    SetInnerText(FindNodeByName((XmlNodeList)GetChildNodes(tableNode), (string)ResolveString(61798)), ConcatObjects((object)(ParseDouble(this.DeliveryDate) - this.Margin - 0.3), ResolveString(61164)));
+                    SetInnerText(FindNodeByName((XmlNodeList)GetChildNodes(tableNode), (string)ResolveString(61798)), ConcatObjects(ParseDouble(this.DeliveryDate) - this.Margin - 0.3, ResolveString(61164)));
                 }
                 // This must run after the width is written, because FillRateTable scales the
                 // columns to the width it reads back from the table.

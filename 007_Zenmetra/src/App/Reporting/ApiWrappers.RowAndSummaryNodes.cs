@@ -13,7 +13,7 @@ namespace App.Reporting {
             System.Xml.XmlElement row = ((System.Xml.XmlElement)(CreateElement(document, ResolveString(63198), namespaceManager)));
             // The id takes the counter before it is incremented, so with ItemCount at 3 the id
             // ends in "3" and the next element gets 4.
-            SetElementAttribute(row, ResolveString(62848), ConcatObjects(ResolveString(63216), ((object)(ItemCount))));
+            SetElementAttribute(row, ResolveString(62848), ConcatObjects(ResolveString(63216), ItemCount));
             // BuildSummaryNode increments this same counter, so a row and a summary never get the
             // same number from one run of it.
             ItemCount = (ItemCount + 1);
@@ -81,15 +81,15 @@ namespace App.Reporting {
         private System.Xml.XmlNode BuildSummaryNode(System.Xml.XmlDocument document) {
             System.Xml.XmlElement summary = ((System.Xml.XmlElement)(CreateElement(document, ResolveString(63522), namespaceManager)));
             // The summary uses a different id prefix from rows but the same counter.
-            SetElementAttribute(summary, ResolveString(62848), ConcatObjects(ResolveString(24834), ((object)(ItemCount))));
+            SetElementAttribute(summary, ResolveString(62848), ConcatObjects(ResolveString(24834), ItemCount));
             ItemCount = (ItemCount + 1);
             System.Xml.XmlNode cell = ((System.Xml.XmlNode)(CreateElement(document, ResolveString(61838), namespaceManager)));
             // With Amount at 12.5 this writes 12.7 followed by the same suffix as the next cell.
-            SetInnerText(cell, ConcatObjects(((object)((Amount + 0.2))), ResolveString(61164)));
+            SetInnerText(cell, ConcatObjects((Amount + 0.2), ResolveString(61164)));
             AppendChildNode(summary, cell);
             cell = ((System.Xml.XmlNode)(CreateElement(document, ResolveString(61798), namespaceManager)));
             // With DeliveryDate "10" and Margin 2 this writes 7 (10 - 2 - 1).
-            SetInnerText(cell, ConcatObjects(((object)(((ParseDouble(DeliveryDate) - Margin) - 1))), ResolveString(61164)));
+            SetInnerText(cell, ConcatObjects(((ParseDouble(DeliveryDate) - Margin) - 1), ResolveString(61164)));
             AppendChildNode(summary, cell);
             cell = ((System.Xml.XmlNode)(CreateElement(document, ResolveString(62772), namespaceManager)));
             System.Xml.XmlNode group = ((System.Xml.XmlNode)(CreateElement(document, ResolveString(63534), namespaceManager)));

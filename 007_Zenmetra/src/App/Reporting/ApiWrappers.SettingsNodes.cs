@@ -22,7 +22,7 @@ namespace App.Reporting
             // selection would find nothing.
             for (var index = 0; index < matches.Count; index++)
             {
-                XmlNode node = collection.SelectSingleNode(string.Format(Resources2.ResourceLookup.GetString2(62650), (object)matches[index].Name), manager);
+                XmlNode node = collection.SelectSingleNode(string.Format(Resources2.ResourceLookup.GetString2(62650), matches[index].Name), manager);
                 // The grandparent of the selected node is the child moved. If two matches reach
                 // the same one, AppendChild moves it, so it ends up only at the later position.
                 ordered.Add(node.ParentNode.ParentNode);
@@ -87,7 +87,7 @@ namespace App.Reporting
                 // All three columns get the same width: the parsed DeliveryDate minus Margin,
                 // split three ways. For example, 9 and 0.75 give 2.75 each, followed by the unit
                 // suffix.
-                SetInnerText(widthNode, ConcatObjects((object)ToDouble((ParseDouble(DeliveryDate) - Margin) / 3d), ResolveString(61164)));
+                SetInnerText(widthNode, ConcatObjects(ToDouble((ParseDouble(DeliveryDate) - Margin) / 3d), ResolveString(61164)));
                 AppendChildNode(columnNode, widthNode);
                 AppendChildNode(columns, columnNode);
             }
@@ -122,7 +122,7 @@ namespace App.Reporting
             node = (XmlNode)CreateElement(document, ResolveString(61838), namespaceManager);
             // Amount is padded by 0.21 before the suffix is added, so an Amount of 1 is written as
             // 1.21.
-            SetInnerText(node, ConcatObjects((object)(Amount + 0.21), ResolveString(61164)));
+            SetInnerText(node, ConcatObjects(Amount + 0.21, ResolveString(61164)));
             AppendChildNode(root, node);
 
             node = (XmlNode)CreateElement(document, ResolveString(63000), namespaceManager);

@@ -207,13 +207,13 @@ namespace App.Reporting {
                 // This is the same path as amountNode, so it overwrites the text written a few
                 // lines above, and this value is the one saved.
                 lineNode = (XmlNode)SelectSingleNode(body, ResolveString(61146), manager);
-                SetInnerText(lineNode, ConcatObjects((object)total, ResolveString(61164)));
+                SetInnerText(lineNode, ConcatObjects(total, ResolveString(61164)));
                 XmlNodeList nodes = (XmlNodeList)SelectNodes(body, ResolveString(61344), manager);
                 IEnumerator enumerator = (IEnumerator)GetNodeListEnumerator(nodes);
                 try {
                     while (MoveNextEnumerator(enumerator)) {
                         XmlNode item = (XmlNode)GetEnumeratorCurrent(enumerator);
-                        SetInnerText(item, ConcatObjects((object)(total / 3d), ResolveString(61164)));
+                        SetInnerText(item, ConcatObjects(total / 3d, ResolveString(61164)));
                     }
                 } finally {
                     IDisposable disposable = enumerator as IDisposable;

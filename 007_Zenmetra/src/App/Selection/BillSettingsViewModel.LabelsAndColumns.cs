@@ -148,7 +148,7 @@ namespace App.Selection
             while (num >= 0)
             {
                 FieldItem d = q[num] as FieldItem;
-                if ((string)GetFieldCaption(d) == caption)
+                if (GetFieldCaption(d) == caption)
                 {
                     q.Remove(d);
                     isDel = true;

@@ -232,7 +232,7 @@ namespace App.Selection
             {
                 // The cast to object makes this a reference comparison. Assigning the same control
                 // again raises nothing, while a different control instance always notifies.
-                if (designerHeaderControl != (object)value)
+                if (designerHeaderControl != value)
                 {
                     designerHeaderControl = value;
                     RaisePropertyChangedByName(this, LookupString(275430));
@@ -251,7 +251,7 @@ namespace App.Selection
             [MethodImpl(MethodImplOptions.NoInlining)]
             set
             {
-                if (designerFooterControl != (object)value)
+                if (designerFooterControl != value)
                 {
                     designerFooterControl = value;
                     RaisePropertyChangedByName(this, LookupString(275462));
@@ -272,7 +272,7 @@ namespace App.Selection
             [MethodImpl(MethodImplOptions.NoInlining)]
             set
             {
-                if (gcContent != (object)value)
+                if (gcContent != value)
                 {
                     gcContent = value;
                     RaisePropertyChangedByName(this, LookupString(275494));

@@ -71,10 +71,10 @@ namespace App.ShopManagement
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void QuestionFile()
         {
-           string token = (string)ShellLauncher.BuildLoginToken();
+           string token = ShellLauncher.BuildLoginToken();
            // A null login token is passed as an empty string, so the help address is still built
            // and opened without it.
-           ShellLauncher.TryStartProcess(string.Format((string)ResourceLookup.GetString2(240196), token ?? ""));
+           ShellLauncher.TryStartProcess(string.Format(ResourceLookup.GetString2(240196), token ?? ""));
         }
         #endregion
     }

@@ -22,14 +22,14 @@ namespace App.Trading
 			}
 			// Key joins field name, new value and row handle so the same change arriving twice is
 			// handled once. Only the last key is kept, so a repeat after another edit runs again.
-			string cellKey = (string)ConcatStrings(GetColumnFieldName(TradeManagement.TradeListViewModel.GetCellValueColumn(e)), GetCellValue(e), ConcatStrings(GetLocalizedText(158284), (object)GetRowEventHandle(e), GetLocalizedText(158290)));
+			string cellKey = (string)ConcatStrings(GetColumnFieldName(TradeManagement.TradeListViewModel.GetCellValueColumn(e)), GetCellValue(e), ConcatStrings(GetLocalizedText(158284), GetRowEventHandle(e), GetLocalizedText(158290)));
 			if (TradeManagement.TradeListViewModel.StringEquals(lastCellKey, cellKey))
 			{
 				return;
 			}
 			lastCellKey = cellKey;
 			holder.trade = GetGridRow(GridTrade, GetRowEventHandle(e)) as TradeInfo;
-			if ((object)holder.trade == null)
+			if (holder.trade == null)
 			{
 				return;
 			}
@@ -55,7 +55,7 @@ namespace App.Trading
 			// A column counts as read-only only when both checks agree. Any other edit is saved in
 			// the background, so the grid is not blocked while it saves.
 			bool readOnly = IsColumnReadOnly(TradeManagement.TradeListViewModel.GetCellValueColumn(e)) && GetColumnAllowEditing(TradeManagement.TradeListViewModel.GetCellValueColumn(e)) == DevExpress.Utils.DefaultBoolean.False;
-			if (!readOnly && (object)holder.trade != null)
+			if (!readOnly && holder.trade != null)
 			{
 				object taskFactory = Orders.TradeFieldAccessors.GetTaskFactory();
 				TradeManagement.TradeListViewModel.StartTask(taskFactory, new Action(holder.UpdateTrade));

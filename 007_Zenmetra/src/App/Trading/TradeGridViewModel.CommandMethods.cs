@@ -274,7 +274,7 @@ namespace App.Trading
         private void ValidateSelectedTrade()
         {
             // Only a selected Taobao trade triggers a load, keyed by its buyer ident.
-            if ((object)SelectedTrade == null)
+            if (SelectedTrade == null)
                 return;
 
             if (!TradeManagement.TradeListViewModel.IsTaoBaoShopType(GetTradeShopType(SelectedTrade)))
@@ -350,7 +350,7 @@ namespace App.Trading
         // Rebuilt from its name and callers (as the trade list page's LookTradeItem handler): opens the trade's page for its shop type.
         private void CopyTradeText()
         {
-            if ((object)SelectedTrade == null)
+            if (SelectedTrade == null)
                 return;
             string s = string.Empty;
             string shopType = GetTradeShopType(SelectedTrade);

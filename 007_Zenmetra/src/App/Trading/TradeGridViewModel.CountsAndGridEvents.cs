@@ -66,8 +66,8 @@ namespace App.Trading
                     {
                         if (navId == 500)
                         {
-                            text = (string)TradeManagement.TradeListViewModel.ResolveBinding(text, FormatString(GetLocalizedText(248466), (object)2));
-                            text = (string)TradeManagement.TradeListViewModel.ResolveBinding(text, Reporting.ApiWrappers.ConcatObjects(GetLocalizedText(248380), (object)0));
+                            text = (string)TradeManagement.TradeListViewModel.ResolveBinding(text, FormatString(GetLocalizedText(248466), 2));
+                            text = (string)TradeManagement.TradeListViewModel.ResolveBinding(text, Reporting.ApiWrappers.ConcatObjects(GetLocalizedText(248380), 0));
                             AppendQueryParts(ref text);
                             addToTotal = true;
                         }
@@ -82,7 +82,7 @@ namespace App.Trading
                         else if (navId == 1300)
                         {
                             text = (string)TradeManagement.TradeListViewModel.ResolveBinding(text, GetLocalizedText(248524));
-                            text = (string)TradeManagement.TradeListViewModel.ResolveBinding(text, Reporting.ApiWrappers.ConcatObjects(GetLocalizedText(248380), (object)1));
+                            text = (string)TradeManagement.TradeListViewModel.ResolveBinding(text, Reporting.ApiWrappers.ConcatObjects(GetLocalizedText(248380), 1));
                             addToTotal = true;
                         }
                     }
@@ -91,14 +91,14 @@ namespace App.Trading
                         switch (navId)
                         {
                             case 100:
-                                text = (string)TradeManagement.TradeListViewModel.ResolveBinding(text, FormatString(GetLocalizedText(163114), (object)1));
-                                text = (string)TradeManagement.TradeListViewModel.ResolveBinding(text, Reporting.ApiWrappers.ConcatObjects(GetLocalizedText(248380), (object)0));
+                                text = (string)TradeManagement.TradeListViewModel.ResolveBinding(text, FormatString(GetLocalizedText(163114), 1));
+                                text = (string)TradeManagement.TradeListViewModel.ResolveBinding(text, Reporting.ApiWrappers.ConcatObjects(GetLocalizedText(248380), 0));
                                 AppendQueryParts(ref text);
                                 break;
                             case 101:
                             case 102:
-                                text = (string)TradeManagement.TradeListViewModel.ResolveBinding(text, FormatString(GetLocalizedText(163114), (object)1));
-                                text = (string)TradeManagement.TradeListViewModel.ResolveBinding(text, Reporting.ApiWrappers.ConcatObjects(GetLocalizedText(248380), (object)0));
+                                text = (string)TradeManagement.TradeListViewModel.ResolveBinding(text, FormatString(GetLocalizedText(163114), 1));
+                                text = (string)TradeManagement.TradeListViewModel.ResolveBinding(text, Reporting.ApiWrappers.ConcatObjects(GetLocalizedText(248380), 0));
                                 AppendQueryParts(ref text);
                                 // Only 101 and 102 count with the remind SMS type. Item 100 builds
                                 // the same query with no SMS type and stays out of the total.
@@ -108,33 +108,33 @@ namespace App.Trading
                             case 200:
                                 text = (string)TradeManagement.TradeListViewModel.ResolveBinding(text, GetLocalizedText(248408));
                                 text = (string)TradeManagement.TradeListViewModel.ResolveBinding(text, GetLocalizedText(162962));
-                                text = (string)TradeManagement.TradeListViewModel.ResolveBinding(text, Reporting.ApiWrappers.ConcatObjects(GetLocalizedText(248380), (object)0));
+                                text = (string)TradeManagement.TradeListViewModel.ResolveBinding(text, Reporting.ApiWrappers.ConcatObjects(GetLocalizedText(248380), 0));
                                 break;
                             case 201:
                                 text = (string)TradeManagement.TradeListViewModel.ResolveBinding(text, GetLocalizedText(248408));
                                 text = (string)TradeManagement.TradeListViewModel.ResolveBinding(text, GetLocalizedText(162962));
-                                text = (string)TradeManagement.TradeListViewModel.ResolveBinding(text, FormatString(GetLocalizedText(248434), (object)0));
-                                text = (string)TradeManagement.TradeListViewModel.ResolveBinding(text, Reporting.ApiWrappers.ConcatObjects(GetLocalizedText(248380), (object)0));
+                                text = (string)TradeManagement.TradeListViewModel.ResolveBinding(text, FormatString(GetLocalizedText(248434), 0));
+                                text = (string)TradeManagement.TradeListViewModel.ResolveBinding(text, Reporting.ApiWrappers.ConcatObjects(GetLocalizedText(248380), 0));
                                 addToTotal = true;
                                 break;
                             case 202:
                                 text = (string)TradeManagement.TradeListViewModel.ResolveBinding(text, GetLocalizedText(248408));
                                 text = (string)TradeManagement.TradeListViewModel.ResolveBinding(text, GetLocalizedText(162962));
-                                text = (string)TradeManagement.TradeListViewModel.ResolveBinding(text, FormatString(GetLocalizedText(248434), (object)1));
-                                text = (string)TradeManagement.TradeListViewModel.ResolveBinding(text, Reporting.ApiWrappers.ConcatObjects(GetLocalizedText(248380), (object)0));
+                                text = (string)TradeManagement.TradeListViewModel.ResolveBinding(text, FormatString(GetLocalizedText(248434), 1));
+                                text = (string)TradeManagement.TradeListViewModel.ResolveBinding(text, Reporting.ApiWrappers.ConcatObjects(GetLocalizedText(248380), 0));
                                 addToTotal = true;
                                 break;
                             case 203:
                                 text = (string)TradeManagement.TradeListViewModel.ResolveBinding(text, GetLocalizedText(248408));
                                 text = (string)TradeManagement.TradeListViewModel.ResolveBinding(text, GetLocalizedText(162962));
-                                text = (string)TradeManagement.TradeListViewModel.ResolveBinding(text, FormatString(GetLocalizedText(248434), (object)2));
-                                text = (string)TradeManagement.TradeListViewModel.ResolveBinding(text, Reporting.ApiWrappers.ConcatObjects(GetLocalizedText(248380), (object)0));
+                                text = (string)TradeManagement.TradeListViewModel.ResolveBinding(text, FormatString(GetLocalizedText(248434), 2));
+                                text = (string)TradeManagement.TradeListViewModel.ResolveBinding(text, Reporting.ApiWrappers.ConcatObjects(GetLocalizedText(248380), 0));
                                 addToTotal = true;
                                 break;
                             case 300:
                                 text = (string)TradeManagement.TradeListViewModel.ResolveBinding(text, GetLocalizedText(163142));
                                 text = (string)TradeManagement.TradeListViewModel.ResolveBinding(text, GetLocalizedText(162962));
-                                text = (string)TradeManagement.TradeListViewModel.ResolveBinding(text, Reporting.ApiWrappers.ConcatObjects(GetLocalizedText(248380), (object)0));
+                                text = (string)TradeManagement.TradeListViewModel.ResolveBinding(text, Reporting.ApiWrappers.ConcatObjects(GetLocalizedText(248380), 0));
                                 addToTotal = true;
                                 break;
                         }
@@ -237,7 +237,7 @@ namespace App.Trading
             // becomes the first sort key and the clicked column only orders rows that tie on it.
             // Both keys share one direction.
             GridSortInfo extraSort = new GridSortInfo((string)GetLocalizedText(20828), GetGridSortOrder(currentSort));
-            ((Collection<GridSortInfo>)GetGridSortInfo(GridTrade)).Insert(0, extraSort);
+            GetGridSortInfo(GridTrade).Insert(0, extraSort);
         }
     }
 }

@@ -122,7 +122,7 @@ namespace App.Trading
                     // The command runs once per removed row. For example, three checked orders
                     // lead to three executions.
                     TradeList.Remove(trade);
-                    ((DevExpress.Mvvm.CommandBase<object>)SelectedTradeChangedCommand).Execute(null);
+                    SelectedTradeChangedCommand.Execute(null);
                 }
             }
             else
@@ -143,7 +143,7 @@ namespace App.Trading
                 foreach (TradeInfo trade in tradeList)
                 {
                     TradeList.Remove(trade);
-                    ((DevExpress.Mvvm.CommandBase<object>)SelectedTradeChangedCommand).Execute(null);
+                    SelectedTradeChangedCommand.Execute(null);
                 }
             }
             if (!IsDeletedFilterOn())
@@ -187,7 +187,7 @@ namespace App.Trading
             foreach (TradeInfo trade in tradeList)
             {
                 TradeList.Remove(trade);
-                ((DevExpress.Mvvm.CommandBase<object>)SelectedTradeChangedCommand).Execute(null);
+                SelectedTradeChangedCommand.Execute(null);
             }
             MessageBox_Show(GetLocalizedText(246790), TStr("StrMsgBoxTitle"), MessageBoxButton.OK, MessageBoxImage.Asterisk);
         }

@@ -237,8 +237,8 @@ namespace App.Trading
         {
             // Both trades need the same group key but different trade numbers, so the selected
             // trade never matches itself.
-            string groupKey = (string)TradeMerger.BuildGroupKey(trade);
-            return groupKey.Equals((string)TradeMerger.BuildGroupKey(selected)) && trade.TradeNo != selected.TradeNo;
+            string groupKey = TradeMerger.BuildGroupKey(trade);
+            return groupKey.Equals(TradeMerger.BuildGroupKey(selected)) && trade.TradeNo != selected.TradeNo;
         }
 
         /// <summary>
@@ -298,7 +298,7 @@ namespace App.Trading
                 // The query text is built by plain concatenation, in this order: shop clause,
                 // caller's filter, deleted-state clause.
                 string sql = string.Empty;
-                LoginInfo selectedShop = (LoginInfo)mainWindow.ShopsBinding.ShoplistSelectedItem;
+                LoginInfo selectedShop = mainWindow.ShopsBinding.ShoplistSelectedItem;
                 // With no shop selected there is no shop clause, and only the caller's filter and
                 // the deleted-state clause remain.
                 if (selectedShop != null)

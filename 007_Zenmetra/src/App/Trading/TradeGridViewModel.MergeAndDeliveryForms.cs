@@ -239,7 +239,7 @@ namespace App.Trading {
                 return trades;
             }
 
-            ((ILog)logger).Debug(ResourceLookup.GetString2(248884));
+            logger.Debug(ResourceLookup.GetString2(248884));
             foreach (var trade in trades)
             {
                 // A form that is already set is never overwritten.
@@ -299,7 +299,7 @@ namespace App.Trading {
                 }
             }
 
-            ((ILog)logger).Debug(ResourceLookup.GetString2(249302));
+            logger.Debug(ResourceLookup.GetString2(249302));
             return trades;
         }
 

@@ -35,7 +35,7 @@ namespace App.Trading
                 // The test is by reference, so assigning a different TradeInfo with the same
                 // content still raises SelectedTrade, while assigning the same instance again
                 // raises nothing.
-                if (this.selectedTradeValue != (object)value)
+                if (this.selectedTradeValue != value)
                 {
                     selectedTradeValue = value;
                     // The name string must match the property name exactly, or bound views will

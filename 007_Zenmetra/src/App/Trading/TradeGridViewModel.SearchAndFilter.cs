@@ -20,7 +20,7 @@ namespace App.Trading
         {
             // The text is read from the updated copy before any return, so it describes that
             // copy's state and not the row's.
-            string stateDesc = (string)GetTradeStateDesc(selectedTrade);
+            string stateDesc = GetTradeStateDesc(selectedTrade);
             ObservableCollection<TradeInfo> edit = TradeList;
             if (edit == null || edit.Count == 0)
             {
@@ -245,7 +245,7 @@ namespace App.Trading
             foreach (TradeInfo info in TradeList)
             {
                 if (colName == (string)GetLocalizedText(227874))
-                    info.IsSelected = ((object)info.SellerFlag).Equals(val);
+                    info.IsSelected = info.SellerFlag.Equals(val);
                 else if (colName == (string)GetLocalizedText(247702))
                     info.IsSelected = Equals(info.TransportType, val);
                 else if (colName == (string)GetLocalizedText(70080))
@@ -253,11 +253,11 @@ namespace App.Trading
                 else if (colName == (string)GetLocalizedText(72334))
                     info.IsSelected = Equals(info.DlyCorp, val);
                 else if (colName == (string)GetLocalizedText(69432))
-                    info.IsSelected = ((object)info.DlyBillStatus).Equals(val);
+                    info.IsSelected = info.DlyBillStatus.Equals(val);
                 else if (colName == (string)GetLocalizedText(69462))
-                    info.IsSelected = ((object)info.ShipBillStatus).Equals(val);
+                    info.IsSelected = info.ShipBillStatus.Equals(val);
                 else if (colName == (string)GetLocalizedText(191846))
-                    info.IsSelected = ((object)info.ShipStatus).Equals(val);
+                    info.IsSelected = info.ShipStatus.Equals(val);
             }
         }
     }

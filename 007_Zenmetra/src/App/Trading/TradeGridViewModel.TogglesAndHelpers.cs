@@ -253,7 +253,7 @@ namespace App.Trading
             // The constructor copies the unfiltered items into a new collection, so marking and
             // filtering never touch NoFilterTradeList. TradeList is assigned only once the copy is
             // fully marked and filtered, so bindings see the finished list in one change.
-            ObservableCollection<TradeInfo> tempList = new ObservableCollection<TradeInfo>((IEnumerable<TradeInfo>)NoFilterTradeList);
+            ObservableCollection<TradeInfo> tempList = new ObservableCollection<TradeInfo>(NoFilterTradeList);
             MarkTradeErrors(tempList);
             FilterTrades(tempList);
             TradeList = tempList;

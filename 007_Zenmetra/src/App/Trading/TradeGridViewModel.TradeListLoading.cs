@@ -138,7 +138,7 @@ namespace App.Trading
                 }
                 // Reached when there is no nav item, its id is 0, or the case fell through a
                 // break. In those cases the query holds only the shop and deleted-state clauses.
-                var trades = ((Trade)tradeService).GetModelList(where, false, "", default(SMSType));
+                var trades = tradeService.GetModelList(where, false, "", default(SMSType));
                 PrepareTradeList(trades);
             }
             catch (Exception x)
