@@ -289,7 +289,7 @@ namespace App.Dashboard {
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void ReleaseResources() {
-            RunCleanup();
+            AddShop();
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

@@ -44,14 +44,14 @@ namespace App.Dashboard
             LeftNavTradeFilterMenuCommand = new DelegateCommand<TradeFilterMenu>(OnTradeFilterMenuClick);
             LeftNavItemClickCommand = new DelegateCommand<MainLeftNavItem>(SelectNavItem);
             MainWindowStyleButtonClickCommand = new DelegateCommand<ToggleButton>(SelectMenuButton);
-            AddShopCommand = new DelegateCommand(RunCleanup);
+            AddShopCommand = new DelegateCommand(AddShop);
             MemberLeftNavMenuCommand = new DelegateCommand<MemberMenuID>(HandleMemberMenu);
-            EditTradeCommand = new DelegateCommand(UpdateFramePage);
-            DeleteHighlightTradeCommand = new DelegateCommand(SyncFramePage);
-            DeleteCheckedTradeCommand = new DelegateCommand(ResetFramePage);
+            EditTradeCommand = new DelegateCommand(EditTradeOnPage);
+            DeleteHighlightTradeCommand = new DelegateCommand(DeleteHighlightTradeOnPage);
+            DeleteCheckedTradeCommand = new DelegateCommand(DeleteCheckedTradeOnPage);
             CheckedTradeCommand = new DelegateCommand<GridViewMenuId>(ApplyGridViewMenu);
             ButtonMenuItemClickCommand = new DelegateCommand<ButtonId>(DispatchButton);
-            ReloadCommand = new DelegateCommand(ProcessLoginQueue);
+            ReloadCommand = new DelegateCommand(RunPushMerchantIgnoreList);
         }
 
         public void RefreshTradeFilters()

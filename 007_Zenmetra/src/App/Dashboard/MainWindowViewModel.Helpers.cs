@@ -402,7 +402,7 @@ namespace App.Dashboard
         /// Calls ShopDialogHelper.AddShop and nothing else.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static void RunCleanup()
+        internal static void AddShop()
         {
             global::ShopManagement.ShopDialogHelper.AddShop();
         }

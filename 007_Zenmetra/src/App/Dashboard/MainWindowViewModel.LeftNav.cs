@@ -55,7 +55,7 @@ namespace App.Dashboard
             }
         }
 
-        private void ProcessLoginQueue()
+        private void RunPushMerchantIgnoreList()
         {
             try
             {

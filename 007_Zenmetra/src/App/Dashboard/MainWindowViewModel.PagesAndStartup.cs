@@ -14,7 +14,7 @@ namespace App.Dashboard
     internal partial class MainWindowViewModel : Zenmetra.ViewModels.ZenmetraViewModel
     {
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void UpdateFramePage()
+        private void EditTradeOnPage()
         {
             // This acts only when the current page's data context is an ITradeEditor. Any other
             // page is ignored without notice. The three helpers below follow the same rule.
@@ -29,7 +29,7 @@ namespace App.Dashboard
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void SyncFramePage()
+        private void DeleteHighlightTradeOnPage()
         {
             if (FramePageView == null)
                 return;
@@ -42,7 +42,7 @@ namespace App.Dashboard
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void ResetFramePage()
+        private void DeleteCheckedTradeOnPage()
         {
             if (FramePageView == null)
                 return;

@@ -24,7 +24,7 @@ namespace App.Orders
         /// are still reloaded.
         /// </summary>
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        private void UpdateTradeInfo()
+        private void ShowPreviousTrade()
         {
             if (this.tradeListViewModel != null)
             {
@@ -39,11 +39,11 @@ namespace App.Orders
             LoadOrderDetails();
         }
         /// <summary>
-        /// Mirror of UpdateTradeInfo that steps forward with MoveNext instead. Keep the two in
+        /// Mirror of ShowPreviousTrade that steps forward with MoveNext instead. Keep the two in
         /// step when changing either one.
         /// </summary>
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        private void ApplyTradeInfo()
+        private void ShowNextTrade()
         {
             if (this.tradeListViewModel != null)
             {

@@ -87,15 +87,15 @@ namespace App.Orders
             OrderDetailsIsEnabled = AppState.ShopSyncService.isSyncEnabled;
             LoadOrderData();
         }
-           private void RunSaveInBackground(System.Windows.Window window)
+           private void PrevCommandExecute(System.Windows.Window window)
         {
-            // Runs UpdateTradeInfo through the window's dispatcher with no arguments.
-            System.Threading.ThreadStart action = UpdateTradeInfo;
+            // Runs ShowPreviousTrade through the window's dispatcher with no arguments.
+            System.Threading.ThreadStart action = ShowPreviousTrade;
             InvokeOnDispatcher(GetDispatcher(window), action, new object[0]);
         }
-        private void RunRefreshInBackground(System.Windows.Window window)
+        private void NextCommandExecute(System.Windows.Window window)
         {
-            System.Threading.ThreadStart action = ApplyTradeInfo;
+            System.Threading.ThreadStart action = ShowNextTrade;
             InvokeOnDispatcher(GetDispatcher(window), action, new object[0]);
         }
         protected override void SaveCommandExecute(System.Windows.Window c)

@@ -195,7 +195,7 @@ namespace App.Orders
             return d;
         }
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        private void InitializeWindow(System.Windows.Window c)
+        private void OKCommandExecute(System.Windows.Window c)
         {
             // The trade is saved before the window closes.
             SaveTrade();

@@ -94,9 +94,9 @@ namespace App.Orders
         public TradeFieldAccessors(TradeInfo trade)
         {
             SetCurrentTrade(trade);
-            PrevCommand = new DelegateCommand<Window>(RunSaveInBackground);
-            NextCommand = new DelegateCommand<Window>(RunRefreshInBackground);
-            OKCommand = new DelegateCommand<Window>(InitializeWindow);
+            PrevCommand = new DelegateCommand<Window>(PrevCommandExecute);
+            NextCommand = new DelegateCommand<Window>(NextCommandExecute);
+            OKCommand = new DelegateCommand<Window>(OKCommandExecute);
         }
 
         DelegateCommand<Window> prevCommand;

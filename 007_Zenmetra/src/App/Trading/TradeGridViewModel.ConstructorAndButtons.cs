@@ -219,9 +219,9 @@ namespace App.Trading
             //FilterCheckedClickCommand
             this.FilterCheckedClickCommand = new DelegateCommand(RefreshTradeList);
             //DeleteCheckedTradeCommand
-            this.DeleteCheckedTradeCommand = new DelegateCommand(NotifySelectionChanged);
+            this.DeleteCheckedTradeCommand = new DelegateCommand(DeleteOrRestoreCheckedTrades);
             //DeleteHighlightTradeCommand
-            this.DeleteHighlightTradeCommand = new DelegateCommand(ValidateSelectedTrades);
+            this.DeleteHighlightTradeCommand = new DelegateCommand(DeleteOrRestoreHighlightedTrades);
             //ColorMarkOnSelectedIndexChangedCommand
             this.ColorMarkOnSelectedIndexChangedCommand = new DelegateCommand<object>(FilterGridByColor);
             //SellerFlagOnSelectedIndexChangedCommand
@@ -286,7 +286,7 @@ namespace App.Trading
             if (buttonData == ButtonId.CompletelyRemove)
             {
                 //彻底删除
-                ProcessCheckedTrades();
+                DeleteCheckedTradesCompletely();
                 return;
             }
             if (buttonData == ButtonId.CreatePackage)

@@ -17,7 +17,7 @@ namespace App.Trading
         /// view it restores them. The selected rows leave the grid only after the service reports
         /// success.
         /// </summary>
-        private void ValidateSelectedTrades()
+        private void DeleteOrRestoreHighlightedTrades()
         {
             // Uses the highlighted selection, while the other handlers here use the checked rows.
             List<TradeInfo> tradeList = GridTrade.Ext_GetSelectedHighlight<TradeInfo>();
@@ -90,10 +90,10 @@ namespace App.Trading
         }
 
         /// <summary>
-        /// Does the same as ValidateSelectedTrades, but acts on checked rows and runs
+        /// Does the same as DeleteOrRestoreHighlightedTrades, but acts on checked rows and runs
         /// SelectedTradeChangedCommand after each removal.
         /// </summary>
-        private void NotifySelectionChanged()
+        private void DeleteOrRestoreCheckedTrades()
         {
             List<TradeInfo> tradeList = GridTrade.Ext_GetSelectedChecked<TradeInfo>(false);
             if (tradeList == null || tradeList.Count <= 0)
@@ -160,7 +160,7 @@ namespace App.Trading
         /// Handles checked rows through DeleteTrades, and shows a message for failure as well as
         /// for success.
         /// </summary>
-        private void ProcessCheckedTrades()
+        private void DeleteCheckedTradesCompletely()
         {
             List<TradeInfo> tradeList = GridTrade.Ext_GetSelectedChecked<TradeInfo>(false);
             if (tradeList == null || tradeList.Count <= 0)
