@@ -110,7 +110,7 @@ namespace App.Dashboard
             return (string)left != (string)right;
         }
 
-        internal static object GetMainWindow2()
+        internal static object GetMainWindowViewModel()
         {
             return Zenmetra.MainWindow.GetViewModel();
         }

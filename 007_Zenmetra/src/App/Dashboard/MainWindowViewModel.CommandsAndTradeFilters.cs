@@ -56,7 +56,7 @@ namespace App.Dashboard
 
         public void RefreshTradeFilters()
         {
-            var list = ((TradeFilter)tradeFilter).Get((string)FormatText(GetText(143452), GetShopId(GetSelectedShoplistItem(GetShopsBinding(GetMainWindow2())))));
+            var list = ((TradeFilter)tradeFilter).Get((string)FormatText(GetText(143452), GetShopId(GetSelectedShoplistItem(GetShopsBinding(GetMainWindowViewModel())))));
             if (list == null || CountFilters(list) <= 0)
                 return;
 
@@ -89,7 +89,7 @@ namespace App.Dashboard
                         TradeFilterInfo parentFilter = GetNavTag(SelectedNavItem) as TradeFilterInfo;
                         if (parentFilter == null)
                             return;
-                        new AddNewTradeGroup(parentFilter, (LoginInfo)GetSelectedShoplistItem(GetShopsBinding(GetMainWindow2())), AddNewGroupType.Lock).ShowDialog();
+                        new AddNewTradeGroup(parentFilter, (LoginInfo)GetSelectedShoplistItem(GetShopsBinding(GetMainWindowViewModel())), AddNewGroupType.Lock).ShowDialog();
                         // ShowDialog is modal, so the refresh runs only after the dialog closes
                         // and sees any group it added.
                         RefreshTradeFilters();
@@ -121,7 +121,7 @@ namespace App.Dashboard
                         // The condition dialog opens only for leaf filters; other nodes get a
                         // message instead.
                         if (IsFilterLeaf(filter))
-                            new AddLabelTrade(filter, (LoginInfo)GetSelectedShoplistItem(GetShopsBinding(GetMainWindow2())), true).ShowDialog();
+                            new AddLabelTrade(filter, (LoginInfo)GetSelectedShoplistItem(GetShopsBinding(GetMainWindowViewModel())), true).ShowDialog();
                         else
                             ShowMessage(GetText(254652));
                         break;

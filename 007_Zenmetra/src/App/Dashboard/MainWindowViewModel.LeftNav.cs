@@ -198,7 +198,7 @@ namespace App.Dashboard
                             LeftNav = obj as MainLeftNavViewModel;
                             if (TotalTradeVisibility == Visibility.Visible)
                             {
-                                List<TradeFilterInfo> list = ((TradeFilter)tradeFilter).Get(string.Format((string)GetText(143452), GetShopId(GetSelectedShoplistItem(GetShopsBinding(GetMainWindow2())))));
+                                List<TradeFilterInfo> list = ((TradeFilter)tradeFilter).Get(string.Format((string)GetText(143452), GetShopId(GetSelectedShoplistItem(GetShopsBinding(GetMainWindowViewModel())))));
                                 TradeFilterInfo currFilterInfo = null;
                                 // A shop with no filters gets a read-only root "消息" group with
                                 // ParentId 0; the id returned by AddTradeFilter becomes its
@@ -211,7 +211,7 @@ namespace App.Dashboard
                                     SetFilterReadOnly(currFilterInfo, true);
                                     currFilterInfo.GroupName = "消息";
                                     SetFilterLeaf(currFilterInfo, false);
-                                    SetFilterShopId(currFilterInfo, GetShopId(GetSelectedShoplistItem(GetShopsBinding(GetMainWindow2()))));
+                                    SetFilterShopId(currFilterInfo, GetShopId(GetSelectedShoplistItem(GetShopsBinding(GetMainWindowViewModel()))));
                                     SetFilterSql(currFilterInfo, "");
                                     SetFilterDescription(currFilterInfo, GetText(256306));
                                     currFilterInfo.GroupId = AddTradeFilter(tradeFilter, currFilterInfo);

@@ -197,10 +197,10 @@ namespace App.Orders
 
             // Item1 is the current row index and Item2 the row count. Row 0 of 5 disables Prev;
             // row 4 of 5 disables Next.
-            int num = tuple.Item1;
-            int num2 = tuple.Item2;
-            PrevIsEnabled = (num > 0);
-            NextIsEnabled = (num < num2 - 1);
+            int rowIndex = tuple.Item1;
+            int rowCount = tuple.Item2;
+            PrevIsEnabled = (rowIndex > 0);
+            NextIsEnabled = (rowIndex < rowCount - 1);
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]

@@ -259,8 +259,8 @@ namespace App.Trading
 
             ListColumnsHelper helper = new ListColumnsHelper(this.GridTrade, "Trade");
             SetTradeColumns(helper);
-            ListColumnsHelper helper1 = new ListColumnsHelper(this.TradeDetail, "TradeDetail");
-            SetDetailColumns(helper1);
+            ListColumnsHelper detailColumnsHelper = new ListColumnsHelper(this.TradeDetail, "TradeDetail");
+            SetDetailColumns(detailColumnsHelper);
         }
         #endregion
         #region ~ResetFilters()
