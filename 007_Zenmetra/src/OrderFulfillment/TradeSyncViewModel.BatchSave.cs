@@ -197,7 +197,7 @@ namespace OrderFulfillment
                 }
 
                 // Each order is stored once, after all of its fields have been applied.
-                UpdateTrade(exportSink, tradeInfo);
+                UpdateTrade(updateTradeService, tradeInfo);
             }
         }
     }

@@ -158,12 +158,12 @@ namespace OrderFulfillment
             InitializeServices();
             // The logger is named after the type that declares this constructor, so entries from
             // this class share one logger name.
-            LogSink = App.Dashboard.MainWindowViewModel.GetLogger(AppState.ShopSyncService.GetDeclaringType(App.Dashboard.MainWindowViewModel.GetCurrentMethodInfo()));
-            orderInfos = new Zenmetra.BLL.Order();
-            // exportSink and StatsTarget are two separate Trade instances, not one shared object.
-            exportSink = new Zenmetra.BLL.Trade();
+            logger = App.Dashboard.MainWindowViewModel.GetLogger(AppState.ShopSyncService.GetDeclaringType(App.Dashboard.MainWindowViewModel.GetCurrentMethodInfo()));
+            orderService = new Zenmetra.BLL.Order();
+            // updateTradeService and deleteTradeService are two separate Trade instances, not one shared object.
+            updateTradeService = new Zenmetra.BLL.Trade();
             dlyCorpManager = new Zenmetra.BLL.DlyCorp();
-            StatsTarget = new Zenmetra.BLL.Trade();
+            deleteTradeService = new Zenmetra.BLL.Trade();
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]

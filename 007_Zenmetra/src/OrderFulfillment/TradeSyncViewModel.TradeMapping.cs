@@ -30,7 +30,7 @@ namespace OrderFulfillment
 			return null;
 		if (GetTradeInfoMergedId(tradeInfo) > 0L)
 			Packages.PackageCatalog.SavePackageItem(GetTradeInfoMergedId(tradeInfo), GetTradeId(tradeInfo), GetTradeNo(tradeInfo), "");
-		App.Orders.TradeFieldAccessors.DeleteTrade(StatsTarget, GetTradeId(tradeInfo));
+		App.Orders.TradeFieldAccessors.DeleteTrade(deleteTradeService, GetTradeId(tradeInfo));
 		return null;
 	}
 
@@ -112,22 +112,22 @@ namespace OrderFulfillment
 	SetTradeInfoGoodsAmount(tradeInfo, goodsAmount);
 	SetTradeInfoGoodsTitle(tradeInfo, TradeSync5.DeliveryFormFilter.InvokeFormatter(GetTradeInfoGoodsTitle(tradeInfo), 255, true));
 
-	// The handler name is the seller-remark text between the end of the first Buffer match and the
-	// last Remainder match. An empty Buffer starts at 0 and an empty Remainder ends at the
-	// remark's end. For example, with Buffer "[" and Remainder "]", the remark "a[Li]b" gives
+	// The handler name is the seller-remark text between the end of the first orderTakerPrefix match and the
+	// last orderTakerSuffix match. An empty orderTakerPrefix starts at 0 and an empty orderTakerSuffix ends at the
+	// remark's end. For example, with orderTakerPrefix "[" and orderTakerSuffix "]", the remark "a[Li]b" gives
 	// start 2 and end 4, so the name is "Li".
-	if (IsPaused && (TradeManagement.TradeListViewModel.GetTextLength(Buffer) > 0 || TradeManagement.TradeListViewModel.GetTextLength(Remainder) > 0))
+	if (filterOrderTaker && (TradeManagement.TradeListViewModel.GetTextLength(orderTakerPrefix) > 0 || TradeManagement.TradeListViewModel.GetTextLength(orderTakerSuffix) > 0))
 	{
 		startIndex = 0;
 		endIndex = TradeManagement.TradeListViewModel.GetTextLength(GetTradeInfoSellerRemark(tradeInfo));
-		if (TradeManagement.TradeListViewModel.GetTextLength(Buffer) > 0)
+		if (TradeManagement.TradeListViewModel.GetTextLength(orderTakerPrefix) > 0)
 		{
-			startIndex = App.Orders.TradeFieldAccessors.FindTextIndex(GetTradeInfoSellerRemark(tradeInfo), Buffer);
+			startIndex = App.Orders.TradeFieldAccessors.FindTextIndex(GetTradeInfoSellerRemark(tradeInfo), orderTakerPrefix);
 			if (startIndex > -1)
-				startIndex += TradeManagement.TradeListViewModel.GetTextLength(Buffer);
+				startIndex += TradeManagement.TradeListViewModel.GetTextLength(orderTakerPrefix);
 		}
-		if (TradeManagement.TradeListViewModel.GetTextLength(Remainder) > 0)
-			endIndex = FindTextLastIndex(GetTradeInfoSellerRemark(tradeInfo), Remainder);
+		if (TradeManagement.TradeListViewModel.GetTextLength(orderTakerSuffix) > 0)
+			endIndex = FindTextLastIndex(GetTradeInfoSellerRemark(tradeInfo), orderTakerSuffix);
 
 		// A missing marker or an empty or reversed span clears the handler. When not paused, the
 		// handler keeps its previous value.
@@ -153,7 +153,7 @@ namespace OrderFulfillment
 		apiResult = PddServices.ZenmetraApiService.GetSubItemList(tid.ToString(), GetToken(SessionKey));
 		if (!SellerSessionSync.SellerSessionRefresher.IsSuccess(apiResult))
 		{
-			LogError(LogSink, App.Orders.TradeFieldAccessors.FormatText(GetResourceString(229714), App.Dashboard.MainWindowViewModel.GetApiResultCode(apiResult), App.Orders.TradeFieldAccessors.GetApiResultMessage(apiResult)));
+			LogError(logger, App.Orders.TradeFieldAccessors.FormatText(GetResourceString(229714), App.Dashboard.MainWindowViewModel.GetApiResultCode(apiResult), App.Orders.TradeFieldAccessors.GetApiResultMessage(apiResult)));
 		}
 		else if (!App.Orders.TradeFieldAccessors.IsBlankText(apiResult.data))
 		{

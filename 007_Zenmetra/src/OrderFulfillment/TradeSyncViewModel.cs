@@ -17,18 +17,18 @@ namespace OrderFulfillment
 {
     partial class TradeSyncViewModel : ZenmetraViewModel
     {
-        private static readonly object LogSink;
-        private static readonly object orderInfos;
-        private static object exportSink;
+        private static readonly object logger;
+        private static readonly object orderService;
+        private static object updateTradeService;
         private static object dlyCorpManager;
         private readonly object entryValue;
         private static object SessionKey;
-        private static readonly object StatsTarget;
-        private bool IsPaused;
-        private object Buffer;
-        private object Remainder;
+        private static readonly object deleteTradeService;
+        private bool filterOrderTaker;
+        private object orderTakerPrefix;
+        private object orderTakerSuffix;
         private object filterWords;
-        private object shopProvider;
+        private object ownerWindow;
         public object ExtraInfo;
 
         /// <summary>
@@ -210,7 +210,7 @@ namespace OrderFulfillment
 
         public TradeSyncViewModel(Window window)
         {
-            shopProvider = window;
+            ownerWindow = window;
             RegionBingding = new RegionBindingViewModel();
             progressReporter = new BackgroundWorker();
             SetWorkerReportsProgress(progressReporter, true);
@@ -267,7 +267,7 @@ namespace OrderFulfillment
                     // Processing of this trade still goes on.
                     if (!IsLoginOnline(SessionKey))
                     {
-                        object dispatcher = GetDispatcher(shopProvider);
+                        object dispatcher = GetDispatcher(ownerWindow);
                         // The delegate is created once and kept in a static field, then reused for
                         // every later notice.
                         if (onSyncComplete == null)
@@ -278,9 +278,9 @@ namespace OrderFulfillment
                     }
 
                     ShopInfo shop = (ShopInfo)SessionKey;
-                    IsPaused = GetFilterOrderTaker(shop);
-                    Buffer = GetOrderTakerPrefix(shop);
-                    Remainder = GetOrderTakerSuffix(shop);
+                    filterOrderTaker = GetFilterOrderTaker(shop);
+                    orderTakerPrefix = GetOrderTakerPrefix(shop);
+                    orderTakerSuffix = GetOrderTakerSuffix(shop);
                     string filterText = (string)GetFilterWords(shop);
                     // Words are split on both the ASCII space and the full-width ideographic space
                     // U+3000.
@@ -296,7 +296,7 @@ namespace OrderFulfillment
                         if (tradeFull == null || !IsApiResultSuccessful(tradeFull))
                         {
                             ShowMessageBox(GetResourceString(229560), GetResourceString(732));
-                            LogErrorFormat(LogSink, GetResourceString(229604), GetTradeFullInfoMessage(tradeFull));
+                            LogErrorFormat(logger, GetResourceString(229604), GetTradeFullInfoMessage(tradeFull));
                             return;
                         }
 
@@ -311,7 +311,7 @@ namespace OrderFulfillment
                         // the later steps use that object.
                         context.trade = (Trade)ReadProperty(context.trade, GetSessionKey(SessionKey));
                         TradeInfo tradeInfo = FillTradeInfo(context.trade, trade);
-                        UpdateTrade(exportSink, tradeInfo);
+                        UpdateTrade(updateTradeService, tradeInfo);
 
                         foreach (Order order in context.trade.Orders)
                         {
@@ -319,7 +319,7 @@ namespace OrderFulfillment
                             // Each order is stored under the id of the local trade, not the id
                             // from the fetched data.
                             OrderInfo orderEntity = BuildOrderInfo(order, GetTradeId(trade), title);
-                            UpdateOrder(orderInfos, orderEntity);
+                            UpdateOrder(orderService, orderEntity);
                         }
 
                         // This adds 100 ms per fetched trade, so 50 trades take at least 5 seconds
@@ -334,7 +334,7 @@ namespace OrderFulfillment
                 }
                 catch (Exception ex)
                 {
-                    LogError(LogSink, "发点中出现异常:" + ex);
+                    LogError(logger, "发点中出现异常:" + ex);
                 }
                 finally
                 {

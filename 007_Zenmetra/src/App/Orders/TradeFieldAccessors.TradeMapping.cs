@@ -113,28 +113,28 @@ namespace App.Orders
             WriteInfoGoodsAmount(d, goodsCount);
             WriteInfoGoodsTitle(d, ConvertValue(ReadInfoGoodsTitle(d), 255, true));
 
-            // The order taker is read only while busy and when at least one marker text is set.
+            // The order taker is read only when the order-taker filter is on and at least one marker text is set.
             // Otherwise the existing value stays.
-            bool skipTaker = !isBusy || (MeasureText(pendingText) <= 0 && MeasureText(fallbackText) <= 0);
+            bool skipTaker = !filterOrderTaker || (MeasureText(orderTakerPrefix) <= 0 && MeasureText(orderTakerSuffix) <= 0);
             if (!skipTaker)
             {
                 int start = 0;
                 int end = MeasureText(ReadInfoSellerRemark(d));
-                if (MeasureText(pendingText) > 0)
+                if (MeasureText(orderTakerPrefix) > 0)
                 {
                     // The taker starts just after the first start marker and ends at the last end
                     // marker. Without a start marker it begins at 0, and without an end marker it
                     // runs to the end. For "xxPyyyFzz" with markers "P" and "F": start 3, end 6,
                     // taker "yyy".
-                    start = FindTextIndex(ReadInfoSellerRemark(d), pendingText);
+                    start = FindTextIndex(ReadInfoSellerRemark(d), orderTakerPrefix);
                     if (start > -1)
                     {
-                        start += MeasureText(pendingText);
+                        start += MeasureText(orderTakerPrefix);
                     }
                 }
-                if (MeasureText(fallbackText) > 0)
+                if (MeasureText(orderTakerSuffix) > 0)
                 {
-                    end = FindLastTextIndex(ReadInfoSellerRemark(d), fallbackText);
+                    end = FindLastTextIndex(ReadInfoSellerRemark(d), orderTakerSuffix);
                 }
                 // A missing marker or an empty or reversed span clears the taker.
                 if (start <= -1 || end <= -1 || start >= end)

@@ -32,9 +32,9 @@ namespace App.Orders
         static readonly Object orderBusiness = new Object();
         static readonly Object orderBll = new Object();
         static Object apiSession;
-        bool isBusy = false;
-        object pendingText;
-        object fallbackText;
+        bool filterOrderTaker = false;
+        object orderTakerPrefix;
+        object orderTakerSuffix;
         object selectedRegion;
         object tradeListViewModel;
         Dictionary<string, string> imageLookup = new Dictionary<string, string>();
