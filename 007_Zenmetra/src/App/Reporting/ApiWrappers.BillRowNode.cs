@@ -18,30 +18,30 @@ namespace App.Reporting
         /// <returns>包含底单行信息的节点</returns>
         private XmlNode BuildReportNode(XmlDocument doc, LabelElement element)
         {
-            XmlElement rootElement = (XmlElement)CreateElement(doc, ResolveString(63198), namespaceManager);
+            XmlElement rootElement = (XmlElement)CreateElement(doc, ResolveString(63198), namespaceUri);
             // The attribute uses ItemCount before the increment. The first item gets the counter's
             // starting value, and the counter moves on for the next call.
             SetElementAttribute(rootElement, ResolveString(62848), ConcatObjects(ResolveString(63216), ItemCount));
             ItemCount++;
 
-            XmlNode childNode = (XmlNode)CreateElement(doc, ResolveString(63234), namespaceManager);
+            XmlNode childNode = (XmlNode)CreateElement(doc, ResolveString(63234), namespaceUri);
             SetInnerText(childNode, ResolveString(24776));
             AppendChildNode(rootElement, childNode);
 
-            childNode = (XmlNode)CreateElement(doc, ResolveString(63252), namespaceManager);
+            childNode = (XmlNode)CreateElement(doc, ResolveString(63252), namespaceUri);
             SetInnerText(childNode, ResolveString(24776));
             AppendChildNode(rootElement, childNode);
 
-            XmlElement firstLevel = (XmlElement)CreateElement(doc, ResolveString(63280), namespaceManager);
-            XmlElement secondLevel = (XmlElement)CreateElement(doc, ResolveString(63304), namespaceManager);
-            XmlElement thirdLevel = (XmlElement)CreateElement(doc, ResolveString(63326), namespaceManager);
+            XmlElement firstLevel = (XmlElement)CreateElement(doc, ResolveString(63280), namespaceUri);
+            XmlElement secondLevel = (XmlElement)CreateElement(doc, ResolveString(63304), namespaceUri);
+            XmlElement thirdLevel = (XmlElement)CreateElement(doc, ResolveString(63326), namespaceUri);
             // The four levels nest fourth inside third inside second inside first. Each branch
             // below appends them innermost first, and the tree is attached to rootElement last.
-            XmlElement fourthLevel = (XmlElement)CreateElement(doc, ResolveString(62786), namespaceManager);
+            XmlElement fourthLevel = (XmlElement)CreateElement(doc, ResolveString(62786), namespaceUri);
 
             // Every branch puts this translated text node into fourthLevel first, whatever the
             // element text is.
-            XmlNode innerNode = (XmlNode)CreateElement(doc, ResolveString(63346), namespaceManager);
+            XmlNode innerNode = (XmlNode)CreateElement(doc, ResolveString(63346), namespaceUri);
             SetInnerText(innerNode, TranslateLabel((string)GetElementText(element)));
             AppendChildNode(fourthLevel, innerNode);
 
@@ -49,22 +49,22 @@ namespace App.Reporting
             // ShopName, plus one more child when IsPrintEnabled is set.
             if (StringMethodEquals(GetElementText(element), ResolveString(63576)))
             {
-                childNode = (XmlNode)CreateElement(doc, ResolveString(62772), namespaceManager);
-                innerNode = (XmlNode)CreateElement(doc, ResolveString(63078), namespaceManager);
+                childNode = (XmlNode)CreateElement(doc, ResolveString(62772), namespaceUri);
+                innerNode = (XmlNode)CreateElement(doc, ResolveString(63078), namespaceUri);
                 SetInnerText(innerNode, ResolveString(16782));
                 AppendChildNode(childNode, innerNode);
 
-                innerNode = (XmlNode)CreateElement(doc, ResolveString(63584), namespaceManager);
+                innerNode = (XmlNode)CreateElement(doc, ResolveString(63584), namespaceUri);
                 SetInnerText(innerNode, ResolveString(63608));
                 AppendChildNode(childNode, innerNode);
 
-                innerNode = (XmlNode)CreateElement(doc, ResolveString(62804), namespaceManager);
+                innerNode = (XmlNode)CreateElement(doc, ResolveString(62804), namespaceUri);
                 SetInnerText(innerNode, ConcatStrings(ShopName, ResolveString(62824)));
                 AppendChildNode(childNode, innerNode);
 
                 if (IsPrintEnabled)
                 {
-                    innerNode = (XmlNode)CreateElement(doc, ResolveString(63620), namespaceManager);
+                    innerNode = (XmlNode)CreateElement(doc, ResolveString(63620), namespaceUri);
                     SetInnerText(innerNode, ResolveString(63652));
                     AppendChildNode(childNode, innerNode);
                 }
@@ -73,8 +73,8 @@ namespace App.Reporting
                 AppendChildNode(thirdLevel, fourthLevel);
                 AppendChildNode(secondLevel, thirdLevel);
 
-                childNode = (XmlNode)CreateElement(doc, ResolveString(62772), namespaceManager);
-                innerNode = (XmlNode)CreateElement(doc, ResolveString(63674), namespaceManager);
+                childNode = (XmlNode)CreateElement(doc, ResolveString(62772), namespaceUri);
+                innerNode = (XmlNode)CreateElement(doc, ResolveString(63674), namespaceUri);
                 SetInnerText(innerNode, ResolveString(63696));
                 AppendChildNode(childNode, innerNode);
                 AppendChildNode(secondLevel, childNode);
@@ -85,8 +85,8 @@ namespace App.Reporting
             else if (!StringMethodEquals(GetElementText(element), ResolveString(63712))
                 && !StringMethodEquals(GetElementText(element), ResolveString(63728)))
             {
-                childNode = (XmlNode)CreateElement(doc, ResolveString(62772), namespaceManager);
-                innerNode = (XmlNode)CreateElement(doc, ResolveString(63078), namespaceManager);
+                childNode = (XmlNode)CreateElement(doc, ResolveString(62772), namespaceUri);
+                innerNode = (XmlNode)CreateElement(doc, ResolveString(63078), namespaceUri);
                 SetInnerText(innerNode, ResolveString(16782));
                 AppendChildNode(childNode, innerNode);
 
@@ -94,8 +94,8 @@ namespace App.Reporting
                 AppendChildNode(thirdLevel, fourthLevel);
                 AppendChildNode(secondLevel, thirdLevel);
 
-                childNode = (XmlNode)CreateElement(doc, ResolveString(62772), namespaceManager);
-                innerNode = (XmlNode)CreateElement(doc, ResolveString(63674), namespaceManager);
+                childNode = (XmlNode)CreateElement(doc, ResolveString(62772), namespaceUri);
+                innerNode = (XmlNode)CreateElement(doc, ResolveString(63674), namespaceUri);
                 SetInnerText(innerNode, ResolveString(63756));
                 AppendChildNode(childNode, innerNode);
                 AppendChildNode(secondLevel, childNode);
@@ -105,12 +105,12 @@ namespace App.Reporting
             }
             else
             {
-                childNode = (XmlNode)CreateElement(doc, ResolveString(62772), namespaceManager);
-                innerNode = (XmlNode)CreateElement(doc, ResolveString(63078), namespaceManager);
+                childNode = (XmlNode)CreateElement(doc, ResolveString(62772), namespaceUri);
+                innerNode = (XmlNode)CreateElement(doc, ResolveString(63078), namespaceUri);
                 SetInnerText(innerNode, ResolveString(19678));
                 AppendChildNode(childNode, innerNode);
 
-                innerNode = (XmlNode)CreateElement(doc, ResolveString(62804), namespaceManager);
+                innerNode = (XmlNode)CreateElement(doc, ResolveString(62804), namespaceUri);
                 SetInnerText(innerNode, ResolveString(63744));
                 AppendChildNode(childNode, innerNode);
 
@@ -123,36 +123,36 @@ namespace App.Reporting
 
             // The value is written before ColumnsPerPage is incremented, so consecutive items get
             // consecutive column numbers.
-            childNode = (XmlNode)CreateElement(doc, ResolveString(63000), namespaceManager);
+            childNode = (XmlNode)CreateElement(doc, ResolveString(63000), namespaceUri);
             SetInnerText(childNode, ColumnsPerPage.ToString());
             AppendChildNode(rootElement, childNode);
             ColumnsPerPage++;
 
             // All four children get the same value.
-            childNode = (XmlNode)CreateElement(doc, ResolveString(62772), namespaceManager);
-            innerNode = (XmlNode)CreateElement(doc, ResolveString(63360), namespaceManager);
+            childNode = (XmlNode)CreateElement(doc, ResolveString(62772), namespaceUri);
+            innerNode = (XmlNode)CreateElement(doc, ResolveString(63360), namespaceUri);
             SetInnerText(innerNode, ResolveString(63386));
             AppendChildNode(childNode, innerNode);
 
-            innerNode = (XmlNode)CreateElement(doc, ResolveString(63396), namespaceManager);
+            innerNode = (XmlNode)CreateElement(doc, ResolveString(63396), namespaceUri);
             SetInnerText(innerNode, ResolveString(63386));
             AppendChildNode(childNode, innerNode);
 
-            innerNode = (XmlNode)CreateElement(doc, ResolveString(63424), namespaceManager);
+            innerNode = (XmlNode)CreateElement(doc, ResolveString(63424), namespaceUri);
             SetInnerText(innerNode, ResolveString(63386));
             AppendChildNode(childNode, innerNode);
 
-            innerNode = (XmlNode)CreateElement(doc, ResolveString(63448), namespaceManager);
+            innerNode = (XmlNode)CreateElement(doc, ResolveString(63448), namespaceUri);
             SetInnerText(innerNode, ResolveString(63386));
             AppendChildNode(childNode, innerNode);
             AppendChildNode(rootElement, childNode);
 
-            childNode = (XmlNode)CreateElement(doc, ResolveString(61838), namespaceManager);
+            childNode = (XmlNode)CreateElement(doc, ResolveString(61838), namespaceUri);
             // The vertical position is the element's own top shifted by Amount.
             SetInnerText(childNode, ConcatObjects(Amount + GetElementTop(element), ResolveString(61164)));
             AppendChildNode(rootElement, childNode);
 
-            childNode = (XmlNode)CreateElement(doc, ResolveString(61798), namespaceManager);
+            childNode = (XmlNode)CreateElement(doc, ResolveString(61798), namespaceUri);
             double width = GetElementWidth(element);
             // Width is clipped so the right edge stays 0.1 inside the parsed DeliveryDate limit.
             // With a limit of 100, left 80 and width 30, 110 > 99.9, so the width becomes 99.9 -
@@ -162,7 +162,7 @@ namespace App.Reporting
                 : ConcatObjects(width, ResolveString(61164)));
             AppendChildNode(rootElement, childNode);
 
-            childNode = (XmlNode)CreateElement(doc, ResolveString(63756), namespaceManager);
+            childNode = (XmlNode)CreateElement(doc, ResolveString(63756), namespaceUri);
             // ExtraOffset is added to the left position only when the item ends before the limit
             // minus Margin.
             if (ParseDouble(DeliveryDate) - Margin > GetElementLeft(element) + GetElementWidth(element))
@@ -181,7 +181,7 @@ namespace App.Reporting
             }
             AppendChildNode(rootElement, childNode);
 
-            childNode = (XmlNode)CreateElement(doc, ResolveString(29146), namespaceManager);
+            childNode = (XmlNode)CreateElement(doc, ResolveString(29146), namespaceUri);
             SetInnerText(childNode, ConcatObjects(GetElementHeight(element), ResolveString(61164)));
             AppendChildNode(rootElement, childNode);
 

@@ -230,7 +230,7 @@ namespace App.Reporting
         private void ReorderNodesByName(XmlNode node, List<XmlNode> mappings)
         {
             XmlNamespaceManager nsp = new XmlNamespaceManager(node.OwnerDocument.NameTable);
-            nsp.AddNamespace(Resources2.ResourceLookup.GetString2(61026), (string)namespaceManager);
+            nsp.AddNamespace(Resources2.ResourceLookup.GetString2(61026), (string)namespaceUri);
             List<XmlNode> xreferencesList = new List<XmlNode>();
             XmlNode witness = FindNodeByName(node.ChildNodes, Resources2.ResourceLookup.GetString2(62234));
             for (int i = 0; i < mappings.Count; ++i)
@@ -266,7 +266,7 @@ namespace App.Reporting
         private void ReorderNodesStrict(XmlNode node, List<XmlNode> mappings)
         {
             XmlNamespaceManager nsp = new XmlNamespaceManager(node.OwnerDocument.NameTable);
-            nsp.AddNamespace(Resources2.ResourceLookup.GetString2(61026), (string)namespaceManager);
+            nsp.AddNamespace(Resources2.ResourceLookup.GetString2(61026), (string)namespaceUri);
             List<XmlNode> xreferencesList = new List<XmlNode>();
             XmlNode witness = FindNodeByName(node.ChildNodes, Resources2.ResourceLookup.GetString2(62234));
             for (int i = 0; i < mappings.Count; ++i)
@@ -295,7 +295,7 @@ namespace App.Reporting
             float orgAmount = 0;
             double realAmount = 0.0d;
             XmlNamespaceManager nsp = new XmlNamespaceManager(node.OwnerDocument.NameTable);
-            nsp.AddNamespace(Resources2.ResourceLookup.GetString2(61026), (string)namespaceManager);
+            nsp.AddNamespace(Resources2.ResourceLookup.GetString2(61026), (string)namespaceUri);
             List<XmlNode> xreferencesList = new List<XmlNode>();
             for (int i = 0; i < mappings.Count; ++i)
             {
@@ -317,7 +317,7 @@ namespace App.Reporting
                 node.AppendChild(cellNode);
                 // One new empty member element is added per kept column, so the member count
                 // always equals the column count.
-                container.AppendChild(xdoc.CreateElement(Resources2.ResourceLookup.GetString2(62622), (string)namespaceManager));
+                container.AppendChild(xdoc.CreateElement(Resources2.ResourceLookup.GetString2(62622), (string)namespaceUri));
             }
         }
     }

@@ -12,24 +12,24 @@ namespace App.Reporting {
 
             // The id takes ItemCount before it is incremented, so successive nodes get consecutive
             // ids with the same prefix.
-            XmlElement node = (XmlElement)CreateElement(document, ResolveString(26940), namespaceManager);
+            XmlElement node = (XmlElement)CreateElement(document, ResolveString(26940), namespaceUri);
             SetElementAttribute(node, ResolveString(62848), ConcatObjects(ResolveString(26940), ItemCount));
             ItemCount++;
 
-            XmlNode child = (XmlNode)CreateElement(document, ResolveString(21386), namespaceManager);
+            XmlNode child = (XmlNode)CreateElement(document, ResolveString(21386), namespaceUri);
             SetInnerText(child, ResolveString(63768));
             AppendChildNode(node, child);
 
-            child = (XmlNode)CreateElement(document, ResolveString(63346), namespaceManager);
+            child = (XmlNode)CreateElement(document, ResolveString(63346), namespaceUri);
             string imageText = (string)FormatString(ResolveString(63788), GetElementImagePath(element));
             SetInnerText(child, ReplaceString(imageText, ResolveString(23978), ResolveString(63814)));
             AppendChildNode(node, child);
 
-            child = (XmlNode)CreateElement(document, ResolveString(63822), namespaceManager);
+            child = (XmlNode)CreateElement(document, ResolveString(63822), namespaceUri);
             SetInnerText(child, ResolveString(63838));
             AppendChildNode(node, child);
 
-            child = (XmlNode)CreateElement(document, ResolveString(61838), namespaceManager);
+            child = (XmlNode)CreateElement(document, ResolveString(61838), namespaceUri);
             // The vertical position is written from the current Amount. When the flag is set, the
             // element is moved down by one extra unit.
             if (!GetProductUrlFlag(Footer)) {
@@ -39,19 +39,19 @@ namespace App.Reporting {
             }
             AppendChildNode(node, child);
 
-            child = (XmlNode)CreateElement(document, ResolveString(61798), namespaceManager);
+            child = (XmlNode)CreateElement(document, ResolveString(61798), namespaceUri);
             SetInnerText(child, ConcatObjects(GetElementWidth(element), ResolveString(61164)));
             AppendChildNode(node, child);
 
-            child = (XmlNode)CreateElement(document, ResolveString(29146), namespaceManager);
+            child = (XmlNode)CreateElement(document, ResolveString(29146), namespaceUri);
             SetInnerText(child, ConcatObjects(GetElementHeight(element), ResolveString(61164)));
             AppendChildNode(node, child);
 
-            child = (XmlNode)CreateElement(document, ResolveString(63000), namespaceManager);
+            child = (XmlNode)CreateElement(document, ResolveString(63000), namespaceUri);
             SetInnerText(child, ResolveString(63848));
             AppendChildNode(node, child);
 
-            child = (XmlNode)CreateElement(document, ResolveString(63756), namespaceManager);
+            child = (XmlNode)CreateElement(document, ResolveString(63756), namespaceUri);
             // Horizontal rule: if the element's right edge lies inside the usable width (page
             // width minus Margin), keep its own left plus ExtraOffset. Otherwise right-align it to
             // the usable width, and never go below 0. Example: width 100, Margin 10, element left
@@ -81,30 +81,30 @@ namespace App.Reporting {
                 return null;
             }
 
-            XmlElement node = (XmlElement)CreateElement(document, ResolveString(26940), namespaceManager);
+            XmlElement node = (XmlElement)CreateElement(document, ResolveString(26940), namespaceUri);
             SetElementAttribute(node, ResolveString(62848), ConcatObjects(ResolveString(26940), ItemCount));
             ItemCount++;
 
-            XmlNode child = (XmlNode)CreateElement(document, ResolveString(21386), namespaceManager);
+            XmlNode child = (XmlNode)CreateElement(document, ResolveString(21386), namespaceUri);
             SetInnerText(child, ResolveString(63768));
             AppendChildNode(node, child);
 
-            child = (XmlNode)CreateElement(document, ResolveString(63346), namespaceManager);
+            child = (XmlNode)CreateElement(document, ResolveString(63346), namespaceUri);
             string imageText = (string)FormatString(ResolveString(63858), ForwardToHelper(Shop), index == 0 ? ResolveString(63900) : ResolveString(25048));
             SetInnerText(child, ReplaceString(imageText, ResolveString(23978), ResolveString(63814)));
             AppendChildNode(node, child);
 
-            child = (XmlNode)CreateElement(document, ResolveString(63822), namespaceManager);
+            child = (XmlNode)CreateElement(document, ResolveString(63822), namespaceUri);
             SetInnerText(child, ResolveString(63838));
             AppendChildNode(node, child);
 
-            child = (XmlNode)CreateElement(document, ResolveString(61838), namespaceManager);
+            child = (XmlNode)CreateElement(document, ResolveString(61838), namespaceUri);
             // The summary sits a fixed 0.2 below the element's top. No extra unit is added here,
             // whatever the flag.
             SetInnerText(child, ConcatObjects(Amount + GetElementTop(element) + 0.2, ResolveString(61164)));
             AppendChildNode(node, child);
 
-            child = (XmlNode)CreateElement(document, ResolveString(61798), namespaceManager);
+            child = (XmlNode)CreateElement(document, ResolveString(61798), namespaceUri);
             if (index == 0) {
                 SetInnerText(child, ResolveString(63908));
             } else {
@@ -112,11 +112,11 @@ namespace App.Reporting {
             }
             AppendChildNode(node, child);
 
-            child = (XmlNode)CreateElement(document, ResolveString(29146), namespaceManager);
+            child = (XmlNode)CreateElement(document, ResolveString(29146), namespaceUri);
             SetInnerText(child, ResolveString(63928));
             AppendChildNode(node, child);
 
-            child = (XmlNode)CreateElement(document, ResolveString(63000), namespaceManager);
+            child = (XmlNode)CreateElement(document, ResolveString(63000), namespaceUri);
             if (index == 0) {
                 SetInnerText(child, ResolveString(63942));
             } else {
@@ -124,7 +124,7 @@ namespace App.Reporting {
             }
             AppendChildNode(node, child);
 
-            child = (XmlNode)CreateElement(document, ResolveString(63756), namespaceManager);
+            child = (XmlNode)CreateElement(document, ResolveString(63756), namespaceUri);
             // Same horizontal clamping as in BuildImageNode.
             if (ParseDouble(DeliveryDate) - Margin > GetElementLeft(element) + GetElementWidth(element)) {
                 SetInnerText(child, ConcatObjects(ExtraOffset + GetElementLeft(element), ResolveString(61164)));

@@ -14,34 +14,34 @@ namespace App.Reporting
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		private XmlNode BuildShopNode(XmlDocument document, double value)
 		{
-			XmlElement root = (XmlElement)CreateElement(document, ResolveString(63198), namespaceManager);
+			XmlElement root = (XmlElement)CreateElement(document, ResolveString(63198), namespaceUri);
 			SetElementAttribute(root, ResolveString(62848), ResolveString(30850));
 			XmlNode node = null;
 			XmlNode child = null;
 			XmlNode grandChild = null;
 
-			node = (XmlNode)CreateElement(document, ResolveString(63234), namespaceManager);
+			node = (XmlNode)CreateElement(document, ResolveString(63234), namespaceUri);
 			SetInnerText(node, ResolveString(24776));
 			AppendChildNode(root, node);
 
-			node = (XmlNode)CreateElement(document, ResolveString(63252), namespaceManager);
+			node = (XmlNode)CreateElement(document, ResolveString(63252), namespaceUri);
 			SetInnerText(node, ResolveString(24776));
 			AppendChildNode(root, node);
 
-			XmlElement outerElement = (XmlElement)CreateElement(document, ResolveString(63280), namespaceManager);
-			XmlElement middleElement = (XmlElement)CreateElement(document, ResolveString(63304), namespaceManager);
-			XmlElement innerElement = (XmlElement)CreateElement(document, ResolveString(63326), namespaceManager);
-			XmlElement rowElement = (XmlElement)CreateElement(document, ResolveString(62786), namespaceManager);
+			XmlElement outerElement = (XmlElement)CreateElement(document, ResolveString(63280), namespaceUri);
+			XmlElement middleElement = (XmlElement)CreateElement(document, ResolveString(63304), namespaceUri);
+			XmlElement innerElement = (XmlElement)CreateElement(document, ResolveString(63326), namespaceUri);
+			XmlElement rowElement = (XmlElement)CreateElement(document, ResolveString(62786), namespaceUri);
 
 			// The row's label text is translated from the same key used as the root attribute
 			// value, so that key must stay in TranslateLabel's table or this element is written
 			// empty.
-			child = (XmlNode)CreateElement(document, ResolveString(63346), namespaceManager);
+			child = (XmlNode)CreateElement(document, ResolveString(63346), namespaceUri);
 			SetInnerText(child, TranslateLabel((string)ResolveString(30850)));
 			AppendChildNode(rowElement, child);
 
-			node = (XmlNode)CreateElement(document, ResolveString(62772), namespaceManager);
-			child = (XmlNode)CreateElement(document, ResolveString(63078), namespaceManager);
+			node = (XmlNode)CreateElement(document, ResolveString(62772), namespaceUri);
+			child = (XmlNode)CreateElement(document, ResolveString(63078), namespaceUri);
 			SetInnerText(child, ResolveString(16782));
 			AppendChildNode(node, child);
 			AppendChildNode(rowElement, node);
@@ -50,64 +50,64 @@ namespace App.Reporting
 			AppendChildNode(innerElement, rowElement);
 			AppendChildNode(middleElement, innerElement);
 
-			node = (XmlNode)CreateElement(document, ResolveString(62772), namespaceManager);
-			child = (XmlNode)CreateElement(document, ResolveString(63674), namespaceManager);
+			node = (XmlNode)CreateElement(document, ResolveString(62772), namespaceUri);
+			child = (XmlNode)CreateElement(document, ResolveString(63674), namespaceUri);
 			SetInnerText(child, ResolveString(63696));
 			AppendChildNode(node, child);
 			AppendChildNode(middleElement, node);
 			AppendChildNode(outerElement, middleElement);
 			AppendChildNode(root, outerElement);
 
-			node = (XmlNode)CreateElement(document, ResolveString(63000), namespaceManager);
+			node = (XmlNode)CreateElement(document, ResolveString(63000), namespaceUri);
 			// The current counter is written before the increment, so the first block gets the
 			// starting value and each later call gets one more.
 			SetInnerText(node, ColumnsPerPage.ToString());
 			AppendChildNode(root, node);
 			ColumnsPerPage++;
 
-			node = (XmlNode)CreateElement(document, ResolveString(62772), namespaceManager);
-			child = (XmlNode)CreateElement(document, ResolveString(63534), namespaceManager);
-			grandChild = (XmlNode)CreateElement(document, ResolveString(62772), namespaceManager);
+			node = (XmlNode)CreateElement(document, ResolveString(62772), namespaceUri);
+			child = (XmlNode)CreateElement(document, ResolveString(63534), namespaceUri);
+			grandChild = (XmlNode)CreateElement(document, ResolveString(62772), namespaceUri);
 			SetInnerText(grandChild, ResolveString(63550));
 			AppendChildNode(child, grandChild);
 			AppendChildNode(node, child);
 
-			child = (XmlNode)CreateElement(document, ResolveString(63952), namespaceManager);
+			child = (XmlNode)CreateElement(document, ResolveString(63952), namespaceUri);
 			SetInnerText(child, ResolveString(63982));
 			AppendChildNode(node, child);
 
-			child = (XmlNode)CreateElement(document, ResolveString(63360), namespaceManager);
+			child = (XmlNode)CreateElement(document, ResolveString(63360), namespaceUri);
 			SetInnerText(child, ResolveString(63386));
 			AppendChildNode(node, child);
 
-			child = (XmlNode)CreateElement(document, ResolveString(63396), namespaceManager);
+			child = (XmlNode)CreateElement(document, ResolveString(63396), namespaceUri);
 			SetInnerText(child, ResolveString(63386));
 			AppendChildNode(node, child);
 
-			child = (XmlNode)CreateElement(document, ResolveString(63424), namespaceManager);
+			child = (XmlNode)CreateElement(document, ResolveString(63424), namespaceUri);
 			SetInnerText(child, ResolveString(63386));
 			AppendChildNode(node, child);
 
-			child = (XmlNode)CreateElement(document, ResolveString(63448), namespaceManager);
+			child = (XmlNode)CreateElement(document, ResolveString(63448), namespaceUri);
 			SetInnerText(child, ResolveString(63386));
 			AppendChildNode(node, child);
 			AppendChildNode(root, node);
 
-			node = (XmlNode)CreateElement(document, ResolveString(61838), namespaceManager);
+			node = (XmlNode)CreateElement(document, ResolveString(61838), namespaceUri);
 			// Amount and the value argument get the same suffix, so the two amount fields are
 			// formatted alike.
 			SetInnerText(node, ConcatObjects(Amount, ResolveString(61164)));
 			AppendChildNode(root, node);
 
-			node = (XmlNode)CreateElement(document, ResolveString(61798), namespaceManager);
+			node = (XmlNode)CreateElement(document, ResolveString(61798), namespaceUri);
 			SetInnerText(node, ResolveString(63998));
 			AppendChildNode(root, node);
 
-			node = (XmlNode)CreateElement(document, ResolveString(63756), namespaceManager);
+			node = (XmlNode)CreateElement(document, ResolveString(63756), namespaceUri);
 			SetInnerText(node, ConcatObjects(value, ResolveString(61164)));
 			AppendChildNode(root, node);
 
-			node = (XmlNode)CreateElement(document, ResolveString(29146), namespaceManager);
+			node = (XmlNode)CreateElement(document, ResolveString(29146), namespaceUri);
 			SetInnerText(node, ResolveString(64012));
 			AppendChildNode(root, node);
 

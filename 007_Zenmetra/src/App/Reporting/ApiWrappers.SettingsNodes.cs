@@ -15,7 +15,7 @@ namespace App.Reporting
         private void ReplaceChildrenMatching(XmlNode parent, List<XmlNode> matches)
         {
             XmlNamespaceManager manager = new XmlNamespaceManager(parent.OwnerDocument.NameTable);
-            manager.AddNamespace(Resources2.ResourceLookup.GetString2(61026), (string)namespaceManager);
+            manager.AddNamespace(Resources2.ResourceLookup.GetString2(61026), (string)namespaceUri);
             List<XmlNode> ordered = new List<XmlNode>();
             XmlNode collection = FindNodeByName(parent.ChildNodes, Resources2.ResourceLookup.GetString2(62234));
             // All nodes are collected before RemoveAll, because once the collection is emptied the
@@ -55,7 +55,7 @@ namespace App.Reporting
                     }
                     else
                     {
-                        XmlNode textNode = (XmlNode)CreateElement(document, ResolveString(62804), namespaceManager);
+                        XmlNode textNode = (XmlNode)CreateElement(document, ResolveString(62804), namespaceUri);
                         SetInnerText(textNode, ConcatStrings(ItemText, ResolveString(62824)));
                         AppendChildNode(child, textNode);
                     }
@@ -75,15 +75,15 @@ namespace App.Reporting
 
         private XmlNode BuildSettingsNode(XmlDocument document)
         {
-            XmlElement root = (XmlElement)CreateElement(document, ResolveString(62832), namespaceManager);
+            XmlElement root = (XmlElement)CreateElement(document, ResolveString(62832), namespaceUri);
             SetElementAttribute(root, ResolveString(62848), ResolveString(62860));
-            XmlNode body = (XmlNode)CreateElement(document, ResolveString(61974), namespaceManager);
+            XmlNode body = (XmlNode)CreateElement(document, ResolveString(61974), namespaceUri);
 
-            XmlNode columns = (XmlNode)CreateElement(document, ResolveString(62098), namespaceManager);
+            XmlNode columns = (XmlNode)CreateElement(document, ResolveString(62098), namespaceUri);
             for (int column = 0; column < 3; column++)
             {
-                XmlNode columnNode = (XmlNode)CreateElement(document, ResolveString(62886), namespaceManager);
-                XmlNode widthNode = (XmlNode)CreateElement(document, ResolveString(61798), namespaceManager);
+                XmlNode columnNode = (XmlNode)CreateElement(document, ResolveString(62886), namespaceUri);
+                XmlNode widthNode = (XmlNode)CreateElement(document, ResolveString(61798), namespaceUri);
                 // All three columns get the same width: the parsed DeliveryDate minus Margin,
                 // split three ways. For example, 9 and 0.75 give 2.75 each, followed by the unit
                 // suffix.
@@ -94,51 +94,51 @@ namespace App.Reporting
             AppendChildNode(body, columns);
             AppendChildNode(root, body);
 
-            XmlNode sections = (XmlNode)CreateElement(document, ResolveString(62074), namespaceManager);
+            XmlNode sections = (XmlNode)CreateElement(document, ResolveString(62074), namespaceUri);
             // Sections go into body after the columns, so the columns always come first within
             // body.
             AppendChildNode(sections, FindSectionNode(document));
             AppendChildNode(body, sections);
 
-            XmlNode entriesParent = (XmlNode)CreateElement(document, ResolveString(61522), namespaceManager);
-            XmlNode entries = (XmlNode)CreateElement(document, ResolveString(62044), namespaceManager);
+            XmlNode entriesParent = (XmlNode)CreateElement(document, ResolveString(61522), namespaceUri);
+            XmlNode entries = (XmlNode)CreateElement(document, ResolveString(62044), namespaceUri);
             WriteEntries(entries, document);
             AppendChildNode(entriesParent, entries);
             AppendChildNode(root, entriesParent);
 
-            XmlNode node = (XmlNode)CreateElement(document, ResolveString(61998), namespaceManager);
-            XmlNode child = (XmlNode)CreateElement(document, ResolveString(62044), namespaceManager);
+            XmlNode node = (XmlNode)CreateElement(document, ResolveString(61998), namespaceUri);
+            XmlNode child = (XmlNode)CreateElement(document, ResolveString(62044), namespaceUri);
             for (int index = 0; index < 3; index++)
             {
-                AppendChildNode(child, CreateElement(document, ResolveString(62622), namespaceManager));
+                AppendChildNode(child, CreateElement(document, ResolveString(62622), namespaceUri));
             }
             AppendChildNode(node, child);
             AppendChildNode(root, node);
 
-            node = (XmlNode)CreateElement(document, ResolveString(62914), namespaceManager);
+            node = (XmlNode)CreateElement(document, ResolveString(62914), namespaceUri);
             SetInnerText(node, ResolveString(62940));
             AppendChildNode(root, node);
 
-            node = (XmlNode)CreateElement(document, ResolveString(61838), namespaceManager);
+            node = (XmlNode)CreateElement(document, ResolveString(61838), namespaceUri);
             // Amount is padded by 0.21 before the suffix is added, so an Amount of 1 is written as
             // 1.21.
             SetInnerText(node, ConcatObjects(Amount + 0.21, ResolveString(61164)));
             AppendChildNode(root, node);
 
-            node = (XmlNode)CreateElement(document, ResolveString(63000), namespaceManager);
+            node = (XmlNode)CreateElement(document, ResolveString(63000), namespaceUri);
             SetInnerText(node, ColumnsPerPage.ToString());
             AppendChildNode(root, node);
 
-            node = (XmlNode)CreateElement(document, ResolveString(63016), namespaceManager);
-            child = (XmlNode)CreateElement(document, ResolveString(63038), namespaceManager);
+            node = (XmlNode)CreateElement(document, ResolveString(63016), namespaceUri);
+            child = (XmlNode)CreateElement(document, ResolveString(63038), namespaceUri);
             SetInnerText(child, ResolveString(63068));
             AppendChildNode(node, child);
             AppendChildNode(root, node);
 
             // This element uses the same 62772 name that ProcessChildNodes looks for when it
             // appends text.
-            node = (XmlNode)CreateElement(document, ResolveString(62772), namespaceManager);
-            child = (XmlNode)CreateElement(document, ResolveString(63078), namespaceManager);
+            node = (XmlNode)CreateElement(document, ResolveString(62772), namespaceUri);
+            child = (XmlNode)CreateElement(document, ResolveString(63078), namespaceUri);
             SetInnerText(child, ResolveString(16782));
             AppendChildNode(node, child);
             AppendChildNode(root, node);
@@ -148,9 +148,9 @@ namespace App.Reporting
 
         private XmlNode FindSectionNode(XmlDocument document)
         {
-            XmlNode section = (XmlNode)CreateElement(document, ResolveString(63102), namespaceManager);
+            XmlNode section = (XmlNode)CreateElement(document, ResolveString(63102), namespaceUri);
             AppendChildNode(section, FindGroupNode(document));
-            XmlNode label = (XmlNode)CreateElement(document, ResolveString(29146), namespaceManager);
+            XmlNode label = (XmlNode)CreateElement(document, ResolveString(29146), namespaceUri);
             SetInnerText(label, ResolveString(63124));
             AppendChildNode(section, label);
             return section;
@@ -158,13 +158,13 @@ namespace App.Reporting
 
         private XmlNode FindGroupNode(XmlDocument document)
         {
-            XmlElement group = (XmlElement)CreateElement(document, ResolveString(62234), namespaceManager);
+            XmlElement group = (XmlElement)CreateElement(document, ResolveString(62234), namespaceUri);
             // The order of the keys sets the order of the rows, with one row and one cell per key.
             int[] keys = { 63192, 20740, 19572 };
             foreach (int key in keys)
             {
-                XmlElement row = (XmlElement)CreateElement(document, ResolveString(63140), namespaceManager);
-                XmlElement cell = (XmlElement)CreateElement(document, ResolveString(63164), namespaceManager);
+                XmlElement row = (XmlElement)CreateElement(document, ResolveString(63140), namespaceUri);
+                XmlElement cell = (XmlElement)CreateElement(document, ResolveString(63164), namespaceUri);
                 AppendChildNode(cell, GetOrCreateNode(document, (string)ResolveString(key)));
                 AppendChildNode(row, cell);
                 AppendChildNode(group, row);

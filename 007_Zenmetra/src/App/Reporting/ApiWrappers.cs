@@ -34,7 +34,7 @@ namespace App.Reporting {
         internal double Amount;
         internal double ExtraOffset;
         private object Footer;
-        private object namespaceManager;
+        private object namespaceUri;
         private int ItemCount;
         private int ColumnsPerPage;
         /// <summary>
@@ -71,7 +71,7 @@ namespace App.Reporting {
             Amount = 0d;
             ExtraOffset = 0d;
             Footer = null;
-            namespaceManager = ResolveString(60736);
+            namespaceUri = ResolveString(60736);
             ItemCount = 50;
             ColumnsPerPage = 50;
             try {
@@ -183,7 +183,7 @@ namespace App.Reporting {
                 XmlNamespaceManager manager = new XmlNamespaceManager((XmlNameTable)GetNameTable(document));
                 // Registers the prefix the XPath queries below use; without it those queries
                 // cannot resolve.
-                AddNamespace(manager, ResolveString(61026), namespaceManager);
+                AddNamespace(manager, ResolveString(61026), namespaceUri);
                 XmlNode page = FindNodeByName((XmlNodeList)GetChildNodes(GetNodeListItem(GetChildNodes(document), 1)), (string)ResolveString(61032));
                 XmlNode body = (XmlNode)GetNodeListItem(GetChildNodes(page), 0);
                 billNode = (XmlNode)SelectSingleNode(body, ResolveString(61064), manager);
