@@ -43,7 +43,7 @@ namespace App.Trading
                 // The key selector is built once and reused on later calls.
                 if (shopIdSelector == null)
                 {
-                    shopIdSelector = new System.Func<Zenmetra.ViewModels.LoginInfo, int>(ToIntegerValue);
+                    shopIdSelector = new System.Func<Zenmetra.ViewModels.LoginInfo, int>(GetLoginShopId);
                 }
                 int[] fromShops = selectedShops.Select(shopIdSelector).ToArray();
                 // With no selected shop the query starts with no shop filter.

@@ -228,7 +228,7 @@ namespace App.Trading {
             // The filter is built once and reused on later calls.
             if (activeFormFilter == null)
             {
-                activeFormFilter = new Predicate<UserDlyFormsInfo>(IsNotNullOrEmpty);
+                activeFormFilter = new Predicate<UserDlyFormsInfo>(HasMatchKeyword);
             }
             var keywordForms = allForms.FindAll(activeFormFilter);
             var hasRules = ruleTable != null && ruleTable.Rows.Count > 0;

@@ -262,8 +262,8 @@ namespace App.Trading
         
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         
-        private static int ConvertObjectToInt(object x) {
-            // This gives the same result as ToIntegerValue, since both delegate to GetShopInfoId.
+        private static int GetSelectedShopId(object x) {
+            // This gives the same result as GetLoginShopId, since both delegate to GetShopInfoId.
             return GetShopInfoId(x);
         }
         
@@ -299,13 +299,13 @@ namespace App.Trading
         
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         
-        private static int ToIntegerValue(object x) {
+        private static int GetLoginShopId(object x) {
             return GetShopInfoId(x);
         }
         
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         
-        private static bool IsNotNullOrEmpty(object x) {
+        private static bool HasMatchKeyword(object x) {
             // This is true only when the keyword taken from the argument is neither null nor empty
             // according to IsNullOrEmptyText.
             return !IsNullOrEmptyText(GetMatchKeyword(x));

@@ -52,7 +52,7 @@ namespace App.Trading
                 var selectedShop = (LoginInfo)WaybillQuery.WaybillQueryViewModel.GetShoplistSelectedItem(Dashboard.MainWindowViewModel.GetShopsBinding(GetMainWindow()));
                 var where = string.Empty;
                 List<LoginInfo> selectedShops = ((ShoplistBindingViewModel)Dashboard.MainWindowViewModel.GetShopsBinding(GetMainWindow())).SelectedShops;
-                int[] shopIds = selectedShops.Select(ConvertObjectToInt).ToArray();
+                int[] shopIds = selectedShops.Select(GetSelectedShopId).ToArray();
                 // The clause lists the ids of every selected shop, but it is added only when the
                 // shop list also has a current item.
                 if (selectedShop != null)
