@@ -239,7 +239,7 @@ namespace App.Dashboard
             ((ZenmetraViewModel)viewModel).Title = (string)title;
         }
 
-        internal static object GetServiceInstance()
+        internal static object GetAssemblyVersion()
         {
             return global::Persistence.StartupHelper.AssemblyVersion;
         }
@@ -329,7 +329,7 @@ namespace App.Dashboard
             return JsonConvert.SerializeObject(value);
         }
 
-        internal static bool CheckCondition(object value)
+        internal static bool TryStartProcess(object value)
         {
             return global::App.ProcessLauncher.ShellLauncher.TryStartProcess(value);
         }

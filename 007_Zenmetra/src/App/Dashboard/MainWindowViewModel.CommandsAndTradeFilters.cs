@@ -60,8 +60,8 @@ namespace App.Dashboard
             if (list == null || CountFilters(list) <= 0)
                 return;
 
-            // First throws if no entry satisfies HasNoError, even though the list is non-empty.
-            TradeFilterInfo tradeFilterInfo = list.First(HasNoError);
+            // First throws if no entry satisfies HasNoParent, even though the list is non-empty.
+            TradeFilterInfo tradeFilterInfo = list.First(HasNoParent);
             MainLeftNavItem navItem = new MainLeftNavItem();
             SetNavCaption(navItem, GetFilterGroupName(tradeFilterInfo));
             SetNavShowIcon(navItem, true);
@@ -148,9 +148,9 @@ namespace App.Dashboard
         {
             ObservableCollection<LoginInfo> collection = new ObservableCollection<LoginInfo>();
             var loginShop = ((LoginInfoCollection)GetLoginInfoCollection()).List;
-            // Entries rejected by IsNotNullValue are dropped, and the rest are ordered by
-            // GetIntValue before display.
-            foreach (var item in loginShop.Where(IsNotNullValue).OrderBy(GetIntValue).ToList())
+            // Entries rejected by IsNotCustomizedShop are dropped, and the rest are ordered by
+            // GetShopSortOrder before display.
+            foreach (var item in loginShop.Where(IsNotCustomizedShop).OrderBy(GetShopSortOrder).ToList())
             {
                 collection.Add(item);
                 // IsAdvance is only ever set to true here; a reload with no advanced login leaves

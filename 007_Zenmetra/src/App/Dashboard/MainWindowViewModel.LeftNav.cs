@@ -78,7 +78,7 @@ namespace App.Dashboard
                 }
                 string json = JsonConvert.SerializeObject(items);
                 string url = (string)GetText(25646);
-                CheckCondition(url);
+                TryStartProcess(url);
             }
             catch (Exception ex)
             {
@@ -86,7 +86,7 @@ namespace App.Dashboard
             }
         }
 
-        private void ScheduleInitialization()
+        private void StartLoadingNotices()
         {
             // Runs on a pool thread and is not awaited; the caller returns before the notices are
             // loaded.
@@ -110,7 +110,7 @@ namespace App.Dashboard
                 Skins.Add(skin);
             }
             // If no theme matches, the list is left with nothing checked.
-            SkinItemViewModel currentSkin = Skins.FirstOrDefault(IsMatchingValue);
+            SkinItemViewModel currentSkin = Skins.FirstOrDefault(IsDefaultSkin);
             if (currentSkin != null)
             {
                 SetSkinChecked(currentSkin, true);

@@ -24,7 +24,7 @@ namespace App.Dashboard {
                     OnlineUpdate();
                     break;
                 case MenuId.DownNewVersion:
-                    CheckCondition(GetText(257282));
+                    TryStartProcess(GetText(257282));
                     break;
                 case MenuId.LockPrinter:
                     ShowMainWindow(new LockPrinter(0));
@@ -52,7 +52,7 @@ namespace App.Dashboard {
                 // Both TelAreaSearch and ZipSearch pass the same text, so the two menu items do
                 // the same thing.
                 case MenuId.TelAreaSearch:
-                    CheckCondition(GetText(257416));
+                    TryStartProcess(GetText(257416));
                     break;
                 case MenuId.CreateUrl:
                     ShowWindow(new Views.ShortenURLBaidu());
@@ -80,7 +80,7 @@ namespace App.Dashboard {
                 case MenuId.ShortcutHelp:
                     var helperState = (string) GetHelperState();
                     // A null helper state is replaced by an empty string before formatting.
-                    CheckCondition(FormatText(GetText(240196), helperState ?? ""));
+                    TryStartProcess(FormatText(GetText(240196), helperState ?? ""));
                     break;
                 case MenuId.CaiNiaoDlyDesigner:
                     var csCaiNiao = new Views.SelectCaiNiaoCustomerTemplate(CnWorkType.Edit);
@@ -94,20 +94,20 @@ namespace App.Dashboard {
                     dyRecord.ShowDialog();
                     break;
                 case MenuId.Feedback:
-                    CheckCondition(GetText(257194));
+                    TryStartProcess(GetText(257194));
                     break;
                 case MenuId.WareHouse:
                     var csWarehouse = new Views.WarehouseSetting();
                     ShowWindow(csWarehouse);
                     break;
                 case MenuId.DlySearch:
-                    CheckCondition(GetText(257328));
+                    TryStartProcess(GetText(257328));
                     break;
                 case MenuId.Calculator:
                     Calculator();
                     break;
                 case MenuId.ZipSearch:
-                    CheckCondition(GetText(257416));
+                    TryStartProcess(GetText(257416));
                     break;
                 case MenuId.GoodsShortName:
                     ShowMainWindow(new GoodsShortName());
@@ -156,7 +156,7 @@ namespace App.Dashboard {
                     ShowMainWindow(new Views.ImportOldHistoryTrade());
                     break;
                 case MenuId.DzmdService:
-                    CheckCondition(GetText(237478));
+                    TryStartProcess(GetText(237478));
                     break;
                 case MenuId.ImportOriginalSetting:
                     var importSetting = new Views.ImportOriginalSetting();
@@ -236,7 +236,7 @@ namespace App.Dashboard {
                                     result = true;
                             }
                             else {
-                                ShowMessageWithOptions(FormatText(GetText(257818), GetServiceInstance()), GetText(251056),
+                                ShowMessageWithOptions(FormatText(GetText(257818), GetAssemblyVersion()), GetText(251056),
                                     MessageBoxButton.OK, MessageBoxImage.Asterisk);
                             }
                         }

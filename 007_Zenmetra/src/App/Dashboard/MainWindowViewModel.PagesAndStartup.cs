@@ -215,7 +215,7 @@ namespace App.Dashboard
                 case MainWindowStyleId.Question:
                     var helperState = (string)GetHelperState();
                     // A null helper state is formatted as an empty string.
-                    CheckCondition(FormatText(GetText(240196), helperState ?? ""));
+                    TryStartProcess(FormatText(GetText(240196), helperState ?? ""));
                     break;
 
                 case MainWindowStyleId.BatchEvaluate:
@@ -249,7 +249,7 @@ namespace App.Dashboard
         public void InitializeMainWindow()
         {
             // The shops' notices and the trade reminders start with the window.
-            ScheduleInitialization();
+            StartLoadingNotices();
             Zenmetra.Controller.MessageController.InitTimer();
             // The flag lets the null-button call load the default Order page. It is cleared before
             // startup settings, so later clicks must supply a button.

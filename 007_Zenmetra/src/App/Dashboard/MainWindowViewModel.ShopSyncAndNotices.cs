@@ -224,11 +224,11 @@ namespace App.Dashboard
                 InvokeButtonHandler(dataContext as IButtonMenuHandler, buttonId);
         }
 
-        private static bool HasNoError(object value) => GetFilterParentId(value) == 0;
+        private static bool HasNoParent(object value) => GetFilterParentId(value) == 0;
 
         private static void InvokeButtonHandler(object c, ButtonId d) => ((IButtonMenuHandler)c).ButtonMenuItemClickCommandExecute(d);
 
-        private static object GetNoticeName(object c) => ((SkinItemViewModel)c).Name;
+        private static object GetSkinName(object c) => ((SkinItemViewModel)c).Name;
 
         private void OnTreeViewMouseDown(object sender, MouseButtonEventArgs e)
         {
@@ -256,9 +256,9 @@ namespace App.Dashboard
             }
         }
 
-        private static bool IsNotNullValue(object value) => !IsShopCustomized(value);
+        private static bool IsNotCustomizedShop(object value) => !IsShopCustomized(value);
 
-        private static int GetIntValue(object value) => GetShopOrderNo(value);
+        private static int GetShopSortOrder(object value) => GetShopOrderNo(value);
 
         private void LoadNotices()
         {
@@ -297,7 +297,7 @@ namespace App.Dashboard
             }
         }
 
-        private static bool IsMatchingValue(object value) => AreTextEqual(GetNoticeName(value), GetText(258962));
+        private static bool IsDefaultSkin(object value) => AreTextEqual(GetSkinName(value), GetText(258962));
 
         private static void ResetStatics()
         {
