@@ -110,7 +110,7 @@ namespace App.Dashboard
         /// Returns ShellLauncher.BuildLoginToken.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static object GetHelperState()
+        internal static object GetLoginToken()
         {
             return App.ProcessLauncher.ShellLauncher.BuildLoginToken();
         }

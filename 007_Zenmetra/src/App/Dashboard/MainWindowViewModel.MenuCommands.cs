@@ -78,9 +78,9 @@ namespace App.Dashboard {
                     SubscribeChanged(shopListData, new EventHandler(HandleLoaded));
                     break;
                 case MenuId.ShortcutHelp:
-                    var helperState = (string) GetHelperState();
+                    var loginToken = (string) GetLoginToken();
                     // A null helper state is replaced by an empty string before formatting.
-                    TryStartProcess(FormatText(GetText(240196), helperState ?? ""));
+                    TryStartProcess(FormatText(GetText(240196), loginToken ?? ""));
                     break;
                 case MenuId.CaiNiaoDlyDesigner:
                     var csCaiNiao = new Views.SelectCaiNiaoCustomerTemplate(CnWorkType.Edit);

@@ -213,9 +213,9 @@ namespace App.Dashboard
             switch (styleId)
             {
                 case MainWindowStyleId.Question:
-                    var helperState = (string)GetHelperState();
+                    var loginToken = (string)GetLoginToken();
                     // A null helper state is formatted as an empty string.
-                    TryStartProcess(FormatText(GetText(240196), helperState ?? ""));
+                    TryStartProcess(FormatText(GetText(240196), loginToken ?? ""));
                     break;
 
                 case MainWindowStyleId.BatchEvaluate:
