@@ -28,20 +28,20 @@ namespace App.Orders
 {
     partial class TradeFieldAccessors : ZenmetraViewModel
     {
-        static readonly Object cachedLookup = new Object();
+        static readonly Object logger = new Object();
         static readonly Object orderBusiness = new Object();
         static readonly Object orderBll = new Object();
         static Object apiSession;
-        bool isBusy = false;
-        object pendingText;
-        object fallbackText;
+        bool filterOrderTaker = false;
+        object orderTakerPrefix;
+        object orderTakerSuffix;
         object selectedRegion;
-        object xy6OyUsioBf;
+        object tradeListViewModel;
         Dictionary<string, string> imageLookup = new Dictionary<string, string>();
         object changeNotifier;
         object currentTrade = null;
         public object tag = null;
-        object tradeEntity2 = null;
+        object tradeEntityValue = null;
         bool logisticsInfoEnabled = false;
         object regionBinding;
         ObservableCollection<ImageComboBoxItem> kdBillStatus = null;
@@ -59,11 +59,11 @@ namespace App.Orders
         bool orderDetailsEnabled;
         ObservableCollection<OrderInfo> orderList = null;
         Visibility reloadVisibility = Visibility.Hidden;
-        object loadState;
+        object precentValue;
         Visibility precentVisibilityValue = Visibility.Hidden;
-        bool isReloading = false;
-        bool isSaving = false;
-        Visibility okVisibility = Visibility.Hidden;
+        bool prevIsEnabled = false;
+        bool nextIsEnabled = false;
+        Visibility saveVisibility = Visibility.Hidden;
         /// <summary>
         /// Never returns null. On the first read, or after SetCurrentTrade(null), a new empty
         /// TradeInfo is created and stored, so later calls return that same instance.
@@ -94,9 +94,9 @@ namespace App.Orders
         public TradeFieldAccessors(TradeInfo trade)
         {
             SetCurrentTrade(trade);
-            PrevCommand = new DelegateCommand<Window>(RunSaveInBackground);
-            NextCommand = new DelegateCommand<Window>(RunRefreshInBackground);
-            OKCommand = new DelegateCommand<Window>(InitializeWindow);
+            PrevCommand = new DelegateCommand<Window>(PrevCommandExecute);
+            NextCommand = new DelegateCommand<Window>(NextCommandExecute);
+            OKCommand = new DelegateCommand<Window>(OKCommandExecute);
         }
 
         DelegateCommand<Window> prevCommand;
@@ -147,23 +147,23 @@ namespace App.Orders
         {
             get
             {
-                if (tradeEntity2 == null)
+                if (tradeEntityValue == null)
                 {
-                    this.tradeEntity2 = new TradeInfo();
+                    this.tradeEntityValue = new TradeInfo();
                 }
-                return (TradeInfo)tradeEntity2;
+                return (TradeInfo)tradeEntityValue;
             }
             set
             {
                 // Comparison is by reference. Assigning the same instance raises nothing, and
                 // edits made inside the trade never notify through this property.
-                bool eq =tradeEntity2 ==(object)(value);
+                bool eq =tradeEntityValue == value;
                 if (!eq)
                 {
                     // Setting null notifies once. The next read then creates an empty TradeInfo
                     // without a further notification.
-                    tradeEntity2 =value;
-                    NotifyPropertyChanged3(this, ToDisplayValue(282434));
+                    tradeEntityValue =value;
+                    RaisePropertyChangedByName(this, ToDisplayValue(282434));
                 }
             }
         }
@@ -180,7 +180,7 @@ namespace App.Orders
                 if (!eq)
                 {
                     logisticsInfoEnabled =value;
-                    NotifyPropertyChanged3(this, ToDisplayValue(282460));
+                    RaisePropertyChangedByName(this, ToDisplayValue(282460));
                 }
             }
         }
@@ -192,10 +192,10 @@ namespace App.Orders
             }
             set
             {
-                if (regionBinding != (object)value)
+                if (regionBinding != value)
                 {
                     regionBinding =value;
-                    NotifyPropertyChanged3(this, ToDisplayValue(228110));
+                    RaisePropertyChangedByName(this, ToDisplayValue(228110));
                 }
             }
         }
@@ -227,10 +227,10 @@ namespace App.Orders
             get { return (ImageComboBoxItem)kdBillStatusSelectedItem; }
             set
             {
-                if (kdBillStatusSelectedItem !=(object)(value))
+                if (kdBillStatusSelectedItem != value)
                 {
                     kdBillStatusSelectedItem =value;
-                    NotifyPropertyChanged3(this, ToDisplayValue(282508));
+                    RaisePropertyChangedByName(this, ToDisplayValue(282508));
                 }
             }
         }
@@ -254,11 +254,11 @@ namespace App.Orders
             get { return (ImageComboBoxItem)fhBillStatusSelectedItem; }
             set
             {
-                bool eq =fhBillStatusSelectedItem ==(object)(value);
+                bool eq =fhBillStatusSelectedItem == value;
                 if (!eq)
                 {
                     fhBillStatusSelectedItem =value;
-                    NotifyPropertyChanged3(this, ToDisplayValue(282560));
+                    RaisePropertyChangedByName(this, ToDisplayValue(282560));
                 }
             }
         }
@@ -282,10 +282,10 @@ namespace App.Orders
             get { return (CodeNameListItem)mdSelectedItem; }
             set
             {
-                if (mdSelectedItem !=(object)(value))
+                if (mdSelectedItem != value)
                 {
                     mdSelectedItem =value;
-                    NotifyPropertyChanged3(this, ToDisplayValue(229480));
+                    RaisePropertyChangedByName(this, ToDisplayValue(229480));
                 }
             }
         }
@@ -309,10 +309,10 @@ namespace App.Orders
             get { return (CodeNameListItem)dlyCompanySelectedItem; }
             set
             {
-                if (dlyCompanySelectedItem !=(object)(value))
+                if (dlyCompanySelectedItem != value)
                 {
                     dlyCompanySelectedItem =value;
-                    NotifyPropertyChanged3(this, ToDisplayValue(229512));
+                    RaisePropertyChangedByName(this, ToDisplayValue(229512));
                 }
             }
         }
@@ -351,10 +351,10 @@ namespace App.Orders
             get { return (ImageComboBoxItem)flagsSelectedItem; }
             set
             {
-                if (flagsSelectedItem !=(object)(value))
+                if (flagsSelectedItem != value)
                 {
                     flagsSelectedItem =value;
-                    NotifyPropertyChanged3(this, ToDisplayValue(282612));
+                    RaisePropertyChangedByName(this, ToDisplayValue(282612));
                 }
             }
         }
@@ -371,7 +371,7 @@ namespace App.Orders
                 if (!eq)
                 {
                     tradeDetailEnabled =value;
-                    NotifyPropertyChanged3(this, ToDisplayValue(282650));
+                    RaisePropertyChangedByName(this, ToDisplayValue(282650));
                 }
             }
         }
@@ -384,7 +384,7 @@ namespace App.Orders
                 if (!eq)
                 {
                     orderDetailsEnabled =value;
-                    NotifyPropertyChanged3(this, ToDisplayValue(282694));
+                    RaisePropertyChangedByName(this, ToDisplayValue(282694));
                 }
             }
         }
@@ -417,7 +417,7 @@ namespace App.Orders
                 if (reloadVisibility !=(value))
                 {
                     reloadVisibility =value;
-                    NotifyPropertyChanged3(this, ToDisplayValue(229346));
+                    RaisePropertyChangedByName(this, ToDisplayValue(229346));
                 }
             }
         }

@@ -18,8 +18,8 @@ namespace App.Trading
         private static readonly log4net.ILog logger;
         private static readonly Zenmetra.BLL.Trade tradeService;
         private static readonly object orderService;
-        private static readonly object StatusLockD;
-        private static readonly object refreshLock;
+        private static readonly object packageService;
+        private static readonly object opLogService;
 
         private List<AppConfigInfo> appConfigs;
         // The provinces of each region box (AreaType), matched by name against the province boxes.
@@ -39,43 +39,43 @@ namespace App.Trading
         private ButtonId selectedButton;
         private ObservableCollection<TradeInfo> tradeItems;
         private ObservableCollection<TradeInfo> noFilterTradeItems;
-        private object orderFilter;
+        private object selectedTradeValue;
         private ObservableCollection<OrderInfo> orderItems;
         private ObservableCollection<OpLogInfo> opLogItems;
         private object receiverAddress;
-        private object currentSearchValue;
+        private object deleteHighlightText;
         private object deleteCheckedText;
         private ObservableCollection<ValueTextItem> checkedFilterList;
         private List<object> selectedCheckedFilters;
         private ObservableCollection<CheckBoxData> areaInfo;
-        private bool isAddEnabled;
-        private bool isEditEnabled;
+        private bool areaFilterChecked;
+        private bool jiangZheHuChecked;
         private bool eastChinaChecked;
-        private bool isAllPaidChecked;
+        private bool northChinaChecked;
         private bool centralChinaChecked;
-        private bool isFilterChecked;
-        private bool isAreaFilterActive;
-        private bool isContactEnabled;
-        private bool isRefreshing;
+        private bool southChinaChecked;
+        private bool northeastChinaChecked;
+        private bool northwestChinaChecked;
+        private bool southwestChinaChecked;
         private bool hongKongMacauTaiwanChecked;
-        private bool isDeleteEnabled;
-        private bool isLookEnabled;
-        private bool isExportEnabled;
-        private bool isAllPaidOnly;
+        private bool countyChecked;
+        private bool townshipChecked;
+        private bool villageChecked;
+        private bool townChecked;
         private bool invertSelectionChecked;
-        private List<string> selectedSellers;
+        private List<string> selectedStateNameFilters;
         private List<string> sellers;
         private ObservableCollection<ImageComboBoxItem> colorInfo;
-        private ObservableCollection<ImageComboBoxItem> colorItems;
+        private ObservableCollection<ImageComboBoxItem> flagItems;
         private object selectedColor;
-        private object selectedColor2;
+        private object selectedSellerFlag;
         private List<ValueTextItem> issueStatusList;
         private int selectedIssueStatus;
-        private object pendingValue;
-        private bool isAreaExpanded;
-        private bool isStartFilter;
-        private Visibility areaVisibility;
-        private Visibility filterVisibility;
+        private object lastCellKey;
+        private bool popupIsOpen;
+        private bool syncDeliveryAddrIsEnabled;
+        private Visibility auditVisibility;
+        private Visibility unauditVisibility;
         private bool areaFilterIsOpen;
         private Visibility allPaidTradeVisibility;
         /// <summary>
@@ -87,10 +87,10 @@ namespace App.Trading
         /// Tri-state. IsDeletedFilterOn treats null as off.
         /// </summary>
         private bool? isDeletedChecked;
-        private Visibility allPaidVisibility;
+        private Visibility completelyRemoveVisibility;
         private Visibility createPackageVisibility;
-        private Visibility printVisibility;
-        private bool isTradeHighlighted;
+        private Visibility ignoreIssueVisibility;
+        private bool issueStatusVisible;
         private ListColumnsHelper tradeColumns;
         private ListColumnsHelper detailColumns;
 
