@@ -83,7 +83,7 @@ namespace BackupTemplates
                 {
                     // ErrMsg is passed into the message on both outcomes, so it holds the server's
                     // text for success as well as failure.
-                    var result = (ApiResult)ApiClient.CreateEmptyResult(dialog.FileName);
+                    var result = ApiClient.CreateEmptyResult(dialog.FileName);
                     if (!result.IsError)
                     {
                         LoadBackupTemplates();
@@ -158,7 +158,7 @@ namespace BackupTemplates
                 progress.Show();
                 // The progress window is closed before the result is checked, so it goes away on
                 // both success and failure.
-                var result = (ApiResult)ApiClient.FetchResult(template.GetFileSize(), template.GetId());
+                var result = ApiClient.FetchResult(template.GetFileSize(), template.GetId());
                 progress.CloseWin();
                 if (!result.IsError)
                 {
@@ -173,7 +173,7 @@ namespace BackupTemplates
                     {
                         // On success ErrMsg carries the path of the downloaded archive. The
                         // archive is deleted only after the unzip has succeeded.
-                        string downloadFile = (string)result.ErrMsg;
+                        string downloadFile = result.ErrMsg;
                         PrintTemplateArchive.PrintTemplateArchive.UnzipTemplates(downloadFile, tempDirectory);
                         if (File.Exists(downloadFile))
                         {
@@ -304,7 +304,7 @@ namespace BackupTemplates
                                         var corpNode = templateDocument.DocumentElement.Attributes.GetNamedItem(ResourceLookup.GetString2(42378));
                                         if (corpNode != null && !string.IsNullOrEmpty(corpNode.Value))
                                         {
-                                            corpNode.InnerText = ((DlyCorpInfo)saveDialog.ViewModel.DlyCorpBinding.DlyCorpSelectedItem).Name;
+                                            corpNode.InnerText = saveDialog.ViewModel.DlyCorpBinding.DlyCorpSelectedItem.Name;
                                             templateDocument.Save(templateFile);
                                         }
                                     }
@@ -425,7 +425,7 @@ namespace BackupTemplates
                     {
                         return;
                     }
-                    var result = (ApiResult)ApiClient.CreateEmptyResult(filePath);
+                    var result = ApiClient.CreateEmptyResult(filePath);
                     if (!result.IsError)
                     {
                         // Only the local record's time is set. It uses this machine's clock, not
@@ -457,7 +457,7 @@ namespace BackupTemplates
                     var progress = new ProgressWindow(ResourceLookup.GetString2(277472));
                     progress.Show();
                     // This takes the same size and id arguments as the download.
-                    var result = (ApiResult)ApiClient.QueryResult(template.GetFileSize(), template.GetId());
+                    var result = ApiClient.QueryResult(template.GetFileSize(), template.GetId());
                     progress.CloseWin();
                     if (!result.IsError)
                     {

@@ -65,12 +65,12 @@ namespace BillNoDelivery
                     List<Zenmetra.Models.DzmdDlyBillNoGuidInfo> cancelledList = new List<Zenmetra.Models.DzmdDlyBillNoGuidInfo>();
                     foreach (Zenmetra.Models.DzmdDlyBillNoGuidInfo billNo in Owner.DzmdDlyBillNoList)
                     {
-                        Zenmetra.ViewModels.LoginInfo loginInfo = (Zenmetra.ViewModels.LoginInfo)((Zenmetra.ViewModels.LoginInfoCollection)LoginSupport.ShopLoader.LoadShopCollection()).Get(billNo.ShopId);
+                        Zenmetra.ViewModels.LoginInfo loginInfo = LoginSupport.ShopLoader.LoadShopCollection().Get(billNo.ShopId);
                         if (null == loginInfo)
                         {
                             // When the shop id is not among the loaded logins, the user is asked
                             // to pick one.
-                            loginInfo = (Zenmetra.ViewModels.LoginInfo)ShopManagement.ShopDialogHelper.ResolveLoginInfo();
+                            loginInfo = ShopManagement.ShopDialogHelper.ResolveLoginInfo();
                         }
                         if (null == loginInfo)
                         {
@@ -83,12 +83,12 @@ namespace BillNoDelivery
                         if (!loginInfo.IsOnline)
                         {
                             waitWin.CloseWin();
-                            Dialogs.MessageBoxHelper.ShowMessage(Zenmetra.MainWindow.GetCurrentWindow(), string.Format(Resources2.ResourceLookup.GetString2(335974), ((Zenmetra.Models.ShopInfo)loginInfo).ShopName), Resources2.ResourceLookup.GetString2(732));
+                            Dialogs.MessageBoxHelper.ShowMessage(Zenmetra.MainWindow.GetCurrentWindow(), string.Format(Resources2.ResourceLookup.GetString2(335974), loginInfo.ShopName), Resources2.ResourceLookup.GetString2(732));
                             // One offline shop ends the whole run, so the deletion loop is never
                             // reached for waybills already cancelled in this pass.
                             return;
                         }
-                        string result = printer.CancelCainiaoWaybill((string)billNo.DlyBillNo, new List<string> { (string)billNo.DlyBillNoGuid }, (string)billNo.TBCode, loginInfo);
+                        string result = printer.CancelCainiaoWaybill(billNo.DlyBillNo, new List<string> { billNo.DlyBillNoGuid }, billNo.TBCode, loginInfo);
                         // Only an empty result counts as cancelled; any other text leaves the
                         // waybill listed and stored.
                         if (result.Length == 0)
@@ -103,7 +103,7 @@ namespace BillNoDelivery
                         // waybill is dropped from the view list, then from both stores.
                         Owner.DzmdDlyBillNoList.Remove(cancelled);
                         ((Zenmetra.BLL.DzmdDlyBillNoGuid)dlyBillNoGuidBll).Delete(cancelled.ID);
-                        ((Zenmetra.BLL.DzmdDlyBillNo)dlyBillNoBll).Delete((string)cancelled.TBCode, (string)cancelled.DlyBillNo);
+                        ((Zenmetra.BLL.DzmdDlyBillNo)dlyBillNoBll).Delete(cancelled.TBCode, cancelled.DlyBillNo);
                     }
                     waitWin.CloseWin();
                 }
@@ -115,7 +115,7 @@ namespace BillNoDelivery
         /// </summary>
         static DzmdDlyBillNoViewModel()
         {
-            log = log4net.LogManager.GetLogger(((System.Reflection.MemberInfo)System.Reflection.MethodBase.GetCurrentMethod()).DeclaringType);
+            log = log4net.LogManager.GetLogger(System.Reflection.MethodBase.GetCurrentMethod().DeclaringType);
             dlyBillNoGuidBll = new Zenmetra.BLL.DzmdDlyBillNoGuid();
             dlyBillNoBll = new Zenmetra.BLL.DzmdDlyBillNo();
             shopBll = new Zenmetra.BLL.Shop();

@@ -94,7 +94,7 @@ namespace CainiaoWaybillApi {
 				// The request parameters are turned into a query string, put into the resource
 				// format and then URL-encoded as UTF-8. This is the URL reported by
 				// PostPrintUseLog.
-				string encodeResult = String.Format(ResourceLookup.GetString2(216062), Top.Api.Util.WebUtils.BuildQuery(((BaseTopRequest<WlbWaybillIPrintResponse>)req).GetParameters()));
+				string encodeResult = String.Format(ResourceLookup.GetString2(216062), Top.Api.Util.WebUtils.BuildQuery(req.GetParameters()));
 				encodeResult = HttpUtility.UrlEncode(encodeResult, Encoding.UTF8);
 				// Usage is reported before the print-check call, so it is sent whether or not the
 				// call then succeeds.

@@ -211,10 +211,10 @@ namespace DealerOrderSync
 
                 tp = new TopUseLogParams();
                 tp.UserID = Login.SubTaobaoUserNick;
-                tp.UserIP = (string)SyncSession.FetchResponseBody();
+                tp.UserIP = SyncSession.FetchResponseBody();
                 tp.Ati = (string)TradeSyncService.GetSessionKey();
 
-                rsp = ((TopGatewayClient)ShopSyncService.SharedStore).ExecuteWithSession<Top.Api.Response.FenxiaoDealerRequisitionorderGetResponse>(req, Login.SessionKey, tp);
+                rsp = ShopSyncService.SharedStore.ExecuteWithSession<Top.Api.Response.FenxiaoDealerRequisitionorderGetResponse>(req, Login.SessionKey, tp);
                 if (rsp.IsError)
                 {
                     InvokeTradeListHandler(new ShopLoginEventArgs(Login, "同步代销订单错误：" + string.Concat(rsp.ErrCode, rsp.ErrMsg, GetResourceString(143360), rsp.SubErrCode, rsp.SubErrMsg)));
@@ -258,10 +258,10 @@ namespace DealerOrderSync
 
                     tp = new TopUseLogParams();
                     tp.UserID = Login.SubTaobaoUserNick;
-                    tp.UserIP = (string)SyncSession.FetchResponseBody();
+                    tp.UserIP = SyncSession.FetchResponseBody();
                     tp.Ati = (string)TradeSyncService.GetSessionKey();
 
-                    rsp = ((TopGatewayClient)ShopSyncService.SharedStore).ExecuteWithSession<Top.Api.Response.FenxiaoDealerRequisitionorderGetResponse>(req, Login.SessionKey, tp);
+                    rsp = ShopSyncService.SharedStore.ExecuteWithSession<Top.Api.Response.FenxiaoDealerRequisitionorderGetResponse>(req, Login.SessionKey, tp);
                     if (rsp.IsError)
                     {
                         Log.Warn(string.Concat("获取API返回有误[ErrorCode=", rsp.ErrCode, rsp.ErrMsg, rsp.SubErrCode, rsp.SubErrMsg));
@@ -279,7 +279,7 @@ namespace DealerOrderSync
                             Top.Api.Domain.DealerOrder trade = rsp.DealerOrders[i];
                             // Receiver fields are decrypted before queuing, so everything in
                             // _listDealerOrder already holds decrypted receiver data.
-                            trade = (Top.Api.Domain.DealerOrder)ReceiverDataDecryptor.DecryptDealerOrderReceiver(trade, Login.SessionKey);
+                            trade = ReceiverDataDecryptor.DecryptDealerOrderReceiver(trade, Login.SessionKey);
                             _listDealerOrder.Add(trade);
                         }
                     }
@@ -448,14 +448,14 @@ namespace DealerOrderSync
                 tradeInfo.State = dealerOrder.OrderStatus.ToString();
 
                 tradeInfo.StateDesc = GetStatusCode(dealerOrder.OrderStatus);
-                tradeInfo.BuyerRemark = ((string)TextHelpers.TruncateText(dealerOrder.RefuseReasonApplier ?? "", 255, true)).Replace(GetResourceString(60364), "").Replace(GetResourceString(60370), "");
+                tradeInfo.BuyerRemark = TextHelpers.TruncateText(dealerOrder.RefuseReasonApplier ?? "", 255, true).Replace(GetResourceString(60364), "").Replace(GetResourceString(60370), "");
                 tradeInfo.ReceiverName = dealerOrder.Receiver.Name;
                 tradeInfo.ReceiverPhone = dealerOrder.Receiver.Phone;
                 tradeInfo.ReceiverMobile = dealerOrder.Receiver.MobilePhone;
                 // A missing applied or modified time is stored as DateTime.MaxValue, not left
                 // unset.
                 tradeInfo.CreateTime = string.IsNullOrEmpty(dealerOrder.AppliedTime) ? DateTime.MaxValue : DateTime.Parse(dealerOrder.AppliedTime);
-                tradeInfo.SellerRemark = ((string)TextHelpers.TruncateText(dealerOrder.RefuseReasonSupplier ?? "", 255, true)).Replace(GetResourceString(60364), "").Replace(GetResourceString(60370), "");
+                tradeInfo.SellerRemark = TextHelpers.TruncateText(dealerOrder.RefuseReasonSupplier ?? "", 255, true).Replace(GetResourceString(60364), "").Replace(GetResourceString(60370), "");
                 tradeInfo.TransportType = dealerOrder.LogisticsType;
 
                 tradeInfo.InvoiceTitle = "";
@@ -528,13 +528,13 @@ namespace DealerOrderSync
 
                 tradeInfo.DiscountFee = sourcePrice - payPrice;
 
-                tradeInfo.GoodsTitle = (string)TextHelpers.TruncateText(tradeInfo.GoodsTitle, 255, true);
+                tradeInfo.GoodsTitle = TextHelpers.TruncateText(tradeInfo.GoodsTitle, 255, true);
                 int sellerFlag = 206;
                 tradeInfo.ComboInfo = "";
 
                 // The trade's receiver fields are decrypted before the transaction opens.
-                tradeInfo = (TradeInfo)ReceiverDataDecryptor.DecryptTradeInfoReceiver(tradeInfo, Login.SessionKey);
-                MySqlTransaction tran = (MySqlTransaction)DbAccess.GetDbTransaction();
+                tradeInfo = ReceiverDataDecryptor.DecryptTradeInfoReceiver(tradeInfo, Login.SessionKey);
+                MySqlTransaction tran = DbAccess.GetDbTransaction();
                 try
                 {
                     if (isNew)

@@ -66,10 +66,10 @@ namespace DeliveryBillExport
 
             // Both texts come from the shop's settings, and a built-in resource text is used when
             // a setting is missing or empty.
-            string billTitle = (string)ConfigAccess.AppConfigHelper.GetConfigValueForShop(GetResourceString(74322), shopInfo);
+            string billTitle = ConfigAccess.AppConfigHelper.GetConfigValueForShop(GetResourceString(74322), shopInfo);
             if (string.IsNullOrEmpty(billTitle))
                 billTitle = GetResourceString(74352);
-            string customText = (string)ConfigAccess.AppConfigHelper.GetConfigValueForShop(GetResourceString(74362), shopInfo);
+            string customText = ConfigAccess.AppConfigHelper.GetConfigValueForShop(GetResourceString(74362), shopInfo);
             if (string.IsNullOrEmpty(customText))
                 customText = GetResourceString(74390);
 

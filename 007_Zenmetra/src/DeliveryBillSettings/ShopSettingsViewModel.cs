@@ -116,9 +116,9 @@ namespace DeliveryBillSettings {
         void LoadShopSettings() {
             // The main window's selection is copied only when it is set; otherwise the binding
             // keeps its own item. ShoplistBinding must already be assigned here.
-            if (((MainWindowViewModel)MainWindow.GetMainViewModel()).ShopsBinding.ShoplistSelectedItem != null)
+            if (MainWindow.GetMainViewModel().ShopsBinding.ShoplistSelectedItem != null)
             {
-                ShoplistBinding.ShoplistSelectedItem = ((MainWindowViewModel)MainWindow.GetMainViewModel()).ShopsBinding.ShoplistSelectedItem;
+                ShoplistBinding.ShoplistSelectedItem = MainWindow.GetMainViewModel().ShopsBinding.ShoplistSelectedItem;
             }
             // An item that is not a LoginInfo gives null, and ApplyShopSettings then changes
             // nothing.
@@ -150,7 +150,7 @@ void ApplyShopSettings(ShopInfo c) {
             IsItemCode = AppConfigHelper.GetConfigValueForShop("IsGPItemCode", c) == "1";
             IsMemoPrintNo = AppConfigHelper.GetConfigValueForShop("IsMemoPrintNo", c) == "1";
             SelectedFlag = Conversions.ToInt32OrDefault(AppConfigHelper.GetConfigValueForShop("MemoUI", c), 900);
-            MemoFiltering = (string)AppConfigHelper.GetConfigValueForShop("MemoFiltering", c);
+            MemoFiltering = AppConfigHelper.GetConfigValueForShop("MemoFiltering", c);
         }
 
         void ToggleShopPopup() {

@@ -20,7 +20,7 @@ namespace DeliveryResults
                 // notice.
                 if ((this.resultList == value)) return;
                 this.resultList = value;
-                this.RaisePropertyChanged(((string)(Resources2.ResourceLookup.GetString2(235598))));
+                this.RaisePropertyChanged((Resources2.ResourceLookup.GetString2(235598)));
             }
         }
        

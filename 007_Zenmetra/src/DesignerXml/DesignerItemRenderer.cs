@@ -304,7 +304,7 @@ namespace DesignerXml
             }
             else
             {
-                data.InnerText = (string)captioned.GetCaption();
+                data.InnerText = captioned.GetCaption();
             }
             codeNode.AppendChild(data);
 
@@ -369,7 +369,7 @@ namespace DesignerXml
             }
             else
             {
-                data.InnerText = (string)captioned.GetCaption();
+                data.InnerText = captioned.GetCaption();
             }
             codeNode.AppendChild(data);
 
@@ -523,11 +523,11 @@ namespace DesignerXml
             XmlNode labelNode = xml.CreateElement(GetResourceString(25088));
 
             element = xml.CreateElement(GetResourceString(18146));
-            element.InnerText = (string)label.Content;
+            element.InnerText = label.Content;
             labelNode.AppendChild(element);
 
             element = xml.CreateElement(GetResourceString(25102));
-            element.InnerText = (string)textItem.FontFamily;
+            element.InnerText = textItem.FontFamily;
             labelNode.AppendChild(element);
 
             element = xml.CreateElement(GetResourceString(25114));
@@ -589,19 +589,19 @@ namespace DesignerXml
             XmlNode fieldNode = xml.CreateElement(GetResourceString(25278));
 
             element = xml.CreateElement(GetResourceString(25290));
-            element.InnerText = (string)field.Caption;
+            element.InnerText = field.Caption;
             fieldNode.AppendChild(element);
 
             element = xml.CreateElement(GetResourceString(25302));
-            element.InnerText = (string)field.Name;
+            element.InnerText = field.Name;
             fieldNode.AppendChild(element);
 
             element = xml.CreateElement(GetResourceString(25088));
-            element.InnerText = (string)field.Label;
+            element.InnerText = field.Label;
             fieldNode.AppendChild(element);
 
             element = xml.CreateElement(GetResourceString(25102));
-            element.InnerText = (string)textItem.FontFamily;
+            element.InnerText = textItem.FontFamily;
             fieldNode.AppendChild(element);
 
             element = xml.CreateElement(GetResourceString(25114));
@@ -660,7 +660,7 @@ namespace DesignerXml
             XmlNode codeNode = xml.CreateElement(nodeName);
 
             element = xml.CreateElement(GetResourceString(25316));
-            element.InnerText = (string)printItem.Title;
+            element.InnerText = printItem.Title;
             codeNode.AppendChild(element);
 
             element = xml.CreateElement(GetResourceString(25330));
@@ -670,7 +670,7 @@ namespace DesignerXml
             codeNode.AppendChild(element);
 
             element = xml.CreateElement(GetResourceString(25302));
-            string caption = (string)captioned.GetCaption();
+            string caption = captioned.GetCaption();
             // A null or empty caption is replaced by a fixed resource string, so this element is
             // never empty.
             if (string.IsNullOrEmpty(caption))
@@ -702,7 +702,7 @@ namespace DesignerXml
             XmlNode codeNode = xml.CreateElement(nodeName);
 
             element = xml.CreateElement(GetResourceString(25316));
-            element.InnerText = (string)printItem.Title;
+            element.InnerText = printItem.Title;
             codeNode.AppendChild(element);
 
             element = xml.CreateElement(GetResourceString(25330));
@@ -710,7 +710,7 @@ namespace DesignerXml
             codeNode.AppendChild(element);
 
             element = xml.CreateElement(GetResourceString(25302));
-            string caption = (string)captioned.GetCaption();
+            string caption = captioned.GetCaption();
             if (string.IsNullOrEmpty(caption))
             {
                 caption = GetResourceString(24372);
@@ -741,7 +741,7 @@ namespace DesignerXml
             imageNode.AppendChild(element);
 
             element = xml.CreateElement(GetResourceString(25412));
-            element.InnerText = (string)image.ImagePath;
+            element.InnerText = image.ImagePath;
             imageNode.AppendChild(element);
 
             element = xml.CreateElement(GetResourceString(25224));
@@ -836,7 +836,7 @@ namespace DesignerXml
         {
             // Properties are set before DrawBarCode so the drawing uses them. The font is not
             // disposed here, so it stays owned by the caller.
-            BarCode barCode = (BarCode)BarCode.GetBarCode(type);
+            BarCode barCode = BarCode.GetBarCode(type);
             barCode.ShowText = showText;
             barCode.Font = (System.Drawing.Font)font;
             barCode.Value = (string)value;
@@ -846,7 +846,7 @@ namespace DesignerXml
         public static void DrawBarCodeShowingText(this object graphics, object value, System.Drawing.Rectangle bounds, BarcodeLib.BarCodeType type)
         {
             // Text is always shown, and the type's default font is used.
-            BarCode barCode = (BarCode)BarCode.GetBarCode(type);
+            BarCode barCode = BarCode.GetBarCode(type);
             barCode.ShowText = true;
             barCode.Value = (string)value;
             barCode.DrawBarCode((Graphics)graphics, bounds);

@@ -36,7 +36,7 @@ namespace Dialogs
             } else {
                 // Invoke blocks until the box closes, so result is set before the return below.
                 Action showAction = () => result = ShowCaptionMessage(text, caption);
-                ((DispatcherObject)control).Dispatcher.Invoke((Delegate)showAction, new object[0]);
+                ((DispatcherObject)control).Dispatcher.Invoke(showAction, new object[0]);
             }
 
             return result;
@@ -53,7 +53,7 @@ namespace Dialogs
                 result = ShowMessage(text, caption, buttons, icon);
             } else {
                 Action showAction = () => result = ShowMessage(text, caption, buttons, icon);
-                ((DispatcherObject)control).Dispatcher.Invoke((Delegate)showAction, new object[0]);
+                ((DispatcherObject)control).Dispatcher.Invoke(showAction, new object[0]);
             }
 
             return result;

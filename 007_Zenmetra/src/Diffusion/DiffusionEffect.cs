@@ -67,14 +67,14 @@ namespace Diffusion
                 PixelHeightProperty = RegisterDependencyProperty(LookupString(29138), 
                                    ToType(typeof(float).TypeHandle), 
                                    ToType(typeof(DiffusionEffect).TypeHandle), 
-                                   new UIPropertyMetadata((object)0f, 
+                                   new UIPropertyMetadata(0f, 
                                        (PropertyChangedCallback)CreateConstantCallback(1)));
             }
             {
                 PixelWidthProperty = RegisterDependencyProperty(LookupString(29130), 
                                    ToType(typeof(float).TypeHandle), 
                                    ToType(typeof(DiffusionEffect).TypeHandle), 
-                                   new UIPropertyMetadata((object)0f, 
+                                   new UIPropertyMetadata(0f, 
                                        (PropertyChangedCallback)CreateConstantCallback(0)));
             }
             {
@@ -195,11 +195,11 @@ namespace Diffusion
                     // One cell step in texture coordinates. For example, Width 101 gives 0.01. A
                     // width of 1 would divide by zero and give infinity.
                     SetDependencyValue(this, PixelWidthProperty, 
-                        (object)(1f / (Width - 1f)));
+                        (1f / (Width - 1f)));
                 }
                 {
                     SetDependencyValue(this, PixelHeightProperty, 
-                        (object)(1f / (Height - 1f)));
+                        (1f / (Height - 1f)));
                 }
             }
             {

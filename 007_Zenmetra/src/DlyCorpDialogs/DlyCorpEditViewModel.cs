@@ -45,7 +45,7 @@ namespace DlyCorpDialogs
             {
                 // Compares references, so assigning an equal but distinct instance still raises
                 // the change.
-                if (_DlyCorpActivity == (object)value)
+                if (_DlyCorpActivity == value)
                     return;
                 _DlyCorpActivity = value;
                 RaisePropertyChanged(() => DlyCorpActivity);

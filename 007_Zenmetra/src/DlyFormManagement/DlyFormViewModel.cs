@@ -282,7 +282,7 @@ namespace DlyFormManagement
 
             // ShoplistSelectedItem is expected to hold a LoginInfo. A null selection means no shop
             // has been added yet.
-            LoginInfo shop = (LoginInfo)ShoplistBinding.ShoplistSelectedItem;
+            LoginInfo shop = ShoplistBinding.ShoplistSelectedItem;
             if (shop == null)
             {
                 MessageBoxHelper.ShowMessage("请先添加店铺", "系统提示", MessageBoxButton.OK, MessageBoxImage.Exclamation);
@@ -331,10 +331,10 @@ namespace DlyFormManagement
                                 continue;
                             }
 
-                            string tradeNo = (string)ExcelCellReader.GetCellText(row, 0);
+                            string tradeNo = ExcelCellReader.GetCellText(row, 0);
                             // The tracking number is not checked; an empty second cell is written
                             // as an empty tracking number.
-                            string dlyBillNo = (string)ExcelCellReader.GetCellText(row, 1);
+                            string dlyBillNo = ExcelCellReader.GetCellText(row, 1);
                             if (string.IsNullOrEmpty(tradeNo))
                             {
                                 rowCount = rowCount + 1;

@@ -291,7 +291,7 @@ namespace DocumentFormatting
                     {
                         f -= 6;
                     }
-                    d = (string)ConcatObjects(FormatWithWidth(e, GetLength(c) - 1), (object)f);
+                    d = (string)ConcatObjects(FormatWithWidth(e, GetLength(c) - 1), f);
                 }
                 catch
                 {
@@ -396,7 +396,7 @@ namespace DocumentFormatting
                 }
             }
             long p = d + 1L;
-            r = (string)ConcatObjects(PadLeftWith(TrimString(p.ToString()), 11, '0'), (object)n);
+            r = (string)ConcatObjects(PadLeftWith(TrimString(p.ToString()), 11, '0'), n);
             return r;
         }
         /// <summary>

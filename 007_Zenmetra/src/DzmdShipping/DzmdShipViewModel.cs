@@ -174,7 +174,7 @@ namespace DzmdShipping
                         // The shop is saved first, then pushed into the shared shop collection so
                         // other views see the new address without reloading.
                         _shop.Update(uLoginInfo);
-                        ((Zenmetra.ViewModels.LoginInfoCollection)ShopLoader.LoadShopCollection()).PushOne(uLoginInfo);
+                        ShopLoader.LoadShopCollection().PushOne(uLoginInfo);
                         ShowMessage(string.Format(GetResourceString(196342), uLoginInfo.ShopName));
                     }
                     else
@@ -191,7 +191,7 @@ namespace DzmdShipping
                         uLoginInfo.ShopDistrict = addressModel.District;
                         uLoginInfo.ShopAddress = addressModel.Detail;
                         _shop.Update(uLoginInfo);
-                        ((Zenmetra.ViewModels.LoginInfoCollection)ShopLoader.LoadShopCollection()).PushOne(uLoginInfo);
+                        ShopLoader.LoadShopCollection().PushOne(uLoginInfo);
                         ShowMessage(string.Format(GetResourceString(196342), uLoginInfo.ShopName));
                     }
                 }
@@ -247,9 +247,9 @@ namespace DzmdShipping
                         // JD expects the vendor code as a string, so the numeric seller id is
                         // converted.
                         newRequest.VendorCode = uLoginInfo.SellerId.ToString();
-                        newRequest.ProviderCode = (string)CarrierCache.LookupCarrierCode(da.TBCode);
+                        newRequest.ProviderCode = CarrierCache.LookupCarrierCode(da.TBCode);
                         LdopAlphaVendorStockQueryRequest request = newRequest;
-                        LdopAlphaVendorStockQueryResponse response = ((JdSdk.DefaultJdClient)AppConfigProvider.JdAuthHelper.GetJdClient()).Execute(request, uLoginInfo.SessionKey);
+                        LdopAlphaVendorStockQueryResponse response = AppConfigProvider.JdAuthHelper.GetJdClient().Execute(request, uLoginInfo.SessionKey);
                         // The list is cleared only after this check, so an error response leaves
                         // the previous rows on screen.
                         if (response.IsError)

@@ -227,7 +227,7 @@ namespace ECShopTradeSync
         {
             // The payload is decoded before parsing. NullValueHandling.Ignore leaves default
             // values for JSON nulls.
-            string json = (string)PayloadDecoder.Decode(data);
+            string json = PayloadDecoder.Decode(data);
             var settings = new JsonSerializerSettings();
             settings.NullValueHandling = NullValueHandling.Ignore;
             return JsonConvert.DeserializeObject<MatrixTradeListResponse>(json, settings);
@@ -360,7 +360,7 @@ namespace ECShopTradeSync
                 trade.BuyerName = item.buyer_uname ?? "";
                 trade.BuyerEmail = item.buyer_email ?? "";
                 trade.Type = item.trade_type ?? GetText(82338);
-                trade.TypeDesc = (string)TradeStatusFormatter.FormatMatrixV2Label(trade.Type);
+                trade.TypeDesc = TradeStatusFormatter.FormatMatrixV2Label(trade.Type);
                 trade.PostFee = 0d;
                 trade.PayFeePoint = 0d;
                 trade.TotalCash = string.IsNullOrEmpty(item.total_trade_fee) ? 0d : Convert.ToDouble(item.total_trade_fee);
@@ -382,8 +382,8 @@ namespace ECShopTradeSync
                 }
                 trade.State = item.status;
                 trade.StateInt = (int)TradeStatusFormatter.ResolveEcshopTradeStatus(item);
-                trade.StateDesc = (string)TradeStatusFormatter.FormatEcshopTradeLabel(item);
-                trade.BuyerRemark = ((string)TextHelpers.TruncateText(item.buyer_memo ?? "", 255, true)).Replace(GetText(60364), "").Replace(GetText(60370), "");
+                trade.StateDesc = TradeStatusFormatter.FormatEcshopTradeLabel(item);
+                trade.BuyerRemark = TextHelpers.TruncateText(item.buyer_memo ?? "", 255, true).Replace(GetText(60364), "").Replace(GetText(60370), "");
                 trade.ReceiverName = item.receiver_name;
                 // PostFee is set to 0 above and then replaced here. A shipping fee that is not a
                 // number throws, and the trade goes through the retry path.
@@ -394,12 +394,12 @@ namespace ECShopTradeSync
                 trade.PayTime = string.IsNullOrEmpty(item.pay_time) ? ConstInfo.MySqlMaxDate : DateTime.Parse(item.pay_time);
                 trade.EndTime = string.IsNullOrEmpty(item.end_time) ? ConstInfo.MySqlMaxDate : DateTime.Parse(item.end_time);
                 trade.ConsignTime = string.IsNullOrEmpty(item.consign_time) ? ConstInfo.MySqlMaxDate : DateTime.Parse(item.consign_time);
-                trade.SellerRemark = ((string)TextHelpers.TruncateText(item.trade_memo, 255, true)).Replace(GetText(60364), "").Replace(GetText(60370), "");
+                trade.SellerRemark = TextHelpers.TruncateText(item.trade_memo, 255, true).Replace(GetText(60364), "").Replace(GetText(60370), "");
                 trade.TransportType = item.shipping_type ?? "";
                 trade.InvoiceTitle = item.invoice_title ?? "";
                 trade.InvoiceContent = item.invoice_desc ?? "";
                 trade.ReceiverZip = item.receiver_zip ?? "";
-                trade.ReceiverState = (string)RegionResolver.NormalizeRegionCode(item.receiver_state ?? "");
+                trade.ReceiverState = RegionResolver.NormalizeRegionCode(item.receiver_state ?? "");
                 trade.ReceiverCity = item.receiver_city ?? "";
                 trade.ReceiverDistrict = item.receiver_district ?? "";
                 trade.ReceiverAddress = item.receiver_address ?? "";
@@ -438,7 +438,7 @@ namespace ECShopTradeSync
                 }
                 trade.GoodsAmount = goodsAmount;
                 trade.DiscountFee = discountFee;
-                trade.GoodsTitle = (string)TextHelpers.TruncateText(titles, 255, true);
+                trade.GoodsTitle = TextHelpers.TruncateText(titles, 255, true);
 
                 // Worked example: remark "ab[Tom]x" with prefix "[" and suffix "]" gives start 3
                 // and end 6, so OrderTaker is "Tom". A missing prefix makes start -1, which leaves
@@ -466,7 +466,7 @@ namespace ECShopTradeSync
                         trade.OrderTaker = trade.SellerRemark.Substring(start, end - start);
                         if (!string.IsNullOrEmpty(trade.OrderTaker))
                         {
-                            trade.OrderTaker = (string)TextHelpers.TruncateText(trade.OrderTaker, 50, true);
+                            trade.OrderTaker = TextHelpers.TruncateText(trade.OrderTaker, 50, true);
                         }
                     }
                     else
@@ -483,7 +483,7 @@ namespace ECShopTradeSync
                 // The trade row and all of its order lines go through one transaction. Commit is
                 // reached only after every line is written, and an exception skips it. The
                 // connection is closed either way.
-                using (MySqlTransaction transaction = (MySqlTransaction)Zenmetra.BLL.DbAccess.GetDbTransaction())
+                using (MySqlTransaction transaction = Zenmetra.BLL.DbAccess.GetDbTransaction())
                 {
                     try
                     {

@@ -52,7 +52,7 @@ namespace FenXiaoWangTradeSync
             {
                 InvokeLoginCallback(new ShopSessions.ShopLoginEventArgs(Login, GetResourceString(88764)));
                 //获取订单列表
-                result = ApiGateway.ApiRequests2.SendTimeRangeRequest(((Zenmetra.Models.ShopInfo)Login).ShopUrl, ((Zenmetra.Models.ShopInfo)Login).SessionId, FromDate, ToDate, 1);
+                result = ApiGateway.ApiRequests2.SendTimeRangeRequest(Login.ShopUrl, Login.SessionId, FromDate, ToDate, 1);
                 if (!result.result)
                 {
                     log.ErrorFormat(GetResourceString(88790), result.msg);
@@ -168,7 +168,7 @@ namespace FenXiaoWangTradeSync
                     log.Error(string.Format(GetResourceString(88972), trade.status));
                     return;
                 }
-                Zenmetra.Models.TradeInfo info = tradeBll.GetByTradeNo(((Zenmetra.Models.ShopInfo)Login).ShopId, tradeNo);
+                Zenmetra.Models.TradeInfo info = tradeBll.GetByTradeNo(Login.ShopId, tradeNo);
                 // Trades in these states are counted as skipped. Any stored copy is deleted and
                 // nothing is saved.
                 if (trade.status == GetResourceString(82842) || trade.pay_status == GetResourceString(83064))
@@ -185,9 +185,9 @@ namespace FenXiaoWangTradeSync
                     isNew = true;
                     Zenmetra.Models.TradeInfo newInfo = new Zenmetra.Models.TradeInfo();
                     //店铺信息
-                    newInfo.ShopType = ((Zenmetra.Models.ShopInfo)Login).ShopType;
-                    newInfo.ShopIdent = ((Zenmetra.Models.ShopInfo)Login).ShopIdent;
-                    newInfo.ShopId = ((Zenmetra.Models.ShopInfo)Login).ShopId;
+                    newInfo.ShopType = Login.ShopType;
+                    newInfo.ShopIdent = Login.ShopIdent;
+                    newInfo.ShopId = Login.ShopId;
                     info = newInfo;
                 }
                 else
@@ -223,7 +223,7 @@ namespace FenXiaoWangTradeSync
                 info.BuyerEmail = trade.buyer_email ?? "";
                 //交易基本信息
                 info.Type = GetResourceString(82338);
-                info.TypeDesc = (string)MatrixTradeStatusMapping.TradeStatusFormatter.FormatMatrixV2Label(info.Type);
+                info.TypeDesc = MatrixTradeStatusMapping.TradeStatusFormatter.FormatMatrixV2Label(info.Type);
                 info.PostFee = 0;
                 info.PayFeePoint = 0;
                 info.TotalCash = System.Convert.ToDouble(trade.total_trade_fee);
@@ -231,10 +231,10 @@ namespace FenXiaoWangTradeSync
                 info.SellerRecvRefund = System.Convert.ToDouble(trade.payed_fee);
                 info.State = trade.status;
                 info.StateInt = (int)MatrixTradeStatusMapping.TradeStatusFormatter.ResolveFxwTradeStatus(trade.status);
-                info.StateDesc = (string)MatrixTradeStatusMapping.TradeStatusFormatter.FormatFxwTradeLabel(trade.status);
+                info.StateDesc = MatrixTradeStatusMapping.TradeStatusFormatter.FormatFxwTradeLabel(trade.status);
                 // The two strings are removed after truncating to 255, so the result can be
                 // shorter than 255.
-                info.BuyerRemark = ((string)StringOperations.TextHelpers.TruncateText(trade.buyer_memo ?? "", 255, true)).Replace(GetResourceString(60364), "").Replace(GetResourceString(60370), "");
+                info.BuyerRemark = StringOperations.TextHelpers.TruncateText(trade.buyer_memo ?? "", 255, true).Replace(GetResourceString(60364), "").Replace(GetResourceString(60370), "");
                 //物流信息
                 info.ReceiverName = trade.receiver_name;
                 // Replaces the 0 set above with the trade's shipping fee.
@@ -247,14 +247,14 @@ namespace FenXiaoWangTradeSync
                 info.EndTime = Zenmetra.Models.ConstInfo.MySqlMaxDate;
                 info.ConsignTime = Zenmetra.Models.ConstInfo.MySqlMaxDate;
                 //备注
-                info.SellerRemark = ((string)StringOperations.TextHelpers.TruncateText(trade.trade_memo, 255, true)).Replace(GetResourceString(60364), "").Replace(GetResourceString(60370), "");
+                info.SellerRemark = StringOperations.TextHelpers.TruncateText(trade.trade_memo, 255, true).Replace(GetResourceString(60364), "").Replace(GetResourceString(60370), "");
                 info.TransportType = trade.shipping_type ?? "";
                 //发票抬头
                 info.InvoiceTitle = trade.invoice_title ?? "";
                 info.InvoiceContent = "";
                 //收货人信息
                 info.ReceiverZip = trade.receiver_zip ?? "";
-                info.ReceiverState = (string)RegionLookup.RegionResolver.NormalizeRegionCode(trade.receiver_state ?? "");
+                info.ReceiverState = RegionLookup.RegionResolver.NormalizeRegionCode(trade.receiver_state ?? "");
                 info.ReceiverCity = trade.receiver_city ?? "";
                 info.ReceiverDistrict = trade.receiver_district ?? "";
                 info.ReceiverAddress = trade.receiver_address ?? "";
@@ -289,7 +289,7 @@ namespace FenXiaoWangTradeSync
 
                 info.DiscountFee = DiscountFee;
 
-                info.GoodsTitle = (string)StringOperations.TextHelpers.TruncateText(goodsTitle, 255, true);
+                info.GoodsTitle = StringOperations.TextHelpers.TruncateText(goodsTitle, 255, true);
 
                 // OrderTaker is the text between the first prefix and the last suffix in the
                 // seller remark. For example, with remark "note#Li$end", prefix "#" and suffix
@@ -318,7 +318,7 @@ namespace FenXiaoWangTradeSync
                         info.OrderTaker = info.SellerRemark.Substring(iIndex, iLength - iIndex);
                         if (!string.IsNullOrEmpty(info.OrderTaker))
                         {
-                            info.OrderTaker = (string)StringOperations.TextHelpers.TruncateText(info.OrderTaker, 50, true);
+                            info.OrderTaker = StringOperations.TextHelpers.TruncateText(info.OrderTaker, 50, true);
                         }
                     }
                     else
@@ -337,10 +337,10 @@ namespace FenXiaoWangTradeSync
                 MySql.Data.MySqlClient.MySqlConnection connection = null;
                 // The trade row and all its line items go through this one transaction. An
                 // exception before Commit skips it, so neither is committed.
-                MySql.Data.MySqlClient.MySqlTransaction trans = (MySql.Data.MySqlClient.MySqlTransaction)Zenmetra.BLL.DbAccess.GetDbTransaction();
+                MySql.Data.MySqlClient.MySqlTransaction trans = Zenmetra.BLL.DbAccess.GetDbTransaction();
                 try
                 {
-                    connection = (MySql.Data.MySqlClient.MySqlConnection)trans.Connection;
+                    connection = trans.Connection;
                     try
                     {
                         if (isNew)
@@ -432,7 +432,7 @@ namespace FenXiaoWangTradeSync
         private void SaveOrder(Zenmetra.ViewModels.Models.FXWOrder item, int tradeId, MySql.Data.MySqlClient.MySqlTransaction trans)
         {
             // Orders with no line items write nothing.
-            List<Zenmetra.ViewModels.Models.FXWOrderItem> orderItems = ((Zenmetra.ViewModels.Models.FXWOrderItems)item.order_items).Items;
+            List<Zenmetra.ViewModels.Models.FXWOrderItem> orderItems = item.order_items.Items;
             if (orderItems == null || orderItems.Count <= 0)
                 return;
             foreach (Zenmetra.ViewModels.Models.FXWOrderItem orderItem in orderItems)
@@ -445,7 +445,7 @@ namespace FenXiaoWangTradeSync
                 // Unit price is the line total divided by items_num; for example, 30 over 3 gives
                 // 10. An items_num of 0 makes the decimal division throw, which rolls back the
                 // whole trade.
-                order.DealPrice = System.Convert.ToDouble(orderItem.total_item_fee / (decimal)item.items_num);
+                order.DealPrice = System.Convert.ToDouble(orderItem.total_item_fee / item.items_num);
                 order.DealCount = orderItem.Quantity;
                 order.StockCode = "";
                 order.SellCode = orderItem.BatchNo;
@@ -485,7 +485,7 @@ namespace FenXiaoWangTradeSync
             try
             {
                 InvokeLoginCallback(new ShopSessions.ShopLoginEventArgs(Login, string.Format(GetResourceString(89138), pageNo)));
-                Zenmetra.Common.Models.ApiResult<string> result = ApiGateway.ApiRequests2.SendTimeRangeRequest(((Zenmetra.Models.ShopInfo)Login).ShopUrl, ((Zenmetra.Models.ShopInfo)Login).SessionId, modifiedBegin, modifiedEnd, pageNo);
+                Zenmetra.Common.Models.ApiResult<string> result = ApiGateway.ApiRequests2.SendTimeRangeRequest(Login.ShopUrl, Login.SessionId, modifiedBegin, modifiedEnd, pageNo);
                 if (!result.result)
                 {
                     log.ErrorFormat(GetResourceString(89172), pageNo, result.msg);
@@ -522,7 +522,7 @@ namespace FenXiaoWangTradeSync
 
                     // A failed batch request abandons the rest of this page, so later batches on
                     // it are not fetched.
-                    Zenmetra.Common.Models.ApiResult<string> detail = ApiGateway.ApiRequests2.SendKeyedRequest(((Zenmetra.Models.ShopInfo)Login).ShopUrl, ((Zenmetra.Models.ShopInfo)Login).SessionId, builder.ToString());
+                    Zenmetra.Common.Models.ApiResult<string> detail = ApiGateway.ApiRequests2.SendKeyedRequest(Login.ShopUrl, Login.SessionId, builder.ToString());
                     if (!detail.result)
                     {
                         log.ErrorFormat(GetResourceString(89338), pageNo, detail.msg);

@@ -63,7 +63,7 @@ namespace GridDemo {
         static object ShowSaveFileDialog(object options, object defaultFileName) {
             ExportOptionsControllerBase controller = ExportOptionsControllerBase.GetControllerByOptions((ExportOptionsBase) options);
             SaveFileDialog dlg = new SaveFileDialog();
-            dlg.Filter = ((ExportOptionsControllerBase) controller).Filter;
+            dlg.Filter = controller.Filter;
             dlg.Title = PreviewLocalizer.GetString(PreviewStringId.SaveDlg_Title);
             dlg.ValidateNames = true;
             // The suggested name is the given name plus "-(yyyy-MM-dd)" for today, so "Orders" is
@@ -74,8 +74,8 @@ namespace GridDemo {
             // "do nothing". Otherwise the first extension of the format is applied unless the name
             // already has one of them.
             string fileName = result.HasValue && result.Value && !string.IsNullOrEmpty(dlg.FileName)
-                ? FileHelper.SetValidExtension(dlg.FileName, ((ExportOptionsControllerBase) controller).FileExtensions[0],
-                    ((ExportOptionsControllerBase) controller).FileExtensions)
+                ? FileHelper.SetValidExtension(dlg.FileName, controller.FileExtensions[0],
+                    controller.FileExtensions)
                 : string.Empty;
             return fileName;
         }

@@ -168,7 +168,7 @@ namespace GridExport
                         new GridDemo.DemoModuleExportControl(GetGridView(), defaultExport, true, true).ExportCommand.Execute((ExportFormat)3);
                         break;
                     case "Text":
-                        new GridDemo.DemoModuleExportControl(GetGridView(), defaultExport, true, true).ExportCommand.Execute((ExportFormat)0);
+                        new GridDemo.DemoModuleExportControl(GetGridView(), defaultExport, true, true).ExportCommand.Execute(0);
                         break;
                     case "XLS":
                         new GridDemo.DemoModuleExportControl(GetGridView(), defaultExport, true, true).ExportCommand.Execute((ExportFormat)7);

@@ -272,7 +272,7 @@ namespace JdOrderSync
                 request.OrderState = orderStates;
                 request.DateType = GetResourceString(20740);
 
-                response = ((DefaultJdClient)JdAuthHelper.GetJdClient()).Execute(request, this.Login.SessionKey);
+                response = JdAuthHelper.GetJdClient().Execute(request, this.Login.SessionKey);
 
                 if (response.IsError)
                 {
@@ -319,7 +319,7 @@ namespace JdOrderSync
                     request.OrderState = orderStates;
                     request.DateType = GetResourceString(20740);
 
-                    response = ((DefaultJdClient)JdAuthHelper.GetJdClient()).Execute(request, this.Login.SessionKey);
+                    response = JdAuthHelper.GetJdClient().Execute(request, this.Login.SessionKey);
 
                     if (response.IsError)
                     {
@@ -538,7 +538,7 @@ namespace JdOrderSync
                     {
                         trade.State = info.OrderState;
                         trade.StateInt = (int)TradeStatusResolver.GetPopOrderTradeStatus(info);
-                        trade.StateDesc = (string)TradeStatusResolver.LookupStatusName(info.OrderState);
+                        trade.StateDesc = TradeStatusResolver.LookupStatusName(info.OrderState);
                         // A missing or placeholder Modified value maps to MySqlMaxDate rather than
                         // being parsed.
                         trade.LastUpdateTime = string.IsNullOrEmpty(info.Modified) || GetResourceString(158332).Equals(info.Modified) ? Zenmetra.Models.ConstInfo.MySqlMaxDate : DateTime.Parse(info.Modified);
@@ -569,7 +569,7 @@ namespace JdOrderSync
                 }
 
                 //通过订单编号获取订单信息
-                JdSdk.Domain.Order.OrderPrintData orderPrintData = (JdSdk.Domain.Order.OrderPrintData)JdApiGateway.GetOrderPrintData(info.OrderId, this.Login.SessionKey);
+                JdSdk.Domain.Order.OrderPrintData orderPrintData = JdApiGateway.GetOrderPrintData(info.OrderId, this.Login.SessionKey);
 
                 // Throwing here sends the order into the retry path of the outer catch.
                 if (orderPrintData == null)
@@ -588,10 +588,10 @@ namespace JdOrderSync
                 trade.PayFeeTotal = string.IsNullOrEmpty(info.OrderPayment) ? 0 : Convert.ToDouble(info.OrderPayment);
                 trade.State = info.OrderState == GetResourceString(174362) ? GetResourceString(82882) : info.OrderState;
                 trade.StateInt = (int)TradeStatusResolver.GetPopOrderTradeStatus(info);
-                trade.StateDesc = (string)TradeStatusResolver.LookupStatusName(info.OrderState);
+                trade.StateDesc = TradeStatusResolver.LookupStatusName(info.OrderState);
                 // Truncation to 255 happens before the removals, so the stored remark is at most
                 // 255 characters.
-                trade.BuyerRemark = ((string)TextHelpers.TruncateText(info.OrderRemark ?? "", 255, true)).Replace(GetResourceString(60364), "").Replace(GetResourceString(60370), "");
+                trade.BuyerRemark = TextHelpers.TruncateText(info.OrderRemark ?? "", 255, true).Replace(GetResourceString(60364), "").Replace(GetResourceString(60370), "");
 
                 // Expand info is written outside the trade transaction. A failure here is only
                 // logged and does not stop the order.
@@ -629,14 +629,14 @@ namespace JdOrderSync
                 trade.EndTime = string.IsNullOrEmpty(info.OrderEndTime) || GetResourceString(158332).Equals(info.Modified) ? Zenmetra.Models.ConstInfo.MySqlMaxDate : DateTime.Parse(info.OrderEndTime);
                 trade.ConsignTime = string.IsNullOrEmpty(orderPrintData.OutBoundDate) || GetResourceString(158332).Equals(info.Modified) ? Zenmetra.Models.ConstInfo.MySqlMaxDate : DateTime.Parse(orderPrintData.OutBoundDate);
 
-                trade.SellerRemark = ((string)TextHelpers.TruncateText(info.VenderRemark ?? "", 255, true)).Replace(GetResourceString(60364), "").Replace(GetResourceString(60370), "");
+                trade.SellerRemark = TextHelpers.TruncateText(info.VenderRemark ?? "", 255, true).Replace(GetResourceString(60364), "").Replace(GetResourceString(60370), "");
 
                 //订单扩展信息
                 trade.TransportType = orderPrintData.CodTimeName;
                 trade.InvoiceTitle = orderPrintData.InvoiceTitle;
                 trade.InvoiceContent = orderPrintData.InvoiceContent;
                 trade.BuyerTaxNo = info.InvoiceCode ?? "";
-                trade.ReceiverState = (string)RegionResolver.NormalizeName(info.ConsigneeInfo.Province);
+                trade.ReceiverState = RegionResolver.NormalizeName(info.ConsigneeInfo.Province);
                 trade.ReceiverCity = info.ConsigneeInfo.City;
                 trade.ReceiverDistrict = info.ConsigneeInfo.County;
 
@@ -690,12 +690,12 @@ namespace JdOrderSync
 
                 trade.DiscountFee = string.IsNullOrEmpty(info.SellerDiscount) ? 0 : Convert.ToDouble(info.SellerDiscount);
 
-                trade.GoodsTitle = (string)TextHelpers.TruncateText(trade.GoodsTitle, 255, true);
+                trade.GoodsTitle = TextHelpers.TruncateText(trade.GoodsTitle, 255, true);
 
                 // The seller flag defaults to 206. A remark flag n above zero maps to 200 + n, so
                 // flag 3 becomes 203, and a null or non-positive flag stays at 206.
                 int sellerFlag = 206;
-                JdSdk.Response.Sku.VenderRemark venderRemark = (JdSdk.Response.Sku.VenderRemark)JdApiGateway.GetOrderVenderRemark(long.Parse(info.OrderId), this.Login.SessionKey);
+                JdSdk.Response.Sku.VenderRemark venderRemark = JdApiGateway.GetOrderVenderRemark(long.Parse(info.OrderId), this.Login.SessionKey);
                 if (venderRemark != null)
                 {
                     sellerFlag = venderRemark.Flag ?? 0;
@@ -706,7 +706,7 @@ namespace JdOrderSync
 
                 // The trade row and its detail rows share this transaction. Deletions, status-only
                 // updates and expand info do not.
-                MySqlTransaction transaction = (MySqlTransaction)Zenmetra.BLL.DbAccess.GetDbTransaction();
+                MySqlTransaction transaction = Zenmetra.BLL.DbAccess.GetDbTransaction();
 
                 try
                 {

@@ -95,16 +95,16 @@ namespace JdTemplatePrinting
             pageSettings.Landscape = false;
 
             #region 取模板信息
-            UserDlyFormsInfo userDlyFormsInfo = (UserDlyFormsInfo)userDlyForms.GetUserKDFormInfo((string)c.TemplateName);
+            UserDlyFormsInfo userDlyFormsInfo = userDlyForms.GetUserKDFormInfo(c.TemplateName);
             if (userDlyFormsInfo != null)
             {
-                printerName = (string)userDlyFormsInfo.PrinterName;
+                printerName = userDlyFormsInfo.PrinterName;
             }
             // An empty per-template printer falls back to the stored default printer.
             if (string.IsNullOrEmpty(printerName))
             {
-                userDlyFormsInfo = (UserDlyFormsInfo)userDlyForms.GetDefaultPrinter();
-                printerName = (string)userDlyFormsInfo.PrinterName;
+                userDlyFormsInfo = userDlyForms.GetDefaultPrinter();
+                printerName = userDlyFormsInfo.PrinterName;
             }
             #endregion
 
@@ -228,7 +228,7 @@ namespace JdTemplatePrinting
                 {
                     // This changes the shared static format used for every watermark.
                     watermarkFormat.Alignment = StringAlignment.Near;
-                    graphics.DrawString((string)Persistence.StartupHelper.WatermarkText, watermarkFont,
+                    graphics.DrawString(Persistence.StartupHelper.WatermarkText, watermarkFont,
                         Brushes.DimGray, new PointF(xOffset + 13f, yOffset + 5f), watermarkFormat);
                 }
 
@@ -236,7 +236,7 @@ namespace JdTemplatePrinting
                 {
                     Font myFont = FieldMyFont(p2, false);
                     RectangleF rect = ToScaledRect(p2.position);
-                    string text = (string)p2.Text;
+                    string text = p2.Text;
                     if (string.IsNullOrEmpty(text))
                     {
                         continue;
@@ -438,7 +438,7 @@ namespace JdTemplatePrinting
         private StringFormat myStringFormat(FieldLabelBase c)
         {
             StringFormat stringFormat = new StringFormat();
-            string a = ((string)c.align).ToLower();
+            string a = c.align.ToLower();
             // Alignment is matched case-insensitively. An unmatched value leaves StringFormat's
             // default, Near.
             if (a == GetResourceText(17208))
@@ -731,7 +731,7 @@ namespace JdTemplatePrinting
                 fontSize = c.fontsize > 0 ? c.fontsize : defaultFontSize;
             }
             // Size is in points whatever the page unit of the graphics is.
-            return new Font(FontType, (float)fontSize, fontStyle, GraphicsUnit.Point);
+            return new Font(FontType, fontSize, fontStyle, GraphicsUnit.Point);
         }
 
         public void PrintTrade(TradeInfo tradeInfo)

@@ -186,7 +186,7 @@ namespace JxTradeSync
                     return;
                 }
 
-                TradeInfo info = (TradeInfo)tradeBll.GetByTradeNo(Login.ShopId, tidstr);
+                TradeInfo info = tradeBll.GetByTradeNo(Login.ShopId, tidstr);
                 // Trades with this status or pay status are removed locally instead of stored.
                 // This is the only place createTradeCnt grows, so the final summary counts these
                 // removals.
@@ -231,7 +231,7 @@ namespace JxTradeSync
                 info.BuyerName = (trade.buyer_uname == null ? "" : trade.buyer_uname);
                 info.BuyerEmail = (trade.buyer_email == null ? "" : trade.buyer_email);
                 info.Type = (trade.trade_type == null ? LookupMessage(82338) : trade.trade_type);
-                info.TypeDesc = (string)TradeStatusFormatter.FormatMatrixV2Label(info.Type);
+                info.TypeDesc = TradeStatusFormatter.FormatMatrixV2Label(info.Type);
                 info.PostFee = 0;
                 info.PayFeePoint = 0;
                 info.TotalCash = Convert.ToDouble(trade.total_trade_fee);
@@ -250,10 +250,10 @@ namespace JxTradeSync
                 }
                 info.State = trade.status;
                 info.StateInt = (int)TradeStatusFormatter.ResolveFyTradeStatus(trade);
-                info.StateDesc = (string)TradeStatusFormatter.FormatFyTradeLabel(trade);
+                info.StateDesc = TradeStatusFormatter.FormatFyTradeLabel(trade);
                 // Truncation runs before the two removals, so the stored remark stays within 255
                 // characters.
-                info.BuyerRemark = ((string)TextHelpers.TruncateText(trade.buyer_memo ?? "", 255, true)).Replace(LookupMessage(60364), "").Replace(LookupMessage(60370), "");
+                info.BuyerRemark = TextHelpers.TruncateText(trade.buyer_memo ?? "", 255, true).Replace(LookupMessage(60364), "").Replace(LookupMessage(60370), "");
                 info.ReceiverName = trade.receiver_name;
                 info.PostFee = Convert.ToDouble(trade.shipping_fee);
                 info.ReceiverPhone = trade.receiver_phone;
@@ -264,12 +264,12 @@ namespace JxTradeSync
                 info.PayTime = string.IsNullOrEmpty(trade.pay_time) ? ConstInfo.MySqlMaxDate : DateTime.Parse(trade.pay_time);
                 info.EndTime = string.IsNullOrEmpty(trade.end_time) ? ConstInfo.MySqlMaxDate : DateTime.Parse(trade.end_time);
                 info.ConsignTime = string.IsNullOrEmpty(trade.consign_time) ? ConstInfo.MySqlMaxDate : DateTime.Parse(trade.consign_time);
-                info.SellerRemark = ((string)TextHelpers.TruncateText(trade.trade_memo, 255, true)).Replace(LookupMessage(60364), "").Replace(LookupMessage(60370), "");
+                info.SellerRemark = TextHelpers.TruncateText(trade.trade_memo, 255, true).Replace(LookupMessage(60364), "").Replace(LookupMessage(60370), "");
                 info.TransportType = trade.shipping_type == null ? "" : trade.shipping_type;
                 info.InvoiceTitle = trade.invoice_title == null ? "" : trade.invoice_title;
                 info.InvoiceContent = "";
                 info.ReceiverZip = trade.receiver_zip == null ? "" : trade.receiver_zip;
-                info.ReceiverState = (string)RegionResolver.NormalizeRegionCode(trade.receiver_state ?? "");
+                info.ReceiverState = RegionResolver.NormalizeRegionCode(trade.receiver_state ?? "");
                 info.ReceiverCity = trade.receiver_city == null ? "" : trade.receiver_city;
                 info.ReceiverDistrict = trade.receiver_district == null ? "" : trade.receiver_district;
                 info.ReceiverAddress = trade.receiver_address == null ? "" : trade.receiver_address;
@@ -313,7 +313,7 @@ namespace JxTradeSync
                 }
                 info.GoodsAmount = tcnt;
                 info.DiscountFee = mcnt;
-                info.GoodsTitle = (string)TextHelpers.TruncateText(tname, 255, true);
+                info.GoodsTitle = TextHelpers.TruncateText(tname, 255, true);
 
                 // The order taker is the text of SellerRemark between the first OrderPrefix and
                 // the last OrderSuffix. For remark xx[Tom]yy with prefix [ and suffix ], start is
@@ -341,7 +341,7 @@ namespace JxTradeSync
                         info.OrderTaker = info.SellerRemark.Substring(startIndex, endIndex - startIndex);
                         if (!String.IsNullOrEmpty(info.OrderTaker))
                         {
-                            info.OrderTaker = (string)TextHelpers.TruncateText(info.OrderTaker, 50, true);
+                            info.OrderTaker = TextHelpers.TruncateText(info.OrderTaker, 50, true);
                         }
                     }
                     else
@@ -359,7 +359,7 @@ namespace JxTradeSync
                 paraphone = (trade.shipping_type == null ? "" : trade.shipping_type);
                 int outType = 206;
                 info.ComboInfo = "";
-                using (MySqlTransaction trans = (MySqlTransaction)Zenmetra.BLL.DbAccess.GetDbTransaction())
+                using (MySqlTransaction trans = Zenmetra.BLL.DbAccess.GetDbTransaction())
                 {
                     try
                     {
@@ -456,7 +456,7 @@ namespace JxTradeSync
             // OrderCode. Otherwise each item becomes a line keyed by OrderId, ItemId and ItemCode.
             // Lines are matched on tradeId plus that OrderNo and looked up on the caller's
             // transaction. Stored lines missing from the payload are not removed.
-            List<FYOrderItem> items = ((FYOrderItems)order.order_items).item;
+            List<FYOrderItem> items = order.order_items.item;
 
             if (items == null || items.Count <= 0)
             {
@@ -474,7 +474,7 @@ namespace JxTradeSync
                 info.ItemCode = order.InternalId.ToString();
                 info.OrderNo = String.Format(LookupMessage(89112), order.OrderId, order.InternalId, order.OrderCode);
                 info.DiscountFee = Convert.ToDouble(order.discount_fee);
-                OrderInfo query = (OrderInfo)orderBll.GetBy(tradeId, info.OrderNo, tran);
+                OrderInfo query = orderBll.GetBy(tradeId, info.OrderNo, tran);
                 if (query != null)
                 {
                     info.OrderId = query.OrderId;
@@ -503,7 +503,7 @@ namespace JxTradeSync
                 info.StockAttr = item.sku_properties ?? "";
                 info.DealPrice = Convert.ToDouble(item.price);
 
-                OrderInfo query = (OrderInfo)orderBll.GetBy(tradeId, info.OrderNo, tran);
+                OrderInfo query = orderBll.GetBy(tradeId, info.OrderNo, tran);
                 if (query != null)
                 {
                     info.OrderId = query.OrderId;

@@ -61,14 +61,14 @@ namespace LabelPrinting
             this.width = width;
             this.height = height;
 
-            UserDlyFormsInfo formInfo = (UserDlyFormsInfo)userDlyForms.GetUserKDFormInfo(printTemplate.TemplateName);
-            UserDlyFormsInfo df = (UserDlyFormsInfo)userDlyForms.GetDlyByName(printTemplate.TemplateName);
+            UserDlyFormsInfo formInfo = userDlyForms.GetUserKDFormInfo(printTemplate.TemplateName);
+            UserDlyFormsInfo df = userDlyForms.GetDlyByName(printTemplate.TemplateName);
             // With MdType 1, a shared template file is loaded and the passed template's items and
             // margins are added on top of it. Otherwise the passed template is used as it is.
             if (df.MdType == (int)MdType.DzMd)
             {
-                KDPrintTemplateFile templateFile = (KDPrintTemplateFile)TemplatePrinting.PrintTemplateHelper.FindTemplateFile(LookupString(23996));
-                this.printTemplate = (KDPrintTemplate)KDPrintTemplate.LoadFromFile(templateFile.Filename);
+                KDPrintTemplateFile templateFile = TemplatePrinting.PrintTemplateHelper.FindTemplateFile(LookupString(23996));
+                this.printTemplate = KDPrintTemplate.LoadFromFile(templateFile.Filename);
 
                 if (printTemplate.ImageItems != null && printTemplate.ImageItems.Count > 0)
                 {
@@ -133,7 +133,7 @@ namespace LabelPrinting
                 printerName = formInfo.PrinterName;
             if (string.IsNullOrEmpty(printerName))
             {
-                formInfo = (UserDlyFormsInfo)userDlyForms.GetDefaultPrinter();
+                formInfo = userDlyForms.GetDefaultPrinter();
                 printerName = formInfo.PrinterName;
             }
             // With an empty name, the PrintDocument keeps the system default printer.
@@ -403,7 +403,7 @@ namespace LabelPrinting
             }
             #endregion
 
-            Graphics g = (Graphics)e.Graphics;
+            Graphics g = e.Graphics;
 
             // The watermark appears only when shop sync is neither enabled nor initialized. It
             // sets the shared formata to Near and leaves it there, so the Center set in the static
@@ -411,7 +411,7 @@ namespace LabelPrinting
             if (!(AppState.ShopSyncService.isSyncEnabled || AppState.ShopSyncService.isInitialized))
             {
                 formata.Alignment = StringAlignment.Near;
-                g.DrawString((string)Persistence.StartupHelper.WatermarkText, fonta, Brushes.DimGray, new PointF(x + 13f, y + 5f), formata);
+                g.DrawString(Persistence.StartupHelper.WatermarkText, fonta, Brushes.DimGray, new PointF(x + 13f, y + 5f), formata);
             }
 
             #region 具体打印模板
@@ -612,7 +612,7 @@ namespace LabelPrinting
         private StringFormat SetStringFormatAlign(Zenmetra.ViewModels.FieldLabelBase field)
         {
             StringFormat format = new StringFormat();
-            String aglin = (String)field.align.ToLower();
+            String aglin = field.align.ToLower();
             if (aglin!=null)
             {
                 if (aglin == LookupString(17208))
@@ -743,7 +743,7 @@ namespace LabelPrinting
                 case 50: value = GetDataProperty(LookupString(19374)); break;
                 case 51: value = GetDataProperty(LookupString(19406)); break;
                 case 52: value = GetDataProperty(LookupString(19444)); break;
-                case 53: value = (string)TemplatePrinting.PrintTemplateHelper.ConvertText(GetDataProperty(LookupString(18744))); break;
+                case 53: value = TemplatePrinting.PrintTemplateHelper.ConvertText(GetDataProperty(LookupString(18744))); break;
                 case 54: value = GetDataProperty(LookupString(19406)); break;
             }
             return value;

@@ -220,7 +220,7 @@ namespace MatrixPushedTradeSync
         {
             // The gateway data is an encoded payload and must be decoded before it can be parsed
             // as JSON.
-            string json = (string)PayloadDecoder.Decode(data);
+            string json = PayloadDecoder.Decode(data);
             JsonSerializerSettings settings = new JsonSerializerSettings();
             settings.NullValueHandling = NullValueHandling.Ignore;
             return JsonConvert.DeserializeObject<MatrixTradeListResponse>(json, settings);
@@ -341,7 +341,7 @@ namespace MatrixPushedTradeSync
                 trade.BuyerName = item.buyer_uname ?? "";
                 trade.BuyerEmail = item.buyer_email ?? "";
                 trade.Type = item.trade_type ?? GetText(82338);
-                trade.TypeDesc = (string)TradeStatusFormatter.FormatMatrixV2Label(trade.Type);
+                trade.TypeDesc = TradeStatusFormatter.FormatMatrixV2Label(trade.Type);
                 trade.PostFee = 0d;
                 trade.PayFeePoint = 0d;
                 trade.TotalCash = string.IsNullOrEmpty(item.total_trade_fee) ? 0d : Convert.ToDouble(item.total_trade_fee);
@@ -361,8 +361,8 @@ namespace MatrixPushedTradeSync
                 }
                 trade.State = item.status;
                 trade.StateInt = (int)TradeStatusFormatter.ResolveMatrixTradeStatus(item);
-                trade.StateDesc = (string)TradeStatusFormatter.FormatMatrixTradeLabel(item);
-                trade.BuyerRemark = ((string)TextHelpers.TruncateText(item.buyer_memo ?? "", 255, true)).Replace(GetText(60364), "").Replace(GetText(60370), "");
+                trade.StateDesc = TradeStatusFormatter.FormatMatrixTradeLabel(item);
+                trade.BuyerRemark = TextHelpers.TruncateText(item.buyer_memo ?? "", 255, true).Replace(GetText(60364), "").Replace(GetText(60370), "");
                 trade.ReceiverName = item.receiver_name;
                 // A null shipping_fee falls back to a resource text that is parsed as a number.
                 trade.PostFee = double.Parse(item.shipping_fee ?? GetText(19572));
@@ -372,12 +372,12 @@ namespace MatrixPushedTradeSync
                 trade.PayTime = string.IsNullOrEmpty(item.pay_time) ? ConstInfo.MySqlMaxDate : DateTime.Parse(item.pay_time);
                 trade.EndTime = string.IsNullOrEmpty(item.end_time) ? ConstInfo.MySqlMaxDate : DateTime.Parse(item.end_time);
                 trade.ConsignTime = string.IsNullOrEmpty(item.consign_time) ? ConstInfo.MySqlMaxDate : DateTime.Parse(item.consign_time);
-                trade.SellerRemark = ((string)TextHelpers.TruncateText(item.trade_memo, 255, true)).Replace(GetText(60364), "").Replace(GetText(60370), "");
+                trade.SellerRemark = TextHelpers.TruncateText(item.trade_memo, 255, true).Replace(GetText(60364), "").Replace(GetText(60370), "");
                 trade.TransportType = item.shipping_type ?? "";
                 trade.InvoiceTitle = item.invoice_title ?? "";
                 trade.InvoiceContent = item.invoice_desc ?? "";
                 trade.ReceiverZip = item.receiver_zip ?? "";
-                trade.ReceiverState = (string)RegionResolver.NormalizeRegionCode(item.receiver_state ?? "");
+                trade.ReceiverState = RegionResolver.NormalizeRegionCode(item.receiver_state ?? "");
                 trade.ReceiverCity = item.receiver_city ?? "";
                 trade.ReceiverDistrict = item.receiver_district ?? "";
                 trade.ReceiverAddress = item.receiver_address ?? "";
@@ -408,7 +408,7 @@ namespace MatrixPushedTradeSync
                     goodsTitle = goodsTitle.Substring(0, goodsTitle.Length - 1);
                 trade.GoodsAmount = goodsAmount;
                 trade.DiscountFee = discountFee;
-                trade.GoodsTitle = (string)TextHelpers.TruncateText(goodsTitle, 255, true);
+                trade.GoodsTitle = TextHelpers.TruncateText(goodsTitle, 255, true);
 
                 // OrderTaker is the text between the first prefix and the last suffix in the
                 // seller remark. With prefix "[", suffix "]" and remark "x[ab]y", start is 2, end
@@ -431,7 +431,7 @@ namespace MatrixPushedTradeSync
                     {
                         trade.OrderTaker = trade.SellerRemark.Substring(start, end - start);
                         if (!string.IsNullOrEmpty(trade.OrderTaker))
-                            trade.OrderTaker = (string)TextHelpers.TruncateText(trade.OrderTaker, 50, true);
+                            trade.OrderTaker = TextHelpers.TruncateText(trade.OrderTaker, 50, true);
                     }
                     else
                     {
@@ -448,7 +448,7 @@ namespace MatrixPushedTradeSync
                 // after every item is saved. Any failure leaves the transaction uncommitted and
                 // reaches the retry in the outer catch. The connection is closed whether or not
                 // the commit ran.
-                using (MySqlTransaction tran = (MySqlTransaction)Zenmetra.BLL.DbAccess.GetDbTransaction())
+                using (MySqlTransaction tran = Zenmetra.BLL.DbAccess.GetDbTransaction())
                 {
                     try
                     {

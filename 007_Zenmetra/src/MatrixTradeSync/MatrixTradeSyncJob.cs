@@ -435,7 +435,7 @@ namespace MatrixTradeSync
                 int goodsAmount = 0;
                 double discountFee = 0;
 
-                foreach (MatrixOrderV2 orderData in ((MatrixOrdersV2)data.orders).order)
+                foreach (MatrixOrderV2 orderData in data.orders.order)
                 {
 
                     goodsTitle += orderData.title + ResourceLookup.GetString2(74548);
@@ -507,7 +507,7 @@ namespace MatrixTradeSync
                 // The trade row and all its order lines are written in one transaction. If any
                 // write throws, Commit is never reached, so nothing from this trade is committed.
                 // The connection is closed in every case.
-                using (MySqlTransaction tran = (MySqlTransaction)Zenmetra.BLL.DbAccess.GetDbTransaction())
+                using (MySqlTransaction tran = Zenmetra.BLL.DbAccess.GetDbTransaction())
                 {
                     conn = tran.Connection;
                     try
@@ -562,7 +562,7 @@ namespace MatrixTradeSync
 
 
                         // Save the related order to database.
-                        foreach (MatrixOrderV2 order in ((MatrixOrdersV2)data.orders).order)
+                        foreach (MatrixOrderV2 order in data.orders.order)
                         {
                             SaveOrder(order, trade.TradeId, tran);
                         }
@@ -616,7 +616,7 @@ namespace MatrixTradeSync
 
             // Only the first order item supplies the SKU, stock code, sell code, attributes and
             // status.
-            List<OrderItemV2> orderItems = ((OrderItemsV2)order.order_items).order_item;
+            List<OrderItemV2> orderItems = order.order_items.order_item;
 
             if (orderItems != null && orderItems.Count > 0)
             {

@@ -92,10 +92,10 @@ namespace MemberLevelManagement
         private void OnShopChanged()
         {
             // Null when no shop is selected, and in that case the tier list is left unchanged.
-            LoginInfo item = (LoginInfo)ShoplistBinding.ShoplistSelectedItem;
+            LoginInfo item = ShoplistBinding.ShoplistSelectedItem;
             if(item != null)
             {
-                LoadMemberLevels(((ShopInfo)item).ShopId);
+                LoadMemberLevels(item.ShopId);
             }
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -131,7 +131,7 @@ namespace MemberLevelManagement
                             MessageBoxHelper.ShowMessage(MainWindow.GetMainWindow(), ResourceLookup.GetString2(338732), ResourceLookup.GetString2(110746), MessageBoxButton.OK, MessageBoxImage.Information);
                             if (MainWindow.GetMainWindow() != null)
                             {
-                                ((MainWindowViewModel)MainWindow.GetMainWindowInstance()).ApplyMemberRank(rankItem);
+                                MainWindow.GetMainWindowInstance().ApplyMemberRank(rankItem);
                             }
                         };
                         // The save and recalculation run on a separate task so the progress window

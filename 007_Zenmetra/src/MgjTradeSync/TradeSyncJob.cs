@@ -293,7 +293,7 @@ namespace MgjTradeSync
                     return;
                 }
 
-                tradeInfo = (TradeInfo)tradeBll.GetByTradeNo(Login.ShopId, tradeNo);
+                tradeInfo = tradeBll.GetByTradeNo(Login.ShopId, tradeNo);
                 // These statuses remove the local copy. deleteCount goes up even when nothing was
                 // stored locally.
                 if(trade.orderStatus == "WAIT_SELLER_SEND_GOODS" || trade.orderStatus == "TRADE_CLOSED" )
@@ -597,7 +597,7 @@ namespace MgjTradeSync
             // This is the line discount in yuan. Price 1000, nowPrice 800 and 2 units give 4.0.
             orderInfoModel.DiscountFee = (item.price - item.nowPrice) / 100d * orderInfoModel.DealCount;
 
-            var existOrder = (OrderInfo)orderBll.GetBy(tradeId, orderInfoModel.OrderNo, tran);
+            var existOrder = orderBll.GetBy(tradeId, orderInfoModel.OrderNo, tran);
             if (existOrder != null)
             {
                 orderInfoModel.OrderId = existOrder.OrderId;

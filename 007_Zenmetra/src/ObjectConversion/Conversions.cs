@@ -226,7 +226,7 @@ namespace ObjectConversion
         {
             // 86400 gives 1970-01-02 00:00:00 and negative values give times before 1970. The
             // result has DateTimeKind.Unspecified.
-            System.DateTime d = new System.DateTime(1970, 1, 1, 0, 0, 0, 0).AddSeconds((double)seconds);
+            System.DateTime d = new System.DateTime(1970, 1, 1, 0, 0, 0, 0).AddSeconds(seconds);
             return d;
         }
 

@@ -157,7 +157,7 @@ namespace OrderStatusMapping
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         internal static bool IsBlankText(object text)
         {
-            return ((bool)(string.IsNullOrWhiteSpace(((string)(text)))));
+            return ((string.IsNullOrWhiteSpace(((string)(text)))));
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -171,7 +171,7 @@ namespace OrderStatusMapping
         internal static bool StringsEqual(object left, object right)
         {
             // String == compares ordinally and is case-sensitive. Two nulls compare equal.
-            return ((bool)(((string)(left)) == ((string)(right))));
+            return ((((string)(left)) == ((string)(right))));
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]

@@ -286,7 +286,7 @@ namespace OrderSync
                 trade.BuyerIdent = order.baseInfo.buyerContact.imInPlatform ?? "";
                 trade.BuyerName = order.baseInfo.buyerContact.name ?? "";
                 trade.Type = order.baseInfo.businessType ?? GetResourceString(82338);
-                trade.TypeDesc = (string)OrderStatusMapper.LookupStatusText(trade.Type);
+                trade.TypeDesc = OrderStatusMapper.LookupStatusText(trade.Type);
                 trade.PostFee = order.baseInfo.shippingFee;
                 trade.PayFeePoint = 0d;
                 trade.TotalCash = order.baseInfo.totalAmount;
@@ -294,10 +294,10 @@ namespace OrderSync
                 trade.SellerRecvRefund = order.baseInfo.refund;
                 trade.State = order.baseInfo.status;
                 trade.StateInt = (int)OrderStatusMapper.MapTradeStatus(order);
-                trade.StateDesc = (string)OrderStatusMapper.DescribeBaseInfoStatus(order);
+                trade.StateDesc = OrderStatusMapper.DescribeBaseInfoStatus(order);
                 // Truncates to 255 characters before removing the two strings, so the stored
                 // remark can end up shorter than 255.
-                trade.BuyerRemark = ((string)StringOperations.TextHelpers.TruncateText(order.baseInfo.remark ?? "", 255, true)).Replace(GetResourceString(60364), "").Replace(GetResourceString(60370), "");
+                trade.BuyerRemark = StringOperations.TextHelpers.TruncateText(order.baseInfo.remark ?? "", 255, true).Replace(GetResourceString(60364), "").Replace(GetResourceString(60370), "");
                 trade.ReceiverName = order.nativeLogistics.contactPerson ?? "";
                 trade.ReceiverPhone = order.nativeLogistics.telephone ?? "";
                 trade.ReceiverMobile = order.nativeLogistics.mobile;
@@ -322,7 +322,7 @@ namespace OrderSync
                 trade.InvoiceTitle = "";
                 trade.InvoiceContent = "";
                 trade.ReceiverZip = order.nativeLogistics.PostalCode ?? "";
-                trade.ReceiverState = (string)RegionLookup.RegionResolver.NormalizeRegionCode(order.nativeLogistics.province ?? "");
+                trade.ReceiverState = RegionLookup.RegionResolver.NormalizeRegionCode(order.nativeLogistics.province ?? "");
                 trade.ReceiverCity = order.nativeLogistics.City ?? "";
                 trade.ReceiverDistrict = order.nativeLogistics.District ?? "";
                 trade.ReceiverAddress = order.nativeLogistics.address ?? "";
@@ -360,7 +360,7 @@ namespace OrderSync
                 }
                 trade.GoodsAmount = amount;
                 trade.DiscountFee = money;
-                trade.GoodsTitle = (string)StringOperations.TextHelpers.TruncateText(title, 255, true);
+                trade.GoodsTitle = StringOperations.TextHelpers.TruncateText(title, 255, true);
                 trade.OrderTaker = "";
                 int sellerFlag;
                 // The icon number is shifted by 200, e.g. "3" gives 203. An unparsable icon gives
@@ -374,7 +374,7 @@ namespace OrderSync
                     sellerFlag = 206;
                 }
                 trade.ComboInfo = "";
-                MySqlTransaction transaction = (MySqlTransaction)Zenmetra.BLL.DbAccess.GetDbTransaction();
+                MySqlTransaction transaction = Zenmetra.BLL.DbAccess.GetDbTransaction();
                 try
                 {
                     try

@@ -324,7 +324,7 @@ namespace PddTradeSync
                 // The trade row and all its line items share this one transaction. Commit runs
                 // only after the last InsertOrder, so a throw anywhere before it leaves nothing
                 // committed for this trade.
-                var tmpConnV = (MySql.Data.MySqlClient.MySqlTransaction)Zenmetra.BLL.DbAccess.GetDbTransaction();
+                var tmpConnV = Zenmetra.BLL.DbAccess.GetDbTransaction();
                 try
                 {
                     try
@@ -425,8 +425,8 @@ namespace PddTradeSync
                 }
                 else
                 {
-                    dicGoodsTitles.TryAdd(alias, (string)goodInfo.ShortName);
-                    title = (string)goodInfo.ShortName;
+                    dicGoodsTitles.TryAdd(alias, goodInfo.ShortName);
+                    title = goodInfo.ShortName;
                 }
             }
             return title;

@@ -52,7 +52,7 @@ namespace PrintDialogs
 
         public string PrinterText
         {
-            get { return (string)_PrinterText; }
+            get { return _PrinterText; }
             set
             {
                 if (_PrinterText != value)
@@ -102,7 +102,7 @@ namespace PrintDialogs
 
         public string LcMessage
         {
-            get { return (string)_LcMessage; }
+            get { return _LcMessage; }
             set
             {
                 if (_LcMessage != value)
@@ -124,7 +124,7 @@ namespace PrintDialogs
 
         public void InitializeDialog(Window w)
         {
-            string _Setting = (string)AppConfigHelper.ReadConfigValue(ResourceLookup.GetString2(294468));
+            string _Setting = AppConfigHelper.ReadConfigValue(ResourceLookup.GetString2(294468));
             // The empty check comes first, so a missing setting leaves the update section visible.
             if (!string.IsNullOrEmpty(_Setting) && _Setting.Equals(ResourceLookup.GetString2(24762)))
             {
@@ -134,7 +134,7 @@ namespace PrintDialogs
                 w.Height = w.Height - UpdatePrintGroupHeight;
             }
 
-            _FormInfo = (UserDlyFormsInfo)_BLL.GetUserKDFormInfo(_FormName);
+            _FormInfo = _BLL.GetUserKDFormInfo(_FormName);
             // The template is looked up by form name before _FormInfo can be swapped for the
             // default printer's info.
             var _TemplateMissing = PrintTemplateHelper.FindTemplateFile(_FormName) == null;
@@ -142,7 +142,7 @@ namespace PrintDialogs
             // message below reads its PrinterName, so the fallback must not be null.
             if (_FormInfo == null || string.IsNullOrEmpty(_FormInfo.PrinterName))
             {
-                _FormInfo = (UserDlyFormsInfo)_BLL.GetDefaultPrinter();
+                _FormInfo = _BLL.GetDefaultPrinter();
             }
 
             // A missing template shows the warning and makes Save close with a false result,
@@ -207,7 +207,7 @@ namespace PrintDialogs
 
             if (false == string.IsNullOrEmpty(PrinterText))
             {
-                var _ModelTemp = (UserDlyFormsInfo)_BLL.GetDlyByName(_FormName);
+                var _ModelTemp = _BLL.GetDlyByName(_FormName);
                 if (null != (_ModelTemp))
                 {
                     _ModelTemp.FormName = _FormName;

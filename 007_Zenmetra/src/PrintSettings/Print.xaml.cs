@@ -278,7 +278,7 @@ namespace PrintSettings
                 // PrinterDlySelectedIndex keeps its old value when there is no match.
                 int currentRow = -1;
 
-                string fhPrinterName = (string)AppConfigHelper.ReadConfigValue("打印机-快递单");
+                string fhPrinterName = AppConfigHelper.ReadConfigValue("打印机-快递单");
 
                 List<string> installedPrinters = PrintQueueNames.GetInstallPrinter();
 
@@ -292,7 +292,7 @@ namespace PrintSettings
                 {
                     Printers = new ObservableCollection<string>();
 
-                    printerSettingTable = (DataTable)userDlyForms.GetList(true);
+                    printerSettingTable = userDlyForms.GetList(true);
 
                     if (printerSettingTable != null && printerSettingTable.Rows.Count > 0)
                     {

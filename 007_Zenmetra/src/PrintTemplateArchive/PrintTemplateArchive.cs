@@ -100,7 +100,7 @@ namespace PrintTemplateArchive {
 						Directory.CreateDirectory(Path.Combine((string)d, i));
 					}
 					if (k != string.Empty) {
-						using (FileStream n = (FileStream)File.Create(t)) {
+						using (FileStream n = File.Create(t)) {
 							byte[] p = new byte[4096];
 							while (true) {
 								int q = e.Read(p, 0, p.Length);

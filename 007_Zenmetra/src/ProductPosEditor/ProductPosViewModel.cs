@@ -57,7 +57,7 @@ namespace ProductPosEditor {
                 return (ProductPosInfo)_selectedItem;
             }
             set {
-                if(_selectedItem == (object)value) {
+                if(_selectedItem == value) {
                     return;
                 }
                 _selectedItem = value;
@@ -194,7 +194,7 @@ namespace ProductPosEditor {
             }
             int bnIndex = dialog.model.BnIndex;
             int positionIndex = dialog.model.PositionIndex;
-            workbook = (HSSFWorkbook)dialog.model.HSSFWorkbook;
+            workbook = dialog.model.HSSFWorkbook;
             try {
                 DataTable table = ReadSheet(workbook, bnIndex, positionIndex);
                 // An empty sheet returns without a message.

@@ -50,7 +50,7 @@ namespace QrCodeExport
                     string pathway = string.Format(ResourceLookup.GetString2(75284), ShopLoader.GetShopKey(shop));
                     using (var fileStream = File.Create(pathway))
                     {
-                        var bitmapSource = (BitmapSource)render.WriteToBitmapSource(qrCode.Matrix, new Point(96, 96));
+                        var bitmapSource = render.WriteToBitmapSource(qrCode.Matrix, new Point(96, 96));
                         PngBitmapEncoder encoder = new PngBitmapEncoder();
                         // The interlaced PNG is written at 96 dpi.
                         encoder.Interlace = PngInterlaceOption.On;

@@ -112,7 +112,7 @@ namespace RefundSync
             LoginInfo = login;
             // Progress is kept in a settings file under the logged-in shop's key, so each shop
             // resumes separately.
-            iniPath = Path.Combine((string)ShopLoader.GetShopKey(LoginInfo), GetString(107834));
+            iniPath = Path.Combine(ShopLoader.GetShopKey(LoginInfo), GetString(107834));
             // Because the list is static, defaults are added only by the first instance that finds
             // it empty.
             if (ShopNicks.Count == 0)
@@ -223,7 +223,7 @@ namespace RefundSync
                     trade.StateDesc = StatusResolver.GetTradeStatusKey(topTrade, null);
                     if (OrderPageView.CurrentInstance != null)
                     {
-                        ((TradeListViewModel)OrderPageView.CurrentInstance.ViewModel).ExecuteTradeAction(trade, true);
+                        OrderPageView.CurrentInstance.ViewModel.ExecuteTradeAction(trade, true);
                     }
                     if (trade.RefundStatus == 1 || trade.MergedId <= 0L)
                     {
@@ -290,7 +290,7 @@ namespace RefundSync
                     // The main window is refreshed only when this pass flagged at least one trade.
                     if (Zenmetra.MainWindow.GetInstance() != null)
                     {
-                        ((MainWindowViewModel)Zenmetra.MainWindow.GetViewModel()).HandleDeactivate();
+                        Zenmetra.MainWindow.GetViewModel().HandleDeactivate();
                     }
                 }
                 Thread.Sleep(300000);
@@ -324,9 +324,9 @@ namespace RefundSync
                     request.UseHasNext = false;
                     TopUseLogParams logParams = new TopUseLogParams();
                     logParams.UserID = LoginInfo.SubTaobaoUserNick;
-                    logParams.UserIP = (string)SyncSession.FetchResponseBody();
+                    logParams.UserIP = SyncSession.FetchResponseBody();
                     logParams.Ati = (string)TradeSyncService.GetSessionKey();
-                    RefundsReceiveGetResponse response = ((TopGatewayClient)ShopSyncService.SharedStore).ExecuteWithSession<RefundsReceiveGetResponse>(request, LoginInfo.SessionKey, logParams);
+                    RefundsReceiveGetResponse response = ShopSyncService.SharedStore.ExecuteWithSession<RefundsReceiveGetResponse>(request, LoginInfo.SessionKey, logParams);
                     if (response.IsError)
                     {
                         log.Error(string.Format(GetString(213364), response.ErrCode, response.ErrMsg, response.SubErrCode, response.SubErrMsg));
@@ -359,9 +359,9 @@ namespace RefundSync
                     request.UseHasNext = true;
                     TopUseLogParams logParams = new TopUseLogParams();
                     logParams.UserID = LoginInfo.SubTaobaoUserNick;
-                    logParams.UserIP = (string)SyncSession.FetchResponseBody();
+                    logParams.UserIP = SyncSession.FetchResponseBody();
                     logParams.Ati = (string)TradeSyncService.GetSessionKey();
-                    RefundsReceiveGetResponse response = ((TopGatewayClient)ShopSyncService.SharedStore).ExecuteWithSession<RefundsReceiveGetResponse>(request, LoginInfo.SessionKey, logParams);
+                    RefundsReceiveGetResponse response = ShopSyncService.SharedStore.ExecuteWithSession<RefundsReceiveGetResponse>(request, LoginInfo.SessionKey, logParams);
                     if (response.IsError)
                     {
                         // An error response ends paging, and the remaining lower pages are not
@@ -405,7 +405,7 @@ namespace RefundSync
                         trade.StateDesc = StatusResolver.GetTradeStatusKey(topTrade, null);
                         if (OrderPageView.CurrentInstance != null)
                         {
-                            ((TradeListViewModel)OrderPageView.CurrentInstance.ViewModel).ExecuteTradeAction(trade, true);
+                            OrderPageView.CurrentInstance.ViewModel.ExecuteTradeAction(trade, true);
                         }
                         if (trade.RefundStatus == 1 || trade.MergedId <= 0L)
                         {
@@ -470,7 +470,7 @@ namespace RefundSync
                         hasChanges = false;
                         if (Zenmetra.MainWindow.GetInstance() != null)
                         {
-                            ((MainWindowViewModel)Zenmetra.MainWindow.GetViewModel()).HandleDeactivate();
+                            Zenmetra.MainWindow.GetViewModel().HandleDeactivate();
                         }
                     }
                     SyncRecentRefunds();
@@ -535,7 +535,7 @@ namespace RefundSync
                         hasChanges = false;
                         if (Zenmetra.MainWindow.GetInstance() != null)
                         {
-                            ((MainWindowViewModel)Zenmetra.MainWindow.GetViewModel()).HandleDeactivate();
+                            Zenmetra.MainWindow.GetViewModel().HandleDeactivate();
                         }
                     }
                     IniAccess.WriteString(iniPath, GetString(213184), GetString(214088), string.Format(GetString(214108), end));

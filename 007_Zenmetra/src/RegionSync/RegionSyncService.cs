@@ -53,7 +53,7 @@ namespace RegionSync
             tulpar.UserID = ShopLoader.GetLoginInfo().SubTaobaoUserNick;
             tulpar.UserIP = SyncSession.FetchResponseBody();
             tulpar.Ati = TradeSyncService.GetSessionKey();
-            AreasGetResponse areasgetres = ((TopGatewayClient)ShopSyncService.SharedStore).ExecuteWithSession<AreasGetResponse>(areasget, logininfo.SessionKey, tulpar);
+            AreasGetResponse areasgetres = ShopSyncService.SharedStore.ExecuteWithSession<AreasGetResponse>(areasget, logininfo.SessionKey, tulpar);
             if (areasgetres.IsError)
             {
                 return;

@@ -182,7 +182,7 @@ namespace ReportPrinting
       set
       {
 
-        if (this.reportViewer != (object) value)
+        if (this.reportViewer != value)
         {
 
           this.reportViewer = value;
@@ -202,7 +202,7 @@ namespace ReportPrinting
       set
       {
 
-        if (this.window != (object) value)
+        if (this.window != value)
         {
 
           this.window = value;
@@ -238,7 +238,7 @@ namespace ReportPrinting
       // Set after ReportPath because the parameter has to be declared in the loaded report
       // definition.
       var reportParameter = new global::Microsoft.Reporting.WinForms.ReportParameter("txPrintNumber", this.ParameterValue);
-      this.MyReportViewer.LocalReport.SetParameters((global::System.Collections.Generic.IEnumerable<global::Microsoft.Reporting.WinForms.ReportParameter>) new global::Microsoft.Reporting.WinForms.ReportParameter[1]{ reportParameter });
+      this.MyReportViewer.LocalReport.SetParameters(new global::Microsoft.Reporting.WinForms.ReportParameter[1]{ reportParameter });
       this.MyReportViewer.RefreshReport();
 
       // When IsReady is false the viewer stays hidden and the report goes straight to the printer;
@@ -484,7 +484,7 @@ namespace ReportPrinting
     global::System.Xml.XmlNode FindChild(global::System.Xml.XmlNodeList xmlList, string str)
     {
 
-      var enumerator = (global::System.Collections.IEnumerator) xmlList.GetEnumerator();
+      var enumerator = xmlList.GetEnumerator();
 
       try
       {
@@ -526,20 +526,20 @@ namespace ReportPrinting
 
         try
         {
-          this.printDocument = new Zenmetra.Controls.EMFStreamPrintDocument((global::Microsoft.Reporting.WinForms.LocalReport) this.MyReportViewer.LocalReport, global::Resources2.ResourceLookup.GetString2(273754), null);
+          this.printDocument = new Zenmetra.Controls.EMFStreamPrintDocument(this.MyReportViewer.LocalReport, global::Resources2.ResourceLookup.GetString2(273754), null);
         }
         catch (Exception ex)
         {
-          global::Dialogs.MessageBoxHelper.ShowMessage((object) ex.Message);
+          global::Dialogs.MessageBoxHelper.ShowMessage(ex.Message);
           return false;
         }
 
         // A non-empty ErrorMessage means building the document failed, so the message is shown and
         // the document is discarded.
-        if ((string) ((Zenmetra.Controls.EMFStreamPrintDocument) this.printDocument).ErrorMessage != string.Empty)
+        if (((Zenmetra.Controls.EMFStreamPrintDocument) this.printDocument).ErrorMessage != string.Empty)
         {
 
-          global::Dialogs.MessageBoxHelper.ShowMessage((object) ((Zenmetra.Controls.EMFStreamPrintDocument) this.printDocument).ErrorMessage);
+          global::Dialogs.MessageBoxHelper.ShowMessage(((Zenmetra.Controls.EMFStreamPrintDocument) this.printDocument).ErrorMessage);
           this.printDocument = null;
           return false;
         }
@@ -555,7 +555,7 @@ namespace ReportPrinting
       catch (Exception ex)
       {
         this.printDocument = null;
-        global::Dialogs.MessageBoxHelper.ShowMessage((object) ex.Message);
+        global::Dialogs.MessageBoxHelper.ShowMessage(ex.Message);
         return false;
       }
     }

@@ -97,7 +97,7 @@ namespace ServerSync
                     return;
                 }
                 // Nothing is sent while there is no session token, that is, when not signed in.
-                if (string.IsNullOrWhiteSpace((string)SyncSession.Token))
+                if (string.IsNullOrWhiteSpace(SyncSession.Token))
                 {
                     return;
                 }

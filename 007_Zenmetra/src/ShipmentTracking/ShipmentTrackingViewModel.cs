@@ -224,7 +224,7 @@ namespace ShipmentTracking
                     else
                     {
                         // 获取快递公司信息 
-                        var dlyCorp = (DlyCorpInfo)this._sendCompany.GetByTBCode(response.IntelliLogisticsResult.CpCode);
+                        var dlyCorp = this._sendCompany.GetByTBCode(response.IntelliLogisticsResult.CpCode);
                         logisticsTrade.TradeNo = item.TradeNo;
 
                         // 获取发货单

@@ -38,11 +38,11 @@ namespace ShippingLabels
 
         internal ShippingLabelBuilder(ShopInfo shopInfo)
         {
-            baseOutputFile = Path.Combine(Path.Combine((string)PrintCheckHelper.GetRootPath(), ResourceLookup.GetString2(21994)), ResourceLookup.GetString2(60498));
-            baseTemplateFile = Path.Combine(Path.Combine((string)PrintCheckHelper.GetRootPath(), ResourceLookup.GetString2(21994)), ResourceLookup.GetString2(60548));
-            printFile = Path.Combine(Path.Combine((string)PrintCheckHelper.GetRootPath(), ResourceLookup.GetString2(21994)), ResourceLookup.GetString2(60596));
-            standardTemplateFile = Path.Combine(Path.Combine((string)PrintCheckHelper.GetRootPath(), ResourceLookup.GetString2(21994)), ResourceLookup.GetString2(60638));
-            productUrlTemplateFile = Path.Combine(Path.Combine((string)PrintCheckHelper.GetRootPath(), ResourceLookup.GetString2(21994)), ResourceLookup.GetString2(60678));
+            baseOutputFile = Path.Combine(Path.Combine(PrintCheckHelper.GetRootPath(), ResourceLookup.GetString2(21994)), ResourceLookup.GetString2(60498));
+            baseTemplateFile = Path.Combine(Path.Combine(PrintCheckHelper.GetRootPath(), ResourceLookup.GetString2(21994)), ResourceLookup.GetString2(60548));
+            printFile = Path.Combine(Path.Combine(PrintCheckHelper.GetRootPath(), ResourceLookup.GetString2(21994)), ResourceLookup.GetString2(60596));
+            standardTemplateFile = Path.Combine(Path.Combine(PrintCheckHelper.GetRootPath(), ResourceLookup.GetString2(21994)), ResourceLookup.GetString2(60638));
+            productUrlTemplateFile = Path.Combine(Path.Combine(PrintCheckHelper.GetRootPath(), ResourceLookup.GetString2(21994)), ResourceLookup.GetString2(60678));
             // If the key is absent from the configuration file, the given default is returned.
             // Later checks compare against that same default to detect the standard paper setting.
             paperSetting = IniAccess.GetString(SysConfig.FXConfigFile, ResourceLookup.GetString2(75336), ResourceLookup.GetString2(75354), ResourceLookup.GetString2(75386));
@@ -158,7 +158,7 @@ namespace ShippingLabels
             {
                 // If no stored setting exists for the shop, a default instance is used, so labels
                 // are still built.
-                ShippingSettingInfo setting = (ShippingSettingInfo)shippingSettingBll.GetModel(shopInfo.ShopId);
+                ShippingSettingInfo setting = shippingSettingBll.GetModel(shopInfo.ShopId);
                 if (setting == null)
                 {
                     setting = new ShippingSettingInfo();
@@ -280,16 +280,16 @@ namespace ShippingLabels
                         // The margin is the row 3 length minus 0.3 and the QR height allowance,
                         // floored at 0.2 when negative. For example, row 3 at 12 gives 12 - 0.3 -
                         // 10.5 = 1.2, and row 3 at 5 gives 0.2.
-                        margin = string.Format(ResourceLookup.GetString2(75898), (object)(currentHeight - 0.3 - 10.5 < 0d ? 0.2 : currentHeight - 0.3 - 10.5));
+                        margin = string.Format(ResourceLookup.GetString2(75898), (currentHeight - 0.3 - 10.5 < 0d ? 0.2 : currentHeight - 0.3 - 10.5));
                         height = ResourceLookup.GetString2(75912);
                     }
                     else if (!templateKind.Equals(ResourceLookup.GetString2(75882)))
                     {
-                        margin = string.Format(ResourceLookup.GetString2(75898), (object)(currentHeight - 0.3 - 2.5 < 0d ? 0.2 : currentHeight - 0.3 - 2.5));
+                        margin = string.Format(ResourceLookup.GetString2(75898), (currentHeight - 0.3 - 2.5 < 0d ? 0.2 : currentHeight - 0.3 - 2.5));
                     }
                     else
                     {
-                        margin = string.Format(ResourceLookup.GetString2(75898), (object)(currentHeight - 0.3 - 3.7 < 0d ? 0.2 : currentHeight - 0.3 - 3.7));
+                        margin = string.Format(ResourceLookup.GetString2(75898), (currentHeight - 0.3 - 3.7 < 0d ? 0.2 : currentHeight - 0.3 - 3.7));
                     }
                     rows.AppendChild(CreateShopQrBlock(doc, foNamespace, null, margin, height));
                 }
@@ -301,16 +301,16 @@ namespace ShippingLabels
                     currentHeight = ReadLength(row3Height);
                     if (!paperSetting.Equals(ResourceLookup.GetString2(75386)))
                     {
-                        margin = string.Format(ResourceLookup.GetString2(75898), (object)(currentHeight - 0.3 - 10.5 < 0d ? 0.2 : currentHeight - 0.3 - 10.5));
+                        margin = string.Format(ResourceLookup.GetString2(75898), (currentHeight - 0.3 - 10.5 < 0d ? 0.2 : currentHeight - 0.3 - 10.5));
                         height = ResourceLookup.GetString2(75912);
                     }
                     else if (!templateKind.Equals(ResourceLookup.GetString2(75882)))
                     {
-                        margin = string.Format(ResourceLookup.GetString2(75898), (object)(currentHeight - 0.3 - 2.5 < 0d ? 0.2 : currentHeight - 0.3 - 2.5));
+                        margin = string.Format(ResourceLookup.GetString2(75898), (currentHeight - 0.3 - 2.5 < 0d ? 0.2 : currentHeight - 0.3 - 2.5));
                     }
                     else
                     {
-                        margin = string.Format(ResourceLookup.GetString2(75898), (object)(currentHeight - 0.3 - 3.7 < 0d ? 0.2 : currentHeight - 0.3 - 3.7));
+                        margin = string.Format(ResourceLookup.GetString2(75898), (currentHeight - 0.3 - 3.7 < 0d ? 0.2 : currentHeight - 0.3 - 3.7));
                     }
                     rows.AppendChild(CreatePackageQrBlock(doc, foNamespace, null, margin, height));
                 }

@@ -84,7 +84,7 @@ namespace ShopDataLoader
         {
             // The argument must be a ShopInfo, or the cast throws.
             ShopInfo info = (ShopInfo)shop;
-            string path = Path.Combine((string)PrintTools.PrintCheckHelper.GetRootPath(), LoadResourceString(21994));
+            string path = Path.Combine(PrintTools.PrintCheckHelper.GetRootPath(), LoadResourceString(21994));
             // ShopType is format argument 0 and ShopIdent is argument 1.
             path = Path.Combine(path, string.Format(LoadResourceString(22020), info.ShopType, info.ShopIdent));
             return path;

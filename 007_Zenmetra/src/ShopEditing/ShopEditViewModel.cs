@@ -84,7 +84,7 @@ namespace ShopEditing
             {
                 foreach (var shopType in ShopTypeInfo.AllCustomizedType)
                 {
-                    if (((LoginInfoCollection)ShopLoader.LoadShopCollection())[shopType, ""] == null)
+                    if (ShopLoader.LoadShopCollection()[shopType, ""] == null)
                     {
                         ShopTypeList.Add(new CodeNameListItem(shopType, ShopTypeInfo.ShopType2Cn(shopType)));
                     }
@@ -187,7 +187,7 @@ namespace ShopEditing
             if (ShopInfo != null)
             {
                 // Keep the loaded blacklist so that saving rewrites it only when the text differs.
-                _originalBlackBuyers = (string)AppConfigHelper.GetConfigValueForShop(String.Concat(ShopInfo.ShopId, StartupHelper.ConfigFileName), ShopInfo);
+                _originalBlackBuyers = AppConfigHelper.GetConfigValueForShop(String.Concat(ShopInfo.ShopId, StartupHelper.ConfigFileName), ShopInfo);
                 BlackBuyers = _originalBlackBuyers;
                 UpdateMaIsEnabled = true;
                 ShowQRCode();
@@ -228,7 +228,7 @@ namespace ShopEditing
             {
                 MaVisible = Visibility.Visible;
             }
-            var qrCodeFile = Path.Combine((string)ShopLoader.ResolveShopDirectory(ShopInfo.ShopType, ShopInfo.ShopIdent), ResourceLookup.GetString2(295634));
+            var qrCodeFile = Path.Combine(ShopLoader.ResolveShopDirectory(ShopInfo.ShopType, ShopInfo.ShopIdent), ResourceLookup.GetString2(295634));
             if (!File.Exists(qrCodeFile))
             {
                 PreMaVisibility = Visibility.Collapsed;
@@ -256,13 +256,13 @@ namespace ShopEditing
                     //目前存在快递面单更新的店铺类型只有淘宝
                     return;
                 }
-                var qrCodeFile = Path.Combine((string)ShopLoader.ResolveShopDirectory(ShopInfo.ShopType, ShopInfo.ShopIdent), ResourceLookup.GetString2(295634));
+                var qrCodeFile = Path.Combine(ShopLoader.ResolveShopDirectory(ShopInfo.ShopType, ShopInfo.ShopIdent), ResourceLookup.GetString2(295634));
                 if (File.Exists(qrCodeFile))
                 {
                     //删除QRCode文件重新下载,以免小马后台重新更新了QRCodeUrl
                     File.Delete(qrCodeFile);
                 }
-                var loginInfo = ((LoginInfoCollection)ShopLoader.LoadShopCollection())[ShopInfo.ShopType, ShopInfo.ShopIdent];
+                var loginInfo = ShopLoader.LoadShopCollection()[ShopInfo.ShopType, ShopInfo.ShopIdent];
                 if (loginInfo == null)
                 {
                     return;
@@ -288,12 +288,12 @@ namespace ShopEditing
 
                 TopUseLogParams logparams = new TopUseLogParams();
                 logparams.UserID =loginInfo.SubTaobaoUserNick;
-                logparams.UserIP = (string)SyncSession.FetchResponseBody();
+                logparams.UserIP = SyncSession.FetchResponseBody();
                 logparams.Ati = (string)TradeSyncService.GetSessionKey();
 
                 // The request is sent with the shop's own session key. logparams carries the user,
                 // IP and session fields for the API usage log.
-                MaPackcodeCreateResponse response = ((TopGatewayClient)ShopSyncService.SharedStore).ExecuteWithSession<MaPackcodeCreateResponse>(reqMaCreate, loginInfo.SessionKey, logparams);
+                MaPackcodeCreateResponse response = ShopSyncService.SharedStore.ExecuteWithSession<MaPackcodeCreateResponse>(reqMaCreate, loginInfo.SessionKey, logparams);
 
                 if (response.IsError)
                 {
@@ -637,7 +637,7 @@ namespace ShopEditing
 
             // The waybill QR code is fetched only when no file exists yet. UpdateMa reports its
             // own errors and never stops the dialog from closing.
-            var qrCodeFile = Path.Combine((string)ShopLoader.ResolveShopDirectory(ShopInfo.ShopType, ShopInfo.ShopIdent), ResourceLookup.GetString2(295634));
+            var qrCodeFile = Path.Combine(ShopLoader.ResolveShopDirectory(ShopInfo.ShopType, ShopInfo.ShopIdent), ResourceLookup.GetString2(295634));
             if (!File.Exists(qrCodeFile))
             {
                 UpdateMa();

@@ -751,7 +751,7 @@ namespace ShopListing
                 {
                     return;
                 }
-                DownTBOrderViewModel tbViewModel = (DownTBOrderViewModel)downTBOrder.ViewModel;
+                DownTBOrderViewModel tbViewModel = downTBOrder.ViewModel;
                 DateTime endCreated = tbViewModel.EndCreated;
                 // The end time is clamped to one minute before now. For example, if the dialog
                 // returns an end 30 minutes from now, the job gets now minus 60 seconds. An
@@ -770,7 +770,7 @@ namespace ShopListing
                 // From here on, c is the shop picked in the dialog's shop list, not the row that
                 // was clicked. RunPending, TradeCount and the common job setup below all apply to
                 // that picked shop.
-                c = (LoginInfo)((ShoplistBindingViewModel)tbViewModel.ShoplistBinding).ShoplistSelectedItem;
+                c = tbViewModel.ShoplistBinding.ShoplistSelectedItem;
                 job = filter;
                 c.TradeCount = 1000;
                 BackgroundTaskRunner.RunPending(c.Token, GetResourceString(132434));
@@ -786,13 +786,13 @@ namespace ShopListing
                 }
                 // The dialog receives the copy held in the shop collection under this ShopId. The
                 // job is still bound to c.
-                LoginInfo loginInfo = (LoginInfo)ShopLoader.LoadShopCollection().Get(c.ShopId);
+                LoginInfo loginInfo = ShopLoader.LoadShopCollection().Get(c.ShopId);
                 DownTBFXOrder downTBFXOrder = new DownTBFXOrder(loginInfo);
                 if (downTBFXOrder.ShowDialog() != true)
                 {
                     return;
                 }
-                DownTBFXOrderViewModel tbfxViewModel = (DownTBFXOrderViewModel)downTBFXOrder.ViewModel;
+                DownTBFXOrderViewModel tbfxViewModel = downTBFXOrder.ViewModel;
                 // PurchaseType 1 selects the dealer job. Any other value builds the fenxiao task.
                 if (tbfxViewModel.PurchaseType == 1)
                 {
@@ -829,7 +829,7 @@ namespace ShopListing
                 {
                     return;
                 }
-                DownJDOrderViewModel jdViewModel = (DownJDOrderViewModel)downJDOrder.ViewModel;
+                DownJDOrderViewModel jdViewModel = downJDOrder.ViewModel;
                 JdOrderSyncJob jdJob = new JdOrderSyncJob();
                 jdJob.IsForceUpdate = true;
                 jdJob.IsJingCang = jdViewModel.IsJingCang;
@@ -855,7 +855,7 @@ namespace ShopListing
                 {
                     return;
                 }
-                DownZhe800OrderViewModel zhe800ViewModel = (DownZhe800OrderViewModel)downZhe800Order.ViewModel;
+                DownZhe800OrderViewModel zhe800ViewModel = downZhe800Order.ViewModel;
                 TradeSyncTask zhe800Task = new TradeSyncTask();
                 zhe800Task.IsForceUpdate = zhe800ViewModel.IsForceUpdate;
                 zhe800Task.FromDate = zhe800ViewModel.StartCreated;
@@ -878,7 +878,7 @@ namespace ShopListing
                 {
                     return;
                 }
-                DownMGJOrderViewModel mgjViewModel = (DownMGJOrderViewModel)downMGJOrder.ViewModel;
+                DownMGJOrderViewModel mgjViewModel = downMGJOrder.ViewModel;
                 TradeSyncJob mgjJob = new TradeSyncJob();
                 mgjJob.IsForceUpdate = mgjViewModel.IsForceUpdate;
                 mgjJob.FromDate = mgjViewModel.StartCreated;
@@ -901,7 +901,7 @@ namespace ShopListing
                 {
                     return;
                 }
-                DownXiaoDianOrderViewModel xiaoDianViewModel = (DownXiaoDianOrderViewModel)downXiaoDianOrder.ViewModel;
+                DownXiaoDianOrderViewModel xiaoDianViewModel = downXiaoDianOrder.ViewModel;
                 XiaoDianTradeSync.TradeSyncWorker xiaoDianWorker = new XiaoDianTradeSync.TradeSyncWorker();
                 xiaoDianWorker.IsForceUpdate = xiaoDianViewModel.IsForceUpdate;
                 xiaoDianWorker.FromDate = xiaoDianViewModel.StartCreated;
@@ -918,7 +918,7 @@ namespace ShopListing
                 {
                     return;
                 }
-                DownMatrixOrderViewModel matrixViewModel = (DownMatrixOrderViewModel)downMatrixOrder.ViewModel;
+                DownMatrixOrderViewModel matrixViewModel = downMatrixOrder.ViewModel;
                 // Order matters. A QMFX shop whose ShopIdent lacks this prefix skips this branch
                 // and falls through to the generic TradeSyncService at the end.
                 if (c.IsQMFX && c.ShopIdent.StartsWith(GetResourceString(324718)))
@@ -985,7 +985,7 @@ namespace ShopListing
                 {
                     return;
                 }
-                DownMatrixOrderViewModel matrixViewModel = (DownMatrixOrderViewModel)downMatrixOrder.ViewModel;
+                DownMatrixOrderViewModel matrixViewModel = downMatrixOrder.ViewModel;
                 TradeSync.TradeSyncWorker youLiangWorker = new TradeSync.TradeSyncWorker();
                 youLiangWorker.IsForceUpdate = matrixViewModel.IsForceUpdate;
                 youLiangWorker.FromDate = matrixViewModel.StartCreated;
@@ -999,7 +999,7 @@ namespace ShopListing
                 {
                     return;
                 }
-                DownA1688OrderViewModel a1688ViewModel = (DownA1688OrderViewModel)downA1688Order.ViewModel;
+                DownA1688OrderViewModel a1688ViewModel = downA1688Order.ViewModel;
                 SellerOrderSyncJob sellerJob = new SellerOrderSyncJob();
                 sellerJob.IsForceUpdate = a1688ViewModel.IsForceUpdate;
                 sellerJob.FromDate = a1688ViewModel.StartCreated;
@@ -1007,7 +1007,7 @@ namespace ShopListing
                 sellerJob.SetTradeNos(a1688ViewModel.StatusList);
                 // The dialog's selected shop is passed here. The common setup below
                 // sets Login again, to c, after this call.
-                sellerJob.Login = (LoginInfo)((ShoplistBindingViewModel)a1688ViewModel.ShoplistBinding).ShoplistSelectedItem;
+                sellerJob.Login = a1688ViewModel.ShoplistBinding.ShoplistSelectedItem;
                 job = sellerJob;
             }
             else if (c.IsPDD)
@@ -1017,12 +1017,12 @@ namespace ShopListing
                 {
                     return;
                 }
-                DownPDDOrderViewModel pddViewModel = (DownPDDOrderViewModel)downPDDOrder.ViewModel;
+                DownPDDOrderViewModel pddViewModel = downPDDOrder.ViewModel;
                 PddTradeSyncWorker pddWorker = new PddTradeSyncWorker();
                 pddWorker.FromDate = pddViewModel.StartCreated;
                 pddWorker.ToDate = pddViewModel.EndCreated;
                 pddWorker.OrderIds = pddViewModel.StatusList;
-                pddWorker.Login = (LoginInfo)((ShoplistBindingViewModel)pddViewModel.ShoplistBinding).ShoplistSelectedItem;
+                pddWorker.Login = pddViewModel.ShoplistBinding.ShoplistSelectedItem;
                 job = pddWorker;
             }
             else if (c.IsYZ)
@@ -1032,12 +1032,12 @@ namespace ShopListing
                 {
                     return;
                 }
-                DownYZOrderViewModel yzViewModel = (DownYZOrderViewModel)downYZOrder.ViewModel;
+                DownYZOrderViewModel yzViewModel = downYZOrder.ViewModel;
                 YouZanTradeSyncJob youZanJob = new YouZanTradeSyncJob();
                 youZanJob.FromDate = yzViewModel.StartCreated;
                 youZanJob.ToDate = yzViewModel.EndCreated;
                 youZanJob.TradeIds = yzViewModel.StatusList;
-                youZanJob.Login = (LoginInfo)((ShoplistBindingViewModel)yzViewModel.ShoplistBinding).ShoplistSelectedItem;
+                youZanJob.Login = yzViewModel.ShoplistBinding.ShoplistSelectedItem;
                 youZanJob.AttrIsYzChecked = yzViewModel.AttrIsYzChecked;
                 job = youZanJob;
             }
@@ -1076,8 +1076,8 @@ namespace ShopListing
         /// </summary>
         private void OnDownloadStarted(ShopLoginEventArgs c)
         {
-            LoginInfo loginInfo = (LoginInfo)c.ShopInfo;
-            loginInfo.DownloadStatus = (string)c.DownloadStatus;
+            LoginInfo loginInfo = c.ShopInfo;
+            loginInfo.DownloadStatus = c.DownloadStatus;
             loginInfo.Status = GetResourceString(285046);
         }
 
@@ -1086,14 +1086,14 @@ namespace ShopListing
         /// </summary>
         private void OnDownloadProgress(ShopLoginEventArgs c)
         {
-            LoginInfo loginInfo = (LoginInfo)c.ShopInfo;
-            loginInfo.DownloadStatus = (string)c.DownloadStatus;
+            LoginInfo loginInfo = c.ShopInfo;
+            loginInfo.DownloadStatus = c.DownloadStatus;
         }
 
         private void OnDownloadCompleted(ShopLoginEventArgs c)
         {
-            LoginInfo loginInfo = (LoginInfo)c.ShopInfo;
-            loginInfo.DownloadStatus = (string)c.DownloadStatus;
+            LoginInfo loginInfo = c.ShopInfo;
+            loginInfo.DownloadStatus = c.DownloadStatus;
             loginInfo.LastDownloadTrade = DateTime.Now;
             loginInfo.RaisePropertyChanged("LastDownloadTrade");
             // This status differs from the downloading status, so the shop can be downloaded
@@ -1101,11 +1101,11 @@ namespace ShopListing
             loginInfo.Status = GetResourceString(83588);
             Zenmetra.BLL.Shop shop = new Zenmetra.BLL.Shop();
             shop.UpdateByTime(loginInfo);
-            ((MainWindow)MainWindow.GetCurrentWindow()).NoticeMsg(string.Format(GetResourceString(324828), loginInfo, c.DownloadStatus));
+            MainWindow.GetCurrentWindow().NoticeMsg(string.Format(GetResourceString(324828), loginInfo, c.DownloadStatus));
             global::App.Dashboard.MainWindowViewModel mainViewModel = MainWindow.GetCurrentViewModel();
             // The trade count is refreshed only when the finished shop is the one selected in the
             // main window and an order page is open. Otherwise this stops after the notice.
-            if (((ShoplistBindingViewModel)mainViewModel.ShopsBinding).ShoplistSelectedItem != (object)loginInfo)
+            if (mainViewModel.ShopsBinding.ShoplistSelectedItem != loginInfo)
             {
                 return;
             }
@@ -1113,7 +1113,7 @@ namespace ShopListing
             {
                 return;
             }
-            ((TradeListViewModel)OrderPageView.CurrentInstance.ViewModel).RefreshTradeCount();
+            OrderPageView.CurrentInstance.ViewModel.RefreshTradeCount();
         }
 
         /// <summary>
@@ -1122,10 +1122,10 @@ namespace ShopListing
         /// </summary>
         private void OnDownloadFailed(ShopLoginEventArgs c)
         {
-            LoginInfo loginInfo = (LoginInfo)c.ShopInfo;
-            loginInfo.DownloadStatus = (string)c.DownloadStatus;
+            LoginInfo loginInfo = c.ShopInfo;
+            loginInfo.DownloadStatus = c.DownloadStatus;
             ErrorMessage errorMessage = new ErrorMessage();
-            errorMessage.ErrorMsg = (string)c.DownloadStatus;
+            errorMessage.ErrorMsg = c.DownloadStatus;
             errorMessage.ShopIdent = loginInfo.ShopIdent;
             errorMessage.ShopTypeText = loginInfo.ShopTypeText;
             errorMessage.ErrTime = SyncSession.GetLocalNow().ToString(GetResourceString(20976));
@@ -1214,7 +1214,7 @@ namespace ShopListing
             // The stored shop is deleted first, then removed from the in-memory collection, then
             // the main window list is refreshed.
             ShopLoader.LoadShopCollection().RemoveOne(loginInfo);
-            ((MainWindow)MainWindow.GetCurrentWindow()).RefreshShopList();
+            MainWindow.GetCurrentWindow().RefreshShopList();
             RaisePropertyChanged(GetResourceString(133910));
         }
     }

@@ -45,7 +45,7 @@ namespace ShopManagement
         {
             // loginName holds the shop id as text. Convert.ToInt32 throws FormatException on a
             // non-numeric value.
-            string loginName = (string)ConfigAccess.AppConfigHelper.ReadConfigValue("loginName");
+            string loginName = ConfigAccess.AppConfigHelper.ReadConfigValue("loginName");
             Zenmetra.ViewModels.LoginInfo user = null;
             bool flag;
             // flag true means nothing is restored: there is no saved id, no matching entry, or the
@@ -80,7 +80,7 @@ namespace ShopManagement
         /// </summary>
         public static Zenmetra.ViewModels.LoginInfo ResolveLoginInfo()
         {
-            string loginName = (string)ConfigAccess.AppConfigHelper.ReadConfigValue("loginName");
+            string loginName = ConfigAccess.AppConfigHelper.ReadConfigValue("loginName");
             Zenmetra.ViewModels.LoginInfo user = null;
             bool isMissing = string.IsNullOrEmpty(loginName);
             if (!isMissing)
@@ -118,7 +118,7 @@ namespace ShopManagement
         private static Zenmetra.ViewModels.LoginInfoCollection GetLoginCollection()
         {
             // Throws InvalidCastException if the loader returns any other collection type.
-            return (Zenmetra.ViewModels.LoginInfoCollection)LoginSupport.ShopLoader.LoadShopCollection();
+            return LoginSupport.ShopLoader.LoadShopCollection();
         }
     }
 }

@@ -60,7 +60,7 @@ namespace SpreadsheetExport
 
         private static string LookupString(int id)
         {
-            return (string)global::Resources2.ResourceLookup.GetString2(id);
+            return global::Resources2.ResourceLookup.GetString2(id);
         }
 
         private static int GetColumnKey(string columnName)

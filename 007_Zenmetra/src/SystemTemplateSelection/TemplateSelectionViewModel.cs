@@ -209,7 +209,7 @@ namespace SystemTemplateSelection
 			{
 				if (boxData.IsChecked)
 				{
-					SysDlyTemplateList.Add((string)boxData.Content);
+					SysDlyTemplateList.Add(boxData.Content);
 				}
 			}
 			w.Close();

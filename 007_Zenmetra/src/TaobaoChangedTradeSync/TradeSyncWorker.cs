@@ -98,7 +98,7 @@ namespace TaobaoChangedTradeSync
             while (!GetCurrentLogin().IsOnline)
                 Thread.Sleep(180000);
 
-            string lastTime = (string)AppConfigHelper.GetConfigValueForShop(GetResourceString(214236), GetCurrentLogin());
+            string lastTime = AppConfigHelper.GetConfigValueForShop(GetResourceString(214236), GetCurrentLogin());
             log.InfoFormat(GetResourceString(214268), lastTime);
 
             DateTime beginTime;
@@ -588,7 +588,7 @@ namespace TaobaoChangedTradeSync
 
         static TradeListViewModel GetOrderPageModel()
         {
-            return (TradeListViewModel)OrderPageView.CurrentInstance.ViewModel;
+            return OrderPageView.CurrentInstance.ViewModel;
         }
 
         static MainWindowViewModel GetMainViewModel()

@@ -125,7 +125,7 @@ namespace TaobaoTradeSync
             }
 
             double adjustFee;
-            double.TryParse((string)GetAdjustFee(order), out adjustFee);
+            double.TryParse(GetAdjustFee(order), out adjustFee);
             if (!IsEmptyString(GetAdjustFee(order)))
             {
                 SetAdjustPrice(orderInfo, adjustFee);
@@ -175,8 +175,8 @@ namespace TaobaoTradeSync
                 }
                 else
                 {
-                    goodsNameCache.Add(numIid, (string)GetGoodsShortName(info));
-                    name = (string)GetGoodsShortName(info);
+                    goodsNameCache.Add(numIid, GetGoodsShortName(info));
+                    name = GetGoodsShortName(info);
                 }
             }
             return name;

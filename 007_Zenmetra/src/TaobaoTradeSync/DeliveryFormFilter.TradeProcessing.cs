@@ -143,7 +143,7 @@ namespace TaobaoTradeSync
 					}
 					else
 					{
-						title = (string)GetGoodsName(GetOrderNumIid(order).ToString());
+						title = GetGoodsName(GetOrderNumIid(order).ToString());
 					}
 					titles = (string)ConcatThreeStrings(titles, title, GetResourceString41(74548));
 					goodsAmount += (int)GetOrderNum(order);

@@ -66,7 +66,7 @@ namespace TemplateDownloader
             ApiResult result = null;
             ProgressWindow progressWindow = new ProgressWindow("正在下载系统模版...");
             progressWindow.Show();
-            result = (ApiResult)ApiClient.FetchResult(model.GetFileSize(), model.GetId());
+            result = ApiClient.FetchResult(model.GetFileSize(), model.GetId());
             progressWindow.CloseWin();
             if (result.IsError)
             {

@@ -104,7 +104,7 @@ namespace TradeDelay
         public int ProgressBarValue
         {
 
-            get { return (int)progressBarValue; }
+            get { return progressBarValue; }
             set
             {
                 if (progressBarValue != value)

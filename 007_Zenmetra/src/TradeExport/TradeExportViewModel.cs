@@ -585,8 +585,8 @@ namespace TradeExport
         private void LoadSettingData()
         {
             // A stored sort index that is not a number makes Convert.ToInt32 throw.
-            string orderIndex = (string)AppConfigHelper.ReadConfigValue(Constant.ORDERBY_SELECTEDINDEX);
-            string inputNum = (string)AppConfigHelper.ReadConfigValue(Constant.INPUT_NUM);
+            string orderIndex = AppConfigHelper.ReadConfigValue(Constant.ORDERBY_SELECTEDINDEX);
+            string inputNum = AppConfigHelper.ReadConfigValue(Constant.INPUT_NUM);
             if (!string.IsNullOrEmpty(orderIndex))
                 OrderBySelectedIndex = Convert.ToInt32(orderIndex);
             if (!string.IsNullOrEmpty(inputNum))

@@ -123,7 +123,7 @@ namespace TradeManagement {
 
                     TradeInfo current = state.trade;
                     SetTradeDlyBillNo(current, billNo);
-                    string currentPrintNo = (string)GetTradePrintNo(current);
+                    string currentPrintNo = GetTradePrintNo(current);
                     // Offsets are measured from the edited trade's print number, so numbering
                     // cannot go on without it.
                     if (string.IsNullOrEmpty(currentPrintNo) || currentPrintNo == (string)GetResourceText(19572)) {
@@ -153,7 +153,7 @@ namespace TradeManagement {
                     LoadingWait loading = new LoadingWait((string)GetResourceText(271306));
                     loading.Show();
                     foreach (TradeInfo other in state.tradeList) {
-                        string otherPrintNo = (string)GetTradePrintNo(other);
+                        string otherPrintNo = GetTradePrintNo(other);
                         // The edited trade keeps the number typed in. Trades without a print
                         // number have no offset and are skipped.
                         if (GetTradeId(current) == GetTradeId(other) || string.IsNullOrEmpty(otherPrintNo) || otherPrintNo == (string)GetResourceText(19572)) {
@@ -228,14 +228,14 @@ namespace TradeManagement {
                 ShopBuyerMatcher buyerMatcher = new ShopBuyerMatcher();
                 buyerMatcher.TradeListContext = state;
                 buyerMatcher.row = GridTrade.GetRow(e.RowHandle) as TradeInfo;
-                if (!string.IsNullOrEmpty((string)GetTradeReceiverName(buyerMatcher.row))) {
+                if (!string.IsNullOrEmpty(GetTradeReceiverName(buyerMatcher.row))) {
                     // The matches can include the edited row itself, so a count above 1 means at
                     // least one other trade shares the buyer. The edited row is flagged only when
                     // its receiver name differs from the first match.
                     List<TradeInfo> sameBuyer = TradeList.Where(buyerMatcher.IsSameShopBuyer).ToList();
                     if (sameBuyer.Count > 1) {
                         TradeInfo first = sameBuyer[0];
-                        if ((string)GetTradeReceiverName(buyerMatcher.row) != (string)GetTradeReceiverName(first)) {
+                        if (GetTradeReceiverName(buyerMatcher.row) != GetTradeReceiverName(first)) {
                             SetErrorTagC(buyerMatcher.row, true);
                         } else {
                             SetErrorTagC(buyerMatcher.row, false);

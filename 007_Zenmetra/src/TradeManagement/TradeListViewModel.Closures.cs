@@ -55,7 +55,7 @@ namespace TradeManagement
             // Rebuilt from its name and caller: a shop of the checked trades whose login is not an advance login stops the shipment.
             public void CheckAdvance(int shopId)
             {
-                LoginInfo login = ((LoginInfoCollection)LoginSupport.ShopLoader.LoadShopCollection()).Get(shopId);
+                LoginInfo login = LoginSupport.ShopLoader.LoadShopCollection().Get(shopId);
                 if (login != null && !IsLoginAdvance(login)) isNotAdvance = true;
             }
         }

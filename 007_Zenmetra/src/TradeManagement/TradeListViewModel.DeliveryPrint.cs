@@ -140,7 +140,7 @@ namespace TradeManagement
                         ? null
                         : selectedTrade.ReceiverZip;
                     var response =
-                            ((Gateway.TopGatewayClient)TaobaoTradeSync.DeliveryFormFilter.GetDefaultProvider()).ExecuteWithSession < TradeShippingaddressUpdateResponse > (request, (string)GetLoginSessionKey(loginInfo), optRequest);
+                            ((Gateway.TopGatewayClient)TaobaoTradeSync.DeliveryFormFilter.GetDefaultProvider()).ExecuteWithSession < TradeShippingaddressUpdateResponse > (request, GetLoginSessionKey(loginInfo), optRequest);
                     // The first marketplace error stops the batch. The finally block still saves
                     // the trades already updated.
                     if(response.IsError)
@@ -214,7 +214,7 @@ namespace TradeManagement
                 bool? ret = confirmMessage.ShowDialog();
                 if(!(ret.HasValue && ret.GetValueOrDefault()))
                     return;
-                selectTrade = ((ConfirmMessageViewModel)GetConfirmViewModel(confirmMessage)).SeltradeList;
+                selectTrade = GetConfirmViewModel(confirmMessage).SeltradeList;
             }
 
             // For this shop type, a trade whose item type tag matches the resource value needs a

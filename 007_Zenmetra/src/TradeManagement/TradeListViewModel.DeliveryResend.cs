@@ -113,7 +113,7 @@ namespace TradeManagement
                         }
 
                         resendWindow = (Zenmetra.Views.DeliveryResend)window;
-                        if (((Zenmetra.ViewModels.DeliveryResendViewModel)GetDeliveryResendViewModel(resendWindow)).IsProcessing)
+                        if (GetDeliveryResendViewModel(resendWindow).IsProcessing)
                         {
                             ShowMessageWithButtons(GetResourceText(267502), GetResourceText(732), MessageBoxButton.OK, MessageBoxImage.Exclamation);
                             return;
@@ -147,7 +147,7 @@ namespace TradeManagement
                         }
 
                         resendJdWindow = (Zenmetra.Views.DeliveryResendJD)window;
-                        if (((Zenmetra.ViewModels.DeliveryResendJDViewModel)GetDeliveryResendJdViewModel(resendJdWindow)).IsProcessing)
+                        if (GetDeliveryResendJdViewModel(resendJdWindow).IsProcessing)
                         {
                             ShowMessageWithButtons(GetResourceText(267502), GetResourceText(732), MessageBoxButton.OK, MessageBoxImage.Exclamation);
                             return;
@@ -239,12 +239,12 @@ namespace TradeManagement
                     if (resendJdWindow == null)
                     {
                         resendJdWindow = new Zenmetra.Views.DeliveryResendJD(loginInfo);
-                        ((Zenmetra.ViewModels.DeliveryResendJDViewModel)GetDeliveryResendJdViewModel(resendJdWindow)).InitChoice(trades);
+                        GetDeliveryResendJdViewModel(resendJdWindow).InitChoice(trades);
                         ShowWindow(resendJdWindow);
                     }
                     else
                     {
-                        ((Zenmetra.ViewModels.DeliveryResendJDViewModel)GetDeliveryResendJdViewModel(resendJdWindow)).InitChoice(trades);
+                        GetDeliveryResendJdViewModel(resendJdWindow).InitChoice(trades);
                     }
                 }
             }
@@ -253,12 +253,12 @@ namespace TradeManagement
                 if (resendWindow == null)
                 {
                     resendWindow = new Zenmetra.Views.DeliveryResend();
-                    ((Zenmetra.ViewModels.DeliveryResendViewModel)GetDeliveryResendViewModel(resendWindow)).InitChoice(loginInfo, trades);
+                    GetDeliveryResendViewModel(resendWindow).InitChoice(loginInfo, trades);
                     ShowWindow(resendWindow);
                 }
                 else
                 {
-                    ((Zenmetra.ViewModels.DeliveryResendViewModel)GetDeliveryResendViewModel(resendWindow)).InitChoice(loginInfo, trades);
+                    GetDeliveryResendViewModel(resendWindow).InitChoice(loginInfo, trades);
                 }
             }
 

@@ -218,7 +218,7 @@ namespace TradeManagement {
                     item = it;
                     // The old bill number is read before it is cleared so the log text can still
                     // include it.
-                    kddh = (string) GetTradeDlyBillNo(item);
+                    kddh = GetTradeDlyBillNo(item);
                     SetTradeDlyBillNo(item, string.Empty);
                     UpdateTrade(tradeService, item);
                     Zenmetra.ViewModels.ThreePlTradeViewModel.MatchLongKey(GetTradeId(item), FormatWithArg(GetResourceText(268138), kddh));

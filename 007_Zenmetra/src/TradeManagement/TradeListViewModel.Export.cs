@@ -38,12 +38,12 @@ namespace TradeManagement
             {
                 // The dictionary keeps each buyer once in first-seen order; e.g. buyers A, B, A
                 // give the text "A,B,", with a comma after every entry including the last.
-                bool y = exportedBuyers.ContainsKey((string)GetTradeBuyerIdent(item));
+                bool y = exportedBuyers.ContainsKey(GetTradeBuyerIdent(item));
                 if (y == false)
                 {
                     stringBuilder.Append(GetTradeBuyerIdent(item));
                     stringBuilder.Append(",");
-                    exportedBuyers.Add((string)GetTradeBuyerIdent(item), (string)GetTradeBuyerIdent(item));
+                    exportedBuyers.Add(GetTradeBuyerIdent(item), GetTradeBuyerIdent(item));
                 }
             }
             SaveFileDialog saveFileDialog = new SaveFileDialog();

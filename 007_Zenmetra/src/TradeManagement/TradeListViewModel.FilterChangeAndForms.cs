@@ -43,7 +43,7 @@ namespace TradeManagement
                 }
 
                 // 弹出提示
-                MessageBoxHelper.ShowMessage(MainWindow.GetMainWindowHandle(), (string)ResourceLookup.GetString2(335870), (string)ResourceLookup.GetString2(732), MessageBoxButton.OK, MessageBoxImage.Hand);
+                MessageBoxHelper.ShowMessage(MainWindow.GetMainWindowHandle(), ResourceLookup.GetString2(335870), ResourceLookup.GetString2(732), MessageBoxButton.OK, MessageBoxImage.Hand);
                 return;
             }
 
@@ -60,7 +60,7 @@ namespace TradeManagement
                 MainWindow.GetMainWindowViewModel().SetWaitMessage("");
             }
 
-            MessageBoxHelper.ShowMessage(MainWindow.GetMainWindowHandle(), (string)ResourceLookup.GetString2(335848), (string)ResourceLookup.GetString2(732), MessageBoxButton.OK, MessageBoxImage.Asterisk);
+            MessageBoxHelper.ShowMessage(MainWindow.GetMainWindowHandle(), ResourceLookup.GetString2(335848), ResourceLookup.GetString2(732), MessageBoxButton.OK, MessageBoxImage.Asterisk);
         }
 
         /// <summary>
@@ -101,7 +101,7 @@ namespace TradeManagement
                 {
                     // FilterSql holds compressed JSON. An empty value, or JSON that deserializes
                     // to null, leaves the current lists and wait message untouched.
-                    string filterStrTemp = (string)UtilHelper.StringUnZip(filterStr);
+                    string filterStrTemp = UtilHelper.StringUnZip(filterStr);
                     labelFilter = JsonConvert.DeserializeObject<LabelFitlerInfo>(filterStrTemp);
                 }
 
@@ -110,7 +110,7 @@ namespace TradeManagement
                     return;
                 }
 
-                MainWindow.GetMainWindowViewModel().SetWaitMessage((string)ResourceLookup.GetString2(249860));
+                MainWindow.GetMainWindowViewModel().SetWaitMessage(ResourceLookup.GetString2(249860));
 
                 if (this.TradeList != null)
                 {
@@ -145,8 +145,8 @@ namespace TradeManagement
             {
                 // On any failure the wait text is replaced rather than cleared, and only
                 // ex.Message is logged.
-                MainWindow.GetMainWindowViewModel().SetWaitMessage((string)ResourceLookup.GetString2(339114));
-                TradeListViewModel.logger.ErrorFormat((string)ResourceLookup.GetString2(339154), ex.Message);
+                MainWindow.GetMainWindowViewModel().SetWaitMessage(ResourceLookup.GetString2(339114));
+                TradeListViewModel.logger.ErrorFormat(ResourceLookup.GetString2(339154), ex.Message);
             }
         }
 

@@ -67,7 +67,7 @@ namespace TradeManagement
                     // The shop filter string is built from the label filter and passed to
                     // GetModelList in place of the shop argument.
                     string shopIdent = this.Owner.BuildFilterDescription(labelFitlerInfo);
-                    List<TradeInfo> tradeList = ((Trade)TradeListViewModel.tradeService).GetModelList(shopIdent, false, "", default(SMSType));
+                    List<TradeInfo> tradeList = TradeListViewModel.tradeService.GetModelList(shopIdent, false, "", default(SMSType));
                     this.Owner.LoadTrades(tradeList);
                     // The new collection is copied from NoFilterTradeList after LoadTrades, then
                     // enriched and filtered before assignment, so TradeList never holds the
@@ -94,17 +94,17 @@ namespace TradeManagement
 
             public void UpdateTradeList()
             {
-                ((Trade)TradeListViewModel.tradeService).Update(this.tradeList);
+                TradeListViewModel.tradeService.Update(this.tradeList);
             }
 
             public void PersistTradeList()
             {
-                ((Trade)TradeListViewModel.tradeService).Update(this.tradeList);
+                TradeListViewModel.tradeService.Update(this.tradeList);
             }
 
             public void UpdateTrade()
             {
-                ((Trade)TradeListViewModel.tradeService).Update(this.trade);
+                TradeListViewModel.tradeService.Update(this.trade);
             }
         }
 

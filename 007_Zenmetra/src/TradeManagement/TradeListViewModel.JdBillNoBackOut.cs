@@ -33,7 +33,7 @@ namespace TradeManagement
                 {
                     // This shop is the fallback owner for bills with no stored record or with
                     // ShopId 0.
-                    LoginInfo fallbackLogin = (LoginInfo)ShopManagement.ShopDialogHelper.LoadLoginInfo();
+                    LoginInfo fallbackLogin = ShopManagement.ShopDialogHelper.LoadLoginInfo();
                     if (fallbackLogin == null)
                     {
                         msg = "登录指定发货方式失败！！！";
@@ -223,7 +223,7 @@ namespace TradeManagement
 
             internal static string GetResourceString(int id)
             {
-                return (string)Resources2.ResourceLookup.GetString2(id);
+                return Resources2.ResourceLookup.GetString2(id);
             }
         }
     }

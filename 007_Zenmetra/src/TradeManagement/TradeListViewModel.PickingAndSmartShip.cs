@@ -175,7 +175,7 @@ namespace TradeManagement
             {
                 TradeListHolder holder = new TradeListHolder();
                 LoginInfo shopLogin = (LoginInfo)GetSelectedShop(GetShopsBinding(GetMainViewModel()));
-                LoginInfo loginInfo = (LoginInfo)ShopManagement.ShopDialogHelper.LoadLoginInfo();
+                LoginInfo loginInfo = ShopManagement.ShopDialogHelper.LoadLoginInfo();
 
                 string errMsg;
 
@@ -237,7 +237,7 @@ namespace TradeManagement
                     { return; }
                     // The confirm dialog may narrow the selection, so only its SeltradeList goes
                     // on to smart shipping.
-                    holder.tradeList = ((ConfirmMessageViewModel)GetConfirmViewModel(confirm)).SeltradeList;
+                    holder.tradeList = GetConfirmViewModel(confirm).SeltradeList;
                 }
 
                 var smartShipTrades = new SmartShipTrades(holder.tradeList, isJd);
@@ -318,7 +318,7 @@ namespace TradeManagement
             foreach (TradeInfo item in list)
             {
                 // A single order with bill status 1 blocks the whole selection.
-                if ((int)GetTradeDlyBillStatus(item) == 1)
+                if (GetTradeDlyBillStatus(item) == 1)
                 {
                     ShowMessage(GetResourceText(268820));
                     return;

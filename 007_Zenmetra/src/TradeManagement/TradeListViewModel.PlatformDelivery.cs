@@ -152,7 +152,7 @@ namespace TradeManagement
                         continue;
                     }
                     deliveryJd = (DeliveryJD)window;
-                    if (((DeliveryJDViewModel)GetDeliveryJdViewModel(deliveryJd)).IsProcessing)
+                    if (GetDeliveryJdViewModel(deliveryJd).IsProcessing)
                     {
                         ShowMessageWithButtons(GetResourceText(166274), GetResourceText(732), MessageBoxButton.OK, MessageBoxImage.Exclamation);
                         return;
@@ -169,7 +169,7 @@ namespace TradeManagement
                         continue;
                     }
                     deliveryZhe800 = (DeliveryZhe800)window;
-                    if (((DeliveryZhe800ViewModel)GetDeliveryZhe800ViewModel(deliveryZhe800)).IsProcessing)
+                    if (GetDeliveryZhe800ViewModel(deliveryZhe800).IsProcessing)
                     {
                         ShowMessageWithButtons(GetResourceText(166274), GetResourceText(732), MessageBoxButton.OK, MessageBoxImage.Exclamation);
                         return;
@@ -421,12 +421,12 @@ namespace TradeManagement
                 if (deliveryJd == null)
                 {
                     deliveryJd = new DeliveryJD(loginInfo);
-                    ((DeliveryJDViewModel)GetDeliveryJdViewModel(deliveryJd)).InitChoice(trades, currentDeliveryType);
+                    GetDeliveryJdViewModel(deliveryJd).InitChoice(trades, currentDeliveryType);
                     ShowWindow(deliveryJd);
                 }
                 else
                 {
-                    ((DeliveryJDViewModel)GetDeliveryJdViewModel(deliveryJd)).InitChoice(trades, currentDeliveryType);
+                    GetDeliveryJdViewModel(deliveryJd).InitChoice(trades, currentDeliveryType);
                 }
             }
             else if (IsShopZhe800(loginInfo))
@@ -434,12 +434,12 @@ namespace TradeManagement
                 if (deliveryZhe800 == null)
                 {
                     deliveryZhe800 = new DeliveryZhe800(loginInfo);
-                    ((DeliveryZhe800ViewModel)GetDeliveryZhe800ViewModel(deliveryZhe800)).InitChoice(trades, currentDeliveryType);
+                    GetDeliveryZhe800ViewModel(deliveryZhe800).InitChoice(trades, currentDeliveryType);
                     ShowWindow(deliveryZhe800);
                 }
                 else
                 {
-                    ((DeliveryZhe800ViewModel)GetDeliveryZhe800ViewModel(deliveryZhe800)).InitChoice(trades, currentDeliveryType);
+                    GetDeliveryZhe800ViewModel(deliveryZhe800).InitChoice(trades, currentDeliveryType);
                 }
             }
             else if (IsShopMGJ(loginInfo))

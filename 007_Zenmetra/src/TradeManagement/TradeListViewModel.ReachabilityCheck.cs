@@ -47,7 +47,7 @@ namespace TradeManagement {
             // so the user has to start the check again afterwards.
             if (IsNullOrEmptyString(GetShopState(shop)) || IsNullOrEmptyString(GetShopCity(shop))) {
                 ShowMessageBox(GetResourceText(268788), GetResourceText(732));
-                ShopEdit shopEdit = new ShopEdit(ActionType.Edit, (ShopInfo)shop);
+                ShopEdit shopEdit = new ShopEdit(ActionType.Edit, shop);
                 shopEdit.ShowDialog();
                 return;
             }
@@ -92,7 +92,7 @@ namespace TradeManagement {
             if (form != null) {
                 SetTradeDlyCorp(trade, GetUserDlyCorpName(form));
                 SetTradeDlyCorpCode(trade, GetUserDlyCorpTbCode(form));
-                companyCode = (string)GetUserDlyCorpTbCode(form);
+                companyCode = GetUserDlyCorpTbCode(form);
                 // A delivery form without a company code marks the trade 3 and then returns false.
                 // An unknown form name returns false without marking.
                 if (IsNullOrEmptyString(companyCode)) {
@@ -120,7 +120,7 @@ namespace TradeManagement {
                 Top.Api.Response.LogisticsPartnersGetResponse response = ((Gateway.TopGatewayClient)TaobaoTradeSync.DeliveryFormFilter.GetDefaultProvider()).Execute<Top.Api.Response.LogisticsPartnersGetResponse>(request, logParams);
                 // On a service error nothing is cached and the trade stays unmarked.
                 if (IsResponseError(response)) {
-                    LogError(logger, ConcatStrings(new string[] { (string)GetResourceText(269008), (string)GetResponseErrCode(response), (string)GetResponseErrMsg(response), (string)GetResponseSubErrCode(response), (string)GetResponseSubErrMsg(response) }));
+                    LogError(logger, ConcatStrings(new string[] { (string)GetResourceText(269008), GetResponseErrCode(response), GetResponseErrMsg(response), GetResponseSubErrCode(response), (string)GetResponseSubErrMsg(response) }));
                     return false;
                 }
                 List<Top.Api.Domain.LogisticsPartner> partners = response.LogisticsPartners;

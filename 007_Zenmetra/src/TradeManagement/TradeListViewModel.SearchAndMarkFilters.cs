@@ -19,7 +19,7 @@ namespace TradeManagement
             ShopTradeFilter filter = new ShopTradeFilter();
             filter.shopId = GetTradeShopId(trade);
             filter.tradeNo = (string)GetTradeNo(trade);
-            string stateDesc = (string)GetTradeStateDesc(trade);
+            string stateDesc = GetTradeStateDesc(trade);
 
             ObservableCollection<TradeInfo> trades = TradeList;
             // A null or empty list means nothing to update. A trade that is not already listed is

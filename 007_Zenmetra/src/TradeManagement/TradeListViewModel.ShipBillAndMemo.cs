@@ -268,7 +268,7 @@ namespace TradeManagement
                     // A missing remark is treated as empty so the bill number can still be
                     // inserted.
                     object sellerRemark = IsNullOrEmptyString(GetSellerRemark(item)) ? "" : GetSellerRemark(item);
-                    SetSellerRemark(item, ExtractTextBetween((string)sellerRemark, (string)GetTradeDlyBillNo(item), (string)GetResourceText(267198), (string)GetResourceText(264184)));
+                    SetSellerRemark(item, ExtractTextBetween((string)sellerRemark, GetTradeDlyBillNo(item), (string)GetResourceText(267198), (string)GetResourceText(264184)));
                     // Each order is saved on its own, so an exception stops the loop with earlier
                     // orders already updated.
                     UpdateTrade(tradeService, item);

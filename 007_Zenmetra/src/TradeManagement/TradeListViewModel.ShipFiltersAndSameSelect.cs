@@ -119,19 +119,19 @@ namespace TradeManagement
                 case SelSameType.CancelAll:
                     break;
                 case SelSameType.SameFlag:
-                    SelectMatchingTrades((string)GetResourceText(227874), (object)GetSellerFlag(SelectedTrade));
+                    SelectMatchingTrades((string)GetResourceText(227874), GetSellerFlag(SelectedTrade));
                     break;
                 case SelSameType.SameDeliveryStatus:
-                    SelectMatchingTrades((string)GetResourceText(191846), (object)GetTradeShipStatus(SelectedTrade));
+                    SelectMatchingTrades((string)GetResourceText(191846), GetTradeShipStatus(SelectedTrade));
                     break;
                 case SelSameType.SameDelivery:
                     SelectMatchingTrades((string)GetResourceText(72334), GetDlyCorp(SelectedTrade));
                     break;
                 case SelSameType.SameDeliveryBillStatus:
-                    SelectMatchingTrades((string)GetResourceText(69462), (object)GetTradeShipBillStatus(SelectedTrade));
+                    SelectMatchingTrades((string)GetResourceText(69462), GetTradeShipBillStatus(SelectedTrade));
                     break;
                 case SelSameType.SameDlyBillStatus:
-                    SelectMatchingTrades((string)GetResourceText(69432), (object)GetTradeDlyBillStatus(SelectedTrade));
+                    SelectMatchingTrades((string)GetResourceText(69432), GetTradeDlyBillStatus(SelectedTrade));
                     break;
                 case SelSameType.SameMD:
                     SelectMatchingTrades((string)GetResourceText(70080), GetDlyForm(SelectedTrade));

@@ -100,7 +100,7 @@ namespace TradeManagement
 		private static int ToInt(object c) => GetShopId(c);
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		private static string BuyerIdentOf(object c) => (string)GetTradeBuyerIdent(c);
+		private static string BuyerIdentOf(object c) => GetTradeBuyerIdent(c);
 
 		/// <summary>
 		/// Gives one key-count pair per group; a group of five trades gives (key, 5).

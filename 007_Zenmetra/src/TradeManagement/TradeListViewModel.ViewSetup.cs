@@ -26,15 +26,15 @@ namespace TradeManagement
             ColorInfo = ComboBoxSources.ItemSourceFactory.ColorMarkItems();
             // Each list gets a blank first item, inserted after the factory call so it sits at
             // index 0. FlagInfo's blank item carries 0x0384, the others 0xFF.
-            ColorInfo.Insert(0, new Zenmetra.ViewModels.ImageComboBoxItem("", (object)0xFF, ""));
+            ColorInfo.Insert(0, new Zenmetra.ViewModels.ImageComboBoxItem("", 0xFF, ""));
             FlagInfo = ComboBoxSources.ItemSourceFactory.FlagItems();
-            FlagInfo.Insert(0, new Zenmetra.ViewModels.ImageComboBoxItem("", (object)0x0384, ""));
+            FlagInfo.Insert(0, new Zenmetra.ViewModels.ImageComboBoxItem("", 0x0384, ""));
             DlyInfo = ComboBoxSources.ItemSourceFactory.PrintMarkItems();
-            DlyInfo.Insert(0, new Zenmetra.ViewModels.ImageComboBoxItem("", (object)0xFF, ""));
+            DlyInfo.Insert(0, new Zenmetra.ViewModels.ImageComboBoxItem("", 0xFF, ""));
             ShipInfo = ComboBoxSources.ItemSourceFactory.PrintMarkItems();
-            ShipInfo.Insert(0, new Zenmetra.ViewModels.ImageComboBoxItem("", (object)0xFF, ""));
+            ShipInfo.Insert(0, new Zenmetra.ViewModels.ImageComboBoxItem("", 0xFF, ""));
             ShipStatuInfo = ComboBoxSources.ItemSourceFactory.DeliveryMarkItems();
-            ShipStatuInfo.Insert(0, new Zenmetra.ViewModels.ImageComboBoxItem("", (object)0xFF, ""));
+            ShipStatuInfo.Insert(0, new Zenmetra.ViewModels.ImageComboBoxItem("", 0xFF, ""));
             InitNoticeTimer(new Zenmetra.Controller.NoticeController());
             InitNoticeV4Timer();
             InitializeSettings();
@@ -46,7 +46,7 @@ namespace TradeManagement
             LoginInfo loginInfo = (Zenmetra.ViewModels.LoginInfo)GetSelectedShop(GetShopsBinding(GetMainViewModel()));
             // The caption is set only when a shop is selected. Otherwise it keeps its earlier
             // value.
-            if (!((object)loginInfo == null))
+            if (!(loginInfo == null))
             {
                 FlagMemoSaveCaption = (string)FormatWithArg(GetResourceText(263280), GetShopTypeName(GetShopType(loginInfo)));
             }
@@ -161,7 +161,7 @@ namespace TradeManagement
                     return;
                 }
 
-                string confirmText = (string)FormatWithArg(GetResourceText(263530), (object)CountTrades(selectedTrades));
+                string confirmText = (string)FormatWithArg(GetResourceText(263530), CountTrades(selectedTrades));
                 System.Collections.Generic.List<Zenmetra.Models.TradeInfo> updatedTrades = null;
                 if (ShowMessageWithButtons(confirmText, GetResourceText(134202), System.Windows.MessageBoxButton.YesNo, System.Windows.MessageBoxImage.Question) == System.Windows.MessageBoxResult.Yes)
                 {
@@ -217,7 +217,7 @@ namespace TradeManagement
 
             // Days of 0 or below (less than a day left, or a negative span) use the fixed text
             // without a day count.
-            string tipText = remaining.Days > 0 ? (string)FormatWithArg(GetResourceText(263786), (object)remaining.Days) : (string)GetResourceText(263730);
+            string tipText = remaining.Days > 0 ? (string)FormatWithArg(GetResourceText(263786), remaining.Days) : (string)GetResourceText(263730);
 
             MatrixVersionTip versionTip = new Zenmetra.Views.MatrixVersionTip(tipText);
             ShowWindow(versionTip);

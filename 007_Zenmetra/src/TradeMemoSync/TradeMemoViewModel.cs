@@ -126,7 +126,7 @@ namespace TradeMemoSync
             this.m_shopType = ShopTypeInfo.ShopType2Cn(this.GetLoginInfo().ShopType);
             // The log lives in the shop's own key folder, so each shop keeps a separate remark
             // log.
-            this.m_logFileName = Path.Combine((string)ShopLoader.GetShopKey(this.GetLoginInfo()), FileNames.RemarkLog);
+            this.m_logFileName = Path.Combine(ShopLoader.GetShopKey(this.GetLoginInfo()), FileNames.RemarkLog);
             this.CounterStatusText = string.Format("0/{0}", this.TradeList.Count);
             this.ProBarDlyValue = 0;
 
@@ -379,10 +379,10 @@ namespace TradeMemoSync
             {
                 param = new TopUseLogParams();
                 param.UserID = this.GetLoginInfo().SubTaobaoUserNick;
-                param.UserIP = (string)SyncSession.FetchResponseBody();
+                param.UserIP = SyncSession.FetchResponseBody();
                 param.Ati = (string)TradeSyncService.GetSessionKey();
 
-                ((TopGatewayClient)ShopSyncService.SharedStore).ExecuteWithSession<TOPRSP.TradeMemoUpdateResponse>(tbReq, this.GetLoginInfo().SessionKey, param);
+                ShopSyncService.SharedStore.ExecuteWithSession<TOPRSP.TradeMemoUpdateResponse>(tbReq, this.GetLoginInfo().SessionKey, param);
             }
             catch (Exception ex)
             {

@@ -209,7 +209,7 @@ namespace TradePrinting
             // Sort order comes from the per-shop config: index 0 is bill number, 1 is shelf
             // position, 2 is item name. A value that matches none of these leaves the current
             // index unchanged.
-            string orderBy = (string)ConfigAccess.AppConfigHelper.GetConfigValueForShop(LookupString(273168), GetLoginUser());
+            string orderBy = ConfigAccess.AppConfigHelper.GetConfigValueForShop(LookupString(273168), GetLoginUser());
             if (string.IsNullOrEmpty(orderBy))
                 OrderBySelectedIndex = 0;
             else if (orderBy.Equals(LookupString(72452)))

@@ -159,7 +159,7 @@ public ObservableCollection<ArgumentValueHolder> AnalysePeriodPoints
             }
             set
             {
-                bool c = (object)_analysePeriodPoints == (object)value;
+                bool c = _analysePeriodPoints == value;
                 if (!c) { _analysePeriodPoints = value; RaisePropertyChanged(ResourceLookup.GetString2(229084)); }
             }
         }
@@ -171,7 +171,7 @@ public ObservableCollection<string> Types
             }
             set
             {
-                bool c = (object)_types == (object)value;
+                bool c = _types == value;
                 if (!c) { _types = value; RaisePropertyChanged(ResourceLookup.GetString2(229126)); }
             }
         }

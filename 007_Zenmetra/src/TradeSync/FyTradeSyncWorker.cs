@@ -124,7 +124,7 @@ namespace TradeSync
                     return;
                 }
 
-                string temp = (string)PayloadDecoder.Decode(result.data);
+                string temp = PayloadDecoder.Decode(result.data);
                 // Error responses have a different shape from success responses, so they are
                 // detected by substring before the typed parse.
                 if (temp.Contains("\"success\":false"))
@@ -283,7 +283,7 @@ namespace TradeSync
                     InvokeTradeListHandler(new ShopLoginEventArgs(Login, LookupText(90596)));
                     return;
                 }
-                string temp = (string)PayloadDecoder.Decode(result.data);
+                string temp = PayloadDecoder.Decode(result.data);
 
                 if (temp.Contains("\"success\":false"))
                 {
@@ -330,7 +330,7 @@ namespace TradeSync
                     return;
                 }
 
-                string tradeDetailsJson = (string)PayloadDecoder.Decode(detailResult.data);
+                string tradeDetailsJson = PayloadDecoder.Decode(detailResult.data);
                 if (tradeDetailsJson.Contains("\"success\":false"))
                 {
                     FyErrorResponse ioer = Newtonsoft.Json.JsonConvert.DeserializeObject<FyErrorResponse>(tradeDetailsJson);
@@ -447,7 +447,7 @@ namespace TradeSync
                 tradeInfo.BuyerName = trade.buyer_uname ?? "";
                 tradeInfo.BuyerEmail = trade.buyer_email ?? "";
                 tradeInfo.Type = trade.trade_type ?? "fixed";
-                tradeInfo.TypeDesc = (string)TradeStatusFormatter.FormatMatrixV2Label(tradeInfo.Type);
+                tradeInfo.TypeDesc = TradeStatusFormatter.FormatMatrixV2Label(tradeInfo.Type);
                 tradeInfo.PostFee = 0;
                 tradeInfo.PayFeePoint = 0;
                 tradeInfo.TotalCash = Convert.ToDouble(trade.total_trade_fee);
@@ -470,10 +470,10 @@ namespace TradeSync
                 }
                 tradeInfo.State = trade.status;
                 tradeInfo.StateInt = (int)TradeStatusFormatter.ResolveFyTradeStatus(trade);
-                tradeInfo.StateDesc = (string)TradeStatusFormatter.FormatFyTradeLabel(trade);
+                tradeInfo.StateDesc = TradeStatusFormatter.FormatFyTradeLabel(trade);
                 // The removals run after truncation, so the stored remark can be shorter than 255
                 // characters.
-                tradeInfo.BuyerRemark = ((string)TextHelpers.TruncateText(trade.buyer_memo ?? "", 255, true)).Replace(LookupText(60364), "").Replace(LookupText(60370), "");
+                tradeInfo.BuyerRemark = TextHelpers.TruncateText(trade.buyer_memo ?? "", 255, true).Replace(LookupText(60364), "").Replace(LookupText(60370), "");
                 tradeInfo.ReceiverName = trade.receiver_name;
                 tradeInfo.PostFee = Convert.ToDouble(trade.shipping_fee);
                 tradeInfo.ReceiverPhone = trade.receiver_phone;
@@ -484,12 +484,12 @@ namespace TradeSync
                 tradeInfo.PayTime = string.IsNullOrEmpty(trade.pay_time) ? ConstInfo.MySqlMaxDate : DateTime.Parse(trade.pay_time);
                 tradeInfo.EndTime = string.IsNullOrEmpty(trade.end_time) ? ConstInfo.MySqlMaxDate : DateTime.Parse(trade.end_time);
                 tradeInfo.ConsignTime = string.IsNullOrEmpty(trade.consign_time) ? ConstInfo.MySqlMaxDate : DateTime.Parse(trade.consign_time);
-                tradeInfo.SellerRemark = ((string)TextHelpers.TruncateText(trade.trade_memo, 255, true)).Replace(LookupText(60364), "").Replace(LookupText(60370), "");
+                tradeInfo.SellerRemark = TextHelpers.TruncateText(trade.trade_memo, 255, true).Replace(LookupText(60364), "").Replace(LookupText(60370), "");
                 tradeInfo.TransportType = trade.shipping_type ?? "";
                 tradeInfo.InvoiceTitle = trade.invoice_title ?? "";
                 tradeInfo.InvoiceContent = "";
                 tradeInfo.ReceiverZip = trade.receiver_zip ?? "";
-                tradeInfo.ReceiverState = (string)RegionResolver.NormalizeRegionCode(trade.receiver_state ?? "");
+                tradeInfo.ReceiverState = RegionResolver.NormalizeRegionCode(trade.receiver_state ?? "");
                 tradeInfo.ReceiverCity = trade.receiver_city ?? "";
                 tradeInfo.ReceiverDistrict = trade.receiver_district ?? "";
                 // The region prefix is built from the normalized state plus city and district,
@@ -542,7 +542,7 @@ namespace TradeSync
 
                 tradeInfo.GoodsAmount = productCount;
                 tradeInfo.DiscountFee = discountFee;
-                tradeInfo.GoodsTitle = (string)TextHelpers.TruncateText(goodsTitles, 255, true);
+                tradeInfo.GoodsTitle = TextHelpers.TruncateText(goodsTitles, 255, true);
 
                 if (IsOrderTakerFiltered && (OrderPrefix.Length > 0 || OrderSuffix.Length > 0))
                 {
@@ -568,7 +568,7 @@ namespace TradeSync
                         tradeInfo.OrderTaker = tradeInfo.SellerRemark.Substring(returnIndex, tradeIndex - returnIndex);
                         if (!string.IsNullOrEmpty(tradeInfo.OrderTaker))
                         {
-                            tradeInfo.OrderTaker = (string)TextHelpers.TruncateText(tradeInfo.OrderTaker, 50, true);
+                            tradeInfo.OrderTaker = TextHelpers.TruncateText(tradeInfo.OrderTaker, 50, true);
                         }
                     }
                     else
@@ -687,7 +687,7 @@ namespace TradeSync
 
         private void SaveOrder(FYOrder order, int tradeId, MySqlTransaction tran)
         {
-            List<FYOrderItem> items = ((FYOrderItems)order.order_items).item;
+            List<FYOrderItem> items = order.order_items.item;
 
             // An order with item lines is stored as one row per item, and the order-level row is
             // not written. Without items, the order itself becomes a single row.
@@ -768,7 +768,7 @@ namespace TradeSync
         /// </summary>
         private static string LookupText(int id)
         {
-            return (string)ResourceLookup.GetString2(id);
+            return ResourceLookup.GetString2(id);
         }
 
         #endregion

@@ -55,7 +55,7 @@ namespace TradeSync
 
         private static string LookupString(int id)
         {
-            return (string) ResourceLookup.GetString2(id);
+            return ResourceLookup.GetString2(id);
         }
 
         private Result DeserializeObjResult(string res)
@@ -89,7 +89,7 @@ namespace TradeSync
                 {
                     InvokeLoginCallback(new ShopLoginEventArgs(Login,
                         string.Format("Current UpdateShopInfo Step 1: {0}", modified_start_date)));
-                    var customerCode = ((ShopInfo) Login).CustomerCode;
+                    var customerCode = Login.CustomerCode;
                     // The range is sent as timestamps rebuilt from FromDate and ToDate on every
                     // page.
                     var startTime = Zenmetra.Utility.Extensions.Ext_ToTimestamp(FromDate).ToString();
@@ -126,7 +126,7 @@ namespace TradeSync
                         if (item0.has_refund.Equals(LookupString(24776)))
                         {
                             //获取交易详情
-                            res = YLApiService.GetTrdesFullInfoGetV2(((ShopInfo) Login).CustomerCode, item0.tid);
+                            res = YLApiService.GetTrdesFullInfoGetV2(Login.CustomerCode, item0.tid);
 
                             var fullRes = DeserializeObjFullResult(res.Data);
                             if (fullRes.status.Equals(LookupString(83422)))
@@ -232,7 +232,7 @@ namespace TradeSync
                 }
 
                 TradeInfo tradeInfo =
-                    (TradeInfo) _trade.GetByTradeNo(((ShopInfo) Login).ShopId, tradeNo);
+                    _trade.GetByTradeNo(Login.ShopId, tradeNo);
 
                 // A trade closed this way is counted, its stored row is deleted, and nothing else
                 // is saved.
@@ -251,9 +251,9 @@ namespace TradeSync
                 {
                     isForceUpdate = true;
                     tradeInfo = new TradeInfo();
-                    tradeInfo.ShopType = ((ShopInfo) Login).ShopType;
-                    tradeInfo.ShopIdent = ((ShopInfo) Login).ShopIdent;
-                    tradeInfo.ShopId = ((ShopInfo) Login).ShopId;
+                    tradeInfo.ShopType = Login.ShopType;
+                    tradeInfo.ShopIdent = Login.ShopIdent;
+                    tradeInfo.ShopId = Login.ShopId;
                 }
                 else
                 {
@@ -287,7 +287,7 @@ namespace TradeSync
                 tradeInfo.BuyerIdent = deItem.receiver.receiver_name ?? "";
                 tradeInfo.BuyerName = deItem.receiver.receiver_name ?? "";
                 tradeInfo.Type = deItem.trade_type ?? "B2C";
-                tradeInfo.TypeDesc = (string) TradeStatusResolver.NormalizeStatusText(tradeInfo.Type);
+                tradeInfo.TypeDesc = TradeStatusResolver.NormalizeStatusText(tradeInfo.Type);
 
                 tradeInfo.PostFee = string.IsNullOrEmpty(deItem.shipping_fee) ? 0.00 : double.Parse(deItem.shipping_fee);
 
@@ -300,8 +300,8 @@ namespace TradeSync
 
                 tradeInfo.State = deItem.status;
                 tradeInfo.StateInt = (int) TradeStatusResolver.ResolveTradesItemStatus(deItem);
-                tradeInfo.StateDesc = (string) TradeStatusResolver.GetTradesItemLabel(deItem);
-                tradeInfo.BuyerRemark = ((string) TextHelpers.TruncateText(deItem.buyer_memo ?? "", 255, true))
+                tradeInfo.StateDesc = TradeStatusResolver.GetTradesItemLabel(deItem);
+                tradeInfo.BuyerRemark = TextHelpers.TruncateText(deItem.buyer_memo ?? "", 255, true)
                     .Replace(LookupString(60364), "")
                     .Replace(LookupString(60370), "");
 
@@ -326,7 +326,7 @@ namespace TradeSync
                 tradeInfo.InvoiceContent = "";
                 tradeInfo.ReceiverZip = deItem.receiver.receiver_zip ?? "";
                 tradeInfo.ReceiverState =
-                    (string) RegionResolver.NormalizeRegionCode(deItem.receiver.receiver_state ?? "");
+                    RegionResolver.NormalizeRegionCode(deItem.receiver.receiver_state ?? "");
                 tradeInfo.ReceiverCity = deItem.receiver.receiver_city ?? "";
                 tradeInfo.ReceiverDistrict = deItem.receiver.receiver_district ?? "";
                 tradeInfo.ReceiverAddress = deItem.receiver.receiver_address ?? "";
@@ -361,7 +361,7 @@ namespace TradeSync
                 if (blogs.Length > 0) blogs = blogs.Substring(0, blogs.Length - 1);
                 tradeInfo.GoodsAmount = totalCount;
                 tradeInfo.DiscountFee = totalMoney;
-                tradeInfo.GoodsTitle = (string) TextHelpers.TruncateText(blogs, 255, true);
+                tradeInfo.GoodsTitle = TextHelpers.TruncateText(blogs, 255, true);
 
                 // OrderTaker is the text between the first prefix and the last suffix in the
                 // seller remark. An unset prefix means start of text; an unset suffix means end of
@@ -388,7 +388,7 @@ namespace TradeSync
                         tradeInfo.OrderTaker = sellerRemark.Substring(indexStart,
                             indexEnd - indexStart);
                         if (!string.IsNullOrEmpty(tradeInfo.OrderTaker))
-                            tradeInfo.OrderTaker = (string) TextHelpers.TruncateText(tradeInfo.OrderTaker, 50, true);
+                            tradeInfo.OrderTaker = TextHelpers.TruncateText(tradeInfo.OrderTaker, 50, true);
                     }
                     else
                     {
@@ -410,7 +410,7 @@ namespace TradeSync
                 int status = 206;
                 tradeInfo.ComboInfo = "";
 
-                using (var conn = (MySqlTransaction) DbAccess.GetDbTransaction())
+                using (var conn = DbAccess.GetDbTransaction())
                 {
                     try
                     {
@@ -530,7 +530,7 @@ namespace TradeSync
             // Looks the line up by trade id and OrderNo inside the same transaction, so lines
             // added earlier in this trade are found.
             OrderInfo orderInfo1 =
-                (OrderInfo) _order.GetBy(tradeId, orderInfo.OrderNo, transaction);
+                _order.GetBy(tradeId, orderInfo.OrderNo, transaction);
 
             // Lines with a matching refund_status are removed rather than saved.
             if (order.refund_status.Equals(LookupString(103026)))

@@ -221,7 +221,7 @@ namespace TradeSyncJobs
                     return;
                 }
 
-                TradeInfo trade = (TradeInfo)_tradeBll.GetByTradeNo(GetShopId(Login), tradeNo);
+                TradeInfo trade = _tradeBll.GetByTradeNo(GetShopId(Login), tradeNo);
                 // Trades in this status are removed locally and never saved. Their order lines are
                 // not touched here.
                 if (c.status.Equals(GetResourceString(82842)))
@@ -256,7 +256,7 @@ namespace TradeSyncJobs
                 trade.BuyerIdent = SanitizeNickname(c.fans_info.fans_nickname ?? "");
                 trade.BuyerName = c.receiver_name ?? "";
                 trade.Type = c.type;
-                trade.TypeDesc = (string)TradeCodeMapper.GetRefundReasonText(c.type);
+                trade.TypeDesc = TradeCodeMapper.GetRefundReasonText(c.type);
                 trade.PostFee = c.post_fee;
                 trade.PayFeePoint = 0d;
                 trade.TotalCash = c.payment;
@@ -267,13 +267,13 @@ namespace TradeSyncJobs
                 trade.StateDesc = c.status_str;
                 // Truncated to 255 characters before the two strings are removed, so the result
                 // can be shorter than 255.
-                trade.BuyerRemark = ((string)TextHelpers.TruncateText(c.buyer_message ?? "", 255, true)).Replace(GetResourceString(60364), "").Replace(GetResourceString(60370), "");
+                trade.BuyerRemark = TextHelpers.TruncateText(c.buyer_message ?? "", 255, true).Replace(GetResourceString(60364), "").Replace(GetResourceString(60370), "");
                 trade.ReceiverName = c.receiver_name ?? "";
                 trade.ReceiverMobile = c.receiver_mobile ?? "";
                 trade.CreateTime = string.IsNullOrEmpty(c.created) ? ConstInfo.MySqlMaxDate : DateTime.Parse(c.created);
                 trade.EndTime = ConstInfo.MySqlMaxDate;
                 trade.ConsignTime = string.IsNullOrEmpty(c.consign_time) ? ConstInfo.MySqlMaxDate : DateTime.Parse(c.consign_time);
-                trade.SellerRemark = ((string)TextHelpers.TruncateText(c.trade_memo ?? "", 255, true)).Replace(GetResourceString(60364), "").Replace(GetResourceString(60370), "");
+                trade.SellerRemark = TextHelpers.TruncateText(c.trade_memo ?? "", 255, true).Replace(GetResourceString(60364), "").Replace(GetResourceString(60370), "");
                 trade.TransportType = c.shipping_type;
                 trade.InvoiceTitle = "";
                 trade.InvoiceContent = "";
@@ -308,13 +308,13 @@ namespace TradeSyncJobs
                 }
                 trade.GoodsAmount = goodsAmount;
                 trade.DiscountFee = discountFee;
-                trade.GoodsTitle = (string)TextHelpers.TruncateText(goodsTitle, 255, true);
+                trade.GoodsTitle = TextHelpers.TruncateText(goodsTitle, 255, true);
                 trade.OrderTaker = "";
                 // The same flag value is written for new and updated trades.
                 const int sellerFlag = 206;
                 trade.ComboInfo = "";
 
-                using (MySqlTransaction transaction = (MySqlTransaction)DbAccess.GetDbTransaction())
+                using (MySqlTransaction transaction = DbAccess.GetDbTransaction())
                 {
                     try
                     {
@@ -412,7 +412,7 @@ namespace TradeSyncJobs
             order.GoodsPicUrl = c.pic_path;
 
             // Looked up inside the same transaction, by trade id and order number.
-            OrderInfo existing = (OrderInfo)_orderBll.GetBy(tradeId, order.OrderNo, transaction);
+            OrderInfo existing = _orderBll.GetBy(tradeId, order.OrderNo, transaction);
             if (existing != null)
             {
                 // A line in this refund state is deleted if it exists and is never added.

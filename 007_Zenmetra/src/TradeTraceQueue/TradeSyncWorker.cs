@@ -124,7 +124,7 @@ namespace TradeTraceQueue
                 // order.
                 throw new Exception("执行错误");
             }
-            Task.Factory.StartNew((Action)ProcessQueue); // 开始执行
+            Task.Factory.StartNew(ProcessQueue); // 开始执行
         }
 
         // 循环执行队列中的任务

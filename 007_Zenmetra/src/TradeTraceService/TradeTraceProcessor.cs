@@ -14,13 +14,13 @@ namespace TradeTraceService {
       [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
       internal void ProcessTradeTrace( Zenmetra.Models.TradeInfo trade, Zenmetra.ViewModels.EnumsHelper.TradeTraceStatus status ) {
          try {
-            if( (string)trade.ShopType != GetString( 92730 ) ) {
+            if( trade.ShopType != GetString( 92730 ) ) {
                return;
             }
 
             // One timestamp is shared by every step of this call.
             DateTime now = Clock.SyncSession.GetLocalNow();
-            Zenmetra.Models.TradeTraceStatusInfo info = (Zenmetra.Models.TradeTraceStatusInfo)tradeTraceStatusBll.GetModel( trade );
+            Zenmetra.Models.TradeTraceStatusInfo info = tradeTraceStatusBll.GetModel( trade );
             int currentStatus = -1;
             bool exists = false;
             if( info != null ) {
@@ -55,14 +55,14 @@ namespace TradeTraceService {
 
       [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
       private void SendTradeTrace( Zenmetra.Models.TradeInfo trade, DateTime time, Zenmetra.ViewModels.EnumsHelper.TradeTraceStatus status, bool exists, bool isLast ) {
-         Zenmetra.ViewModels.LoginInfo login = (Zenmetra.ViewModels.LoginInfo)( (Zenmetra.ViewModels.LoginInfoCollection)LoginSupport.ShopLoader.LoadShopCollection() ).Get( trade.ShopId );
+         Zenmetra.ViewModels.LoginInfo login = ( LoginSupport.ShopLoader.LoadShopCollection() ).Get( trade.ShopId );
          if( login == null ) {
             return;
          }
 
          Zenmetra.Utility.TopUseLogParams logParams = new Zenmetra.Utility.TopUseLogParams();
          logParams.UserID = login.SubTaobaoUserNick;
-         logParams.UserIP = (string)Clock.SyncSession.FetchResponseBody();
+         logParams.UserIP = Clock.SyncSession.FetchResponseBody();
          logParams.Ati = (string)TradeSync4.TradeSyncService.GetSessionKey();
 
          List<long> orderIds = orderBll.GetBy( trade.TradeId );
@@ -82,12 +82,12 @@ namespace TradeTraceService {
          content.Add( GetString( 218574 ), trade.ShopIdent );
          content.Add( GetString( 134764 ), status.ToString() );
          // A non-numeric TradeNo throws here, and the caller's catch stops the remaining steps.
-         content.Add( GetString( 90212 ), Convert.ToInt64( (string)trade.TradeNo ) );
+         content.Add( GetString( 90212 ), Convert.ToInt64( trade.TradeNo ) );
          string json = Newtonsoft.Json.JsonConvert.SerializeObject( content );
          request.Topic = GetString( 218600 );
          request.Content = json;
 
-         Top.Api.Response.TmcMessageProduceResponse response = ( (Gateway.TopGatewayClient)AppState.ShopSyncService.SharedStore ).ExecuteWithSession<Top.Api.Response.TmcMessageProduceResponse>( request, (string)login.SessionKey, logParams );
+         Top.Api.Response.TmcMessageProduceResponse response = ( AppState.ShopSyncService.SharedStore ).ExecuteWithSession<Top.Api.Response.TmcMessageProduceResponse>( request, login.SessionKey, logParams );
          // A failed step is logged and the loop still sends the later steps.
          if( !response.IsSuccess ) {
             string message = string.Format( GetString( 218646 ) + response.SubErrMsg );
@@ -102,7 +102,7 @@ namespace TradeTraceService {
          }
 
          Zenmetra.Models.TradeTraceStatusInfo info = new Zenmetra.Models.TradeTraceStatusInfo();
-         info.TradeNo = (string)trade.TradeNo;
+         info.TradeNo = trade.TradeNo;
          info.CreateTime = time;
          info.Status = (int)status;
          // The earlier lookup decides whether to update or insert. Inserting for an existing

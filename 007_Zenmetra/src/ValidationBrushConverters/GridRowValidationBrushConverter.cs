@@ -36,19 +36,19 @@ namespace ValidationBrushConverters
             // A direct cast, so any other value type throws InvalidCastException. A null value
             // passes the cast, then throws on the ErrorType read.
             error = (GridRowValidationError)value;
-            if (((DevExpress.Xpf.Editors.Validation.BaseValidationError)error).ErrorType == ErrorType.Critical)
+            if (error.ErrorType == ErrorType.Critical)
             {
                 result = this.ErrorBrush;
             }
-            else if (((DevExpress.Xpf.Editors.Validation.BaseValidationError)error).ErrorType == ErrorType.Warning)
+            else if (error.ErrorType == ErrorType.Warning)
             {
                 result = this.WarningBrush;
             }
-            else if (((DevExpress.Xpf.Editors.Validation.BaseValidationError)error).ErrorType == ErrorType.Information)
+            else if (error.ErrorType == ErrorType.Information)
             {
                 result = this.InformationBrush;
             }
-            else if (((DevExpress.Xpf.Editors.Validation.BaseValidationError)error).ErrorType == ErrorType.Default)
+            else if (error.ErrorType == ErrorType.Default)
             {
                 result = this.CriticalBrush;
             }

@@ -47,7 +47,7 @@ namespace WaybillQuery
                 // A reference comparison, so PropertyChanged is raised only when a different
                 // instance is assigned.
                 bool isSame
-                    = (object)shoplistBinding == (object)value;
+                    = shoplistBinding == value;
                 if (isSame)
                 {
                     return;
@@ -70,7 +70,7 @@ namespace WaybillQuery
             set
             {
                 bool isSame
-                    = (object)dlyCorpBinding == (object)value;
+                    = dlyCorpBinding == value;
                 if (isSame)
                 {
                     return;
@@ -118,7 +118,7 @@ namespace WaybillQuery
             set
             {
                 bool isSame
-                    = (object)dzmdInfoList == (object)value;
+                    = dzmdInfoList == value;
                 // Notifies only when the collection instance is replaced. Adding or clearing items
                 // relies on the collection's own change events.
                 if (!isSame)

@@ -81,7 +81,7 @@ namespace XiaoDianTradeSync
       }
       else
       {
-        this.FetchRange((string) null);
+        this.FetchRange(null);
       }
       this._isFetchComplete = true;
     }
@@ -106,7 +106,7 @@ namespace XiaoDianTradeSync
       {
         // Probe call for page 1 with size 1, used only to read totalNum. A zero total skips paging
         // entirely, and any failure here ends this status without retrying.
-        response = ZenmetraApiService.SendRangeRecord(((ShopInfo) this.Login).ShopIdent, from, to, status, 1, 1, ((LoginInfo) this.Login).SessionKey);
+        response = ZenmetraApiService.SendRangeRecord(this.Login.ShopIdent, from, to, status, 1, 1, this.Login.SessionKey);
         if (!response.result)
         {
           this.InvokeTradeListHandler(new ShopLoginEventArgs(this.Login, string.Format(GetMessageById(101980), response.msg)));
@@ -124,7 +124,7 @@ namespace XiaoDianTradeSync
           return;
         }
         this._lastCheckedIndex = this._statusIndex;
-        XiaoDianTradeSoldData probeData = (XiaoDianTradeSoldData) result.result.data;
+        XiaoDianTradeSoldData probeData = result.result.data;
         hasMore = probeData != null && probeData.totalNum != 0;
       }
       catch (Exception ex)
@@ -141,7 +141,7 @@ namespace XiaoDianTradeSync
         {
           // A failed page is fetched again with the same page number, because page only advances
           // after success.
-          response = ZenmetraApiService.SendRangeRecord(((ShopInfo) this.Login).ShopIdent, from, to, status, page, this._pageSize, ((LoginInfo) this.Login).SessionKey);
+          response = ZenmetraApiService.SendRangeRecord(this.Login.ShopIdent, from, to, status, page, this._pageSize, this.Login.SessionKey);
           if (!response.result)
             throw new Exception(string.Format(GetMessageById(102222), response.msg));
           if (string.IsNullOrWhiteSpace(response.data))
@@ -150,7 +150,7 @@ namespace XiaoDianTradeSync
             return;
           }
           result = PayloadDecoder.DeserializePayload<XiaoDianTradeResult>(response.data);
-          XiaoDianTradeSoldData soldData = (XiaoDianTradeSoldData) result.result.data;
+          XiaoDianTradeSoldData soldData = result.result.data;
           foreach (XiaoDianTrade xiaoDianTrade in soldData.openApiOrderDetailResDtos)
           {
             ++this._fetchedCount;
@@ -164,7 +164,7 @@ namespace XiaoDianTradeSync
         catch (Exception ex)
         {
           Log.Error(GetMessageById(102140) + ex);
-          this.InvokeLoginCallback(new ShopLoginEventArgs(this.Login, string.Format(GetMessageById(102270), (object) page)));
+          this.InvokeLoginCallback(new ShopLoginEventArgs(this.Login, string.Format(GetMessageById(102270), page)));
           // retries is never reset after a successful page, so the limit applies to the whole
           // status, not to each page.
           if (++retries > this._maxRetries)
@@ -194,11 +194,11 @@ namespace XiaoDianTradeSync
           }
           string progress = "";
           if (this.GetPendingItemIds().Count > 1)
-            progress += string.Format(GetMessageById(102296), (object) (this._statusIndex <= this.GetPendingItemIds().Count ? this._statusIndex : this._statusIndex - 1), (object) this.GetPendingItemIds().Count);
-          progress += string.Format(GetMessageById(85950), (object) (processed + 1), (object) this._fetchedCount);
+            progress += string.Format(GetMessageById(102296), (this._statusIndex <= this.GetPendingItemIds().Count ? this._statusIndex : this._statusIndex - 1), this.GetPendingItemIds().Count);
+          progress += string.Format(GetMessageById(85950), (processed + 1), this._fetchedCount);
           this.InvokeLoginCallback(new ShopLoginEventArgs(this.Login, GetMessageById(85980) + progress));
-          ((LoginInfo) this.Login).TradeCount = (int) this._fetchedCount;
-          ((LoginInfo) this.Login).Value = processed + 1;
+          this.Login.TradeCount = (int) this._fetchedCount;
+          this.Login.Value = processed + 1;
           XiaoDianTrade trade;
           if (!this._tradeQueue.TryDequeue(out trade))
             continue;
@@ -216,11 +216,11 @@ namespace XiaoDianTradeSync
         else
         {
           if (this._skippedCount <= 0)
-            summary = string.Format(GetMessageById(85806), (object) this._fetchedCount);
+            summary = string.Format(GetMessageById(85806), this._fetchedCount);
           else
-            summary = string.Format(GetMessageById(85738), (object) this._fetchedCount, (object) this._skippedCount);
-          ((LoginInfo) this.Login).TradeCount = (int) this._fetchedCount;
-          ((LoginInfo) this.Login).Value = (int) this._fetchedCount;
+            summary = string.Format(GetMessageById(85738), this._fetchedCount, this._skippedCount);
+          this.Login.TradeCount = (int) this._fetchedCount;
+          this.Login.Value = (int) this._fetchedCount;
         }
         this.InvokeShopChanged(new ShopLoginEventArgs(this.Login, summary));
       }
@@ -244,7 +244,7 @@ namespace XiaoDianTradeSync
           Log.Error(GetMessageById(102390));
           return;
         }
-        TradeInfo trade = (TradeInfo) this._tradeBll.GetByTradeNo(((ShopInfo) this.Login).ShopId, tradeNo);
+        TradeInfo trade = this._tradeBll.GetByTradeNo(this.Login.ShopId, tradeNo);
         // Orders in these statuses are counted as skipped, and any stored copy is deleted.
         if (source.orderStatus == GetMessageById(102460) || source.orderStatus == GetMessageById(102494))
         {
@@ -260,9 +260,9 @@ namespace XiaoDianTradeSync
         {
           isNew = true;
           trade = new TradeInfo();
-          trade.ShopType = ((ShopInfo) this.Login).ShopType;
-          trade.ShopIdent = ((ShopInfo) this.Login).ShopIdent;
-          trade.ShopId = ((ShopInfo) this.Login).ShopId;
+          trade.ShopType = this.Login.ShopType;
+          trade.ShopIdent = this.Login.ShopIdent;
+          trade.ShopId = this.Login.ShopId;
         }
         else
         {
@@ -286,7 +286,7 @@ namespace XiaoDianTradeSync
         trade.BuyerName = source.buyerName ?? "";
         trade.BuyerEmail = "";
         trade.Type = source.shopOrderType;
-        trade.TypeDesc = (string) TradeLookups.ResolveStatusName(source.shopOrderType);
+        trade.TypeDesc = TradeLookups.ResolveStatusName(source.shopOrderType);
         trade.PostFee = 0.0;
         trade.PayFeePoint = 0.0;
         // Amounts arrive in cents. Price 9000 plus promotions 500 and 500 gives TotalCash 100.0.
@@ -294,8 +294,8 @@ namespace XiaoDianTradeSync
         trade.PayFeeTotal = source.shopOrderPrice / 100.0;
         trade.State = source.orderStatus ?? "";
         trade.StateInt = (int) TradeLookups.MapTradeStatus(source);
-        trade.StateDesc = (string) TradeLookups.ResolveRegionName(source.orderStatus);
-        trade.BuyerRemark = ((string) TextHelpers.TruncateText(source.buyerComment ?? "", 255, true)).Replace(GetMessageById(60364), "").Replace(GetMessageById(60370), "");
+        trade.StateDesc = TradeLookups.ResolveRegionName(source.orderStatus);
+        trade.BuyerRemark = TextHelpers.TruncateText(source.buyerComment ?? "", 255, true).Replace(GetMessageById(60364), "").Replace(GetMessageById(60370), "");
         trade.ReceiverName = source.receiverName ?? "";
         trade.ReceiverPhone = source.receiverPhone ?? "";
         trade.ReceiverMobile = source.receiverMobile ?? "";
@@ -304,13 +304,13 @@ namespace XiaoDianTradeSync
         trade.PayTime = string.IsNullOrEmpty(source.payTimeStr) ? ConstInfo.MySqlMaxDate : DateTime.Parse(source.payTimeStr);
         trade.EndTime = string.IsNullOrEmpty(source.shipTimeStr) ? ConstInfo.MySqlMaxDate : DateTime.Parse(source.shipTimeStr);
         trade.ConsignTime = string.IsNullOrEmpty(source.shipTimeStr) ? ConstInfo.MySqlMaxDate : DateTime.Parse(source.shipTimeStr);
-        trade.SellerRemark = ((string) TextHelpers.TruncateText(source.sellerComment, 255, true)).Replace(GetMessageById(60364), "").Replace(GetMessageById(60370), "");
+        trade.SellerRemark = TextHelpers.TruncateText(source.sellerComment, 255, true).Replace(GetMessageById(60364), "").Replace(GetMessageById(60370), "");
         trade.SellerRemark = this.CleanRemark(trade.SellerRemark);
-        trade.TransportType = (string) TradeLookups.DescribeCode(source.shipType);
+        trade.TransportType = TradeLookups.DescribeCode(source.shipType);
         trade.InvoiceTitle = "";
         trade.InvoiceContent = "";
         trade.ReceiverZip = source.receiverZip ?? "";
-        trade.ReceiverState = (string) RegionResolver.NormalizeRegionCode((source.receiverProvince ?? "").Replace(GetMessageById(19482), ""));
+        trade.ReceiverState = RegionResolver.NormalizeRegionCode((source.receiverProvince ?? "").Replace(GetMessageById(19482), ""));
         trade.ReceiverCity = source.receiverCity ?? "";
         trade.ReceiverDistrict = source.receiverArea ?? "";
         trade.ReceiverAddress = this.CleanRemark(source.receiverAddress ?? "");
@@ -335,7 +335,7 @@ namespace XiaoDianTradeSync
           goodsTitle = goodsTitle.Substring(0, goodsTitle.Length - 1);
         trade.GoodsAmount = goodsAmount;
         trade.DiscountFee = discount / 100.0;
-        trade.GoodsTitle = (string) TextHelpers.TruncateText(goodsTitle, 255, true);
+        trade.GoodsTitle = TextHelpers.TruncateText(goodsTitle, 255, true);
         // Takes the text between the first prefix and the last suffix in the seller remark. With
         // prefix "<", suffix ">" and remark "note <xy> end", start is 6, end is 8, and OrderTaker
         // is "xy". If the filter is on and no match is found, OrderTaker is cleared; if the filter
@@ -356,7 +356,7 @@ namespace XiaoDianTradeSync
           {
             trade.OrderTaker = trade.SellerRemark.Substring(start, end - start);
             if (!string.IsNullOrEmpty(trade.OrderTaker))
-              trade.OrderTaker = (string) TextHelpers.TruncateText(trade.OrderTaker, 50, true);
+              trade.OrderTaker = TextHelpers.TruncateText(trade.OrderTaker, 50, true);
           }
           else
           {
@@ -364,7 +364,7 @@ namespace XiaoDianTradeSync
           }
         }
         string billNo = source.shipExpressId ?? "";
-        string deliveryCorp = (string) TradeLookups.GetDlyCorp(source.shipExpressName ?? "");
+        string deliveryCorp = TradeLookups.GetDlyCorp(source.shipExpressName ?? "");
         // sellerFlag is always 206 here, so an update always overwrites SellerFlag.
         int sellerFlag = 206;
         trade.ComboInfo = "";
@@ -378,7 +378,7 @@ namespace XiaoDianTradeSync
             else
               dataJson = JsonConvert.DeserializeObject<TradeDataJsonModel>(trade.DataJson);
             dataJson.MogujieItemTypeTag = GetMessageById(29280);
-            trade.DataJson = JsonConvert.SerializeObject((object) dataJson);
+            trade.DataJson = JsonConvert.SerializeObject(dataJson);
             trade.MGJType = GetMessageById(29302);
           }
           else
@@ -388,7 +388,7 @@ namespace XiaoDianTradeSync
         }
         // The trade and all its line items are written in this one transaction. An exception
         // before Commit leaves none of them committed.
-        MySqlTransaction transaction = (MySqlTransaction) Zenmetra.BLL.DbAccess.GetDbTransaction();
+        MySqlTransaction transaction = Zenmetra.BLL.DbAccess.GetDbTransaction();
         try
         {
           try
@@ -455,12 +455,12 @@ namespace XiaoDianTradeSync
         if (this._saveRetryCount > this._maxRetries)
         {
           this._saveRetryCount = 0;
-          this.InvokeLoginCallback(new ShopLoginEventArgs(this.Login, string.Format(GetMessageById(86286), (object) source.shopOrderId, (object) ex.Message)));
+          this.InvokeLoginCallback(new ShopLoginEventArgs(this.Login, string.Format(GetMessageById(86286), source.shopOrderId, ex.Message)));
         }
         else
         {
           Thread.Sleep(2000);
-          this.InvokeLoginCallback(new ShopLoginEventArgs(this.Login, string.Format(GetMessageById(86326), (object) source.shopOrderId, (object) this._saveRetryCount)));
+          this.InvokeLoginCallback(new ShopLoginEventArgs(this.Login, string.Format(GetMessageById(86326), source.shopOrderId, this._saveRetryCount)));
           this.SaveTrade(source);
         }
         // Runs after any nested retry returns, so each failed attempt is logged once.
@@ -487,7 +487,7 @@ namespace XiaoDianTradeSync
         foreach (object attributeJson in item.skuAttributes)
         {
           JObject attribute = (JObject) JsonConvert.DeserializeObject<object>(attributeJson.ToString());
-          stockAttr += string.Format(GetMessageById(42562), (object) attribute[GetMessageById(102702)], (object) attribute[GetMessageById(24788)]);
+          stockAttr += string.Format(GetMessageById(42562), attribute[GetMessageById(102702)], attribute[GetMessageById(24788)]);
         }
         order.StockAttr = stockAttr;
       }
@@ -496,7 +496,7 @@ namespace XiaoDianTradeSync
       order.DiscountFee = (item.price - item.nowPrice) / 100.0 * order.DealCount;
       // Matches an existing line item by trade id and item order id inside the same transaction.
       // Re-saving a trade therefore updates rows instead of duplicating them.
-      OrderInfo existing = (OrderInfo) this._orderBll.GetBy((long) tradeId, order.OrderNo, transaction);
+      OrderInfo existing = this._orderBll.GetBy(tradeId, order.OrderNo, transaction);
       if (existing != null)
       {
         order.OrderId = existing.OrderId;

@@ -319,7 +319,7 @@ namespace Zhe800TradeSync
                     if (start > -1 && OrderPrefix.Length > 0)
                         start += OrderPrefix.Length;
                     int end = OrderSuffix.Length > 0 ? info.SellerRemark.LastIndexOf(OrderSuffix) : info.SellerRemark.Length;
-                    info.OrderTaker = start > -1 && end > -1 && start < end ? (string)StringOperations.TextHelpers.TruncateText(info.SellerRemark.Substring(start, end - start), 50, true) : "";
+                    info.OrderTaker = start > -1 && end > -1 && start < end ? StringOperations.TextHelpers.TruncateText(info.SellerRemark.Substring(start, end - start), 50, true) : "";
                 }
                 var products = o.products ?? new List<Product>();
                 info.GoodsAmount = 0;
@@ -330,7 +330,7 @@ namespace Zhe800TradeSync
                     string name = string.IsNullOrEmpty(p.num) ? "" : GetGoodsShortName(p.num.Trim());
                     info.GoodsTitle += (info.GoodsTitle.Length > 0 ? " " : "") + (string.IsNullOrEmpty(name) ? p.name : name);
                 }
-                var trans = (MySql.Data.MySqlClient.MySqlTransaction)Zenmetra.BLL.DbAccess.GetDbTransaction();
+                var trans = Zenmetra.BLL.DbAccess.GetDbTransaction();
                 var connection = trans.Connection;
                 try
                 {
@@ -407,9 +407,9 @@ namespace Zhe800TradeSync
             // Lookup first uses the hash of id plus sku_num, then falls back to the plain item id.
             // On an update the existing OrderId is kept, so the row is replaced rather than
             // duplicated.
-            var result = (OrderInfo)orderBll.GetBy(tradeId, orderSendInfo.OrderNo, transaction);
+            var result = orderBll.GetBy(tradeId, orderSendInfo.OrderNo, transaction);
             if (result == null)
-                result = (OrderInfo)orderBll.GetBy(tradeId, p.id, transaction);
+                result = orderBll.GetBy(tradeId, p.id, transaction);
             if (result != null)
                 orderSendInfo.OrderId = result.OrderId;
             if (result == null)

@@ -282,7 +282,7 @@ namespace App.Trading
             {
                 // The wait message is shown before any work and is cleared on both the success and
                 // failure paths.
-                MainWindowViewModel mainWindow = (MainWindowViewModel)Zenmetra.MainWindow.GetCurrentViewModel();
+                MainWindowViewModel mainWindow = Zenmetra.MainWindow.GetCurrentViewModel();
                 mainWindow.SetWaitMessage(ResourceLookup.GetString2(249860));
 
                 // Either list may still be null when no load has run yet.
@@ -333,7 +333,7 @@ namespace App.Trading
             }
             catch (Exception e)
             {
-                ((MainWindowViewModel)Zenmetra.MainWindow.GetCurrentViewModel()).SetWaitMessage("");
+                Zenmetra.MainWindow.GetCurrentViewModel().SetWaitMessage("");
                 // The error is logged and swallowed, so callers get no signal that the reload
                 // failed and the old lists stay cleared.
                 logger.Error(ResourceLookup.GetString2(338394), e);

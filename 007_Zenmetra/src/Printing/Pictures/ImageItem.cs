@@ -106,7 +106,7 @@ namespace Printing.Pictures
             // name alone. This replaces any image loaded above.
             if (_imagePath != null && ((string)_imagePath).StartsWith(Resources2.ResourceLookup.GetString2(25452)))
             {
-                string text = Path.Combine((string)SysConfig.PicPath, Path.GetFileName((string)_imagePath));
+                string text = Path.Combine(SysConfig.PicPath, Path.GetFileName((string)_imagePath));
                 Img = ImageStamp.TextImageBuilder.LoadImage(text, true);
             }
 

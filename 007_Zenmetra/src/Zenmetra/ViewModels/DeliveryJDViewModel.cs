@@ -292,7 +292,7 @@ namespace Zenmetra.ViewModels
             // "no courier chosen".
             DlyCorpList.Add(new CodeNameListItem("1", "快递公司"));
             // A null result, or one without a list, leaves only the placeholder in the list.
-            LogisticsCompanies logisticsCompanies = (LogisticsCompanies)JdApiGateway.GetLogisticsCompanies(LoginInfo.SessionKey);
+            LogisticsCompanies logisticsCompanies = JdApiGateway.GetLogisticsCompanies(LoginInfo.SessionKey);
 
             if (logisticsCompanies != null && logisticsCompanies.LogisticsList != null)
             {

@@ -345,7 +345,7 @@ namespace Zenmetra.ViewModels
             // means no courier. SaveCommandExecute rejects it when the courier mode is selected.
             DlyCorpList.Add(new CodeNameListItem("", "请选择..."));
 
-            var logisticsCompanys = (LogisticsCompanies)JdApiGateway.GetLogisticsCompanies(LoginInfo.SessionKey);
+            var logisticsCompanys = JdApiGateway.GetLogisticsCompanies(LoginInfo.SessionKey);
             if (logisticsCompanys != null)
             {
                 var list = logisticsCompanys.LogisticsList;
@@ -705,7 +705,7 @@ namespace Zenmetra.ViewModels
 
                 // If SendWaybill returns a different type, this cast throws InvalidCastException,
                 // which the catch below turns into a false result.
-                orderSendRes = (OrderInfoJosService.SendResultInfoDTO)JdApiGateway.SendWaybill(this.LoginInfo, trade, userDlyForm.DlyCorpTBCode);
+                orderSendRes = JdApiGateway.SendWaybill(this.LoginInfo, trade, userDlyForm.DlyCorpTBCode);
                 // "1001" is the only code treated as success; any other code reports the
                 // platform's message.
                 if (!orderSendRes.Code.Equals("1001"))

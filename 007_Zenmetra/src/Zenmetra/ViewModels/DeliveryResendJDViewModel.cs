@@ -345,7 +345,7 @@ namespace Zenmetra.ViewModels
         void LoadDlyCorpList()
         {
             DlyCorpList = new ObservableCollection<CodeNameListItem>();
-            LogisticsCompanies logisticsCompanies = (LogisticsCompanies)JdApiGateway.GetLogisticsCompanies(this.LoginInfo.SessionKey);
+            LogisticsCompanies logisticsCompanies = JdApiGateway.GetLogisticsCompanies(this.LoginInfo.SessionKey);
 
             if (logisticsCompanies != null && logisticsCompanies.LogisticsList != null)
             {

@@ -80,7 +80,7 @@ namespace Zenmetra.ViewModels
                         return false;
                     }
 
-                    shipping = (Shipping)GetDummyShipping(t);
+                    shipping = GetDummyShipping(t);
 
                     if (!IsShippingSuccess(shipping))
                     {
@@ -149,7 +149,7 @@ namespace Zenmetra.ViewModels
                         return false;
                     }
 
-                    shipping = (Shipping)GetOfflineShipping(c);
+                    shipping = GetOfflineShipping(c);
                     flag = IsShippingSuccess(shipping);
 
                     if (!flag)
@@ -217,7 +217,7 @@ namespace Zenmetra.ViewModels
                         return false;
                     }
 
-                    shipping = (Shipping)GetOnlineShipping(b);
+                    shipping = GetOnlineShipping(b);
                     flag = IsShippingSuccess(shipping);
 
                     if (!flag)

@@ -25,7 +25,7 @@ namespace Zenmetra.ViewModels
 
             DeliveryTBV2Result = new ObservableCollection<DeliveryAdvancelMessage>();
 
-            this.DeliveryState = (String)"空闲中...";
+            this.DeliveryState = "空闲中...";
             ProcessValue = 0;
 
             String msg = string.Format((string)GetResourceString(111810), tradeList.Count());

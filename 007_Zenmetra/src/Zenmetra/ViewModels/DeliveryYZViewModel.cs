@@ -638,10 +638,10 @@ namespace Zenmetra.ViewModels
                                 }
                                 YZResult yzResult = PayloadDecoder.DeserializePayload<YZResult>(result.data);
                                 ///订单信息
-                                YZTrade tempTrade = ((YZTradeResponse)yzResult.response).trade;
-                                status = (string)tempTrade.status;
+                                YZTrade tempTrade = yzResult.response.trade;
+                                status = tempTrade.status;
                                 ///订单状态说明
-                                statusText = (string)tempTrade.status_str;
+                                statusText = tempTrade.status_str;
                                 ///更新状态
                                 tradeInfo.StateInt = (int)TradeCodeMapper.ParseTradeStatus(tempTrade);
                                 // True means "do not ship this order": every listed case sets it,

@@ -84,7 +84,7 @@ namespace Zenmetra.ViewModels
         {
             // The selection is copied into a new list, so callers can remove these items from
             // GcFilterList while looping over the result.
-            return new List<GoodsInfo>((IEnumerable<GoodsInfo>)GridControlExtensions.Ext_GetSelectedChecked<GoodsInfo>(GcFilter, false));
+            return new List<GoodsInfo>(GridControlExtensions.Ext_GetSelectedChecked<GoodsInfo>(GcFilter, false));
         }
 
         ///<summary>

@@ -669,7 +669,7 @@ namespace Zenmetra.ViewModels
                                     else
                                     {
                                         // Only the first returned order's status is used.
-                                        status = (string)rsp.DealerOrders[0].OrderStatus;
+                                        status = rsp.DealerOrders[0].OrderStatus;
                                         stateDesc = DealerOrderSyncJob.GetStatusCode(status);
                                         // StateInt is overwritten from the query even when the
                                         // order is then shipped; a successful send sets it to 3

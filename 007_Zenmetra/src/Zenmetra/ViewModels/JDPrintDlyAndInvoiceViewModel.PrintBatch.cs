@@ -57,7 +57,7 @@ namespace Zenmetra.ViewModels
                     return LoadResourceText(139126);
                 }
 
-                du = (ResultInfo)global::App.JdApi.JdApiGateway.CheckDeliveryRange(tradeInfo, loginInfo);
+                du = global::App.JdApi.JdApiGateway.CheckDeliveryRange(tradeInfo, loginInfo);
                 if (du == null)
                 {
                     return LoadResourceText(139156);
@@ -70,7 +70,7 @@ namespace Zenmetra.ViewModels
                     return string.Format(LoadResourceText(139348), GetResultMessage(du));
                 }
 
-                guDTO = (JdSdk.Domain.Delivery.OrderInfoJosService.GetResultInfoDTO)global::App.JdApi.JdApiGateway.GetWaybillCode(loginInfo, 1);
+                guDTO = global::App.JdApi.JdApiGateway.GetWaybillCode(loginInfo, 1);
                 if (guDTO == null)
                 {
                     return LoadResourceText(139374);

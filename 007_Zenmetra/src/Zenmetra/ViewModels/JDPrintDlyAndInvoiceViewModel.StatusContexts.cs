@@ -27,7 +27,7 @@ namespace Zenmetra.ViewModels
                 {
                     if (StatusArgs.DocumentStatusResponse.cmd.Equals("printDocumentStatus"))
                     {
-                        var rep = (DocumentStatusResponse)StatusArgs.DocumentStatusResponse;
+                        var rep = StatusArgs.DocumentStatusResponse;
                         // Only the first printStatus entry is read. An empty array throws here and
                         // is logged by the catch below.
                         string tradeNo = rep.printStatus[0].documentID;
@@ -111,7 +111,7 @@ namespace Zenmetra.ViewModels
                             var printMessage = Owner.PrintMessageItem.SingleOrDefault(MatchesPrintMessage);
                             if (printMessage != null)
                             {
-                                var rep = (PrintResponse)PrintEventArgs.PrintResponse;
+                                var rep = PrintEventArgs.PrintResponse;
                                 bool status_c = rep.Status.Equals("SUCCESS");
                                 string msg = string.Format(Resources2.ResourceLookup.GetString2(333158), status_c ? "成功" : Resources2.ResourceLookup.GetString2(333184) + PrintEventArgs.PrintResponse.msg);
                                 printMessage.PrintStatus = msg;
@@ -130,7 +130,7 @@ namespace Zenmetra.ViewModels
                             {
                                 // For this command, the raw Status text becomes the message, and
                                 // the row is always marked abnormal.
-                                string msg = ((PrintResponse)PrintEventArgs.PrintResponse).Status;
+                                string msg = PrintEventArgs.PrintResponse.Status;
                                 printMessage.PrintStatus = msg;
                                 Owner.StatusMsg = msg;
                                 printMessage.Status = "异常";

@@ -44,7 +44,7 @@ namespace Zenmetra.ViewModels
                         ViewModel.pendingTrades = ViewModel.includeDetails ? ViewModel.QueueUnfilteredTrades(ViewModel.selectedTrades, ViewModel.generatePrintNo, 0) : ViewModel.QueueFilteredTrades(ViewModel.selectedTrades, ViewModel.generatePrintNo, 0);
 
                         ViewModel.printTemplateFile =
-                            (KDPrintTemplateFile)
+                            
                                 TemplatePrinting.PrintTemplateHelper.FindTemplateFile(fileName);
 
                         // A missing template ends the whole run with pendingCount unchanged, so

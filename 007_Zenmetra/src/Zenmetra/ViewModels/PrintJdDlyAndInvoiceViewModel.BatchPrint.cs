@@ -67,7 +67,7 @@ namespace Zenmetra.ViewModels
                         if (!CarrierCache.IsKnownDeliveryCode(Owner.currentUserForm.DlyCorpTBCode))
                         {
                             JdWaybillGateway gateway = new JdWaybillGateway();
-                            LdopAlphaVendorStockQueryResponse response = (LdopAlphaVendorStockQueryResponse)gateway.QueryVendorStock(Owner.currentUserForm.DlyCorpTBCode);
+                            LdopAlphaVendorStockQueryResponse response = gateway.QueryVendorStock(Owner.currentUserForm.DlyCorpTBCode);
                             // A missing or non-zero status ends the batch before this group
                             // prints, and only the status text reports it.
                             if (response.ResponseDTO == null || response.ResponseDTO.StatusCode != 0)

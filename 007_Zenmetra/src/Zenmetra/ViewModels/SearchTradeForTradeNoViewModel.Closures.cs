@@ -54,7 +54,7 @@ namespace Zenmetra.ViewModels
                     Top.Api.Domain.Trade trade = Owner._tradeFullinfoGetResponses[i].Trade;
                     // Receiver fields are decrypted with the selected shop's session key before
                     // syncing, and the result replaces the fetched trade.
-                    trade = (Top.Api.Domain.Trade)TradeDecryption.ReceiverDataDecryptor.DecryptTradeReceiver(trade, Owner.SelectShopItem.SessionKey);
+                    trade = TradeDecryption.ReceiverDataDecryptor.DecryptTradeReceiver(trade, Owner.SelectShopItem.SessionKey);
                     tradeErrNo = Convert.ToString(trade.Tid);
 
                     #region 查询需要剔除的交易状态

@@ -13,7 +13,7 @@ namespace Zenmetra.ViewModels {
       try {
                         // The cast throws when PreviewURL holds a non-string value, and the catch
                         // below shows that error as a message.
-                        string printResult = (string)e.PrintResponse.PreviewURL;
+                        string printResult = e.PrintResponse.PreviewURL;
                         // Null and empty links both count as a failed print.
                         if (!string.IsNullOrEmpty(printResult)) {
                             ShellLauncher.TryStartProcess(printResult);

@@ -373,7 +373,7 @@ namespace Zenmetra.ViewModels
                         }
                         // Receiver fields are decrypted with the session key before conversion, so
                         // the decrypted values are the ones copied into the record.
-                        trade = (Top.Api.Domain.Trade)ReceiverDataDecryptor.DecryptTradeReceiver(trade, _loginInfo.SessionKey);
+                        trade = ReceiverDataDecryptor.DecryptTradeReceiver(trade, _loginInfo.SessionKey);
                         TradeInfo tradeInfo = ConvereTaradeInfo(trade, tradeList[i]);
 
                         if (tradeInfo != null)

@@ -354,7 +354,7 @@ namespace Zenmetra.ViewModels
 
                             // The title is set on the object the decryptor returns, after
                             // decryption, so it is the one stored in the list.
-                            fullTrade = (Top.Api.Domain.Trade)TradeDecryption.ReceiverDataDecryptor.DecryptTradeReceiver(fullTrade, this._selectedShop.SessionKey);
+                            fullTrade = TradeDecryption.ReceiverDataDecryptor.DecryptTradeReceiver(fullTrade, this._selectedShop.SessionKey);
                             fullTrade.Title = sb.ToString();
 
                             // 加入集合中
@@ -431,7 +431,7 @@ namespace Zenmetra.ViewModels
                         }
                         else
                         {
-                            var sellerInfo = (SellerInfo)response.User;
+                            var sellerInfo = response.User;
                             // Tmall shops and sellers with Liangpin set are refused before any
                             // rating is sent.
                             if (sellerInfo.Type == "tmall" || sellerInfo.Liangpin == true)
@@ -475,7 +475,7 @@ namespace Zenmetra.ViewModels
                     var evaluatedList = new List<MyTrade>();
                     // The dialog gets no trade list here, unlike the batch path, which passes the
                     // selected trades.
-                    var evaluatereSetting = new TradeEvaluateSetting(evaluatedList, _selectedShop, (List<MyTrade>)null);
+                    var evaluatereSetting = new TradeEvaluateSetting(evaluatedList, _selectedShop, null);
                     if (evaluatereSetting.ShowDialog() == true)
                     {
                         var tradeSettingViewModel = evaluatereSetting.ViewModel;

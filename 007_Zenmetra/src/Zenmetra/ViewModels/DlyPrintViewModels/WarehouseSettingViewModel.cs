@@ -146,7 +146,7 @@ namespace Zenmetra.ViewModels.DlyPrintViewModels
 
                 // The helper's result is cast to the Cainiao response type; a result of another
                 // type throws and is only logged.
-                CainiaoSmartdeliveryStrategyWarehouseIQueryResponse response = (CainiaoSmartdeliveryStrategyWarehouseIQueryResponse)SmartDeliveryApiHelper.QueryWarehouseStrategy(shopInfo);
+                CainiaoSmartdeliveryStrategyWarehouseIQueryResponse response = SmartDeliveryApiHelper.QueryWarehouseStrategy(shopInfo);
 
                 if (response.IsError)
                 {
