@@ -82,6 +82,10 @@ namespace BackupDb
         /// MySql目录路径
         /// </summary>
         private static string mySqlexe = Path.Combine(dbPath, "bin\\");
+        /// <summary>
+        /// 数据包是否解压成功
+        /// </summary>
+        private bool unZipSucceeded;
         #endregion
 
         public MainWindow()
@@ -182,6 +186,10 @@ namespace BackupDb
                     File.Copy(filePath, Path.Combine(toPath, fileName), true);
                     File.Delete(filePath);//删除原文件
                 }
+                foreach (string subDir in Directory.GetDirectories(sourcePath))
+                {
+                    CopyTo(subDir, Path.Combine(toPath, Path.GetFileName(subDir)));
+                }
             }
             catch (IOException ex)
             {
@@ -246,9 +254,12 @@ namespace BackupDb
                             {
                                 CopyTo(fromPath, Path.Combine(movePath, path));
                             }
-                            // Directory.Delete without recursion needs an empty folder. CopyTo
-                            // deletes the files it copies, but not any subfolders.
-                            Directory.Delete(fromPath);
+                            // The unpack folder is removed with any remaining subfolders, if it
+                            // was created.
+                            if (Directory.Exists(fromPath))
+                            {
+                                Directory.Delete(fromPath, true);
+                            }
                             AddText(string.Format("还原{0}成功", ConvertToDirectoryName(path)));
                         }), DispatcherPriority.Normal);
                     }
@@ -315,7 +326,7 @@ namespace BackupDb
                     using (MySql.Data.MySqlClient.MySqlConnection cn = new MySql.Data.MySqlClient.MySqlConnection(constr))
                     {
                         // The existing database is removed and recreated empty, so the import
-                        // starts from a clean schema. This runs before the dump is unpacked.
+                        // starts from a clean schema. This runs after the dump is unpacked.
                         string cmdText = "DROP DATABASE IF EXISTS `zenmetra`;CREATE DATABASE `zenmetra` ";
                         cn.Open();
                         cmd.Connection = cn;
@@ -349,9 +360,11 @@ namespace BackupDb
                     AddText("开始解压缩数据包");
                     //开始解压
                     GZIPHelper.UnGzipFile(strPaths.Path, fileName);
+                    unZipSucceeded = true;
                 }
                 catch (Exception ex)
                 {
+                    unZipSucceeded = false;
                     AddText(string.Format("解压缩数据包失败:{0}", ex.Message));
                     Logger.ErrorFormat("【还原界面 UnZipTask】 {0}", ex);
                 }
@@ -433,7 +446,10 @@ namespace BackupDb
             }
             // Starts the application from the registry install location and closes this tool.
             System.Diagnostics.Process.Start(Path.Combine(install.ToString(), "zenmetra.exe"));
-            Close();
+            this.Dispatcher.Invoke((ThreadStart)(() =>
+            {
+                Close();
+            }), DispatcherPriority.Normal);
         }
         #endregion
         /// <summary>
@@ -467,15 +483,19 @@ namespace BackupDb
                     MessageBox.Show("您的数据库文件安装不正确 请重新安装淘打或者联系技术人员", "错误提示");
                     return;
                 }
-                // The steps must run in this order: recreate the database, unpack, import, stop
+                // The steps must run in this order: unpack, recreate the database, import, stop
                 // the service, copy files, then restart the service. Each step blocks on the UI
                 // thread before the next one starts.
                 Task.Factory.StartNew(() =>
                 {
                     StartTask(); //开始还原
                     //线程之间需要等待完成顺序
-                    ClearDbTask(null);//清除数据
                     UnZipTask(null);//解压缩
+                    if (!unZipSucceeded)
+                    {
+                        return;
+                    }
+                    ClearDbTask(null);//清除数据
                     RestoreDbTask(null);//还原数据
                     StopServerTask(null);
                     CopyToData();//复制文件

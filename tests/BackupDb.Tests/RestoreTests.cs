@@ -107,4 +107,80 @@ public class RestoreTests
             foreach (var f in Directory.GetFiles(aside)) File.Move(f, Path.Combine(BackupDir, Path.GetFileName(f)));
         }
     }
+
+    // Runs what the restore hands to the window's thread (this one) until done, or the time is up.
+    private static string Pump(object window, Func<string, bool> done, double seconds)
+    {
+        string log = "";
+        for (var watch = Stopwatch.StartNew(); !done(log) && watch.Elapsed.TotalSeconds < seconds; Thread.Sleep(50))
+        {
+            var frame = new DispatcherFrame();
+            Dispatcher.CurrentDispatcher.BeginInvoke((Action)(() => frame.Continue = false), DispatcherPriority.Background);
+            Dispatcher.PushFrame(frame);
+            log = (string)Get(Get(window, "message"), "Text");
+        }
+        return log;
+    }
+
+    private static object NewWindowOn(string zip)
+    {
+        object window = NewWindow(), combo = Get(window, "ComboBox");
+        combo.GetType().GetProperty("SelectedItem").SetValue(combo, ((IEnumerable)Get(combo, "Items")).Cast<object>().Single(item => ((string)Get(item, "Path")).EndsWith(Path.GetFileName(zip))));
+        return window;
+    }
+
+    [Fact]
+    public void Restore_OfADumpThatWillNotUnpack_LeavesTheDatabaseAsItWas()
+    {
+        Db("start");
+        Directory.CreateDirectory(BackupDir);
+        string zip = Path.Combine(BackupDir, DateTime.Now.AddDays(-1).ToString("yyyy#MM#dd@HH$mm$ss") + ".zip");
+        File.WriteAllText(zip, "not a gzip file");
+        Sql("DELETE FROM appconfig WHERE CKey='__RestoreTest__'; INSERT INTO appconfig (CKey,CValue) VALUES ('__RestoreTest__','kept');");
+        try
+        {
+            object window = NewWindowOn(zip);
+            Call(window, "Button_Click", null, null);
+            string log = Pump(window, l => l.Contains("还原成功\r\n"), 8);
+
+            Assert.Contains("解压缩数据包失败", log);
+            Assert.DoesNotContain("清理原数据库", log);
+            Assert.Equal("kept", Convert.ToString(MySqlHelper.ExecuteScalar(Conn, "SELECT CValue FROM appconfig WHERE CKey='__RestoreTest__'")));
+        }
+        finally
+        {
+            if (Convert.ToInt32(MySqlHelper.ExecuteScalar(Conn, "SELECT COUNT(*) FROM information_schema.tables WHERE table_schema='zenmetra'")) == 0) Db("reset");
+            Sql("DELETE FROM appconfig WHERE CKey='__RestoreTest__'");
+            File.Delete(zip);
+            File.Delete(Path.ChangeExtension(zip, ".sql"));
+        }
+    }
+
+    [Fact]
+    public void Restore_OfADataFolderWithASubfolder_BringsBackItsFiles()
+    {
+        string name = DateTime.Now.AddDays(-1).ToString("yyyy#MM#dd@HH$mm$ss"), set = Path.Combine(BackupDir, name);
+        string folder = Path.Combine(Root, "nested"), restored = Path.Combine(Root, "data", "Report", "sub", "s.txt");
+        Directory.CreateDirectory(Path.Combine(folder, "sub"));
+        File.WriteAllText(Path.Combine(folder, "sub", "s.txt"), "nested");
+        Directory.CreateDirectory(set);
+        // A backup as 012 writes it: the dump (not read by this step) and a zip per data folder beside it.
+        File.WriteAllText(set + ".zip", "");
+        Zenmetra.Utility.GZIPHelper.CompressDirectory(folder, Path.Combine(set, "Report.zip"), 9, 1024);
+        try
+        {
+            object window = NewWindowOn(set + ".zip");
+            Call(window, "CopyToData");
+            Pump(window, l => l.Contains("成功"), 5);
+
+            Assert.Equal("nested", File.ReadAllText(restored));
+        }
+        finally
+        {
+            Directory.Delete(set, true);
+            File.Delete(set + ".zip");
+            Directory.Delete(folder, true);
+            if (File.Exists(restored)) Directory.Delete(Path.GetDirectoryName(restored), true);
+        }
+    }
 }
