@@ -74,6 +74,20 @@ namespace ElbeVio.Tests
         }
 
         [Fact]
+        public void BackToStepOneAndNextAgain_WhileDetecting_KeepsTheRunningDetection()
+        {
+            object vm = NewVm();
+            Run(vm, "Tab1NextIsCommand");
+            Run(vm, "Tab2PreIsCommand");
+            // The detection started by the first Next takes about nine seconds: it is still running.
+            Run(vm, "Tab1NextIsCommand");
+            Assert.False((bool)Get(vm, "DetectIsEnabled"));
+            for (int i = 0; i < 300 && Get(vm, "DetectReportContent1Text") == null; i++) Thread.Sleep(100);
+            Assert.Equal(5, RowNames(vm).Length);
+            Assert.True((bool)Get(vm, "DetectIsEnabled"));
+        }
+
+        [Fact]
         public void ScoreWeighsCpuMemoryAndDiskThirtyFortyThirty()
         {
             object vm = NewVm();

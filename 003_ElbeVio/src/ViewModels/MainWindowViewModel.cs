@@ -513,6 +513,12 @@ namespace ElbeVio.ViewModels
             // adds each step's share onto HardScore.
             if (index == 2 && option == 1)
             {
+                if (BackgroundWorker1.IsBusy)
+                {
+                    // The earlier run is still going; its completion turns detection back on.
+                    DetectIsEnabled = false;
+                    return;
+                }
                 HardScore = 0;
                 this.DetectResults.Clear();
                 DetectIsEnabled = false;
