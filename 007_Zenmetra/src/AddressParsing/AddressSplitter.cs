@@ -147,9 +147,13 @@ namespace AddressParsing
             {
                 return new Tuple<string, string, string, string>(search.stateRegion.Name, search.cityRegion.Name, districtRegion.Name, address);
             }
-            // Drops the raw state text plus the single character after it. The city check below
-            // then starts from the character after that.
-            address = address.Substring(search.State.Length + 1);
+            // Drops the raw state text, plus the single character after it when the city does not
+            // start right there. The city check below then starts from what remains.
+            address = address.Substring(search.State.Length);
+            if (address.Length > 0 && address.IndexOf(search.City) != 0)
+            {
+                address = address.Substring(1);
+            }
 
             if (address.IndexOf(search.City) != 0)
             {
