@@ -246,10 +246,10 @@ namespace App.Adorners
             switch (thumb.HorizontalAlignment)
             {
                 case HorizontalAlignment.Left:
-                    // Here a Shape is treated as a Line. X2 changes by the same amount as Width,
+                    // Here a Line also moves its end point. X2 changes by the same amount as Width,
                     // so the drawn line lengthens with its box. For the left edge, Left also
                     // shifts so the right end stays fixed.
-                    if (d is Shape)
+                    if (d is Line)
                     {
                         Line line = d as Line;
                         if (line.X2 - e.HorizontalChange > 0)
@@ -266,7 +266,7 @@ namespace App.Adorners
                     }
                     break;
                 case HorizontalAlignment.Right:
-                    if (d is Shape)
+                    if (d is Line)
                     {
                         Line line = d as Line;
                         if (line.X2 + e.HorizontalChange > 0)
