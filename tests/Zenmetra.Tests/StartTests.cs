@@ -31,4 +31,15 @@ public class StartTests
             Assert.False(string.IsNullOrEmpty((string)Z.Call(Z.T("TradeSync4.TradeSyncService"), "GetSessionKey")));
         }
     }
+
+    [Fact]
+    public void DefaultCourier_IsStoredOnce_HoweverOftenTheStartSeedsIt()
+    {
+        Z.Sql("DELETE FROM dlycorp WHERE Name=@p0", "Zenmetra5.2");
+        Type seeder = Z.T("App.DataSeeding.DataSeeder");
+        // Each start's work seeds the default courier (ShopSyncViewModel, after the tables).
+        Assert.Equal("", Z.Call(seeder, "EnsureDefaultDlyCorp"));
+        Assert.Equal("", Z.Call(seeder, "EnsureDefaultDlyCorp"));
+        Assert.Equal(1L, Convert.ToInt64(Z.Sql("SELECT COUNT(*) FROM dlycorp WHERE Name=@p0", "Zenmetra5.2")));
+    }
 }

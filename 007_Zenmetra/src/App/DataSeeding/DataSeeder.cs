@@ -86,7 +86,7 @@ namespace App.DataSeeding
             try
             {
                 //执行MySql语句
-                string commandText = @"insert into DlyCorp(Name,IsOnlineWork,IsOfflineWork,IsOnlineTB,IsOfflineTB,TBCode,IsReadOnly) values ('Zenmetra5.2',1,1,1,1,'test',1)";
+                string commandText = @"select count(*) from DlyCorp where Name='Zenmetra5.2'";
                 var aaa = MySqlHelperUtil.ExecuteScalar(DbAccess.BelrariaConnString, CommandType.Text, commandText);
 
                 if (Convert.ToInt32(aaa) <= 0)
