@@ -34,11 +34,18 @@ namespace App.Printing
                 fileStream.Close();
             }
 
-            var configText = File.ReadAllText(configPath);
-
-            if (!string.IsNullOrEmpty(configText))
+            try
             {
-                param = JsonConvert.DeserializeObject<HotPrintSetting>(configText);
+                var configText = File.ReadAllText(configPath);
+
+                if (!string.IsNullOrEmpty(configText))
+                {
+                    param = JsonConvert.DeserializeObject<HotPrintSetting>(configText);
+                }
+            }
+            catch (Exception ex)
+            {
+                log.Error("Hot print settings could not be read.", ex);
             }
         }
 
@@ -74,12 +81,20 @@ namespace App.Printing
 
         internal static HotPrintSetting Load()
         {
-            // The file is reread on every call, and an empty file keeps the earlier value.
+            // The file is reread on every call, and an empty or malformed file keeps the earlier
+            // value.
             var configText = File.ReadAllText(configPath);
 
             if (!string.IsNullOrEmpty(configText))
             {
-                param = JsonConvert.DeserializeObject<HotPrintSetting>(configText);
+                try
+                {
+                    param = JsonConvert.DeserializeObject<HotPrintSetting>(configText);
+                }
+                catch (JsonException ex)
+                {
+                    log.Error("Hot print settings could not be read.", ex);
+                }
             }
 
             return (HotPrintSetting)param;
