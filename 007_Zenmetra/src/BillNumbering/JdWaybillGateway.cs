@@ -221,7 +221,7 @@ namespace BillNumbering
                 JdAddress tAddress;
                 // Shop type "b" reads the consignee from the stored JSON expansion record. Other
                 // shops build it from the trade's receiver fields.
-                if (tradeInfo.ShopType.Equals("b"))
+                if ("b".Equals(tradeInfo.ShopType))
                 {
                     if (tExpand == null)
                     {
