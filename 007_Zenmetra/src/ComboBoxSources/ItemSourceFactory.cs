@@ -114,11 +114,11 @@ namespace ComboBoxSources
             if (item == null || ((ValueTextItem)item).ItemValue == (object)"")
             {
                 Type itemType = typeof(T);
-                // Integer types get -1 as the "nothing chosen" value; other types get their
-                // default.
+                // Integer types get -1 (255 for a byte) as the "nothing chosen" value; other
+                // types get their default.
                 if (itemType == typeof(Byte) || itemType == typeof(Int32) || itemType == typeof(Int16) || itemType == typeof(long))
                 {
-                    return (T)Convert.ChangeType(-1, itemType);
+                    return itemType == typeof(Byte) ? (T)(object)unchecked((byte)-1) : (T)Convert.ChangeType(-1, itemType);
                 }
                 return default(T);
             }
