@@ -22,6 +22,7 @@ namespace CsvParsing
             StringBuilder field = new StringBuilder();
             bool inQuotes = false;
             bool fieldStart = true;
+            int rowEnd = -1;
 
             for (int n = 0; n < source.Length; n++)
             {
@@ -60,6 +61,7 @@ namespace CsvParsing
                     {
                         n++;
                     }
+                    rowEnd = n + 1;
                 }
                 else if (ch == '"')
                 {
@@ -86,7 +88,7 @@ namespace CsvParsing
                 }
             }
 
-            if (field.Length > 0 || fieldStart)
+            if (field.Length > 0 || (fieldStart && rowEnd != source.Length))
             {
                 fields.Add(field.ToString());
             }
