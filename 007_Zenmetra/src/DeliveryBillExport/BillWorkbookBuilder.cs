@@ -253,7 +253,7 @@ namespace DeliveryBillExport
                         break;
                     case 2:
                         m_Cell.SetCellValue(GetResourceString(74802));
-                        m_Sheet.SetColumnWidth(2, 76800);
+                        m_Sheet.SetColumnWidth(2, 65280);
                         break;
                     case 3:
                         m_Cell.SetCellValue(GetResourceString(74280));
