@@ -78,9 +78,9 @@ namespace DeliveryBills
             }
             if (!String.IsNullOrEmpty(no))
             {
-                if (no.Substring(0, 6).Equals(day))
+                if (no.StartsWith(day, StringComparison.Ordinal))
                 {
-                    no = no.Substring(6);
+                    no = no.Substring(8);
                 }
                 else
                 {
@@ -113,6 +113,10 @@ namespace DeliveryBills
         {
             string fonfile = Resources2.ResourceLookup.GetString2(210462);
             string formPath = Environment.GetEnvironmentVariable("FONTS");
+            if (String.IsNullOrEmpty(formPath))
+            {
+                return false;
+            }
             String filename = System.IO.Path.Combine(formPath, Resources2.ResourceLookup.GetString2(210514) + fonfile);
             // An existing font file counts as already installed: nothing is copied and false is
             // returned. This check also keeps File.Copy from throwing on an existing target.
@@ -365,7 +369,7 @@ namespace DeliveryBills
                         Itemsrow.ProductPrice = (decimal)item.DealPrice;
                         // The buyer message is attached only to the first item row of each order,
                         // so it prints once per slip.
-                        Itemsrow.BuyerMemo = !ssModel.BuyerMessage ? "" : (itemCount == 0 ? String.IsNullOrEmpty(ord.BuyerRemark.Trim()) ? "" : "买家留言:" + ord.BuyerRemark.Trim() : "");
+                        Itemsrow.BuyerMemo = !ssModel.BuyerMessage ? "" : (itemCount == 0 ? String.IsNullOrEmpty((ord.BuyerRemark ?? "").Trim()) ? "" : "买家留言:" + ord.BuyerRemark.Trim() : "");
                         Itemsrow.FreightFee = ord.PostFee == 0 ? 0 : (decimal)ord.PostFee;
                         // Discount is DiscountFee minus AdjustPrice, so the line total equals
                         // price times quantity minus this discount. Example: DiscountFee 5,
