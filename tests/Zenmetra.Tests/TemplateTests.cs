@@ -169,6 +169,32 @@ public class TemplateTests
     }
 
     [Fact]
+    public void Couriers_TheOfflineTickOfTheEditDialogIsStored()
+    {
+        string name = Unique("do");
+        try
+        {
+            object action = Z.T("Zenmetra.ViewModels.ActionType");
+            // A new courier's dialog opens with the offline box ticked.
+            object add = Z.New("DlyCorpDialogs.DlyCorpEditViewModel", Enum.Parse((Type)action, "Add"), new DlyCorpInfo());
+            Z.Set(Z.Get(add, "DlyCorpActivity"), "Name", name);
+            Z.Set(Z.Get(add, "DlyCorpActivity"), "TBCode", "T" + name);
+            Z.Execute(add, "SaveCommand", Z.Window());
+            var added = (DlyCorpInfo)Z.Get(add, "DlyCorpInfo");
+            Assert.Equal(1, Convert.ToInt32(Z.Sql("SELECT IsOfflineTB+0 FROM dlycorp WHERE CorpId=@p0", added.CorpId)));
+
+            object edit = Z.New("DlyCorpDialogs.DlyCorpEditViewModel", Enum.Parse((Type)action, "Edit"), added);
+            Z.Set(edit, "IsOfflineTBIsChecked", false);
+            Z.Execute(edit, "SaveCommand", Z.Window());
+            Assert.Equal(0, Convert.ToInt32(Z.Sql("SELECT IsOfflineTB+0 FROM dlycorp WHERE CorpId=@p0", added.CorpId)));
+        }
+        finally
+        {
+            Z.Sql("DELETE FROM dlycorp WHERE TBCode=@p0", "T" + name);
+        }
+    }
+
+    [Fact]
     public void GoodsShortNames_TheFilterWordsAreTakenOutOfTheTickedGoodsShortNames()
     {
         string code = Unique("gs");

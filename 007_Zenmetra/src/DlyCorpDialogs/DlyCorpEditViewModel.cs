@@ -181,6 +181,7 @@ namespace DlyCorpDialogs
             // Trimmed values go only to DlyCorpInfo. The form's text stays untrimmed.
             DlyCorpInfo.Name = DlyCorpActivity.Name.Trim();
             DlyCorpInfo.TBCode = DlyCorpActivity.TBCode.Trim();
+            DlyCorpInfo.IsOfflineTB = IsOfflineTBIsChecked;
             var bll = new DlyCorp();
 
             if (GetActionType() == ActionType.Add)
