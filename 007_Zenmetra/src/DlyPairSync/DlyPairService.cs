@@ -156,7 +156,7 @@ namespace DlyPairSync
                     if (!Version.TryParse(version, out vNow))
                     {
                         IniAccess.WriteString(configFile, "ZenmeTra", "version", "");
-                        vNow = Version.Parse("");
+                        vNow = new Version();
                     }
 
                     bool isLatest = new Version(newVersion) > vNow ? false : File.Exists(dayPairFileXml);
