@@ -271,6 +271,8 @@ namespace DlyTemplateManagement
                 // for its own type.
                 Action action = () =>
                 {
+                    try
+                    {
                     foreach (string item in SysDlyTemplateList)
                     {
                         ImportTemplate(item, PrinterDlySelectedItem, MdType.Default);
@@ -290,6 +292,12 @@ namespace DlyTemplateManagement
                     // refresh below runs after the window is gone.
                     Zenmetra.MainWindow.GetInstance().Dispatcher.Invoke(new ThreadStart(win.Close), new object[0]);
                     UserDlyFormsList = new ObservableCollection<UserDlyFormsInfo>(DlyHelper.Add(UserDlyFormsList.ToList()));
+                    }
+                    catch (Exception ex)
+                    {
+                        _log.Error(Resources2.ResourceLookup.GetString2(237754) + ex.ToString());
+                        waitWin.CloseWin();
+                    }
                 };
                 new Task(action).Start();
             }
@@ -412,7 +420,7 @@ namespace DlyTemplateManagement
             }
             else if (columnName == Resources2.ResourceLookup.GetString2(237816))
             {
-                if (string.IsNullOrWhiteSpace(PrinterJdDzDlySelectedItem) && DzSysDlyTemplateList.Count > 0)
+                if (string.IsNullOrWhiteSpace(PrinterJdDzDlySelectedItem) && JDDzSysDlyTemplateList.Count > 0)
                 {
                     result = Resources2.ResourceLookup.GetString2(237924);
                 }
