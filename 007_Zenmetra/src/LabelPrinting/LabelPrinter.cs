@@ -276,7 +276,7 @@ namespace LabelPrinting
             float scale = 1.0f;
             if (printTemplate.image == null)
                 return scale;
-            string image = Path.Combine(SysConfig.WebRootPath, printTemplate.image.TrimStart('/'));
+            string image = Path.Combine(SysConfig.DataRootPath, printTemplate.image.TrimStart('/'));
             if (!File.Exists(image))
                 return scale;
             Bitmap bitmap = new Bitmap(image);
@@ -541,15 +541,15 @@ namespace LabelPrinting
 
             foreach (var item in printTemplate.LineItems)
             {
-                item.X1 += (int)MmToPixels(x);
-                item.Y1 += (int)MmToPixels(y);
-                item.X2 += (int)MmToPixels(x);
-                item.Y2 += (int)MmToPixels(y);
+                int x1 = item.X1 + (int)MmToPixels(x);
+                int y1 = item.Y1 + (int)MmToPixels(y);
+                int x2 = item.X2 + (int)MmToPixels(x);
+                int y2 = item.Y2 + (int)MmToPixels(y);
                 DesignerXml.DesignerItemRenderer.DrawStyledLine(g,
-                    Units.UnitConverter.ToMillimeters(96f, item.X1),
-                    Units.UnitConverter.ToMillimeters(96f, item.Y1),
-                    Units.UnitConverter.ToMillimeters(96f, item.X2),
-                    Units.UnitConverter.ToMillimeters(96f, item.Y2),
+                    Units.UnitConverter.ToMillimeters(96f, x1),
+                    Units.UnitConverter.ToMillimeters(96f, y1),
+                    Units.UnitConverter.ToMillimeters(96f, x2),
+                    Units.UnitConverter.ToMillimeters(96f, y2),
                     Units.UnitConverter.ToMillimeters(96f, (int)item.Weight),
                     item.Style);
             }
