@@ -249,7 +249,7 @@ namespace PddServices
             return result;
         }
         /// <summary>
-        /// Posts the session token to /api/BindinfoApi/getBindinfoByTid.
+        /// Posts the session token and tid to /api/BindinfoApi/getBindinfoByTid.
         /// </summary>
         internal static ApiResult<string> GetTradeList(object tid)
         {
@@ -259,6 +259,7 @@ namespace PddServices
                 var parameters = new Dictionary<string, string>()
                 {
                     {"token", SyncSession.Token},
+                    {"tid", (string)tid},
                 };
                 result = SignedApiClient.SendRequest("/api/BindinfoApi/getBindinfoByTid", parameters);
             }
@@ -277,8 +278,8 @@ namespace PddServices
             return result;
         }
         /// <summary>
-        /// Posts the session token to /api/SendModelApi/delete. Failures are logged under
-        /// "sendmodel.delete".
+        /// Posts the session token and sendModelId to /api/SendModelApi/delete. Failures are
+        /// logged under "sendmodel.delete".
         /// </summary>
         internal static ApiResult<string> GetLogisticsList(object sendModelId)
         {
@@ -288,6 +289,7 @@ namespace PddServices
                 var parameters = new Dictionary<string, string>()
                 {
                     {"token", SyncSession.Token},
+                    {"sendModelId", (string)sendModelId},
                 };
                 result = SignedApiClient.SendRequest("/api/SendModelApi/delete", parameters);
             }
@@ -306,8 +308,8 @@ namespace PddServices
             return result;
         }
         /// <summary>
-        /// Builds the same request as GetLogisticsList: the session token posted to
-        /// /api/SendModelApi/delete, logged under the same tag.
+        /// Builds the same request as GetLogisticsList: the session token and sendModelId posted
+        /// to /api/SendModelApi/delete, logged under the same tag.
         /// </summary>
         internal static ApiResult<string> GetLogisticsCompanies(object sendModelId)
         {
@@ -317,6 +319,7 @@ namespace PddServices
                 var parameters = new Dictionary<string, string>()
                 {
                     {"token", SyncSession.Token},
+                    {"sendModelId", (string)sendModelId},
                 };
                 result = SignedApiClient.SendRequest("/api/SendModelApi/delete", parameters);
             }
