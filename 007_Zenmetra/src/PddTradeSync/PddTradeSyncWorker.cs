@@ -309,9 +309,9 @@ namespace PddTradeSync
                     goodsMoney += currentOrderLoop.goods_price;
                 }
                 tradeInfo.GoodsMoney = goodsMoney;
-                if (goodsName.Length > 0)
+                if (goodsName.Length > 0 && goodsName.EndsWith(GetText(74548), StringComparison.Ordinal))
                 {
-                    goodsName = goodsName.Substring(0, goodsName.Length - 1);
+                    goodsName = goodsName.Substring(0, goodsName.Length - GetText(74548).Length);
                 }
                 tradeInfo.GoodsAmount = goodsCount;
                 tradeInfo.DiscountFee = goodsMoney;
