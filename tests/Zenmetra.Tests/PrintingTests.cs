@@ -275,6 +275,18 @@ public class PrintingTests : IDisposable
         }
     }
 
+    // The printer settings window (LockPrinter): 预览 with the paper width left empty ends on a message instead
+    // of an exception.
+    [Fact]
+    public void PrinterSettings_PreviewWithAnEmptyWidthEndsOnAMessage()
+    {
+        var vm = Z.New("PrintSettings.PrinterSettingsViewModel");
+        Z.Call(vm, "Initialize");
+        Z.Set(vm, "PrintWidth", "");
+        Z.Set(vm, "PrintHeight", "100");
+        Z.Execute(vm, "PreviewActivityCommand");
+    }
+
     [Fact]
     public void ThreePl_TradesWhoseTemplateFileIsMissing_AreClearedOnceAndAskedForATemplate()
     {

@@ -464,8 +464,8 @@ namespace PrintSettings
 
         /// <summary>
         /// Applies the user's width and height in millimetres as a custom paper size on the chosen
-        /// printer. It throws if PrintWidth or PrintHeight is null or not numeric. Neither caller
-        /// wraps this call in its try block.
+        /// printer. It throws if PrintWidth or PrintHeight is null or not numeric. Both callers
+        /// make this call inside a try block.
         /// </summary>
         private void LoadDIYPaper()
         {
@@ -512,7 +512,15 @@ namespace PrintSettings
 
         private void ViewDetailData()
         {
-            LoadDIYPaper();
+            try
+            {
+                LoadDIYPaper();
+            }
+            catch (Exception ex)
+            {
+                MessageBoxHelper.ShowMessage(ex.Message, "提示", MessageBoxButton.OK, MessageBoxImage.Error);
+                return;
+            }
 
             System.Windows.Forms.PrintPreviewDialog ppd;
 
@@ -530,9 +538,10 @@ namespace PrintSettings
 
         private void SendToPrint()
         {
-            LoadDIYPaper();
             try
             {
+                LoadDIYPaper();
+
                 // StandardPrintController prints without the progress dialog that the default
                 // controller shows.
                 printDocument.PrintController = new StandardPrintController();
