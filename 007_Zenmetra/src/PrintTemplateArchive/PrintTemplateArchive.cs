@@ -81,6 +81,7 @@ namespace PrintTemplateArchive {
 					} while (k > 0);
 				}
 			} catch {
+				throw;
 			}
 		}
 		internal static void UnzipTemplates(object c, object d) {
