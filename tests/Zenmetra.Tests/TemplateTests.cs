@@ -87,6 +87,32 @@ public class TemplateTests
     }
 
     [Fact]
+    public void TemplateFile_TheStartSyncLeavesATemplateThatFailsToParseAndGoesOn()
+    {
+        string name = Unique("tp");
+        string skeleton = Path.Combine(SysConfig.DataRootPath, "log.xml");
+        bool madeSkeleton = !File.Exists(skeleton);
+        Directory.CreateDirectory(SysConfig.TemplateFilePath);
+        Directory.CreateDirectory(Path.Combine(SysConfig.DataRootPath, "data"));
+        if (madeSkeleton) File.WriteAllText(skeleton, "<PrintForm />");
+        // A line whose rectangle has three parts: parsing stops there.
+        string text = "<PrintForm><linebase><Rectangle>1:1:9</Rectangle></linebase></PrintForm>";
+        File.WriteAllText(TemplateFile(name), text);
+        var form = new UserDlyFormsInfo { UserFormId = 900000000 + new Random().Next(1000000), FormName = name, DlyCorpName = "c" + name };
+        try
+        {
+            Assert.Equal("", (string)Z.Call(Z.T("PrintTemplates.TemplateService"), "GenerateFormFiles", form));
+            Assert.Equal(text, File.ReadAllText(TemplateFile(name)));
+        }
+        finally
+        {
+            File.Delete(TemplateFile(name));
+            File.Delete(Path.Combine(SysConfig.DataRootPath, "data", form.UserFormId + ".xml"));
+            if (madeSkeleton) File.Delete(skeleton);
+        }
+    }
+
+    [Fact]
     public void TemplateArchive_ExportCarriesTheTemplateFileThatImportPutsBack()
     {
         string name = Unique("ta");

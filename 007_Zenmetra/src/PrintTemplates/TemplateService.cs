@@ -236,7 +236,7 @@ namespace PrintTemplates
                                 break;
                             }
                             picture.ImagePath = imgPath;
-                            picture.OriginalSize = KDPrintTemplate.GetChildNodeValue(node, "IsOriginalSize") != bool.TrueString;
+                            picture.OriginalSize = KDPrintTemplate.GetChildNodeValue(node, "IsOriginalSize") == bool.TrueString;
                             picture.Rect = KDPrintTemplate.ParseRect(KDPrintTemplate.GetChildNodeValue(node, "Rectangle"));
 
                             //复制外部文件到Data目录下接口
@@ -247,7 +247,9 @@ namespace PrintTemplates
                             string destFile = Path.Combine(originalDir, fileName);
                             File.Copy(source, destFile, true);
 
-                            picture.SetSavedPath(string.Format("\\{0}\\{1}", originalDir, fileName));
+                            // Saved relative to the data root, which the print path and the
+                            // Designer put in front of it.
+                            picture.SetSavedPath(string.Format("\\{0}\\{1}", @"Data\templates", fileName));
 
                             printItems.Add(picture);
 
@@ -287,9 +289,10 @@ namespace PrintTemplates
             }
             catch (Exception exception)
             {
-                // Any exception ends the whole loop. Items parsed before the failing node are
-                // still returned, and only this log entry records the failure.
+                // Any exception ends the whole loop. It is logged here, and null is returned so
+                // that nothing is written from the items parsed before the failing node.
                 log.ErrorFormat("物流宝导出模板自定义模板 模板配置文件转为用户单据xml : {0}", exception);
+                return null;
             }
 
             return printItems;
@@ -433,6 +436,12 @@ namespace PrintTemplates
             try
             {
                 List<PrintItem> printItems = LoadPrintItems(c);
+                // A template that fails to parse is left unwritten, and "" lets the start's sync
+                // go on to the other templates.
+                if (printItems == null)
+                {
+                    return "";
+                }
                 CreateXml(c, printItems);
                 // CreateXmlForLogistics saves to the same path that LoadPrintItems just read, so
                 // loading has to come first; swapping these calls would load the freshly rewritten
