@@ -257,7 +257,7 @@ namespace ProductPosEditor {
         }
 
         private bool MatchesCurrentBn(ProductPosInfo c) {
-            return c.BN.Equals(_currentItem.BN);
+            return string.Equals(c.BN, _currentItem.BN);
         }
     }
 }
