@@ -182,7 +182,7 @@ namespace Receipts.Printing
                             // header's top. With a 9-size font, row 1 is at Top+7 and row 2 at
                             // Top+16.
                             RectangleF layout = new RectangleF(ScaleFloat(rect.Left) + offsetX + 1f,
-                                rect.Top + font.Size * row - 2f, ScaleFloat(rect.Width), 0f);
+                                rect.Top + offsetY + font.Size * row - 2f, ScaleFloat(rect.Width), 0f);
                             graphics.DrawString(text, font, Brushes.Black, layout, GetStringFormat(column));
                         }
                         row++;
@@ -306,7 +306,7 @@ namespace Receipts.Printing
             }
             catch (Exception ex)
             {
-                Log.ErrorFormat("ClassLog--->", ex);
+                Log.Error("ClassLog--->", ex);
             }
             // The whole receipt always fits on one page.
             e.HasMorePages = false;
