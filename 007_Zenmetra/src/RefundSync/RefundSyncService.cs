@@ -58,6 +58,8 @@ namespace RefundSync
 
         private int retryCount = 3;
 
+        private int failedAttempts = 0;
+
         private int refreshInterval = 180;
 
         /// <summary>
@@ -225,7 +227,7 @@ namespace RefundSync
                     {
                         OrderPageView.CurrentInstance.ViewModel.ExecuteTradeAction(trade, true);
                     }
-                    if (trade.RefundStatus == 1 || trade.MergedId <= 0L)
+                    if (trade.MergedId <= 0L)
                     {
                         continue;
                     }
@@ -407,7 +409,7 @@ namespace RefundSync
                         {
                             OrderPageView.CurrentInstance.ViewModel.ExecuteTradeAction(trade, true);
                         }
-                        if (trade.RefundStatus == 1 || trade.MergedId <= 0L)
+                        if (trade.MergedId <= 0L)
                         {
                             continue;
                         }
@@ -415,13 +417,20 @@ namespace RefundSync
                     }
                     pageCount--;
                 }
+                failedAttempts = 0;
             }
             catch (Exception ex)
             {
                 log.Error(GetString(213938) + ex.ToString());
                 // Any exception restarts the whole method, including the count, after three
-                // seconds. There is no limit on how often this repeats. Already flagged trades are
-                // skipped on the rerun.
+                // seconds. After retryCount reruns the exception is passed to the caller. Already
+                // flagged trades are skipped on the rerun.
+                if (failedAttempts >= retryCount)
+                {
+                    failedAttempts = 0;
+                    throw;
+                }
+                failedAttempts++;
                 Thread.Sleep(3000);
                 SyncReceivedRefunds(start, end, status);
             }
