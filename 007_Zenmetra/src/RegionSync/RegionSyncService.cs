@@ -85,8 +85,14 @@ namespace RegionSync
                     // The flag is set inside the task, so it stays false until the task actually
                     // starts.
                     isSyncing = true;
-                    SyncRegionsFromApi(logininfo);
-                    isSyncing = false;
+                    try
+                    {
+                        SyncRegionsFromApi(logininfo);
+                    }
+                    finally
+                    {
+                        isSyncing = false;
+                    }
                 };
                 // Runs in the background; the caller does not wait for the sync.
                 Task.Factory.StartNew(act);
