@@ -300,9 +300,9 @@ namespace ReportPrinting
         var detailCellsNode = this.FindChild(rowsNode.ChildNodes[1].ChildNodes, global::Resources2.ResourceLookup.GetString2(62234));
         // Cell lists with flag true remove by the positions in removedColumnIndexes, so those
         // positions must stay in the original column order.
-        this.RemoveColumns(detailCellsNode, keys, true);
         this.RemoveColumns(headerCellsNode, keys, false);
-        this.RemoveColumns(columnsNode, keys, false);
+        this.RemoveColumns(detailCellsNode, keys, true);
+        this.RemoveColumns(columnsNode, keys, true);
 
         // Removes one column member per key from the front, which assumes each key matched exactly
         // one column.
