@@ -166,8 +166,13 @@ namespace ShipmentTracking
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void Start()
         {
-            // RunWorkerAsync throws InvalidOperationException while the worker is busy. A second
-            // start is kept out only by IsEnabled going false inside the run.
+            // RunWorkerAsync throws InvalidOperationException while the worker is busy, so a
+            // start pressed during a run is ignored.
+            if (this._worker.IsBusy)
+            {
+                return;
+            }
+
             this._worker.RunWorkerAsync();
         }
 
