@@ -312,7 +312,7 @@ namespace MogujieAuthLogin
                 else
                 {
                     info = new LoginInfo();
-                    info.ShopType = ShopType;
+                    info.ShopType = shopType;
                     info.ShopIdent = SelectedShopType;
                 }
 

@@ -179,7 +179,7 @@ namespace ShopAuthorization
                 else
                 {
                     li = new LoginInfo();
-                    li.ShopType = ShopType;
+                    li.ShopType = shopType;
                     li.ShopIdent = GetShopIdent();
                 }
                 ShopLoader.SetCurrentLogin(li);

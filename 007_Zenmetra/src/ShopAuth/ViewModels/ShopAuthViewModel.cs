@@ -351,7 +351,10 @@ namespace ShopAuth.ViewModels
                 {
                     SetLoginInfo(((LoginInfoCollection)ShopLoader.LoadShopCollection())[shop.ShopType, shop.ShopIdent]);
                 }
-                GetLoginInfo().SessionKey = sessionKey;
+                if (GetLoginInfo() != null)
+                {
+                    GetLoginInfo().SessionKey = sessionKey;
+                }
                 shop.SessionId = sessionId;
                 shop.RefreshTime = DateTime.Now;
                 shopService.Update(shop);
@@ -372,7 +375,7 @@ namespace ShopAuth.ViewModels
             {
                 LoginInfo login;
                 // A soft-deleted record is revived from its stored fields. Otherwise a minimal
-                // login is built from ShopType and the seller nick.
+                // login is built from the resolved shop type and the seller nick.
                 if (shop != null)
                 {
                     login = new LoginInfo(shop);
@@ -380,7 +383,7 @@ namespace ShopAuth.ViewModels
                 else
                 {
                     login = new LoginInfo();
-                    login.ShopType = ShopType;
+                    login.ShopType = shopType;
                     login.ShopIdent = GetShopIdent();
                 }
                 ShopLoader.SetCurrentLogin(login);

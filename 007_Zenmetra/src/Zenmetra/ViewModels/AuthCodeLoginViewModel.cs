@@ -390,7 +390,7 @@ namespace Zenmetra.ViewModels
                 else
                 {
                     var newLoginInfo = new LoginInfo();
-                    newLoginInfo.ShopType = ShopType;
+                    newLoginInfo.ShopType = shopType;
                     newLoginInfo.ShopIdent = GetShopIdent();
                     loginInfo = newLoginInfo;
                 }

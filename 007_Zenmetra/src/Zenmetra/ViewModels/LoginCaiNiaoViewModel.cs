@@ -309,7 +309,7 @@ namespace Zenmetra.ViewModels
                 else
                 {
                     info = new LoginInfo();
-                    info.ShopType = ShopType;
+                    info.ShopType = shopType;
                     info.ShopIdent = SellerNick;
                 }
 
