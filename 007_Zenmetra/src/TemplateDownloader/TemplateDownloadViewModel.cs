@@ -147,7 +147,7 @@ namespace TemplateDownloader
                         string fileName = Path.GetFileNameWithoutExtension(tmpNamePath);
                         if (fileName.StartsWith("s0-", StringComparison.OrdinalIgnoreCase))
                         {
-                            fileName = fileName.Substring(4);
+                            fileName = fileName.Substring(3);
                         }
                         // The s0- prefix is stripped before the lookup. An existing record opens
                         // the dialog in edit mode, prefilled with its carrier, printer and
