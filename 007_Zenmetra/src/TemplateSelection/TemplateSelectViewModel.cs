@@ -91,9 +91,10 @@ namespace TemplateSelection
         {
             foreach (var item in fieldCollections)
             {
-                // Every field starts unchecked and enabled; the fields already in
-                // SysDlyTemplateList are not consulted.
-                CheckBoxData checkBoxData = new CheckBoxData(item.DisplayName, false, true, item.PropertyName);
+                // Every field starts enabled; it starts checked when SysDlyTemplateList already
+                // holds a field with the same PropertyName.
+                bool chosen = SysDlyTemplateList != null && SysDlyTemplateList.Any(f => f != null && f.PropertyName == item.PropertyName);
+                CheckBoxData checkBoxData = new CheckBoxData(item.DisplayName, chosen, true, item.PropertyName);
                 // Tag1 keeps the source field so SaveCommandExecute can cast it back to
                 // TextBlockField.
                 checkBoxData.Tag1 = item;
