@@ -16,8 +16,8 @@ namespace TimeAndSigning
         /// <returns></returns>
         internal static long ToUnixTimestampMillis(DateTime dt)
         {
-            DateTime utcTime = TimeZone.CurrentTimeZone.ToLocalTime(new DateTime(1970, 1, 1));
-            TimeSpan toNow = dt - utcTime;
+            DateTime utcTime = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+            TimeSpan toNow = dt.ToUniversalTime() - utcTime;
             long timeStamp = (long)toNow.TotalMilliseconds;
 
             return timeStamp;
