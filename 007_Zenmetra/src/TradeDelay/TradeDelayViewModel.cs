@@ -189,11 +189,13 @@ namespace TradeDelay
 
             ThreadStart threadstart;
             int i = 0;
+            int successCount = 0;
+            int failCount = 0;
 
             this.ProgressVisibility = System.Windows.Visibility.Visible;
             DelayoptionVisibility = System.Windows.Visibility.Collapsed;
-            // delayDays only feeds the log and status text. The request itself reads the current
-            // selection again through DelaytimeGroup().
+            // delayDays only feeds the log text. The request itself reads the current selection
+            // again through DelaytimeGroup().
             this.delayDays = DelaytimeGroup();
             // Stays false from here until the loop ends, including orders that were skipped.
             this.IsReady = false;
@@ -215,7 +217,10 @@ namespace TradeDelay
                 // so it reaches trades.Count at the end.
                 if (ShopTypeInfo.IsTaoBao(item.ShopType))
                 {
-                    Receivetimedelay(item.TradeNo, DelaytimeGroup());
+                    if (Receivetimedelay(item.TradeNo, DelaytimeGroup()))
+                        successCount++;
+                    else
+                        failCount++;
                 }
 
                 // Invoke is synchronous, so this delegate reads buyername before the next
@@ -223,7 +228,7 @@ namespace TradeDelay
                 threadstart = new System.Threading.ThreadStart(delegate
                 {
                     this.ProgressBarValue += 1;
-                    this.Status = string.Format("正在处理客户:{0},成功:{1},失败:{2},共：{3}", buyername, this.delayDays, this.processedCount, trades.Count);
+                    this.Status = string.Format("正在处理客户:{0},成功:{1},失败:{2},共：{3}", buyername, successCount, failCount, trades.Count);
                 });
                 win.Dispatcher.Invoke(threadstart);
                 this.processedCount++;
