@@ -132,6 +132,9 @@ namespace TradeMemoSync
 
             this.WorkBgWorker.WorkerReportsProgress = true;
             this.WorkBgWorker.WorkerSupportsCancellation = true;
+            this.WorkBgWorker.DoWork -= new DoWorkEventHandler(workBgWorker_DoWork);
+            this.WorkBgWorker.ProgressChanged -= new ProgressChangedEventHandler(workBgWorker_ProgressChanged);
+            this.WorkBgWorker.RunWorkerCompleted -= new RunWorkerCompletedEventHandler(workBgWorker_RunWorkerCompleted);
             this.WorkBgWorker.DoWork += new DoWorkEventHandler(workBgWorker_DoWork);
             this.WorkBgWorker.ProgressChanged += new ProgressChangedEventHandler(workBgWorker_ProgressChanged);
             this.WorkBgWorker.RunWorkerCompleted += new RunWorkerCompletedEventHandler(workBgWorker_RunWorkerCompleted);
@@ -311,7 +314,7 @@ namespace TradeMemoSync
                 }
                 // Reports ii + 1 so the bar reaches the share of orders already finished; the
                 // earlier report with ii marks the order being started.
-                bw.ReportProgress(ii + 1, string.Format("{0}----批量添加备注读单任务统计:成功{1}/失败{2}/共{3}", tagMsg, this.m_successCount, this.m_failCount, dataSet.Count));
+                bw.ReportProgress(ii + 1, string.Format("{0}----批量添加备注读单任务统计:成功{1}/失败{2}/共{3}|{4}/{3}", tagMsg, this.m_successCount, this.m_failCount, dataSet.Count, ii + 1));
             }
             WriteLog("\r\n\r\n================================================================\r\n");
             #endregion
@@ -354,6 +357,7 @@ namespace TradeMemoSync
                     else
                     {
                         WriteLog(string.Format("失败:{0}|Nick:{1},原因:{2}", data.OrderNo, this.m_shopType, r1688.errorMsg));
+                        return false;
                     }
                 }
                 else
@@ -368,15 +372,15 @@ namespace TradeMemoSync
             }
 
             #region TOP修改备注
-            tbReq = new TOPREQ.TradeMemoUpdateRequest();
-            tbReq.Tid = Convert.ToInt64(data.OrderNo);
-            tbReq.Memo = data.Memo;
-            tbReq.Flag = Convert.ToInt64(data.Flag);
-
-            // Any exception from the TOP call is logged and counted as a failure. A call that
-            // returns normally counts as updated.
+            // Any exception from the TOP call, or from converting the order number or flag, is
+            // logged and counted as a failure. A call that returns normally counts as updated.
             try
             {
+                tbReq = new TOPREQ.TradeMemoUpdateRequest();
+                tbReq.Tid = Convert.ToInt64(data.OrderNo);
+                tbReq.Memo = data.Memo;
+                tbReq.Flag = Convert.ToInt64(data.Flag);
+
                 param = new TopUseLogParams();
                 param.UserID = this.GetLoginInfo().SubTaobaoUserNick;
                 param.UserIP = SyncSession.FetchResponseBody();
@@ -419,8 +423,15 @@ namespace TradeMemoSync
 
         private void workBgWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
-            this.ProBarDlyValue = 100;
-            this.OrderStatusText = string.Format("{0}-批量添加记录完成", this.m_shopType);
+            if (e.Error != null)
+            {
+                this.OrderStatusText = string.Format("{0}-批量添加记录出错:{1}", this.m_shopType, e.Error.Message);
+            }
+            else
+            {
+                this.ProBarDlyValue = 100;
+                this.OrderStatusText = string.Format("{0}-批量添加记录完成", this.m_shopType);
+            }
             this.IsRunning = false;
         }
 
