@@ -306,10 +306,10 @@ namespace TradePrinting
                     int printNoCount = 0;
                     foreach (Zenmetra.Models.TradeInfo trade in GetTrades())
                     {
-                        if (hasPrintNo && (trade.PrintNo.Equals(LookupString(19572)) || string.IsNullOrEmpty(trade.PrintNo)))
+                        if (hasPrintNo && (string.IsNullOrEmpty(trade.PrintNo) || trade.PrintNo.Equals(LookupString(19572))))
                             hasPrintNo = false;
 
-                        if (!_seenPrintNos.ContainsKey(trade.PrintNo))
+                        if (trade.PrintNo != null && !_seenPrintNos.ContainsKey(trade.PrintNo))
                         {
                             if (_printNoIndex == null)
                                 _printNoIndex = new Hashtable();
@@ -353,7 +353,7 @@ namespace TradePrinting
                                     _currentMerchandise.Title = order.ItemName;
                                     _merchandises.Add(key, _currentMerchandise);
                                 }
-                                _merchandises[key].AttributeList = AddAttribute(key, order.StockAttr, trade.PrintNo, hasPrintNo, trade.BuyerIdent, trade.BuyerRemark, order.DealCount, order.SellCode);
+                                _merchandises[key].AttributeList = AddAttribute(key, order.StockAttr, trade.PrintNo, hasPrintNo, trade.BuyerIdent, trade.BuyerRemark, order.DealCount, order.SellCode ?? "");
                             }
                         }
                     }
@@ -363,7 +363,7 @@ namespace TradePrinting
             {
                 // On any failure the groups are dropped, so BuildTradeList produces no rows.
                 Dialogs.MessageBoxHelper.ShowCaptionMessage(LookupString(273292), LookupString(110746));
-                _merchandises = null;
+                _merchandises.Clear();
             }
             return hasPrintNo;
         }
@@ -504,11 +504,11 @@ namespace TradePrinting
                         {
                             for (int j = 0; j < boxes.Length; j++)
                             {
-                                // A segment belongs to this batch when it contains the batch index
-                                // followed by the marker. Its count is the part after the second
+                                // A segment belongs to this batch when it contains the whole batch
+                                // index followed by the marker. Its count is the part after the second
                                 // split and is rebuilt with the added quantity. For example, batch
                                 // 2 holding 3, plus a line of 2, becomes batch 2 holding 5.
-                                if (boxes[j].Contains(string.Concat(GetPrintNoIndex(printNo), LookupString(273352))))
+                                if (IsBatchSegment(boxes[j], string.Concat(GetPrintNoIndex(printNo), LookupString(273352))))
                                 {
                                     boxFound = true;
                                     int boxCount = Convert.ToInt32(boxes[j].Split(new string[] { LookupString(19002) }, StringSplitOptions.None)[1]);
@@ -590,6 +590,18 @@ namespace TradePrinting
         private string GetPrintNoIndex(string printNo)
         {
             return _printNoIndex[printNo] == null ? "" : _printNoIndex[printNo].ToString();
+        }
+
+        private static bool IsBatchSegment(string segment, string token)
+        {
+            int pos = segment.IndexOf(token, StringComparison.Ordinal);
+            while (pos >= 0)
+            {
+                if (pos == 0 || !char.IsDigit(segment[pos - 1]))
+                    return true;
+                pos = segment.IndexOf(token, pos + 1, StringComparison.Ordinal);
+            }
+            return false;
         }
 
         private void Print(bool isPreview)
