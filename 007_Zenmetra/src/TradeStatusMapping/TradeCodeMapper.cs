@@ -93,7 +93,7 @@ namespace TradeStatusMapping
 			int index;
 			// Cash-on-delivery orders use a table with the same keys but their own states, where
 			// the third code also means waiting to send.
-			if (trade.pay_type.Equals((string)LookupString(106178)))
+			if (trade.pay_type != null && trade.pay_type.Equals((string)LookupString(106178)))
 			{
 				if (StringIndexTables.CodTradeStatusIndex == null)
 				{
