@@ -48,7 +48,7 @@ namespace TradeTraceService {
          }
          catch( Exception ex ) {
             // Errors are logged, not rethrown. Steps already sent stay sent.
-            string message = string.Format( GetString( 218396 ) + ex.Message );
+            string message = string.Format( GetString( 218396 ) ) + ex.Message;
             logger.Error( message );
          }
       }
