@@ -70,7 +70,7 @@ namespace Top.Api.Domain
     public class WaybillDetailQueryInfo
     {
         public string ConsigneeName { get; set; } public string ConsigneePhone { get; set; } public string CpCode { get; set; } public string CreateTime { get; set; } public string LastPrintTime { get; set; }
-        public string PickupTime { get; set; } public long PrintCount { get; set; } public long RealUserId { get; set; } public string SendName { get; set; } public string ShippingBranchCode { get; set; }
+        public string PickupTime { get; set; } public long PrintCount { get; set; } public long RealUserId { get; set; } public string SendName { get; set; } public string SendPhone { get; set; } public string ShippingBranchCode { get; set; }
         public string ShortAddress { get; set; } public string SignTime { get; set; } public long Status { get; set; } public List<string> TradeOrderList { get; set; } public string WaybillCode { get; set; }
     }
 }

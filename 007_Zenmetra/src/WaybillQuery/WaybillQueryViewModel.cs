@@ -214,9 +214,9 @@ namespace WaybillQuery
                 DzmdQueryDetail detail = new DzmdQueryDetail();
                 SetShippingBranchCode(detail, GetShippingBranchCode(detailInfo));
                 SetCreateTime(detail, GetCreateTime(detailInfo));
-                // The sender name is read once for this setter and again two lines down for
+                // The sender phone is read for this setter and the sender name two lines down for
                 // SetSendName.
-                SetSendPhone(detail, GetSendName(detailInfo));
+                SetSendPhone(detail, GetSendPhone(detailInfo));
                 SetConsigneeName(detail, GetConsigneeName(detailInfo));
                 SetSendName(detail, GetSendName(detailInfo));
                 SetStatus(detail, GetStatusText(GetStatus(detailInfo)));
@@ -471,6 +471,12 @@ namespace WaybillQuery
         internal static object GetSendName(object info)
         {
             return ((Top.Api.Domain.WaybillDetailQueryInfo)info).SendName;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static object GetSendPhone(object info)
+        {
+            return ((Top.Api.Domain.WaybillDetailQueryInfo)info).SendPhone;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
