@@ -151,6 +151,7 @@ namespace Zenmetra
             bool? showRes = init.ShowDialog();
             if (!(showRes.HasValue && showRes.Value))
             {
+                Shutdown();
                 return;
             }
             MainWindow wind = new MainWindow();
