@@ -549,6 +549,26 @@ public class MemberTests : IDisposable
     }
 
     [Fact]
+    public void ByArea_CountsTheTradesOfTheRangesLastDay()
+    {
+        // "最近一月" ends today: a trade made today is in the range.
+        Trade(0, tag + "1", "甲", DateTime.Today.AddSeconds(1), 12, 1, "浙江省");
+        var culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+        System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("zh-CN");
+        try
+        {
+            object vm = New("Zenmetra.Common.AnalyseViewModel", shop);
+            Z.Execute(vm, "DateChangeCommand", Enum.Parse(Z.T("Zenmetra.ViewModels.DateType"), "Month"));
+            Assert.Equal(new[] { "浙江省 12 1/1" }, Items(Z.Get(vm, "AnalyseList"))
+                .Select(a => Z.Get(a, "State") + " " + Z.Get(a, "TradeMoney") + " " + Z.Get(a, "TradeOrders") + "/" + Z.Get(a, "TradeUsers")));
+        }
+        finally
+        {
+            System.Threading.Thread.CurrentThread.CurrentCulture = culture;
+        }
+    }
+
+    [Fact]
     public void Buyers_TotalsTheLastMonthsTradesPerBuyer()
     {
         Trade(0, tag + "1", tag + "甲", DateTime.Today.AddDays(-5), 10, 2);

@@ -107,7 +107,7 @@ namespace Zenmetra.Common
         {
             string dateFormat = Resources2.ResourceLookup.GetString2(20976);
             string filter = string.Format(@"CreateTime>='{0}' and CreateTime<'{1}'",
-                FromDate.Date.ToString(dateFormat), ToDate.Date.ToString(dateFormat));
+                FromDate.Date.ToString(dateFormat), ToDate.Date.AddDays(1).ToString(dateFormat));
 
             TradeHistory bll = new TradeHistory();
             var result = bll.GetTradeHistroyDataTable(_dateType, filter);
