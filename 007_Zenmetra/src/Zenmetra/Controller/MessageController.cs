@@ -206,6 +206,7 @@ namespace Zenmetra.Controller
                     catch (Exception ex)
                     {
                         log.Error("MessageController.LoadTrades" + ex.Message);
+                        hasNext = false;
                     }
                 }
                 return list;
