@@ -1328,7 +1328,7 @@ namespace Zenmetra.Controller.PrintController
                         _setPrinterEvent("printer.set", new SetPrinterEventArgs() { SetPrinterResponse = setPrinterResponse });
                     }
                 }
-                else if (cmd == "exception.getPrinters")
+                else if (cmd == "getPrinters")
                 {
                     if (_printersEvent != null)
                     {
