@@ -306,17 +306,11 @@ namespace Zenmetra.Controls
                     this.rect.Width = Math.Abs(pt.X - this.mousedownpoint.X);
                     //获取光标当前位置和鼠标按下位置的垂直差值。
                     this.rect.Height = Math.Abs(pt.Y - this.mousedownpoint.Y);
-                    // Width and height are absolute distances, and X and Y move only when the
-                    // cursor is left of or above the press point. Example: press at (50, 50), move
+                    // Width and height are absolute distances, and X and Y take the smaller of the
+                    // cursor and press coordinates. Example: press at (50, 50), move
                     // to (20, 80) gives X 20, Y 50, width 30, height 30.
-                    if (pt.X < this.mousedownpoint.X)
-                    {
-                        this.rect.X = pt.X;
-                    }
-                    if (pt.Y < this.mousedownpoint.Y)
-                    {
-                        this.rect.Y = pt.Y;
-                    }
+                    this.rect.X = Math.Min(pt.X, this.mousedownpoint.X);
+                    this.rect.Y = Math.Min(pt.Y, this.mousedownpoint.Y);
                     needRedraw = true;
                     #endregion
                 }
@@ -414,6 +408,10 @@ namespace Zenmetra.Controls
                     this.resizeitem.IsSelected = true;
                     this.Cursor = Cursors.SizeNWSE;
                     this.resizeitem.StartResize(pt);
+                    if (items.Count != 1 || items[0] != this.resizeitem)
+                    {
+                        FireSelectedChanged();
+                    }
                     // Returning here keeps the click from also starting a drag.
                     return;
                     #endregion
