@@ -248,9 +248,9 @@ namespace Zenmetra.Controls
 
 		/// <summary>
 		/// Only OutputFormat goes into this text. With the default "emf" it returns
-		/// "&lt;DeviceInfo&gt;emf&lt;/DeviceInfo&gt;&lt;/EMFDeviceInfo&gt;". A null OutputFormat
-		/// concatenates as empty, giving
-		/// "&lt;DeviceInfo&gt;&lt;/DeviceInfo&gt;&lt;/EMFDeviceInfo&gt;".
+		/// "&lt;DeviceInfo&gt;&lt;OutputFormat&gt;emf&lt;/OutputFormat&gt;&lt;/DeviceInfo&gt;". A null
+		/// OutputFormat concatenates as empty, giving
+		/// "&lt;DeviceInfo&gt;&lt;OutputFormat&gt;&lt;/OutputFormat&gt;&lt;/DeviceInfo&gt;".
 		/// </summary>
 		public string DeviceInfoString
 		{
@@ -260,8 +260,8 @@ namespace Zenmetra.Controls
 				String info;
 				String retval;
 				info = String.Empty;
-				info = info + "<DeviceInfo>" + this.OutputFormat + "</DeviceInfo>";
-				info = info + "</EMFDeviceInfo>";
+				info = info + "<DeviceInfo><OutputFormat>" + this.OutputFormat + "</OutputFormat>";
+				info = info + "</DeviceInfo>";
 				retval = info;
 				return retval;
 			}
