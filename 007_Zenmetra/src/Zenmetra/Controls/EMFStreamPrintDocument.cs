@@ -67,11 +67,11 @@ namespace Zenmetra.Controls
             }
             //获取打印设置.
             string PrinterName = AppConfigHelper.ReadConfigValue(Resources2.ResourceLookup.GetString2(866));
-            // With no configured printer the document keeps the system default printer, and no
-            // device info is returned.
+            // With no configured printer the document keeps the system default printer and page
+            // settings, and default device info is returned.
             if (PrinterName.Length <= 0)
             {
-                return null;
+                return deviceInfo;
             }
             PrinterSettings.PrinterName = PrinterName;
             m_PageSettings.PrinterSettings.PrinterName = PrinterName;
