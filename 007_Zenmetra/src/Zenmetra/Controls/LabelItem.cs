@@ -126,7 +126,7 @@ namespace Zenmetra.Controls
                     break;
             }
 
-            content = Content;
+            content = Content ?? string.Empty;
             font = new Font(this.FontFamily, this.FontSize, fs);
 
             if (FontSpace <= 0)
