@@ -162,13 +162,13 @@ namespace Zenmetra.Controls
                             break;
 
                         case HorizontalAlignment.Left:
-                            // Example: dragging 10 to the right turns X1 = 100 into 90 and
-                            // Canvas.Left = 20 into 30, so Left + X1 stays 120.
-                            if (l.X1 - e.HorizontalChange <= 0)
+                            // Example: dragging 10 to the right turns X2 = 100 into 90 and
+                            // Canvas.Left = 20 into 30, so Left + X2 stays 120.
+                            if (l.X2 - e.HorizontalChange <= 0)
                             {
                                 break;
                             }
-                            l.X1 -= e.HorizontalChange;
+                            l.X2 -= e.HorizontalChange;
                             left = (double)l.GetValue(Canvas.LeftProperty) + e.HorizontalChange;
                             l.SetValue(Canvas.LeftProperty, left);
                             break;
