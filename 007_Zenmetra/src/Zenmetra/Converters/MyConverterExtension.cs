@@ -28,9 +28,9 @@ namespace Zenmetra.Converters
                 // red.
                 bool stockStatus = (int)value <= 1;
                 if (stockStatus)
-                    brush = System.Drawing.Brushes.Green;
+                    brush = System.Windows.Media.Brushes.Green;
                 else
-                    brush = System.Drawing.Brushes.Red;
+                    brush = System.Windows.Media.Brushes.Red;
             }
             return brush;
 
