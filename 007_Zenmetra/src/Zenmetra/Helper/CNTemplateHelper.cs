@@ -278,11 +278,11 @@ namespace Zenmetra.Helper {
         /// <param name="newUserDlyForms">自定义模版</param>
         public static void Update (UserDlyFormsInfo proviousUserDlyForms, UserDlyFormsInfo newUserDlyForms) {
             try {
-                // Swaps the positions of two templates, both looked up by DlyCorpName; for example
+                // Swaps the positions of two templates, both looked up by FormName; for example
                 // indexes 2 and 5 become 5 and 2.
                 var previousIndex = proviousUserDlyForms.IndexID;
-                var proviousCNCustomerTemplate = GetCustomerTemplate (proviousUserDlyForms.DlyCorpName);
-                var newCNCustomerTemplate = GetCustomerTemplate (newUserDlyForms.DlyCorpName);
+                var proviousCNCustomerTemplate = GetCustomerTemplate (proviousUserDlyForms.FormName);
+                var newCNCustomerTemplate = GetCustomerTemplate (newUserDlyForms.FormName);
                 proviousCNCustomerTemplate.IndexID = newCNCustomerTemplate.IndexID;
                 newCNCustomerTemplate.IndexID = previousIndex;
                 Save ();
