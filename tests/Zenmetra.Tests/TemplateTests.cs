@@ -491,6 +491,61 @@ public class TemplateTests
         }
     }
 
+    /// <summary>The template order the page stores (setting DlyIndex): each template's place by its name.</summary>
+    static Dictionary<string, int> StoredTemplateOrder()
+    {
+        string zipped = (string)Z.Call(Z.T("ConfigAccess.AppConfigHelper"), "ReadConfigValue", "DlyIndex");
+        return Newtonsoft.Json.Linq.JArray.Parse(UtilHelper.StringUnZip(zipped))
+            .GroupBy(d => (string)d["DlyName"]).ToDictionary(g => g.Key, g => (int)g.Last()["Index"]);
+    }
+
+    // 删除 a template on the template page: it leaves the stored template order, and the templates after it move
+    // up one place.
+    [Fact]
+    public void TemplateManagement_ADeletedTemplateLeavesTheStoredOrder_AndTheOnesAfterItMoveUp()
+    {
+        string a = Unique("to"), b = a + "b";
+        object keptIndex = Z.Sql("SELECT CValue FROM appconfig WHERE CKey='CDlyIndex'");
+        var forms = new Zenmetra.BLL.UserDlyForms();
+        Directory.CreateDirectory(SysConfig.TemplateFilePath);
+        foreach (string name in new[] { a, b })
+        {
+            File.WriteAllText(TemplateFile(name), "<PrintForm Dpi=\"1\" TemplateName=\"" + name + "\" MdType=\"1\" PaperSize=\"180mm,105mm\" />");
+            forms.Insert(new UserDlyFormsInfo { FormName = name, PrinterName = "p" + name, MdType = 1, MatchKeyword = "" });
+        }
+        try
+        {
+            using (new CloudPrintComponent())
+            {
+                object vm = Z.New("Zenmetra.ViewModels.TemplateManageViewModel");
+                Z.Execute(vm, "RefreshCommand");
+                var before = StoredTemplateOrder();
+                Assert.True(before[a] < before[b]);
+
+                var list = (IList<UserDlyFormsInfo>)Z.Get(vm, "UserDlyFormsList");
+                var listed = list.Single(f => f.FormName == a);
+                object grid = Grid(vm, (IList)list);
+                Z.Set(vm, "GcTemplate", grid);
+                Z.Set(grid, "SelectedItem", listed);
+                ((IList)Z.Get(grid, "SelectedItems")).Add(listed);
+                Z.Execute(vm, "DeleteTemplateCommand");
+                var after = StoredTemplateOrder();
+                Assert.False(after.ContainsKey(a));
+                Assert.Equal(before[b] - 1, after[b]);
+            }
+        }
+        finally
+        {
+            foreach (string name in new[] { a, b })
+            {
+                Z.Sql("DELETE FROM userdlyforms WHERE FormName=@p0", name);
+                File.Delete(TemplateFile(name));
+            }
+            Z.Sql("DELETE FROM appconfig WHERE CKey='CDlyIndex'");
+            if (keptIndex != null) Z.Sql("INSERT INTO appconfig (CKey, CValue, ShopId) VALUES ('CDlyIndex', @p0, -100)", keptIndex);
+        }
+    }
+
     [Fact]
     public void DeliveryBillSettings_ChoosingAShopReadsItsStoredSettings_UntilTheOptionLists()
     {

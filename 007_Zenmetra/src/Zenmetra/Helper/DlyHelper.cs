@@ -143,7 +143,7 @@ namespace Zenmetra.Helper
             //移除掉不需要排列的表单
             dlyForms.ForEach(r =>
                 {
-                    DlyList.ForEach(d =>
+                    DlyList.ToList().ForEach(d =>
                         {
                             if (r.FormName.Equals(d.DlyName))
                                 DlyList.Remove(d);
@@ -167,7 +167,7 @@ namespace Zenmetra.Helper
         {
             try
             {
-                DlyList.ForEach(r =>
+                DlyList.ToList().ForEach(r =>
                     {
                         // dlyForms must be a string here.
                         if ((dlyForms as string).Equals(r.DlyName))
@@ -195,7 +195,7 @@ namespace Zenmetra.Helper
         {
             try
             {
-                DlyList.ForEach(r =>
+                DlyList.ToList().ForEach(r =>
                     {
                         if ((dlyForms as UserDlyFormsInfo).FormName.Equals(r.DlyName))
                             DlyList.Remove(r);
