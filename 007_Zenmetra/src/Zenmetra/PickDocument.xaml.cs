@@ -32,8 +32,8 @@ namespace Zenmetra
         }
 
         /// <summary>
-        /// Static, so all PickDocument windows share it; each constructor call replaces it, and
-        /// Loaded and OnClosing act on the most recent instance.
+        /// Static, so all PickDocument windows share it, and each constructor call replaces it;
+        /// Loaded and OnClosing act on the window's own view model, its DataContext.
         /// </summary>
         private static TradePrintViewModel viewModel;
 
@@ -69,7 +69,7 @@ namespace Zenmetra
         /// <param name="e">objectType = RoutedEventArgs/em = 事件数据</param>
         void PickDocument_Loaded(object sender, RoutedEventArgs e)
         {
-            viewModel.Loaded(this);
+            ((TradePrintViewModel)DataContext).Loaded(this);
         }
 
         /// <summary>
@@ -80,7 +80,7 @@ namespace Zenmetra
         {
             // Runs before base.OnClosing raises Closing, so the column layout is restored even if
             // a Closing handler then cancels the close.
-            viewModel.RestoreColumns();
+            ((TradePrintViewModel)DataContext).RestoreColumns();
             base.OnClosing(e);
         }
 
