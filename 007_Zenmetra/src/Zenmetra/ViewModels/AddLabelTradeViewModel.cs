@@ -1585,14 +1585,19 @@ namespace Zenmetra.ViewModels
         {
             // Replays every handler after LoadFilter has set the properties directly, because the
             // property setters here only raise change notifications and never touch Value. Tracked
-            // options are guarded and add their step at most once. The checkbox handlers each move
-            // Value by _checkStep according to their current state.
+            // options are guarded and add their step at most once. The checkbox handlers run only
+            // for checked boxes, each adding _checkStep.
             SecondChangedCommand.Execute(null);
-            BuyerRemarkCheckedCommand.Execute(0);
-            SellerRemarkCheckedCommand.Execute(0);
-            Memo1CheckedCommand.Execute(0);
-            Memo2CheckedCommand.Execute(0);
-            InvoiceTitleCheckedCommand.Execute(null);
+            if (BuyerRemarkChecked)
+                BuyerRemarkCheckedCommand.Execute(0);
+            if (SellerRemarkChecked)
+                SellerRemarkCheckedCommand.Execute(0);
+            if (Memo1Checked)
+                Memo1CheckedCommand.Execute(0);
+            if (Memo2Checked)
+                Memo2CheckedCommand.Execute(0);
+            if (InvoiceTitleChecked)
+                InvoiceTitleCheckedCommand.Execute(null);
             OperaterChangedCommand.Execute(OperaterLabel.Dly);
             OperaterChangedCommand.Execute(OperaterLabel.DlyBill);
             OperaterChangedCommand.Execute(OperaterLabel.Flag);
@@ -1600,7 +1605,8 @@ namespace Zenmetra.ViewModels
             OperaterChangedCommand.Execute(OperaterLabel.ShipStatus);
             GoodsNameChangedCommand.Execute(null);
             FilterCreateChangedCommand.Execute(null);
-            IsPhoneCheckedCommand.Execute(null);
+            if (IsPhone)
+                IsPhoneCheckedCommand.Execute(null);
             OrderStatusChangedCommand.Execute(null);
             TextBoxGoodsAttr_SelectionChanged(TextBoxGoodsAttr, new RoutedEventArgs());
         }
