@@ -408,7 +408,7 @@ namespace Zenmetra.ViewModels
                 }
                 else
                 {
-                    this._conditionParts = str[1].Split(new string[] { "；" }, StringSplitOptions.None);
+                    this._conditionParts = str;
                 }
 
                 // This must mirror the getter's mapping. Unrecognised operator text becomes index
