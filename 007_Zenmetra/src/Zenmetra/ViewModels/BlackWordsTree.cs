@@ -62,33 +62,23 @@ namespace Zenmetra.ViewModels
             List<string> result = new List<string>();
             char[] charlist = content.ToCharArray();
             BlackWordsNode tempnode = root;
-            // Matching never backtracks. On a mismatch it restarts from the root using only the
-            // current character. Example: with words "ab" and "abc", the text "xabc" reports "ab"
+            // Matching starts again from the root at every position of the text, so overlapping
+            // words are all found. Example: with words "ab" and "abc", the text "xabc" reports "ab"
             // and then "abc".
             for (int i = 0; i < charlist.Length; i++)
             {
-                if (tempnode.NextNode.ContainsKey(charlist[i]))
+                tempnode = root;
+                for (int j = i; j < charlist.Length && tempnode.NextNode.ContainsKey(charlist[j]); j++)
                 {
-                    tempnode = tempnode.NextNode[charlist[i]];
-                }
-                else
-                {
-                    if (root.NextNode.ContainsKey(charlist[i]))
+                    tempnode = tempnode.NextNode[charlist[j]];
+
+                    if (tempnode.IsWord)
                     {
-                        tempnode = root.NextNode[charlist[i]];
-                    }
-                    else
-                    {
-                        tempnode = root;
-                    }
-                }
-    
-                if (tempnode.IsWord)
-                {
-                    // Each word is reported once, in the order it is first found.
-                    if (!result.Contains(tempnode.Word))
-                    {
-                        result.Add(tempnode.Word);
+                        // Each word is reported once, in the order it is first found.
+                        if (!result.Contains(tempnode.Word))
+                        {
+                            result.Add(tempnode.Word);
+                        }
                     }
                 }
             }
