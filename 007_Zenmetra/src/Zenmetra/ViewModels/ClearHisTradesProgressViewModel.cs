@@ -111,25 +111,32 @@ namespace Zenmetra.ViewModels
         private void StartClearHis()
         {
             DateTime endTime;
-            // ProgressBarMaximum is the number of day slices to clear; zero or less clears nothing
-            // and closes the window at once.
-            for (int index = 0; index < ProgressBarMaximum; index++)
+            try
             {
-                // Each slice covers one day from m_BeginDate, and the last slice stretches to
-                // m_EndDate, so with a maximum of 3 the slices are day 1 to 2, day 2 to 3, and day
-                // 3 to m_EndDate.
-                endTime = m_BeginDate.AddDays(1);
-                if (index == (ProgressBarMaximum - 1))
+                // ProgressBarMaximum is the number of day slices to clear; zero or less clears nothing
+                // and closes the window at once.
+                for (int index = 0; index < ProgressBarMaximum; index++)
                 {
-                    endTime = this.m_EndDate;
-                }
+                    // Each slice covers one day from m_BeginDate, and the last slice stretches to
+                    // m_EndDate, so with a maximum of 3 the slices are day 1 to 2, day 2 to 3, and day
+                    // 3 to m_EndDate.
+                    endTime = m_BeginDate.AddDays(1);
+                    if (index == (ProgressBarMaximum - 1))
+                    {
+                        endTime = this.m_EndDate;
+                    }
 
-                this.MessageInfo = string.Format("导出{0}数据完成", string.Concat(m_BeginDate.Year, "-", m_BeginDate.Month, "-", m_BeginDate.Day));
-                BllTradeHistroy.ClearHistoryTrades(m_BeginDate, endTime);
-                // m_BeginDate is consumed by the loop, so after a run it no longer holds the
-                // starting day.
-                m_BeginDate = endTime;
-                ProgressBarValue += 1;
+                    this.MessageInfo = string.Format("导出{0}数据完成", string.Concat(m_BeginDate.Year, "-", m_BeginDate.Month, "-", m_BeginDate.Day));
+                    BllTradeHistroy.ClearHistoryTrades(m_BeginDate, endTime);
+                    // m_BeginDate is consumed by the loop, so after a run it no longer holds the
+                    // starting day.
+                    m_BeginDate = endTime;
+                    ProgressBarValue += 1;
+                }
+            }
+            catch (Exception ex)
+            {
+                Logger.Error("Clearing history trades failed", ex);
             }
 
             CloseWindow();
@@ -145,7 +152,8 @@ namespace Zenmetra.ViewModels
             }
             else 
             {
-                // Becomes true only after every slice has been cleared.
+                // Becomes true once the run has ended, after the last slice or at the first one
+                // that failed.
                 isFinished = true;
                 Views.ClearHisTradesProgress.GetInstance().Close();
             }
