@@ -395,8 +395,18 @@ namespace Zenmetra.ViewModels
                 // and end times are fixed at this moment.
                 var task = new Task(() =>
                 {
-                    //删除数据
-                    TradeHisBLL.ClearHistoryTrades(startTime, endTime);
+                    try
+                    {
+                        //删除数据
+                        TradeHisBLL.ClearHistoryTrades(startTime, endTime);
+                    }
+                    catch (Exception taskExp)
+                    {
+                        //关闭进度窗口
+                        wait.CloseWin();
+                        MessageBoxHelper.ShowMessage(win, taskExp.Message, "警告", MessageBoxButton.OK, MessageBoxImage.Error);
+                        return;
+                    }
                     //关闭进度窗口
                     wait.CloseWin();
                     // The count is read again from the store so it shows what remains after
