@@ -843,9 +843,10 @@ namespace Zenmetra.ViewModels
                 }
 
                 tempNode = doc.DocumentElement.Attributes.GetNamedItem(GetResourceText(233102));
-                if (this.SheetList != null && this.SheetList.Contains(tempNode.Value))
+                int sheetIndex;
+                if (this.SheetList != null && int.TryParse(tempNode.Value, out sheetIndex) && sheetIndex >= 0 && sheetIndex < this.SheetList.Count)
                 {
-                    this.SelectSheetIndex = Convert.ToInt32(tempNode.Value);
+                    this.SelectSheetIndex = sheetIndex;
                 }
 
                 tempNode = doc.DocumentElement.Attributes.GetNamedItem(GetResourceText(234878));
