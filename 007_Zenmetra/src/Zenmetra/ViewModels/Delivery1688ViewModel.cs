@@ -969,7 +969,7 @@ namespace Zenmetra.ViewModels
                 _statFailedItems++;
             }
 
-            OrderStatistics = string.Format("本次成功{0}个，失败{2}个，共计{1}个", tradeList.Count, _statSuccessItems,
+            OrderStatistics = string.Format("本次成功{0}个，失败{2}个，共计{1}个", _statSuccessItems, tradeList.Count,
                 _statFailedItems);
         }
 
