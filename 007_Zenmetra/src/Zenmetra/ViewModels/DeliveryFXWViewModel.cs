@@ -620,11 +620,26 @@ namespace Zenmetra.ViewModels
             }
         }
         /// <summary>
-        /// Runs after normal end, early return and cancellation alike, so it always shows
-        /// completion at 100.
+        /// Runs after normal end, early return and cancellation alike, so it shows completion at
+        /// 100; an error thrown by the background work is stored as a failed result instead.
         /// </summary>
         private void backgroundWorkerLoaded_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
+            if (e.Error != null)
+            {
+                logger.Error(e.Error.Message, e.Error);
+                StoreResult(new DeliveryResultInfo
+                {
+                    Reason = GetText(108370) + e.Error.Message,
+                    IsSucc = false,
+                    TradeNo = "",
+                    BuyerIdent = "",
+                    StatusDesc = ""
+                }, false);
+                OrderStatusText = "后台订单发货失败:" + e.Error.Message;
+                IsProcessing = false;
+                return;
+            }
             OrderStatusText = "后台订单发货完成。";
             ProcessValue = 100;
             IsProcessing = false;
