@@ -888,11 +888,11 @@ namespace Zenmetra.ViewModels
 
                 if (toWmsresult.result)
                 {
-                    // This runs only after the tracking number was accepted. If it throws, the
-                    // order is still reported as failed even though the tracking post went
-                    // through. Convert.ToInt32 also throws when a region id exceeds the int range.
-                    ZenmetraApiService.SubmitRefundForm(tradeInfo_Master.TradeNo, uid, shopId, tradeInfo_Master.PayFeeTotal.ToString("0.00"), SyncSession.GetLocalNow(), Convert.ToInt32(this.shopRegionId), Convert.ToInt32(tradeInfo_Master.RegionId), Zenmetra.Common.Models.SellerType.TB, this.LoginInfo.SessionId, cnMdType, tradeInfo_Master.DlyCorp ?? "", tradeInfo_Master.DlyBillNo, this.LoginInfo.ShopAddress, tradeInfo_Master.ReceiverAddress);
+                    // This runs only after the tracking number was accepted, so the order counts
+                    // as shipped even if it throws. Convert.ToInt32 throws when a region id
+                    // exceeds the int range.
                     b = true;
+                    ZenmetraApiService.SubmitRefundForm(tradeInfo_Master.TradeNo, uid, shopId, tradeInfo_Master.PayFeeTotal.ToString("0.00"), SyncSession.GetLocalNow(), Convert.ToInt32(this.shopRegionId), Convert.ToInt32(tradeInfo_Master.RegionId), Zenmetra.Common.Models.SellerType.TB, this.LoginInfo.SessionId, cnMdType, tradeInfo_Master.DlyCorp ?? "", tradeInfo_Master.DlyBillNo, this.LoginInfo.ShopAddress, tradeInfo_Master.ReceiverAddress);
                 }
                 else
                 {
@@ -924,7 +924,6 @@ namespace Zenmetra.ViewModels
                     StatusDesc = ""
                 };
                 StoreResult(ddrd, true);
-                b = false;
             }
             return b;
         }

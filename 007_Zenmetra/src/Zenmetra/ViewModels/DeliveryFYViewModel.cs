@@ -980,9 +980,9 @@ namespace Zenmetra.ViewModels
                 // PayFeeTotal is formatted with two decimals in the current culture, so 12.5
                 // becomes "12.50". Both region ids pass through Convert.ToInt32, which throws
                 // OverflowException above int.MaxValue. A null courier is sent as an empty string.
-                PddServices.ZenmetraApiService.SubmitRefundForm(tradeInfo.TradeNo, uid, shopexid, tradeInfo.PayFeeTotal.ToString("0.00"), Clock.SyncSession.GetLocalNow(), Convert.ToInt32(this.shopRegionId), Convert.ToInt32(tradeInfo.RegionId), Zenmetra.Common.Models.SellerType.SINGLE, this.LoginInfo.SessionId, mdType, tradeInfo.DlyCorp ?? "", tradeInfo.DlyBillNo, this.LoginInfo.ShopAddress, tradeInfo.ReceiverAddress);
-
+                // The order was shipped before this call, so it counts as shipped even then.
                 result = true;
+                PddServices.ZenmetraApiService.SubmitRefundForm(tradeInfo.TradeNo, uid, shopexid, tradeInfo.PayFeeTotal.ToString("0.00"), Clock.SyncSession.GetLocalNow(), Convert.ToInt32(this.shopRegionId), Convert.ToInt32(tradeInfo.RegionId), Zenmetra.Common.Models.SellerType.SINGLE, this.LoginInfo.SessionId, mdType, tradeInfo.DlyCorp ?? "", tradeInfo.DlyBillNo, this.LoginInfo.ShopAddress, tradeInfo.ReceiverAddress);
             }
             catch (Exception ex)
             {
@@ -998,8 +998,6 @@ namespace Zenmetra.ViewModels
                 tempresultInfo.StatusDesc = "";
                 tempresultInfo.Reason = ex.Message;
                 AddRecord(tempresultInfo, true);
-
-                result = false;
             }
 
             return result;

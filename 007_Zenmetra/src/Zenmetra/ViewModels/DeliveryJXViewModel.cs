@@ -587,6 +587,7 @@ namespace Zenmetra.ViewModels
             // The steps run in this order so that shipping is only confirmed for an order that
             // exists, is paid (pay_status "1") and is not yet shipped (ship_status "0"). Each
             // failure adds its own row through AddFailResult and returns false.
+            bool sent = false;
             try
             {
                 string stateDesc = tradeInfo.StateDesc;
@@ -641,8 +642,9 @@ namespace Zenmetra.ViewModels
                     AddFailResult(tradeInfo, stateDesc, deliveryResult.msg);
                     return false;
                 }
-                // This is reached only after the platform reports success. If this call throws,
-                // the catch below still returns false, and the order is recorded as failed.
+                // This is reached only after the platform reports success, so if this call throws,
+                // the catch below still returns true, and the order is recorded as shipped.
+                sent = true;
                 ZenmetraApiService.SubmitRefundForm(tradeInfo.TradeNo, passportUid, shopexId, tradeInfo.PayFeeTotal.ToString("0.00"), SyncSession.GetLocalNow(), Convert.ToInt32(FYSellerId), Convert.ToInt32(tradeInfo.RegionId), SellerType.JX, LoginInfo.SessionId, dlyType, tradeInfo.DlyCorp ?? "", tradeInfo.DlyBillNo, LoginInfo.ShopAddress, tradeInfo.ReceiverAddress);
                 return true;
             }
@@ -651,7 +653,7 @@ namespace Zenmetra.ViewModels
                 Log.ErrorFormat("订单{0}发货失败：{1}", tradeInfo.TradeNo, e);
                 // An empty status is passed, so MergeResult keeps any status already on the row.
                 AddFailResult(tradeInfo, "", e.Message);
-                return false;
+                return sent;
             }
         }
 

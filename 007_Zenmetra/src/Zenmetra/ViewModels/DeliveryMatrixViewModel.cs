@@ -547,6 +547,7 @@ namespace Zenmetra.ViewModels
         private bool DeliverTrade(TradeInfo tradeInfo, int mdType, long passportUid, string shopexId)
         {
             bool result;
+            bool submitted = false;
             try
             {
                 string text = tradeInfo.StateDesc;
@@ -584,10 +585,11 @@ namespace Zenmetra.ViewModels
                             else
                             {
                                 // Runs only after the courier submission succeeded. An exception
-                                // here reaches the catch below, which returns false for an order
+                                // here reaches the catch below, which still returns true for an order
                                 // that was already submitted. Convert.ToInt32 throws
                                 // OverflowException if DlyFormID or RegionId is outside the int
                                 // range.
+                                submitted = true;
                                 PddServices.ZenmetraApiService.SubmitRefundForm(tradeInfo.TradeNo, passportUid, shopexId, tradeInfo.PayFeeTotal.ToString(GetString(74830)), Clock.SyncSession.GetLocalNow(), Convert.ToInt32(this.DlyFormID), Convert.ToInt32(tradeInfo.RegionId), SellerType.Matrix, this.LoginInfo.SessionId, mdType, tradeInfo.DlyCorp ?? "", tradeInfo.DlyBillNo, this.LoginInfo.ShopAddress, tradeInfo.ReceiverAddress);
                                 result = true;
                             }
@@ -635,8 +637,16 @@ namespace Zenmetra.ViewModels
             }
             catch (Exception ex)
             {
-                DeliveryMatrixViewModel.log.ErrorFormat("订单 {0} 发货失败", ex);
-                result = false;
+                DeliveryMatrixViewModel.log.Error(string.Format("订单 {0} 发货失败", tradeInfo.TradeNo), ex);
+                this.MergeResult(new DeliveryResultInfo
+                {
+                    TradeNo = tradeInfo.TradeNo,
+                    BuyerIdent = tradeInfo.BuyerIdent,
+                    IsSucc = submitted,
+                    StatusDesc = tradeInfo.StateDesc,
+                    Reason = "发生异常:" + ex.Message
+                }, true);
+                result = submitted;
             }
             return result;
         }

@@ -600,11 +600,12 @@ namespace Zenmetra.ViewModels
         /// Checks one order with the remote order service and submits its shipment. The steps run
         /// in order: fetch the order, require the expected payment and shipping states, run the
         /// filtered check with carrier and waybill number, then submit. Each failure records a
-        /// result with updateStatus true and returns false. Exceptions are caught and also return
-        /// false, so the caller only ever sees a bool.
+        /// result with updateStatus true and returns false. Exceptions are caught and return false,
+        /// or true once the platform has taken the shipment, so the caller only ever sees a bool.
         /// </summary>
         private bool DeliverTrade(TradeInfo item, int mdType, long passportUid, string shopexId)
         {
+            bool submitted = false;
             try
             {
                 string statusDesc = item.StateDesc;
@@ -721,9 +722,11 @@ namespace Zenmetra.ViewModels
                     AddResult(result, true);
                     return false;
                 }
-                // Reaching the return after this call without an exception is what counts as
-                // success. Convert.ToInt32 throws OverflowException for a region id outside the
-                // int range; that and any other exception end in the catch below.
+                // The platform has taken the carrier and waybill above, so the order counts as
+                // shipped even if this call throws. Convert.ToInt32 throws OverflowException for a
+                // region id outside the int range; that and any other exception end in the catch
+                // below.
+                submitted = true;
                 ZenmetraApiService.SubmitRefundForm(item.TradeNo, passportUid, shopexId, item.PayFeeTotal.ToString(LookupText(74830)),
                     SyncSession.GetLocalNow(), Convert.ToInt32(shopRegionId), Convert.ToInt32(item.RegionId), SellerType.ShopEx,
                     LoginInfo.SessionId, mdType, item.DlyCorp ?? "", item.DlyBillNo, LoginInfo.ShopAddress, item.ReceiverAddress);
@@ -741,7 +744,7 @@ namespace Zenmetra.ViewModels
                 result.StatusDesc = "";
                 result.Reason = ex.Message;
                 AddResult(result, true);
-                return false;
+                return submitted;
             }
         }
 
