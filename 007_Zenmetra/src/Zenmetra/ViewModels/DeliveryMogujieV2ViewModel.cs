@@ -867,8 +867,9 @@ namespace Zenmetra.ViewModels
         }
 
         /// <summary>
-        /// Returns the first match in item order, checking each item against the ids in
-        /// RefundStatusIds order. Returns "" when there are no items or nothing matches.
+        /// Checks each item against the ids in RefundStatusIds order. Returns the first status that
+        /// has a row in RefundStatusMessageIds, else the first match in item order. Returns "" when
+        /// there are no items or nothing matches.
         /// </summary>
         private string GetItemRefundStatus(XiaoDianTrade data)
         {
@@ -884,11 +885,30 @@ namespace Zenmetra.ViewModels
                     string status = GetLocalizedString(statusId);
                     if (itemOrderInfo.refundStatus.Equals(status))
                     {
-                        return status;
+                        if (IsBlockingRefundStatus(statusId))
+                        {
+                            return status;
+                        }
+                        if (string.IsNullOrEmpty(refundStatus))
+                        {
+                            refundStatus = status;
+                        }
                     }
                 }
             }
             return refundStatus;
+        }
+
+        private static bool IsBlockingRefundStatus(int statusId)
+        {
+            for (int j = 0; j < RefundStatusMessageIds.GetLength(0); j++)
+            {
+                if (RefundStatusMessageIds[j, 0] == statusId)
+                {
+                    return true;
+                }
+            }
+            return false;
         }
 
         /// <summary>
