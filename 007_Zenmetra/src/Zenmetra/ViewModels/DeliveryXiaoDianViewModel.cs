@@ -980,10 +980,10 @@ namespace Zenmetra.ViewModels
         }
 
         /// <summary>
-        /// Returns the refundStatus of the first item whose status is one of the eight listed
-        /// values, and ignores later items. Returns an empty string when the trade or its item list
-        /// is null or empty. NORMAL, REFUND_CLOSE and REFUND_CANCEL match here but have no case in
-        /// the caller, so they let the order through even if a later item is refunding.
+        /// Returns the refundStatus of the first item whose status is one of the five refunding
+        /// values; otherwise the last NORMAL, REFUND_CLOSE or REFUND_CANCEL status found. Returns an
+        /// empty string when the trade or its item list is null or empty. NORMAL, REFUND_CLOSE and
+        /// REFUND_CANCEL have no case in the caller, so later items are still checked after them.
         /// </summary>
         private string GetRefundStatus(XiaoDianTrade c)
         {
@@ -1004,7 +1004,8 @@ namespace Zenmetra.ViewModels
                     || lTmp.refundStatus == "REFUND_CANCEL")
                 {
                     lResult = lTmp.refundStatus;
-                    break;
+                    if (lResult != "NORMAL" && lResult != "REFUND_CLOSE" && lResult != "REFUND_CANCEL")
+                        break;
                 }
             }
             return lResult;
