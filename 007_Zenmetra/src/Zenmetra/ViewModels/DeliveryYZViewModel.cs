@@ -644,8 +644,9 @@ namespace Zenmetra.ViewModels
                                 statusText = tempTrade.status_str;
                                 ///更新状态
                                 tradeInfo.StateInt = (int)TradeCodeMapper.ParseTradeStatus(tempTrade);
-                                // True means "do not ship this order": every listed case sets it,
-                                // and the check below skips the shipment.
+                                // True means "do not ship this order": every listed case but
+                                // WAIT_SELLER_SEND_GOODS sets it, and the check below skips the
+                                // shipment.
                                 bool isDelivered = false;
                                 // Refunds are checked before the status switch, so a refunded
                                 // order is rejected whatever its status. This continue, like the
@@ -681,7 +682,7 @@ namespace Zenmetra.ViewModels
                                         deliveryMessage.Memo = "当前订单没有支付";
                                         break;
                                     case "WAIT_SELLER_SEND_GOODS":
-                                        isDelivered = true;
+                                        isDelivered = false;
                                         tradeInfo.ShipStatus = 1;
                                         LogInfo(string.Format("{2}|{3}, 当前订单({4})已经支付了但商家还没发货", i, _printSucceedCount, i + 1 - _printSucceedCount, tradeList.Count, tradeInfo.TradeNo));
                                         deliveryMessage.DeliveryStatus = "不能发货";
