@@ -846,7 +846,11 @@ namespace Zenmetra.ViewModels
                 if (!string.IsNullOrEmpty(MyDesignerControl.BackPictureFile))
                 {
                     bgPictureFile = Path.Combine(SysConfig.DataRootPath, GetLocalizedString(281278) + Path.GetFileName(MyDesignerControl.BackPictureFile));
-                    if (!File.Exists(bgPictureFile))
+                    if (!File.Exists(MyDesignerControl.BackPictureFile))
+                    {
+                        global::Dialogs.MessageBoxHelper.ShowMessage(string.Format(GetLocalizedString(281138), MyDesignerControl.BackPictureFile), GetLocalizedString(732), MessageBoxButton.OK, MessageBoxImage.Exclamation);
+                    }
+                    else if (!File.Exists(bgPictureFile))
                     {
                         File.Copy(MyDesignerControl.BackPictureFile, bgPictureFile, true);
                     }
