@@ -335,6 +335,8 @@ namespace Zenmetra.ViewModels
         {
             // Maximum is the number of ticked rows. The loop still walks every row and skips the
             // unticked ones.
+            ErrorCount = 0;
+            SuccessCount = 0;
             Maximum = DlyOperateRecordsInfo.Where(r =>r.IsChecked).Count();
             for (int i = 0; i < DlyOperateRecordsInfo.Count(); i++)
             {
@@ -377,7 +379,7 @@ namespace Zenmetra.ViewModels
                         // The row message keeps only the order number, while the status text also
                         // carries the waybill number.
                         DlyOperateRecordsInfo[i].OperateMsg = string.Format("重置成功【单号】：{0}", DlyOperateRecordsInfo[i].TradeNo);
-                        DlyOperateRecordsInfo[i].ErrBrush = new SolidColorBrush(Colors.Green);
+                        DlyOperateRecordsInfo[i].ErrBrush = Brushes.Green;
                         SuccessCount++;
                         // Each processed record waits half a second, so 20 ticked records add
                         // about 10 seconds to the run.
@@ -389,7 +391,7 @@ namespace Zenmetra.ViewModels
                     {
                         msg = string.Format("重置失败【单号】：{0}-{1}", DlyOperateRecordsInfo[i].TradeNo, DlyOperateRecordsInfo[i].DlyBillNo);
                         DlyOperateRecordsInfo[i].OperateMsg = string.Format("{0}", Fj_If_string);
-                        DlyOperateRecordsInfo[i].ErrBrush = new SolidColorBrush(Colors.Red);
+                        DlyOperateRecordsInfo[i].ErrBrush = Brushes.Red;
                         ErrorCount++;
                         System.Threading.Thread.Sleep(500);
                         BackgroundWorker.ReportProgress(SuccessCount + ErrorCount, msg);
