@@ -156,9 +156,10 @@ namespace Zenmetra.ViewModels.DlyPrintViewModels
                 {
                     // Assigning a new collection, rather than filling the old one, raises
                     // DeliveryStrategyInfoDomains change notification. A null
-                    // DeliveryStrategyInfoList makes the constructor throw, leaving the previous
-                    // list shown.
-                    this.DeliveryStrategyInfoDomains = new ObservableCollection<DeliveryStrategyInfoDomain>(response.DeliveryStrategyInfoList);
+                    // DeliveryStrategyInfoList yields an empty list.
+                    this.DeliveryStrategyInfoDomains = response.DeliveryStrategyInfoList == null
+                        ? new ObservableCollection<DeliveryStrategyInfoDomain>()
+                        : new ObservableCollection<DeliveryStrategyInfoDomain>(response.DeliveryStrategyInfoList);
                 }
             }
             catch (Exception ex)
