@@ -716,7 +716,7 @@ namespace Zenmetra.ViewModels
 
                         }
 
-                        Zenmetra.Utility.IniAccess.WriteString(iniPath, "SystemClass", "DatePeriod", "+" + intDatePeriod);
+                        Zenmetra.Utility.IniAccess.WriteString(iniPath, "SystemClass", "DatePeriod", "h" + intDatePeriod);
 
 
                     }
