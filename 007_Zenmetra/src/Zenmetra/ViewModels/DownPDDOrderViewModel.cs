@@ -426,7 +426,10 @@ namespace Zenmetra.ViewModels
                     break;
                 }
             }
-            CalculationBoundedTime();
+            if (!CustomDateIsChecked)
+            {
+                CalculationBoundedTime();
+            }
         }
 
         private void InitBoundDate()
