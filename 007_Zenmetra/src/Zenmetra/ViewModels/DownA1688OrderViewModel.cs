@@ -727,9 +727,9 @@ namespace Zenmetra.ViewModels
             Minute.Clear();
             Hours.Clear();
             DateTime curDate = SyncSession.GetLocalNow();
-            // Only the day of the month is compared. On a matching day the hour list stops at the
+            // The calendar date is compared. On a matching day the hour list stops at the
             // current hour and the minute list at the current minute, whatever hour is chosen.
-            if (value.Day != curDate.Day)
+            if (value.Date != curDate.Date)
             {
                 for (int c = 0; c < 60; c++)
                 {
@@ -759,7 +759,7 @@ namespace Zenmetra.ViewModels
             ToMinute.Clear();
             ToHours.Clear();
             DateTime curDate = SyncSession.GetLocalNow();
-            if (value.Day != curDate.Day)
+            if (value.Date != curDate.Date)
             {
                 for (int c = 0; c < 60; c++)
                 {

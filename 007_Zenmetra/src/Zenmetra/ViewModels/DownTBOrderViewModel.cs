@@ -650,10 +650,10 @@ namespace Zenmetra.ViewModels
         {
             this.Minute.Clear();
             this.Hours.Clear();
-            // Only the day of the month is compared with today. When it matches, the hours stop at
+            // The calendar date is compared with today. When it matches, the hours stop at
             // the current hour and the minutes at the current minute, so a time after now cannot
             // be picked.
-            if (date.Day != GetCurrentTime().Day)
+            if (date.Date != GetCurrentTime().Date)
             {
                 for (int i = 0; i < 60; i++)
                 {
@@ -687,7 +687,7 @@ namespace Zenmetra.ViewModels
         {
             this.ToMinute.Clear();
             this.ToHours.Clear();
-            if (date.Day != GetCurrentTime().Day)
+            if (date.Date != GetCurrentTime().Date)
             {
                 for (int i = 0; i < 60; i++)
                 {
