@@ -83,7 +83,7 @@ namespace Zenmetra.ViewModels
         /// <param name="e"></param>
         void pasteControl_ComplateDropDlyNo(object sender, ComplateDropDlyNoEventArgs e)
         {
-            DlyNoList.OrderByDescending(o => o.DlyNo);
+            DlyNoList = new ObservableCollection<DlyNoModel>(DlyNoList.OrderByDescending(o => o.DlyNo));
         }
         /// <summary>
         /// 拖拽运单完成

@@ -352,7 +352,8 @@ namespace Zenmetra.ViewModels
                 ImportTrade Import = new ImportTrade();
                 Import.DlyForm = form;
                 // The form shares this collection with the dictionary, so adding or removing
-                // through either is seen by both.
+                // through either is seen by both, until a completed drop gives the form a sorted
+                // copy.
                 Import.DlyNoList = DicImportTradeNo[form];
                 DlyForms.Add(Import);
             }
@@ -398,7 +399,7 @@ namespace Zenmetra.ViewModels
         /// </summary>
         private void DlyNoListBox_ComplateDropDlyNoEvent(object sender, ComplateDropDlyNoEventArgs e)
         {
-            ImportTradeSelectItem.DlyNoList.OrderByDescending(p => p.DlyNo);
+            ImportTradeSelectItem.DlyNoList = new ObservableCollection<DlyNoModel>(ImportTradeSelectItem.DlyNoList.OrderByDescending(p => p.DlyNo));
         }
 
         /// <summary>
