@@ -233,7 +233,7 @@ namespace Zenmetra.ViewModels
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void Statistics(object sender, EventArgs e)
+        private async void Statistics(object sender, EventArgs e)
         {
             try
             {
@@ -246,7 +246,7 @@ namespace Zenmetra.ViewModels
                     {
                         if (loginInfo.IsOnline)
                         {
-                            List<Trade> list = GetTradeList(loginInfo);
+                            List<Trade> list = await Task.Run(() => GetTradeList(loginInfo));
                             // A null list means the service reported an error, so the text from
                             // the last tick stays in place.
                             if (list != null)
@@ -277,10 +277,10 @@ namespace Zenmetra.ViewModels
             }
         }
         /// <summary>
-        /// Runs the paging loop on a worker task, but Task.WaitAll blocks the calling thread until
-        /// it ends, so a timer tick waits for every page. Returns null if any page reports IsError,
-        /// which drops trades gathered from earlier pages; if a call throws, the trades gathered so
-        /// far are returned.
+        /// Runs the paging loop on a worker task, and Task.WaitAll blocks the calling thread until
+        /// it ends; Statistics calls it on a pool thread, so the UI thread does not wait. Returns
+        /// null if any page reports IsError, which drops trades gathered from earlier pages; if a
+        /// call throws, the trades gathered so far are returned.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         static List<Trade> GetTradeList(object c)
@@ -385,6 +385,7 @@ namespace Zenmetra.ViewModels
                 db = new DoubleAnimation();
                 db.From = mainWindow.Left;
                 db.To = mainWindow.Left - 45;
+                mainWindow.Left = db.To.Value;
                 db.Duration = new Duration(TimeSpan.FromMilliseconds(300));
                 db.FillBehavior = FillBehavior.Stop;//FillBehavior.Stop停止后回到动画之前位置，FillBehavior.HoldEnd保持在停止的位置
                 mainWindow.BeginAnimation(Window.LeftProperty, db);
@@ -394,6 +395,7 @@ namespace Zenmetra.ViewModels
                 db = new DoubleAnimation();
                 db.From = mainWindow.Left;
                 db.To = mainWindow.Left + 40;
+                mainWindow.Left = db.To.Value;
                 db.Duration = new Duration(TimeSpan.FromMilliseconds(300));
                 db.FillBehavior = FillBehavior.Stop;
                 mainWindow.BeginAnimation(Window.LeftProperty, db);
@@ -403,6 +405,7 @@ namespace Zenmetra.ViewModels
                 db = new DoubleAnimation();
                 db.From = mainWindow.Top;
                 db.To = mainWindow.Top + 40;
+                mainWindow.Top = db.To.Value;
                 db.Duration = new Duration(TimeSpan.FromMilliseconds(300));
                 db.FillBehavior = FillBehavior.Stop;
                 mainWindow.BeginAnimation(Window.TopProperty, db);
@@ -432,6 +435,7 @@ namespace Zenmetra.ViewModels
                 db = new DoubleAnimation();
                 db.From = mainWindow.Left;
                 db.To = mainWindow.Left + 45;
+                mainWindow.Left = db.To.Value;
                 db.Duration = new Duration(TimeSpan.FromMilliseconds(300));
                 db.FillBehavior = FillBehavior.Stop;
                 mainWindow.BeginAnimation(Window.LeftProperty, db);
@@ -441,6 +445,7 @@ namespace Zenmetra.ViewModels
                 db = new DoubleAnimation();
                 db.From = mainWindow.Left;
                 db.To = mainWindow.Left - 40;
+                mainWindow.Left = db.To.Value;
                 db.Duration = new Duration(TimeSpan.FromMilliseconds(300));
                 db.FillBehavior = FillBehavior.Stop;
                 mainWindow.BeginAnimation(Window.LeftProperty, db);
@@ -450,6 +455,7 @@ namespace Zenmetra.ViewModels
                 db = new DoubleAnimation();
                 db.From = mainWindow.Top;
                 db.To = mainWindow.Top - 40;
+                mainWindow.Top = db.To.Value;
                 db.Duration = new Duration(TimeSpan.FromMilliseconds(300));
                 db.FillBehavior = FillBehavior.Stop;
                 mainWindow.BeginAnimation(Window.TopProperty, db);
@@ -500,6 +506,7 @@ namespace Zenmetra.ViewModels
                     db = new DoubleAnimation();
                     db.From = mainWindow.Left;
                     db.To = mainWindow.Left + 45;
+                    mainWindow.Left = db.To.Value;
                     db.Duration = new Duration(TimeSpan.FromMilliseconds(300));
                     db.FillBehavior = FillBehavior.Stop;
                     mainWindow.BeginAnimation(Window.LeftProperty, db);
@@ -509,6 +516,7 @@ namespace Zenmetra.ViewModels
                     db = new DoubleAnimation();
                     db.From = mainWindow.Left;
                     db.To = mainWindow.Left - 40;
+                    mainWindow.Left = db.To.Value;
                     db.Duration = new Duration(TimeSpan.FromMilliseconds(300));
                     db.FillBehavior = FillBehavior.Stop;
                     mainWindow.BeginAnimation(Window.LeftProperty, db);
@@ -518,6 +526,7 @@ namespace Zenmetra.ViewModels
                     db = new DoubleAnimation();
                     db.From = mainWindow.Top;
                     db.To = mainWindow.Top - 40;
+                    mainWindow.Top = db.To.Value;
                     db.Duration = new Duration(TimeSpan.FromMilliseconds(300));
                     db.FillBehavior = FillBehavior.Stop;
                     mainWindow.BeginAnimation(Window.TopProperty, db);
