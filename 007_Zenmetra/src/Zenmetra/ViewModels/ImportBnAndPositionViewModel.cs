@@ -290,7 +290,7 @@ namespace Zenmetra.ViewModels
         {
             CodeNameListItem SelectNull = new CodeNameListItem("未选择", "未选择");
             if (BnSelectedItem == null || PositionSelectedItem == null ||
-                BnSelectedItem == SelectNull || PositionSelectedItem == SelectNull)
+                BnSelectedItem.Code == SelectNull.Code || PositionSelectedItem.Code == SelectNull.Code)
             {
                 MessageBoxHelper.ShowCaptionMessage("请先选择批次和库位", "保存信息");
                 return;
