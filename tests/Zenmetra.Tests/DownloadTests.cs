@@ -376,6 +376,34 @@ public class DownloadTests : IDisposable
         }
     }
 
+    // A price or count cell that is there but blank counts as none, on an order row and on a goods row below it.
+    [Fact]
+    public void ImportOrder_ABlankPriceOrCountCellCountsAsNone()
+    {
+        string a = "i20-" + Guid.NewGuid().ToString("N").Substring(0, 10);
+        try
+        {
+            object[] order = { a, "buyer-a", 5.0, "", "Li", "浙江", "杭州", "西湖", "文三路1号", "310000", "13800000000", "", "", "Cup", "Red", "", 2.0, null };
+            object[] goods = new object[18];
+            goods[13] = "Lid"; goods[15] = 5.0; goods[16] = "";
+            object vm = ImportOrderViewModel(OrderSheet(order, goods));
+            Z.Call(vm, "ProcessData");
+            Assert.Equal("导入成功！", Z.Get(vm, "Status"));
+
+            DataTable trade = Z.Rows("SELECT * FROM trade WHERE ShopId = -100 AND TradeNo = @p0", a);
+            Assert.Equal(1, trade.Rows.Count);
+            Assert.Equal("Cup,Lid", trade.Rows[0]["GoodsTitle"]);
+            Assert.Equal(2, Convert.ToInt32(trade.Rows[0]["GoodsAmount"]));
+            Assert.Equal(0.0, Convert.ToDouble(trade.Rows[0]["TotalCash"]));
+            Assert.Equal(2, Orders(Convert.ToInt32(trade.Rows[0]["TradeId"])).Rows.Count);
+        }
+        finally
+        {
+            Z.Sql("DELETE o FROM `order` o JOIN trade t ON o.TradeId = t.TradeId WHERE t.ShopId = -100 AND t.TradeNo = @p0", a);
+            Z.Sql("DELETE FROM trade WHERE ShopId = -100 AND TradeNo = @p0", a);
+        }
+    }
+
     // The custom import (menu ImportTrade): the view model as its window makes it, a CSV and the template's
     // column choices as the template window hands them over. The template's column names come from the hidden
     // table and are all empty, so every choice maps to the trade number and the goods column stays unmapped:

@@ -246,11 +246,21 @@ namespace Zenmetra.ViewModels
         }
         private void ProcessData()
         {
-            ViewState(1, false);
-            using (FileStream fs = new FileStream(FilePath, FileMode.Open, FileAccess.Read))
+            try
             {
-                HSSFWorkbook wk = new HSSFWorkbook(fs);
-                DoProcess(wk);
+                ViewState(1, false);
+                using (FileStream fs = new FileStream(FilePath, FileMode.Open, FileAccess.Read))
+                {
+                    HSSFWorkbook wk = new HSSFWorkbook(fs);
+                    DoProcess(wk);
+                }
+            }
+            catch (Exception ex)
+            {
+                _logger.Error(string.Concat("导入文件出错!", ex.Message));
+                MessageBoxHelper.ShowMessage(MainWindow.GetInstance(), ex.Message, "提示", MessageBoxButton.OK, MessageBoxImage.Error);
+                SetStatus(ex.Message);
+                ViewState(0, false);
             }
         }
         private void DoProcess(HSSFWorkbook wk)
@@ -361,6 +371,10 @@ namespace Zenmetra.ViewModels
                 {
                     continue;
                 }
+                if (x == null && (row.GetCell(0) == null || string.IsNullOrEmpty(row.GetCell(0).ToString())))
+                {
+                    continue;
+                }
 
                 y = new OrderInfo();
                 double cash = 0.0;
@@ -378,7 +392,7 @@ namespace Zenmetra.ViewModels
                     // Line total is price in column 15 times count in column 16. With price 12.5,
                     // count 3 and discount 2 in column 17, money is 37.5 and 35.5 is added to
                     // TotalCash, PayFeeTotal and SellerRecvRefund.
-                    double money = (row.GetCell(15) == null ? 0.00 : Convert.ToDouble(row.GetCell(15).ToString())) * (row.GetCell(16) == null ? 0 : Convert.ToInt32(row.GetCell(16).ToString()));
+                    double money = (row.GetCell(15) == null || string.IsNullOrEmpty(row.GetCell(15).ToString()) ? 0.00 : Convert.ToDouble(row.GetCell(15).ToString())) * (row.GetCell(16) == null || string.IsNullOrEmpty(row.GetCell(16).ToString()) ? 0 : Convert.ToInt32(row.GetCell(16).ToString()));
                     x.GoodsMoney = x.GoodsMoney + money;
                     if (row.GetCell(17) != null && !string.IsNullOrEmpty(row.GetCell(17).ToString()))
                     {
@@ -422,7 +436,7 @@ namespace Zenmetra.ViewModels
                     {
                         x.GoodsAmount = Convert.ToInt32(row.GetCell(16).ToString());
                     }
-                    x.GoodsMoney = (row.GetCell(15) == null ? 0.00 : Convert.ToDouble(row.GetCell(15).ToString())) * (row.GetCell(16) == null ? 0 : Convert.ToInt32(row.GetCell(16).ToString()));
+                    x.GoodsMoney = (row.GetCell(15) == null || string.IsNullOrEmpty(row.GetCell(15).ToString()) ? 0.00 : Convert.ToDouble(row.GetCell(15).ToString())) * (row.GetCell(16) == null || string.IsNullOrEmpty(row.GetCell(16).ToString()) ? 0 : Convert.ToInt32(row.GetCell(16).ToString()));
                     if (row.GetCell(17) != null && !string.IsNullOrEmpty(row.GetCell(17).ToString()))
                     {
                         cash = Convert.ToDouble(row.GetCell(17).ToString());
@@ -472,6 +486,7 @@ namespace Zenmetra.ViewModels
             {
                 MessageBoxHelper.ShowMessage(MainWindow.GetInstance(), "没有可导入的订单.", "提示", MessageBoxButton.OK, MessageBoxImage.Question);
                 SetStatus("没有可导入的订单.");
+                ViewState(0, false);
                 return;
             }
 
