@@ -251,7 +251,7 @@ namespace Zenmetra.ViewModels
                     form = ImportTradeSelectItem.DlyForm;
                 // A new name creates a new empty form and selects it before the file is opened, so
                 // the import goes into that form.
-                if (!ImportTradeSelectItem.DlyForm.Equals(form))
+                if (ImportTradeSelectItem == null || !ImportTradeSelectItem.DlyForm.Equals(form))
                 {
                     ImportTrade importTrade = new ImportTrade();
                     importTrade.DlyForm = dia.ViewModel.FormName;
@@ -291,13 +291,13 @@ namespace Zenmetra.ViewModels
                         // trailing text is accepted. The first line that fails stops the whole
                         // import, and lines already added before it stay in the list and the
                         // store.
+                        if (string.IsNullOrEmpty(no.Trim()))
+                            continue;
                         if (!Regex.IsMatch(no.Trim(), "^(75|46|50|53|35|68|69|95|96|87|89|60|55|62|63|52)")) //过滤非快递单号
                         {
                             MessageBoxHelper.ShowMessage(R.String_SelectInValid_TradeNo);
                             return;
                         }
-                        if (string.IsNullOrEmpty(no.Trim()))
-                            continue;
                         // Duplicates are checked only against the selected form, so the same
                         // number can still exist in another form.
                         if ((ImportTradeSelectItem.DlyNoList.Any(o => o.DlyNo.Equals(no.Trim()))))//去掉重复的运单
