@@ -93,7 +93,7 @@ namespace Zenmetra.ViewModels
                     {
                         error = "模版名称不能为空";
                     }
-                    else if (this.InputTemplateName.StartsWith(".tdpt", StringComparison.OrdinalIgnoreCase))
+                    else if (this.InputTemplateName.Trim().EndsWith(".tdpt", StringComparison.OrdinalIgnoreCase))
                     {
                         error = "模版名称不能带后缀";
                     }
