@@ -58,6 +58,17 @@ namespace Zenmetra.ViewModels
         private readonly ConcurrentQueue<InvoiceInfo> invoiceSendQueue
             = new ConcurrentQueue<InvoiceInfo>();
 
+        /// <summary>
+        /// 按流水号记录发票对应的开票消息
+        /// </summary>
+        private readonly ConcurrentDictionary<string, InvoiceMessage> invoiceMessages
+            = new ConcurrentDictionary<string, InvoiceMessage>();
+
+        /// <summary>
+        /// 获取开具结果的后台任务是否已停止
+        /// </summary>
+        private volatile bool resultLoopStopped;
+
         #endregion
         #region 属性
         /// <summary>
@@ -333,10 +344,10 @@ namespace Zenmetra.ViewModels
         /// </summary>
         private void BatchSerialnoInfo()
         {
-            // This loop never ends. It starts from the constructor through Init, and each dequeued
-            // invoice that has a row is queried once. It is not queued again, whatever status
-            // comes back, including "processing".
-            while (true)
+            // This loop runs until the window is closed. It starts from the constructor through
+            // Init, and each dequeued invoice that has a row is queried. An invoice that comes
+            // back as "processing" is queued again.
+            while (!this.resultLoopStopped)
             {
                 try
                 {
@@ -352,7 +363,12 @@ namespace Zenmetra.ViewModels
                     // SendCreateRequest queues an invoice before ReportProgress adds its row to
                     // InvoiceTradesResult, so the row may not exist yet. Rows are matched on
                     // SerialNo, and an unmatched invoice goes back to the end of the queue.
-                    InvoiceMessage message = this.InvoiceTradesResult.FirstOrDefault(r => r.SerialNo.Equals(invoiceInfo.SerialNo));
+                    InvoiceMessage message;
+                    this.invoiceMessages.TryGetValue(invoiceInfo.SerialNo, out message);
+                    if (message != null && !Application.Current.Dispatcher.Invoke(new Func<bool>(() => this.InvoiceTradesResult.Contains(message))))
+                    {
+                        message = null;
+                    }
                     if (message == null)
                     {
                         this.invoiceSendQueue.Enqueue(invoiceInfo);
@@ -365,11 +381,11 @@ namespace Zenmetra.ViewModels
                     #region 特殊开具失败情况：获取开具结果出错
                     // If fetching the result fails, the invoice goes back to Created. The memo
                     // uses the service message and falls back to SubErrMsg.
-                    if (!tbRsp.result || rsp.IsError)
+                    if (!tbRsp.result || (rsp != null && rsp.IsError))
                     {
                         invoiceInfo.Status = Zenmetra.Models.InvoiceStatus.Created;
                         message.Status = Zenmetra.Models.InvoiceStatus.Created.ToString();
-                        message.Memo = string.IsNullOrWhiteSpace(tbRsp.msg) ? rsp.SubErrMsg : tbRsp.msg;
+                        message.Memo = string.IsNullOrWhiteSpace(tbRsp.msg) && rsp != null ? rsp.SubErrMsg : tbRsp.msg;
                     }
                     #endregion
                     else if (rsp == null || rsp.InvoiceResultList == null || rsp.InvoiceResultList.Count == 0)
@@ -421,6 +437,10 @@ namespace Zenmetra.ViewModels
 
                     // The invoice is stored on every branch above, failures included.
                     invoiceBll.Update(invoiceInfo);
+                    if (invoiceInfo.Status == Zenmetra.Models.InvoiceStatus.Requested)
+                    {
+                        this.invoiceSendQueue.Enqueue(invoiceInfo);
+                    }
                     Thread.Sleep(100);
                 }
                 catch (Exception ex)
@@ -699,6 +719,7 @@ namespace Zenmetra.ViewModels
             message.FontForeground = "Black";
             message.Memo = string.Empty;
             // Only invoices whose create request succeeded are queued for the result loop.
+            this.invoiceMessages[invoiceInfo.SerialNo] = message;
             this.invoiceSendQueue.Enqueue(invoiceInfo);
             message.IsSuccess = true;
         }
@@ -758,11 +779,18 @@ namespace Zenmetra.ViewModels
         {
             if (this._backgroundWorker.IsBusy)
             {
-                // CancelAsync only sets CancellationPending. The window closes without waiting,
-                // and the result loop keeps running.
+                // CancelAsync only sets CancellationPending. The window closes without waiting.
                 this._backgroundWorker.CancelAsync();
             }
             win.Close();
+        }
+
+        /// <summary>
+        /// 窗口关闭时停止获取开具结果的后台任务
+        /// </summary>
+        public void StopResultLoop(object sender, EventArgs e)
+        {
+            this.resultLoopStopped = true;
         }
         
         #endregion

@@ -16,6 +16,8 @@ namespace Zenmetra.Views
             // Must run first to create the XAML elements.
             InitializeComponent();
             InvoiceTradesViewModel = new InvoiceTradesViewModel(trades, loginInfo);
+            // The view model's result loop polls only while this window lives.
+            Closed += InvoiceTradesViewModel.StopResultLoop;
             // Assigned last, so the window's bindings see the fully built view model.
             this.DataContext = InvoiceTradesViewModel;
         }
