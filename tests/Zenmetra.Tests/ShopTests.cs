@@ -288,6 +288,17 @@ public class ShopTests
     }
 
     [Fact]
+    public void SignIn_MatrixReadsTheStateAtTheEndOfItsAuthorisationUrl()
+    {
+        // The state the platform puts last in the authorisation URL: base64 of its JSON.
+        string state = Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes("{\"StateCode\":\"sc42\",\"AccountId\":7}"));
+        object vm = Z.New("Zenmetra.ViewModels.LoginMatrixViewModel", "matrix", null);
+        object callback = Z.Call(vm, "GetCallbackState", "https://auth.example/authorize?app=1&state=" + state);
+        Assert.NotNull(callback);
+        Assert.Equal("sc42", Z.Get(callback, "StateCode"));
+    }
+
+    [Fact]
     public void ShopList_KeepsTheNewestDownloadErrorsFirstAndClearsAfterTwentyOne()
     {
         object vm = Z.New("ShopListing.ShopListViewModel");

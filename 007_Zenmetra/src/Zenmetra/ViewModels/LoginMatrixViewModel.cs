@@ -121,7 +121,7 @@ namespace Zenmetra.ViewModels
             {
                 if (System.Text.RegularExpressions.Regex.IsMatch(pair, "state="))
                 {
-                    var matchs = System.Text.RegularExpressions.Regex.Match(pair, @"(?<=(state=))[.\s\S]*(?=&)");
+                    var matchs = System.Text.RegularExpressions.Regex.Match(pair, @"(?<=(state=))[.\s\S]*");
 
                     stateCode = matchs.Value;
                     break;
@@ -287,21 +287,21 @@ namespace Zenmetra.ViewModels
                     return;
                 }
 
-                _url = PayloadDecoder.DeserializePayload<string>(bindingInfo.data);
+                var bindingUrl = PayloadDecoder.DeserializePayload<string>(bindingInfo.data);
 
-                if (string.IsNullOrEmpty(_url))
+                if (string.IsNullOrEmpty(bindingUrl))
                 {
                     MessageBoxHelper.ShowMessage("未查询到绑定信息。");
                     return;
                 }
 
-                if (!IsWebUrl(_url))
+                if (!IsWebUrl(bindingUrl))
                 {
                     MessageBoxHelper.ShowMessage("查询绑定信息失败，绑定信息页面地址无效。", "错误", MessageBoxButton.OK, MessageBoxImage.Error);
                     return;
                 }
 
-                if (ShellLauncher.TryStartProcess(_url))
+                if (ShellLauncher.TryStartProcess(bindingUrl))
                 {
                     IsEnabledOpen = false;
                     OpenContent = "已打开绑定信息页面";
@@ -341,7 +341,7 @@ namespace Zenmetra.ViewModels
                 {
                     LoginInfoCollection collection = ShopLoader.LoadShopCollection();
 
-                    this.LoginInfo = collection[result.ShopType, result.ShopIdent];
+                    this.LoginInfo = collection[result.ShopType, result.ShopIdent] ?? new LoginInfo(result);
                 }
 
                 this.LoginInfo.ApiLicence = result.ApiLicence;
@@ -364,7 +364,7 @@ namespace Zenmetra.ViewModels
             {
                 loginInfo = new LoginInfo()
                 {
-                    ShopType = _token,
+                    ShopType = shopType,
                     ShopIdent = sellerSession.SellerNick
                 };
             }
