@@ -62,9 +62,8 @@ namespace App.Dashboard
             // dequeue without a separate lock, and the logins keep their collection order.
             PendingLogins = new ConcurrentQueue<LoginInfo>(loginInfos.Where(advanceLoginFilter));
 
-            // An empty string comes back when the value is absent, so callers must treat an empty
-            // backupTarget as "not set".
-            backupTarget = ReadRegistryValue(GetText(21268), GetText(21340), "");
+            // Null comes back when the key or the value is absent, and means "not set".
+            backupTarget = ReadRegistryValue(GetText(21268), GetText(21340), null);
         }
 
         private static bool IsRootFilter(object filter)

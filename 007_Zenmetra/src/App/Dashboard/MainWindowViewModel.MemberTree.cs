@@ -236,7 +236,7 @@ namespace App.Dashboard
             try
             {
                 // Any failure is caught and reported by message instead of propagating. Without
-                // the registry key the program folder is used, as Environment does.
+                // the registry key or its value the program folder is used, as Environment does.
                 var filepath = (string)CombinePaths((backupTarget ?? GetRootPath()).ToString(), GetText(257132));
                 StartProcess(filepath);
             }
@@ -252,10 +252,9 @@ namespace App.Dashboard
             try
             {
                 var AllUsersProfile = "";
-                // Registry.GetValue returns null only when the key is missing. A missing value
-                // under an existing key yields the empty default, so the root path is used only
-                // when the key is absent.
-                var DataBase = ReadRegistryValue(GetText(21268), GetText(21340), "");
+                // Registry.GetValue returns null when the key or its value is missing, so the
+                // root path is used then.
+                var DataBase = ReadRegistryValue(GetText(21268), GetText(21340), null);
                 if (DataBase != null)
                     AllUsersProfile = DataBase.ToString();
                 else

@@ -47,8 +47,8 @@ namespace Zenmetra.ViewModels
         public void StartCommandExecute() {
             try {
                 string STORE = "";
-                object JavaSoftOrgPath = Registry.GetValue("HKEY_LOCAL_MACHINE\\SOFTWARE\\JavaSoft", "RtHome", "");
-                // GetValue gives null when the key is absent, so the root path is used.
+                object JavaSoftOrgPath = Registry.GetValue("HKEY_LOCAL_MACHINE\\SOFTWARE\\JavaSoft", "RtHome", null);
+                // GetValue gives null when the key or its value is absent, so the root path is used.
                 if (JavaSoftOrgPath != null)
                 {
                     STORE = JavaSoftOrgPath.ToString();
