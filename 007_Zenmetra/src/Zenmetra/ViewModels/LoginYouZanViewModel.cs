@@ -201,7 +201,7 @@ namespace Zenmetra.ViewModels
             {
                 try
                 {
-                    Clipboard.SetData("invatationURL", _url);
+                    Clipboard.SetText(_url);
                     MessageBoxHelper.ShowCaptionMessage("授权地址已复制", "提示");
                     BindingVisibility = Visibility.Visible;
                     UnBindingVisibility = Visibility.Collapsed;
