@@ -285,9 +285,9 @@ namespace Zenmetra.ViewModels
             }
             var user = PayloadDecoder.DeserializePayload<SellerSession>(result.data);
             SellerNick = user.SellerNick;
-            // Goes on only when there is no saved login or the seller is a different shop from the
-            // saved one. The same nick is reported as a wrong code.
-            if (this.LoginInfo == null || SellerNick != this.LoginInfo.ShopIdent)
+            // Goes on only when there is no saved login or the seller is the same shop as the
+            // saved one. A different nick is reported as a wrong code.
+            if (this.LoginInfo == null || SellerNick == this.LoginInfo.ShopIdent)
             {
                 DialogLogin(o, user.AccessToken, user.SessionId);
             }
@@ -322,7 +322,6 @@ namespace Zenmetra.ViewModels
             {
                 if (this.LoginInfo == null)
                     this.LoginInfo = ShopLoader.LoadShopCollection()[shopInfo.ShopType, shopInfo.ShopIdent];
-                this.LoginInfo.SessionKey = accessToken;
                 shopInfo.SessionId = SessionId;
                 shopInfo.RefreshTime = DateTime.Now;
                 // The new session id and refresh time are saved before LoginInfo copies the
@@ -352,7 +351,7 @@ namespace Zenmetra.ViewModels
                 else
                 {
                     info = new LoginInfo();
-                    info.ShopType = this.ShopType;
+                    info.ShopType = shopType;
                     info.ShopIdent = this.SellerNick;
                 }
                 // The current login is set before the record is added, and Add returns the id
