@@ -132,6 +132,35 @@ public class PrintingTests : IDisposable
     }
 
     [Fact]
+    public void Reprint_AsksWhenOneTradeReachedThePrintLimit()
+    {
+        var shop = Shop();
+        var a = Trade(shop, "01", "张三", dlyBillStatus: 1);
+        new Zenmetra.BLL.PrintRecords().Add(new PrintRecordsInfo { TradeNo = a.TradeNo, PrintNo = "1", DlyBillNo = "", ReceiverAddress = "x", BillType = "", CreateTime = DateTime.Now });
+        string saved = (string)Z.Sql("SELECT CValue FROM appconfig WHERE CKey='CProPrintSet'");
+        Z.Sql("DELETE FROM appconfig WHERE CKey='CProPrintSet'");
+        try
+        {
+            // The default limit (once, on): the one trade printed once already is at it, so OK asks.
+            var vm = Z.New("Zenmetra.ViewModels.Models.ConfirmMessageViewModel");
+            Z.Call(vm, "Init", new List<TradeInfo> { a }, new ObservableCollection<TradeInfo> { a }, false, 0);
+            var win = Z.Window();
+            var output = new StringWriter();
+            var console = Console.Out;
+            Console.SetOut(output);
+            try { Z.Execute(vm, "SaveCommand", win); }
+            finally { Console.SetOut(console); }
+            Assert.Contains("已有1个订单的打印次数达到1次，是否继续？", output.ToString());
+            Assert.Equal(false, Z.Get(win, "DialogResult"));
+        }
+        finally
+        {
+            Z.Sql("DELETE FROM appconfig WHERE CKey='CProPrintSet'");
+            if (saved != null) Z.Sql("INSERT INTO appconfig (CKey, CValue, ShopId) VALUES ('CProPrintSet', @p0, -100)", saved);
+        }
+    }
+
+    [Fact]
     public void WaybillPrint_SendsPaperTemplatesToTheTemplatePrintWindow()
     {
         var shop = Shop();

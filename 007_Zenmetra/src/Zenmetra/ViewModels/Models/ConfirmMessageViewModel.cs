@@ -285,11 +285,10 @@ namespace Zenmetra.ViewModels.Models {
 
         protected override void SaveCommandExecute(Window win) {
             try {
-                // The reprint prompt compares how many orders reached the limit with
-                // printSet.Count itself. With Count = 2, three such orders prompt and two do not.
+                // The reprint prompt is shown when at least one order has reached the limit.
                 // printSet and newTrades are only set when Init ran with type 0, so other types
                 // never prompt.
-                if (printSet != null && newTrades != null && printSet.IsOpen && newTrades.Count > printSet.Count) {
+                if (printSet != null && newTrades != null && printSet.IsOpen && newTrades.Count > 0) {
                     string str = string.Format("已有{0}个订单的打印次数达到{1}次，是否继续？", newTrades.Count, printSet.Count);
                     // Answering No sets DialogResult to false, which closes a modal dialog and
                     // reports a cancel to the caller.
