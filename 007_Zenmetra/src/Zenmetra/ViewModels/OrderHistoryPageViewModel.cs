@@ -275,8 +275,11 @@ namespace Zenmetra.ViewModels
                         try
                         {
                             MainWindow.ViewModel.SetWaitMessage("正在加载...");
-                            if (TradeList != null) TradeList.Clear();
-                            if (OrderList != null) OrderList.Clear();
+                            Application.Current.Dispatcher.Invoke(new Action(() =>
+                            {
+                                if (TradeList != null) TradeList.Clear();
+                                if (OrderList != null) OrderList.Clear();
+                            }));
                             string strWhere = string.Empty;
                             var accountOfDB = MainWindow.ViewModel.ShopsBinding.ShoplistSelectedItem;
                             if (accountOfDB != null)
@@ -415,13 +418,21 @@ namespace Zenmetra.ViewModels
                     if (action == null)
                         action = new Action(() =>
                         {
-                            MainWindow.ViewModel.SetWaitMessage("正在进行查询...");
-                            TradeList = new ObservableCollection<TradeHistoryInfo>(GetHistoryTradeList());
-                            if (leftNavItem != null)
+                            try
                             {
-                                leftNavItem.TradeCount = TradeList.Count;
+                                MainWindow.ViewModel.SetWaitMessage("正在进行查询...");
+                                TradeList = new ObservableCollection<TradeHistoryInfo>(GetHistoryTradeList());
+                                if (leftNavItem != null)
+                                {
+                                    leftNavItem.TradeCount = TradeList.Count;
+                                }
+                                MainWindow.ViewModel.SetWaitMessage("");
                             }
-                            MainWindow.ViewModel.SetWaitMessage("");
+                            catch (Exception taskEx)
+                            {
+                                MainWindow.ViewModel.SetWaitMessage("");
+                                log.Error("获取物流订单列表失败", taskEx);
+                            }
                         });
                     new Task(action).Start();
                 }
