@@ -63,7 +63,14 @@ namespace Zenmetra.ViewModels
                     this._window.DialogResult = false;
                 }
             }
-            catch (Exception e) { }
+            catch (Exception e)
+            {
+                log.Error("初始化验证失败", e);
+                if (this._window != null)
+                {
+                    this._window.DialogResult = false;
+                }
+            }
 
         }
 
@@ -233,6 +240,7 @@ namespace Zenmetra.ViewModels
             {
                 MessageBoxHelper.ShowCaptionMessage("激活失败", "提示");
                 GetVerifyCodeContent = "重新获取验证码";
+                GetVerifyCodeEnabled = true;
                 ActivateVerifyCodeEnabled = false;
                 _timerGetCode.Stop();
                 return;
