@@ -596,10 +596,10 @@ namespace Zenmetra.ViewModels
                         {
                             str += pddOrder.goods_name + ",";
                             count += pddOrder.goods_count;
-                            // goods_price is added once per line and is not multiplied by
-                            // goods_count. Lines (price 10, count 3) and (price 5, count 1) give
-                            // GoodsMoney 15 and GoodsAmount 4.
-                            money += pddOrder.goods_price;
+                            // goods_price is multiplied by goods_count for each line. Lines
+                            // (price 10, count 3) and (price 5, count 1) give GoodsMoney 35 and
+                            // GoodsAmount 4.
+                            money += pddOrder.goods_price * pddOrder.goods_count;
                         }
 
                         //设置交易的商品总价
