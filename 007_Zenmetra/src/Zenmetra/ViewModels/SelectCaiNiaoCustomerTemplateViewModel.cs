@@ -225,7 +225,7 @@ namespace Zenmetra.ViewModels
                         UpdateTime = DateTime.Now,
                         CheckNameList = new List<string>(),
                         CorpId = DlyCorpInfo[0].CorpId,
-                        PrinterName = Printers[0],//默认选择第一个打印机
+                        PrinterName = Printers == null ? null : Printers.FirstOrDefault(),//默认选择第一个打印机
                     };
                     CNTemplateHelper.AddCustomerTemplate(cNCustomer);
                 }
@@ -286,7 +286,7 @@ namespace Zenmetra.ViewModels
                 UpdateTime = DateTime.Now,
                 CheckNameList = new List<string>(),
                 CorpId = DlyCorpInfo[0].CorpId,
-                PrinterName = Printers[0],//默认选择第一个打印机
+                PrinterName = Printers == null ? null : Printers.FirstOrDefault(),//默认选择第一个打印机
                 Point = new CNPoint()
                 {
                     Left = 0.0m,
