@@ -468,6 +468,44 @@ public class DownloadTests : IDisposable
         }
     }
 
+    // SelectTimes' 自定义: the number entered there is how many trades 添加 stores, not one more.
+    [Fact]
+    public void CustomImport_AddsTheCustomNumberEnteredInSelectTimes()
+    {
+        string buyer = "i37-" + Guid.NewGuid().ToString("N").Substring(0, 8);
+        long id = 980000000L + new Random().Next(1000000) * 2;
+        Z.Sql("INSERT INTO region (RegionId, Type, Name, ParentId) VALUES (@p0, 2, @p1, 1), (@p2, 3, @p3, @p0)", id, buyer + "省", id + 1, buyer + "市");
+        object vm = Z.New("Zenmetra.ViewModels.CustomTradeImportViewModel", Z.Window());
+        Z.Set(vm, "IsChecked", true);
+        Z.Set(vm, "BuyerName", buyer);
+        Z.Set(vm, "Mobile", "13800000000");
+        Z.Set(vm, "Address", "科技园");
+        object region = Z.Get(vm, "RegionBingding");
+        Z.Call(region, "SelectState", buyer + "省");
+        Z.Call(region, "SelectCity", buyer + "市");
+        Z.Set(((System.Collections.IList)Z.Get(vm, "ImportModels"))[0], "GoodsName", "Cup");
+        Z.Answer(dialog =>
+        {
+            object times = Z.Get(dialog, "ViewModel");
+            Z.Set(times, "TimesSelectIndex", 8);
+            Z.Execute(times, "TimesChangedCommand");
+            Z.Set(times, "Number", 2);
+            Z.Execute(times, "SaveCommand", dialog);
+        });
+        try
+        {
+            Z.Execute(vm, "AddTradeCommnad");
+            Assert.Equal(2L, Convert.ToInt64(Z.Sql("SELECT COUNT(*) FROM trade WHERE ShopId = -100 AND BuyerName = @p0", buyer)));
+        }
+        finally
+        {
+            Z.Answer(null);
+            Z.Sql("DELETE o FROM `order` o JOIN trade t ON o.TradeId = t.TradeId WHERE t.ShopId = -100 AND t.BuyerName = @p0", buyer);
+            Z.Sql("DELETE FROM trade WHERE ShopId = -100 AND BuyerName = @p0", buyer);
+            Z.Sql("DELETE FROM region WHERE RegionId BETWEEN @p0 AND @p0 + 1", id);
+        }
+    }
+
     // The Taobao download dialog: a period picked in the list sets the start back from now; OK runs until it
     // writes the dialog's settings file, whose name comes from the hidden table: empty, so the path names the
     // shop's folder, the write fails, and the dialog stays open without a result (no job is built).

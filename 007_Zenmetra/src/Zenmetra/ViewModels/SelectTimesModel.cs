@@ -57,8 +57,10 @@ namespace Zenmetra.ViewModels
         {
             try
             {
-                // Number is turned into the multiplier only here, so preset index 3 saves as 4.
-                Number += 1;
+                // Number is turned into the multiplier only here, so preset index 3 saves as 4; a
+                // custom number (index 8) is saved as entered.
+                if (TimesSelectIndex != 8)
+                    Number += 1;
                 // Setting DialogResult closes the window. WPF throws if the window was not shown
                 // with ShowDialog, which is logged below after Number has already been raised.
                 window.DialogResult = true;
