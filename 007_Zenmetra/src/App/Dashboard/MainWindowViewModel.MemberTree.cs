@@ -174,6 +174,8 @@ namespace App.Dashboard
         //删除节点
         void DeleteItem()
         {
+            if (SelectedNode == null)
+                return;
             bool hasChildren = false;
             if (SelectedNode != null)
             {
