@@ -223,7 +223,7 @@ namespace App.Selection
                     XmlNode titleSize = rootNode.SelectSingleNode("TitleSize");
                     XmlNode istitleline = rootNode.SelectSingleNode("IsTitleLine");
                     TitleSize = titleSize == null ? (string)LookupString(60720) : titleSize.InnerText;
-                    IsTitleLine = string.Equals(istitleline.InnerText, (string)LookupString(24776));
+                    IsTitleLine = istitleline == null ? true : string.Equals(istitleline.InnerText, (string)LookupString(24776));
                     XmlNode contentline = rootNode.SelectSingleNode("IsContentLine");
                     XmlNode contentpageone = rootNode.SelectSingleNode("IsPageOne");
                     XmlNode fontsize = rootNode.SelectSingleNode("FontSize");
