@@ -315,6 +315,7 @@ namespace App.Trading {
             // Rows are tried in the order given; the first row accepted sets the form.
             foreach (DataRow row in rows)
             {
+                excluded = false;
                 object value = GetRowValue(row, GetLocalizedText(72812));
                 string keywords = value == DBNull.Value ? "" : value.ToString();
                 // A row with no exclusion keywords applies to any address.
