@@ -804,7 +804,11 @@ namespace JdTemplatePrinting
         public float ComputeScale()
         {
             float result = 1f;
-            string path = Path.Combine(SysConfig.WebRootPath, template.image.TrimStart('/'));
+            if (string.IsNullOrEmpty(template.image))
+            {
+                return result;
+            }
+            string path = Path.Combine(SysConfig.DataRootPath, template.image.TrimStart('/'));
             if (File.Exists(path))
             {
                 using (Bitmap bitmap = new Bitmap(path))
