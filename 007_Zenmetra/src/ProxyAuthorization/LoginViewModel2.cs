@@ -238,13 +238,19 @@ namespace ProxyAuthorization
                 // per record.
                 if (string.IsNullOrEmpty(shopForUpdate.ShopCategory))
                 {
-                    GetCurrentLoginInfo().SessionKey = accessToken;
-                    ShopJosResult response = JdApiGateway.QueryShop(GetCurrentLoginInfo().SessionKey);
+                    if (GetCurrentLoginInfo() != null)
+                    {
+                        GetCurrentLoginInfo().SessionKey = accessToken;
+                    }
+                    ShopJosResult response = JdApiGateway.QueryShop(accessToken);
                     if (response != null)
                     {
                         // A missing vendor id becomes 0 and a missing open time becomes
                         // MySqlMaxDate.
-                        GetCurrentLoginInfo().SellerId = response.VenderId ?? 0L;
+                        if (GetCurrentLoginInfo() != null)
+                        {
+                            GetCurrentLoginInfo().SellerId = response.VenderId ?? 0L;
+                        }
                         shopForUpdate.SellerId = response.VenderId ?? 0L;
                         shopForUpdate.ShopName = response.ShopName;
                         shopForUpdate.CreateTime = response.OpenTime ?? ConstInfo.MySqlMaxDate;
@@ -286,7 +292,7 @@ namespace ProxyAuthorization
                 else
                 {
                     loginInfo = new LoginInfo();
-                    loginInfo.ShopType = ShopType;
+                    loginInfo.ShopType = shopType;
                     loginInfo.ShopIdent = GetUserIdText();
                 }
                 ShopLoader.SetCurrentLogin(loginInfo);
