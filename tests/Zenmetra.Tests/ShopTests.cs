@@ -128,6 +128,48 @@ public class ShopTests
     }
 
     [Fact]
+    public void ShopEdit_AddedShopKeepsItsBlacklistUnderItsNewId()
+    {
+        string p = "ad" + Guid.NewGuid().ToString("N").Substring(0, 8);
+        long region = 900000000 + new Random().Next(1000000) * 3;
+        try
+        {
+            Z.Sql("INSERT INTO region (RegionId, Type, Name, ParentId) VALUES (@p0, 2, @p1, 1), (@p2, 3, @p3, @p0)", region, p + "S", region + 1, p + "C");
+            // As ShopEdit(ActionType.Add, true, type) makes it. Its type list holds the customized types, hidden
+            // strings (none here), so the choice its combo would make and the regions it loads are set here.
+            object vm = Z.New("ShopEditing.ShopEditViewModel");
+            Z.Call(vm, "SetActionType", Enum.Parse(Z.T("Zenmetra.ViewModels.ActionType"), "Add"));
+            Z.Call(vm, "SetIsCustomized", true);
+            Z.Set(vm, "SelectedShopType", Z.New("Zenmetra.Helper.CodeNameListItem", "custom", "custom"));
+            object regions = Z.Get(vm, "RegionBingding");
+            Z.Set(regions, "States", Z.Call(Z.T("RegionLookup.RegionResolver"), "GetDefaultRegions"));
+            Z.Call(regions, "SelectState", p + "S");
+            Z.Call(regions, "SelectCity", p + "C");
+
+            object shop = Z.Get(vm, "ShopInfo");
+            Z.Set(shop, "ShopType", "custom");
+            Z.Set(shop, "ShopIdent", p);
+            Z.Set(shop, "ShopName", p + " name");
+            Z.Set(vm, "BlackBuyers", "buyer1 buyer2");
+            object window = Z.Window();
+            Z.Execute(vm, "SaveCommand", window);
+            Assert.Equal(true, Z.Get(window, "DialogResult"));
+
+            int id = Convert.ToInt32(Z.Sql("SELECT ShopId FROM shop WHERE ShopType='custom' AND ShopIdent=@p0", p));
+            Assert.Equal("buyer1 buyer2", Z.Sql("SELECT CValue FROM appconfig WHERE CKey=@p0 AND ShopId=@p0", id));
+        }
+        finally
+        {
+            Z.Sql("DELETE FROM appconfig WHERE ShopId IN (0, (SELECT ShopId FROM shop WHERE ShopIdent=@p0)) AND CValue='buyer1 buyer2'", p);
+            Z.Sql("DELETE c FROM groupcondition c JOIN hismembergroup g ON g.GroupID = c.GroupID JOIN shop s ON s.ShopId = g.ShopID WHERE s.ShopIdent=@p0", p);
+            Z.Sql("DELETE g FROM hismembergroup g JOIN shop s ON s.ShopId = g.ShopID WHERE s.ShopIdent=@p0", p);
+            Z.Sql("DELETE r FROM hismembersystemrank r JOIN shop s ON s.ShopId = r.ShopId WHERE s.ShopIdent=@p0", p);
+            Z.Sql("DELETE FROM region WHERE RegionId BETWEEN @p0 AND @p0 + 1", region);
+            DropShops(p);
+        }
+    }
+
+    [Fact]
     public void ShopList_DeletesTheSelectedShopSoftlyAndDropsItFromTheList()
     {
         string p = "dl" + Guid.NewGuid().ToString("N").Substring(0, 8);

@@ -151,7 +151,7 @@ namespace ShopEditing
                 this.Title = "添加店铺";
                 ShopTypeEnabled = true;
                 ShopIdentVisbility = Visibility.Visible;
-                if (ShopInfo != null || !String.IsNullOrEmpty(ShopInfo.ShopType))
+                if (ShopInfo != null && !String.IsNullOrEmpty(ShopInfo.ShopType))
                 {
                     foreach (var shopType in ShopTypeList)
                     {
@@ -192,14 +192,14 @@ namespace ShopEditing
                 UpdateMaIsEnabled = true;
                 ShowQRCode();
             }
-            if (ShopInfo.ShopType == ResourceLookup.GetString2(130740))
+            if (ShopInfo != null && ShopInfo.ShopType == ResourceLookup.GetString2(130740))
             {
                 if (String.IsNullOrEmpty(ShopInfo.ShopName))
                 {
                     ShopInfo.ShopName = ShopInfo.ShopIdent;
                 }
             }
-            if (ShopInfo.IsJD)
+            if (ShopInfo != null && ShopInfo.IsJD)
             {
                 CustomerCodeVisibility = Visibility.Visible;
             }
@@ -317,7 +317,10 @@ namespace ShopEditing
                 logger.ErrorFormat("更新电子面单操作发生异常",ex);
                 MessageBoxHelper.ShowMessage(String.Concat("小马更新失败,将不更新电子面单", ex));
             }
-            UpdateMaIsEnabled = true;
+            finally
+            {
+                UpdateMaIsEnabled = true;
+            }
         }
         #endregion
         #region 保存黑名单
@@ -585,6 +588,24 @@ namespace ShopEditing
             ShopInfo.ShopCity = RegionBingding.SelectedCity.Name;
             ShopInfo.ShopDistrict = RegionBingding.SelectedDistrictName ?? "";
 
+            Shop shop = new Shop();
+            if (GetActionType() == ActionType.Add)
+            {
+                int shopId = shop.Add(ShopInfo);
+                // -1 means the add failed. The dialog stays open and no QR export or waybill
+                // update runs, and the blacklist is not written.
+                if (shopId == -1)
+                {
+                    MessageBoxHelper.ShowMessage(ResourceLookup.GetString2(295906), "订单选填系统", MessageBoxButton.OK, MessageBoxImage.Hand);
+                    return;
+                }
+                ShopInfo.ShopId = shopId;
+            }
+            else
+            {
+                shop.Update(ShopInfo);
+            }
+
             #region 黑名单保存
             // Compares against the text loaded in InitializeView, so a null original and an empty
             // box count as a change. Flags are reset before the new list is written and
@@ -604,24 +625,6 @@ namespace ShopEditing
                 }
             }
             #endregion
-
-            Shop shop = new Shop();
-            if (GetActionType() == ActionType.Add)
-            {
-                int shopId = shop.Add(ShopInfo);
-                // -1 means the add failed. The dialog stays open and no QR export or waybill
-                // update runs, but the blacklist above has already been written.
-                if (shopId == -1)
-                {
-                    MessageBoxHelper.ShowMessage(ResourceLookup.GetString2(295906), "订单选填系统", MessageBoxButton.OK, MessageBoxImage.Hand);
-                    return;
-                }
-                ShopInfo.ShopId = shopId;
-            }
-            else
-            {
-                shop.Update(ShopInfo);
-            }
 
             // Export runs only when at least one URL is set, and the QR code URL is preferred over
             // the shop URL. A failed export keeps the dialog open even though the shop has already
