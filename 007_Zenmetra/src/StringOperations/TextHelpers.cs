@@ -453,14 +453,15 @@ internal   static string TruncateToByteLength(object text, int maxBytes)
             return (string)text;
         }
 
-        // The scan starts at half of min(char count, maxBytes) when that exceeds 3, otherwise at
-        // 1. It returns the first prefix over maxBytes with its last char removed. Example: 20
+        // The scan starts at half of min(char count, maxBytes) when that exceeds 3 and that
+        // prefix fits in maxBytes, otherwise at 1. It returns the first prefix over maxBytes
+        // with its last char removed. Example: 20
         // two-byte chars with maxBytes 10 gives limit 10 and start 5; 5 chars take 10 bytes and 6
         // take 12, so 5 chars are kept. A maxBytes of 0 or less with non-empty text returns an
         // empty string.
         int start = 1;
         int limit = TextHelpers.GetMinimum(TextHelpers.GetStringLength(text), maxBytes);
-        if (limit > 3)
+        if (limit > 3 && TextHelpers.GetByteCountOf(encoding, TextHelpers.SubstringOf(text, 0, limit / 2)) <= maxBytes)
         {
             start = limit / 2;
         }
