@@ -306,7 +306,8 @@ namespace TradeCopying
                     return;
                 }
                 // The loop runs on a background task. This method returns before any trade is
-                // copied, and the catch below only covers starting the task.
+                // copied; the catch below only covers starting the task, and a failure inside it
+                // is logged by the continuation, which enables save as well.
                 Task.Factory.StartNew(() =>
                 {
                     for (int i = 0; i < tradeList.Count; i++)
@@ -356,9 +357,15 @@ namespace TradeCopying
                         System.Threading.Thread.Sleep(500);
                         this.ValueChange = i + 1;
                     }
-                    // Save is enabled only after every trade has been copied.
+                    // Save is enabled after every trade has been copied, or by the continuation
+                    // when the copy fails.
                     IsEnable = true;
-                });
+                }).ContinueWith(task =>
+                {
+                    this.TextMsg = "出现异常";
+                    LOG.ErrorFormat("{0}", task.Exception);
+                    IsEnable = true;
+                }, TaskContinuationOptions.OnlyOnFaulted);
             }
             catch (Exception ex)
             {
@@ -467,7 +474,12 @@ namespace TradeCopying
                         }
                     }
                     IsEnable = true;
-                });
+                }).ContinueWith(task =>
+                {
+                    this.TextMsg = "出现异常";
+                    LOG.ErrorFormat("{0}", task.Exception);
+                    IsEnable = true;
+                }, TaskContinuationOptions.OnlyOnFaulted);
             }
             catch (Exception ex)
             {
