@@ -50,6 +50,7 @@ namespace TradeManagement
                         DzmdDlyBillNoInfo tmpDzInfo = ((DzmdDlyBillNo)dzmdDlyBillNoService).GetBy(trade.DlyBillNo);
                         if (string.IsNullOrEmpty(trade.DlyForm))
                         {
+                            waitWin.CloseWin();
                             MessageBoxHelper.ShowMessage(GetResourceString(335892));
                             return;
                         }
@@ -164,6 +165,7 @@ namespace TradeManagement
                         {
                             // Entries handled before this one have already been submitted when
                             // this return is taken.
+                            waitWin.CloseWin();
                             ShowMessageBox(string.Format(GetResourceString(268046), GetTradeNo(item.Key)), "消息");
                             return;
                         }
