@@ -121,7 +121,7 @@ namespace TradeManagement
             DeliveryYZ deliveryYz = null;
             DeliveryWHD deliveryWhd = null;
 
-            if (IsShopTaoBao(loginInfo))
+            if (IsShopTaoBao(loginInfo) || IsShopTbfx(loginInfo))
             {
                 // Application.Current.Windows may only be read on the UI thread, so this method
                 // must run there.

@@ -117,7 +117,7 @@ namespace Zenmetra.ViewModels
             // returns on it. An idle one stays in openWindow, so no second dialog is opened below.
             // A busy one stops the whole action with a warning.
             DeliveryTBV2 openWindow = null;
-            if (global::App.Dashboard.MainWindowViewModel.IsTaoBaoShop(shop))
+            if (global::App.Dashboard.MainWindowViewModel.IsTaoBaoShop(shop) || IsTbfxShop(shop))
             {
                 foreach (Window window in Application.Current.Windows)
                 {
@@ -142,9 +142,8 @@ namespace Zenmetra.ViewModels
                 return;
             }
             DeliveryType deliveryType = DeliveryType.ThreePl;
-            // A new dialog opens only when no DeliveryTBV2 is already open. Tbfx shops never set
-            // openWindow, because the search above runs for TaoBao shops only. For any other kind
-            // of shop, no dialog opens and only the grid is refreshed.
+            // A new dialog opens only when no DeliveryTBV2 is already open. For any other kind of
+            // shop, no dialog opens and only the grid is refreshed.
             if ((global::App.Dashboard.MainWindowViewModel.IsTaoBaoShop(shop) || IsTbfxShop(shop)) && openWindow == null)
             {
                 if (IsAdvanceLogin(shop))
