@@ -273,6 +273,21 @@ public class PrintingTests : IDisposable
     }
 
     [Fact]
+    public void DeliveryNoteReprint_RewritesTheSellerRemarksPrintStampInPlace()
+    {
+        var shop = Shop();
+        var t = Trade(shop, "81", "吴九");
+        t.PrintNo = "PN" + id + "81";
+        t.SellerRemark = "备注";
+        // As the delivery-note print calls it after each print (type 1); this shop's express setting (none)
+        // writes the stamp.
+        var list = Activator.CreateInstance(Z.T("TradeManagement.TradeListViewModel"));
+        Z.Call(list, "UpdateTradesAfterPrint", new List<TradeInfo> { t }, 1);
+        Z.Call(list, "UpdateTradesAfterPrint", new List<TradeInfo> { t }, 1);
+        Assert.Equal("备注已打印PN" + id + "81-打印发货单-", Z.Sql("SELECT SellerRemark FROM trade WHERE TradeNo=@p0", t.TradeNo));
+    }
+
+    [Fact]
     public void PrinterLock_SavesTheChosenPrinter_WhereTheBillPrintChecksIt()
     {
         string saved = (string)Z.Sql("SELECT CValue FROM appconfig WHERE CKey=@p0", "C打印机-快递单");

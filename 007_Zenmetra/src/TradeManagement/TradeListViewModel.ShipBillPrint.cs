@@ -35,8 +35,8 @@ namespace TradeManagement
             int _PrintType = 0;
             string _PrintContent = System.String.Empty;
             // Matches an earlier print stamp such as "-打单3次-…年…月…日…时…分". A match is overwritten in
-            // place; without one the new text is appended.
-            Regex reg = new Regex("-打单(\\d+)次-(\\d+)年(\\d+)月(\\d+)日(\\d+)时(\\d+)分", RegexOptions.IgnoreCase);
+            // place; without one the new text is appended. It also matches the "已打印…-" stamp written below.
+            Regex reg = new Regex("-打单(\\d+)次-(\\d+)年(\\d+)月(\\d+)日(\\d+)时(\\d+)分|已打印[^-]*(-打印快递单)?(-打印发货单)?-", RegexOptions.IgnoreCase);
             foreach (Zenmetra.Models.TradeInfo ti in list)
             {
                 // Falls back to 900 when the shop has no usable value, and 900 means "leave
@@ -113,7 +113,7 @@ namespace TradeManagement
 
             int _PrintType = 0;
             string _PrintContent = string.Empty;
-            Regex reg = new Regex("-打单(\\d+)次-(\\d+)年(\\d+)月(\\d+)日(\\d+)时(\\d+)分", RegexOptions.IgnoreCase);
+            Regex reg = new Regex("-打单(\\d+)次-(\\d+)年(\\d+)月(\\d+)日(\\d+)时(\\d+)分|已打印[^-]*(-打印快递单)?(-打印发货单)?-", RegexOptions.IgnoreCase);
 
             _PrintType = ObjectConversion.Conversions.ToInt32OrDefault(ConfigAccess.AppConfigHelper.GetConfigValueOrEmpty(expressSet, Resources2.ResourceLookup.GetString2(165274), trade.ShopId), 900);
             _PrintContent = ConfigAccess.AppConfigHelper.GetConfigValueOrEmpty(expressSet, "expressId", trade.ShopId);//根据物流配置ID锁定该物流信息
