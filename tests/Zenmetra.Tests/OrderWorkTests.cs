@@ -296,6 +296,30 @@ public class OrderWorkTests
         Assert.Null(numbers.TxtFile);
     }
 
+    // 清空单号 asks for the count (OK), then warns; the user's No there keeps every bill number.
+    [Fact]
+    public void ClearBillNumbers_NoToTheWarningKeepsTheNumbers()
+    {
+        string tag = Tag("cb");
+        string form = "F" + tag;
+        var forms = new Zenmetra.BLL.UserDlyForms();
+        try
+        {
+            forms.Insert(new UserDlyFormsInfo { FormName = form, MdType = 1 });
+            var trades = StoreTrades(tag, 2);
+            foreach (var t in trades) { t.DlyForm = form; t.DlyBillNo = "YD" + t.TradeNo; new Zenmetra.BLL.Trade().Update(t); }
+            object page = Page("TradeManagement.TradeListViewModel", trades, trades.ToArray());
+            Z.Execute(page, "ClearDlyBillNoCommand");
+            foreach (var t in trades)
+                Assert.Equal("YD" + t.TradeNo, Z.Sql("SELECT DlyBillNo FROM trade WHERE TradeId=@p0", t.TradeId));
+        }
+        finally
+        {
+            forms.Delete(form);
+            Clean(tag);
+        }
+    }
+
     [Fact]
     public void ThreePL_RefreshLoadsTheShopsTrades()
     {

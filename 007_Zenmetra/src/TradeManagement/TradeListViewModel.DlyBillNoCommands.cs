@@ -163,7 +163,7 @@ namespace TradeManagement {
                     return;
                 }
                 s = (string) GetResourceText(267922);
-                b = ShowMessageWithButtons(s, GetResourceText(268006), MessageBoxButton.YesNo, MessageBoxImage.Exclamation) != MessageBoxResult.Yes;
+                b = ShowMessageWithButtons(s, GetResourceText(268006), MessageBoxButton.YesNo, MessageBoxImage.Exclamation) == MessageBoxResult.Yes;
                 if (b == false)
                 {
                     return;
