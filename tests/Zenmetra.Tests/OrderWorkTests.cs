@@ -320,6 +320,35 @@ public class OrderWorkTests
         }
     }
 
+    // Emptying the delivery-form cell of one of two checked rows (the grid's new value is null) asks
+    // whether to change both; on OK the bill numbers of both, whose form is of type 0, are cleared.
+    [Fact]
+    public void FormCell_EmptiedOnCheckedRowsClearsTheirBillNumbers()
+    {
+        string tag = Tag("fc");
+        string form = "F" + tag;
+        var forms = new Zenmetra.BLL.UserDlyForms();
+        try
+        {
+            forms.Insert(new UserDlyFormsInfo { FormName = form, MdType = 0 });
+            var trades = StoreTrades(tag, 2);
+            foreach (var t in trades) { t.DlyForm = form; t.DlyBillNo = "YD" + t.TradeNo; }
+            object page = Page("TradeManagement.TradeListViewModel", trades, trades.ToArray());
+            // The form column's field name is a hidden string (empty here).
+            object column = Activator.CreateInstance(GridType.Assembly.GetType("DevExpress.Xpf.Grid.GridColumn", true));
+            Z.Set(column, "FieldName", "");
+            object e = Activator.CreateInstance(GridType.Assembly.GetType("DevExpress.Xpf.Grid.CellValueChangedEventArgs", true), 0, column, null);
+            // As the table view raises CellValueChanging.
+            Z.Call(page, "cbGird_EditValueChanged", null, e);
+            Assert.Equal(new[] { "", "" }, trades.Select(t => t.DlyBillNo));
+        }
+        finally
+        {
+            forms.Delete(form);
+            Clean(tag);
+        }
+    }
+
     [Fact]
     public void ThreePL_RefreshLoadsTheShopsTrades()
     {

@@ -206,7 +206,7 @@ namespace TradeManagement
             if (cbGridSource.Count > 1)
             {
                 string message = (string)GetResourceText(270458)
-                    + (string.IsNullOrEmpty(e.Value.ToString())
+                    + (string.IsNullOrEmpty(Convert.ToString(e.Value))
                         ? (string)GetResourceText(270546)
                         : (string)GetResourceText(270534) + e.Value + (string)GetResourceText(270540))
                     + (string)GetResourceText(270560);
@@ -249,7 +249,7 @@ namespace TradeManagement
                 // A type-1 form stops the whole batch unless its name, after trimming, matches the
                 // new value. Trades cleared earlier in the loop stay cleared.
                 if (userDlyFType != null && GetDlyFormMdType(userDlyFType) == 1
-                    && !TextEquals(TrimText(GetDlyForm(item)), TrimText(e.Value.ToString())))
+                    && !TextEquals(TrimText(GetDlyForm(item)), TrimText(Convert.ToString(e.Value))))
                 {
                     ShowMessageBox(string.Format((string)GetResourceText(270738), GetTradeNo(item), GetDlyForm(item)), "系统提示");
                     CancelRowEdit(GetTradeGridView());
