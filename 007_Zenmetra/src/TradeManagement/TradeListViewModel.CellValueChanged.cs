@@ -46,7 +46,7 @@ namespace TradeManagement {
 
             if (e.Column.FieldName == (string)GetResourceText(70080)) {
                 if (state.tradeList.Count > 0) {
-                    string formName = e.Value.ToString();
+                    string formName = e.Value != null ? e.Value.ToString() : string.Empty;
                     UserDlyFormsInfo dlyForm = (UserDlyFormsInfo)GetDlyFormByName(userDlyFormsService, formName);
                     if (dlyForm != null) {
                         SetTradeDlyCorp(state.trade, GetUserDlyCorpName(dlyForm));
