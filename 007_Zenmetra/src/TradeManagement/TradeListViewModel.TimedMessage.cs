@@ -17,6 +17,7 @@ namespace TradeManagement
             (win.ViewModel as ProgressWindowViewModel).SetMsg(txt);
             // Owning by the main window keeps the notice above it.
             win.Owner = Application.Current.MainWindow;
+            win.Show();
             // The wait runs on a pool thread, so this method returns at once and the UI stays
             // responsive.
             Task.Factory.StartNew(() =>
