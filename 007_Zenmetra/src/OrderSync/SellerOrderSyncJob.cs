@@ -345,11 +345,13 @@ namespace OrderSync
                 string title = "";
                 int amount = 0;
                 double money = 0d;
+                double discount = 0d;
                 foreach (Zenmetra.Services._1688.ProductItem item in order.productItems)
                 {
                     title = string.Concat(title, string.Concat(item.name, GetResourceString(74548)));
                     amount += item.quantity;
-                    money += item.price;
+                    money += item.price * item.quantity;
+                    discount += item.entryDiscount;
                 }
                 trade.GoodsMoney = money;
                 if (title.Length > 0)
@@ -359,7 +361,7 @@ namespace OrderSync
                     title = title.Substring(0, title.Length - 1);
                 }
                 trade.GoodsAmount = amount;
-                trade.DiscountFee = money;
+                trade.DiscountFee = discount;
                 trade.GoodsTitle = StringOperations.TextHelpers.TruncateText(title, 255, true);
                 trade.OrderTaker = "";
                 int sellerFlag;

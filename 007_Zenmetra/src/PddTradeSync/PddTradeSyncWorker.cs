@@ -306,7 +306,7 @@ namespace PddTradeSync
                     string goodsTitleLoop = GetGoodsTitleByAlias(currentOrderLoop.goods_id);
                     goodsName += goodsTitleLoop;
                     goodsCount += currentOrderLoop.goods_count;
-                    goodsMoney += currentOrderLoop.goods_price;
+                    goodsMoney += currentOrderLoop.goods_price * currentOrderLoop.goods_count;
                 }
                 tradeInfo.GoodsMoney = goodsMoney;
                 if (goodsName.Length > 0 && goodsName.EndsWith(GetText(74548), StringComparison.Ordinal))
@@ -314,7 +314,7 @@ namespace PddTradeSync
                     goodsName = goodsName.Substring(0, goodsName.Length - GetText(74548).Length);
                 }
                 tradeInfo.GoodsAmount = goodsCount;
-                tradeInfo.DiscountFee = goodsMoney;
+                tradeInfo.DiscountFee = trade.discount_amount;
                 tradeInfo.GoodsTitle = TextHelpers.TruncateText(goodsName, 255, true);
                 tradeInfo.OrderTaker = "";
                 string dlyBillNo = "";

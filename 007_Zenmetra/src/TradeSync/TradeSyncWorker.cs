@@ -343,9 +343,10 @@ namespace TradeSync
                 var blogs = "";
                 int totalCount = 0;
                 double totalMoney = 0.00;
-                // Sums sale_price once per line, not times num. For example, lines ("10.5", num 2)
-                // and ("4", num 1) give GoodsMoney 14.5 and GoodsAmount 3. The same sum is stored
-                // as DiscountFee.
+                double totalDiscount = 0.00;
+                // Sums sale_price times num per line. For example, lines ("10.5", num 2)
+                // and ("4", num 1) give GoodsMoney 25 and GoodsAmount 3. DiscountFee is the sum
+                // of the lines' adjust_price.
                 foreach (var order in deItem.order_items)
                 {
                     blogs = blogs + (order.title + LookupString(74548));
@@ -353,14 +354,17 @@ namespace TradeSync
                     var tempCash = string.IsNullOrEmpty(order.sale_price)
                         ? 0.00
                         : Convert.ToDouble(order.sale_price);
-                    totalMoney += tempCash;
+                    totalMoney += tempCash * order.num;
+                    totalDiscount += string.IsNullOrEmpty(order.adjust_price)
+                        ? 0.00
+                        : Convert.ToDouble(order.adjust_price);
                 }
 
                 tradeInfo.GoodsMoney = totalMoney;
                 // Drops the last character of the joined titles.
                 if (blogs.Length > 0) blogs = blogs.Substring(0, blogs.Length - 1);
                 tradeInfo.GoodsAmount = totalCount;
-                tradeInfo.DiscountFee = totalMoney;
+                tradeInfo.DiscountFee = totalDiscount;
                 tradeInfo.GoodsTitle = TextHelpers.TruncateText(blogs, 255, true);
 
                 // OrderTaker is the text between the first prefix and the last suffix in the

@@ -615,7 +615,7 @@ namespace Zenmetra.ViewModels
                         //设置交易所有订单的购买件数
                         ExistsTrade.GoodsAmount = count;
                         //手工调整价
-                        ExistsTrade.DiscountFee = money;
+                        ExistsTrade.DiscountFee = SearResult.discount_amount;
 
                         //订单商品标题
                         ExistsTrade.GoodsTitle = TextHelpers.TruncateText(str, 255, true);
