@@ -171,6 +171,52 @@ public class DownloadTests : IDisposable
         Assert.Equal(0L, Convert.ToInt64(Z.Sql("SELECT COUNT(*) FROM trade WHERE ShopId = @p0 AND TradeNo IN ('Z1001')", shop.ShopId)));
     }
 
+    // The Taobao changed-trade sync's update of a stored trade in a merged package: a receiver that comes back
+    // unchanged leaves the trade in its package; a changed one flags the trade and takes it out.
+    [Fact]
+    public void ChangedTradeSync_TradeKeepsItsPackageUntilItsReceiverChanges()
+    {
+        LoginInfo shop = Shop("TaoBao");
+        long mergedId = 900000000L + shop.ShopId;
+        var t = new TradeInfo
+        {
+            TradeNo = "C" + shop.ShopId, ShopId = shop.ShopId, ShopType = shop.ShopType, ShopIdent = shop.ShopIdent, BuyerIdent = "buyer",
+            ReceiverName = "Li", ReceiverState = "浙江省", ReceiverCity = "杭州市", ReceiverDistrict = "西湖区", ReceiverAddress = "文三路1号",
+            ReceiverMobile = "13800000000", CreateTime = DateTime.Now, PayTime = DateTime.Now, LastUpdateTime = DateTime.Now
+        };
+        t.TradeId = new Zenmetra.BLL.Trade().Add(t);
+        Z.Sql("UPDATE trade SET MergedId = @p0 WHERE TradeId = @p1", mergedId, t.TradeId);
+        long packageId = Convert.ToInt64(Z.Sql("INSERT INTO package (MergedId) VALUES (@p0); SELECT LAST_INSERT_ID()", mergedId));
+        int orderId = new Zenmetra.BLL.Order().Add(new OrderInfo { TradeId = t.TradeId, OrderNo = "C" + shop.ShopId + "o", ItemCode = "item", ItemName = "goods", DealCount = 1 });
+        Z.Sql("INSERT INTO packageitem (PackageId, TradeId, OrderId, GoodsId, DealCount) VALUES (@p0, @p1, @p2, 'item', 1)", packageId, t.TradeId, orderId);
+        try
+        {
+            object worker = Z.New("TaobaoChangedTradeSync.TradeSyncWorker", shop);
+            object trade = Activator.CreateInstance(Type.GetType("Top.Api.Domain.Trade, TopSdk", true));
+            foreach (var field in new[] { "Status=WAIT_SELLER_SEND_GOODS", "BuyerNick=buyer", "ReceiverName=Li", "ReceiverState=浙江省", "ReceiverCity=杭州市", "ReceiverDistrict=西湖区", "ReceiverAddress=文三路1号", "ReceiverMobile=13800000000" })
+                Z.Set(trade, field.Split('=')[0], field.Split('=')[1]);
+            Func<long> items = () => Convert.ToInt64(Z.Sql("SELECT COUNT(*) FROM packageitem WHERE PackageId = @p0 AND TradeId = @p1", packageId, t.TradeId));
+
+            // The receiver is compared first; the status step after it builds its table from hidden strings
+            // (empty here) and stops on their duplicate key.
+            TradeInfo stored = new Zenmetra.BLL.Trade().GetByTradeNo(shop.ShopId, t.TradeNo);
+            Assert.Throws<ArgumentException>(() => Z.Call(worker, "UpdateLocalTrade", trade, stored, false));
+            Assert.Equal(1L, items());
+            Assert.False(stored.IsNewAddr);
+
+            Z.Set(trade, "ReceiverAddress", "文三路2号");
+            Assert.Throws<ArgumentException>(() => Z.Call(worker, "UpdateLocalTrade", trade, stored, false));
+            Assert.Equal(0L, items());
+            Assert.True(stored.IsNewAddr);
+        }
+        finally
+        {
+            Z.Sql("DELETE FROM packageitem WHERE PackageId = @p0", packageId);
+            Z.Sql("DELETE FROM oplog WHERE OpId = @p0 AND OpType = 0", packageId);
+            Z.Sql("DELETE FROM package WHERE PackageId = @p0", packageId);
+        }
+    }
+
     // Search by Taobao number (menu, Taobao and 1688 dialogs): the view model as its window makes it. More
     // than 100 numbers are turned down before any call; a search the vendor refuses ends on its message.
     [Fact]

@@ -142,9 +142,12 @@ namespace TaobaoChangedTradeSync
             try
             {
                 // On failure the saved time is left unchanged, so a later run starts from the same
-                // window. threadRun stays true.
+                // window. threadRun is cleared so Start can start a new loop.
                 if (!TradeAddCore(beginTime, endTime, 1))
+                {
+                    threadRun = false;
                     return;
+                }
 
                 // The end time is saved only after the window succeeded, and it becomes lastTime
                 // on the next pass.
@@ -155,6 +158,7 @@ namespace TaobaoChangedTradeSync
             catch (Exception ex)
             {
                 log.ErrorFormat(GetResourceString(214292), ex);
+                threadRun = false;
             }
         }
 
@@ -499,13 +503,14 @@ namespace TaobaoChangedTradeSync
             // This must run before the receiver fields below are overwritten, since it compares
             // the stored receiver with the remote trade. Once IsNewAddr is set, this branch is
             // never taken again for the trade.
-            if (!tradeInfo.IsNewAddr && TradeMerger.IsSameReceiver(tradeInfo, trade))
+            if (!tradeInfo.IsNewAddr && !TradeMerger.IsSameReceiver(tradeInfo, trade))
             {
                 tradeInfo.IsNewAddr = true;
                 if (tradeInfo.MergedId > 0)
                     PackageCatalog.DeleteOrder(tradeInfo.MergedId, tradeInfo.TradeId, tradeInfo.TradeNo);
             }
 
+            bool stateChanged = tradeInfo.State != trade.Status;
             tradeInfo.State = trade.Status;
             tradeInfo.StateDesc = StatusResolver.GetTradeStatusKey(trade, null);
             tradeInfo.StateInt = (int)StatusResolver.ResolveTradeStatus(trade);
@@ -521,7 +526,7 @@ namespace TaobaoChangedTradeSync
             tradeInfo.ReceiverDistrict = trade.ReceiverDistrict;
             tradeInfo.ReceiverAddress = trade.ReceiverAddress;
 
-            if (tradeInfo.State != trade.Status && OrderPageView.CurrentInstance != null)
+            if (stateChanged && OrderPageView.CurrentInstance != null)
                 GetOrderPageModel().ExecuteTradeAction(tradeInfo, false);
 
             // Only transitions are handled: 0 to 1 notifies the views, and 1 to 0 clears the flag.

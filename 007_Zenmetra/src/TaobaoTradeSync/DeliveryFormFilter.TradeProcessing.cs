@@ -30,10 +30,10 @@ namespace TaobaoTradeSync
 					SetShopIdent(context.tradeInfo, GetShopIdent(Login));
 					SetShopId(context.tradeInfo, GetShopId(Login));
 				}
-				else if (CompareValues(context.tradeInfo, c))
+				else if (!CompareValues(context.tradeInfo, c))
 				{
-					// When CompareValues holds for an existing trade, the address flag is raised,
-					// and a merged trade also gets an event recorded.
+					// When the receiver of an existing trade has changed, the address flag is
+					// raised, and a merged trade also gets an event recorded.
 					SetNewAddrFlag(context.tradeInfo, true);
 					if (GetMergedId(context.tradeInfo) > 0L)
 					{

@@ -48,9 +48,9 @@ namespace Zenmetra.ViewModels
                 }
                 else
                 {
-                    // When the comparison reports equal, the address flag is set. A merged trade
+                    // When the receiver has changed, the address flag is set. A merged trade
                     // (merged id above 0) is also forwarded before its fields are overwritten.
-                    if (AreEqualObjects(tradeInfo, trade))
+                    if (!AreEqualObjects(tradeInfo, trade))
                     {
                         SetTradeIsNewAddr(tradeInfo, true);
                         if (GetTradeMergedId(tradeInfo) > 0L)
