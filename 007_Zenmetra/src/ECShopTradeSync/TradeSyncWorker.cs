@@ -138,6 +138,7 @@ namespace ECShopTradeSync
                     {
                         if (string.IsNullOrEmpty(trade.App))
                         {
+                            loadedCount++;
                             continue;
                         }
 
@@ -192,9 +193,9 @@ namespace ECShopTradeSync
                         queue.Enqueue(item);
                     }
 
-                    // Only trades that were enqueued count toward loadedCount. Trades with no App
-                    // payload are skipped and do not count. Paging stops once the enqueued count
-                    // reaches the total reported by the latest page.
+                    // Trades that were enqueued and trades skipped for having no App payload count
+                    // toward loadedCount. Paging stops once that count reaches the total reported
+                    // by the latest page.
                     if (loadedCount >= getTotalCount)
                     {
                         hasMore = false;

@@ -137,7 +137,10 @@ namespace MatrixPushedTradeSync
                     foreach (MatrixTrade matrixTrade in trade_response.TradeList)
                     {
                         if (string.IsNullOrEmpty(matrixTrade.App))
+                        {
+                            fetchedCount++;
                             continue;
+                        }
 
                         // Ignoring nulls leaves member defaults in place when the pushed JSON
                         // carries explicit nulls.
@@ -192,8 +195,9 @@ namespace MatrixPushedTradeSync
                         matrix_queue.Enqueue(item);
                     }
                     // The page number only advances after a page has been processed, so a caught
-                    // exception retries the same page. Paging stops once the enqueued count
-                    // reaches the day's total. A total of 45 needs pages 1, 2 and 3 (20 + 20 + 5).
+                    // exception retries the same page. Paging stops once the enqueued and skipped
+                    // trades reach the day's total. A total of 45 needs pages 1, 2 and 3 (20 + 20
+                    // + 5).
                     if (!(fetchedCount < m_notifyTradeTotalCount))
                         hasMore = false;
                     page++;
@@ -530,7 +534,7 @@ namespace MatrixPushedTradeSync
             order.DealPrice = string.IsNullOrEmpty(item.price) ? 0d : Convert.ToDouble(item.price);
             order.DealCount = item.items_num;
 
-            string orderNo = "";
+            string orderNo = item.oid ?? "";
             // With no oid, the order number is built from the trade number and the item's position
             // within the trade. Positions come from orderIndex in SaveTrade, so item order in the
             // payload matters.

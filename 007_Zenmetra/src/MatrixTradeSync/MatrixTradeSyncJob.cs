@@ -157,10 +157,11 @@ namespace MatrixTradeSync
 
                     foreach (MatrixTrade trade in res.TradeList)
                     {
-                        // Trades without a detail payload are skipped and are not counted toward
+                        // Trades without a detail payload are skipped but still count toward
                         // fetchedCount.
                         if (string.IsNullOrEmpty(trade.App))
                         {
+                            fetchedCount++;
                             continue;
                         }
 
