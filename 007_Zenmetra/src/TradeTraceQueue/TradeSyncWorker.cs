@@ -153,7 +153,14 @@ namespace TradeTraceQueue
                 // Null delegates are dequeued and skipped.
                 if (taskQueue.TryDequeue(out action) && action != null) // 返回true表示有任务出队
                 {
-                    action();
+                    try
+                    {
+                        action();
+                    }
+                    catch (Exception ex)
+                    {
+                        LogError(logger, "执行队列任务出错：{0}", ex);
+                    }
                 }
             }
         }
