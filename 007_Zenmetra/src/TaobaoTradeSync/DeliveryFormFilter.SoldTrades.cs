@@ -152,9 +152,17 @@ namespace TaobaoTradeSync
                             Login.SessionKey = string.Empty;
 
                         ((ILog)Logger).Warn(string.Concat(new[] { (string)GetResourceString41(207402), response.ErrCode, response.ErrMsg, response.SubErrCode, response.SubErrMsg }));
-                        // An error response repeats the same pageNo straight away, because pageNo
-                        // only advances after a successful response. errorCount counts exceptions
-                        // only.
+                        // An error response repeats the same pageNo after a pause, because pageNo
+                        // only advances after a successful response. errorCount counts error
+                        // responses as well as exceptions.
+                        if (++errorCount > maxRetries)
+                        {
+                            InvokeTradeListHandler(new ShopLoginEventArgs(Login, (string)GetResourceString41(207554)));
+                            errorCount = 0;
+                            return;
+                        }
+
+                        Thread.Sleep(2000);
                         continue;
                     }
 
@@ -283,8 +291,8 @@ namespace TaobaoTradeSync
                     ((ILog)Logger).Error(string.Concat(GetResourceString41(207326), e.ToString()));
                     InvokeLoginCallback(new ShopLoginEventArgs(Login, string.Format((string)GetResourceString41(207520), pageNo, GetExceptionMessage(e))));
                     // errorCount is never reset by a successful page. With maxRetries = 3, the
-                    // fourth exception in the whole run ends the sync, and the failed pageNo is
-                    // retried after 2 s until then.
+                    // fourth exception or error response in the whole run ends the sync, and the
+                    // failed pageNo is retried after 2 s until then.
                     if (++errorCount > maxRetries)
                     {
                         InvokeTradeListHandler(new ShopLoginEventArgs(Login, (string)GetResourceString41(207554)));
