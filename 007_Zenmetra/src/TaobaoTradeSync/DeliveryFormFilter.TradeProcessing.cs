@@ -150,13 +150,12 @@ namespace TaobaoTradeSync
 					double orderDiscount;
 					double.TryParse((string)GetOrderDiscountFee(order), out orderDiscount);
 					discountTotal += orderDiscount;
-					double adjustFee;
-					double.TryParse((string)GetTradeAdjustFee(c), out adjustFee);
-					// The trade-level adjust fee is subtracted once per counted item line, not
-					// once per trade. With item discounts 3 and 2 and an adjust fee of 5 over two
-					// lines, the total is 3 + 2 - 5 - 5 = -5.
-					discountTotal += -1d * adjustFee;
 				}
+				double adjustFee;
+				double.TryParse((string)GetTradeAdjustFee(c), out adjustFee);
+				// The trade-level adjust fee is subtracted once per trade. With item discounts 3
+				// and 2 and an adjust fee of 5, the total is 3 + 2 - 5 = 0.
+				discountTotal += -1d * adjustFee;
 				if (GetTextLength(titles) > 0)
 				{
 					// Drops the last character, the end of the separator appended after each
@@ -396,9 +395,9 @@ namespace TaobaoTradeSync
 						if (GetTextLength(text) > 0)
 						{
 							double promotionDiscount;
-							// The stored discount is the trade-level discount fee. The promotion's
-							// own fee only decides whether that value or zero is applied.
-							double.TryParse((string)GetTradeDiscountFee(c), out promotionDiscount);
+							// The stored discount is the promotion's own discount fee, or zero when
+							// it is empty.
+							double.TryParse((string)GetPromotionDiscountFee(promotion), out promotionDiscount);
 							Zenmetra.Models.OrderInfo orderinfo = new Zenmetra.Models.OrderInfo();
 							SetOrderInfoTradeId(orderinfo, GetLocalTradeId(context.tradeInfo));
 							SetOrderInfoItemName(orderinfo, ConcatFourStrings(text, GetResourceString41(158284), GetPromotionName(promotion), GetResourceString41(158290)));
