@@ -334,7 +334,7 @@ namespace XiaoDianTradeSync
         if (goodsTitle.Length > 0)
           goodsTitle = goodsTitle.Substring(0, goodsTitle.Length - 1);
         trade.GoodsAmount = goodsAmount;
-        trade.DiscountFee = discount / 100.0;
+        trade.DiscountFee = discount;
         trade.GoodsTitle = TextHelpers.TruncateText(goodsTitle, 255, true);
         // Takes the text between the first prefix and the last suffix in the seller remark. With
         // prefix "<", suffix ">" and remark "note <xy> end", start is 6, end is 8, and OrderTaker
