@@ -217,6 +217,23 @@ public class DownloadTests : IDisposable
         }
     }
 
+    // The Mogujie job's saving side: an order it is handed again while it waits for the seller to ship keeps
+    // its stored trade; the same order coming back closed removes it.
+    [Fact]
+    public void Mogujie_KeepsAStoredOrderWaitingToShip_AndRemovesItWhenClosed()
+    {
+        LoginInfo shop = Shop("MGJ");
+        object job = Job("MgjTradeSync.TradeSyncJob", shop);
+        new Zenmetra.BLL.Trade().Add(new TradeInfo { TradeNo = "7001", ShopId = shop.ShopId, ShopType = shop.ShopType, ShopIdent = shop.ShopIdent, Visible = true,
+            CreateTime = DateTime.Now, PayTime = DateTime.Now, EndTime = DateTime.Now, ConsignTime = DateTime.Now, LastUpdateTime = DateTime.Now });
+        string order = "{'shopOrderId':7001,'orderStatus':'WAIT_SELLER_SEND_GOODS','shopOrderPrice':2000,'createdStr':'2024-05-01 09:00:00','payTimeStr':'2024-05-01 09:05:00','receiverName':'Li','itemOrderInfos':[{'itemOrderId':70011,'title':'Cup','number':2,'price':1250,'nowPrice':1000}]}";
+        Z.Call(job, "StoreSyncKnowledge", Json("Zenmetra.Services.MGJ.XiaoDianTrade, Zenmetra", order));
+        Assert.Equal(1L, Convert.ToInt64(Z.Sql("SELECT COUNT(*) FROM trade WHERE ShopId = @p0 AND TradeNo = '7001'", shop.ShopId)));
+
+        Z.Call(job, "StoreSyncKnowledge", Json("Zenmetra.Services.MGJ.XiaoDianTrade, Zenmetra", order.Replace("WAIT_SELLER_SEND_GOODS", "TRADE_CLOSED")));
+        Assert.Equal(0L, Convert.ToInt64(Z.Sql("SELECT COUNT(*) FROM trade WHERE ShopId = @p0 AND TradeNo = '7001'", shop.ShopId)));
+    }
+
     // Search by Taobao number (menu, Taobao and 1688 dialogs): the view model as its window makes it. More
     // than 100 numbers are turned down before any call; a search the vendor refuses ends on its message.
     [Fact]

@@ -429,8 +429,9 @@ namespace ECShopTradeSync
                     discountFee += string.IsNullOrEmpty(order.discount_fee) ? 0d : Convert.ToDouble(order.discount_fee);
                 }
 
-                // GoodsMoney and DiscountFee both hold the summed discount of the order lines.
-                trade.GoodsMoney = discountFee;
+                // GoodsMoney is the trade's total_goods_fee; DiscountFee holds the summed discount of
+                // the order lines.
+                trade.GoodsMoney = string.IsNullOrEmpty(item.total_goods_fee) ? 0d : Convert.ToDouble(item.total_goods_fee);
                 if (titles.Length > 0)
                 {
                     // This removes exactly one trailing character, the separator appended after

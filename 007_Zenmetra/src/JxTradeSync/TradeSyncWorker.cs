@@ -301,9 +301,9 @@ namespace JxTradeSync
                         mcnt += Convert.ToDouble(order.discount_fee);
                     }
                 }
-                // GoodsMoney and DiscountFee both hold the summed discount_fee of the orders, not
-                // their prices.
-                info.GoodsMoney = mcnt;
+                // GoodsMoney is the trade's total_goods_fee; DiscountFee holds the summed
+                // discount_fee of the orders.
+                info.GoodsMoney = Convert.ToDouble(trade.total_goods_fee);
                 if (tname.Length > 0)
                 {
                     // Each title is followed by the separator, so the trailing copy is cut off:

@@ -405,7 +405,7 @@ namespace MatrixPushedTradeSync
                     goodsAmount += order.items_num;
                     discountFee += string.IsNullOrEmpty(order.discount_fee) ? 0d : Convert.ToDouble(order.discount_fee);
                 }
-                trade.GoodsMoney = discountFee;
+                trade.GoodsMoney = string.IsNullOrEmpty(item.total_goods_fee) ? 0d : Convert.ToDouble(item.total_goods_fee);
                 // Removes the final character, left over from the separator appended after the
                 // last title.
                 if (goodsTitle.Length > 0)

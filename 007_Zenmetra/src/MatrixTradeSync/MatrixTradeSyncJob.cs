@@ -447,7 +447,7 @@ namespace MatrixTradeSync
 
                 }
 
-                trade.GoodsMoney = discountFee;
+                trade.GoodsMoney = data.total_goods_fee;
 
                 if (!string.IsNullOrEmpty(goodsTitle))
                 {

@@ -294,9 +294,9 @@ namespace MgjTradeSync
                 }
 
                 tradeInfo = tradeBll.GetByTradeNo(Login.ShopId, tradeNo);
-                // These statuses remove the local copy. deleteCount goes up even when nothing was
+                // This status removes the local copy. deleteCount goes up even when nothing was
                 // stored locally.
-                if(trade.orderStatus == "WAIT_SELLER_SEND_GOODS" || trade.orderStatus == "TRADE_CLOSED" )
+                if(trade.orderStatus == "TRADE_CLOSED" )
                 {
                     deleteCount++;
                     if (tradeInfo != null)
@@ -401,6 +401,7 @@ namespace MgjTradeSync
                 var goods = "";
                 var goodsAmount = 0;
                 double discountFee = 0;
+                double goodsMoney = 0;
                 foreach (var item in trade.itemOrderInfos)
                 {
                     goods = goods + item.title + "*";
@@ -408,13 +409,14 @@ namespace MgjTradeSync
                     // The per-line discount is (price - nowPrice) / 100 * number, so price 1000,
                     // nowPrice 800 and 2 units give 4.0.
                     discountFee += Convert.ToDouble(item.price - item.nowPrice) / 100 * item.number;
+                    goodsMoney += Convert.ToDouble(item.price) / 100 * item.number;
                 }
-                tradeInfo.GoodsMoney = discountFee;
+                tradeInfo.GoodsMoney = goodsMoney;
                 // This drops the trailing "*" separator, turning "A*B*" into "A*B".
                 if (goods.Length > 0)
                     goods = goods.Substring(0, goods.Length - 1);
                 tradeInfo.GoodsAmount = goodsAmount;
-                tradeInfo.DiscountFee = discountFee / 100;
+                tradeInfo.DiscountFee = discountFee;
                 tradeInfo.GoodsTitle = TextHelpers.TruncateText(goods, 255, true);
 
                 // The order taker is the text in the seller remark between the first prefix and

@@ -319,7 +319,7 @@ namespace OrderImport
                     }
                 }
 
-                record.GoodsMoney = DiscountFee;
+                record.GoodsMoney = Convert.ToDouble(trade.total_goods_fee);
                 if (GoodsTitle.Length > 0)
                 {
                     // Drops the trailing comma, so "A,B," becomes "A,B".

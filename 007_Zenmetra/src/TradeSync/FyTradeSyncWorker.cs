@@ -531,7 +531,7 @@ namespace TradeSync
                         discountFee += Convert.ToDouble(order.discount_fee);
                     }
                 }
-                tradeInfo.GoodsMoney = discountFee;
+                tradeInfo.GoodsMoney = Convert.ToDouble(trade.total_goods_fee);
 
                 if (goodsTitles.Length > 0)
                 {

@@ -299,7 +299,7 @@ namespace TradeSyncJobs
                     discountFee += yzOrder.discount_fee;
                 }
 
-                trade.GoodsMoney = discountFee;
+                trade.GoodsMoney = c.total_fee;
                 if (goodsTitle.Length > 0)
                 {
                     // Drops the separator added after the last title. This removes exactly one

@@ -322,6 +322,7 @@ namespace XiaoDianTradeSync
         string goodsTitle = "";
         int goodsAmount = 0;
         double discount = 0.0;
+        double goodsMoney = 0.0;
         foreach (ItemOrderInfoV2 item in source.itemOrderInfos)
         {
           goodsTitle += item.title + GetMessageById(74548);
@@ -329,8 +330,9 @@ namespace XiaoDianTradeSync
           // Per-item discount in currency units. Price 1200, nowPrice 1000, number 3 gives (200 /
           // 100) * 3 = 6.0.
           discount += (item.price - item.nowPrice) / 100.0 * item.number;
+          goodsMoney += item.price / 100.0 * item.number;
         }
-        trade.GoodsMoney = discount;
+        trade.GoodsMoney = goodsMoney;
         if (goodsTitle.Length > 0)
           goodsTitle = goodsTitle.Substring(0, goodsTitle.Length - 1);
         trade.GoodsAmount = goodsAmount;
