@@ -26,7 +26,10 @@ namespace BitmapConversion
                 // Throws InvalidCastException unless the argument is a BitmapSource.
                 enc.Frames.Add(BitmapFrame.Create((BitmapSource)bitmapSource));
                 enc.Save(outStream);
-                bitmap = new System.Drawing.Bitmap(outStream);
+                using (System.Drawing.Bitmap streamBitmap = new System.Drawing.Bitmap(outStream))
+                {
+                    bitmap = new System.Drawing.Bitmap(streamBitmap);
+                }
                 return bitmap;
 
             }
