@@ -47,7 +47,7 @@ namespace CainiaoWaybillApi {
 		/// <param name="realUserId">申请面单时对应的real_user_id</param>
 		/// <returns></returns>
 		internal bool PrintWlbWaybill(TradeInfo trade, UserDlyFormsInfo dlyForm, long realUserId) {
-			// Starts as true and is set false only by an error response.
+			// Starts as true and is set false by an error response or an exception.
 			bool succeeded = true;
 			try {
 				LoginInfo loginInfo = ShopLoader.GetLoginInfo();
@@ -109,6 +109,7 @@ namespace CainiaoWaybillApi {
 					log.Error(string.Format(ResourceLookup.GetString2(216098), trade.TradeNo, response.SubErrMsg, response.ErrMsg));
 				}
 			} catch (Exception ex) {
+				succeeded = false;
 				log.Error(ResourceLookup.GetString2(216212) + ex.Message);
 			}
 			return succeeded;
