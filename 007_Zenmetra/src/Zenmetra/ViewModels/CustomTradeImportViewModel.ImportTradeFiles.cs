@@ -311,6 +311,7 @@ namespace Zenmetra.ViewModels
             catch (Exception ex)
             {
                 ShowMessageBox(GetExceptionMessage(ex), GetResourceText(110746), MessageBoxButton.OK, MessageBoxImage.Hand);
+                SetImportState(0);
             }
         }
     }

@@ -323,6 +323,7 @@ namespace Zenmetra.ViewModels
             catch (Exception ex)
             {
                 MessageBox.Show(ex.Message, (string)Application.Current.FindResource("ErrorMsgBoxTitle"), MessageBoxButton.OK, MessageBoxImage.Error);
+                SetImportState(0);
             }
 
         }
