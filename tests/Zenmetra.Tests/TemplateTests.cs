@@ -279,6 +279,21 @@ public class TemplateTests
         }
     }
 
+    // The Pinduoduo goods refresh while the vendor's service refuses: the page comes back without goods, so the
+    // paging ends on the service's message with nothing gathered and the page counter set back to the first page.
+    [Fact]
+    public void GoodsShortNames_ARefusedPddGoodsPageEndsThePagingWithNoGoods()
+    {
+        object login = Login(UniqueShopId());
+        using (new RefusingServer())
+        {
+            object vm = Z.New("Zenmetra.ViewModels.GoodsShortNameViewModel");
+            Z.Call(vm, "LoadPddGoods", login);
+            Assert.Equal(0, ((ICollection)Z.Get(vm, "PendingGoods")).Count);
+            Assert.Equal(1, Z.Get(vm, "currentPage"));
+        }
+    }
+
     [Fact]
     public void Rules_AddedAndEditedThroughTheEditDialogAreListedAndExported()
     {

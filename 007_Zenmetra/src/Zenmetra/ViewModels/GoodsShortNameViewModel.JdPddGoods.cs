@@ -276,15 +276,15 @@ namespace Zenmetra.ViewModels
             List<PddGoods> users = null;
 
             apiResult = ZenmetraApiService.RetrySendCreateRecord(SellerSessionSync.SellerSessionRefresher.GetAccessToken(), loginInfo.SessionKey, PrintDlyAndInvoiceViewModel.GetSellerId(loginInfo), currentPage, 80);
-            ret = PayloadDecoder.DeserializePayload<PddResponse>(apiResult.data);
             if (GetApiResultSuccess(apiResult))
             {
+                ret = PayloadDecoder.DeserializePayload<PddResponse>(apiResult.data);
                 try
                 {
                     //开启独占锁
                     Monitor.Enter(users = this.PendingGoods, ref lockTaken);
                     // An empty page adds nothing, but paging still goes on by total_count.
-                    if (ret.goods_basic_detail_list_get_response.goods_list.Count > 0)
+                    if (ret != null && ret.goods_basic_detail_list_get_response != null && ret.goods_basic_detail_list_get_response.goods_list != null && ret.goods_basic_detail_list_get_response.goods_list.Count > 0)
                     {
                         this.PendingGoods.AddRange(ret.goods_basic_detail_list_get_response.goods_list);
                     }
@@ -306,7 +306,7 @@ namespace Zenmetra.ViewModels
                 this.LabinforBinding = string.Format(LoadString(285510), global::App.Dashboard.MainWindowViewModel.GetApiResultMessage(apiResult));
                 logger.Error(string.Format("Error, {0}did not get responsed", TaobaoTradeSync.DeliveryFormFilter.GetApiResultCode(apiResult), global::App.Dashboard.MainWindowViewModel.GetApiResultMessage(apiResult)));
             }
-            go = !(currentPage * 80 >= ret.goods_basic_detail_list_get_response.total_count);
+            go = ret != null && ret.goods_basic_detail_list_get_response != null && !(currentPage * 80 >= ret.goods_basic_detail_list_get_response.total_count);
             if (go)
             {
                 currentPage++;
