@@ -102,6 +102,7 @@ namespace Zenmetra.ViewModels
                     if (respon.Items == null)
                     {
                         logger.Error("业务错误信息：商品数据为空");
+                        currentPage = 1;
                         return;
                     }
                     itemBuffer.AddRange(respon.Items);
