@@ -54,9 +54,11 @@ namespace Zenmetra.ViewModels
                 }
                 catch (System.Exception ex)
                 {
-                    // Only this task catches its exceptions; the other two reload tasks let them
-                    // propagate.
-                    logger.ErrorFormat("PedRequestTagGoods", ex);
+                    // Like the other two reload tasks, an exception is logged, the shop list is
+                    // unlocked and the progress window closed.
+                    logger.ErrorFormat("PedRequestTagGoods: {0}", ex);
+                    this.LoginState.ViewModel.SetShopListLocked(false);
+                    this.waitWin.CloseWin();
                 }
             }
         }
@@ -68,25 +70,34 @@ namespace Zenmetra.ViewModels
 
             public void RunSync()
             {
-                GoodsShortNameViewModel viewModel = this.LoginState.ViewModel;
+                try
+                {
+                    GoodsShortNameViewModel viewModel = this.LoginState.ViewModel;
 
-                viewModel.SetShopListLocked(true);
-                viewModel.cachedWares.Clear();
-                viewModel.LabinforIsVisible = Visibility.Visible;
-                // Listed and delisted wares are appended to the same cache cleared above, so the
-                // count below covers both.
-                viewModel.LoadListedWares(this.LoginState.loginfo);
-                viewModel.LoadDelistedWares(this.LoginState.loginfo);
-                viewModel.LabinforBinding = string.Format("写入的条数：{0},请等待返回数据的提示", viewModel.cachedWares.Count);
-                viewModel.SaveWareGoods();
-                viewModel.UpdateShopInfo();
-                viewModel.SaveShopFilter();
+                    viewModel.SetShopListLocked(true);
+                    viewModel.cachedWares.Clear();
+                    viewModel.LabinforIsVisible = Visibility.Visible;
+                    // Listed and delisted wares are appended to the same cache cleared above, so
+                    // the count below covers both.
+                    viewModel.LoadListedWares(this.LoginState.loginfo);
+                    viewModel.LoadDelistedWares(this.LoginState.loginfo);
+                    viewModel.LabinforBinding = string.Format("写入的条数：{0},请等待返回数据的提示", viewModel.cachedWares.Count);
+                    viewModel.SaveWareGoods();
+                    viewModel.UpdateShopInfo();
+                    viewModel.SaveShopFilter();
 
-                viewModel.UpdateTimeText = "更新时间：" + DateTime.Now;
-                viewModel.LoadShopInBackground(this.waitWin);
-                viewModel.SetShopListLocked(false);
+                    viewModel.UpdateTimeText = "更新时间：" + DateTime.Now;
+                    viewModel.LoadShopInBackground(this.waitWin);
+                    viewModel.SetShopListLocked(false);
 
-                this.waitWin.CloseWin();
+                    this.waitWin.CloseWin();
+                }
+                catch (System.Exception ex)
+                {
+                    logger.ErrorFormat("JdRequestWareGoods: {0}", ex);
+                    this.LoginState.ViewModel.SetShopListLocked(false);
+                    this.waitWin.CloseWin();
+                }
             }
         }
 
@@ -97,22 +108,31 @@ namespace Zenmetra.ViewModels
 
             public void RunRefresh()
             {
-                GoodsShortNameViewModel viewModel = this.LoginState.ViewModel;
+                try
+                {
+                    GoodsShortNameViewModel viewModel = this.LoginState.ViewModel;
 
-                viewModel.SetShopListLocked(true);
-                viewModel.PendingGoods.Clear();
-                viewModel.LabinforIsVisible = Visibility.Visible;
-                viewModel.LoadPddGoods(this.LoginState.loginfo);
-                viewModel.LabinforBinding = string.Format("写入的条数：{0},请等待返回数据的提示", viewModel.PendingGoods.Count);
-                viewModel.SaveGoodsInfos();
-                viewModel.UpdateShopInfo();
-                viewModel.SaveShopFilter();
+                    viewModel.SetShopListLocked(true);
+                    viewModel.PendingGoods.Clear();
+                    viewModel.LabinforIsVisible = Visibility.Visible;
+                    viewModel.LoadPddGoods(this.LoginState.loginfo);
+                    viewModel.LabinforBinding = string.Format("写入的条数：{0},请等待返回数据的提示", viewModel.PendingGoods.Count);
+                    viewModel.SaveGoodsInfos();
+                    viewModel.UpdateShopInfo();
+                    viewModel.SaveShopFilter();
 
-                viewModel.UpdateTimeText = "更新时间：" + DateTime.Now;
-                viewModel.LoadShopInBackground(this.waitWin);
-                viewModel.SetShopListLocked(false);
+                    viewModel.UpdateTimeText = "更新时间：" + DateTime.Now;
+                    viewModel.LoadShopInBackground(this.waitWin);
+                    viewModel.SetShopListLocked(false);
 
-                this.waitWin.CloseWin();
+                    this.waitWin.CloseWin();
+                }
+                catch (System.Exception ex)
+                {
+                    logger.ErrorFormat("PddRequestGoods: {0}", ex);
+                    this.LoginState.ViewModel.SetShopListLocked(false);
+                    this.waitWin.CloseWin();
+                }
             }
         }
 
