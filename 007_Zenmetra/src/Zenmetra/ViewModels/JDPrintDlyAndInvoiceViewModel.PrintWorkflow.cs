@@ -75,7 +75,6 @@ namespace Zenmetra.ViewModels
                             {
                                 Owner.pendingTrades.Enqueue(trade);
                             }
-                            Owner.pendingTrades = new ConcurrentQueue<TradeInfo>(Owner.TradeInfos);
 
                             Owner.TemplateFile = PrintTemplateHelper.FindTemplateFile(Owner.selectedForm.FormName);
                             // Without a template nothing prints. Setting IsStopped and resetting
