@@ -194,11 +194,10 @@ namespace Zenmetra.ViewModels
                     foreach (TradeInfo info4 in DzmdDlyBillNoTrades)
                     {
                         string dlyBillNo = (string)GetDlyBillNo(info4);
-                        // This query is deferred and runs inside the DeleteAndClearBills task, so
-                        // it matches bill numbers as they are when the task runs, not as they are
-                        // here.
+                        // The matching trades are collected here, so the DeleteAndClearBills task
+                        // works on bill numbers as they are here, not as they are when it runs.
                         IEnumerable<TradeInfo> temptradeList = this.tradesByGroup[GetTradeId(tradeInfo)]
-                            .Where(p => (string)GetDlyBillNo(p) == dlyBillNo);
+                            .Where(p => (string)GetDlyBillNo(p) == dlyBillNo).ToList();
                         List<string> tids = temptradeList.Select(p => SelectTradeNo(p)).ToList();
                         // Overwritten on each pass, so tradeInfo holds the last cancelled number
                         // until a new waybill is applied.
