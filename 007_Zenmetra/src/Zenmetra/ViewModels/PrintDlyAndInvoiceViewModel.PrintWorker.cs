@@ -91,9 +91,10 @@ namespace Zenmetra.ViewModels
                 }
                 catch (Exception ex)
                 {
-                    // Errors are logged and swallowed, so the loop simply stops at the failing
-                    // file.
+                    // Errors are logged and the batch is marked as failed, so the loop stops at
+                    // the failing file.
                     Logger.Error("调用王强打印方法失败", ex);
+                    ViewModel.SendFailed = true;
                 }
             }
         }
