@@ -14,8 +14,8 @@ namespace Zenmetra.ViewModels {
         private sealed partial class BillBatchContext {
 
             public bool MatchesBillNo(TradeInfo o) {
-                // Ordinal Equals on DlyBillNo, which throws if an order's number is null.
-                return o.DlyBillNo.Equals(dlyBillNo);
+                // Ordinal Equals on DlyBillNo; an order whose number is null simply does not match.
+                return string.Equals(o.DlyBillNo, dlyBillNo);
             }
 
             public void DeleteAndClearBills() {
