@@ -74,6 +74,13 @@ namespace Zenmetra.ViewModels
 
                             // Only the first subscription is read. On the CpType 1 path no
                             // quantity is looked up, so the count stays 0.
+                            if (!waybillApplySubscriptionCols.Any())
+                            {
+                                ViewModel.StatusMsg = "无可用网点账号";
+                                ViewModel.hasError = true;
+                                ViewModel.completionSignal.Reset();
+                                return;
+                            }
                             if (waybillApplySubscriptionCols[0].CpType == 1)
                             {
                                 ViewModel.DzmdMsg = "该方式为CP提供电子面单";
@@ -118,7 +125,7 @@ namespace Zenmetra.ViewModels
                             addressFilter.ContextObject = this;
                             var waybillPrinter = new WaybillPrinting.WaybillPrinter();
                             var waybillApplySubscriptionCols = waybillPrinter.QuerySubscriptions(ViewModel.currentUserForm.DlyCorpTBCode);
-                            if (waybillApplySubscriptionCols[0].branchAccountCols == null)
+                            if (!waybillApplySubscriptionCols.Any() || waybillApplySubscriptionCols[0].branchAccountCols == null)
                             {
                                 ViewModel.StatusMsg = "无可用网点账号";
                                 return;
@@ -160,8 +167,10 @@ namespace Zenmetra.ViewModels
                 }
                 catch (Exception ex)
                 {
-                    // Exceptions are logged here and not rethrown, so the caller sees no failure.
+                    // Exceptions are logged here and not rethrown; the run is marked as failed.
                     Log.Error("打印物流订单和发票失败", ex);
+                    ViewModel.hasError = true;
+                    ViewModel.completionSignal.Reset();
                 }
             }
 
