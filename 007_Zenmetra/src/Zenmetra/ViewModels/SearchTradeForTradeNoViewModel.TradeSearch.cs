@@ -142,6 +142,7 @@ namespace Zenmetra.ViewModels
             _tradeFullinfoGetResponses = new List<TradeFullinfoGetResponse>();
             currentPage = 0;
             pageOffset = 0;
+            pageNo = 1;
             message.Text = "";
             MsgBrush = GetResourceString(114832);
             try
