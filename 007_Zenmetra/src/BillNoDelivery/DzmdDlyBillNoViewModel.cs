@@ -84,9 +84,9 @@ namespace BillNoDelivery
                         {
                             waitWin.CloseWin();
                             Dialogs.MessageBoxHelper.ShowMessage(Zenmetra.MainWindow.GetCurrentWindow(), string.Format(Resources2.ResourceLookup.GetString2(335974), loginInfo.ShopName), Resources2.ResourceLookup.GetString2(732));
-                            // One offline shop ends the whole run, so the deletion loop is never
-                            // reached for waybills already cancelled in this pass.
-                            return;
+                            // One offline shop ends the cancelling run; waybills already cancelled
+                            // in this pass are still removed below.
+                            break;
                         }
                         string result = printer.CancelCainiaoWaybill(billNo.DlyBillNo, new List<string> { billNo.DlyBillNoGuid }, billNo.TBCode, loginInfo);
                         // Only an empty result counts as cancelled; any other text leaves the
@@ -101,13 +101,13 @@ namespace BillNoDelivery
                         // Removal happens here rather than inside the first loop, because removing
                         // from a collection while a foreach enumerates it throws. Each cancelled
                         // waybill is dropped from the view list, then from both stores.
-                        Owner.DzmdDlyBillNoList.Remove(cancelled);
+                        System.Windows.Application.Current.Dispatcher.Invoke(() => { Owner.DzmdDlyBillNoList.Remove(cancelled); });
                         ((Zenmetra.BLL.DzmdDlyBillNoGuid)dlyBillNoGuidBll).Delete(cancelled.ID);
                         ((Zenmetra.BLL.DzmdDlyBillNo)dlyBillNoBll).Delete(cancelled.TBCode, cancelled.DlyBillNo);
                     }
                     waitWin.CloseWin();
                 }
-                catch (Exception ex) { Dialogs.MessageBoxHelper.ShowMessage(Zenmetra.MainWindow.GetCurrentWindow(), ex.Message, Resources2.ResourceLookup.GetString2(732)); } };
+                catch (Exception ex) { waitWin.CloseWin(); Dialogs.MessageBoxHelper.ShowMessage(Zenmetra.MainWindow.GetCurrentWindow(), ex.Message, Resources2.ResourceLookup.GetString2(732)); } };
             (new System.Threading.Tasks.Task(DeleteSelectedBillNos)).Start();
         }
         /// <summary>

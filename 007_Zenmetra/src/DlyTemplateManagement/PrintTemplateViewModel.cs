@@ -364,9 +364,10 @@ namespace DlyTemplateManagement
             // The file name is formatted from UserFormId as it stands after Insert has run.
             userFormDoc.Save(Path.Combine(userFormPath, string.Format(Resources2.ResourceLookup.GetString2(42330), userdlyinfo.UserFormId)));
 
-            // IndexID is reset to 0 before the record joins the in-memory list.
+            // IndexID is reset to 0 before the record joins the in-memory list. That list is the
+            // caller's bound list, so the add runs on the main window's Dispatcher.
             userdlyinfo.IndexID = 0;
-            UserDlyFormsList.Add(userdlyinfo);
+            Zenmetra.MainWindow.GetInstance().Dispatcher.Invoke(() => UserDlyFormsList.Add(userdlyinfo));
         }
 
         public string Error
