@@ -266,7 +266,13 @@ namespace DealerOrderSync
                     {
                         Log.Warn(string.Concat("获取API返回有误[ErrorCode=", rsp.ErrCode, rsp.ErrMsg, rsp.SubErrCode, rsp.SubErrMsg));
                         // pageNo is unchanged here, so the same page is requested again. The retry
-                        // counter is not increased on this path.
+                        // counter is increased on this path too.
+                        if (++retry > _maxRetryTime)
+                        {
+                            InvokeTradeListHandler(new ShopLoginEventArgs(Login, "同步代销订单错误：" + string.Concat(rsp.ErrCode, rsp.ErrMsg, rsp.SubErrCode, rsp.SubErrMsg)));
+                            return;
+                        }
+                        Thread.Sleep(2000);
                         continue;
                     }
 
@@ -294,9 +300,10 @@ namespace DealerOrderSync
                     Log.Error("获取TOP数据:" + ex.ToString());
                     InvokeLoginCallback(new ShopLoginEventArgs(Login, string.Format("获取第{0}件交易出错！", pageNo)));
 
-                    // retry is never reset after a successful page, so it counts exceptions across
-                    // the whole window. After _maxRetryTime + 1 of them the window is abandoned,
-                    // and orders already queued from earlier pages stay in the list.
+                    // retry is never reset after a successful page, so it counts exceptions and
+                    // error responses across the whole window. After _maxRetryTime + 1 of them the
+                    // window is abandoned, and orders already queued from earlier pages stay in the
+                    // list.
                     if (++retry > _maxRetryTime)
                     {
                         InvokeTradeListHandler(new ShopLoginEventArgs(Login, "同步代销订单错误：" + ex.Message));
@@ -535,6 +542,7 @@ namespace DealerOrderSync
                 // The trade's receiver fields are decrypted before the transaction opens.
                 tradeInfo = ReceiverDataDecryptor.DecryptTradeInfoReceiver(tradeInfo, Login.SessionKey);
                 MySqlTransaction tran = DbAccess.GetDbTransaction();
+                MySqlConnection conn = (tran != null) ? tran.Connection : null;
                 try
                 {
                     if (isNew)
@@ -583,6 +591,10 @@ namespace DealerOrderSync
                     if (tran != null)
                     {
                         tran.Dispose();
+                    }
+                    if (conn != null)
+                    {
+                        conn.Close();
                     }
                 }
 

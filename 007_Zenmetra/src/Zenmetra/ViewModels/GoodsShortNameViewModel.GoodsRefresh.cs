@@ -227,14 +227,13 @@ namespace Zenmetra.ViewModels
                         }
                     }
                     trans.Commit();
-                    trans.Connection.Close();
                 }
                 finally
                 {
-                    // The transaction is disposed on every path. The connection is closed only
-                    // after a successful commit.
+                    // The connection is closed and the transaction disposed on every path.
                     if (trans != null)
                     {
+                        trans.Connection.Close();
                         trans.Dispose();
                     }
                 }

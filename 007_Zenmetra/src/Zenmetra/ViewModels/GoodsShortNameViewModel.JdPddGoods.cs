@@ -89,13 +89,13 @@ namespace Zenmetra.ViewModels
                         }
                     }
                     transaction.Commit();
-                    // The connection is closed only after a successful commit.
-                    transaction.Connection.Close();
                 }
                 finally
                 {
+                    // The connection is closed and the transaction disposed on every path.
                     if (transaction != null)
                     {
+                        transaction.Connection.Close();
                         transaction.Dispose();
                     }
                 }

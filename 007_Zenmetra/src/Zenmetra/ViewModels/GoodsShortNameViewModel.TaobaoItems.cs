@@ -161,8 +161,9 @@ namespace Zenmetra.ViewModels
                 }
 
                 // Each batch commits on its own, so an exception leaves the current batch
-                // uncommitted while earlier batches stay saved.
+                // uncommitted while earlier batches stay saved. The connection is closed either way.
                 using (MySqlTransaction mysqltransaction = BeginDbTransaction())
+                using (MySqlConnection connection = mysqltransaction.Connection)
                 {
                     foreach (var item in templist)
                     {

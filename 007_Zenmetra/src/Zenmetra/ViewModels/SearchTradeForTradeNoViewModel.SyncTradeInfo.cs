@@ -272,8 +272,8 @@ namespace Zenmetra.ViewModels
                 // returned object, and it runs before the transaction opens.
                 tradeInfo = TradeDecryption.ReceiverDataDecryptor.DecryptTradeInfoReceiver(tradeInfo, AppState.ShopSyncService.GetSessionKey(SelectShopItem));
                 // The trade row, order rows and gift rows are written in one transaction. An
-                // exception before the commit skips it and the finally block disposes the
-                // transaction, so partial rows are not kept.
+                // exception before the commit skips it and the finally block closes the
+                // connection and disposes the transaction, so partial rows are not kept.
                 MySqlTransaction transaction = (MySqlTransaction)CreateDbTransaction();
                 try
                 {
@@ -437,7 +437,6 @@ namespace Zenmetra.ViewModels
                     #endregion
 
                     CommitTransaction(transaction);
-                    CloseConnection(GetTransactionConnection(transaction));
                     if (AreStringsEqual(global::App.Orders.TradeFieldAccessors.GetTradeState(tradeInfo), GetResourceString(103246))
                         || AreStringsEqual(global::App.Orders.TradeFieldAccessors.GetTradeType(tradeInfo), GetResourceString(119760)))
                     {
@@ -449,6 +448,7 @@ namespace Zenmetra.ViewModels
                 {
                     if (transaction != null)
                     {
+                        CloseConnection(GetTransactionConnection(transaction));
                         PrintDlyAndInvoiceViewModel.DisposeObject(transaction);
                     }
                 }

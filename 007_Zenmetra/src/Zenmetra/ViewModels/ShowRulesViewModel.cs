@@ -311,8 +311,10 @@ namespace Zenmetra.ViewModels
                             }
 
                             // Each batch has its own transaction, so the rows of one batch are
-                            // saved together and committed batches stay saved.
+                            // saved together and committed batches stay saved. The connection is
+                            // closed either way.
                             using (MySqlTransaction tran = DbAccess.GetDbTransaction())
+                            using (MySqlConnection conn = tran.Connection)
                             {
                                 foreach (RulesInfo rule in list)
                                 {

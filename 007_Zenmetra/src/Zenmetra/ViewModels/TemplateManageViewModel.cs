@@ -301,8 +301,10 @@ namespace Zenmetra.ViewModels
                 int maxIndex = templates.Max(o => o.IndexID);
                 var unordered = templates.Where(o => o.IndexID == 0);
                 // The transaction is committed and its connection closed even when no row needed a
-                // new index. The empty loop then simply writes nothing.
+                // new index. The empty loop then simply writes nothing. A failed update closes the
+                // connection too.
                 using (var tran = DbAccess.GetDbTransaction())
+                using (MySqlConnection conn = tran.Connection)
                 {
                     foreach (var t in unordered)
                     {
