@@ -251,7 +251,15 @@ namespace FenxiaoOrderSync
                     if (rep.IsError)
                     {
                         Log.Warn(string.Concat(GetResourceString(211038), rep.ErrCode, rep.ErrMsg, rep.SubErrCode, rep.SubErrMsg));
-                        // pageNoIndex is not advanced here, so the same page is requested again.
+                        // pageNoIndex is not advanced here, so the same page is requested again
+                        // after a pause, until exceptionCount exceeds _exceptionTimes.
+                        exceptionCount++;
+                        if (exceptionCount > _exceptionTimes)
+                        {
+                            InvokeTradeListHandler(new ShopSessions.ShopLoginEventArgs(Login, GetResourceString(88880) + string.Concat(rep.ErrCode, rep.ErrMsg, GetResourceString(143360), rep.SubErrCode, rep.SubErrMsg)));
+                            return;
+                        }
+                        Thread.Sleep(1000);
                         continue;
                     }
                     //线程锁,放入队列
@@ -498,7 +506,7 @@ namespace FenxiaoOrderSync
                 foreach (FenxiaoOrdersGetResponse.SubOrderDetailDomain tpoChilds in tpoResult.SubPurchaseOrders)
                 {
                     //已关闭的子单
-                    if (tpoChilds.Status == GetResourceString(82842))
+                    if (tpoChilds.Status == GetResourceString(82842) || tpoChilds.Status == GetResourceString(135370))
                     {
                         if (!isNewTrade && tradeBll.MergedId > 0)
                         {
@@ -564,8 +572,10 @@ namespace FenxiaoOrderSync
                 tradeBll.ComboInfo = "";
                 tradeBll = TradeDecryption.ReceiverDataDecryptor.DecryptTradeInfoReceiver(tradeBll, Login.SessionKey);
                 // The trade and all its sub-orders are written in one transaction. If anything
-                // throws before Commit, disposing the transaction rolls it back.
+                // throws before Commit, nothing is committed, and the connection is closed either
+                // way.
                 using (MySqlTransaction conn = DbAccess.GetDbTransaction())
+                using (MySqlConnection dbConn = conn.Connection)
                 {
                     //判断数据是新增还是更新
                     if (isNewTrade)
