@@ -254,6 +254,24 @@ public class PrintingTests : IDisposable
         Assert.Contains("ProductName", fields(sub, "DS_DeliveryItem"));
     }
 
+    // 导出发货单 writes each bill's item table under a header whose goods column it widens. ExportToFile names
+    // each shop's sheet from hidden strings (empty here, a name NPOI refuses), and the item rows read columns
+    // named by hidden strings too, so the table of a bill without items is written on a sheet made here, from
+    // the data set the export builds for the shop.
+    [Fact]
+    public void DeliveryBillExport_WritesTheItemTableOfABill()
+    {
+        var shop = Shop();
+        var trades = new List<TradeInfo> { Trade(shop, "41", "周八") };
+        var ds = (System.Data.DataSet)Z.Call(Z.T("DeliveryBills.DeliveryBillBuilder"), "BuildDeliveryDataSet", trades, shop);
+        object exporter = Z.New("ShopDeliveryBillExport.DeliveryBillExporter", Z.Call(Z.T("DeliveryBills.DeliveryBillBuilder"), "GroupTradesByShop", trades));
+        var sheet = ((NPOI.HSSF.UserModel.HSSFWorkbook)Z.Get(exporter, "workbook")).CreateSheet("p22" + id);
+        Z.Set(exporter, "sheet", sheet);
+        Z.Call(exporter, "WriteItemsTable", Z.Get(ds, "DeliveryBill"), Z.Get(ds, "DeliveryItems"));
+        Assert.Equal(6, sheet.GetRow(0).LastCellNum);
+        Assert.Equal(255 * 256, sheet.GetColumnWidth(2));
+    }
+
     [Fact]
     public void PickList_GathersTheTradesPrintNumbers()
     {

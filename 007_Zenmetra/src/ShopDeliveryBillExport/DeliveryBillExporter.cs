@@ -351,6 +351,8 @@ namespace ShopDeliveryBillExport
                 // one export.
                 this.sheet = CreateSheet(this.workbook, FormatHeaderText(GetResourceText(74754), GetShopType(shop), GetShopIdent(shop)));
 
+                this.rowIndex = 0;
+
                 // Print settings are applied to this.sheet, so this call must follow the sheet
                 // assignment above.
                 this.SetupSheetPrint();
@@ -521,7 +523,7 @@ namespace ShopDeliveryBillExport
                         break;
                     case 2:
                         SetCellText(this.currentCell, GetResourceText(74802));
-                        SetColumnWidth(this.sheet, 2, 76800);
+                        SetColumnWidth(this.sheet, 2, 255 * 256);
                         break;
                     case 3:
                         SetCellText(this.currentCell, GetResourceText(74280));
