@@ -122,6 +122,8 @@ namespace MemberLevelManagement
                         waitWin.Show();
                         Action act = () =>
                         {
+                            try
+                            {
                             // The selected tier is read once, so Update and ApplyMemberRank get
                             // the same object even if the selection moves.
                             HisMemberSystemRankInfo rankItem = SelectedMemberLevelItem;
@@ -132,6 +134,14 @@ namespace MemberLevelManagement
                             if (MainWindow.GetMainWindow() != null)
                             {
                                 MainWindow.GetMainWindowInstance().ApplyMemberRank(rankItem);
+                            }
+                            }
+                            catch (Exception)
+                            {
+                                waitWin.CloseWin();
+                                MessageBoxHelper.ShowMessage(ResourceLookup.GetString2(261256), ResourceLookup.GetString2(110746), MessageBoxButton.OK, MessageBoxImage.Information);
+                                IsEdit = false;
+                                BtnText = ResourceLookup.GetString2(261168);
                             }
                         };
                         // The save and recalculation run on a separate task so the progress window
