@@ -324,7 +324,7 @@ namespace JdOrderSync
                     if (response.IsError)
                     {
                         Logger.Warn(GetResourceString(174056) + response.ErrCode + response.ErrMsg);
-                        continue;
+                        throw new Exception(response.ErrCode + response.ErrMsg);
                     }
 
                     //将购物单信息添加到队列中.
@@ -624,10 +624,10 @@ namespace JdOrderSync
                 trade.ReceiverPhone = info.ConsigneeInfo.Telephone;
                 trade.ReceiverMobile = info.ConsigneeInfo.Mobile;
 
-                trade.CreateTime = string.IsNullOrEmpty(info.OrderStartTime) || GetResourceString(158332).Equals(info.Modified) ? Zenmetra.Models.ConstInfo.MySqlMaxDate : DateTime.Parse(info.OrderStartTime);
-                trade.PayTime = string.IsNullOrEmpty(info.PaymentConfirmTime) || GetResourceString(158332).Equals(info.Modified) ? Zenmetra.Models.ConstInfo.MySqlMaxDate : DateTime.Parse(info.PaymentConfirmTime);
-                trade.EndTime = string.IsNullOrEmpty(info.OrderEndTime) || GetResourceString(158332).Equals(info.Modified) ? Zenmetra.Models.ConstInfo.MySqlMaxDate : DateTime.Parse(info.OrderEndTime);
-                trade.ConsignTime = string.IsNullOrEmpty(orderPrintData.OutBoundDate) || GetResourceString(158332).Equals(info.Modified) ? Zenmetra.Models.ConstInfo.MySqlMaxDate : DateTime.Parse(orderPrintData.OutBoundDate);
+                trade.CreateTime = string.IsNullOrEmpty(info.OrderStartTime) || GetResourceString(158332).Equals(info.OrderStartTime) ? Zenmetra.Models.ConstInfo.MySqlMaxDate : DateTime.Parse(info.OrderStartTime);
+                trade.PayTime = string.IsNullOrEmpty(info.PaymentConfirmTime) || GetResourceString(158332).Equals(info.PaymentConfirmTime) ? Zenmetra.Models.ConstInfo.MySqlMaxDate : DateTime.Parse(info.PaymentConfirmTime);
+                trade.EndTime = string.IsNullOrEmpty(info.OrderEndTime) || GetResourceString(158332).Equals(info.OrderEndTime) ? Zenmetra.Models.ConstInfo.MySqlMaxDate : DateTime.Parse(info.OrderEndTime);
+                trade.ConsignTime = string.IsNullOrEmpty(orderPrintData.OutBoundDate) || GetResourceString(158332).Equals(orderPrintData.OutBoundDate) ? Zenmetra.Models.ConstInfo.MySqlMaxDate : DateTime.Parse(orderPrintData.OutBoundDate);
 
                 trade.SellerRemark = TextHelpers.TruncateText(info.VenderRemark ?? "", 255, true).Replace(GetResourceString(60364), "").Replace(GetResourceString(60370), "");
 
@@ -754,7 +754,12 @@ namespace JdOrderSync
                     // Disposing without a prior Commit leaves this trade and its items unsaved.
                     if (transaction != null)
                     {
+                        MySqlConnection connection = transaction.Connection;
                         transaction.Dispose();
+                        if (connection != null)
+                        {
+                            connection.Close();
+                        }
                     }
                 }
             }
@@ -804,6 +809,7 @@ namespace JdOrderSync
                 if (existing.TradeId == tradeId && existing.ItemCode.Equals(orderItem.WareId) && existing.OrderNo.Equals(orderNo))
                 {
                     this.tradeDetailBLL.DeleteBy(tradeId, orderItem.WareId, transaction);
+                    existing = null;
                 }
             }
 
