@@ -33,7 +33,7 @@ namespace ResizeAdorners
             leftThumb.Arrange(new Rect(new Point(-offset, -offset), thumbSize));
 
             Line line = AdornedElement as Line;
-            rightThumb.Arrange(new Rect(new Point(line.X2 - offset, line.X2 - offset), thumbSize));
+            rightThumb.Arrange(new Rect(new Point(line.X2 - offset, line.Y2 - offset), thumbSize));
 
             return finalSize;
         }
@@ -141,8 +141,8 @@ namespace ResizeAdorners
             FrameworkElement element = AdornedElement as FrameworkElement;
             if (element != null)
             {
-                Canvas.SetLeft(element, Canvas.GetLeft(element) + e.HorizontalChange);
-                Canvas.SetTop(element, Canvas.GetTop(element) + e.VerticalChange);
+                Canvas.SetLeft(element, (double.IsNaN(Canvas.GetLeft(element)) ? 0d : Canvas.GetLeft(element)) + e.HorizontalChange);
+                Canvas.SetTop(element, (double.IsNaN(Canvas.GetTop(element)) ? 0d : Canvas.GetTop(element)) + e.VerticalChange);
             }
         }
 
@@ -201,10 +201,12 @@ namespace ResizeAdorners
                 switch (thumb.HorizontalAlignment)
                 {
                     case HorizontalAlignment.Left:
-                        if (line.X1 - e.HorizontalChange > 20)
+                        // The line moves by the drag and X2 shrinks by it, so the left end follows
+                        // the drag and the right end stays put, while X2 would stay above 20.
+                        if (line.X2 - e.HorizontalChange > 20)
                         {
-                            line.X1 -= e.HorizontalChange;
-                            Canvas.SetLeft(element, Canvas.GetLeft(element) + e.HorizontalChange);
+                            line.X2 -= e.HorizontalChange;
+                            Canvas.SetLeft(element, (double.IsNaN(Canvas.GetLeft(element)) ? 0d : Canvas.GetLeft(element)) + e.HorizontalChange);
                         }
                         break;
                     case HorizontalAlignment.Right:
