@@ -84,6 +84,29 @@ public class MainWindowTests
         }
     }
 
+    // 更新地区 (menu) for a Taobao shop: the region download is refused here, so the update failed and its
+    // date is not saved (the date holds the next update back for three days).
+    [Fact]
+    public void AreaUpdate_SavesNoUpdateDateWhenTheDownloadFails()
+    {
+        WithSettings(new[] { "AreaUpdateDate" }, () =>
+        {
+            Z.Sql("DELETE FROM appconfig WHERE CKey='CAreaUpdateDate'");
+            var login = (Zenmetra.ViewModels.LoginInfo)Z.New("Zenmetra.ViewModels.LoginInfo");
+            login.ShopType = "TaoBao";
+            using (new RefusingServer())
+            {
+                object vm = Z.Get(Z.New("Zenmetra.AreasUpdate", login), "ViewModel");
+                Z.Execute(vm, "UpdateAreasCommand");
+                var worker = (System.ComponentModel.BackgroundWorker)Z.Get(vm, "bgWorker");
+                Assert.True(Z.WaitFor(() => !worker.IsBusy, 60));
+                // The end of the run comes on after the worker (no window's dispatcher here): give it time.
+                Assert.False(Z.WaitFor(() => Z.Sql("SELECT CValue FROM appconfig WHERE CKey='CAreaUpdateDate'") != null, 5));
+                Assert.True((bool)Z.Get(vm, "IsAreaEnabled"));
+            }
+        });
+    }
+
     [Fact]
     public void Settings_SaveAndReadBack()
     {

@@ -250,10 +250,11 @@ namespace Zenmetra.ViewModels
                 Text = "淘宝平台正在获取数据";
 
                 // The list is downloaded only once per view model; later runs reuse the cached
-                // Area0.
+                // Area0 and set Maximum back to its size.
                 bool iBo = Area0 == null || Area0.Count <= 0;
                 if (!iBo)
                 {
+                    Maximum = Area0.Count;
                     return;
                 }
 
@@ -295,14 +296,16 @@ namespace Zenmetra.ViewModels
                 {
                     this.GetAreaList();
                     // If the download failed and Area0 is still null, this copy throws and the
-                    // outer catch logs it.
+                    // outer catch logs it and hands it to RunWorkerCompleted.
                     items = new List<Area>(Area0);
                 }
                 else
                 {
                     // The tasks iterate this copy, not Area itself, because they append failed
-                    // regions to Area while running.
+                    // regions to Area while running. Area is emptied first, so it holds only this
+                    // run's failures.
                     items = new List<Area>(Area);
+                    Application.Current.Dispatcher.Invoke(new Action(() => Area.Clear()));
                     // A retry resets the progress range to the number of failed regions.
                     Maximum = items.Count;
                     PValue = 0;
@@ -346,8 +349,8 @@ namespace Zenmetra.ViewModels
                                 {
                                     // Failed regions go back into Area so the next run retries
                                     // just those, and Area.Count above zero keeps the button
-                                    // enabled.
-                                    Area.Add(db);
+                                    // enabled. The adds go through the UI thread, one at a time.
+                                    Application.Current.Dispatcher.Invoke(new Action(() => Area.Add(db)));
                                     str = string.Format("------{0}数据新增or修改失败", db.Name);
                                     errornum++;
                                 }
@@ -374,7 +377,7 @@ namespace Zenmetra.ViewModels
                                 }
                                 else
                                 {
-                                    Area.Add(db);
+                                    Application.Current.Dispatcher.Invoke(new Action(() => Area.Add(db)));
                                     str = string.Format("------{0}数据新增or修改失败", db.Name);
                                     errornum++;
                                 }
@@ -384,6 +387,8 @@ namespace Zenmetra.ViewModels
                         }
                         catch (Exception ex)
                         {
+                            Application.Current.Dispatcher.Invoke(new Action(() => Area.Add(items[(int)index])));
+                            errornum++;
                             bgWorker.ReportProgress(Area.Count, string.Format("------地区更新失败:{0}", ex.Message));
                         }
                     }, i);
@@ -395,6 +400,7 @@ namespace Zenmetra.ViewModels
             catch (Exception ex)
             {
                 log.ErrorFormat("地区更新失败:{0}", ex);
+                e.Result = ex;
                 bgWorker.ReportProgress(0, "------地区更新失败");
             }
         }
@@ -417,6 +423,14 @@ namespace Zenmetra.ViewModels
             this.Text = "州地区数据更新完成";
             // The button stays usable only when there are failed regions left to retry.
             this.IsAreaEnabled = this.Area.Count > 0;
+            // A run that failed as a whole (e.g. the download) saves nothing and keeps the button
+            // usable.
+            if (e.Result is Exception)
+            {
+                this.Text = "------地区更新失败";
+                this.IsAreaEnabled = true;
+                return;
+            }
             // While failures remain, the window stays open and the update time is not saved, so
             // the three-day gate does not apply to the retry.
             bool hu = this.Area.Count != 0;
