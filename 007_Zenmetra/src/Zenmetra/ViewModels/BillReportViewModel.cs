@@ -302,8 +302,14 @@ namespace Zenmetra.ViewModels
         private void onlocalreport_SubreportProcessing(object sender, SubreportProcessingEventArgs e)
         {
             // Runs once per subreport instance and takes buyers strictly in DeliveryBuyers row
-            // order, so _CurrentReportIndex must be reset by SetUIData before each render and
+            // order, so _CurrentReportIndex is reset by SetUIData, starts again at the first buyer
+            // when a later render (the preview's print layout) comes past the last one, and is
             // advanced exactly once per call at the end.
+            if (_CurrentReportIndex >= _dsDelivery.DeliveryBuyers.Count)
+            {
+                _CurrentReportIndex = 0;
+                _PageDic.Clear();
+            }
             DeliveryDataSet.DeliveryBuyersRow buyer = _dsDelivery.DeliveryBuyers[_CurrentReportIndex];
             string buyerId = buyer.BuyerId;
             string shipAddr = buyer.ShipAddr;
@@ -500,8 +506,11 @@ namespace Zenmetra.ViewModels
             e.DataSources.Add(new ReportDataSource("DS_DeliveryBill", dsDelivery.DeliveryBill));
             e.DataSources.Add(new ReportDataSource("DS_DeliveryItem", dsDelivery.DeliveryItems));
             _CurrentReportIndex++;
-            // Queues one print record per rendered page, after its data sources are attached.
-            CallForwarder.DeliverySyncWorker.QueuePrintRecord("", "", "", shipAddr.Replace(LookupText(210582), ""), "", false, shipNo, orderNo);
+            // Queues one print record per printed page, after its data sources are attached.
+            if (!_IsPreview)
+            {
+                CallForwarder.DeliverySyncWorker.QueuePrintRecord("", "", "", shipAddr.Replace(LookupText(210582), ""), "", false, shipNo, orderNo);
+            }
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
