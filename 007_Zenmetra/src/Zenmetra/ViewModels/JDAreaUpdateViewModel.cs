@@ -367,6 +367,7 @@ namespace Zenmetra.ViewModels
                 // without calling the address service again.
                 if (_allAreasData != null && _allAreasData.Count() > 0)
                 {
+                    Maximum = _allAreasData.Count();
                     return;
                 }
 
@@ -396,6 +397,7 @@ namespace Zenmetra.ViewModels
                     if (cityResult.IsError)
                     {
                         Text = string.Format("获取信息错误{0}", cityResult.ErrMsg);
+                        _allAreasData = null;
                         return;
                     }
 
@@ -414,6 +416,7 @@ namespace Zenmetra.ViewModels
                         if (countyResult.IsError)
                         {
                             Text = string.Format("获取信息错误{0}", countyResult.ErrMsg);
+                            _allAreasData = null;
                             return;
                         }
 
@@ -449,6 +452,7 @@ namespace Zenmetra.ViewModels
             catch (Exception ex)
             {
                 Text = string.Format("获取信息错误{0}", ex.Message);
+                _allAreasData = null;
             }
         }
 
@@ -466,6 +470,12 @@ namespace Zenmetra.ViewModels
                 {
                     // 取得地区信息
                     GetUpdateArea();
+                    if (_allAreasData == null || _allAreasData.Count == 0)
+                    {
+                        e.Cancel = true;
+                        return;
+                    }
+
                     // Tasks read from this copy, so they do not depend on later changes to
                     // _allAreasData.
                     items = new List<JDAreasInfo>(_allAreasData);
@@ -474,13 +484,14 @@ namespace Zenmetra.ViewModels
                 {
                     // 只更新失败的地区
                     items = new List<JDAreasInfo>(Area);
+                    Area.Clear();
                     Maximum = items.Count;
                     PValue = 0;
                 }
 
                 // One task is started per index, so Maximum must equal items.Count here:
-                // GetUpdateArea sets it after building the full list, and the retry branch sets it
-                // just above.
+                // GetUpdateArea sets it from the full list, and the retry branch sets it just
+                // above.
                 Task[] tasks = new Task[Maximum];
                 IsAreaEnabled = false;
                 for (int i = 0; i < Maximum; i++)
@@ -507,32 +518,40 @@ namespace Zenmetra.ViewModels
                                     if (_jdAreaBll.Add(jdArea))
                                     {
                                         text = string.Format("成功添加数据[{0}]", jdArea.AreaName);
-                                        _doingCount++;
+                                        Interlocked.Increment(ref _doingCount);
                                     }
                                     else
                                     {
                                         // Records that fail are appended to Area, which becomes
                                         // the retry list the next time the command runs.
-                                        Area.Add(jdArea);
+                                        lock (Area)
+                                        {
+                                            Area.Add(jdArea);
+                                        }
+
                                         text = string.Format("添加数据失败[{0}]", jdArea.AreaName);
-                                        _completedCount++;
+                                        Interlocked.Increment(ref _completedCount);
                                     }
                                 }
                                 else if (item.AreaName.Equals(jdArea.AreaName))
                                 {
                                     text = string.Format("数据相同[{0}]", jdArea.AreaName);
-                                    _doingCount++;
+                                    Interlocked.Increment(ref _doingCount);
                                 }
                                 else if (_jdAreaBll.Update(jdArea))
                                 {
                                     text = string.Format("成功更新数据[{0}]", item.AreaName, jdArea.AreaName);
-                                    _doingCount++;
+                                    Interlocked.Increment(ref _doingCount);
                                 }
                                 else
                                 {
-                                    Area.Add(jdArea);
+                                    lock (Area)
+                                    {
+                                        Area.Add(jdArea);
+                                    }
+
                                     text = string.Format("更新数据失败[{0}]", jdArea.AreaName);
-                                    _completedCount++;
+                                    Interlocked.Increment(ref _completedCount);
                                 }
 
                                 Thread.Sleep(30);
@@ -584,6 +603,11 @@ namespace Zenmetra.ViewModels
         /// <param name="e">完成事件</param>
         private void BackWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
+            if (e.Cancelled)
+            {
+                return;
+            }
+
             Text = "更新完成";
             // The action button is enabled only while failed records remain to retry.
             IsAreaEnabled = Area.Count > 0;
