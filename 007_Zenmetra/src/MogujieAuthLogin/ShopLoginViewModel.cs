@@ -293,7 +293,7 @@ namespace MogujieAuthLogin
 
                 if (LoginInfo == null)
                 {
-                    LoginInfo = ShopLoader.LoadShopCollection()[si.ShopType, si.ShopIdent];
+                    LoginInfo = ShopLoader.LoadShopCollection()[si.ShopType, si.ShopIdent] ?? new LoginInfo(si);
                 }
                 LoginInfo.SellerId = accoundId;
                 LoginInfo.ApiLicence = si.ApiLicence;

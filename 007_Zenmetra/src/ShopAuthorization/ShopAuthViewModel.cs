@@ -162,7 +162,7 @@ namespace ShopAuthorization
                 shop.Update(r1);
 
                 if (GetLoginInfo() == null)
-                    SetLoginInfo(ShopLoader.LoadShopCollection()[r1.ShopType, r1.ShopIdent]);
+                    SetLoginInfo(ShopLoader.LoadShopCollection()[r1.ShopType, r1.ShopIdent] ?? new LoginInfo(r1));
                 GetLoginInfo().SellerId = sellerId;
                 GetLoginInfo().ApiLicence = r1.ApiLicence;
                 GetLoginInfo().RefreshTime = r1.RefreshTime;

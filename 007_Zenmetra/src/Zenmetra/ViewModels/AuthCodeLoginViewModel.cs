@@ -370,7 +370,7 @@ namespace Zenmetra.ViewModels
 
                 if (GetLoginInfo() == null)
                 {
-                    SetLoginInfo(ShopLoader.LoadShopCollection()[shopInfo.ShopType, shopInfo.ShopIdent]);
+                    SetLoginInfo(ShopLoader.LoadShopCollection()[shopInfo.ShopType, shopInfo.ShopIdent] ?? new LoginInfo(shopInfo));
                 }
                 GetLoginInfo().SellerId = userId;
                 GetLoginInfo().ApiLicence = shopInfo.ApiLicence;

@@ -286,8 +286,8 @@ namespace Zenmetra.ViewModels
                 if (this.LoginInfo == null)
                 {
                     // The record exists but no LoginInfo was given, so the loaded shop collection
-                    // supplies it by type and ident.
-                    this.LoginInfo = ShopLoader.LoadShopCollection()[shopInfo.ShopType, shopInfo.ShopIdent];
+                    // supplies it by type and ident, or the record does when the collection has none.
+                    this.LoginInfo = ShopLoader.LoadShopCollection()[shopInfo.ShopType, shopInfo.ShopIdent] ?? new LoginInfo(shopInfo);
                 }
 
                 this.LoginInfo.SellerId = userId;

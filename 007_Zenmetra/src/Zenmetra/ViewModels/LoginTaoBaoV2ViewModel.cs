@@ -242,6 +242,9 @@ namespace Zenmetra.ViewModels {
                     LoadShop(c, session.AccessToken, session.SessionId, userId, session.Token);
                 } catch (Exception ex) {
                     log.InfoFormat("登录({0})异常{1}", SellerNick, ex);
+                    IsEnabledOpen = true;
+                    OpenContent = "重新授权";
+                    MessageBoxHelper.ShowCaptionMessage(ex.Message, "错误");
                 }
                 return;
             }
@@ -273,7 +276,7 @@ namespace Zenmetra.ViewModels {
             TaobaoKey taobaoKey = PayloadDecoder.DeserializePayload<TaobaoKey>(keyResult.data);
             // AppSecret is decrypted with the first 8 characters of the token and the next 8. A
             // token shorter than 16 characters makes Substring throw, and Login's catch around
-            // LoadShop only logs that.
+            // LoadShop logs that and shows its message.
             taobaoKey.AppSecret = Security.Decrypt(taobaoKey.AppSecret, SyncSession.Token.Substring(0, 8), SyncSession.Token.Substring(8, 8));
             Zenmetra.BLL.Shop shopBll = new Zenmetra.BLL.Shop();
             ShopInfo shopInfo = shopBll.GetBy(shopType, SellerNick);
@@ -341,10 +344,12 @@ namespace Zenmetra.ViewModels {
                         log.Error("刷新店铺信息异常:" + ex);
                     }
                 }
-                // Session details are stamped on both the in-memory login and the stored record
-                // before the update.
-                LoginInfo.SellerId = userId;
-                LoginInfo.IsOnline = true;
+                // Session details are stamped on the in-memory login, when there is one, and on
+                // the stored record before the update.
+                if (LoginInfo != null) {
+                    LoginInfo.SellerId = userId;
+                    LoginInfo.IsOnline = true;
+                }
                 shopInfo.SellerId = userId;
                 shopInfo.SessionId = sessionId;
                 shopInfo.RefreshTime = DateTime.Now;
@@ -357,6 +362,7 @@ namespace Zenmetra.ViewModels {
                     LoginInfo.RefreshTime = shopInfo.RefreshTime;
                 } else {
                     LoginInfo = new LoginInfo(shopInfo);
+                    LoginInfo.IsOnline = true;
                 }
             } else {
                 // The new-shop path builds the login, fills it from TOP, stores it, and then lets
@@ -484,7 +490,7 @@ namespace Zenmetra.ViewModels {
                         }
                     }
                 }
-                ShopLoader.LoadShopCollection().PushOne(login);
+                ShopLoader.LoadShopCollection().PushOne(LoginInfo);
             }
             TradeSyncService.StartLoginCall(LoginInfo);
             LoginInfo.Token = token;
