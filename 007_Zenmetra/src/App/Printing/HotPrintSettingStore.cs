@@ -36,12 +36,7 @@ namespace App.Printing
 
             try
             {
-                var configText = File.ReadAllText(configPath);
-
-                if (!string.IsNullOrEmpty(configText))
-                {
-                    param = JsonConvert.DeserializeObject<HotPrintSetting>(configText);
-                }
+                Load();
             }
             catch (Exception ex)
             {
