@@ -23,6 +23,10 @@ namespace TradeManagement
         ReportExport.IReportExporter
     {
         #region 发货信息相关
+        // Matches an earlier print stamp such as "-打单3次-…年…月…日…时…分", and the "已打印…-" stamp
+        // written below. Shared by UpdateTradesAfterPrint and ProcessSingleTrade.
+        private static readonly Regex printStampPattern = new Regex("-打单(\\d+)次-(\\d+)年(\\d+)月(\\d+)日(\\d+)时(\\d+)分|已打印[^-]*(-打印快递单)?(-打印发货单)?-", RegexOptions.IgnoreCase);
+
         /// <summary>
         /// Marks printed trades and updates their remarks. Type 1 or 2 marks the delivery note
         /// printed. Type 0 or 2 applies the configured seller flag. Only type 1 queues the "both
@@ -34,9 +38,8 @@ namespace TradeManagement
 
             int _PrintType = 0;
             string _PrintContent = System.String.Empty;
-            // Matches an earlier print stamp such as "-打单3次-…年…月…日…时…分". A match is overwritten in
-            // place; without one the new text is appended. It also matches the "已打印…-" stamp written below.
-            Regex reg = new Regex("-打单(\\d+)次-(\\d+)年(\\d+)月(\\d+)日(\\d+)时(\\d+)分|已打印[^-]*(-打印快递单)?(-打印发货单)?-", RegexOptions.IgnoreCase);
+            // A print stamp that matches is overwritten in place; without one the new text is appended.
+            Regex reg = printStampPattern;
             foreach (Zenmetra.Models.TradeInfo ti in list)
             {
                 // Falls back to 900 when the shop has no usable value, and 900 means "leave
@@ -113,7 +116,7 @@ namespace TradeManagement
 
             int _PrintType = 0;
             string _PrintContent = string.Empty;
-            Regex reg = new Regex("-打单(\\d+)次-(\\d+)年(\\d+)月(\\d+)日(\\d+)时(\\d+)分|已打印[^-]*(-打印快递单)?(-打印发货单)?-", RegexOptions.IgnoreCase);
+            Regex reg = printStampPattern;
 
             _PrintType = ObjectConversion.Conversions.ToInt32OrDefault(ConfigAccess.AppConfigHelper.GetConfigValueOrEmpty(expressSet, Resources2.ResourceLookup.GetString2(165274), trade.ShopId), 900);
             _PrintContent = ConfigAccess.AppConfigHelper.GetConfigValueOrEmpty(expressSet, "expressId", trade.ShopId);//根据物流配置ID锁定该物流信息
