@@ -321,15 +321,15 @@ namespace Zenmetra.ViewModels
                     }
                     CheckBoxData checkBoxData = new CheckBoxData(content, column.Visible, true, column.FieldName);
                     checkBoxData.Tag = column.FieldName;
-                    // Grouping tests the header text against ListDn (shipping) first, then
-                    // TrListDn (order). A header in neither goes to the other group. For example,
+                    // Grouping tests the field name against ListDn (shipping) first, then
+                    // TrListDn (order). A field name in neither goes to the other group. For example,
                     // "BuyerNick" is in both lists but lands in shipping, because ListDn is tested
                     // first.
-                    if (ListDn.Contains(content))
+                    if (ListDn.Contains(column.FieldName))
                     {
                         DlyTemplateList.Add(checkBoxData);
                     }
-                    else if (TrListDn.Contains(content))
+                    else if (TrListDn.Contains(column.FieldName))
                     {
                         TradeTemplateList.Add(checkBoxData);
                     }
