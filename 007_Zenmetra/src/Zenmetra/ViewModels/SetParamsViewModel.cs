@@ -1015,12 +1015,14 @@ namespace Zenmetra.ViewModels
                     MessageBoxHelper.ShowMessage("使用新的菜鸟打印引擎后，需要优先将模板同步到服务器，再//执行打印操作；//之后，进入菜鸟打印机的打印设置，勾选“ %s ”。");
                     var download = new DownLoadNewCainiao();
                     var isInstall = download.ShowDialog();
-                    // ShowDialog returns a nullable bool; a null result counts as false here.
-                    if (!isInstall.GetValueOrDefault())
+                    // ShowDialog returns a nullable bool; a null result counts as false here. Only
+                    // an accepted download is told it is installed, and only then is the folder
+                    // compared, as IsSameDirectory throws while nothing is installed.
+                    if (isInstall.GetValueOrDefault() && !CNActiveHelper.IsSameDirectory)
                     {
                         MessageBoxHelper.ShowMessage("已安装新版打印组件。\r\n请 Ctrl+C 复制模版名称，打开菜鸟打印机管理软件，在\r\n “选择代打印的模板”一栏Ctrl+V粘贴板名称 ，\r\n完成连接菜鸟打印机。");
                     }
-                    else if (CNActiveHelper.IsSameDirectory)
+                    else if (isInstall.GetValueOrDefault())
                     {
                         MessageBoxHelper.ShowMessage("如何使用菜鸟打印\r\n请关闭打印组件后，重新打开打印菜鸟软件，重新连接打印机即可。");
                         // After a restart prompt for the same directory, the method returns
