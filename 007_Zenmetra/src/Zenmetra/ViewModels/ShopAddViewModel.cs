@@ -321,9 +321,12 @@ namespace Zenmetra.ViewModels
                     jsonZenmetraAccount = jsonZenmetraAccount.Trim();
                     matrixBeOverdueModel = JsonConvert.DeserializeObject<MatrixBeOverdueModel>(UtilHelper.StringUnZip(jsonZenmetraAccount));
 
-                    if (matrixBeOverdueModel != null && matrixBeOverdueModel.data != null)
+                    // A date that does not parse leaves OverdueTime as it was.
+                    DateTime serviceEndTime;
+                    if (matrixBeOverdueModel != null && matrixBeOverdueModel.data != null
+                        && DateTime.TryParse(matrixBeOverdueModel.data.service_end_time, out serviceEndTime))
                     {
-                        OverdueTime = string.Format("您已开通服务云服务，服务到期时间为{0}", DateTime.Parse(matrixBeOverdueModel.data.service_end_time));
+                        OverdueTime = string.Format("您已开通服务云服务，服务到期时间为{0}", serviceEndTime);
                     }
                 }
                 else
