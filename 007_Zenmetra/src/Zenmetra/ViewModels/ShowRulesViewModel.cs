@@ -359,6 +359,11 @@ namespace Zenmetra.ViewModels
                         Thread.Sleep(1000);
                         waitWin.CloseWin();
                     });
+                    readfile.ContinueWith(t =>
+                    {
+                        waitWin.CloseWin();
+                        MessageBoxHelper.ShowMessage("导入异常，请检查文件格式" + t.Exception.GetBaseException().ToString(), "异常", MessageBoxButton.OK, MessageBoxImage.Error);
+                    }, CancellationToken.None, TaskContinuationOptions.OnlyOnFaulted, TaskScheduler.FromCurrentSynchronizationContext());
                     readfile.Start();
                 }
                 catch (Exception e)
