@@ -291,8 +291,11 @@ namespace Zenmetra.ViewModels
             TabControlSelectedIndex = 1;
             SuperTrustResultVisibility = Visibility.Visible;
             // RunWorkerAsync throws InvalidOperationException if the worker is still busy from an
-            // earlier run.
-            this.BgWorker.RunWorkerAsync();
+            // earlier run, so a click while it is busy starts nothing.
+            if (!this.BgWorker.IsBusy)
+            {
+                this.BgWorker.RunWorkerAsync();
+            }
         }
         private void bgWorker_DoWork(object sender, DoWorkEventArgs e) {
         }
@@ -327,6 +330,8 @@ namespace Zenmetra.ViewModels
             string logi_name;
             foreach (DataRow row in tb_udf)
             {
+                // Each row is tested on its own, so an earlier row's match does not carry over.
+                matched = false;
                 // A DBNull or empty logi_name counts as no restriction, so that row is accepted at
                 // once.
                 logi_name = ((row["logi_name"] != DBNull.Value) ? row["logi_name"].ToString() : "");
