@@ -425,6 +425,9 @@ namespace Zenmetra.ViewModels
                         continue;
                     }
 
+                    // Each row is tested on its own; a row whose entries are all absent from the
+                    // address is taken, as LogisticsOK in SmartwlAssistantViewModel does.
+                    isFound = false;
                     for (int j = 0; j < matchDlyFormBrands.Length; j++)
                     {
                         string brandRule = matchDlyFormBrands[j];
