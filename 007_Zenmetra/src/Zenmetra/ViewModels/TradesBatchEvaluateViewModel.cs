@@ -280,13 +280,23 @@ namespace Zenmetra.ViewModels
             _downLoadCurrentPage = 1;
             // This returns only after every page has been fetched, because DownloadTrade calls
             // itself once per extra page.
-            this.DownloadTrade();
-            _downLoadCurrentPage = 1;
-            stopwatch.Stop();
-            this.RunState = string.Format("下载完成，用时：{0}", Zenmetra.Utility.Extensions.Ext_TimeSpanToString(stopwatch.Elapsed));
-            this.SetDpState(false);
-            this.SetBtnState(true);
-            _isDownLoading = false;
+            try
+            {
+                this.DownloadTrade();
+                stopwatch.Stop();
+                this.RunState = string.Format("下载完成，用时：{0}", Zenmetra.Utility.Extensions.Ext_TimeSpanToString(stopwatch.Elapsed));
+            }
+            catch (Exception ex)
+            {
+                logger.Error("【信用评价管理】下载评价列表失败" + ex);
+            }
+            finally
+            {
+                _downLoadCurrentPage = 1;
+                this.SetDpState(false);
+                this.SetBtnState(true);
+                _isDownLoading = false;
+            }
         }
 
         /// <summary>下载交易列表</summary>
