@@ -75,7 +75,7 @@ namespace Zenmetra.Views
         }
         private void ComboBoxEdit_EditValueChanged(object sender, DevExpress.Xpf.Editors.EditValueChangedEventArgs e)
         {
-            ViewModel.WordText = e.NewValue.ToString();
+            ViewModel.WordText = e.NewValue?.ToString() ?? string.Empty;
             // WordText is set first so the search runs on the new text.
             ViewModel.SearchWordChangedCommand.Execute(null);
         }
