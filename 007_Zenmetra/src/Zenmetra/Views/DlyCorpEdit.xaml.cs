@@ -26,7 +26,7 @@ namespace Zenmetra.Views
             var vm = (this.DataContext as DlyCorpEditViewModel);
             // Edit mode is set before the control states are refreshed below.
             vm.SetActionType(ActionType.Edit);
-            vm.DlyCorpInfo = this.DataContext as DlyCorpInfo;
+            vm.DlyCorpInfo = (this.DataContext as DlyCorpInfo) ?? vm.DlyCorpInfo;
             vm.UpdateControlStates();
         }
     }
