@@ -254,7 +254,9 @@ namespace Zenmetra.Views {
                     return;
                 }
                 ShellLauncher.TryStartProcess(link.AbsoluteUri);
-                // Hide does not raise Closed, so the controller is notified here directly.
+                // Hide does not raise Closed, so current is cleared here (the next notice gets a
+                // new window that loads and slides in) and the controller is notified directly.
+                current = null;
                 NoticeV4Controller.UpReader();
                 NoticeV4Controller.ResetEvent.Set();
                 Hide();
