@@ -262,7 +262,7 @@ namespace Zenmetra.Views
                 {
                     CustomComboBoxItem it = new CustomComboBoxItem();
                     (it).DisplayValue = item.ItemText;
-                    (it).EditValue = DevExpress.Data.Filtering.CriteriaOperator.Parse(string.Format("[MemoFlag] = {0}", item.ItemValue), new object[0]);
+                    (it).EditValue = DevExpress.Data.Filtering.CriteriaOperator.Parse(string.Format("[MemoFlags] = {0}", item.ItemValue), new object[0]);
 
                     list.Add(it);
                 }
