@@ -39,7 +39,7 @@ namespace Zenmetra.Views
 
             if (needShowDialog)
             {
-                if (MessageBoxResult.Yes == MessageBoxHelper.ShowMessage("退出后未打印，确认取消打印吗？", "询问提示", MessageBoxButton.YesNo, MessageBoxImage.Question))
+                if (MessageBoxResult.Yes != MessageBoxHelper.ShowMessage("退出后未打印，确认取消打印吗？", "询问提示", MessageBoxButton.YesNo, MessageBoxImage.Question))
                 {
                     e.Cancel = true;
                 }
