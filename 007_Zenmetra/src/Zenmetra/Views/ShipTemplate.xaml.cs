@@ -78,7 +78,7 @@ namespace Zenmetra.Views
                 {
                     // Only table items whose field type equals this resource string are built; any
                     // other table item is skipped silently.
-                    if (table.FieldType == GetResourceString(276148))
+                    if (object.Equals(table.FieldType, GetResourceString(276148)))
                     {
                         var value = new System.Windows.Point(table.Position.X, table.Position.Y);
                         BuildShipGrid(value, table);
