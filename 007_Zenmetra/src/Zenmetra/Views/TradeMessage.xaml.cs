@@ -118,7 +118,7 @@ namespace Zenmetra.Views
         {
             try
             {
-                _shouTimer.Stop();
+                _shouTimer?.Stop();
                 _instance = null;
                 // Resets to the start height so the next show slides up again.
                 _win.Top = _currentTop;
@@ -129,7 +129,7 @@ namespace Zenmetra.Views
             catch (Exception ex)
             {
                 log.Error("关闭提示框发生错误" + ex.Message);
-                CloseWin();
+                _instance = null;
             }
         }
 
