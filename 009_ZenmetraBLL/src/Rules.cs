@@ -100,7 +100,7 @@ namespace Zenmetra.BLL
     /// </summary>
     public int UpdateStatus(RulesInfo model)
     {
-      return UpdateStatus(model);
+      return dal.UpdateStatus(model);
     }
 
     public int UpdateStatus(string mdName)
