@@ -46,7 +46,7 @@ namespace Zenmetra.BLL
         /// </summary>
         public bool ExsistRecord()
         {
-            return ExsistRecord();
+            return dal.ExsistRecord();
         }
 
         /// <summary>
