@@ -122,9 +122,10 @@ namespace Zenmetra.BLL
                 // above. This calls the data layer directly, so ValidateRepeatTrade does not run
                 // and a stored order is updated whatever its state.
                 dal.Update(model);
-                // The id returned is whatever TradeId the caller put on the model. It is not read
-                // back, so a model without an id set returns the model's own value.
-                return model.TradeId;
+                // The id returned is read back from the stored order. If that order cannot be read,
+                // the model's own value is returned.
+                var stored = dal.GetByTradeNo(model.ShopId, model.TradeNo);
+                return stored != null ? stored.TradeId : model.TradeId;
             }
             else
             {
