@@ -236,21 +236,24 @@ namespace Zenmetra.BLL
             {
                 // Built on the first read after a clear. Forms are keyed by FormName, and when
                 // names repeat the first row from dal.GetList() wins. A null list leaves an empty
-                // cache.
-                if (_ditDlyFormsCache == null)
+                // cache. It is filled in a local and published only when complete, so a reader on
+                // another thread never sees a partly filled one.
+                var cache = _ditDlyFormsCache;
+                if (cache == null)
                 {
-                    _ditDlyFormsCache = new ConcurrentDictionary<string, Zenmetra.Models.UserDlyFormsInfo>();
+                    cache = new ConcurrentDictionary<string, Zenmetra.Models.UserDlyFormsInfo>();
                     var formList = dal.GetList();
                     if (formList != null)
                     {
                         foreach (var form in formList)
                         {
-                            if (!_ditDlyFormsCache.ContainsKey(form.FormName))
-                                _ditDlyFormsCache.TryAdd(form.FormName , form);
+                            if (!cache.ContainsKey(form.FormName))
+                                cache.TryAdd(form.FormName , form);
                         }
                     }
+                    _ditDlyFormsCache = cache;
                 }
-                return _ditDlyFormsCache;
+                return cache;
             }
         }
 
