@@ -131,6 +131,7 @@ namespace Zenmetra.DAL
 							catch
 							{
 								trans.Rollback();
+								throw;
 							}
 						}
 						conn.Close();
