@@ -66,7 +66,7 @@ namespace Zenmetra.DAL
                     MySqlHelperUtil.ExecuteNonQuery(DbAccess.BelrariaConnString, CommandType.Text, strSql.ToString(), parameters);
                 }
             }
-            catch (Exception ex) { Logger.Error(ex.ToString()); }
+            catch (Exception ex) { Logger.Error(ex.ToString()); throw; }
            
 		}
 		/// <summary>
@@ -105,7 +105,7 @@ namespace Zenmetra.DAL
                     int rows = MySqlHelperUtil.ExecuteNonQuery(DbAccess.BelrariaConnString, CommandType.Text, strSql.ToString(), parameters);
                 }
             }
-            catch (Exception ex) { Logger.Error(ex.ToString()); }
+            catch (Exception ex) { Logger.Error(ex.ToString()); throw; }
 		}
 
         public DzmdDlyBillNoInfo GetBy(string dlyBillNo)
