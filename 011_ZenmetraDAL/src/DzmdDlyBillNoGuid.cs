@@ -145,6 +145,7 @@ namespace Zenmetra.DAL
                     {
                         model = new DzmdDlyBillNoGuidInfo();
                         model.ID = MySqlHelperUtil.GetInt(reader, "ID");
+                        model.DlyBillNoGuid = MySqlHelperUtil.GetString(reader, "DlyBillNoGuid");
                         model.DlyBillNo = MySqlHelperUtil.GetString(reader, "DlyBillNo");
                         model.TBCode = MySqlHelperUtil.GetString(reader, "TBCode");
                         model.CreateTime = MySqlHelperUtil.GetDateTime(reader, "CreateTime", DateTime.MinValue);
