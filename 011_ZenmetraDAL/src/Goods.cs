@@ -489,7 +489,7 @@ namespace Zenmetra.DAL
         {
 
             var strSql = new StringBuilder();
-            strSql.Append("select GoodId,ItemCode,SellCode,StockCode,OriginalName,ShortName,PicUrl,State from Goods ");
+            strSql.Append("select GoodId,ShopId,ItemCode,SellCode,StockCode,OriginalName,ShortName,PicUrl,State from Goods ");
             strSql.Append(" where GoodId=@GoodId");
             var parameters = new[]{
 					new MySqlParameter("@GoodId", MySqlDbType.Int32)			};
