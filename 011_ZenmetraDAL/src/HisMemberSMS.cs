@@ -116,6 +116,7 @@ namespace Zenmetra.DAL
             {
                 if (trans != null && trans.Connection != null){ trans.Rollback(); }
                 Logger.Error(ex.ToString());
+                throw;
             }
             finally
             {
