@@ -128,7 +128,7 @@ namespace Zenmetra.DAL
         }
         /// <summary>
         /// Inserts the whole list in one transaction. If any row fails, all rows are rolled back
-        /// and the error is only logged, so the caller gets no signal. An empty list commits
+        /// and the error is logged and rethrown to the caller. An empty list commits
         /// nothing.
         /// </summary>
         public void Add(List< HisMemberSystemRankInfo>list)
@@ -152,6 +152,7 @@ namespace Zenmetra.DAL
                 insertTrans.Rollback();
 
                 Logger.Error(ex.ToString());
+                throw;
             }
             finally
             {
