@@ -444,6 +444,7 @@ namespace Zenmetra.DAL
                         {
                             Logger.Error("MergedTrade.Unmerge", ex);
                             trans.Rollback();
+                            throw;
                         }
                     }
                     // The op log is written after the transaction block and outside it, one entry
