@@ -138,8 +138,7 @@ namespace Zenmetra.DAL
                 parameters[2].Value = account;
                 using (DbAccess.GetMySqlWriteLock_MainDB())
                 {
-                    var reader = MySqlHelperUtil.ExecuteReader(DbAccess.BelrariaConnString, CommandType.Text, strSql, parameters);
-
+                    using (var reader = MySqlHelperUtil.ExecuteReader(DbAccess.BelrariaConnString, CommandType.Text, strSql, parameters))
                     while (reader.Read())
                     {
                         var noticeInfo = new NoticeInfo();
@@ -149,7 +148,7 @@ namespace Zenmetra.DAL
                         // the row.
                         noticeInfo.IsReader = false;
                         noticeInfo.MsgId = Convert.ToInt64(reader["MsgId"]);
-                        noticeInfo.NoticeType = "shop";
+                        noticeInfo.NoticeType = reader["NoticeType"].ToString();
                         noticeInfo.MsgJson = reader["MsgJson"].ToString();
                         noticeInfos.Add(noticeInfo);
                     }
