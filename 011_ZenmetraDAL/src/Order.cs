@@ -740,6 +740,10 @@ namespace Zenmetra.DAL
                         idList.Add(idValue);
                     }
                 }
+                if (idList.Count == 0)
+                {
+                    return dBList;
+                }
                 string strSql = string.Format("SELECT TradeId,SellCode,StockAttr FROM `Order` WHERE `TradeId` in ({0})", string.Join(",", idList));
                 using (MySqlDataReader dr = MySqlHelperUtil.ExecuteReader(DbAccess.BelrariaConnString, CommandType.Text, strSql))
                 {
