@@ -572,6 +572,7 @@ namespace Zenmetra.DAL
             catch (Exception ex)
             {
                 Logger.Error(ex.ToString());
+                throw;
             }
         }
         public bool Update(List<Zenmetra.Models.PackageInfo> list)
@@ -1058,6 +1059,7 @@ LEFT JOIN mergedtrade B ON A.MergedId = B.MergedId ";
             int batchSize = 50;
             int nBatchSize;
             int i=0;
+            int packagedCount = 0;
             MySqlTransaction trans = null;
             
             try
@@ -1164,6 +1166,7 @@ LEFT JOIN mergedtrade B ON A.MergedId = B.MergedId ";
                                 }
                             }
                             trans.Commit();
+                            packagedCount += nBatchSize;
                         }
                         catch (Exception exception)
                         {
@@ -1180,7 +1183,7 @@ LEFT JOIN mergedtrade B ON A.MergedId = B.MergedId ";
                         }
                     }
                 }
-                return i;
+                return packagedCount;
             }
             catch (Exception exp)
             {
@@ -1210,6 +1213,7 @@ LEFT JOIN mergedtrade B ON A.MergedId = B.MergedId ";
                                     TradeId = order.TradeId,
                                     OrderId = order.OrderId,
                                     GoodsId = order.ItemCode,
+                                    DealCount = order.DealCount,
                                     AdjustPrice = Convert.ToDecimal(order.AdjustPrice),
                                     DiscountFee = Convert.ToDecimal(order.DiscountFee)
                                 };
@@ -1545,11 +1549,14 @@ LEFT JOIN mergedtrade B ON A.MergedId = B.MergedId ";
 
                                     using (MySqlDataReader reader = MySqlHelperUtil.ExecuteReader(DbAccess.BelrariaConnString, CommandType.Text, strSql))
                                     {
-                                        TradeInfo t = new TradeInfo();
-                                        t.TradeId = (int)tid;
-                                        t.StateInt = MySqlHelperUtil.GetInt(reader, "StateInt");
+                                        if (reader.Read())
+                                        {
+                                            TradeInfo t = new TradeInfo();
+                                            t.TradeId = (int)tid;
+                                            t.StateInt = MySqlHelperUtil.GetInt(reader, "StateInt");
 
-                                        dictTrades.Add(tid, t);
+                                            dictTrades.Add(tid, t);
+                                        }
                                     }
                                 }
 
