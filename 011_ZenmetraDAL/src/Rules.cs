@@ -88,9 +88,9 @@ namespace Zenmetra.DAL
         /// <returns></returns>
         public List<RulesInfo> GetList(string province,string city,string area)
         {
-            // Exact match on all three names and live rules only. With no ORDER BY the row order
-            // is whatever the server returns.
-            string strSql = "select * from `Rules` where `ProvinceName` = @ProvinceName and `CityName` = @CityName and `AreaName` = @AreaName and `DeleteStatus` = 0";
+            // Exact match on all three names and live rules only. Rows come out highest Priority
+            // first, the order in which the form matching tries them.
+            string strSql = "select * from `Rules` where `ProvinceName` = @ProvinceName and `CityName` = @CityName and `AreaName` = @AreaName and `DeleteStatus` = 0 order by Priority desc";
             RulesInfo model = null;
             List<RulesInfo> modelList = new List<RulesInfo>();
             MySqlParameter[] arrParameters ={
