@@ -88,6 +88,7 @@ namespace Zenmetra.DAL
             catch (Exception ex)
             {
                 Logger.Error(ex.Message);
+                throw;
             }
         }
 
