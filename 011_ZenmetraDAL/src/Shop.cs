@@ -515,6 +515,8 @@ namespace Zenmetra.DAL
                     shopInfo.LastDownloadTrade = MySqlHelperUtil.GetDateTime(dt.Rows[i], "LastDownloadTrade", DateTime.MinValue);
                     shopInfo.LastDownloadGoods = MySqlHelperUtil.GetDateTime(dt.Rows[i], "LastDownloadGoods", DateTime.MinValue);
                     shopInfo.RefreshTime = MySqlHelperUtil.GetDateTime(dt.Rows[i], "RefreshTime", DateTime.MinValue);
+                    shopInfo.ShopCategory = MySqlHelperUtil.GetString(dt.Rows[i], "ShopCategory");
+                    shopInfo.CreateTime = MySqlHelperUtil.GetDateTime(dt.Rows[i], "CreateTime", DateTime.MinValue);
                     shopInfo.IsDeleted = MySqlHelperUtil.GetBoolean(dt.Rows[i], "IsDeleted", false);
                     shopInfo.SessionId = MySqlHelperUtil.GetInt64(dt.Rows[i], "SessionId");
                     shopInfo.QRCodeUrl = MySqlHelperUtil.GetString(dt.Rows[i], "QRCodeUrl");
