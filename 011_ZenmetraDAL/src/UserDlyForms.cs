@@ -232,7 +232,7 @@ namespace Zenmetra.DAL
             {
                 // The new id is read in the same command batch, so LAST_INSERT_ID belongs to this
                 // connection's insert.
-                string strSql = "INSERT INTO `UserDlyForms` (`FormName`, `PrinterName`, `DeleteStatus`, `DlyCorpId`,`MatchKeyword`,MdType,`IndexID`,`BranchCode`) VALUES (@FormName, @PrinterName, @DeleteStatus, @DlyCorpId,@MatchKeyword,@MdType,@IndexID,@BranchCode); SELECT LAST_INSERT_ID() FROM Trade limit 1;";
+                string strSql = "INSERT INTO `UserDlyForms` (`FormName`, `PrinterName`, `DeleteStatus`, `DlyCorpId`,`MatchKeyword`,MdType,`IndexID`,`BranchCode`) VALUES (@FormName, @PrinterName, @DeleteStatus, @DlyCorpId,@MatchKeyword,@MdType,@IndexID,@BranchCode); SELECT LAST_INSERT_ID();";
                 using (MySqlWriteLock l = DbAccess.GetMySqlWriteLock_MainDB())
                 {
                     int modelId = Convert.ToInt32(MySqlHelperUtil.ExecuteScalar(DbAccess.BelrariaConnString, CommandType.Text, strSql, paramArray));
