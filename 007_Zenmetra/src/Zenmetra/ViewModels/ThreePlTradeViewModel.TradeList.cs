@@ -147,9 +147,10 @@ namespace Zenmetra.ViewModels
             }
             catch (Exception ex)
             {
-                // Errors are logged and not rethrown, so the caller's catch and message box never
-                // see a failed query.
+                // Errors are logged and rethrown, so the caller's catch shows a message box for a
+                // failed query.
                 LogErrorFormat(logger, "加载【{0}】数据出错!", ex);
+                throw;
             }
         }
 
@@ -234,7 +235,7 @@ namespace Zenmetra.ViewModels
             }
             catch (Exception ex)
             {
-                // Reached only for failures outside LoadTrades, such as reading shop ids.
+                // Reached for failures in LoadTrades and elsewhere, such as reading shop ids.
                 string msg = (string)GetExceptionMessage(ex);
                 ShowMessageBox(msg, GetResourceString(129454));
                 LogErrorFormat(logger, "加载销售订单数据出错!", ex);
