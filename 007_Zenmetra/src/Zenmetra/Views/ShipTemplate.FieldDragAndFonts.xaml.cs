@@ -284,10 +284,15 @@ namespace Zenmetra.Views
                     var shipTableCell = checkBox.Tag as ShipTableCell;
                     if (checkBox.IsChecked == true)
                     {
-                        // Inserting at the cell's own CellNo puts it back in its place in the row.
-                        // CellNo therefore has to be a valid index for the row as it stands at
-                        // that moment.
-                        this.CurrentRow.Cells.Insert(shipTableCell.CellNo, shipTableCell);
+                        // Inserting before the first cell with a higher CellNo puts it back in
+                        // its place in the row, whichever other cells are unticked.
+                        var index = 0;
+                        while (index < this.CurrentRow.Cells.Count && ((ShipTableCell)this.CurrentRow.Cells[index]).CellNo < shipTableCell.CellNo)
+                        {
+                            index++;
+                        }
+
+                        this.CurrentRow.Cells.Insert(index, shipTableCell);
                     }
                     else
                     {
