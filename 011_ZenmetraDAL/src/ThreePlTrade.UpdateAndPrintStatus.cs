@@ -215,8 +215,8 @@ namespace Zenmetra.DAL
             };
             // Values are assigned by index, not by name. Inserting a parameter into the middle of
             // the array without shifting these indices puts each later value into the wrong
-            // column. Where the types still fit, nothing reports it; otherwise it shows up only as
-            // a logged error.
+            // column. Where the types still fit, nothing reports it; otherwise it shows up as a
+            // logged and rethrown error.
             parameters[0].Value = model.TradeNo;
             parameters[1].Value = model.ReceiverDistrict;
             parameters[2].Value = model.ReceiverAddress;
@@ -315,9 +315,10 @@ namespace Zenmetra.DAL
             }
             catch (Exception ex)
             {
-                // The exception is logged and not rethrown. The method returns normally after a
-                // failed write, and the caller, which owns trans, still decides whether to commit.
+                // The exception is logged and rethrown, so the caller, which owns trans, learns of
+                // the failed write and can roll back instead of committing.
                 Logger.Error(ex.ToString());
+                throw;
             }
         }
         #endregion
