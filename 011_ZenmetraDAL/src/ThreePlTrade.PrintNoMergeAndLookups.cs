@@ -187,14 +187,14 @@ namespace Zenmetra.DAL
 
             try
             {
-                // This overload returns nothing, and the catch below logs errors without
-                // rethrowing. A failed update therefore leaves the caller's transaction running as
-                // if it had succeeded.
+                // This overload returns nothing, and the catch below logs errors and rethrows them,
+                // so the caller holding the transaction sees the failure.
                 MySqlHelperUtil.ExecuteNonQuery(trans, CommandType.Text, strSql.ToString(), parameters);
             }
             catch (Exception ex)
             {
                 Logger.Error(ex.ToString());
+                throw;
             }
         }
 
@@ -220,7 +220,7 @@ namespace Zenmetra.DAL
             catch (Exception ex)
             {
                 Logger.Error(ex.ToString());
-                // This overload rethrows, unlike the transactional UpdatePrintNo, so the error
+                // This overload rethrows, like the transactional UpdatePrintNo, so the error
                 // reaches the caller that holds the transaction.
                 throw ex;
             }
@@ -372,7 +372,7 @@ namespace Zenmetra.DAL
                         model.Source = MySqlHelperUtil.GetInt16(dr, "Source");
                         model.CodStatus = MySqlHelperUtil.GetString(dr, "CodStatus");
                         model.CodId = MySqlHelperUtil.GetString(dr, "CodId");
-                        model.TradeNo = MySqlHelperUtil.GetInt(dr, "TradeNo");
+                        model.TradeNo = MySqlHelperUtil.GetInt64(dr, "TradeNo");
                         model.RegionId = MySqlHelperUtil.GetInt64(dr, "RegionId");
                         model.ShopId = MySqlHelperUtil.GetInt(dr, "ShopId");
                         model.StepStatus = MySqlHelperUtil.GetByte(dr, "StepStatus");
