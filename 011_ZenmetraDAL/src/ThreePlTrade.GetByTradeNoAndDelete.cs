@@ -126,7 +126,7 @@ namespace Zenmetra.DAL
                         t.Source = MySqlHelperUtil.GetInt16(reader, "Source");
                         t.CodStatus = MySqlHelperUtil.GetString(reader, "CodStatus");
                         t.CodId = MySqlHelperUtil.GetString(reader, "CodId");
-                        t.TradeNo = MySqlHelperUtil.GetInt(reader, "TradeNo");
+                        t.TradeNo = MySqlHelperUtil.GetInt64(reader, "TradeNo");
                         t.RegionId = MySqlHelperUtil.GetInt64(reader, "RegionId");
                         t.ShopId = MySqlHelperUtil.GetInt(reader, "ShopId");
                         t.StepStatus = MySqlHelperUtil.GetByte(reader, "StepStatus");
