@@ -15,8 +15,8 @@ namespace Zenmetra.DAL
 
 		/// <summary>
 		/// Writes every column of one Trade row, matched by TradeId, on the caller's connection and
-		/// transaction. Commit and rollback belong to the caller. A failure is logged and not
-		/// rethrown, so the caller gets no signal from this method that the update did not happen.
+		/// transaction. Commit and rollback belong to the caller. A failure is logged and
+		/// rethrown, so the caller learns from this method that the update did not happen.
 		/// </summary>
 		public void Update(TradeInfo model, MySqlTransaction trans)
 		{
@@ -285,8 +285,9 @@ namespace Zenmetra.DAL
 			catch (Exception ex)
 			{
 				// The full exception, including the stack trace, goes to the log and is then
-				// dropped.
+				// rethrown.
 				Logger.Error(ex.ToString());
+				throw;
 			   
 			}
 		}
