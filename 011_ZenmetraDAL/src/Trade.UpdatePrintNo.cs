@@ -176,9 +176,10 @@ namespace Zenmetra.DAL
             }
             catch (Exception ex)
             {
-                // The exception is logged and not rethrown. The caller's transaction goes on as if
-                // the update succeeded, and no rollback happens here.
+                // The exception is logged and rethrown so the caller can roll back its transaction.
+                // No rollback happens here.
                 Logger.Error(ex.ToString());
+                throw;
             }
 
         }
