@@ -293,9 +293,10 @@ namespace Zenmetra.DAL
             }
             catch (Exception ex)
             {
-                // Failures are logged and not rethrown, so the caller cannot tell whether the
-                // update took effect. Any code that needs to know must read the row back.
+                // Failures are logged and then rethrown, so the caller learns that the update did
+                // not take effect.
                 Logger.Error(ex.ToString());
+                throw;
             }
         }
     }
