@@ -270,7 +270,7 @@ namespace Zenmetra.DAL
             parameters[i++].Value = model.BuyerTaxNo == null ? "" : model.BuyerTaxNo;
             parameters[i++].Value = model.TradeId;
             #endregion
-            // Errors from running the statement are logged and not rethrown, so the caller cannot
+            // Errors from running the statement are logged and then rethrown, so the caller can
             // tell a failed update from a successful one. Errors while filling the parameters,
             // such as a null model, happen before this block and do propagate.
             try
@@ -288,6 +288,7 @@ namespace Zenmetra.DAL
                 // ToString is logged so the full exception, including its stack trace, ends up in
                 // the log.
                 Logger.Error(ex.ToString());
+                throw;
             }
         }
         public void UpdateTradeMergedId(TradeInfo model, MySqlTransaction trans)
@@ -301,7 +302,7 @@ namespace Zenmetra.DAL
             }
             catch (Exception ex)
             {
-                // Unlike UpdateV2, the error is rethrown after logging, so the caller sees the
+                // As in UpdateV2, the error is rethrown after logging, so the caller sees the
                 // failure and can decide on its transaction.
                 Logger.Error(ex.ToString());
                 throw ex;
