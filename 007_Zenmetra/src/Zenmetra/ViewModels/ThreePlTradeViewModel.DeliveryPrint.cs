@@ -42,7 +42,9 @@ namespace Zenmetra.ViewModels
                     {
                         return;
                     }
-                    if (TextEquals(GetShopIdent(user), outMsg))
+                    // As below, the login must return this same shop's identity, else nothing
+                    // is printed.
+                    if (!TextEquals(GetShopIdent(user), outMsg))
                     {
                         return;
                     }
