@@ -153,8 +153,8 @@ namespace Zenmetra.ViewModels
                 MessageBox.Show((string)GetResourceText(232092), "提示", MessageBoxButton.OK, MessageBoxImage.Error);
                 return;
             }
-            // This try covers only the setup. Exceptions thrown inside RunImport on the task are
-            // not caught here.
+            // This try covers only the setup. An exception thrown inside RunImport on the task
+            // closes the progress window, unlocks the buttons and is shown by the continuation.
             try
             {
                 ImportProgressContext context = new ImportProgressContext();
@@ -164,6 +164,12 @@ namespace Zenmetra.ViewModels
                 context.waitWin = new ProgressWindow((string)GetResourceText(232152));
                 context.waitWin.Show();
                 var t = new Task(context.RunImport);
+                t.ContinueWith(f =>
+                {
+                    context.waitWin.CloseWin();
+                    UpdateImportState(3);
+                    MessageBox.Show(f.Exception.GetBaseException().Message, "提示", MessageBoxButton.OK, MessageBoxImage.Error);
+                }, System.Threading.CancellationToken.None, TaskContinuationOptions.OnlyOnFaulted, TaskScheduler.FromCurrentSynchronizationContext());
                 t.Start();
             }
             catch (Exception ex)
