@@ -35,7 +35,8 @@ namespace Zenmetra.ViewModels
                 MessageBox.Show((string)GetResourceText(232478), "提示", MessageBoxButton.OK, MessageBoxImage.Asterisk);
                 return;
             }
-            // This catch covers only setup. Errors inside RunTListImport happen on the task.
+            // This catch covers only setup. Errors inside RunTListImport happen on the task; the
+            // continuation closes the progress window, unlocks the buttons and shows them.
             try
             {
                 ImportContext context = new ImportContext();
@@ -46,6 +47,12 @@ namespace Zenmetra.ViewModels
                 context.waitWin.Show();
                 Action action = new Action(context.RunTListImport);
                 Task t = new Task(action);
+                t.ContinueWith(f =>
+                {
+                    context.waitWin.CloseWin();
+                    SetImportState(3);
+                    MessageBox.Show(f.Exception.GetBaseException().Message, "提示", MessageBoxButton.OK, MessageBoxImage.Error);
+                }, System.Threading.CancellationToken.None, TaskContinuationOptions.OnlyOnFaulted, TaskScheduler.FromCurrentSynchronizationContext());
                 t.Start();
             }
             catch (Exception ex)
