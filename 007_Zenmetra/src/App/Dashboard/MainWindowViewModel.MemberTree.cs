@@ -47,13 +47,13 @@ namespace App.Dashboard
                 Node.Parent = hisMemberNodes;
                 // The icon comes from matching the rank name against fixed texts. A rank matching
                 // none of them gets no icon.
-                if (item.RankName == GetText(256476))
+                if (item.RankName == (string)GetText(256476))
                     Node.Icon = (string)GetText(256488);
-                if (item.RankName == GetText(256534))
+                if (item.RankName == (string)GetText(256534))
                     Node.Icon = (string)GetText(256546);
-                if (item.RankName == GetText(256592))
+                if (item.RankName == (string)GetText(256592))
                     Node.Icon = (string)GetText(256606);
-                if (item.RankName == GetText(256654))
+                if (item.RankName == (string)GetText(256654))
                     Node.Icon = (string)GetText(256672);
                 ChildrenNodes.Add(Node);
             }
