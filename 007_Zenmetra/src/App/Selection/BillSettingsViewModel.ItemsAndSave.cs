@@ -89,7 +89,7 @@ namespace App.Selection
                     }
                 default:
                     {
-                        if (item == LookupString(73114))
+                        if (item == (string)LookupString(73114))
                         {
                             ContentPopupIsOpen = false;
                         }
