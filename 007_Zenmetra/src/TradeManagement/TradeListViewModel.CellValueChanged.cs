@@ -25,7 +25,7 @@ namespace TradeManagement {
             // same cell and value returns here. Setting lastCellKey before anything else means
             // an early return further down still counts as handled.
             string cellKey = string.Concat(e.Column.FieldName, e.Value, string.Concat(GetResourceText(158284), e.RowHandle, GetResourceText(158290)));
-            if (lastCellKey == cellKey) {
+            if ((string)lastCellKey == cellKey) {
                 return;
             }
 
