@@ -94,7 +94,7 @@ namespace Zenmetra.ViewModels
             }
 
             // Any print mode other than this resource, including an empty one, selects index 1.
-            if (GetPrintMode(deliveryBillSettingInfo) != (string)GetStringResource(279902))
+            if ((string)GetPrintMode(deliveryBillSettingInfo) != (string)GetStringResource(279902))
             {
                 this.PrintTypeSelectedIndex = 1;
             }
@@ -103,9 +103,9 @@ namespace Zenmetra.ViewModels
                 this.PrintTypeSelectedIndex = 0;
             }
 
-            PrintNum = (GetPrintBarcode(deliveryBillSettingInfo) == (string)GetStringResource(23066)) ? 1 : 0;
+            PrintNum = ((string)GetPrintBarcode(deliveryBillSettingInfo) == (string)GetStringResource(23066)) ? 1 : 0;
 
-            if (GetOrderNo(deliveryBillSettingInfo) == (string)GetStringResource(23066))
+            if ((string)GetOrderNo(deliveryBillSettingInfo) == (string)GetStringResource(23066))
             {
                 SetNamedItemChecked(TradeInfo, "交易号", true);
             }
@@ -115,7 +115,7 @@ namespace Zenmetra.ViewModels
 
             // The file swap happens only for this paper type and only when the selected login's
             // shop differs from the shop being applied.
-            if (GetPaperType(deliveryBillSettingInfo) == (string)GetStringResource(96944))
+            if ((string)GetPaperType(deliveryBillSettingInfo) == (string)GetStringResource(96944))
             {
                 //获取登录用户实体对象
                 var userInfo = (LoginInfo)WaybillQuery.WaybillQueryViewModel.GetShoplistSelectedItem(this.ShoplistBinding);
@@ -150,7 +150,7 @@ namespace Zenmetra.ViewModels
             var pageTypeIndex = this.PageTypeSelectedIndex;
 
             //判断纸张类型
-            bool isPaperType = pageTypeIndex == 3 && GetPaperType(deliveryBillSettingInfo) == (string)GetStringResource(96944);
+            bool isPaperType = pageTypeIndex == 3 && (string)GetPaperType(deliveryBillSettingInfo) == (string)GetStringResource(96944);
             // The stored paper type is one-based, so "1" selects index 0.
             this.PageTypeSelectedIndex = ParseStringToInt(GetPaperType(deliveryBillSettingInfo)) - 1;
             if (isPaperType)
@@ -160,8 +160,8 @@ namespace Zenmetra.ViewModels
                 this.PaperTypeChangedCommand.Execute(null);
             }
 
-            this.IsPrintStub = GetPrintStub(deliveryBillSettingInfo) == (string)GetStringResource(23066);
-            this.PerPageSelectIndex = (GetBillCountPerPage(deliveryBillSettingInfo) == (string)GetStringResource(75402)) ? 0 : 1;
+            this.IsPrintStub = (string)GetPrintStub(deliveryBillSettingInfo) == (string)GetStringResource(23066);
+            this.PerPageSelectIndex = ((string)GetBillCountPerPage(deliveryBillSettingInfo) == (string)GetStringResource(75402)) ? 0 : 1;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
