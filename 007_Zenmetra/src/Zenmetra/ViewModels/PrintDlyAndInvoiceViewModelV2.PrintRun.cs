@@ -94,7 +94,7 @@ namespace Zenmetra.ViewModels
                     }
                     else
                     {
-                        if (job.tradeInfo.ShopType == GetResourceString(92730) || job.tradeInfo.ShopType == GetResourceString(130740))
+                        if (job.tradeInfo.ShopType == (string)GetResourceString(92730) || job.tradeInfo.ShopType == (string)GetResourceString(130740))
                             new Action(job.ReportStatus).BeginInvoke(null, null);
                         ownerWindow.Dispatcher.Invoke(new Action(job.PrintTrade));
                         count++;
