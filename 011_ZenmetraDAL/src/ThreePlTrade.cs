@@ -97,15 +97,15 @@ namespace Zenmetra.DAL
         }
 
         /// <summary>
-        /// 是否存在已出库的记录包括已关闭、已拦截(根据出库时间七天内)
+        /// 是否存在已出库的记录包括已关闭、已拦截(根据出库时间指定天数内)
         /// </summary>
         public bool ExistsPrintedTradeByDays(int day)
         {
-            //获取七天内的记录包括已关闭、已拦截
+            //获取指定天数内的记录包括已关闭、已拦截
             string Format = "yyyy-MM-dd HH:mm:ss";
             DateTime startDate = DateTime.Now;
             
-            startDate = startDate.AddDays(-7);
+            startDate = startDate.AddDays(-day);
             string startTime = startDate.ToString(Format);            
             string strSql = string.Format("select count(0) from threepltrade where createTime>='{0}' and PrintNo<>''", startTime);
             return MySqlHelperUtil.Exists(DbAccess.BelrariaConnString, CommandType.Text, strSql);
