@@ -372,6 +372,29 @@ public class TemplateTests
     }
 
     [Fact]
+    public void TemplateManagement_AFormAddedBeforeAnyOrderGetsTheIdItIsStoredUnder()
+    {
+        // A new install has no orders yet: the trades the other tests left are set aside meanwhile.
+        string name = Unique("nf");
+        var forms = new Zenmetra.BLL.UserDlyForms();
+        Z.Sql("CREATE TABLE trade_aside AS SELECT * FROM trade");
+        Z.Sql("DELETE FROM trade");
+        try
+        {
+            var form = new UserDlyFormsInfo { FormName = name, PrinterName = "p" + name, MatchKeyword = "" };
+            forms.Insert(form);
+            Assert.Equal(Convert.ToInt32(Z.Sql("SELECT UserFormId FROM userdlyforms WHERE FormName=@p0", name)), form.UserFormId);
+        }
+        finally
+        {
+            Z.Sql("INSERT INTO trade SELECT * FROM trade_aside");
+            Z.Sql("DROP TABLE trade_aside");
+            Z.Sql("DELETE FROM userdlyforms WHERE FormName=@p0", name);
+            forms.Delete(name);
+        }
+    }
+
+    [Fact]
     public void WaybillSettings_TheShopsFlagsSavedAreReadBackWhenTheShopIsChosen()
     {
         int shopId = UniqueShopId();
