@@ -113,6 +113,27 @@ namespace Core.Tests
         }
 
         [Fact]
+        public void TradeAddedToPackageKeepsItsItemQuantity()
+        {
+            var trades = new Trade();
+            var first = NewTrade("QA" + Tag, 4);
+            first.Orders = new List<OrderInfo>();
+            first.TradeId = trades.Add(first);
+            var second = NewTrade("QB" + Tag, 4);
+            second.TradeId = trades.Add(second);
+            var order = new OrderInfo { TradeId = second.TradeId, OrderNo = "3" + DateTime.Now.Ticks % 100000, ItemName = "盘", ItemCode = "G" + Tag, DealCount = 3 };
+            order.OrderId = new Order().Add(order);
+            second.Orders = new List<OrderInfo> { order };
+
+            var bll = new Package();
+            var groups = new Dictionary<int, List<TradeInfo>> { { first.TradeId, new List<TradeInfo> { first } } };
+            bll.CreatePackage(new List<Tuple<string, TradeInfo>> { Tuple.Create("Q" + Tag, first) }, groups);
+            var package = bll.GetByMergedId(trades.GetModel(first.TradeId).MergedId).Single();
+            Assert.True(bll.AddTradeToPackage(package, second));
+            Assert.Equal(3, new PackageItem().GetByPackageId(package.PackageId).Single().DealCount);
+        }
+
+        [Fact]
         public void AppSettingIsWrittenThenChanged()
         {
             var bll = new AppConfig();
