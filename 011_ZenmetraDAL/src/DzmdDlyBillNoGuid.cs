@@ -46,8 +46,8 @@ namespace Zenmetra.DAL
 		public void Add(DzmdDlyBillNoGuidInfo model)
 		{
 			// Writes are made while holding the main-DB write lock, as in Update and Delete. Reads
-			// do not take it. Errors are logged and swallowed, so the caller cannot tell whether
-			// the insert happened.
+			// do not take it. Errors are logged and rethrown, so the caller learns that the insert
+			// did not happen.
 			try
 			{
 				StringBuilder strSql=new StringBuilder();
@@ -75,6 +75,7 @@ namespace Zenmetra.DAL
 			catch (Exception ex)
 			{
                 Logger.Error(ex.ToString());
+                throw;
 			}
 		}
 		/// <summary>
@@ -83,7 +84,7 @@ namespace Zenmetra.DAL
 		public void Update(DzmdDlyBillNoGuidInfo model)
 		{
 		    // Overwrites every column of the row with the given ID. A missing ID changes nothing
-		    // and raises no error. Other errors are logged and swallowed.
+		    // and raises no error. Other errors are logged and rethrown.
 		    StringBuilder strSql=new StringBuilder();
 			strSql.Append("update DzmdDlyBillNoGuid set ");
 			strSql.Append("DlyBillNoGuid=@DlyBillNoGuid,");
@@ -116,6 +117,7 @@ namespace Zenmetra.DAL
             catch (Exception ex)
             {
                 Logger.Error(ex.ToString());
+                throw;
             }
 		}
 
@@ -202,7 +204,7 @@ namespace Zenmetra.DAL
 		/// </summary>
 		public void Delete(int ID)
 		{
-			// Has no try block, so unlike Add and Update, errors reach the caller.
+			// Has no try block; as in Add and Update, errors reach the caller.
 			StringBuilder strSql=new StringBuilder();
 			strSql.Append("delete from DzmdDlyBillNoGuid ");
 			strSql.Append(" where ID=@ID");
