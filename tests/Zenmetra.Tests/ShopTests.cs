@@ -128,6 +128,35 @@ public class ShopTests
     }
 
     [Fact]
+    public void ShopEdit_KeepsTheCategoryAndCreationTimeOfAShop()
+    {
+        string p = "ct" + Guid.NewGuid().ToString("N").Substring(0, 8);
+        long region = 900000000 + new Random().Next(1000000) * 3;
+        try
+        {
+            int id = AddShop("custom", p, 0);
+            Z.Sql("INSERT INTO region (RegionId, Type, Name, ParentId) VALUES (@p0, 2, @p1, 1), (@p2, 3, @p3, @p0)", region, p + "S", region + 1, p + "C");
+            Z.Sql("UPDATE shop SET ShopState=@p1, ShopCity=@p2, ShopCategory='Books', CreateTime='2024-05-06 07:08:09' WHERE ShopId=@p0", id, p + "S", p + "C");
+            object vm = Z.New("ShopEditing.ShopEditViewModel");
+            Z.Call(vm, "SetActionType", Enum.Parse(Z.T("Zenmetra.ViewModels.ActionType"), "Edit"));
+            Z.Set(vm, "ShopInfo", Shops(id));
+            Z.Call(vm, "InitializeView");
+            object window = Z.Window();
+            Z.Execute(vm, "SaveCommand", window);
+            Assert.Equal(true, Z.Get(window, "DialogResult"));
+
+            var row = Z.Rows("SELECT ShopCategory, CreateTime FROM shop WHERE ShopId=@p0", id).Rows[0];
+            Assert.Equal("Books", row["ShopCategory"]);
+            Assert.Equal(new DateTime(2024, 5, 6, 7, 8, 9), row["CreateTime"]);
+        }
+        finally
+        {
+            Z.Sql("DELETE FROM region WHERE RegionId BETWEEN @p0 AND @p0 + 1", region);
+            DropShops(p);
+        }
+    }
+
+    [Fact]
     public void ShopEdit_AddedShopKeepsItsBlacklistUnderItsNewId()
     {
         string p = "ad" + Guid.NewGuid().ToString("N").Substring(0, 8);
