@@ -141,6 +141,15 @@ namespace Zenmetra.ViewModels
             }
         }
 
+        // A failed import task closes its progress window, unlocks the buttons and shows its error;
+        // both imports' tasks end here.
+        private void EndFailedImport(Task task, ProgressWindow waitWin)
+        {
+            waitWin.CloseWin();
+            UpdateImportState(3);
+            MessageBox.Show(task.Exception.GetBaseException().Message, "提示", MessageBoxButton.OK, MessageBoxImage.Error);
+        }
+
         protected override void SaveCommandExecute(Window win)
         {
             if (string.IsNullOrEmpty(this.FilePath))
@@ -164,12 +173,7 @@ namespace Zenmetra.ViewModels
                 context.waitWin = new ProgressWindow((string)GetResourceText(232152));
                 context.waitWin.Show();
                 var t = new Task(context.RunImport);
-                t.ContinueWith(f =>
-                {
-                    context.waitWin.CloseWin();
-                    UpdateImportState(3);
-                    MessageBox.Show(f.Exception.GetBaseException().Message, "提示", MessageBoxButton.OK, MessageBoxImage.Error);
-                }, System.Threading.CancellationToken.None, TaskContinuationOptions.OnlyOnFaulted, TaskScheduler.FromCurrentSynchronizationContext());
+                t.ContinueWith(f => EndFailedImport(f, context.waitWin), System.Threading.CancellationToken.None, TaskContinuationOptions.OnlyOnFaulted, TaskScheduler.FromCurrentSynchronizationContext());
                 t.Start();
             }
             catch (Exception ex)

@@ -47,12 +47,7 @@ namespace Zenmetra.ViewModels
                 context.waitWin.Show();
                 Action action = new Action(context.RunTListImport);
                 Task t = new Task(action);
-                t.ContinueWith(f =>
-                {
-                    context.waitWin.CloseWin();
-                    SetImportState(3);
-                    MessageBox.Show(f.Exception.GetBaseException().Message, "提示", MessageBoxButton.OK, MessageBoxImage.Error);
-                }, System.Threading.CancellationToken.None, TaskContinuationOptions.OnlyOnFaulted, TaskScheduler.FromCurrentSynchronizationContext());
+                t.ContinueWith(f => EndFailedImport(f, context.waitWin), System.Threading.CancellationToken.None, TaskContinuationOptions.OnlyOnFaulted, TaskScheduler.FromCurrentSynchronizationContext());
                 t.Start();
             }
             catch (Exception ex)
