@@ -82,7 +82,7 @@ namespace PurifyApi
                 {
                     {"secret", Clock.SyncSession.Token },
                     {"outTradeNo", outTradeNo.ToString() },
-                    {"sign", StringOperations.TextHelpers.HashString(string.Format("{0}{1}{2}", time, pipelineId), "").ToLower() },
+                    {"sign", StringOperations.TextHelpers.HashString(string.Format("{0}{1}{2}", outTradeNo, time, pipelineId), "").ToLower() },
                 };
 
                 ret = SignedApi.SignedApiClient.SendRequest("pullWaterFee", dic);
@@ -114,7 +114,7 @@ namespace PurifyApi
                 {
                     {"secret", Clock.SyncSession.Token },
                     {"outTradeNo", outTradeNo.ToString() },
-                    {"sign", StringOperations.TextHelpers.HashString(string.Format("{0}{1}{2}", time, pipelineId), "").ToLower() },
+                    {"sign", StringOperations.TextHelpers.HashString(string.Format("{0}{1}{2}", outTradeNo, time, pipelineId), "").ToLower() },
                 };
 
                 ret = SignedApi.SignedApiClient.SendRequest("isPayCompleted", dic);
