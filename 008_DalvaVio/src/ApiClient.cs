@@ -240,11 +240,19 @@ namespace DalvaVio
 
         public string GetLastResponseContentStringByASCII()
         {
+            if (null == m_byteLastResponseContent)
+            {
+                return "";
+            }
             return Encoding.ASCII.GetString(m_byteLastResponseContent);
         }
 
         public string GetLastResponseContentStringByUNICODE()
         {
+            if (null == m_byteLastResponseContent)
+            {
+                return "";
+            }
             return Encoding.Unicode.GetString(m_byteLastResponseContent);
         }
 
