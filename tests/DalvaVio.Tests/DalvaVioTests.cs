@@ -65,6 +65,18 @@ public class DalvaVioTests : IDisposable
     }
 
     [Fact]
+    public void ApiClient_UnreachableServer_AsciiAndUnicodeGettersGiveEmpty()
+    {
+        string url = server.Url;
+        server.Dispose();
+        ApiClient client = new ApiClient("100", "secret", "123", "tk");
+
+        Assert.False(client.invokeApi(url + "appstore/getAppOrderList.xhtml"));
+        Assert.Equal("", client.GetLastResponseContentStringByASCII());
+        Assert.Equal("", client.GetLastResponseContentStringByUNICODE());
+    }
+
+    [Fact]
     public void RalsaVelClient_AppOrderList_GoesToFixedUrlAndParsesOrders()
     {
         WebRequest.DefaultWebProxy = new WebProxy(server.Url);
