@@ -145,7 +145,7 @@ namespace MemberLevelManagement
                             }
                         };
                         // The save and recalculation run on a separate task so the progress window
-                        // stays responsive while every member is queried.
+                        // stays responsive while every member of the shop is queried.
                         Task t = new Task(act);
                         t.Start();
                     }
@@ -169,10 +169,14 @@ namespace MemberLevelManagement
             List<HisMemberInfo> memList = new List<HisMemberInfo>();
             HisMember MemBll = new HisMember();
             memList = MemBll.GetAllList();
-            // Every member from GetAllList is measured against _memberLevels, which holds the
-            // tiers of the shop loaded last.
+            // _memberLevels holds the tiers of the shop loaded last, so only that shop's members
+            // from GetAllList are measured against them.
             foreach (HisMemberInfo item in memList)
             {
+                if (!_memberLevels.Exists(r => r.ShopId == item.ShopId))
+                {
+                    continue;
+                }
                 // Stays -1 when no tier's range holds the member's count.
                 int rankId = -1;
                 foreach (HisMemberSystemRankInfo rankInfo in _memberLevels)
