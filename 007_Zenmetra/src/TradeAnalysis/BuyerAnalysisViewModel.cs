@@ -60,7 +60,7 @@ namespace TradeAnalysis
         {
             string strSql;
             Zenmetra.BLL.TradeHistory bll = new Zenmetra.BLL.TradeHistory();
-            DataTable dt = bll.GetTradeHistroyDataTable(topCount, strSql = string.Format("CreateTime BETWEEN '{0}' AND '{1}'", FromDate.Date.ToString("yyyy-MM-dd 00:00:00"), ToDate.Date.ToString("yyyy-MM-dd 00:00:00")));
+            DataTable dt = bll.GetTradeHistroyDataTable(topCount, strSql = string.Format("CreateTime >= '{0}' AND CreateTime < '{1}'", FromDate.Date.ToString("yyyy-MM-dd 00:00:00"), ToDate.Date.AddDays(1).ToString("yyyy-MM-dd 00:00:00")));
 
             Dictionary<string, BuyerRecord> dicAccount = new Dictionary<string, BuyerRecord>();
 
