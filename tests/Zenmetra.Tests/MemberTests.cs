@@ -588,6 +588,18 @@ public class MemberTests : IDisposable
         Assert.Equal(7d, Z.Get(rows[tag + "乙"], "TradeMoney"));
     }
 
+    [Fact]
+    public void Buyers_CountsTheTradesOfTheRangesLastDay()
+    {
+        // The range ends today: a trade made today is in it.
+        Trade(0, tag + "1", tag + "甲", DateTime.Today.AddSeconds(1), 12, 1);
+        object vm = New("TradeAnalysis.BuyerAnalysisViewModel", shop);
+        Z.Call(vm, "LoadDefaultRange");
+        object buyer = Items(Z.Get(vm, "AnalyseBuyerList")).Single();
+        Assert.Equal(tag + "甲", Z.Get(buyer, "Account"));
+        Assert.Equal(12d, Z.Get(buyer, "TradeMoney"));
+    }
+
     // ---- invoices ----
 
     /// <summary>Runs each task it is given on a background thread of its own, and ends those threads when
