@@ -951,6 +951,7 @@ namespace Zenmetra.ViewModels
                     // Failures outside the inner handlers, such as failing to open the file, are
                     // reported here with the exception message.
                     ShowMessageBoxWithOwner(LoadMainWindowData(), GetExceptionMessage(ex), BoxValue(110746), MessageBoxButton.OK, MessageBoxImage.Hand);
+                    Owner.UpdateImportState(0);
                 }
             }
         }
