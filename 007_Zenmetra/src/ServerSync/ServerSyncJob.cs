@@ -27,6 +27,7 @@ namespace ServerSync
                 {
                     List<ApiServers> all = new Zenmetra.BLL.ApiServers().GetAll();
                     users = Shuffle(all);
+                    SyncSession.SetApiServers(users);
                 }
 
             }
