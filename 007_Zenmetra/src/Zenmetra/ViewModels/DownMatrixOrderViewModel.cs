@@ -652,8 +652,8 @@ namespace Zenmetra.ViewModels
                             // more.
                             hours += ToTimeSelectIndex - FromTimeSelectIndex;
 
-                            // The hour count is stored after a '-' prefix.
-                            Utility.IniAccess.WriteString(iniFilePath, "DownMatrixOrderStatus", "DatePeriodSelectedIndex", "-" + hours);
+                            // The hour count is stored after an 'h' prefix, which Init reads back.
+                            Utility.IniAccess.WriteString(iniFilePath, "DownMatrixOrderStatus", "DatePeriodSelectedIndex", "h" + hours);
                         }
                         catch
                         {
