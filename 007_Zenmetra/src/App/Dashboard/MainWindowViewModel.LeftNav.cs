@@ -77,7 +77,7 @@ namespace App.Dashboard
                     return;
                 }
                 string json = JsonConvert.SerializeObject(items);
-                string url = (string)GetText(25646);
+                string url = (string)FormatText(GetText(25646), json);
                 TryStartProcess(url);
             }
             catch (Exception ex)
