@@ -145,6 +145,32 @@ public class DownloadTests : IDisposable
         Assert.NotEmpty(events.Failures);
     }
 
+    // The API server list: with none in the session yet, LoadServers takes the stored servers (shuffled) and
+    // keeps them in the session for the calls that follow.
+    [Fact]
+    public void ServerList_LoadKeepsTheStoredServersInTheSession()
+    {
+        int id = 990000000 + new Random().Next(1000000);
+        Type session = Z.T("Clock.SyncSession");
+        object before = Z.Call(session, "GetApiServers");
+        Z.Sql("INSERT INTO apiservers (ServerId, ServerAddress) VALUES (@p0, 'http://127.0.0.1:9/')", id);
+        try
+        {
+            Z.Call(session, "SetApiServers", (object)null);
+            Z.Call(Z.T("ServerSync.ServerSyncJob"), "LoadServers");
+            var servers = (System.Collections.IEnumerable)Z.Call(session, "GetApiServers");
+            Assert.NotNull(servers);
+            bool found = false;
+            foreach (object server in servers) found |= (int)Z.Get(server, "ServerId") == id;
+            Assert.True(found);
+        }
+        finally
+        {
+            Z.Call(session, "SetApiServers", before);
+            Z.Sql("DELETE FROM apiservers WHERE ServerId = @p0", id);
+        }
+    }
+
     // The Zhe800 job's saving side: an order is stored as a trade with its products as order lines, in line
     // with the other platforms' jobs (state, money, region); the same order coming back closed removes it.
     [Fact]
