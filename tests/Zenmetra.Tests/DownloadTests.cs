@@ -516,6 +516,25 @@ public class DownloadTests : IDisposable
         Assert.Equal(0L, Convert.ToInt64(Z.Sql("SELECT COUNT(*) FROM trade WHERE TradeNo = '7001' AND ShopId = -100")));
     }
 
+    // The custom import of a file that can't be opened (gone after it was picked): the error is shown and
+    // the import is given back, so another can be started.
+    [Fact]
+    public void CustomImport_AFileThatCannotBeOpenedGivesTheImportBack()
+    {
+        string path = Path.Combine(Path.GetTempPath(), "i41-" + Guid.NewGuid().ToString("N") + ".csv");
+        object vm = Z.New("Zenmetra.ViewModels.CustomTradeImportViewModel", Z.Window());
+        Z.Set(vm, "FilePath", path);
+        Type columnType = Z.T("Zenmetra.ViewModels.Models.ComBoxEditData");
+        var columns = (System.Collections.IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(columnType));
+        columns.Add(Activator.CreateInstance(columnType, "", "", new System.Collections.ObjectModel.ObservableCollection<string>(), "订单号", "Black"));
+
+        Z.Call(vm, "StartImport", columns, "csv", "", 1, "", true);
+        Z.WaitFor(() => (bool)Z.Get(vm, "IsImporting"), 10);
+        Z.WaitFor(() => (bool)Z.Get(vm, "BtnEnabled") && !(bool)Z.Get(vm, "IsImporting"), 15);
+        Assert.False((bool)Z.Get(vm, "IsImporting"));
+        Assert.True((bool)Z.Get(vm, "BtnEnabled"));
+    }
+
     // 添加 with generated numbers asks SelectTimes how many trades to add: the 3倍 chosen there stores three
     // trades of the buyer, each under a number of its own, with its goods row and the city picked in the combos.
     [Fact]
