@@ -614,6 +614,44 @@ public class DownloadTests : IDisposable
         }
     }
 
+    // The Matrix download dialog: OK with a custom range of three days keeps it, and the dialog opened again
+    // comes back on that custom range. The settings file's name comes from the hidden table (empty), so the
+    // dialogs are pointed at a file of the test's own.
+    [Fact]
+    public void MatrixDialog_OpensAgainOnTheSavedCustomRange()
+    {
+        LoginInfo shop = Shop("meilishuo");
+        string ini = Path.Combine(Path.GetTempPath(), "i41-" + Guid.NewGuid().ToString("N") + ".ini");
+        try
+        {
+            object vm = Z.New("Zenmetra.ViewModels.DownMatrixOrderViewModel", shop);
+            Z.Set(vm, "iniFilePath", ini);
+            Z.Call(vm, "Init");
+            Z.Set(vm, "CustomDateIsChecked", true);
+            Z.Execute(vm, "CustomDateCommand");
+            DateTime from = ((DateTime)Z.Get(vm, "ToDate")).Date.AddDays(-3);
+            Z.Set(vm, "FromDate", from);
+            int fromHour = (int)Z.Get(vm, "FromTimeSelectIndex");
+            object statuses = Z.Get(vm, "OrderStatusBinding");
+            Z.Set(statuses, "SelectItem", ((System.Collections.IList)Z.Get(statuses, "OrderStatus"))[0]);
+            object win = Z.Window();
+            Z.Execute(vm, "SaveCommand", win);
+            Assert.Equal(true, Z.Get(win, "DialogResult"));
+
+            object again = Z.New("Zenmetra.ViewModels.DownMatrixOrderViewModel", shop);
+            Z.Set(again, "iniFilePath", ini);
+            Z.Call(again, "Init");
+            Assert.True((bool)Z.Get(again, "CustomDateIsChecked"));
+            Assert.Equal(-1, (int)Z.Get(again, "DatePeriodSelectedIndex"));
+            Assert.Equal(from, ((DateTime)Z.Get(again, "FromDate")).Date);
+            Assert.Equal(fromHour, (int)Z.Get(again, "FromTimeSelectIndex"));
+        }
+        finally
+        {
+            File.Delete(ini);
+        }
+    }
+
     // The Taobao download dialog: a period picked in the list sets the start back from now; OK runs until it
     // writes the dialog's settings file, whose name comes from the hidden table: empty, so the path names the
     // shop's folder, the write fails, and the dialog stays open without a result (no job is built).
