@@ -23,13 +23,6 @@ namespace App.Selection
         {
             try
             {
-                // The old template is deleted before the new document is built. If any later step
-                // throws, the catch returns false and the previous layout is not restored.
-                if (FileExists(shopDataPath))
-                {
-                    Reporting.ApiWrappers.DeleteFile(shopDataPath);
-                }
-                TradeManagement.TradeListViewModel.CloseWriter(CreateTextFile(shopDataPath));
                 XmlDocument xmlDocument = new XmlDocument();
                 XmlNode node = xmlDocument.CreateNode(XmlNodeType.XmlDeclaration, "", "");
                 xmlDocument.AppendChild(node);
@@ -154,6 +147,13 @@ namespace App.Selection
                 // comes first in the file. XmlDocument allows only one root element.
                 xmlDocument.AppendChild(xmlLabel);
 
+                // The old template is deleted only once the new document is built, so a step that
+                // throws before here leaves the previous layout in place.
+                if (FileExists(shopDataPath))
+                {
+                    Reporting.ApiWrappers.DeleteFile(shopDataPath);
+                }
+                TradeManagement.TradeListViewModel.CloseWriter(CreateTextFile(shopDataPath));
                 Reporting.ApiWrappers.SaveXmlDocument(xmlDocument, shopDataPath);
 
                 // The margins and page size go to billSetting only after the file has been saved
