@@ -74,7 +74,7 @@ namespace Zenmetra.Shell
 
             tempCountDate = now.ToString("yyyy-MM-dd");
             IniAccess.WriteString(SysConfig.FXConfigFile, "TempCountInfo", "TempCountDate", tempCountDate);
-            IniAccess.WriteString(SysConfig.FXConfigFile, "TempCountInfo", "TempCountDate", (tempCount + 1).ToString());
+            IniAccess.WriteString(SysConfig.FXConfigFile, "TempCountInfo", "TempCount", (tempCount + 1).ToString());
             base.CloseCommandExecute(win);
         }
     }
