@@ -208,8 +208,7 @@ namespace Zenmetra.ViewModels
                 first = FindConfigValue(appConfig, Resources2.ResourceLookup.GetString2(275030));
                 second = FindConfigValue(appConfig, Resources2.ResourceLookup.GetString2(275058));
                 third = FindConfigValue(appConfig, Resources2.ResourceLookup.GetString2(275088));
-                second = FindConfigValue(appConfig, Resources2.ResourceLookup.GetString2(275058));
-                third = FindConfigValue(appConfig, Resources2.ResourceLookup.GetString2(275088));
+                four = FindConfigValue(appConfig, Resources2.ResourceLookup.GetString2(275116));
 
                 var multiJoint = FindConfigValue(appConfig, Resources2.ResourceLookup.GetString2(275198));
                 if (!string.IsNullOrEmpty(multiJoint))
