@@ -165,7 +165,7 @@ namespace Zenmetra.ViewModels
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void ResetPrintState()
         {
-            if (BtnCancelSendKDText == "取消打印")
+            if (BtnCancelSendKDText == "取消操作 取消打印")
             {
                 SetSendKDText("等待发件人取消打印操作");
                 hasError = true;
