@@ -141,6 +141,26 @@ public class MainWindowTests
         });
     }
 
+    // The settings window (ConfigWindow): closing it stores today's date and the count under their own keys.
+    [Fact]
+    public void ConfigWindow_ClosingStoresTheDateAndTheCountUnderTheirOwnKeys()
+    {
+        string file = Zenmetra.Utility.SysConfig.FXConfigFile;
+        byte[] kept = System.IO.File.Exists(file) ? System.IO.File.ReadAllBytes(file) : null;
+        try
+        {
+            object vm = Z.New("Zenmetra.Shell.ConfigWindowViewModel");
+            Z.Execute(vm, "CloseCommand", Z.Window());
+            Assert.Equal(DateTime.Now.ToString("yyyy-MM-dd"), Zenmetra.Utility.IniAccess.GetString(file, "TempCountInfo", "TempCountDate", ""));
+            Assert.Equal("1", Zenmetra.Utility.IniAccess.GetString(file, "TempCountInfo", "TempCount", ""));
+        }
+        finally
+        {
+            if (kept == null) System.IO.File.Delete(file);
+            else System.IO.File.WriteAllBytes(file, kept);
+        }
+    }
+
     [Fact]
     public void Settings_LogoCheckAsksThePrintComponent_AndSavesThePrintersOnItsAnswer()
     {
