@@ -585,6 +585,21 @@ public class TemplateTests
     }
 
     [Fact]
+    public void DeliveryBillSettings_SettingsTakenFromTheServiceFillTheFourthField()
+    {
+        // As SubmitDeliveryBillSettings hands them on once the user agrees to replace: the shop's config rows, here one
+        // stored under the key the save writes the fourth field under (the keys come from the absent string table, so
+        // here they are all one key and the row stands for the part count too: a number).
+        var rows = new List<AppConfigInfo> { new AppConfigInfo { CKey = (string)Z.Call(Z.T("Resources2.ResourceLookup"), "GetString2", 275116), CValue = "3" } };
+        object vm = Z.New("Zenmetra.ViewModels.DeliveryBillSettingViewModel");
+        // The option lists, as choosing a shop builds them.
+        Z.Call(vm, "InitializeControls");
+        // The texts are set before the option lists are ticked by label, which stops as when a shop is chosen.
+        Assert.Throws<NullReferenceException>(() => Z.Call(vm, "LoadSettings", Tuple.Create<DeliveryBillSettingInfo, ShippingSettingInfo, ShopInfo, List<AppConfigInfo>>(null, null, null, rows)));
+        Assert.Equal("3", Z.Get(vm, "Four"));
+    }
+
+    [Fact]
     public void DeliveryBillSettings_ChoosingAShopReadsItsStoredSettings_UntilTheOptionLists()
     {
         int shopId = UniqueShopId();
