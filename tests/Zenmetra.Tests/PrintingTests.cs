@@ -469,6 +469,25 @@ public class PrintingTests : IDisposable
         }
     }
 
+    // The cloud print window's (PrintDlyAndInvoiceV2) cancel button: a press while it prints pauses the print thread,
+    // the next press resumes it.
+    [Fact]
+    public void CloudWaybillPrint_TheCancelButtonPausesAPrintThatItResumed()
+    {
+        using (new CloudPrintComponent())
+        {
+            object vm = Z.New("Zenmetra.ViewModels.PrintDlyAndInvoiceViewModelV2", new Dictionary<string, List<TradeInfo>>(), false, false, false, false);
+            Z.Call(vm, "Init", Z.Window());
+            Z.Execute(vm, "CancelSendKDCommand");
+            Assert.False((bool)Z.Get(vm, "hasError"));
+            Z.Execute(vm, "CancelSendKDCommand");
+            Assert.True((bool)Z.Get(vm, "hasError"));
+            Assert.Equal("取消操作 等待发件人取消打印操作", Z.Get(vm, "BtnCancelSendKDText"));
+            Z.Execute(vm, "CancelSendKDCommand");
+            Assert.False((bool)Z.Get(vm, "hasError"));
+        }
+    }
+
     [Fact]
     public void ThreePlPreview_SendsTheCheckedTradeToTheCloudPrintComponent()
     {
