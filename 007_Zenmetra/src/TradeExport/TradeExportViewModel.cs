@@ -451,7 +451,7 @@ namespace TradeExport
                                 if (orderStr[j].Contains(buHuoL(printNo) + "层"))
                                 {
                                     isHasFind = true;
-                                    var model = Convert.ToInt32(orderStr[j].Split(new string[] { "箱" }, StringSplitOptions.None)[1]);
+                                    var model = Convert.ToInt32(orderStr[j].Split(new string[] { "层" }, StringSplitOptions.None)[1]);
                                     string[] arr = orderStr;
                                     // arr is the same array object as orderStr, so this write
                                     // changes orderStr too, and the rebuild of BoxNum below picks
