@@ -456,7 +456,7 @@ namespace TradeExport
                                     // arr is the same array object as orderStr, so this write
                                     // changes orderStr too, and the rebuild of BoxNum below picks
                                     // it up.
-                                    arr[j] = "C" + buHuoL(printNo) + "层" + (model + dealCount);
+                                    arr[j] = buHuoL(printNo) + "层" + (model + dealCount);
                                 }
                             }
                             // This layer is new for the attribute, so a fresh entry is appended.
