@@ -33,12 +33,12 @@ namespace Zenmetra.ViewModels
                 Dialogs.MessageBoxHelper.ShowMessage("请设置表单名称！", "温馨提示", MessageBoxButton.OK, MessageBoxImage.Asterisk);
                 // Setting DialogResult closes the dialog and hands this value back to the caller
                 // of ShowDialog.
-                win.DialogResult = true;
+                win.DialogResult = false;
             }
             else
             {
                 Dialogs.MessageBoxHelper.ShowMessage(GetLocalizedText(140344));
-                win.DialogResult = false;
+                win.DialogResult = true;
             }
             
         }
