@@ -270,30 +270,32 @@ public class OrderWorkTests
     }
 
     // 添加表单 opens AddImportFormName with the chosen form's name; the name typed there is checked against a
-    // pattern from the hidden table (empty: it matches every name), so 保存 ends the dialog with false and the
-    // import adds no form and opens no file.
+    // pattern from the hidden table (empty: it matches every name), so 保存 ends the dialog with true and the
+    // import adds the named form, selects it and opens the file dialog for it.
     [Fact]
-    public void BillNumbers_AddFormStopsAtTheHiddenNamePattern()
+    public void BillNumbers_AddFormAddsTheNamedForm()
     {
         var numbers = (Zenmetra.ViewModels.ImportTradeNoViewModel)Z.New("Zenmetra.ViewModels.ImportTradeNoViewModel");
         numbers.ImportTradeSelectItem = numbers.DlyForms[0];
         int forms = numbers.DlyForms.Count;
         string shown = null;
+        string name = Tag("form");
         object result = null;
         Z.Answer(dialog =>
         {
             object vm = Z.Get(dialog, "ViewModel");
             shown = (string)Z.Get(vm, "FormName");
-            Z.Set(vm, "FormName", Tag("form"));
+            Z.Set(vm, "FormName", name);
             Z.Execute(vm, "SaveCommand", dialog);
             result = Z.Get(dialog, "DialogResult");
         });
         try { numbers.AddDlyFormCommand.Execute(null); }
         finally { Z.Answer(null); }
         Assert.Equal("导入缓存中的单号", shown);
-        Assert.Equal(false, result);
-        Assert.Equal(forms, numbers.DlyForms.Count);
-        Assert.Null(numbers.TxtFile);
+        Assert.Equal(true, result);
+        Assert.Equal(forms + 1, numbers.DlyForms.Count);
+        Assert.Equal(name, numbers.ImportTradeSelectItem.DlyForm);
+        Assert.NotNull(numbers.TxtFile);
     }
 
     // 清空单号 asks for the count (OK), then warns; the user's No there keeps every bill number.
