@@ -201,7 +201,7 @@ namespace Zenmetra.ViewModels
             DateTime dateTime = FromDate;
             // Each pass covers one day-long window that starts at FromDate's time of day, not at
             // midnight. For example, a 10:00 start checks 10:00 to 10:00 the next day.
-            while (dateTime <= ToDate)
+            while (dateTime < ToDate)
             {
                 // Cancellation is checked only between days, so a day already started is deleted
                 // in full before the request takes effect.
