@@ -225,6 +225,32 @@ public class OrderWorkTests
         }
     }
 
+    // The range ends at ToDate: a trade entered on the day that starts there stays.
+    [Fact]
+    public void DeleteTradesByDate_KeepsTheTradesOfTheDayAtToDate()
+    {
+        string tag = Tag("dto");
+        var culture = System.Globalization.CultureInfo.DefaultThreadCurrentCulture;
+        try
+        {
+            var trades = StoreTrades(tag, 1);
+            Z.Sql("UPDATE trade SET InputTime='2020-04-11 12:00:00' WHERE TradeId=@p0", trades[0].TradeId);
+            var vm = (Zenmetra.ViewModels.DeleteTradesViewModel)Z.New("Zenmetra.ViewModels.DeleteTradesViewModel");
+            vm.FromDate = new DateTime(2020, 4, 10);
+            vm.ToDate = new DateTime(2020, 4, 11);
+            System.Globalization.CultureInfo.DefaultThreadCurrentCulture = new System.Globalization.CultureInfo("zh-CN");
+            var worker = (System.ComponentModel.BackgroundWorker)Z.Get(vm, "worker");
+            worker.RunWorkerAsync();
+            Assert.True(Z.WaitFor(() => !worker.IsBusy && vm.DeleteIsEnabled, 30));
+            Assert.NotNull(Z.Sql("SELECT TradeId FROM trade WHERE TradeId=@p0", trades[0].TradeId));
+        }
+        finally
+        {
+            System.Globalization.CultureInfo.DefaultThreadCurrentCulture = culture;
+            Clean(tag);
+        }
+    }
+
     [Fact]
     public void DropBillNumbers_SelectedNumbersGoToTheTradesAndLeaveTheStore()
     {
