@@ -1103,7 +1103,6 @@ namespace Zenmetra.ViewModels
                     // An empty Created falls back to local now. DateTime.Parse uses the current
                     // culture and throws on other formats; the catch below handles it.
                     trade.ConsignTime = string.IsNullOrEmpty(shipping.Created) ? DateTime.Now : DateTime.Parse(shipping.Created);
-                    SendRecordV2(trade.TradeNo, trade.PayFeeTotal.ToString(GetResourceText(74830)), SyncSession.GetLocalNow(), Convert.ToInt32(printTime), Convert.ToInt32(trade.RegionId), trade.DlyCorp, SellerType.TB, loginInfo.ShopIdent, mdType, trade.DlyBillNo, loginInfo.ShopAddress, trade.ReceiverAddress);
                     Log(string.Format(GetResourceText(135868), trade.TradeNo, trade.DlyBillNo));
                     return isSuccess;
                 }
