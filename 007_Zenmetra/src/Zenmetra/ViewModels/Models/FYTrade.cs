@@ -88,7 +88,7 @@ namespace Zenmetra.ViewModels.Models
         /// <summary>
         /// 第三方交易渠道的交易单号
         /// </summary>
-        public int payment_tid { get; set; }
+        public string payment_tid { get; set; }
         /// <summary>
         /// 支付方式
         /// </summary>
