@@ -406,6 +406,8 @@ namespace Zenmetra.ViewModels
                                     OrderList.Add(orderInfo);
                                 }
                             }
+                            else
+                                ErrorTradeList.Add(tradeList[i]);
                         }
 
                         // Pauses between service calls. ValueChange counts every trade handled,
