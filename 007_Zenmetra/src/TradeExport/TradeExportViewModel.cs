@@ -448,7 +448,7 @@ namespace TradeExport
 
                             for (int j = 0; j < orderStr.Length; j++)
                             {
-                                if (orderStr[j].Contains(buHuoL(printNo) + "层"))
+                                if (orderStr[j].StartsWith(buHuoL(printNo) + "层"))
                                 {
                                     isHasFind = true;
                                     var model = Convert.ToInt32(orderStr[j].Split(new string[] { "层" }, StringSplitOptions.None)[1]);
