@@ -611,6 +611,32 @@ public class OrderWorkTests
         }
     }
 
+    // Eleven slots with the same goods, then the first slot again: the count goes to layer 1 alone,
+    // and layer 11 keeps its own.
+    [Fact]
+    public void PickTable_ALayerCountStaysApartFromTheLayerTenAbove()
+    {
+        string tag = Tag("b11");
+        try
+        {
+            var trades = StoreTrades(tag, 12);
+            Z.Sql("UPDATE `order` SET ItemCode='item0', SellCode=@p0 WHERE OrderNo LIKE @p1", tag + "bn0", tag + "o%");
+            for (int i = 0; i < 12; i++) trades[i].PrintNo = "s" + (i % 11);
+            object vm = Z.New("TradeExport.TradeExportViewModel");
+            Z.Set(vm, "TradeList", trades);
+            Z.Call(vm, "RefreshData");
+            Z.Set(vm, "headerLst", Z.Call(vm, "Stata"));
+            Assert.Equal(true, Z.Call(vm, "GroupOrders", trades));
+            var table = (System.Data.DataTable)Z.Call(vm, "CreateTable", true, Z.Get(vm, "itemDic"), "坐标");
+            var row = table.Rows.Cast<System.Data.DataRow>().Single();
+            Assert.Equal("C1层2C2层1C3层1C4层1C5层1C6层1C7层1C8层1C9层1C10层1C11层1", row["箱数"]);
+        }
+        finally
+        {
+            Clean(tag);
+        }
+    }
+
     [Fact]
     public void PickButtons_TradePageOpensThePickListAndTableOnTheCheckedTrades()
     {
