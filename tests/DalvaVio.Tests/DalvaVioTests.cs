@@ -62,16 +62,6 @@ public class DalvaVioTests : IDisposable
         Assert.False(client.invokeApi(url + "appstore/getAppOrderList.xhtml"));
         Assert.Contains("<errorCode>999999</errorCode>", client.ToString());
         Assert.Equal("", client.GetLastResponseContentString());
-    }
-
-    [Fact]
-    public void ApiClient_UnreachableServer_AsciiAndUnicodeGettersGiveEmpty()
-    {
-        string url = server.Url;
-        server.Dispose();
-        ApiClient client = new ApiClient("100", "secret", "123", "tk");
-
-        Assert.False(client.invokeApi(url + "appstore/getAppOrderList.xhtml"));
         Assert.Equal("", client.GetLastResponseContentStringByASCII());
         Assert.Equal("", client.GetLastResponseContentStringByUNICODE());
     }

@@ -585,34 +585,8 @@ public class OrderWorkTests
         }
     }
 
-    // Two trades of one slot with the same goods (item, attribute, sell code): box counting adds the
-    // second count to the first's layer entry, one row whose 箱数 holds layer 1 with 2 pieces.
-    [Fact]
-    public void PickTable_SameGoodsInOneSlotAddUpInTheBoxColumn()
-    {
-        string tag = Tag("box");
-        try
-        {
-            var trades = StoreTrades(tag, 2);
-            Z.Sql("UPDATE `order` SET ItemCode='item0', SellCode=@p0 WHERE OrderNo=@p1", tag + "bn0", tag + "o1");
-            trades[0].PrintNo = trades[1].PrintNo = "1";
-            object vm = Z.New("TradeExport.TradeExportViewModel");
-            Z.Set(vm, "TradeList", trades);
-            Z.Call(vm, "RefreshData");
-            Z.Set(vm, "headerLst", Z.Call(vm, "Stata"));
-            Assert.Equal(true, Z.Call(vm, "GroupOrders", trades));
-            var table = (System.Data.DataTable)Z.Call(vm, "CreateTable", true, Z.Get(vm, "itemDic"), "坐标");
-            var row = table.Rows.Cast<System.Data.DataRow>().Single();
-            Assert.Equal("C1层2", row["箱数"]);
-        }
-        finally
-        {
-            Clean(tag);
-        }
-    }
-
-    // Eleven slots with the same goods, then the first slot again: the count goes to layer 1 alone,
-    // and layer 11 keeps its own.
+    // Eleven slots with the same goods, then the first slot again: box counting adds the second count to
+    // layer 1's entry alone (C1层2), and layer 11 keeps its own.
     [Fact]
     public void PickTable_ALayerCountStaysApartFromTheLayerTenAbove()
     {
