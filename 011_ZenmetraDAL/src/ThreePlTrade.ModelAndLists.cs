@@ -358,12 +358,12 @@ namespace Zenmetra.DAL
         }
 
         //获取TradeNoList
-        public List<int> GetTradeNoList(string strWhere)
+        public List<long> GetTradeNoList(string strWhere)
         {
             string sql = "SELECT  tradeNo  FROM ThreePlTrade  ";
             if (!string.IsNullOrEmpty(strWhere))
                 sql = sql + " where " + strWhere;
-            List<int> result = new List<int>();
+            List<long> result = new List<long>();
             try
             {
                 DataSet ds = MySqlHelperUtil.ExecuteDataset(DbAccess.BelrariaConnString, CommandType.Text, sql);
@@ -373,7 +373,7 @@ namespace Zenmetra.DAL
                     {
                         if (dr["tradeNo"].ToString() != "")
                         {
-                            result.Add(int.Parse(dr["tradeNo"].ToString()));
+                            result.Add(long.Parse(dr["tradeNo"].ToString()));
                         }
                     }
                     return result;

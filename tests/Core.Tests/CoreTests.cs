@@ -134,6 +134,16 @@ namespace Core.Tests
         }
 
         [Fact]
+        public void ThreePlTradeNumberPast32BitsIsListed()
+        {
+            long tradeNo = 5000000000L + DateTime.Now.Ticks % 1000000000L;
+            MySqlHelperUtil.ExecuteNonQuery(Zenmetra.DAL.DbAccess.BelrariaConnString, System.Data.CommandType.Text,
+                "INSERT INTO threepltrade (TradeNo, ShopId) VALUES (" + tradeNo + ", 6)");
+            var dal = new Zenmetra.DAL.ThreePlTrade();
+            Assert.Equal(new[] { tradeNo }, dal.GetTradeNoList("TradeNo=" + tradeNo).Select(n => (long)n));
+        }
+
+        [Fact]
         public void AppSettingIsWrittenThenChanged()
         {
             var bll = new AppConfig();
