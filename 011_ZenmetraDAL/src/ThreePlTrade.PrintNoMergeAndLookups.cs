@@ -406,9 +406,9 @@ namespace Zenmetra.DAL
         /// <summary>
         /// This returns the TradeNo of every ThreePlTrade row linked to the given merge group.
         /// </summary>
-        public List<int> GetTradeIdsByMergedId(long mergedId)
+        public List<long> GetTradeIdsByMergedId(long mergedId)
         {
-            var tradeIds = new List<int>();
+            var tradeIds = new List<long>();
             var parameters = new[]
             {
                 new MySqlParameter("@MergedId", MySqlDbType.Int64)
@@ -423,9 +423,8 @@ namespace Zenmetra.DAL
                 {
                     while (reader.Read())
                     {
-                        // TradeNo is read through GetInt into a List<int>, although the update
-                        // methods bind TradeNo as Int64.
-                        tradeIds.Add(MySqlHelperUtil.GetInt(reader, "TradeNo"));
+                        // TradeNo is read as Int64, as the update methods bind it.
+                        tradeIds.Add(MySqlHelperUtil.GetInt64(reader, "TradeNo"));
                     }
                     reader.Close();
                 }

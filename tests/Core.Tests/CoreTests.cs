@@ -138,9 +138,10 @@ namespace Core.Tests
         {
             long tradeNo = 5000000000L + DateTime.Now.Ticks % 1000000000L;
             MySqlHelperUtil.ExecuteNonQuery(Zenmetra.DAL.DbAccess.BelrariaConnString, System.Data.CommandType.Text,
-                "INSERT INTO threepltrade (TradeNo, ShopId) VALUES (" + tradeNo + ", 6)");
+                "INSERT INTO threepltrade (TradeNo, ShopId, MergedId) VALUES (" + tradeNo + ", 6, " + tradeNo + ")");
             var dal = new Zenmetra.DAL.ThreePlTrade();
             Assert.Equal(new[] { tradeNo }, dal.GetTradeNoList("TradeNo=" + tradeNo).Select(n => (long)n));
+            Assert.Equal(new[] { tradeNo }, dal.GetTradeIdsByMergedId(tradeNo).Select(n => (long)n));
         }
 
         [Fact]
