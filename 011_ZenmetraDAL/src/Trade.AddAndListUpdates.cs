@@ -257,7 +257,7 @@ namespace Zenmetra.DAL
                         foreach (var trade in items)
                         {
                             // Orders whose TradeNo already exists are skipped and counted in
-                            // iFail. The second tuple item counts duplicates, not insert errors.
+                            // iFail, as are orders whose insert fails.
                             var isexists = Exists(trade.TradeNo);
                             if (!isexists)
                             {
@@ -276,8 +276,11 @@ namespace Zenmetra.DAL
                                     }
                                 }
 
-                                // This counts every order that passed the Exists check.
-                                iSuccess++;
+                                // This counts every order that was stored; a failed insert is a failure.
+                                if (insertTradeRS > 0)
+                                    iSuccess++;
+                                else
+                                    iFail++;
                             }
                             else
                             {

@@ -58,6 +58,18 @@ namespace Core.Tests
         }
 
         [Fact]
+        public void TradeBatchCountsATradeThatWasNotStoredAsFailed()
+        {
+            var stored = NewTrade("BA" + Tag, 7);
+            stored.Orders = new List<OrderInfo>();
+            var tooLong = NewTrade("BB" + Tag, 7);
+            tooLong.Orders = new List<OrderInfo>();
+            tooLong.GoodsTitle = new string('杯', 256);
+            Assert.Equal(Tuple.Create(1, 1), new Trade().Add(new List<TradeInfo> { stored, tooLong }));
+            Assert.Equal(1, new Trade().GetTradeCount("TradeNo IN ('BA" + Tag + "', 'BB" + Tag + "')"));
+        }
+
+        [Fact]
         public void ShopIsAddedAndFoundByTypeAndIdent()
         {
             var bll = new Shop();
