@@ -804,7 +804,7 @@ namespace Zenmetra.DAL
                         {
                             string pName = AddConditionParameter(parameters, strList[i]);
                             strSql.Append(" IF(ISNULL(A.`MemberState`) or A.`MemberState` = '', A.`MemberAddr` like CONCAT('%', " + pName + ", '%')");
-                            strSql.Append("," + pName + " like '% A.`MemberState`%' or  A.`MemberState` like CONCAT('%', " + pName + ", '%')");
+                            strSql.Append("," + pName + " like CONCAT('%', A.`MemberState`, '%') or  A.`MemberState` like CONCAT('%', " + pName + ", '%')");
                             if (i != strList.Length - 1)
                                 strSql.Append(") or ");
                             else

@@ -323,8 +323,9 @@ public class MemberTests : IDisposable
     [Fact]
     public void CustomerQuery_ClosesWithTrueAndItsConditionsSelectMembers()
     {
-        int a = Member(tag + "a", "1", ""), b = Member(tag + "b", "2", "");
+        int a = Member(tag + "a", "1", ""), b = Member(tag + "b", "2", ""), c = Member(tag + "c", "3", "");
         Z.Sql("UPDATE hismember SET MemberState='', MemberAddr='江苏省南京市' WHERE MemberId=@p0", b);
+        Z.Sql("UPDATE hismember SET MemberState='江苏' WHERE MemberId=@p0", c);
 
         // The query dialog (Search mode): an area, then OK.
         object vm = GroupDialog(null, "Search");
@@ -332,7 +333,7 @@ public class MemberTests : IDisposable
         object win = Z.Window();
         Z.Execute(vm, "SaveCommand", win);
         Assert.Equal(true, Z.Get(win, "DialogResult"));
-        Assert.Equal(new[] { tag + "b" }, Idents(ByConditions(Z.Get(vm, "GroupConditionList"))));
+        Assert.Equal(new[] { tag + "b", tag + "c" }, Idents(ByConditions(Z.Get(vm, "GroupConditionList"))));
         // A query stores nothing.
         Assert.Null(Z.Sql("SELECT GroupID FROM hismembergroup WHERE ShopID=@p0", shop));
     }
