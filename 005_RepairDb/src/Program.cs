@@ -179,6 +179,11 @@ namespace RepairDb
                     p.StandardInput.WriteLine("{0} {1}", "bin\\myisamchk.exe", repairStr);
 
                     p.StandardInput.WriteLine("exit");
+                    // The shell's output is read to its end and its exit waited for, so each
+                    // repair has ended before the next one and before the restart below.
+                    p.StandardError.ReadToEndAsync();
+                    p.StandardOutput.ReadToEnd();
+                    p.WaitForExit();
                     p.Close();
                     Console.WriteLine("修复表 {0}...", ++i);
                 }
