@@ -238,7 +238,8 @@ namespace RepairDb
                 ResetServer();
                 string restoreStr = string.Format("-uroot -p{0} zenmetra <{1}\\zenmetra.sql", pwd, tempPath);
                 string restoreCmd = string.Format("{0} {1}", mysqlFile, restoreStr);
-                ExecuteCommandHelper.ExecCmdSync(restoreCmd, false);
+                // A failed reload throws, so the dump is kept rather than deleted below.
+                ExecuteCommandHelper.ExecCmdSync(restoreCmd, true);
                 string deleteFile = string.Format(@"{0}\zenmetra.sql", tempPath);
                 if (File.Exists(deleteFile))
                 {

@@ -99,6 +99,23 @@ public class DbToolsTests
     }
 
     [Fact]
+    public void RepairDb_RestoreThatFailsKeepsTheDump()
+    {
+        // A dump cut short: its reload fails, and the dump stays for another try.
+        string dump = Path.Combine(Path.GetTempPath(), "zenmetra.sql");
+        File.WriteAllText(dump, "CREATE TABLE restore_cut (Id int");
+        try
+        {
+            Assembly.Load("RepairDb").GetType("RepairDb.RepairMySql").GetMethod("RestoreDb", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, null);
+            Assert.True(File.Exists(dump));
+        }
+        finally
+        {
+            File.Delete(dump);
+        }
+    }
+
+    [Fact]
     public void RepairDb_NoChangesNothing()
     {
         SeedRows();
