@@ -135,11 +135,13 @@ namespace RepairDb
                 ResetServer();
                 string backstr = string.Format(" --opt -uroot --default-character-set=utf8 -p{0} zenmetra >{1}\\zenmetra.sql", pwd, tempPath);
                 var cmd = string.Format("{0} {1}", mysqldumpFile, backstr);
-                ExecuteCommandHelper.ExecCmdSync(cmd, false);
+                ExecuteCommandHelper.ExecCmdSync(cmd, true);
             }
             catch (Exception ex)
             {
                 Logger.Error(ex.ToString());
+                // A dump that failed is removed, so DropDatabase finds none and keeps the database.
+                File.Delete(string.Format(@"{0}\zenmetra.sql", tempPath));
             }
 
         }

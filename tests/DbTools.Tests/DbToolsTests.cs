@@ -99,6 +99,24 @@ public class DbToolsTests
     }
 
     [Fact]
+    public void RepairDb_DumpThatFailsLeavesTheDatabase()
+    {
+        // A view whose table is gone: the dump stops on it, so the database is neither dropped nor reloaded.
+        SeedRows();
+        MySqlHelper.ExecuteNonQuery(Conn, "CREATE TABLE a_gone (Id int); CREATE OR REPLACE VIEW a_view AS SELECT Id FROM a_gone; DROP TABLE a_gone");
+        var before = Snapshot();
+        try
+        {
+            RunRepairDb("y");
+            Assert.Equal(before, Snapshot());
+        }
+        finally
+        {
+            MySqlHelper.ExecuteNonQuery(Conn, "DROP VIEW IF EXISTS a_view");
+        }
+    }
+
+    [Fact]
     public void RepairDb_RestoreThatFailsKeepsTheDump()
     {
         // A dump cut short: its reload fails, and the dump stays for another try.
