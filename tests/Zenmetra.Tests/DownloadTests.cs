@@ -325,7 +325,8 @@ public class DownloadTests : IDisposable
     }
 
     // Reloading checked trades (order page): the view model starts the reload as it is made; a trade the
-    // vendor won't give back ends the batch on its message and is left as it was.
+    // vendor won't give back ends the batch on its message and is left as it was, and the dialog's OK is
+    // enabled again.
     [Fact]
     public void Reload_RefusedTradeEndsTheBatchUnchanged()
     {
@@ -338,6 +339,7 @@ public class DownloadTests : IDisposable
             Z.WaitFor(() => Z.Get(vm, "TextMsg") != null, 60);
         }
         Assert.Equal("【5001】处理失败。", Z.Get(vm, "TextMsg"));
+        Assert.True(Z.WaitFor(() => (bool)Z.Get(vm, "IsEnable"), 5));
         Assert.Equal(1, (int)Z.Get(vm, "MaxNumber"));
         Assert.Equal("buyer", Z.Sql("SELECT BuyerIdent FROM trade WHERE TradeId = @p0", trade.TradeId));
         Assert.Equal(0, Orders(trade.TradeId).Rows.Count);

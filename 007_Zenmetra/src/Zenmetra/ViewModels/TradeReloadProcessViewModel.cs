@@ -363,12 +363,14 @@ namespace Zenmetra.ViewModels
                         {
                             TextMsg = string.Format("【{0}】处理失败。", tradeList[i].TradeNo);
                             log.Error(result.msg);
+                            IsEnable = true;
                             return;
                         }
                         Top.Api.Domain.Trade trade = result.data.Trade;
                         if (trade == null)
                         {
                             TextMsg = string.Format("【{0}】处理失败。", tradeList[i].TradeNo);
+                            IsEnable = true;
                             return;
                         }
                         // Receiver fields are decrypted with the session key before conversion, so
