@@ -377,6 +377,23 @@ public class OrderWorkTests
         }
     }
 
+    // Sorting the trade page on the column it watches (its field name is a hidden string, empty here):
+    // the clicked column stays the first key, and the page's extra key, in the same direction, only
+    // orders the rows that tie on it.
+    [Fact]
+    public void TradeSort_ClickedColumnStaysTheFirstKey()
+    {
+        object page = Page("App.Trading.TradeGridViewModel", new List<TradeInfo>());
+        var grid = (DevExpress.Xpf.Grid.GridControl)Z.Get(page, "GridTrade");
+        var clicked = new DevExpress.Xpf.Grid.GridSortInfo("", System.ComponentModel.ListSortDirection.Descending);
+        grid.SortInfo.Add(clicked);
+        // As the grid raises StartSorting.
+        Z.Call(page, "OnGridSortChanged", grid, null);
+        Assert.Equal(2, grid.SortInfo.Count);
+        Assert.Same(clicked, grid.SortInfo[0]);
+        Assert.Equal(System.ComponentModel.ListSortDirection.Descending, grid.SortInfo[1].SortOrder);
+    }
+
     [Fact]
     public void ThreePL_RefreshLoadsTheShopsTrades()
     {

@@ -233,11 +233,11 @@ namespace App.Trading
                 return;
             }
             GridSortInfo currentSort = ((Collection<GridSortInfo>)GetGridSortInfo(GridTrade))[0];
-            // The new entry goes in at index 0, ahead of the column the user clicked, so it
-            // becomes the first sort key and the clicked column only orders rows that tie on it.
+            // The new entry goes in after the column the user clicked, so the clicked column stays
+            // the first sort key and the new one only orders rows that tie on it.
             // Both keys share one direction.
             GridSortInfo extraSort = new GridSortInfo((string)GetLocalizedText(20828), GetGridSortOrder(currentSort));
-            GetGridSortInfo(GridTrade).Insert(0, extraSort);
+            GetGridSortInfo(GridTrade).Add(extraSort);
         }
     }
 }
