@@ -217,6 +217,15 @@ public class OrderWorkTests
             Assert.Null(Z.Sql("SELECT TradeId FROM trade WHERE TradeId=@p0", trades[0].TradeId));
             Assert.Equal(0L, Convert.ToInt64(Z.Sql("SELECT COUNT(*) FROM `order` WHERE TradeId=@p0", trades[0].TradeId)));
             Assert.NotNull(Z.Sql("SELECT TradeId FROM trade WHERE TradeId=@p0", trades[1].TradeId));
+
+            // On a machine with a US date format the day's trades go as well.
+            Z.Sql("UPDATE trade SET InputTime='2020-03-12 12:00:00' WHERE TradeId=@p0", trades[1].TradeId);
+            vm.FromDate = new DateTime(2020, 3, 12);
+            vm.ToDate = new DateTime(2020, 3, 13);
+            System.Globalization.CultureInfo.DefaultThreadCurrentCulture = new System.Globalization.CultureInfo("en-US");
+            worker.RunWorkerAsync();
+            Assert.True(Z.WaitFor(() => !worker.IsBusy && vm.DeleteIsEnabled, 30));
+            Assert.Null(Z.Sql("SELECT TradeId FROM trade WHERE TradeId=@p0", trades[1].TradeId));
         }
         finally
         {

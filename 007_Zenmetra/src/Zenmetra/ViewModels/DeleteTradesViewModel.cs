@@ -6,6 +6,7 @@ using System.Windows;
 using Zenmetra.BLL;
 using System.Threading;
 using System.Collections.Generic;
+using System.Globalization;
 using Dialogs;
 
 namespace Zenmetra.ViewModels
@@ -211,9 +212,9 @@ namespace Zenmetra.ViewModels
                     return;
                 }
                 // The lower bound is inclusive and the upper bound exclusive, so a record stamped
-                // exactly at a boundary belongs to one day only. Both bounds are written with the
-                // current culture's default DateTime format.
-                List<int> tradeIds = trades.GetTradeIdList(string.Format("InputTime >= '{0}' and InputTime < '{1}'", dateTime.ToString(), dateTime.AddDays(1).ToString()));
+                // exactly at a boundary belongs to one day only. Both bounds are written in the
+                // database's own yyyy-MM-dd HH:mm:ss form, whatever the machine's culture.
+                List<int> tradeIds = trades.GetTradeIdList(string.Format("InputTime >= '{0}' and InputTime < '{1}'", dateTime.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture), dateTime.AddDays(1).ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture)));
                 OperMessage = string.Format("正在删除交易日期为{0}的交易,共{1}条交易记录",dateTime.ToString("yyyy-MM-dd"), tradeIds.Count);
                 tradeIds.ForEach(t => trades.Delete(t));
                 // This adds at least 300 ms per day to the run, so 30 days take no less than 9
