@@ -637,6 +637,49 @@ public class OrderWorkTests
         }
     }
 
+    // The positions window's import: an .xlsx picked in its file dialog (which offers it), its barcode and
+    // position columns chosen by heading, adds the sheet's rows to the window's list.
+    [Fact]
+    public void ProductPositions_ImportFromAnXlsxAddsItsRows()
+    {
+        string tag = Tag("pos");
+        string path = System.IO.Path.Combine(System.IO.Path.GetTempPath(), tag + ".xlsx");
+        var book = new NPOI.XSSF.UserModel.XSSFWorkbook();
+        var sheet = book.CreateSheet("s");
+        string[][] cells = { new[] { "条码", "库位" }, new[] { tag + "bn", "B3" } };
+        for (int r = 0; r < cells.Length; r++)
+        {
+            var row = sheet.CreateRow(r);
+            for (int c = 0; c < 2; c++) row.CreateCell(c).SetCellValue(cells[r][c]);
+        }
+        using (var file = System.IO.File.Create(path)) book.Write(file);
+        var fileDialog = Type.GetType("Microsoft.Win32.CommonDialog, PresentationFramework", true);
+        try
+        {
+            object vm = Z.Get(Z.New("Zenmetra.BnAndPostion"), "DataContext");
+            Z.Set(fileDialog, "Answer", (Action<object>)(d => Z.Set(d, "FileName", path)));
+            Z.Answer(dialog =>
+            {
+                object model = Z.Get(dialog, "model");
+                Z.Execute(model, "OperFileCommand", dialog);
+                var bn = ((IEnumerable<Zenmetra.Helper.CodeNameListItem>)Z.Get(model, "BnList")).FirstOrDefault(i => i.Name == "条码");
+                var pos = ((IEnumerable<Zenmetra.Helper.CodeNameListItem>)Z.Get(model, "PositionList")).FirstOrDefault(i => i.Name == "库位");
+                if (bn != null) Z.Set(model, "BnSelectedItem", bn);
+                if (pos != null) Z.Set(model, "PositionSelectedItem", pos);
+                Z.Execute(model, "ImportCommand", dialog);
+            });
+            Z.Execute(vm, "ExportCommand");
+            var rows = (IEnumerable<ProductPosInfo>)Z.Get(vm, "ProductPosList");
+            Assert.Equal("B3", rows.Single(p => p.BN == tag + "bn").Pos);
+        }
+        finally
+        {
+            Z.Answer(null);
+            Z.Set(fileDialog, "Answer", null);
+            System.IO.File.Delete(path);
+        }
+    }
+
     [Fact]
     public void PickButtons_TradePageOpensThePickListAndTableOnTheCheckedTrades()
     {

@@ -5,7 +5,7 @@ using System.Data;
 using System.Windows;
 using DevExpress.Mvvm;
 using DevExpress.Xpf.Grid;
-using NPOI.HSSF.UserModel;
+using NPOI.SS.UserModel;
 using Zenmetra;
 using Zenmetra.Models;
 namespace ProductPosEditor {
@@ -186,7 +186,7 @@ namespace ProductPosEditor {
         }
 
         private void ImportFromExcel() {
-            HSSFWorkbook workbook = null;
+            IWorkbook workbook = null;
             ImportBnAndPosition dialog = new ImportBnAndPosition(workbook);
             bool? result = dialog.ShowDialog();
             if(result != true) {
@@ -230,9 +230,9 @@ namespace ProductPosEditor {
             }
         }
 
-        private DataTable ReadSheet(HSSFWorkbook c, int d, int e) {
+        private DataTable ReadSheet(IWorkbook c, int d, int e) {
             // Only the first sheet is read.
-            HSSFSheet g = (HSSFSheet)c.GetSheetAt(0);
+            ISheet g = c.GetSheetAt(0);
             System.Collections.IEnumerator i = g.GetRowEnumerator();
             DataTable k = new DataTable();
             // Columns are named A and B. Column 0 always holds the barcode and column 1 the
@@ -241,7 +241,7 @@ namespace ProductPosEditor {
                 k.Columns.Add(Convert.ToChar(65 + n).ToString());
             }
             while(i.MoveNext()) {
-                HSSFRow o = (HSSFRow)i.Current;
+                IRow o = (IRow)i.Current;
                 DataRow p = k.NewRow();
                 // GetCell returns null for a cell that was never created, and such rows are
                 // dropped.

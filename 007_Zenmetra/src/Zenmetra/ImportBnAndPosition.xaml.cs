@@ -1,4 +1,4 @@
-using NPOI.HSSF.UserModel;
+using NPOI.SS.UserModel;
 using System.Windows;
 using System.Windows.Controls;
 using Zenmetra.BLL;
@@ -14,7 +14,7 @@ namespace Zenmetra
     {
         public ImportBnAndPositionViewModel model;
 
-        public ImportBnAndPosition(HSSFWorkbook workbook)
+        public ImportBnAndPosition(IWorkbook workbook)
         {
             InitializeComponent();
             model = new ImportBnAndPositionViewModel(workbook);

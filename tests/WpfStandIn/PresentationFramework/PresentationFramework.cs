@@ -303,8 +303,10 @@ namespace Microsoft.Win32
 {
     public abstract class CommonDialog
     {
-        // The dialog answers as if the user accepted the file name the program suggests.
-        public bool? ShowDialog() { return true; }
+        // The dialog answers as if the user accepted the file name the program suggests. A test may stand
+        // for the user: Answer is handed each dialog as it is shown (to pick a file, set its FileName).
+        public static System.Action<object> Answer;
+        public bool? ShowDialog() { Answer?.Invoke(this); return true; }
     }
 
     public abstract class FileDialog : CommonDialog

@@ -83,12 +83,12 @@ namespace Zenmetra.ViewModels
         /// <summary>
         /// Excel工作簿
         /// </summary>
-        HSSFWorkbook _HSSFWorkbook;
+        IWorkbook _HSSFWorkbook;
 
         /// <summary>
         /// Excel工作簿
         /// </summary>
-        public HSSFWorkbook HSSFWorkbook
+        public IWorkbook HSSFWorkbook
         {
             get { return _HSSFWorkbook; }
             set { _HSSFWorkbook = value; }
@@ -182,7 +182,7 @@ namespace Zenmetra.ViewModels
 
         #region 初始化
 
-        public ImportBnAndPositionViewModel(HSSFWorkbook workbook)
+        public ImportBnAndPositionViewModel(IWorkbook workbook)
         {
             HSSFWorkbook = workbook;
             OperFileCommand = new DelegateCommand<Window>(ReadFilePath);
@@ -215,7 +215,7 @@ namespace Zenmetra.ViewModels
                 {
                     using (FileStream fileStream = new FileStream(openFileDialog.FileName, FileMode.Open, FileAccess.Read))
                     {
-                        HSSFWorkbook = new HSSFWorkbook(fileStream);
+                        HSSFWorkbook = WorkbookFactory.Create(fileStream);
                         ReadSNDetail(HSSFWorkbook);
                     }
                 }
@@ -235,16 +235,16 @@ namespace Zenmetra.ViewModels
         /// 读取首行的列名
         /// </summary>
         /// <param name="edit"></param>
-        private void ReadSNDetail(HSSFWorkbook edit)
+        private void ReadSNDetail(IWorkbook edit)
         {
             // Only the first sheet is read, and only its first row is treated as headings.
-            HSSFSheet sheet = (HSSFSheet)edit.GetSheetAt(0);
+            ISheet sheet = edit.GetSheetAt(0);
             System.Collections.IEnumerator rows = sheet.GetRowEnumerator();
             // A sheet with no rows returns here, leaving the previous lists and selections as they
             // were.
             if (!rows.MoveNext())
                 return;
-            HSSFRow row = (HSSFRow)rows.Current;
+            IRow row = (IRow)rows.Current;
             // Clearing first raises a change for each list; the getters then hand bindings a fresh
             // empty collection until the new lists are assigned below.
             this.BnList = null;
@@ -262,7 +262,7 @@ namespace Zenmetra.ViewModels
             // C give codes "0" and "2".
             for (int i = 0; i < row.LastCellNum; i++)
             {
-                HSSFCell cell = (HSSFCell)row.GetCell(i);
+                ICell cell = row.GetCell(i);
                 if (cell != null && !string.IsNullOrEmpty(cell.ToString()))
                 {
                     BnList.Add(new CodeNameListItem(i.ToString(), cell.ToString()));
