@@ -176,12 +176,11 @@ namespace Zenmetra.ViewModels
                         }
                         // For "A/B/C/detail", State is A, City B, District C and the address is
                         // "detail". For "A/B", District is null and the address is B. Parts
-                        // between index 2 and the last one are dropped. With no '/', tempString[1]
-                        // throws, the catch below reports it, and trades stored before then
-                        // remain.
+                        // between index 2 and the last one are dropped. With no '/', the whole
+                        // text is the State and City, District and the address are null.
                         var tempString = trade.ReceiverAddress.Split('/');
                         trade.ReceiverState = tempString[0];
-                        trade.ReceiverCity = tempString[1];
+                        trade.ReceiverCity = tempString.Length < 2 ? null : tempString[1];
                         trade.ReceiverDistrict = tempString.Length < 3 ? null : tempString[2];
                         trade.ReceiverAddress = (tempString.Length < 2 ? null : tempString[tempString.Length - 1]);
                         // The trade is stored first because its id links the order lines below.
