@@ -45,11 +45,13 @@ namespace Zenmetra.ViewModels
                     regionModel.SelectState(address.State);
                     regionModel.SelectCity(address.City);
                     regionModel.SelectDistrict(address.District);
-                    address.City = regionModel.SelectedCity.Name;
+                    // A province or city that is not found leaves the city null, which the
+                    // province message below reports.
+                    address.City = regionModel.SelectedCity != null ? regionModel.SelectedCity.Name : null;
                     // When no district is matched, the city name and the city's post code stand in
                     // for the district.
-                    address.District = regionModel.SelectedDistrict != null ? regionModel.SelectedDistrict.Name : regionModel.SelectedCity.Name;
-                    address.PostCode = regionModel.SelectedDistrict != null ? regionModel.SelectedDistrict.ZipCode : regionModel.SelectedCity.ZipCode;
+                    address.District = regionModel.SelectedDistrict != null ? regionModel.SelectedDistrict.Name : address.City;
+                    address.PostCode = regionModel.SelectedDistrict != null ? regionModel.SelectedDistrict.ZipCode : regionModel.SelectedCity != null ? regionModel.SelectedCity.ZipCode : null;
                 }
 
                 // This lists the names of addresses whose Mobile is longer than 25 characters.
