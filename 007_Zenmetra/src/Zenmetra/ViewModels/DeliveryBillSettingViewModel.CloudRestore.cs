@@ -61,17 +61,16 @@ namespace Zenmetra.ViewModels
                             }
                             #endregion
                         }
-                        // The template file is written before the confirmation prompt, so it is
-                        // replaced even when the user answers No.
-                        string templatePath = global::ShopDataLoader.DataTableImporter.GetShopDataPath(shopInfo);
-                        // An empty template leaves any existing local file untouched.
-                        if (!IsStringEmpty(template))
-                        {
-                            WriteTextFile(templatePath, template, GoodsShortNameViewModel.GetUtf8Encoding());
-                        }
                         MessageBoxResult mrt = ShowMessageBoxWithOptions(global::StringOperations.TextHelpers.FormatStringWithArg("将列表选择需要改变的店铺数据替换\n确认替换吗", GetUpdateTime(dbInfo)), "确认", MessageBoxButton.YesNo, MessageBoxImage.Question);
                         if (mrt == MessageBoxResult.Yes)
                         {
+                            // The template file is written only once the user agrees to replace.
+                            string templatePath = global::ShopDataLoader.DataTableImporter.GetShopDataPath(shopInfo);
+                            // An empty template leaves any existing local file untouched.
+                            if (!IsStringEmpty(template))
+                            {
+                                WriteTextFile(templatePath, template, GoodsShortNameViewModel.GetUtf8Encoding());
+                            }
                             // The tuple order must match the order LoadSettings reads its items
                             // in.
                             LoadSettings(new Tuple<DeliveryBillSettingInfo, ShippingSettingInfo, ShopInfo, List<AppConfigInfo>>(deliveryBillSetting, shippingSetting, shopInfo, appConfigInfos));
