@@ -142,6 +142,27 @@ public class TemplateTests
     }
 
     [Fact]
+    public void TemplateBackup_APickedFileThatIsNotXmlIsRefusedInTheDialog()
+    {
+        string file = Path.Combine(Path.GetTempPath(), Unique("bk") + ".xml");
+        File.WriteAllText(file, "<PrintTemplate");
+        try
+        {
+            // As the upload's file dialog runs its check on the picked file before it closes.
+            object vm = Z.New("BackupTemplates.BackupViewModel");
+            object dialog = Activator.CreateInstance(Type.GetType("Microsoft.Win32.OpenFileDialog, PresentationFramework", true));
+            Z.Set(dialog, "FileName", file);
+            var ok = new System.ComponentModel.CancelEventArgs();
+            Z.Call(vm, "OnBackupFileOk", dialog, ok);
+            Assert.True(ok.Cancel);
+        }
+        finally
+        {
+            File.Delete(file);
+        }
+    }
+
+    [Fact]
     public void KDPrintTemplate_ReadsTheMarginUnderTheNameTheDesignerWrites()
     {
         string file = Path.Combine(Path.GetTempPath(), Unique("km") + ".xml");

@@ -113,7 +113,8 @@ namespace BackupTemplates
         /// <summary>
         /// Rules for accepting a package: a name with the configured prefix (matched
         /// case-insensitively) is rejected. A root Type attribute equal to 1 is rejected. A missing
-        /// Type attribute is accepted.
+        /// Type attribute is accepted. A file that can't be read as XML, or whose Type is not a
+        /// number, is rejected.
         /// </summary>
         private void OnBackupFileOk(object sender, CancelEventArgs e)
         {
@@ -127,20 +128,28 @@ namespace BackupTemplates
             var document = new XmlDocument();
             // With no resolver, the loaded XML cannot pull in external DTDs or entities.
             document.XmlResolver = null;
-            document.Load(dialog.FileName);
-            var typeNode = document.DocumentElement.Attributes.GetNamedItem("Type");
             bool isValid;
-            if (fileName.StartsWith(ResourceLookup.GetString2(23408), StringComparison.OrdinalIgnoreCase))
+            try
             {
+                document.Load(dialog.FileName);
+                var typeNode = document.DocumentElement.Attributes.GetNamedItem("Type");
+                if (fileName.StartsWith(ResourceLookup.GetString2(23408), StringComparison.OrdinalIgnoreCase))
+                {
+                    isValid = false;
+                }
+                else if (typeNode != null)
+                {
+                    isValid = Convert.ToInt32(typeNode.Value) != 1;
+                }
+                else
+                {
+                    isValid = true;
+                }
+            }
+            catch (System.Exception)
+            {
+                // A file that is not well-formed XML, or whose Type is not a number, is no package.
                 isValid = false;
-            }
-            else if (typeNode != null)
-            {
-                isValid = Convert.ToInt32(typeNode.Value) != 1;
-            }
-            else
-            {
-                isValid = true;
             }
             if (!isValid)
             {
