@@ -577,7 +577,12 @@ public class MemberTests : IDisposable
         Trade(0, tag + "3", tag + "乙", DateTime.Today.AddDays(-3), 7, 1);
         Trade(0, tag + "4", tag + "乙", DateTime.Today.AddMonths(-2), 70, 1);
         object vm = New("TradeAnalysis.BuyerAnalysisViewModel", shop);
+        var raised = new List<string>();
+        ((System.ComponentModel.INotifyPropertyChanged)vm).PropertyChanged += (s, e) => raised.Add(e.PropertyName);
         Z.Call(vm, "LoadDefaultRange");
+        // The date fields bound to FromDate and ToDate are told of the default range.
+        Assert.Contains("FromDate", raised);
+        Assert.Contains("ToDate", raised);
         var rows = Items(Z.Get(vm, "AnalyseBuyerList")).ToDictionary(b => (string)Z.Get(b, "Account"));
         Assert.Equal(2, rows.Count);
         object first = rows[tag + "甲"];
