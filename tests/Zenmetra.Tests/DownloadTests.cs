@@ -616,9 +616,9 @@ public class DownloadTests : IDisposable
         }
     }
 
-    // The Matrix download dialog: OK with a custom range of three days keeps it, and the dialog opened again
-    // comes back on that custom range. The settings file's name comes from the hidden table (empty), so the
-    // dialogs are pointed at a file of the test's own.
+    // The Matrix download dialog: OK with a custom range starting three days back keeps it, and the dialog
+    // opened again comes back on that custom range. The settings file's name comes from the hidden table
+    // (empty), so the dialogs are pointed at a file of the test's own.
     [Fact]
     public void MatrixDialog_OpensAgainOnTheSavedCustomRange()
     {
@@ -633,7 +633,9 @@ public class DownloadTests : IDisposable
             Z.Execute(vm, "CustomDateCommand");
             DateTime from = ((DateTime)Z.Get(vm, "ToDate")).Date.AddDays(-3);
             Z.Set(vm, "FromDate", from);
-            int fromHour = (int)Z.Get(vm, "FromTimeSelectIndex");
+            // A start hour two before the end hour, not the hour the dialog opens on.
+            int fromHour = ((int)Z.Get(vm, "ToTimeSelectIndex") + 22) % 24;
+            Z.Set(vm, "FromTimeSelectIndex", fromHour);
             object statuses = Z.Get(vm, "OrderStatusBinding");
             Z.Set(statuses, "SelectItem", ((System.Collections.IList)Z.Get(statuses, "OrderStatus"))[0]);
             object win = Z.Window();
@@ -642,11 +644,15 @@ public class DownloadTests : IDisposable
 
             object again = Z.New("Zenmetra.ViewModels.DownMatrixOrderViewModel", shop);
             Z.Set(again, "iniFilePath", ini);
+            var raised = new List<string>();
+            ((System.ComponentModel.INotifyPropertyChanged)again).PropertyChanged += (s, e) => raised.Add(e.PropertyName);
             Z.Call(again, "Init");
             Assert.True((bool)Z.Get(again, "CustomDateIsChecked"));
             Assert.Equal(-1, (int)Z.Get(again, "DatePeriodSelectedIndex"));
             Assert.Equal(from, ((DateTime)Z.Get(again, "FromDate")).Date);
             Assert.Equal(fromHour, (int)Z.Get(again, "FromTimeSelectIndex"));
+            // The start-hour selector bound to FromTimeSelectIndex is told of the restored hour.
+            Assert.Contains("FromTimeSelectIndex", raised);
         }
         finally
         {
