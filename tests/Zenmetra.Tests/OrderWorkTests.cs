@@ -208,8 +208,7 @@ public class OrderWorkTests
             vm.DeleteCommand.Execute(null);
             Assert.Equal(2L, Convert.ToInt64(Z.Sql("SELECT COUNT(*) FROM trade WHERE TradeNo LIKE @p0", tag + "%")));
 
-            // Confirmed, the worker deletes day by day. The query writes the dates in the machine's
-            // format, as on the product's Chinese Windows.
+            // Confirmed, the worker deletes day by day; first under the product's Chinese Windows culture.
             System.Globalization.CultureInfo.DefaultThreadCurrentCulture = new System.Globalization.CultureInfo("zh-CN");
             var worker = (System.ComponentModel.BackgroundWorker)Z.Get(vm, "worker");
             worker.RunWorkerAsync();
