@@ -818,7 +818,7 @@ namespace Zenmetra.ViewModels
                     {
                         foreach (var entity in tempList)
                         {
-                            this.MemberList.Remove(entity);
+                            Application.Current.Dispatcher.Invoke(new Action(() => this.MemberList.Remove(entity)));
                         }
                     }
                 }
