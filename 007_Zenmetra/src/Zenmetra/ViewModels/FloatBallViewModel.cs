@@ -662,9 +662,9 @@ namespace Zenmetra.ViewModels
             {
                 return;
             }
-            // Only the first process with this name is killed. If none is found, this step is
-            // skipped.
-            Process[] exiOwnProcess = Process.GetProcessesByName(@"Zenmetra");
+            // Only this process is killed, when it runs under this name; another instance with
+            // the same name is left alone. If none is found, this step is skipped.
+            Process[] exiOwnProcess = Process.GetProcessesByName(@"Zenmetra").Where(p => p.Id == Process.GetCurrentProcess().Id).ToArray();
             if (exiOwnProcess.Length > 0)
             {
                 exiOwnProcess[0].Kill();
