@@ -217,7 +217,7 @@ namespace DeliveryBills
         {
             var result = new DeliveryDataSet();
             // obj must be a ShopInfo. Null returns null, while any other type throws inside the
-            // try and is logged.
+            // try, is logged and returns null.
             if (obj == null)
             {
                 return null;
@@ -415,6 +415,8 @@ namespace DeliveryBills
             catch (Exception ex)
             {
                 _log.ErrorFormat("显示订单失败（detail）:{0}", ex);
+                // A partly built data set would print without the slips that were not reached.
+                return null;
             }
             return result;
 
