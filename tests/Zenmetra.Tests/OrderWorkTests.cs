@@ -636,6 +636,30 @@ public class OrderWorkTests
         }
     }
 
+    // A batch size that is not a number stops the pick table's export with its message; Export is
+    // turned back on, so the size can be corrected and the export run again.
+    [Fact]
+    public void PickTable_ExportThatFailsCanBeRunAgain()
+    {
+        string tag = Tag("pkx");
+        try
+        {
+            var trades = StoreTrades(tag, 1);
+            object vm = Z.New("TradeExport.TradeExportViewModel");
+            Z.Set(vm, "TradeList", trades);
+            Z.Call(vm, "RefreshData");
+            Z.Set(vm, "NumText", "十");
+            Z.Execute(vm, "ExportCommand", Z.Window());
+            Assert.Equal(true, Z.Get(vm, "ExportIsEnabled"));
+        }
+        finally
+        {
+            // The export saves its choices before it reads the size.
+            Z.Sql("DELETE FROM appconfig WHERE CKey IN ('CINPUT_NUM', 'CORDERBY_SELECTEDINDEX')");
+            Clean(tag);
+        }
+    }
+
     // The positions window's import: an .xlsx picked in its file dialog (which offers it), its barcode and
     // position columns chosen by heading, adds the sheet's rows to the window's list.
     [Fact]

@@ -785,8 +785,8 @@ namespace TradeExport
         {
             if (TradeList.Count == 0)
                 return;
-            // Export stays disabled while running and is turned back on only when the save dialog
-            // is cancelled.
+            // Export stays disabled while running and is turned back on when the save dialog is
+            // cancelled or the export fails.
             ExportIsEnabled = false;
             SaveFileDialog sfd = new SaveFileDialog();
             sfd.Filter = "Excel 97-2003工作簿 (*.xls)|*.xls";
@@ -814,7 +814,8 @@ namespace TradeExport
                 WorkbookExporter helper = new WorkbookExporter();
                 sqlList.Clear();
                 // The loop runs on a worker thread, so this catch only sees failures raised before
-                // the task starts; an exception thrown inside the task does not reach it.
+                // the task starts; an exception thrown inside the task is reported by the
+                // continuation below.
                 Task.Factory.StartNew(() =>
                 {
                     while (currentIndex < tradeLs.Count)
@@ -878,12 +879,18 @@ namespace TradeExport
                             }));
                         }
                     }
-                });
+                }).ContinueWith(t => win.Dispatcher.BeginInvoke(new Action(() =>
+                {
+                    MessageBoxHelper.ShowCaptionMessage(t.Exception.InnerException.Message, "提示");
+                    log.Debug("文件生成失败，失败原因：" + t.Exception.InnerException.Message);
+                    ExportIsEnabled = true;
+                })), TaskContinuationOptions.OnlyOnFaulted);
             }
             catch (Exception err)
             {
                 MessageBoxHelper.ShowCaptionMessage(err.Message, "提示");
                 log.Debug("文件生成失败，失败原因：" + err.Message);
+                ExportIsEnabled = true;
             }
         }
 
