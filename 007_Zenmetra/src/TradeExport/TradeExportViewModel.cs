@@ -986,9 +986,9 @@ namespace TradeExport
             }
             catch (Exception)
             {
-                // Any failure while grouping leaves itemDic null. CreateTable treats a null
-                // dictionary as having no rows.
-                itemDic = null;
+                // A failure while grouping goes to the caller, and itemDic stays usable for the
+                // next grouping. In the export, the task's continuation reports it.
+                throw;
             }
             return result;
         }
