@@ -597,14 +597,19 @@ public class OrderWorkTests
             Z.Set(vm, "TradeList", trades);
             Z.Call(vm, "RefreshData");
             Z.Set(vm, "headerLst", Z.Call(vm, "Stata"));
+            // The positions dialog, confirmed, regroups the trades before the export groups them.
+            Z.Answer(dialog => Z.Set(dialog, "DialogResult", true));
+            Z.Execute(vm, "UpdateDataCommand");
             Z.Call(vm, "GroupOrders", trades);
             var table = (System.Data.DataTable)Z.Call(vm, "CreateTable", true, Z.Get(vm, "itemDic"), "坐标");
             var row = table.Rows.Cast<System.Data.DataRow>().Single();
             Assert.Contains(tag + "bn0", row.ItemArray);
             Assert.Contains("A7", row.ItemArray);
+            Assert.Equal("1", row["总商品数"]);
         }
         finally
         {
+            Z.Answer(null);
             Z.Sql("DELETE FROM productpos WHERE BN=@p0", tag + "bn0");
             Clean(tag);
         }

@@ -900,8 +900,10 @@ namespace TradeExport
 
         private bool GroupOrders(List<TradeInfo> ls)
         {
-            // Clears all per-batch state so each batch starts with no items, slots or query text.
+            // Clears all per-batch state so each batch starts with no items, totals, slots or
+            // query text.
             itemDic.Clear();
+            merchandisetAllCountDic.Clear();
             printNoDic.Clear();
             sb.Remove(0, sb.Length);
             if (printNoNumDic != null)
@@ -948,9 +950,7 @@ namespace TradeExport
                             {
                                 foreach (OrderInfo orderInfo in olist)
                                 {
-                                    // GroupOrders adds to these per-item totals and never clears
-                                    // them, so 总商品数 sums every order grouped since this view model
-                                    // was created.
+                                    // Per-item totals of this batch, shown as 总商品数.
                                     if (!merchandisetAllCountDic.ContainsKey(orderInfo.ItemName))
                                     {
                                         merchandisetAllCountDic.Add(orderInfo.ItemName, orderInfo.DealCount);
