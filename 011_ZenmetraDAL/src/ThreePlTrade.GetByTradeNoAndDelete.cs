@@ -257,11 +257,12 @@ namespace Zenmetra.DAL
         }
 
         /// <summary>
-        /// Clears the IsDelete flag on the Trade table for each id, in the same 500-per-transaction
-        /// batches as the array Delete. Batches restored before a failure stay restored even though
-        /// false is returned, and an error taking the write lock reaches the caller.
+        /// Clears the IsDelete flag that the array Delete sets on the ThreePlTrade table, for each
+        /// trade number, in the same 500-per-transaction batches. Batches restored before a failure
+        /// stay restored even though false is returned, and an error taking the write lock reaches
+        /// the caller.
         /// </summary>
-        public bool RevertDelete(int[] tradeIds)
+        public bool RevertDelete(long[] tradeIds)
         {
             int step = 500;
             using (DbAccess.GetMySqlWriteLock_MainDB())
@@ -281,7 +282,7 @@ namespace Zenmetra.DAL
                             if (i % step == 0)
                                 trans = conn.BeginTransaction();
 
-                            string sql = "UPDATE `Trade` SET `IsDelete` = 0 WHERE TradeNo = " + tradeIds[i];
+                            string sql = "UPDATE `ThreePlTrade` SET `IsDelete` = 0 WHERE TradeNo = " + tradeIds[i];
                             MySqlHelperUtil.ExecuteNonQuery(trans, CommandType.Text, sql);
                         }
                         trans.Commit();

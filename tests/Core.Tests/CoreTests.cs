@@ -157,6 +157,19 @@ namespace Core.Tests
         }
 
         [Fact]
+        public void ThreePlTradeSoftDeletedIsRestored()
+        {
+            long tradeNo = 6000000000L + DateTime.Now.Ticks % 1000000000L;
+            MySqlHelperUtil.ExecuteNonQuery(Zenmetra.DAL.DbAccess.BelrariaConnString, System.Data.CommandType.Text,
+                "INSERT INTO threepltrade (TradeNo, ShopId) VALUES (" + tradeNo + ", 6)");
+            var dal = new Zenmetra.DAL.ThreePlTrade();
+            Assert.True(dal.Delete(new[] { tradeNo }, true));
+            Assert.True(dal.RevertDelete(new[] { tradeNo }));
+            Assert.Equal(1L, Convert.ToInt64(MySqlHelperUtil.ExecuteScalar(Zenmetra.DAL.DbAccess.BelrariaConnString, System.Data.CommandType.Text,
+                "SELECT COUNT(*) FROM threepltrade WHERE IsDelete=0 AND TradeNo=" + tradeNo)));
+        }
+
+        [Fact]
         public void AppSettingIsWrittenThenChanged()
         {
             var bll = new AppConfig();
