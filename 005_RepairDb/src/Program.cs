@@ -45,7 +45,11 @@ namespace RepairDb
                     }
                     System.Threading.Thread.Sleep(2000);
                 }
-                catch { }
+                catch (Exception ex)
+                {
+                    // A step that throws ends the repair, and the user is told why.
+                    Console.WriteLine("修复数据库失败：{0}", ex.Message);
+                }
                 finally
                 {
                     // The application service is started again whether or not any repair step

@@ -42,11 +42,16 @@ public class DbToolsTests
         return snap;
     }
 
-    private static void RunRepairDb(string answer)
+    // Returns what the program wrote to the console.
+    private static string RunRepairDb(string answer)
     {
         TextReader saved = Console.In;
+        TextWriter savedOut = Console.Out;
+        var output = new StringWriter();
         Console.SetIn(new StringReader(answer + Environment.NewLine));
-        try { RunMain("RepairDb"); } finally { Console.SetIn(saved); }
+        Console.SetOut(output);
+        try { RunMain("RepairDb"); } finally { Console.SetIn(saved); Console.SetOut(savedOut); }
+        return output.ToString();
     }
 
     private static void SeedRows()
@@ -88,7 +93,7 @@ public class DbToolsTests
         var before = Snapshot();
         System.Threading.Thread.Sleep(1100);
 
-        RunRepairDb("y");
+        string output = RunRepairDb("y");
 
         var after = Snapshot();
         Assert.Equal(before["zenmetra.tb_sku"], after["zenmetra.tb_sku"]);
@@ -96,6 +101,8 @@ public class DbToolsTests
         foreach (var entry in before)
             if (!entry.Key.StartsWith("created ")) Assert.Equal(entry.Value, after[entry.Key]);
         Assert.DoesNotContain("innodb_force_recovery", File.ReadAllText(Path.Combine(Root, "data", "db", "my.ini")));
+        // The MyISAM step finds no data folder for zenmetra here (the server keeps its tables elsewhere), and says so.
+        Assert.Contains(Path.Combine(Root, "data", "db", "data"), output);
     }
 
     [Fact]
