@@ -137,9 +137,13 @@ namespace RepairDb
                 // The restart makes the server pick up the current my.ini before the dump is
                 // taken.
                 ResetServer();
-                string backstr = string.Format(" --opt -uroot --default-character-set=utf8 -p{0} zenmetra >{1}\\zenmetra.sql", pwd, tempPath);
-                var cmd = string.Format("{0} {1}", mysqldumpFile, backstr);
-                ExecuteCommandHelper.ExecCmdSync(cmd, true);
+                // The shell starts in the install folder and the dump path is quoted, so folders
+                // whose names hold spaces stay one path.
+                string backstr = string.Format(" --opt -uroot --default-character-set=utf8 -p{0} zenmetra >\"{1}\\zenmetra.sql\"", pwd, tempPath);
+                var cmd = string.Format("{0} {1}", @"bin\mysqldump.exe", backstr);
+                string output;
+                if (!ExecuteCommandHelper.StartCmd(dbPath, cmd, Path.GetPathRoot(dbPath), out output))
+                    throw new Exception(output);
             }
             catch (Exception ex)
             {
@@ -242,10 +246,13 @@ namespace RepairDb
             {
                 // This restart applies the config with the recovery key already removed.
                 ResetServer();
-                string restoreStr = string.Format("-uroot -p{0} zenmetra <{1}\\zenmetra.sql", pwd, tempPath);
-                string restoreCmd = string.Format("{0} {1}", mysqlFile, restoreStr);
+                // As in BackUpDb, the shell starts in the install folder and the dump path is quoted.
+                string restoreStr = string.Format("-uroot -p{0} zenmetra <\"{1}\\zenmetra.sql\"", pwd, tempPath);
+                string restoreCmd = string.Format("{0} {1}", @"bin\mysql.exe", restoreStr);
+                string output;
                 // A failed reload throws, so the dump is kept rather than deleted below.
-                ExecuteCommandHelper.ExecCmdSync(restoreCmd, true);
+                if (!ExecuteCommandHelper.StartCmd(dbPath, restoreCmd, Path.GetPathRoot(dbPath), out output))
+                    throw new Exception(output);
                 string deleteFile = string.Format(@"{0}\zenmetra.sql", tempPath);
                 if (File.Exists(deleteFile))
                 {

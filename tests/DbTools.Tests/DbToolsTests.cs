@@ -106,6 +106,45 @@ public class DbToolsTests
     }
 
     [Fact]
+    public void RepairDb_FoldersWithSpacesReloadTheSameRows()
+    {
+        // An install folder and a user temp folder whose names hold a space.
+        string folder = Path.Combine(Path.GetTempPath(), "zm repair");
+        string db = Path.Combine(folder, "Program Files", "data", "db");
+        Directory.CreateDirectory(Path.Combine(db, "bin"));
+        Directory.CreateDirectory(Path.Combine(folder, "Local Temp"));
+        foreach (string exe in Directory.GetFiles(Path.Combine(Root, "data", "db", "bin")))
+            File.Copy(exe, Path.Combine(db, "bin", Path.GetFileName(exe)), true);
+        Type repair = Assembly.Load("RepairDb").GetType("RepairDb.RepairMySql");
+        var paths = new Dictionary<string, object> { { "dbPath", db }, { "mysqldumpFile", Path.Combine(db, @"bin\mysqldump.exe") },
+            { "mysqlFile", Path.Combine(db, @"bin\mysql.exe") }, { "tempPath", Path.Combine(folder, "Local Temp") + Path.DirectorySeparatorChar } };
+        var saved = new Dictionary<string, object>();
+        foreach (var path in paths)
+        {
+            FieldInfo field = repair.GetField(path.Key, BindingFlags.Static | BindingFlags.NonPublic);
+            saved[path.Key] = field.GetValue(null);
+            field.SetValue(null, path.Value);
+        }
+        SeedRows();
+        var before = Snapshot();
+        System.Threading.Thread.Sleep(1100);
+        try
+        {
+            RunRepairDb("y");
+        }
+        finally
+        {
+            foreach (var path in saved)
+                repair.GetField(path.Key, BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, path.Value);
+            Directory.Delete(folder, true);
+        }
+
+        var after = Snapshot();
+        Assert.Equal(before["zenmetra.tb_sku"], after["zenmetra.tb_sku"]);
+        Assert.NotEqual(before["created tb_sku"], after["created tb_sku"]);
+    }
+
+    [Fact]
     public void RepairDb_DumpThatFailsLeavesTheDatabase()
     {
         // A view whose table is gone: the dump stops on it, so the database is neither dropped nor reloaded.
