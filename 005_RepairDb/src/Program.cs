@@ -267,6 +267,8 @@ namespace RepairDb
             catch (Exception ex)
             {
                 Logger.Error(ex.ToString());
+                // The database is dropped by now, so Main must not report the restore as done.
+                throw;
             }
 
         }

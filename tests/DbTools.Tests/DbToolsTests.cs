@@ -165,12 +165,13 @@ public class DbToolsTests
     [Fact]
     public void RepairDb_RestoreThatFailsKeepsTheDump()
     {
-        // A dump cut short: its reload fails, and the dump stays for another try.
+        // A dump cut short: its reload fails, the failure reaches Main, and the dump stays for another try.
         string dump = Path.Combine(Path.GetTempPath(), "zenmetra.sql");
         File.WriteAllText(dump, "CREATE TABLE restore_cut (Id int");
         try
         {
-            Assembly.Load("RepairDb").GetType("RepairDb.RepairMySql").GetMethod("RestoreDb", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, null);
+            MethodInfo restore = Assembly.Load("RepairDb").GetType("RepairDb.RepairMySql").GetMethod("RestoreDb", BindingFlags.Static | BindingFlags.NonPublic);
+            Assert.Throws<TargetInvocationException>(() => restore.Invoke(null, null));
             Assert.True(File.Exists(dump));
         }
         finally
