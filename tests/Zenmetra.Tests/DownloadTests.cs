@@ -260,6 +260,28 @@ public class DownloadTests : IDisposable
         Assert.Equal(0L, Convert.ToInt64(Z.Sql("SELECT COUNT(*) FROM trade WHERE ShopId = @p0 AND TradeNo = '7001'", shop.ShopId)));
     }
 
+    // The Matrix job's saving of a trade's lines (its trade row is saved first, in the same transaction): a
+    // line's order number is its order id followed by its SKU id, also for an order id of eleven digits.
+    [Fact]
+    public void Matrix_StoresTheLineNumberOfALongOrderId()
+    {
+        LoginInfo shop = Shop("meilishuo");
+        object job = Job("MatrixTradeSync.MatrixTradeSyncJob", shop);
+        int tradeId = new Zenmetra.BLL.Trade().Add(new TradeInfo { TradeNo = "M6101", ShopId = shop.ShopId, ShopType = shop.ShopType, ShopIdent = shop.ShopIdent, Visible = true,
+            CreateTime = DateTime.Now, PayTime = DateTime.Now, EndTime = DateTime.Now, ConsignTime = DateTime.Now, LastUpdateTime = DateTime.Now });
+        string line = "{'oid':12345678901,'iid':7,'title':'Cup','price':12.5,'items_num':2,'order_items':{'order_item':[{'sku_id':'45','bn':'S1','status':'ok'}]}}";
+        using (var tran = Zenmetra.BLL.DbAccess.GetDbTransaction())
+        using (tran.Connection)
+        {
+            Z.Call(job, "SaveOrder", Json("Zenmetra.ViewModels.Models.MatrixOrderV2, Zenmetra", line), tradeId, tran);
+            tran.Commit();
+        }
+
+        DataTable orders = Orders(tradeId);
+        Assert.Equal(1, orders.Rows.Count);
+        Assert.Equal("123456789010000000045", orders.Rows[0]["OrderNo"]);
+    }
+
     // Search by Taobao number (menu, Taobao and 1688 dialogs): the view model as its window makes it. More
     // than 100 numbers are turned down before any call; a search the vendor refuses ends on its message.
     [Fact]

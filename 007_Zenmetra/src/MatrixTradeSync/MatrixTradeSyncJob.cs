@@ -652,8 +652,9 @@ namespace MatrixTradeSync
             // OrderNo combines the order id and the SKU id: oid is scaled by 10 to the power of
             // its own digit count minus one, and then skuId is added. For example, oid 123 gives
             // exponent 2, so 100 * 123 + 45 = 12345 for SKU 45. With no order items, skuId stays 0
-            // and the result is just 12300.
-            ordr.OrderNo = ((long)Math.Pow(10d, GetExponent(order.oid)) * oid + skuId).ToString();
+            // and the result is just 12300. The number is worked out without a long's limit, so an
+            // order id of ten or more digits does not wrap.
+            ordr.OrderNo = ((System.Numerics.BigInteger)Math.Pow(10d, GetExponent(order.oid)) * oid + skuId).ToString();
             ordr.DiscountFee = order.discount_fee;
 
             // The lookup uses the same transaction, so it sees rows written earlier in this save.
