@@ -282,6 +282,65 @@ public class DownloadTests : IDisposable
         Assert.Equal("123456789010000000045", orders.Rows[0]["OrderNo"]);
     }
 
+    // The refund sync started at a Taobao sign-in, on the service's clock at noon (past the day's first
+    // window): a window whose refund query is refused writes no progress past it, so it is queried again,
+    // and the pass ends there.
+    [Fact]
+    public void RefundSync_RefusedWindowWritesNoProgress()
+    {
+        Type clock = Z.T("Clock.SyncSession");
+        object offset = Z.Get(clock, "localUtcOffset");
+        Z.Call(clock, "SetLocalUtcOffset", DateTime.Today.AddHours(12) - DateTime.Now);
+        string ini = Path.Combine(Path.GetTempPath(), "i67-" + Guid.NewGuid().ToString("N") + ".ini");
+        try
+        {
+            LoginInfo shop = Shop("TaoBao");
+            Z.Set(shop, "isOnline", true);
+            Z.Set(shop, "lastSendTradesTime", Z.Call(clock, "GetLocalNow"));
+            object service = Z.New("RefundSync.RefundSyncService", shop);
+            Z.Set(service, "iniPath", ini);
+            var pass = new System.Threading.Thread(() => Z.Call(service, "RefundSyncLoop")) { IsBackground = true };
+            using (new RefusingServer())
+            {
+                pass.Start();
+                Assert.True(pass.Join(TimeSpan.FromSeconds(60)), "the pass did not end");
+            }
+            Assert.False(File.Exists(ini));
+        }
+        finally
+        {
+            Z.Call(clock, "SetLocalUtcOffset", offset);
+            File.Delete(ini);
+        }
+    }
+
+    // The refund history sync (the last three days, a day a pass, from TOP's received-refunds query): a day
+    // whose query is refused writes no progress past it, and the sync ends there.
+    [Fact]
+    public void RefundHistory_RefusedDayWritesNoProgress()
+    {
+        string ini = Path.Combine(Path.GetTempPath(), "i67-" + Guid.NewGuid().ToString("N") + ".ini");
+        try
+        {
+            LoginInfo shop = Shop("TaoBao");
+            Z.Set(shop, "isOnline", true);
+            Z.Set(shop, "lastSendTradesTime", Z.Call(Z.T("Clock.SyncSession"), "GetLocalNow"));
+            object service = Z.New("RefundSync.RefundSyncService", shop);
+            Z.Set(service, "iniPath", ini);
+            var pass = new System.Threading.Thread(() => Z.Call(service, "SyncHistoryRefunds")) { IsBackground = true };
+            using (new RefusingServer())
+            {
+                pass.Start();
+                Assert.True(pass.Join(TimeSpan.FromSeconds(60)), "the sync did not end");
+            }
+            Assert.False(File.Exists(ini));
+        }
+        finally
+        {
+            File.Delete(ini);
+        }
+    }
+
     // Search by Taobao number (menu, Taobao and 1688 dialogs): the view model as its window makes it. More
     // than 100 numbers are turned down before any call; a search the vendor refuses ends on its message.
     [Fact]

@@ -155,13 +155,13 @@ namespace RefundSync
                 if (!result.result)
                 {
                     // These two result codes are handed to the session error handler before
-                    // logging; every other failure is only logged.
+                    // logging; every failure is then logged and passed to the caller.
                     if (result.code == 3114 || result.code == 3121)
                     {
                         ShopSyncService.RefreshLogin(LoginInfo);
                     }
                     log.ErrorFormat(GetString(212834), string.Concat(result.code, result.msg));
-                    return;
+                    throw new Exception(string.Concat(result.code, result.msg));
                 }
                 if (string.IsNullOrEmpty(result.data))
                 {
@@ -236,9 +236,10 @@ namespace RefundSync
             }
             catch (Exception ex)
             {
-                // A failure aborts the rest of this status's batch only. The caller goes on with
-                // the next status.
+                // A failure aborts this status's batch and is passed to the caller, which then
+                // keeps its progress before this window.
                 log.ErrorFormat(GetString(213100), ex);
+                throw;
             }
         }
 
@@ -283,8 +284,8 @@ namespace RefundSync
                 {
                     SyncRefundsByTime(start.AddMinutes(-1), end, status);
                 }
-                // Progress is written even when a status call above logged an error and returned,
-                // so that window is not fetched again.
+                // Progress is written only when every status call above got its window; a failed
+                // call throws past it to the catch below, so the next start fetches that window again.
                 IniAccess.WriteString(iniPath, GetString(213184), GetString(213224), end.AddMinutes(-1).ToString(GetString(20976)));
                 if (hasChanges)
                 {
@@ -332,6 +333,7 @@ namespace RefundSync
                     if (response.IsError)
                     {
                         log.Error(string.Format(GetString(213364), response.ErrCode, response.ErrMsg, response.SubErrCode, response.SubErrMsg));
+                        throw new Exception(response.ErrMsg);
                     }
                     else if (response.TotalResults > 0L)
                     {
@@ -347,6 +349,7 @@ namespace RefundSync
                 catch (Exception ex)
                 {
                     log.ErrorFormat(GetString(213514), ex);
+                    throw;
                 }
                 // Pages are fetched from the last page down to page 1.
                 while (pageCount > 0L)
@@ -366,9 +369,9 @@ namespace RefundSync
                     RefundsReceiveGetResponse response = ShopSyncService.SharedStore.ExecuteWithSession<RefundsReceiveGetResponse>(request, LoginInfo.SessionKey, logParams);
                     if (response.IsError)
                     {
-                        // An error response ends paging, and the remaining lower pages are not
-                        // fetched.
-                        break;
+                        // An error response ends paging as a failure, so the window is not taken
+                        // as fetched.
+                        throw new Exception(response.ErrMsg);
                     }
                     foreach (Top.Api.Domain.Refund refund in response.Refunds)
                     {
