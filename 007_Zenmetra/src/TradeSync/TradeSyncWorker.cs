@@ -296,7 +296,7 @@ namespace TradeSync
                 tradeInfo.PayFeeTotal =
                     string.IsNullOrEmpty(deItem.total_trade_fee) ? 0.00 : Convert.ToDouble(deItem.total_trade_fee);
                 tradeInfo.SellerRecvRefund =
-                    string.IsNullOrEmpty(deItem.total_goods_fee) ? 0.00 : Convert.ToDouble(deItem.total_goods_fee);
+                    string.IsNullOrEmpty(deItem.total_trade_fee) ? 0.00 : Convert.ToDouble(deItem.total_trade_fee);
 
                 tradeInfo.State = deItem.status;
                 tradeInfo.StateInt = (int) TradeStatusResolver.ResolveTradesItemStatus(deItem);
