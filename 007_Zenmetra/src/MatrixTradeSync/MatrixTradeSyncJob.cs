@@ -175,10 +175,10 @@ namespace MatrixTradeSync
 
                         StringBuilder nameBuilder = new StringBuilder();
 
-                        string name = tradeObj.buyer_name;
+                        string name = tradeObj.buyer_name ?? "";
                         // Each character is tested on its own against the resource pattern.
                         // Matching characters are kept, and every other character is replaced by
-                        // the resource string.
+                        // the resource string. A missing name becomes an empty string.
                         for (int index = 0; index < name.Length; index++)
                         {
                             char ch = name[index];
@@ -196,7 +196,7 @@ namespace MatrixTradeSync
                         // one.
                         nameBuilder.Clear();
 
-                        name = tradeObj.buyer_uname;
+                        name = tradeObj.buyer_uname ?? "";
                         for (int index = 0; index < name.Length; index++)
                         {
                             char ch = name[index];
