@@ -291,33 +291,21 @@ public class DownloadTests : IDisposable
         Type clock = Z.T("Clock.SyncSession");
         object offset = Z.Get(clock, "localUtcOffset");
         Z.Call(clock, "SetLocalUtcOffset", DateTime.Today.AddHours(12) - DateTime.Now);
-        string ini = Path.Combine(Path.GetTempPath(), "i67-" + Guid.NewGuid().ToString("N") + ".ini");
-        try
-        {
-            LoginInfo shop = Shop("TaoBao");
-            Z.Set(shop, "isOnline", true);
-            Z.Set(shop, "lastSendTradesTime", Z.Call(clock, "GetLocalNow"));
-            object service = Z.New("RefundSync.RefundSyncService", shop);
-            Z.Set(service, "iniPath", ini);
-            var pass = new System.Threading.Thread(() => Z.Call(service, "RefundSyncLoop")) { IsBackground = true };
-            using (new RefusingServer())
-            {
-                pass.Start();
-                Assert.True(pass.Join(TimeSpan.FromSeconds(60)), "the pass did not end");
-            }
-            Assert.False(File.Exists(ini));
-        }
-        finally
-        {
-            Z.Call(clock, "SetLocalUtcOffset", offset);
-            File.Delete(ini);
-        }
+        try { RefusedRefundPassWritesNoProgress("RefundSyncLoop"); }
+        finally { Z.Call(clock, "SetLocalUtcOffset", offset); }
     }
 
     // The refund history sync (the last three days, a day a pass, from TOP's received-refunds query): a day
     // whose query is refused writes no progress past it, and the sync ends there.
     [Fact]
     public void RefundHistory_RefusedDayWritesNoProgress()
+    {
+        RefusedRefundPassWritesNoProgress("SyncHistoryRefunds");
+    }
+
+    // Runs one pass of the refund service of a signed-in Taobao shop against a refusing server: the pass
+    // ends, and no progress file is written.
+    private void RefusedRefundPassWritesNoProgress(string pass)
     {
         string ini = Path.Combine(Path.GetTempPath(), "i67-" + Guid.NewGuid().ToString("N") + ".ini");
         try
@@ -327,11 +315,11 @@ public class DownloadTests : IDisposable
             Z.Set(shop, "lastSendTradesTime", Z.Call(Z.T("Clock.SyncSession"), "GetLocalNow"));
             object service = Z.New("RefundSync.RefundSyncService", shop);
             Z.Set(service, "iniPath", ini);
-            var pass = new System.Threading.Thread(() => Z.Call(service, "SyncHistoryRefunds")) { IsBackground = true };
+            var run = new System.Threading.Thread(() => Z.Call(service, pass)) { IsBackground = true };
             using (new RefusingServer())
             {
-                pass.Start();
-                Assert.True(pass.Join(TimeSpan.FromSeconds(60)), "the sync did not end");
+                run.Start();
+                Assert.True(run.Join(TimeSpan.FromSeconds(60)), pass + " did not end");
             }
             Assert.False(File.Exists(ini));
         }
